@@ -1,0 +1,62 @@
+using UnityEngine;
+
+// ベジェ曲線(3次：3つの制御点を持つ)
+public class Bezier3 {
+    /// <summary>
+    /// Power-basis coefficients, so a point costs three multiply-adds in Horner form.
+    /// </summary>
+    Vector3 a;
+    Vector3 x;
+    Vector3 y;
+    Vector3 z;
+
+    // コンストラクタ
+    public Bezier3(Vector3 a, Vector3 b, Vector3 c, Vector3 d) {
+        this.a = a;
+        this.x = -3f * a + 3f * b;
+        this.y = 3f * a - 6f * b + 3f * c;
+        this.z = -a + 3f * b - 3f * c + d;
+    }
+
+    // 指定したタイムにおけるポイントを取得
+    public Vector3 GetPointAtTime(float t) {
+            return a + (x + (y + z * t) * t) * t;
+    }
+}
+
+// ベジェ曲線(2次：2つの制御点を持つ)
+public class Bezier2 {
+    Vector3 a;
+    Vector3 x;
+    Vector3 y;
+
+    // コンストラクタ
+    public Bezier2(Vector3 a, Vector3 b, Vector3 c) {
+        this.a = a;
+        this.x = -a - a + b + b;
+        this.y = a - b - b + c;
+    }
+
+    // 指定したタイムにおけるポイントを取得
+    public Vector3 GetPointAtTime(float t) {
+        return a + (x + y * t) * t;
+    }
+
+    // ベジェ曲線の長さを取得(かなり雑なやり方.......)
+    public float GetLength() {
+        Vector3 start, end;
+        float length = 0f;
+        start = new Vector3(0f, 0f, 0f);
+        // 32 samples from t = 1/32 to 1, measured from the start point moved to the origin, since
+        // a is dropped.
+        float time = 1f / 32f;
+        for (float i = time; i <= 1f; i += time) {
+            end = (x + y * i) * i;
+            // This adds the square root of each chord length, not the chord length, so the total
+            // does not match the arc length.
+            length += Mathf.Sqrt((end - start).magnitude);
+            start = end;
+        }
+        return length;
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Explicit values keep stored event types stable.
+/// </summary>
+public enum BoardOrderEventType {
+	NORMAL = 0,
+	RASCAL = 1,
+}

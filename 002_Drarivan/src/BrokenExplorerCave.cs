@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class BrokenExplorerCave : MonoBehaviour
+{
+	public void OnTap()
+	{
+		Tutorial_LetsExplorer.OnTapBrokenExplorerCave();
+		// Item parameter 1243 holds the level the cave needs.
+		if (PlayerController.sInstance.m_Level < GameController.sInstance.m_ItemList.Param[1243].UnLockLevel)
+		{
+			TouchController.sInstance.CreateFieldCaution(base.transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[1243].UnLockLevel), Color.black, -1);
+		}
+		else if (PlayerController.sInstance.GetMapType() == MapType.FIRST && !MapController.sInstance.GetFirstMapManager().GetBrokenBridge().HasOpenedBridge())
+		{
+			TouchController.sInstance.CreateFieldCaution(base.transform, GameString.GetString("HINT17"), Color.black, -1);
+		}
+		else
+		{
+			ExtendBuildingObject component = base.transform.GetComponent<ExtendBuildingObject>();
+			if (component != null)
+			{
+				if (component.IsExtending())
+				{
+					// Converts the cave's world position to UI space so the grow meter appears
+					// beside it, offset by (-100, -20).
+					Vector3 position = GameCamera.Get().WorldToScreenPoint(base.transform.position);
+					Vector3 vector = UICamera.Get().ScreenToWorldPoint(position);
+					Vector3 position2 = new Vector3(vector.x - 100f, vector.y - 20f, -50f);
+					UIController.GrowMeterActiveOn(component, position2);
+				}
+				else
+				{
+					UIController.OpenExplorerExtendDialog(component);
+				}
+			}
+		}
+	}
+}

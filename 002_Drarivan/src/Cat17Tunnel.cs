@@ -1,0 +1,100 @@
+using System;
+
+public class Cat17Tunnel : DecopartsBase
+{
+	[Serializable]
+	public class RouteParam
+	{
+		public UnityEngine.Vector3[] path;
+	}
+
+	public enum ActionType
+	{
+		PINK,
+		BLUE,
+		YELLOW,
+		SIT_LEFT,
+		SIT_RIGHT,
+		NUM
+	}
+
+	public class RoutineParam
+	{
+		public ActionType actionType;
+
+		public UnityEngine.Vector2 entryPoint;
+
+		public int index;
+
+		public RouteParam param;
+
+		public int useFlag;
+	}
+
+	/// <summary>
+	/// The constant is not read anywhere in this class.
+	/// </summary>
+	private const int ROUTE_MAX = 3;
+
+	public UnityEngine.GameObject[] object3D;
+
+	public UnityEngine.Vector2 inEntryPink;
+
+	public UnityEngine.Vector2 inEntryBlue;
+
+	public UnityEngine.Vector2 inEntryYellow;
+
+	public UnityEngine.Vector2 inEntrySitLeft;
+
+	public UnityEngine.Vector2 inEntrySitRight;
+
+	public UnityEngine.Vector2 outEntryPink;
+
+	public UnityEngine.Vector2 outEntryYellow;
+
+	public RouteParam[] pinkRoute;
+
+	public RouteParam[] blueRoute;
+
+	public RouteParam[] yellowRoute;
+
+	public RouteParam[] sitLeftRoute;
+
+	public RouteParam[] sitRightRoute;
+
+	public RouteParam[] pinkOutRoute;
+
+	public RouteParam[] yellowOutRoute;
+
+	public UnityEngine.Vector3[] pipeLine;
+
+	public void InitForSlot()
+	{
+		SetDisplay(true);
+	}
+
+	public void SetDisplay(bool boolean)
+	{
+		for (int i = 0; i < object3D.Length; i++)
+		{
+			object3D[i].SetActive(boolean);
+		}
+		base.gameObject.SetActive(boolean);
+	}
+
+	/// <summary>
+	/// No listed flag releases anything, since this tunnel keeps no cat lists here.
+	/// </summary>
+	public void Finish(int useFlag, Character chara, int index)
+	{
+		switch (useFlag)
+		{
+		case 1:
+			break;
+		case 2:
+			break;
+		case 4:
+			break;
+		}
+	}
+}

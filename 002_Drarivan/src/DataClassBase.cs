@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DataClassBase : ScriptableObject {
+	
+	public int DATA_VERSION;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Registry of event facilities on the map.
+/// </summary>
+public class EventFacilityManagerBox : FieldItemBox<EventFacilityManager>
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Registry of fields on the map.
+/// </summary>
+public class FieldManagerBox : FieldItemBox<FieldManager>
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum ItemListCount {
+	N = 3900,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Class with no members.
+/// </summary>
+public class LocalRubyCounter
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Response with no payload beyond what BaseModel carries.
+/// </summary>
+public class LogModel : BaseModel<LogModel>
+{
+	public LogModel()
+	{
+	}
+}

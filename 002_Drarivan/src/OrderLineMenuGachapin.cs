@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A separate row type with no behaviour of its own.
+/// </summary>
+public class OrderLineMenuGachapin : OrderLineDialogBase {
+}

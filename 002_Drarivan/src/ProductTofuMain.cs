@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using UnityEngine;
+public class ProductTofuMain : DecopartsManager {
+	public enum ActionType {
+		SLEEP,
+		SIT,
+		NUM,
+	}
+	public class RoutineParam {
+		public Vector3 entryPoint;
+		public Vector3 actionPoint;
+		public ActionType actionType;
+		public float timeMin;
+		public float timeMax;
+		public int index;
+		public int useFlag;
+		public RouteParam param;
+	}
+	[System.Serializable]
+	public class RouteParam {
+		public ActionType	type;
+		public Vector3[]	path;
+		public int index;
+	}
+
+	public Vector3[] entryPoints;
+	public RouteParam[] routeParam;
+
+	int m_Used;
+	int m_PrevUsed;
+	float m_WaitTime;
+	float m_WaitTimeMax;
+	public float timeMin = 1.5f;
+	public float timeMax = 2f;
+	List<Character> m_CharaList = new List<Character>();
+
+	private void Clear() {
+		m_Used = 0;
+		m_PrevUsed = 0;
+		m_WaitTime = 0;
+		m_WaitTimeMax = 0;
+		m_CharaList.Clear();
+	}
+
+	public RouteParam GetRouteParam(ActionType type) {
+		for( int i = 0; i < routeParam.Length; ++i ){
+			if( routeParam[i].type == type ){
+				return routeParam[i];
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Entry point i is busy while bit i of m_Used is set. C# masks the shift count, so indices
+	/// must stay below 32; 1&lt;&lt;32 equals 1 and would collide with slot 0.
+	/// </summary>
+	public bool IsActive(int index) {
+		if( ( m_Used & (1<<index) ) != 0 ){
+			return true;
+		}
+		return false;
+	}
+	public override Vector3[] GetEntryPoints() {
+		return RevisionTurn( entryPoints );
+	}
+
+	protected override void Awake() {
+		base.Awake();
+
+		Clear();
+	}
+
+	protected override void OnChangePosition() {
+		Clear();
+	}
+	protected override void OnChangeTurn() {
+		Clear();
+	}
+
+	public void Finish( int useFlag, Character chara, int index) {
+		m_Used &= ~useFlag;
+
+		if( m_CharaList.Contains(chara) ){
+			m_CharaList.Remove(chara);
+		}
+	}
+
+	protected override Param IsUsable( Character chara )
+	{
+		Vector3 localPos = chara.transform.localPosition - transform.localPosition;
+		float dis;
+
+		for (int i = 0; i < entryPoints.Length; i++) {
+			int index = i;
+			Vector3 entryPoint = RevisionTurn( entryPoints[index] );
+			int useFlag = 1 << index;
+			if( (useFlag & m_Used) != 0 ){
+				continue;
+			}
+			// The Vector2 cast ignores z. The limit 4f is squared, so a point is in reach within 2
+			// units on x/y.
+			dis = ((Vector2)( entryPoint - localPos )).sqrMagnitude;
+
+			// The search runs in array order and stops at the first free point out of reach, not
+			// only at a used one.
+			if( dis > 4f ){
+				break;
+			}
+
+			// The reservation holds until Finish clears this same useFlag.
+			m_Used |= useFlag;
+
+			var routineParam = new RoutineParam() {
+				actionType = routeParam[index].type,
+				index		= index,
+				useFlag		= useFlag,
+				timeMin		= timeMin,
+				timeMax		= timeMax,
+				entryPoint	= TransformPoint( entryPoints[index] ),
+				param		= routeParam[index],
+			};
+
+			if( !m_CharaList.Contains(chara) ){
+				m_CharaList.Add(chara);
+			}
+
+			return CreateParam( CharacterState.Decoparts_ProductTofuMain, routineParam );
+		}
+
+		return null;
+	}
+
+	public override void TapAction ()
+	{
+		base.TapAction ();
+	}
+
+	protected override void Update() {
+		base.Update();
+
+		// While the object is not fixed, all reservations and the character list are dropped on
+		// each frame.
+		if (!objManager.IsFixed()) {
+			Clear();
+			return;
+		}
+	}
+
+
+}

@@ -1,0 +1,177 @@
+using UnityEngine;
+using System.Collections.Generic;
+public class SakuraAndPond : DecopartsManager
+{
+	[System.Serializable]
+	public class ActionRoute
+	{
+		public Vector3 entryPoint;
+		public List<Vector3> actionPoint;
+		public Vector3 exitPoint;
+	}
+	public class RoutineParam
+	{
+		public int entryIndex;
+		public Vector3 entryPoint;
+		public List<Vector3> actionPoint;
+		public Vector3 exitPoint;
+	};
+
+	[SerializeField]
+	private List<ActionRoute> actionRoute;
+
+    [SerializeField]
+	private CharacterState changeState = CharacterState.Decoparts_SakuraAndPond;
+
+	/// <summary>
+	/// Counts claims, not characters: taking entry 0 or 1 adds 2 because both slots are taken
+	/// together.
+	/// </summary>
+	private int enteringCount;
+	public float m_ActionTimeJumpStone = 1.0f;
+
+	private List<bool> isEntry = new List<bool>();
+
+	public enum ActionType
+	{
+		WALK_BRIDGE = 0,
+		JUMP_STONE,
+        END,
+	};
+
+    public override Vector3[] GetEntryPoints()
+	{
+		List<Vector3> entryPoints = new List<Vector3> ();
+		foreach (var route in actionRoute) {
+			entryPoints.Add (route.entryPoint);
+		}
+
+		return RevisionTurn (entryPoints.ToArray ());
+	}
+
+	public override bool IsBusy()
+	{
+		// ぶっしー！　使用中だよ！
+		return enteringCount > 0;
+	}
+    public override bool IsAllBusy()
+    {
+        // With routes 0 and 1 shared, one character there counts 2 toward this limit.
+        return enteringCount >= actionRoute.Count;
+    }
+	
+	/// <summary>
+	/// Throws for an index outside the route list.
+	/// </summary>
+	public override bool IsBusyByEntryPoint(int entryPointIndex)
+	{
+		return isEntry [entryPointIndex];
+	}
+
+	public void Finish()
+	{
+		enteringCount = 0;
+		for (int i = 0; i < actionRoute.Count; i++) {
+			isEntry [i] = false;
+		}
+	}
+	/// <summary>
+	/// Must mirror IsUsable: index 0 or 1 releases both paired slots and subtracts 2 in total.
+	/// </summary>
+	public void Finish(int index)
+	{
+		enteringCount--;
+		if (index == 0 || index == 1) {
+			isEntry [0] = false;
+			isEntry [1] = false;
+			enteringCount--;
+		}
+		else {
+			isEntry [index] = false;
+		}
+
+	}
+
+	//---------------------------------
+	protected override void Awake()
+	{
+		base.Awake ();
+		enteringCount = 0;
+		// isEntry is sized once here; routes added after Awake have no flag.
+		for (int i = 0; i < actionRoute.Count; i++) {
+			isEntry.Add (false);
+		}
+	}
+
+	protected override Param IsUsable(Character chara)
+	{
+
+		if(IsAllBusy())
+		{
+			return null;
+		}
+		Vector3 pos = chara.transform.localPosition - transform.localPosition;
+		for(int  i=0;i<actionRoute.Count;++i)
+		{
+			// 一個ずつ当たった方が処理が軽くなるけどね・・・・
+			// たまには当たらなくてもいいよね・・・・?
+			if(isEntry[i])
+			{
+				continue;
+			}
+
+			// GetEntryPoints rebuilds and turn-adjusts the whole array on every iteration.
+			Vector3 entryPoint = GetEntryPoints()[i];
+			List<Vector3> actionPoint = actionRoute [i].actionPoint;
+			Vector3 exitPoint = actionRoute [i].exitPoint;
+
+
+			// ちょっと入り口がちかすぎる
+			{
+				// Unlike the x/y-only check in Sakura17Yunomi, this distance includes z.
+				float d = (entryPoint - pos).sqrMagnitude;
+
+				if(d > ENTRY_DISTANCE_LIMIT_SQR)
+				{
+					continue;
+				}
+			}
+
+
+			// ここをブッシーング
+			if (i == 0 || i == 1) {
+				isEntry [0] = true;
+				isEntry [1] = true;
+				enteringCount++;
+			}
+			else {
+				isEntry [i] = true;
+			}
+			enteringCount++;
+
+			// けろけろ
+			RoutineParam routineParam = new RoutineParam ();
+			routineParam.entryIndex = i;
+			routineParam.entryPoint = entryPoint;
+			List<Vector3> tmp = new List<Vector3> ();
+			for (int p = 0; p < actionPoint.Count; p++) {
+				tmp.Add (RevisionTurn (actionPoint[p]));
+			}
+			routineParam.actionPoint = tmp;
+			// Exit point is turn-adjusted here.
+			routineParam.exitPoint = RevisionTurn (exitPoint);
+
+			return CreateParam(changeState,routineParam);
+
+		}
+		return null;
+	}
+	public bool IsAnimating()
+    {
+        // Destroyed objects compare equal to null in Unity; they count as still animating.
+        if (this == null) return true;
+        var animation = GetComponent<Animation>();
+        if (animation == null) return true;
+        return animation.isPlaying;
+    }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Same flow as the other puzzle event tutorials but for event 3; only the PuzzleUnlocked tutorial
+/// is required.
+/// </summary>
+public class Tutorial_PuzzleEventSkyTree : TutorialBase2<Tutorial_PuzzleEventSkyTree> {
+	public enum StateList {
+		WAIT_ENABLE_EVENT,
+		SPEECH_01,
+		SPEECH_02,
+		}
+
+	// イベントナンバー
+	private readonly int PUZZLE_EVENT_NO = 3;
+
+	//-----------------------------------------------------
+	public void WAIT_ENABLE_EVENT() {
+		SaveProgress();
+	}
+
+	// 戦友が生まれました
+	public void SPEECH_01() {
+		Speech(Tutorial.SpeechCatType.AKINDO, 68, 0.0f, true);
+	}
+
+	// 戦友と一緒に訓練して技を覚えましょう。（複数あります）パズルベースで訓練をするとき、既に覚えている技を戦友が使ってくれます。
+	public void SPEECH_02() {
+		Speech(Tutorial.SpeechCatType.AKINDO, 69, 0.0f, true);
+	}
+
+	protected override void Update() {
+
+		base.Update();
+		
+		switch (Progress) {
+
+		case STATE.WAIT_ENABLE_EVENT:
+			// パズルチュートリアル終了
+			if( TutorialController.IsTutorialEnd("PuzzleUnlocked") ) {
+				PuzzleEventModel pem = EventController.GetInstance().GetPuzzleEvent();
+				// Null event data is treated as not running, and the check is made again on the
+				// next frame.
+				if ( pem != null && pem.nowEventIDs != null &&
+				    pem.nowEventIDs.Contains( PUZZLE_EVENT_NO )) {
+					NextTutorial();
+				}
+			}
+			break;
+		}
+	}
+}
