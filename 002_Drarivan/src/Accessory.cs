@@ -331,7 +331,7 @@ public class Accessory : MonoBehaviour
             for(int i = 0; i < spriteLoading.Length; i++ )
 			{
 				// ロード開始
-				spriteLoading[i].LoadDynamicSprite( ResourceLoader.PRIORITY.TERTIARY );
+				spriteLoading[i].LoadDynamicSprite( ResourceLoader.PRIORITY.MIDDLE );
             }
 		}
 

@@ -1149,7 +1149,7 @@ public abstract class AccessoryDialogBase : DialogBase
 
 	protected void SetWearMannequinSpecialPose(WearAccessoryInfo wearAccessoryInfo, AccessoryMannequin mannequin)
 	{
-		if (wearAccessoryInfo.SpecialMotion == SpecialMotion.NONE)
+		if (wearAccessoryInfo.SpecialMotion == CharaAnime.None)
 		{
 			return;
 		}
@@ -1159,7 +1159,7 @@ public abstract class AccessoryDialogBase : DialogBase
 
 	protected void SetWearMannequinSpecialPose(WearAccessoryInfo headInfo, WearAccessoryInfo bodyInfo, AccessoryMannequin mannequin)
 	{
-		if (headInfo.SpecialMotion == SpecialMotion.NONE && bodyInfo.SpecialMotion == SpecialMotion.NONE)
+		if (headInfo.SpecialMotion == CharaAnime.None && bodyInfo.SpecialMotion == CharaAnime.None)
 		{
 			return;
 		}

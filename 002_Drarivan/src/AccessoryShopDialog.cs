@@ -868,7 +868,7 @@ public class AccessoryShopDialog : AccessoryDialogBase
                     if (Mathf.Abs(position.y - targetCamera.transform.position.y) <= 500 || fast)
                     {
                         // 画面内のスクロール用のレイヤーの範囲内に入っているものだけは高最優先にする
-                        obj.Value.NormalCharacter.m_AccessoryManager.SetPriority(ResourceLoader.PRIORITY.VERY_VERY_HIGH);
+                        obj.Value.NormalCharacter.m_AccessoryManager.SetPriority(ResourceLoader.PRIORITY.IMMEDIATE);
                     }
                     else
                     {

@@ -380,7 +380,7 @@ public class AccessorySpeechDialog : DialogBase
         }
 
         // スペシャルモーション
-        if(wearAccessoryInfo.SpecialMotion == SpecialMotion.NONE)
+        if(wearAccessoryInfo.SpecialMotion == CharaAnime.None)
         {
             m_SpecialMotion.SetActive(false);
         }
@@ -406,7 +406,7 @@ public class AccessorySpeechDialog : DialogBase
         // 著作権表示
         ItemListParam itemListParam = GameController.sInstance.m_ItemList;
 
-        ItemStrParam itemGearSp = itemListParam.Param[(int)eventItem];
+        ItemListParam.InnerClass itemGearSp = itemListParam.Param[(int)eventItem];
         
         if (itemGearSp.CopyRightType == CopyRightType.NONE)
         {

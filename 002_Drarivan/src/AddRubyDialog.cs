@@ -62,7 +62,7 @@ public class AddRubyDialog : DialogBase
 	public void SetItemList()
 	{
 		// The payment, funds and legal help buttons are hidden outside the J language.
-		if (Property.LanguageIndex != SupportLanguage.J)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			if (this.m_RubyButton != null)
 			{
@@ -122,7 +122,7 @@ public class AddRubyDialog : DialogBase
 	/// </summary>
 	public void SetViewModel(List<PurchaseItemModel> model)
 	{
-		if (Property.LanguageIndex == SupportLanguage.J)
+		if (Property.LanguageIndex == Property.LANGUAGES.JP)
 		{
 			this.m_Item01NedanFont.text = GameString.GetString("DENOMINATION", false, true) + model[0].price.ToString();
 			this.m_Item02NedanFont.text = GameString.GetString("DENOMINATION", false, true) + model[1].price.ToString();
@@ -369,7 +369,7 @@ public class AddRubyDialog : DialogBase
 		if (num < userAge.thisMonthYen + item.price)
 		{
 			string empty = string.Empty;
-			if (Property.LanguageIndex == SupportLanguage.J)
+			if (Property.LanguageIndex == Property.LANGUAGES.JP)
 			{
 				empty = string.Format(GameString.GetString("STOPPER_SHOP_BODY", false, true), num.ToString());
 				if (userAge.thisMonthYen < num)

@@ -157,7 +157,7 @@ public class AmuseBuildingManager : MonoBehaviour
 			}
 			m_ThisSprite.CancelLoad ();
 			m_ThisSprite.SetSprite (m_CompletionSpriteAtlas, m_CompletionSpriteName);
-			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.FORCE);
+			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 			m_ThisSprite.GetComponent<Renderer> ().enabled = false;
 			SetBuildingCover (false);
 		}
@@ -407,7 +407,7 @@ public class AmuseBuildingManager : MonoBehaviour
 		m_ThisSprite.CancelLoad ();
 		// The sprite is set by atlas index here, whereas other places pass the sprite name.
 		m_ThisSprite.SetSprite ( m_CompletionSpriteAtlas, m_CompletionSpriteAtlas.GetIndexByName (m_CompletionSpriteName));
-		m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.FORCE);
+		m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
         ChildObjectAllActive();
 
         transform.localPosition += new Vector3(0, 0, 300f);
@@ -601,7 +601,7 @@ public class AmuseBuildingManager : MonoBehaviour
 			
 			m_ThisSprite.CancelLoad ();
 			SpriteUtility.SetSpriteFromName (m_ThisSprite, "BuildingCoverCollider");
-			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.FORCE);
+			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 			m_ThisSprite.GetComponent<Renderer> ().enabled = false;
 		} else {
 			if (m_PrevFlag) {
@@ -611,7 +611,7 @@ public class AmuseBuildingManager : MonoBehaviour
 			
 			m_ThisSprite.CancelLoad ();
 			m_ThisSprite.SetSprite (m_CompletionSpriteAtlas, m_CompletionSpriteName);
-			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.FORCE);
+			m_ThisSprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 			m_ThisSprite.GetComponent<Renderer> ().enabled = false;
 			var col = m_ThisSprite.GetComponent<MeshCollider> ();
 			if (col != null) {

@@ -1,12 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays one idle motion at random every 2 to 5 seconds; Clear stops and rewinds jump and poyo, and
-/// Init only seeds the first wait.
+/// Plays one idle motion at random every 2 to 5 seconds.
 /// </summary>
-public class Aniv3rdStage_Chara : MonoBehaviour
+public partial class Aniv3rdStage_Chara : MonoBehaviour
 {
-	public Animation poyo;
 	public Animation jump;
 
 	public exSpriteAnimation spriteArmAnim;
@@ -16,31 +14,6 @@ public class Aniv3rdStage_Chara : MonoBehaviour
 	
 
 	private float								m_WaitTime = 0f;
-	private Coroutine							m_AnimationCoroutine = null;
-	
-	public void Clear()
-	{
-		m_WaitTime = 0f;
-
-		if(m_AnimationCoroutine != null){
-			StopCoroutine(m_AnimationCoroutine);
-			m_AnimationCoroutine = null;
-		}
-		
-		if(jump != null){
-			PlayJumpAnimation(jump,false);
-		}
-		
-		if(poyo != null){
-			PlayPoyoAnimation(poyo,false);
-		}
-	}
-
-	public void Init()
-	{
-		m_WaitTime = Random.Range(2.0f,5.0f);
-	}
-
 	void Update()
 	{
 		m_WaitTime -= Time.deltaTime;

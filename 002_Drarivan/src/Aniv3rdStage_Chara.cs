@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// 協力舞台での演出用にキャラクタのhoverオブジェクトを制御するクラス
 /// </summary>
-public class Aniv3rdStage_Chara : MonoBehaviour 
+public partial class Aniv3rdStage_Chara : MonoBehaviour 
 {
     #region Var
 
@@ -48,6 +48,7 @@ public class Aniv3rdStage_Chara : MonoBehaviour
         DanceOff(dance);
         DanceIdleOff(dance_idle);
         PoyoOff( poyo );
+        PlayJumpAnimation( jump, false );
     }
 
     /// <summary>
@@ -63,6 +64,8 @@ public class Aniv3rdStage_Chara : MonoBehaviour
         m_Coroutine[ 2 ] = StartCoroutine(DanceInit(dance)); // 屋根の踊り
 
         m_Coroutine[ 3 ] = StartCoroutine(DanceIdleInit(dance_idle)); // 屋根の踊り
+
+        m_WaitTime = UnityEngine.Random.Range(2.0f, 5.0f);
     }
 
     /// <summary>

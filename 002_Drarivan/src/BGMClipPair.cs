@@ -1,44 +1,4 @@
 /// <summary>
-/// The numeric values match the positions in BGMClipPair.TABLE, so new members go at the end
-/// together with a table row.
-/// </summary>
-public enum BGMClips : uint
-{
-	BGM_Game = 0u,
-	BGM_Opening = 1u,
-	BGM_MainTitle = 2u,
-	BGM_FriendIsland = 3u,
-	BGM_Dummy = 4u,
-	BGM_Fishing = 5u,
-	BGM_FishFight = 6u,
-	BGM_FishDictionary = 7u,
-	BGM_Fishing_DL = 8u,
-	BGM_FishFight_DL = 9u,
-	BGM_FishDictionary_DL = 10u,
-	BGM_FriendIsland_DL = 11u,
-	BGM_Game_DL =12u,
-	BGM_AccessoryShop = 13u,
-	BGM_AccessoryShop_DL = 14u,
-	BGM_FlowerDictionary = 15u,
-	BGM_FlowerDictionary_DL = 16u,
-	BGM_Game_Island2 = 17u,
-	BGM_Game_Island2_DL = 18u,
-	BGM_Opening_Island2 = 19u,
-	BGM_Opening_Island2_DL = 20u,
-	BGM_CustomerDictionary = 21u,
-	BGM_CustomerDictionary_DL = 22u,
-	BGM_MissionBoard = 23u,
-	BGM_MissionBoard_DL = 24u,
-	BGM_FacilityEnhance = 25u,
-	BGM_FacilityEnhance_DL = 26u,
-	BGM_TravelerDictionary = 27u,
-	BGM_TravelerDictionary_DL = 28u,
-	BGM_Puzzle = 29u,
-	BGM_Puzzle_DL = 30u,
-	BGM_Exchange = 31u,
-	BGM_Exchange_DL = 32u
-}
-/// <summary>
 /// Pairs a track with the clip to use in its place; built-in entries fall back to themselves.
 /// </summary>
 public class BGMClipPair

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using UnityEngine.Serialization;
 using DynamicAtlas;
 
 /// <summary>
@@ -233,7 +232,7 @@ public class BalancoView : MonoBehaviour {
 				// fixedSpriteNames needs an entry for each fixed part. Blit completion is only
 				// reported here if the load has already finished.
 				SpriteUtility.SetSpriteFromName (s, def.fixedSpriteNames [i], ItemMaterialType.Default);
-				s.LoadDynamicSprite (ResourceLoader.PRIORITY.Normal);
+				s.LoadDynamicSprite (ResourceLoader.PRIORITY.MIDDLE);
 				if (s.IsLoadComplete () == true) {
 					DynamicSpriteManager.NotifyBlitComplete (s, def.fixedSpriteNames [i]);
 				}
@@ -258,7 +257,7 @@ public class BalancoView : MonoBehaviour {
 		// comes before the multiplier: with limits -10 and 10 and a multiplier of 2, an angle of
 		// 15 gives 20, or -20 when mirrored.
 		pos.angle = Mathf.Clamp(!balanco.IsTurned() ? angle : -angle, minCharaAngle, maxCharaAngle) * charaAngleMultipier;
-		pos.offset = q * charaSwingAxis + charaOffset + def.charSitOffset;
+		pos.offset = q * charaSwingAxis + charaOffset + (Vector3)def.charSitOffset;
 		if (enableCharaRotateRevision) {
 			// The correction turns charaRotateOffset against the pose angle, and the turn
 			// direction flips with mirroring.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using UnityEngine.Serialization;
 using DynamicAtlas;
 
 /// <summary>
@@ -199,7 +198,7 @@ public class BalancoViewDouble : MonoBehaviour {
 		CharaPosition pos = new CharaPosition();
 		// Mirroring negates the angle before the clamp, and the multiplier is applied after it.
 		pos.angle = Mathf.Clamp(!balanco.IsTurned() ? angle : -angle, minCharaAngle, maxCharaAngle) * charaAngleMultipier;
-		pos.offset = q * charaSwingAxis + charaOffset + def.charSitOffset;
+		pos.offset = q * charaSwingAxis + charaOffset + (Vector3)def.charSitOffset;
 		pos.offset.z = charaOffsetZ;
 		pos.offset = balanco.TransformPoint(pos.offset);
 

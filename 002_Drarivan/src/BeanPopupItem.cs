@@ -65,6 +65,6 @@ public class BeanPopupItem : MonoBehaviour
 
 		this.m_Icon.SetSprite(info.atlas, info.index, false);
 		this.m_Icon.GetComponent<MeshRenderer>().enabled = false;
-		this.m_Icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.URGENT);
+		this.m_Icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 	}
 }

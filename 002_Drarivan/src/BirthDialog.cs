@@ -144,7 +144,7 @@ public class BirthDialog : DialogBase
     private void StartUISet()
     {
         this.m_FailureText.gameObject.SetActive(false);
-        if (Property.LanguageIndex == Property.LANGUAGES.JA)
+        if (Property.LanguageIndex == Property.LANGUAGES.JP)
         {
             this.m_YearObject.transform.localPosition = this.m_YearObjectPosition[0];
             this.m_MonthObject.transform.localPosition = this.m_MonthObjectPosition[0];

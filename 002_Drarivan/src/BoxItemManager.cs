@@ -1,6 +1,4 @@
 using UnityEngine;
-using ex2D;
-using ex2D.Planes;
 
 /// <summary>
 /// Shop item cell. The GameObject name must match an ItemList member exactly, or Enum.Parse throws

@@ -10,7 +10,7 @@ public class BrokenExplorerCave : MonoBehaviour
 		{
 			TouchController.sInstance.CreateFieldCaution(base.transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[1243].UnLockLevel), Color.black, -1);
 		}
-		else if (PlayerController.sInstance.GetMapType() == MapType.FIRST && !MapController.sInstance.GetFirstMapManager().GetBrokenBridge().HasOpenedBridge())
+		else if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP && !MapController.sInstance.GetFirstMapManager().GetBrokenBridge().HasOpenedBridge())
 		{
 			TouchController.sInstance.CreateFieldCaution(base.transform, GameString.GetString("HINT17"), Color.black, -1);
 		}

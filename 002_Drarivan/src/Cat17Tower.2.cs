@@ -6,17 +6,8 @@ using System.Collections.Generic;
 /// Cat tower; entry points are tried in random order, and two queues order the cats climbing up and
 /// coming down.
 /// </summary>
-public class Cat17Tower : DecopartsManager
+public partial class Cat17Tower : DecopartsManager
 {
-    public enum ActionType
-    {
-        HANMOCK,
-        CATHOUSE1,
-        CATHOUSE2,
-        HOUSE,
-        BASKET,
-        NUM,
-    };
     // Parameter.
 	public Vector3[]	    entryPoints;				// 待機場所
     public RouteParam[]     routeParam;                 // 移動経路
@@ -27,9 +18,6 @@ public class Cat17Tower : DecopartsManager
         public Vector3[]        path;
         public int              index;
     };
-
-	public Vector3[]		inRoute;
-	public Vector3[]		outRoute;
 
     // Member.
 	private int				m_Used = 0;				// 使用中であることを表す変数
@@ -156,13 +144,6 @@ public class Cat17Tower : DecopartsManager
 
 		return 0;
 	}
-
-	//待機処理を終了したときの合図
-	public	void		Finish(int useFlag, Character chara, int index)
-	{
-		m_Used &= ~useFlag;
-	}
-
 	//待機場所の選択
 	override protected Param    IsUsable(Character chara)
     {

@@ -1,13 +1,7 @@
 using System;
 
-public class Cat17Tower : DecopartsBase
+public partial class Cat17Tower : DecopartsManager
 {
-	[Serializable]
-	public class RouteParam
-	{
-		public UnityEngine.Vector3[] path;
-	}
-
 	[Flags]
 	public enum ActionType
 	{
@@ -21,19 +15,6 @@ public class Cat17Tower : DecopartsBase
 		HOUSE = 0x8,
 		BASKET = 0x10,
 		NUM = 0x20
-	}
-
-	public class RoutineParam
-	{
-		public ActionType actionType;
-
-		public UnityEngine.Vector2 entryPoint;
-
-		public int index;
-
-		public RouteParam param;
-
-		public int useFlag;
 	}
 
 	private const int ROUTE_MAX = 5;
@@ -73,11 +54,12 @@ public class Cat17Tower : DecopartsBase
 	}
 
 	/// <summary>
-	/// Frees the slot a cat held when its state ends early. Only useFlag 8 clears the out list;
-	/// every other listed flag clears the in list, and any unlisted value does nothing.
+	/// Frees the place a cat held when its state ends. Only useFlag 8 clears the out list;
+	/// every other listed flag clears the in list.
 	/// </summary>
 	public void Finish(int useFlag, Character chara, int index)
 	{
+		m_Used &= ~useFlag;
 		switch (useFlag)
 		{
 		case 1:

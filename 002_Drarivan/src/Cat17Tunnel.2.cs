@@ -4,16 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Tunnel; entry points are tried in random order and a claimed place is one bit of m_Used.
 /// </summary>
-public class Cat17Tunnel : DecopartsManager
+public partial class Cat17Tunnel : DecopartsManager
 {
-    public enum ActionType
-    {
-		YELLOW,
-		PINK,
-    	SIT_LEFT,
-    	SIT_RIGHT,
-    	NUM,
-    };
     // Parameter.
 	public Vector3[]	    entryPoints;				// 待機場所
     public RouteParam[]     routeParam;                 // 移動経路
@@ -24,8 +16,6 @@ public class Cat17Tunnel : DecopartsManager
         public Vector3[]        path;
         public int              index;
     };
-
-	public Vector3[] pipeLine;
 
     // Member.
 	private int				m_Used = 0;				// 使用中であることを表す変数

@@ -1,13 +1,7 @@
 using System;
 
-public class Cat17Tunnel : DecopartsBase
+public partial class Cat17Tunnel : DecopartsManager
 {
-	[Serializable]
-	public class RouteParam
-	{
-		public UnityEngine.Vector3[] path;
-	}
-
 	public enum ActionType
 	{
 		PINK,
@@ -16,19 +10,6 @@ public class Cat17Tunnel : DecopartsBase
 		SIT_LEFT,
 		SIT_RIGHT,
 		NUM
-	}
-
-	public class RoutineParam
-	{
-		public ActionType actionType;
-
-		public UnityEngine.Vector2 entryPoint;
-
-		public int index;
-
-		public RouteParam param;
-
-		public int useFlag;
 	}
 
 	/// <summary>
@@ -80,21 +61,5 @@ public class Cat17Tunnel : DecopartsBase
 			object3D[i].SetActive(boolean);
 		}
 		base.gameObject.SetActive(boolean);
-	}
-
-	/// <summary>
-	/// No listed flag releases anything, since this tunnel keeps no cat lists here.
-	/// </summary>
-	public void Finish(int useFlag, Character chara, int index)
-	{
-		switch (useFlag)
-		{
-		case 1:
-			break;
-		case 2:
-			break;
-		case 4:
-			break;
-		}
 	}
 }

@@ -1046,7 +1046,7 @@ public class CatController : MonoBehaviour
         if (!_isMine)
         {
             // 島に帰ってくるのは自分以外の人
-            CharacterState_TravelerGotoIsland.Param workParam = new CharacterState_TravelerGotoIsland.Param();
+            CharacterState_TravelerGotoIsland.Parameter workParam = new CharacterState_TravelerGotoIsland.Parameter();
             if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
             {
                 workParam.landPos = new Vector3(-31.0f, 19.86f, 0f);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ex2D.Planes;
 
 /// <summary>
 /// Caches enum names so that repeated taps do not allocate a new string each time.
@@ -51,7 +50,7 @@ public class CatFood : UnityEngine.MonoBehaviour {
 		ObjectManager om = gameObject.GetComponent<ObjectManager>();
 		// The tile is returned to path status before the object is destroyed, so the map does not
 		// keep a reference to a deleted object.
-		MapController.sInstance.SetObjectType(om.m_Coord, (int)GRID_STATUS.PATH, -1, om, "", ItemList.NONE, false);
+		MapController.sInstance.SetObjectType(om.m_Coord, om.EdgeLength(), -1, om, "", ItemList.NONE, false);
 		UnityEngine.Object.Destroy(gameObject);
 	}
 }

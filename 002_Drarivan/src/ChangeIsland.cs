@@ -18,7 +18,7 @@ public abstract class ChangeIsland {
 		m_loadSucceed = _onSucceed;
 		m_loadFailed = _onFailed;
 		
-		ResourceManager.I.CheckAndDownloadAssetBundle(ResourceLoader.PRIORITY.NORMAL, GetAssetList(),
+		ResourceManager.I.CheckAndDownloadAssetBundle(ResourceLoader.PRIORITY.MIDDLE, GetAssetList(),
 			OnLoadComplete, false, true);
 	}
 	

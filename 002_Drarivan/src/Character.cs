@@ -84,7 +84,7 @@ public class Character : MonoBehaviour
 	}
 
 	[SerializeField]
-	public CatParam Param;
+	public CatParam Param = new CatParam();
 
 	protected CatType m_type;
 

@@ -1,12 +1,8 @@
 using UnityEngine;
 
-using tortalio.NetComp;
 using System.Collections;
 using System.Collections.Generic;
 
-using nel;
-using ex2D;
-using ex2D.Collection;
 
 public partial class CharacterAnimeManager : MonoBehaviour
 {
@@ -27,28 +23,6 @@ public partial class CharacterAnimeManager : MonoBehaviour
     static Dictionary<string, List<KeyValuePair<CharaAnime, string[]>>> option2anime = new Dictionary<string, List<KeyValuePair<CharaAnime, string[]>>>();
 
     /// <summary>
-    /// Which facing a part animation applies to. Both covers front and back with a single entry,
-    /// while Front and Back let the two facings use different animations on the same child object.
-    /// </summary>
-    enum ToolAnimeType
-    {
-        Front,
-        Back,
-        Both
-    }
-
-    /// <summary>
-    /// One part animation: the child object to drive and the animation to play on it. The object
-    /// names must match the child object names in the character's hierarchy exactly.
-    /// </summary>
-    class TOOL_ANIME_DEF
-    {
-        public string objectName;
-        public string animationName;
-        public ToolAnimeType type;
-    }
-
-    /// <summary>
     /// Part animations per action. A list, so one action can drive many child objects, and the same
     /// object can appear once for Front and once for Back.
     /// </summary>
@@ -64,42 +38,6 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// dictionary stores a copy, so later changes to this field never alter stored keys.
     /// </summary>
     static SyncSpecificPartKey s_SearchKey = new SyncSpecificPartKey();
-
-
-
-
-
-    /// <summary>
-    /// Lookup key for m_SyncSpecificPartsTable: a body animation name paired with an accessory
-    /// part. It is a struct, so each assignment or argument pass copies it.
-    /// </summary>
-    struct SyncSpecificPartKey
-    {
-        public string type;
-        public Accessory.SpecificPartType part;
-    }
-
-    /// <summary>
-    /// Compares by both fields, so the same animation name can map different parts to different
-    /// objects. Giving the dictionary this comparer avoids the default reflection-based struct
-    /// equality.
-    /// </summary>
-    class SyncSpecificPartKeyComparer : IEqualityComparer<SyncSpecificPartKey>
-    {
-        public bool Equals(SyncSpecificPartKey x, SyncSpecificPartKey y)
-        {
-            // String == is an ordinal, case-sensitive comparison. "foodBase" and "foodbase" are
-            // different keys.
-            return (x.type == y.type) && (x.part == y.part);
-        }
-
-        public int GetHashCode(SyncSpecificPartKey obj)
-        {
-            // Hashes the two fields with XOR. A null type throws NullReferenceException here, so
-            // every registered or looked-up key needs a non-null type string.
-            return obj.type.GetHashCode() ^ obj.part.GetHashCode();
-        }
-    }
 
     /// <summary>
     /// An action, an int id and a sound effect. The table below stores the same data as nested
@@ -133,27 +71,6 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// Keyed by string and static, so entries are shared by all instances of this component.
     /// </summary>
     static Dictionary<string, ChildObjectCache> s_ChildObjectCache = new Dictionary<string, ChildObjectCache>();
-
-    /// <summary>
-    /// Holds a parent object name, a child object name, and slots for that child's display and
-    /// animation components. Only the two names are set on construction; the other fields start
-    /// null.
-    /// </summary>
-    class ChildObjectCache
-    {
-        public string GO_NAME;
-        public string CHILD_GO_NAME;
-        public ex2D.Display digs;
-        public CurveAnimation anim;
-        public CurveAnimationSlim animSlim;
-        public CurveAnimationBar animBar;
-
-        public ChildObjectCache(string GO_NAME, string CHILD_GO_NAME)
-        {
-            this.GO_NAME = GO_NAME;
-            this.CHILD_GO_NAME = CHILD_GO_NAME;
-        }
-    }
 
     /// <summary>
     /// Child object names drawn in one fixed colour. The key strings must match the object names

@@ -1,4 +1,3 @@
-using elveno;
 using System;
 using System.Collections;
 using System.Collections.Generic;

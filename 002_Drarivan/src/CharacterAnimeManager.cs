@@ -39,29 +39,10 @@ public partial class CharacterAnimeManager : MonoBehaviour
     CharaAnime prevAnime;
     Dictionary<string, CharaAnimeOptionParam.InnerClass> m_CacheCharaAnimeOptionParam2 = new Dictionary<string, CharaAnimeOptionParam.InnerClass>(); // キャラクターアニメ名を元に検索する為のキーテーブル
 
-    /// <summary>
-    /// Static readonly, so it can only be assigned here or in a static constructor, and all
-    /// instances share one table.
-    /// </summary>
-    static readonly Dictionary<CharaAnime, string[]> anime2names;
-
-    static readonly Dictionary<string, List<KeyValuePair<CharaAnime, string[]>>> option2anime;
-
     [SerializeField] private bool skipShadow = false;
 
     /// <summary>child オブジェクトの生成をしない</summary>
     [SerializeField] private bool noCreatedChildObject = false;
-
-    /// <summary>
-    /// Static without an initializer, so it is null until assigned and then shared by every
-    /// instance.
-    /// </summary>
-    static Dictionary<CharacterAnimeManager.SyncSpecificPartKey, string> m_SyncSpecificPartsTable;
-
-    /// <summary>搜索キー(参照用のキー、重い為都度作成しない様に)</summary>
-    static CharacterAnimeManager.SyncSpecificPartKey s_SearchKey;
-
-    static readonly Dictionary<CharaAnime, List<TOOL_ANIME_DEF>> anime2toolAnimeDef;
 
     exSprite nail = null;
 
@@ -83,31 +64,12 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// </summary>
     Color? mabutaColor = null;
 
-    struct TOOL_ANIME_DEF
-    {
-        public string ToolName;
-        public string AnimeSuffix;
-        public int FPS;
-        public string ReferenceObject;
-    };
-
-    static readonly Dictionary<CharaAnime, Dictionary<int, SoundManager.SE>> soundDefTable;
-
-    /// <summary>
-    /// Static, so setting it affects every character at once.
-    /// </summary>
-    public static bool PlayRunningSE = false;
-
     private List<exSpriteAnimation> playingToolAnime = new List<exSpriteAnimation>();
 
     [SerializeField] CharaAnime _currentAnime = CharaAnime.NONE;
 
     bool ___stopAnime = false;
 
-    static Dictionary<string, ChildObjectCache> s_ChildObjectCache;
-
-    // 固定に表示するオブジェクトの色
-    static Dictionary<string, Color32> fixedColorObjects;
 
     /// <summary>
     /// Static and without an initializer, so it is null until assigned; once set it is shared by

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using EventConstants;
 /// <summary>
 /// Character goes in through the door, looks out of a window where a ghost appears, then leaves and
 /// either reacts or runs off.

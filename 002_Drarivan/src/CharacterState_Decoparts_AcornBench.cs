@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using EventConstants;
 /// <summary>
 /// Character waits by the bench, sits while the bench runs its sequence, then walks back to the
 /// entry point.

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using EventConstants;
 /// <summary>
 /// Character enters the house and either sits, rests, or crawls into the loft, then leaves by the
 /// door.

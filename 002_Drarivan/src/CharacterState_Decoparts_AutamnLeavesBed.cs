@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ex2D;
 
 /// <summary>
 /// Character state shared by the leaves bed, the waterfall and the saury grill; the routine is

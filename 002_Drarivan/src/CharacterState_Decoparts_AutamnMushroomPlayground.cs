@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ex2D;
 
 /// <summary>
 /// Character state that crawls into the mushroom house, climbs its ladder route, then crawls back

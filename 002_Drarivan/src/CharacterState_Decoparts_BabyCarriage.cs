@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ex2D;
 
 /// <summary>
 /// Character state for the baby carriage: the character jumps in, sleeps under the blind, wakes up

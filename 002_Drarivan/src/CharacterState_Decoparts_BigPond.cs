@@ -2,8 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using Character = YumeNeko.Character;
-using DIRECTION = YumeNeko.Character.DIRECTION;
 
 /// <summary>
 /// 大きい池のデコパーツルーチン

@@ -2,7 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using YumeNeko;
 
 public class CharacterState_Decoparts_BigSofa : CharacterState_DecopartsBase
 {

@@ -2,8 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using Character = YumeNeko.Character;
-using DIRECTION = YumeNeko.Character.DIRECTION;
 
 public class CharacterState_Decoparts_BigUmbrella : CharacterState_DecopartsBase
 {

@@ -338,7 +338,7 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 		{
 			routeIndex = this._GetRandomRouteIndex(mask);
 		}
-		Debug.Log("Index:" + routeIndex);
+		UnityEngine.Debug.Log("Index:" + routeIndex);
 		if (!routes[routeIndex].disableHistory)
 		{
 			this.routeHistory.Add(routeIndex);

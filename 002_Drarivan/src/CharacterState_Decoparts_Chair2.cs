@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PuzzleParam;
-using ExtraData = System.Collections.Generic.Dictionary<System.Type, TreasureSceneExtraData>;
 
 /// <summary>
 /// State that walks a cat onto a Chair2 deco, keeps it seated for a random time and leads it back

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PuzzleParam;
-using ExtraData = System.Collections.Generic.Dictionary<System.Type, TreasureSceneExtraData>;
 
 /// <summary>
 /// State in which a cat sits by three chests, opens them one at a time in a random order, rejoices

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PuzzleParam;
-using ExtraData = System.Collections.Generic.Dictionary<System.Type, TreasureSceneExtraData>;
 
 /// <summary>
 /// State in which a cat sits at a chocolate fountain, either quietly or in a side pose with shaking

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PuzzleParam;
-using ExtraData = System.Collections.Generic.Dictionary<System.Type, TreasureSceneExtraData>;
 
 /// <summary>
 /// State in which a cat uses a chocolate pond: it sleeps beside it, crosses one of two bridges, or

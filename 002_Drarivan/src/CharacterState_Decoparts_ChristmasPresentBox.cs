@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PuzzleParam;
-using ExtraData = System.Collections.Generic.Dictionary<System.Type, TreasureSceneExtraData>;
 
 /// <summary>
 /// State in which a cat jumps into a present box and then either sleeps in it, sometimes with the

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Protocol;
 
 /// <summary>
 /// Character state for riding a ferris wheel: queue at the wait point, wait for a gondola, ride it

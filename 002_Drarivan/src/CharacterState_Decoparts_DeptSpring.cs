@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 
 /// <summary>
 /// Character state for the musical spring seat: jump to the middle, sit while the seat animates and

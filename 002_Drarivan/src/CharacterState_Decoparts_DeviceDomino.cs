@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 
 /// <summary>
 /// Character state for the domino device: run to the start point, push, wait for the chain to fall,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 
 /// <summary>
 /// Character state for the seesaw: walk to a ready point, wait for the device to start, bounce

@@ -1,5 +1,4 @@
 using System.Collections;
-using ObjectModel;
 using UnityEngine;
 
 /// <summary>

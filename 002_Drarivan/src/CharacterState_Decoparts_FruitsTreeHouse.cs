@@ -1,5 +1,4 @@
 using UnityEngine;
-using CharacterState;
 using System.Collections;
 using System.Collections.Generic;
 

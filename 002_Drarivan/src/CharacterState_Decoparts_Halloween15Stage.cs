@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using ExTween = ExClassExtension.ExTween;
 
 /// <summary>
 /// Visitor state for the Halloween15 stage. A visitor registers with the stage, walks to its seat,

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using ExTween = ExClassExtension.ExTween;
 
 /// <summary>
 /// Performer state: waits for an audience, plays the routine in sync with the other performers, may

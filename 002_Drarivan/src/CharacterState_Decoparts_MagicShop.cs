@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ExTween;
-using ExTween2D;
 using UnityEngine;
 
 // 魔法の店

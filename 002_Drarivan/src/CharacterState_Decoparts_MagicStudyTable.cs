@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ExTween;
-using ExTween2D;
 using UnityEngine;
 
 // マジックスタディテーブル

@@ -1,4 +1,3 @@
-using Decoparts;
 using System.Collections;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CharaAnime = CharacterDefine.ANIME;
 
 /// <summary>
 /// Race state for one cat on the sports track: walk up the stand, wait for a partner, race along

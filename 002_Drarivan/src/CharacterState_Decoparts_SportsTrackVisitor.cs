@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_SportsTrackVisitor : CharacterStateBase
 
 		if( m_Decoparts == null )
 		{
-			PlayAnimeAsync(CharacterDefine.ANIME.Angry);
+			PlayAnimeAsync(CharaAnime.Angry);
 			yield return null;
 			QuitCurrentState();
 			yield return null;
@@ -56,11 +56,11 @@ public class CharacterState_Decoparts_SportsTrackVisitor : CharacterStateBase
 			played        = true;
 			if( random < 80 )
 			{
-				PlayAnimeAsync(CharacterDefine.ANIME.Wait, 2);
+				PlayAnimeAsync(CharaAnime.Wait, 2);
 			}
 			else
 			{
-				PlayAnimeAsync(CharacterDefine.ANIME.Glad, 2);
+				PlayAnimeAsync(CharaAnime.Glad, 2);
 			}
 			yield return null;
 
@@ -76,7 +76,7 @@ public class CharacterState_Decoparts_SportsTrackVisitor : CharacterStateBase
 
 		if( m_Decoparts != null && abort == false )
 		{
-			PlayAnimeAsync(CharacterDefine.ANIME.Glad);
+			PlayAnimeAsync(CharaAnime.Glad);
 			yield return null;
 
 			SetLookDirection( exitPosition );
@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_SportsTrackVisitor : CharacterStateBase
 		}
 		else if( Random.Range( 0, 100 ) < 70 )
 		{
-			PlayAnimeAsync(CharacterDefine.ANIME.Angry);
+			PlayAnimeAsync(CharaAnime.Angry);
 			yield return null;
 			SetLookDirection( exitPosition );
 			KeepGotoNoNormalize( exitPosition );

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CharaAnime = CharacterDefine.ANIME;
 
 /// <summary>
 /// Cat state that sits on a spring and swings it with a damped pendulum simulation.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CharaAnime = CharacterDefine.ANIME;
 
 /// <summary>
 /// Cat state that rides the flower swing, has fun on it and then hops off.

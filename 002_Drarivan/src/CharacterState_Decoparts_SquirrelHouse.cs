@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CharaAnime = CharacterDefine.ANIME;
 
 /// <summary>
 /// Cat state for the squirrel house, where the cat climbs, sings or sleeps depending on the action

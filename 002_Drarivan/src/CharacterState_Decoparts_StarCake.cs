@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Pawn;
 
 /// <summary>
 /// State for the star cake decoration; the action type chosen by the decoration's routine parameter

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Pawn;
 
 /// <summary>
 /// デコパーツを使う用の ステートマスィーン

@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DecopartsAssistantInternal;
 
 /// <summary>
 /// Telescope routine: the character walks to the sit point, crouches there for a random time, then

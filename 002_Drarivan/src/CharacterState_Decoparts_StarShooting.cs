@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DecopartsAssistantInternal;
 
 /// <summary>
 /// Parade ride routine: the character runs in, jumps aboard, and then follows the car until the

@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DecopartsAssistantInternal;
 
 /// <summary>
 /// Statue ride routine: run to path[0], jump onto the seat at path[1], sit for 5 to 10 s, then jump

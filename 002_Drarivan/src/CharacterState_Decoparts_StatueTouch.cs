@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DecopartsAssistantInternal;
 
 /// <summary>
 /// Statue touch routine: LEFT and RIGHT differ only in the facing while painting, which is swapped

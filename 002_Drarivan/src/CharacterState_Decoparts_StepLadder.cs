@@ -3,7 +3,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DecopartsAssistantInternal;
 
 /// <summary>
 /// Step ladder routine: jump from entry onto the step, sit or look around, jump back to entry, then

@@ -351,7 +351,7 @@ public class CharacterState_Decoparts_ToyBalloonHouse : CharacterState_Decoparts
             // frame can stop short of the landing point.
             for (float t = 0; t < limit; t += Time.deltaTime)
             {
-                ex2D.Math.Vector2 point = bezier.GetPointAtTime(t / limit);
+                Vector3 point = bezier.GetPointAtTime(t / limit);
                 SetPosition(point);
                 yield return null;
             }
@@ -395,7 +395,7 @@ public class CharacterState_Decoparts_ToyBalloonHouse : CharacterState_Decoparts
             float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
             for (float t = 0; t < limit; t += Time.deltaTime)
             {
-                ex2D.Math.Vector2 point = bezier.GetPointAtTime(t / limit);
+                Vector3 point = bezier.GetPointAtTime(t / limit);
                 SetPosition(point);
                 yield return null;
             }

@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_TurretVisitor : CharacterStateBase
 	public CharacterState_Decoparts_TurretVisitor(Character chara, CharacterAnimeManager anime, object param, bool resume)
 		:base(chara, anime, CharacterState.Decoparts_TurretVisitor, CharacterStateType.Play)
     {
-		RoutineTraits = ROUTINE_TRAITS.DelayMovedState;
+		RoutineTraits = Character.ROUTINE_TRAITS.DelayMovedState;
     }
 
     private Turret turret = null;

@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_TurretVisitor2 : CharacterStateBase
 	public CharacterState_Decoparts_TurretVisitor2(Character chara, CharacterAnimeManager anime, object param, bool resume)
 		:base(chara, anime, CharacterState.Decoparts_TurretVisitor2, CharacterStateType.Play)
     {
-		RoutineTraits = ROUTINE_TRAITS.DelayMovedState;
+		RoutineTraits = Character.ROUTINE_TRAITS.DelayMovedState;
     }
 
     private Turret2 turret2 = null;
@@ -41,7 +41,7 @@ public class CharacterState_Decoparts_TurretVisitor2 : CharacterStateBase
         // Going up, the visitor faces toward the action point and away from the viewer. Leaving,
         // it uses the mirrored side and faces front.
         character.Direction = (entryPosition.x > actionPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Back;
-        PlayJumpMotionAsync(actionPosition, CharaSpeed.DEFAULT_JUMP_SPEED, CharaSpeed.DEFAULT_JUMP_HEIGHT);
+        PlayJumpMotionAsync(actionPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
         yield return null;
 
         if (turret2 == null)
@@ -89,7 +89,7 @@ public class CharacterState_Decoparts_TurretVisitor2 : CharacterStateBase
             // The jump out happens only on a completed visit or the 70% angry branch. Otherwise
             // the visitor quits where it stands.
             character.Direction = (entryPosition.x > actionPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
-            PlayJumpMotionAsync(exitPosition, CharaSpeed.DEFAULT_JUMP_SPEED, CharaSpeed.DEFAULT_JUMP_HEIGHT);
+            PlayJumpMotionAsync(exitPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
             yield return null;
             character.LastUseDecopartsTime = GameController.GetNowTime();
         }
@@ -99,7 +99,7 @@ public class CharacterState_Decoparts_TurretVisitor2 : CharacterStateBase
             yield return null;
 
             character.Direction = (entryPosition.x > actionPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
-            PlayJumpMotionAsync(exitPosition, CharaSpeed.DEFAULT_JUMP_SPEED, CharaSpeed.DEFAULT_JUMP_HEIGHT);
+            PlayJumpMotionAsync(exitPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
             yield return null;
         }
 

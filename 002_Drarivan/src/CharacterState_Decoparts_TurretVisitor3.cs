@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_TurretVisitor3 : CharacterStateBase
 	public CharacterState_Decoparts_TurretVisitor3(Character chara, CharacterAnimeManager anime, object param, bool resume)
 		:base(chara, anime, CharacterState.Decoparts_TurretVisitor3, CharacterStateType.Play)
     {
-		RoutineTraits = ROUTINE_TRAITS.DelayMovedState;
+		RoutineTraits = Character.ROUTINE_TRAITS.DelayMovedState;
     }
 
     private Turret3 m_Decoparts = null;

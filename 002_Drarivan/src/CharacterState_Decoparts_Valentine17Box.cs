@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_Valentine17Box : CharacterState_DecopartsB
 		yield return null;
 
 		// path[0] is in the box's local space, so TransformPoint converts it before the jump.
-		PlayJumpMotionAsync(TransformPoint(param.param.path[0]), CharaSpeed.DEFAULT_JUMP_SPEED, CharaSpeed.DEFAULT_JUMP_HEIGHT);
+		PlayJumpMotionAsync(TransformPoint(param.param.path[0]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
 
 
@@ -146,7 +146,7 @@ public class CharacterState_Decoparts_Valentine17Box : CharacterState_DecopartsB
 		PlayAnimeAsync(CharaAnime.Glad,3);
 		yield return null;
 
-		PlayJumpMotionAsync(param.entryPoint, CharaSpeed.DEFAULT_JUMP_SPEED, CharaSpeed.DEFAULT_JUMP_HEIGHT);
+		PlayJumpMotionAsync(param.entryPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
 
 		animeManager.PlayLoop(CharaAnime.Wait);

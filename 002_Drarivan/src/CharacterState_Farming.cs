@@ -60,7 +60,7 @@ public class CharacterState_Farming : CharacterStateBase
             for (int i = 0; i < nonWateredField.Count; ++i)
             {
                 var field = nonWateredField[i];
-                if (field.m_State != FIELD_STATE.HUMUS)
+                if (field.m_State != FieldManager.FieldState.GROWING)
                 {
                     nonWateredField.RemoveAt(i--);
                     continue;
@@ -113,7 +113,7 @@ public class CharacterState_Farming : CharacterStateBase
                 yield return null;
 
                 // The field may have changed state while the cat walked, so it is checked again.
-                if (currentTargetField.m_State == FIELD_STATE.HUMUS)
+                if (currentTargetField.m_State == FieldManager.FieldState.GROWING)
                 {
                     RunAsyncAndBlockedResume(Watering(currentTargetField));
                     yield return null;
@@ -122,7 +122,7 @@ public class CharacterState_Farming : CharacterStateBase
                 UnregisterMoveTarget();
 
                 // ラスト1枚は何回も水やりアニメを見せるために畑の上を通って左右を往復する
-                if (currentTargetField.m_State == FIELD_STATE.HUMUS && fieldSet.Count == 1)
+                if (currentTargetField.m_State == FieldManager.FieldState.GROWING && fieldSet.Count == 1)
                 {
                     var basePosition = currentTargetField.transform.localPosition;
                     Vector3 up = basePosition + new Vector3(0, 2);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using DataCenterDefinition;
 
 /// <summary>
 /// Rod fishing work state. Outside callers drive catState through the public methods, and Routine

@@ -200,12 +200,12 @@ public class CharacterState_GotoDecoparts : CharacterStateBase
 	public IEnumerator _NoUseRoutine()
 	{
 		// A missing decoration always shows anger; otherwise anger is a percentage chance.
-		if (decoparts == null || Random.Range(0, 100) < global::Param.AngryInNouseDecoparts)
+		if (decoparts == null || Random.Range(0, 100) < base.Param.AngryInNouseDecoparts)
 		{
 			PlayAnimeAsync(CharaAnime.Angry);
 			yield return null;
 		}
-		if (Random.Range(0, 100) < global::Param.SleepInNouseDecoparts && DoesPossiableSleep())
+		if (Random.Range(0, 100) < base.Param.SleepInNouseDecoparts && DoesPossiableSleep())
 		{
 			ChangeState(CharacterState.Sleep);
 		}

@@ -1,4 +1,3 @@
-using dev.Brarimex.Vester;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

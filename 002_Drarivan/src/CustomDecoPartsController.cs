@@ -1,5 +1,4 @@
 using Drarivan.Models;
-using Nyanko.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -3,10 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using EveryLib;
-using EveryLib.Effect;
 using Mathf = UnityEngine.Mathf;
-using SimpleJSON;
 
 public class Customer : Character
 {

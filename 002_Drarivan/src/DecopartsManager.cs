@@ -787,7 +787,7 @@ public class DecopartsManager : MonoBehaviour
 		SoundManager soundManager = EL_Singleton<SoundManager>.GetInstance();
 		if(soundManager != null)
 		{
-			soundManager.AddLoadCommand( clip, DynamicAtlas.ResourceLoader.PRIORITY.REQ_CAT_DECORATION_BGME);
+			soundManager.AddLoadCommand( clip, DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ex2D;
 
 
 /// <summary>

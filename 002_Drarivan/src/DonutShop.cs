@@ -1,5 +1,4 @@
 using UnityEngine;
-using ex2D;
 
 /// <summary>
 /// Donut shop object; spot i uses bit 1 &lt;&lt; i in sits, and Finish clears only the bits it is

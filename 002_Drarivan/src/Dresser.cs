@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using ex2D;
 
 /// <summary>
 /// Dresser object; m_Used holds one bit per entry point, and the shared state is reset once the

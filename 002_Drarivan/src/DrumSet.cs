@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ex2D;
 
 /// <summary>
 /// Drum kit object; each seat is one bit in m_SitPointFlag, and each seat index also picks its

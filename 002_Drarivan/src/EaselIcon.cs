@@ -1,6 +1,4 @@
 using UnityEngine;
-using ex2D.Detail;
-using UnitySerializedPropertyBinding.Example;
 
 public class EaselIcon : CommonIcon
 {
@@ -24,7 +22,7 @@ public class EaselIcon : CommonIcon
 			
 			ItemListParam.InnerClass param = GameController.GetItemParam(ItemID);
 			// A rights note shows only when the item has a rights type and a non-empty string ID.
-			if (param != null && param.CopyRightType != CopyRight.NONE && param.m_GameStringCopyRight.Length > 0)
+			if (param != null && param.CopyRightType != CopyRightType.NONE && param.m_GameStringCopyRight.Length > 0)
 			{
 				SetHelpTextGameString(param.m_GameStringCopyRight);
 			}

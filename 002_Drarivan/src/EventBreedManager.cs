@@ -540,7 +540,7 @@ public class EventBreedManager : MonoBehaviour {
 			rewardItemObj.GetComponent<UIGetItemAnimation>().SetItemSprite(rewardItem,UIGetItemAnimation.TARGET_TYPE.NONE);
 			exSprite rewardItemSprite = rewardItemObj.GetComponent<exSprite>();
 			SpriteUtility.SetItemSprite(rewardItemSprite, (ItemList)rewardItem, ItemMaterialType.Default);
-			rewardItemSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGHER);
+			rewardItemSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 
 			yield return new WaitForSeconds(m_UIGetItemRepopSpeed);
 			index++;

@@ -1,3 +1,4 @@
+using Drarivan;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -5,10 +6,7 @@ using System.Linq;
 using Drarivan.Models;
 using Drarivan.Models.Apis.Responses;
 using UnityEngine;
-using ex2D;
 
-using FACILITY_POS = SlotData.FACILITY_POS;
-using ITEM_APPEAR_TYPE = SlotData.ITEM_APPEAR_TYPE;
 
 public class EventController : EL_Singleton<EventController>
 {

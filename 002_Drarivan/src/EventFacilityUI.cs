@@ -446,7 +446,7 @@ public class EventFacilityUI : MonoBehaviour
                             case "Item":
                                 exSprite itemSprite = iTrans.GetComponent<exSprite>();
                                 itemSprite.CancelLoad();
-                                SpriteUtility.SetItemDynamicSprite(itemSprite, item, DynamicAtlas.ResourceLoader.PRIORITY.INSTANTLY);
+                                SpriteUtility.SetItemDynamicSprite(itemSprite, item, DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
                                 itemSprite.LoadDynamicSprite();
                                 itemSprite.GetComponent<Renderer>().enabled = false;
                                 m_UpdateSprites.Add(itemSprite);
@@ -506,7 +506,7 @@ public class EventFacilityUI : MonoBehaviour
                             case "Item":
                                 exSprite itemSprite = iTrans.GetComponent<exSprite>();
                                 itemSprite.CancelLoad();
-                                SpriteUtility.SetItemDynamicSprite(itemSprite, item, DynamicAtlas.ResourceLoader.PRIORITY.INSTANTLY);
+                                SpriteUtility.SetItemDynamicSprite(itemSprite, item, DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
                                 itemSprite.LoadDynamicSprite();
                                 itemSprite.GetComponent<Renderer>().enabled = false;
                                 m_UpdateSprites.Add(itemSprite);
@@ -883,7 +883,7 @@ public class EventFacilityUI : MonoBehaviour
         // only in height, 70 against 35.
         m_ReserveItemList[i].transform.localPosition = i == 0 ? RESERVE_ITEM_MAIN_POS : RESERVE_ITEM_SUB_POS;
         m_ReserveItemList[i].CancelLoad();
-        SpriteUtility.SetItemDynamicSprite(m_ReserveItemList[i], reservedItems[i].item, DynamicAtlas.ResourceLoader.PRIORITY.INSTANTLY);
+        SpriteUtility.SetItemDynamicSprite(m_ReserveItemList[i], reservedItems[i].item, DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
         m_ReserveItemList[i].LoadDynamicSprite();
         // The renderer stays off until FixedUpdate finds the dynamic sprite loaded, so a stale or
         // half-loaded texture is never shown; every sprite hidden this way must go into

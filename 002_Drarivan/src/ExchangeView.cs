@@ -1,4 +1,3 @@
-using Drarivan.Models.Apis.Requests;
 using Drarivan.Models.Apis.Responses;
 using System;
 using System.Collections;

@@ -1,5 +1,3 @@
-using Drarivan.Models.Apis.M2Models;
-using Drarivan.Models.Apis.Requests;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -58,7 +58,7 @@ public class ExplorerTruck : MonoBehaviour
         sprite.SetSprite(info.atlas, info.index, false);
         // Hidden now so the old image is not drawn while the new one loads.
         sprite.GetComponent<MeshRenderer>().enabled = false;
-        sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.Hight);
+        sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
     }
 
     // Update is called once per frame

@@ -209,7 +209,7 @@ public class FacilityDecoBuyDialog : MonoBehaviour
 		{
 			m_MainItemIcon.CancelLoad();
 			SpriteUtility.SetItemSprite3(m_MainItemIcon, facilityDecoCsv.ProductItem, ItemMaterialType.Default);
-      m_MainItemIcon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.WORLD);
+      m_MainItemIcon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
       // The renderer is disabled until Update sees the load and blit finish. This avoids drawing a
       // stale or half-loaded sprite.
       m_MainItemIcon.GetComponent<Renderer>().enabled = false;
@@ -394,7 +394,7 @@ public class FacilityDecoBuyDialog : MonoBehaviour
 			m_SubItemIcon.gameObject.SetActive( true );
 			m_SubItemIcon.CancelLoad();
 			SpriteUtility.SetItemSprite3(m_SubItemIcon, item, ItemMaterialType.Default);
-        m_SubItemIcon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.WORLD);
+        m_SubItemIcon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
         m_SubItemIcon.GetComponent<Renderer>().enabled = false;
         m_SpriteList.Add(m_SubItemIcon);
                               

@@ -1,3 +1,4 @@
+using Drarivan;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

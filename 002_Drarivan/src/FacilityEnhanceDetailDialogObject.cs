@@ -69,7 +69,7 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 		this.m_UI.m_ItemIconSprite.dynamicAtlasAutoLoad = false;
 		this.m_UI.m_ItemIconSprite.CancelLoad();
 		SpriteUtility.SetItemSprite3(this.m_UI.m_ItemIconSprite, item, ItemMaterialType.Default);
-		this.m_UI.m_ItemIconSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.NORMAL);
+		this.m_UI.m_ItemIconSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.MIDDLE);
 		this.m_UI.m_ItemIconSprite.scale = ShopIconUtil.GetItemIconScale(item, this.m_UI.m_ItemIconSprite);
 		// Hidden until FixedUpdate sees the blit finish.
 		this.m_UI.m_ItemIconSprite.GetComponent<Renderer>().enabled = false;
@@ -77,7 +77,7 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 		this.m_UI.m_ItemIconShadowSprite.dynamicAtlasAutoLoad = false;
 		this.m_UI.m_ItemIconShadowSprite.CancelLoad();
 		SpriteUtility.SetItemSprite3(this.m_UI.m_ItemIconShadowSprite, item, ItemMaterialType.Default);
-		this.m_UI.m_ItemIconShadowSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.NORMAL);
+		this.m_UI.m_ItemIconShadowSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.MIDDLE);
 		this.m_UI.m_ItemIconShadowSprite.scale = ShopIconUtil.GetItemIconScale(item, this.m_UI.m_ItemIconShadowSprite);
 		this.m_UI.m_ItemIconShadowSprite.GetComponent<Renderer>().enabled = false;
 	}

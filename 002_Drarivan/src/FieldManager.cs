@@ -389,7 +389,7 @@ public class FieldManager : MonoBehaviour
     string filename = new System.Text.StringBuilder().Append("farm_").Append(item.ToString()).Append(string.Format("{0:D2}", m_GrowSpriteIndex)).ToString();
     m_Texture.CancelLoad();
 		SpriteUtility.SetSpriteFromName(m_Texture, filename, ItemMaterialType.Default);
-    m_Texture.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.WORLD);
+    m_Texture.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 	}
 
   public static void ResetStaticValues()

@@ -284,7 +284,7 @@ public class Fish : MonoBehaviour
         // scale 1 with anchor (0.5,0) is shifted by (50,0).
         body.offset = Vector2.Scale(Vector2.Scale(body.scale, new Vector2(body.width, body.height)),
                                     anchorInfo.anchor);
-        body.anchor = exPlane.Anchor.MIDDLE_RIGHT;
+        body.anchor = exPlane.Anchor.MiddleRight;
         body.transform.localRotation = Quaternion.Euler(0f, 0f, anchorInfo.rotate);
 		// ImageScale is divided by 20, so an ImageScale of 20 gives unit scale.
 		body.transform.localScale = Vector3.one * (m_FishInfo.ImageScale / 20f);

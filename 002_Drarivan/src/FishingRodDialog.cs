@@ -378,7 +378,7 @@ public class FishingRodDialog : MonoBehaviour
 						{
 							sprite.CancelLoad();
 							SpriteUtility.SetItemSprite3(sprite, item2, ItemMaterialType.Default);
-							sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGHER);
+							sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 							// The renderer stays hidden until Update sees the load complete.
 							sprite.GetComponent<Renderer>().enabled = false;
 							if (!m_SpriteList.Contains(sprite))

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using ex2D;
 using UnityEngine;
 
 /// <summary>

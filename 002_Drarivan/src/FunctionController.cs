@@ -45,8 +45,8 @@ public class FunctionController : EL_Singleton<FunctionController>
 	public void OnSaveDataLoaded()
 	{
 		// おまけ機能の部分表示を行う
-		MapType mapType = PlayerController.I.GetMapType();
-		if (mapType == MapType.my)
+		MAP_TYPE mapType = PlayerController.I.GetMapType();
+		if (mapType == MAP_TYPE.FIRST_MAP)
 		{
 			// 探検家振り分け
 			ExplorerController.sInstance.OnFunctionInfoLoaded();
@@ -62,8 +62,8 @@ public class FunctionController : EL_Singleton<FunctionController>
 	public void OnFriendSaveDataLoaded()
 	{
 		// おまけ機能の部分表示を行う
-		MapType mapType = PlayerController.I.GetMapType();
-		if (mapType == MapType.my)
+		MAP_TYPE mapType = PlayerController.I.GetMapType();
+		if (mapType == MAP_TYPE.FIRST_MAP)
 		{
 			ExplorerController.sInstance.OnFriendFunctionInfoLoaded();
 			FisheryController.sInstance.OnFriendFunctionInfoLoaded();

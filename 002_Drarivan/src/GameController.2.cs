@@ -1,4 +1,3 @@
-using Dynamic;
 using DynamicAtlas;
 using Drarivan.Networking;
 using System;
@@ -115,7 +114,7 @@ public partial class GameController : MonoBehaviour
             if (secondIslandData != null)
             {
               long leaveTime = secondIslandData.map.leaveTime;
-              this.m_otherMapBuildTimer = GameController.GetWorkRestTime(timerList);
+              this.m_otherMapBuildTimer = this.GetWorkRestTime(timerList);
               // The second island still has build work pending if less time has passed since it
               // was left than the remaining work time; Update then watches for that time to
               // elapse.
@@ -133,19 +132,19 @@ public partial class GameController : MonoBehaviour
         // position and facing direction; the array size must match the number of
         // SetIsland2StackInfo calls.
         GameController.island2StackInfo = new GameController.Island2StackInfo[13];
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[0], (GameController.Island2StackInfo) null, new Vector2Int(13, 12), new Vector3(-9.28f, -0.47f, 0.79f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[1], (GameController.Island2StackInfo) null, new Vector2Int(14, 12), new Vector3(-10f, -2f, -2.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[2], (GameController.Island2StackInfo) null, new Vector2Int(15, 12), new Vector3(-9f, -2.5f, -3.01f), Character.DIRECTION.Back, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[3], (GameController.Island2StackInfo) null, new Vector2Int(16, 11), new Vector3(-8.16f, -2.99f, -5.01f), Character.DIRECTION.Back, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[4], (GameController.Island2StackInfo) null, new Vector2Int(16, 10), new Vector3(-7.72f, -3.7f, -6.01f), Character.DIRECTION.Back, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[5], (GameController.Island2StackInfo) null, new Vector2Int(16, 9), new Vector3(-7.39f, -4.41f, -6.01f), Character.DIRECTION.Back, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[6], (GameController.Island2StackInfo) null, new Vector2Int(16, 8), new Vector3(-7.3f, -5.02f, -6.01f), Character.DIRECTION.Back, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[7], (GameController.Island2StackInfo) null, new Vector2Int(15, 7), new Vector3(-7.7f, -5.69f, -6.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[8], (GameController.Island2StackInfo) null, new Vector2Int(14, 7), new Vector3(-8.37f, -6.16f, -6.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[9], (GameController.Island2StackInfo) null, new Vector2Int(13, 7), new Vector3(-9.05f, -6.51f, -6.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[10], (GameController.Island2StackInfo) null, new Vector2Int(12, 7), new Vector3(-9.53f, -6.86f, -6.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[11], (GameController.Island2StackInfo) null, new Vector2Int(11, 8), new Vector3(-10.35f, -7.04f, -6.01f), Character.DIRECTION.BackRight, false);
-        this.SetIsland2StackInfo(ref GameController.island2StackInfo[12], (GameController.Island2StackInfo) null, new Vector2Int(11, 9), new Vector3(-11.22f, -7.196f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[0], (ObjectManager) null, new Vector2Int(13, 12), new Vector3(-9.28f, -0.47f, 0.79f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[1], (ObjectManager) null, new Vector2Int(14, 12), new Vector3(-10f, -2f, -2.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[2], (ObjectManager) null, new Vector2Int(15, 12), new Vector3(-9f, -2.5f, -3.01f), Character.DIRECTION.Back, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[3], (ObjectManager) null, new Vector2Int(16, 11), new Vector3(-8.16f, -2.99f, -5.01f), Character.DIRECTION.Back, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[4], (ObjectManager) null, new Vector2Int(16, 10), new Vector3(-7.72f, -3.7f, -6.01f), Character.DIRECTION.Back, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[5], (ObjectManager) null, new Vector2Int(16, 9), new Vector3(-7.39f, -4.41f, -6.01f), Character.DIRECTION.Back, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[6], (ObjectManager) null, new Vector2Int(16, 8), new Vector3(-7.3f, -5.02f, -6.01f), Character.DIRECTION.Back, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[7], (ObjectManager) null, new Vector2Int(15, 7), new Vector3(-7.7f, -5.69f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[8], (ObjectManager) null, new Vector2Int(14, 7), new Vector3(-8.37f, -6.16f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[9], (ObjectManager) null, new Vector2Int(13, 7), new Vector3(-9.05f, -6.51f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[10], (ObjectManager) null, new Vector2Int(12, 7), new Vector3(-9.53f, -6.86f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[11], (ObjectManager) null, new Vector2Int(11, 8), new Vector3(-10.35f, -7.04f, -6.01f), Character.DIRECTION.BackRight, false);
+        GameController.SetIsland2StackInfo(ref GameController.island2StackInfo[12], (ObjectManager) null, new Vector2Int(11, 9), new Vector3(-11.22f, -7.196f, -6.01f), Character.DIRECTION.BackRight, false);
         UIController.GetDialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2");
         UIController.GetDialog<ShopOrderDialog>("DialogShopOrder");
         UIController.GetDialog<ShopOrderIsland2Dialog>("DialogCustomerBook");
@@ -178,7 +177,7 @@ public partial class GameController : MonoBehaviour
     // rest of the island still gets built.
     try
     {
-      if (!this.IsStartBoot())
+      if (!GameController.IsStartBoot())
       {
         EL_Singleton<SoundManager>.GetInstance().StopBGM();
         if (!GameController.BackToHome || GameController.DontOpenMoveFriendIslandDialog)

@@ -1,5 +1,3 @@
-using MagicalGemTower;
-using MagicalGemTower.Game.MapGrid;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -708,7 +706,7 @@ public partial class GameController : MonoBehaviour
 		ItemList itemList = (ItemList)objType;
 		// The footprint edge comes from the diamond side count, so SetObjectType reserves the full
 		// square.
-		int diamondSize = this.EdgeLength(this.GetDiamondSide(itemList));
+		int diamondSize = this.EdgeLength(GameController.GetDiamondSide(itemList));
 		MapController.sInstance.SetObjectType(coord, diamondSize, objType, null, objName, itemList, isTile);
 	}
 

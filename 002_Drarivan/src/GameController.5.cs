@@ -738,7 +738,7 @@ public partial class GameController : MonoBehaviour
 		{
 			Login loginRequest = new Login();
 			loginRequest.SetWaitSignal(false);
-			loginRequest.RequestWithRetry(delegate(Error error, Responses.Login login)
+			loginRequest.RequestWithRetry(delegate(Error error, Drarivan.Models.Apis.Responses.Login login)
 			{
 				// On error, the traveler and hide-and-seek state are cleared rather than left
 				// stale.

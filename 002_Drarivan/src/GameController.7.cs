@@ -62,7 +62,7 @@ public partial class GameController : MonoBehaviour
             return;
         }
 
-        if (PlayerController.I.GetMapType() != MapType.LAND)
+        if (PlayerController.I.GetMapType() != MAP_TYPE.FIRST_MAP)
         {
             return;
         }
@@ -153,7 +153,7 @@ public partial class GameController : MonoBehaviour
             var manager = go.GetComponent<ObjectManager>();
             if (manager != null)
             {
-                manager.SetOnMap(rockCoord, (int)ItemList.ROCK_STAR);
+                manager.SetOnMap(rockCoord, (int)ItemList.ROCKSTAR);
             }
 
             var rockManager = go.GetComponent<RockManager>();

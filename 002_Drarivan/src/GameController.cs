@@ -2,14 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using EventTypeDefinition;
-using SaveDataTypeDifinition;
 using Drarivan;
-using Drarivan.Models.Apis.Requests;
 using Drarivan.Models.Apis.Responses;
 
 using LitJson;
-using UnityEngine.iOS;
 
 
 public partial class GameController : MonoBehaviour
@@ -587,15 +583,6 @@ public partial class GameController : MonoBehaviour
     private static bool beforeIslandIsFriend = false;
     private static HashSet<ProcessingFacilityManager> m_CachedFacilityList = new HashSet<ProcessingFacilityManager>();
 
-	public class Island2StackInfo
-	{
-		public bool Use = false;
-		public ObjectManager Obj;
-		public Vector2Int PosInt;
-		public Vector3 Pos;
-		public Character.DIRECTION Direction;
-		public DecopartsManager Deco = null;
-	}
 	/// <summary>
 	/// Waiting spots shared by all customers on the second island. Use marks a spot as taken, and a
 	/// customer's Island2StackInfoIndex is -1 when it holds no spot.

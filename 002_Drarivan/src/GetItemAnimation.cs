@@ -56,7 +56,7 @@ public class GetItemAnimation : MonoBehaviour
 				exSprite current = enumerator.Current;
 				current.CancelLoad();
 				SpriteUtility.SetItemSprite3(current, item, ItemMaterialType.Default);
-				current.LoadDynamicSprite(ResourceLoader.PRIORITY.HIGHEST);
+				current.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 				current.scale = scale;
 				current.enabled = false;
 			}

@@ -1,5 +1,3 @@
-using App;
-using UI;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using dev.Brarimex.Vester;
 using DynamicAtlas;
 using System;
 using System.Collections.Generic;
@@ -687,7 +686,7 @@ public class GrowMeter : MonoBehaviour
             // sprite.
             m_StockSprite.CancelLoad();
             SpriteUtility.SetItemSprite3(m_StockSprite, item, ItemMaterialType.Default);
-            m_StockSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.NORMAL);
+            m_StockSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.MIDDLE);
             m_StockSprite.GetComponent<Renderer>().enabled = false;
         }
 

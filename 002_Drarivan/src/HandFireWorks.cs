@@ -1,4 +1,3 @@
-using prayer;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using Drarivan.Models;
 using Drarivan.Models.Apis;
-using Helpers;
 
 public static class HideSeekEventConfig
 {

@@ -1,15 +1,3 @@
-/// <summary>
-/// Members take implicit values 0 to 5, which match the rows of JingleClipPair.TABLE.
-/// </summary>
-public enum JingleClips : uint
-{
-	JIN000,
-	JIN001,
-	JIN002,
-	JIN000_DL,
-	JIN001_DL,
-	JIN002_DL
-}
 public class JingleClipPair
 {
 	public JingleClips main;

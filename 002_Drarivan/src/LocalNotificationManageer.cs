@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Drarivan;
-using ItemData.Info;
 
 /// <summary>
 /// Builds one reminder for whichever timer on either island finishes last. Every CreateNotification

@@ -2,14 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using ItemStruct;
-using StageStruct;
-using UserItemStruct;
-using ArenaDojoStruct;
-using OptionIni;
-using BadgeStruct;
-using NetworkStruct;
-using ResultDialogStruct;
 
 public class LoginBonusDialog : DialogBase
 {
@@ -96,7 +88,7 @@ public class LoginBonusDialog : DialogBase
 		SetDialog();
 		EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.DailyBonus);
 
-		if ((int)Property.LanguageIndex != (int)eLanguageID.JA) {
+		if (Property.LanguageIndex != Property.LANGUAGES.JP) {
 			// タイトルを差し替える
 			m_TitleSprite.SetSprite( m_UIAtlas, m_UIAtlas.GetIndexByName( "bonus_logo_en" ), true );
 		}

@@ -158,8 +158,8 @@ public class LoveObjet : DecopartsManager
 		}
 		// Both sprites are loaded at urgent priority each frame, and completion is reported only
 		// once the load reports done.
-		loveObjetSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.URGENT_IMMEDIATE);
-		maskObjectSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.URGENT_IMMEDIATE);
+		loveObjetSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
+		maskObjectSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 		if (loveObjetSprite.IsLoadComplete())
 		{
 			DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(loveObjetSprite);

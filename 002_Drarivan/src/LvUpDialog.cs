@@ -324,7 +324,7 @@ public class LvUpDialog : DialogBase
 							icon.loadAsync = true;
 							icon.CancelLoad();
 							SpriteUtility.SetItemSprite3(icon, unlockItems[0]);
-							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.PRI_3);
+							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 							break;
 						case "SubItem_0":
 							m_Animal2 = icon;
@@ -332,7 +332,7 @@ public class LvUpDialog : DialogBase
 							icon.loadAsync = true;
 							icon.CancelLoad();
 							SpriteUtility.SetItemSprite3(icon, unlockItems[2]);
-							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.PRI_3);
+							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 							icon.scale = GetSpriteAutoScale(icon);
 							break;
 						case "SubItem_1":
@@ -341,7 +341,7 @@ public class LvUpDialog : DialogBase
 							icon.loadAsync = true;
 							icon.CancelLoad();
 							SpriteUtility.SetItemSprite3(icon, unlockItems[2]);
-							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.PRI_3);
+							icon.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 							icon.scale = GetSpriteAutoScale(icon);
 							break;
 						case "New":

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Scripting;
 using SaveModel2 = SaveDataModel_2;
 
 public class MapGridController

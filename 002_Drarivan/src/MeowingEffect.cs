@@ -160,7 +160,7 @@ public class MeowingEffect : MonoBehaviour
 	void Start() {
 
 		// 言語が日本語以外ならアトラス切り替え
-		if (Property.LanguageIndex != Language.Japanese && FriendAtlas != null) {
+		if (Property.LanguageIndex != Property.LANGUAGES.JP && FriendAtlas != null) {
 			exSprite sprite = GetComponent<exSprite>();
 			if (sprite != null) {
 				sprite.SetSprite (FriendAtlas, FriendAtlas.GetIndexByName ("fr_nyankoVoice_en"), true);

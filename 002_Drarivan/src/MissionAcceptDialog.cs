@@ -259,7 +259,7 @@ public class MissionAcceptDialog : DialogBase
 		//アイテムのテクスチャ指定
 		SpriteUtility.SetItemSprite3(sprite, GameController.GetItemParam(itemId).ObjectName, ItemMaterialType.Default);
 
-		sprite.LoadDynamicSprite(ResourceLoader.PRIORITY.Fastest);
+		sprite.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 	}
 
 	public override bool IsMoneyEnable ()
@@ -307,7 +307,7 @@ public class MissionAcceptDialog : DialogBase
 	{
 		if (rewardIcons != null) {
 			foreach (var item in rewardIcons) {
-				item.LoadDynamicSprite (ResourceLoader.PRIORITY.Fastest);
+				item.LoadDynamicSprite (ResourceLoader.PRIORITY.IMMEDIATE);
 			}
 		}
 	}
@@ -342,7 +342,7 @@ public class MissionAcceptDialog : DialogBase
 			foreach( var item in rewardIcons )
 				if( !item.IsLoadComplete() ) 
 			{
-				item.SetDynamicSpritePriority(ResourceLoader.PRIORITY.Priority1);
+				item.SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
 				isComplete = false;
 			}
 		}

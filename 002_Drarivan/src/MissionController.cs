@@ -1,6 +1,4 @@
 using Drarivan;
-using Nyanko.Api;
-using Nyanko.Exceptions;
 using Drarivan.Models;
 using Drarivan.Models.Apis.Responses;
 using System;
@@ -610,7 +608,7 @@ public class MissionController
       foreach (MissionModel missionModel in updates)
         missionModel.updated = false;
       Save();
-    }), (APIFailure) null);
+    }), (Action<Error>) null);
   }
 
   private void SaveImmediate()

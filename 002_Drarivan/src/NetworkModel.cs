@@ -1,3 +1,4 @@
+using Drarivan;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using TMPro;
-using gu.Service;
 
 /// <summary>
 /// NumberCode

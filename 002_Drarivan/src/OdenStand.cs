@@ -1,5 +1,4 @@
 using UnityEngine;
-using CharacterDefine;
 
 /// <summary>
 /// Stand seating. Seat i pairs entryPoints[i] with sitPoints[i], and a claimed seat sets bit i in

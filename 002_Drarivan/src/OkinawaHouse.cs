@@ -9,7 +9,7 @@ using UnityEngine;
 public class OkinawaHouse : DecopartsManager
 {
 	[SerializeField]
-	private CharacterDefine.CharacterState currentState = CharacterDefine.CharacterState.Decoparts_OkinawaHouse;
+	private CharacterState currentState = CharacterState.Decoparts_OkinawaHouse;
 
 	[SerializeField]
 	private float minActionTime = 5.0f;

@@ -357,7 +357,7 @@ public class OrderLineDialog : DialogBase {
 					continue;
 				}
 				//初期化されていないのがダメです
-				if(cat.GetCustomerId() == CustomerDefine.CUSTOMER_ID.NONE) {
+				if(cat.GetCustomerId() == Customer.CUSTOMER_ID.NONE) {
 					Debug.LogWarning("Order dialog hasn't set cat information.");
 					continue;
 				}

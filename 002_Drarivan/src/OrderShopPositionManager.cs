@@ -103,7 +103,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 		// the waiting cat line up with the world.
 		m_dummyMap.transform.localPosition = -localPosition;
 		foreach (exSprite sprite in m_DynamicSprites) {
-			sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.低);
+			sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 		}
 	}
 
@@ -116,7 +116,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 				if (cancel) {
 					Debug.Log(sprite.textureName + "a1 has cancel. LoadComplete.");
 					sprite.CancelLoad();
-					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.低);
+					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 					continue;
 				}
 				if (DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(sprite)) {
@@ -130,7 +130,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 				if (cancel) {
 					Debug.Log(sprite.textureName + "a2 has cancel. LoadComplete.");
 					sprite.CancelLoad();
-					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.低);
+					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 				}
 				sprite.GetComponent<MeshRenderer>().enabled = false;
 			}
@@ -215,7 +215,7 @@ public class OrderShopPositionManager : MonoBehaviour {
             
 			m_ThisSprite.SetSprite(m_ThisSprite.atlas, m_ThisSprite.atlas.GetIndexByName(TextureName[m_ShopLevel]));
 			m_ThisSprite.GetComponent<MeshRenderer>().enabled = false;
-			m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.低);
+			m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 			m_CollisionHelper.autoResizeCollision = true;
 			m_CollisionHelper.autoLength = true;
 		}
@@ -240,7 +240,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 					sprite.dynamicAtlasAutoLoad = false;
 					sprite.CancelLoad();
 					sprite.GetComponent<MeshRenderer>().enabled = false;
-					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.低);
+					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LOW);
 				}
 			}
 			m_OptionParts.Add(shopLevel, baseObject);

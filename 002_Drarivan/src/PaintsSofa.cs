@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using RandomExtension;
 
 /// <summary>
 /// Furniture piece with one sit action per entry point; each entry point owns one bit of the used

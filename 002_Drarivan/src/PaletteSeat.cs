@@ -1,5 +1,4 @@
 using UnityEngine;
-using RandomExtension;
 
 /// <summary>
 /// Seat where each user gets its own sit and middle point plus shared centre, tumble, slip and exit

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RandomExtension;
 
 /// <summary>
 /// Cushion where each entry point leads to a sit or a dive; bit i of used marks entry point i as

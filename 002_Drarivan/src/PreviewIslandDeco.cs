@@ -120,7 +120,7 @@ public class PreviewIslandDeco : DialogBase {
         // past the table.
         int digits = price.ToString().Length;
 
-        if (Property.LanguageIndex != (int)Language.EN)
+        if ((int)Property.LanguageIndex != (int)Language.EN)
         {
             Vector3 pos = m_CoinIconPosition[digits - 1];
             pos.x = pos.x - 23.0f;

@@ -302,7 +302,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 					m_ThisSprite.GetComponent<Renderer>().enabled = false;
 					m_ThisSprite.CancelLoad();
 					SpriteUtility.SetSpriteFromName(m_ThisSprite, m_SpriteName, ItemMaterialType.Default);
-					m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.ASAP);
+					m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 
 					StopWorking();
 					for( int ii = 0;ii < m_WaitItemList.Count;ii++ )
@@ -337,7 +337,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 					m_ThisSprite.GetComponent<Renderer>().enabled = false;
 					m_ThisSprite.CancelLoad();
 					SpriteUtility.SetSpriteFromName(m_ThisSprite, m_SpriteName, ItemMaterialType.Default);
-					m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.ASAP);
+					m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 					
 					StopWorking();
 
@@ -1192,7 +1192,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 				m_ThisSprite.GetComponent<Renderer>().enabled = false;
 				m_ThisSprite.CancelLoad();
 				SpriteUtility.SetSpriteFromName(m_ThisSprite, "BuildingCoverCollider", ItemMaterialType.Default);
-				m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.ASAP);
+				m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 			}
 		}
 		else	// 建物作成中カバー表示しない時
@@ -1222,7 +1222,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 				m_ThisSprite.GetComponent<Renderer>().enabled = false;
 				m_ThisSprite.CancelLoad();
 				SpriteUtility.SetSpriteFromName(m_ThisSprite, m_SpriteName, ItemMaterialType.Default);
-				m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.ASAP);
+				m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 				
 				MeshCollider collider = m_ThisSprite.GetComponent<MeshCollider>();
 				if (collider != null)
@@ -1620,7 +1620,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		m_ThisSprite.GetComponent<Renderer>().enabled = false;
 		m_ThisSprite.CancelLoad();
 		SpriteUtility.SetSpriteFromName(m_ThisSprite, m_SpriteName, ItemMaterialType.Default);
-		m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.ASAP);
+		m_ThisSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 		
 		ActivateGameObjectWhenOpen();
 		for (int ii = 0;ii < m_CompletionItemSprites.Count;ii++){

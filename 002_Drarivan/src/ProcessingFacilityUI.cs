@@ -1,7 +1,6 @@
 using System.Text;
 using UnityEngine;
 using System.Collections.Generic;
-using CatLib;
 
 
 /// <summary>

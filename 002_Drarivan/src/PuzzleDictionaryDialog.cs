@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Drarivan;
 using Drarivan.Models.Apis;
 using Drarivan.Models;
-using Drarivan.Models.Manager;
 
 public class PuzzleDictionaryDialog : DialogBase
 {

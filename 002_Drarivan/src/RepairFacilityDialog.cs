@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DynamicAtlas;
-using Drarivan.Models.Manager;
 
 public class RepairFacilityDialog : DialogBase
 {

@@ -225,7 +225,7 @@ public class RiceCakeGrill : DecopartsManager
 		}
 		sprite.CancelLoad();
 		SpriteUtility.SetSpriteFromName(sprite, texName, ItemMaterialType.Default);
-		sprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.Middle );
+		sprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE );
 		// Queued so Update can report the blit once the dynamic load completes; a sprite is queued
 		// once.
 		if( m_SpriteWait.Contains( sprite ) == false ) {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ObjectModules;
 
 public class RockStarGenerator : MonoBehaviour {
     /// <summary>

@@ -211,8 +211,8 @@ public class RockingReindeerManager : MonoBehaviour
 
 		this.head.SetSprite(atlas, frame.headSpriteIndex, false);
 		this.body.SetSprite(atlas, frame.bodySpriteIndex, false);
-		this.head.LoadDynamicSprite( ResourceLoader.PRIORITY.Middle );
-		this.body.LoadDynamicSprite( ResourceLoader.PRIORITY.Middle );
+		this.head.LoadDynamicSprite( ResourceLoader.PRIORITY.MIDDLE );
+		this.body.LoadDynamicSprite( ResourceLoader.PRIORITY.MIDDLE );
 
 		DynamicSpriteManager.NotifyBlitComplete( this.head );
 		DynamicSpriteManager.NotifyBlitComplete( this.body );

@@ -1,4 +1,3 @@
-using mopsCommon;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

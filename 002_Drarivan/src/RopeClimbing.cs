@@ -1,6 +1,4 @@
 using UnityEngine;
-using dcdItemManager;
-using mopsCommon;
 
 /// <summary>
 /// ロープ昇り降りオブジェ. 30009108

@@ -1,3 +1,4 @@
+using Drarivan;
 using System;
 using UnityEngine;
 using System.Linq;

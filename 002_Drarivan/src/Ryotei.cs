@@ -1,6 +1,4 @@
 using UnityEngine;
-using dcdItemManager;
-using mopsCommon;
 
 /// <summary>
 /// 料亭

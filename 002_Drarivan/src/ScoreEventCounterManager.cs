@@ -129,7 +129,7 @@ public class ScoreEventCounterManager : MonoBehaviour
                 SpriteUtility.SetSpriteFromName(m_IconSprite,
                                                 ScoreEventPrefsAccessor.GetIconImageName(m_EventIndex), 
                                                 ItemMaterialType.Default);
-                m_IconSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.VERY_HIGH);
+                m_IconSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 
                 // 一時的にスプライトのサイズを最小にしておく
                 m_IconSprite.scale = Vector2.zero;

@@ -213,11 +213,11 @@ public class ServerParameterModel : BaseModel<ServerParameterModel> {
 	public List<BuyableAccessoryListModel> SHOP_ACCESSORY;
 
 	[ SerializableField( "eventFacilities", "イベント加工施設" ) ]
-	protected List<EventFacilityModel> m_eventFacilities = new List<EventFacilityModel>();
+	protected List<Drarivan.Models.EventFacilityModel> m_eventFacilities = new List<Drarivan.Models.EventFacilityModel>();
 	/// <summary>
 	/// Source list for eventFacility below; changes here show up on the next read of that property.
 	/// </summary>
-	public List<EventFacilityModel> eventFacilities{
+	public List<Drarivan.Models.EventFacilityModel> eventFacilities{
 		get{ return m_eventFacilities; }
 	}
 
@@ -235,7 +235,7 @@ public class ServerParameterModel : BaseModel<ServerParameterModel> {
 			// result without a null check.
 			if(eventFacilities.Count > 0 )
 			{
-				foreach ( EventFacilityModel model in eventFacilities )
+				foreach ( Drarivan.Models.EventFacilityModel model in eventFacilities )
 				{
 					// Copies five fields by position into the response record. If the
 					// EventFacilityResModel constructor's parameter order changes, this call must

@@ -583,7 +583,7 @@ public class ShopAkindoCDPDialog : DialogBase
 				m_ItemButtonList[m].item.CancelLoad();
 				m_ItemButtonList[m].item.SetSprite(spriteInfo.atlas, spriteInfo.index, false);
 				m_ItemButtonList[m].item.GetComponent<MeshRenderer>().enabled = false;
-				m_ItemButtonList[m].item.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+				m_ItemButtonList[m].item.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 				m_ItemButtonList[m].item.scale = new Vector2(GameController.GetItemParam(item).IconScaleX, GameController.GetItemParam(item).IconScaleY);
 			}
 			// A part already on the edited decoration shows the "now" marker instead of an owned
@@ -742,7 +742,7 @@ public class ShopAkindoCDPDialog : DialogBase
 					m_ResultItemList[i].item.CancelLoad();
 					m_ResultItemList[i].item.SetSprite(spriteInfo.atlas, spriteInfo.index, false);
 					m_ResultItemList[i].item.GetComponent<MeshRenderer>().enabled = false;
-					m_ResultItemList[i].item.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+					m_ResultItemList[i].item.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 					m_ResultItemList[i].item.scale = new Vector2(GameController.GetItemParam(notEnough[i]).IconScaleX * 0.6f, GameController.GetItemParam(notEnough[i]).IconScaleY * 0.6f);
 				}
 				int rubyPriceAfterFixed = GameController.GetRubyPriceAfterFixed(notEnough[i]);

@@ -1,3 +1,4 @@
+using UnityEngine;
 /// <summary>
 /// Works out which items appear on the shop shelves and how each one is shown. Shelves hold at most
 /// SHOP_ITEM_MAX_NUM_IN_SHELF items, and each shelf's m_index is its position in the returned list.

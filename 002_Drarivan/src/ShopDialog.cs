@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ItemNameCache = Network.ItemNameCache;
 
 public class ShopDialog : DialogBase
 {

@@ -32,7 +32,7 @@ public static class ShopIconHelper
                 SpriteUtility.SetSpriteFromName(iconOption, infos[iNum].textureName, ItemMaterialType.Default);
                 // Loading must follow SetSpriteFromName so the dynamic atlas fetches the newly
                 // assigned sprite, not the previous one.
-                iconOption.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MEDIUM_RIGHT_NOW);
+                iconOption.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
                 iconOption.color = infos[iNum].color;
                 // The overlay copies the icon's scale so it lines up with the base picture;
                 // callers that override it must do so after this call.

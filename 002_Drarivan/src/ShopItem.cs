@@ -1387,7 +1387,7 @@ public class ShopItem : MonoBehaviour {
 			if (param != null) {
 				SpriteUtility.SetItemSprite3(m_FacilityDecoOptionIcon, param.ProductItem, ItemMaterialType.Default);
 				m_FacilityDecoOptionIcon.scale = new Vector2( 0.8f , 0.8f ) * param.IconSize;
-				m_FacilityDecoOptionIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.NO_1);
+				m_FacilityDecoOptionIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 				m_FacilityDecoOptionIcon.GetComponent<Renderer>().enabled = false;
 			}
 		} else if (EventController.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST != null && EventController.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST.ContainsKey(item) && 0 < EventController.FACILITY_SHORT_BUILDING_EVENT_INFO_LIST[item].eventRemaining) {
@@ -1491,17 +1491,17 @@ public class ShopItem : MonoBehaviour {
 	void SpriteLoad()
 	{
 		if (m_unlockedItemIcon != null) {
-			m_unlockedItemIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.NO_1);
+			m_unlockedItemIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 		}
 		
 		if (m_ItemIconOptions != null) {
 			for(int i = 0; i < m_ItemIconOptions.Length; i++) {
-				m_ItemIconOptions[i].LoadDynamicSprite(ResourceLoader.PRIORITY.NO_1);
+				m_ItemIconOptions[i].LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 			}
 		}
 		
 		if (m_lockedItemIcon != null) {
-			m_lockedItemIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.NO_1);
+			m_lockedItemIcon.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 		}
 	}
 	
@@ -1552,21 +1552,21 @@ public class ShopItem : MonoBehaviour {
 		bool isFinished = true;
 		
 		if (m_unlockedItemIcon != null && !m_unlockedItemIcon.IsLoadComplete()) {
-			m_unlockedItemIcon.SetDynamicSpritePriority(ResourceLoader.PRIORITY.NO_2);
+			m_unlockedItemIcon.SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
 			isFinished = false;
 		}
 		
 		if (m_ItemIconOptions != null) {
 			for (int i = 0; i < m_ItemIconOptions.Length; i++) {
 				if (m_ItemIconOptions[i].gameObject.activeInHierarchy && !m_ItemIconOptions[i].IsLoadComplete()) {
-					m_ItemIconOptions[i].SetDynamicSpritePriority(ResourceLoader.PRIORITY.NO_2);
+					m_ItemIconOptions[i].SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
 					isFinished = false;
 				}
 			}
 		}
 		
 		if (m_lockedItemIcon != null && !m_lockedItemIcon.IsLoadComplete()) {
-			m_lockedItemIcon.SetDynamicSpritePriority(ResourceLoader.PRIORITY.NO_2);
+			m_lockedItemIcon.SetDynamicSpritePriority(ResourceLoader.PRIORITY.HIGH);
 			isFinished = false;
 		}
 		

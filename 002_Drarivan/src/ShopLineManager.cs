@@ -142,7 +142,7 @@ public class ShopLineManager : MonoBehaviour {
 
 		bool isUsedFishingOrder = false;
 
-		if (PlayerController.I.GetMapType() == PlayerController.MapType.FIRST)
+		if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
 		{
 			isUsedFishingOrder = TutorialController.IsTutorialEnd("FishingOrderComplete");
 		}

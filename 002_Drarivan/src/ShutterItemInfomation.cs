@@ -19,7 +19,7 @@ public class ShutterItemInfomation : MonoBehaviour
         var wrapCount = 0;
         if (name != null)
         {
-            if (Property.LanguageIndex == Property.LANGUAGES.JA)
+            if (Property.LanguageIndex == Property.LANGUAGES.JP)
             {
                 wrapCount = name.IndexOf("(");
                 // The line break is inserted just before the bracketed part, so it goes onto a

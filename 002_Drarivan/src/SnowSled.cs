@@ -138,7 +138,7 @@ public class SnowSled : MonoBehaviour
 				
 				sledSprite.CancelLoad();
 				SpriteUtility.SetSpriteFromName( sledSprite, spriteName, ItemMaterialType.Default );
-				sledSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.NONBLOCK );
+				sledSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.LOW );
 				DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete( sledSprite );
 			}
 		}
@@ -177,7 +177,7 @@ public class SnowSled : MonoBehaviour
 
 			sledSprite.CancelLoad();
 			SpriteUtility.SetSpriteFromName( sledSprite, spriteName, ItemMaterialType.Default );
-			sledSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.NONBLOCK );
+			sledSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.LOW );
 			DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete( sledSprite );
 		}
 	}

@@ -401,7 +401,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 	private List<LoadCommand> m_StackLoadCommands = new List<LoadCommand>();
 	private List<LoadCommand> m_NowLoadCommands = new List<LoadCommand>();
 
-	public void AddLoadCommand(SoundManager.SE se, DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.THIRD_RANKING_BONUS) {
+	public void AddLoadCommand(SoundManager.SE se, DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE) {
 		// This rejects SE.None (-1), which has no clip name.
 		if (se < 0)
 			return;
@@ -1172,7 +1172,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 		List<LoadCommand> commands = new List<LoadCommand>();
 
 		this.PrepareBGMPer = 0;
-		LoadCommandSet(firstFlag, DynamicAtlas.ResourceLoader.PRIORITY.THIRD_RANKING_BONUS, ref commands, ref bgmClipIndex, ref seClipIndex, ref jingleClipIndex);
+		LoadCommandSet(firstFlag, DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE, ref commands, ref bgmClipIndex, ref seClipIndex, ref jingleClipIndex);
 
 		// If nothing needs loading, oncomplete still fires, so waiters such as SoundAsyncLoadExec
 		// do not hang.
@@ -1505,7 +1505,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 	{
 		m_CheckAndDownloadAssetBundle = false;
 		ResourceManager rm = Singleton<ResourceManager>.I;
-		DynamicAtlas.ResourceLoader.PRIORITY _priority = DynamicAtlas.ResourceLoader.PRIORITY.THIRD_RANKING_BONUS;
+		DynamicAtlas.ResourceLoader.PRIORITY _priority = DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE;
 		List<AssetBundleModel> _assetModelList = EL_Singleton<SoundManager>.GetInstance().DownloadSoundAssetList;
 		// Callbacks are created once and cached in statics, so repeated runs reuse the same
 		// delegates. Each run resets its completion flag first.

@@ -123,7 +123,7 @@ public static class SpriteUtility
     /// </summary>
     /// <param name="sprite">Sprite.</param>
     /// <param name="name">Name.</param>
-	public static void SetSpriteFromName(exSprite sprite, string name, ItemMaterialType materialType = ItemMaterialType.Default)
+	public static void SetSpriteFromName(this exSprite sprite, string name, ItemMaterialType materialType = ItemMaterialType.Default)
 	{
 		SpriteInfo info = GetSpriteInfo(sprite, name);
 		if (info != null)
@@ -329,7 +329,7 @@ public static class SpriteUtility
 	/// <param name="sprite">Sprite.</param>
 	/// <param name="item">Item.</param>
 	/// <param name="priority">Priority.</param>
-	public static void SetItemDynamicSprite(exSprite sprite, ItemList item, DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.NORMAL)
+	public static void SetItemDynamicSprite(exSprite sprite, ItemList item, DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE)
 	{
 		// priority is not passed on; the load always uses MIDDLE.
 		SetItemSprite(sprite, item);

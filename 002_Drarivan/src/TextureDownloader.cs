@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using DynamicAtlas;
 
 // Token: 0x02000456 RID: 1110
 public class TextureDownloader : Singleton<TextureDownloader>
@@ -50,7 +51,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 			Action<bool> onRefCntZero = delegate(bool _)
 			{
 			};
-			DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.FIRST;
+			DynamicAtlas.ResourceLoader.PRIORITY priority = DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE;
 			bool completeWhenTranscode = true;
 			bool needSave = false;
 			if (TextureDownloader.HasKey(key))
@@ -132,7 +133,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 						{
 							if (error_code != ErrorCode.None || wwwList == null || wwwList.Count <= 0)
 							{
-								global::Debug.LogError("Texture Download error occured. ");
+								Debug.LogError("Texture Download error occured. ");
 								this.m_HasDownloadErrorOccured = true;
 							}
 							else
@@ -237,18 +238,18 @@ public class TextureDownloader : Singleton<TextureDownloader>
 				{
 					if (File.Exists(cachePath))
 					{
-						global::Debug.Log("BB 3");
+						Debug.Log("BB 3");
 						File.Delete(cachePath);
 					}
 					File.WriteAllBytes(cachePath, www.bytes);
-					global::Debug.Log("A-7 " + tempPath + " " + cachePath);
+					Debug.Log("A-7 " + tempPath + " " + cachePath);
 				}
 			}
 		}
 		catch (Exception ex)
 		{
 			exception = ex;
-			global::Debug.LogError(string.Concat(new object[]
+			Debug.LogError(string.Concat(new object[]
 			{
 				"[ResourceManager] failed to write a downloaded asset to file cache. : ",
 				www.url,

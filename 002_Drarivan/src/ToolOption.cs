@@ -31,19 +31,19 @@ public class ToolOption : MonoBehaviour {
             SpriteUtility.SetItemSprite3(m_ToolOption1, ItemList.AX, ItemMaterialType.Default);
             SpriteUtility.SetItemSprite3(m_ToolOption2, ItemList.AX, ItemMaterialType.Default);
             if(!m_ToolOption1.IsLoadComplete()){
-                m_ToolOption1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+                m_ToolOption1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
             }
             if(!m_ToolOption2.IsLoadComplete()){
-                m_ToolOption2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+                m_ToolOption2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
             }
         }else if(item == ItemList.PICKAX10){
             SpriteUtility.SetItemSprite3(m_ToolOption1, ItemList.PICKAX, ItemMaterialType.Default);
             SpriteUtility.SetItemSprite3(m_ToolOption2, ItemList.PICKAX, ItemMaterialType.Default);
             if(!m_ToolOption1.IsLoadComplete()){
-                m_ToolOption1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+                m_ToolOption1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
             }
             if(!m_ToolOption2.IsLoadComplete()){
-                m_ToolOption2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.DEFAULT);
+                m_ToolOption2.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
             }
         }
     }

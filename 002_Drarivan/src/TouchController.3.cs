@@ -88,7 +88,7 @@ public partial class TouchController : MonoBehaviour
                         }
                         else
                         {
-                            TravelerCharaManager traveler = travBase.GetMyTraveler();
+                            Character traveler = travBase.GetMyTraveler();
                             if (traveler != null)
                             {
                                 if (this.SpeechTraveler(traveler))
@@ -1474,7 +1474,7 @@ public partial class TouchController : MonoBehaviour
 
                     if (m_HitObj.name == "Bg_Wavegradetion")
                     {
-                        CreateRipple(m_HitObj.transform, m_GameCamera.ScreenToWorldPoint(_tap_pos), fixedFlag: true);
+                        CreateRipple(m_HitObj.transform, m_GameCamera.ScreenToWorldPoint(_tap_pos), true);
                     }
 
                     // ロックビル右上の星発生場所をタップした時メーターを開く

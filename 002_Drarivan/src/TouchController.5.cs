@@ -240,7 +240,7 @@ public partial class TouchController : MonoBehaviour {
                                                                                 // plain shortage dialog. Other items get a shortage
                                                                                 // dialog that remembers the selected item through
                                                                                 // m_PopupSelectingItem.
-                                                                                if (GameController.sInstance.m_ItemList.Param[(int)itemType].ShopType == ItemList_Param.SHOPTYPE.STAFF) { // アイテムを外部から増やせない
+                                                                                if (GameController.sInstance.m_ItemList.Param[(int)itemType].ShopType == ShopType.EVENTBREED) { // アイテムを外部から増やせない
                                                                                         UIController.OpenCautionDialogOfEmptyCrops(itemType);	        // アイテム不足ダイアログを開く
                                                                                 } else {                                                                // アイテムを外部から増やせる
                                                                                         // ショート可能なダイアログを開く
@@ -677,7 +677,7 @@ public partial class TouchController : MonoBehaviour {
 			Vector2Int _grid = grid;
 
 			//エリア外なら
-			if (MapController.sInstance.GetGrid(_grid).m_ObjectType == ObjectType.OUT) continue;
+			if (MapController.sInstance.GetGrid(_grid).m_ObjectType == MAP_ID.NOT_GRID) continue;
 
 			//アイテム持っているなら
 			if (GetMovingObject() != null) {
@@ -689,7 +689,7 @@ public partial class TouchController : MonoBehaviour {
 				// inside the map and not OUT.
 				int len = _man.EdgeLength() - 1;
 				Vector2Int _chkGrid = _grid + new Vector2Int(-len, +len);
-				if (!MapController.sInstance.Inside(_chkGrid) || MapController.sInstance.GetGrid(_chkGrid).m_ObjectType == ObjectType.OUT) continue;
+				if (!MapController.sInstance.Inside(_chkGrid) || MapController.sInstance.GetGrid(_chkGrid).m_ObjectType == MAP_ID.NOT_GRID) continue;
 			}
 
 			Vector3 worldPoint = MapController.sInstance.GetMapGrid(grid).m_MapPoint;

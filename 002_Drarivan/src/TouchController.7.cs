@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DeviceKit.UI;
 using System;
 using System.Linq;
 using Drarivan.Models;
@@ -411,7 +410,7 @@ public partial class TouchController : MonoBehaviour {
 	/// <summary>
 	/// アイテム消費エフェクトを出す
 	/// </summary>
-	public static void CreateUseItems( UnityEngine.Transform hitObj, ItemList itemName, Vector3 pos, int count )
+	public static void CreateUseItems( UnityEngine.Transform hitObj, ItemList itemName, Vector3 pos, int count = 1 )
 	{
 		Vector3 objPos = hitObj.position + pos;
 		for ( int i = 0; i < count; i++ ) {

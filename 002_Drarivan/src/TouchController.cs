@@ -1,10 +1,5 @@
 using Drarivan;
 using Drarivan.Models;
-using download;
-using mission;
-using PuzzleMiniGame;
-using savedata;
-using ShopProductList;
 using System.Collections.Generic;
 using UnityEngine;
 

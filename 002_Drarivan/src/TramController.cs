@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Drarivan.Models;
-using Nyanko.AnimeDB;
 
 /// <summary>
 /// Drives the tram between the islands. It swaps broken and repaired sprites, feeds repair state to

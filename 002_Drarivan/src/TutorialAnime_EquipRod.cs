@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gacha;
 
 /// <summary>
 /// A demo with no behaviour beyond the base class.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gacha;
 
 /// <summary>
 /// Fishing demo. Each reset puts the fishing point back and shows every fish again.

@@ -248,7 +248,7 @@ public class TutorialController : MonoBehaviour
 
                     // Progress is read from the owner's island type, not this map. A missing save
                     // or missing key leaves the name empty, which TutorialStart receives as-is.
-                    if (FriendIslandController.GetMyIslandType() == ISLAND_TYPE.ISLAND2)
+                    if (FriendIslandController.GetMyIslandType() == MAP_TYPE.SECOND_MAP)
                     {
                         var tutorial = FriendIslandController.GetTutorialData(MAP_TYPE.SECOND_MAP);
                         if (tutorial != null && tutorial.progress.ContainsKey(lineName))

@@ -91,7 +91,7 @@ public class TutorialMeteorite : MonoBehaviour
 			if (manager != null)
 			{
 				manager.m_Item = ItemList.ROCK;
-				manager.m_ObjectType = (int)Constant.Map.ObjectType.ROCK;
+				manager.m_ObjectType = (int)ItemList.ROCK;
 				// Minimum value marks the rock as never placed before, so SetOnMap treats it as
 				// new.
 				manager.m_OldCoord = Vector2Int.minValue;

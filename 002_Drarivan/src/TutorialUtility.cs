@@ -332,7 +332,7 @@ static public class TutorialUtility
         {
             return false;
         }
-        if (MapController.sInstance.GetMapGrid(key).m_ObjectType != DataTableId.ROCK)
+        if (MapController.sInstance.GetMapGrid(key).m_ObjectType != (int)ItemList.ROCK)
         {
             return false;
         }
@@ -376,7 +376,7 @@ static public class TutorialUtility
         {
             return false;
         }
-        if (MapController.sInstance.GetMapGrid(key).m_ObjectType != DataTableId.TREE)
+        if (MapController.sInstance.GetMapGrid(key).m_ObjectType != (int)ItemList.TREE1)
         {
             return false;
         }

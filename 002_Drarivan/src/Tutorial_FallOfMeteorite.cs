@@ -78,7 +78,7 @@ public class Tutorial_FallOfMeteorite : TutorialBase2<Tutorial_FallOfMeteorite> 
 
 		// The staircase tint is only reset on the local map, where the first map manager's
 		// staircase is present.
-		if( PlayerController.sInstance.GetMapType() == MapType.LOCAL ) {
+		if( PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP ) {
 			foreach( UnityEngine.Transform trans in MapController.sInstance.GetFirstMapManager().GetBrokenStaircase().transform ) {
 				exSprite sp = trans.GetComponent<exSprite>();
 				if( sp != null ) {

@@ -1,3 +1,4 @@
+using UnityEngine;
 /// <summary>
 /// Shows a merchant line, then points an arrow at the slope at map cell (14, 30).
 /// </summary>

@@ -71,7 +71,7 @@ public class Tutorial_Seed : TutorialBase2<Tutorial_Seed> {
 	}
 
 	public void POPUP1() {
-		ActiveArrowOnPopupItemAndWait( Tutorial.PopupType.HARVEST, ItemLiteName.WHEAT );
+		ActiveArrowOnPopupItemAndWait( Tutorial.PopupType.HARVEST, ItemList.WHEAT );
 		// Shows the seed-drag hand only while the first field is still empty.
 		if( fields[ 0 ].m_State != FieldManager.FieldState.NONE ) {
 			DeactiveGhostHand();

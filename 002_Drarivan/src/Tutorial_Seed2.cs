@@ -50,7 +50,7 @@ public class Tutorial_Seed2 : TutorialBase2<Tutorial_Seed2> {
     }
 
 	public void POPUP1() {
-		ActiveArrowOnPopupItemAndWait( Tutorial.PopupType.HARVEST, ItemLiteName.ASTRAGALUS );
+		ActiveArrowOnPopupItemAndWait( Tutorial.PopupType.HARVEST, ItemList.ASTRAGALUS );
 	}
 
 	public void FIELD() {

@@ -1,4 +1,3 @@
-using AkindoWrapper;
 using DynamicAtlas;
 using Drarivan;
 using System;
@@ -1875,9 +1874,9 @@ public partial class UIController : MonoBehaviour
     if ((UnityEngine.Object) ServerStatusController.sInstance != (UnityEngine.Object) null)
       ServerStatusController.sInstance.SetServerStatus();
     if (!FriendIslandController.In())
-      WebRequest.Refresh((System.Action<PurchaseTicketRecoverModel>) null, (System.Action) null);
+      WebRequest.Refresh((System.Action) null, (System.Action) null);
     Bits bits = FacilityUtil.CountFacilityBits();
-    WebRequest.sInstance.ReqGetMissions(bits, (System.Action<GetMissionsModel>) null, (System.Action) null);
+    WebRequest.sInstance.ReqGetMissions(bits, (APISuccess<Drarivan.Models.Apis.Responses.ChallengeBoardModel>) null, (System.Action<Drarivan.Error>) null);
     OrderCountEventModel send = OrderCountEventController.I.getSendCountData();
     if (send.OrderCountEventList != null && send.OrderCountEventList.Count > 0)
     {
@@ -2275,7 +2274,7 @@ public partial class UIController : MonoBehaviour
           component2.SetText(PlayerController.GetItemCount(itemList).ToString());
           UIController.SetAnimalItemCount(itemList);
           SpriteUtility.SetItemSprite(component1, itemList, ItemMaterialType.Default);
-          component1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.REGULAR);
+          component1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
         }
       }
     }
@@ -3255,7 +3254,7 @@ public partial class UIController : MonoBehaviour
     img.CancelLoad();
     SpriteUtility.SetItemSprite(img, item, ItemMaterialType.Default);
     UIController._SetSpriteScale(img, scaleRate);
-    img.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.REGULAR);
+    img.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
   }
 
   public static void SetItemSpriteAutoScaleFromName(exSprite img, string name, float scaleRate)
@@ -3265,7 +3264,7 @@ public partial class UIController : MonoBehaviour
     img.CancelLoad();
     SpriteUtility.SetSpriteFromName(img, name, ItemMaterialType.Default);
     UIController._SetSpriteScale(img, scaleRate);
-    img.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.REGULAR);
+    img.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
   }
 
   /// <summary>

@@ -93,7 +93,7 @@ public class UICropAnimation : MonoBehaviour
 		{
 			m_ThisSprite.scale = scale;
 		}
-		m_ThisSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.CRITICAL);
+		m_ThisSprite.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
 		m_ThisRenderer.enabled = false;
 		m_WaitSprite = m_ThisSprite;
 		m_WaitSpriteRenderer = m_WaitSprite.GetComponent<Renderer>();

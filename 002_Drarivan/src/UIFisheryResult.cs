@@ -94,7 +94,7 @@ public class UIFisheryResult : MonoBehaviour
 		if(fishSprite.meshFilter.mesh == null){
 			fishSprite.meshFilter.mesh = new Mesh();
 		}
-		fishSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.FOREGROUND);
+		fishSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
 
 		fishSprite.GetComponent<Renderer>().enabled = true;
 		fishSprite.scale = FishDictionaryDialog.GetFishSize(targetFish);

@@ -166,8 +166,8 @@ public class UIGetDropItemAnimation : MonoBehaviour
 
 	private void SetAnchorBottomCenter()
 	{
-		thisSprite.anchor = exPlane.Anchor.BotCenter;
-		backLight.anchor = exPlane.Anchor.BotCenter;
+		thisSprite.anchor = exPlane.Anchor.LowerCenter;
+		backLight.anchor = exPlane.Anchor.LowerCenter;
 		// Raises the particle to 50 so it sits on a bottom-anchored sprite rather than at its
 		// base.
 		particle.transform.localPosition = new Vector3(particle.transform.localPosition.x, 50f, particle.transform.localPosition.z);
@@ -175,8 +175,8 @@ public class UIGetDropItemAnimation : MonoBehaviour
 
 	private void SetAnchorMiddleCenter()
 	{
-		thisSprite.anchor = exPlane.Anchor.MidCenter;
-		backLight.anchor = exPlane.Anchor.MidCenter;
+		thisSprite.anchor = exPlane.Anchor.MiddleCenter;
+		backLight.anchor = exPlane.Anchor.MiddleCenter;
 		particle.transform.localPosition = new Vector3(particle.transform.localPosition.x, 0f, particle.transform.localPosition.z);
 	}
 }

@@ -178,15 +178,15 @@ public class UIGetItemAnimation : MonoBehaviour
 
 	private void SetAnchorBottomCenter()
 	{
-		m_ThisSprite.anchor = exPlane.Anchor.BotCenter;
-		m_BackLight.anchor = exPlane.Anchor.BotCenter;
+		m_ThisSprite.anchor = exPlane.Anchor.LowerCenter;
+		m_BackLight.anchor = exPlane.Anchor.LowerCenter;
 		m_Particle.transform.localPosition = new Vector3(m_Particle.transform.localPosition.x, 50f, m_Particle.transform.localPosition.z);
 	}
 
 	private void SetAnchorMiddleCenter()
 	{
-		m_ThisSprite.anchor = exPlane.Anchor.MidCenter;
-		m_BackLight.anchor = exPlane.Anchor.MidCenter;
+		m_ThisSprite.anchor = exPlane.Anchor.MiddleCenter;
+		m_BackLight.anchor = exPlane.Anchor.MiddleCenter;
 		m_Particle.transform.localPosition = new Vector3(m_Particle.transform.localPosition.x, 0f, m_Particle.transform.localPosition.z);
 	}
 

@@ -30,13 +30,13 @@ public class UIGetRubyAnimation : MonoBehaviour {
 
         switch(m_AddRubyCount){
             case 100:
-                this.gameObject.GetComponent<ex2D.Planes.exSprite>().scale = new Vector2(1.5f,1.5f);
+                this.gameObject.GetComponent<exSprite>().scale = new Vector2(1.5f,1.5f);
                 break;
             case 10:
-                this.gameObject.GetComponent<ex2D.Planes.exSprite>().scale = new Vector2(1f,1f);
+                this.gameObject.GetComponent<exSprite>().scale = new Vector2(1f,1f);
                 break;
             default:
-                this.gameObject.GetComponent<ex2D.Planes.exSprite>().scale = new Vector2(1f,1f);
+                this.gameObject.GetComponent<exSprite>().scale = new Vector2(1f,1f);
                 break;
         }
 	}
@@ -66,7 +66,7 @@ public class UIGetRubyAnimation : MonoBehaviour {
         // which means destruction waits for the hidden phase.
         if (m_DeltaTime > 1f && !m_DisableFlag) {
             m_DisableFlag = true;
-            this.GetComponent<ex2D.Planes.exSprite>().color = Color.clear;
+            this.GetComponent<exSprite>().color = Color.clear;
             UIController.sInstance.m_RubyIcon.Play("CoinShake");
         }
         else if (m_DeltaTime > 2f) {

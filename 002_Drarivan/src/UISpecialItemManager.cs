@@ -9,14 +9,14 @@ using DynamicAtlas;
 /// </summary>
 public class UISpecialItemManager : MonoBehaviour
 {
-	public ex2D.Planes.exSprite m_GetItem;
-	public ex2D.Planes.exSpriteBorder m_CounterBase;
+	public exSprite m_GetItem;
+	public exSpriteBorder m_CounterBase;
 	public TextMeshHelper m_ItemCountText;
 	
 	public int m_MoneyCount = -1;		// クロネココインの時に利用
 	
 	[SerializeField] private Material[] m_UseMaterials;	// 必須アトラス
-	[SerializeField] private ex2D.Planes.exSprite[] m_LoadSprites;	// 必須アトラス
+	[SerializeField] private exSprite[] m_LoadSprites;	// 必須アトラス
 	private Vector2[] m_LoadSpritesScale;
 	
 	public bool m_AddDummyMoneyFlag;
@@ -62,7 +62,7 @@ public class UISpecialItemManager : MonoBehaviour
 		// overwrite this one.
 		m_GetItem.CancelLoad();
 		SpriteUtility.SetItemSprite3(m_GetItem, item);
-		m_GetItem.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.LARGE);
+		m_GetItem.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.HIGH);
 		
 		if (m_GetItem.atlas != null && !m_GetItem.atlas.dynamic) {
 			if (m_GetItem.meshFilter.mesh == null) {

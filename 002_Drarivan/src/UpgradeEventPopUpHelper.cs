@@ -76,7 +76,7 @@ public class UpgradeEventPopUpHelper : MonoBehaviour
 		sprite.GetComponent<Renderer>().enabled = false;
 		UIController.sInstance.StartCoroutine(WaitLoadSprite(sprite));
 		SpriteUtility.SetItemSprite3(sprite, (ItemList)target.nextId);
-		sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.FOREGROUND_MAX);
+		sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 
 		FacilityButton facilityButton = item.GetComponent<FacilityButton>();
 		// Layout uses the full target count, not the count of shown items, so skipped targets
@@ -140,7 +140,7 @@ public class UpgradeEventPopUpHelper : MonoBehaviour
 			new APISuccess<UpgradeEventUpgradeResModel>(
 			result =>
 			{
-				if(result.GetErrorCode() != WebAPI.ErrorCode.SUCCESS)
+				if(result.GetErrorCode() != ErrorCode.NON_ERROR)
 				{
 					UIController.OpenNetworkErrorDialog();
 					return;

@@ -424,7 +424,7 @@ public class UseRubyDialog : DialogBase
 		}
         
         // Spriteの描画
-        m_UISprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.VERY_HIGH );
+        m_UISprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE );
         // A non-dynamic atlas sprite without a mesh would not render, so an empty one is created
         // for it.
         if( ( this.m_UISprite.atlas != null ) && ( this.m_UISprite.atlas.dynamic == false ) && ( this.m_UISprite.meshFilter.mesh == null ) )
@@ -1037,7 +1037,7 @@ public class UseRubyDialog : DialogBase
                 UIController.sInstance.SetSpriteAutoScale(m_GrowItemSprite, m_GrowItemSprite.textureGUID, 75.0f, m_GrowItemSprite.atlas);
                 // Item textures load dynamically, so the sprite stays hidden until FixedUpdate
                 // sees the load complete.
-                m_GrowItemSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.VERY_HIGH );
+                m_GrowItemSprite.LoadDynamicSprite( DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE );
 				this.m_GrowItemSprite.GetComponent<Renderer>().enabled = false;
             }
             SetTimer();

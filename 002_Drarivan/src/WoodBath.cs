@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A bath with one shared entry point and several seats. sits[i] is true while seat i is taken, and

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using ModelUtil;
 
 public class Xmas2015DollHouse : DecopartsManager
 {

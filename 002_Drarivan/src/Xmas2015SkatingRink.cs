@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
-using ModelUtil;
 
 public class Xmas2015SkatingRink : DecopartsManager
 {

@@ -28,13 +28,13 @@ namespace Drarivan.Models
         {
             bool isEnable = false;
             
-            // Map types other than BASIC and SECOND_MAP leave isEnable false, so the button stays
+            // Map types other than FIRST_MAP and SECOND_MAP leave isEnable false, so the button stays
             // hidden there.
             if(m_enable && PlayerController.GetLevel() >= 5 && !FriendIslandController.In())
             {
                 switch(PlayerController.I.GetMapType())
                 {
-                    case MAP_TYPE.BASIC:
+                    case MAP_TYPE.FIRST_MAP:
                         isEnable = TutorialController.IsTutorialEnd("UnlockOrderFormButton");
                         break;
                     case MAP_TYPE.SECOND_MAP:

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Drarivan.Controllers;
 
 namespace Drarivan.Models
 {

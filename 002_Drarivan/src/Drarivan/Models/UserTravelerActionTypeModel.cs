@@ -11,5 +11,6 @@ namespace Drarivan.Models
 		CHEER_LURE,
 		CHEER_SHOVEL,
 		CHEER_BOAT,
+		SET_SIGN,
 	}
 }

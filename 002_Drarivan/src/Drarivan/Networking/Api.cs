@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Nyanko.Utilities;
 
 namespace Drarivan.Networking
 {
@@ -129,6 +130,16 @@ namespace Drarivan.Networking
 			return ApiRequester.Instance.Request<T> (this, (Error error, T response, Dictionary<string, string> www) => {
 				callback.SafeInvoke (error, response, www);
 			});
+		}
+
+		/// <summary>
+		/// Sends through ApiRequestRetryer: WWW errors are sent again up to retry attempts in all.
+		/// </summary>
+		public ApiRequestRetryer<T> RequestWithRetry (Action<Error, T> callback, int retry, int delay, int delayMax)
+		{
+			return new ApiRequestRetryer<T> (this, (Error e, T res, Dictionary<string, string> headers) => {
+				callback (e, res);
+			}, retry, delay, delayMax);
 		}
 
 		/// <summary>

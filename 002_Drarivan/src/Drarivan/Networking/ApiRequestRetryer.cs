@@ -38,7 +38,7 @@ namespace Drarivan.Networking
                 return false;
             }
 
-            UnityUtils.InvokeAfterSeconds(HTTP.Instance, delay, () =>
+            UnityUtils.InvokeAfterSeconds(HTTP.I, delay, () =>
             {
                 api.Request((Error error, T ret, Dictionary<string, string> www) =>
                 {
@@ -80,7 +80,7 @@ namespace Drarivan.Networking
         /// </summary>
         public YieldInstruction WaitForFinish()
         {
-            return HTTP.Instance.StartCoroutine(_WaitForFinish());
+            return HTTP.I.StartCoroutine(_WaitForFinish());
         }
 
         private IEnumerator _WaitForFinish()
