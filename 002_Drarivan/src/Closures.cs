@@ -488,7 +488,7 @@ public class ConfigDialog:DialogBase{
 		if(!m_StopperButton.m_IsOn){
 			HTTPRequest2.I.RequestAPI<UserSettingResModel>("/usersetting/resetstopper",
 				delegate(UserSettingResModel result){
-					if(result.GetErrorCode()==ErrorCode.SUCCESS){
+					if(result.GetErrorCode()==ErrorCode.NON_ERROR){
 						m_TopGroup.SetActive(false);
 						m_TopGroupUS.SetActive(false);
 						m_BackButton.SetActive(true);
@@ -506,7 +506,7 @@ public class ConfigDialog:DialogBase{
 		}else{
 			HTTPRequest2.I.RequestAPI<UserSettingResModel>("/usersetting/setstopper",
 				delegate(UserSettingResModel result){
-					if(result.GetErrorCode()==ErrorCode.SUCCESS){
+					if(result.GetErrorCode()==ErrorCode.NON_ERROR){
 						m_TopGroup.SetActive(false);
 						m_TopGroupUS.SetActive(false);
 						m_BackButton.SetActive(true);
@@ -534,7 +534,7 @@ public class ConfigDialog:DialogBase{
 				"nowpassword",m_InputPassword.GetText()),
 				delegate(UserSettingResModel result){
 					ErrorCode errorcode=result.GetErrorCode();
-					if(errorcode!=ErrorCode.SUCCESS){
+					if(errorcode!=ErrorCode.NON_ERROR){
 						m_SecurityError=true;
 						StartCoroutine(UIController.OpenOkDialog(string.Empty,GameString.GetString("OPTION_SAFETY_PASSERROR")));
 					}else{
@@ -555,7 +555,7 @@ public class ConfigDialog:DialogBase{
 				"confirmpassword",m_ConfirmPassword.GetText()),
 				delegate(UserSettingResModel result){
 					ErrorCode errorcode=result.GetErrorCode();
-					if(errorcode!=ErrorCode.SUCCESS){
+					if(errorcode!=ErrorCode.NON_ERROR){
 						m_SecurityError=true;
 						StartCoroutine(UIController.OpenOkDialog(string.Empty,GameString.GetString("OPTION_SAFETY_PASSERROR")));
 					}else{

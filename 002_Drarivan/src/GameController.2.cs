@@ -387,7 +387,7 @@ public partial class GameController : MonoBehaviour
     }), (APISuccess<RegisterModel>) (result =>
     {
       ErrorCode errorCode = result.GetErrorCode();
-      if (errorCode != ErrorCode.None)
+      if (errorCode != ErrorCode.NON_ERROR)
         UIController.OpenNetworkErrorDialog(result.error, (Action) null);
       else
         onSuccessed();
@@ -410,7 +410,7 @@ public partial class GameController : MonoBehaviour
       uniqueDeviceId
     }), (APISuccess<RegisterModel>) (result =>
     {
-      if (result.GetErrorCode() != ErrorCode.None)
+      if (result.GetErrorCode() != ErrorCode.NON_ERROR)
       {
         UIController.OpenNetworkErrorDialog(result.error, (Action) null);
       }
@@ -421,7 +421,7 @@ public partial class GameController : MonoBehaviour
         login1.RequestWithRetry((Drarivan.Error error, Drarivan.Models.Apis.Responses.Login login2) => {
           if (error.hasError)
           {
-            UIController.OpenNetworkErrorDialog((ErrorModel) null, (Action) null);
+            UIController.OpenNetworkErrorDialog((List<string>) null, (Action) null);
             onFail();
           }
           else
@@ -440,7 +440,7 @@ public partial class GameController : MonoBehaviour
                   SaveDataManager.WriteStringData(login2.user.data.common, login2.user.data.GetIslands());
                   break;
                 default:
-                  UIController.OpenNetworkErrorDialog((ErrorModel) null, (Action) null);
+                  UIController.OpenNetworkErrorDialog((List<string>) null, (Action) null);
                   onFail();
                   return;
               }

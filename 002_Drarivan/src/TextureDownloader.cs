@@ -131,7 +131,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 						// error flag nor completion is set for it.
 						if (command != null)
 						{
-							if (error_code != ErrorCode.None || wwwList == null || wwwList.Count <= 0)
+							if (error_code != ErrorCode.NON_ERROR || wwwList == null || wwwList.Count <= 0)
 							{
 								Debug.LogError("Texture Download error occured. ");
 								this.m_HasDownloadErrorOccured = true;

@@ -525,7 +525,7 @@ public class WebRequest : MonoBehaviour
 	/// Refreshes the player's balance from the server. If sound is false, the balance update is
 	/// silent.
 	/// </summary>
-	public void GetUserData(Action<UserMyModel> successAct, Action failedAct, bool sound = false)
+	public void GetUserData(Action<UserMyModel> successAct = null, Action failedAct = null, bool sound = false)
 	{
 		// Keeps whatever connecting-panel state is already showing, so a background refresh does
 		// not pop up the overlay.
@@ -2382,7 +2382,7 @@ public class WebRequest : MonoBehaviour
 	{
 		PushStart request = new PushStart();
 		request.SetWaitSignal(false);
-		request.Request(delegate
+		request.Request(delegate(Error error, Null n)
 		{
 		});
 	}

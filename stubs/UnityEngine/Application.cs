@@ -13,7 +13,14 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
 
-        public static string persistentDataPath { get { return s_PersistentDataPath ?? (s_PersistentDataPath = Path.Combine(Environment.CurrentDirectory, "PersistentData")); } }
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (s_PersistentDataPath == null) Directory.CreateDirectory(s_PersistentDataPath = Path.Combine(Environment.CurrentDirectory, "PersistentData"));
+                return s_PersistentDataPath;
+            }
+        }
         public static string temporaryCachePath { get { var p = Path.Combine(persistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; } }
         public static string streamingAssetsPath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets"); } }
         public static bool isPlaying { get { return true; } }
