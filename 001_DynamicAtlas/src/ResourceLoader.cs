@@ -108,10 +108,7 @@ namespace DynamicAtlas
         public void Unload(Request request)
         {
             m_Queue.Remove(request);
-            if (Find(request.name) == request)
-            {
-                m_Requests.Remove(request.name);
-            }
+            m_Requests.Remove(request.name);
             request.Unload();
         }
 

@@ -41,7 +41,7 @@ public class AddRubyDialog : DialogBase
 
 	public GameObject m_PanalProtect2;
 
-	private List<PurchaseItemModel> m_ItemList;
+	private List<Drarivan.Models.PurchaseItemModel> m_ItemList;
 
 	private int m_exchangeRate;
 
@@ -102,8 +102,8 @@ public class AddRubyDialog : DialogBase
 		}
 		// Empty until the request returns, so a button pressed before then hits the empty-list
 		// guard in PurchaseItem.
-		this.m_ItemList = new List<PurchaseItemModel>();
-		WebRequest.sInstance.GetPurchaseItemList(delegate(List<PurchaseItemModel> results)
+		this.m_ItemList = new List<Drarivan.Models.PurchaseItemModel>();
+		WebRequest.sInstance.GetPurchaseItemList(delegate(List<Drarivan.Models.PurchaseItemModel> results)
 		{
 			this.m_ItemList = results;
 			this.SetViewModel(results);
@@ -120,7 +120,7 @@ public class AddRubyDialog : DialogBase
 	/// Assumes at least six items: model[0] to model[5] are read directly, so a shorter list throws
 	/// before the layout loop.
 	/// </summary>
-	public void SetViewModel(List<PurchaseItemModel> model)
+	public void SetViewModel(List<Drarivan.Models.PurchaseItemModel> model)
 	{
 		if (Property.LanguageIndex == Property.LANGUAGES.JP)
 		{
@@ -290,7 +290,7 @@ public class AddRubyDialog : DialogBase
 			Debug.Log("ItemList out of range");
 			return;
 		}
-		PurchaseItemModel model = this.m_ItemList[itemIndex];
+		Drarivan.Models.PurchaseItemModel model = this.m_ItemList[itemIndex];
 		WebRequest.sInstance.GetUserAge(delegate(UserAgeMyModel result)
 		{
 			this.GetUserSettingModel(result, model);
@@ -300,7 +300,7 @@ public class AddRubyDialog : DialogBase
 		});
 	}
 
-	private void GetUserSettingModel(UserAgeMyModel userAge, PurchaseItemModel item)
+	private void GetUserSettingModel(UserAgeMyModel userAge, Drarivan.Models.PurchaseItemModel item)
 	{
 		WebRequest.sInstance.GetUserSetting(delegate(UserSettingModel result)
 		{
@@ -311,7 +311,7 @@ public class AddRubyDialog : DialogBase
 		});
 	}
 
-	private void CheckAgeLimit(UserSettingModel setting, UserAgeMyModel userAge, PurchaseItemModel item)
+	private void CheckAgeLimit(UserSettingModel setting, UserAgeMyModel userAge, Drarivan.Models.PurchaseItemModel item)
 	{
 		if (userAge == null || userAge.ageLimit == null)
 		{
@@ -361,7 +361,7 @@ public class AddRubyDialog : DialogBase
 	/// Returns true when this month's spend plus the price stays within the cap; otherwise shows
 	/// why and returns false.
 	/// </summary>
-	private bool CheckAgeLimit(UserAgeMyModel userAge, PurchaseItemModel item)
+	private bool CheckAgeLimit(UserAgeMyModel userAge, Drarivan.Models.PurchaseItemModel item)
 	{
 		// The cap is unlockLimitYen once the limit is unlocked, else the age range's chargeLimit.
 		// Example: cap 5000, spent 4000, price 1200: 5200 > 5000, refused, 1000 left.
@@ -430,7 +430,7 @@ public class AddRubyDialog : DialogBase
 		return true;
 	}
 
-	private void CheckPassword(UserSettingModel model, PurchaseItemModel item)
+	private void CheckPassword(UserSettingModel model, Drarivan.Models.PurchaseItemModel item)
 	{
 		if (model.setting.safety.CompareTo("on") == 0)
 		{
@@ -443,7 +443,7 @@ public class AddRubyDialog : DialogBase
 		AddRubyDialog.Purchase(item);
 	}
 
-	public static void Purchase(PurchaseItemModel item)
+	public static void Purchase(Drarivan.Models.PurchaseItemModel item)
 	{
 		// The store product id is productId with the "<bundle id>." prefix removed; productId is
 		// passed unchanged as well.

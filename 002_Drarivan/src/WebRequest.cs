@@ -960,13 +960,13 @@ public class WebRequest : MonoBehaviour
 	/// <summary>
 	/// When offline, IsNetwork shows its dialog, and neither callback ever runs.
 	/// </summary>
-	public void GetPurchaseItemList(Action<List<PurchaseItemModel>> successAct, Action failedAct)
+	public void GetPurchaseItemList(Action<List<Drarivan.Models.PurchaseItemModel>> successAct, Action failedAct)
 	{
 		if (IsNetwork("Ruby"))
 		{
 			GetProducts request = new GetProducts();
 			request.SetWaitSignal(false);
-			request.Request(delegate(Error error, List<PurchaseItemModel> data)
+			request.Request(delegate(Error error, List<Drarivan.Models.PurchaseItemModel> data)
 			{
 				if (error.hasError)
 				{

@@ -7,5 +7,5 @@ namespace Drarivan.Models.Apis
 	/// ルビー商品一覧取得
 	/// </summary>
 	[EntryPoint("/product/index")]
-	public class GetProducts : Api<List<global::PurchaseItemModel>> { }
+	public class GetProducts : Api<List<PurchaseItemModel>> { }
 }
