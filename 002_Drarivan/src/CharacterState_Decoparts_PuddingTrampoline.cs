@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 			shadow.localPosition = shadowLocalPosition;
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
-		yield return nil;
+		yield return null;
 	}
 
 
@@ -70,7 +70,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 
 		RunAsyncAndBlockedResume(_FirstJump());
 
-		yield return nil;
+		yield return null;
 
 		// Captured after the first jump lands, so every bounce height is measured from that
 		// landing spot.
@@ -90,7 +90,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 		for(int jumpCount = Random.Range(4, 10) ; jumpCount > 0 && !RequestingAbort() ; jumpCount--)
 		{
 			RunAsyncAndBlockedResume(_Jump());
-			yield return nil;
+			yield return null;
 		}
 		playing = false;
 
@@ -100,7 +100,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 			basePosition + routineParam.entryPoint[ Random.Range(0, routineParam.entryPoint.Length)]
 		));
 
-		yield return nil;
+		yield return null;
 
 		trampoline.Jumping = false;
 
@@ -195,7 +195,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 			// The jump offset is subtracted from the shadow so it stays put while the character
 			// moves.
 			shadow.localPosition = shadowLocalPosition - pos;
-			yield return nil;
+			yield return null;
 		}
 	}
 
@@ -220,11 +220,11 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 		character.Direction = character.GetDirectionByVector(_GetCenter() - fromPosition);
 
 		animeManager.PlayLoop(CharaAnime.Jump1, true);
-		yield return nil;
+		yield return null;
 
 		RunAsyncAndBlockedResume(_Jump(fromPosition, jumpPosition));
 
-		yield return nil;
+		yield return null;
 	}
 
 	Vector3 _GetCenter()
@@ -237,9 +237,9 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 
 		RunAsyncAndBlockedResume(_Jump(jumpPosition, target));
 
-		yield return nil;
+		yield return null;
 		animeManager.PlayLoop(CharaAnime.Jump3, true);
-		yield return nil;
+		yield return null;
 	}
 
 
@@ -260,7 +260,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 			float a = Mathf.Clamp01(t / time);
 			charaTransform.localPosition = bezier.GetPointAtTime(a);
 			shadow.position = Vector3.Lerp(shadowBeginPositon, shadowEndPosition, a);
-			yield return nil;
+			yield return null;
 		}
 		// The loop can stop short of t == time, so the end state is set exactly.
 		shadow.localPosition = shadowLocalPosition;

@@ -39,7 +39,7 @@ public class CharacterState_Decoparts_PumpkinWagon : CharacterState_DecopartsBas
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		animeManager.SetActiveShadow(true);
-		yield return nil;
+		yield return null;
 	}
 
 	protected override IEnumerator DecopartsRoutine( object param_, bool resumed )
@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_PumpkinWagon : CharacterState_DecopartsBas
 		animeManager.SetActiveShadow(false);
 
 		PlayJumpMotionAsync(landingPosition, DEFAULT_JUMP_SPEED, 0.1f + routineParam.jumpOffset);
-		yield return nil;
+		yield return null;
 
 		animeManager.SetActiveShadow(true);
 
@@ -103,7 +103,7 @@ public class CharacterState_Decoparts_PumpkinWagon : CharacterState_DecopartsBas
 
 		RunAsyncAndBlockedResume(_FirstStayAnimation(routineParam.stayAnimTime));
 
-		yield return nil;
+		yield return null;
 
 		// The upper bound is exclusive: the stay count runs from minStayCount to maxStayCount
 		// minus one. A count of zero or less skips the stays.
@@ -137,7 +137,7 @@ public class CharacterState_Decoparts_PumpkinWagon : CharacterState_DecopartsBas
 		animeManager.SetActiveShadow(false);
 
 		PlayJumpMotionAsync(entryPosition, DEFAULT_JUMP_SPEED, 0.1f);
-		yield return nil;
+		yield return null;
 
 		animeManager.SetActiveShadow(true);
 

@@ -55,7 +55,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
         }
         
         PlayAnimeAsync(CharaAnime.SleepBegin, false);
-        yield return nil;
+        yield return null;
 
         animeManager.PlayLoop(CharaAnime.Sleeping, false);
 
@@ -77,10 +77,10 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                 else
                 {
                     PlayAnimeAsync(CharaAnime.Angry, false);
-                    yield return nil;
+                    yield return null;
                     
                     PlayAnimeAsync(CharaAnime.SleepBegin, false);
-                    yield return nil;
+                    yield return null;
                     
                     animeManager.PlayLoop(CharaAnime.Sleeping, false);
 
@@ -98,17 +98,17 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             float dt = Time.deltaTime;
 
             sleepTime -= dt;
-            yield return nil;
+            yield return null;
         }
 
         PlayAnimeAsync(CharaAnime.SleepEnd, false);
-        yield return nil;
+        yield return null;
 
         // A character that was skipped looks around after waking.
         if (BeSkiped && !RequestingAbort())
         {
             RunAsyncAndBlockedResume(_LookAround());
-            yield return nil;
+            yield return null;
         }
     }
 
@@ -141,7 +141,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             float dt = Time.deltaTime;
             time -= dt;
             action += dt;
-            yield return nil;
+            yield return null;
         }
     }
 
@@ -180,7 +180,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             if (nextChara != null && currentNext != null && nextChara != currentNext)
             {
                 PlayAnimeAsync(CharaAnime.Angry, false);
-                yield return nil;
+                yield return null;
             }
             nextChara = currentNext;
 
@@ -199,7 +199,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                     if ((random -= queue.wakeupParsentOnSkippable) < 0)
                     {
                         PlayAnimeAsync(CharaAnime.GladMute2, 2, false);
-                        yield return nil;
+                        yield return null;
                         queue.WalkupNextChara(this);
                     }
                     else if ((random -= queue.skippedParsentOnSkippable) < 0)
@@ -211,13 +211,13 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                         nextChara = null;
                         
                         PlayAnimeAsync(CharaAnime.Wait, 3, false);
-                        yield return nil;
+                        yield return null;
                         
                         GotoRunningLinerNoNormalize(p);
-                        yield return nil;
+                        yield return null;
                         
                         GotoRunningLinerNoNormalize(queue.GetWaitPointPosition(this));
-                        yield return nil;
+                        yield return null;
                     }
                 }
                 // Advances until the next point is occupied. At the top, the loop breaks whether
@@ -262,12 +262,12 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                         if (first)
                         {
                             KeepGotoNoNormalize(p);
-                            yield return nil;
+                            yield return null;
                         }
                         else
                         {
                             GotoWalkLinerNoNormalize(p);
-                            yield return nil;
+                            yield return null;
                         }
                     }
                 }
@@ -307,7 +307,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             // leftover time.
             if (actionTimer < queue.actionInterval)
             {
-                yield return nil;
+                yield return null;
                 continue;
             }
 
@@ -320,7 +320,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             if ((random -= queue.sleepParsent) < 0 && !queue.IsTop(this))
             {
                 RunAsyncAndBlockedResume(_Sleep());
-                yield return nil;
+                yield return null;
                 // A zeroed checkTimer forces a queue check right after the nap.
                 checkTimer = 0;
                 nextChara = null;
@@ -330,7 +330,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             else if ((random -= queue.lookAroundParsent) < 0)
             {
                 RunAsyncAndBlockedResume(_LookAround());
-                yield return nil;
+                yield return null;
             }
             else if ((random -= queue.lookToDecoparts) < 0)
             {
@@ -338,7 +338,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                 if (decoparts != null && decoparts.Working)
                 {
                     PlayAnimeAsync(CharaAnime.GladMute2, Random.Range(2, 4), false);
-                    yield return nil;
+                    yield return null;
                     animeManager.PlayLoop(CharaAnime.Wait, false);
                 }
             }
@@ -346,7 +346,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             {
                 character.SetLeftOrRight();
                 PlayAnimeAsync(CharaAnime.FastTurn, Random.Range(5, 10), false);
-                yield return nil;
+                yield return null;
                 
                 PlayLoop(CharaAnime.Wait);
             }
@@ -355,11 +355,11 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                 bool left = Util.RandomBool();
                 character.SetLeftOrRight(left);
                 PlayAnimeAsync(CharaAnime.DrumNoTool, 3, false);
-                yield return nil;
+                yield return null;
                 
                 character.SetLeftOrRight(!left);
                 PlayAnimeAsync(CharaAnime.DrumNoTool, 3, false);
-                yield return nil;
+                yield return null;
                 
                 PlayLoop(CharaAnime.Wait);
             }
@@ -386,7 +386,7 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
                 // advance while the decoration is used.
                 queue.ReleaseWaitPointSafe(this);
                 GotoWalkLinerNoNormalize(decoparts.TransformPoint(queue.entryPoint));
-                yield return nil;
+                yield return null;
 
                 if (!RequestingAbort())
                 {
@@ -402,12 +402,12 @@ public class CharacterState_Decoparts_QueueSystem : CharacterState_DecopartsBase
             if (Random.Range(0, 100) < 80)
             {
                 PlayAngryOrHeartBrokenAnimeAsync();
-                yield return nil;
+                yield return null;
             }
             queue.ReleaseWaitPointSafe(this);
 
             QuitCurrentState();
-            yield return nil;
+            yield return null;
         }
         else
         {

@@ -813,7 +813,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 		}
 
 
-		LoadCommand	command;
+		LoadCommand	command = null;
 
 		var isQueued	= download_queue != null && download_queue.TryGetValue(path, out command);
 		if(isQueued)
