@@ -530,13 +530,13 @@ public partial class CharacterAnimeManager : MonoBehaviour
     {
         // Clears only the BACK bit and keeps the other direction bits, then sets BACK again if
         // requested.
-        const Character.DIRECTION directionMask = ~Character.DIRECTION.BACK;
+        const Character.DIRECTION directionMask = ~Character.DIRECTION.Back;
 
         var dir = (int)chara.Direction;
-        dir = (dir & (int)directionMask) | (back ? (int)Character.DIRECTION.BACK : 0);
+        dir = (dir & (int)directionMask) | (back ? (int)Character.DIRECTION.Back : 0);
         chara.Direction = (Character.DIRECTION)dir;
 
-        _SetOptionZindex(anime, back ? Character.DIRECTION.BACK : 0);
+        _SetOptionZindex(anime, back ? Character.DIRECTION.Back : 0);
     }
 
     /// <summary>
@@ -546,13 +546,13 @@ public partial class CharacterAnimeManager : MonoBehaviour
     {
         ___stopAnime = false;
 
-        const Character.DIRECTION directionMask = ~Character.DIRECTION.BACK;
+        const Character.DIRECTION directionMask = ~Character.DIRECTION.Back;
 
         var dir = (int)chara.Direction;
-        dir = (dir & (int)directionMask) | (back ? (int)Character.DIRECTION.BACK : 0);
+        dir = (dir & (int)directionMask) | (back ? (int)Character.DIRECTION.Back : 0);
         chara.Direction = (Character.DIRECTION)dir;
 
-        _SetOptionZindex(anime, back ? Character.DIRECTION.BACK : 0);
+        _SetOptionZindex(anime, back ? Character.DIRECTION.Back : 0);
 
         PlayLoop(anime, false);
     }

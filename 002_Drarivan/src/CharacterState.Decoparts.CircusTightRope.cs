@@ -318,8 +318,8 @@ public class CharacterState_Decoparts_CircusTightRope
 			// This reads ActorChara every frame, so an ActorChara must be set for the whole time
 			// this loop runs.
 			character.Direction = GetPosition().x < m_Decoparts.ActorChara.transform.localPosition.x
-										? Character.DIRECTION.RIGHT | Character.DIRECTION.BACK
-										: Character.DIRECTION.LEFT | Character.DIRECTION.BACK;
+										? Character.DIRECTION.Right | Character.DIRECTION.Back
+										: Character.DIRECTION.Left | Character.DIRECTION.Back;
 			animeManager.PlayLoop(CharaAnime.Glad);
 			yield return null;
 		}
@@ -379,7 +379,7 @@ public class CharacterState_Decoparts_CircusTightRope
 
 			if (route.IsSetFront)
 			{
-				character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+				character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 			}
 
 			//バーを隠す
@@ -400,7 +400,7 @@ public class CharacterState_Decoparts_CircusTightRope
 				//一地点目の移動アニメを飛ばす
 			case CircusTightRope.ActionType.JUMP:
 				Vector3 jOffset = Vector3.zero;
-				character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+				character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 				PlayJumpMotionAsync(toPosition + jOffset,m_Decoparts.jumpSpeed,DEFAULT_JUMP_HEIGHT);
 				yield return null;
 				break;
@@ -409,11 +409,11 @@ public class CharacterState_Decoparts_CircusTightRope
 			case CircusTightRope.ActionType.ACTION:
 				if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
 				{
-					character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+					character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 				}
 				else
 				{
-					character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+					character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 				}
 				PlayJumpMotionAsync(toPosition, m_Decoparts.jumpSpeed, DEFAULT_JUMP_HEIGHT);
 				yield return null;
@@ -431,11 +431,11 @@ public class CharacterState_Decoparts_CircusTightRope
 					//キャラクターが向いてる方向に合わせて、車輪に対するキャラクターの左右を配置しなおす
 					if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
 					{
-						character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+						character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 					}
 					else
 					{
-						character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+						character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 					}
 
 					//座るアニメを動かす
@@ -643,10 +643,10 @@ public class CharacterState_Decoparts_CircusTightRope
 
 	private Character.DIRECTION _GetDirection(Vector3 from, Vector3 to)
 	{
-		Character.DIRECTION d  = ((from.x < to.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT);
+		Character.DIRECTION d  = ((from.x < to.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left);
 		           // The 0.3 margin counts targets that are slightly lower as BACK; only a drop of
 		           // more than 0.3 in y faces FRONT.
-		           d |= ((from.y < to.y+0.3f)) ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT;
+		           d |= ((from.y < to.y+0.3f)) ? Character.DIRECTION.Back : Character.DIRECTION.Front;
 		return d;
 	}
 

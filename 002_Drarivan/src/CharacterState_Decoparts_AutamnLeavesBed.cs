@@ -480,7 +480,7 @@ public class CharacterState_Decoparts_AutamnLeavesBed : CharacterState_Decoparts
 			m_Decoparts.SauryHandleEvent(true);
 
 			// The character faces the grill side based on whether the decoration is turned.
-			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 
 			animeManager.PlayLoop(CharaAnime.Smoked);
 

@@ -249,7 +249,7 @@ public class CharacterState_Decoparts_AutamnMushroomPlayground : CharacterState_
 		float t = 0.0f;
 		// The opening pose lasts twenty plays of HalfSitting.
 		float firstTime = animeManager.GetAnimeLength(CharaAnime.HalfSitting) * 20f;
-		character.Direction = decoparts.IsTurned() ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT;
+		character.Direction = decoparts.IsTurned() ? Character.DIRECTION.Back : Character.DIRECTION.Front;
 		animeManager.PlayLoop(CharaAnime.HalfSitting);
 
 		while (t < firstTime)

@@ -70,7 +70,7 @@ public class CharacterState_Decoparts_BabyCarriage : CharacterState_DecopartsBas
 		}
 
 		//向きを変える
-		character.Direction = fromPosition.x < toPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+		character.Direction = fromPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 		PlayJumpMotionAsync(toPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
 
@@ -116,7 +116,7 @@ public class CharacterState_Decoparts_BabyCarriage : CharacterState_DecopartsBas
 
 		// Front or back is chosen by the same left or right test as on entry, so the character
 		// turns round to leave.
-		character.Direction = fromPosition.x < toPosition.x ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK;
+		character.Direction = fromPosition.x < toPosition.x ? Character.DIRECTION.Front : Character.DIRECTION.Back;
 
 		PlayJumpMotionAsync(fromPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;

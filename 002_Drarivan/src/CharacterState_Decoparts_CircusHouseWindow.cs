@@ -177,7 +177,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
         else if ( routineParam.actionType == CircusHouseWindow.ActionType.SLEEP )
         {
             // Faces right when the sleep point lies to the right of the stay point.
-            Character.DIRECTION sitDirection = ( stayPosition.x < sleepPosition.x ) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+            Character.DIRECTION sitDirection = ( stayPosition.x < sleepPosition.x ) ? Character.DIRECTION.Right : Character.DIRECTION.Left;
             character.Direction = sitDirection;
             animeManager.Play(CharaAnime.SleepBegin, null, false);
 
@@ -208,7 +208,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
             // For example, a 1.2 s Glad over 7 s gives about six bursts.
             float defMotionTime = animeManager.GetAnimeLength(CharaAnime.Glad);
 
-            character.Direction = objManager.HasTurned ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+            character.Direction = objManager.HasTurned ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 
             animeManager.PlayLoop( CharaAnime.Glad, false );
 
@@ -242,7 +242,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
             float defTime    = 0.0f;
             float defMotionTime = animeManager.GetAnimeLength(CharaAnime.Glad);
 
-            character.Direction = objManager.HasTurned ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+            character.Direction = objManager.HasTurned ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 
             animeManager.PlayLoop( CharaAnime.Glad, false );
 

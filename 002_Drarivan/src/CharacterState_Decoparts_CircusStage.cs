@@ -176,7 +176,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 		{
 			m_Decoparts.SetLight(true);
 			m_Decoparts.PlayStageBGM(0);
-			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.RU : Character.DIRECTION.LF);
+			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 			SetPosition(GetPosition() + new Vector3(0, 0, 0.2f));
 
 			PlayAnimeAsync(CharaAnime.GladMute2, false);
@@ -249,7 +249,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 		}
 		else 
 		{
-			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.RU : Character.DIRECTION.LF);
+			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 
 			animeManager.PlayLoop(CharaAnime.Wait, false);
 
@@ -355,7 +355,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 					yield return null;
 				}
 
-				character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.RU : Character.DIRECTION.LF);
+				character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 				
 				PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false);
 
@@ -396,7 +396,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 			m_Decoparts.SetLight(true);
 			m_Decoparts.PlayStageBGM(1);
 			
-			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.RU : Character.DIRECTION.LF);
+			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 			
 			animeManager.PlayLoop(CharaAnime.Wait, false);
 			// The performer starts its first dance only after the partner sets act2_wait, which it
@@ -456,7 +456,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 			
 			if (_GetPartner() == null) { m_NowState = CircusStage.MoveState.ABORT; yield break; }
 			
-			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.RU : Character.DIRECTION.LF);
+			character.Direction = (m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.FrontLeft);
 			
 			animeManager.PlayLoop(CharaAnime.Wait, false);
 			

@@ -42,8 +42,8 @@ public class CharacterState_Decoparts_CircusStageAudience : CharacterStateBase
 
 		//方向の設定
 		character.Direction = ((entryPosition.x > actionPosition.x) ?
-		                                Character.DIRECTION.LF :
-		                                Character.DIRECTION.RU) | Character.DIRECTION.BACK;
+		                                Character.DIRECTION.FrontLeft :
+		                                Character.DIRECTION.BackRight) | Character.DIRECTION.Back;
 		//演技位置に向かう
 		GotoRunningLinerNoNormalize(actionPosition);
 		yield return null;

@@ -59,7 +59,7 @@ public class CharacterState_Decoparts_Crawl : CharacterState_DecopartsBase
 
         // 前後を決定
         character.Direction = fromPosition.x < middlePosition.x? 
-                                Character.DIRECTION.BACK_LEFT : Character.DIRECTION.FRONT_RIGHT;
+                                Character.DIRECTION.BackLeft : Character.DIRECTION.FrontRight;
 
         // 入口に向かう
         GotoWalkLinerNoNormalize(middlePosition);

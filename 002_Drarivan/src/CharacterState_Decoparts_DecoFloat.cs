@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_DecoFloat : CharacterState_DecopartsBase
             // Faces front-right when the action point lies right of the entry point (larger x),
             // otherwise back-left.
             Character.DIRECTION charaDirection = fromPosition.x < toPosition.x ?
-                                    Character.DIRECTION.FRONT_RIGHT : Character.DIRECTION.BACK_LEFT;
+                                    Character.DIRECTION.FrontRight : Character.DIRECTION.BackLeft;
             character.Direction = charaDirection;
 
             // 行動回数

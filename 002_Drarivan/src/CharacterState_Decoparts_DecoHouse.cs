@@ -387,8 +387,8 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 				(entryPosition + sitLandPosition) * 0.5f + Character.JumpVector * 2.0f,
 				sitLandPosition);
 			// 向き先安定のため分岐
-			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-				| Character.DIRECTION.BACK
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+				| Character.DIRECTION.Back
 				// 座っているはずのキャラがジャンプしてるのはおかしいのでバックビューで固定
 				;
 
@@ -397,8 +397,8 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 			yield return null;
 
 			// 次にどっち方向を向いてたらおかしいのかを判定するための判定
-			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-				| Character.DIRECTION.BACK
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+				| Character.DIRECTION.Back
 				// 座っているはずのキャラがジャンプしてるのはおかしいのでバックビューで固定
 				;
 
@@ -440,12 +440,12 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 		if ( sitLandPosition.x < sitPosition.x )
 		{
 			character.Direction =
-					Character.DIRECTION.FRONT | Character.DIRECTION.RIGHT;
+					Character.DIRECTION.Front | Character.DIRECTION.Right;
 		}
 		else
 		{
 			character.Direction =
-					Character.DIRECTION.FRONT | Character.DIRECTION.LEFT;
+					Character.DIRECTION.Front | Character.DIRECTION.Left;
 		}
 
 		// 座る前に回転ポジションで、正しく回転してもらう
@@ -479,16 +479,16 @@ public class CharacterState_Decoparts_DecoHouse : CharacterState_DecopartsBase
 				entryPosition);
 
 			// The exit jump faces the opposite side from the entry jump, in front view.
-			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT)
-				| Character.DIRECTION.FRONT;
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right)
+				| Character.DIRECTION.Front;
 
 			// 跳んでる体を作る
 			PlayAnimeAsync(CharaAnime.Jump1);
 			yield return null;
 
 			// 次にどっち方向を向いてたらおかしいのかを判定するための判定
-			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT)
-				| Character.DIRECTION.FRONT;
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right)
+				| Character.DIRECTION.Front;
 			// 座っているはずのキャラがジャンプしてるのはおかしいのでフロントビューにしておく
 			character.SetFront();
 

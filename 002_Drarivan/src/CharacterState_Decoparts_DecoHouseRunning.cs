@@ -320,16 +320,16 @@ public class CharacterState_Decoparts_DecoHouseRunning : CharacterState_Decopart
 			// which makes an arc rather than a straight hop.
 			Bezier2 bezier = new Bezier2(entryPosition, (entryPosition + sitLandPosition) * 0.5f + Character.JumpVector * 2f, sitLandPosition);
 
-			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-									| Character.DIRECTION.BACK;
+			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+									| Character.DIRECTION.Back;
 
 			PlayAnimeAsync(CharaAnime.Jump1);
 
 			yield return null;
 
 			// Direction is set again after Jump1, likely because that animation can change it.
-			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-								| Character.DIRECTION.BACK;
+			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+								| Character.DIRECTION.Back;
 
 			animeManager.Play(CharaAnime.Jump2);
 
@@ -372,8 +372,8 @@ public class CharacterState_Decoparts_DecoHouseRunning : CharacterState_Decopart
 
 		yield return null;
 
-		character.Direction = (sitLandPosition.x < sitPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-							| Character.DIRECTION.FRONT;
+		character.Direction = (sitLandPosition.x < sitPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+							| Character.DIRECTION.Front;
 		SetPosition(sitRotatePosition);
 
 		WaitForSecond(0.4f);
@@ -401,15 +401,15 @@ public class CharacterState_Decoparts_DecoHouseRunning : CharacterState_Decopart
 
 			// On the way back the left/right choice is the reverse of the way in, so the character
 			// faces the entry point.
-			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT)
-								| Character.DIRECTION.FRONT;
+			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right)
+								| Character.DIRECTION.Front;
 
 			PlayAnimeAsync(CharaAnime.Jump1);
 
 			yield return null;
 
-			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT)
-								| Character.DIRECTION.FRONT;
+			character.Direction = (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right)
+								| Character.DIRECTION.Front;
 			character.SetFront();
 
 			animeManager.Play(CharaAnime.Jump2);

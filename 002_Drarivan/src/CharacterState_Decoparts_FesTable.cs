@@ -81,7 +81,7 @@ public class CharacterState_Decoparts_FesTable : CharacterState_DecopartsBase
 			if (routineParam.type == FesTable.ActionType.SLEEP)
 			{
 				animeManager.Play(CharaAnime.SleepBegin, null, false);
-				character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+				character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 				// On the last frame t / time passes 1 and Vector3.Lerp clamps, so the character
 				// ends on sleepPoint. An actionTime of 0 or less skips the slide.
 				for (float t = 0.0f, time = routineParam.actionTime; t < time; )
@@ -108,11 +108,11 @@ public class CharacterState_Decoparts_FesTable : CharacterState_DecopartsBase
 				{
 					// Flipping RIGHT pairs the front-facing directions with the Sit_L loop below.
 					// Any other value uses the side directions and Sit.
-					character.Direction = routineParam.flipping != FesTable.Flipping.RIGHT ? Character.DIRECTION.LEFT : Character.DIRECTION.FRONT_LEFT;
+					character.Direction = routineParam.flipping != FesTable.Flipping.RIGHT ? Character.DIRECTION.Left : Character.DIRECTION.FrontLeft;
 				}
 				else
 				{
-					character.Direction = routineParam.flipping != FesTable.Flipping.RIGHT ? Character.DIRECTION.RIGHT : Character.DIRECTION.FRONT_RIGHT;
+					character.Direction = routineParam.flipping != FesTable.Flipping.RIGHT ? Character.DIRECTION.Right : Character.DIRECTION.FrontRight;
 				}
 				animeManager.Play(CharaAnime.Sitdown, null, false);
 				for (float t = 0.0f, time = routineParam.actionTime; t < time; )

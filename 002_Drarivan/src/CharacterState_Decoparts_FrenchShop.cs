@@ -377,15 +377,15 @@ public class CharacterState_Decoparts_FrenchShop : CharacterState_DecopartsBase
 
 			// Horizontal and vertical facing flags are combined with a bitwise OR.
 			character.Direction = (
-				((basePosition.x < landingPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) |
-				((basePosition.y < landingPosition.y) ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT));
+				((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+				((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front));
 
 			PlayAnimeAsync(CharaAnime.Jump1);
 			yield return null;
 
 			character.Direction = (
-				((basePosition.x < landingPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) |
-				((basePosition.y < landingPosition.y) ? Character.DIRECTION.BACK : Character.DIRECTION.FRONT));
+				((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+				((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front));
 
 			animeManager.Play(CharaAnime.Jump2);
 
@@ -421,15 +421,15 @@ public class CharacterState_Decoparts_FrenchShop : CharacterState_DecopartsBase
 
 			// This faces from the last landing point toward the entry point on the ground.
 			character.Direction = (
-				((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) |
-				((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK));
+				((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) |
+				((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back));
 
 			PlayAnimeAsync(CharaAnime.Jump1);
 			yield return null;
 
 			character.Direction = (
-				((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) |
-				((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK));
+				((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) |
+				((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back));
 
 			animeManager.Play(CharaAnime.Jump2);
 

@@ -68,7 +68,7 @@ public class CharacterState_Decoparts_FrogFountain : CharacterState_DecopartsBas
 			fountain.PlayWaterAnimation();
 			fountain.PlaySplashAnimation();
 
-			var sitDirection = (((fromPosition.x < toPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT);
+			var sitDirection = (((fromPosition.x < toPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front);
 			character.Direction = sitDirection;
 			PlayAnimeAndMoveAsync(CharaAnime.Sitdown, basePosition + routineParam.sitPoint, -1);
 			yield return null;

@@ -168,7 +168,7 @@ public class CharacterState_Decoparts_Halloween15Castle1 : CharacterState_Decopa
 			m_Decoparts.OpenWindow();									yield return null;
 			// 覗く動作
 			character.Direction =
-				(param.windowThresholdPoint.x < param.windowToPoint.x) ? DIRECTION.RIGHT : DIRECTION.LEFT;
+				(param.windowThresholdPoint.x < param.windowToPoint.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 			PlayLoop(CharaAnime.Wait);									yield return null;
 			yield return new WaitForSeconds(2f);
 			// Random.value is in [0,1], so the sign pose plays about 60% of the time and the witch
@@ -295,12 +295,12 @@ public class CharacterState_Decoparts_Halloween15Castle1 : CharacterState_Decopa
 			var basePosition	= GetPosition();
 			// ここで　Jump1　から　Jump2　へ繋げる必要がある
 			Bezier2 bezier = new Bezier2(basePosition, (basePosition + landingPosition) * 0.5f + Character.JumpVector * 2f, landingPosition);
-			character.Direction = ((basePosition.x < landingPosition.x) ? DIRECTION.RIGHT : DIRECTION.LEFT) |
-									((basePosition.y < landingPosition.y) ? DIRECTION.BACK : DIRECTION.FRONT);
+			character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+									((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 			PlayAnimeAsync(CharaAnime.Jump1);		yield return null;
 			// The facing is set again after Jump1 so that Jump2 starts with the same direction.
-			character.Direction = ((basePosition.x < landingPosition.x) ? DIRECTION.RIGHT : DIRECTION.LEFT) |
-									((basePosition.y < landingPosition.y) ? DIRECTION.BACK : DIRECTION.FRONT);
+			character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+									((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 			animeManager.Play(CharaAnime.Jump2);
 			float	limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 			float	t = 0f;
@@ -329,11 +329,11 @@ public class CharacterState_Decoparts_Halloween15Castle1 : CharacterState_Decopa
 		{
 			// ここで　Jump1　から　Jump2　へ繋げる
 			Bezier2 bezier = new Bezier2(basePoint, (basePoint + entryPosition) * 0.5f + Character.JumpVector * 2f, entryPosition);
-			character.Direction = ((entryPosition.x < basePoint.x) ? DIRECTION.LEFT : DIRECTION.RIGHT) | 
-									((entryPosition.y < basePoint.y) ? DIRECTION.FRONT : DIRECTION.BACK);
+			character.Direction = ((entryPosition.x < basePoint.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | 
+									((entryPosition.y < basePoint.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 			PlayAnimeAsync(CharaAnime.Jump1);		yield return null;
-			character.Direction = ((entryPosition.x < basePoint.x) ? DIRECTION.LEFT : DIRECTION.RIGHT) | 
-									((entryPosition.y < basePoint.y) ? DIRECTION.FRONT : DIRECTION.BACK);
+			character.Direction = ((entryPosition.x < basePoint.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | 
+									((entryPosition.y < basePoint.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 			animeManager.Play(CharaAnime.Jump2);
 
 			float	limit = animeManager.GetAnimeLength(CharaAnime.Jump2);

@@ -155,7 +155,7 @@ public class CharacterState_Decoparts_Halloween15House2 : CharacterState_Decopar
 				break;
 			case Halloween15House2.ActionType.SLEEP	:// 寝る
 				// The sleep facing is the opposite of the walking facing from _GetDirection.
-				Character.DIRECTION	sitDirection = ((fromPosition.x < toPosition.x) ? DIRECTION.LEFT : DIRECTION.RIGHT) | ((fromPosition.y < toPosition.y + 0.3f) ? DIRECTION.FRONT : DIRECTION.BACK);
+				Character.DIRECTION	sitDirection = ((fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((fromPosition.y < toPosition.y + 0.3f) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 				character.Direction = sitDirection;
 				animeManager.Play(CharaAnime.SleepBegin);
 				float	t = 0f;
@@ -205,7 +205,7 @@ public class CharacterState_Decoparts_Halloween15House2 : CharacterState_Decopar
 	{
 		// The 0.3 bias counts a target as behind unless from.y ≥ to.y + 0.3. For example, from.y
 		// 1.0 and to.y 0.8 gives 1.0 < 1.1, so BACK.
-		Character.DIRECTION direction = ((from.x < to.x) ? DIRECTION.RIGHT : DIRECTION.LEFT) | ((from.y < to.y + 0.3f) ? DIRECTION.BACK : DIRECTION.FRONT);
+		Character.DIRECTION direction = ((from.x < to.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((from.y < to.y + 0.3f) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		
 		return direction;
 	}

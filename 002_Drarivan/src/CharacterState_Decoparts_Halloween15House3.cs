@@ -108,7 +108,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 			// otherwise right and back.
 			if(moveType == Halloween15House3.ActionType.ACTION && !reverse)
 			{
-				character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.LEFT : (Character.DIRECTION.RIGHT | Character.DIRECTION.BACK);
+				character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Left : (Character.DIRECTION.Right | Character.DIRECTION.Back);
 			}
 			switch(moveType)
 			{
@@ -155,7 +155,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 			// closing Situp.
 			case Halloween15House3.ActionType.SIT:		// 座る
 			case Halloween15House3.ActionType.SLEEP	:	// 寝る
-				Character.DIRECTION	sitDirection = ((fromPosition.x < toPosition.x) ? DIRECTION.LEFT : DIRECTION.RIGHT) | ((fromPosition.y < toPosition.y + 0.3f) ? DIRECTION.FRONT : DIRECTION.BACK);
+				Character.DIRECTION	sitDirection = ((fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((fromPosition.y < toPosition.y + 0.3f) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 				character.Direction = sitDirection;
 				animeManager.Play(moveType == Halloween15House3.ActionType.SLEEP ? CharaAnime.SleepBegin : CharaAnime.SitDown);
 				float	t = 0f;
@@ -203,7 +203,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 	{
 		// The target is behind unless from.y ≥ to.y + 0.3. For example, 1.0 against 0.8 gives
 		// BACK.
-		Character.DIRECTION direction = ((from.x < to.x) ? DIRECTION.RIGHT : DIRECTION.LEFT) | ((from.y < to.y + 0.3f) ? DIRECTION.BACK : DIRECTION.FRONT);
+		Character.DIRECTION direction = ((from.x < to.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((from.y < to.y + 0.3f) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		
 		return direction;
 	}

@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_HandBells : CharacterState_DecopartsBase
         }
 
         m_Param.State = HandBell.ActionState.PLAYING;
-        character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+        character.Direction = (m_Decoparts.IsTurned()) ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 		for (float _t = 0; _t < m_Decoparts.SitTime; )
 		{
 			_t += Time.deltaTime;

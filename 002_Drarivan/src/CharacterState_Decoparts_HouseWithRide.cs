@@ -219,10 +219,10 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		Bezier2 bezier = new Bezier2(entryPosition, (entryPosition + landingPosition) * 0.5f + Character.JumpVector * 2f, landingPosition);
 		// The x term is 1 when landing has the larger x, else 0. Back is added when landing has
 		// the larger y.
-		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 1 : 0) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.None);
+		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 1 : 0) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
-		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 1 : 0) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.None);
+		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 1 : 0) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		animeManager.Play(CharaAnime.Jump2);
 		float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		float t = 0f;
@@ -265,10 +265,10 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		bezier = new Bezier2(landingPosition, (landingPosition + entryPosition) * 0.5f + Character.JumpVector * 2f, entryPosition);
 		// Both terms are inverted from the outbound jump because this one runs from landing back
 		// to entry.
-		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 0 : 1) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.None : Character.DIRECTION.Back);
+		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 0 : 1) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
-		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 0 : 1) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.None : Character.DIRECTION.Back);
+		character.Direction = (Character.DIRECTION)((entryPosition.x < landingPosition.x) ? 0 : 1) | ((entryPosition.y < landingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		animeManager.Play(CharaAnime.Jump2);
 		limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		t = 0f;

@@ -281,10 +281,10 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		Bezier2 bezier = new Bezier2(landingPosition, (landingPosition + m_Param.lastPoint) * 0.5f + Character.JumpVector * 2f, m_Param.lastPoint);
 		// The x term is 1 when lastPoint.x is at least landing.x. Back is added when lastPoint.y
 		// is at least landing.y.
-		character.Direction = (Character.DIRECTION)((m_Param.lastPoint.x < landingPosition.x) ? 0 : 1) | ((m_Param.lastPoint.y < landingPosition.y) ? Character.DIRECTION.None : Character.DIRECTION.Back);
+		character.Direction = (Character.DIRECTION)((m_Param.lastPoint.x < landingPosition.x) ? 0 : 1) | ((m_Param.lastPoint.y < landingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		PlayAnimeAsync(CharaAnime.Jump1);
 		yield return null;
-		character.Direction = (Character.DIRECTION)((m_Param.lastPoint.x < landingPosition.x) ? 0 : 1) | ((m_Param.lastPoint.y < landingPosition.y) ? Character.DIRECTION.None : Character.DIRECTION.Back);
+		character.Direction = (Character.DIRECTION)((m_Param.lastPoint.x < landingPosition.x) ? 0 : 1) | ((m_Param.lastPoint.y < landingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		animeManager.Play(CharaAnime.Jump2);
 		float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		float t = 0f;

@@ -450,13 +450,13 @@ public class CharacterState_Decoparts_HouseWithWindow2 : CharacterState_Decopart
 
             // RIGHT when the target lies right, BACK when it lies higher in y. Either flag may be
             // 0.
-            character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.RIGHT : 0) | ((basePosition.y < landingPosition.y) ? Character.DIRECTION.BACK : 0);
+            character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : 0) | ((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : 0);
 
             PlayAnimeAsync(CharaAnime.Jump1);
             yield return 0;
 
             // 飛距離に合わせてアニメーション再生
-            character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.RIGHT : 0) | ((basePosition.y < landingPosition.y) ? Character.DIRECTION.BACK : 0);
+            character.Direction = ((basePosition.x < landingPosition.x) ? Character.DIRECTION.Right : 0) | ((basePosition.y < landingPosition.y) ? Character.DIRECTION.Back : 0);
 
             animeManager.Play(CharaAnime.Jump2);
 
@@ -508,11 +508,11 @@ public class CharacterState_Decoparts_HouseWithWindow2 : CharacterState_Decopart
                     );
 
             // 飛距離に合わせて適切なアニメーションを選択
-            character.Direction = ((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | ((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.FROM : Character.DIRECTION.BACK);
+            character.Direction = ((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 
             PlayAnimeAsync(CharaAnime.Jump1);
             yield return 0;
-            character.Direction = ((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | ((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.FROM : Character.DIRECTION.BACK);
+            character.Direction = ((entryPosition.x < lastLandingPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((entryPosition.y < lastLandingPosition.y) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 
             animeManager.Play(CharaAnime.Jump2);
             float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);

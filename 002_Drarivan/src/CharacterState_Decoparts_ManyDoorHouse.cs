@@ -270,7 +270,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
                     // Faces right or left by x, and adds Back unless the target is more than 0.3
                     // below the start.
                     _SitDirection = ( ( ( _FromPoint.x < _ToPoint.x ) ? Character.DIRECTION.Right : Character.DIRECTION.Left )
-                                    | ( ( _FromPoint.y < ( _ToPoint.y + 0.3f ) ) ? Character.DIRECTION.None : Character.DIRECTION.Back ) );
+                                    | ( ( _FromPoint.y < ( _ToPoint.y + 0.3f ) ) ? Character.DIRECTION.Front : Character.DIRECTION.Back ) );
 
                     character.Direction = _SitDirection;
 
@@ -380,8 +380,8 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
     private Character.DIRECTION _GetDirection ( Vector3 from, Vector3 to ) {
         // Only Right or None for x and Back or None for y, so moving left and down gives None;
         // Back is set unless the target is more than 0.3 below.
-        Character.DIRECTION _Direction = ( ( ( from.x < to.x ) ? Character.DIRECTION.Right : Character.DIRECTION.None )
-                          | ( ( from.y < ( to.y + 0.3f ) ) ? Character.DIRECTION.Back : Character.DIRECTION.None ) );
+        Character.DIRECTION _Direction = ( ( ( from.x < to.x ) ? Character.DIRECTION.Right : Character.DIRECTION.Front )
+                          | ( ( from.y < ( to.y + 0.3f ) ) ? Character.DIRECTION.Back : Character.DIRECTION.Front ) );
 
         return _Direction;
     }

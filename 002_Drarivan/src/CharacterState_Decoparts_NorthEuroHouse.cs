@@ -265,10 +265,10 @@ public class CharacterState_Decoparts_NorthEuroHouse : CharacterState_DecopartsB
   		{
 			// ジャンプ
 			var bezier			= new Bezier2(entryPosition, (entryPosition + sitLandPosition) * 0.5f + Character.JumpVector * 2.0f, sitLandPosition);
-			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACK;
+			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 			PlayAnimeAsync (CharaAnime.Jump1);
 			yield return null;
-			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.BACK;
+			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 			animeManager.Play (CharaAnime.Jump2);
 			var limit 			= animeManager.GetAnimeLength(CharaAnime.Jump2);
 			for (var t = 0.0f ; t < limit; t += Time.deltaTime) {
@@ -288,7 +288,7 @@ public class CharacterState_Decoparts_NorthEuroHouse : CharacterState_DecopartsB
 		WaitForSecond (0.2f);
 		yield return null;
 		// Faces the side of the sit point and shows the front, then jumps to the rotate point.
-		character.Direction	= (sitLandPosition.x < sitPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT;
+		character.Direction	= (sitLandPosition.x < sitPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
 		SetPosition (sitRotatePosition);
 		WaitForSecond (0.4f);
 		yield return null;
@@ -307,10 +307,10 @@ public class CharacterState_Decoparts_NorthEuroHouse : CharacterState_DecopartsB
 			var bezier			= new Bezier2(sitLandPosition, (sitLandPosition + entryPosition) * 0.5f + Character.JumpVector * 2.0f, entryPosition);
 			// The sides are reversed from the entry jump because the cat now jumps back toward the
 			// entry point.
-			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT;
+			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front;
 			PlayAnimeAsync (CharaAnime.Jump1);
 			yield return null;
-			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT;
+			character.Direction	= (entryPosition.x < sitLandPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front;
 			character.SetFront();
 			animeManager.Play (CharaAnime.Jump2);
 			var limit 			= animeManager.GetAnimeLength(CharaAnime.Jump2);

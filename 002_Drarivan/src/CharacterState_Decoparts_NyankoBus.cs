@@ -113,7 +113,7 @@ public class CharacterState_Decoparts_NyankoBus : CharacterState_DecopartsBase
 			// 立っているだけ
 			GotoWalkLinerNoNormalize(actionPosition);
 			yield return null;
-			var standDirection			= (jumpPosition.x < actionPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT;
+			var standDirection			= (jumpPosition.x < actionPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
 			character.Direction			= standDirection;
 			animeManager.Play (CharaAnime.Wait);
 		} else {
@@ -123,7 +123,7 @@ public class CharacterState_Decoparts_NyankoBus : CharacterState_DecopartsBase
 			// the jump point to the action point.
 			KeepGotoNoNormalize(sitMiddlePosition);
 			// Sitting faces the side away from the action point, the opposite of standDirection.
-			var sitDirection			= (jumpPosition.x < actionPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | Character.DIRECTION.FRONT;
+			var sitDirection			= (jumpPosition.x < actionPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front;
 			character.Direction			= sitDirection;
 			animeManager.Play (CharaAnime.Sitdown);
 			var t						= 0.0f;

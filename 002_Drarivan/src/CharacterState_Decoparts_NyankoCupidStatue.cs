@@ -87,8 +87,8 @@ public class CharacterState_Decoparts_NyankoCupidStatue : CharacterState_Decopar
 		if (RequestingAbort() == false && _GetPartner() != null) {
 			// FRONT when the entry is below the chair point plus 0.3 on y. For example, 1.0 < 0.8
 			// + 0.3 gives FRONT.
-			character.Direction		= (fromPosition.x < sitFromPosition.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | 
-									 ((fromPosition.y < sitFromPosition.y + 0.3f) ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK);
+			character.Direction		= (fromPosition.x < sitFromPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right) | 
+									 ((fromPosition.y < sitFromPosition.y + 0.3f) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 			animeManager.Play(CharaAnime.Sitdown2);
 			// 座りきる
 			var now					= 0.0f;

@@ -67,7 +67,7 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 		var middlePosition							= basePosition + routineParam.middlePoint;
    	    var toPosition								= basePosition + routineParam.actionPoint;
 		// 移動中はキャラクターを横を向いてる画像に
-		character.Direction							= fromPosition.x < middlePosition.x? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+		character.Direction							= fromPosition.x < middlePosition.x? Character.DIRECTION.Right : Character.DIRECTION.Left;
 		animeManager.PlayLoop (CharaAnime.CrawlBack);
 		var t										= 0.0f;
 		var time									= routineParam.crawlTime;
@@ -79,8 +79,8 @@ public class CharacterState_Decoparts_NyankoIgloo : CharacterState_DecopartsBase
 		}
 		igloo.SetLight(true);
 		// BACK when the sit point is higher on y than the middle point.
-		var sitDirection							= (middlePosition.x < toPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) |
-													  (middlePosition.y < toPosition.y ? Character.DIRECTION.BACK  : Character.DIRECTION.FRONT);
+		var sitDirection							= (middlePosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+													  (middlePosition.y < toPosition.y ? Character.DIRECTION.Back  : Character.DIRECTION.Front);
 		character.Direction							= sitDirection;
 		animeManager.Play (CharaAnime.Sitdown);
 		t											= 0.0f;

@@ -51,8 +51,8 @@ public class CharacterState_Decoparts_OkinawaHouse : CharacterState_DecopartsBas
       yield return null;
 
       Character.DIRECTION sitDirection =
-        ((fromPosition.x < toPosition.x) ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT)
-        | ((fromPosition.y < toPosition.y + 0.3f) ? Character.DIRECTION.FRONT : Character.DIRECTION.BACK);
+        ((fromPosition.x < toPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left)
+        | ((fromPosition.y < toPosition.y + 0.3f) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
       character.Direction = sitDirection;
       animeManager.Play(CharaAnime.Sitdown2);
       var t = 0.0f;

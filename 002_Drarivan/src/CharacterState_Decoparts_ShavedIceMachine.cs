@@ -171,11 +171,11 @@ public class CharacterState_Decoparts_ShavedIceMachine : CharacterState_Decopart
 		{
 			// The facing is set again after Jump1, because that animation may change the
 			// direction.
-			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.LeftBack : Character.DIRECTION.RightBack;
+			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.BackLeft : Character.DIRECTION.BackRight;
 		}
 		else
 		{
-			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.RightBack : Character.DIRECTION.LeftBack;
+			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.BackRight : Character.DIRECTION.BackLeft;
 		}
 
 		animeManager.Play( CharaAnime.Jump1 );
@@ -183,11 +183,11 @@ public class CharacterState_Decoparts_ShavedIceMachine : CharacterState_Decopart
 
 		if ( machine.IsTurned() )
 		{
-			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.LeftBack : Character.DIRECTION.RightBack;
+			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.BackLeft : Character.DIRECTION.BackRight;
 		}
 		else
 		{
-			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.RightBack : Character.DIRECTION.LeftBack;
+			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.BackRight : Character.DIRECTION.BackLeft;
 		}
 
 		animeManager.Play( CharaAnime.Jump2 );
@@ -224,11 +224,11 @@ public class CharacterState_Decoparts_ShavedIceMachine : CharacterState_Decopart
 
 		if ( machine.IsTurned() )
 		{
-			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.RightFront : Character.DIRECTION.LeftFront;
+			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.FrontRight : Character.DIRECTION.FrontLeft;
 		}
 		else
 		{
-			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.LeftFront : Character.DIRECTION.RightFront;
+			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.FrontRight;
 		}
 
 		animeManager.Play( CharaAnime.Jump1 );
@@ -236,11 +236,11 @@ public class CharacterState_Decoparts_ShavedIceMachine : CharacterState_Decopart
 
 		if ( machine.IsTurned() )
 		{
-			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.RightFront : Character.DIRECTION.LeftFront;
+			character.Direction = (entryPosition.x > sitPosition.x) ? Character.DIRECTION.FrontRight : Character.DIRECTION.FrontLeft;
 		}
 		else
 		{
-			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.LeftFront : Character.DIRECTION.RightFront;
+			character.Direction = (entryPosition.x < sitPosition.x) ? Character.DIRECTION.FrontLeft : Character.DIRECTION.FrontRight;
 		}
 
 		animeManager.Play( CharaAnime.Jump2 );

@@ -79,7 +79,7 @@ public class CharacterState_Decoparts_SleighChair : CharacterState_DecopartsBase
 		animeManager.SetActiveShadow(true);
 		playing = true;
 		// Facing follows the sleigh's turn state, not the direction of the jump.
-		character.Direction = !decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+		character.Direction = !decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 		animeManager.Play(CharaAnime.Sitdown);
 		float sittingTime = 0.3f;
 		// Slides from landing to seat over 0.3 s, for example 0.15 s in gives the halfway point.

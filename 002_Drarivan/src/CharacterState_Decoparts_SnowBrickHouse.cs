@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_SnowBrickHouse : CharacterState_DecopartsB
 
 		// The direction is picked from the x of the jump target; the shadow is hidden during the
 		// jump so it does not hang in the air.
-		character.Direction = (jumpPos.x > character.transform.localPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+		character.Direction = (jumpPos.x > character.transform.localPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 		animeManager.SetActiveShadow(false);
 		PlayJumpMotionAsync( jumpPos, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, null);
 		yield return null;

@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_Sofa : CharacterState_DecopartsBase
 		{
 			sitDirection = Character.DIRECTION.Right;
 		}
-		sitDirection |= Character.DIRECTION.Default;
+		sitDirection |= Character.DIRECTION.Front;
 		character.Direction = sitDirection;
 		animeManager.Play(CharaAnime.Sitdown);
 		float time = m_routineParam.actionTime;

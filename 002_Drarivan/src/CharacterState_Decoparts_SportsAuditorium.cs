@@ -158,7 +158,7 @@ public class CharacterState_Decoparts_SportsAuditorium : CharacterState_Decopart
                     break;
                 case SportsAuditorium.ActionType.WAIT:
                     {
-                        character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+                        character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 
                         if (!m_Decoparts.GetSitDownPercent())
                         {
@@ -252,8 +252,8 @@ public class CharacterState_Decoparts_SportsAuditorium : CharacterState_Decopart
         // when the start is below the target or at most 0.3 above it. With from.y 1.0 and to.y
         // 0.8, BACK is set.
         Character.DIRECTION direction =
-                 ((from.x < to.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) |
-                 ((from.y < (to.y) + 0.3f) ? Character.DIRECTION.BACK : Character.DIRECTION.NONE));
+                 ((from.x < to.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) |
+                 ((from.y < (to.y) + 0.3f) ? Character.DIRECTION.Back : Character.DIRECTION.Front));
 
         return direction;
     }

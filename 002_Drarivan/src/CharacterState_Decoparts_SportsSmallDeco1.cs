@@ -402,8 +402,8 @@ public class CharacterState_Decoparts_SportsSmallDeco1 : CharacterState_Decopart
             // The tumble faces BACK, to the left when the decoration is turned and to the right
             // otherwise.
             Character.DIRECTION tumbleDirection = m_Decoparts.IsTurned()
-                ? Character.DIRECTION.LEFT | Character.DIRECTION.BACK
-                : Character.DIRECTION.RIGHT | Character.DIRECTION.BACK;
+                ? Character.DIRECTION.Left | Character.DIRECTION.Back
+                : Character.DIRECTION.Right | Character.DIRECTION.Back;
             character.Direction = tumbleDirection;
 
             {
@@ -426,7 +426,7 @@ public class CharacterState_Decoparts_SportsSmallDeco1 : CharacterState_Decopart
 
             // Faces the side the character came from, which is left when entryPoint lies left of
             // actionPoint.
-            Character.DIRECTION sitDirection = entryPoint.x < actionPoint.x ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+            Character.DIRECTION sitDirection = entryPoint.x < actionPoint.x ? Character.DIRECTION.Left : Character.DIRECTION.Right;
             character.Direction = sitDirection;
 
 
@@ -647,7 +647,7 @@ public class CharacterState_Decoparts_SportsSmallDeco1 : CharacterState_Decopart
         // The result is 0 or 1, so the else-if branch always runs when the first branch does not.
         int getType = Random.Range(0, 2);
 
-        character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+        character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
         if (getType == 0)
         {
             animeManager.PlayLoop(CharaAnime.Paint);

@@ -36,7 +36,7 @@ public class CharacterState_Decoparts_SportsTrackVisitor : CharacterStateBase
 		GotoRunning( m_Decoparts.GetComponent<ObjectManager>(), m_Param.m_Offset, false );
 		yield return null;
 
-		character.Direction = (entryPosition.x > actionPosition.x ? Character.DIRECTION.LEFT | Character.DIRECTION.BACK : Character.DIRECTION.RIGHT | Character.DIRECTION.BACK);
+		character.Direction = (entryPosition.x > actionPosition.x ? Character.DIRECTION.Left | Character.DIRECTION.Back : Character.DIRECTION.Right | Character.DIRECTION.Back);
 		KeepGotoNoNormalize( actionPosition );
 		yield return null;
 

@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_Spring : CharacterState_DecopartsBase
 			playing = true;
 			SetDirection( true );
 
-			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT) | Character.DIRECTION.FRONT;
+			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
 			character.Direction = sitDirection;
 
 			PlayAnimeAndMoveAsync( CharaAnime.Sitdown, basePosition + routineParam.actionPoint, -1.0f );

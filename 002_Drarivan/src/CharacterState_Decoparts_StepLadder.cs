@@ -91,11 +91,11 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 			// The sitting facing points up and toward the side away from the entry point.
 			if( m_EntryPos.x < m_ActionPos.x )
 			{
-				sitDirection = Character.DIRECTION.Right | Character.DIRECTION.Up;
+				sitDirection = Character.DIRECTION.Right | Character.DIRECTION.Back;
 			}
 			else
 			{
-				sitDirection = Character.DIRECTION.Left | Character.DIRECTION.Up;
+				sitDirection = Character.DIRECTION.Left | Character.DIRECTION.Back;
 			}
 
 			character.Direction = sitDirection;
@@ -130,21 +130,21 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		if( m_Deco.IsTurned() == true )
 		{
 			// Facing is chosen again after Jump1, since that animation may change the direction.
-			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Down : Character.DIRECTION.Up);
+			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		}
 		else
 		{
-			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Down : Character.DIRECTION.Up);
+			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		}
 		PlayAnimeAsync( CharaAnime.Jump1, false );
 		yield return null;
 		if( m_Deco.IsTurned() == true )
 		{
-			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Down : Character.DIRECTION.Up);
+			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		}
 		else
 		{
-			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Down : Character.DIRECTION.Up);
+			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 		}
 		animeManager.Play( CharaAnime.Jump2 , null , false );
 
@@ -173,21 +173,21 @@ public class CharacterState_Decoparts_StepLadder : CharacterState_DecopartsBase
 		if( m_Deco.IsTurned() == true )
 		{
 			// The way down uses the opposite left/right and up/down of _JumpTo.
-			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Up : Character.DIRECTION.Down);
+			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		}
 		else
 		{
-			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Up : Character.DIRECTION.Down);
+			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		}
 		PlayAnimeAsync( CharaAnime.Jump1, false );
 		yield return null;
 		if( m_Deco.IsTurned() == true )
 		{
-			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Up : Character.DIRECTION.Down);
+			character.Direction = ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((m_EntryPos.x > m_ActionPos.x) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		}
 		else
 		{
-			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Up : Character.DIRECTION.Down);
+			character.Direction = ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((m_EntryPos.x < m_ActionPos.x) ? Character.DIRECTION.Back : Character.DIRECTION.Front);
 		}
 		animeManager.Play( CharaAnime.Jump2 , null , false );
 

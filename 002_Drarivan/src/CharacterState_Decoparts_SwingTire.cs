@@ -62,7 +62,7 @@ public class CharacterState_Decoparts_SwingTire : CharacterState_DecopartsBase
         {
             // Faces left when the action point lies to the right of the entry point, otherwise
             // right.
-            Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT) | 0);
+            Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | 0);
             character.Direction = sitDirection;
             SetPosition(routineParam.tireFromPoint);
 			yield return null;

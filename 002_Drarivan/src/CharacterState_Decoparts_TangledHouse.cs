@@ -288,10 +288,10 @@ public class CharacterState_Decoparts_TangledHouse : CharacterState_DecopartsBas
 		Bezier2 bezier = new Bezier2(fromPos, (fromPos + toPos) * 0.5f + Character.JumpVector * this.m_Decoparts.m_ToExitJumpVector, toPos);
 		// Direction is set again after the Jump1 frame, in case playing the animation changes the
 		// facing.
-		this.character.Direction = ((!(fromPos.x < toPos.x)) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL);
+		this.character.Direction = ((!(fromPos.x < toPos.x)) ? Character.DIRECTION.Left : Character.DIRECTION.Normal);
 		this.PlayAnimeAsync(CharaAnime.Jump1, false);
 		yield return null;
-		this.character.Direction = ((!(fromPos.x < toPos.x)) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL);
+		this.character.Direction = ((!(fromPos.x < toPos.x)) ? Character.DIRECTION.Left : Character.DIRECTION.Normal);
 		this.animeManager.Play(CharaAnime.Jump2, null, false);
 		// The flight lasts the Jump2 clip length plus the offset. The final SetPosition snaps to
 		// the exact end point that the loop never reaches.

@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_TeaCup : CharacterState_DecopartsBase
 		{
 			// The sitting facing is the opposite of the usual jump-in rule, which keeps the
 			// character facing out of the cup.
-			Character.DIRECTION sitDirection = ((this.entryPosition.x < this.sitPosition.x) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL);
+			Character.DIRECTION sitDirection = ((this.entryPosition.x < this.sitPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Normal);
 			this.character.Direction = sitDirection;
 			this.SetPosition(this.sitPosition);
 			this.animeManager.PlayLoop(CharaAnime.Crouch, false);
@@ -127,21 +127,21 @@ public class CharacterState_Decoparts_TeaCup : CharacterState_DecopartsBase
 		// A turned cup is mirrored, so the facing test flips. Both branches add the JUMP flag.
 		if (this.cup.IsTurned())
 		{
-			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.NORMAL : Character.DIRECTION.REVERSE) | Character.DIRECTION.JUMP;
+			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.Normal : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 		}
 		else
 		{
-			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL) | Character.DIRECTION.JUMP;
+			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Normal) | Character.DIRECTION.Back;
 		}
 		this.animeManager.Play(CharaAnime.Jump1, null, false);
 		yield return null;
 		if (this.cup.IsTurned())
 		{
-			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.NORMAL : Character.DIRECTION.REVERSE) | Character.DIRECTION.JUMP;
+			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.Normal : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 		}
 		else
 		{
-			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL) | Character.DIRECTION.JUMP;
+			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Normal) | Character.DIRECTION.Back;
 		}
 		this.animeManager.Play(CharaAnime.Jump2, null, false);
 		// Position is set before now advances, so the first frame is exactly at the entry point.
@@ -169,21 +169,21 @@ public class CharacterState_Decoparts_TeaCup : CharacterState_DecopartsBase
 		if (this.cup.IsTurned())
 		{
 			// The jump out uses the facing opposite to the jump in, and drops the JUMP flag.
-			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL);
+			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Normal);
 		}
 		else
 		{
-			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.NORMAL : Character.DIRECTION.REVERSE);
+			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.Normal : Character.DIRECTION.Left);
 		}
 		this.animeManager.Play(CharaAnime.Jump1, null, false);
 		yield return null;
 		if (this.cup.IsTurned())
 		{
-			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.REVERSE : Character.DIRECTION.NORMAL);
+			this.character.Direction = ((this.entryPosition.x <= this.sitPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Normal);
 		}
 		else
 		{
-			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.NORMAL : Character.DIRECTION.REVERSE);
+			this.character.Direction = ((this.entryPosition.x >= this.sitPosition.x) ? Character.DIRECTION.Normal : Character.DIRECTION.Left);
 		}
 		this.animeManager.Play(CharaAnime.Jump2, null, false);
 		float limit = this.animeManager.GetAnimeLength(CharaAnime.Jump2);

@@ -410,7 +410,7 @@ public class CharacterState_Decoparts_VictoryStand : CharacterState_DecopartsBas
 				yield return null;
 
 				//	喜びモーション（向きは通常に転がってきた扱いに合わせておく）
-				character.Direction = decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+				character.Direction = decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 				PlayAnimeAsync(CharaAnime.Glad);
 				yield return null;
 			}
@@ -472,7 +472,7 @@ public class CharacterState_Decoparts_VictoryStand : CharacterState_DecopartsBas
 
 					// Faces the other way for the second drum roll. The turned stand mirrors both
 					// sides.
-					character.Direction = decoparts.IsTurned() ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+					character.Direction = decoparts.IsTurned() ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 
 					PlayAnimeAsync(CharaAnime.DrumNoTool, 3);
 					yield return null;
@@ -481,7 +481,7 @@ public class CharacterState_Decoparts_VictoryStand : CharacterState_DecopartsBas
 					yield return null;
 
 					//	振り向いたら手を天に突き上げる！
-					character.Direction = decoparts.IsTurned() ? Character.DIRECTION.RIGHT : Character.DIRECTION.LEFT;
+					character.Direction = decoparts.IsTurned() ? Character.DIRECTION.Right : Character.DIRECTION.Left;
 					PlayAnimeAsync(CharaAnime.FishingSuccessWait);
 
 					for (float t=0; t<0.3f; t+=Time.deltaTime)

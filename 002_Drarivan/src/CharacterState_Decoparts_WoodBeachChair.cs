@@ -60,7 +60,7 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
 			{
 				// Facing is chosen from the x order of entry and action points so the sit pose
 				// looks toward the seat side; Only is combined in as a flag.
-				var sitDirection = ( (fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Only;
+				var sitDirection = ( (fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front;
 				character.Direction = sitDirection;
 
 				animeManager.Play( CharaAnime.Sitdown );
@@ -80,7 +80,7 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
 			}
 			else
 			{
-				var sitDirection = ( (fromPosition.x < sleepPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Only;
+				var sitDirection = ( (fromPosition.x < sleepPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front;
 				character.Direction = sitDirection;
 
 				animeManager.Play( CharaAnime.SleepChairBegin );

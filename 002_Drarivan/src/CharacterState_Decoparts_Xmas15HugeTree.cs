@@ -135,7 +135,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			var sitDirection = 
 			(
 				  (entryPoint.x < actionPoint.x ? Character.DIRECTION.Right		: Character.DIRECTION.Left)
-				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Only	: Character.DIRECTION.BackRight)
+				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Front	: Character.DIRECTION.BackRight)
 			);
 			character.Direction = sitDirection;
 		}
@@ -214,7 +214,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			var sitDirection = 
 			(
 				  (entryPoint.x < actionPoint.x ? Character.DIRECTION.Right		: Character.DIRECTION.Left)
-				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Only	: Character.DIRECTION.BackRight)
+				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Front	: Character.DIRECTION.BackRight)
 			);
 			character.Direction = sitDirection;
 		}
@@ -267,7 +267,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			var sitDirection = 
 			(
 				  (entryPoint.x < actionPoint.x ? Character.DIRECTION.Right		: Character.DIRECTION.Left)
-				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Only	: Character.DIRECTION.BackRight)
+				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Front	: Character.DIRECTION.BackRight)
 			);
 			character.Direction = sitDirection;
 		}
@@ -301,7 +301,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			var sitDirection = 
 			(
 				  (entryPoint.x < actionPoint.x ? Character.DIRECTION.Right		: Character.DIRECTION.Left)
-				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Only	: Character.DIRECTION.BackRight)
+				| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Front	: Character.DIRECTION.BackRight)
 			);
 			character.Direction = sitDirection;
 		}
@@ -346,7 +346,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 		var _direction = 
 		(
 			  (entryPoint.x < actionPoint.x ? Character.DIRECTION.Right : Character.DIRECTION.Left)
-			| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Only : Character.DIRECTION.BackRight)
+			| (entryPoint.y < actionPoint.y + 0.3f ? Character.DIRECTION.Front : Character.DIRECTION.BackRight)
 		);
 		character.Direction = _direction;
 

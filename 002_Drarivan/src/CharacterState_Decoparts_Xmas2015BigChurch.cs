@@ -252,7 +252,7 @@ public class CharacterState_Decoparts_Xmas2015BigChurch : CharacterState_Decopar
 
 	private IEnumerator _PlayPiano1()
 	{
-		character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FRONT_RIGHT : Character.DIRECTION.FRONT_LEFT;
+		character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FrontRight : Character.DIRECTION.FrontLeft;
 		yield return null;
 		// Raised before the partner check so a partner still waiting in its own loop can see this
 		// side as ready.
@@ -285,7 +285,7 @@ public class CharacterState_Decoparts_Xmas2015BigChurch : CharacterState_Decopar
 			yield return null;
 		}
 
-		character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FRONT_RIGHT : Character.DIRECTION.FRONT_LEFT;
+		character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FrontRight : Character.DIRECTION.FrontLeft;
 
 		m_Decoparts.PlayMainBGM();
 		animeManager.PlayLoop( CharaAnime.Piano, false );
@@ -469,7 +469,7 @@ public class CharacterState_Decoparts_Xmas2015BigChurchAudience : CharacterState
 			var random	= Random.Range( 0, 100 );
 			played		= true;
 			
-			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FRONT_RIGHT : Character.DIRECTION.FRONT_LEFT;
+			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.FrontRight : Character.DIRECTION.FrontLeft;
 
 			if ( random < 80 )
 			{
@@ -627,7 +627,7 @@ public class CharacterState_Decoparts_Xmas2015BigChurchSinger : CharacterStateBa
 				m_Decoparts.Singing = true;
 			}
 			
-			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.BACK_RIGHT : Character.DIRECTION.BACK_LEFT;
+			character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.BackRight : Character.DIRECTION.BackLeft;
 
 			if ( random < 80 )
 			{

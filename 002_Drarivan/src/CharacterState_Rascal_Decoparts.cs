@@ -524,7 +524,7 @@ public class CharacterState_Rascal_Decoparts : CharacterStateBase
 		Character.DIRECTION direction = Character.DIRECTION.Right;
 		const float compareValue = 0.09f;
 			direction = ( fromPosition.x > toPosition.x ? Character.DIRECTION.Left : 0 ) |
-					( fromPosition.y > ( toPosition.y + compareValue ) ? 0 : Character.DIRECTION.FrontR );
+					( fromPosition.y > ( toPosition.y + compareValue ) ? 0 : Character.DIRECTION.FrontRight );
 		character.Direction = direction;
 	}
 

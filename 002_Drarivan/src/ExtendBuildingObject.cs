@@ -228,7 +228,7 @@ public class ExtendBuildingObject : MonoBehaviour
             param.toCheckPoints = toCheckPoints;
             param.workPoints = workPoints;
             // Even-numbered cats face left and odd-numbered cats face right.
-            param.lookDirection = (charaId % 2 == 0) ? Character.DIRECTION.LEFT : Character.DIRECTION.RIGHT;
+            param.lookDirection = (charaId % 2 == 0) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
             param.backCheckPoints = backCheckPoints;
             param.charaAnime = CharaAnime.Hammer;
             param.isNormalize = m_isNormalize;

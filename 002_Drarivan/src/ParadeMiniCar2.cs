@@ -75,11 +75,11 @@ public class ParadeMiniCar2 : ParadeCarBase
         Vector2 scale = new Vector2(0.0315f, 0.0315f);
         // The two ifs cover all four headings, so scale and isFlip are always set; Back and Left
         // keep the positive x scale.
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.Left) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.Left) {
             scale.x = Mathf.Abs(scale.x);
             isFlip  = false;
         }
-        if (this.nowDirection == DIRECTION.BackRight || this.nowDirection == DIRECTION.Right) {
+        if (this.nowDirection == Character.DIRECTION.BackRight || this.nowDirection == Character.DIRECTION.Right) {
             scale.x = -Mathf.Abs(scale.x);
             isFlip  = true;
         }
@@ -102,10 +102,10 @@ public class ParadeMiniCar2 : ParadeCarBase
 
 
         // Exactly one of the two views stays active; back headings show the rear view.
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
             m_frontObj.SetActive(false);
             m_backObj.SetActive(true);
-        } else if (this.nowDirection == DIRECTION.Left || this.nowDirection == DIRECTION.Right) {
+        } else if (this.nowDirection == Character.DIRECTION.Left || this.nowDirection == Character.DIRECTION.Right) {
             m_frontObj.SetActive(true);
             m_backObj.SetActive(false);
         }
@@ -116,7 +116,7 @@ public class ParadeMiniCar2 : ParadeCarBase
     {
         // 移動アニメ
         if (this.IsMoving()) {
-            if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+            if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
                 charaAnime = CharaAnime.Sit2;
             } else {
                 charaAnime = CharaAnime.Sit2;

@@ -56,11 +56,11 @@ public class ParadePostBike : ParadeCarBase
         Vector2 scale = new Vector2(0.0315f, 0.0315f);
         // Both ifs together cover the four headings; Right and BackRight mirror the sprites with a
         // negative x scale.
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.Left) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.Left) {
             scale.x = Mathf.Abs(scale.x);
             isFlip  = false;
         }
-        if (this.nowDirection == DIRECTION.BackRight || this.nowDirection == DIRECTION.Right) {
+        if (this.nowDirection == Character.DIRECTION.BackRight || this.nowDirection == Character.DIRECTION.Right) {
             scale.x = -Mathf.Abs(scale.x);
             isFlip  = true;
         }
@@ -82,10 +82,10 @@ public class ParadePostBike : ParadeCarBase
         m_backObj.transform.localPosition = new Vector3(Mathf.Abs(backPos.x) * (isFlip ? -1.0f : 1.0f), backPos.y, backPos.z);
 
 
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
             m_frontObj.SetActive(false);
             m_backObj.SetActive(true);
-        } else if (this.nowDirection == DIRECTION.Left || this.nowDirection == DIRECTION.Right) {
+        } else if (this.nowDirection == Character.DIRECTION.Left || this.nowDirection == Character.DIRECTION.Right) {
             m_frontObj.SetActive(true);
             m_backObj.SetActive(false);
         }
@@ -98,7 +98,7 @@ public class ParadePostBike : ParadeCarBase
         if (this.IsMoving()) {
             // Back headings use one rider pose and side headings another; nothing changes while
             // standing.
-            if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+            if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
                 charaAnime = CharaAnime.PianoPause;
             } else {
                 charaAnime = CharaAnime.DrumsetPauseNoTool;

@@ -84,19 +84,19 @@ public class ParadeShishimai : ParadeCarBase
         Vector3 scale = new Vector3(1.0f,1.0f,1.0f);
         // The scale sign and the position flip are set separately, giving four distinct
         // combinations for the four headings.
-        if (this.nowDirection == DIRECTION.Left) {
+        if (this.nowDirection == Character.DIRECTION.Left) {
             scale.x = Mathf.Abs(scale.x);
             isFlip  = true;
         }
-        if (this.nowDirection == DIRECTION.Back) {
+        if (this.nowDirection == Character.DIRECTION.Back) {
             scale.x = Mathf.Abs(scale.x);
             isFlip  = false;
         }
-        if (this.nowDirection == DIRECTION.Right) {
+        if (this.nowDirection == Character.DIRECTION.Right) {
             scale.x = -Mathf.Abs(scale.x);
             isFlip  = false;
         }
-        if (this.nowDirection == DIRECTION.BackRight) {
+        if (this.nowDirection == Character.DIRECTION.BackRight) {
             scale.x = -Mathf.Abs(scale.x);
             isFlip  = true;
         }
@@ -118,10 +118,10 @@ public class ParadeShishimai : ParadeCarBase
             sprData.sprite.transform.localPosition = new Vector3(pos.x * (isFlip ? -1f : 1f), pos.y, pos.z);
         }
 
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
             frontObj.SetActive(false);
             backObj.SetActive(true);
-        } else if (this.nowDirection == DIRECTION.Left || this.nowDirection == DIRECTION.Right) {
+        } else if (this.nowDirection == Character.DIRECTION.Left || this.nowDirection == Character.DIRECTION.Right) {
             frontObj.SetActive(true);
             backObj.SetActive(false);
         }
@@ -133,7 +133,7 @@ public class ParadeShishimai : ParadeCarBase
         // 移動アニメ
         if (this.IsMoving()) { // 移動中
             // Only the animation for the visible view plays; the other is stopped and rewound.
-            if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+            if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
                 charaAnime = CharaAnime.Walk;
 
                 this.PlayAnimation(this.backAnim, "NEWYEAR17SHISHIMAI_Base_Back", true);

@@ -84,19 +84,19 @@ public class ParadeTrain : ParadeCarBase
     public override void UpdateSprite()
     {
         Vector2 scale = new Vector2(0.0315f, 0.0315f);
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.Left) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.Left) {
             scale.x = Mathf.Abs(scale.x);
         }
-        if (this.nowDirection == DIRECTION.BackRight || this.nowDirection == DIRECTION.Right) {
+        if (this.nowDirection == Character.DIRECTION.BackRight || this.nowDirection == Character.DIRECTION.Right) {
             scale.x = -Mathf.Abs(scale.x);
         }
 
         // Two separate ifs; a heading outside these four leaves the views as they were.
-        if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+        if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
             frontRoot.SetActive(false);
             backRoot.SetActive(true);
         } 
-        if (this.nowDirection == DIRECTION.Left || this.nowDirection == DIRECTION.Right) {
+        if (this.nowDirection == Character.DIRECTION.Left || this.nowDirection == Character.DIRECTION.Right) {
             frontRoot.SetActive(true);
             backRoot.SetActive(false);
         }
@@ -111,7 +111,7 @@ public class ParadeTrain : ParadeCarBase
     {
         // 移動アニメ
         if (this.IsMoving()) {
-            if (this.nowDirection == DIRECTION.Back || this.nowDirection == DIRECTION.BackRight) {
+            if (this.nowDirection == Character.DIRECTION.Back || this.nowDirection == Character.DIRECTION.BackRight) {
                 charaAnime = CharaAnime.GladMute2;
             } else {
                 charaAnime = CharaAnime.Dance;

@@ -96,7 +96,7 @@ public class ParadeTukTuk : ParadeCarBase
 
         // Back and Down keep the artwork as drawn; BackRight and Right mirror it by negating the
         // sprite x scale.
-        if (nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.Down)
+        if (nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.Front)
         {
             scale.x = Mathf.Abs(scale.x);
             scaleXflag = false;
@@ -130,7 +130,7 @@ public class ParadeTukTuk : ParadeCarBase
             m_backObj.SetActive(true);
 
         }
-        else if (nowDirection == Character.DIRECTION.Down || nowDirection == Character.DIRECTION.Right)
+        else if (nowDirection == Character.DIRECTION.Front || nowDirection == Character.DIRECTION.Right)
         {
             m_frontObj.SetActive(true);
             m_backObj.SetActive(false);

@@ -155,7 +155,7 @@ public class ParadeVehicleOffset : ParadeCarBase
 
         // Unlike the tuk-tuk, the sprite sign and the position sign vary separately: Down keeps
         // the scale but flips positions, Right flips the scale but not positions.
-        if ( nowDirection == Character.DIRECTION.Down )
+        if ( nowDirection == Character.DIRECTION.Front )
         {
             scale.x = Mathf.Abs(scale.x);
             scaleXflag = true;
@@ -197,7 +197,7 @@ public class ParadeVehicleOffset : ParadeCarBase
             frontObj.SetActive(false);
             backObj.SetActive(true);
         }
-        else if (nowDirection == Character.DIRECTION.Down || nowDirection == Character.DIRECTION.Right)
+        else if (nowDirection == Character.DIRECTION.Front || nowDirection == Character.DIRECTION.Right)
         {
             frontObj.SetActive(true);
             backObj.SetActive(false);

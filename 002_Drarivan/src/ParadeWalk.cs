@@ -243,22 +243,22 @@ public class ParadeWalk : ParadeCarBase
 		// 向きに合わせて反転する
 		bool flip = false;
 		Vector3 scale = new Vector3( 1.0f, 1.0f, 1.0f );
-		if( nowDirection == DIRECTION.EVEN )
+		if( nowDirection == Character.DIRECTION.Front )
 		{
 			scale.x = Mathf.Abs( scale.x );
 			flip = true;
 		}
-		if( nowDirection == DIRECTION.Back )
+		if( nowDirection == Character.DIRECTION.Back )
 		{
 			scale.x = Mathf.Abs( scale.x );
 			flip = false;
 		}
-		if( nowDirection == DIRECTION.Right )
+		if( nowDirection == Character.DIRECTION.Right )
 		{
 			scale.x = -Mathf.Abs( scale.x );
 			flip = false;
 		}
-		if( nowDirection == DIRECTION.BackRight )
+		if( nowDirection == Character.DIRECTION.BackRight )
 		{
 			scale.x = -Mathf.Abs( scale.x );
 			flip = true;
@@ -285,7 +285,7 @@ public class ParadeWalk : ParadeCarBase
 		}
 
 		// Directions outside these four leave both objects as they were.
-		if( nowDirection == DIRECTION.Back || nowDirection == DIRECTION.BackRight )
+		if( nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.BackRight )
 		{
 			if( frontObj != null )
 			{
@@ -297,7 +297,7 @@ public class ParadeWalk : ParadeCarBase
 				backObj.SetActive(true);
 			}
 		}
-		else if( nowDirection == DIRECTION.EVEN || nowDirection == DIRECTION.Right )
+		else if( nowDirection == Character.DIRECTION.Front || nowDirection == Character.DIRECTION.Right )
 		{
 			if( frontObj != null )
 			{
@@ -363,7 +363,7 @@ public class ParadeWalk : ParadeCarBase
 		// 移動中に合わせてアニメを変更する
 		if( IsMoving() || force )
 		{
-			if( nowDirection == DIRECTION.Back || nowDirection == DIRECTION.BackRight )
+			if( nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.BackRight )
 			{
 				charaAnime = CharaAnime.Walk;
 			}

@@ -22,7 +22,7 @@ public class ParadeWedding2Car : ParadeTukTuk
 		base.UpdateSprite();
 
 		bool right = false;
-		if( nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.EVEN )
+		if( nowDirection == Character.DIRECTION.Back || nowDirection == Character.DIRECTION.Front )
 		{
 			right = false;
 		}

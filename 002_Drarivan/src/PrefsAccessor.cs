@@ -94,6 +94,16 @@ public static class PrefsAccessor
 	public static void SetFunassyiMoleTerm(string date, string term) { PlayerPrefs.SetString("FunassyiMoleTerm", date + term); }
 	public static int GetFunassyiMoleCount() { return PlayerPrefs.GetInt("FunassyiMoleCount", 0); }
 	public static void SetFunassyiMoleCount(int count) { PlayerPrefs.SetInt("FunassyiMoleCount", count); }
+	public static string GetButterflyTerm() { return PlayerPrefs.GetString("ButterflyTerm", ""); }
+	public static void SetButterflyTerm(string term) { PlayerPrefs.SetString("ButterflyTerm", term); }
+	public static int GetButterflyCount() { return PlayerPrefs.GetInt("ButterflyCount", 0); }
+	public static void SetButterflyCount(int count) { PlayerPrefs.SetInt("ButterflyCount", count); }
+
+	/// <summary>
+	/// The materials drawn for one florist goods, as "item:count,item:count".
+	/// </summary>
+	public static string GetLotFloristGoods(ItemList goods) { return PlayerPrefs.GetString("LotFloristGoods_" + goods, ""); }
+	public static void SetLotFloristGoods(ItemList goods, string list) { PlayerPrefs.SetString("LotFloristGoods_" + goods, list); }
 
 	/// <summary>
 	/// Whether the move-in of each processing facility has been shown.

@@ -78,7 +78,7 @@ public class RyuguTurtle : ParadeCarBase
 		Vector2 _revScale = new Vector2(0.0315f, 0.0315f);
 		// Back and NONE keep the positive x scale, while BackRight and Right mirror it. Any other
 		// direction leaves the scale and the flag at their starting values.
-		if (nowDirection == Character.DIRECTION.Back  || nowDirection == Character.DIRECTION.NONE)
+		if (nowDirection == Character.DIRECTION.Back  || nowDirection == Character.DIRECTION.Front)
 		{
 			_revScale.x = Mathf.Abs(_revScale.x);
 			_lrFlag = false;
@@ -138,7 +138,7 @@ public class RyuguTurtle : ParadeCarBase
 				}
 			}
 		}
-		if (nowDirection == Character.DIRECTION.NONE || nowDirection == Character.DIRECTION.Right)
+		if (nowDirection == Character.DIRECTION.Front || nowDirection == Character.DIRECTION.Right)
 		{
 			m_frontObj.SetActive(true);
 			m_backObj.SetActive(false);

@@ -73,7 +73,7 @@ public class SaveDataMaintenance
                     return;
                 }
 
-                if (result.GetErrorCode() != WebRequest.ErrorCode.NONE)
+                if (result.GetErrorCode() != ErrorCode.NON_ERROR)
                 {
                     Debug.LogError("error " + result.GetErrorCode());
                     finished = true;
@@ -92,7 +92,7 @@ public class SaveDataMaintenance
                     return;
                 }
 
-                if (result.status == ServerModel.UserMaintenance.Status.OK)
+                if (result.status == ServerModel.UserMaintenance.Status.READY)
                 {
                     if (result.user != null && result.user.data != null)
                     {
@@ -119,7 +119,7 @@ public class SaveDataMaintenance
                                         int completeId = ++m_lastMaintenanceApiId;
                                         WebRequest.sInstance.complateMaintenance(new APISuccess<EmptyModel>(delegate (EmptyModel ret)
                                         {
-                                            if (ret.GetErrorCode() == WebRequest.ErrorCode.NONE)
+                                            if (ret.GetErrorCode() == ErrorCode.NON_ERROR)
                                             {
                                                 if (m_lastMaintenanceApiId != completeId)
                                                 {
@@ -139,10 +139,10 @@ public class SaveDataMaintenance
                                                 }
                                             }
                                             finished = true;
-                                        }, delegate
+                                        }), delegate
                                         {
                                             finished = true;
-                                        }));
+                                        });
                                     }, null, false);
                                 });
                             }
@@ -227,7 +227,7 @@ public class SaveDataMaintenance
 		int lastId = ++m_lastMaintenanceApiId;
 		WebRequest.sInstance.maintenanceSaveData(currentSaveData, new APISuccess<ServerModel.UserMaintenance>(delegate (ServerModel.UserMaintenance result)
 		{
-			if (result.GetErrorCode() != WebRequest.ErrorCode.NONE)
+			if (result.GetErrorCode() != ErrorCode.NON_ERROR)
 			{
 				UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("NETWORK_ERROR_FATAL_DIALOG"), delegate
 				{
@@ -250,7 +250,7 @@ public class SaveDataMaintenance
 			{
 				OKDialogManager.Open(result.messages, onFinished);
 			}
-			else if (result.status == ServerModel.UserMaintenance.Status.OK)
+			else if (result.status == ServerModel.UserMaintenance.Status.READY)
 			{
 				if (result.user != null && result.user.data != null)
 				{
@@ -269,7 +269,7 @@ public class SaveDataMaintenance
 							int completeId = ++m_lastMaintenanceApiId;
 							WebRequest.sInstance.complateMaintenance(new APISuccess<EmptyModel>(delegate(EmptyModel ret)
 							{
-								if (ret.GetErrorCode() == WebRequest.ErrorCode.NONE)
+								if (ret.GetErrorCode() == ErrorCode.NON_ERROR)
 								{
 									if (m_lastMaintenanceApiId != completeId)
 									{
@@ -294,7 +294,7 @@ public class SaveDataMaintenance
 										onFinished();
 									}, null);
 								}
-							}, delegate
+							}), delegate
 							{
 								if (m_lastMaintenanceApiId != completeId)
 								{
@@ -305,7 +305,7 @@ public class SaveDataMaintenance
 								{
 									onFinished();
 								}, null);
-							}));
+							});
 						}
 						else if (++m_InvalidSaveData < 5)
 						{
@@ -339,7 +339,7 @@ public class SaveDataMaintenance
 					}, null);
 				}
 			}
-		}, delegate
+		}), delegate
 		{
 			// A failed request is ignored if a newer request has started or maintenance has
 			// already ended; onFinished is then not called from here.
@@ -351,7 +351,7 @@ public class SaveDataMaintenance
 			{
 				onFinished();
 			}, null);
-		}));
+		});
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ public class Tutorial_PurchaseAstragalus : TutorialBase2<Tutorial_PurchaseAstrag
 	
 	public void SHOP0() {
 		// 説明矢印
-		SetArrowOnShopButtonAndWait (ShopController.ShopType.CROP);
+		SetArrowOnShopButtonAndWait (ShopType.CROP);
 	}
 	
 	public void SHOP1() {

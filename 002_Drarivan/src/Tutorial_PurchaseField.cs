@@ -46,7 +46,7 @@ public class Tutorial_PurchaseField : TutorialBase2<Tutorial_PurchaseField> {
 	
 	public void SHOP0() {
 		// 説明矢印
-		SetArrowOnShopButtonAndWait (ShopController.ShopType.CROP);
+		SetArrowOnShopButtonAndWait (ShopType.CROP);
 	}
 	
 	public void SHOP2() {
@@ -69,7 +69,7 @@ public class Tutorial_PurchaseField : TutorialBase2<Tutorial_PurchaseField> {
 	
 	public void SHOP_B1() {
 		// 説明矢印
-		SetArrowOnShopButtonAndWait (ShopController.ShopType.CROP);
+		SetArrowOnShopButtonAndWait (ShopType.CROP);
 		SaveProgress();
 	}
 

@@ -34,7 +34,7 @@ public class Tutorial_PuzzleUnlocked : TutorialBase2<Tutorial_PuzzleUnlocked> {
 	}
 
 	public void ARROW_SHOP() {
-		SetArrowOnShopButtonAndWait(ShopController.ShopType.CROP);
+		SetArrowOnShopButtonAndWait(ShopType.CROP);
 		SaveProgress();
 	}
 	

@@ -50,7 +50,7 @@ public class Tutorial_Rascal : TutorialBase2<Tutorial_Rascal> {
 	
 	public void SHOP0()
 	{
-		SetArrowOnShopButtonAndWait(ShopController.ShopType.CROP);
+		SetArrowOnShopButtonAndWait(ShopType.CROP);
 		SaveProgress();
 	}
 	

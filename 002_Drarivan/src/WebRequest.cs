@@ -3004,11 +3004,11 @@ public class WebRequest : MonoBehaviour
 		});
 	}
 
-	public void ReqGetArchivedMissions(APISuccess<List<MissionModel>> _onSuccess = null, Action<Error> _onFailed = null)
+	public void ReqGetArchivedMissions(APISuccess<List<Drarivan.Models.MissionModel>> _onSuccess = null, Action<Error> _onFailed = null)
 	{
 		GetArchivedMissions request = new GetArchivedMissions();
 		request.SetWaitSignal(false);
-		request.Request(delegate(Error error, List<MissionModel> data)
+		request.Request(delegate(Error error, List<Drarivan.Models.MissionModel> data)
 		{
 			if (error.hasError)
 			{

@@ -7,5 +7,5 @@ namespace Drarivan.Models.Apis
 	/// 達成済みミッション一覧取得
 	/// </summary>
 	[EntryPoint("/mission/archive")]
-	public class GetArchivedMissions : Api<List<global::MissionModel>> { }
+	public class GetArchivedMissions : Api<List<MissionModel>> { }
 }

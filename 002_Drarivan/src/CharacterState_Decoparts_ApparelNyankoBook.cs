@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class CharacterState_Decoparts_ApparelNyankoBook : CharacterState_DecopartsBase
+{
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class CharacterState_Decoparts_ZooArch : CharacterState_DecopartsBase
+{
+}
