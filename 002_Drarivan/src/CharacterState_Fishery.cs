@@ -166,7 +166,7 @@ public class CharacterState_Fishery : CharacterStateBase
 		{
 			// While boarding, the boat may move, so the character is snapped to the action point
 			// every frame.
-			while (FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.BOARDING)
+			while (FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.RIDING)
 			{
 				Vector3 _boatBasePosition = FisheryController.GetUsingBoatTransform().position + fishery.boatOffset;
 				boatActionPosition = _boatBasePosition + fishery.boatActionPoint;

@@ -51,7 +51,7 @@ public class CharacterState_WatchFishery : CharacterStateBase
 
 		animeManager.PlayLoop(CharaAnime.Wait);
 
-		while (FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.ENTRY)
+		while (FisheryManager.sInstance.m_FisheryState == FisheryManager.FisheryState.RIDING)
 		{
 			yield return null;
 		}

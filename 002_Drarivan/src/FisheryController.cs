@@ -19,7 +19,7 @@ public class FisheryController : MonoBehaviour
 	[SerializeField] private GameObject				m_FisheryLocater;
 	[SerializeField] private ExtendBuildingObject	m_BrokenFisheryHarbor;
 	// 船（ゲームオブジェクト名は船のアイテム名）
-	[SerializeField] private FisheryBoat[]			m_Boats;
+	[SerializeField] private FisheryBoat[]			m_Boats = new FisheryBoat[0];
 
 	public bool		m_HasExtended = false;
 	public ItemList	m_UsingBoat = ItemList.NONE;
@@ -89,9 +89,9 @@ public class FisheryController : MonoBehaviour
 		m_HasExtended = hasExtended;
 		m_BrokenFisheryHarbor.gameObject.SetActive(!hasExtended);
 		m_FisheryManager.transform.parent.gameObject.SetActive(hasExtended);
-		if (hasExtended && !m_BoatList.Values.Any(boat => boat.isBuy))
+		if (hasExtended && !m_BoatList.Values.Any(boat => boat.isBuy) && _GetFirstBoat() != ItemList.NONE)
 		{
-			BuyBoat(FisherySettings.FISHERY_BOAT_PARAMS[0].Name.ToString());
+			BuyBoat(_GetFirstBoat().ToString());
 			ChangeUsingBoat(false);
 		}
 	}
@@ -230,6 +230,12 @@ public class FisheryController : MonoBehaviour
 		}
 	}
 
+	private ItemList _GetFirstBoat()
+	{
+		List<FisheryBoatParam.Param> boats = FisherySettings.FISHERY_BOAT_PARAMS;
+		return (boats.Count > 0) ? boats[0].Name : ItemList.NONE;
+	}
+
 	public FisheryBoatParam.Param GetBoatParamByName(ItemList boat)
 	{
 		return FisherySettings.FISHERY_BOAT_PARAMS.FirstOrDefault(param => param.Name == boat);
@@ -324,16 +330,16 @@ public class FisheryController : MonoBehaviour
 				m_BoatList.Add(param.Name.ToString(), new FisheryModel.BoatInfo());
 			}
 		}
-		m_UsingBoat = GameController.IsExistItem(usingBoat) ? GameController.GetItemNameByName(usingBoat) : FisherySettings.FISHERY_BOAT_PARAMS[0].Name;
+		m_UsingBoat = GameController.IsExistItem(usingBoat) ? GameController.GetItemNameByName(usingBoat) : _GetFirstBoat();
 		if (!GetBoatBuyStatus(m_UsingBoat.ToString()))
 		{
 			ChangeUsingBoat(true);
 		}
 		_ShowUsingBoat();
 
-		FisheryModel.BoatInfo info = m_BoatList[m_UsingBoat.ToString()];
+		FisheryModel.BoatInfo info;
 		long repairStartTime;
-		if (long.TryParse(info.time, out repairStartTime) && repairStartTime > 0 && m_FisheryManager != null)
+		if (m_BoatList.TryGetValue(m_UsingBoat.ToString(), out info) && long.TryParse(info.time, out repairStartTime) && repairStartTime > 0 && m_FisheryManager != null)
 		{
 			m_FisheryManager.m_RepairStartTime = repairStartTime;
 			m_FisheryManager.UpdateRepairTime(info.repairSpeed);
@@ -469,6 +475,15 @@ public class FisheryController : MonoBehaviour
 		{
 			manager.m_DeliverableItems = manager.SelectDeliverableItems();
 			manager.SetDeliverables();
+		}
+		if (isFishing)
+		{
+			manager.SetState(FisheryManager.FisheryState.OUTFISHING);
+			boatComponent.SetPositionOutSide();
+		}
+		else
+		{
+			manager.SetState(FisheryManager.FisheryState.FINISH);
 		}
 		manager.IsWorkingCat = true;
 		manager.m_Cats = boatComponent.ResumeCatController(routeParam.NeedPeople);

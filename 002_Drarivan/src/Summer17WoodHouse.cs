@@ -7,7 +7,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using StateMachine = ExStateMachine<Character>;
 
 /*----------------------------------------------------------*/
 /*!

@@ -8,7 +8,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using StateMachine = ExStateMachine<Character>;
 
 /*----------------------------------------------------------*/
 /*!

@@ -15,7 +15,7 @@ namespace Drarivan.Networking {
 		/// Entries are weak so that registering never keeps a request alive. Add does not check for
 		/// duplicates.
 		/// </summary>
-		private static List<WeakReference<Api>> s_apis = new List<WeakReference<Api>>();
+		private static List<WeakReference> s_apis = new List<WeakReference>();
 
 		[PostParam ("rcToken")]
 		protected string m_token;
@@ -41,7 +41,7 @@ namespace Drarivan.Networking {
 
 		public static void Add(Api api) {
 			lock (lockRoot) {
-				s_apis.Add (new WeakReference<Api> (api));
+				s_apis.Add (new WeakReference (api));
 			}
 		}
 
