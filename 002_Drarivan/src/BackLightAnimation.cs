@@ -17,6 +17,6 @@ public class BackLightAnimation : MonoBehaviour
 
 	void Update()
 	{
-		transform.Rotate(0f, 0f, m_DegreePerSec * m_SpeedRate * Time.deltaTime);
+		transform.localRotation = transform.localRotation * Quaternion.Euler(0f, 0f, m_DegreePerSec * m_SpeedRate * Time.deltaTime);
 	}
 }

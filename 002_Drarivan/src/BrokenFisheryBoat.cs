@@ -15,7 +15,7 @@ public class BrokenFisheryBoat : MonoBehaviour
         if (FishingController.sInstance.m_BrokenFishingPoint.HasExtended() == false)
         {
             // 漁業基地を立てること
-            TouchController.sInstance.CreateFieldCaution(this.transform, GameString.GetString("HINT17"), Color.black);
+            TouchController.sInstance.CreateFieldCaution(this.transform, GameString.GetString("HINT17"), Color.black, -1);
             return;
         }
 
@@ -23,7 +23,7 @@ public class BrokenFisheryBoat : MonoBehaviour
         if (FishingController.GetLevel() < FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL)
         {
             // 釣りレベル
-            TouchController.sInstance.CreateFieldCaution(this.transform, string.Format(GameString.GetString("FIELDCAUTION5"), FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL), Color.black);
+            TouchController.sInstance.CreateFieldCaution(this.transform, string.Format(GameString.GetString("FIELDCAUTION5"), FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL), Color.black, -1);
             return;
         }
 

@@ -209,12 +209,12 @@ public class CatController : MonoBehaviour
         sInstance._Work(CharacterState.EventFacility_WelsatecShop_Work, manager.transform.localPosition, manager.gameObject, true);
     }
 
-    public static void WatchFishing(Character chara, CharacterState_WatchFishing.Param param)
+    public static void WatchFishing(Character chara, CharacterState_WatchFishing.aj param)
     {
         chara.ChangeState(CharacterState.WatchFishing, param);
     }
 
-    public static void WatchFishery(Character chara, CharacterState_WatchFishery.Param param)
+    public static void WatchFishery(Character chara, CharacterState_WatchFishery.ai param)
     {
         chara.ChangeState(CharacterState.WatchFishery, param);
     }

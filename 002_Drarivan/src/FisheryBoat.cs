@@ -238,7 +238,9 @@ public class FisheryBoat : MonoBehaviour
 		}
 		while ((transform.position - target).sqrMagnitude > 0.0001f)
 		{
-			transform.position = Vector3.MoveTowards(transform.position, target, speed * Time.deltaTime);
+			Vector3 delta = target - transform.position;
+			float step = speed * Time.deltaTime;
+			transform.position = (delta.magnitude <= step) ? target : transform.position + delta.normalized * step;
 			yield return null;
 		}
 		transform.position = target;

@@ -24,8 +24,9 @@ public class FishingController : MonoBehaviour
 	// 釣りレベル・経験値
 	public int m_FishingLevel = 1;
 	public int m_FishingExp = 0;
-	// 演出用の釣りレベル
-	public int m_DummyLevel = 1;
+	// 演出用の釣りレベル（UIに出したレベル。まだ出していなければ実際のレベル）
+	private int m_ShownLevel = -1;
+	public int m_DummyLevel { get { return (m_ShownLevel < 0) ? m_FishingLevel : m_ShownLevel; } }
 	private bool m_LvUpFlag = false;
 
 	// 所持竿（竿の名前がキー）
@@ -61,11 +62,6 @@ public class FishingController : MonoBehaviour
 		{
 			m_RodRepairer = gameObject.AddComponent<FishingRodRepairer>();
 		}
-	}
-
-	private void Start()
-	{
-		m_DummyLevel = m_FishingLevel;
 	}
 
 	//-----------------------------------------------
@@ -130,7 +126,7 @@ public class FishingController : MonoBehaviour
 	/// </summary>
 	public void UpdateFishingUI()
 	{
-		m_DummyLevel = m_FishingLevel;
+		m_ShownLevel = m_FishingLevel;
 		FishingLevelParam.Param param = GetFishingLevelParam(m_FishingLevel);
 		FishingFightUI ui = FishingFightUI.sInstance;
 		if (ui != null)

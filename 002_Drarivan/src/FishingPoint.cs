@@ -1258,7 +1258,7 @@ public class FishingPoint : MonoBehaviour
         ArrayUtility_.Shuffle(watchPoint);
         for (int i = 0; i < watchers.Length; i++)
         {
-            CharacterState_WatchFishing.Data watcherData = new CharacterState_WatchFishing.Data();
+            CharacterState_WatchFishing.aj watcherData = new CharacterState_WatchFishing.aj();
             WatchPoint point = watchPoint[i];
             // Each watcher stands at a random spot within WatchPointRandomRadius of its point.
             watcherData.position = point.position + offset + ((Vector3)Random.insideUnitCircle * WatchPointRandomRadius);

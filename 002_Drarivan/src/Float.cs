@@ -102,7 +102,9 @@ public class Float : MonoBehaviour
 	{
 		while (target != null && (transform.position - target.position).sqrMagnitude > 0.01f)
 		{
-			transform.position = Vector3.MoveTowards(transform.position, target.position, m_CatchupSpeed * Time.deltaTime);
+			Vector3 delta = target.position - transform.position;
+			float step = m_CatchupSpeed * Time.deltaTime;
+			transform.position = (delta.magnitude <= step) ? target.position : transform.position + delta.normalized * step;
 			yield return null;
 		}
 	}

@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Static holder only; its enums are named from outside as Tutorial.ButtonType and so on.
+/// Root of the tutorial steps (TutorialBase derives from it), so the steps name its enums
+/// unqualified; from outside they are named as Tutorial.ButtonType and so on.
 /// </summary>
-public static class Tutorial
+public abstract class Tutorial : MonoBehaviour
 {
 	/// <summary>
 	/// チュートリアルをかける、建物のタイプ

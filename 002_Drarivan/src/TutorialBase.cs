@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public abstract class TutorialBase : MonoBehaviour
+public abstract class TutorialBase : Tutorial
 {
     protected static readonly float DEFAULT_CAMERA_SIZE = 10.0f;
     protected static readonly float NEAR_CAMERA_SIZE = 6.0f;

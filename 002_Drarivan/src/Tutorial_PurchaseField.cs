@@ -86,7 +86,7 @@ public class Tutorial_PurchaseField : TutorialBase2<Tutorial_PurchaseField> {
 	{
 		// Two or more new fields already means the lesson is done, unless it is at the final wait,
 		// which must still run out.
-		if(_GetNewFields()>=2 && Progress!=STATE.WAIT_SHOPB3)
+		if(_GetNewFields()>=2 && Progress!=(int)StateList.WAIT_SHOPB3)
 		{
 			return true;
 		}

@@ -36,7 +36,7 @@ public class Tutorial_PuzzleEventNewYear2017 : TutorialBase2<Tutorial_PuzzleEven
 
 		// Needs both the puzzle unlock and NyanOval tutorials finished, then checks that event 2
 		// is among the running event IDs.
-		case STATE.WAIT_ENABLE_EVENT:
+		case (int)StateList.WAIT_ENABLE_EVENT:
 			// パズルチュートリアル終了 + おトドチュートリアル終了
 			if( TutorialController.IsTutorialEnd("PuzzleUnlocked") && TutorialController.IsTutorialEnd("NyanOval") ) {
 				PuzzleEventModel pem = EventController.GetInstance().GetPuzzleEvent();

@@ -35,7 +35,7 @@ public class Tutorial_PuzzleEventSkyTree : TutorialBase2<Tutorial_PuzzleEventSky
 		
 		switch (Progress) {
 
-		case STATE.WAIT_ENABLE_EVENT:
+		case (int)StateList.WAIT_ENABLE_EVENT:
 			// パズルチュートリアル終了
 			if( TutorialController.IsTutorialEnd("PuzzleUnlocked") ) {
 				PuzzleEventModel pem = EventController.GetInstance().GetPuzzleEvent();

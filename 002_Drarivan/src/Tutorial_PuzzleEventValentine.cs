@@ -34,7 +34,7 @@ public class Tutorial_PuzzleEventValentine : TutorialBase2<Tutorial_PuzzleEventV
 		
 		switch (Progress) {
 
-		case STATE.WAIT_ENABLE_EVENT:
+		case (int)StateList.WAIT_ENABLE_EVENT:
 			// パズルチュートリアル終了
 			if( TutorialController.IsTutorialEnd("PuzzleUnlocked") ) {
 				PuzzleEventModel pem = EventController.GetInstance().GetPuzzleEvent();

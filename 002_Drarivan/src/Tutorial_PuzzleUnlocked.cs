@@ -55,7 +55,7 @@ public class Tutorial_PuzzleUnlocked : TutorialBase2<Tutorial_PuzzleUnlocked> {
 		
 		switch (Progress) {
 			
-		case STATE.WAIT_ENABLE_EVENT:
+		case (int)StateList.WAIT_ENABLE_EVENT:
 			// Requires the puzzle event function to be unlocked and player level 10 or higher.
 			if( FunctionController.I.IsFunctionUnlocked(FunctionType.PUZZLE_EVENT) &&
 			    10 <= PlayerController.sInstance.m_Level ) {

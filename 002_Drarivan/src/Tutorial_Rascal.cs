@@ -80,11 +80,11 @@ public class Tutorial_Rascal : TutorialBase2<Tutorial_Rascal> {
 		base.Update();
 		switch(Progress)
 		{
-		case STATE.WAIT_ENABLE_EVENT1:
-		case STATE.WAIT_ENABLE_EVENT2:
-		case STATE.WAIT_ENABLE_EVENT3:
-		case STATE.WAIT_ENABLE_EVENT4:
-		case STATE.WAIT_ENABLE_EVENT5:
+		case (int)StateList.WAIT_ENABLE_EVENT1:
+		case (int)StateList.WAIT_ENABLE_EVENT2:
+		case (int)StateList.WAIT_ENABLE_EVENT3:
+		case (int)StateList.WAIT_ENABLE_EVENT4:
+		case (int)StateList.WAIT_ENABLE_EVENT5:
 			
 			// Every wait uses the same gate: score event 1 enabled and level at least 10.
 			if( ScoreEventUtil.IsScoreEventEnable(1) && 10 <= PlayerController.sInstance.m_Level ) {

@@ -3319,6 +3319,12 @@ public partial class UIController : MonoBehaviour
     return gameObject4;
   }
 
+  public static T GetDialog<T>(string dialogName) where T : DialogBase
+  {
+    GameObject dialog = UIController._GetDialog(dialogName);
+    return (UnityEngine.Object) dialog != (UnityEngine.Object) null ? dialog.GetComponent<T>() : default (T);
+  }
+
   public static bool IsPopupOpened()
   {
     // This covers the world popups only. Dialogs and facility panels are not included.
