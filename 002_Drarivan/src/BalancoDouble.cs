@@ -1,5 +1,8 @@
 using UnityEngine;
 
-public class BalancoDouble : DecopartsManager
+/// <summary>
+/// 2人乗りのブランコ。板の表示は BalancoViewDouble が受け持つ
+/// </summary>
+public class BalancoDouble : Balanco
 {
 }

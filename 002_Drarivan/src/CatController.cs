@@ -883,7 +883,7 @@ public class CatController : MonoBehaviour
              * その為、ContinueTutorial02の段階では、島に出る事が無くなった
              * そのため猫の召喚を抑制する為に壊れているフラグを確認するロジックを追加した
              */
-            BrokenStaircase brokenStaircase
+            ExtendFieldManager brokenStaircase
                 = MapController.I.GetFirstMapManager().GetBrokenStaircase();
             if (brokenStaircase.HasOpenedStaircase())
             {
@@ -1030,7 +1030,7 @@ public class CatController : MonoBehaviour
     public static Character CreateTraveler(Vector3 pos, TravelerCharaModel _param, bool _isMine, int cnt)
     {
         Character tmp = _CreateCat(pos, /*id*/ 1000, sInstance.m_travelerBox, Character.CatType.TRAVELER);
-        tmp.charaType = (_isMine) ? Character.CatType.TRAVELER_MYUSER : Character.CatType.TRAVELER_OTHERUSER;
+        tmp.charaType = (_isMine) ? Character.CatType.MY_TRAVELER : Character.CatType.TRAVELER;
 
         // パラシュート基
         GameObject prefab = (GameObject)(UnityEngine.Object.Instantiate(sInstance.m_travelerParachutePrefab));

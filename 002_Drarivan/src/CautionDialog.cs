@@ -1686,7 +1686,7 @@ public class CautionDialog : DialogBase
 
 			#region 作物
 			default:
-				if (m_ItemParam[itemId].ShopType == ShopType.FARM)
+				if (m_ItemParam[itemId].ShopType == ShopType.CROP)
 				{
 					if (dialog.name == "CROPS")
 					{
@@ -1858,7 +1858,7 @@ public class CautionDialog : DialogBase
 			return GetFormatText("HINT11", targetItem);
 		}
 		#endregion
-		else if (m_ItemParam[(int)targetItem].ShopType == ShopType.FARM)
+		else if (m_ItemParam[(int)targetItem].ShopType == ShopType.CROP)
 		{
 			return GetFormatText(isFacilityHintText
 				? "HINT13"

@@ -329,6 +329,11 @@ public enum CharaAnime
 	SlideBack,	// スライダー　背面
 
 	Worship,	// おとりけんグラン合格時
+	// 飾りが使う動作
+	FrontWait, Back_Wait, ScaleLadder_Wait, ScaleLadder_Wait_Back, GladMess, GladMess4, FarmIdle,
+	Climbing, Descending, Jumping4, Cycle_00, Cycle, Eat2, Eat2_back, Treeup, Treedown, TryingToSealEnd, Sit_L, Idarm,
+	SwingHammockSitting_Start, SwingHammockSitting_Wait, SwingHammockSitting_End,
+	SwingHammockSleepSitting_Start, SwingHammockSleepSitting_Wait, SwingHammockSleepSitting_End, ChairSleep_Wait,
 
 	/// <summary>
 	/// A new anchor at 95000 keeps these IDs apart from the sequential block above.

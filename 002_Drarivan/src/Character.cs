@@ -18,7 +18,10 @@ public class Character : MonoBehaviour
 		None = 0x0,
 		LowLayerTapReactionNotUsed = 0x1,
 		DelayMovedState = 0x2,
-		NoCheckInterrupt = 0x4
+		NoCheckInterrupt = 0x4,
+		HideParameter = 0x8,
+		PreventChangeDirection = 0x10,
+		PreventRunAway = 0x20
 	}
 
 	private class CONTEXT
@@ -605,6 +608,13 @@ public class Character : MonoBehaviour
 		}
 	}
 
+	public TapReactionContext lastTapReaction;
+
+	public void ForceUpdateTapReaction()
+	{
+		lastTapReaction = (contextStack.Count > 0) ? contextStack.Peek().reaction : null;
+	}
+
 	public void TapReaction()
 	{
 		if (contextStack.Count > 0)
@@ -615,6 +625,7 @@ public class Character : MonoBehaviour
 				TapReactionContext reaction = cONTEXT.reaction;
 				if (reaction != null)
 				{
+					lastTapReaction = reaction;
 					if (reaction.ImmediateTapReaction != null)
 					{
 						reaction.ImmediateTapReaction();

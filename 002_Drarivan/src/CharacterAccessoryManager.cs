@@ -382,7 +382,7 @@ public class CharacterAccessoryManager : MonoBehaviour
         foreach (var accessory in m_AccessoryList)
         {
             // Assumes every worn accessory has a wearAccessoryInfo; a null one would throw here.
-            if (accessory.wearAccessoryInfo.SpecialMotion != CharaAnime.UNKNOWN)
+            if (accessory.wearAccessoryInfo.SpecialMotion != CharaAnime.None)
             {
                 return true;
             }
@@ -419,7 +419,7 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         foreach (var accessory in m_AccessoryList)
         {
-            if (accessory.wearAccessoryInfo.SpecialMotion == CharaAnime.UNKNOWN)
+            if (accessory.wearAccessoryInfo.SpecialMotion == CharaAnime.None)
             {
                 continue;
             }

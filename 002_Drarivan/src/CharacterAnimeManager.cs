@@ -31,7 +31,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
     int animeRepeat = -1;
     [SerializeField] private int _animeRepeat = -1;
 
-    CharaAnime nowAnime = CharaAnime.NONE;
+    CharaAnime nowAnime = CharaAnime.None;
     exSpriteAnimState animeState = null;
     exSpriteAnimState accessoryAnimeState = null;
     Action onPlayCompleted = null;
@@ -66,7 +66,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
 
     private List<exSpriteAnimation> playingToolAnime = new List<exSpriteAnimation>();
 
-    [SerializeField] CharaAnime _currentAnime = CharaAnime.NONE;
+    [SerializeField] CharaAnime _currentAnime = CharaAnime.None;
 
     bool ___stopAnime = false;
 

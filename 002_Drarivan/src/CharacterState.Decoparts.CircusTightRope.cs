@@ -119,7 +119,7 @@ public class CharacterState_Decoparts_CircusTightRope
 				yield return null;
 
 				// おじさんのターン待ち.
-				if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+				if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 				{
 					tumblePer = m_Decoparts.CanTumble();
 
@@ -208,13 +208,13 @@ public class CharacterState_Decoparts_CircusTightRope
 			{
 				// This assigns the next state before Exit, so leaving the rope goes straight into
 				// the GotoDecoparts state.
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
 				yield return null;
 				Exit();
 				yield return null;
 			}
 
-			if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+			if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 			{
 				animeManager.PlayLoop(CharaAnime.DrumNoTool);
 				RunAsyncAndBlockedResume(_FadeOut());
@@ -407,7 +407,7 @@ public class CharacterState_Decoparts_CircusTightRope
 
 				//その場でジャンプアニメを行う
 			case CircusTightRope.ActionType.ACTION:
-				if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+				if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 				{
 					character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 				}
@@ -426,10 +426,10 @@ public class CharacterState_Decoparts_CircusTightRope
 					animeManager.SetActiveShadow(false);
 
 					//アニメを切り替える
-					animeType = (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE) ? CharaAnime.Cycle_00 : CharaAnime.Cycle;
+					animeType = (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR) ? CharaAnime.Cycle_00 : CharaAnime.Cycle;
 
 					//キャラクターが向いてる方向に合わせて、車輪に対するキャラクターの左右を配置しなおす
-					if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+					if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 					{
 						character.Direction = (!m_Decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 					}
@@ -445,7 +445,7 @@ public class CharacterState_Decoparts_CircusTightRope
 					if (beforeActionType != CircusTightRope.ActionType.CYCLE)
 					{
 						//最初に車輪のライダーをずらしておく
-						if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+						if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 						{
 							Vector3 pos = m_Decoparts.CycleTransform.localPosition;
 							pos.z += 1f;
@@ -474,7 +474,7 @@ public class CharacterState_Decoparts_CircusTightRope
 
 					//キャラが自分で動く
 					//おじさんならcycleを手動で動かす
-					if (m_Param.Ctype == CircusTightRope.CharacterType.TUMBLE)
+					if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 					{
                         animeManager.PlayLoop(CharaAnime.CycleMove);
 						m_Decoparts.CycleAnime(true);

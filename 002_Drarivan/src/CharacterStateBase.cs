@@ -544,7 +544,7 @@ public class CharacterStateBase {
 			DecoHouse decoHouse = DecoHouse.GetRandomDecoHouse();
 			if( decoHouse ) {
 				Exit();
-				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af( decoHouse.GetComponent<ObjectManager>() ) );
+				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param( decoHouse.GetComponent<ObjectManager>() ) );
 				return;
 			}
 		}
@@ -871,7 +871,7 @@ public class CharacterStateBase {
 	protected void Jump( Vector3 target, float height, bool tumble = true, bool normalizePosition = true ) {
 		tapJumping = false;
 		// Jumps cannot be escaped, auto-walked or suspended partway.
-		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DisableEscape | Character.ROUTINE_TRAITS.DisableAutoWalk | Character.ROUTINE_TRAITS.DisableSuspend;
+		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DelayMovedState;
 		RunAsyncAndBlockedResume( _Jump( target, height, tumble, normalizePosition ), traits, TapReactionContext.CreateImmediate( JumpTap ) );
 	}
 
@@ -2049,7 +2049,7 @@ public class CharacterStateBase {
 				float time = moveLinearLength / speed;
 				float rtime = 1f / time;
 				float t = 0f;
-				CharaAnime anime = !front ? CharaAnime.BackRunning : CharaAnime.FrontRunning;
+				CharaAnime anime = !front ? CharaAnime.ReflectionWalkBack : CharaAnime.ReflectionWalkFront;
 				while( true ) {
 					if( IsObjectMoved() || IsResetMoved() || IsObjectDestroyed() ) {
 						yield break;
@@ -2922,7 +2922,7 @@ public class CharacterStateBase {
 	/// ramp.
 	/// </summary>
 	private void _MoveSlope( Vector3 target, bool normalizePosition = true ) {
-		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DisableEscape | Character.ROUTINE_TRAITS.DisableAutoWalk | Character.ROUTINE_TRAITS.DisableSuspend;
+		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DelayMovedState;
 		RunAsyncAndBlockedResume( _MoveSlopeRoutine( target, normalizePosition ), traits );
 	}
 

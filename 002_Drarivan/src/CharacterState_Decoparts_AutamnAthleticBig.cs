@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_AutamnAthleticBig : CharacterState_Decopar
 		yield return null;
 
 		animeManager.PlayLoop( CharaAnime.Wait, false );
-		if( m_Param.Ctype == AutamnAthleticBig.ActorType.CRAWL )
+		if( m_Param.Ctype == AutamnAthleticBig.ActorType.CRAWL_VISITOR )
 		{
 			if( m_Decoparts.HasStateCrawl() )
 			{
@@ -152,7 +152,7 @@ public class CharacterState_Decoparts_AutamnAthleticBig : CharacterState_Decopar
 			{
 				// Leaves for another deco when the route list ran out without an end or
 				// interruption point.
-				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, null), false );
+				character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null), false );
 				yield return null;
 
 				Exit();

@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_BeachHouse : CharacterState_DecopartsBase
 		yield return null;
 		// Set only once the entry point is reached.
 		this.playing = true;
-		if (this.routineParam.actionType == BeachHouse.ActionType.SEAT)
+		if (this.routineParam.actionType == BeachHouse.ActionType.SIT_AROUND)
 		{
 			// The way in is entry, middle, turn, break, breakEnd. The way back is breakEnd, break,
 			// turnEnd, turn, middle, entry, so turnEnd is used only on the return.

@@ -105,7 +105,7 @@ public class CharacterState_Decoparts_BearBalloonStump : CharacterState_Decopart
 		switch( this.m_param.type )
 		{
 			// 通常キャラ
-			case BearBalloonStump.ActionType.DEFAULT:
+			case BearBalloonStump.ActionType.CUSTOMER_00:
 				RunAsyncAndBlockedResume( DefaultAction() );
 				break;
 			// Only DEFAULT is supported; any other type throws before the character moves.

@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_BreadCornet : CharacterState_DecopartsBase
 		yield return null;
 		BreadCornet.ActionType actionType = this.routineParam.actionType;
 		// Only BRIDGE has a routine. Other types end once entryPoint is reached.
-		if (actionType == BreadCornet.ActionType.BRIDGE)
+		if (actionType == BreadCornet.ActionType.BRIDGE1)
 		{
 			base.RunAsyncAndBlockedResume(this.BridgeRoutine(this.routineParam, resumed), null, null);
 			yield return null;

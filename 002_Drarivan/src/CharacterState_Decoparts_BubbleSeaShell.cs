@@ -79,8 +79,8 @@ public class CharacterState_Decoparts_BubbleSeaShell : CharacterState_DecopartsB
 		this.m_charaAnime = this.m_param.charaAnime;
 		this.m_activeTime = this.m_param.activeTime;
 		BubbleSeaShell.ActionType type = this.m_param.type;
-		// Only ENTRY is supported. Any other type throws.
-		if (type != BubbleSeaShell.ActionType.ENTRY)
+		// Only CUSTOMER_00 is supported. Any other type throws.
+		if (type != BubbleSeaShell.ActionType.CUSTOMER_00)
 		{
 			throw new Exception("unknown customer type");
 		}

@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_ChocolateFountain : CharacterState_Decopar
 		yield return null;
 		playing = true;
 
-		if( routineParam.actionType == ChocolateFountain.ActionType.SitForAWhile ) {
+		if( routineParam.actionType == ChocolateFountain.ActionType.SitAround ) {
 
 			// 中継地点へ移動
 			KeepGotoNoNormalize( middlePosition );

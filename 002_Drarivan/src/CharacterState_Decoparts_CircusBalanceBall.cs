@@ -89,7 +89,7 @@ public class CharacterState_Decoparts_CircusBalanceBall : CharacterState_Decopar
 		this.playing = true;
 		m_Decoparts.Playing = true;
 
-		if (m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.CIRCUS)
+		if (m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.BALL)
 		{
 			m_Decoparts.BallAnime(true);
 		}
@@ -114,7 +114,7 @@ public class CharacterState_Decoparts_CircusBalanceBall : CharacterState_Decopar
 		}
 
         playing = false;
-		if (m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.CIRCUS)
+		if (m_Decoparts.TargetType == CircusBalanceBall.DECOTYPE.BALL)
 		{
 			m_Decoparts.BallAnime(false);
 		}

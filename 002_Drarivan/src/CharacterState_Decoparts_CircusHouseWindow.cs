@@ -85,7 +85,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
             yield return null;
 		}
 
-        if ( routineParam.actionType == CircusHouseWindow.ActionType.ESCAPE ||
+        if ( routineParam.actionType == CircusHouseWindow.ActionType.SIT ||
              routineParam.actionType == CircusHouseWindow.ActionType.WINDOWJUMP )
         {
             SetLookDirection( thresholdPosition );
@@ -165,7 +165,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
 
         playing = true;
 
-        if ( routineParam.actionType == CircusHouseWindow.ActionType.ESCAPE )
+        if ( routineParam.actionType == CircusHouseWindow.ActionType.SIT )
         {
             animeManager.PlayLoop( CharaAnime.Sit, false );
             Vector3 sitDownPosition = character.transform.localPosition;
@@ -297,7 +297,7 @@ public class CharacterState_Decoparts_CircusHouseWindow : CharacterState_Decopar
             PlayJumpMotionAsync( entryPosition, DEFAULT_JUMP_SPEED, decoHouse.WindowJumpHeight );
             yield return null;
         }
-        else if ( routineParam.actionType == CircusHouseWindow.ActionType.ESCAPE )
+        else if ( routineParam.actionType == CircusHouseWindow.ActionType.SIT )
         {
             animeManager.PlayLoop( CharaAnime.Run, false );
             {

@@ -82,9 +82,9 @@ public class CharacterState_Decoparts_DeckHouse : CharacterState_DecopartsBase
         }
         Vector3 exitPosition = (decoparts.transform.localPosition) + routineParam.exitPoint;
 
-        // For SAKURAPOND: entry 0 is in-house, 1 is deck, 2 is in-house then deck. Any other entry
+        // For NORMAL_DECK: entry 0 is in-house, 1 is deck, 2 is in-house then deck. Any other entry
         // is END, which leaves the routine at once without moving.
-        if (sakuraPond.currentDecoType == DeckHouse.DecoType.SAKURAPOND)
+        if (sakuraPond.currentDecoType == DeckHouse.DecoType.NORMAL_DECK)
         {
             switch (routineParam.entryIndex)
             {

@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_DecoFloat : CharacterState_DecopartsBase
         Vector3 fromPosition = basePosition + routineParam.entryPoint;
         Vector3 toPosition = basePosition + routineParam.actionPoint;
 
-        if(routineParam.actionType == DecoFloat.ActionType.Work)
+        if(routineParam.actionType == DecoFloat.ActionType.Pull)
         {
             SetLookDirection(toPosition);
             // The shadow is hidden while jumping onto the float and shown again once the character
@@ -153,7 +153,7 @@ public class CharacterState_Decoparts_DecoFloat : CharacterState_DecopartsBase
         SetLookDirectionLR(fromPosition, false);
 
         // Return leg by type: Work jumps back with the shadow hidden, Cheer walks, and Jump jumps.
-        if(routineParam.actionType == DecoFloat.ActionType.Work)
+        if(routineParam.actionType == DecoFloat.ActionType.Pull)
         {
             // The shadow stays hidden after this jump until OnFinished or OnDecopartsMoving turns
             // it back on.

@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_DeviceDomino : CharacterState_DecopartsBas
         // Only the Glad action has a routine. Any other action type ends at once.
         switch(routineParam.actionType)
         {
-            case DeviceDomino.ActionType.Glad:
+            case DeviceDomino.ActionType.IN:
                 {
                     RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
                     yield return null;

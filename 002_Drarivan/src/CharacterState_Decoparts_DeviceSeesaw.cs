@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_DeviceSeesaw : CharacterState_DecopartsBas
         nyankoStatue = decoparts.GetComponent<DeviceSeesaw>();
         switch (routineParam.actionType)
         {
-            case DeviceSeesaw.ActionType.Move:
+            case DeviceSeesaw.ActionType.IN:
                 {
                     RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
                     yield return null;

@@ -67,7 +67,7 @@ public class CharacterState_Decoparts_DeviceSpring : CharacterState_DecopartsBas
 
 		switch (type)
 		{
-		case DeviceSpring.ActionType.ACTION1: // 右から左
+		case DeviceSpring.ActionType.IN: // 右から左
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null, null);
 			yield return null;
 			break;

@@ -57,8 +57,8 @@ public class CharacterState_Decoparts_Dresser : CharacterState_DecopartsBase
 
         var action = routineParam.actionType;
 
-        // Only the TOILET action has a routine. Any other action type ends the state at once.
-        if (action == Dresser.ActionType.TOILET)
+        // Only the SIT action has a routine. Any other action type ends the state at once.
+        if (action == Dresser.ActionType.SIT)
         {
             RunAsyncAndBlockedResume(SitRoutine(routineParam, resumed));
 

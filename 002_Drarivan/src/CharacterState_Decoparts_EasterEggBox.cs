@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_EasterEggBox : CharacterState_DecopartsBas
         var action = routineParam.actionType;
 
         // Only the NORMAL action has a routine. Any other action type ends the state at once.
-        if (action == EasterEggBox.ActionType.NORMAL)
+        if (action == EasterEggBox.ActionType.IN)
         {
             RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 

@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_Farm2Marmot : CharacterState_DecopartsBase
 		nyankoStatue = decoparts.GetComponent<Farm2Marmot>();
 		Farm2Marmot.ActionType a = routineParam.actionType;
 		// Only the Appear action has a routine; other action types end right away.
-		if ( a == Farm2Marmot.ActionType.Appear )
+		if ( a == Farm2Marmot.ActionType.IN )
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;

@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_Farm2Rabbit : CharacterState_DecopartsBase
 		nyankoStatue = decoparts.GetComponent<Farm2Rabbit>();
 		Farm2Rabbit.ActionType a = routineParam.actionType;
 		// Only the Appear action has a routine; other action types end right away.
-		if ( a == Farm2Rabbit.ActionType.Appear )
+		if ( a == Farm2Rabbit.ActionType.IN )
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;

@@ -83,7 +83,7 @@ public class CharacterState_Decoparts_FilmRedCarpet : CharacterState_DecopartsBa
 		else
 		{
 			m_Decoparts.Register(this, m_RoleType);
-			if (m_RoleType == FilmRedCarpet.RoleType.PERFORMER)
+			if (m_RoleType == FilmRedCarpet.RoleType.Performer)
 			{
 				RunAsyncAndBlockedResume(_Performer());
 				yield return null;

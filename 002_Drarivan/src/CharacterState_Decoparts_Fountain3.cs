@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 		// walking back.
 		playing = true;
 		
-		if (this.routineParam.actionType == global::Fountain3.ActionType.Sit)
+		if (this.routineParam.actionType == global::Fountain3.ActionType.SitAround)
 		{
 			this.KeepGotoNoNormalize(middlePosition);
 			yield return null;//Finish arrive normalize position

@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_FunassyiStagePerfomer : CharacterState_Dec
 		}
 		if (!base.RequestingAbort())
 		{
-			base.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager, null));
+			base.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager, null));
 			base.QuitCurrentState();
 		}
 		return;
@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_FunassyiStagePerfomer : CharacterState_Dec
 		{
 			if (!base.RequestingAbort())
 			{
-				base.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager, null));
+				base.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager, null));
 				yield return null;
 			}
 			base.QuitCurrentState();

@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_Halloween15House2 : CharacterState_Decopar
 			// ルーム退場
 			if(!exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager));			yield return null;
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));			yield return null;
 				Exit();																									yield return null;
 			}
 			// ランダムでアニメーション

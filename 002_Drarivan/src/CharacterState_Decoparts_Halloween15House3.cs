@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 			// ルーム退場
 			if(!exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager));		yield return null;
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));		yield return null;
 				Exit();																								yield return null;
 			}
 			// ランダムでアニメーション
@@ -157,7 +157,7 @@ public class CharacterState_Decoparts_Halloween15House3 : CharacterState_Decopar
 			case Halloween15House3.ActionType.SLEEP	:	// 寝る
 				Character.DIRECTION	sitDirection = ((fromPosition.x < toPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | ((fromPosition.y < toPosition.y + 0.3f) ? Character.DIRECTION.Front : Character.DIRECTION.Back);
 				character.Direction = sitDirection;
-				animeManager.Play(moveType == Halloween15House3.ActionType.SLEEP ? CharaAnime.SleepBegin : CharaAnime.SitDown);
+				animeManager.Play(moveType == Halloween15House3.ActionType.SLEEP ? CharaAnime.SleepBegin : CharaAnime.Sitdown);
 				float	t = 0f;
 				// With an actionTime of 0 the slide is skipped, and the SetPosition below still
 				// places the character.

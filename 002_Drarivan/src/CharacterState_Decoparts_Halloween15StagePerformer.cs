@@ -111,7 +111,7 @@ public class CharacterState_Decoparts_Halloween15StagePerformer : CharacterState
 		// コンサートが満員で入って来たので去る
 		if (!RequestingAbort()) {
 			ChangeState(CharacterState.GotoDecoparts,
-			            new CharacterState_GotoDecoparts.af(objManager));
+			            new CharacterState_GotoDecoparts.Param(objManager));
 			QuitCurrentState();
 		}
 	}
@@ -132,7 +132,7 @@ public class CharacterState_Decoparts_Halloween15StagePerformer : CharacterState
 			if (!RequestingAbort()) {
 				// ステージが満員なら去る
 				ChangeState(CharacterState.GotoDecoparts,
-				            new CharacterState_GotoDecoparts.af(objManager));
+				            new CharacterState_GotoDecoparts.Param(objManager));
 				yield return null;
 			}
 

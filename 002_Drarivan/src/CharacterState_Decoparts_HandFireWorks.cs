@@ -142,7 +142,7 @@ public class CharacterState_Decoparts_HandFireWorks : CharacterState_DecopartsBa
 
         switch (m_param.type)
         {
-            case HandFireWorks.ActionType.DEFAULT:
+            case HandFireWorks.ActionType.CUSTOMER_00:
                 RunAsyncAndBlockedResume(DefaultAction());
                 break;
             default:

@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_IceCreamTower : CharacterState_DecopartsBa
 
 		switch(routineParam.actionType)
 		{
-			case IceCreamTower.ActionType.BRIDGE:
+			case IceCreamTower.ActionType.BRIDGE1:
 			{
 				RunAsyncAndBlockedResume(BridgeRoutine(routineParam, resumed), null);
 				yield return null;

@@ -85,7 +85,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
             if ( exit == false ) {
                 // If the reverse route never reached an end entry, the character is sent back
                 // through GotoDecoparts and this state exits.
-                character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af( objManager ) );
+                character.ChangeState( CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param( objManager ) );
                 yield return null;
                 Exit();
                 yield return null;
@@ -206,7 +206,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
                         //進む方向に合わせて向きを代入
                         _BaseAnime = ( character.IsBack() || character.Direction == Character.DIRECTION.BackLeft || character.Direction == Character.DIRECTION.BackRight )
                                      ? CharaAnime.CrawlBack
-                                     : CharaAnime.Crawl;
+                                     : CharaAnime.CrawlFront;
                     }
                     else if ( _Action == ManyDoorHouse.ActionState.WALK ) {
                         _BaseAnime = CharaAnime.Walk;

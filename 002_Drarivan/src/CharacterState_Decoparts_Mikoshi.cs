@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_Mikoshi : CharacterState_DecopartsBase {
 
       if (!exit) {
         // 戻り
-        character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager));
+        character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));
         yield return null;
 
         Exit();

@@ -104,7 +104,7 @@ public class CharacterState_Decoparts_PKidsStagePerfomer : CharacterState_Decopa
 			if (!RequestingAbort())
 			{
 				ChangeState(CharacterState.GotoDecoparts,
-							new CharacterState_GotoDecoparts.af(objManager, null));
+							new CharacterState_GotoDecoparts.Param(objManager, null));
 				QuitCurrentState();
 			}
 		}
@@ -127,7 +127,7 @@ public class CharacterState_Decoparts_PKidsStagePerfomer : CharacterState_Decopa
 			if (!RequestingAbort())
 			{
 				ChangeState(CharacterState.GotoDecoparts,
-							new CharacterState_GotoDecoparts.af(objManager, null));
+							new CharacterState_GotoDecoparts.Param(objManager, null));
 				yield return null;
 			}
 			QuitCurrentState();

@@ -13,7 +13,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
   private PotJump.RoutineParam routineParam;
 
   public CharacterState_Decoparts_PotJump(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_PotJump)
+    : base(chara, anime, CharacterState.Decoparts_PotJump)
   {
   }
 
@@ -62,7 +62,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
     this.HideShadow();
     // The jump lands half a unit above the sit point, and the Sit move then lowers the cat onto
     // sitPoint itself.
-    this.PlayJumpMotionAsync(this.routineParam.sitPoint + Vector3.up * 0.5f, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    this.PlayJumpMotionAsync(this.routineParam.sitPoint + Vector3.up * 0.5f, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
     if (this.decoparts.IsTurned())
       this.character.Direction = Character.DIRECTION.Right;
@@ -90,7 +90,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
     this.PlayLoop(CharaAnime.Wait);
     this.WaitForSecond(1f);
     yield return (object) null;
-    this.PlayJumpMotionAsync(this.routineParam.entryPoint, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    this.PlayJumpMotionAsync(this.routineParam.entryPoint, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
   }
 }

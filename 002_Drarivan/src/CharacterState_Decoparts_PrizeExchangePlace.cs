@@ -15,7 +15,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
   private bool win;
 
   public CharacterState_Decoparts_PrizeExchangePlace(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_PrizeExchangePlace)
+    : base(chara, anime, CharacterState.Decoparts_PrizeExchangePlace)
   {
   }
 

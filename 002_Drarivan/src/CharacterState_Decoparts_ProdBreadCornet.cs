@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdBreadCornet : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdBreadCornet(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdBreadCornet)
+    : base(chara, anime, CharacterState.Decoparts_ProdBreadCornet)
   {
   }
 }

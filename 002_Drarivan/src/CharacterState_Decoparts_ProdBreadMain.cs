@@ -12,7 +12,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
   private ProdBreadMain.RoutineParam param;
   private Vector3 defaultPosition = Vector3.zero;
 
-  public CharacterState_Decoparts_ProdBreadMain(Character chara, CharacterAnimeManager anime, object param, bool resume) : base(chara, anime, Character.CharacterState.Decoparts_ProdBreadMain)
+  public CharacterState_Decoparts_ProdBreadMain(Character chara, CharacterAnimeManager anime, object param, bool resume) : base(chara, anime, CharacterState.Decoparts_ProdBreadMain)
   {
   }
 
@@ -104,7 +104,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
       {
         decopartsProdBreadMain.character.SetFront();
         decopartsProdBreadMain.SetLookDirection(decopartsProdBreadMain.decoparts.GetCenter());
-        decopartsProdBreadMain.PlayJumpMotionAsync(decopartsProdBreadMain.param.ridePoint, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+        decopartsProdBreadMain.PlayJumpMotionAsync(decopartsProdBreadMain.param.ridePoint, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
         yield return (object) null;
         // The position is snapped to ridePoint after the jump, so the ride's base position is
         // exact.
@@ -153,7 +153,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
         }
         decopartsProdBreadMain.SetLookDirection(decopartsProdBreadMain.param.jumpPoint);
         decopartsProdBreadMain.character.SetBack();
-        decopartsProdBreadMain.PlayJumpMotionAsync(decopartsProdBreadMain.param.jumpPoint, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+        decopartsProdBreadMain.PlayJumpMotionAsync(decopartsProdBreadMain.param.jumpPoint, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
         yield return (object) null;
       }
       // This runs after a ride and after an aborted wait alike: playing is cleared and the lid

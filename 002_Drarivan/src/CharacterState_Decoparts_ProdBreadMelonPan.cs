@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdBreadMelonPan : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdBreadMelonPan(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdBreadMelonPan)
+    : base(chara, anime, CharacterState.Decoparts_ProdBreadMelonPan)
   {
   }
 }

@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdBreadNyankoPan : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdBreadNyankoPan(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdBreadNyankoPan)
+    : base(chara, anime, CharacterState.Decoparts_ProdBreadNyankoPan)
   {
   }
 }

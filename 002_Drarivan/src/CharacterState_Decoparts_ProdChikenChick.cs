@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdChikenChick : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdChikenChick(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdChikenChick)
+    : base(chara, anime, CharacterState.Decoparts_ProdChikenChick)
   {
   }
 }

@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdChikenChickBottom : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdChikenChickBottom(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdChikenChickBottom)
+    : base(chara, anime, CharacterState.Decoparts_ProdChikenChickBottom)
   {
   }
 }

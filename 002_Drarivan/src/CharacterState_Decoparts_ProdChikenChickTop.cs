@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdChikenChickTop : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdChikenChickTop(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdChikenChickTop)
+    : base(chara, anime, CharacterState.Decoparts_ProdChikenChickTop)
   {
   }
 }

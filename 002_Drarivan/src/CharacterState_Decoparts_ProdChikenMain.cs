@@ -4,7 +4,7 @@
 public class CharacterState_Decoparts_ProdChikenMain : CharacterState_DecopartsBase
 {
   public CharacterState_Decoparts_ProdChikenMain(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdChikenMain)
+    : base(chara, anime, CharacterState.Decoparts_ProdChikenMain)
   {
   }
 }

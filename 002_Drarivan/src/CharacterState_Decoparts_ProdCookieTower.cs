@@ -12,7 +12,7 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
   private ProdCookieTower.RoutineParam m_param;
   private Vector3 defaultPosition = Vector3.zero;
 
-  public CharacterState_Decoparts_ProdCookieTower(Character chara, CharacterAnimeManager anime, object param, bool resume) : base(chara, anime, Character.CharacterState.Decoparts_ProdCookieTower)
+  public CharacterState_Decoparts_ProdCookieTower(Character chara, CharacterAnimeManager anime, object param, bool resume) : base(chara, anime, CharacterState.Decoparts_ProdCookieTower)
   {
   }
 
@@ -65,7 +65,7 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
       decopartsProdCookieTower.character.Direction = decopartsProdCookieTower.m_param.index != 0 ? Character.DIRECTION.BackRight : Character.DIRECTION.Back;
     else
       decopartsProdCookieTower.character.Direction = decopartsProdCookieTower.m_param.index != 0 ? Character.DIRECTION.Back : Character.DIRECTION.BackRight;
-    decopartsProdCookieTower.PlayJumpMotionAsync(decopartsProdCookieTower.m_param.subPoint[0], CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    decopartsProdCookieTower.PlayJumpMotionAsync(decopartsProdCookieTower.m_param.subPoint[0], CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
     if (decopartsProdCookieTower.m_deco.IsTurned())
       decopartsProdCookieTower.character.Direction = decopartsProdCookieTower.m_param.index != 0 ? Character.DIRECTION.Left : Character.DIRECTION.Right;
@@ -94,7 +94,7 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
       decopartsProdCookieTower.character.Direction = decopartsProdCookieTower.m_param.index != 0 ? Character.DIRECTION.Right : Character.DIRECTION.Left;
     decopartsProdCookieTower.PlayAnimeAndMoveAsync(CharaAnime.Situp, decopartsProdCookieTower.GetPosition() + sitOffset, -1f);
     yield return (object) null;
-    decopartsProdCookieTower.PlayJumpMotionAsync(decopartsProdCookieTower.m_param.movePoint, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    decopartsProdCookieTower.PlayJumpMotionAsync(decopartsProdCookieTower.m_param.movePoint, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
   }
 

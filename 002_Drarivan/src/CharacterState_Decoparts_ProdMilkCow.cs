@@ -12,7 +12,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
   private ProdMilkCow.RoutineParam routineParam;
 
   public CharacterState_Decoparts_ProdMilkCow(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdMilkCow)
+    : base(chara, anime, CharacterState.Decoparts_ProdMilkCow)
   {
   }
 
@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
       this.character.Direction = Character.DIRECTION.Right;
     else
       this.character.Direction = Character.DIRECTION.Left;
-    this.PlayJumpMotionAsync(middlePosition, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    this.PlayJumpMotionAsync(middlePosition, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
     // Faces along x from the entry toward the action point.
     if ((double) entryPosition.x < (double) actionPosition.x)
@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
       this.character.Direction = Character.DIRECTION.Back;
     else
       this.character.Direction = Character.DIRECTION.BackRight;
-    this.PlayJumpMotionAsync(exitPosition, CharacterState.DEFAULT_JUMP_SPEED, CharacterState.DEFAULT_JUMP_HEIGHT, (Action) null);
+    this.PlayJumpMotionAsync(exitPosition, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
     this.playing = false;
     yield return (object) null;

@@ -17,7 +17,7 @@ public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsB
   private ProdTofuBasket.ActionType actionType = ProdTofuBasket.ActionType.NUM;
 
   public CharacterState_Decoparts_ProdTofuBasket(Character chara, CharacterAnimeManager anime, object param, bool resume)
-    : base(chara, anime, Character.CharacterState.Decoparts_ProdTofuBasket)
+    : base(chara, anime, CharacterState.Decoparts_ProdTofuBasket)
   {
   }
 
@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_ProdTofuBasket : CharacterState_DecopartsB
     // Only In has a routine; any other action type ends the state right away.
     switch (actionType)
     {
-      case ProdTofuBasket.ActionType.In:
+      case ProdTofuBasket.ActionType.IN:
         RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null, null);
         yield return null;
         break;

@@ -43,8 +43,8 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
 	{
 		routineParam = (RiceCakeGrill.RoutineParam)param_;
 		nyankoStatue = decoparts.GetComponent<RiceCakeGrill>();
-		// Only the ROUTE action type runs a routine. Any other type ends the state right away.
-		if (routineParam.actionType == RiceCakeGrill.ActionType.ROUTE)
+		// Only the IN action type runs a routine. Any other type ends the state right away.
+		if (routineParam.actionType == RiceCakeGrill.ActionType.IN)
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null);
 			yield return null;

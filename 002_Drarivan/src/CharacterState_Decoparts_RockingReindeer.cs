@@ -97,8 +97,8 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		animeManager.SetActiveShadow(false);
 		PlayJumpMotionAsync(jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 		yield return null;
-		// Only ROUTE rides. Other action types jump on and go straight to the jump off.
-		if (routineParam.actionType == RockingReindeer.ActionType.ROUTE)
+		// Only Sit rides. Other action types jump on and go straight to the jump off.
+		if (routineParam.actionType == RockingReindeer.ActionType.Sit)
 		{
 			int num3;
 			if (!(fromPosition.x < toPosition.x))

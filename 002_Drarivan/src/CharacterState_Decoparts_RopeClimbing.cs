@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		int index = 0;
 		// Sets a back-facing direction from the climb direction and whether the part is flipped.
 		// The two cases mirror each other.
-		if (m_direction == RopeClimbing.CLIMBING_DIRECTION.RIGHT_UP)
+		if (m_direction == RopeClimbing.CLIMBING_DIRECTION.RIGHT)
 		{
 			if (!this.m_Decoparts.IsTurned())
 			{

@@ -75,7 +75,7 @@ public class CharacterState_Decoparts_Sakura17Yunomi : CharacterState_DecopartsB
         switch (action)
         {
             // アクション：ジャンプして入る
-            case Sakura17Yunomi.ActionType.JUMPING_ENTER_TERRACE:
+            case Sakura17Yunomi.ActionType.IN:
                 // 入る処理開始
                 RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null, null);
                 yield return null;

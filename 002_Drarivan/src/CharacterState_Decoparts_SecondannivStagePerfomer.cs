@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_SecondannivStagePerfomer : CharacterState_
 		if (performer == null) {
 			// 演者の枠がないので観客として参加し直す
 			QuitState = true;
-			ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, null));
+			ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null));
 			yield return null;
 			yield break;
 		}

@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_SnowBrickHouse : CharacterState_DecopartsB
 		routineParam = (SnowBrickHouse.RoutineParam)param_;
 		decoHouse = (SnowBrickHouse)decoparts;
 
-		if(routineParam.state == SnowBrickHouse.AnimeState.Entering)
+		if(routineParam.state == SnowBrickHouse.AnimeState.EnteringHouse)
 		{
 			RunAsyncAndBlockedResume( NyankoEnteringHouse( resumed), null, null);
 		}

@@ -264,7 +264,7 @@ public class CharacterState_Decoparts_SnowSlide2 : CharacterState_DecopartsBase
 			// ends there.
 			if (!exit)
 			{
-				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, null));
+				character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null));
 				yield return null;
 				Exit();
 				yield return null;

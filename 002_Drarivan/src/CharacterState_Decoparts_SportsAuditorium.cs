@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_SportsAuditorium : CharacterState_Decopart
             {
                 // 突然出てくる忙しさを軽減する.
                 character.ChangeState(CharacterState.GotoDecoparts
-                , new CharacterState_GotoDecoparts.af(objManager, null));
+                , new CharacterState_GotoDecoparts.Param(objManager, null));
                 yield return null;
                 Exit();
                 yield return null;

@@ -61,7 +61,7 @@ public class CharacterState_Decoparts_Spring : CharacterState_DecopartsBase
 		PlayJumpMotionAsync( basePosition + routineParam.jumpPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT );
 		yield return null;
 
-		if( routineParam.actionType == Spring.ActionType.TAP )
+		if( routineParam.actionType == Spring.ActionType.Sit )
 		{
 			playing = true;
 			SetDirection( true );

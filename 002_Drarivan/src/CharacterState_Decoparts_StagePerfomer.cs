@@ -89,7 +89,7 @@ public class CharacterState_Decoparts_StagePerfomer : CharacterState_DecopartsBa
 
 		if (RequestingAbort() == false)
 		{
-			ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager));
+			ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager));
 			QuitCurrentState();
 		}
 	}
@@ -104,7 +104,7 @@ public class CharacterState_Decoparts_StagePerfomer : CharacterState_DecopartsBa
 		{
 			if (RequestingAbort() == false)
 			{
-				ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager));
+				ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager));
 				yield return null;
 			}
 			QuitCurrentState();

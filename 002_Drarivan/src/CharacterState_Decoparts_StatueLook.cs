@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_StatueLook : CharacterState_DecopartsBase
 
 		switch( routineParam.actionType )
 		{
-		case StatueLook.ActionType.LEFT:
+		case StatueLook.ActionType.IN:
 			RunAsyncAndBlockedResume(InRoutine( routineParam, resumed ));
 			yield return null;
 			break;

@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_StatueSit : CharacterState_DecopartsBase
 
 		switch( routineParam.actionType )
 		{
-		case StatueSit.ActionType.LEFT:
+		case StatueSit.ActionType.IN:
             {
                 RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
                 yield return null;

@@ -220,7 +220,7 @@ public class CharacterState_Decoparts_StreetStall : CharacterState_DecopartsBase
 			this.quit = true;
 			this.m_Decoparts.LeaveVisitor();
 			break;
-		case StreetStall.ActionType.Store: // 店
+		case StreetStall.ActionType.Clerk: // 店
 		default: // 店
 			// 店にお客さんが来てるとき
 			// 停止

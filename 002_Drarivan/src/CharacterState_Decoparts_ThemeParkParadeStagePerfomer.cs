@@ -81,7 +81,7 @@ public class CharacterState_Decoparts_ThemeParkParadeStagePerfomer : CharacterSt
     void _CheckFull() {
         if (stage.FullPerformer(performer)) {
             if (!RequestingAbort()) {
-                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager));
+                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager));
                 QuitCurrentState();
             }
         }
@@ -99,7 +99,7 @@ public class CharacterState_Decoparts_ThemeParkParadeStagePerfomer : CharacterSt
         performer = stage.AssignPerformer(character, this);
         if (performer == null) {
             if (!RequestingAbort()) {
-                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(this.objManager));
+                ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(this.objManager));
                 yield return null;
             }
             QuitCurrentState();

@@ -93,7 +93,7 @@ public class CharacterState_Decoparts_ToyBlockHouse : CharacterState_DecopartsBa
         }
         yield return null;
 
-        animeManager.PlayLoop(m_NowType != ToyBlockHouse.ActionType.CRAWL ? CharaAnime.Sitting : CharaAnime.Couch);
+        animeManager.PlayLoop(m_NowType != ToyBlockHouse.ActionType.CRAWL ? CharaAnime.Sit : CharaAnime.Crouch);
 
         for (float now = 0.0f, limit = routineParam.stayPointReachTime; now < limit; )
         {
@@ -185,7 +185,7 @@ public class CharacterState_Decoparts_ToyBlockHouse : CharacterState_DecopartsBa
 
         SetNormalizePosition();        
         decoHouse.OpenDoor();
-        animeManager.PlayLoop(m_NowType == ToyBlockHouse.ActionType.CRAWL ? CharaAnime.Normal : CharaAnime.Sitting);
+        animeManager.PlayLoop(m_NowType == ToyBlockHouse.ActionType.CRAWL ? CharaAnime.Wait : CharaAnime.Sit);
 
         SetLookDirection(thresholdPosition);
         {

@@ -109,7 +109,7 @@ public class CharacterState_Decoparts_TropicalHouse : CharacterState_DecopartsBa
             // Without the exit flag, the character is handed to GotoDecoparts and Exit is called.
             if (!exit)
             {
-                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.RoutineParam(objManager));
+                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));
                 yield return null;
                 Exit();
                 yield return null;

@@ -87,7 +87,7 @@ public class CharacterState_Decoparts_Turret3 : CharacterState_DecopartsBase
             // the reaction below.
             if(exit == false)
             {
-                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager,null));
+                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager,null));
 			    yield return null;
                 Exit();
                 yield return null;

@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_ValentineNyankoStatue : CharacterState_Dec
 
 		switch(routineParam.actionType)
 		{
-			case ValentineNyankoStatue.ActionType.Sit:
+			case ValentineNyankoStatue.ActionType.SitAround:
 				// 指定場所まで移動
 				KeepGotoNoNormalize(middlePosition);
 				yield return null;

@@ -101,7 +101,7 @@ public class CharacterState_Decoparts_WaterSlideStraight : CharacterState_Decopa
             // the code after this block only runs for characters whose route ended.
             if (!exit)
             {
-                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+                character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
                 // 一個待つ
                 yield return null;
                 Exit();

@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
 
 		yield return null;
 		
-		if( routineParam.actionType == Bench.ActionType.Normal )
+		if( routineParam.actionType == Bench.ActionType.Sit )
 		{
 			if(type != 0)
 			{
@@ -149,7 +149,7 @@ public class CharacterState_Decoparts_WoodBeachChair : CharacterState_DecopartsB
 
 		// Only the sleep branch uses sleepPosition and sleepMiddlePosition; sit and dive both
 		// return through toPosition.
-		if( routineParam.actionType == Bench.ActionType.Normal && type == 0 )
+		if( routineParam.actionType == Bench.ActionType.Sit && type == 0 )
 		{
 			SetPosition( sleepPosition );
 

@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_WoolBall : CharacterState_DecopartsBase
 		WoolBall.ActionType type = routineParam.actionType;
 		switch (type)
 		{
-		case WoolBall.ActionType.NORMAL:
+		case WoolBall.ActionType.BALL:
 		{
 			RunAsyncAndBlockedResume(BallRoutine(routineParam,true), null);
 				yield return null;

@@ -140,7 +140,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			character.Direction = sitDirection;
 		}
 
-		animeManager.PlayLoop( type == Xmas15HugeTree.HugeTreeTipsType.BOOT ? CharaAnime.Happy : CharaAnime.Sitdown );
+		animeManager.PlayLoop( type == Xmas15HugeTree.HugeTreeTipsType.BOOT ? CharaAnime.Glad : CharaAnime.Sitdown );
 
 		{
 			float t = 0;
@@ -167,7 +167,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 			character.transform.rotation = Quaternion.Euler( 0f, 0f, !m_Decoparts.IsTurned() ? data.RotateZ : -data.RotateZ );
 		}
 
-		animeManager.PlayLoop( type == Xmas15HugeTree.HugeTreeTipsType.BOOT ? CharaAnime.Happy : CharaAnime.Sit );
+		animeManager.PlayLoop( type == Xmas15HugeTree.HugeTreeTipsType.BOOT ? CharaAnime.Glad : CharaAnime.Sit );
 
 		SetPosition( actionPoint );
 

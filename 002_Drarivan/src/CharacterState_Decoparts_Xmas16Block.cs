@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_Xmas16Block : CharacterState_DecopartsBase
 		Xmas16Block.ActionType type = routineParam.actionType;
 		switch (type)
 		{
-		case Xmas16Block.ActionType.NORMAL:
+		case Xmas16Block.ActionType.IN:
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null);
 				yield return null;

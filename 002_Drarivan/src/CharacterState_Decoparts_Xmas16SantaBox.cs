@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_Xmas16SantaBox : CharacterState_DecopartsB
 		Xmas16SantaBox.ActionType type = routineParam.actionType;
 		switch (type)
 		{
-		case Xmas16SantaBox.ActionType.NORMAL:
+		case Xmas16SantaBox.ActionType.IN:
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed), null);
 				yield return null;

@@ -79,7 +79,7 @@ public class CharacterState_Explorer : CharacterStateBase
 		}
 		
 		//帰還
-		if(!resumed && explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXECUTING) {
+		if(!resumed && explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXPLORING) {
 			RunAsyncAndBlockedResume(_FinishExploring(entryPosition));
 			yield break;
 		}
@@ -92,7 +92,7 @@ public class CharacterState_Explorer : CharacterStateBase
 		yield return null;
 
 		//再開できないがリザルト直前なら再開時ここには入らない
-		while(explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXECUTING)
+		while(explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING)
 		{
 			// Snaps to the ride point at the start of every round, because _OutOfCave leaves the
 			// character offset by the throw point.
@@ -106,7 +106,7 @@ public class CharacterState_Explorer : CharacterStateBase
 			while(timeCounter < time)
 			{
 				//リザルト
-				if(explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXECUTING) {
+				if(explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXPLORING) {
 					RunAsyncAndBlockedResume(_FinishExploring(entryPosition));
 					yield break;
 				}
@@ -123,7 +123,7 @@ public class CharacterState_Explorer : CharacterStateBase
 			truck.SetActiveSandbag(false);
 		}
 
-		if(explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXECUTING)
+		if(explorer.m_ExplorerState != ExplorerManager.ExplorerState.EXPLORING)
 		{
 			truck.ResetParam();
 		}
@@ -262,7 +262,7 @@ public class CharacterState_Explorer : CharacterStateBase
 
 		// The sandbag animation plays only while exploring continues, so no sandbag appears after
 		// a result.
-		if(explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXECUTING)
+		if(explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING)
 		{
 			explorer.PlaySandbagAnimation(true);
 		}

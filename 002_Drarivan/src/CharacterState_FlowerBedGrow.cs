@@ -66,7 +66,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 			for (int i = 0; i < nonWateredField.Count; i++)
 			{
 				FlowerBedManager field = nonWateredField[i];
-				if (field.m_GrowState != FlowerBedManager.GrowState.WATERING)
+				if (field.m_GrowState != FlowerBedManager.GrowState.GROWING)
 				{
 					nonWateredField.RemoveAt(i);
 					i--;
@@ -113,7 +113,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 			yield return null;
 			// The bed may have changed state during the walk, so it is watered only if still
 			// WATERING.
-			if (m_CurrentTargetField.m_GrowState == FlowerBedManager.GrowState.WATERING)
+			if (m_CurrentTargetField.m_GrowState == FlowerBedManager.GrowState.GROWING)
 			{
 				RunAsyncAndBlockedResume(Watering(m_CurrentTargetField));
 				yield return null;
@@ -121,7 +121,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 			UnregisterMoveTarget();
 			// An extra pass happens only when this is the last growing bed: walk over the top to
 			// the far side, water, then walk back.
-			if (m_CurrentTargetField.m_GrowState != FlowerBedManager.GrowState.WATERING || m_FieldSet.Count != 1)
+			if (m_CurrentTargetField.m_GrowState != FlowerBedManager.GrowState.GROWING || m_FieldSet.Count != 1)
 			{
 				continue;
 			}

@@ -144,7 +144,7 @@ public class CharacterState_GotoUI : CharacterStateBase
             var ctrl = EL_Singleton<TravelerController>.GetInstance();
             if (ctrl != null && ctrl.GetBasePoint() != null && ctrl.GetBasePoint().IsDeparture()) {
                 // キャンプ出発中のとき
-                CharacterState_TravelerReturnIsland.aw tempParam = new CharacterState_TravelerReturnIsland.aw();
+                CharacterState_TravelerReturnIsland.Parameter tempParam = new CharacterState_TravelerReturnIsland.Parameter();
 
                 // The return point is the first map base position offset by the base point's local
                 // position.

@@ -103,7 +103,7 @@ public class CharacterState_TravelerReturnIsland : CharacterStateBase
 		basePoint.SetCannonState(false);
 		if (character.IsMyTraveler())
 		{
-			CharacterState_MyTravelerAbsence.au tempParam = new CharacterState_MyTravelerAbsence.au();
+			CharacterState_MyTravelerAbsence.Parameter tempParam = new CharacterState_MyTravelerAbsence.Parameter();
 			tempParam.waitPos = GetPosition() + new Vector3(-500f, 500f, 0f);
 			ChangeState(CharacterState.MyTravelerAbsence, tempParam);
 		}

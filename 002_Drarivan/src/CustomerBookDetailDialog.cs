@@ -58,7 +58,7 @@ public class CustomerBookDetailDialog : DialogBase
     private CustomerCatBookSetting.RANK m_UnlockedRank = CustomerCatBookSetting.RANK.LOCK;
 
     private CustomerBookDialogPhotoObject m_Photo = null;
-    private Customer.CUSTOMER_ID m_CustomerId = Customer.CUSTOMER_ID.C000;
+    private Customer.CUSTOMER_ID m_CustomerId = Customer.CUSTOMER_ID.NONE;
 
     private Animation m_DialogAnimation = null;
 

@@ -235,7 +235,7 @@ public class EventFacilityManager : MonoBehaviour
             }
 
             //インベントリor島の木箱にも事前配置あるかチェック
-            Dictionary<Vector2Int, int> inventory = SaveDataManager.GetObjectList((int)PlayerController.I.GetMapType() == 0 ? MAP_TYPE.THERESIA : MAP_TYPE.ERICA);
+            Dictionary<Vector2Int, int> inventory = SaveDataManager.GetObjectList((int)PlayerController.I.GetMapType() == 0 ? MAP_TYPE.FIRST_MAP : MAP_TYPE.SECOND_MAP);
             if (inventory != null)
             {
                 foreach (int i in inventory.Values)

@@ -221,7 +221,7 @@ public class ExtendBuildingObject : MonoBehaviour
                 // at once.
                 yield return new WaitForSeconds(1.0f);
             }
-            CharacterState_GateNyan.ae param = new CharacterState_GateNyan.ae();
+            CharacterState_GateNyan.Param param = new CharacterState_GateNyan.Param();
 
             param.extendCharacterId = charaId;
             param.extendBuildingObject = this;

@@ -1,5 +1,21 @@
 using UnityEngine;
 
+/// <summary>
+/// 家具(FacilityDecoMain)に付ける小物。置かれると、自分を小物に持つ家具にレベルアップ演出を頼む
+/// </summary>
 public class FacilityDecoSub : MonoBehaviour
 {
+	public void ReqEffect()
+	{
+		ObjectManager obj = GetComponent<ObjectManager>();
+		if (obj == null || transform.parent == null) {
+			return;
+		}
+		foreach (FacilityDecoMain main in transform.parent.GetComponentsInChildren<FacilityDecoMain>()) {
+			var param = GameController.GetFacilityDecoParam(main.FacilityDecoID);
+			if (param != null && System.Array.IndexOf(param.GetSubDeco(), obj.m_Item) >= 0) {
+				main.ReqEffect();
+			}
+		}
+	}
 }

@@ -359,7 +359,7 @@ public class FlowerDictionaryDetailDialog : DialogBase
                 case FlowerParam.FlowerAchivementType.COUNT:
                     text = string.Format(GameString.GetString("FLOWER_ACHIEVE_COUNT"), value);
                     break;
-                case FlowerParam.FlowerAchivementType.SINGLE_FISHING_COUNT:
+                case FlowerParam.FlowerAchivementType.NONE:
                 default:
                     text = string.Empty;
                     break;

@@ -963,7 +963,7 @@ public class FunassyiStage : DecopartsManager
 			true);
 		foreach (Character c in chara)
 		{
-			c.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+			c.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
 		}
 	}
 
@@ -1004,13 +1004,13 @@ public class FunassyiStage : DecopartsManager
 			// Sends each cat to the waiting point of the next open slot, counted from the current
 			// performer count.
 			Vector3 point = RevisionTurn(performerWaitingPoint[i + size]);
-			chara[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, point), false);
+			chara[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, point), false);
 		}
 		if (visitorList.Count < maxVisitor)
 		{
 			for (int i = perfomerChangeCount; i < chara.Length; i++)
 			{
-				chara[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+				chara[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
 			}
 		}
 	}

@@ -702,7 +702,7 @@ public partial class GameController : MonoBehaviour
 
 	public void ShopExtendPurchase()
 	{
-		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.ONE_MAP)
+		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP)
 		{
 			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("Game/CATHOUSE");
 			if (gameObject != null)

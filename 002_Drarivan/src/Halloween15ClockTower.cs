@@ -33,6 +33,18 @@ public class Halloween15ClockTower : DecoHouse
     }
 
     /// <summary>
+    /// 扉を閉じる。猫が出て行った時(isExit)は時計塔のアニメーションを鳴らす
+    /// </summary>
+    public void CloseDoor(bool isExit)
+    {
+        CloseDoor();
+        if (isExit)
+        {
+            PlayAnimation();
+        }
+    }
+
+    /// <summary>
     /// 配置が動かされた時: 扉を閉じて明かりを消す
     /// </summary>
     public void DecoPartsMove()

@@ -97,7 +97,7 @@ public class HarvestPopUpHelper : MonoBehaviour
 		List<ItemList> list2 = new List<ItemList>();
 		for (int i = 0; i < itemList.Param.Length; i++)
 		{
-			if (itemList.Param[i].ShopType == ShopType.ETC)
+			if (itemList.Param[i].ShopType == ShopType.FUNCTION)
 			{
 				if (FunctionController.I.IsFunctionUnlocked(itemList.Param[i].FunctionType) && HarvestUtil.IsHarvestEnable(itemList.Param[i].ObjectName))
 				{

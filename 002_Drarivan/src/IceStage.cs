@@ -916,7 +916,7 @@ public class IceStage : DecopartsManager
 		Character[] chars = CatController.GetNearFreeWalkCat(transform.localPosition, maxVisitor, visitorList.Select(visitor => visitor.chara).Union(performers.Select(performer => performer.chara)).ToArray(), true);
 		foreach (Character chara in chars)
 		{
-			chara.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+			chara.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
 		}
 	}
 
@@ -953,7 +953,7 @@ public class IceStage : DecopartsManager
 			// Offset by the current performer count so new performers take the next free waiting
 			// points.
 			Vector3 waitingPoint = RevisionTurn(performerWaitingPoint[i + performerCount]);
-			chars[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, waitingPoint), false);
+			chars[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, waitingPoint), false);
 		}
 
 		if (visitorList.Count < maxVisitor)
@@ -961,7 +961,7 @@ public class IceStage : DecopartsManager
 			// Cats left over after the slots are filled are sent as audience while there is room.
 			for (int i = waitingPointCount; i < chars.Length; ++i)
 			{
-				chars[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+				chars[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
 			}
 		}
 	}

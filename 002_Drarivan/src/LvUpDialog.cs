@@ -54,10 +54,10 @@ public class LvUpDialog : DialogBase
 			unlockItems.Add(lvData.Param[level].LevelUnLockItem_0);
 			if (lvData.Param[level].LevelUnLockItem_0 != ItemList.NONE) 
 			{
-				// Items with a real shop type count toward the shop badge; NONE and TROPHY shop
+				// Items with a real shop type count toward the shop badge; NONE and DEFAULT shop
 				// types are slot rewards, of which only COIN carries a payout.
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_0].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_0].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_0].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 				}
@@ -84,7 +84,7 @@ public class LvUpDialog : DialogBase
 			if (lvData.Param[level].LevelUnLockItem_1 != ItemList.NONE) 
 			{
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_1].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_1].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_1].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 				}
@@ -109,7 +109,7 @@ public class LvUpDialog : DialogBase
 			if (lvData.Param[level].LevelUnLockItem_2 != ItemList.NONE) 
 			{
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_2].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_2].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_2].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 				}
@@ -134,7 +134,7 @@ public class LvUpDialog : DialogBase
 			if (lvData.Param[level].LevelUnLockItem_3 != ItemList.NONE) 
 			{
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_3].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_3].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_3].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 					// A coop counted here is taken off the new shop item list, and it is dropped
@@ -165,7 +165,7 @@ public class LvUpDialog : DialogBase
 			if (lvData.Param[level].LevelUnLockItem_4 != ItemList.NONE) 
 			{
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_4].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_4].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_4].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 				}
@@ -190,7 +190,7 @@ public class LvUpDialog : DialogBase
 			if (lvData.Param[level].LevelUnLockItem_5 != ItemList.NONE) 
 			{
 				if (itemData.Param[(int)lvData.Param[level].LevelUnLockItem_5].ShopType != ShopType.NONE
-					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_5].ShopType != ShopType.TROPHY)
+					&& itemData.Param[(int)lvData.Param[level].LevelUnLockItem_5].ShopType != ShopType.DEFAULT)
 				{ 	//スロット枠でないからカウントON
 					newItemNum++; 
 				}

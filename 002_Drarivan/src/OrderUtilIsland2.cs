@@ -178,7 +178,7 @@ public class OrderUtilIsland2
                     Customer.CUSTOMER_ID targetCustomer = order.GetTargetCustomer(j);
 
                     // お客様無指定の場合
-                    if (targetCustomer == Customer.CUSTOMER_ID.NOTHING)
+                    if (targetCustomer == Customer.CUSTOMER_ID.NONE)
                     {
                         normalOrder.Add(order);
                     }
@@ -323,7 +323,7 @@ public class OrderUtilIsland2
         {
             Customer.CUSTOMER_ID index = order.GetTargetCustomer(i);
 
-            if (index != Customer.CUSTOMER_ID.NOTHING)
+            if (index != Customer.CUSTOMER_ID.NONE)
             {
                 isHasTargetCustomer = true;
                 if (index == customerId)

@@ -306,7 +306,7 @@ public class CharacterState_Decoparts_FrogSlide : CharacterState_DecopartsBase
         // playing the leaving reaction.
         if (!exit)
         {
-            character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager), false);
+            character.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager), false);
             yield return null;
             Exit();
             yield return null;

@@ -883,7 +883,7 @@ public class PKidsStage : DecopartsManager
         foreach (var chara in charaList)
         {
             chara.ChangeState(CharacterState.GotoDecoparts, 
-                new CharacterState_GotoDecoparts.af(this.objManager));
+                new CharacterState_GotoDecoparts.Param(this.objManager));
         }
     }
 
@@ -924,7 +924,7 @@ public class PKidsStage : DecopartsManager
         {
             Vector3 goalPoint = this.RevisionTurn(this.performerWaitingPoint[i + count]);
             charaList[i].ChangeState(CharacterState.GotoDecoparts,
-                new CharacterState_GotoDecoparts.af(this.objManager, goalPoint));
+                new CharacterState_GotoDecoparts.Param(this.objManager, goalPoint));
         }
 
         // Remaining cats join the audience only while it has room.
@@ -933,7 +933,7 @@ public class PKidsStage : DecopartsManager
             for(int i = performerCount; i < charaList.Length; ++i)
             {
                 charaList[i].ChangeState(CharacterState.GotoDecoparts,
-                    new CharacterState_GotoDecoparts.af(this.objManager));
+                    new CharacterState_GotoDecoparts.Param(this.objManager));
             }
         }
     }

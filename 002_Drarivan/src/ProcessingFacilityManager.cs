@@ -596,7 +596,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 				already.Add(facilityName);
 			}
 			
-			itemList = SaveDataManager.GetObjectList(PlayerController.I.GetMapType() == MAP_TYPE.NORMAL ? MAP_TYPE.SECOND : MAP_TYPE.NORMAL);
+			itemList = SaveDataManager.GetObjectList(PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP ? MAP_TYPE.SECOND_MAP : MAP_TYPE.FIRST_MAP);
 			if (itemList != null) {
 				foreach (int it in itemList.Values) {
 					if (it == (int)item) {

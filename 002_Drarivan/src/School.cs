@@ -80,7 +80,7 @@ public class School : DecopartsManager {
     Clock[] clocks = null;
 
     [SerializeField]
-    SoundManager.SE timeSignalSE = SoundManager.SE.NONE;
+    SoundManager.SE timeSignalSE = SoundManager.SE.None;
     [SerializeField]
     float timeSignalInterval = 0.0f;
 

@@ -540,7 +540,7 @@ public class ShopData
 		{
 			// CDP_MAIN shows the deco-parts state while the shop item count is positive, and
 			// unlocked when the count is zero or less.
-			return 0 >= CustomDecoPartsUtil.GetShopItemCount(itemList) ? ShopItem.DisplayType.SHOP_UNLOCKED : ShopItem.DisplayType.SHOP_IN_BOX_DECO_PARTS;
+			return 0 >= CustomDecoPartsUtil.GetShopItemCount(itemList) ? ShopItem.DisplayType.SHOP_UNLOCKED : ShopItem.DisplayType.SHOP_IN_BOX;
 		}
 		if (IsSoldOut(itemList))
 		{

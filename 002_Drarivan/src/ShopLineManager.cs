@@ -269,7 +269,7 @@ public class ShopLineManager : MonoBehaviour {
 			// Reuse cat
 			foreach (var tmpCat in m_WaitCats)
 			{
-				if(tmpCat.m_Character.CharaState == OrderIsland1Character.State.DEFAULT) {
+				if(tmpCat.m_Character.CharaState == OrderIsland1Character.State.WAITDEFAULT) {
 					cat = tmpCat;
 					break;
 				}
@@ -333,7 +333,7 @@ public class ShopLineManager : MonoBehaviour {
         return _SetVisitor(startPos, orderId, false, null, null, false);
     }
 
-	public OrderIsland1CatManager SetVisitor(Vector3 startPos, int orderId, bool skipLineStart, CatLooks looks, List<OrderShopModel.SpecialPresent> specialPresents, bool isOnline = false)
+	public OrderIsland1CatManager SetVisitor(Vector3 startPos, int orderId, bool skipLineStart, CatLooks looks = null, List<OrderShopModel.SpecialPresent> specialPresents = null, bool isOnline = false)
 	{
 		return _SetVisitor(startPos, orderId, skipLineStart, looks, specialPresents, isOnline);
     }

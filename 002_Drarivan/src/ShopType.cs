@@ -67,8 +67,11 @@ public enum ShopType
 
 	ITEMPACK_COIN	= 41,
 
+	DEFAULT		= 42,		// スロット枠(レベルアップ報酬、ショップに並ばない)
+	FUNCTION	= 43,		// 機能解放(収穫など)
+
 	/// <summary>
-	/// MAX takes 42, one above ITEMPACK_COIN; new types added before it push it up with them.
+	/// MAX takes 44, one above FUNCTION; new types added before it push it up with them.
 	/// </summary>
 	MAX
 }

@@ -14,7 +14,7 @@ public static class SoldOutUtility
     {
         // Looks at the island the player is not on; placements on the current island are counted
         // from the scene instead.
-        MAP_TYPE tType = PlayerController.I.IsFirstMap() ? MAP_TYPE.SECOND : MAP_TYPE.FIRST;
+        MAP_TYPE tType = PlayerController.I.IsFirstMap() ? MAP_TYPE.SECOND_MAP : MAP_TYPE.FIRST_MAP;
 
         Dictionary<Vector2Int, int> inst = SaveDataManager.GetObjectList(tType);
         if (inst != null)
@@ -41,7 +41,7 @@ public static class SoldOutUtility
         // On the first island the second island's data may be null when it has not been created
         // yet, so its count stays 0; on the second island the first island's data is read without
         // a check.
-        if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST)
+        if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
         {
             inWorldCount = GameController.sInstance.FieldBox.transform.childCount;
             if (SaveDataManager.GetSaveData().m_secondIslandData != null)
@@ -72,7 +72,7 @@ public static class SoldOutUtility
         int inBoxCount = PlayerController.GetCountInBox(ItemList.FLOWERBED);
         int inWorldCount = 0;
         int otherWorldCount = 0;
-        if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST)
+        if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
         {
             inWorldCount = GameController.sInstance.m_FlowerBedBox.transform.childCount;
             if (SaveDataManager.GetSaveData().m_secondIslandData != null)

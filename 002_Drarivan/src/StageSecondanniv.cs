@@ -1204,7 +1204,7 @@ public class StageSecondanniv : DecopartsManager
             .ToArray());
     foreach (var cat in matchCats)
     {
-			cat.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af (objManager, null));
+			cat.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null));
     }
   }
   private void _SummonPerformer()
@@ -1248,7 +1248,7 @@ public class StageSecondanniv : DecopartsManager
     {
       // Every performer is routed to the first entry point, adjusted for the stage's turn.
       Vector3 stageEntryPoint = RevisionTurn(entryPoints[0]);
-      matchCats[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af (objManager, stageEntryPoint));
+      matchCats[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, stageEntryPoint));
     }
 
     // とりあえず10となるように足りない分の観客を再度呼ぶ
@@ -1257,7 +1257,7 @@ public class StageSecondanniv : DecopartsManager
       // The matched cats not needed as performers are sent as visitors while seats remain.
       for (int i = addCount; i < matchCats.Length; i++)
       {
-				matchCats[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af (objManager, null));
+				matchCats[i].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null));
       }
     }
   }

@@ -11,7 +11,7 @@ public class StarShooting : ParadeBase
 	{
 		SetGridSize(1);
         SetAnimeTime(1);
-        SetCharacterState(Character.CharacterState.Decoparts_StarShooting);
+        SetCharacterState(CharacterState.Decoparts_StarShooting);
 
         // cnum numbers every seat across all cars in a single running sequence. For example, two
         // cars with 2 seats each give 0, 1, 2, 3.

@@ -775,7 +775,7 @@ public class ThemeParkParadeStage : DecopartsManager {
 		var neko = CatController.GetNearFreeWalkCat(transform.localPosition, 64, visitorList.Select( visitor=>visitor.chara ).Union( performers.Select( performer=>performer.chara ) ).ToArray(), true );
 
 		foreach ( var c in neko ) {
-			c.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, null), false);
+			c.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null), false);
 		}
 	}
 	void _SummonPerformer() {
@@ -804,11 +804,11 @@ public class ThemeParkParadeStage : DecopartsManager {
 			// Slot offset by the current performer count, so new arrivals take the next waiting
 			// points.
 			var point = RevisionTurn(performerWaitingPoint[nekoIndex+startIndex]);
-			neko[nekoIndex].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, point), false);
+			neko[nekoIndex].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, point), false);
 		}
 		if ( visitorList.Count < maxVisitor ) {
 			for ( var nekoIndex=count; nekoIndex<neko.Length; ++nekoIndex ) {
-				neko[nekoIndex].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.af(objManager, null), false);
+				neko[nekoIndex].ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager, null), false);
 			}
 		}
 	}

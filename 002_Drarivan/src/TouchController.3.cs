@@ -227,7 +227,7 @@ public partial class TouchController : MonoBehaviour
                     ButtonOnGame _button_on_game = _tr.GetComponent<ButtonOnGame>();
                     // Buttons set to the Began touch type fire on touch-down. Ended-type buttons
                     // fire in the release branch instead.
-                    if (_button_on_game != null && _button_on_game.touchType == ButtonOnGame.TouchType.Began)
+                    if (_button_on_game != null && _button_on_game.touchType == ButtonOnGame.TouchType.Begin)
                     {
                         _button_on_game.Touch(_tap_pos);
                     }
@@ -871,7 +871,7 @@ public partial class TouchController : MonoBehaviour
                         {
                             _Explorer.OnTap();
                         }
-						else if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.PROGRESS)
+						else if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING)
                         {
                             UIController.GrowMeterActiveOn(_Explorer, _popup_bar_pos);
                         }

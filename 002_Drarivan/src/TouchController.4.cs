@@ -502,7 +502,7 @@ public partial class TouchController : MonoBehaviour
                     // ボタンへのタッチ判定
                     ButtonOnGame button = info.transform.GetComponent<ButtonOnGame>();
                     {
-                        if (button != null && button.touchType == ButtonOnGame.TouchType.Began)
+                        if (button != null && button.touchType == ButtonOnGame.TouchType.Begin)
                         {
                             button.Touch(inputPosition);
                         }

@@ -537,7 +537,7 @@ public partial class TouchController : MonoBehaviour {
                                                 } else if (explorerMana.m_ExplorerState == ExplorerManager.ExplorerState.FINISH && Singleton<DialogManager>.I.ForefrontPanel == null) {
                                                         explorerMana.OnTap();//終わっていたら、受け取りダイアログを開く
 
-                                                } else if (explorerMana.m_ExplorerState == ExplorerManager.ExplorerState.WORKING) {
+                                                } else if (explorerMana.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING) {
                                                         m_HitUI.transform.localPosition = m_MoveUIBeganPos;                 //位置を元に戻す(tag:ItemPopUp用)
                                                         m_HitUI.GetComponent<Animation>().Play("ReleaseObjectAnimation");   //振動（離したとき）
                                                         UIController.ExplorerPopUpClose();                                  //オブジェクト情報ポップアップを閉じる

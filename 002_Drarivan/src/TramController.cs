@@ -12,7 +12,7 @@ public class TramController : MonoBehaviour
 	[SerializeField]
 	ExtendBuildingObject m_builder;
 	[SerializeField]
-	MAP_TYPE m_destination = MAP_TYPE.MAIN_MAP;
+	MAP_TYPE m_destination = MAP_TYPE.FIRST_MAP;
 	[SerializeField]
 	List<exSprite> m_normalList;
 	[SerializeField]
@@ -102,7 +102,7 @@ public class TramController : MonoBehaviour
 		}
 
 		if ( !FriendIslandController.In() &&
-		     PlayerController.sInstance.IsFirstMap() && !TutorialController.IsTutorialEnd( TutorialController.TUTORIAL_TYPE.LetsIsland2 ) )
+		     PlayerController.sInstance.IsFirstMap() && !TutorialController.IsTutorialEnd( "LetsIsland2" ) )
 		{
 			Tutorial_LetsIsland2.OnTappedTram();
 		}
@@ -165,7 +165,7 @@ public class TramController : MonoBehaviour
 		{
 			StartCoroutine( MoveTram( LoadNextScene ) );
 		}
-		else if ( TutorialController.IsTutorialEnd( TutorialController.TUTORIAL_TYPE.LetsIsland2 ) )
+		else if ( TutorialController.IsTutorialEnd( "LetsIsland2" ) )
 		{
 			m_tapAnim.Play();
 			StartCoroutine(

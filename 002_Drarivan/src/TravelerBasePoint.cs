@@ -296,7 +296,7 @@ public class TravelerBasePoint : MonoBehaviour {
 				m_myTraveler.transform.parent = transform;
 				m_myTraveler.transform.localPosition = Vector3.zero;
 
-				CharacterState_MyTravelerAbsence.au param1 = new CharacterState_MyTravelerAbsence.au();
+				CharacterState_MyTravelerAbsence.Parameter param1 = new CharacterState_MyTravelerAbsence.Parameter();
 				// The absent traveler waits far off screen, 500 units left and 500 up from the
 				// base.
 				param1.waitPos = transform.position + new Vector3(-500.0f, 500.0f, 0.0f);
@@ -337,7 +337,7 @@ public class TravelerBasePoint : MonoBehaviour {
 
 		SetMyTraveler(true);
 
-		CharacterState_TravelerGotoIsland.av param = new CharacterState_TravelerGotoIsland.av();
+		CharacterState_TravelerGotoIsland.Parameter param = new CharacterState_TravelerGotoIsland.Parameter();
 		// The landing point is a fixed map position turned into coordinates local to this base.
 		param.landPos = new Vector3(-31.0f, 19.86f, 0.0f) - transform.localPosition;
 		// The flight starts 24 left and 32 up from the landing point.

@@ -379,7 +379,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 	public void UpdateDictionary()
 	{
-		if ( m_basePoint == null || PlayerController.I.GetMapType() != MAP_TYPE.MAIN_MAP )
+		if ( m_basePoint == null || PlayerController.I.GetMapType() != MAP_TYPE.FIRST_MAP )
 		{
 			return;
 		}
@@ -422,7 +422,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 	public void UpdateMailBox()
 	{
-		if ( m_basePoint == null || PlayerController.I.GetMapType() != MAP_TYPE.MAIN_MAP )
+		if ( m_basePoint == null || PlayerController.I.GetMapType() != MAP_TYPE.FIRST_MAP )
 		{
 			return;
 		}
@@ -572,9 +572,9 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 				if ( !chara.IsWorking() )
 				{
-					CharacterState_TravelerReturnIsland.aw state = new CharacterState_TravelerReturnIsland.aw();
+					CharacterState_TravelerReturnIsland.Parameter state = new CharacterState_TravelerReturnIsland.Parameter();
 
-					if ( PlayerController.I.GetMapType() == MAP_TYPE.MAIN_MAP )
+					if ( PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP )
 					{
 						// The return grid row depends on the map: 18 on the main map and 9
 						// otherwise. The same values are used in Regenerate.
@@ -604,7 +604,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 		// Until repair is done, repair time is mirrored from the base point every frame so that it
 		// is saved.
-		if ( PlayerController.I.GetMapType() == MAP_TYPE.MAIN_MAP && m_basePoint != null && !m_data.process.isRepair )
+		if ( PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP && m_basePoint != null && !m_data.process.isRepair )
 		{
 			m_data.process.repairTime = m_basePoint.GetRepairTime();
 		}
@@ -718,7 +718,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 			CareTreeByBackTraveler();
 
-			if ( PlayerController.I.GetMapType() == MAP_TYPE.MAIN_MAP )
+			if ( PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP )
 			{
 				UpdateDictionary();
 				UpdateMailBox();
@@ -823,9 +823,9 @@ public class TravelerController : EL_Singleton<TravelerController>
 		{
 			foreach ( var chara in removeList )
 			{
-				CharacterState_TravelerReturnIsland.aw state = new CharacterState_TravelerReturnIsland.aw();
+				CharacterState_TravelerReturnIsland.Parameter state = new CharacterState_TravelerReturnIsland.Parameter();
 
-				if ( PlayerController.I.GetMapType() == MAP_TYPE.MAIN_MAP )
+				if ( PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP )
 				{
 					state.nearGrid = new Vector2Int( 0, 18 );
 				}
@@ -881,7 +881,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 	private Vector3 GetBasePosition()
 	{
-		if ( PlayerController.I.GetMapType() == MAP_TYPE.MAIN_MAP )
+		if ( PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP )
 		{
 			return FIRST_MAP_BASE_POS;
 		}

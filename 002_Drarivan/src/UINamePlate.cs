@@ -144,7 +144,7 @@ public class UINamePlate : MonoBehaviour
                     else if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
                     {
                         // 第二の島から第一の島に移動
-                        var state = new CharacterState_MoveTram.ag();
+                        var state = new CharacterState_MoveTram.Parameter();
                         // A ポイント以内に居なかったら、A ポイントまで移動した上で作業を再開する(隣のポイント)
                         state.nearPoint = new Vector2Int(0, 16); // [ グリッド ]
                                                                  // もし作業中の猫が6匹ならば、どこからワープするか
@@ -161,7 +161,7 @@ public class UINamePlate : MonoBehaviour
                     {
                         // 第一の島から第二の島に移動
                         // 移動開始、移動中から始まる
-                        var state = new CharacterState_MoveTram.ag();
+                        var state = new CharacterState_MoveTram.Parameter();
                         // A ポイント以内に居なかったら、A ポイントまで移動した上で作業を再開する(隣のポイント)
                         state.nearPoint = new Vector2Int(29, 6); // [ グリッド ]
                                                                  // もし作業中の猫が6匹ならば、どこからワープするか

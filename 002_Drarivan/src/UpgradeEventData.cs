@@ -29,6 +29,14 @@ public class UpgradeEventData
 	}
 
 	/// <summary>
+	/// The step that upgrades the facility decoId; null if it has none.
+	/// </summary>
+	public UpgradeEventTargetData GetTarget(int decoId)
+	{
+		return targets.FirstOrDefault(x => x.targetId == decoId);
+	}
+
+	/// <summary>
 	/// The step of the facility decoId and every step after it, in chain order. Empty if decoId has no step.
 	/// </summary>
 	public List<UpgradeEventTargetData> GetFollowingTarget(int decoId)

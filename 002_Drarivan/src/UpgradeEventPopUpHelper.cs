@@ -219,7 +219,7 @@ public class UpgradeEventPopUpHelper : MonoBehaviour
 			var itemID = (ItemList)reqItem.itemId;
 			if(PlayerController.GetItemCount(itemID) < reqItem.itemCount)
 			{
-				if(GameController.sInstance.m_ItemList.Param[(int)itemID].ShopType == ShopType.PURCHASE)
+				if(GameController.sInstance.m_ItemList.Param[(int)itemID].ShopType == ShopType.CROP)
 				{
 					UIController.OpenCautionDialogOfEmptyCrops(itemID);
 				}

@@ -131,7 +131,7 @@ public class WelComeManager : Singleton<WelComeManager>
     private void FreeCatWelCome()
     {
         // 自由にしているネコを取る.
-        m_CharacterArray = CatController.GetFreeWalkCat(CharacterState.Routine_FreeWalk);
+        m_CharacterArray = CatController.GetFreeWalkCat();
 
         if ( m_CharacterArray == null )
         {

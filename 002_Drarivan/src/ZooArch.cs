@@ -277,7 +277,7 @@ public class ZooArch : DecopartsManager
 
 	public float MaxWaitTimeSecond = 0.0f;	//滞在タイム
 	public float LimitTime = 0.0f;			//経過時間
-    public CharaAnime ActionAnime = CharaAnime.NORMAL;
+    public CharaAnime ActionAnime = CharaAnime.Wait;
 	[SerializeField] private float m_SleepPercent = 0.0f;
 	[SerializeField] private bool enableBasePath = false;
 	[SerializeField] private bool enableFruitsTipPath = false;

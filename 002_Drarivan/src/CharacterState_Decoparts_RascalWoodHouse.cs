@@ -1,5 +1,0 @@
-using UnityEngine;
-
-public class CharacterState_Decoparts_RascalWoodHouse : CharacterState_DecopartsBase
-{
-}

@@ -1,5 +1,0 @@
-using UnityEngine;
-
-public class Fujisan2 : DecopartsManager
-{
-}
