@@ -92,6 +92,9 @@ public class Accessory : MonoBehaviour
 	// 立ち絵目線切り替え
 	int forceEyeIndex = 0;
 
+	// 目線の種類 (forceEyeIndex に入るスプライト番号、NORMAL は切り替えなし)
+	public enum EYE_MODE_TYPE { NORMAL = 0, HARTSMARK }
+
 	/// <summary>
 	/// 起動時
 	/// </summary>

@@ -123,7 +123,7 @@ public class Bench : DecopartsManager {
 				param.situpTime = this.sitTimes[i];
 				param.actionPoint = RevisionTurn(this.sitPoints[i]);
 				param.entryPoint = tmp_entor_p;
-				param.actionType = RoutineParam.ActionType.Sit;
+				param.actionType = ActionType.Sit;
 				// If sleepPoints is non-empty, it must cover index i.
 				if (this.sleepPoints.Length > 0)
 				{
@@ -135,10 +135,10 @@ public class Bench : DecopartsManager {
 				if(canDiveWithSleep && UnityEngine.Random.value <= this.diveWithSleepParsent)
 				{
 					param.actionPoint = RevisionTurn(this.diveWithSleepPoints[i]);
-					param.actionType = RoutineParam.ActionType.DiveWithSleep;
+					param.actionType = ActionType.DiveWithSleep;
 				}else{
 					param.actionPoint = RevisionTurn(this.divePoints[i]);
-					param.actionType = RoutineParam.ActionType.Dive;
+					param.actionType = ActionType.Dive;
 				}
 				// All the dive arrays are indexed by i and must be at least as long as the chosen
 				// entry index.

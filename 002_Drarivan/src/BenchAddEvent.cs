@@ -132,7 +132,7 @@ public class BenchAddEvent : DecopartsManager {
 				param.situpTime = this.sitTimes[i];
 				param.actionPoint = RevisionTurn(this.sitPoints[i]);
 				param.entryPoint = tmp_entor_p;
-				param.actionType = RoutineParam.ActionType.Sit;
+				param.actionType = ActionType.Sit;
 			}else{
 				// The dive arrays are indexed by i and must cover the chosen entry index.
 				param.actionStartTiming = this.diveStartTimings[i];
@@ -143,7 +143,7 @@ public class BenchAddEvent : DecopartsManager {
 				param.diveJumpHeight = this.diveJumpHeight[i];
 				param.diveLandingOffset = this.diveLandingOffset[i];
 				param.entryPoint = tmp_entor_p;
-				param.actionType = RoutineParam.ActionType.Dive;
+				param.actionType = ActionType.Dive;
 			}
 			
 			

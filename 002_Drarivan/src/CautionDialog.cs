@@ -1525,7 +1525,7 @@ public class CautionDialog : DialogBase
 			SetTargetItem(true, item);
 			SetFormatText(m_CautionText, GameString.GetString("CAUTION10"), new string[] { item.ToString() });
 			// エサ工場で作るエサ
-			if (targetParam.FacilityId == (int)FACILITY_ID.BAITFACTORY)
+			if (targetParam.FacilityId == (int)FACILITY_ID.FISHBAITFACTORY)
 			{
 				m_HintText.SetTextByKeyString("HINT18");
 				m_HintSprite.scale = new Vector2(1.5f, 1.5f);

@@ -1261,7 +1261,7 @@ public class CharacterStateBase {
 		RunAsyncAndBlockedResume( _GotoObject( obj, offsets, character.RunningSpeed ), _GetRunningTapReaction( disableTapReaction ) );
 	}
 
-	protected void GotoRunning( ObjectManager obj, Vector3 offset, bool disableTapReaction = false ) {
+	protected void GotoRunning( ObjectManager obj, Vector3 offset = default(Vector3), bool disableTapReaction = false ) {
 		_ResetMoveState();
 		RunAsyncAndBlockedResume( _GotoObject( obj, new Vector3[] { offset }, character.RunningSpeed ), _GetRunningTapReaction( disableTapReaction ) );
 	}

@@ -78,7 +78,7 @@ public class CharacterState_Decoparts_AliceBottle : CharacterState_DecopartsBase
 		Vector3 actionPoint = this.decoparts.transform.localPosition + m_Param.actionPoint;
 		playing = true;
 
-		if (m_Param.State == AliceBottle.ActionState.ON_BOTTLE)
+		if (m_Param.State == AliceBottle.ActionState.ACTOR)
 		{
 			m_Decoparts.Actor = this.character;
 			m_Decoparts.ToggleLid(true, false);
@@ -237,7 +237,7 @@ public class CharacterState_Decoparts_AliceBottle : CharacterState_DecopartsBase
 		Vector3 actionPoint = this.decoparts.transform.localPosition + m_Param.actionPoint;
 		playing = true;
 
-		if (m_Param.State == AliceBottle.ActionState.ON_BOTTLE)
+		if (m_Param.State == AliceBottle.ActionState.ACTOR)
 		{
 			m_Decoparts.Actor = this.character;
 			SetLookDirection(middlePoint);

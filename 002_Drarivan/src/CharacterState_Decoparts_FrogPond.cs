@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_FrogPond : CharacterState_DecopartsBase
 		SetLookDirection(lookPosition);
 		yield return null;
 
-		if (actionType == FrogPond.ActionType.STATIC) {
+		if (actionType == FrogPond.ActionType.Sit) {
 
 			WaitForSecond (0.5f);
 			yield return null;

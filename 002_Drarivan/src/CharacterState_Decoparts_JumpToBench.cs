@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		RunAsyncAndBlockedResume(_GoLandingPoint(), null, null);
 		yield return null;
 		Vector3 middlePosition = GetPosition();
-		if (routineParam.actionType == JumpToBench.ActionType.SitDownAndBack)
+		if (routineParam.actionType == JumpToBench.ActionType.Sit)
 		{
 			// Faces right when the entry point lies left of the seat, otherwise left; equal x
 			// gives Left.

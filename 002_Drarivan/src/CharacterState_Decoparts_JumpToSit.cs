@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		Vector3 middlePosition = GetPosition();
 		// Action type is compared against JumpToBench.ActionType; any other value skips the slide
 		// and snaps to the seat.
-		if (routineParam.actionType == JumpToBench.ActionType.SitDownAndBack)
+		if (routineParam.actionType == JumpToBench.ActionType.Sit)
 		{
 			// Sitting faces right on a turned ornament and left otherwise.
 			if (decoparts.IsTurned())

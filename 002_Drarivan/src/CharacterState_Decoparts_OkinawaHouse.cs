@@ -44,7 +44,7 @@ public class CharacterState_Decoparts_OkinawaHouse : CharacterState_DecopartsBas
     }
     KeepGotoNoNormalize(fromPosition);
     yield return null;
-    if(m_Param.actionType == OkinawaHouse.ActionType.WINDOW_IN_OUT) {
+    if(m_Param.actionType == OkinawaHouse.ActionType.SIT) {
       playing = true;
 
       KeepGotoNoNormalize(middlePosition);

@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_PaintsSofa : CharacterState_DecopartsBase
 		KeepGotoNoNormalize(middlePosition);
 		yield return null;
 
-		if ((PaintsSofa.CHARACTER_ACTION)routineParam.actionType == PaintsSofa.CHARACTER_ACTION.SOFA)
+		if (routineParam.actionType == PaintsSofa.ActionType.Sit)
 		{
 			// キャラクターの向きの設定
 			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left;

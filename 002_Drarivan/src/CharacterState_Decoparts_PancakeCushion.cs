@@ -39,7 +39,7 @@ public class CharacterState_Decoparts_PancakeCushion : CharacterState_DecopartsB
 		KeepGotoNoNormalize(middlePosition);
 		yield return null;
 
-		if( (PancakeCushion.CHARACTER_ACTION)routineParam.actionType == PancakeCushion.CHARACTER_ACTION.SIT )
+		if( routineParam.actionType == PancakeCushion.ActionType.Sit )
 		{
 			// キャラクターの向きの設定
 			Character.DIRECTION sitDirection = (fromPosition.x < toPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left;
@@ -99,7 +99,7 @@ public class CharacterState_Decoparts_PancakeCushion : CharacterState_DecopartsB
 		WaitForSecondWithRequestingAbort(UnityEngine.Random.Range(routineParam.minSitTime, routineParam.maxSitTime));
 		yield return null;
 
-		if( (PancakeCushion.CHARACTER_ACTION)routineParam.actionType == PancakeCushion.CHARACTER_ACTION.SIT )
+		if( routineParam.actionType == PancakeCushion.ActionType.Sit )
 		{
 			//キャラクターが立ち上がる.
 			animeManager.Play(CharaAnime.Situp);

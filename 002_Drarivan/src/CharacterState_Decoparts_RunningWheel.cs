@@ -82,7 +82,7 @@ public class CharacterState_Decoparts_RunningWheel : CharacterState_DecopartsBas
 		Vector3 middlePosition = GetPosition();
 
 		// 座ったりタンブルしたり
-		if(routineParam.actionType == RunningWheel.ActionType.Sit)
+		if(routineParam.actionType == RunningWheel.ActionType.Run)
 		{
 			// 座った時の方向
 			Character.DIRECTION sitDirection = (Character.DIRECTION)(((fromPosition.x < toPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | ((routineParam.useFlag != 1) ? Character.DIRECTION.Back : Character.DIRECTION.Front));

@@ -403,7 +403,7 @@ public class CharacterState_Decoparts_VictoryStand : CharacterState_DecopartsBas
 			SetLookDirection(param.entryPoint);
 
 			//	トスに使われてたら着地点まで飛んでくる
-			if(param.type == VictoryStand.ActionType.Player && TossHasDone)
+			if(param.type == VictoryStand.ActionType.First && TossHasDone)
 			{
 				SetLookDirection(param.landingPoint);
 				PlayJumpMotionAsync(param.landingPoint, 10.8f, 2.6f);
@@ -453,7 +453,7 @@ public class CharacterState_Decoparts_VictoryStand : CharacterState_DecopartsBas
 
 		switch (type)
 		{
-			case VictoryStand.ActionType.Player:
+			case VictoryStand.ActionType.First:
 				// 寝る？
 				if (AllSleep == true)
 				{

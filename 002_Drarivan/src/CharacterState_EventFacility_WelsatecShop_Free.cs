@@ -247,7 +247,7 @@ public class CharacterState_EventFacility_WelsatecShop_Free : CharacterState_Dec
 			// 一方向首振り
 			Character.DIRECTION direction = character.Direction;
 
-			if (shopParam.type == WelsatecShop.ShopActionType.INOUT)
+			if (shopParam.type == WelsatecShop.ShopActionType.BOOK)
 			{
 				if (deco.IsTurned() == false)
 				{

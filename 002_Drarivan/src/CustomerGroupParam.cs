@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 public class CustomerGroupParam : DataClassBase
 {
+    // グループID (InnerClass.customerID に入る値)
+    public enum GROUP_ID { NORMAL1 }
+
     public List<InnerClass> param = new List<InnerClass>();
 
     /// <summary>

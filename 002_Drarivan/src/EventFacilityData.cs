@@ -37,10 +37,10 @@ public class EventFacilityData
 
     public EventFacilityHoldingPeriod GetEventFacilityHoldingPeriod()
     {
-        // Zero or negative remaining time counts as finished; for example 1 is DURING and 0 is
+        // Zero or negative remaining time counts as finished; for example 1 is CURRENT and 0 is
         // FINISH.
         return remainingEndTime > 0L ? 
-            EventFacilityHoldingPeriod.DURING : EventFacilityHoldingPeriod.FINISH;
+            EventFacilityHoldingPeriod.CURRENT : EventFacilityHoldingPeriod.FINISH;
     }
     
     public bool IsTarget(int target)

@@ -162,7 +162,7 @@ public class ExplorerController : MonoBehaviour
 		{
 			exploringInfo.deliverables.Add(deliverableItem.ToString());
 		}
-		if (m_ExplorerManager.m_ExplorerState == ExplorerManager.EXPLORER_STATE.EXPLORING)
+		if (m_ExplorerManager.m_ExplorerState == ExplorerManager.ExplorerState.EXPLORING)
 		{
 			exploringInfo.isExploring = true;
 		}

@@ -48,6 +48,7 @@ public class ExtendFieldManager : MonoBehaviour
 
 	public bool HasOpenedBridge() { return HasOpened(MapController.sInstance != null && MapController.sInstance.GetFirstMapManager() != null ? MapController.sInstance.GetFirstMapManager().GetBrokenBridge() : null); }
 	public bool HasOpenedStaircase() { return HasOpened(MapController.sInstance != null && MapController.sInstance.GetFirstMapManager() != null ? MapController.sInstance.GetFirstMapManager().GetBrokenStaircase() : null); }
+	public bool HasOpenedBeach() { return HasOpened(MapController.sInstance != null && MapController.sInstance.GetFirstMapManager() != null ? MapController.sInstance.GetFirstMapManager().GetBrokenSandyBeach() : null); }
 
 	private static bool HasOpened(ExtendFieldManager part) { return part != null && part.GetNextExtendId() < 0; }
 

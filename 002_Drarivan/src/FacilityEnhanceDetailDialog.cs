@@ -461,7 +461,7 @@ public class FacilityEnhanceDetailDialog : DialogBase
 				iparam.Add("ItemId", (int)itemKeyList[0]);
 				iparam.Add("NeedCount", itemValueList[0]);
 
-				UIController.OpenCautionDialog(CautionDialog.CautionType.FACILITYENHANCE_ITEMERROR, iparam, null, () => null);
+				UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, iparam, null, () => null);
 			}
 		}
 		else

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -19,6 +20,7 @@ public class FriendIslandIcon : MonoBehaviour
 	private IslandBox m_Box;
 	private FriendListInfoModel m_Info;
 	private GameObject m_Fireworks;
+	private Coroutine m_OpenRoutine;
 
 	public int userId { get; private set; }
 	public bool MyIsland { get; private set; }
@@ -91,7 +93,7 @@ public class FriendIslandIcon : MonoBehaviour
 	/// </summary>
 	public void ResetOpenAnimation()
 	{
-		CancelInvoke("_PlayOpenAnimation");
+		StopOpenRoutine();
 		Animation anim = GetComponent<Animation>();
 		if (anim != null && anim["OpenIsland"] != null)
 		{
@@ -106,15 +108,31 @@ public class FriendIslandIcon : MonoBehaviour
 	/// </summary>
 	public void PlayOpenAnimation(bool delay)
 	{
-		CancelInvoke("_PlayOpenAnimation");
+		StopOpenRoutine();
 		if (delay)
 		{
-			Invoke("_PlayOpenAnimation", Random.Range(0f, m_OpenDelayMax));
+			m_OpenRoutine = StartCoroutine(_DelayOpenAnimation(Random.Range(0f, m_OpenDelayMax)));
 		}
 		else
 		{
 			_PlayOpenAnimation();
 		}
+	}
+
+	void StopOpenRoutine()
+	{
+		if (m_OpenRoutine != null)
+		{
+			StopCoroutine(m_OpenRoutine);
+			m_OpenRoutine = null;
+		}
+	}
+
+	IEnumerator _DelayOpenAnimation(float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		m_OpenRoutine = null;
+		_PlayOpenAnimation();
 	}
 
 	void _PlayOpenAnimation()

@@ -34,12 +34,12 @@ public class FunctionController : EL_Singleton<FunctionController>
 	public bool IsFunctionUnlocked(FunctionType type)
 	{
 		// 現状はFacilityのみ.
-		return (type == FunctionType.Facility) || m_FunctionNoteSaveData.data.ContainsKey(s_Strings[(int)type]);
+		return (type == FunctionType.NONE) || m_FunctionNoteSaveData.data.ContainsKey(s_Strings[(int)type]);
 	}
 	
 	public bool IsFunctionUnlocked(FunctionNoteSaveModel data, FunctionType type)
 	{
-		return (type == FunctionType.Facility) || data.data.ContainsKey(s_Strings[(int)type]);
+		return (type == FunctionType.NONE) || data.data.ContainsKey(s_Strings[(int)type]);
 	}
 	
 	public void OnSaveDataLoaded()

@@ -255,7 +255,7 @@ public class MissionController
       }
       else
         missionModel.isNew = true;
-      if (missionModel.missionType != MissionType.UNKNOWN)
+      if (missionModel.missionType != MissionType.NONE)
         missionModelList.Add(missionModel);
     }
     m_missionList = missionModelList;

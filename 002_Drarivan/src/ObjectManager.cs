@@ -103,7 +103,7 @@ public class ObjectManager : MonoBehaviour
 	/// <summary>
 	/// Puts the object on the map at coord, as objectType (its own item when null), and sets it there.
 	/// </summary>
-	public void SetOnMap(Vector2Int coord, int? objectType)
+	public void SetOnMap(Vector2Int coord, int? objectType = null)
 	{
 		if (objectType.HasValue)
 		{

@@ -988,9 +988,9 @@ public class PlayerController : MonoBehaviour
     public static void SetEventFacilityCount()
     {
         int[] tmp = new int[EVENT_FACILITYS];
-        // Only CHINJYUSASHI starts at 3; the other event facility starts at 0, which the getter
+        // Only LAWSONSHOP starts at 3; the other event facility starts at 0, which the getter
         // still reports as 3.
-        tmp[(int)EVENT_FACILITY_ID.CHINJYUSASHI] = 3;
+        tmp[(int)EVENT_FACILITY_ID.LAWSONSHOP] = 3;
 
         sInstance.m_EventFacilityCount = tmp;
     }

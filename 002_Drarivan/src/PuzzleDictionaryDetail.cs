@@ -689,7 +689,7 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 					PlayerController.GetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE) - useBonusPieceCnt
 				}
 			};
-			UIController.OpenCautionDialog(CautionDialog.CautionType.PUZZLE_NO_ITEM, param, null, delegate
+			UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, param, null, delegate
 			{
 				GameObject result = default(GameObject);
 				return result;

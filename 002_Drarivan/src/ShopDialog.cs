@@ -892,7 +892,7 @@ public class ShopDialog : DialogBase
         // 設備所持数が上限に達している場合ダイアログを開く 
         if (MAX_FACILITY_COUNT_IN_ISLAND <= GameController.GetFacilityCount())
         {
-            var type = CautionDialog.CautionType.SHORTAGE_FACILITYNUM;
+            var type = CautionDialog.CautionType.OVER_FACILITY_COUNT_IN_ISLAND;
             var itemDict = new Dictionary<string, int>();
             itemDict.Add("FacilityId", (int)item);
             UIController.OpenCautionDialog(type, itemDict);
@@ -978,7 +978,7 @@ public class ShopDialog : DialogBase
         // 施設の最大数以上に設置しようとしたらエラーダイアログを開く
         if (TouchController.IsFacility(item.ToString()) && MAX_FACILITY_COUNT_IN_ISLAND <= GameController.GetFacilityCount())
         {
-            var type = CautionDialog.CautionType.SHORTAGE_FACILITYNUM;
+            var type = CautionDialog.CautionType.OVER_FACILITY_COUNT_IN_ISLAND;
             var itemDict = new Dictionary<string, int>();
             itemDict.Add("FacilityId", (int)item);
             UIController.OpenCautionDialog(type, itemDict);

@@ -781,7 +781,7 @@ public partial class TouchController : MonoBehaviour {
 				RubyPurchaseCustomDecoParts ( obj, cdp );
 			} else {
 				UseRubyType type = ItemUtility.IsAnimalFrameItem( obj.m_Item ) ?
-					UseRubyType.ANIMAL_ITEM : UseRubyType.SPEND_RUBY_18;
+					UseRubyType.extend_animalbox : UseRubyType.shopitem_decoparts;
 				WebRequest.sInstance.CheckRuby( type.ToString(), GameController.GetRubyPriceAfterFixed((ItemList)obj.m_ObjectType).ToString(), (ItemList)obj.m_ObjectType, false );
 			}
 			isAbort = true;

@@ -1,0 +1,256 @@
+// The start: does the engine's part for the scenes the game loads (builds in code what each scene holds), runs the game-server stand-in, then runs frames.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Drarivan;
+using Drarivan.Networking;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Host.exe [data folder] [frames]: the save data and PlayerPrefs go in the data folder; the game runs that many frames
+/// of 1/30 s (the rate GameController sets) and prints what it logs. Exit code 1 when the game logged an exception.
+/// </summary>
+public static class Host
+{
+	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+	static int s_Exceptions;
+	static GameServer s_Server;
+
+	public static int Main(string[] args)
+	{
+		string data = args.Length > 0 ? args[0] : "data";
+		int frames = args.Length > 1 ? int.Parse(args[1]) : 1800;
+		EngineLoop.LogOutput = Console.Out;
+		EngineLoop.SetDataFolder(Path.Combine(data, "persistent"), Path.Combine(data, "PlayerPrefs.txt"));
+		Application.logMessageReceived += (condition, stack, type) => { if (type == LogType.Exception) s_Exceptions++; };
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		s_Server = new GameServer(port);
+		s_Server.Start();
+		EngineLoop.SetSceneLoader(LoadScene);
+		Application.LoadLevel("Boot");
+		for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
+		{
+			PlayUser(i);
+			EngineLoop.RunFrame(1f / 30f);
+		}
+		Console.WriteLine("Host: " + Application.loadedLevelName + " after " + Time.frameCount + " frames, " + s_Exceptions + " exception(s)" + (EngineLoop.QuitRequested ? ", quit" : ""));
+		s_Server.Stop();
+		return s_Exceptions > 0 ? 1 : 0;
+	}
+
+	/// <summary>
+	/// The user's part, through the game's own input path: a mouse press on one frame and its release on the next, over
+	/// the collider of the button the boot flow waits for (the agreement's check box, then its agree button, then the
+	/// title's start button).
+	/// </summary>
+	static void PlayUser(int frame)
+	{
+		Transform target = null;
+		var agreement = BootController.sInstance != null ? BootController.sInstance.m_AgreementDialog : null;
+		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
+			target = agreement.transform.Find(agreement.CheckIcon.activeSelf ? "AgreeButton" : "CheckBox");
+		else if (Title.sInstance != null && !Title.sInstance.m_StartGame && BootController.sInstance != null)
+			target = Title.sInstance.transform.Find("Start");
+		if (target == null) { EngineLoop.FeedMouse(Vector3.zero, false, false); return; }
+		Camera camera = TitleCamera.Get();
+		if (camera == null) return;
+		EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), frame % 2 == 0, false);
+	}
+
+	static void LoadScene(string scene, bool additive)
+	{
+		switch (scene)
+		{
+		case "Boot": BuildBoot(); break;
+		case "game_newIsland":
+		case "SwitchFriendIsland": BuildIsland(); break;
+		case "CacheClear": break;
+		default: Debug.LogError("Host: no scene '" + scene + "'"); break;
+		}
+	}
+
+	// ---- Boot
+	static void BuildBoot()
+	{
+		// What lasts across scenes: the server client, the sprite animation driver and the EL_Singletons.
+		var lasting = new GameObject("Network");
+		Object.DontDestroyOnLoad(lasting);
+		var credentials = lasting.AddComponent<Credentials>();
+		string host = "127.0.0.1:" + s_Server.port;
+		credentials.scheme = "http";
+		credentials.apiHost = credentials.toolHost = credentials.assetHost = credentials.webHost = host;
+		credentials.hostType = Credentials.HostType.LOCAL;
+		lasting.AddComponent<HTTP>();
+		lasting.AddComponent<HTTPRequest2>();
+		lasting.AddComponent<CookieManager>();
+		lasting.AddComponent<ApiRequester>();
+		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
+		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
+			typeof(TutorialSkipController), typeof(ServerParamManager), typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager),
+			typeof(HideSeekEventController), typeof(TravelerController) })
+			Wire(new GameObject(t.Name).AddComponent(t));
+		Add<WebRequest>("WebRequest");
+		Add<DialogManager>("DialogManager");
+		Add<ResourceManager>("ResourceManager");
+		Add<TextureDownloader>("TextureDownloader");
+
+		var titleCamera = Add<Camera>("TitleCamera");
+		titleCamera.transform.position = new Vector3(0f, 0f, -10f);
+		titleCamera.gameObject.AddComponent<TitleCamera>();
+
+		var title = Wire(Add<Title>("Title"));
+		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
+
+		var agreement = Wire(Add<AgreementDialog>("DialogAgreement"));
+		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);
+		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
+		Button("CheckBox", agreement.transform, new Vector3(-2f, 0f, 0f), agreement.gameObject);
+		agreement.gameObject.AddComponent<Animation>();
+
+		var boot = Add<BootController>("BootController");
+		boot.m_Title = title;
+		boot.m_AgreementDialog = agreement;
+		boot.openingCamera = titleCamera;
+		Set(boot, "titleCamera", titleCamera);
+		boot.m_opening = Add<Opening>("Opening");
+		boot.Opening = boot.m_opening.gameObject;
+		Wire(boot);
+	}
+
+	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
+	static void BuildIsland()
+	{
+		var ui = new GameObject("UI");
+		var uiCamera = Add<Camera>("UICamera");
+		uiCamera.gameObject.AddComponent<UICamera>();
+		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		var gameCamera = Add<Camera>("GameCamera");
+		gameCamera.tag = "MainCamera";
+		gameCamera.gameObject.AddComponent<GameCamera>();
+		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
+		var game = new GameObject("Game");
+
+		var tables = new { items = ItemTable(), prices = PriceTable() };
+		var gc = Add<GameController>("GameController");
+		gc.m_ItemList = tables.items;
+		gc.m_ItemPriceListParam = tables.prices;
+		gc.m_LevelController = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray());
+		gc.m_Game = game;
+		gc.m_UI = ui;
+		gc.m_MainCamera = gameCamera;
+		Wire(gc);
+		var uic = Wire(Add<UIController>("UIController", ui.transform));
+		gc.m_TouchController = Wire(Add<TouchController>("TouchController"));
+		var pc = Add<PlayerController>("PlayerController");
+		pc.m_ItemList = tables.items;
+		Wire(pc);
+		Wire(Add<MapController>("MapController", game.transform));
+		Wire(Add<CatController>("CatController", game.transform));
+		Wire(Add<CustomerManager>("CustomerManager", game.transform));
+		Wire(Add<TutorialController>("TutorialController", ui.transform));
+		Wire(Add<FishingController>("FishingController", game.transform));
+		Wire(Add<FisheryController>("FisheryController", game.transform));
+		Add<AchievementController>("AchievementController");
+		Wire(Add<PutAwayModeController>("PutAwayModeController"));
+		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		Add<ServerStatusController>("ServerStatusController");
+		Wire(Add<ExplorerController>("ExplorerController", game.transform));
+		Add<AutoSave>("AutoSave");
+		Add<WebRequest>("WebRequest");
+	}
+
+	// ---- tables the scene held as assets: one row per item id, as the code indexes them.
+	static ItemListParam ItemTable()
+	{
+		int last = Enum.GetValues(typeof(ItemList)).Cast<int>().Max();
+		return Table<ItemListParam>(Enumerable.Range(0, last + 1).Select(i =>
+		{
+			var row = new ItemListParam.InnerClass();
+			Set(row, "m_ObjectId", i);
+			Set(row, "m_ObjectName", (ItemList)i);
+			return row;
+		}).ToArray());
+	}
+
+	static ItemPriceList PriceTable()
+	{
+		return Table<ItemPriceList>(new ItemPriceList.InnerClass[0]);
+	}
+
+	static T Table<T>(Array rows) where T : ScriptableObject
+	{
+		var table = ScriptableObject.CreateInstance<T>();
+		Set(table, "m_Param", rows);
+		typeof(T).GetMethod("OnEnable", ALL)?.Invoke(table, null);
+		return table;
+	}
+
+	// ---- building helpers
+	static T Add<T>(string name, Transform parent = null) where T : Component
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	// A button the player presses: its collider under the title camera, a ButtonManager that sends ButtonReleased.
+	static BoxCollider Button(string name, Transform parent, Vector3 position, GameObject callBack)
+	{
+		var collider = Add<BoxCollider>(name, parent);
+		collider.transform.localPosition = position;
+		collider.gameObject.tag = "Button";
+		var button = collider.gameObject.AddComponent<ButtonManager>();
+		button.CallBackClass = callBack;
+		button.MethodToEnded = "ButtonReleased";
+		return collider;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(target, value); return; }
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	/// <summary>
+	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject, a Transform,
+	/// an engine or sprite component or a text gets a blank child object named after the field; a table a blank table.
+	/// </summary>
+	static T Wire<T>(T c) where T : Component
+	{
+		for (var t = c.GetType(); t.Assembly == typeof(Host).Assembly || t.Assembly == typeof(GameController).Assembly; t = t.BaseType)
+			foreach (var f in t.GetFields(ALL | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || !(f.GetValue(c) is null)) continue;
+				Type ft = f.FieldType;
+				string name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
+				object v = null;
+				if (ft == typeof(GameObject)) v = new GameObject(name);
+				else if (ft == typeof(Transform)) v = new GameObject(name).transform;
+				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (ft.Assembly != typeof(GameController).Assembly || ft == typeof(TextMeshHelper)))
+				{
+					var go = new GameObject(name);
+					if (ft == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();
+					v = go.AddComponent(ft);
+				}
+				else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) v = ScriptableObject.CreateInstance(ft);
+				if (v == null) continue;
+				if (v is Component k) k.transform.SetParent(c.transform, false);
+				else if (v is GameObject g) g.transform.SetParent(c.transform, false);
+				else if (v is Transform tr) tr.SetParent(c.transform, false);
+				f.SetValue(c, v);
+			}
+		return c;
+	}
+}
