@@ -96,6 +96,8 @@ public static class Host
 			typeof(TutorialSkipController), typeof(ServerParamManager), typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager),
 			typeof(HideSeekEventController), typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
+		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
+			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);
 		Add<WebRequest>("WebRequest");
 		Add<DialogManager>("DialogManager");
 		Add<ResourceManager>("ResourceManager");
@@ -164,6 +166,8 @@ public static class Host
 		Add<ServerStatusController>("ServerStatusController");
 		Wire(Add<ExplorerController>("ExplorerController", game.transform));
 		Add<AutoSave>("AutoSave");
+		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager) })
+			Wire(new GameObject(t.Name).AddComponent(t));
 		Add<WebRequest>("WebRequest");
 	}
 

@@ -728,4 +728,8 @@ public enum CharacterState
 
 	//60000 tutorial
 	Tutorial_MoveTram = 60000,
+
+	//70000 種火超キャンペーン (FerInsectV2Start_Work 以上 Fer_BEGIN_ID 未満の範囲)
+	FerInsectV2Start_Work = 70000,
+	Fer_BEGIN_ID,
 }

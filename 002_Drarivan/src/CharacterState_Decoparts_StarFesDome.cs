@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_StarFesDome : CharacterState_DecopartsBase
 
         // SIT crouches facing away at the sit point; any other type walks the waypoints and
         // sleeps.
-        if (param.type == StarFesDome.ActionType.SIT)
+        if ((StarFesDome.ActionType)param.type == StarFesDome.ActionType.SIT)
         {
             GotoWalkLinerNoNormalize(sitEndPoint);
             yield return null;

@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_SwingTire : CharacterState_DecopartsBase
         RunAsyncAndBlockedResume(_GoLandingPoint());
         yield return null;
 
-        if (routineParam.actionType == SwingTire.ACTION_TYPE.NORMAL)
+        if (routineParam.actionType == SwingTire.ActionType.Sit)
         {
             // Faces left when the action point lies to the right of the entry point, otherwise
             // right.

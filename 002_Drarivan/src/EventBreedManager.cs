@@ -381,7 +381,7 @@ public class EventBreedManager : MonoBehaviour {
 
 			// The start time is moved back by the full grow time in ticks, so the next UpdateGrow
 			// sees the wait as over.
-			m_BreedStartAt = GameController.GetNowTime() - (long)GetModel().m_GrowTable[m_GrowItem].m_WaitTime * GameController.TICKS_OF_SECOND;
+			m_BreedStartAt = GameController.GetNowTime() - (long)GetModel().m_GrowTable[m_GrowItem].m_WaitTime * System.TimeSpan.TicksPerSecond;
 		}
 		else {
 			Debug.LogError ("Not growing.");

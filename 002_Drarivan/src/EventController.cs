@@ -568,7 +568,7 @@ public class EventController : EL_Singleton<EventController>
 				serializedShopDecoParts.Add(JSONSerializer.Serialize(instance));
 			}
 		}
-		PrefsAccessor.SetShopDecoPartsList(string.Join(",", serializedShopDecoParts.ToArray()));
+		PrefsAccessor.SetShopDecoPartsList(string.Join("\n", serializedShopDecoParts.ToArray()));
 
 		// オーダープレゼントイベントのパラメータをキャッシュする
 		sInstance.ORDER_LISTPARTS = parameters.ORDER_LISTPARTS;

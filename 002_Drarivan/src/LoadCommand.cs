@@ -173,6 +173,14 @@ public class LoadCommand
     }
 
     /// <summary>
+    /// Name of the text asset that holds the encrypted bundle bytes, e.g. "ui/atlas_android".
+    /// </summary>
+    public string GetSafeTextFilePath()
+    {
+        return path + "_" + "android";
+    }
+
+    /// <summary>
     /// The platform suffix is fixed to "android", so e.g. path "ui/atlas" gives
     /// "ui/atlasLength_android".
     /// </summary>

@@ -71,10 +71,6 @@ public class MoveFriendIslandDialog : DialogBase
 	{
 		m_MyIsland = myIsland;
 		m_Friends = friends != null ? new List<FriendListInfoModel>(friends) : new List<FriendListInfoModel>();
-		if (myIsland != null && PlayerController.sInstance != null)
-		{
-			PlayerController.sInstance.m_MyIslandInfo = myIsland;
-		}
 		if (s_RecommendIslands != null)
 		{
 			Layout();

@@ -143,7 +143,7 @@ public class StarFes17Bamboo : DecopartsManager {
             // 入場面で他のニャンズが使用しない様に使用中にする
             m_UseMask |= param.useMask;
 
-            return CreateParam(DecopartsManager.CharacterState.Decoparts_StarFes17Bamboo, param);
+            return CreateParam(CharacterState.Decoparts_StarFes17Bamboo, param);
         }
         // Null means every slot is taken; the caller must handle it.
         return null;

@@ -151,6 +151,9 @@ public class StarFesDome : DecopartsManager {
         return null;
     }
 
+	// RoutineParam.type の値: 0 は座る、1 は経路を歩いて寝る
+	public enum ActionType { SIT, SLEEP }
+
 	public class RoutineParam {
         public Vector3 entryPoint;
         public Vector3 sitPoint;

@@ -34,7 +34,7 @@ public class Turret3 : DecopartsManager
     private float           minActionTime = 30f;                            //! アクションの最小時間
     private float           maxActionTime = 90f;                            //! アクションの最大時間
     [SerializeField]
-    private SoundManager.SE currentSound = SoundManager.SE.TURRET3_GIMICKSOUND;//! ターレットが回転する際の音を指定
+    private SoundManager.SE currentSound = SoundManager.SE.TURRET3;//! ターレットが回転する際の音を指定
 
 	/// <summary>
 	/// ルート情報

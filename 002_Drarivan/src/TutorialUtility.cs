@@ -76,7 +76,7 @@ static public class TutorialUtility
     {
         // Null slots in FieldBox are skipped; the first field with a matching id wins, and null
         // means no match.
-        FieldManager[] bi = GameController.sInstance.FieldBox;
+        IEnumerable<FieldManager> bi = GameController.sInstance.FieldBox;
         foreach (FieldManager FieldBox in bi)
         {
             if (FieldBox != null)
@@ -97,7 +97,7 @@ static public class TutorialUtility
     {
         // Same rule as GetFieldByID: null entries are skipped, the first match is returned, and
         // null means not found.
-        EventFacilityManager[] bi = GameController.sInstance.EventFacilityBox;
+        IEnumerable<EventFacilityManager> bi = GameController.sInstance.EventFacilityBox;
         foreach (EventFacilityManager EventFacilityBox in bi)
         {
             if (EventFacilityBox  != null)
@@ -119,7 +119,7 @@ static public class TutorialUtility
     /// </summary>
     static public FieldManager[] GetFieldsByID(int[] idArray)
     {
-        FieldManager[] bi = GameController.sInstance.FieldBox;
+        IEnumerable<FieldManager> bi = GameController.sInstance.FieldBox;
         var ret_value = new FieldManager[idArray.Length];
 
         // Unlike GetFieldByID, null entries in FieldBox are not skipped here.
