@@ -59,7 +59,7 @@ public abstract class TutorialBase2<T> : TutorialBase
     {
         CurrentState = State.RUNNING;
         // サーバーでスキップ指定されたラインは補填だけして進める
-        if (TutorialSkipController.I.IsTutorialSkip(line.GetLineName(), PlayerController.GetUserId()))
+        if (TutorialSkipController.I != null && TutorialSkipController.I.IsTutorialSkip(line.GetLineName(), PlayerController.GetUserId()))
         {
             OnTutorialSkipFromServer();
             QuitTutorial();
@@ -556,8 +556,8 @@ public abstract class TutorialBase2<T> : TutorialBase
     // ショップ
 
     /// <summary>
-    /// Points at the shop button and waits for the shop to open. All shop types open from the one
-    /// button, so the type only says which shelf the next steps point into.
+    /// Points at the shop button and waits for the shop to open. Every shop type opens from the one
+    /// button; the item step that follows scrolls to the shelf.
     /// </summary>
     protected void SetArrowOnShopButtonAndWait(ShopType type)
     {
@@ -568,7 +568,7 @@ public abstract class TutorialBase2<T> : TutorialBase
             return;
         }
         line.ActiveArrowOnShopButton();
-        _SetWait(WaitType.SHOP_OPEN, type.ToString());
+        _SetWait(WaitType.SHOP_OPEN);
     }
 
     public override void OnOpenShopDialog()
