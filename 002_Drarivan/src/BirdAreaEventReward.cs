@@ -347,6 +347,16 @@ public partial class BirdAreaEventReward : DecopartsManager
 		StartCoroutine(m_BirdsRandomPlay);
 	}
 
+	private IEnumerator _BirdsRandomPlay()
+	{
+		while (m_Birds.m_SmallAnimation.Count > 0)
+		{
+			// One small bird at a time acts, then a wait of 3 to 8 seconds.
+			m_Birds.m_SmallAnimation[Random.Range(0, m_Birds.m_SmallAnimation.Count)].Play("BirdAreaEventRewardSmallBirdAction");
+			yield return new WaitForSeconds(Random.Range(3f, 8f));
+		}
+	}
+
 	public void PeacockReset()
 	{
 		if (BirdAreaEventUtil.GetBirdAreaRewardState() == BirdAreaEventUtil.STATE.LEVEL4)
@@ -435,5 +445,15 @@ public partial class BirdAreaEventReward : DecopartsManager
 			return;
 		}
 		StartCoroutine(m_ThicketsRandomFadeout);
+	}
+
+	private IEnumerator _ThicketsRandomFadeout()
+	{
+		// The thickets fade out one at a time in random order, 1 to 3 seconds apart.
+		foreach (Animation thicket in m_Thickets.OrderBy(t => Random.value).ToList())
+		{
+			yield return new WaitForSeconds(Random.Range(1f, 3f));
+			thicket.Play("BirdAreaEventRewardThicketFadeout");
+		}
 	}
 }

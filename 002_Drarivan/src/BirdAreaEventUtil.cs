@@ -28,7 +28,7 @@ public static class BirdAreaEventUtil
       EvolutionItemController.SetItemLevel(ItemList.BIRDAREAEVENTREWARD, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The stored check point is the point the server reports, not the local total read above.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(3, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   /// <summary>

@@ -146,7 +146,7 @@ public class CharacterState_DecopartsBase : CharacterStateBase
         return decoparts.InverseTransformPoint(p);
     }
 
-    protected void WaitForSecondWithRequestingAbort(float s)
+    protected void WaitForSecondWithRequestingAbort(float s = 1f)
     {
         RunAsyncAndBlockedResume(_WaitForSecondWithRequestingAbort(s));
     }

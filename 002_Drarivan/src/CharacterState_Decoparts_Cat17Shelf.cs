@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		// ends partway through the box.
 		if ((bool)character && (bool)character.m_AccessoryManager)
 		{
-			character.m_AccessoryManager.SetActiveParts(b: true, AccessoryPart.HEAD);
+			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
 		base.OnFinished();
 	}
@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		}
 		if ((bool)character && (bool)character.m_AccessoryManager)
 		{
-			character.m_AccessoryManager.SetActiveParts(b: true, AccessoryPart.HEAD);
+			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		yield return null;
@@ -87,7 +87,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 	{
 		// Shares its steps with CushionRoutine; the two differ only in which way the cat faces
 		// while lying down.
-		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path[0]), is_walk: true);
+		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[0]));
 		yield return null;
 		if (!nyankoStatue.IsTurned())
 		{
@@ -97,7 +97,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		{
 			character.Direction = Character.DIRECTION.Back;
 		}
-		animeManager.PlayLoop(CharaAnime.Wait, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		PlayJumpMotionAsync(TransformPoint(routeParam.path[1]));
 		yield return null;
@@ -114,7 +114,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		// is hidden while it is there.
 		PlayAnimeAndMoveAsync(CharaAnime.Sit, TransformPoint(routeParam.path[1] - Vector3.up * 0.4f));
 		yield return null;
-		animeManager.PlayLoop(CharaAnime.Sit, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Sit);
 		// Naps for 10 to 15 seconds and shakes every 1 to 2 seconds, then goes back to the sitting
 		// loop.
 		float timeWait = Random.Range(1f, 2f);
@@ -126,9 +126,9 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 			if (timeWait <= 0f)
 			{
 				timeWait = Random.Range(1f, 2f);
-				PlayAnimeAsync(CharaAnime.SitShake, 3, blocked: false);
+				PlayAnimeAsync(CharaAnime.SitShake, 3);
 				yield return null;
-				animeManager.PlayLoop(CharaAnime.Sit, frameReset: false);
+				animeManager.PlayLoop(CharaAnime.Sit);
 			}
 			yield return null;
 		}
@@ -151,7 +151,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 	{
 		// Same steps as BookRoutine, with the lying-down facing mirrored: Right when the shelf is
 		// not turned, Left when it is.
-		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path[0]), is_walk: true);
+		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[0]));
 		yield return null;
 		if (!nyankoStatue.IsTurned())
 		{
@@ -161,7 +161,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		{
 			character.Direction = Character.DIRECTION.Back;
 		}
-		animeManager.PlayLoop(CharaAnime.Wait, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		PlayJumpMotionAsync(TransformPoint(routeParam.path[1]));
 		yield return null;
@@ -176,7 +176,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		HideShadow();
 		PlayAnimeAndMoveAsync(CharaAnime.Sit, TransformPoint(routeParam.path[1] - Vector3.up * 0.4f));
 		yield return null;
-		animeManager.PlayLoop(CharaAnime.Sit, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Sit);
 		float timeWait = Random.Range(1f, 2f);
 		float time = Random.Range(10f, 15f);
 		while (time > 0f)
@@ -186,9 +186,9 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 			if (timeWait <= 0f)
 			{
 				timeWait = Random.Range(1f, 2f);
-				PlayAnimeAsync(CharaAnime.SitShake, 3, blocked: false);
+				PlayAnimeAsync(CharaAnime.SitShake, 3);
 				yield return null;
-				animeManager.PlayLoop(CharaAnime.Sit, frameReset: false);
+				animeManager.PlayLoop(CharaAnime.Sit);
 			}
 			yield return null;
 		}
@@ -213,17 +213,17 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 	private IEnumerator BoxRoutine(Cat17Shelf.RoutineParam param, bool resumed)
 	{
 		// Uses path points 0 to 9 in turn, so the route must have at least ten points.
-		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path[0]), is_walk: true);
+		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[0]));
 		yield return null;
-		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path[1]), is_walk: true);
+		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[1]));
 		yield return null;
-		GotoRunningLinerNoNormalize(TransformPoint(routeParam.path[2]), is_walk: true);
+		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[2]));
 		yield return null;
 		if ((bool)character && (bool)character.m_AccessoryManager)
 		{
 			// The head accessory is hidden while inside the box and shown again before the cat
 			// walks out to point 9.
-			character.m_AccessoryManager.SetActiveParts(b: false, AccessoryPart.HEAD);
+			character.m_AccessoryManager.SetActiveParts(false, AccessoryPart.HEAD);
 		}
 		PlayLoop(CharaAnime.CrawlFront);
 		yield return null;
@@ -309,7 +309,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		yield return null;
 		if ((bool)character && (bool)character.m_AccessoryManager)
 		{
-			character.m_AccessoryManager.SetActiveParts(b: true, AccessoryPart.HEAD);
+			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
 		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[9]));
 		yield return null;

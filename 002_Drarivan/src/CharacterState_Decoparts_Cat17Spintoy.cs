@@ -127,7 +127,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 				yield return null;
 			}
 		}
-		PlayAnimeAsync(CharaAnime.FarmCare, 2, blocked: false);
+		PlayAnimeAsync(CharaAnime.FarmCare, 2);
 		yield return null;
 		GotoRunningLinerNoNormalize(m_Decoparts.ExitPointList[m_Param.index]);
 		yield return null;
@@ -158,7 +158,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 				m_IsNextActionRequest = false;
 				foreach (Vector3 p in m_Decoparts.m_RunningParams[m_Param.index].pointList)
 				{
-					GotoRunningLinerNoNormalize(TransformPoint(p), is_walk: false, runSpeed);
+					GotoRunningLinerNoNormalize(TransformPoint(p), false, runSpeed);
 					yield return null;
 				}
 				PlayLoop(CharaAnime.Wait);
@@ -169,7 +169,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 				yield return null;
 			}
 		}
-		PlayAnimeAsync(CharaAnime.FarmCare, 2, blocked: false);
+		PlayAnimeAsync(CharaAnime.FarmCare, 2);
 		yield return null;
 		GotoRunningLinerNoNormalize(m_Decoparts.ExitPointList[m_Param.index]);
 		yield return null;
@@ -194,7 +194,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 		}
 		PlayAnimeAsync(CharaAnime.SleepBegin, false);
 		yield return null;
-		animeManager.PlayLoop(CharaAnime.Sleeping, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Sleeping);
 		yield return null;
 		// Keeps sleeping until the bar's end callback clears m_IsActionEnable.
 		while (m_IsActionEnable)
@@ -203,7 +203,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 		}
 		PlayAnimeAsync(CharaAnime.SleepEnd, false);
 		yield return null;
-		PlayAnimeAsync(CharaAnime.FarmCare, 2, blocked: false);
+		PlayAnimeAsync(CharaAnime.FarmCare, 2);
 		yield return null;
 		GotoRunningLinerNoNormalize(m_Decoparts.ExitPointList[m_Param.index]);
 		yield return null;
@@ -211,7 +211,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 
 	private IEnumerator _WaitPartner()
 	{
-		animeManager.PlayLoop(CharaAnime.Wait, frameReset: false);
+		animeManager.PlayLoop(CharaAnime.Wait);
 		float actionInterval = 0f;
 		float limitSec = 10f;
 		// Waits until both slots are registered, an abort is requested, or about 10 seconds pass.
@@ -225,7 +225,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 				// the remaining time is cut by half the overshoot of the interval.
 				if (decoparts.GetGotoDecopartsChara() == 0)
 				{
-					base.character.GotoFreeCatToDecoparts(objManager, generation_only: false, 1);
+					base.character.GotoFreeCatToDecoparts(objManager, false, 1);
 				}
 				else
 				{

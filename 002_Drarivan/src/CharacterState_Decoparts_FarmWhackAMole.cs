@@ -17,7 +17,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 	{
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		playing = false;
-		animeManager.SetActiveShadow(isActive: true);
+		animeManager.SetActiveShadow(true);
 		yield return null;
 	}
 
@@ -109,7 +109,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			SearchPathUtil.Result ret3 = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, endIdx);
 			foreach (TransNode p in ret3.path)
 			{
-				GotoRunningLinerNoNormalize(p.transform.localPosition + basePos, useTurn: false, 0.55f * m_deco.GetMoveSpeed());
+				GotoRunningLinerNoNormalize(p.transform.localPosition + basePos, false, 0.55f * m_deco.GetMoveSpeed());
 				yield return null;
 				if (Random.Range(0, 100) < m_deco.GetTumbleProb())
 				{
@@ -172,7 +172,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 		SearchPathUtil.Result ret = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, 0);
 		foreach (TransNode item in ret.path)
 		{
-			GotoRunningLinerNoNormalize(item.transform.localPosition + basePos, useTurn: false, 0.8f);
+			GotoRunningLinerNoNormalize(item.transform.localPosition + basePos, false, 0.8f);
 			yield return null;
 		}
 		m_deco.CompleteGame();
@@ -214,7 +214,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			PlayAnimeAsync(CharaAnime.GladMute);
 			yield return null;
 		}
-		GotoRunningLinerNoNormalize(m_entryPos, useTurn: false, 0.55f);
+		GotoRunningLinerNoNormalize(m_entryPos, false, 0.55f);
 		yield return null;
 	}
 }

@@ -136,7 +136,7 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		yield return new global::UnityEngine.WaitForSeconds(0.5f);
 		// The item's own animation is locked and allowed to finish before the door opens. It stays
 		// locked until the door closes again.
-		m_Decoparts.RequestLockAnimation(val: true);
+		m_Decoparts.RequestLockAnimation(true);
 		while (m_Decoparts.IsAnimating())
 		{
 			yield return null;
@@ -147,10 +147,10 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		GotoRunningLinerNoNormalize(stayPosition, false);
 		yield return null;
 		m_Decoparts.CloseDoor();
-		m_Decoparts.RequestLockAnimation(val: false);
+		m_Decoparts.RequestLockAnimation(false);
 		playing = true;
-		m_Decoparts.SetLight(enabled: true);
-		m_Decoparts.SetSmog(enabled: true);
+		m_Decoparts.SetLight(true);
+		m_Decoparts.SetSmog(true);
 		animeManager.Play(CharaAnime.Sit);
 		global::UnityEngine.Vector3 sitDownPosition = character.transform.localPosition;
 		// The 0.1 shift forward to sit is taken back before leaving, so the exit walk starts from
@@ -168,7 +168,7 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 			RunAsyncAndBlockedResume(_StayAnimation(m_Param.stayAnimTime));
 			yield return null;
 		}
-		m_Decoparts.RequestLockAnimation(val: true);
+		m_Decoparts.RequestLockAnimation(true);
 		// Leaving also waits on CanExitRoom, with no time limit.
 		while (m_Decoparts.IsAnimating() || !m_Decoparts.CanExitRoom())
 		{
@@ -178,8 +178,8 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		sitUpPosition += global::UnityEngine.Vector3.back * 0.1f;
 		SetPosition(sitUpPosition);
 		playing = false;
-		m_Decoparts.SetLight(enabled: false);
-		m_Decoparts.SetSmog(enabled: false);
+		m_Decoparts.SetLight(false);
+		m_Decoparts.SetSmog(false);
 		m_Decoparts.OpenDoor();
 		GotoRunningLinerNoNormalize(thresholdPosition, false);
 		yield return null;
@@ -187,7 +187,7 @@ public class CharacterState_Decoparts_HouseWithRide : CharacterState_DecopartsBa
 		yield return null;
 		SetNormalizePosition();
 		m_Decoparts.CloseDoor();
-		m_Decoparts.RequestLockAnimation(val: false);
+		m_Decoparts.RequestLockAnimation(false);
 		// Values run 0 to 3 and 3 has no case, so one exit in four has no reaction.
 		switch (global::UnityEngine.Random.Range(0, 4))
 		{

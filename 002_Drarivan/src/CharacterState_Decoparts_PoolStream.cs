@@ -311,7 +311,7 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 		}
 		// Starts the loop on the anime manager with eq false as well as through the state's
 		// PlayLoop.
-		animeManager.PlayLoop(CharaAnime.SitWithBall, eq: false);
+		animeManager.PlayLoop(CharaAnime.SitWithBall, false);
 		PlayLoop(CharaAnime.SitWithBall);
 		int i = 0;
 		while (i < routeList.Count - 1)

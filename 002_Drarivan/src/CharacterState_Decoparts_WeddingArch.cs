@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_WeddingArch : CharacterState_DecopartsBase
 		{
 			m_Decoparts.RequestRightHeartAnimation();
 		}
-		PlayAnimeAsync(CharaAnime.Glad, 3, is_reverse: false);
+		PlayAnimeAsync(CharaAnime.Glad, 3);
 		yield return null;
 		GotoWalkLinerNoNormalize(m_ExitPoint);
 		yield return null;

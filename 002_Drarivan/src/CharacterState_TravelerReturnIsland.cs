@@ -79,7 +79,7 @@ public class CharacterState_TravelerReturnIsland : CharacterStateBase
 		basePoint.SetCannonState(true);
 		animeManager.SetFrame(CharaAnime.CrawlBack, 0);
 		yield return null;
-		WaitAsync(1f, stop_anime: false);
+		WaitAsync(1f, false);
 		yield return null;
 		basePoint.ShootCannon();
 		Vector3 s = start;

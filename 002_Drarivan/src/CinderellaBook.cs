@@ -432,7 +432,7 @@ public class CinderellaBook : DecopartsManager {
         return m_SubState;
     }
 
-    public void AddSubState( int add ) {
+    public void AddSubState( int add = 1 ) {
         m_SubState += add;
     }
 
@@ -1118,7 +1118,7 @@ public class CinderellaBook : DecopartsManager {
         chara.m_AccessoryManager.UnsetAccessory(right);
     }
 
-    public void SetAccDefaultPart(CharacterAccessoryManager accessory, List<Accessory> accList, bool act, ItemList head, ItemList body) {
+    public void SetAccDefaultPart(CharacterAccessoryManager accessory, List<Accessory> accList, bool act, ItemList head = ItemList.NONE, ItemList body = ItemList.NONE) {
         for (int i = 0; i < accList.Count; i++) {
             if (accList[i] == null) continue;
 

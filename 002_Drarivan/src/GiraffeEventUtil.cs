@@ -19,7 +19,7 @@ public static class GiraffeEventUtil
       EvolutionItemController.SetItemLevel(GiraffeEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point, not the local total, as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(GiraffeEventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static GiraffeEventUtil.STATE GetRewardState()

@@ -19,7 +19,7 @@ public static class Halloween16TableEventUtil
       EvolutionItemController.SetItemLevel(Halloween16TableEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, not the local total.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Halloween16TableEventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static Halloween16TableEventUtil.STATE GetRewardState()

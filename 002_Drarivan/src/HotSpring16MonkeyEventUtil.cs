@@ -25,7 +25,7 @@ public static class HotSpring16MonkeyEventUtil
       // reported as a page view for tracking.
       if (recvModel.point != totalPoint)
         Native.TrackPageView("/Error/EvolvedMismatch");
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static HotSpring16MonkeyEventUtil.STATE GetRewardState()

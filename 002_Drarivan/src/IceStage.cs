@@ -436,7 +436,7 @@ public class IceStage : DecopartsManager
 			this._SummonVisitor();
 
 			//全ての出演者がお帰し評価終わるまで待機
-			CharacterState_Decoparts_IceStagePerfomer.ao performanceState = CharacterState_Decoparts_IceStagePerfomer.ao.Last;
+			CharacterState_Decoparts_IceStagePerfomer.State performanceState = CharacterState_Decoparts_IceStagePerfomer.State.NowPerformance;
 			// Snapshot of the states taken before the show; ReleasePerformer removes performers
 			// from the list, but the exit wait below still has to see every one of them reach
 			// QuitState.
@@ -708,15 +708,15 @@ public class IceStage : DecopartsManager
 
 	public bool IsAllStandby()
 	{
-		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.ao.EncoreEnd | CharacterState_Decoparts_IceStagePerfomer.ao.Standby);
+		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.State.StandBy);
 	}
 
 	private bool _IsAllWait()
 	{
-		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.ao.Wait);
+		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.State.Wait);
 	}
 
-	private bool _Any(CharacterState_Decoparts_IceStagePerfomer.ao state)
+	private bool _Any(CharacterState_Decoparts_IceStagePerfomer.State state)
 	{
 		if (this.performers.Count == 0)
 		{
@@ -725,14 +725,14 @@ public class IceStage : DecopartsManager
 		return performers.Any((performer) => performer.state.PerformerState == state);
 	}
 
-	private bool _IsAll(CharacterState_Decoparts_IceStagePerfomer.ao state)
+	private bool _IsAll(CharacterState_Decoparts_IceStagePerfomer.State state)
 	{
 		if (this.performers.Count == 0)
 		{
 			return false;
 		}
-		// Flag test: true when every performer's state shares a bit with the mask, so IsAllStandby
-		// accepts EncoreEnd or Standby. False with no performers.
+		// Flag test: true when every performer's state shares a bit with the mask, so a mask of
+		// several states accepts any of them. False with no performers.
 		return performers.All((performer) => !((performer.state.PerformerState & state) == 0));
 	}
 

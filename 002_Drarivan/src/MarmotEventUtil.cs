@@ -26,7 +26,7 @@ public static class MarmotEventUtil
       EvolutionItemController.SetItemLevel(ItemList.MARMOTEVENTBENCH, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The server's point, not the local total, is stored as the check point.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(2, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static MarmotEventUtil.STATE GetMarmotHouseState()

@@ -19,7 +19,7 @@ public static class Moon16RabbitEventUtil
       EvolutionItemController.SetItemLevel(Moon16RabbitEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, so the next comparison uses that value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Moon16RabbitEventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static Moon16RabbitEventUtil.STATE GetRewardState()

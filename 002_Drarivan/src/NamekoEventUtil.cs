@@ -19,7 +19,7 @@ public static class NamekoEventUtil
       EvolutionItemController.SetItemLevel(NamekoEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(NamekoEventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static NamekoEventUtil.STATE GetRewardState()

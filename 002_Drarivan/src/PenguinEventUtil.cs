@@ -19,7 +19,7 @@ public static class PenguinEventUtil
       EvolutionItemController.SetItemLevel(PenguinEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(PenguinEventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static PenguinEventUtil.STATE GetRewardState()

@@ -26,7 +26,7 @@ public static class RascalEventUtil
       EvolutionItemController.SetItemLevel(ItemList.RASCALEVENTHOUSE, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // This event stores the local total read before the request, not a value from the server.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(1, totalPoint);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static RascalEventUtil.STATE GetRascalHouseState()

@@ -171,7 +171,7 @@ public class SeaOtterEventReward : DecopartsManager
       this.GetComponent<Animation>().Play("DecopartsTap");     
   }
 
-  public void ResetObject(bool failed)
+  public void ResetObject(bool failed = false)
   {
     if (!failed)
     {

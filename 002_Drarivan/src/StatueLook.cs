@@ -169,7 +169,7 @@ public class StatueLook : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam((uint)CharacterState.Decoparts_StatueLook, routine);
+				Param param = CreateParam(CharacterState.Decoparts_StatueLook, routine);
 				return param;
 			}
 			else

@@ -166,7 +166,7 @@ public class StatueSit : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam((uint)CharacterState.Decoparts_StatueSit, routine);
+				Param param = CreateParam(CharacterState.Decoparts_StatueSit, routine);
 				return param;
 			}
 			else

@@ -181,7 +181,7 @@ public class StatueTouch : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam((uint)CharacterState.Decoparts_StatueTouch, routine);
+				Param param = CreateParam(CharacterState.Decoparts_StatueTouch, routine);
 				return param;
 			}
 			else

@@ -111,7 +111,7 @@ public class StepLadder : DecopartsManager
 			// The ladder stays claimed until Finish is called.
 			m_IsUsing = true;
 
-			Param param = CreateParam((uint)CharacterState.Decoparts_StepLadder, routine);
+			Param param = CreateParam(CharacterState.Decoparts_StepLadder, routine);
 			return param;
 		}
 		

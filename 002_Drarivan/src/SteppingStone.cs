@@ -84,7 +84,7 @@ public class SteppingStone : DecopartsManager
 			// The stones stay busy until Finish is called.
 			busy = true;
 			
-			Param param = CreateParam((uint)CharacterState.Decoparts_SteppingStone, routine);
+			Param param = CreateParam(CharacterState.Decoparts_SteppingStone, routine);
 			return param;
 		}
 		

@@ -177,7 +177,7 @@ public class Stove : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam((uint)CharacterState.Decoparts_Stove, routine);
+				Param param = CreateParam(CharacterState.Decoparts_Stove, routine);
 				return param;
 			}
 			else

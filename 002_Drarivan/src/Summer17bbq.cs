@@ -359,7 +359,7 @@ public class Summer17bbq
 		}
 	}
 
-	public void SetActiveSpitFront( bool act, float val )
+	public void SetActiveSpitFront( bool act, float val = 1f )
 	{
 		if( spitFront != null )
 		{
@@ -373,7 +373,7 @@ public class Summer17bbq
 		}
 	}
 
-	public void SetActiveSpitBack( bool act, float val )
+	public void SetActiveSpitBack( bool act, float val = 1f )
 	{
 		if( spitBack != null )
 		{

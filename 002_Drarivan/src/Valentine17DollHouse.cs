@@ -103,7 +103,7 @@ public class Valentine17DollHouse : DecopartsManager
     /// </summary>
     /// <param name="kind"></param>
     /// <param name="play"></param>
-	public void KitchenAnimPlay(KITCHEN_TOOL kind,bool  play)
+	public void KitchenAnimPlay(KITCHEN_TOOL kind,bool  play = true)
 	{
 		if(play)
 		{

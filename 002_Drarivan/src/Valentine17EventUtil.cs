@@ -19,7 +19,7 @@ public static class Valentine17EventUtil
       EvolutionItemController.SetItemLevel(Valentine17EventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, so the next comparison uses that value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Valentine17EventUtil.m_EventType, recvModel.point);
-    }), (Action<int>) null);
+    }), (Action) null);
   }
 
   public static Valentine17EventUtil.STATE GetRewardState()

@@ -275,7 +275,7 @@ public class WinterDollHouse : DecopartsManager
 		return !IsBusy( );
 	}
 
-	public void RequestLockAnimation(bool isLock)
+	public void RequestLockAnimation(bool isLock = true)
 	{
 		if (isLock) {
 			m_LockRequestCount++;
@@ -665,7 +665,7 @@ public class WinterDollHouse : DecopartsManager
 	/// Same reference counting per light group: the first on and the last off change the sprites;
 	/// calls in between only adjust the count.
 	/// </summary>
-	public void LightActive( LIGHT index, bool act )
+	public void LightActive( LIGHT index, bool act = true )
 	{
 		if( act == true ) {
 			LightRefCount[(int)index]++;
