@@ -94,7 +94,7 @@ public static class Host
 		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
 		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
 			typeof(TutorialSkipController), typeof(ServerParamManager), typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager),
-			typeof(HideSeekEventController), typeof(TravelerController) })
+			typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
 			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);

@@ -19,7 +19,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		base.OnFinished();
 		// Shadow is re-enabled before restoring, on both the finish and the moving path, since a
 		// dive may leave it off.
-		animeManager.SetActiveShadow(activeShadow: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
@@ -29,7 +29,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		animeManager.SetActiveShadow(activeShadow: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{

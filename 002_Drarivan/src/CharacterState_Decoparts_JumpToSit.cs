@@ -17,7 +17,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		animeManager.SetActiveShadow(activeShadow: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
@@ -27,7 +27,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		animeManager.SetActiveShadow(activeShadow: true);
+		animeManager.SetActiveShadow(true);
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		Vector3 middlePosition = GetPosition();
 		// Action type is compared against JumpToBench.ActionType; any other value skips the slide
 		// and snaps to the seat.
-		if (routineParam.actionType == JumpToBench.ActionType.Sit)
+		if (routineParam.actionType == JumpToSit.ActionType.Sit)
 		{
 			// Sitting faces right on a turned ornament and left otherwise.
 			if (decoparts.IsTurned())

@@ -102,7 +102,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 	/// </summary>
 	private IEnumerator PriestRoutine(Wedding2Pool.RoutineParam param, bool resumed)
 	{
-		GotoRunningLiner(param.entryPoint, doNormalize: true);
+		GotoRunningLiner(param.entryPoint, normalizePosition: true);
 		yield return null;
 		// path[0] and path[1] are run through in order, then path[2] is the standing spot; the
 		// path needs at least three points.
@@ -131,7 +131,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			// leave instead of performing.
 			if (nyankoStatue.IsState(Wedding2Pool.STATE.FAILED))
 			{
-				PlayAnimeAsync(CharaAnime.Heartbroken, 3, is_reverse: false);
+				PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 				yield return null;
 				GotoWalkLinerNoNormalize(TransformPoint(param.param.path[1]));
 				yield return null;
@@ -178,9 +178,9 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 	/// </summary>
 	private IEnumerator MenRoutine(Wedding2Pool.RoutineParam param, bool resumed)
 	{
-		GotoRunningLiner(param.entryPoint, doNormalize: true);
+		GotoRunningLiner(param.entryPoint, normalizePosition: true);
 		yield return null;
-		GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+		GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 		yield return null;
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path[1]));
 		yield return null;
@@ -206,7 +206,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				{
 					character.Direction = Character.DIRECTION.Right;
 				}
-				PlayAnimeAsync(CharaAnime.Heartbroken, 3, is_reverse: false);
+				PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 				yield return null;
 				GotoWalkLinerNoNormalize(TransformPoint(param.param.path[0]));
 				yield return null;
@@ -245,7 +245,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			t -= Time.deltaTime;
 			yield return null;
 		}
-		PlayAnimeAsync(CharaAnime.BrideBow, is_loop: false);
+		PlayAnimeAsync(CharaAnime.BrideBow, false);
 		yield return null;
 		PlayLoop(CharaAnime.Wait);
 		t = 3f;
@@ -278,7 +278,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			t -= Time.deltaTime;
 			yield return null;
 		}
-		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, is_loop: false);
+		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false);
 		yield return null;
 		PlayLoop(CharaAnime.SigPose);
 		t = 2f;
@@ -287,7 +287,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			t -= Time.deltaTime;
 			yield return null;
 		}
-		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, is_loop: false);
+		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false);
 		yield return null;
 		PlayLoop(CharaAnime.Wait);
 		t = 3f;
@@ -341,7 +341,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		}
 		GotoWalkLinerNoNormalize(TransformPoint(param.param.path[4]));
 		yield return null;
-		PlayAnimeAsync(CharaAnime.Glad, 3, is_reverse: false);
+		PlayAnimeAsync(CharaAnime.Glad, 3);
 		yield return null;
 		nyankoStatue.AddLockCount();
 		PlayLoop(CharaAnime.Wait);
@@ -357,9 +357,9 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 	/// </summary>
 	private IEnumerator ManRoutine(Wedding2Pool.RoutineParam param, bool resumed)
 	{
-		GotoRunningLiner(param.entryPoint, doNormalize: true);
+		GotoRunningLiner(param.entryPoint, normalizePosition: true);
 		yield return null;
-		GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+		GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 		yield return null;
 		GotoRunningLinerNoNormalize(TransformPoint(param.param.path[1]));
 		yield return null;
@@ -385,7 +385,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				{
 					character.Direction = Character.DIRECTION.Right;
 				}
-				PlayAnimeAsync(CharaAnime.Heartbroken, 3, is_reverse: false);
+				PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 				yield return null;
 				GotoWalkLinerNoNormalize(TransformPoint(param.param.path[0]));
 				yield return null;
@@ -434,7 +434,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			t -= Time.deltaTime;
 			yield return null;
 		}
-		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, is_loop: false);
+		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false);
 		yield return null;
 		PlayLoop(CharaAnime.SigPose);
 		t = 2f;
@@ -443,7 +443,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			t -= Time.deltaTime;
 			yield return null;
 		}
-		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, is_loop: false);
+		PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false);
 		yield return null;
 		// SetBoquetChara marks this character as holding the bouquet; it is set to null again
 		// after PutTop before the throw.
@@ -495,7 +495,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				t -= Time.deltaTime;
 				yield return null;
 			}
-			PlayAnimeAsync(CharaAnime.PutTop, is_loop: false);
+			PlayAnimeAsync(CharaAnime.PutTop, false);
 			yield return null;
 			nyankoStatue.SetBoquetChara(null);
 			PlayLoop(CharaAnime.Wait);
@@ -541,7 +541,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		}
 		GotoWalkLinerNoNormalize(TransformPoint(param.param.path[4]));
 		yield return null;
-		PlayAnimeAsync(CharaAnime.Glad, 3, is_reverse: false);
+		PlayAnimeAsync(CharaAnime.Glad, 3);
 		yield return null;
 		nyankoStatue.AddLockCount();
 		PlayLoop(CharaAnime.Wait);
@@ -557,20 +557,20 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 	/// </summary>
 	private IEnumerator BouquetRoutine(Wedding2Pool.RoutineParam param, bool front)
 	{
-		GotoRunningLiner(param.entryPoint, doNormalize: true);
+		GotoRunningLiner(param.entryPoint, normalizePosition: true);
 		yield return null;
 		// For indices 4, 6, 8 and 10 path[0] and path[1] are both run to normally; for the rest
 		// the character is snapped to path[0] with z set to 0 before going on to path[1].
 		if (param.index == 4 || param.index == 6 || param.index == 8 || param.index == 10)
 		{
-			GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
-			GotoRunningLiner(TransformPoint(param.param.path[1]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[1]), normalizePosition: true);
 			yield return null;
 		}
 		else
 		{
-			GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
 			Vector3 a = param.param.path[0];
 			a.z = 0f;
@@ -650,7 +650,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			else
 			{
 				nyankoStatue.EmitParticle(param.index, character.transform.localPosition, 0.25f);
-				PlayAnimeAsync(CharaAnime.PutTop, is_loop: false);
+				PlayAnimeAsync(CharaAnime.PutTop, false);
 			}
 			yield return null;
 			PlayLoop(CharaAnime.Wait);
@@ -715,7 +715,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			}
 			nyankoStatue.SetBoquetChara(null);
 			nyankoStatue.SetBoquetActive(isActive: false);
-			PlayAnimeAsync(CharaAnime.Glad, 3, is_reverse: false);
+			PlayAnimeAsync(CharaAnime.Glad, 3);
 			yield return null;
 			nyankoStatue.AddLockCount();
 			PlayLoop(CharaAnime.Wait);
@@ -789,11 +789,11 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				time = UnityEngine.Random.Range(0.2f, 0.5f);
 				if (character.IsFront())
 				{
-					PlayAnimeAsync(CharaAnime.Glad, 2, is_reverse: false);
+					PlayAnimeAsync(CharaAnime.Glad, 2);
 				}
 				else
 				{
-					PlayAnimeAsync(CharaAnime.GladMute2, 2, is_reverse: false);
+					PlayAnimeAsync(CharaAnime.GladMute2, 2);
 				}
 				yield return null;
 				PlayLoop(CharaAnime.Wait);
@@ -810,18 +810,18 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 	/// </summary>
 	private IEnumerator GuestRoutine(Wedding2Pool.RoutineParam param, bool front)
 	{
-		GotoRunningLiner(param.entryPoint, doNormalize: true);
+		GotoRunningLiner(param.entryPoint, normalizePosition: true);
 		yield return null;
 		if (param.index == 4 || param.index == 6 || param.index == 8 || param.index == 10)
 		{
-			GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
-			GotoRunningLiner(TransformPoint(param.param.path[1]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[1]), normalizePosition: true);
 			yield return null;
 		}
 		else
 		{
-			GotoRunningLiner(TransformPoint(param.param.path[0]), doNormalize: true);
+			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
 			Vector3 a = param.param.path[0];
 			a.z = 0f;
@@ -883,7 +883,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 			else
 			{
 				nyankoStatue.EmitParticle(param.index, character.transform.localPosition, 0.25f);
-				PlayAnimeAsync(CharaAnime.PutTop, is_loop: false);
+				PlayAnimeAsync(CharaAnime.PutTop, false);
 			}
 			yield return null;
 			PlayLoop(CharaAnime.Wait);
@@ -919,11 +919,11 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				time = UnityEngine.Random.Range(0.2f, 0.5f);
 				if (character.IsFront())
 				{
-					PlayAnimeAsync(CharaAnime.Glad, 2, is_reverse: false);
+					PlayAnimeAsync(CharaAnime.Glad, 2);
 				}
 				else
 				{
-					PlayAnimeAsync(CharaAnime.GladMute2, 2, is_reverse: false);
+					PlayAnimeAsync(CharaAnime.GladMute2, 2);
 				}
 				yield return null;
 				PlayLoop(CharaAnime.Wait);

@@ -31,7 +31,7 @@ public class RiceCakeGrill : DecopartsManager
 	List<Character> m_CharaList = new List<Character>();
 	List<exSprite> m_SpriteWait = new List<exSprite>();
 
-	class RoutineParam
+	public class RoutineParam
 	{
 		public Vector3 entryPoint;
 		public Vector3 actionPoint;

@@ -97,7 +97,7 @@ public class TramController : MonoBehaviour
 		{
 			TouchController.sInstance.CreateFieldCaution( transform,
 			                                              string.Format( GameString.GetString( "FIELDCAUTION0" ),
-			              Island2Settings.TRAM_UNLOCK_LEVEL ) );
+			              Island2Settings.TRAM_UNLOCK_LEVEL ), Color.black, (int)FieldText.IconType.LOCK );
 			return;
 		}
 

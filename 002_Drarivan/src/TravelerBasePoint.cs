@@ -465,7 +465,7 @@ public class TravelerBasePoint : MonoBehaviour {
 							Tutorial_Traveler.SetTapSignBoard();
 						});
 				}else{
-					TouchController.sInstance.CreateFieldCaution(transform, GameString.GetString("HINT17"), Color.black);
+					TouchController.sInstance.CreateFieldCaution(transform, GameString.GetString("HINT17"), Color.black, -1);
 				}
 
 			}

@@ -48,8 +48,8 @@ public class Tutorial_EggComplete : TutorialBase2<Tutorial_EggComplete> {
 
     public override void OnGrowth(AnimalManager animal)
     {
-        // Growth of any domestic animal ends the wait, not only chickens.
-        if (animal.m_AnimalType != ItemType.DOMESTIC_ANIMAL)
+        // Only chicken growth ends the wait.
+        if (animal.m_AnimalType != AnimalManager.AnimalType.CHICKEN)
             return;
 
         if (Progress == (int)StateList.WAIT)

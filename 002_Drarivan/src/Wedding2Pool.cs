@@ -572,7 +572,7 @@ public class Wedding2Pool : DecopartsManager
         m_IsLock = act;
     }
 
-    public void AddStartLockCount(int add)
+    public void AddStartLockCount(int add = 1)
     {
         m_StartLockCount += add;
     }
@@ -582,7 +582,7 @@ public class Wedding2Pool : DecopartsManager
         return m_StartLockCount;
     }
 
-    public void AddLockCount(int add)
+    public void AddLockCount(int add = 1)
     {
         m_LockCount += add;
     }
