@@ -78,10 +78,10 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		m_Decoparts.Assign(this, m_Param);
 		m_Decoparts.SetRunMode(m_Param);
 		SetLookDirection(entryPoint);
-		GotoRunningLiner(entryPoint + startOffset, isNormalize: false, isWait: true);
+		GotoRunningLiner(entryPoint + startOffset, false, false);
 		yield return null;
 		SetLookDirection(m_Param.thresholdPoint);
-		GotoRunningLiner(m_Param.thresholdPoint + startOffset, isNormalize: false, isWait: true);
+		GotoRunningLiner(m_Param.thresholdPoint + startOffset, false, false);
 		yield return null;
 		// If the boat is still swinging, wait at the threshold for it to slow down before jumping
 		// on.
@@ -257,7 +257,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		if (m_Param.threshouldActions.Count > 0)
 		{
 			int _index = Random.Range(0, m_Param.threshouldActions.Count);
-			PlayAnimeAsync(m_Param.threshouldActions[_index].anime, 3, fixDirection: false);
+			PlayAnimeAsync(m_Param.threshouldActions[_index].anime, 3);
 			yield return null;
 		}
 		else if (angry)
@@ -270,7 +270,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		}
 		else
 		{
-			PlayAnimeAsync(CharaAnime.Glad, 3, fixDirection: false);
+			PlayAnimeAsync(CharaAnime.Glad, 3);
 			yield return null;
 		}
 		SetLookDirection(entryPoint);
@@ -282,7 +282,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		}
 		else
 		{
-			GotoRunningLinerNoNormalize(entryPoint, isWait: false, 1f, m_restoreSpeed: false);
+			GotoRunningLinerNoNormalize(entryPoint, false, 1f);
 		}
 		yield return null;
 	}

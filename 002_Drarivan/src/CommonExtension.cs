@@ -29,4 +29,12 @@ public static class CommonExtension
 		// A null item gives default(T), which is null for reference types.
 		return default(T);
 	}
+
+	/// <summary>
+	/// x, y だけのVector2 (z を除いた平面上の距離に使う)
+	/// </summary>
+	public static Vector2 xy(this Vector3 v)
+	{
+		return new Vector2(v.x, v.y);
+	}
 }

@@ -659,7 +659,7 @@ public class FisheryManager : MonoBehaviour {
 		}
 
 		//ミッションのカウントを加算
-		MissionController.I.AddCount(MissionType.BOAT);
+		MissionController.I.AddCount(MissionType.BOAT, 1);
 
 		//リザルトダイアログを開く
 		UIController.FisheryResultDialogOpen();

@@ -48,7 +48,7 @@ public class LoadCommand
 
     public int token;
 
-    public LoadCommand(string path, Action<ResourceHolder> oncomplete, Action<bool> onfailed, ResourceLoader.PRIORITY priority, bool preset, bool isStoreLocal, int version = 1)
+    public LoadCommand(string path, Action<ResourceHolder> oncomplete, Action<bool> onfailed, ResourceLoader.PRIORITY priority, bool preset, bool isStoreLocal = false, int version = 1)
     {
         this.path = path;
         onfaileds.Add(onfailed);

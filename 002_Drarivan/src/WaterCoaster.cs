@@ -24,7 +24,8 @@ public class WaterCoaster : DecopartsManager
 	private QueueSystem queue;
 	private int m_Used;
 	private bool acceptable = true;
-	private List<GameObject> m_UsedBoats = new List<GameObject>();
+	private Dictionary<GameObject, int> m_UsedBoats = new Dictionary<GameObject, int>();	// 小舟 → ルートのビット
+	private float m_SprayTimer;
 	private Vector3[] m_DefaultBoatPos;
 
 	/// <summary>ルート.</summary>
@@ -131,7 +132,7 @@ public class WaterCoaster : DecopartsManager
 		}
 		int mask = 1 << i;
 		this.m_Used |= mask;
-		this.m_UsedBoats.Add(boat);
+		this.m_UsedBoats[boat] = mask;
 
 		var param = (RoutineParam)this.paramList[i].Clone();
 		param.ridePoint = TransformPoint(param.ridePoint);
@@ -160,12 +161,13 @@ public class WaterCoaster : DecopartsManager
 		this.acceptable = true;
 	}
 
-	/// <summary>小舟を元の位置と向きに戻す.</summary>
+	/// <summary>滑走中でない小舟を元の位置と向きに戻す.</summary>
 	public void ResetBoat()
 	{
 		for (int i = 0; i < this.boats.Length; i++)
 		{
-			if (this.m_UsedBoats.Contains(this.boats[i])) continue;
+			int mask;
+			if (this.m_UsedBoats.TryGetValue(this.boats[i], out mask) && (this.m_Used & mask) != 0) continue;
 			this.boats[i].transform.localPosition = this.m_DefaultBoatPos[i];
 			this.boats[i].transform.localRotation = Quaternion.identity;
 		}
@@ -209,8 +211,7 @@ public class WaterCoaster : DecopartsManager
 	{
 		if (this.m_Spray == null) return;
 		this.m_Spray.emit = true;
-		this.CancelInvoke("_StopSpray");
-		this.Invoke("_StopSpray", this.m_SprayTime);
+		this.m_SprayTimer = this.m_SprayTime;
 	}
 
 	public void PlaySplashAnimation()
@@ -227,6 +228,7 @@ public class WaterCoaster : DecopartsManager
 		{
 			this.m_SplashAnimation.Stop();
 		}
+		this.m_SprayTimer = 0f;
 		this._StopSpray();
 	}
 	#endregion
@@ -239,6 +241,16 @@ public class WaterCoaster : DecopartsManager
 		this.m_DefaultBoatPos = this.boats.Select(b => b.transform.localPosition).ToArray();
 	}
 
+	protected override void Update()
+	{
+		base.Update();
+		if (this.m_SprayTimer > 0f)
+		{
+			this.m_SprayTimer -= Time.deltaTime;
+			if (this.m_SprayTimer <= 0f) this._StopSpray();
+		}
+	}
+
 	void _StopSpray()
 	{
 		if (this.m_Spray != null) this.m_Spray.emit = false;
@@ -246,7 +258,7 @@ public class WaterCoaster : DecopartsManager
 
 	GameObject _FreeBoat()
 	{
-		return this.boats.FirstOrDefault(b => !this.m_UsedBoats.Contains(b));
+		return this.boats.FirstOrDefault(b => !this.m_UsedBoats.ContainsKey(b));
 	}
 
 	int _FreeRoute()

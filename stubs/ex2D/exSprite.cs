@@ -98,12 +98,12 @@ public class exSprite : exSpriteBase
 
 	public bool IsLoadComplete()
 	{
-		bool failed;
-		return IsLoadComplete(out failed);
+		bool failed = false;
+		return IsLoadComplete(ref failed);
 	}
 
 	// A sprite off the dynamic atlas has nothing to wait for.
-	public bool IsLoadComplete(out bool failed)
+	public bool IsLoadComplete(ref bool failed)
 	{
 		failed = false;
 		return !IsDynamic || DynamicSpriteManager.IsLoadComplete(this, out failed);
