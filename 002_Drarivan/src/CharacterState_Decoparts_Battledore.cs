@@ -114,7 +114,7 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 
 	private IEnumerator _Wait()
 	{
-		GotoRunningLiner( this.m_Deco.GetThrowPosition(m_Param), isEnd:false, isNoMove:true );
+		GotoRunningLiner( this.m_Deco.GetThrowPosition(m_Param), disableTapReaction:false, normalizePosition:true );
 		yield return null;
 
 		// 待機ループ.
@@ -354,7 +354,7 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 				}
 			}
 
-			GotoRunningLiner( m_Deco.GetThrowPosition( m_Param ), isEnd:false, isNoMove:true );
+			GotoRunningLiner( m_Deco.GetThrowPosition( m_Param ), disableTapReaction:false, normalizePosition:true );
 			yield return null;
 			PlayLoop( CharaAnime.Wait );
 

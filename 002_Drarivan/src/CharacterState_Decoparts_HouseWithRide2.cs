@@ -131,7 +131,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		animeManager.Play(CharaAnime.Wait);
 		yield return new global::UnityEngine.WaitForSeconds(0.5f);
 		// The item's animation is locked and allowed to finish before the door opens.
-		m_Decoparts.RequestLockAnimation(val: true);
+		m_Decoparts.RequestLockAnimation(isLock: true);
 		while (m_Decoparts.IsAnimating())
 		{
 			yield return null;
@@ -142,7 +142,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		GotoRunningLinerNoNormalize(stayPosition, false);
 		yield return null;
 		m_Decoparts.CloseDoor();
-		m_Decoparts.RequestLockAnimation(val: false);
+		m_Decoparts.RequestLockAnimation(isLock: false);
 		playing = true;
 		m_Decoparts.SetLight(enabled: true);
 		animeManager.Play(CharaAnime.Sit);
@@ -159,7 +159,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 			RunAsyncAndBlockedResume(_StayAnimation(m_Param.stayAnimTime));
 			yield return null;
 		}
-		m_Decoparts.RequestLockAnimation(val: true);
+		m_Decoparts.RequestLockAnimation(isLock: true);
 		while (m_Decoparts.IsAnimating() || !m_Decoparts.CanExitRoom())
 		{
 			yield return null;
@@ -175,7 +175,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		yield return null;
 		SetNormalizePosition();
 		m_Decoparts.CloseDoor();
-		m_Decoparts.RequestLockAnimation(val: false);
+		m_Decoparts.RequestLockAnimation(isLock: false);
 		// Values run 0 to 3 and 3 has no case, so a quarter of exits have no reaction.
 		switch (global::UnityEngine.Random.Range(0, 4))
 		{
@@ -209,7 +209,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		UpdateCharacterDivision(IsEnteringRoom: true);
 		animeManager.Play(CharaAnime.Wait);
 		yield return new global::UnityEngine.WaitForSeconds(0.5f);
-		m_Decoparts.RequestLockAnimation(val: true);
+		m_Decoparts.RequestLockAnimation(isLock: true);
 		while (m_Decoparts.IsAnimating())
 		{
 			yield return null;
@@ -221,7 +221,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		GotoRunningLinerNoNormalize(stayPosition, false);
 		yield return null;
 		m_Decoparts.CloseDoor();
-		m_Decoparts.RequestLockAnimation(val: false);
+		m_Decoparts.RequestLockAnimation(isLock: false);
 		yield return null;
 		yield return new global::UnityEngine.WaitForSeconds(0.5f);
 		SetLookDirection(landingPosition);

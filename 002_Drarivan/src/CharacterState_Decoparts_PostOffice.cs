@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_PostOffice : CharacterState_DecopartsBase
 			RunAsyncAndBlockedResume(OnPostAction());
 			yield break;
 		}
-		GotoRunningLinerNoNormalize(m_param.movePoints[0], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[0], disableTapReaction: false, 0.8f);
 		yield return null;
 		if (m_deco.IsTurned())
 		{
@@ -72,11 +72,11 @@ public class CharacterState_Decoparts_PostOffice : CharacterState_DecopartsBase
 		m_deco.OpenDoor();
 		WaitForSecondWithRequestingAbort(0.5f);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.movePoints[1], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[1], disableTapReaction: false, 0.8f);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.movePoints[2], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[2], disableTapReaction: false, 0.8f);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.movePoints[3], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[3], disableTapReaction: false, 0.8f);
 		yield return null;
 		// Light is on only while the resident waits inside, for m_param.waitTime seconds.
 		m_deco.SetLight(isOn: true);
@@ -84,23 +84,23 @@ public class CharacterState_Decoparts_PostOffice : CharacterState_DecopartsBase
 		PlayLoop(CharaAnime.Wait);
 		WaitForSecondWithRequestingAbort(m_param.waitTime);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.movePoints[2], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[2], disableTapReaction: false, 0.8f);
 		yield return null;
 		m_deco.SetLight(isOn: false);
 		// Door opens before walking out and closes only after the entry point is reached.
 		m_deco.OpenDoor();
-		GotoRunningLinerNoNormalize(m_param.movePoints[1], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[1], disableTapReaction: false, 0.8f);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.movePoints[0], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[0], disableTapReaction: false, 0.8f);
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.entryPoint, normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.entryPoint, disableTapReaction: false, 0.8f);
 		yield return null;
 		m_deco.CloseDoor();
 	}
 
 	private IEnumerator OnPostAction()
 	{
-		GotoRunningLinerNoNormalize(m_param.movePoints[0], normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.movePoints[0], disableTapReaction: false, 0.8f);
 		yield return null;
 		character.SetBack();
 		if (m_deco.IsTurned())
@@ -130,7 +130,7 @@ public class CharacterState_Decoparts_PostOffice : CharacterState_DecopartsBase
 		PlayLoop(CharaAnime.Wait);
 		WaitForSecondWithRequestingAbort();
 		yield return null;
-		GotoRunningLinerNoNormalize(m_param.entryPoint, normalize: false, 0.8f);
+		GotoRunningLinerNoNormalize(m_param.entryPoint, disableTapReaction: false, 0.8f);
 		yield return null;
 	}
 

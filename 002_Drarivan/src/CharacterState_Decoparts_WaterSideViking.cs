@@ -375,7 +375,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 				// boat. Otherwise the wait limit is shortened further.
 				if (decoparts.GetGotoDecopartsChara() != m_Decoparts.GetStateCallCount())
 				{
-					CatController.GotoFreeCatToDecoparts(objManager, ignoreFreeState: false, m_Decoparts.GetStateCallCount());
+					CatController.GotoFreeCatToDecoparts(objManager, false, m_Decoparts.GetStateCallCount());
 				}
 				else
 				{

@@ -124,7 +124,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 	{
 		// Each Go stage runs its path and then moves straight to the next Go stage. Only the top
 		// stage waits before sliding.
-		GotoRunningLinerNoNormalize(m_RoutineParam.goLandingPoints.ToArray(), isWait: false, 1f, m_restoreSpeed: false);
+		GotoRunningLinerNoNormalize(m_RoutineParam.goLandingPoints.ToArray(), disableTapReaction: false, 1f, isRippleEnable: false);
 		yield return null;
 		m_NowState = SpiralSlide.MoveState.GO_TOP_POINT_3;
 		yield return null;
@@ -138,7 +138,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 
 	private IEnumerator _GoTopPoint3()
 	{
-		GotoRunningLinerNoNormalize(m_RoutineParam.goTop3Points.ToArray(), isWait: false, 1f, m_restoreSpeed: false);
+		GotoRunningLinerNoNormalize(m_RoutineParam.goTop3Points.ToArray(), disableTapReaction: false, 1f, isRippleEnable: false);
 		yield return null;
 		m_NowState = SpiralSlide.MoveState.GO_TOP_POINT_2;
 		yield return null;
@@ -152,7 +152,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 
 	private IEnumerator _GoTopPoint2()
 	{
-		GotoRunningLinerNoNormalize(m_RoutineParam.goTop2Points.ToArray(), isWait: false, 1f, m_restoreSpeed: false);
+		GotoRunningLinerNoNormalize(m_RoutineParam.goTop2Points.ToArray(), disableTapReaction: false, 1f, isRippleEnable: false);
 		yield return null;
 		m_NowState = SpiralSlide.MoveState.GO_TOP_POINT_1;
 		yield return null;
@@ -166,7 +166,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 
 	private IEnumerator _GoTopPoint1()
 	{
-		GotoRunningLinerNoNormalize(m_RoutineParam.goTop1Points.ToArray(), isWait: false, 1f, m_restoreSpeed: false);
+		GotoRunningLinerNoNormalize(m_RoutineParam.goTop1Points.ToArray(), disableTapReaction: false, 1f, isRippleEnable: false);
 		yield return null;
 		m_NowState = SpiralSlide.MoveState.WAIT_TOP_POINT_1;
 		yield return null;

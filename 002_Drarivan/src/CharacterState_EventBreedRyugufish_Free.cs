@@ -174,7 +174,7 @@ public class CharacterState_EventBreedRyugufish_Free : CharacterState_DecopartsB
 	private IEnumerator _WaitAction()
 	{
 		// Uses a forced straight-line walk to the entry point.
-		GotoRunningLiner(m_Decoparts.GetEntryPoint(), useAbsPos: false, isMustLiner: true);
+		GotoRunningLiner(m_Decoparts.GetEntryPoint(), disableTapReaction: false, normalizePosition: true);
 		yield return null;
 		animeManager.PlayLoop(CharaAnime.Wait);
 		yield return null;

@@ -90,6 +90,11 @@ public partial class GameController : MonoBehaviour
 		return list;
 	}
 
+	public ObjectManager ItemPurchase(ItemList item, bool isRubyPrice = false)
+	{
+		return ItemPurchase(item, isRubyPrice, false, Vector2Int.minValue);
+	}
+
 	public ObjectManager ItemPurchase(ItemList item, bool isRubyPrice, bool hasTurned, Vector2Int initCoord)
 	{
 		// Warms the cache with the common field, animal and tree prefabs so later purchases avoid
@@ -338,6 +343,11 @@ public partial class GameController : MonoBehaviour
 		// restoring.
 		TouchController.sInstance.ItemDisposition(gameObject, true, isRubyPrice);
 		return component20;
+	}
+
+	public ObjectManager ItemReposit(ItemList item)
+	{
+		return ItemReposit(item, false, Vector2Int.minValue, true);
 	}
 
 	public ObjectManager ItemReposit(ItemList item, bool hasTurned, Vector2Int initCoord, bool touch)

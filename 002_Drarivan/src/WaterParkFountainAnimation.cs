@@ -1,18 +1,22 @@
 using UnityEngine;
 
+/// <summary>
+/// ウォーターパークの噴水。猫が近くの噴水を見て喜ぶ
+/// </summary>
 public class WaterParkFountainAnimation : MonoBehaviour
 {
-	private Transform m_trans;
+	private Transform m_CacheTrans;
 
+	// 非アクティブのまま Awake が来ないこともあるので、初めて使う時に取る
 	public Transform CacheTrans
 	{
 		get
 		{
-			if (m_trans == null)
+			if (m_CacheTrans == null)
 			{
-				m_trans = this.transform;
+				m_CacheTrans = transform;
 			}
-			return m_trans;
+			return m_CacheTrans;
 		}
 	}
 }
