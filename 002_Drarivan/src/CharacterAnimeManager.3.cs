@@ -37,9 +37,9 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// <param name="completed"></param>
     /// <param name="force"></param>
     /// <returns></returns>
-    public bool Play(CharaAnime anime, Action completed = null, bool force = false)
+    public bool Play(CharaAnime anime, Action completed = null, bool force = false, bool breakEye = true)
     {
-        return _Play(anime, 1, completed, null, force);
+        return _Play(anime, 1, completed, null, force, breakEye);
     }
 
     /// <summary>
@@ -61,9 +61,9 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// <param name="anime"></param>
     /// <param name="force"></param>
     /// <returns></returns>
-    public bool PlayLoop(CharaAnime anime, bool force = false)
+    public bool PlayLoop(CharaAnime anime, bool force = false, bool breakEye = true)
     {
-        return _Play(anime, -1, null, null, force);
+        return _Play(anime, -1, null, null, force, breakEye);
     }
 
     /// <summary>
@@ -108,11 +108,12 @@ public partial class CharacterAnimeManager : MonoBehaviour
         return spriteAnime.GetAnimation(_GetAnimeName(anime, Direction)).frameTimes.Count;
     }
 
-    bool _Play(CharaAnime anime, int repeat, Action completed, CALLBACK_INFO[] callbacks, bool force)
+    bool _Play(CharaAnime anime, int repeat, Action completed, CALLBACK_INFO[] callbacks, bool force, bool breakEye = true)
     {
-        // Walk randomly becomes EyeWalk before the same-animation check. With WalkToEyeWalkPersent
-        // at 30, about 30 of every 100 calls switch.
-        if (anime == CharaAnime.Walk && UnityEngine.Random.Range(0, 100) < WalkToEyeWalkPersent)
+        // Walk randomly becomes EyeWalk before the same-animation check, unless breakEye is false.
+        // With WalkToEyeWalkPersent at 20, about 20 of every 100 calls switch.
+        m_BreakEye = breakEye;
+        if (breakEye && anime == CharaAnime.Walk && UnityEngine.Random.Range(0, 100) < WalkToEyeWalkPersent)
         {
             anime = CharaAnime.EyeWalk;
         }
@@ -443,7 +444,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
                 PlayLoop(CharaAnime.Walk, true);
             }
             // 通常歩きの場合、視線を合わせて歩くように
-            else if (nowAnime == CharaAnime.Walk && UnityEngine.Random.Range(0, 100) < WalkToEyeWalkPersent)
+            else if (m_BreakEye && nowAnime == CharaAnime.Walk && UnityEngine.Random.Range(0, 100) < WalkToEyeWalkPersent)
             {
                 PlayLoop(CharaAnime.EyeWalk, true);
             }

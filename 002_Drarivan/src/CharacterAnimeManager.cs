@@ -36,6 +36,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
     exSpriteAnimState accessoryAnimeState = null;
     Action onPlayCompleted = null;
     bool m_CustomerFlag = false;
+    bool m_BreakEye = true; // false: Walk never turns into EyeWalk
     CharaAnime prevAnime;
     Dictionary<string, CharaAnimeOptionParam.InnerClass> m_CacheCharaAnimeOptionParam2 = new Dictionary<string, CharaAnimeOptionParam.InnerClass>(); // キャラクターアニメ名を元に検索する為のキーテーブル
 

@@ -96,10 +96,10 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			character.Direction = Character.DIRECTION.Right;
 		}
 		
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[4]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[4]), -1f);
 		yield return null;
 		
 		if (!this.nyankoStatue.IsTurned())
@@ -141,13 +141,13 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		while (0 < count)
 		{
 			time = 0.48f;
-			this.PlayLoop(this.CharaAnime.Wait);
+			this.PlayLoop(CharaAnime.Wait);
 			while (0f < time)
             {
 				time -= Time.deltaTime;
 				yield return null;
 			}
-			this.PlayAnimeAsync(this.CharaAnime.BellHammer, false);
+			this.PlayAnimeAsync(CharaAnime.BellHammer, false);
 			yield return null;
 
 			if (!is_start)
@@ -181,7 +181,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 
 		// The pole is shared between characters: wait until no one holds it, then claim it, and
@@ -193,10 +193,10 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 
 		this.nyankoStatue.SetPoolUse(true);
 
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[13]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[13]), -1f);
 		yield return null;
 
 		if (!this.nyankoStatue.IsTurned())
@@ -210,7 +210,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 
 		for (int i = 14; i < 17; ++i)
 		{
-			this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[i]), -1f);
+			this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
 
@@ -219,7 +219,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		this.GotoRunningLinerNoNormalize(TransformPoint(param.param.path[17]), true, 1f, false);
 		yield return null;
 
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 
 		this.nyankoStatue.SetFinish(param.index);
@@ -233,7 +233,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			yield return null;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.FishingSuccess, 3, false);
+		this.PlayAnimeAsync(CharaAnime.FishingSuccess, 3, false);
 		yield return null;
 
 		this.GotoWalkLinerNoNormalize(TransformPoint(param.param.path[18]));
@@ -263,7 +263,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 
 		float time = 0f;
@@ -283,10 +283,10 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 
 		this.nyankoStatue.SetPoolUse(true);
 
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[5]), -1f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[5]), -1f);
 		yield return null;
 
 		if (!this.nyankoStatue.IsTurned())
@@ -300,7 +300,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 
 		for (int i = 6; i < 8; ++i)
 		{
-			this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[i]), -1f);
+			this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
 
@@ -318,7 +318,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		this.GotoRunningLinerNoNormalize(TransformPoint(param.param.path[8]), true, 1f, false);
 		yield return null;
 
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 
 		this.nyankoStatue.SetFinish(param.index);
@@ -330,7 +330,7 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 			yield return null;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.FishingSuccess, 3, false);
+		this.PlayAnimeAsync(CharaAnime.FishingSuccess, 3, false);
 		yield return null;
 
 		this.GotoWalkLinerNoNormalize(TransformPoint(param.param.path[9]));
@@ -354,14 +354,14 @@ public class CharacterState_Decoparts_FireDepartment : CharacterState_DecopartsB
 		}
 
 		float time = Random.Range(1f, 2f);
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		while (0f < time)
         {
 			time -= Time.deltaTime;
 			yield return null;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.GladMute2, 2, false);
+		this.PlayAnimeAsync(CharaAnime.GladMute2, 2, false);
 		yield return null;
 
 		for (int i = 1; i >= 0; --i)

@@ -51,7 +51,7 @@ public class CharacterState_Decoparts_FirePlace : CharacterState_DecopartsBase
 		else
 		{
 			this.SetLookDirectionLR(this.decoparts.transform.localPosition, false);
-			this.PlayAnimeAsync(this.CharaAnime.SleepBegin, false);
+			this.PlayAnimeAsync(CharaAnime.SleepBegin, false);
 			yield return null;
 			
 			animeManager.PlayLoop(CharaAnime.SleepingOpenEye, false);

@@ -71,7 +71,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			yield return null;
 		}
 		
-		this.PlayLoop(this.CharaAnime.Wait);
+		this.PlayLoop(CharaAnime.Wait);
 		yield return null;
 
 		if (!this.nyankoStatue.IsTurned())
@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 		// The hose is aimed for 1-2 seconds, sprays for 10-15, then winds down for 1-2 before
 		// being switched off.
 		this.nyankoStatue.WaterHose(false, true);
-		this.PlayLoop(this.CharaAnime.PaintNonBlush);
+		this.PlayLoop(CharaAnime.PaintNonBlush);
 		float time = Random.Range(1f, 2f);
 		while (0f < time)
         {
@@ -112,7 +112,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 		}
 
 		this.nyankoStatue.WaterHose(false, false);
-		this.PlayAnimeAsync(this.CharaAnime.GladMute2, 3, false);
+		this.PlayAnimeAsync(CharaAnime.GladMute2, 3, false);
 		yield return null;
 
 		for (int i = 1; i >= 0; --i)
@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Left;
 		}
 
-		this.PlayLoop(this.CharaAnime.RopeClimbing);
+		this.PlayLoop(CharaAnime.RopeClimbing);
 		yield return null;
 
 		if (!this.nyankoStatue.IsTurned())
@@ -155,14 +155,14 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Left;
 		}
 
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.RopeClimbing, TransformPoint(param.param.path[2]), 3f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.RopeClimbing, TransformPoint(param.param.path[2]), 3f);
 		yield return null;
 
 		// The hang animation is placed by teleport, not movement, and the shadow is hidden only
 		// while it plays.
 		this.SetPosition(TransformPoint(param.param.path[3]));
 		this.HideShadow();
-		this.PlayAnimeAsync(this.CharaAnime.RopeHangOnFront, false);
+		this.PlayAnimeAsync(CharaAnime.RopeHangOnFront, false);
 		yield return null;
 		this.RestoreShadow();
 
@@ -191,14 +191,14 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayLoop(this.CharaAnime.CrawlFront);
+		this.PlayLoop(CharaAnime.CrawlFront);
 		// Path points 7-10 are crawled through; the path needs at least 14 points.
 		for (int i = 7; i < 11; ++i)
 		{
-			this.PlayAnimeAndMoveAsync(this.CharaAnime.CrawlFront, TransformPoint(param.param.path[i]), -1f);
+			this.PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, TransformPoint(param.param.path[i]), -1f);
 			yield return null;
 		}
-		this.PlayAnimeAsync(this.CharaAnime.Glad, 2, false);
+		this.PlayAnimeAsync(CharaAnime.Glad, 2, false);
 		yield return null;
 
 		for (int i = 11; i < 12; ++i)
@@ -239,7 +239,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Left;
 		}
 
-		this.PlayAnimeAndMoveAsync(this.CharaAnime.Wait, TransformPoint(param.param.path[4]), 4f);
+		this.PlayAnimeAndMoveAsync(CharaAnime.Wait, TransformPoint(param.param.path[4]), 4f);
 		yield return null;
 
 		this.PlayJumpMotionAsync(TransformPoint(param.param.path[5]), DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
@@ -257,7 +257,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.HipDance, 1, false);
+		this.PlayAnimeAsync(CharaAnime.HipDance, 1, false);
 		yield return null;
 
 		this.GotoRunningLinerNoNormalize(TransformPoint(param.param.path[8]), true, 1f, false);
@@ -272,7 +272,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.FastTurn, 3, false);
+		this.PlayAnimeAsync(CharaAnime.FastTurn, 3, false);
 		yield return null;
 
 		this.GotoRunningLinerNoNormalize(TransformPoint(param.param.path[6]), true, 1f, false);
@@ -287,7 +287,7 @@ public class CharacterState_Decoparts_FireTraining : CharacterState_DecopartsBas
 			character.Direction = Character.DIRECTION.Right;
 		}
 
-		this.PlayAnimeAsync(this.CharaAnime.Glad, 3, false);
+		this.PlayAnimeAsync(CharaAnime.Glad, 3, false);
 		yield return null;
 
 		this.GotoRunningLinerNoNormalize(TransformPoint(param.param.path[5]), true, 1f, false);

@@ -85,9 +85,9 @@ public class CharacterState_Decoparts_PostPosting : CharacterState_DecopartsBase
 		character.animeManager.Play(CharaAnime.PutTop, null);
 		WaitForSecondWithRequestingAbort(waitTime);
 		yield return null;
-		m_deco.ShowLetter(isPink, show: true);
+		m_deco.ShowLetter(isPink, isEnable: true);
 		WaitForSecondWithRequestingAbort(showTime);
 		yield return null;
-		m_deco.ShowLetter(isPink, show: false);
+		m_deco.ShowLetter(isPink, isEnable: false);
 	}
 }

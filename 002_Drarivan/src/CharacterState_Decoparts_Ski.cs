@@ -14,6 +14,10 @@ public class CharacterState_Decoparts_Ski : CharacterState_DecopartsBase
     {
         base.OnFinished();
 
+        if (decoparts != null && routineParam != null)
+        {
+            ((Ski)decoparts).Finish(routineParam.useFlag);
+        }
         RestoreShadow();
     }
 

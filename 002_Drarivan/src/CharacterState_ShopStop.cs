@@ -5,9 +5,9 @@ using System.Collections;
 /// <summary>
 /// Holds the shop-stop loop forever; the state has to be ended from outside.
 /// </summary>
-public class CharacterState_ShopStop : CharacterStateBase {
+public class CharacterState_UIShopStop : CharacterStateBase {
 
-	public CharacterState_ShopStop( Character chara, CharacterAnimeManager anime,
+	public CharacterState_UIShopStop( Character chara, CharacterAnimeManager anime,
 			object param, bool resume )
 		: base( chara, anime, CharacterState.UIShopStop, CharacterStateType.Play ) 
 	{

@@ -691,7 +691,7 @@ public class CircusStage : DecopartsManager
 		}
 	}
 
-	public void CreateParticle(bool isEnable){
+	public void CreateParticle(bool isEnable = true){
 		if (confettiParticle == null || confettiParticle.Count == 0) {
 			return;
 		}

@@ -426,7 +426,7 @@ public class DecopartsManager : MonoBehaviour
 	/// 猫が利用可能な配置物を探す
 	/// </summary>
 	/// <returns>見つかった配置物</returns>
-	public static Param GetUsableDecoparts(Character chara, ItemList item, bool isWearing) {
+	public static Param GetUsableDecoparts(Character chara, ItemList item, bool isWearing = true) {
 		foreach (var node_pair in decopartsMap) {
 			foreach (var grid in node_pair.Value) {
 				if (grid == null) {

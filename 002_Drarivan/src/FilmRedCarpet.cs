@@ -105,8 +105,8 @@ public class FilmRedCarpet : DecopartsManager {
 		// visitors are sent away along with the performers.
 		if(this.m_RegistedPerformer.Count < MAX_PERFORMER_COUNT){
 			//演者が足りていない状態
-			this.m_RegistedPerformer.ToList().ForEach(o=> o.m_NowState = CharacterState_Decoparts_FilmRedCarpet.ak.ABORT);
-			this.m_RegistedVisitor.ToList().ForEach(o=> o.m_NowState = CharacterState_Decoparts_FilmRedCarpet.ak.ABORT);
+			this.m_RegistedPerformer.ToList().ForEach(o=> o.m_NowState = CharacterState_Decoparts_FilmRedCarpet.RoutineState.ABORT);
+			this.m_RegistedVisitor.ToList().ForEach(o=> o.m_NowState = CharacterState_Decoparts_FilmRedCarpet.RoutineState.ABORT);
 			return;
 		}
 
@@ -178,26 +178,26 @@ public class FilmRedCarpet : DecopartsManager {
 	/********** 演者・ゲスト混在 **********/
 
 	public bool IsAllWaitAction(){
-		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.WAITACTION) 
-				&& this.m_RegistedVisitor.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.WAITACTION);
+		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.WAITACTION) 
+				&& this.m_RegistedVisitor.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.WAITACTION);
 	}
 
 	/********** 演者のみ **********/
 
 	public bool IsAllPerformerPodiumOrFinale(){
-		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.WAITALLPODIUM || i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.FINALE);
+		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.WAITALLPODIUM || i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.FINALE);
 	}
 
 	public bool IsAllPerformerFinale(){
-		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.FINALE);
+		return this.m_RegistedPerformer.All(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.FINALE);
 	}
 
 	public bool IsAnyPerformerToStairs(){
-		return this.m_RegistedPerformer.Any(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.TOSTAIRS);
+		return this.m_RegistedPerformer.Any(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.TOSTAIRS);
 	}
 
 	public bool IsAnyPerformerExiting(){
-		return this.m_RegistedPerformer.Any(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.ak.EXIT);
+		return this.m_RegistedPerformer.Any(i => i.m_NowState == CharacterState_Decoparts_FilmRedCarpet.RoutineState.EXIT);
 	}
 
 	public bool IsAllPerformerExit(){

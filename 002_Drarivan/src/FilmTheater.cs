@@ -206,7 +206,7 @@ public class FilmTheater : DecopartsManager
 		}
 		// All on an empty set is true, but the Count check above keeps this branch from running
 		// with no characters.
-		if (m_RegistedCharacter.All(i => i.m_NowState == CharacterState_Decoparts_FilmTheater.al.WAITMOVIE))
+		if (m_RegistedCharacter.All(i => i.m_NowState == CharacterState_Decoparts_FilmTheater.TheaterState.WAITMOVIE))
 		{
 			// ToList iterates a snapshot, so OnMovieStart may register or unregister characters
 			// without breaking the loop.
@@ -217,7 +217,7 @@ public class FilmTheater : DecopartsManager
 			PlayTheaterBGM();
 			m_IsReceivableCharacter = false;
 		}
-		else if (m_RegistedCharacter.Any(i => i.m_NowState == CharacterState_Decoparts_FilmTheater.al.STANDINGOVATION))
+		else if (m_RegistedCharacter.Any(i => i.m_NowState == CharacterState_Decoparts_FilmTheater.TheaterState.STANDINGOVATION))
 		{
 			// Runs every frame during an ovation, so about one frame in ten spawns another
 			// confetti burst.

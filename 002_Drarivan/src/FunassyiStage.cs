@@ -490,7 +490,7 @@ public class FunassyiStage : DecopartsManager
 			// 終了待ちの訪問者は一匹以上は送り込む
 			_SummonVisitor();
 
-			var performanceState = CharacterState_Decoparts_FunassyiStagePerfomer.am.PerformanceFlag;
+			var performanceState = CharacterState_Decoparts_FunassyiStagePerfomer.am.NowPerformance;
 			// States are captured now, so the final quit check still covers performers that
 			// ReleasePerformer later drops from the list.
 			var performerStates = performers.Select(performer => performer.state).ToList();
@@ -719,7 +719,7 @@ public class FunassyiStage : DecopartsManager
 	public bool IsAllStandby()
 	{
 		return _IsAll(
-			CharacterState_Decoparts_FunassyiStagePerfomer.am.WaitFlag | CharacterState_Decoparts_FunassyiStagePerfomer.am.Wait
+			CharacterState_Decoparts_FunassyiStagePerfomer.am.StandBy | CharacterState_Decoparts_FunassyiStagePerfomer.am.Wait
 		);
 	}
 

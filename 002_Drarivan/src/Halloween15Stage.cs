@@ -309,9 +309,9 @@ public class Halloween15Stage : DecopartsManager // *Custom: Halloween15Stage
 			_StartPerformance(performance);
 			_SummonVisitor();
 
-			var performanceState = CharacterState_Decoparts_Halloween15StagePerformer.Process.Wait
-									| CharacterState_Decoparts_Halloween15StagePerformer.Process.In
-									| CharacterState_Decoparts_Halloween15StagePerformer.Process.Loop;
+			var performanceState = CharacterState_Decoparts_Halloween15StagePerformer.an.Wait
+									| CharacterState_Decoparts_Halloween15StagePerformer.an.NowPerformance
+									| CharacterState_Decoparts_Halloween15StagePerformer.an.StandBy;
 			// States are captured here so the quit check below still sees performers that have
 			// removed themselves from the list.
 			var performerStates = performers.Select(performer => performer.state).ToList();
@@ -834,16 +834,16 @@ public class Halloween15Stage : DecopartsManager // *Custom: Halloween15Stage
 
 	public bool IsAllStandby()
 	{
-		return _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.Process.Wait
-						| CharacterState_Decoparts_Halloween15StagePerformer.Process.Loop);
+		return _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.an.Wait
+						| CharacterState_Decoparts_Halloween15StagePerformer.an.StandBy);
 	}
 
 	private bool _IsAllWait()
 	{
-		return _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.Process.Wait);
+		return _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.an.Wait);
 	}
 
-	private bool _Any(CharacterState_Decoparts_Halloween15StagePerformer.Process state)
+	private bool _Any(CharacterState_Decoparts_Halloween15StagePerformer.an state)
 	{
 		if (0 == performers.Count) {
 			return false;
@@ -851,7 +851,7 @@ public class Halloween15Stage : DecopartsManager // *Custom: Halloween15Stage
 		return performers.Any(performer => performer.state.PerformerState == state);
 	}
 
-	private bool _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.Process state)
+	private bool _IsAll(CharacterState_Decoparts_Halloween15StagePerformer.an state)
 	{
 		if (0 == performers.Count) {
 			return false;

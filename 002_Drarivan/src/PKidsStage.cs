@@ -436,7 +436,7 @@ public class PKidsStage : DecopartsManager
             this._SummonVisitor();
 
 
-            CharacterState_Decoparts_PKidsStagePerfomer.ap performanceState = CharacterState_Decoparts_PKidsStagePerfomer.ap.LastAction;
+            CharacterState_Decoparts_PKidsStagePerfomer.ap performanceState = CharacterState_Decoparts_PKidsStagePerfomer.ap.NowPerformance;
             // States are captured now so the later wait for QuitState still covers performers
             // released from the list in the meantime.
             List<CharacterState_Decoparts_PKidsStagePerfomer> performerStates = this.performers.Select(
@@ -646,7 +646,7 @@ public class PKidsStage : DecopartsManager
 
     public bool IsAllStandby()
     {
-        return this._IsAll(CharacterState_Decoparts_PKidsStagePerfomer.ap.Greeted);
+        return this._IsAll(CharacterState_Decoparts_PKidsStagePerfomer.ap.StandBy);
     }
 
     private bool _IsAllWait()

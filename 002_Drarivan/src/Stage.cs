@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
+/// <summary>
+/// ステージ: 演者を集めて演目を披露させ、近くの猫を観客として並ばせる
+/// </summary>
 public class Stage : DecopartsManager
 {
     [SerializeField]

@@ -85,9 +85,9 @@ public class SumoRing : DecopartsManager
 	[SerializeField] public List<Vector3> m_EntryPointList = null;		// 役ごとの進入場所
 	[SerializeField] public List<Vector3> m_ExitPointList = null;		// 役ごとの出口
 	[SerializeField] public List<Vector3> m_GallaryPointList = null;	// 役ごとの観戦場所
-	[SerializeField] public SumoWrestlerParam m_EastSumoWrestler;
-	[SerializeField] public SumoWrestlerParam m_WestSumoWrestler;
-	[SerializeField] public SumoWrestlerParam m_Guuji;
+	[SerializeField] public SumoWrestlerParam m_EastSumoWrestler = new SumoWrestlerParam();
+	[SerializeField] public SumoWrestlerParam m_WestSumoWrestler = new SumoWrestlerParam();
+	[SerializeField] public SumoWrestlerParam m_Guuji = new SumoWrestlerParam();
 	[SerializeField] public List<Scenario> m_Scenarios = null;
 
 	public List<Vector3> EntryPointList { get { return TransformPointList(m_EntryPointList); } }

@@ -57,7 +57,7 @@ public class TextureManager : MonoBehaviour
 	/// <summary>
 	/// テクスチャ読み込みまとめ関数(各シーンからコールすること)
 	/// </summary>
-	public static void Retains( Material[] materials )
+	public static void Retains( params Material[] materials )
 	{
 		foreach( var material in materials ) {
 			Retain( material );
@@ -99,7 +99,7 @@ public class TextureManager : MonoBehaviour
 	/// <summary>
 	/// テクスチャ生成破棄まとめ関数(各シーンから呼ぶ)
 	/// </summary>
-	public static void Releases( Material[] materials )
+	public static void Releases( params Material[] materials )
 	{
 		foreach( var material in materials ) {
 			Release( material );

@@ -380,7 +380,7 @@ public class ThemeParkParadeStage : DecopartsManager {
 			// お客様を集める
 			_SummonVisitor();
 
-			var performanceState = CharacterState_Decoparts_ThemeParkParadeStagePerfomer.at.EncoreLoopEnd;
+			var performanceState = CharacterState_Decoparts_ThemeParkParadeStagePerfomer.at.NowPerformance;
 			// Snapshot taken now because performers leave the live list during the exit, and the
 			// exit wait below must still see every original state.
 			var performerStates		= performers.Select( performer => performer.state ).ToList();
@@ -563,7 +563,7 @@ public class ThemeParkParadeStage : DecopartsManager {
 	/// 全員待機か
 	/// </summary>
 	public bool IsAllStandby() {
-		return _IsAll( CharacterState_Decoparts_ThemeParkParadeStagePerfomer.at.Standby );
+		return _IsAll( CharacterState_Decoparts_ThemeParkParadeStagePerfomer.at.StandBy );
 	}
 	private bool _IsAllWait() {
 		return _IsAll( CharacterState_Decoparts_ThemeParkParadeStagePerfomer.at.Wait );

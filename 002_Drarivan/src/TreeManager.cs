@@ -49,6 +49,10 @@ public class TreeManager : MonoBehaviour
 			tree.UpdateGrowth();
 			tree.ShowFruits();
 		}
+		// One cat goes back to watering each kind of fruit still growing.
+		var kinds = new HashSet<ItemList>();
+		foreach (var tree in s_Trees)
+			if ((tree.m_State == TreeState.Step2 || tree.m_State == TreeState.Step3) && kinds.Add(tree.m_GrowItem)) CatController.ResumeTreeGrow(tree.m_GrowItem);
 	}
 
 	public float GetGrowTime()
@@ -72,6 +76,7 @@ public class TreeManager : MonoBehaviour
 		m_FixedTime = 0f;
 		m_State = TreeState.Step2;
 		TutorialController.OnTreeGrowStart(this);
+		CatController.TreeGrow(transform.localPosition, m_GrowItem);
 	}
 
 	public void SetWait()

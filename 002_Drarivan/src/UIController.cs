@@ -1477,7 +1477,7 @@ public partial class UIController : MonoBehaviour
     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
   }
 
-  public static void OpenCommonTextDialog(string text, float size, Action onComplete)
+  public static void OpenCommonTextDialog(string text, float size, Action onComplete = null)
   {
     GameObject dialog = UIController._GetDialog("DialogCommonText");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
@@ -3090,7 +3090,7 @@ public partial class UIController : MonoBehaviour
     UIController.sInstance.m_PresentIcon.SetActive(isVisible);
   }
 
-  public void SetShareIcon(bool isShow, bool isForce)
+  public void SetShareIcon(bool isShow, bool isForce = false)
   {
     if (isShow && isForce)
       this.m_ScreenShotIcon.gameObject.SetActive(true);

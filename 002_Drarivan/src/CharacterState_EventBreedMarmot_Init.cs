@@ -1,0 +1,30 @@
+using System.Collections;
+using UnityEngine;
+
+public class CharacterState_EventBreedMarmot_Init : CharacterStateBase
+{
+	private MarmotEventBench m_Decoparts;
+	private EventBreedManager	m_EventBreed;
+
+	public CharacterState_EventBreedMarmot_Init(Character chara, CharacterAnimeManager anime, object param, bool resume) : base(chara, anime, CharacterState.EventBreedMarmot_Init, CharacterStateType.Work)
+	{
+		m_EventBreed = ((GameObject)param).GetComponent<EventBreedManager>();
+		if(m_EventBreed != null)
+		{
+			m_Decoparts = m_EventBreed.GetComponent<MarmotEventBench>();
+		}
+	}
+
+	public override IEnumerator Routine(object param, bool resumed)
+	{
+		while(true)
+		{
+			SetPosition(m_Decoparts.GetEntryPoint());
+			
+			// Hands the same GameObject on to Work.
+			ChangeState(CharacterState.EventBreedMarmot_Work, param);
+			
+			yield return null;
+		}
+	}
+}
