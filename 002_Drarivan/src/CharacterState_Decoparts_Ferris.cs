@@ -49,7 +49,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		animeManager.SetActiveShadow(isActive: true);
+		animeManager.SetActiveShadow(flag: true);
 		RestoreShadow();
 		SetRotate(0f);
 		if (routineParam != null)

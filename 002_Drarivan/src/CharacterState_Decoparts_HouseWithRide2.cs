@@ -144,7 +144,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		m_Decoparts.CloseDoor();
 		m_Decoparts.RequestLockAnimation(isLock: false);
 		playing = true;
-		m_Decoparts.SetLight(enabled: true);
+		m_Decoparts.SetLight(isEnable: true);
 		animeManager.Play(CharaAnime.Sit);
 		global::UnityEngine.Vector3 sitDownPosition = character.transform.localPosition;
 		sitDownPosition += global::UnityEngine.Vector3.forward * 0.1f;
@@ -214,7 +214,7 @@ public class CharacterState_Decoparts_HouseWithRide2 : CharacterState_DecopartsB
 		{
 			yield return null;
 		}
-		m_Decoparts.SetLight(enabled: true);
+		m_Decoparts.SetLight(isEnable: true);
 		m_Decoparts.OpenDoor();
 		GotoRunningLinerNoNormalize(thresholdPosition, false);
 		yield return null;

@@ -79,14 +79,14 @@ public class CharacterState_Decoparts_PostOffice : CharacterState_DecopartsBase
 		GotoRunningLinerNoNormalize(m_param.movePoints[3], disableTapReaction: false, 0.8f);
 		yield return null;
 		// Light is on only while the resident waits inside, for m_param.waitTime seconds.
-		m_deco.SetLight(isOn: true);
+		m_deco.SetLight(isEnable: true);
 		m_deco.CloseDoor();
 		PlayLoop(CharaAnime.Wait);
 		WaitForSecondWithRequestingAbort(m_param.waitTime);
 		yield return null;
 		GotoRunningLinerNoNormalize(m_param.movePoints[2], disableTapReaction: false, 0.8f);
 		yield return null;
-		m_deco.SetLight(isOn: false);
+		m_deco.SetLight(isEnable: false);
 		// Door opens before walking out and closes only after the entry point is reached.
 		m_deco.OpenDoor();
 		GotoRunningLinerNoNormalize(m_param.movePoints[1], disableTapReaction: false, 0.8f);

@@ -48,7 +48,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 		{
 			m_Decoparts.SetResetIsUsingIndex();
 		}
-		animeManager.SetActiveShadow(isActive: true);
+		animeManager.SetActiveShadow(flag: true);
 		return base.OnDecopartsMoving();
 	}
 

@@ -714,7 +714,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 				yield return null;
 			}
 			nyankoStatue.SetBoquetChara(null);
-			nyankoStatue.SetBoquetActive(isActive: false);
+			nyankoStatue.SetBoquetActive(act: false);
 			PlayAnimeAsync(CharaAnime.Glad, 3);
 			yield return null;
 			nyankoStatue.AddLockCount();

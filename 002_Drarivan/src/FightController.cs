@@ -80,7 +80,7 @@ public class FightController : MonoBehaviour {
 		// one.
 		EL_Singleton<SoundManager>.GetInstance().FadeoutBGM(0.10f, delegate() {
 			EL_Singleton<SoundManager>.GetInstance().StopAllSE();
-			EL_Singleton<SoundManager>.GetInstance().FadeinBGM(0.1f, BGMClips.BGM_FishFight_DL, null, false);
+			EL_Singleton<SoundManager>.GetInstance().FadeinBGM(0.1f, BGMClips.BGM_FishFight_DL, null);
 		});
 		fishingCircle.ResetCircleParam();
 		_SetCollider();
@@ -286,12 +286,12 @@ public class FightController : MonoBehaviour {
 		if(totalRate > WIN_RATE ){
 			SetWin();
 			EL_Singleton<SoundManager>.GetInstance().FadeoutBGM(1, delegate() {
-				EL_Singleton<SoundManager>.GetInstance().FadeinBGM(3f, BGMClips.BGM_Fishing_DL, null, false);
+				EL_Singleton<SoundManager>.GetInstance().FadeinBGM(3f, BGMClips.BGM_Fishing_DL, null);
 			});
 		}else if(totalRate < LOSE_RATE){
 			SetLose();
 			EL_Singleton<SoundManager>.GetInstance().FadeoutBGM(1, delegate() {
-				EL_Singleton<SoundManager>.GetInstance().FadeinBGM(0.1f, BGMClips.BGM_Fishing_DL, null, false);
+				EL_Singleton<SoundManager>.GetInstance().FadeinBGM(0.1f, BGMClips.BGM_Fishing_DL, null);
 			});
 
 		}

@@ -329,7 +329,7 @@ public partial class GameController : MonoBehaviour
         WebRequest.sInstance.sendLoadIslandActionLog(2);
     }
     if (!FriendIslandController.In())
-      ScoreEventUtil.SendItemGetCountDate(true, (Action) null);
+      ScoreEventUtil.SendItemGetCountDate(true, (Action<bool>) null);
     bool debugForceUpdate1 = false;
     if (!Singleton<ResourceManager>.I.CheckDownLoadList(out debugForceUpdate1))
       Singleton<ResourceManager>.I.DownloadVersionDicStart();
@@ -483,9 +483,9 @@ public partial class GameController : MonoBehaviour
           GameController.InAdvancedBackup = false;
         });
         if (suucess)
-          UIController.OpenOkDialogStartCoroutine("hoge", "ok", onOkCallback, (System.Action) null, false, false);
+          UIController.OpenOkDialogStartCoroutine("hoge", "ok", onOkCallback, (DialogBase) null, false, false);
         else
-          UIController.OpenOkDialogStartCoroutine("huge", "error", onOkCallback, (System.Action) null, false, false);
+          UIController.OpenOkDialogStartCoroutine("huge", "error", onOkCallback, (DialogBase) null, false, false);
       }), false);
     }
   }
@@ -772,7 +772,7 @@ public partial class GameController : MonoBehaviour
   public void GetMyIslandfailed()
   {
     Debug.Log((object) "GetMyIslandfailedError");
-    UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("INVITE_MYISLAND_ERROR_TEXT1", false, true), (System.Action) null, (System.Action) null, false, false);
+    UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("INVITE_MYISLAND_ERROR_TEXT1", false, true), (System.Action) null, (DialogBase) null, false, false);
     this.isGetMyIslandAccess = false;
   }
 

@@ -86,7 +86,7 @@ public class Piano : DecopartsManager
 		m_EnteringCount = ( 1 <= m_EnteringCount ) ? ( m_EnteringCount - 1 ) : ( 0 );
 
 		//ピアノ演奏BGMからゲーム中BGMにする
-		EL_Singleton<SoundManager>.GetInstance().FadeToDefaultVolumeBGM();
+		EL_Singleton<SoundManager>.GetInstance().FadeToDefaultVolumeBGM(0f);
 		EL_Singleton<SoundManager>.GetInstance().StopSE( SoundManager.SE.Piano );
 	}
 

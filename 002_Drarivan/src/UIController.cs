@@ -934,7 +934,7 @@ public partial class UIController : MonoBehaviour
     List<BoardOrderEventSaveData> boardEventList = SaveDataManager.GetSaveData().m_commonData.boardEventList;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<EventOrderDialog>().Setup(boardEventList, (System.Action) null);
+    dialog.GetComponent<EventOrderDialog>().Setup(boardEventList, (System.Action<bool>) null);
   }
 
   public static void OpenMapChangeDialog(Action<bool> _onComplete)
@@ -1891,7 +1891,7 @@ public partial class UIController : MonoBehaviour
       sInstance.setOrderCountEventParameters(str, onSuccess, onFailed);
     }
     ItemGetCountEventUtil.SendItemGetCountDate();
-    ScoreEventUtil.SendItemGetCountDate(false, (System.Action) null);
+    ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
     EventBreedUtil.UpdateEvolvedState();
     NewsDialog dialog = UIController.GetDialog<NewsDialog>("DialogNews");
     if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
@@ -1931,7 +1931,7 @@ public partial class UIController : MonoBehaviour
   public void OpenEventNewsDialog(string url, bool forceLoad = false)
   {
     ItemGetCountEventUtil.SendItemGetCountDate();
-    ScoreEventUtil.SendItemGetCountDate(false, (System.Action) null);
+    ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
     EventBreedUtil.UpdateEvolvedState();
     EventNewsDialog dialog = UIController.GetDialog<EventNewsDialog>("DialogEventNews");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
