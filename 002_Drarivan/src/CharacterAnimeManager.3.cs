@@ -74,9 +74,9 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// <param name="completed"></param>
     /// <param name="force"></param>
     /// <returns></returns>
-    public bool Play(CharaAnime anime, int repeat, Action completed = null, bool force = false)
+    public bool Play(CharaAnime anime, int repeat, Action completed = null, bool force = false, bool breakEye = true)
     {
-        return _Play(anime, repeat, completed, null, force);
+        return _Play(anime, repeat, completed, null, force, breakEye);
     }
 
     bool _IsSameAnime(CharaAnime a, CharaAnime b)

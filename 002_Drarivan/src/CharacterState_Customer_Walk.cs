@@ -42,7 +42,7 @@ public class CharacterState_Customer_Walk : CharacterStateBase
 			// 0.01), so each step starts on the grid.
 			if ((currentGridPosition - currentPosition).sqrMagnitude > 0.01f)
 			{
-				base.GotoCustomerWalkLiner(currentGridPosition, Customer.TapDisableFlag, null);
+				base.GotoCustomerWalkLiner(currentGridPosition, Customer.TapDisableFlag);
 				yield return null;
 			}
 			bool jump;
@@ -57,7 +57,7 @@ public class CharacterState_Customer_Walk : CharacterStateBase
 				Vector3 position = CharacterStateBase.GetPositionByCoord(nextCoord);
 				if (!jump)
 				{
-					base.GotoCustomerWalkLiner(position, Customer.TapDisableFlag, null);
+					base.GotoCustomerWalkLiner(position, Customer.TapDisableFlag);
 				}
 				else
 				{

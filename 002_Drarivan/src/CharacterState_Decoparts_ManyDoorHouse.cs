@@ -274,7 +274,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
 
                     character.Direction = _SitDirection;
 
-                    animeManager.Play( CharaAnime.SleepBegin, false );
+                    animeManager.Play( CharaAnime.SleepBegin );
 
                     //自力で移動
                     float _MoveTime2 = 0f;
@@ -310,7 +310,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
 
                     character.Direction = m_Decoparts.IsTurned() ? Character.DIRECTION.Left : Character.DIRECTION.Right;
 
-                    animeManager.Play(CharaAnime.Jump1, false);
+                    animeManager.Play(CharaAnime.Jump1);
                     while (animeManager.IsPlaying())
                     {
                         yield return null;

@@ -72,10 +72,10 @@ public class CharacterState_Decoparts_PostBike : CharacterState_DecopartsBase
 		}
 		HideShadow();
 		Vector3 pos = m_deco.UpdatePosition(character.gameObject, m_param.index);
-		// Sits at the seat position from the deco, sorting one step behind it.
-		PlayAnimeAndMoveAsync(pos: new Vector2(pos.x, pos.y), anime: CharaAnime.Sit2, sortingOrder: -1f);
+		// Sits at the seat position from the deco.
+		PlayAnimeAndMoveAsync(toPosition: new Vector2(pos.x, pos.y), anime: CharaAnime.Sit2, time: -1f);
 		yield return null;
-		m_deco.SetSitDown(m_param.index, sit: true, character);
+		m_deco.SetSitDown(m_param.index, flag: true, character);
 		PlayLoop(CharaAnime.Sit2);
 		yield return null;
 		while (!m_deco.IsState(ParadeBase.State.FINISH))

@@ -244,12 +244,12 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 			for (int i = 0; i < 3; i++)
 			{
 				m_Decoparts.CreateParticle(m_Decoparts.ripple, currentPos + charaOffset);
-				PlayAnimeAsync(CharaAnime.Glad, fixDirection: false);
+				PlayAnimeAsync(CharaAnime.Glad);
 				yield return null;
 			}
 			break;
 		case 1:
-			PlayAnimeAsync(CharaAnime.FarmCare, fixDirection: false);
+			PlayAnimeAsync(CharaAnime.FarmCare);
 			yield return null;
 			break;
 		}

@@ -233,7 +233,7 @@ public class BuyableAccessoryListModel
 
 	public BuyableAccessoryListModel() { }
 
-	public BuyableAccessoryListModel(int id, bool isBuyable, float rem, string endDate)
+	public BuyableAccessoryListModel(int id, bool isBuyable, float rem, string endDate = null)
 	{
 		this.id = id;
 		this.isBuyable = isBuyable;

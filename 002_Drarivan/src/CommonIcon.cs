@@ -251,7 +251,7 @@ public class CommonIcon : MonoBehaviour
 			o.NormalCharacterButton.CallBackClass = base.gameObject;
 			o.NormalCharacterButton.SetDefaultScale(new Vector3(1f, 1f, 1f));
 		}
-		o.NormalCharacterAnimeManager.SyncAccessoryAnime(immediate: true);
+		o.NormalCharacterAnimeManager.SyncAccessoryAnime(force: true);
 		o.NormalCharacterAccessoryManager.Reset();
 		SetMannequinColor(m_UnlockedParam.mannequin.transform, m_isEnable ? Color.white : Color.gray);
 	}

@@ -33,7 +33,7 @@ public class CropsAnimationManager : MonoBehaviour
 			// Local z is forced to 1 after reparenting so the icon sits at a fixed depth under the
 			// shutter icon.
 			obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, 1f);
-			obj.GetComponent<UICropAnimation>().SetCropItemSprite(item);
+			obj.GetComponent<UICropAnimation>().SetCropItemSprite(item, Vector2.zero, true);
 		}
 	}
 }

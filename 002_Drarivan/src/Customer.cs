@@ -448,7 +448,7 @@ public class Customer : Character
 			}
 			// Colours are applied with isSync set, unlike SetupRoutine, which spreads them over
 			// several calls.
-			chara.m_AccessoryManager.SetCatColorParts(partsParam.PrefabName, customerSetting.PartsColor[(int)partsParam.Parts], isSync: true);
+			chara.m_AccessoryManager.SetCatColorParts(partsParam.PrefabName, customerSetting.PartsColor[(int)partsParam.Parts], isGameLayer: true);
 		}
 		return true;
 	}
@@ -638,7 +638,7 @@ public class Customer : Character
 		OrderListIsland2.InnerClass orderParam = OrderUtilIsland2.sInstance.GetOrderListIsland2(m_OrderId);
 		if (orderParam != null)
 		{
-			itemParam = GameController.GetItemParam(orderParam.GetOrderItem());
+			itemParam = GameController.GetItemParam(orderParam.GetOrderItem(0));
 		}
 
 		if (itemParam != null)

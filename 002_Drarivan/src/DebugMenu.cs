@@ -2088,7 +2088,7 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
       }
       if (GUILayout.Button("SetIslandDeco"))
       {
-        WebRequest.sInstance.SetIslandDeco(1, "1000");
+        WebRequest.sInstance.SetIslandDeco(1, "1000", 0);
       }
       if (GUILayout.Button("IslandName"))
       {

@@ -282,7 +282,7 @@ public class DecoUFO : DecopartsManager {
 		case 0:
 			m_baseSprite.SetActive(false);
 			m_animeRoot.gameObject.SetActive(true);
-			m_animeRoot.Play();
+			m_animeRoot.Play(0);
 			PlayBGM();
 			m_timer	= 2.0f;
 			m_rno++;

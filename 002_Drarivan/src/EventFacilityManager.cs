@@ -355,7 +355,7 @@ public class EventFacilityManager : MonoBehaviour
             }
         }
         // Shutterに反映
-        ShutterParentManager.sInstance.SetStepSort(toSet: true, material: materialList, item: existItems);
+        ShutterParentManager.sInstance.SetStepSort(isEnable: true, Items: materialList, SecondSort: existItems);
         ShutterNormalManager.sInstance.SetInnerShutter(materialList, existItems, false);
 
         // 時間計算

@@ -86,7 +86,7 @@ public static class EventFacilityUtil
                 if (!isHave)
                 {
                     // 場に出てるかを探索
-                    EventFacilityManager[] eventFacilityList = GameController.GetEventFacilityTransforms();
+                    var eventFacilityList = GameController.GetEventFacilityTransforms();
                     foreach (EventFacilityManager obj in eventFacilityList)
                     {
                         // Placed facilities are matched by GameObject name against the item's

@@ -155,7 +155,7 @@ public class FlowerBedManager : MonoBehaviour
 		}
 
 		//画面外なら終了..
-		if (GameCamera.OutOfScreen(this.transform.position)) return;
+		if (GameCamera.OutOfScreen(this.transform.position, 12f)) return;
 
 		// 完成した花の場合、くじアニメーションを挿入.
 		if (m_GrowState == FlowerBedManager.GrowState.FINISH)

@@ -99,7 +99,7 @@ public class MapGridParts : MonoBehaviour
             // every grid cell at once.
             if (MapController.sInstance != null && !MapGridParts.gridCache.ContainsKey(text))
             {
-                MapGridController[] allGrids = MapController.sInstance.GetAllGrids();
+                MapGridController[] allGrids = new List<MapGridController>(MapController.sInstance.GetAllGrids()).ToArray();
                 MapGridController[] array = allGrids;
                 for (int i = 0; i < array.Length; i++)
                 {

@@ -353,7 +353,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	private void SetUpExp(string moneyText, string bonusText, string expText)
 	{
 		m_UI.m_Exp.gameObject.SetActive(value: true);
-		m_UI.m_Exp.SetColor((!OrderCoinExpController.I.IsExpEventEnable(m_OrderId)) ? ColorTable.ORDERLINE.NORMAL_EXP : ColorTable.ORDERLINE.INCREASE_EXP);
+		m_UI.m_Exp.SetColor((!OrderCoinExpController.I.IsExpEventEnable(m_OrderId, 1)) ? ColorTable.ORDERLINE.NORMAL_EXP : ColorTable.ORDERLINE.INCREASE_EXP);
 		m_UI.m_Exp.OutlineColor = NORMAL_OUTLINE_COLOR;
 		m_UI.m_Exp.SetCharacterSize(GetCharacterSize(moneyText, expText));
 		m_UI.m_Exp.SetText(Util.Number2StringComma(m_Param[m_OrderId].ExperiencePoint));
@@ -361,7 +361,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 
 	private void SetUpMoney(string moneyText, string bonusText, string expText)
 	{
-		bool flag = OrderCoinExpController.I.IsCoinEventEnable(m_OrderId);
+		bool flag = OrderCoinExpController.I.IsCoinEventEnable(m_OrderId, 1);
 		m_UI.m_Money.OutlineColor = NORMAL_OUTLINE_COLOR;
 		// Compared to the formatted text, so a zero bonus is recognised as "0" after comma
 		// formatting.

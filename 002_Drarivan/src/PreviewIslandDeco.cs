@@ -228,7 +228,7 @@ public class PreviewIslandDeco : DialogBase {
                 // "yes" callback.
                 isPressedYes = true;
                 if(m_Price <= PlayerController.GetMoney())
-                    WebRequest.sInstance.SetIslandDeco(m_Index, m_DecoTimeSec.ToString());
+                    WebRequest.sInstance.SetIslandDeco(m_Index, m_DecoTimeSec.ToString(), m_Price);
                 else
                 {
                     // Always negative here; for example money 800 and price 1000 give -200, shown

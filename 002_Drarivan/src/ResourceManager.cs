@@ -803,7 +803,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 	/// Merges with an already queued request for the same path instead of adding a duplicate,
 	/// because Load uses Dictionary.Add and throws on a duplicate key.
 	/// </summary>
-	public bool RequestLoad(string path, System.Action<ResourceHolder> oncomplete, System.Action<bool> onfailed, int version, DynamicAtlas.ResourceLoader.PRIORITY priority, bool isStoreLocal)
+	public bool RequestLoad(string path, System.Action<ResourceHolder> oncomplete, System.Action<bool> onfailed, int version, DynamicAtlas.ResourceLoader.PRIORITY priority, bool isStoreLocal = false)
 	{
 		AssetBundleModel bundle = null;
 		// A version from the non-essential asset list replaces the version the caller passed in.

@@ -410,7 +410,7 @@ public class RockStarGenerator : MonoBehaviour {
     /// 石像の開幕演出
     /// </summary>
     private IEnumerator StartOpeningAnime(System.Action onFinish) {
-        GameCamera.StartTrackingHighSpeed(m_Camera.transform);
+        GameCamera.StartTrackingHighSpeed(m_Camera.transform, Vector2.zero);
 
         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Goddess10Tap);
 

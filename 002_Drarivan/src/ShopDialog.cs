@@ -602,7 +602,7 @@ public class ShopDialog : DialogBase
                     PlayerController.AddMoney(-param.BuyMoney, false, itemNameString);
                     PlayerController.SubCatCoin(param.CatCoin, ((int)param.ObjectName).ToString());
                     PlayerController.AddDummyMoney(-param.BuyMoney);
-                    PlayerController.AddDisplayCatCoin(-param.CatCoin);
+                    PlayerController.AddDisplayCatCoin(-param.CatCoin, true);
                     CruiseShipManager.sInstance.AddCruiseLevel();
 
                     GameController.sInstance.CruiseShipExtendPurchase();
@@ -1451,7 +1451,7 @@ public class ShopDialog : DialogBase
             }
             else if (_itemParam.ShopType == ShopType.CDP_MAIN)
             {
-                UIController.OpenShopAkindoCDPDialog(param);
+                UIController.OpenShopAkindoCDPDialog(param, null);
             }
             else
             {

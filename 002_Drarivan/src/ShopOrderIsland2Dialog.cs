@@ -116,7 +116,7 @@ public class ShopOrderIsland2Dialog : DialogBase
         }
 
         // お金を出す
-        Singleton<DialogManager>.I.RepositionMoneyUI();
+        Singleton<DialogManager>.I.RepositionMoneyUI(true);
     }
 
     protected override void Open()

@@ -1102,7 +1102,7 @@ public partial class TouchController : MonoBehaviour
 							if( escapecount > 0 )
 							{
 	                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-	                            UIController.AnimalPopUpOpen(_obj_pos2, isEscape: true, ID: iD, Obj: m_HitObj);
+	                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
 								_domesticAnimalManager.PopUpOpen();
 							}
 							else
@@ -1159,7 +1159,7 @@ public partial class TouchController : MonoBehaviour
 								if( _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.NONE || _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.FINISH  )
 								{
 		                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-		                            UIController.AnimalPopUpOpen(_obj_pos2, isEscape: true, ID: iD, Obj: m_HitObj);
+		                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
 									_parent_domestic.PopUpOpen();
 								}
 								else

@@ -1288,7 +1288,7 @@ public partial class UIController : MonoBehaviour
     }
   }
 
-  public void OpenShopDialogAfterClose(string closeDialogName, bool isAutoScroll, string category = "")
+  public void OpenShopDialogAfterClose(string closeDialogName, bool isAutoScroll = false, string category = "")
   {
     this.StartCoroutine(this._OpenShopDialogAfterClose(closeDialogName, isAutoScroll, category));
   }
@@ -1491,7 +1491,7 @@ public partial class UIController : MonoBehaviour
   /// If a next panel is given, this waits until that panel is inactive, so the OK dialog follows it
   /// instead of overlapping. The title argument is not used here.
   /// </summary>
-  public static IEnumerator OpenOkDialog(string title, string message, Action act, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
+  public static IEnumerator OpenOkDialog(string title, string message, Action act = null, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
   {
     if ((UnityEngine.Object) nextPanel != (UnityEngine.Object) null)
     {
@@ -3118,7 +3118,7 @@ public partial class UIController : MonoBehaviour
     this.SetShareIcon(true, false);
   }
 
-  public static void InstantiateParticle(GameObject prefab, Transform parent, Vector3 pos, float lifeTime)
+  public static void InstantiateParticle(GameObject prefab, Transform parent, Vector3 pos, float lifeTime = 1.5f)
   {
     GameObject gameObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
     gameObject.transform.parent = parent.transform;
@@ -3468,7 +3468,7 @@ public partial class UIController : MonoBehaviour
       Debug.LogError((object) "DialogAccessorySpeech isn't found.");
   }
 
-  public void OpenDialogAccessoryAllSet(System.Action _onComplete, System.Action _onCancel)
+  public void OpenDialogAccessoryAllSet(System.Action _onComplete, System.Action _onCancel = null)
   {
     GameObject dialog = UIController._GetDialog("DialogAccessoryAllSet");
     if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)

@@ -302,7 +302,7 @@ public class WebRequest : MonoBehaviour
 					{
 						onFinish(obj: true);
 					}
-					AutoSave.SaveWhenNextFrame(useCloud: true);
+					AutoSave.SaveWhenNextFrame(isBackup: true);
 					if (itemName != ItemList.NONE)
 					{
 						Native.TrackPageView("/USERUBY/" + itemName);
@@ -492,7 +492,7 @@ public class WebRequest : MonoBehaviour
 					{
 						UIController.GetDialog<UseRubyDialog>("DialogUseRuby").UseRubyResult(false);
 					}
-					AutoSave.SaveWhenNextFrame(useCloud: true);
+					AutoSave.SaveWhenNextFrame(isBackup: true);
 					break;
 				case ErrorCode.ERR_GOLD_LACK_GOLD:
 				{
@@ -2123,7 +2123,7 @@ public class WebRequest : MonoBehaviour
 		});
 	}
 
-	public void DecoHasEvolved(int scoreEventId, Action<DecoHasEvolvedRecvModel> onSuccess, Action onFailed)
+	public void DecoHasEvolved(int scoreEventId, Action<DecoHasEvolvedRecvModel> onSuccess, Action onFailed = null)
 	{
 		Dictionary<string, string> param = HTTP.MakePostParams2("scoreEventId", scoreEventId.ToString());
 		Singleton<HTTPRequest2>.I.RequestAPI("/evolveevent/hasevolved", param, delegate(DecoHasEvolvedRecvModel result)

@@ -143,7 +143,7 @@ public class WebViewDialog : DialogBase
 
 			case "restorePurchasedItem":
 				Debug.Log("restorePurchasedItem");
-				Native.RestorePurchasedItem();
+				Native.RestorePurchasedItem(true);
 				break;
 		}
 	}
