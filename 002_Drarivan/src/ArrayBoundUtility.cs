@@ -39,6 +39,33 @@ public static class ArrayBoundUtility
 	}
 
 	/// <summary>
+	/// LowerBound on the keys that getter reads from the elements of a list ascending by that key,
+	/// e.g. animation frames by their frame index.
+	/// </summary>
+	public static int LowerBound<Obj, Value>(this IList<Obj> array, Value value, GetterDelegate<Obj, Value> getter)
+	{
+		Comparer<Value> compare = Comparer<Value>.Default;
+		int step, count = array.Count;
+		int it;
+		int first = 0;
+		while(count > 0)
+		{
+			step = count >> 1;
+			it = first + step;
+			if(compare.Compare(value, getter(array[it])) <= 0)
+			{
+				count = step;
+			}
+			else
+			{
+				first = it + 1;
+				count -= step + 1;
+			}
+		}
+		return first;
+	}
+
+	/// <summary>
 	/// Index of the first element greater than value; [1,3,3,5] with 3 gives 3.
 	/// </summary>
 	public static int UpperBound<T>(this IList<T> array, T value, IComparer<T> compare = null)

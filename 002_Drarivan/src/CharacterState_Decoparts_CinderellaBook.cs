@@ -86,7 +86,7 @@ public class CharacterState_Decoparts_CinderellaBook : CharacterState_DecopartsB
 	{
 		// Reads this.routineParam.index, so this must not be called before DecopartsRoutine has
 		// assigned routineParam and nyankoStatue.
-		changeAction = nyankoStatue.GetSeasonAction(routineParam.index, season);
+		changeAction = nyankoStatue.GetSeasonAction(this.routineParam.index, season);
 		if (type != CinderellaBook.ActionType.NUM)
 		{
 			changeAction = type;

@@ -18,7 +18,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		RestoreShadow();
+		animeManager.SetActiveShadow(true);
 
 		if (decoparts is PlasticPool) {
 			((PlasticPool)decoparts).Finish();
@@ -29,7 +29,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		RestoreShadow();
+		animeManager.SetActiveShadow(true);
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		yield return null;
 	}
@@ -68,7 +68,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 
 		// プールへ飛び込む
 		SetLookDirection(jumpPosition);
-		HideShadow();
+		animeManager.SetActiveShadow(false);
 		playing = true;
 		PlayJumpMotionAsync(jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, _Splash);
 		yield return null;
@@ -95,7 +95,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 		SetLookDirection(exitPosition);
 		PlayJumpMotionAsync(exitPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, _Splash);
 		yield return null;
-		RestoreShadow();
+		animeManager.SetActiveShadow(true);
 	}
 
 	private IEnumerator _Dive(BallPool.RoutineParam param, Vector3 basePosition)
@@ -125,7 +125,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 			yield return null;
 		}
 		SetPosition(toPosition);
-		HideShadow();
+		animeManager.SetActiveShadow(false);
 		_Splash();
 
 		WaitForSecondWithRequestingAbort(Random.Range(param.minSitTime, param.maxSitTime));
@@ -134,7 +134,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 
 		PlayAnimeAsync(CharaAnime.Tumble2);
 		yield return null;
-		RestoreShadow();
+		animeManager.SetActiveShadow(true);
 
 		Vector3 landingPosition = fromPosition + param.diveLandingOffset;
 		SetLookDirection(landingPosition);

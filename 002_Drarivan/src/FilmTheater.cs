@@ -248,7 +248,7 @@ public class FilmTheater : DecopartsManager
 			Vector3 point = RevisionTurn(m_EntryPoints[i]);
 			// diff and point are both compared in the theater's local, turn-corrected space; only
 			// a free seat within the entry distance is handed out.
-			if ((point - diff).sqrMagnitude > base.ENTRY_DISTANCE_LIMIT_SQR)
+			if ((point - diff).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				continue;
 			}

@@ -185,7 +185,7 @@ public class MacaronCushion : DecopartsManager {
             if ((used & useIndex) != 0) {
                 continue;
             }
-            if ((pos - charaLocalPos).sqrMagnitude > base.ENTRY_DISTANCE_LIMIT_SQR) // 判定するキャラの距離が,edgePointsよりはなれていたら はじく
+            if ((pos - charaLocalPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) // 判定するキャラの距離が,edgePointsよりはなれていたら はじく
             {
                 continue;
             }

@@ -110,7 +110,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 	private void Update() {
 		foreach (exSprite sprite in m_DynamicSprites) {
 			bool cancel = false;
-			if (sprite.IsLoadComplete(out cancel)) {
+			if (sprite.IsLoadComplete(ref cancel)) {
 				// A cancelled load is restarted at once; the renderer stays hidden until the
 				// sprite is blitted so a blank or stale texture is never drawn.
 				if (cancel) {

@@ -48,7 +48,7 @@ public class OtherTravelerDialog : DialogBase {
 						var model = new FriendListDetailModel();
 						model.name = tempParam.islandName;
 						model.likeCount = (int) tempParam.likeCount;
-						FriendIslandController.MoveIsland(tempParam.islandID.ToString(), model, toSelf: false);
+						FriendIslandController.MoveIsland(tempParam.islandID.ToString(), model, isOfficial: false);
 					}, () => { });
 				break;
 			case 1:
@@ -110,7 +110,7 @@ public class OtherTravelerDialog : DialogBase {
 				() => {
 					// Treasure items are added to the count only once the treasure dialog's
 					// callback runs, and the dictionary is then refreshed.
-					PlayerController.AddItemCount(item: _item.item, num: _item.itemCount);
+					PlayerController.AddItemCount(addItemKind: _item.item, addItemCount: _item.itemCount);
 					EL_Singleton<TravelerController>.GetInstance().UpdateDictionary();
 					Tutorial_TravelerDictionary.OnGetDictionaryItem();
 				});

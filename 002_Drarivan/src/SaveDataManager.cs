@@ -2803,7 +2803,7 @@ public class SaveDataManager
                         }
                         else
                         {
-                            facilityTime += GameController.sInstance.m_ItemList.Param[uniqueID].WaitTime;
+                            facilityTime += (long)GameController.sInstance.m_ItemList.Param[uniqueID].WaitTime;
                         }
                     }
                 }

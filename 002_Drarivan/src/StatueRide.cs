@@ -153,7 +153,7 @@ public class StatueRide : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam((uint)CharacterState.Decoparts_StatueRide, routine);
+				Param param = CreateParam(CharacterState.Decoparts_StatueRide, routine);
 				return param;
 			}
 			else

@@ -242,7 +242,7 @@ public class TravelerDictionaryDialog : DialogBase {
     IEnumerator CreateDictionary() {
         // Integer division: 23 treasures with 5 per row gives 4, so a partly filled last row adds
         // no column and is not counted in the scroll limit.
-        int maxColumn = TravelerController.sInstance.GetEnableTreasureParams().Length / ROW_COUNT;
+        int maxColumn = TravelerController.I.GetEnableTreasureParams().Length / ROW_COUNT;
         Vector3 basePos = new Vector3(0.0f, -30.0f, 0.0f);
 
         Transform lines = transform.FindChild("BgBase/Scroller/Lines");
@@ -362,9 +362,9 @@ public class TravelerDictionaryDialog : DialogBase {
 
     void OpenDetailView(ItemList item, bool isRecv) {
         // 詳細ビュー
-        m_detail.Initialize(TravelerController.sInstance.GetTreasureParam(item));
+        m_detail.Initialize(TravelerController.I.GetTreasureParam(item));
         if (isRecv) {
-            TravelerController.sInstance.SetDictionaryReceived(item);
+            TravelerController.I.SetDictionaryReceived(item);
         }
         StartCoroutine(OnViewDetail(0.2f, true));
     }

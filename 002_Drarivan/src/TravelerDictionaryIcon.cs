@@ -50,7 +50,7 @@ public class TravelerDictionaryIcon : MonoBehaviour {
     }
 
     void SetData() {
-        var param = TravelerController.sInstance.GetTreasureParam(m_id);
+        var param = TravelerController.I.GetTreasureParam(m_id);
         // Treasure number padded to three digits, so 7 shows as "007".
         m_noText.SetText(string.Format("{0:000}", param.no));
         m_icon.SetSprite(m_id);

@@ -29,7 +29,7 @@ public class TravelerHintShelf : MonoBehaviour {
 
             obj.gameObject.SetActive(true);
             if(_list[i].type == TravelerHintController.RewardData.Type.COLOR) {//特設色
-                TravelerController.ColorData[] dataList = TravelerController.sInstance.GetColorList;
+                TravelerController.ColorData[] dataList = TravelerController.I.GetColorList;
                 // If no colour matches the id, data is the default ColorData.
                 var data = dataList.FirstOrDefault(c => c.id == _list[i].item);
                 obj.SetColorData(_list[i].cnt, data.color, _list[i].text, _list[i].isAccept);

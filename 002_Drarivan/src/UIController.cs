@@ -2105,7 +2105,7 @@ public partial class UIController : MonoBehaviour
 
   public static void OpenShutter(bool afterPermit = false)
   {
-    ShutterParentManager.sInstance.AutoOpen(afterPermit, ShutterParentManager.ShutterType.NORMAL, (Action) null, (Action) null);
+    ShutterParentManager.sInstance.AutoOpen(afterPermit, ShutterParentManager.ShutterType.NORMAL, (Dictionary<ItemList, int>) null, (Dictionary<ItemList, int>) null);
   }
 
   public static void CloseShutter(bool afterPermit = true)
@@ -3398,7 +3398,7 @@ public partial class UIController : MonoBehaviour
       string no = GameString.GetString("FRIEND_FOLLOW_NO", false, true);
       // Follow and unfollow ask for confirmation first. The mark flips only in the server success
       // callback.
-      System.Action actionYes = (System.Action) (() => WebRequest.sInstance.FriendFollow(id, (System.Action<FriendFollowModel>) (result => this.ChangeFriendMark(true)), (System.Action) null, (System.Action) null));
+      System.Action actionYes = (System.Action) (() => WebRequest.sInstance.FriendFollow(id, (System.Action<FriendFollowModel>) (result => this.ChangeFriendMark(true)), (System.Action<FriendFollowModel>) null, (System.Action) null));
       System.Action actionNo = (System.Action) (() => {});
       UIController.OpenSailorYesNoDialog(message, yes, no, actionYes, actionNo);
     }
@@ -3407,7 +3407,7 @@ public partial class UIController : MonoBehaviour
       string message = GameString.GetString("FRIEND_UNFOLLOW_TEXT", false, true);
       string yes = GameString.GetString("FRIEND_UNFOLLOW_YES", false, true);
       string text = GameString.GetString("FRIEND_UNFOLLOW_NO", false, true);
-      System.Action actYes = (System.Action) (() => WebRequest.sInstance.FriendUnfollow(id, (System.Action<FriendUnfollowModel>) (result => this.ChangeFriendMark(false)), (System.Action) null, (System.Action) null));
+      System.Action actYes = (System.Action) (() => WebRequest.sInstance.FriendUnfollow(id, (System.Action<FriendUnfollowModel>) (result => this.ChangeFriendMark(false)), (System.Action<FriendUnfollowModel>) null, (System.Action) null));
       System.Action actBack = (System.Action) (() => {});
       UIController.OpenYesBackDialog(message, yes, text, actYes, actBack);
     }
@@ -3721,6 +3721,13 @@ public partial class UIController : MonoBehaviour
   {
     public exSprite badge;
     public TextMeshHelper text;
+  }
+
+  // Event currency ids that have their own branch, after those of EventCurrencyCounterManager.EventId.
+  public enum EventIndex
+  {
+    HALLOWEEN = 4,
+    ORDER = 5,
   }
 
   public enum BadgeType
