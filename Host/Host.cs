@@ -27,6 +27,9 @@ public static class Host
 		EngineLoop.LogOutput = Console.Out;
 		EngineLoop.SetDataFolder(Path.Combine(data, "persistent"), Path.Combine(data, "PlayerPrefs.txt"));
 		Application.logMessageReceived += (condition, stack, type) => { if (type == LogType.Exception) s_Exceptions++; };
+		// The engine's web requests run side by side, with no per-host connection cap.
+		ServicePointManager.DefaultConnectionLimit = 64;
+		System.Threading.ThreadPool.SetMinThreads(32, 32);
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -34,11 +37,18 @@ public static class Host
 		s_Server = new GameServer(port);
 		s_Server.Start();
 		EngineLoop.SetSceneLoader(LoadScene);
+		// The sound prefabs SoundManager instantiates from Resources.
+		foreach (var sound in new[] { "BGM", "SE", "Jingle" })
+			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
 		Application.LoadLevel("Boot");
+		// Frames keep to the clock, as on the device: the game's request timeouts count frame time.
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
 		{
 			PlayUser(i);
 			EngineLoop.RunFrame(1f / 30f);
+			int ahead = (int)((i + 1) * 1000L / 30 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
 		Console.WriteLine("Host: " + Application.loadedLevelName + " after " + Time.frameCount + " frames, " + s_Exceptions + " exception(s)" + (EngineLoop.QuitRequested ? ", quit" : ""));
 		s_Server.Stop();
@@ -58,6 +68,7 @@ public static class Host
 			target = agreement.transform.Find(agreement.CheckIcon.activeSelf ? "AgreeButton" : "CheckBox");
 		else if (Title.sInstance != null && !Title.sInstance.m_StartGame && BootController.sInstance != null)
 			target = Title.sInstance.transform.Find("Start");
+		if (frame % 30 == 0) Console.WriteLine("DBG " + frame + " " + (target == null ? "none" : target.name) + " agr=" + (agreement != null ? agreement.gameObject.activeInHierarchy.ToString() : "null") + " title=" + (Title.sInstance != null));
 		if (target == null) { EngineLoop.FeedMouse(Vector3.zero, false, false); return; }
 		Camera camera = TitleCamera.Get();
 		if (camera == null) return;
@@ -93,8 +104,7 @@ public static class Host
 		lasting.AddComponent<ApiRequester>();
 		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
 		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
-			typeof(TutorialSkipController), typeof(ServerParamManager), typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager),
-			typeof(TravelerController) })
+			typeof(TutorialSkipController), typeof(ServerParamManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
 			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);
@@ -110,14 +120,15 @@ public static class Host
 		var title = Wire(Add<Title>("Title"));
 		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
 
-		var agreement = Wire(Add<AgreementDialog>("DialogAgreement"));
+		var agreement = Add<AgreementDialog>("DialogAgreement");
 		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);
 		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
 		Button("CheckBox", agreement.transform, new Vector3(-2f, 0f, 0f), agreement.gameObject);
 		agreement.gameObject.AddComponent<Animation>();
+		Wire(agreement);
 
 		var boot = Add<BootController>("BootController");
-		boot.m_Title = title;
+		Set(boot, "m_Title", title);
 		boot.m_AgreementDialog = agreement;
 		boot.openingCamera = titleCamera;
 		Set(boot, "titleCamera", titleCamera);
@@ -149,6 +160,9 @@ public static class Host
 		gc.m_UI = ui;
 		gc.m_MainCamera = gameCamera;
 		Wire(gc);
+		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
+		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
+			Wire(new GameObject(t.Name).AddComponent(t));
 		var uic = Wire(Add<UIController>("UIController", ui.transform));
 		gc.m_TouchController = Wire(Add<TouchController>("TouchController"));
 		var pc = Add<PlayerController>("PlayerController");

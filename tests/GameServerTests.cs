@@ -9,6 +9,7 @@ using Drarivan.Models.Apis;
 using Drarivan.Networking;
 using UnityEngine;
 using Xunit;
+using Login = Drarivan.Models.Apis.Login;
 
 // The engine stand-in's objects and frame loop are shared by every test.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
