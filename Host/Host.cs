@@ -68,7 +68,6 @@ public static class Host
 			target = agreement.transform.Find(agreement.CheckIcon.activeSelf ? "AgreeButton" : "CheckBox");
 		else if (Title.sInstance != null && !Title.sInstance.m_StartGame && BootController.sInstance != null)
 			target = Title.sInstance.transform.Find("Start");
-		if (frame % 30 == 0) Console.WriteLine("DBG " + frame + " " + (target == null ? "none" : target.name) + " agr=" + (agreement != null ? agreement.gameObject.activeInHierarchy.ToString() : "null") + " title=" + (Title.sInstance != null));
 		if (target == null) { EngineLoop.FeedMouse(Vector3.zero, false, false); return; }
 		Camera camera = TitleCamera.Get();
 		if (camera == null) return;
@@ -117,7 +116,9 @@ public static class Host
 		titleCamera.transform.position = new Vector3(0f, 0f, -10f);
 		titleCamera.gameObject.AddComponent<TitleCamera>();
 
-		var title = Wire(Add<Title>("Title"));
+		var title = Add<Title>("Title");
+		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
+		Wire(title);
 		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
 
 		var agreement = Add<AgreementDialog>("DialogAgreement");
@@ -151,24 +152,51 @@ public static class Host
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
-		var tables = new { items = ItemTable(), prices = PriceTable() };
+		// The parts of the UI prefab the code finds by path.
+		foreach (var path in new[] { "DefaultUI/Ruby", "DefaultUI/UIUpgradeEvent" })
+			At(ui.transform, path);
+		Wire(Text(At(ui.transform, "DefaultUI/Money")).gameObject.AddComponent<MoneyCounterManager>());
+		Wire(Text(At(ui.transform, "DefaultUI/CatCoin")).gameObject.AddComponent<CatCoinCounterManager>());
+		Wire(Text(At(ui.transform, "DefaultUI/EventCurrency")).gameObject.AddComponent<EventCurrencyCounterManager>());
+		Wire(At(ui.transform, "UIFishingFight").AddComponent<FishingFightUI>());
+		var fishery = At(ui.transform, "FisheryPopup");
+		At(fishery.transform, "Info/TimeMeter/MeterBtm/MeterMid").AddComponent<exSpriteBorder>();
+		Text(At(fishery.transform, "Info/TimeMeter/MeterBtm/Count"));
+		Text(At(fishery.transform, "Info/TimeMeter/ShortTimeBtn/RubyBase/Number"));
+		At(fishery.transform, "Menu/FrontPage");
+		Wire(fishery.AddComponent<FisheryBoatDialog>());
+		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
+		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
+
+		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
 		var gc = Add<GameController>("GameController");
 		gc.m_ItemList = tables.items;
 		gc.m_ItemPriceListParam = tables.prices;
-		gc.m_LevelController = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray());
+		gc.m_LevelController = tables.levels;
 		gc.m_Game = game;
 		gc.m_UI = ui;
 		gc.m_MainCamera = gameCamera;
+		gc.m_ConnectDecoPart = Add<DecoPartConnectManager>("ConnectDecoPart", game.transform);
+		gc.m_UnderConnectDecoPart = Add<DecoPartConnectManager>("UnderConnectDecoPart", game.transform);
+		gc.m_ConnectTileDecoPart = Add<DecoPartConnectManager>("ConnectTileDecoPart", game.transform);
 		Wire(gc);
 		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
 		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
-		var uic = Wire(Add<UIController>("UIController", ui.transform));
+		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
+		Wire(uic);
 		gc.m_TouchController = Wire(Add<TouchController>("TouchController"));
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
+		Set(pc, "m_LvController", tables.levels);
 		Wire(pc);
-		Wire(Add<MapController>("MapController", game.transform));
+		var map = Add<MapController>("MapController", game.transform);
+		var firstMap = Add<FirstMapManager>("FirstMap", map.transform);
+		foreach (var part in new[] { "m_BrokenBridge", "m_BrokenStaircase", "m_BrokenSandyBeach" })
+			Set(firstMap, part, Wire(Add<ExtendFieldManager>(part.Substring(2), firstMap.transform)));
+		Set(map, "m_FirstMapManager", Wire(firstMap));
+		Wire(map);
 		Wire(Add<CatController>("CatController", game.transform));
 		Wire(Add<CustomerManager>("CustomerManager", game.transform));
 		Wire(Add<TutorialController>("TutorialController", ui.transform));
@@ -180,7 +208,8 @@ public static class Host
 		Add<ServerStatusController>("ServerStatusController");
 		Wire(Add<ExplorerController>("ExplorerController", game.transform));
 		Add<AutoSave>("AutoSave");
-		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager) })
+		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
+			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Add<WebRequest>("WebRequest");
 	}
@@ -231,6 +260,20 @@ public static class Host
 		return collider;
 	}
 
+	// The object at a path under root, made where missing.
+	static GameObject At(Transform root, string path)
+	{
+		foreach (var name in path.Split('/'))
+		{
+			var next = root.Find(name);
+			if (next == null) { next = new GameObject(name).transform; next.SetParent(root, false); }
+			root = next;
+		}
+		return root.gameObject;
+	}
+
+	static TextMeshHelper Text(GameObject go) { go.AddComponent<TextMesh>(); return go.AddComponent<TextMeshHelper>(); }
+
 	static void Set(object target, string field, object value)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -242,33 +285,38 @@ public static class Host
 	}
 
 	/// <summary>
-	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject, a Transform,
-	/// an engine or sprite component or a text gets a blank child object named after the field; a table a blank table.
+	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject or a Transform
+	/// gets a blank child object named after the field; a game component field the one in the scene, if any; an engine
+	/// or sprite component or a text a new one on such a child (a text gets its TextMesh); a table a blank table.
 	/// </summary>
 	static T Wire<T>(T c) where T : Component
 	{
-		for (var t = c.GetType(); t.Assembly == typeof(Host).Assembly || t.Assembly == typeof(GameController).Assembly; t = t.BaseType)
+		for (var t = c.GetType(); t.Assembly == typeof(GameController).Assembly; t = t.BaseType)
 			foreach (var f in t.GetFields(ALL | BindingFlags.DeclaredOnly))
 			{
 				if (f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || !(f.GetValue(c) is null)) continue;
 				Type ft = f.FieldType;
-				string name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
+				bool own = ft.Assembly == typeof(GameController).Assembly;
 				object v = null;
-				if (ft == typeof(GameObject)) v = new GameObject(name);
-				else if (ft == typeof(Transform)) v = new GameObject(name).transform;
-				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (ft.Assembly != typeof(GameController).Assembly || ft == typeof(TextMeshHelper)))
+				if (ft == typeof(GameObject)) v = Child(c, f.Name);
+				else if (ft == typeof(Transform)) v = Child(c, f.Name).transform;
+				else if (own && typeof(Component).IsAssignableFrom(ft) && ft != typeof(TextMeshHelper)) v = Object.FindObjectOfType(ft);
+				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
 				{
-					var go = new GameObject(name);
+					var go = Child(c, f.Name);
 					if (ft == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();
 					v = go.AddComponent(ft);
 				}
 				else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) v = ScriptableObject.CreateInstance(ft);
-				if (v == null) continue;
-				if (v is Component k) k.transform.SetParent(c.transform, false);
-				else if (v is GameObject g) g.transform.SetParent(c.transform, false);
-				else if (v is Transform tr) tr.SetParent(c.transform, false);
-				f.SetValue(c, v);
+				if (v != null) f.SetValue(c, v);
 			}
 		return c;
+	}
+
+	static GameObject Child(Component parent, string field)
+	{
+		var go = new GameObject(field.StartsWith("m_") ? field.Substring(2) : field);
+		go.transform.SetParent(parent.transform, false);
+		return go;
 	}
 }

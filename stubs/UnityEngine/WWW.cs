@@ -76,7 +76,7 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
         // No image decoder here: a blank placeholder texture.
         public Texture2D texture { get { return m_Texture ?? (m_Texture = new Texture2D(2, 2, TextureFormat.ARGB32, false)); } }
-        public AssetBundle assetBundle { get { return m_AssetBundle ?? (m_AssetBundle = new AssetBundle(bytes)); } }
+        public AssetBundle assetBundle { get { return !m_Done || m_Error != null ? null : m_AssetBundle ?? (m_AssetBundle = new AssetBundle(bytes)); } }
 
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
 
