@@ -159,6 +159,8 @@ public static class Host
 		Wire(Text(At(ui.transform, "DefaultUI/CatCoin")).gameObject.AddComponent<CatCoinCounterManager>());
 		Wire(Text(At(ui.transform, "DefaultUI/EventCurrency")).gameObject.AddComponent<EventCurrencyCounterManager>());
 		Wire(At(ui.transform, "UIFishingFight").AddComponent<FishingFightUI>());
+		Wire(At(ui.transform, "FishingPopUp").AddComponent<FishingPopup>());
+		At(ui.transform, "FishingCollider").AddComponent<ButtonManager>();
 		var fishery = At(ui.transform, "FisheryPopup");
 		At(fishery.transform, "Info/TimeMeter/MeterBtm/MeterMid").AddComponent<exSpriteBorder>();
 		Text(At(fishery.transform, "Info/TimeMeter/MeterBtm/Count"));
@@ -168,6 +170,7 @@ public static class Host
 		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
 		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
 
+		var chara = CharaPrefab();
 		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
 		var gc = Add<GameController>("GameController");
 		gc.m_ItemList = tables.items;
@@ -197,28 +200,64 @@ public static class Host
 			Set(firstMap, part, Wire(Add<ExtendFieldManager>(part.Substring(2), firstMap.transform)));
 		Set(map, "m_FirstMapManager", Wire(firstMap));
 		Wire(map);
-		Wire(Add<CatController>("CatController", game.transform));
-		Wire(Add<CustomerManager>("CustomerManager", game.transform));
+		var basePoint = Add<TravelerBasePoint>("TravelerBasePoint", game.transform);
+		Set(basePoint, "m_builder", Wire(Add<ExtendBuildingObject>("Builder", basePoint.transform)));
+		Set(basePoint, "m_travelTimerObj", Add<CommonTimer>("TravelTimer", basePoint.transform));
+		Set(basePoint, "m_travelTimeMetor", Wire(Add<TravelerTravelTimer>("TravelTimeMeter", basePoint.transform)));
+		Wire(basePoint);
+		var cats = Add<CatController>("CatController", game.transform);
+		cats.characterPrefab = chara;
+		Wire(cats);
+		var customers = Add<CustomerManager>("CustomerManager", game.transform);
+		customers.characterPrefab = chara;
+		Wire(customers);
 		Wire(Add<TutorialController>("TutorialController", ui.transform));
-		Wire(Add<FishingController>("FishingController", game.transform));
-		Wire(Add<FisheryController>("FisheryController", game.transform));
+		var fishing = Add<FishingController>("FishingController", game.transform);
+		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
+		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
+		Wire(fishing);
+		var fisheries = Add<FisheryController>("FisheryController", game.transform);
+		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
+		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
+		fisheries.m_FisheryManager = Wire(boats);
+		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
+		Wire(fisheries);
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
 		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
 		Add<ServerStatusController>("ServerStatusController");
-		Wire(Add<ExplorerController>("ExplorerController", game.transform));
+		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
+		Set(explorer, "m_ExplorerManager", Wire(Add<ExplorerManager>("ExplorerManager", explorer.transform)));
+		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
+		Wire(explorer);
 		Add<AutoSave>("AutoSave");
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
+		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
 		Add<WebRequest>("WebRequest");
 	}
 
-	// ---- tables the scene held as assets: one row per item id, as the code indexes them.
+	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	static GameObject CharaPrefab()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var go = new GameObject("Character");
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<exSprite>();
+			go.AddComponent<exSpriteAnimation>();
+			go.AddComponent<CharacterAnimeManager>();
+			go.AddComponent<CharacterAccessoryManager>();
+			Wire(go.AddComponent<Character>());
+			return go;
+		});
+	}
+
+	// ---- tables the scene held as assets: one row per item id (0..ItemListCount.N - 1), as the code indexes them.
 	static ItemListParam ItemTable()
 	{
-		int last = Enum.GetValues(typeof(ItemList)).Cast<int>().Max();
-		return Table<ItemListParam>(Enumerable.Range(0, last + 1).Select(i =>
+		return Table<ItemListParam>(Enumerable.Range(0, (int)ItemListCount.N).Select(i =>
 		{
 			var row = new ItemListParam.InnerClass();
 			Set(row, "m_ObjectId", i);

@@ -290,7 +290,7 @@ public class FlowerBedManager : MonoBehaviour
 			else
 			{
 				// NOTE: 成熟した作物のExp.
-				GameController.CreateExpStar(m_Harvest, Random.insideUnitCircle * 0.2f, m_GrowItem);
+				GameController.CreateExpStar(m_Harvest, Random.insideUnitCircle * 0.2f, m_GrowItem, false);
 				PlayerController.AddExperience( itemParam.Param[(int)m_GrowItem].ExperiencePoint );
 			}
 

@@ -75,6 +75,10 @@ public class TravelerBasePoint : MonoBehaviour {
 
 	public bool MyTravelerWait { get; private set; }
 
+	void Awake() {
+		EL_Singleton<TravelerController>.GetInstance().SetBasePoint(this);
+	}
+
 	//--------------------------------------------------------------
 	public	Character	GetMyTraveler()		{ return m_myTraveler; }
 	public	bool		IsDeparture()		{ return !m_inIsland; }

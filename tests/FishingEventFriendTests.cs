@@ -1,0 +1,272 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Fishing, fishery, digging, event buildings and currency, flowers and friend visits, each through the game's own
+/// entry points on the few scene objects its path needs (built here as the island scene holds them).
+/// </summary>
+public class FishingEventFriendTests : IDisposable
+{
+	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+	// Item ids the item table leaves free; the fishing tables name their rods by such ids.
+	const ItemList ROD1 = (ItemList)16, ROD2 = (ItemList)17;
+
+	readonly GameObject m_Scene = new GameObject("FishingEventFriendScene");
+	readonly ItemListParam m_Items;
+
+	public FishingEventFriendTests()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "FishingEventFriendTests-" + Guid.NewGuid().ToString("N"));
+		EngineLoop.LogOutput = null;
+		EngineLoop.SetDataFolder(Path.Combine(dir, "persistent"), Path.Combine(dir, "PlayerPrefs.txt"));
+		int last = Enum.GetValues(typeof(ItemList)).Cast<int>().Max();
+		m_Items = Rows<ItemListParam>(Enumerable.Range(0, last + 1).Select(i => new ItemListParam.InnerClass { ObjectId = i, ObjectName = (ItemList)i }).ToArray());
+		var levels = Rows<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass { Experience = 100 }).ToArray());
+		Make<GameController>(g => { g.m_ItemList = m_Items; g.m_ItemPriceListParam = Rows<ItemPriceList>(new ItemPriceList.InnerClass[0]); });
+		Make<PlayerController>(p => { p.m_ItemList = m_Items; p.m_LvController = levels; });
+		Make<AchievementController>();
+		Make<WebRequest>();
+		// The lasting objects of the boot scene (the server client, whom no server answers here: the action logs
+		// fail quietly), unless a scene left them.
+		foreach (var t in new[] { typeof(HTTP), typeof(HTTPRequest2), typeof(CookieManager), typeof(SoundManager), typeof(FunctionController), typeof(ResourceManager) })
+			if (Object.FindObjectOfType(t) == null) ((Behaviour)Child(m_Scene, t.Name, t).GetComponent(t)).enabled = false;
+		var ui = Make<UIController>(u => u.m_NetworkConnectPanel = Child(m_Scene, "NetworkConnectPanel"), awake: false);
+		UIController.sInstance = ui;
+	}
+
+	public void Dispose()
+	{
+		Object.DestroyImmediate(m_Scene);
+	}
+
+	// ---- 24 fishing
+
+	[Fact]
+	public void FishingExpCarriesOverIntoTheNextLevelAndStopsAtTheLastRow()
+	{
+		var fishing = Fishing();
+		fishing.AddExp(25);
+		Assert.Equal(2, FishingController.GetLevel());
+		Assert.Equal(15, FishingController.GetExp());
+		Assert.True(FishingController.GetLvUpFlag());
+		fishing.AddExp(100);
+		Assert.Equal(3, FishingController.GetLevel());
+		Assert.Equal(30, FishingController.GetExp());
+	}
+
+	[Fact]
+	public void ABoughtRodIsEquippedWearsOutAndIsRepairedWhenItsTimeIsUp()
+	{
+		m_Items.Param[(int)ROD1].WaitTime = 2f;
+		Fishing();
+		FishingController.BuyRod("16");
+		FishingController.BuyRod("17");
+		Assert.Equal(ROD1, FishingController.sInstance.m_UsingRod);
+		Assert.Equal(2, FishingController.GetRodCount("16"));
+		for (int i = 0; i < 3; i++) FishingController.UseFishingRod("16");
+		Assert.Equal(0, FishingController.GetRodCount("16"));
+		Assert.True(FishingController.IsCurrentRodBroken());
+		FishingController.EquipRod(ROD2);
+		Assert.False(FishingController.IsCurrentRodBroken());
+
+		FishingController.StartRepairRod(ROD1);
+		Assert.True(FishingController.IsRodRepairing("16"));
+		EngineLoop.RunFrame(1.5f);
+		Assert.True(FishingController.IsRodBroken("16"));
+		Thread.Sleep(1100);
+		EngineLoop.RunFrame(1.5f);
+		Assert.Equal(2, FishingController.GetRodCount("16"));
+		Assert.False(FishingController.IsRodRepairing("16"));
+	}
+
+	[Fact]
+	public void RodsAndBaitUnlockWithTheFishingLevel()
+	{
+		var fishing = Fishing();
+		Assert.True(FishingController.IsUnlockRod(ROD1));
+		Assert.False(FishingController.IsUnlockRod(ROD2));
+		Assert.False(FishingController.IsUnlockBait(ItemList.FISHBAIT15));
+		Assert.True(FishingController.IsUnlockBait(ItemList.FISHBAIT14));
+		Assert.True(FishingController.IsUnlockBait(ItemList.CORN));
+		Assert.Equal(ROD1, FishingController.GetBuyableRod(true, false));
+		fishing.AddExp(30);
+		Assert.True(FishingController.IsUnlockRod(ROD2));
+		Assert.True(FishingController.IsUnlockBait(ItemList.FISHBAIT15));
+		FishingController.BuyRod("16");
+		Assert.Equal(ROD2, FishingController.GetBuyableRod(true, true));
+	}
+
+	// ---- 27 event buildings
+
+	[Fact]
+	public void AnEventBreedTakesTheFeedAndGivesTheRewardAndScorePointsOnceGrown()
+	{
+		int id = (int)EventBreedManager.EventType.RASCAL;
+		ScoreEvent(id, ItemList.RASCALEVENTITEM1, 5);
+		PlayerController.SetItemCount(ItemList.CORN, 2);
+		var breed = Make<EventBreedManager>(b =>
+		{
+			b.m_EventType = EventBreedManager.EventType.RASCAL;
+			var sprite = new GameObject("CompletionItem", typeof(MeshRenderer), typeof(exSprite));
+			sprite.transform.SetParent(b.transform, false);
+			b.m_CompletionItem.Add(sprite.GetComponent<exSprite>());
+		}, run: true);
+		Assert.True(breed.IsBreedable());
+		breed.StartBreed(ItemList.CORN);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
+		EngineLoop.RunFrame(0.1f);
+		Assert.True(breed.IsBreeding());
+		Assert.False(breed.HasCompletionItem());
+
+		// The skip moves the start back by the grow time; growth ends once a further second has passed.
+		breed.SkipTime();
+		Thread.Sleep(1000);
+		EngineLoop.RunFrame(0.1f);
+		Assert.Equal(EventBreedManager.GrowState.FINISH, breed.m_GrowState);
+		Assert.True(breed.HasCompletionItem());
+		breed.OnTouch(breed.gameObject, Vector3.zero, Vector3.zero);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
+		Assert.Equal(5, ScoreEventPrefsAccessor.GetTotalPoint(id));
+		Assert.Equal(1, ScoreEventPrefsAccessor.GetItemCount(id, (int)ItemList.RASCALEVENTITEM1));
+		Assert.False(breed.HasCompletionItem());
+		Assert.Equal(EventBreedManager.GrowState.NONE, breed.m_GrowState);
+	}
+
+	// ---- 28 event currency and score events
+
+	[Fact]
+	public void EventCurrencyIsSpentOnlyWhenHeldAndScoreCountsOnlyWhileAnEventReports()
+	{
+		Make<EventController>();
+		EventController.AddEventCurrency(7, 5);
+		Assert.Equal(5, EventController.GetEventCurrency(7));
+		Assert.True(EventController.HasEventCurrency(7, -5));
+		Assert.False(EventController.HasEventCurrency(7, -6));
+		Assert.False(EventController.HasEventCurrency(8, 0));
+		EventController.AddEventCurrency(7, -3);
+		Assert.Equal(2, EventController.GetEventCurrency(7));
+
+		ScoreEvent(3, ItemList.BIRDAREAEVENTITEM1, 4);
+		ScoreEventUtil.AddItemGetCount(ItemList.BIRDAREAEVENTITEM1, 2);
+		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 2);
+		Assert.Equal(8, ScoreEventPrefsAccessor.GetTotalPoint(3));
+		Assert.Equal(2, ScoreEventPrefsAccessor.GetItemCount(3, (int)ItemList.BIRDAREAEVENTITEM1));
+		ScoreEventPrefsAccessor.SetEventRemaining(3, 0f);
+		ScoreEventUtil.AddItemGetCount(ItemList.BIRDAREAEVENTITEM1, 2);
+		Assert.Equal(8, ScoreEventPrefsAccessor.GetTotalPoint(3));
+	}
+
+	// ---- 18 flowers
+
+	[Fact]
+	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
+	{
+		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
+		m_Items.Param[(int)seed].WaitTime = 60f;
+		m_Items.Param[(int)ItemList.FLOWERRED].ExperiencePoint = 7;
+		FlowerBedSettingsBase.FLOWER_POP_RATE[seed] = new System.Collections.Generic.Dictionary<ItemList, int> { { ItemList.FLOWERWHITE, 0 }, { ItemList.FLOWERRED, 1 } };
+		FlowerBedSettingsUtil.I.ClearCache();
+		try
+		{
+			GameController.sInstance.m_FlowerParam = Table<FlowerParam>(t => t.Params = new FlowerParam.Param[0]);
+			GameController.sInstance.m_ExpStar = EngineLoop.BuildAsset(() => new GameObject("ExpStar", typeof(Animation), typeof(ExperienceStar)));
+			// A bed seeded a grow time ago (as a save brings it back: planting itself sends a cat, which walks the map).
+			var bed = Make<FlowerBedManager>(f =>
+			{
+				Set(f, "m_Texture", Child(f.gameObject, "Texture", typeof(MeshRenderer), typeof(exSprite)).GetComponent<exSprite>());
+				Set(f, "m_Harvest", Child(f.gameObject, "Harvest"));
+				Set(f, "m_TextureOffsets", new Vector2[3]);
+				f.m_GrowState = FlowerBedManager.GrowState.NONE;
+				f.m_GrowItem = seed;
+				f.m_PlantTime = GameController.GetNowTime() - 60 * TimeSpan.TicksPerSecond;
+			}, run: true);
+			EngineLoop.RunFrame(0.1f);
+			Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
+			bed.HarvestFlower();
+			Assert.Equal(0, PlayerController.GetItemCount(ItemList.FLOWERRED));
+			Thread.Sleep(1000);
+			EngineLoop.RunFrame(0.1f);
+			Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
+			Assert.Equal(ItemList.FLOWERRED, bed.m_GrowItem);
+			int exp = PlayerController.GetExperience();
+			bed.HarvestFlower();
+			Assert.Equal(1, PlayerController.GetItemCount(ItemList.FLOWERRED));
+			Assert.Equal(exp + 7, PlayerController.GetExperience());
+			Assert.False(FlowerBedController.I.IsFirstGet(ItemList.FLOWERRED));
+			Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+			Assert.Equal(ItemList.FLOWERPINK, FlowerBedSettingsUtil.I.LotFlower(ItemList.FLOWERPINK));
+		}
+		finally
+		{
+			FlowerBedSettingsBase.FLOWER_POP_RATE.Remove(seed);
+			FlowerBedSettingsUtil.I.ClearCache();
+		}
+	}
+
+	// ---- helpers
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static void Set(object target, string field, object value) { target.GetType().GetField(field, ALL).SetValue(target, value); }
+
+	// A score event as the server parameters start it: running, with points for one item.
+	static void ScoreEvent(int id, ItemList item, int point)
+	{
+		ScoreEventUtil.ClearData();
+		ScoreEventPrefsAccessor.SetScoreEventMasterServerModel(new ScoreEventMasterServerModel { scoreEventId = id, eventRemaining = 3600f, playableRemaining = 3600f });
+		ScoreEventPrefsAccessor.SetScoreEventItemPointMasterServerModel(new System.Collections.Generic.List<ScoreEventItemPointMasterServerModel> { new ScoreEventItemPointMasterServerModel { scoreEventId = id, itemId = (int)item, point = point } });
+	}
+
+	// The fishing tables: three levels; rod 1 (2 uses) from level 1, rod 2 (5 uses) and bait 15 from level 3.
+	FishingController Fishing()
+	{
+		m_Items.Param[(int)ROD2].WaitTime = 5f;
+		return Make<FishingController>(f =>
+		{
+			f.fishingLevelParam = Table<FishingLevelParam>(t => t.Params = new[] { Level(1, 10), Level(2, 20), Level(3, 30) });
+			f.fishRodParam = Table<FishingRodParam>(t => t.Params = new[] { new FishingRodParam.Param { Name = ROD1, UnlockFishingLevel = 1, MaxCount = 2 }, new FishingRodParam.Param { Name = ROD2, UnlockFishingLevel = 3, MaxCount = 5 } });
+			f.fishBaitParam = Table<FishingBaitParam>(t => t.Params = new[] { new FishingBaitParam.Param { ObjectName = ItemList.FISHBAIT14, UnlockLevel = 1 }, new FishingBaitParam.Param { ObjectName = ItemList.FISHBAIT15, UnlockLevel = 3 } });
+		});
+	}
+
+	static FishingLevelParam.Param Level(int level, int exp) { return new FishingLevelParam.Param { Level = level, Exp = exp }; }
+
+	// A table asset as the scene held it: filled, then enabled (its OnEnable indexes the rows).
+	static T Table<T>(Action<T> fill) where T : ScriptableObject
+	{
+		var table = ScriptableObject.CreateInstance<T>();
+		fill(table);
+		typeof(T).GetMethod("OnEnable", ALL)?.Invoke(table, null);
+		return table;
+	}
+
+	static T Rows<T>(Array rows) where T : ScriptableObject
+	{
+		return Table<T>(t => typeof(T).GetField("m_Param", ALL).SetValue(t, rows));
+	}
+
+	// A scene object of the island: its fields set before it wakes; its Start and Update run only when asked.
+	T Make<T>(Action<T> init = null, bool run = false, bool awake = true) where T : MonoBehaviour
+	{
+		var go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		go.transform.SetParent(m_Scene.transform, false);
+		var c = go.AddComponent<T>();
+		init?.Invoke(c);
+		if (!awake) return c;
+		go.SetActive(true);
+		c.enabled = run;
+		return c;
+	}
+}

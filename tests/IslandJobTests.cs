@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class IslandFixture : IDisposable
+{
+	const BindingFlags ALL = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+	public string Log = string.Empty;
+
+	public IslandFixture()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N"));
+		EngineLoop.LogOutput = null;
+		EngineLoop.SetDataFolder(Path.Combine(dir, "persistent"), Path.Combine(dir, "PlayerPrefs.txt"));
+		Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception || t == LogType.Error && c.StartsWith("error")) Log += "\n" + t + " " + c + " " + s.Split('\n')[0]; };
+		var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		var server = new GameServer(port);
+		server.Start();
+		typeof(Host).GetField("s_Server", ALL).SetValue(null, server);
+		var load = typeof(Host).GetMethod("LoadScene", ALL);
+		EngineLoop.SetSceneLoader((s, a) => load.Invoke(null, new object[] { s, a }));
+		foreach (var sound in new[] { "BGM", "SE", "Jingle" })
+			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
+		System.Net.ServicePointManager.DefaultConnectionLimit = 64;
+		System.Threading.ThreadPool.SetMinThreads(32, 32);
+		try { Log += "\nRAW " + new System.Net.WebClient().DownloadString("http://127.0.0.1:" + port + "/ajax/function/getfunctionnote").Length; } catch (Exception e) { Log += "\nRAW " + e.Message; }
+		Application.LoadLevel("Boot");
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		var play = typeof(Host).GetMethod("PlayUser", ALL);
+		for (int i = 0; i < 3000 && !EngineLoop.QuitRequested && !(GameController.sInstance != null && SaveDataManager.GetLoadFinishFlag() && i > 600); i++)
+		{
+			play.Invoke(null, new object[] { i });
+			EngineLoop.RunFrame(1f / 30f);
+			int ahead = (int)((i + 1) * 1000L / 30 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
+	}
+
+	public void Dispose() { }
+}
+
+public class IslandJobTests : IClassFixture<IslandFixture>
+{
+	readonly IslandFixture m_island;
+	readonly ITestOutputHelper m_out;
+	public IslandJobTests(IslandFixture island, ITestOutputHelper o) { m_island = island; m_out = o; }
+
+	// A row of the item table, as the scene's asset held it.
+	static void Row(ItemList item, string field, object value)
+	{
+		typeof(ItemListParam.InnerClass).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameController.GetItemParam(item), value);
+	}
+
+	// The item's prefab, as Resources held it: an object named after the item with its ObjectManager.
+	static void Prefab(ItemList item, params Type[] parts)
+	{
+		EngineLoop.RegisterResource(item.ToString(), () => { var go = new GameObject(item.ToString(), parts); go.AddComponent<ObjectManager>(); return go; });
+	}
+
+	static Vector2Int FreeCell(int edge = 1)
+	{
+		var rect = MapController.sInstance.GetCurMapSize();
+		for (int y = rect.minRow; y < rect.maxRow; y++)
+			for (int x = rect.minColumn; x < rect.maxColumn; x++)
+				if (MapController.sInstance.IsSpaced(new Vector2Int(x, y), edge, null)) return new Vector2Int(x, y);
+		throw new InvalidOperationException("no free cell");
+	}
+
+	[Fact]
+	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
+	{
+		Row(ItemList.BLUEBENCH, "m_BuyMoney", 300);
+		Row(ItemList.BLUEBENCH, "m_ShopType", ShopType.DECORATION);
+		Prefab(ItemList.BLUEBENCH);
+		PlayerController.SetMoney(1000);
+		var cell = FreeCell();
+		var bench = GameController.sInstance.ItemPurchase(ItemList.BLUEBENCH, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		Assert.Equal(700, PlayerController.GetMoney());
+		Assert.Same(bench, MapController.sInstance.GetObject(cell));
+
+		// Short of coins: refused, nothing taken, nothing placed.
+		PlayerController.SetMoney(100);
+		cell = FreeCell();
+		GameController.sInstance.ItemPurchase(ItemList.BLUEBENCH, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		TouchController.sInstance.OnPushCancelButton();
+		Assert.Equal(100, PlayerController.GetMoney());
+		Assert.Null(MapController.sInstance.GetObject(cell));
+	}
+
+	[Fact]
+	public void Probe()
+	{
+		m_out.WriteLine(Application.loadedLevelName + " " + Time.frameCount + " quit=" + EngineLoop.QuitRequested);
+		m_out.WriteLine(m_island.Log.Length > 20000 ? m_island.Log.Substring(0, 20000) : m_island.Log);
+	}
+}
