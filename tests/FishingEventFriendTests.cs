@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Fishing, fishery, digging, event buildings and currency, flowers and friend visits, each through the game's own
+/// Fishing, fishery boats, event buildings, event currency and score events and flower beds, each through the game's own
 /// entry points on the few scene objects its path needs (built here as the island scene holds them).
 /// </summary>
 public class FishingEventFriendTests : IDisposable
@@ -100,6 +100,45 @@ public class FishingEventFriendTests : IDisposable
 		Assert.True(FishingController.IsUnlockBait(ItemList.FISHBAIT15));
 		FishingController.BuyRod("16");
 		Assert.Equal(ROD2, FishingController.GetBuyableRod(true, true));
+	}
+
+	// ---- 25 fishery boats
+
+	[Fact]
+	public void ABoughtBoatBreaksAfterItsTripsAndATripDrawsItsCatchFromTheRoute()
+	{
+		const ItemList route = (ItemList)31;
+		foreach (var cache in new[] { "m_FisheryBoatParams", "m_FisheryRouteParam", "m_FisheryResultParam" })
+			typeof(FisherySettingsBase).GetField(cache, ALL).SetValue(null, null);
+		var fishing = Fishing();
+		fishing.fishListParam = Rows<FishListParam>(new[] { new FishListParam.InnerClass { Name = ItemList.FISHFISHCLAM, MinSize = 10, MaxSize = 20 } });
+		var fishery = Make<FisheryController>(f =>
+		{
+			f.m_FisheryBoatParam = Table<FisheryBoatParam>(t => t.Params = new[] {
+				new FisheryBoatParam.Param { Name = ItemList.FISHERYBOAT1, MaxUseCount = 2, MinResultCount = 3, MaxResultCount = 3 },
+				new FisheryBoatParam.Param { Name = ItemList.FISHERYBOAT2, MaxUseCount = 4, UnlockFishingLevel = 3 } });
+			f.m_FisheryRouteParam = Table<FisheryRouteParam>(t => t.Params = new FisheryRouteParam.Param[0]);
+			f.m_FisheryResultParam = Table<FisheryResultParam>(t => t.Params = new[] { new FisheryResultParam.Param { Name = route, FishName = ItemList.FISHFISHCLAM, Rate = 1f } });
+			Child(f.gameObject, "FisheryManager", typeof(FisheryManager)).GetComponent<FisheryManager>().enabled = false;
+		}, run: true);
+		EngineLoop.RunFrame(0.1f);
+		Assert.False(FisheryController.GetBoatBuyStatus("FISHERYBOAT1"));
+		Assert.Equal(ItemList.FISHERYBOAT1, fishery.GetNextBoatInShop());
+		FisheryController.BuyBoat("FISHERYBOAT1");
+		fishery.ChangeUsingBoat(false);
+		Assert.Equal(ItemList.FISHERYBOAT1, fishery.m_UsingBoat);
+		Assert.Equal(ItemList.NONE, fishery.GetNextBoatInShop());
+		FisheryController.UseUsingBoat();
+		Assert.False(FisheryManager.IsBrokenUsingBoat());
+		FisheryController.UseUsingBoat();
+		FisheryController.UseUsingBoat();
+		Assert.Equal(0, FisheryController.GetUsingBoatCount());
+		Assert.True(FisheryManager.IsBrokenUsingBoat());
+
+		fishery.m_UsingRoute = route;
+		var trip = fishery.m_FisheryManager.SelectDeliverableItems();
+		Assert.Equal(3, trip[ItemList.FISHFISHCLAM]);
+		Assert.Single(trip);
 	}
 
 	// ---- 27 event buildings

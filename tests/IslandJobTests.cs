@@ -40,6 +40,22 @@ public class IslandFixture : IDisposable
 			int ahead = (int)((i + 1) * 1000L / 30 - clock.ElapsedMilliseconds);
 			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
+		AddSceneParts();
+	}
+
+	// What the island's UI held that the job paths use and the Host does not build.
+	static void AddSceneParts()
+	{
+		var wire = typeof(Host).GetMethod("Wire", ALL);
+		Func<GameObject, Type, Component> add = (go, t) => (Component)wire.MakeGenericMethod(t).Invoke(null, wire.GetParameters().Length == 1 ? new object[] { go.AddComponent(t) } : new object[] { go.AddComponent(t), 0 });
+		if (TouchController.sInstance.m_ObjectMoveAssist == null)
+			TouchController.sInstance.m_ObjectMoveAssist = (AssistArrow)add(new GameObject("ObjectMoveAssist", typeof(Animation)), typeof(AssistArrow));
+		if (ObjectMoveAssistButtons.sInstance == null)
+			add(new GameObject("ObjectMoveAssistButtons", typeof(Animation)), typeof(ObjectMoveAssistButtons));
+		if (TouchController.sInstance.m_FieldCautionText.GetComponent<FieldText>() == null)
+			add(TouchController.sInstance.m_FieldCautionText, typeof(FieldText));
+		if (ShopDialog.sInstance == null)
+			add(new GameObject("DialogSHOP", typeof(Animation)), typeof(ShopDialog));
 	}
 
 	public void Dispose() { }
@@ -81,6 +97,8 @@ public class IslandJobTests : IClassFixture<IslandFixture>
 		PlayerController.SetMoney(1000);
 		var cell = FreeCell();
 		var bench = GameController.sInstance.ItemPurchase(ItemList.BLUEBENCH, false, false, cell);
+		m_out.WriteLine("sp " + MapController.sInstance.IsSpaced(bench.m_Coord, 1, bench) + " " + ForceDispositionManager.IsEnded + " bench " + (bench == null) + " " + (Resources.Load("BLUEBENCH") as GameObject)?.GetComponent<ObjectManager>());
+		m_out.WriteLine(cell + " " + bench.m_Coord + " " + typeof(TouchController).GetField("m_CanPutFlag", BindingFlags.Instance|BindingFlags.NonPublic|BindingFlags.Public).GetValue(TouchController.sInstance) + " " + bench.EdgeLength());
 		TouchController.sInstance.OnPushDecideButton();
 		Assert.Equal(700, PlayerController.GetMoney());
 		Assert.Same(bench, MapController.sInstance.GetObject(cell));

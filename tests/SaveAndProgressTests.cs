@@ -62,14 +62,34 @@ public class SaveAndProgressTests : IDisposable
 		Assert.Equal(100, SaveDataManager.readCommonData().user.money);
 	}
 
+	// ---- 29 tutorials
+
+	[Fact]
+	public void AFinishedTutorialLineSavesItsEndAndALineStartedOnThatSaveEndsAtOnce()
+	{
+		Func<TutorialLine> line = () => Make<TutorialLine>(l =>
+		{
+			l.tutorialList = Table<TutorialList>(new[] { new TutorialList.InnerClass { Name = "Step" } });
+			l.tutorialList.name = "SaveAndProgressLine.param";
+		});
+		var first = line();
+		first.CompleteTutorial(null);
+		Assert.Equal(TutorialLine.QUIT_TUTORIAL, TutorialSaveManager.GetCurrentTutorialName("SaveAndProgressLine.param"));
+
+		var again = line();
+		Assert.True(again.TutorialStart(TutorialController.sInstance));
+		Assert.True(again.IsEnded());
+		Assert.True(again.IsTutorialEnd("Step"));
+	}
+
 	// ---- 34 missions
 
 	// The board as the server sends it: a coin mission, a harvest mission for one crop, and a coin mission that has ended.
 	static ChallengeBoardModel Board(int coinCount, bool force = false)
 	{
 		return JSONSerializer.Deserialize<ChallengeBoardModel>("{\"title\":{\"id\":1,\"name\":\"T\"},\"nextCount\":3,\"missions\":[" +
-			"{\"id\":1,\"type\":\"DEFAULT\",\"missionType\":\"COIN\",\"count\":" + coinCount + ",\"targetCount\":100,\"remainingTime\":-1,\"force\":" + (force ? "true" : "false") + "}," +
-			"{\"id\":2,\"type\":\"DEFAULT\",\"missionType\":\"HARVEST\",\"count\":0,\"targetCount\":3,\"remainingTime\":-1,\"targetList\":[" + (int)ItemList.CARROT + "]}," +
+			"{\"id\":1,\"type\":\"DEFAULT\",\"missionType\":\"COIN\",\"count\":" + coinCount + ",\"targetCount\":100,\"remainingTime\":3600,\"force\":" + (force ? "true" : "false") + "}," +
+			"{\"id\":2,\"type\":\"DEFAULT\",\"missionType\":\"HARVEST\",\"count\":0,\"targetCount\":3,\"remainingTime\":3600,\"targetList\":[" + (int)ItemList.CARROT + "]}," +
 			"{\"id\":3,\"type\":\"DEFAULT\",\"missionType\":\"COIN\",\"count\":0,\"targetCount\":100,\"remainingTime\":0}]}");
 	}
 
@@ -79,19 +99,16 @@ public class SaveAndProgressTests : IDisposable
 	}
 
 	[Fact]
-	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalOnceTheBoardStands()
+	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalAndKeepLocalProgressOverTheServers()
 	{
 		FunctionController.I.m_FunctionNoteSaveData = new FunctionNoteSaveModel();
 		FunctionController.I.m_FunctionNoteSaveData.data["MISSION"] = true;
-		MissionController.I.SetServerParam(Board(0));
-		PlayerController.AddMoney(30);
-		Assert.Equal(new Dictionary<int, long> { { 1, 0 }, { 2, 0 }, { 3, 0 } }, Counts());
-
 		Child(GameController.sInstance.MissionBoardBox, "MissionBoard");
+		MissionController.I.SetServerParam(Board(0));
 		PlayerController.AddMoney(30);
 		MissionController.I.AddCount(MissionType.HARVEST, 2, ItemList.CARROT);
 		MissionController.I.AddCount(MissionType.HARVEST, 5, ItemList.CORN);
-		Assert.Equal(new Dictionary<int, long> { { 1, 30 }, { 2, 2 }, { 3, 0 } }, Counts());
+		Assert.Equal(new Dictionary<int, long> { { 1, 30 }, { 2, 2 } }, Counts());
 		Assert.False(MissionController.I.HasCleard());
 		MissionController.I.AddCount(MissionType.HARVEST, 2, ItemList.CARROT);
 		Assert.Equal(3, Counts()[2]);
@@ -102,6 +119,44 @@ public class SaveAndProgressTests : IDisposable
 		Assert.Equal(30, Counts()[1]);
 		MissionController.I.SetServerParam(Board(10, true));
 		Assert.Equal(10, Counts()[1]);
+	}
+
+	// ---- 36 settings
+
+	[Fact]
+	public void ConfigSwitchesStoreTheSoundFlagsAndTheSoundPlaysByThem()
+	{
+		EngineLoop.RegisterResource("Prefabs/Sound/BGM", () => new GameObject("BGM", typeof(AudioSource)));
+		if (EL_Singleton<SoundManager>.GetInstance() == null) Child(m_Scene, "SoundManager", typeof(SoundManager));
+		var sound = EL_Singleton<SoundManager>.GetInstance();
+		PrefsAccessor.SetUseBGM(true);
+		PrefsAccessor.SetUseSE(true);
+		var config = Make<ConfigDialog>(c =>
+		{
+			foreach (var f in new[] { "m_SEButton", "m_SEButtonUS", "m_BGMButton", "m_BGMButtonUS" })
+			{
+				var button = Child(c.gameObject, f).AddComponent<OnOffButton>();
+				button.m_ButtonType = f.StartsWith("m_SE") ? OnOffButton.ButtonType.SE : OnOffButton.ButtonType.BGM;
+				button.m_Button = Child(button.gameObject, "Knob").AddComponent<exSprite>();
+				button.m_OnGroup = Child(button.gameObject, "On");
+				button.m_OffGroup = Child(button.gameObject, "Off");
+				button.On();
+				typeof(ConfigDialog).GetField(f).SetValue(c, button);
+			}
+		});
+		Func<string, ButtonManager> press = name => Child(m_Scene, name).AddComponent<ButtonManager>();
+		sound.PlayBGM(BGMClips.BGM_Game);
+		Assert.False(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
+
+		config.ButtonReleased(press("BGMButton"));
+		config.ButtonReleased(press("SEButton"));
+		Assert.False(PrefsAccessor.GetUseBGM());
+		Assert.False(PrefsAccessor.GetUseSE());
+		Assert.True(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
+
+		config.ButtonReleased(press("BGMButton"));
+		Assert.True(PrefsAccessor.GetUseBGM());
+		Assert.False(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
 	}
 
 	// ---- helpers

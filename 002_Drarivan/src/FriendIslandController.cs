@@ -153,6 +153,7 @@ public class FriendIslandController : MonoBehaviour
 		// タッチキャンセル.
 		GameController.TouchCruiseShip = false;
 		
+		OnStartLoadIsland();
 		Application.LoadLevel("SwitchFriendIsland");
 	}
 

@@ -13,7 +13,13 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(LogType.Error, message, Environment.StackTrace); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
+        // As the engine: the innermost exception, then each one that wraps it ("Rethrow as").
+        public static void LogException(Exception exception)
+        {
+            var e = exception; string stack = "";
+            for (; e.InnerException != null; e = e.InnerException) stack = "Rethrow as " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace + "\n" + stack;
+            Write(LogType.Exception, e.GetType().Name + ": " + e.Message, (e.StackTrace ?? "") + "\n" + stack);
+        }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         // Pauses the editor; a player goes on.
         public static void Break() { }

@@ -1,6 +1,7 @@
 // Stand-in for the ex2D plug-in's plane component: a quad with anchor, offset, size and a render camera.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
 public class exPlane : MonoBehaviour
 {
 	public enum Anchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
