@@ -40,6 +40,9 @@ public static class Host
 		// The sound prefabs SoundManager instantiates from Resources.
 		foreach (var sound in new[] { "BGM", "SE", "Jingle" })
 			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
+		// The prefabs the island loads from Resources: the name plate and the dialogs its start path opens.
+		Prefab<UINamePlate>("Prefabs/UINamePlate");
+		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Application.LoadLevel("Boot");
 		// Frames keep to the clock, as on the device: the game's request timeouts count frame time.
 		var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -166,6 +169,7 @@ public static class Host
 		Text(At(fishery.transform, "Info/TimeMeter/MeterBtm/Count"));
 		Text(At(fishery.transform, "Info/TimeMeter/ShortTimeBtn/RubyBase/Number"));
 		At(fishery.transform, "Menu/FrontPage");
+		At(fishery.transform, "Count").AddComponent<FisheryBoatCountPopUp>();
 		Wire(fishery.AddComponent<FisheryBoatDialog>());
 		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
 		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
@@ -187,6 +191,17 @@ public static class Host
 		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
+		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
+		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
+		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
+		uic.m_EventBreedPopUp = Wire(Add<EventBreedPopUp>("EventBreedPopUp", ui.transform), false);
+		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
+		// The item shutter: its frame, its clip collider and the shelf list with its header line.
+		var shutter = Add<ShutterParentManager>("ShutterParent", At(ui.transform, "Shutter").transform);
+		At(Wire(Add<ShutterNormalManager>("NormalShutter", shutter.transform)).transform, "HeaderLine");
+		shutter.m_ItemInformation = Wire(Add<ShutterItemInfomation>("ItemInformation", shutter.transform), false);
+		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
 		gc.m_TouchController = Wire(Add<TouchController>("TouchController"));
@@ -244,10 +259,9 @@ public static class Host
 		return EngineLoop.BuildAsset(() =>
 		{
 			var go = new GameObject("Character");
-			go.AddComponent<MeshRenderer>();
 			go.AddComponent<exSprite>();
 			go.AddComponent<exSpriteAnimation>();
-			go.AddComponent<CharacterAnimeManager>();
+			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());
 			return go;
@@ -280,6 +294,12 @@ public static class Host
 	}
 
 	// ---- building helpers
+	// A prefab that Resources.Load finds: an object named after the path's end, with its component wired.
+	static void Prefab<T>(string path) where T : Component
+	{
+		EngineLoop.RegisterResource(path, () => EngineLoop.BuildAsset(() => Wire(new GameObject(path.Substring(path.LastIndexOf('/') + 1)).AddComponent<T>()).gameObject));
+	}
+
 	static T Add<T>(string name, Transform parent = null) where T : Component
 	{
 		var go = new GameObject(name);
@@ -325,10 +345,10 @@ public static class Host
 
 	/// <summary>
 	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject or a Transform
-	/// gets a blank child object named after the field; a game component field the one in the scene, if any; an engine
-	/// or sprite component or a text a new one on such a child (a text gets its TextMesh); a table a blank table.
+	/// gets a blank child object named after the field; a game component field the one in the scene, if any (unless find is false: the field names a target set later); an engine
+	/// or sprite component or a text a new one on such a child (a text gets its TextMesh, a sprite a blank atlas); a table a blank table.
 	/// </summary>
-	static T Wire<T>(T c) where T : Component
+	static T Wire<T>(T c, bool find = true) where T : Component
 	{
 		for (var t = c.GetType(); t.Assembly == typeof(GameController).Assembly; t = t.BaseType)
 			foreach (var f in t.GetFields(ALL | BindingFlags.DeclaredOnly))
@@ -339,12 +359,13 @@ public static class Host
 				object v = null;
 				if (ft == typeof(GameObject)) v = Child(c, f.Name);
 				else if (ft == typeof(Transform)) v = Child(c, f.Name).transform;
-				else if (own && typeof(Component).IsAssignableFrom(ft) && ft != typeof(TextMeshHelper)) v = Object.FindObjectOfType(ft);
+				else if (own && typeof(Component).IsAssignableFrom(ft) && ft != typeof(TextMeshHelper)) v = find ? Object.FindObjectOfType(ft) : null;
 				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
 				{
 					var go = Child(c, f.Name);
 					if (ft == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();
 					v = go.AddComponent(ft);
+					if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 				}
 				else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract) v = ScriptableObject.CreateInstance(ft);
 				if (v != null) f.SetValue(c, v);

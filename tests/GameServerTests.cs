@@ -37,7 +37,8 @@ public class GameServerFixture : IDisposable
 		m_server.Start();
 
 		var network = new GameObject("Network");
-		var credentials = network.AddComponent<Credentials>();
+		// The game reaches its hosts through the one Credentials instance, wherever an earlier test made it.
+		var credentials = Credentials.Instance;
 		credentials.apiHost = credentials.toolHost = "127.0.0.1:" + port;
 		network.AddComponent<HTTP>();
 		network.AddComponent<HTTPRequest2>();

@@ -114,7 +114,7 @@ public class GameServer
 	/// <summary>
 	/// The /parameter/get reply (ServerParameterModel). The lists the client iterates start empty.
 	/// </summary>
-	public string parameters = "{\"shop\":[],\"ui\":[]}";
+	public string parameters = "{\"shop\":[],\"ui\":[],\"SHOP_ACCESSORY\":[]}";
 
 	/// <summary>
 	/// /function/getfunctionnote: function key and whether it is enabled.
@@ -127,6 +127,11 @@ public class GameServer
 	public Dictionary<string, Dictionary<string, int>> assets = new Dictionary<string, Dictionary<string, int>>();
 
 	public int latestNewsId;
+
+	/// <summary>
+	/// /tutorialskip/getskipnote: by tutorial name, the users who may skip it.
+	/// </summary>
+	public Dictionary<string, List<int>> tutorialSkips = new Dictionary<string, List<int>>();
 
 	/// <summary>
 	/// Login's "logger": whether the client sends its action logs.
@@ -160,6 +165,7 @@ public class GameServer
 			{ "/advanced/checkrecommendstatus", c => new { isRecommendedAdvancedUser = false } },
 			{ "/function/getfunctionnote", c => new { elements = functionNotes.Select(f => new { functionKey = f.Key, isEnable = f.Value }).ToList() } },
 			{ "/parameter/get", c => parameters },
+			{ "/tutorialskip/getskipnote", c => new { elements = tutorialSkips.Select(t => new { tutorialName = t.Key, userIds = t.Value }).ToList() } },
 			{ "/rockstar/getparameter", c => new { maxStarNum = rockstarMaxStars, interval = rockstarInterval, itemList = new object[0] } },
 			{ "/asset/texture", c => new { downloadTextureList = Assets("texture") } },
 			{ "/asset/accessory", c => new { downloadAccessoryList = Assets("accessory") } },
@@ -186,6 +192,8 @@ public class GameServer
 					return new { user = UserModel(c.user, c.B("force")), logger = logger };
 				} },
 			{ "/user/refresh", c => new { travelNya = TravelNya(c.me), hideSeeks = new object[0] } },
+			// The start button's action log: nothing is kept, the reply is Null.
+			{ "/actionlog/pushstart", c => "{}" },
 			{ "/admin/debug-command/add-gold", c => c.me.gold += c.I("itemCount") },
 			{ "/admin/debug-command/get-present", c =>
 				{
