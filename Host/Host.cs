@@ -13,6 +13,7 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// Host.exe [data folder] [frames]: the save data and PlayerPrefs go in the data folder; the game runs that many frames
 /// of 1/30 s (the rate GameController sets) and prints what it logs. Exit code 1 when the game logged an exception.
+/// Tests boot the game in-process through the same entry points: Boot, RunFrames / RunUntil, Server, Shutdown.
 /// </summary>
 public static class Host
 {
@@ -20,13 +21,37 @@ public static class Host
 	static int s_Exceptions;
 	static GameServer s_Server;
 
+	static Host() { Application.logMessageReceived += (condition, stack, type) => { if (type == LogType.Exception) s_Exceptions++; }; }
+
+	/// <summary>The game-server stand-in the game talks to (started by Boot).</summary>
+	public static GameServer Server { get { return s_Server; } }
+
+	/// <summary>The exceptions the game logged since Boot.</summary>
+	public static int Exceptions { get { return s_Exceptions; } }
+
+	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
+	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
+
 	public static int Main(string[] args)
 	{
 		string data = args.Length > 0 ? args[0] : "data";
 		int frames = args.Length > 1 ? int.Parse(args[1]) : 1800;
 		EngineLoop.LogOutput = Console.Out;
-		EngineLoop.SetDataFolder(Path.Combine(data, "persistent"), Path.Combine(data, "PlayerPrefs.txt"));
-		Application.logMessageReceived += (condition, stack, type) => { if (type == LogType.Exception) s_Exceptions++; };
+		Boot(data);
+		RunFrames(frames);
+		Console.WriteLine("Host: " + (OnIsland ? "game_newIsland" : Application.loadedLevelName) + " after " + Time.frameCount + " frames, " + s_Exceptions + " exception(s)" + (EngineLoop.QuitRequested ? ", quit" : ""));
+		Shutdown();
+		return s_Exceptions > 0 ? 1 : 0;
+	}
+
+	/// <summary>
+	/// Starts the game on a data folder (save data in persistent/, PlayerPrefs in PlayerPrefs.txt): the game-server
+	/// stand-in on a free 127.0.0.1 port, the scene loader and the Resources, then loads "Boot" (it builds on the next frame).
+	/// </summary>
+	public static void Boot(string dataFolder)
+	{
+		s_Exceptions = 0;
+		EngineLoop.SetDataFolder(Path.Combine(dataFolder, "persistent"), Path.Combine(dataFolder, "PlayerPrefs.txt"));
 		// The engine's web requests run side by side, with no per-host connection cap.
 		ServicePointManager.DefaultConnectionLimit = 64;
 		System.Threading.ThreadPool.SetMinThreads(32, 32);
@@ -36,6 +61,8 @@ public static class Host
 		listener.Stop();
 		s_Server = new GameServer(port);
 		s_Server.Start();
+		// The process's first HTTP request takes longer than the game's frame-counted timeouts allow: made once here.
+		try { new WebClient().DownloadString("http://127.0.0.1:" + port + "/"); } catch (WebException) { }
 		EngineLoop.SetSceneLoader(LoadScene);
 		// The sound prefabs SoundManager instantiates from Resources.
 		foreach (var sound in new[] { "BGM", "SE", "Jingle" })
@@ -44,32 +71,50 @@ public static class Host
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Application.LoadLevel("Boot");
-		// Frames keep to the clock, as on the device: the game's request timeouts count frame time.
+	}
+
+	/// <summary>Runs n frames (see RunUntil).</summary>
+	public static void RunFrames(int n) { RunUntil(() => false, n); }
+
+	/// <summary>
+	/// Runs frames of 1/30 s, with the user's presses played, until done holds (checked before each frame), maxFrames
+	/// have run or the game quit; returns done(). Frames keep to the clock, as on the device: the game's request
+	/// timeouts count frame time.
+	/// </summary>
+	public static bool RunUntil(Func<bool> done, int maxFrames)
+	{
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
+		for (int i = 0; i < maxFrames && !EngineLoop.QuitRequested && !done(); i++)
 		{
-			PlayUser(i);
+			PlayUser(Time.frameCount);
 			EngineLoop.RunFrame(1f / 30f);
 			int ahead = (int)((i + 1) * 1000L / 30 - clock.ElapsedMilliseconds);
 			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
 		}
-		Console.WriteLine("Host: " + Application.loadedLevelName + " after " + Time.frameCount + " frames, " + s_Exceptions + " exception(s)" + (EngineLoop.QuitRequested ? ", quit" : ""));
+		return done();
+	}
+
+	/// <summary>Destroys what the scenes built (the objects kept across loads too) and stops the server stand-in.</summary>
+	public static void Shutdown()
+	{
+		foreach (var go in Object.FindObjectsOfType<GameObject>())
+			if (go.transform.parent == null) Object.DestroyImmediate(go);
 		s_Server.Stop();
-		return s_Exceptions > 0 ? 1 : 0;
 	}
 
 	/// <summary>
-	/// The user's part, through the game's own input path: a mouse press on one frame and its release on the next, over
-	/// the collider of the button the boot flow waits for (the agreement's check box, then its agree button, then the
-	/// title's start button).
+	/// The user's part during boot, through the game's own input path: a mouse press on one frame and its release on the
+	/// next, over the collider of the button the boot flow waits for (the agreement's check box, then its agree button,
+	/// then the title's start button). Once the boot scene is gone, input is left to the caller.
 	/// </summary>
 	static void PlayUser(int frame)
 	{
+		if (BootController.sInstance == null) return;
 		Transform target = null;
-		var agreement = BootController.sInstance != null ? BootController.sInstance.m_AgreementDialog : null;
+		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
 			target = agreement.transform.Find(agreement.CheckIcon.activeSelf ? "AgreeButton" : "CheckBox");
-		else if (Title.sInstance != null && !Title.sInstance.m_StartGame && BootController.sInstance != null)
+		else if (Title.sInstance != null && !Title.sInstance.m_StartGame)
 			target = Title.sInstance.transform.Find("Start");
 		if (target == null) { EngineLoop.FeedMouse(Vector3.zero, false, false); return; }
 		Camera camera = TitleCamera.Get();
@@ -345,8 +390,9 @@ public static class Host
 
 	/// <summary>
 	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject or a Transform
-	/// gets a blank child object named after the field; a game component field the one in the scene, if any (unless find is false: the field names a target set later); an engine
-	/// or sprite component or a text a new one on such a child (a text gets its TextMesh, a sprite a blank atlas); a table a blank table.
+	/// gets a blank child object named after the field; a game component field the one in the scene, if any (not when
+	/// find is false: there such fields name targets set later); an engine or sprite component or a text a new one on
+	/// such a child (a text gets its TextMesh, a sprite a blank atlas); a table a blank table.
 	/// </summary>
 	static T Wire<T>(T c, bool find = true) where T : Component
 	{

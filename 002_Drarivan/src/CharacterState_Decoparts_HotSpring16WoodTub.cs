@@ -13,12 +13,34 @@ public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_Decopa
 		: base(chara, anime, CharacterState.Decoparts_HotSpring16WoodTub) {
 	}
 
+	// Tubs used the same way (the milk bath) pass their own state.
+	protected CharacterState_Decoparts_HotSpring16WoodTub(Character chara, CharacterAnimeManager anime, CharacterState state)
+		: base(chara, anime, state) {
+	}
+
 	public override void OnFinished() {
 		base.OnFinished();
 		RestoreShadow();
+		FinishTub();
+	}
+
+	protected virtual void FinishTub() {
 		if (m_Decoparts != null && m_Param != null) {
 			m_Decoparts.Finish(m_Param.useFlag, character, m_Param.index);
 		}
+	}
+
+	/// <summary>
+	/// Keeps the tub and its param; gives back the route (tub-local) and the entry point.
+	/// </summary>
+	protected virtual Vector3[] BindTub(object param_, out Vector3 entryPoint) {
+		m_Decoparts = (HotSpring16WoodTub)decoparts;
+		m_Param = (HotSpring16WoodTub.RoutineParam)param_;
+		entryPoint = m_Param.entryPoint;
+		return m_Param.param.path;
+	}
+
+	protected virtual void OnJumpIn() {
 	}
 
 	protected override IEnumerator OnDecopartsMoving() {
@@ -28,14 +50,13 @@ public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_Decopa
 	}
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed) {
-		m_Decoparts = (HotSpring16WoodTub)decoparts;
-		m_Param = (HotSpring16WoodTub.RoutineParam)param_;
-		Vector3[] path = TransformPoint(m_Param.param.path);
+		Vector3 entry;
+		Vector3[] path = TransformPoint(BindTub(param_, out entry));
 		// The last route point is the inside of the tub, the one before it the tub's edge.
 		Vector3 tub = path[path.Length - 1];
-		Vector3 edge = path.Length > 1 ? path[path.Length - 2] : m_Param.entryPoint;
+		Vector3 edge = path.Length > 1 ? path[path.Length - 2] : entry;
 
-		GotoWalkLinerNoNormalize(m_Param.entryPoint);
+		GotoWalkLinerNoNormalize(entry);
 		yield return null;
 		for (int i = 0; i < path.Length - 1; ++ i) {
 			GotoWalkLinerNoNormalize(path[i]);
@@ -44,6 +65,7 @@ public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_Decopa
 
 		// 桶に入る
 		playing = true;
+		OnJumpIn();
 		SetLookDirectionLR(tub);
 		PlayJumpMotionAsync(tub);
 		yield return null;
@@ -68,7 +90,7 @@ public class CharacterState_Decoparts_HotSpring16WoodTub : CharacterState_Decopa
 		System.Array.Reverse(path);
 		GotoRunningOrWalkNoNormalizeIfAbort(path);
 		yield return null;
-		GotoRunningOrWalkNoNormalizeIfAbort(m_Param.entryPoint);
+		GotoRunningOrWalkNoNormalizeIfAbort(entry);
 		yield return null;
 		SetNormalizePosition();
 	}

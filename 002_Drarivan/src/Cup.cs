@@ -6,7 +6,7 @@ using System.Linq;
 /// One spinning cup of the ride: assigns up to Limits random seats, turns by velocity each frame
 /// and swaps sprites by facing angle.
 /// </summary>
-public class Cup : MonoBehaviour
+public class Cup : MonoBehaviour, IRideSeat<CoffeeCup.RoutineParam>
 {
   public float firstAngle;
   private Vector3 offset;

@@ -3,54 +3,14 @@ using UnityEngine;
 /// <summary>
 /// 伝票枠の拡張の確認。拡張に要る数を見せ、閉じ終わったら OK で閉じたかどうかを返す。
 /// </summary>
-public class EventOrderExtendBoxDialog : DialogBase
+public class EventOrderExtendBoxDialog : EventOrderResetOrderDialog
 {
     [SerializeField]
     private TextMeshHelper m_needText;
 
-    private bool m_isOK;
-    private System.Action<bool> m_onComplete;
-
     public void Setup(int _need, System.Action<bool> _onComplete)
     {
-        m_isOK = false;
-        m_onComplete = _onComplete;
+        Setup(_onComplete);
         m_needText.SetText(Util.Number2StringComma(_need));
-    }
-
-    public override void ButtonReleased(ButtonManager iButton)
-    {
-        switch (iButton.name)
-        {
-            case "ButtonOK":
-                m_isOK = true;
-                UIController.CloseDialog(name, null);
-                break;
-            case "CloseButton":
-                m_isOK = false;
-                UIController.CloseDialog(name, null);
-                break;
-        }
-    }
-
-    protected override void Opened()
-    {
-        this.CheckTouch();
-    }
-
-    protected override void FinishClose()
-    {
-        gameObject.SetActive(false);
-        var onComplete = m_onComplete;
-        m_onComplete = null;
-        if (onComplete != null)
-        {
-            onComplete(m_isOK);
-        }
-    }
-
-    public override bool IsMoneyEnable()
-    {
-        return false;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 /// One seat unit on a rotating ride. Occupied seats are bits in sitBits (bit i = seat i). The unit
 /// circles rotateCenter and swaps its sprites, pole and strut by the current angle.
 /// </summary>
-public class Ride : MonoBehaviour
+public class Ride : MonoBehaviour, IRideSeat<NyankoRide.RoutineParam>
 {
 	#region INSPECTOR
 	public float firstAngle;

@@ -6,7 +6,7 @@ using System.Linq;
 /// Car that moves on a circle. Seat i is bit i of sitBits, and counter holds the routines currently
 /// inside, which drives the layer slide.
 /// </summary>
-public class Train : MonoBehaviour
+public class Train : MonoBehaviour, IRideSeat<TrainMini.RoutineParam>
 {
   public class CharaInfo
   {
