@@ -70,6 +70,7 @@ public static class Host
 		// The prefabs the island loads from Resources: the name plate and the dialogs its start path opens.
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
+		Prefab<ShopDialog>("Dialog/DialogSHOP");
 		Application.LoadLevel("Boot");
 	}
 
@@ -231,10 +232,12 @@ public static class Host
 		gc.m_ConnectDecoPart = Add<DecoPartConnectManager>("ConnectDecoPart", game.transform);
 		gc.m_UnderConnectDecoPart = Add<DecoPartConnectManager>("UnderConnectDecoPart", game.transform);
 		gc.m_ConnectTileDecoPart = Add<DecoPartConnectManager>("ConnectTileDecoPart", game.transform);
+		gc.m_BalloonCat = EngineLoop.BuildAsset(() => new GameObject("BalloonCat", typeof(CatBalloonAnimationManager)));
 		Wire(gc);
 		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
 		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
+		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
@@ -249,7 +252,15 @@ public static class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
-		gc.m_TouchController = Wire(Add<TouchController>("TouchController"));
+		// The explorer pop-up's count line for each scoop.
+		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
+			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
+		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
+		var touch = Add<TouchController>("TouchController");
+		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
+		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
+		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
 		Set(pc, "m_LvController", tables.levels);
@@ -270,6 +281,7 @@ public static class Host
 		Wire(cats);
 		var customers = Add<CustomerManager>("CustomerManager", game.transform);
 		customers.characterPrefab = chara;
+		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
 		Wire(Add<TutorialController>("TutorialController", ui.transform));
 		var fishing = Add<FishingController>("FishingController", game.transform);
@@ -287,7 +299,14 @@ public static class Host
 		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
 		Add<ServerStatusController>("ServerStatusController");
 		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
-		Set(explorer, "m_ExplorerManager", Wire(Add<ExplorerManager>("ExplorerManager", explorer.transform)));
+		// The digger with its truck, its sandbag and the haul's sprite.
+		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
+		digger.m_TruckParam = new ExplorerManager.TruckParam();
+		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
+		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
+		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
+			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
+		Set(explorer, "m_ExplorerManager", Wire(digger));
 		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
 		Wire(explorer);
 		Add<AutoSave>("AutoSave");
@@ -296,6 +315,8 @@ public static class Host
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
 		Add<WebRequest>("WebRequest");
+		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
+		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
 	}
 
 	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
@@ -339,10 +360,10 @@ public static class Host
 	}
 
 	// ---- building helpers
-	// A prefab that Resources.Load finds: an object named after the path's end, with its component wired.
+	// A prefab that Resources.Load finds: an object named after the path's end, with its animation and its component wired.
 	static void Prefab<T>(string path) where T : Component
 	{
-		EngineLoop.RegisterResource(path, () => EngineLoop.BuildAsset(() => Wire(new GameObject(path.Substring(path.LastIndexOf('/') + 1)).AddComponent<T>()).gameObject));
+		EngineLoop.RegisterResource(path, () => EngineLoop.BuildAsset(() => Wire(new GameObject(path.Substring(path.LastIndexOf('/') + 1), typeof(Animation)).AddComponent<T>()).gameObject));
 	}
 
 	static T Add<T>(string name, Transform parent = null) where T : Component

@@ -28,13 +28,17 @@ public class IslandLastOrderer : ITestCollectionOrderer
 public class IslandFixture : IDisposable
 {
 	public readonly bool Booted;
+	public readonly int BootExceptions;
+	public static string Log = string.Empty;
 
 	public IslandFixture()
 	{
 		EngineLoop.LogOutput = null;
+		Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) Log += "\n" + c + " " + string.Join(" < ", s.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).Take(4).Select(l => l.Split('(')[0].Trim())); };
 		Host.Boot(Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
 		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
 		Host.RunFrames(30);
+		BootExceptions = Host.Exceptions;
 	}
 
 	public void Dispose() { Host.Shutdown(); }
@@ -46,7 +50,17 @@ public class IslandCollection : ICollectionFixture<IslandFixture> { }
 [Collection("Island")]
 public class IslandJobTests
 {
-	public IslandJobTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island"); }
+	readonly IslandFixture m_island;
+	readonly int m_exceptions = Host.Exceptions;
+
+	public IslandJobTests(IslandFixture island)
+	{
+		m_island = island;
+		Assert.True(island.Booted, "the boot did not reach the island");
+	}
+
+	// No exception logged since the test started.
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
 
 	// A row of the item table, as the scene's asset held it.
 	static void Row(ItemList item, string field, object value)
@@ -75,12 +89,141 @@ public class IslandJobTests
 	[Fact]
 	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
 	{
-		Assert.Equal(0, Host.Exceptions);
-		Assert.Equal("game_newIsland", Application.loadedLevelName);
+		Assert.True(m_island.BootExceptions == 0, IslandFixture.Log);
+		Assert.True(Host.OnIsland);
 		Assert.True(PlayerController.GetUserId() > 0);
 		Assert.Equal(PlayerController.GetUserId(), Send(new Login()).user.id);
 		Assert.True(ServerParameterLoadState.m_HasServerParamLoaded && ServerParameterLoadState.m_IsServerRequestSuccess);
 		Assert.True(FunctionCheckState.m_HasServerParamLoaded && FunctionCheckState.m_IsServerRequestSuccess);
 		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
+	}
+
+	// An empty cell; the new save holds no open ground (every cell reads as not yet extended), so the cell is opened
+	// the way a finished extension opens land.
+	static Vector2Int FreeCell()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		return cell;
+	}
+
+	static ObjectManager Bench(long money)
+	{
+		Row(ItemList.BLUEBENCH, "m_BuyMoney", 300);
+		Row(ItemList.BLUEBENCH, "m_ShopType", ShopType.DECORATION);
+		Prefab(ItemList.BLUEBENCH);
+		PlayerController.SetMoney(money);
+		// The purchase starts from the shop dialog (not opened here: its shelves are not built).
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var bench = GameController.sInstance.ItemPurchase(ItemList.BLUEBENCH, false, false, FreeCell());
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		return bench;
+	}
+
+	// ---- 7 buy and place a decoration
+	[Fact]
+	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
+	{
+		var bench = Bench(1000);
+		Assert.Equal(700, PlayerController.GetMoney());
+		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
+
+		// Short of coins: refused, nothing taken, nothing placed; with the coins the same decision places it.
+		bench = Bench(100);
+		Assert.Equal(100, PlayerController.GetMoney());
+		Assert.Null(MapController.sInstance.GetObject(bench.m_Coord));
+		PlayerController.SetMoney(400);
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Equal(100, PlayerController.GetMoney());
+		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
+		NoExceptions();
+	}
+
+	// ---- 5 save and reload
+	[Fact]
+	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
+	{
+		var bench = Bench(1300);
+		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
+		PlayerController.SetItemCount(ItemList.WHEAT, 7);
+		GameController.SaveAll();
+		PlayerController.SetMoney(5);
+		PlayerController.SetItemCount(ItemList.WHEAT, 0);
+		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
+		SaveDataManager.Load(-1);
+		Assert.Equal(1000, PlayerController.GetMoney());
+		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
+		Assert.NotEqual(MAP_ID.NONE, grid);
+		NoExceptions();
+	}
+
+	// ---- 8 move, turn, put away
+	[Fact]
+	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
+	{
+		Bench(300);
+		PlayerController.AddBoxItemList(ItemList.BLUEBENCH, 2);
+		var cell = FreeCell();
+		var bench = GameController.sInstance.ItemReposit(ItemList.BLUEBENCH, false, cell, true);
+		// The assist's turn button, as the player releases it.
+		var turn = ObjectMoveAssistButtons.sInstance.transform.Find("TurnButton").gameObject;
+		ObjectMoveAssistButtons.sInstance.ButtonReleased(turn.GetComponent<ButtonManager>() ?? turn.AddComponent<ButtonManager>());
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.Same(bench, MapController.sInstance.GetObject(cell));
+		Assert.True(bench.HasTurned);
+		GameController.SaveAll();
+		Assert.Contains(cell, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
+		NoExceptions();
+	}
+
+	// ---- 13 get a cat
+	[Fact]
+	public void ABoughtCatCostsItsPriceAndArrivesByBalloon()
+	{
+		int cats = PlayerController.GetAllCatCount();
+		int price = GameController.GetCoinPrice(ItemList.NYANKO);
+		Assert.True(price > 0);
+		PlayerController.SetMoney(price + 10);
+		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Assert.Equal(10, PlayerController.GetMoney());
+		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
+
+		// Short of coins: refused, nothing taken, no cat.
+		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Host.RunFrames(150);
+		Assert.Equal(10, PlayerController.GetMoney());
+		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+		NoExceptions();
+	}
+
+	// ---- 16 grow crops
+	[Fact]
+	public void ASownSeedGrowsAndTheHarvestGivesTwoCropsAndExperience()
+	{
+		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().FirstOrDefault(f => f.m_State == FieldManager.FieldState.NONE);
+		Assert.NotNull(field);
+		Row(ItemList.WHEAT, "m_WaitTime", 60);
+		Row(ItemList.WHEAT, "m_ExperiencePoint", 3);
+		PlayerController.SetItemCount(ItemList.WHEAT, 5);
+		int exp = PlayerController.GetExperience();
+		field.SetGrowTarget("WHEAT");
+		Assert.Equal(4, PlayerController.GetItemCount(ItemList.WHEAT));
+		field.OnTap();
+		Assert.Equal(4, PlayerController.GetItemCount(ItemList.WHEAT));
+		field.SkipTime();
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, 30));
+		field.OnTap();
+		Assert.Equal(6, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.True(PlayerController.GetExperience() >= exp + 3);
+		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
+		NoExceptions();
 	}
 }

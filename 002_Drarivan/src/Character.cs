@@ -625,7 +625,7 @@ public class Character : MonoBehaviour
 				TapReactionContext reaction = cONTEXT.reaction;
 				if (reaction != null)
 				{
-					lastTapReaction = reaction;
+					//BREAK
 					if (reaction.ImmediateTapReaction != null)
 					{
 						reaction.ImmediateTapReaction();

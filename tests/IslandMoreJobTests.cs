@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>More jobs of the booted island (the "Island" collection's fixture), each through the game's own entry points.</summary>
+[Collection("Island")]
+public class IslandMoreJobTests
+{
+	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	public IslandMoreJobTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island"); EngineLoop.LogOutput = DBG; } static readonly System.IO.StreamWriter DBG = new System.IO.StreamWriter("/tmp/iml.log", true) { AutoFlush = true }; /*DBG*/ void X() { }
+
+	// A row field of a table, as the scene's asset held it.
+	static void Row(object row, string field, object value) { row.GetType().GetField(field, ALL).SetValue(row, value); }
+	static void Row(ItemList item, string field, object value) { Row(GameController.GetItemParam(item), field, value); }
+	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, ALL).GetValue(o); }
+
+	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul
+	[Fact]
+	public void DiggingUsesAScoopAndTheHaulJoinsTheItems()
+	{
+		var explorer = UnityEngine.Object.FindObjectOfType<ExplorerManager>();
+		Assert.Equal(ExplorerManager.ExplorerState.NONE, explorer.m_ExplorerState);
+		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
+		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
+		var minerals = Enum.GetValues(typeof(ItemList)).Cast<ItemList>().Where(i => i.ToString().StartsWith("EXPLORER") && !i.ToString().Contains("SCOOP")).Distinct().ToArray();
+		int before = minerals.Sum(PlayerController.GetItemCount);
+
+		explorer.StartExploring("EXPLORERSCOOP");
+		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
+		explorer.m_StartExplorerTime -= (long)(explorer.m_ExplorerTime + 1) * TimeSpan.TicksPerSecond;
+		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 10));
+		int haul = explorer.GetDeverabelsCount();
+		Assert.True(haul > 0);
+		explorer.OnTap();
+		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
+		Assert.Equal(before + haul, minerals.Sum(PlayerController.GetItemCount));
+	}
+
+	// ---- 10 expand land: the signboard takes its price and, its time done, the field joins the map's extend_area
+	[Fact]
+	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
+	{
+		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		int id = sign.GetNextExtendId();
+		Assert.True(id >= 0);
+		PlayerController.SetMoney(sign.GetPrice() + 500);
+		sign.RequestStartExtend();
+		Assert.Equal(500, PlayerController.GetMoney());
+		Host.RunFrames(2);
+		Assert.DoesNotContain(id, ExtendFieldManager.m_ExtendedFieldIds);
+		sign.SkipTime();
+		GameController.SaveAll();
+		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
+	}
+	// ---- 14 tap a cat: the touch path plays the reaction of the cat's state
+	[Fact]
+	public void TappingACatPlaysTheReactionOfItsState()
+	{
+		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
+		int exceptions = Host.Exceptions;
+		cat.lastTapReaction = null;
+		UIController.sInstance.NamePlate.gameObject.SetActive(false);
+		typeof(TouchController).GetMethod("TapReactionWhenCharacter", ALL).Invoke(TouchController.sInstance, new object[] { cat.gameObject, true, Vector3.zero });
+		Assert.Same(Reaction(cat), cat.lastTapReaction);
+		// The name plate shows only for the states that have one (a walking cat has none).
+		Assert.Equal(AccessoryUtil.IsNamePlateEnableState(cat.State), UIController.sInstance.NamePlate.gameObject.activeSelf);
+		Host.RunFrames(30);
+		Assert.Equal(exceptions, Host.Exceptions);
+	}
+
+	// The reaction of the character's current state (the top of its context stack).
+	static object Reaction(Character c)
+	{
+		var top = ((System.Collections.IEnumerable)Get<object>(c, "contextStack")).Cast<object>().FirstOrDefault();
+		return top == null ? null : Get<object>(top, "reaction");
+	}
+}
