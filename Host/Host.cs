@@ -71,6 +71,7 @@ public static class Host
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
+		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
 		Application.LoadLevel("Boot");
 	}
 
@@ -273,11 +274,13 @@ public static class Host
 		Wire(map);
 		var basePoint = Add<TravelerBasePoint>("TravelerBasePoint", game.transform);
 		Set(basePoint, "m_builder", Wire(Add<ExtendBuildingObject>("Builder", basePoint.transform)));
+		Set(basePoint, "m_mailBox", Add<Animation>("MailBox", basePoint.transform).gameObject);
 		Set(basePoint, "m_travelTimerObj", Add<CommonTimer>("TravelTimer", basePoint.transform));
 		Set(basePoint, "m_travelTimeMetor", Wire(Add<TravelerTravelTimer>("TravelTimeMeter", basePoint.transform)));
 		Wire(basePoint);
 		var cats = Add<CatController>("CatController", game.transform);
 		cats.characterPrefab = chara;
+		Set(cats, "m_travelerParachutePrefab", EngineLoop.BuildAsset(() => new GameObject("TravelerParachute")));
 		Wire(cats);
 		var customers = Add<CustomerManager>("CustomerManager", game.transform);
 		customers.characterPrefab = chara;
@@ -310,10 +313,16 @@ public static class Host
 		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
 		Wire(explorer);
 		Add<AutoSave>("AutoSave");
+		Wire(Add<FriendIslandController>("FriendIslandController"));
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
+		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
+		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
+		var cruise = Object.FindObjectOfType<CruiseShipManager>();
+		cruise.cruiseShipPrefab = Enumerable.Range(1, 5).Select(l => "Prefabs/CruiseShip" + l).ToArray();
+		foreach (var path in cruise.cruiseShipPrefab) Prefab<CruiseShip>(path);
 		Add<WebRequest>("WebRequest");
 		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
 		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
@@ -327,7 +336,7 @@ public static class Host
 			var go = new GameObject("Character");
 			go.AddComponent<exSprite>();
 			go.AddComponent<exSpriteAnimation>();
-			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("shadow", go.transform).gameObject;
+			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());
 			return go;

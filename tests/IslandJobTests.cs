@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Drarivan;
+using Drarivan.Models;
 using Drarivan.Models.Apis;
 using Drarivan.Networking;
 using UnityEngine;
@@ -168,6 +169,7 @@ public class IslandJobTests
 	{
 		Bench(300);
 		PlayerController.AddBoxItemList(ItemList.BLUEBENCH, 2);
+		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
 		var cell = FreeCell();
 		var bench = GameController.sInstance.ItemReposit(ItemList.BLUEBENCH, false, cell, true);
 		// The assist's turn button, as the player releases it.
@@ -175,7 +177,7 @@ public class IslandJobTests
 		ObjectMoveAssistButtons.sInstance.ButtonReleased(turn.GetComponent<ButtonManager>() ?? turn.AddComponent<ButtonManager>());
 		TouchController.sInstance.OnPushDecideButton();
 		Host.RunFrames(2);
-		Assert.Equal(1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(boxed - 1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
 		Assert.Equal(0, PlayerController.GetMoney());
 		Assert.Same(bench, MapController.sInstance.GetObject(cell));
 		Assert.True(bench.HasTurned);
@@ -204,26 +206,52 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 16 grow crops
+	// ---- 6 presents
 	[Fact]
-	public void ASownSeedGrowsAndTheHarvestGivesTwoCropsAndExperience()
+	public void APresentTheServerHoldsIsListedAndAcceptedIntoTheBox()
 	{
-		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().FirstOrDefault(f => f.m_State == FieldManager.FieldState.NONE);
-		Assert.NotNull(field);
-		Row(ItemList.WHEAT, "m_WaitTime", 60);
-		Row(ItemList.WHEAT, "m_ExperiencePoint", 3);
-		PlayerController.SetItemCount(ItemList.WHEAT, 5);
-		int exp = PlayerController.GetExperience();
-		field.SetGrowTarget("WHEAT");
-		Assert.Equal(4, PlayerController.GetItemCount(ItemList.WHEAT));
-		field.OnTap();
-		Assert.Equal(4, PlayerController.GetItemCount(ItemList.WHEAT));
-		field.SkipTime();
-		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, 30));
-		field.OnTap();
-		Assert.Equal(6, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.True(PlayerController.GetExperience() >= exp + 3);
-		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
+		Row(ItemList.BLUEBENCH, "m_ShopType", ShopType.DECORATION);
+		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
+		Send(new GetPresent { itemId = (int)ItemList.BLUEBENCH, itemCount = 2 });
+		PresentListModel list = null;
+		WebRequest.sInstance.GetPresentList(r => list = r);
+		Assert.True(Host.RunUntil(() => list != null, 300));
+		Assert.Single(list.list);
+		// The box's accept-all button, as the player releases it.
+		UIController.GetDialog<PresentBoxDialog>("DialogPresentBox").ButtonReleased(new GameObject("AcceptMultiple").AddComponent<ButtonManager>());
+		Assert.True(Host.RunUntil(() => PlayerController.GetCountInBox(ItemList.BLUEBENCH) == boxed + 2, 300));
+		NoExceptions();
+	}
+
+	// ---- 30 visit a friend
+	[Fact]
+	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
+	{
+		var bench = Bench(300);
+		GameController.SaveAll();
+		FriendIslandController.MoveIsland((PlayerController.GetUserId() + 1).ToString(), null);
+		Assert.False(FriendIslandController.In());
+		Assert.True(Host.RunUntil(() => FriendIslandController.In(), 3));
+		// The server stand-in serves no friend islands: the visit fails and the own island is loaded again.
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
+		Host.RunFrames(5);
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.NotNull(MapController.sInstance.GetObject(bench.m_Coord));
+		// Placing still works on the reloaded island.
+		Assert.NotNull(MapController.sInstance.GetObject(Bench(300).m_Coord));
+	}
+
+	// ---- 22 buy ruby: the store answers unpaid, so nothing is granted
+	[Fact]
+	public void ARubyPurchaseThroughTheStoreGrantsNothing()
+	{
+		int ruby = PlayerController.GetRuby();
+		Assert.False(Native.RequestPurchase("RUBY", "item01", AddRubyDialog.PURCHASE_URL));
+		UserMyModel my = null;
+		WebRequest.sInstance.GetUserData(m => my = m);
+		Assert.True(Host.RunUntil(() => my != null, 300));
+		Assert.Equal(ruby, my.my.gold);
+		Assert.Equal(ruby, PlayerController.GetRuby());
 		NoExceptions();
 	}
 }

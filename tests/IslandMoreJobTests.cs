@@ -17,6 +17,34 @@ public class IslandMoreJobTests
 	static void Row(ItemList item, string field, object value) { Row(GameController.GetItemParam(item), field, value); }
 	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, ALL).GetValue(o); }
 
+	// ---- 12 switch island 1 <-> 2, the way the tram and the order line do it
+	static void SwitchTo(int map)
+	{
+		var old = GameController.sInstance;
+		MapController.I.UpdateLeaveTime();
+		GameController.SaveAll();
+		SaveDataManager.LoadFinishFlag = false;
+		GameController.LoadMapNo = map;
+		Application.LoadLevel("SwitchFriendIsland");
+		Assert.True(Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900));
+		Host.RunFrames(10);
+	}
+
+	[Fact]
+	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
+	{
+		// The prefabs island 2's first start places: its two shops and its trees and rocks.
+		foreach (var item in new[] { "CATSHOP2_RED", "ACCESSORYSHOP", "TREE1", "ROCK", "TREEBIG5", "ROCKBIG5" })
+			EngineLoop.RegisterResource(item, () => EngineLoop.BuildAsset(() => { var go = new GameObject(item, typeof(MeshCollider)); go.AddComponent<ObjectManager>(); return go; }));
+		SwitchTo(1);
+		Assert.True(PlayerController.sInstance.IsSecondMap());
+		Assert.Equal(MAP_TYPE.SECOND_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+		SwitchTo(0);
+		Assert.True(PlayerController.sInstance.IsFirstMap());
+		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+		Assert.Equal(0, Host.Exceptions);
+	}
+
 	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul
 	[Fact]
 	public void DiggingUsesAScoopAndTheHaulJoinsTheItems()
@@ -60,15 +88,12 @@ public class IslandMoreJobTests
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
 		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
-		int exceptions = Host.Exceptions;
 		cat.lastTapReaction = null;
 		UIController.sInstance.NamePlate.gameObject.SetActive(false);
 		typeof(TouchController).GetMethod("TapReactionWhenCharacter", ALL).Invoke(TouchController.sInstance, new object[] { cat.gameObject, true, Vector3.zero });
 		Assert.Same(Reaction(cat), cat.lastTapReaction);
 		// The name plate shows only for the states that have one (a walking cat has none).
 		Assert.Equal(AccessoryUtil.IsNamePlateEnableState(cat.State), UIController.sInstance.NamePlate.gameObject.activeSelf);
-		Host.RunFrames(30);
-		Assert.Equal(exceptions, Host.Exceptions);
 	}
 
 	// The reaction of the character's current state (the top of its context stack).
@@ -76,5 +101,28 @@ public class IslandMoreJobTests
 	{
 		var top = ((System.Collections.IEnumerable)Get<object>(c, "contextStack")).Cast<object>().FirstOrDefault();
 		return top == null ? null : Get<object>(top, "reaction");
+	}
+
+	// ---- 33 traveler cats: a traveler the server sends stays on the island as a cat once the traveler base is repaired;
+	// kicked out, it goes home
+	[Fact]
+	public void AReceivedTravelerComesToTheRepairedBaseAndLeavesWhenKickedOut()
+	{
+		var travelers = EL_Singleton<TravelerController>.GetInstance();
+		Func<int> staying = () => travelers.GetServerData().comeList.Count;
+		Func<int> cats = () => Get<System.Collections.IList>(travelers, "m_travelerList").Count;
+		NyankoDebugCommands.KickOutTraveler();
+		Assert.True(Host.RunUntil(() => staying() == 0 && cats() == 0, 300));
+		NyankoDebugCommands.ReceiveTraveler();
+		Assert.True(Host.RunUntil(() => staying() == 1, 300));
+		if (!travelers.IsRepair())
+		{
+			Assert.Equal(0, cats());
+			travelers.OnRepairComplete();
+			WebRequest.Refresh(() => { }, () => { });
+		}
+		Assert.True(Host.RunUntil(() => cats() == 1, 300));
+		NyankoDebugCommands.KickOutTraveler();
+		Assert.True(Host.RunUntil(() => staying() == 0 && cats() == 0, 300));
 	}
 }

@@ -625,7 +625,7 @@ public class Character : MonoBehaviour
 				TapReactionContext reaction = cONTEXT.reaction;
 				if (reaction != null)
 				{
-					//BREAK
+					lastTapReaction = reaction;
 					if (reaction.ImmediateTapReaction != null)
 					{
 						reaction.ImmediateTapReaction();

@@ -112,7 +112,7 @@ public class ExplorerManager : MonoBehaviour
 			m_ExplorerItem = (ItemList)System.Enum.Parse(typeof(ItemList), toolName);
 
 			// One scoop is used up per expedition.
-			PlayerController.AddItemCount(m_ExplorerItem, 0);
+			PlayerController.AddItemCount(m_ExplorerItem, -1);
 			UIController.SetExplorerToolItemCount(m_ExplorerItem);
 			m_ExplorerTime = ExplorerParameterSettingsUtil.I.SetExploringTime(m_ExplorerItem);
 

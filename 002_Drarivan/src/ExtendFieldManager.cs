@@ -107,7 +107,7 @@ public class ExtendFieldManager : MonoBehaviour
 	{
 		int id = GetNextExtendId();
 		if (id < 0 || m_IsExtending) return;
-		PlayerController.AddMoney(0, false, "ExtendField");
+		PlayerController.AddMoney(-GetPrice(), false, "ExtendField");
 		StartExtend(id, DateTime.Now.Ticks);
 	}
 

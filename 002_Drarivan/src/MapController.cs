@@ -71,6 +71,8 @@ public class MapController : MonoBehaviour
 	public void Initialize(MAP_TYPE mapType)
 	{
 		m_MapType = mapType;
+		// Island 2 is the 31 x 31 square of SecondIslandTable.
+		m_Rect = mapType == MAP_TYPE.SECOND_MAP ? new MapRect(31, 31, 0, 0) : new MapRect(30, 57, 0, -4);
 		m_Grids.Clear();
 		m_Objects.Clear();
 		m_TransientObjects.Clear();
@@ -82,7 +84,7 @@ public class MapController : MonoBehaviour
 				var coord = new Vector2Int(x, y);
 				var grid = new MapGridController();
 				grid.m_Coord = coord;
-				grid.m_ObjectType = 0;
+				grid.m_ObjectType = MAP_ID.NONE;
 				grid.m_TileType = MAP_ID.NONE_TILE;
 				grid.m_MapPoint = GetPositionByCoord(x, y);
 				grid.m_CharaWalkPoint = grid.m_MapPoint + new Vector3(0f, 0f, -0.01f);
