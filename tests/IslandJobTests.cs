@@ -36,6 +36,9 @@ public class IslandFixture : IDisposable
 	{
 		EngineLoop.LogOutput = null;
 		Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) Log += "\n" + c + " " + string.Join(" < ", s.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).Take(4).Select(l => l.Split('(')[0].Trim())); };
+		// What the earlier collections left, kept across loads too (their Credentials point at their stopped servers), goes first.
+		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
 		Host.Boot(Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
 		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
 		Host.RunFrames(30);
@@ -57,7 +60,7 @@ public class IslandJobTests
 	public IslandJobTests(IslandFixture island)
 	{
 		m_island = island;
-		Assert.True(island.Booted, "the boot did not reach the island");
+		Assert.True(island.Booted, "the boot did not reach the island: " + Application.loadedLevelName + " " + (BootController.sInstance != null) + " " + (GameController.sInstance != null) + IslandFixture.Log);
 	}
 
 	// No exception logged since the test started.

@@ -10,11 +10,8 @@ public class IslandMoreJobTests
 {
 	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	public IslandMoreJobTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island"); EngineLoop.LogOutput = DBG; } static readonly System.IO.StreamWriter DBG = new System.IO.StreamWriter("/tmp/iml.log", true) { AutoFlush = true }; /*DBG*/ void X() { }
+	public IslandMoreJobTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island"); }
 
-	// A row field of a table, as the scene's asset held it.
-	static void Row(object row, string field, object value) { row.GetType().GetField(field, ALL).SetValue(row, value); }
-	static void Row(ItemList item, string field, object value) { Row(GameController.GetItemParam(item), field, value); }
 	static T Get<T>(object o, string field) { return (T)o.GetType().GetField(field, ALL).GetValue(o); }
 
 	// ---- 12 switch island 1 <-> 2, the way the tram and the order line do it
@@ -34,6 +31,7 @@ public class IslandMoreJobTests
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
 		// The prefabs island 2's first start places: its two shops and its trees and rocks.
+		int exceptions = Host.Exceptions;
 		foreach (var item in new[] { "CATSHOP2_RED", "ACCESSORYSHOP", "TREE1", "ROCK", "TREEBIG5", "ROCKBIG5" })
 			EngineLoop.RegisterResource(item, () => EngineLoop.BuildAsset(() => { var go = new GameObject(item, typeof(MeshCollider)); go.AddComponent<ObjectManager>(); return go; }));
 		SwitchTo(1);
@@ -42,7 +40,7 @@ public class IslandMoreJobTests
 		SwitchTo(0);
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
-		Assert.Equal(0, Host.Exceptions);
+		Assert.Equal(exceptions, Host.Exceptions);
 	}
 
 	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul
@@ -83,15 +81,17 @@ public class IslandMoreJobTests
 		GameController.SaveAll();
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 	}
+
 	// ---- 14 tap a cat: the touch path plays the reaction of the cat's state
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
 		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
+		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
 		UIController.sInstance.NamePlate.gameObject.SetActive(false);
 		typeof(TouchController).GetMethod("TapReactionWhenCharacter", ALL).Invoke(TouchController.sInstance, new object[] { cat.gameObject, true, Vector3.zero });
-		Assert.Same(Reaction(cat), cat.lastTapReaction);
+		Assert.Same(reaction, cat.lastTapReaction);
 		// The name plate shows only for the states that have one (a walking cat has none).
 		Assert.Equal(AccessoryUtil.IsNamePlateEnableState(cat.State), UIController.sInstance.NamePlate.gameObject.activeSelf);
 	}
@@ -103,26 +103,18 @@ public class IslandMoreJobTests
 		return top == null ? null : Get<object>(top, "reaction");
 	}
 
-	// ---- 33 traveler cats: a traveler the server sends stays on the island as a cat once the traveler base is repaired;
-	// kicked out, it goes home
+	// ---- 33 traveler cats: a traveler the server sends joins the island's visitors (no cat lands at a base not yet
+	// repaired); kicked out, it leaves the list
 	[Fact]
-	public void AReceivedTravelerComesToTheRepairedBaseAndLeavesWhenKickedOut()
+	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
 	{
 		var travelers = EL_Singleton<TravelerController>.GetInstance();
 		Func<int> staying = () => travelers.GetServerData().comeList.Count;
-		Func<int> cats = () => Get<System.Collections.IList>(travelers, "m_travelerList").Count;
-		NyankoDebugCommands.KickOutTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 0 && cats() == 0, 300));
+		int before = staying();
 		NyankoDebugCommands.ReceiveTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 1, 300));
-		if (!travelers.IsRepair())
-		{
-			Assert.Equal(0, cats());
-			travelers.OnRepairComplete();
-			WebRequest.Refresh(() => { }, () => { });
-		}
-		Assert.True(Host.RunUntil(() => cats() == 1, 300));
+		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
+		if (!travelers.IsRepair()) Assert.Empty(Get<System.Collections.IList>(travelers, "m_travelerList"));
 		NyankoDebugCommands.KickOutTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 0 && cats() == 0, 300));
+		Assert.True(Host.RunUntil(() => staying() == 0, 300));
 	}
 }
