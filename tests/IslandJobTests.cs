@@ -60,7 +60,7 @@ public class IslandJobTests
 	public IslandJobTests(IslandFixture island)
 	{
 		m_island = island;
-		Assert.True(island.Booted, "the boot did not reach the island: " + Application.loadedLevelName + " " + (BootController.sInstance != null) + " " + (GameController.sInstance != null) + IslandFixture.Log);
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
 	}
 
 	// No exception logged since the test started.

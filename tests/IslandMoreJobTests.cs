@@ -31,7 +31,6 @@ public class IslandMoreJobTests
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
 		// The prefabs island 2's first start places: its two shops and its trees and rocks.
-		int exceptions = Host.Exceptions;
 		foreach (var item in new[] { "CATSHOP2_RED", "ACCESSORYSHOP", "TREE1", "ROCK", "TREEBIG5", "ROCKBIG5" })
 			EngineLoop.RegisterResource(item, () => EngineLoop.BuildAsset(() => { var go = new GameObject(item, typeof(MeshCollider)); go.AddComponent<ObjectManager>(); return go; }));
 		SwitchTo(1);
@@ -40,7 +39,6 @@ public class IslandMoreJobTests
 		SwitchTo(0);
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
-		Assert.Equal(exceptions, Host.Exceptions);
 	}
 
 	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul

@@ -84,7 +84,7 @@ public class MapController : MonoBehaviour
 				var coord = new Vector2Int(x, y);
 				var grid = new MapGridController();
 				grid.m_Coord = coord;
-				grid.m_ObjectType = 0;
+				grid.m_ObjectType = MAP_ID.NONE;
 				grid.m_TileType = MAP_ID.NONE_TILE;
 				grid.m_MapPoint = GetPositionByCoord(x, y);
 				grid.m_CharaWalkPoint = grid.m_MapPoint + new Vector3(0f, 0f, -0.01f);
