@@ -49,18 +49,17 @@ public class IslandMoreJobTests
 		Assert.Equal(ExplorerManager.ExplorerState.NONE, explorer.m_ExplorerState);
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
 		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
-		var minerals = Enum.GetValues(typeof(ItemList)).Cast<ItemList>().Where(i => i.ToString().StartsWith("EXPLORER") && !i.ToString().Contains("SCOOP")).Distinct().ToArray();
-		int before = minerals.Sum(PlayerController.GetItemCount);
 
 		explorer.StartExploring("EXPLORERSCOOP");
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
 		explorer.m_StartExplorerTime -= (long)(explorer.m_ExplorerTime + 1) * TimeSpan.TicksPerSecond;
 		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 10));
-		int haul = explorer.GetDeverabelsCount();
-		Assert.True(haul > 0);
+		var haul = explorer.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
+		Assert.NotEmpty(haul);
+		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		explorer.OnTap();
 		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
-		Assert.Equal(before + haul, minerals.Sum(PlayerController.GetItemCount));
+		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 	}
 
 	// ---- 10 expand land: the signboard takes its price and, its time done, the field joins the map's extend_area
