@@ -44,25 +44,12 @@ public static class ArrayBoundUtility
 	/// </summary>
 	public static int LowerBound<Obj, Value>(this IList<Obj> array, Value value, GetterDelegate<Obj, Value> getter)
 	{
-		Comparer<Value> compare = Comparer<Value>.Default;
-		int step, count = array.Count;
-		int it;
-		int first = 0;
-		while(count > 0)
+		List<Value> keys = new List<Value>(array.Count);
+		foreach (Obj obj in array)
 		{
-			step = count >> 1;
-			it = first + step;
-			if(compare.Compare(value, getter(array[it])) <= 0)
-			{
-				count = step;
-			}
-			else
-			{
-				first = it + 1;
-				count -= step + 1;
-			}
+			keys.Add(getter(obj));
 		}
-		return first;
+		return LowerBound(keys, value);
 	}
 
 	/// <summary>

@@ -35,14 +35,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { foreach (var s in States) if (s.name == name) return s; return null; } }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            var old = this[newName];
-            if (old != null) { int i = States.IndexOf(old); States.RemoveAt(i); m_Clips.RemoveAt(i); m_Names.RemoveAt(i); }
-            States.Add(new AnimationState(this, clip, newName));
-            m_Clips.Add(clip); m_Names.Add(newName);
-        }
-
         public AnimationClip GetClip(string name) { var s = this[name]; return s != null ? s.clip : null; }
         public int GetClipCount() { return States.Count; }
 

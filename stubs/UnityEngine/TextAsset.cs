@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         byte[] m_Bytes = new byte[0];
 
-        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
-        public TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
         TextAsset() { }
 
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
