@@ -1,5 +1,6 @@
 // The start: does the engine's part for the scenes the game loads (builds in code what each scene holds), runs the game-server stand-in, then runs frames.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -15,7 +16,7 @@ using Object = UnityEngine.Object;
 /// of 1/30 s (the rate GameController sets) and prints what it logs. Exit code 1 when the game logged an exception.
 /// Tests boot the game in-process through the same entry points: Boot, RunFrames / RunUntil, Server, Shutdown.
 /// </summary>
-public static class Host
+public static partial class Host
 {
 	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 	static int s_Exceptions;
@@ -31,6 +32,32 @@ public static class Host
 
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
+
+	// Each job area adds in its own file (Host/<Area>.cs) the resources it registers and its parts of the boot and island scenes.
+	static partial void RegisterStart();
+	static partial void BuildBootStart();
+	static partial void BuildIslandStart();
+	static partial void RegisterBuild();
+	static partial void BuildBootBuild();
+	static partial void BuildIslandBuild();
+	static partial void RegisterFarm();
+	static partial void BuildBootFarm();
+	static partial void BuildIslandFarm();
+	static partial void RegisterOrders();
+	static partial void BuildBootOrders();
+	static partial void BuildIslandOrders();
+	static partial void RegisterFishing();
+	static partial void BuildBootFishing();
+	static partial void BuildIslandFishing();
+	static partial void RegisterEvents();
+	static partial void BuildBootEvents();
+	static partial void BuildIslandEvents();
+	static partial void RegisterFriends();
+	static partial void BuildBootFriends();
+	static partial void BuildIslandFriends();
+	static partial void RegisterDebug();
+	static partial void BuildBootDebug();
+	static partial void BuildIslandDebug();
 
 	public static int Main(string[] args)
 	{
@@ -72,6 +99,14 @@ public static class Host
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
 		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		RegisterStart();
+		RegisterBuild();
+		RegisterFarm();
+		RegisterOrders();
+		RegisterFishing();
+		RegisterEvents();
+		RegisterFriends();
+		RegisterDebug();
 		Application.LoadLevel("Boot");
 	}
 
@@ -136,236 +171,113 @@ public static class Host
 		}
 	}
 
-	// ---- Boot
-	static void BuildBoot()
+	// ---- the user's presses
+	/// <summary>
+	/// A press and release over target's position, one frame each, through the game's own input path: the camera that shows
+	/// it (the UI camera for the UI and dialogs, the title camera at boot, else the game camera) turns it to a screen point.
+	/// </summary>
+	public static void Press(Transform target)
 	{
-		// What lasts across scenes: the server client, the sprite animation driver and the EL_Singletons.
-		var lasting = new GameObject("Network");
-		Object.DontDestroyOnLoad(lasting);
-		var credentials = lasting.AddComponent<Credentials>();
-		string host = "127.0.0.1:" + s_Server.port;
-		credentials.scheme = "http";
-		credentials.apiHost = credentials.toolHost = credentials.assetHost = credentials.webHost = host;
-		credentials.hostType = Credentials.HostType.LOCAL;
-		lasting.AddComponent<HTTP>();
-		lasting.AddComponent<HTTPRequest2>();
-		lasting.AddComponent<CookieManager>();
-		lasting.AddComponent<ApiRequester>();
-		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
-		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
-			typeof(TutorialSkipController), typeof(ServerParamManager) })
-			Wire(new GameObject(t.Name).AddComponent(t));
-		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
-			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);
-		Add<WebRequest>("WebRequest");
-		Add<DialogManager>("DialogManager");
-		Add<ResourceManager>("ResourceManager");
-		Add<TextureDownloader>("TextureDownloader");
-
-		var titleCamera = Add<Camera>("TitleCamera");
-		titleCamera.transform.position = new Vector3(0f, 0f, -10f);
-		titleCamera.gameObject.AddComponent<TitleCamera>();
-
-		var title = Add<Title>("Title");
-		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
-		Wire(title);
-		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
-
-		var agreement = Add<AgreementDialog>("DialogAgreement");
-		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);
-		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
-		Button("CheckBox", agreement.transform, new Vector3(-2f, 0f, 0f), agreement.gameObject);
-		agreement.gameObject.AddComponent<Animation>();
-		Wire(agreement);
-
-		var boot = Add<BootController>("BootController");
-		Set(boot, "m_Title", title);
-		boot.m_AgreementDialog = agreement;
-		boot.openingCamera = titleCamera;
-		Set(boot, "titleCamera", titleCamera);
-		boot.m_opening = Add<Opening>("Opening");
-		boot.Opening = boot.m_opening.gameObject;
-		Wire(boot);
+		Camera camera = CameraOf(target);
+		Vector3 point = camera.WorldToScreenPoint(target.position);
+		EngineLoop.FeedMouse(point, true, false);
+		RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		RunFrames(1);
 	}
 
-	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
-	static void BuildIsland()
+	static Camera CameraOf(Transform target)
 	{
-		var ui = new GameObject("UI");
-		var uiCamera = Add<Camera>("UICamera");
-		uiCamera.gameObject.AddComponent<UICamera>();
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
-		var gameCamera = Add<Camera>("GameCamera");
-		gameCamera.tag = "MainCamera";
-		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
-		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
-		var game = new GameObject("Game");
-
-		// The parts of the UI prefab the code finds by path.
-		foreach (var path in new[] { "DefaultUI/Ruby", "DefaultUI/UIUpgradeEvent" })
-			At(ui.transform, path);
-		Wire(Text(At(ui.transform, "DefaultUI/Money")).gameObject.AddComponent<MoneyCounterManager>());
-		Wire(Text(At(ui.transform, "DefaultUI/CatCoin")).gameObject.AddComponent<CatCoinCounterManager>());
-		Wire(Text(At(ui.transform, "DefaultUI/EventCurrency")).gameObject.AddComponent<EventCurrencyCounterManager>());
-		Wire(At(ui.transform, "UIFishingFight").AddComponent<FishingFightUI>());
-		Wire(At(ui.transform, "FishingPopUp").AddComponent<FishingPopup>());
-		At(ui.transform, "FishingCollider").AddComponent<ButtonManager>();
-		var fishery = At(ui.transform, "FisheryPopup");
-		At(fishery.transform, "Info/TimeMeter/MeterBtm/MeterMid").AddComponent<exSpriteBorder>();
-		Text(At(fishery.transform, "Info/TimeMeter/MeterBtm/Count"));
-		Text(At(fishery.transform, "Info/TimeMeter/ShortTimeBtn/RubyBase/Number"));
-		At(fishery.transform, "Menu/FrontPage");
-		At(fishery.transform, "Count").AddComponent<FisheryBoatCountPopUp>();
-		Wire(fishery.AddComponent<FisheryBoatDialog>());
-		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
-		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
-
-		var chara = CharaPrefab();
-		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
-		var gc = Add<GameController>("GameController");
-		gc.m_ItemList = tables.items;
-		gc.m_ItemPriceListParam = tables.prices;
-		gc.m_LevelController = tables.levels;
-		gc.m_Game = game;
-		gc.m_UI = ui;
-		gc.m_MainCamera = gameCamera;
-		gc.m_ConnectDecoPart = Add<DecoPartConnectManager>("ConnectDecoPart", game.transform);
-		gc.m_UnderConnectDecoPart = Add<DecoPartConnectManager>("UnderConnectDecoPart", game.transform);
-		gc.m_ConnectTileDecoPart = Add<DecoPartConnectManager>("ConnectTileDecoPart", game.transform);
-		gc.m_BalloonCat = EngineLoop.BuildAsset(() => new GameObject("BalloonCat", typeof(CatBalloonAnimationManager)));
-		Wire(gc);
-		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
-		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
-			Wire(new GameObject(t.Name).AddComponent(t));
-		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
-		var uic = Add<UIController>("UIController", ui.transform);
-		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
-		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
-		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
-		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
-		uic.m_EventBreedPopUp = Wire(Add<EventBreedPopUp>("EventBreedPopUp", ui.transform), false);
-		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
-		// The item shutter: its frame, its clip collider and the shelf list with its header line.
-		var shutter = Add<ShutterParentManager>("ShutterParent", At(ui.transform, "Shutter").transform);
-		At(Wire(Add<ShutterNormalManager>("NormalShutter", shutter.transform)).transform, "HeaderLine");
-		shutter.m_ItemInformation = Wire(Add<ShutterItemInfomation>("ItemInformation", shutter.transform), false);
-		uic.m_ShutterParent = Wire(shutter).gameObject;
-		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
-		Wire(uic);
-		// The explorer pop-up's count line for each scoop.
-		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
-			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
-		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
-		var touch = Add<TouchController>("TouchController");
-		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
-		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
-		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
-		gc.m_TouchController = Wire(touch);
-		var pc = Add<PlayerController>("PlayerController");
-		pc.m_ItemList = tables.items;
-		Set(pc, "m_LvController", tables.levels);
-		Wire(pc);
-		var map = Add<MapController>("MapController", game.transform);
-		var firstMap = Add<FirstMapManager>("FirstMap", map.transform);
-		foreach (var part in new[] { "m_BrokenBridge", "m_BrokenStaircase", "m_BrokenSandyBeach" })
-			Set(firstMap, part, Wire(Add<ExtendFieldManager>(part.Substring(2), firstMap.transform)));
-		Set(map, "m_FirstMapManager", Wire(firstMap));
-		Wire(map);
-		var basePoint = Add<TravelerBasePoint>("TravelerBasePoint", game.transform);
-		Set(basePoint, "m_builder", Wire(Add<ExtendBuildingObject>("Builder", basePoint.transform)));
-		Set(basePoint, "m_mailBox", Add<Animation>("MailBox", basePoint.transform).gameObject);
-		Set(basePoint, "m_travelTimerObj", Add<CommonTimer>("TravelTimer", basePoint.transform));
-		Set(basePoint, "m_travelTimeMetor", Wire(Add<TravelerTravelTimer>("TravelTimeMeter", basePoint.transform)));
-		Wire(basePoint);
-		var cats = Add<CatController>("CatController", game.transform);
-		cats.characterPrefab = chara;
-		Set(cats, "m_travelerParachutePrefab", EngineLoop.BuildAsset(() => new GameObject("TravelerParachute")));
-		Wire(cats);
-		var customers = Add<CustomerManager>("CustomerManager", game.transform);
-		customers.characterPrefab = chara;
-		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
-		Wire(customers);
-		Wire(Add<TutorialController>("TutorialController", ui.transform));
-		var fishing = Add<FishingController>("FishingController", game.transform);
-		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
-		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
-		Wire(fishing);
-		var fisheries = Add<FisheryController>("FisheryController", game.transform);
-		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
-		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
-		fisheries.m_FisheryManager = Wire(boats);
-		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
-		Wire(fisheries);
-		Add<AchievementController>("AchievementController");
-		Wire(Add<PutAwayModeController>("PutAwayModeController"));
-		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
-		Add<ServerStatusController>("ServerStatusController");
-		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
-		// The digger with its truck, its sandbag and the haul's sprite.
-		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
-		digger.m_TruckParam = new ExplorerManager.TruckParam();
-		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
-		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
-		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
-			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
-		Set(explorer, "m_ExplorerManager", Wire(digger));
-		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
-		Wire(explorer);
-		Add<AutoSave>("AutoSave");
-		Wire(Add<FriendIslandController>("FriendIslandController"));
-		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
-			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
-			Wire(new GameObject(t.Name).AddComponent(t));
-		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
-		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
-		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
-		var cruise = Object.FindObjectOfType<CruiseShipManager>();
-		cruise.cruiseShipPrefab = Enumerable.Range(1, 5).Select(l => "Prefabs/CruiseShip" + l).ToArray();
-		foreach (var path in cruise.cruiseShipPrefab) Prefab<CruiseShip>(path);
-		Add<WebRequest>("WebRequest");
-		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
-		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
+		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
+		if (BootController.sInstance != null) return TitleCamera.Get();
+		return ui ? UICamera.Get() : GameCamera.Get();
 	}
 
-	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
-	static GameObject CharaPrefab()
+	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
+	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Data"); } }
+
+	/// <summary>
+	/// The rows of Data/<table>.tsv and of each Data/<table>-<area>.tsv: tab-separated, a header line of field names,
+	/// lines starting with '#' skipped; each row maps a field name to its text.
+	/// </summary>
+	static List<Dictionary<string, string>> DataRows(string table)
 	{
-		return EngineLoop.BuildAsset(() =>
+		var rows = new List<Dictionary<string, string>>();
+		if (!Directory.Exists(DataFolder)) return rows;
+		foreach (var file in Directory.GetFiles(DataFolder, "*.tsv").Where(f => Path.GetFileNameWithoutExtension(f) == table || Path.GetFileNameWithoutExtension(f).StartsWith(table + "-")).OrderBy(f => f, StringComparer.Ordinal))
 		{
-			var go = new GameObject("Character");
-			go.AddComponent<exSprite>();
-			go.AddComponent<exSpriteAnimation>();
-			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
-			go.AddComponent<CharacterAccessoryManager>();
-			Wire(go.AddComponent<Character>());
-			return go;
-		});
+			string[] header = null;
+			foreach (var line in File.ReadAllLines(file))
+			{
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				var cells = line.Split('\t');
+				if (header == null) { header = cells; continue; }
+				var row = new Dictionary<string, string>();
+				for (int i = 0; i < header.Length && i < cells.Length; i++) row[header[i]] = cells[i];
+				rows.Add(row);
+			}
+		}
+		return rows;
 	}
 
-	// ---- tables the scene held as assets: one row per item id (0..ItemListCount.N - 1), as the code indexes them.
-	static ItemListParam ItemTable()
+	/// <summary>
+	/// Sets the fields a data row names on target (a field may be named with or without its m_): numbers, bools and
+	/// strings as written, enums by member name, arrays and lists split on ','.
+	/// </summary>
+	static T Fill<T>(T target, Dictionary<string, string> row)
 	{
-		return Table<ItemListParam>(Enumerable.Range(0, (int)ItemListCount.N).Select(i =>
+		foreach (var cell in row)
 		{
-			var row = new ItemListParam.InnerClass();
-			Set(row, "m_ObjectId", i);
-			Set(row, "m_ObjectName", (ItemList)i);
-			return row;
-		}).ToArray());
+			FieldInfo f = null;
+			for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
+				f = t.GetField(cell.Key, ALL | BindingFlags.DeclaredOnly) ?? t.GetField("m_" + cell.Key, ALL | BindingFlags.DeclaredOnly);
+			if (f == null) throw new MissingFieldException(target.GetType().Name, cell.Key);
+			f.SetValue(target, Parse(f.FieldType, cell.Value));
+		}
+		return target;
 	}
 
-	static ItemPriceList PriceTable()
+	static object Parse(Type type, string text)
 	{
-		return Table<ItemPriceList>(new ItemPriceList.InnerClass[0]);
+		if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+		{
+			Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+			var parts = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			var array = Array.CreateInstance(element, parts.Length);
+			for (int i = 0; i < parts.Length; i++) array.SetValue(Parse(element, parts[i].Trim()), i);
+			return type.IsArray ? (object)array : Activator.CreateInstance(type, array);
+		}
+		if (type.IsEnum) return Enum.Parse(type, text);
+		if (type == typeof(string)) return text;
+		return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
-	static T Table<T>(Array rows) where T : ScriptableObject
+	/// <summary>The rows of a data table, each a new T.</summary>
+	static T[] Rows<T>(string table) where T : new()
 	{
-		var table = ScriptableObject.CreateInstance<T>();
-		Set(table, "m_Param", rows);
-		typeof(T).GetMethod("OnEnable", ALL)?.Invoke(table, null);
-		return table;
+		return DataRows(table).Select(r => Fill(new T(), r)).ToArray();
+	}
+
+	// ---- dialogs
+	/// <summary>
+	/// Registers "Dialog/<name>" for Resources.Load: an object with its Animation and the dialog's class T; each button path
+	/// gets a button (collider, ButtonManager that sends ButtonReleased to the dialog) laid out side by side; build adds
+	/// the other parts that the dialog's code finds; then its fields are wired.
+	/// </summary>
+	static void Dialog<T>(string name, Action<T> build, params string[] buttons) where T : Component
+	{
+		EngineLoop.RegisterResource("Dialog/" + name, () => EngineLoop.BuildAsset(() =>
+		{
+			var dialog = new GameObject(name, typeof(Animation)).AddComponent<T>();
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				int slash = buttons[i].LastIndexOf('/');
+				Transform parent = slash < 0 ? dialog.transform : At(dialog.transform, buttons[i].Substring(0, slash)).transform;
+				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 1.5f - 4f, -3f, 0f), dialog.gameObject);
+			}
+			if (build != null) build(dialog);
+			return Wire(dialog).gameObject;
+		}));
 	}
 
 	// ---- building helpers

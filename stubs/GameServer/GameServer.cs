@@ -16,7 +16,7 @@ using LitJson;
 /// "error":{"type":...,"message":...}. Form fields come urlencoded: strings raw, numbers as text,
 /// bools as true/false. An unknown path answers 404, which both clients take as a failure.
 /// </summary>
-public class GameServer
+public partial class GameServer
 {
 	// CookieManager keeps a Set-Cookie only with this domain; its MainToken is the text before "%3A".
 	const string COOKIE_NAME = "nyankopt";
@@ -33,11 +33,15 @@ public class GameServer
 		public Refusal(int code, string message) : base(message) { this.code = code; }
 	}
 
+	[Serializable]
 	class Present { public long id; public int itemId, count; public string createdAt; }
 
+	[Serializable]
 	class Traveler { public int id, userId, headId, bodyId; public DateTime arrivedAt; }
 
-	class User
+	// Each area may add the fields it keeps (serializable, as the record is saved whole).
+	[Serializable]
+	partial class User
 	{
 		public int id, gold, visitedCount;
 		public string token = Guid.NewGuid().ToString("N"), deviceId, common;
@@ -240,7 +244,25 @@ public class GameServer
 					return Backup(from);
 				} },
 		};
+		AddStartPaths();
+		AddBuildPaths();
+		AddFarmPaths();
+		AddOrdersPaths();
+		AddFishingPaths();
+		AddEventsPaths();
+		AddFriendsPaths();
+		AddDebugPaths();
 	}
+
+	// Each job area adds its paths to m_ajax and m_api in its own file (stubs/GameServer/<Area>.cs).
+	partial void AddStartPaths();
+	partial void AddBuildPaths();
+	partial void AddFarmPaths();
+	partial void AddOrdersPaths();
+	partial void AddFishingPaths();
+	partial void AddEventsPaths();
+	partial void AddFriendsPaths();
+	partial void AddDebugPaths();
 
 	public int port { get { return m_port; } }
 

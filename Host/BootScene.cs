@@ -1,0 +1,74 @@
+// The start: what the boot scene held, built in code.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Drarivan;
+using Drarivan.Networking;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	// ---- Boot
+	static void BuildBoot()
+	{
+		// What lasts across scenes: the server client, the sprite animation driver and the EL_Singletons.
+		var lasting = new GameObject("Network");
+		Object.DontDestroyOnLoad(lasting);
+		var credentials = lasting.AddComponent<Credentials>();
+		string host = "127.0.0.1:" + s_Server.port;
+		credentials.scheme = "http";
+		credentials.apiHost = credentials.toolHost = credentials.assetHost = credentials.webHost = host;
+		credentials.hostType = Credentials.HostType.LOCAL;
+		lasting.AddComponent<HTTP>();
+		lasting.AddComponent<HTTPRequest2>();
+		lasting.AddComponent<CookieManager>();
+		lasting.AddComponent<ApiRequester>();
+		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
+		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
+			typeof(TutorialSkipController), typeof(ServerParamManager) })
+			Wire(new GameObject(t.Name).AddComponent(t));
+		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
+			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);
+		Add<WebRequest>("WebRequest");
+		Add<DialogManager>("DialogManager");
+		Add<ResourceManager>("ResourceManager");
+		Add<TextureDownloader>("TextureDownloader");
+
+		var titleCamera = Add<Camera>("TitleCamera");
+		titleCamera.transform.position = new Vector3(0f, 0f, -10f);
+		titleCamera.gameObject.AddComponent<TitleCamera>();
+
+		var title = Add<Title>("Title");
+		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
+		Wire(title);
+		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
+
+		var agreement = Add<AgreementDialog>("DialogAgreement");
+		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);
+		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
+		Button("CheckBox", agreement.transform, new Vector3(-2f, 0f, 0f), agreement.gameObject);
+		agreement.gameObject.AddComponent<Animation>();
+		Wire(agreement);
+
+		var boot = Add<BootController>("BootController");
+		Set(boot, "m_Title", title);
+		boot.m_AgreementDialog = agreement;
+		boot.openingCamera = titleCamera;
+		Set(boot, "titleCamera", titleCamera);
+		boot.m_opening = Add<Opening>("Opening");
+		boot.Opening = boot.m_opening.gameObject;
+		Wire(boot);
+		BuildBootStart();
+		BuildBootBuild();
+		BuildBootFarm();
+		BuildBootOrders();
+		BuildBootFishing();
+		BuildBootEvents();
+		BuildBootFriends();
+		BuildBootDebug();
+	}
+}

@@ -1,0 +1,202 @@
+// The start: what the island scene held, built in code, and the tables it held as assets.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Drarivan;
+using Drarivan.Networking;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
+	static void BuildIsland()
+	{
+		var ui = new GameObject("UI");
+		var uiCamera = Add<Camera>("UICamera");
+		uiCamera.gameObject.AddComponent<UICamera>();
+		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		var gameCamera = Add<Camera>("GameCamera");
+		gameCamera.tag = "MainCamera";
+		gameCamera.gameObject.AddComponent<GameCamera>();
+		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
+		var game = new GameObject("Game");
+
+		// The parts of the UI prefab the code finds by path.
+		foreach (var path in new[] { "DefaultUI/Ruby", "DefaultUI/UIUpgradeEvent" })
+			At(ui.transform, path);
+		Wire(Text(At(ui.transform, "DefaultUI/Money")).gameObject.AddComponent<MoneyCounterManager>());
+		Wire(Text(At(ui.transform, "DefaultUI/CatCoin")).gameObject.AddComponent<CatCoinCounterManager>());
+		Wire(Text(At(ui.transform, "DefaultUI/EventCurrency")).gameObject.AddComponent<EventCurrencyCounterManager>());
+		Wire(At(ui.transform, "UIFishingFight").AddComponent<FishingFightUI>());
+		Wire(At(ui.transform, "FishingPopUp").AddComponent<FishingPopup>());
+		At(ui.transform, "FishingCollider").AddComponent<ButtonManager>();
+		var fishery = At(ui.transform, "FisheryPopup");
+		At(fishery.transform, "Info/TimeMeter/MeterBtm/MeterMid").AddComponent<exSpriteBorder>();
+		Text(At(fishery.transform, "Info/TimeMeter/MeterBtm/Count"));
+		Text(At(fishery.transform, "Info/TimeMeter/ShortTimeBtn/RubyBase/Number"));
+		At(fishery.transform, "Menu/FrontPage");
+		At(fishery.transform, "Count").AddComponent<FisheryBoatCountPopUp>();
+		Wire(fishery.AddComponent<FisheryBoatDialog>());
+		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
+		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
+
+		var chara = CharaPrefab();
+		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
+		var gc = Add<GameController>("GameController");
+		gc.m_ItemList = tables.items;
+		gc.m_ItemPriceListParam = tables.prices;
+		gc.m_LevelController = tables.levels;
+		gc.m_Game = game;
+		gc.m_UI = ui;
+		gc.m_MainCamera = gameCamera;
+		gc.m_ConnectDecoPart = Add<DecoPartConnectManager>("ConnectDecoPart", game.transform);
+		gc.m_UnderConnectDecoPart = Add<DecoPartConnectManager>("UnderConnectDecoPart", game.transform);
+		gc.m_ConnectTileDecoPart = Add<DecoPartConnectManager>("ConnectTileDecoPart", game.transform);
+		gc.m_BalloonCat = EngineLoop.BuildAsset(() => new GameObject("BalloonCat", typeof(CatBalloonAnimationManager)));
+		Wire(gc);
+		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
+		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(ExtendAreaManager), typeof(TravelerController) })
+			Wire(new GameObject(t.Name).AddComponent(t));
+		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
+		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
+		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
+		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
+		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
+		uic.m_EventBreedPopUp = Wire(Add<EventBreedPopUp>("EventBreedPopUp", ui.transform), false);
+		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
+		// The item shutter: its frame, its clip collider and the shelf list with its header line.
+		var shutter = Add<ShutterParentManager>("ShutterParent", At(ui.transform, "Shutter").transform);
+		At(Wire(Add<ShutterNormalManager>("NormalShutter", shutter.transform)).transform, "HeaderLine");
+		shutter.m_ItemInformation = Wire(Add<ShutterItemInfomation>("ItemInformation", shutter.transform), false);
+		uic.m_ShutterParent = Wire(shutter).gameObject;
+		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
+		Wire(uic);
+		// The explorer pop-up's count line for each scoop.
+		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
+			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
+		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
+		var touch = Add<TouchController>("TouchController");
+		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
+		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
+		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		gc.m_TouchController = Wire(touch);
+		var pc = Add<PlayerController>("PlayerController");
+		pc.m_ItemList = tables.items;
+		Set(pc, "m_LvController", tables.levels);
+		Wire(pc);
+		var map = Add<MapController>("MapController", game.transform);
+		var firstMap = Add<FirstMapManager>("FirstMap", map.transform);
+		foreach (var part in new[] { "m_BrokenBridge", "m_BrokenStaircase", "m_BrokenSandyBeach" })
+			Set(firstMap, part, Wire(Add<ExtendFieldManager>(part.Substring(2), firstMap.transform)));
+		Set(map, "m_FirstMapManager", Wire(firstMap));
+		Wire(map);
+		var basePoint = Add<TravelerBasePoint>("TravelerBasePoint", game.transform);
+		Set(basePoint, "m_builder", Wire(Add<ExtendBuildingObject>("Builder", basePoint.transform)));
+		Set(basePoint, "m_mailBox", Add<Animation>("MailBox", basePoint.transform).gameObject);
+		Set(basePoint, "m_travelTimerObj", Add<CommonTimer>("TravelTimer", basePoint.transform));
+		Set(basePoint, "m_travelTimeMetor", Wire(Add<TravelerTravelTimer>("TravelTimeMeter", basePoint.transform)));
+		Wire(basePoint);
+		var cats = Add<CatController>("CatController", game.transform);
+		cats.characterPrefab = chara;
+		Set(cats, "m_travelerParachutePrefab", EngineLoop.BuildAsset(() => new GameObject("TravelerParachute")));
+		Wire(cats);
+		var customers = Add<CustomerManager>("CustomerManager", game.transform);
+		customers.characterPrefab = chara;
+		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
+		Wire(customers);
+		Wire(Add<TutorialController>("TutorialController", ui.transform));
+		var fishing = Add<FishingController>("FishingController", game.transform);
+		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
+		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
+		Wire(fishing);
+		var fisheries = Add<FisheryController>("FisheryController", game.transform);
+		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
+		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
+		fisheries.m_FisheryManager = Wire(boats);
+		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
+		Wire(fisheries);
+		Add<AchievementController>("AchievementController");
+		Wire(Add<PutAwayModeController>("PutAwayModeController"));
+		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		Add<ServerStatusController>("ServerStatusController");
+		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
+		// The digger with its truck, its sandbag and the haul's sprite.
+		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
+		digger.m_TruckParam = new ExplorerManager.TruckParam();
+		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
+		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
+		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
+			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
+		Set(explorer, "m_ExplorerManager", Wire(digger));
+		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
+		Wire(explorer);
+		Add<AutoSave>("AutoSave");
+		Wire(Add<FriendIslandController>("FriendIslandController"));
+		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
+			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
+			Wire(new GameObject(t.Name).AddComponent(t));
+		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
+		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
+		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
+		var cruise = Object.FindObjectOfType<CruiseShipManager>();
+		cruise.cruiseShipPrefab = Enumerable.Range(1, 5).Select(l => "Prefabs/CruiseShip" + l).ToArray();
+		foreach (var path in cruise.cruiseShipPrefab) Prefab<CruiseShip>(path);
+		Add<WebRequest>("WebRequest");
+		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
+		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
+		BuildIslandStart();
+		BuildIslandBuild();
+		BuildIslandFarm();
+		BuildIslandOrders();
+		BuildIslandFishing();
+		BuildIslandEvents();
+		BuildIslandFriends();
+		BuildIslandDebug();
+	}
+
+	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	static GameObject CharaPrefab()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var go = new GameObject("Character");
+			go.AddComponent<exSprite>();
+			go.AddComponent<exSpriteAnimation>();
+			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
+			go.AddComponent<CharacterAccessoryManager>();
+			Wire(go.AddComponent<Character>());
+			return go;
+		});
+	}
+
+	// ---- tables the scene held as assets: one row per item id (0..ItemListCount.N - 1), as the code indexes them.
+	static ItemListParam ItemTable()
+	{
+		return Table<ItemListParam>(Enumerable.Range(0, (int)ItemListCount.N).Select(i =>
+		{
+			var row = new ItemListParam.InnerClass();
+			Set(row, "m_ObjectId", i);
+			Set(row, "m_ObjectName", (ItemList)i);
+			return row;
+		}).ToArray());
+	}
+
+	static ItemPriceList PriceTable()
+	{
+		return Table<ItemPriceList>(new ItemPriceList.InnerClass[0]);
+	}
+
+	static T Table<T>(Array rows) where T : ScriptableObject
+	{
+		var table = ScriptableObject.CreateInstance<T>();
+		Set(table, "m_Param", rows);
+		typeof(T).GetMethod("OnEnable", ALL)?.Invoke(table, null);
+		return table;
+	}
+}

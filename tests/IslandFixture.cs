@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Drarivan;
+using Drarivan.Models;
+using Drarivan.Models.Apis;
+using Drarivan.Networking;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Login = Drarivan.Models.Apis.Login;
+
+// The island collection boots the game once and runs after the collections that set up their own objects.
+[assembly: TestCollectionOrderer("IslandLastOrderer", "Tests")]
+
+public class IslandLastOrderer : ITestCollectionOrderer
+{
+	public IslandLastOrderer(IMessageSink sink) { }
+
+	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+	{
+		return collections.OrderBy(c => c.DisplayName == "Island").ThenBy(c => c.DisplayName, StringComparer.Ordinal);
+	}
+}
+
+/// <summary>The game booted once through the Host, from a fresh data folder to the island.</summary>
+public class IslandFixture : IDisposable
+{
+	public readonly bool Booted;
+	public readonly int BootExceptions;
+	public static string Log = string.Empty;
+
+	public IslandFixture()
+	{
+		EngineLoop.LogOutput = null;
+		Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception) Log += "\n" + c + " " + string.Join(" < ", s.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries).Take(4).Select(l => l.Split('(')[0].Trim())); };
+		// What the earlier collections left, kept across loads too (their Credentials point at their stopped servers), goes first.
+		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+		Host.Boot(Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
+		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
+		Host.RunFrames(30);
+		BootExceptions = Host.Exceptions;
+	}
+
+	public void Dispose() { Host.Shutdown(); }
+}
+
+[CollectionDefinition("Island")]
+public class IslandCollection : ICollectionFixture<IslandFixture> { }
