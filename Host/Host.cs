@@ -58,6 +58,15 @@ public static partial class Host
 	static partial void RegisterDebug();
 	static partial void BuildBootDebug();
 	static partial void BuildIslandDebug();
+	// Each area adds to an item's prefab (built by the core's rule keyed on the item's type) the parts its jobs need.
+	static partial void BuildItemStart(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemFarm(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemOrders(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemFishing(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemFriends(GameObject item, ItemListParam.InnerClass row);
+	static partial void BuildItemDebug(GameObject item, ItemListParam.InnerClass row);
 
 	public static int Main(string[] args)
 	{
