@@ -155,7 +155,8 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		if (BootController.sInstance == null) return;
+		// A press of the caller's own, or a dialog opened over the boot (the account transfer's sign-in), is left to the caller.
+		if (BootController.sInstance == null || s_Pressing || (Singleton<DialogManager>.I != null && Singleton<DialogManager>.I.ForefrontPanel != null)) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
@@ -189,11 +190,15 @@ public static partial class Host
 	{
 		Camera camera = CameraOf(target);
 		Vector3 point = camera.WorldToScreenPoint(target.position);
+		s_Pressing = true;
 		EngineLoop.FeedMouse(point, true, false);
 		RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		RunFrames(1);
+		s_Pressing = false;
 	}
+
+	static bool s_Pressing;
 
 	static Camera CameraOf(Transform target)
 	{

@@ -26,6 +26,8 @@ public partial class GameServer
 	const int TRAVELER_STAY = 24 * 3600;
 	// Item presents are client-applied: the client reads the type as 1000 + the item's ObjectId.
 	const int PRESENT_ITEM_TYPE = 1000;
+	// The client's present types: ruby ("gold") is applied here, coins ("money") and cat coins by the client.
+	const int PRESENT_GOLD_TYPE = 1, PRESENT_MONEY_TYPE = 2, PRESENT_CATCOIN_TYPE = 7;
 
 	class Refusal : Exception
 	{
@@ -34,7 +36,7 @@ public partial class GameServer
 	}
 
 	[Serializable]
-	class Present { public long id; public int itemId, count; public string createdAt; }
+	class Present { public long id; public int itemId, count; public string createdAt, type = "product", text = string.Empty; }
 
 	[Serializable]
 	class Traveler { public int id, userId, headId, bodyId; public DateTime arrivedAt; }
@@ -162,10 +164,6 @@ public partial class GameServer
 			{ "/user/my", c => new { my = My(c.me) } },
 			{ "/present/list", ListPresents },
 			{ "/present/accept", AcceptPresents },
-			// No bonus table is held, so a login adds nothing and only points to the news.
-			{ "/loginBonus/list", c => new { isAdd = false, itemList = new object[0], latestNewsId = latestNewsId, my = c.user == null ? null : My(c.user) } },
-			// No advanced (e-mail) accounts are served here: /register/* is not answered.
-			{ "/advanced/checkstatus", c => new { isNotOpen = true } },
 			{ "/advanced/checkrecommendstatus", c => new { isRecommendedAdvancedUser = false } },
 			{ "/function/getfunctionnote", c => new { elements = functionNotes.Select(f => new { functionKey = f.Key, isEnable = f.Value }).ToList() } },
 			{ "/parameter/get", c => parameters },
@@ -406,6 +404,7 @@ public partial class GameServer
 		List<long> ids = c.Ids("ids");
 		List<Present> taken = c.me.presents.Where(p => ids.Contains(p.id)).ToList();
 		c.user.presents.RemoveAll(taken.Contains);
+		c.user.gold += taken.Where(p => p.type == "gold").Sum(p => p.count);
 		return new { pageNum = 0, hasNext = false, acceptList = Accepted(new List<long>(), taken, c.user), my = My(c.user) };
 	}
 
@@ -414,9 +413,10 @@ public partial class GameServer
 		return new
 		{
 			acceptedIds = confirmed,
-			typeAcceptedNumMap = new object[0],
-			acceptClientIds = taken.Select(p => p.id).ToList(),
-			typeAcceptClientNumMap = taken.GroupBy(p => PRESENT_ITEM_TYPE + p.itemId).Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
+			typeAcceptedNumMap = taken.Where(p => p.type == "gold").GroupBy(p => PRESENT_GOLD_TYPE).Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
+			acceptClientIds = taken.Where(p => p.type != "gold").Select(p => p.id).ToList(),
+			typeAcceptClientNumMap = taken.Where(p => p.type != "gold").GroupBy(p => p.type == "money" ? PRESENT_MONEY_TYPE : p.type == "catcoin" ? PRESENT_CATCOIN_TYPE : PRESENT_ITEM_TYPE + p.itemId)
+				.Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
 			errorMap = new object[0],
 			nextPresents = Details(u),
 			hasNext = false,
@@ -424,11 +424,11 @@ public partial class GameServer
 	}
 
 	/// <summary>
-	/// PresentBoxDialog reads a numeric nm as the item's ObjectId.
+	/// PresentBoxDialog reads a numeric nm as the item's ObjectId; the other kinds are named by their type.
 	/// </summary>
 	static object Details(User u)
 	{
-		return u.presents.Select(p => new { id = p.id, type = "product", nm = p.itemId.ToString(), count = p.count.ToString(), createdAt = p.createdAt }).ToList();
+		return u.presents.Select(p => new { id = p.id, text = p.text, type = p.type, nm = p.type == "product" ? p.itemId.ToString() : p.type, count = p.count.ToString(), createdAt = p.createdAt }).ToList();
 	}
 
 	/// <summary>

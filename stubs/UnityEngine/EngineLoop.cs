@@ -27,6 +27,14 @@ namespace UnityEngine
         public static void FeedMouse(Vector3 position, bool left, bool right) { Input.s_MousePosition = position; Input.s_Next[0] = left; Input.s_Next[1] = right; }
         public static void FeedTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
         public static void FeedKey(KeyCode key, bool down) { if (down) Input.s_NextKeys.Add(key); else Input.s_NextKeys.Remove(key); }
+        // The app going to the background (true) or coming back (false): OnApplicationPause to every live behaviour.
+        public static void Pause(bool pause)
+        {
+            foreach (var b in s_Behaviours.ToArray())
+                if (!b.m_Destroyed && b.m_Live && FindMethod(b.GetType(), "OnApplicationPause", false) != null) CallByName(b, "OnApplicationPause", pause, false);
+        }
+        // Text the user types on the next on-screen keyboard that opens (TouchScreenKeyboard).
+        public static void FeedKeyboard(string text) { TouchScreenKeyboard.s_Typed = text; }
         // Where Debug writes (the console unless set; null for silence).
         public static TextWriter LogOutput = Console.Out;
         // Set by Application.Quit.
