@@ -30,6 +30,9 @@ public static partial class Host
 	/// <summary>The exceptions the game logged since Boot.</summary>
 	public static int Exceptions { get { return s_Exceptions; } }
 
+	/// <summary>Whether the Host plays the user's part during boot (PlayUser); a test that plays it itself turns it off.</summary>
+	public static bool PlayBoot = true;
+
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
@@ -155,8 +158,7 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		// A press of the caller's own, or a dialog opened over the boot (the account transfer's sign-in), is left to the caller.
-		if (BootController.sInstance == null || s_Pressing || (Singleton<DialogManager>.I != null && Singleton<DialogManager>.I.ForefrontPanel != null)) return;
+		if (BootController.sInstance == null || !PlayBoot) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
@@ -190,15 +192,11 @@ public static partial class Host
 	{
 		Camera camera = CameraOf(target);
 		Vector3 point = camera.WorldToScreenPoint(target.position);
-		s_Pressing = true;
 		EngineLoop.FeedMouse(point, true, false);
 		RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		RunFrames(1);
-		s_Pressing = false;
 	}
-
-	static bool s_Pressing;
 
 	static Camera CameraOf(Transform target)
 	{

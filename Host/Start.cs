@@ -13,6 +13,7 @@ public static partial class Host
 	{
 		// The server's tables: the login-bonus sheet and the serial codes (item by name, as ItemList writes it).
 		s_Server.loginBonus = DataRows("loginbonus").Select(r => Fill(new GameServer.LoginBonusDay { itemId = ItemId(r) }, r)).ToList();
+		s_Server.latestNewsId = DataRows("news").Select(r => int.Parse(r["id"])).DefaultIfEmpty(0).Max();
 		s_Server.serialCodes = DataRows("serialcodes").Select(r => Fill(new GameServer.SerialCode { itemId = ItemId(r) }, r)).ToList();
 		Dialog<ConfigDialog>("DialogConfig", BuildConfig, "CloseButton", "BackButton",
 			"TopGroup/SEButton", "TopGroup/BGMButton", "TopGroup/PushButton", "TopGroup/StopperButton", "TopGroup/SecurityButton", "TopGroup/SNSButton",
@@ -50,10 +51,13 @@ public static partial class Host
 
 	static partial void BuildBootStart()
 	{
-		// The boot scene's UI root, where the dialogs opened before the island go (the account transfer's sign-in).
-		new GameObject("UI");
-		// The agreement's account transfer button, hidden until /advanced/checkstatus answers open.
+		// The agreement's UI root, where the dialogs opened over it go (the account transfer's sign-in), with the parts of the
+		// common UI the dialog manager finds there; it is found only while the agreement shows.
 		var agreement = Object.FindObjectOfType<AgreementDialog>();
+		var ui = At(agreement.transform, "UI").transform;
+		foreach (var part in new[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
+			At(ui, "DefaultUI/" + part);
+		// The agreement's account transfer button, hidden until /advanced/checkstatus answers open.
 		Object.Destroy(agreement.m_AdvancedButton);
 		agreement.m_AdvancedButton = Button("AdvancedButton", agreement.transform, new Vector3(0f, 2f, 0f), agreement.gameObject).gameObject;
 		agreement.m_AdvancedButton.SetActive(false);

@@ -39,30 +39,6 @@ public class IslandJobTests
 		EngineLoop.RegisterResource(item.ToString(), () => { var go = new GameObject(item.ToString()); go.AddComponent<ObjectManager>(); return go; });
 	}
 
-	// An api call through the game's client, answered within 300 frames.
-	static T Send<T>(Api<T> api)
-	{
-		Error error = null;
-		T result = default(T);
-		api.Request((e, r) => { error = e; result = r; });
-		Assert.True(Host.RunUntil(() => error != null, 300));
-		Assert.False(error.hasError);
-		return result;
-	}
-
-	// ---- 1 boot and start
-	[Fact]
-	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
-	{
-		Assert.True(m_island.BootExceptions == 0, IslandFixture.Log);
-		Assert.True(Host.OnIsland);
-		Assert.True(PlayerController.GetUserId() > 0);
-		Assert.Equal(PlayerController.GetUserId(), Send(new Login()).user.id);
-		Assert.True(ServerParameterLoadState.m_HasServerParamLoaded && ServerParameterLoadState.m_IsServerRequestSuccess);
-		Assert.True(FunctionCheckState.m_HasServerParamLoaded && FunctionCheckState.m_IsServerRequestSuccess);
-		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
-	}
-
 	// An empty cell; the new save holds no open ground (every cell reads as not yet extended), so the cell is opened
 	// the way a finished extension opens land.
 	static Vector2Int FreeCell()
@@ -108,25 +84,6 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 5 save and reload
-	[Fact]
-	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
-	{
-		var bench = Bench(1300);
-		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
-		PlayerController.SetItemCount(ItemList.WHEAT, 7);
-		GameController.SaveAll();
-		PlayerController.SetMoney(5);
-		PlayerController.SetItemCount(ItemList.WHEAT, 0);
-		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
-		SaveDataManager.Load(-1);
-		Assert.Equal(1000, PlayerController.GetMoney());
-		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
-		Assert.NotEqual(MAP_ID.NONE, grid);
-		NoExceptions();
-	}
-
 	// ---- 8 move, turn, put away
 	[Fact]
 	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
@@ -167,23 +124,6 @@ public class IslandJobTests
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		NoExceptions();
-	}
-
-	// ---- 6 presents
-	[Fact]
-	public void APresentTheServerHoldsIsListedAndAcceptedIntoTheBox()
-	{
-		Row(ItemList.BLUEBENCH, "m_ShopType", ShopType.DECORATION);
-		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
-		Send(new GetPresent { itemId = (int)ItemList.BLUEBENCH, itemCount = 2 });
-		PresentListModel list = null;
-		WebRequest.sInstance.GetPresentList(r => list = r);
-		Assert.True(Host.RunUntil(() => list != null, 300));
-		Assert.Single(list.list);
-		// The box's accept-all button, as the player releases it.
-		UIController.GetDialog<PresentBoxDialog>("DialogPresentBox").ButtonReleased(new GameObject("AcceptMultiple").AddComponent<ButtonManager>());
-		Assert.True(Host.RunUntil(() => PlayerController.GetCountInBox(ItemList.BLUEBENCH) == boxed + 2, 300));
 		NoExceptions();
 	}
 

@@ -37,31 +37,6 @@ public class SaveAndProgressTests : IDisposable
 		Object.DestroyImmediate(m_Scene);
 	}
 
-	// ---- 5 save, load, back up
-
-	static string Common(long money)
-	{
-		return JSONSerializer.Serialize(new SaveDataModel_2.CommonSaveData { user = new UserModel { money = money }, systemData = new SystemSaveModel() });
-	}
-
-	[Fact]
-	public void ABrokenSaveIsRepairedFromTheLastGoodOneAndWithoutOneTheBootGivesUp()
-	{
-		var island = new List<string> { JSONSerializer.Serialize(new SaveDataModel_2.FirstIslandData()) };
-		File.Delete(SaveDataManager.ToolGetCommonDataPath());
-		SaveDataManager.DeleteSaveData();
-		SaveDataManager.WriteStringData(Common(100), island);
-		File.WriteAllText(SaveDataManager.ToolGetCommonDataPath(), "size[6]broken");
-		Assert.False(SaveDataManager.TryDeserialize());
-
-		SaveDataManager.WriteStringData(Common(100), island);
-		SaveDataManager.WriteStringData(Common(200), island);
-		Assert.Equal(200, SaveDataManager.readCommonData().user.money);
-		File.WriteAllText(SaveDataManager.ToolGetCommonDataPath(), "size[6]broken");
-		Assert.True(SaveDataManager.TryDeserialize());
-		Assert.Equal(100, SaveDataManager.readCommonData().user.money);
-	}
-
 	// ---- 29 tutorials
 
 	[Fact]

@@ -10,9 +10,10 @@ namespace UnityEngine
     // What the Host calls: set the folders, the scene loader and the Resources, feed Input, run frames.
     public static class EngineLoop
     {
-        // persistentDataPath (temporaryCachePath is its "Cache" folder) and the file that keeps PlayerPrefs.
+        // A start of the app: persistentDataPath (temporaryCachePath is its "Cache" folder) and the file that keeps PlayerPrefs.
         public static void SetDataFolder(string persistentDataPath, string playerPrefsFile)
         {
+            QuitRequested = false;
             Directory.CreateDirectory(persistentDataPath);
             Application.s_PersistentDataPath = Path.GetFullPath(persistentDataPath);
             PlayerPrefs.Open(playerPrefsFile);

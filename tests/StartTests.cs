@@ -1,0 +1,341 @@
+using System;
+using System.IO;
+using System.Linq;
+using Drarivan;
+using Drarivan.Models.Apis;
+using Drarivan.Networking;
+using UnityEngine;
+using Xunit;
+using Login = Drarivan.Models.Apis.Login;
+
+/// <summary>The start area's jobs on the shared island: account, settings, save, login bonus, presents and serial codes.</summary>
+[Collection("Island")]
+public class StartTests
+{
+	readonly IslandFixture m_island;
+	readonly int m_exceptions = Host.Exceptions;
+
+	public StartTests(IslandFixture island)
+	{
+		m_island = island;
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+	}
+
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
+
+	// An api call through the game's client, answered within 300 frames.
+	internal static T Send<T>(Api<T> api)
+	{
+		Error error = null;
+		T result = default(T);
+		api.Request((e, r) => { error = e; result = r; });
+		Assert.True(Host.RunUntil(() => error != null, 300));
+		Assert.False(error.hasError);
+		return result;
+	}
+
+	// A button of an open dialog, pressed.
+	internal static void Press(string dialog, string path)
+	{
+		var button = UIController._GetDialog(dialog).transform.Find(path);
+		Assert.True(button != null && button.gameObject.activeInHierarchy, dialog + "/" + path + IslandFixture.Log);
+		Host.Press(button);
+	}
+
+	// A text field of a dialog pressed and the text typed on the keyboard that opens.
+	internal static void Type(string dialog, string path, string text)
+	{
+		EngineLoop.FeedKeyboard(text);
+		Press(dialog, path);
+		Host.RunFrames(2);
+	}
+
+	static bool Open(string dialog) { var go = UIController._GetDialog(dialog); return go != null && go.activeSelf; }
+
+	static AdvancedModel Status()
+	{
+		AdvancedModel status = null;
+		WebRequest.sInstance.GetAdvancedStatus(s => status = s);
+		Assert.True(Host.RunUntil(() => status != null, 300));
+		return status;
+	}
+
+	static PresentListModel Presents()
+	{
+		PresentListModel list = null;
+		WebRequest.sInstance.GetPresentList(r => list = r);
+		Assert.True(Host.RunUntil(() => list != null, 300));
+		return list;
+	}
+
+	// ---- A1 boot and start
+	[Fact]
+	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
+	{
+		Assert.True(m_island.BootExceptions == 0, IslandFixture.Log);
+		Assert.True(Host.OnIsland);
+		Assert.True(PlayerController.GetUserId() > 0);
+		Assert.Equal(PlayerController.GetUserId(), Send(new Login()).user.id);
+		Assert.True(ServerParameterLoadState.m_HasServerParamLoaded && ServerParameterLoadState.m_IsServerRequestSuccess);
+		Assert.True(FunctionCheckState.m_HasServerParamLoaded && FunctionCheckState.m_IsServerRequestSuccess);
+		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
+	}
+
+	// ---- A4 account: settings → account → entry; the account's password changed
+	[Fact]
+	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
+	{
+		UIController.OpenDialog("DialogConfig");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogConfig").transform.Find("TopGroup/AdvancedButton").gameObject.activeSelf, 300));
+		Press("DialogConfig", "TopGroup/AdvancedButton");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("First").gameObject.activeSelf, 300));
+		Press("DialogAdvanced", "First/NyankoEntryButton");
+		Type("DialogAdvanced", "NyankoEntry/MailInputButton", "tama@example.com");
+		Type("DialogAdvanced", "NyankoEntry/PassWordInputButton", "nyanko12");
+		Type("DialogAdvanced", "NyankoEntry/RePassWordInputButton", "nyanko12");
+		Press("DialogAdvanced", "NyankoEntry/QuestionButton");
+		Press("DialogAdvanced", "NyankoEntry/Questions/Question2");
+		Type("DialogAdvanced", "NyankoEntry/QuestionAnswerInputButton", "mike");
+		Press("DialogAdvanced", "NyankoEntry/EntryButton");
+		Host.RunFrames(60);
+		var status = Status();
+		Assert.False(status.isNotOpen);
+		Assert.Equal(PlayerController.GetUserId(), status.guestUser.userId);
+		Assert.Equal("tama@example.com", status.account.email);
+		Assert.Equal(1, status.account.secretQuestionType);
+
+		// The registered page: a wrong current password is refused, the right one changes it.
+		Press("DialogAdvanced", "CloseButton");
+		Host.RunFrames(30);
+		Press("DialogConfig", "TopGroup/AdvancedButton");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("NyankoRegistered").gameObject.activeSelf, 300));
+		foreach (var current in new[] { "wrong123", "nyanko12" })
+		{
+			Press("DialogAdvanced", "NyankoRegistered/ChangePasswordButton");
+			Type("DialogAdvanced", "ChangePassword/OldPassWordInputButton", current);
+			Type("DialogAdvanced", "ChangePassword/NewPassWordInputButton", "kuroneko3");
+			Type("DialogAdvanced", "ChangePassword/ChangePasswordRePassWordInputButton", "kuroneko3");
+			Press("DialogAdvanced", "ChangePassword/RegistrerPassWordButton");
+			Host.RunFrames(30);
+			Assert.Equal(current == "wrong123" ? "nyanko12" : "kuroneko3", Status().account.password);
+			UIController._GetDialog("DialogAdvanced").GetComponent<AdvancedDialog>().NyankoRegisteredUISet();
+		}
+		Press("DialogAdvanced", "CloseButton");
+		Press("DialogConfig", "CloseButton");
+		Host.RunFrames(30);
+		NoExceptions();
+	}
+
+	// ---- A5 save and reload; going to the background backs up to the server
+	[Fact]
+	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
+	{
+		var placed = ObjectManager.m_AllObject.First(o => o != null && MapController.sInstance.GetObject(o.m_Coord) == o);
+		var grid = MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType;
+		PlayerController.SetMoney(1234);
+		PlayerController.SetItemCount(ItemList.WHEAT, 7);
+		EngineLoop.Pause(true);
+		Host.RunFrames(30);
+		EngineLoop.Pause(false);
+		var backup = Send(new GetBackup { userId = PlayerController.GetUserId() });
+		Assert.Contains("\"money\":1234", backup.common);
+		PlayerController.SetMoney(5);
+		PlayerController.SetItemCount(ItemList.WHEAT, 0);
+		MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType = MAP_ID.NONE;
+		SaveDataManager.Load(-1);
+		Assert.Equal(1234, PlayerController.GetMoney());
+		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(grid, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
+		Assert.NotEqual(MAP_ID.NONE, grid);
+		Host.RunFrames(60);
+		CloseLoginBonus();
+		NoExceptions();
+	}
+
+	// The login bonus dialog that a resume may have opened, closed as the player closes it.
+	static void CloseLoginBonus()
+	{
+		if (!Open("DialogLoginBonus")) return;
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogLoginBonus").transform.Find("CloseButton").gameObject.activeSelf, 600));
+		Press("DialogLoginBonus", "CloseButton");
+		Host.RunFrames(30);
+	}
+
+	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
+	[Fact]
+	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
+	{
+		Host.Server.clock += TimeSpan.FromDays(1);
+		long money = PlayerController.GetMoney();
+		int ruby = PlayerController.GetRuby();
+		int presents = Presents().list.Count;
+		PlayerController.SetLevel(2);
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), IslandFixture.Log);
+		var bonus = UIController._GetDialog("DialogLoginBonus").GetComponent<LoginBonusDialog>().m_LoginBonusModel;
+		Assert.True(bonus.isAdd && bonus.mark >= 1);
+		// Ruby is granted at once, the other rows come as a present.
+		if (bonus.addItem.id == (int)LoginBonusDialog.ItemType.RUBYID) Assert.Equal(ruby + bonus.addItem.count, PlayerController.GetRuby());
+		else Assert.Equal(presents + 1, Presents().list.Count);
+		CloseLoginBonus();
+		Assert.False(Open("DialogLoginBonus"));
+		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
+		Assert.Equal(1, PlayerController.GetLatestNewsId());
+		Press("DialogNews", "CloseButton");
+		Host.RunFrames(30);
+
+		// The same day again: nothing more.
+		int after = Presents().list.Count;
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Host.RunFrames(60);
+		Assert.False(Open("DialogLoginBonus"));
+		Assert.Equal(after, Presents().list.Count);
+		PlayerController.SetMoney(money);
+		NoExceptions();
+	}
+
+	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
+	[Fact]
+	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
+	{
+		int presents = Presents().list.Count;
+		UIController.OpenDialog("DialogConfig");
+		Host.RunFrames(5);
+		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
+		{
+			Press("DialogConfig", "TopGroup/SerialButton");
+			Assert.True(Host.RunUntil(() => Open("DialogSerialInput"), 30));
+			Type("DialogSerialInput", "SerialInputButton", code);
+			Press("DialogSerialInput", "SendButton");
+			Host.RunFrames(30);
+			if (Open("DialogSerialInput")) Press("DialogSerialInput", "CloseButton");
+			Host.RunFrames(30);
+		}
+		var list = Presents().list;
+		Assert.True(presents + 1 == list.Count, IslandFixture.Log);
+		Assert.Equal(((int)ItemList.PICKAX).ToString(), list.Last().nm);
+		Press("DialogConfig", "CloseButton");
+		Host.RunFrames(30);
+		NoExceptions();
+	}
+
+	// ---- A6 presents: one taken from its slot, the rest with accept-all; coins, cat coins, ruby, items and a decoration
+	[Fact]
+	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
+	{
+		bool given = false;
+		WebRequest.sInstance.InputSerialCode(1, "CAT-0001", () => given = true, () => { });
+		Assert.True(Host.RunUntil(() => given, 300), IslandFixture.Log);
+		long money = PlayerController.GetMoney();
+		int catCoin = PlayerController.GetCatCoin(), ruby = PlayerController.GetRuby();
+		int ax = PlayerController.GetItemCount(ItemList.AX), boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
+		UIController.OpenDialog("DialogPresentBox");
+		Assert.True(Host.RunUntil(() => Open("DialogPresentBox"), 300));
+		var box = UIController._GetDialog("DialogPresentBox").GetComponent<PresentBoxDialog>();
+		var first = box.m_ButtonList.First(b => b.activeSelf).GetComponent<PresentDetail>().m_PresentDetail;
+		Assert.Equal("money", first.type);
+		Press("DialogPresentBox", "Present1");
+		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() == money + 300, 300));
+		Assert.Equal(catCoin, PlayerController.GetCatCoin());
+		Host.RunFrames(30);
+		ClosePresentGet();
+		Press("DialogPresentBox", "AcceptMultiple");
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300));
+		Assert.Equal(catCoin + 2, PlayerController.GetCatCoin());
+		Assert.Equal(ruby + 10, PlayerController.GetRuby());
+		Assert.Equal(boxed + 1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(money + 300, PlayerController.GetMoney());
+		Host.RunFrames(30);
+		ClosePresentGet();
+		Press("DialogPresentBox", "CloseButton");
+		Host.RunFrames(30);
+		NoExceptions();
+	}
+
+	static void ClosePresentGet()
+	{
+		if (Open("DialogPresentGet")) UIController.CloseDialog("DialogPresentGet");
+		Host.RunFrames(30);
+	}
+}
+
+/// <summary>
+/// Starts of their own, one data folder after another: a second start, a start on a broken save, another device
+/// taking the account over at its first start, and a start whose save and backups are all broken.
+/// </summary>
+public class StartTestsOnTheirOwnStarts
+{
+	static string NewFolder() { return Path.Combine(Path.GetTempPath(), "StartTestsOnTheirOwnStarts-" + Guid.NewGuid().ToString("N")); }
+
+	static void Boot(string folder)
+	{
+		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+			if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+		EngineLoop.LogOutput = null;
+		Host.Boot(folder);
+	}
+
+	static void Break(string folder, Func<string, bool> which)
+	{
+		foreach (var file in Directory.GetFiles(Path.Combine(folder, "persistent"), "*.dat").Where(which))
+			File.WriteAllText(file, "size[6]broken");
+	}
+
+	[Fact]
+	public void ASecondStartLogsInToTheSameUserOnABrokenSaveAndAnotherDeviceTakesTheAccountOver()
+	{
+		string first = NewFolder();
+		Boot(first);
+		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
+		int user = PlayerController.GetUserId();
+		PlayerController.SetMoney(4321);
+		StartTests.Send(new AddGold { itemCount = 25 });
+		bool made = false;
+		GameController.CreateAdvancedAccount("hachi@example.com", "shiro123", "shiro123", "0", "tora", () => made = true);
+		Assert.True(Host.RunUntil(() => made, 300));
+		EngineLoop.Pause(true);
+		Host.RunFrames(30);
+		Host.Shutdown();
+
+		// Second start on a broken save: the same user, the server's ruby, the save repaired from its local backup.
+		File.WriteAllText(Path.Combine(first, "persistent", Path.GetFileName(SaveDataManager.ToolGetCommonDataPath())), "size[6]broken");
+		Boot(first);
+		Assert.True(Host.RunUntil(() => Host.OnIsland && PlayerController.GetRuby() == 25, 1500), IslandFixture.Log);
+		Assert.Equal(user, PlayerController.GetUserId());
+		Assert.Equal(4321, PlayerController.GetMoney());
+		Host.Shutdown();
+
+		// Another device on the same server: the agreement's transfer button, a wrong password, then the right one.
+		string other = NewFolder();
+		Directory.CreateDirectory(other);
+		File.Copy(Path.Combine(first, "server.dat"), Path.Combine(other, "server.dat"));
+		Host.PlayBoot = false;
+		Boot(other);
+		Func<Transform> transfer = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>()?.transform.Find("AdvancedButton");
+		Assert.True(Host.RunUntil(() => transfer() != null && transfer().gameObject.activeInHierarchy, 600));
+		Host.Press(transfer());
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogModelChange") != null && UIController._GetDialog("DialogModelChange").activeSelf, 60));
+		foreach (var password in new[] { "kuro1234", "shiro123" })
+		{
+			StartTests.Type("DialogModelChange", "Mail/MailInputButton", "hachi@example.com");
+			StartTests.Type("DialogModelChange", "Mail/PassWordInputButton", password);
+			StartTests.Press("DialogModelChange", "Mail/LoginButton");
+			Host.RunFrames(60);
+			Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+		}
+		Host.PlayBoot = true;
+		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
+		Assert.Equal(user, PlayerController.GetUserId());
+		Assert.Equal(4321, PlayerController.GetMoney());
+		Host.Shutdown();
+
+		// The save and every local backup broken: the start gives up.
+		Break(first, f => true);
+		Boot(first);
+		Assert.True(Host.RunUntil(() => EngineLoop.QuitRequested, 600));
+		Assert.False(Host.OnIsland);
+		Host.Shutdown();
+	}
+}
