@@ -6,6 +6,14 @@ using UnityEngine;
 /// </summary>
 public partial class Cat17Tunnel : DecopartsManager
 {
+    public enum ActionType
+    {
+		YELLOW,
+		PINK,
+    	SIT_LEFT,
+    	SIT_RIGHT,
+    	NUM,
+    };
     // Parameter.
 	public Vector3[]	    entryPoints;				// 待機場所
     public RouteParam[]     routeParam;                 // 移動経路

@@ -2,16 +2,6 @@ using System;
 
 public partial class Cat17Tunnel : DecopartsManager
 {
-	public enum ActionType
-	{
-		PINK,
-		BLUE,
-		YELLOW,
-		SIT_LEFT,
-		SIT_RIGHT,
-		NUM
-	}
-
 	/// <summary>
 	/// The constant is not read anywhere in this class.
 	/// </summary>

@@ -21,7 +21,10 @@ public class Character : MonoBehaviour
 		NoCheckInterrupt = 0x4,
 		HideParameter = 0x8,
 		PreventChangeDirection = 0x10,
-		PreventRunAway = 0x20
+		PreventRunAway = 0x20,
+		DisableEscape = 0x40,
+		DisableAutoWalk = 0x80,
+		DisableSuspend = 0x100
 	}
 
 	private class CONTEXT
@@ -682,6 +685,11 @@ public class Character : MonoBehaviour
 		{
 			return currentState;
 		}
+	}
+
+	public void PushRoutine(IEnumerator context)
+	{
+		_PushRoutine(context, ROUTINE_TRAITS.None, null);
 	}
 
 	public void PushRoutine(IEnumerator context, ROUTINE_TRAITS traits, TapReactionContext tapReaction, Action onCompleted = null)

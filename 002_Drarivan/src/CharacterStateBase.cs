@@ -871,7 +871,7 @@ public class CharacterStateBase {
 	protected void Jump( Vector3 target, float height, bool tumble = true, bool normalizePosition = true ) {
 		tapJumping = false;
 		// Jumps cannot be escaped, auto-walked or suspended partway.
-		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DelayMovedState;
+		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DisableEscape | Character.ROUTINE_TRAITS.DisableAutoWalk | Character.ROUTINE_TRAITS.DisableSuspend;
 		RunAsyncAndBlockedResume( _Jump( target, height, tumble, normalizePosition ), traits, TapReactionContext.CreateImmediate( JumpTap ) );
 	}
 
@@ -2922,7 +2922,7 @@ public class CharacterStateBase {
 	/// ramp.
 	/// </summary>
 	private void _MoveSlope( Vector3 target, bool normalizePosition = true ) {
-		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DelayMovedState;
+		Character.ROUTINE_TRAITS traits = Character.ROUTINE_TRAITS.DisableEscape | Character.ROUTINE_TRAITS.DisableAutoWalk | Character.ROUTINE_TRAITS.DisableSuspend;
 		RunAsyncAndBlockedResume( _MoveSlopeRoutine( target, normalizePosition ), traits );
 	}
 

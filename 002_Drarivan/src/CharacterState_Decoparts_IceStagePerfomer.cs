@@ -76,6 +76,8 @@ public class CharacterState_Decoparts_IceStagePerfomer : CharacterState_Decopart
 		EndPerformance		= 1 << 4,									//! パフォーマンスの終了処理中
 		Move				= 1 << 5,									//! パフォーマンスメンバーの移動中
 		Abort				= 1 << 6,									//! 待機放棄
+		EncoreEnd			= 1 << 7,									//! アンコールの終了
+		Last				= NowPerformance,							//! 最後の演技が終わるまで(実行中のビット)
 	}
 	public State PerformerState { get; private set; }					//! このステートの状態を取得、またはこのステートの状態を設定
 

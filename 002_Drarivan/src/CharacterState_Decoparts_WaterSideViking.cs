@@ -78,10 +78,10 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		m_Decoparts.Assign(this, m_Param);
 		m_Decoparts.SetRunMode(m_Param);
 		SetLookDirection(entryPoint);
-		GotoRunningLiner(entryPoint + startOffset, false, false);
+		GotoRunningLiner(entryPoint + startOffset, normalizePosition: false, disableTapReaction: true);
 		yield return null;
 		SetLookDirection(m_Param.thresholdPoint);
-		GotoRunningLiner(m_Param.thresholdPoint + startOffset, false, false);
+		GotoRunningLiner(m_Param.thresholdPoint + startOffset, normalizePosition: false, disableTapReaction: true);
 		yield return null;
 		// If the boat is still swinging, wait at the threshold for it to slow down before jumping
 		// on.

@@ -25,7 +25,7 @@ public class CharacterState_ShopCat : CharacterStateBase {
 	/// Pushes the walk onto the character's routine stack.
 	/// </summary>
 	public void GoShopCounter( Vector3 counterPosition) {
-		RunAsyncAndBlockedResume( _GoCounter( counterPosition ) );
+		character.PushRoutine( _GoCounter( counterPosition ) );
 	}
 
 	private IEnumerator _GoCounter( Vector3 counterPosition ) {

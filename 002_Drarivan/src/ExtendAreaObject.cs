@@ -126,7 +126,20 @@ public class ExtendAreaObject : GrowMeterObjBase
 
 	public void SendSkipActionLog(bool isSkipAll, string useRuby)
 	{
-		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_extendfield.ToString(), "ExtendField2_" + m_ID, gameObject.name, 1, useRuby);
+		// With isSkipAll every area whose extension still has time left is skipped together.
+		int skipCount = 0;
+		if (isSkipAll)
+		{
+			foreach (ExtendAreaObject area in FindObjectsOfType<ExtendAreaObject>())
+			{
+				if (area.IsExtending() && area.GetExtendRestTime() > 0) skipCount++;
+			}
+		}
+		else
+		{
+			skipCount = 1;
+		}
+		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_extendfield.ToString(), "ExtendField2_" + m_ID, gameObject.name, skipCount, useRuby);
 	}
 
 	/// <summary>

@@ -85,7 +85,7 @@ public class ExtendFieldManager : MonoBehaviour
 	public long GetDiffTime()
 	{
 		if (!m_IsExtending) return 0;
-		long elapsed = (DateTime.Now.Ticks - m_ExtendStartTime) / TimeSpan.TicksPerSecond;
+		long elapsed = (GameController.GetNowTime() - m_ExtendStartTime) / TimeSpan.TicksPerSecond;
 		return Math.Max(0, GetExtendTime() - elapsed);
 	}
 
@@ -108,7 +108,7 @@ public class ExtendFieldManager : MonoBehaviour
 		int id = GetNextExtendId();
 		if (id < 0 || m_IsExtending) return;
 		PlayerController.AddMoney(-GetPrice(), false, "ExtendField");
-		StartExtend(id, DateTime.Now.Ticks);
+		StartExtend(id, GameController.GetNowTime());
 	}
 
 	/// <summary>
@@ -130,13 +130,26 @@ public class ExtendFieldManager : MonoBehaviour
 
 	public void SkipTime()
 	{
-		if (m_IsExtending) m_ExtendStartTime = DateTime.Now.Ticks - (long)GetExtendTime() * TimeSpan.TicksPerSecond;
+		if (m_IsExtending) m_ExtendStartTime = GameController.GetNowTime() - (long)GetExtendTime() * TimeSpan.TicksPerSecond;
 		UpdateExtend();
 	}
 
 	public void SendSkipTimeActionLog(bool isSkipAll, string useRuby)
 	{
-		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_extendfield.ToString(), "FIELD" + m_ExtendingId, gameObject.name, 1, useRuby);
+		// With isSkipAll every signboard whose field still has time left is skipped together.
+		int skipCount = 0;
+		if (isSkipAll)
+		{
+			foreach (ExtendFieldManager field in FindObjectsOfType<ExtendFieldManager>())
+			{
+				if (field.GetDiffTime() > 0) skipCount++;
+			}
+		}
+		else
+		{
+			skipCount = 1;
+		}
+		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_extendfield.ToString(), "FIELD" + m_ExtendingId, gameObject.name, skipCount, useRuby);
 	}
 
 	private void Update() { UpdateExtend(); }

@@ -436,7 +436,7 @@ public class IceStage : DecopartsManager
 			this._SummonVisitor();
 
 			//全ての出演者がお帰し評価終わるまで待機
-			CharacterState_Decoparts_IceStagePerfomer.State performanceState = CharacterState_Decoparts_IceStagePerfomer.State.NowPerformance;
+			CharacterState_Decoparts_IceStagePerfomer.State performanceState = CharacterState_Decoparts_IceStagePerfomer.State.Last;
 			// Snapshot of the states taken before the show; ReleasePerformer removes performers
 			// from the list, but the exit wait below still has to see every one of them reach
 			// QuitState.
@@ -708,7 +708,7 @@ public class IceStage : DecopartsManager
 
 	public bool IsAllStandby()
 	{
-		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.State.StandBy);
+		return _IsAll(CharacterState_Decoparts_IceStagePerfomer.State.EncoreEnd | CharacterState_Decoparts_IceStagePerfomer.State.StandBy);
 	}
 
 	private bool _IsAllWait()
@@ -731,8 +731,8 @@ public class IceStage : DecopartsManager
 		{
 			return false;
 		}
-		// Flag test: true when every performer's state shares a bit with the mask, so a mask of
-		// several states accepts any of them. False with no performers.
+		// Flag test: true when every performer's state shares a bit with the mask, so IsAllStandby
+		// accepts EncoreEnd or Standby. False with no performers.
 		return performers.All((performer) => !((performer.state.PerformerState & state) == 0));
 	}
 

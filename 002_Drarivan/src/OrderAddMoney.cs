@@ -55,7 +55,7 @@ public class OrderAddMoney : OrderAddMoneyBase
         m_MoneyFrontNormal.SetActive(false);
         m_MoneyFrontCampaign.SetActive(true);
         m_Billing.SetActive(true);
-        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, loop: false, sub_index: -1, volume: 0.8f);
+        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, isUniq: false, rad: 0.8f);
         // 表示がオンの時のみEnableをする
         if (transform.gameObject.activeSelf)
         {

@@ -42,7 +42,7 @@ public class OrderAddMoneyIsland2 : OrderAddMoneyBase
     public void OnComplete()
     {
         m_Billing.SetActive(true);
-        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, loop: false, sub_index: -1, volume: 0.8f);
+        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, isUniq: false, rad: 0.8f);
         if (transform.gameObject.activeSelf)
         {
             EnableParticleAnimation();
@@ -205,6 +205,6 @@ public class OrderAddMoneyIsland2 : OrderAddMoneyBase
 
     public void PlaySE()
     {
-        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, loop: false, sub_index: -1, volume: 0.8f);
+        SoundManager.GetInstance()._Play(SoundManager.SE.CoinUp, isUniq: false, rad: 0.8f);
     }
 }

@@ -29,6 +29,7 @@ public class ServerStatusController : MonoBehaviour {
                 FishingController.sInstance.RAREFISH_SPAWN_INTERVAL = result.RareFishInterval;
                 EventController.SetServerEventParameters(result);
                 FlowerBedSettingsModel.SetServerFlowerParameters(result);
+                PKidsParameterModel.SetServerPKidsParameters(result);
                 ExplorerParameterModel.SetServerExplorerParameters(null);
                 FisherySettingsModel.SetServerFisheryParameters(result);
                 ShopLayoutSettings.I.SetServerShopLayoutParameters(result.shop);
@@ -57,6 +58,7 @@ public class ServerStatusController : MonoBehaviour {
                     EventController.sInstance.ShopDecoPartsUpdateForOffline();
                 }
                 ExplorerParameterModel.IsEnable = false;
+                PKidsParameterModel.IsEnable = false;
                 
                 if(ServerParamManager.I != null)
                 {

@@ -69,9 +69,10 @@ public enum ShopType
 
 	DEFAULT		= 42,		// スロット枠(レベルアップ報酬、ショップに並ばない)
 	FUNCTION	= 43,		// 機能解放(収穫など)
+	STAFF		= 44,		// 外部から増やせないアイテム
 
 	/// <summary>
-	/// MAX takes 44, one above FUNCTION; new types added before it push it up with them.
+	/// MAX takes 45, one above STAFF; new types added before it push it up with them.
 	/// </summary>
 	MAX
 }

@@ -617,6 +617,18 @@ public class SoundManager : EL_Singleton<SoundManager>
 		return Mathf.Abs(om.m_Coord.GetHashCode());
 	}
 
+	/// <summary>
+	/// isUniq: the SE plays once at a time (the one playing stops first); rad: its volume.
+	/// </summary>
+	public bool _Play(SE index, bool isUniq, float rad)
+	{
+		if (isUniq)
+		{
+			StopSE(index);
+		}
+		return _Play(index, false, -1, rad);
+	}
+
 	public bool _Play(SE index, bool loop, int sub_index, float volume = 0.8f)
 	{
 		GameObject se_obj = PlaySE(index, sub_index, false, loop, volume);

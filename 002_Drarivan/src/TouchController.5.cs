@@ -240,7 +240,7 @@ public partial class TouchController : MonoBehaviour {
                                                                                 // plain shortage dialog. Other items get a shortage
                                                                                 // dialog that remembers the selected item through
                                                                                 // m_PopupSelectingItem.
-                                                                                if (GameController.sInstance.m_ItemList.Param[(int)itemType].ShopType == ShopType.EVENTBREED) { // アイテムを外部から増やせない
+                                                                                if (GameController.sInstance.m_ItemList.Param[(int)itemType].ShopType == ShopType.STAFF) { // アイテムを外部から増やせない
                                                                                         UIController.OpenCautionDialogOfEmptyCrops(itemType);	        // アイテム不足ダイアログを開く
                                                                                 } else {                                                                // アイテムを外部から増やせる
                                                                                         // ショート可能なダイアログを開く

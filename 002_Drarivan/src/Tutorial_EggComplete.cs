@@ -48,8 +48,9 @@ public class Tutorial_EggComplete : TutorialBase2<Tutorial_EggComplete> {
 
     public override void OnGrowth(AnimalManager animal)
     {
-        // Only chicken growth ends the wait.
-        if (animal.m_AnimalType != AnimalManager.AnimalType.CHICKEN)
+        // Growth of any domestic animal ends the wait, not only chickens.
+        // (m_AnimalType names the species that UseRubyDialog switches on, so the shed tells a domestic animal.)
+        if (animal.GetComponentInParent<DomesticAnimalManager>() == null)
             return;
 
         if (Progress == (int)StateList.WAIT)

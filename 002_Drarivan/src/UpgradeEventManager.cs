@@ -129,7 +129,20 @@ public class UpgradeEventManager : MonoBehaviour
 
 	public void SendSkipTimeActionLog(bool isSkipAll, string useRuby)
 	{
-		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_upgrade_event.ToString(), ((ItemList)model.nextId).ToString(), name, 1, useRuby);
+		// With isSkipAll every upgrade of the same item that still has time left is skipped together.
+		int skipCount = 0;
+		if (isSkipAll)
+		{
+			foreach (UpgradeEventManager upgrade in FindObjectsOfType<UpgradeEventManager>())
+			{
+				if (upgrade.IsUpgrading() && upgrade.model.nextId == model.nextId && upgrade.GetUpgradeRemainigTime() > 0) skipCount++;
+			}
+		}
+		else
+		{
+			skipCount = 1;
+		}
+		WebRequest.sInstance.sendSkiptimeActionLog(UseRubyType.skiptime_upgrade_event.ToString(), ((ItemList)model.nextId).ToString(), name, skipCount, useRuby);
 	}
 
 	public void OnTouch(GameObject hitObj, Vector3 popUpPos, Vector3 growMeterPos)

@@ -82,8 +82,8 @@ namespace Drarivan.Models
 		{
 			get
 			{
-				// SOCIAL missions are shown under EVENT, as the client keeps them; category still returns SOCIAL.
-				return (m_category != MissionCategory.SOCIAL) ? m_category : MissionCategory.EVENT;
+				// SOCIAL missions are shown under NORMAL; category still returns SOCIAL.
+				return (m_category != MissionCategory.SOCIAL) ? m_category : MissionCategory.DEFAULT;
 			}
 		}
 

@@ -16,29 +16,36 @@ namespace Drarivan.Networking
 
 		public const string LOCAL_HOST = "127.0.0.1:8080";
 
-		public HostType hostType { get; set; } = HostType.LOCAL;
+		private HostType m_hostType = HostType.LOCAL;
+		private string m_scheme = "http";
+		private string m_apiHost = LOCAL_HOST;
+		private string m_toolHost = LOCAL_HOST;
+		private string m_assetHost = LOCAL_HOST;
+		private string m_webHost = LOCAL_HOST;
 
-		public string scheme { get; set; } = "http";
+		public HostType hostType { get { return m_hostType; } set { m_hostType = value; } }
+
+		public string scheme { get { return m_scheme; } set { m_scheme = value; } }
 
 		/// <summary>
 		/// /ajax calls, Api classes, web views.
 		/// </summary>
-		public string apiHost { get; set; } = LOCAL_HOST;
+		public string apiHost { get { return m_apiHost; } set { m_apiHost = value; } }
 
 		/// <summary>
 		/// Admin Api classes ([DebugEntryPoint]).
 		/// </summary>
-		public string toolHost { get; set; } = LOCAL_HOST;
+		public string toolHost { get { return m_toolHost; } set { m_toolHost = value; } }
 
 		/// <summary>
 		/// Asset bundles, images and the opening movie.
 		/// </summary>
-		public string assetHost { get; set; } = LOCAL_HOST;
+		public string assetHost { get { return m_assetHost; } set { m_assetHost = value; } }
 
 		/// <summary>
 		/// Help pages.
 		/// </summary>
-		public string webHost { get; set; } = LOCAL_HOST;
+		public string webHost { get { return m_webHost; } set { m_webHost = value; } }
 
 		/// <summary>
 		/// Requests and replies go as plain form fields and JSON.
