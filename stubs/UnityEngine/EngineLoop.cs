@@ -26,6 +26,10 @@ namespace UnityEngine
         public static void SetScreen(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
         public static void FeedMouse(Vector3 position, bool left, bool right) { Input.s_MousePosition = position; Input.s_Next[0] = left; Input.s_Next[1] = right; }
         public static void FeedTouches(params Touch[] touches) { Input.s_Touches = touches ?? new Touch[0]; }
+        // Text typed on the next frame (Input.inputString, the focused GUI text field).
+        public static void FeedText(string text) { Input.s_NextText += text; }
+        // Where the last OnGUI pass put the controls with this label: screen rectangles, origin top left.
+        public static Rect[] GUIControls(string label) { return GUI.s_LastPass.FindAll(c => c.Key == label).ConvertAll(c => c.Value).ToArray(); }
         public static void FeedKey(KeyCode key, bool down) { if (down) Input.s_NextKeys.Add(key); else Input.s_NextKeys.Remove(key); }
         // Where Debug writes (the console unless set; null for silence).
         public static TextWriter LogOutput = Console.Out;
@@ -59,6 +63,9 @@ namespace UnityEngine
             ResumeCoroutines(false);
             Broadcast("LateUpdate", true);
             ResumeCoroutines(true);
+            GUI.BeginPass();
+            Broadcast("OnGUI", true);
+            GUI.EndPass();
             foreach (var d in s_Destroys.ToArray()) if (d.Value <= Time.time) { s_Destroys.Remove(d); DestroyNow(d.Key); }
             foreach (var l in s_Loads.ToArray())
             {

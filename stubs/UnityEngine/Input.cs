@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: touch, mouse and key input, fed by the host (EngineLoop.Feed*).
+// Stand-in for the Unity engine: touch, mouse, key and typed-text input, fed by the host (EngineLoop.Feed*).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,6 +28,8 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> s_NextKeys = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_PrevKeys = new HashSet<KeyCode>();
         static readonly LocationService s_Location = new LocationService();
+        internal static string s_NextText = string.Empty;
+        static string s_Text = string.Empty;
 
         // Buttons and keys hold until fed again; touches hold for one frame.
         internal static void BeginFrame()
@@ -35,9 +37,12 @@ namespace UnityEngine
             s_Prev = s_Now; s_Now = (bool[])s_Next.Clone();
             s_PrevKeys = s_Keys; s_Keys = new HashSet<KeyCode>(s_NextKeys);
             s_FrameTouches = s_Touches; s_Touches = new Touch[0];
+            s_Text = s_NextText; s_NextText = string.Empty;
         }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
+        // The text typed this frame.
+        public static string inputString { get { return s_Text; } }
         public static bool GetMouseButton(int button) { return s_Now[button]; }
         public static bool GetMouseButtonDown(int button) { return s_Now[button] && !s_Prev[button]; }
         public static bool GetMouseButtonUp(int button) { return !s_Now[button] && s_Prev[button]; }
