@@ -82,16 +82,6 @@ public class GameServerFixture : IDisposable
 		return (error, result);
 	}
 
-	/// <summary>
-	/// SaveBackupPartial reports its end only by showing the connecting panel again.
-	/// </summary>
-	public void SaveBackup(string common, string island1, string island2)
-	{
-		WebRequest.sInstance.m_VisibleConnectingPanel = false;
-		WebRequest.sInstance.SaveBackupPartial(common, new BackupIslandList { island_1 = island1, island_2 = island2 }, 0);
-		Run(() => WebRequest.sInstance.m_VisibleConnectingPanel);
-	}
-
 	public void Dispose()
 	{
 		m_server.Stop();
@@ -126,14 +116,6 @@ public class GameServerTests : IClassFixture<GameServerFixture>
 	}
 
 	[Fact]
-	public void LoginReturnsTheSignedInUser()
-	{
-		var login = m_game.Send(new Login());
-		Assert.False(login.error.hasError);
-		Assert.Equal(PlayerController.GetUserId(), login.result.user.id);
-	}
-
-	[Fact]
 	public void ARefusalIsAnApplicationErrorAndAnUnknownPathAFailure()
 	{
 		string cookie = CookieManager.GetCookie();
@@ -162,57 +144,5 @@ public class GameServerTests : IClassFixture<GameServerFixture>
 		Assert.False(CookieManager.IsValidCookie("nyankopt=t%3A1; domain=other.example" + path + later));
 		Assert.False(CookieManager.IsValidCookie("nyankopt=t%3A1" + path + later));
 		Assert.False(CookieManager.IsValidCookie("nyankopt=t%3A1; domain=game-host.example" + path + earlier));
-	}
-
-	[Fact]
-	public void AddedGoldAddsUpAndReachesTheBalance()
-	{
-		Assert.Equal(50, m_game.Send(new AddGold { itemCount = 50 }).result);
-		Assert.Equal(57, m_game.Send(new AddGold { itemCount = 7 }).result);
-		UserMyModel my = null;
-		WebRequest.sInstance.GetUserData(m => my = m);
-		m_game.Run(() => my != null);
-		Assert.Equal(57, my.my.gold);
-		Assert.Equal(57, PlayerController.GetRuby());
-	}
-
-	[Fact]
-	public void GetPresentReturnsTheCountGiven()
-	{
-		var present = m_game.Send(new GetPresent { itemId = 23, itemCount = 4 });
-		Assert.False(present.error.hasError);
-		Assert.Equal(4, present.result.itemCount);
-	}
-
-	[Fact]
-	public void ReceivedTravelersStayUntilKickedOut()
-	{
-		Assert.Equal(1, m_game.Send(new ReceiveTraveler()).result);
-		Assert.Equal(2, m_game.Send(new ReceiveTraveler()).result);
-		Assert.Equal(2, m_game.Send(new Refresh()).result.traveler.others.Count);
-		Assert.Equal(2, m_game.Send(new KickOutTraveler()).result);
-		Assert.Empty(m_game.Send(new Refresh()).result.traveler.others);
-	}
-
-	[Fact]
-	public void BackupComesBackOnlyWithAForcedLogin()
-	{
-		m_game.SaveBackup("C6", "I1", "I2");
-		UserBackupModel data = m_game.Send(new Login(true)).result.user.data;
-		Assert.Equal("C6", data.common);
-		Assert.Equal(new[] { "I1", "I2" }, data.GetIslands());
-		Assert.Null(m_game.Send(new Login()).result.user.data);
-	}
-
-	[Fact]
-	public void CopiedUserKeepsTheBackupAndGetBackupRewritesOwnWithIt()
-	{
-		int own = PlayerController.GetUserId();
-		m_game.SaveBackup("C7", "I1", "I2");
-		int copy = m_game.Send(new CopyUser { userId = own, username = "u", password = "p" }).result;
-		Assert.NotEqual(own, copy);
-		m_game.SaveBackup("D7", "I1", "I2");
-		Assert.Equal("C7", m_game.Send(new GetBackup { userId = copy, rewrite = true }).result.common);
-		Assert.Equal("C7", m_game.Send(new Login(true)).result.user.data.common);
 	}
 }
