@@ -28,7 +28,15 @@ public static partial class Host
 		lasting.AddComponent<CookieManager>();
 		lasting.AddComponent<ApiRequester>();
 		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
-		foreach (var t in new[] { typeof(GameString), typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
+		// The string table from Data/strings*.tsv: each key the code asks for, its text the key in every language.
+		new GameObject("GameString").AddComponent<GameString>().Strings = DataRows("strings").Select(r =>
+		{
+			var local = new GameString.LocalStrings { ID = r["key"] };
+			for (int i = 0; i < local.Strings.Length; i++) local.Strings[i] = r["key"];
+			r.Remove("key");
+			return Fill(local, r);
+		}).ToArray();
+		foreach (var t in new[] { typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
 			typeof(TutorialSkipController), typeof(ServerParamManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })

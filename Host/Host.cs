@@ -95,7 +95,7 @@ public static partial class Host
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
-		s_Server = new GameServer(port);
+		s_Server = new GameServer(port, Path.Combine(dataFolder, "server.dat"));
 		s_Server.Start();
 		// The process's first HTTP request takes longer than the game's frame-counted timeouts allow: made once here.
 		try { new WebClient().DownloadString("http://127.0.0.1:" + port + "/"); } catch (WebException) { }
@@ -108,6 +108,7 @@ public static partial class Host
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
 		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		RegisterItems();
 		RegisterStart();
 		RegisterBuild();
 		RegisterFarm();

@@ -1,5 +1,6 @@
 // The start: what the island scene held, built in code, and the tables it held as assets.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -46,7 +47,7 @@ public static partial class Host
 		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
 
 		var chara = CharaPrefab();
-		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
+		var tables = new { items = ItemTable(), prices = PriceTable(), levels = LevelTable() };
 		var gc = Add<GameController>("GameController");
 		gc.m_ItemList = tables.items;
 		gc.m_ItemPriceListParam = tables.prices;
@@ -175,21 +176,115 @@ public static partial class Host
 		});
 	}
 
-	// ---- tables the scene held as assets: one row per item id (0..ItemListCount.N - 1), as the code indexes them.
+	// ---- tables the scene held as assets (Host/Data): one item row per id (0..ItemListCount.N - 1), as the code indexes
+	// them, with each row of items*.tsv applied onto its item; the price list; the level table, one row per level.
+	static ItemListParam s_ItemTable;
+
 	static ItemListParam ItemTable()
 	{
-		return Table<ItemListParam>(Enumerable.Range(0, (int)ItemListCount.N).Select(i =>
+		if (s_ItemTable != null) return s_ItemTable;
+		var rows = Enumerable.Range(0, (int)ItemListCount.N).Select(i =>
 		{
 			var row = new ItemListParam.InnerClass();
 			Set(row, "m_ObjectId", i);
 			Set(row, "m_ObjectName", (ItemList)i);
 			return row;
-		}).ToArray());
+		}).ToArray();
+		foreach (var cells in DataRows("items"))
+			Fill(rows[(int)(ItemList)Enum.Parse(typeof(ItemList), cells["ObjectName"])], cells);
+		return s_ItemTable = Table<ItemListParam>(rows);
 	}
 
 	static ItemPriceList PriceTable()
 	{
-		return Table<ItemPriceList>(new ItemPriceList.InnerClass[0]);
+		var rows = Rows<ItemPriceList.InnerClass>("prices");
+		foreach (var row in rows) row.ObjectId = (int)row.ObjectName;
+		return Table<ItemPriceList>(rows);
+	}
+
+	static LevelController LevelTable()
+	{
+		var rows = Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray();
+		foreach (var cells in DataRows("levels"))
+		{
+			int level = int.Parse(cells["Level"]);
+			cells.Remove("Level");
+			Fill(rows[level], cells);
+		}
+		return Table<LevelController>(rows);
+	}
+
+	// ---- item prefabs: Resources.Load of an item's name answers its object, built by one rule from its row
+	static void RegisterItems()
+	{
+		foreach (var row in ItemTable().Param)
+		{
+			var item = row;
+			EngineLoop.RegisterResource(item.ObjectName.ToString(), () => ItemPrefab(item));
+		}
+	}
+
+	/// <summary>
+	/// An item's object: named after the item, tagged "GameObject" with a collider over its diamond (DiamondSide cells) for
+	/// the touch code's ray casts, an exSprite, its ObjectManager, the managers its kind needs (ItemManagers) with the
+	/// children and parts their fields name, then what each area adds (BuildItem hooks).
+	/// </summary>
+	static GameObject ItemPrefab(ItemListParam.InnerClass row)
+	{
+		var go = new GameObject(row.ObjectName.ToString());
+		go.tag = "GameObject";
+		int side = Math.Max(1, row.DiamondSide);
+		var mesh = new Mesh();
+		mesh.SetVertices(new List<Vector3> { new Vector3(-2f * side, 0f, 0f), new Vector3(2f * side, 2f * side, 0f) });
+		go.AddComponent<MeshCollider>().sharedMesh = mesh;
+		Set(go.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		var manager = go.AddComponent<ObjectManager>();
+		manager.m_Item = row.ObjectName;
+		manager.m_SideDiamond = side;
+		foreach (var type in ItemManagers(row))
+			Wire((Component)go.AddComponent(type), false);
+		// The children the managers find by path.
+		if (go.GetComponent<FieldManager>() != null || go.GetComponent<FlowerBedManager>() != null) At(go.transform, "Texture").AddComponent<Animation>();
+		if (go.GetComponent<FlowerBedManager>() != null) At(go.transform, "fountain");
+		if (go.GetComponent<RockStarGenerator>() != null) Text(At(go.transform, "Counter"));
+		if (go.GetComponent<ProcessingFacilityManager>() != null)
+		{
+			foreach (var path in new[] { "Bg", "isBuilding", "isPresent" }) At(go.transform, path);
+			At(go.transform, "CoverLeft/Panel/BuildingIcon").AddComponent<exSprite>();
+		}
+		BuildItemStart(go, row);
+		BuildItemBuild(go, row);
+		BuildItemFarm(go, row);
+		BuildItemOrders(go, row);
+		BuildItemFishing(go, row);
+		BuildItemEvents(go, row);
+		BuildItemFriends(go, row);
+		BuildItemDebug(go, row);
+		return go;
+	}
+
+	/// <summary>
+	/// The managers an item's kind needs, keyed as the code keys on them: the item itself where the code names it (the
+	/// field, the flower bed, the animal pens, the fruit trees, the first island's obstacles), else its ShopType and
+	/// facility columns.
+	/// </summary>
+	static IEnumerable<Type> ItemManagers(ItemListParam.InnerClass row)
+	{
+		ItemList item = row.ObjectName;
+		if (item == ItemList.FIELD) yield return typeof(FieldManager);
+		else if (item == ItemList.FLOWERBED) yield return typeof(FlowerBedManager);
+		else if (ItemUtility.IsAnimalFrameItem(item)) yield return typeof(DomesticAnimalManager);
+		else if (ItemUtility.IsTreeItem(item)) yield return typeof(TreeManager);
+		else if (item == ItemList.TREE1 || item == ItemList.TREE2 || item == ItemList.TREE3 || item == ItemList.TREEBIG5) yield return typeof(ObstacleTreeManager);
+		else if (item == ItemList.ROCK || item == ItemList.ROCKBIG5 || item == ItemList.ROCKSTAR) yield return typeof(RockManager);
+		else if (item == ItemList.GODDESSSTATUES) yield return typeof(RockStarGenerator);
+		else if (item == ItemList.SLOPE) yield return typeof(Slope);
+		else if (row.ShopType == ShopType.BUILDING && row.FacilityId >= 0) yield return typeof(ProcessingFacilityManager);
+		else if (row.ShopType == ShopType.EVENT_FACILITY) yield return typeof(EventFacilityManager);
+		else if (row.ShopType == ShopType.EVENTBREED) yield return typeof(EventBreedManager);
+		else if (row.ShopType == ShopType.UPGRADEEVENT) yield return typeof(UpgradeEventManager);
+		else if (row.ShopType == ShopType.PRODUCT_MAIN) yield return typeof(FacilityDecoMain);
+		else if (row.ShopType == ShopType.PRODUCT_SUB) yield return typeof(FacilityDecoSub);
 	}
 
 	static T Table<T>(Array rows) where T : ScriptableObject

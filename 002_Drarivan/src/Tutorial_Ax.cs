@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Tutorial_Ax : TutorialBase2<Tutorial_Ax>
 {
-	public static readonly Vector2Int RockCoord = new Vector2Int(24, 57);
+	public static readonly Vector2Int RockCoord = new Vector2Int(23, 53);
 	public static readonly Vector2Int TreeCoord = new Vector2Int(15, 30);
 
 	public enum StateList

@@ -1,10 +1,12 @@
-// Stand-in for the game's server: answers the client's /ajax and Api calls over HTTP on 127.0.0.1 from an in-memory record per user.
+// Stand-in for the game's server: answers the client's /ajax and Api calls over HTTP on 127.0.0.1 from a record per user, kept in a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using LitJson;
@@ -15,6 +17,8 @@ using LitJson;
 /// calls (ApiRequester) get their model or a bare number, a refusal as
 /// "error":{"type":...,"message":...}. Form fields come urlencoded: strings raw, numbers as text,
 /// bools as true/false. An unknown path answers 404, which both clients take as a failure.
+/// The record (the users and every other non-public serializable field: id counters, an area's tables) lasts across
+/// restarts in the file given to the constructor: read there, written after each answered call.
 /// </summary>
 public partial class GameServer
 {
@@ -106,6 +110,7 @@ public partial class GameServer
 	}
 
 	readonly int m_port;
+	readonly string m_file;
 	readonly Dictionary<int, User> m_users = new Dictionary<int, User>();
 	readonly Dictionary<string, Func<Call, object>> m_ajax;
 	readonly Dictionary<string, Func<Call, object>> m_api;
@@ -153,9 +158,10 @@ public partial class GameServer
 	/// </summary>
 	public readonly List<string> reports = new List<string>();
 
-	public GameServer(int port)
+	public GameServer(int port, string file = null)
 	{
 		m_port = port;
+		m_file = file;
 		m_ajax = new Dictionary<string, Func<Call, object>>
 		{
 			{ "/user/create", CreateUser },
@@ -252,6 +258,35 @@ public partial class GameServer
 		AddEventsPaths();
 		AddFriendsPaths();
 		AddDebugPaths();
+		if (m_file != null && File.Exists(m_file))
+		{
+			using (var stream = File.OpenRead(m_file))
+			{
+				var record = (Dictionary<string, object>)new BinaryFormatter().Deserialize(stream);
+				foreach (FieldInfo f in RecordFields())
+				{
+					object value;
+					if (record.TryGetValue(f.Name, out value)) f.SetValue(this, value);
+				}
+			}
+		}
+	}
+
+	// The fields the record file keeps: the non-public ones of serializable data, not the port, file, listener or path tables.
+	IEnumerable<FieldInfo> RecordFields()
+	{
+		return GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType.IsSerializable
+			&& f.Name != "m_port" && f.Name != "m_file" && f.Name != "m_ajax" && f.Name != "m_api");
+	}
+
+	void Save()
+	{
+		if (m_file == null) return;
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(m_file)));
+		using (var stream = File.Create(m_file + ".new"))
+			new BinaryFormatter().Serialize(stream, RecordFields().ToDictionary(f => f.Name, f => f.GetValue(this)));
+		File.Copy(m_file + ".new", m_file, true);
+		File.Delete(m_file + ".new");
 	}
 
 	// Each job area adds its paths to m_ajax and m_api in its own file (stubs/GameServer/<Area>.cs).
@@ -329,9 +364,16 @@ public partial class GameServer
 			{
 				lock (m_users)
 				{
-					object reply = handler(new Call(context, m_users));
-					// Api<int> takes a bare number, which JsonMapper does not write at top level.
-					body = reply as string ?? (reply is int ? reply.ToString() : JsonMapper.ToJson(reply));
+					try
+					{
+						object reply = handler(new Call(context, m_users));
+						// Api<int> takes a bare number, which JsonMapper does not write at top level.
+						body = reply as string ?? (reply is int ? reply.ToString() : JsonMapper.ToJson(reply));
+					}
+					finally
+					{
+						Save();
+					}
 				}
 			}
 		}
