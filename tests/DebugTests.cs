@@ -35,8 +35,8 @@ public class DebugTests
 		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
 		int before = ruby;
 
-		RunLine("add-gold 7;add-level 2");
-		Assert.Equal(level + 2, PlayerController.GetLevel());
+		RunLine("add-gold 7;add-level 1");
+		Assert.Equal(level + 1, PlayerController.GetLevel());
 		ruby = -1;
 		WebRequest.sInstance.GetUserData(my => ruby = PlayerController.GetRuby());
 		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
@@ -44,7 +44,7 @@ public class DebugTests
 		Assert.False(Console().IsGUIOpen);
 
 		RunLine("no-such-command 5");
-		Assert.Equal(level + 2, PlayerController.GetLevel());
+		Assert.Equal(level + 1, PlayerController.GetLevel());
 		Assert.Equal(money, PlayerController.GetMoney());
 	}
 
