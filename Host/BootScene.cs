@@ -47,7 +47,8 @@ public static partial class Host
 		Add<TextureDownloader>("TextureDownloader");
 
 		var titleCamera = Add<Camera>("TitleCamera");
-		titleCamera.transform.position = new Vector3(0f, 0f, -10f);
+		// In front of the dialogs, which the dialog manager brings forward to z -600 and nearer.
+		titleCamera.transform.position = new Vector3(0f, 0f, -1000f);
 		titleCamera.gameObject.AddComponent<TitleCamera>();
 
 		var title = Add<Title>("Title");

@@ -52,6 +52,16 @@ public class StartTests
 
 	static bool Open(string dialog) { var go = UIController._GetDialog(dialog); return go != null && go.activeSelf; }
 
+	// Waits until a dialog is in front and shows the part at path.
+	internal static void Shown(string dialog, string path)
+	{
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog
+			&& UIController._GetDialog(dialog).transform.Find(path).gameObject.activeInHierarchy, 300), dialog + "/" + path + " front " + Singleton<DialogManager>.I.ForefrontPanel
+			+ " open " + Open(dialog) + " part " + UIController._GetDialog(dialog).transform.Find(path).gameObject.activeSelf + IslandFixture.Log);
+		// Its open animation ends; then it takes presses.
+		Host.RunFrames(3);
+	}
+
 	static AdvancedModel Status()
 	{
 		AdvancedModel status = null;
@@ -86,9 +96,9 @@ public class StartTests
 	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
 	{
 		UIController.OpenDialog("DialogConfig");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogConfig").transform.Find("TopGroup/AdvancedButton").gameObject.activeSelf, 300));
+		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("First").gameObject.activeSelf, 300));
+		Shown("DialogAdvanced", "First");
 		Press("DialogAdvanced", "First/NyankoEntryButton");
 		Type("DialogAdvanced", "NyankoEntry/MailInputButton", "tama@example.com");
 		Type("DialogAdvanced", "NyankoEntry/PassWordInputButton", "nyanko12");
@@ -108,7 +118,7 @@ public class StartTests
 		Press("DialogAdvanced", "CloseButton");
 		Host.RunFrames(30);
 		Press("DialogConfig", "TopGroup/AdvancedButton");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("NyankoRegistered").gameObject.activeSelf, 300));
+		Shown("DialogAdvanced", "NyankoRegistered");
 		foreach (var current in new[] { "wrong123", "nyanko12" })
 		{
 			Press("DialogAdvanced", "NyankoRegistered/ChangePasswordButton");
@@ -130,8 +140,8 @@ public class StartTests
 	[Fact]
 	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
 	{
-		var placed = ObjectManager.m_AllObject.First(o => o != null && MapController.sInstance.GetObject(o.m_Coord) == o);
-		var grid = MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType;
+		var bench = Place(ItemList.BLUEBENCH);
+		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
 		PlayerController.SetMoney(1234);
 		PlayerController.SetItemCount(ItemList.WHEAT, 7);
 		EngineLoop.Pause(true);
@@ -141,15 +151,31 @@ public class StartTests
 		Assert.Contains("\"money\":1234", backup.common);
 		PlayerController.SetMoney(5);
 		PlayerController.SetItemCount(ItemList.WHEAT, 0);
-		MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType = MAP_ID.NONE;
+		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
 		SaveDataManager.Load(-1);
 		Assert.Equal(1234, PlayerController.GetMoney());
 		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(grid, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
+		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
 		Assert.NotEqual(MAP_ID.NONE, grid);
 		Host.RunFrames(60);
 		CloseLoginBonus();
 		NoExceptions();
+	}
+
+	// A bought item placed on an empty cell, the cell opened the way a finished extension opens land.
+	static ObjectManager Place(ItemList item)
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		PlayerController.SetMoney(100000);
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var placed = GameController.sInstance.ItemPurchase(item, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Same(placed, map.GetObject(cell));
+		return placed;
 	}
 
 	// The login bonus dialog that a resume may have opened, closed as the player closes it.
@@ -202,11 +228,11 @@ public class StartTests
 	{
 		int presents = Presents().list.Count;
 		UIController.OpenDialog("DialogConfig");
-		Host.RunFrames(5);
+		Shown("DialogConfig", "TopGroup/SerialButton");
 		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
 		{
 			Press("DialogConfig", "TopGroup/SerialButton");
-			Assert.True(Host.RunUntil(() => Open("DialogSerialInput"), 30));
+			Shown("DialogSerialInput", "SendButton");
 			Type("DialogSerialInput", "SerialInputButton", code);
 			Press("DialogSerialInput", "SendButton");
 			Host.RunFrames(30);
@@ -232,7 +258,7 @@ public class StartTests
 		int catCoin = PlayerController.GetCatCoin(), ruby = PlayerController.GetRuby();
 		int ax = PlayerController.GetItemCount(ItemList.AX), boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
 		UIController.OpenDialog("DialogPresentBox");
-		Assert.True(Host.RunUntil(() => Open("DialogPresentBox"), 300));
+		Shown("DialogPresentBox", "AcceptMultiple");
 		var box = UIController._GetDialog("DialogPresentBox").GetComponent<PresentBoxDialog>();
 		var first = box.m_ButtonList.First(b => b.activeSelf).GetComponent<PresentDetail>().m_PresentDetail;
 		Assert.Equal("money", first.type);
