@@ -32,7 +32,10 @@ public static partial class Host
 			"Forget/Questions/Question1", "Forget/Questions/Question2", "Forget/Questions/Question3", "Forget/Questions/Question4",
 			"Forget/QuestionAnswerForgetInputButton", "Forget/SendMailButton");
 		Dialog<PresentBoxDialog>("DialogPresentBox", Closed<PresentBoxDialog>(BuildPresentBox), "Present1", "Present2", "Present3", "Present4", "AcceptMultiple", "PageNext", "PagePrev", "CloseButton");
+		Dialog<PresentGetDialog>("DialogPresentGet", Closed<PresentGetDialog>(d => { }), "CloseButton");
 		Dialog<LoginBonusDialog>("DialogLoginBonus", Closed<LoginBonusDialog>(BuildLoginBonus), "CloseButton", "Star");
+		// The stars the news dialog throws as it opens and closes.
+		EngineLoop.RegisterResource("Prefabs/DialogNewsStarParticles", () => new GameObject("DialogNewsStarParticles", typeof(ParticleSystem)));
 		Dialog<NewsDialog>("DialogNews", Closed<NewsDialog>(d => d.m_WebViewViewportLandscape = new MarginSet()), "CloseButton");
 		Dialog<SerialInputDialog>("DialogSerialInput", Closed<SerialInputDialog>(d =>
 		{
@@ -175,7 +178,7 @@ public static partial class Host
 		d.m_PagePrevButton = Part(d, "PagePrev");
 	}
 
-	// The bonus sheet: the two stamp bases the later days are copied from and the first two days' stamps, each with its
+	// The bonus sheet: the cat's starting point, the two stamp bases the later days are copied from and the first two days' stamps, each with its
 	// day number, its link to the next, its present box and lid, and the item that comes out; the cat, the star and the
 	// pop-up that shows today's item.
 	static void BuildLoginBonus(LoginBonusDialog d)
@@ -193,6 +196,8 @@ public static partial class Host
 			Text(Part(item, "ItemCount"));
 			Part(item, "BackLight");
 		}
+		// Where the cat stands before the first day.
+		Part(d, "Sheet/Bonus_0").transform.localPosition = new Vector3(-280f, -120f, -1f);
 		d.m_SheetObject.transform.Find("Base1").gameObject.SetActive(false);
 		d.m_SheetObject.transform.Find("Base2").gameObject.SetActive(false);
 		d.m_SheetObject.transform.Find("Bonus_2").localPosition = new Vector3(280f, -50f, -1f);

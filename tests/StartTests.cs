@@ -78,6 +78,28 @@ public class StartTests
 		return list;
 	}
 
+	// A dialog closed with its close button, once it is in front.
+	internal static void Close(string dialog)
+	{
+		Shown(dialog, "CloseButton");
+		// Pressed again while a dialog still grows into place.
+		for (int i = 0; i < 10 && Open(dialog); i++)
+		{
+			Press(dialog, "CloseButton");
+			Host.RunUntil(() => !Open(dialog), 30);
+		}
+		Assert.False(Open(dialog), dialog);
+	}
+
+	// The error dialog that a refusal opens, if any, closed with its OK button.
+	internal static void CloseError()
+	{
+		if (!Open("DialogNetworkError")) return;
+		Shown("DialogNetworkError", "OKButton");
+		Press("DialogNetworkError", "OKButton");
+		Assert.True(Host.RunUntil(() => !Open("DialogNetworkError"), 300));
+	}
+
 	// ---- A1 boot and start
 	[Fact]
 	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
@@ -115,12 +137,12 @@ public class StartTests
 		Assert.Equal(1, status.account.secretQuestionType);
 
 		// The registered page: a wrong current password is refused, the right one changes it.
-		Press("DialogAdvanced", "CloseButton");
-		Host.RunFrames(30);
-		Press("DialogConfig", "TopGroup/AdvancedButton");
-		Shown("DialogAdvanced", "NyankoRegistered");
+		Close("DialogAdvanced");
 		foreach (var current in new[] { "wrong123", "nyanko12" })
 		{
+			Shown("DialogConfig", "TopGroup/AdvancedButton");
+			Press("DialogConfig", "TopGroup/AdvancedButton");
+			Shown("DialogAdvanced", "NyankoRegistered");
 			Press("DialogAdvanced", "NyankoRegistered/ChangePasswordButton");
 			Type("DialogAdvanced", "ChangePassword/OldPassWordInputButton", current);
 			Type("DialogAdvanced", "ChangePassword/NewPassWordInputButton", "kuroneko3");
@@ -128,11 +150,10 @@ public class StartTests
 			Press("DialogAdvanced", "ChangePassword/RegistrerPassWordButton");
 			Host.RunFrames(30);
 			Assert.Equal(current == "wrong123" ? "nyanko12" : "kuroneko3", Status().account.password);
-			UIController._GetDialog("DialogAdvanced").GetComponent<AdvancedDialog>().NyankoRegisteredUISet();
+			CloseError();
+			Close("DialogAdvanced");
 		}
-		Press("DialogAdvanced", "CloseButton");
-		Press("DialogConfig", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogConfig");
 		NoExceptions();
 	}
 
@@ -181,10 +202,7 @@ public class StartTests
 	// The login bonus dialog that a resume may have opened, closed as the player closes it.
 	static void CloseLoginBonus()
 	{
-		if (!Open("DialogLoginBonus")) return;
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogLoginBonus").transform.Find("CloseButton").gameObject.activeSelf, 600));
-		Press("DialogLoginBonus", "CloseButton");
-		Host.RunFrames(30);
+		if (Open("DialogLoginBonus")) Close("DialogLoginBonus");
 	}
 
 	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
@@ -208,8 +226,7 @@ public class StartTests
 		Assert.False(Open("DialogLoginBonus"));
 		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
 		Assert.Equal(1, PlayerController.GetLatestNewsId());
-		Press("DialogNews", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogNews");
 
 		// The same day again: nothing more.
 		int after = Presents().list.Count;
@@ -236,14 +253,13 @@ public class StartTests
 			Type("DialogSerialInput", "SerialInputButton", code);
 			Press("DialogSerialInput", "SendButton");
 			Host.RunFrames(30);
-			if (Open("DialogSerialInput")) Press("DialogSerialInput", "CloseButton");
-			Host.RunFrames(30);
+			CloseError();
+			if (Open("DialogSerialInput")) Close("DialogSerialInput");
 		}
 		var list = Presents().list;
 		Assert.True(presents + 1 == list.Count, IslandFixture.Log);
 		Assert.Equal(((int)ItemList.PICKAX).ToString(), list.Last().nm);
-		Press("DialogConfig", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogConfig");
 		NoExceptions();
 	}
 
@@ -265,25 +281,17 @@ public class StartTests
 		Press("DialogPresentBox", "Present1");
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() == money + 300, 300));
 		Assert.Equal(catCoin, PlayerController.GetCatCoin());
-		Host.RunFrames(30);
-		ClosePresentGet();
+		Close("DialogPresentGet");
+		Shown("DialogPresentBox", "AcceptMultiple");
 		Press("DialogPresentBox", "AcceptMultiple");
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300));
 		Assert.Equal(catCoin + 2, PlayerController.GetCatCoin());
 		Assert.Equal(ruby + 10, PlayerController.GetRuby());
 		Assert.Equal(boxed + 1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
 		Assert.Equal(money + 300, PlayerController.GetMoney());
-		Host.RunFrames(30);
-		ClosePresentGet();
-		Press("DialogPresentBox", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogPresentGet");
+		Close("DialogPresentBox");
 		NoExceptions();
-	}
-
-	static void ClosePresentGet()
-	{
-		if (Open("DialogPresentGet")) UIController.CloseDialog("DialogPresentGet");
-		Host.RunFrames(30);
 	}
 }
 
