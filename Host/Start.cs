@@ -32,7 +32,8 @@ public static partial class Host
 			"Forget/Questions/Question1", "Forget/Questions/Question2", "Forget/Questions/Question3", "Forget/Questions/Question4",
 			"Forget/QuestionAnswerForgetInputButton", "Forget/SendMailButton");
 		Dialog<PresentBoxDialog>("DialogPresentBox", Closed<PresentBoxDialog>(BuildPresentBox), "Present1", "Present2", "Present3", "Present4", "AcceptMultiple", "PageNext", "PagePrev", "CloseButton");
-		Dialog<PresentGetDialog>("DialogPresentGet", Closed<PresentGetDialog>(d => { }), "CloseButton");
+		// Filled before it opens, so it is kept awake (open dialogs come forward, in front of its button).
+		Dialog<PresentGetDialog>("DialogPresentGet", null, "CloseButton");
 		Dialog<LoginBonusDialog>("DialogLoginBonus", Closed<LoginBonusDialog>(BuildLoginBonus), "CloseButton", "Star");
 		// The stars the news dialog throws as it opens and closes.
 		EngineLoop.RegisterResource("Prefabs/DialogNewsStarParticles", () => new GameObject("DialogNewsStarParticles", typeof(ParticleSystem)));

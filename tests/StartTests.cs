@@ -279,12 +279,12 @@ public class StartTests
 		var first = box.m_ButtonList.First(b => b.activeSelf).GetComponent<PresentDetail>().m_PresentDetail;
 		Assert.Equal("money", first.type);
 		Press("DialogPresentBox", "Present1");
-		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() == money + 300, 300));
+		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() == money + 300, 300), "money " + PlayerController.GetMoney() + " of " + money + IslandFixture.Log);
 		Assert.Equal(catCoin, PlayerController.GetCatCoin());
 		Close("DialogPresentGet");
 		Shown("DialogPresentBox", "AcceptMultiple");
 		Press("DialogPresentBox", "AcceptMultiple");
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300));
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300), "ax " + PlayerController.GetItemCount(ItemList.AX) + " of " + ax + IslandFixture.Log);
 		Assert.Equal(catCoin + 2, PlayerController.GetCatCoin());
 		Assert.Equal(ruby + 10, PlayerController.GetRuby());
 		Assert.Equal(boxed + 1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
