@@ -15,10 +15,12 @@ public static partial class Host
 	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
 	static void BuildIsland()
 	{
+		// The UI stands apart from the island (Unity keeps them on their own layers): a ray of one camera meets only its own.
 		var ui = new GameObject("UI");
+		ui.transform.position = new Vector3(100000f, 0f, 0f);
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		uiCamera.transform.position = new Vector3(100000f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
@@ -85,6 +87,8 @@ public static partial class Host
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		touch.m_UICamera = uic.m_UICamera = uiCamera;
+		touch.m_GameCamera = gameCamera;
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;

@@ -231,7 +231,7 @@ public class MapController : MonoBehaviour
 	public bool IsValidGrid(Vector2Int coord)
 	{
 		var grid = GetMapGrid(coord);
-		return grid != null && grid.m_ObjectType != MAP_ID.NOT_GRID && !grid.m_IsExtended;
+		return grid != null && grid.m_ObjectType != MAP_ID.NOT_GRID && grid.m_IsExtended;
 	}
 
 	public MapGridController GetMapGrid(Vector2Int coord)
@@ -313,7 +313,7 @@ public class MapController : MonoBehaviour
 			{
 				var c = new Vector2Int(coord.x + dx, coord.y + dy);
 				var grid = GetMapGrid(c);
-				if (grid == null || grid.m_IsExtended || MAP_ID.IsKeepOut(grid.m_ObjectType)) return false;
+				if (grid == null || !grid.m_IsExtended || MAP_ID.IsKeepOut(grid.m_ObjectType)) return false;
 				if (m_TransientObjects.ContainsKey(c)) return false;
 				if (isTile)
 				{
@@ -400,7 +400,7 @@ public class MapController : MonoBehaviour
 	/// </summary>
 	public bool IsThroughObject(MapGridController grid)
 	{
-		if (grid == null || grid.m_IsExtended) return false;
+		if (grid == null || !grid.m_IsExtended) return false;
 		if (grid.m_ObjectType == MAP_ID.NONE || grid.m_ObjectType == MAP_ID.CATWALK || grid.m_ObjectType == MAP_ID.BRIDGE) return true;
 		return IsRoadObject(grid.m_ObjectType);
 	}
@@ -432,7 +432,7 @@ public class MapController : MonoBehaviour
 		var a = GetMapGrid(from);
 		var b = GetMapGrid(to);
 		flooring = a != null && b != null && a.m_TileType != MAP_ID.NONE_TILE && b.m_TileType != MAP_ID.NONE_TILE;
-		if (b == null || b.m_IsExtended) return false;
+		if (b == null || !b.m_IsExtended) return false;
 		if (IsThroughObject(b)) return true;
 		if (IsFence(b) && !IsHighFenceObject(b))
 		{
@@ -538,7 +538,7 @@ public class MapController : MonoBehaviour
 	private bool IsFreeFor(bool isTile, Vector2Int c)
 	{
 		var grid = GetMapGrid(c);
-		if (grid == null || grid.m_IsExtended || MAP_ID.IsKeepOut(grid.m_ObjectType)) return false;
+		if (grid == null || !grid.m_IsExtended || MAP_ID.IsKeepOut(grid.m_ObjectType)) return false;
 		return isTile ? grid.m_TileType == MAP_ID.NONE_TILE : grid.m_ObjectType == MAP_ID.NONE;
 	}
 	#endregion
@@ -578,7 +578,7 @@ public class MapController : MonoBehaviour
 			foreach (var offset in gridAdjustOffset)
 			{
 				var g = GetMapGrid(pair.Key + offset);
-				if (g == null || g.m_IsExtended) { ok = false; break; }
+				if (g == null || !g.m_IsExtended) { ok = false; break; }
 			}
 			if (ok) m_TransientPuttableCoords.Add(pair.Key);
 		}
@@ -610,7 +610,7 @@ public class MapController : MonoBehaviour
 			for (int y = pos.y; y < pos.y + size.y; y++)
 			{
 				var grid = GetMapGrid(new Vector2Int(x, y));
-				if (grid != null) grid.m_IsExtended = false;
+				if (grid != null) grid.m_IsExtended = true;
 			}
 	}
 

@@ -1,0 +1,174 @@
+// The start, build jobs: the shop and its merchant, with the shop layout the server sends.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using LitJson;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	static partial void RegisterBuild()
+	{
+		ShopLayout();
+		Dialog<ShopDialog>("DialogSHOP", ShopParts, "CloseButton");
+		Dialog<ShopAkindoDialog>("DialogSHOPAkindo", AkindoParts);
+	}
+
+	static partial void BuildIslandBuild()
+	{
+		// The decide, cancel and turn buttons shown while an object moves.
+		var assist = Object.FindObjectOfType<ObjectMoveAssistButtons>();
+		for (int i = 0; i < 3; i++)
+		{
+			var button = FieldValue<GameObject>(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i]);
+			button.transform.localPosition = new Vector3(i * 1.5f - 1.5f, -1f, 0f);
+			var copy = Button(button.name, button.transform.parent, button.transform.localPosition, assist.gameObject);
+			Set(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i], copy.gameObject);
+			Object.DestroyImmediate(button);
+		}
+	}
+
+	// ---- the shop layout: the "shop" list of /parameter/get, one category a row of Data/shop*.tsv
+	// (id, islandIds, partial, categoryType, badge, badgeType, label, labelType, fileName, items as item names).
+	static void ShopLayout()
+	{
+		var parameters = JsonMapper.ToObject(s_Server.parameters);
+		var shop = new JsonData();
+		shop.SetJsonType(JsonType.Array);
+		foreach (var row in DataRows("shop"))
+		{
+			var category = new JsonData();
+			foreach (var cell in row)
+			{
+				if (cell.Key == "items" || cell.Key == "islandIds")
+				{
+					var list = new JsonData();
+					list.SetJsonType(JsonType.Array);
+					foreach (var part in cell.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+					{
+						if (cell.Key == "islandIds") { list.Add(int.Parse(part)); continue; }
+						var item = new JsonData();
+						item["itemId"] = (int)(ItemList)Enum.Parse(typeof(ItemList), part.Trim());
+						list.Add(item);
+					}
+					category[cell.Key] = list;
+				}
+				else if (cell.Key == "id") category[cell.Key] = int.Parse(cell.Value);
+				else if (cell.Key == "partial") category[cell.Key] = bool.Parse(cell.Value);
+				else category[cell.Key] = cell.Value;
+			}
+			shop.Add(category);
+		}
+		parameters["shop"] = shop;
+		s_Server.parameters = parameters.ToJson();
+	}
+
+	// ---- the shop dialog: the main and the detail shelf controllers (each lays out shelves from the shelf prefab),
+	// the main and the detail header with their sign boards, the merchant cat.
+	static void ShopParts(ShopDialog shop)
+	{
+		var shelf = ShelfPrefab();
+		var controllers = new List<ShopShelfController>();
+		foreach (var name in new[] { "ShelfController", "DetailShelfController" })
+		{
+			var controller = Add<ShopShelfController>(name, shop.transform);
+			Set(controller, "m_shopShelfPrefab", shelf);
+			controllers.Add(controller);
+		}
+		Set(shop, "m_shopShelfController", controllers);
+		var headers = new List<GameObject>();
+		foreach (var name in new[] { "Header", "DetailHeader" })
+		{
+			var header = new GameObject(name);
+			header.transform.SetParent(shop.transform, false);
+			Set(Add<ShopDialogSignBoard>("SignBoard", header.transform), "m_dialog", shop);
+			headers.Add(header);
+		}
+		Set(shop, "m_shopHeader", headers);
+		Set(shop, "m_NyasuRightPrefab", EngineLoop.BuildAsset(() => new GameObject("NyasuRight")));
+		At(shop.transform, "FishingShopSpeech");
+	}
+
+	// A shelf: its category button and the prefab of the items it lays out.
+	static GameObject ShelfPrefab()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var shelf = new GameObject("Shelf").AddComponent<ShopShelf>();
+			Set(shelf, "m_categoryButton", Wire(Add<ShopShelfCategoryButton>("CategoryButton", shelf.transform)));
+			Set(shelf, "m_shopItemPrefab", ShopItemPrefab());
+			return WireSettings(shelf).gameObject;
+		});
+	}
+
+	// An item on a shelf: its icon is the button the player taps.
+	static GameObject ShopItemPrefab()
+	{
+		var item = WireSettings(new GameObject("ShopItem").AddComponent<ShopItem>());
+		foreach (var level in new[] { "m_NextUnlockLevelIcon", "m_NextUnlockFishingLevelIcon" })
+			Text(At(FieldValue<Component>(item, level).transform, "NextUnlockLevelText"));
+		var icon = FieldValue<exSprite>(item, "m_unlockedItemIcon").gameObject;
+		icon.AddComponent<BoxCollider>();
+		icon.tag = "Button";
+		var button = icon.AddComponent<ButtonManager>();
+		button.CallBackClass = item.gameObject;
+		button.MethodToEnded = "ButtonReleased";
+		return item.gameObject;
+	}
+
+	// ---- the merchant's confirmation: buy and don't-buy buttons, the price boards.
+	static void AkindoParts(ShopAkindoDialog akindo)
+	{
+		akindo.m_BuyButton = Button("BuyButton", akindo.transform, new Vector3(1.5f, -3f, -1f), akindo.gameObject).gameObject;
+		akindo.m_BuyButton.GetComponent<ButtonManager>().MethodToEnded = "OnTappedAcceptButton";
+		akindo.m_NotBuyButton = Button("NotBuyButton", akindo.transform, new Vector3(-1.5f, -3f, -1f), akindo.gameObject).gameObject;
+		akindo.m_NotBuyButton.GetComponent<ButtonManager>().MethodToEnded = "OnTappedCancelButton";
+		At(akindo.transform, "Purchase");
+		Set(akindo, "m_ExtendShopIconPrefab", EngineLoop.BuildAsset(() =>
+			Wire(new GameObject("ExtendShopIcon", typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>())));
+		akindo.m_ExtendCruiseShipIcon = Wire(Add<ExtendCruiseShipIconManager>("ExtendCruiseShipIcon", akindo.transform));
+		WireSettings(akindo);
+	}
+
+	// ---- helpers
+	/// <summary>
+	/// Wire, and the parts of the component's serializable settings (a price board's sprite and text ...): each empty
+	/// object, sprite or text of them gets a blank child.
+	/// </summary>
+	static T WireSettings<T>(T c) where T : Component
+	{
+		for (var t = c.GetType(); t.Assembly == typeof(GameController).Assembly; t = t.BaseType)
+			foreach (var f in t.GetFields(ALL | BindingFlags.DeclaredOnly))
+			{
+				var settings = f.GetValue(c);
+				if (settings == null || settings is Object || !f.FieldType.IsSerializable || f.FieldType.Assembly != t.Assembly || f.FieldType.IsValueType || f.FieldType.IsArray) continue;
+				foreach (var part in settings.GetType().GetFields(ALL))
+				{
+					if (part.GetValue(settings) != null) continue;
+					Type pt = part.FieldType;
+					if (pt == typeof(GameObject)) part.SetValue(settings, Child(c, f.Name + "." + part.Name));
+					else if (typeof(Component).IsAssignableFrom(pt) && !pt.IsAbstract && pt.Assembly != t.Assembly || pt == typeof(TextMeshHelper))
+					{
+						var go = Child(c, f.Name + "." + part.Name);
+						if (pt == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();
+						var v = go.AddComponent(pt);
+						if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+						part.SetValue(settings, v);
+					}
+				}
+			}
+		return Wire(c);
+	}
+
+	static T FieldValue<T>(object target, string field)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(target);
+		}
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+}
