@@ -22,7 +22,8 @@ public static partial class Host
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		// Where the scene held it: in front of the whole map (objects stand at z = y - 10).
+		gameCamera.transform.position = GameCamera.POSITION_DEFAULT;
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
@@ -64,6 +65,7 @@ public static partial class Host
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
 		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
@@ -82,6 +84,8 @@ public static partial class Host
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
 		var touch = Add<TouchController>("TouchController");
+		touch.m_GameCamera = gameCamera;
+		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;

@@ -1,0 +1,99 @@
+// Stand-in for the game's server, farm and cat paths: cat food and flower seeds found on a friend's island, the customer book's and the flower dictionary's achievements, the flower point event.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+public partial class GameServer
+{
+	// CatfoodGetItemModel / FlowerSeedGetItemModel types: 1 ruby, 2 coins, else an item by id.
+	const int GIFT_RUBY = 1, GIFT_COIN = 2, GIFT_ITEM = 3;
+	// The client's ErrorCode for what it has no other code for (unknown gift, taken today).
+	const int ERR_UNKNOWN = 1001;
+
+	/// <summary>
+	/// What a can of each CatFood.Type holds: its gift type and count (coins are added by the client, rubies here).
+	/// </summary>
+	public Dictionary<string, int[]> catfoods = new Dictionary<string, int[]> { { "CATFOOD", new[] { GIFT_COIN, 100 } }, { "EASTEREGG2016", new[] { GIFT_RUBY, 1 } } };
+
+	/// <summary>
+	/// The seeds a friend's butterfly drops (item ids), one drawn by the visitor's level; each achievement's gift in rubies; the flower event's points per present.
+	/// </summary>
+	public List<int> butterflySeeds = new List<int>();
+	public int achievementGold = 5;
+	public int flowerEventPointsPerPresent = 100;
+
+	partial class User
+	{
+		// "<kind>:<friend>" → the day it was last taken; "<book>:<id>:<rank>" achievements granted; flower event points by key.
+		public Dictionary<string, DateTime> friendGifts = new Dictionary<string, DateTime>();
+		public HashSet<string> achievements = new HashSet<string>();
+		public Dictionary<string, int> flowerEventPoints = new Dictionary<string, int>();
+	}
+
+	partial void AddFarmPaths()
+	{
+		m_ajax.Add("/catfood/getitem", c =>
+		{
+			int[] gift;
+			if (!catfoods.TryGetValue(c.S("type"), out gift)) throw new Refusal(ERR_UNKNOWN, "no cat food " + c.S("type"));
+			TakeOncePerDay(c.me, c.S("type") + ":" + c.S("targetUser"));
+			if (gift[0] == GIFT_RUBY) c.user.gold += gift[1];
+			return new { type = gift[0], itemId = 0, count = gift[1], text = string.Empty };
+		});
+		m_ajax.Add("/flower/getitem", c =>
+		{
+			if (butterflySeeds.Count == 0) throw new Refusal(ERR_UNKNOWN, "no seeds");
+			TakeOncePerDay(c.me, "flower:" + c.S("targetUser"));
+			int seed = butterflySeeds[c.I("userLevel") % butterflySeeds.Count];
+			c.user.presents.Add(new Present { id = m_nextPresentId++, itemId = seed, count = 1, createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+			return new { type = GIFT_ITEM, itemId = seed, count = 1 };
+		});
+		// The client sends the ranks from 1; a rank's gift is granted once.
+		m_ajax.Add("/customer/getachieve", c =>
+		{
+			string id = "customer:" + c.I("customerId") + ":";
+			int accepted = Achieve(c.me, id + c.I("rank"));
+			return new { acceptCount = accepted, ranks = Enumerable.Range(1, 5).Select(r => new { hasAccepted = c.user.achievements.Contains(id + r) }).ToList() };
+		});
+		// achieve1/2: 0 not reached, 1 reached, 2 taken; each reached one is granted once and comes back taken.
+		m_ajax.Add("/flower/getachieve", c =>
+		{
+			int accepted = 0;
+			var states = new int[2];
+			for (int i = 0; i < 2; i++)
+			{
+				states[i] = c.I("achieve" + (i + 1));
+				if (states[i] == 0) continue;
+				accepted += Achieve(c.me, "flower:" + c.I("flowerId") + ":" + i);
+				states[i] = 2;
+			}
+			return new { acceptCount = accepted, achieve1 = states[0], achieve2 = states[1] };
+		});
+		// key: the event; point adds up; one present (in rubies) for each flowerEventPointsPerPresent points.
+		m_ajax.Add("/flower/seteventparam", c =>
+		{
+			string key = c.S("key");
+			int before, after;
+			c.me.flowerEventPoints.TryGetValue(key, out before);
+			after = before + c.I("point");
+			c.user.flowerEventPoints[key] = after;
+			c.user.gold += achievementGold * (after / flowerEventPointsPerPresent - before / flowerEventPointsPerPresent);
+			return new { key = key, alreadyGotPresentNum = after / flowerEventPointsPerPresent };
+		});
+	}
+
+	static void TakeOncePerDay(User u, string gift)
+	{
+		DateTime last;
+		if (u.friendGifts.TryGetValue(gift, out last) && last == DateTime.UtcNow.Date) throw new Refusal(ERR_UNKNOWN, "already taken today");
+		u.friendGifts[gift] = DateTime.UtcNow.Date;
+	}
+
+	// Grants an achievement's gift the first time: 1, else 0.
+	int Achieve(User u, string achievement)
+	{
+		if (!u.achievements.Add(achievement)) return 0;
+		u.gold += achievementGold;
+		return 1;
+	}
+}
