@@ -53,4 +53,47 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
 		NoExceptions();
 	}
+
+	// ---- C13 cats: the shop's accept takes the price (it counts the cats); the cat lands by balloon, is glad, then goes about its work
+	[Fact]
+	public void ABoughtCatCostsItsPriceArrivesByBalloonAndLeavesItsPurchaseState()
+	{
+		int cats = PlayerController.GetAllCatCount();
+		int price = GameController.GetCoinPrice(ItemList.NYANKO);
+		Assert.True(price > 0);
+		PlayerController.SetMoney(price + 10);
+		var before = UnityEngine.Object.FindObjectsOfType<Character>();
+		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Assert.Equal(10, PlayerController.GetMoney());
+		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
+		Assert.True(GameController.GetCoinPrice(ItemList.NYANKO) > price, "price " + price + " now " + GameController.GetCoinPrice(ItemList.NYANKO));
+		Character cat = null;
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().Except(before).FirstOrDefault(c => c.State == CharacterState.Purchase)) != null, 300), "new " + string.Join(",", UnityEngine.Object.FindObjectsOfType<Character>().Except(before).Select(c => c.State)));
+		Assert.True(Host.RunUntil(() => cat.State != CharacterState.Purchase, 300), IslandFixture.Log);
+
+		// Short of coins: refused, nothing taken, no cat.
+		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Host.RunFrames(150);
+		Assert.Equal(10, PlayerController.GetMoney());
+		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+	}
+
+	// ---- C14 taps: a tap on a cat plays the reaction of its state
+	[Fact]
+	public void TappingACatPlaysTheReactionOfItsState()
+	{
+		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
+		var reaction = Reaction(cat);
+		cat.lastTapReaction = null;
+		Host.Press(cat.transform);
+		Assert.Same(reaction, cat.lastTapReaction);
+		NoExceptions();
+	}
+
+	// The reaction of the character's current state (the top of its context stack).
+	static object Reaction(Character c)
+	{
+		var top = ((System.Collections.IEnumerable)typeof(Character).GetField("contextStack", ALL).GetValue(c)).Cast<object>().FirstOrDefault();
+		return top == null ? null : top.GetType().GetField("reaction", ALL).GetValue(top);
+	}
 }

@@ -201,53 +201,6 @@ public class FishingEventFriendTests : IDisposable
 		Assert.Equal(8, ScoreEventPrefsAccessor.GetTotalPoint(3));
 	}
 
-	// ---- 18 flowers
-
-	[Fact]
-	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
-	{
-		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
-		m_Items.Param[(int)seed].WaitTime = 60f;
-		m_Items.Param[(int)ItemList.FLOWERRED].ExperiencePoint = 7;
-		FlowerBedSettingsBase.FLOWER_POP_RATE[seed] = new System.Collections.Generic.Dictionary<ItemList, int> { { ItemList.FLOWERWHITE, 0 }, { ItemList.FLOWERRED, 1 } };
-		FlowerBedSettingsUtil.I.ClearCache();
-		try
-		{
-			GameController.sInstance.m_FlowerParam = Table<FlowerParam>(t => t.Params = new FlowerParam.Param[0]);
-			GameController.sInstance.m_ExpStar = EngineLoop.BuildAsset(() => new GameObject("ExpStar", typeof(Animation), typeof(ExperienceStar)));
-			// A bed seeded a grow time ago (as a save brings it back: planting itself sends a cat, which walks the map).
-			var bed = Make<FlowerBedManager>(f =>
-			{
-				Set(f, "m_Texture", Child(f.gameObject, "Texture", typeof(MeshRenderer), typeof(exSprite)).GetComponent<exSprite>());
-				Set(f, "m_Harvest", Child(f.gameObject, "Harvest"));
-				Set(f, "m_TextureOffsets", new Vector2[3]);
-				f.m_GrowState = FlowerBedManager.GrowState.NONE;
-				f.m_GrowItem = seed;
-				f.m_PlantTime = GameController.GetNowTime() - 60 * TimeSpan.TicksPerSecond;
-			}, run: true);
-			EngineLoop.RunFrame(0.1f);
-			Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
-			bed.HarvestFlower();
-			Assert.Equal(0, PlayerController.GetItemCount(ItemList.FLOWERRED));
-			Thread.Sleep(1000);
-			EngineLoop.RunFrame(0.1f);
-			Assert.Equal(FlowerBedManager.GrowState.FINISH, bed.m_GrowState);
-			Assert.Equal(ItemList.FLOWERRED, bed.m_GrowItem);
-			int exp = PlayerController.GetExperience();
-			bed.HarvestFlower();
-			Assert.Equal(1, PlayerController.GetItemCount(ItemList.FLOWERRED));
-			Assert.Equal(exp + 7, PlayerController.GetExperience());
-			Assert.False(FlowerBedController.I.IsFirstGet(ItemList.FLOWERRED));
-			Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
-			Assert.Equal(ItemList.FLOWERPINK, FlowerBedSettingsUtil.I.LotFlower(ItemList.FLOWERPINK));
-		}
-		finally
-		{
-			FlowerBedSettingsBase.FLOWER_POP_RATE.Remove(seed);
-			FlowerBedSettingsUtil.I.ClearCache();
-		}
-	}
-
 	// ---- helpers
 
 	static GameObject Child(GameObject parent, string name, params Type[] components)

@@ -150,26 +150,6 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 13 get a cat
-	[Fact]
-	public void ABoughtCatCostsItsPriceAndArrivesByBalloon()
-	{
-		int cats = PlayerController.GetAllCatCount();
-		int price = GameController.GetCoinPrice(ItemList.NYANKO);
-		Assert.True(price > 0);
-		PlayerController.SetMoney(price + 10);
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
-
-		// Short of coins: refused, nothing taken, no cat.
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Host.RunFrames(150);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		NoExceptions();
-	}
-
 	// ---- 6 presents
 	[Fact]
 	public void APresentTheServerHoldsIsListedAndAcceptedIntoTheBox()

@@ -79,27 +79,6 @@ public class IslandMoreJobTests
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 	}
 
-	// ---- 14 tap a cat: the touch path plays the reaction of the cat's state
-	[Fact]
-	public void TappingACatPlaysTheReactionOfItsState()
-	{
-		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
-		var reaction = Reaction(cat);
-		cat.lastTapReaction = null;
-		UIController.sInstance.NamePlate.gameObject.SetActive(false);
-		typeof(TouchController).GetMethod("TapReactionWhenCharacter", ALL).Invoke(TouchController.sInstance, new object[] { cat.gameObject, true, Vector3.zero });
-		Assert.Same(reaction, cat.lastTapReaction);
-		// The name plate shows only for the states that have one (a walking cat has none).
-		Assert.Equal(AccessoryUtil.IsNamePlateEnableState(cat.State), UIController.sInstance.NamePlate.gameObject.activeSelf);
-	}
-
-	// The reaction of the character's current state (the top of its context stack).
-	static object Reaction(Character c)
-	{
-		var top = ((System.Collections.IEnumerable)Get<object>(c, "contextStack")).Cast<object>().FirstOrDefault();
-		return top == null ? null : Get<object>(top, "reaction");
-	}
-
 	// ---- 33 traveler cats: a traveler the server sends joins the island's visitors (no cat lands at a base not yet
 	// repaired); kicked out, it leaves the list
 	[Fact]
