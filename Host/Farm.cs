@@ -51,19 +51,26 @@ public static partial class Host
 		return icon;
 	}
 
+	// The touch code reads the sprite's touch texture under the tap: blank art, touchable all over its rect.
+	static Texture2D s_TouchTexture;
+
 	static partial void BuildItemFarm(GameObject item, ItemListParam.InnerClass row)
 	{
+		if (s_TouchTexture == null)
+		{
+			s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
+		}
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:
-			// The crop's sprite (with its sway clip), the harvest point, the fountain and stars of a lucky harvest, the crop icon that flies to the shutter.
-			var field = item.AddComponent<FieldManager>();
-			field.m_Texture = Add<Animation>("Texture", item.transform).gameObject.AddComponent<exSprite>();
+			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
+			// The fountain and stars of a lucky harvest, the crop icon that flies to the shutter.
 			var fountain = Wire(Add<CropFountainManager>("CropFountain", item.transform));
 			fountain.gameObject.SetActive(false);
+			var field = item.GetComponent<FieldManager>();
 			Set(field, "m_CropFountain", fountain);
 			Set(field, "m_UICropPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject).GetComponent<UICropAnimation>());
-			Wire(field);
 			field.m_StarEmitter.gameObject.SetActive(false);
 			break;
 		}

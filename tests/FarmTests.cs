@@ -34,7 +34,8 @@ public class FarmTests
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
-		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().First(f => f.m_State == FieldManager.FieldState.FINISH && f.m_GrowItem == ItemList.WHEAT);
+		// The front one of the start fields (they overlap on the screen).
+		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State == FieldManager.FieldState.FINISH && f.m_GrowItem == ItemList.WHEAT).OrderBy(f => f.transform.position.z).First();
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), exp = PlayerController.GetExperience();
 		Host.Press(field.transform);
 		Assert.Equal(wheat + 2, PlayerController.GetItemCount(ItemList.WHEAT));
