@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using Drarivan.Models.Apis;
+using Drarivan.Networking;
+using UnityEngine;
+using Xunit;
+
+// Orders, buying and spending ruby, accessories and settings (E20-E23, K35, L36) on the booted island.
+[Collection("Island")]
+public class OrdersTests
+{
+	readonly int m_exceptions = Host.Exceptions;
+
+	public OrdersTests(IslandFixture island)
+	{
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+	}
+
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
+
+	static T Dialog<T>(string name) where T : Component
+	{
+		var go = GameObject.Find("UI").transform.Find(name);
+		Assert.True(go != null && go.gameObject.activeSelf, name + " is not open" + IslandFixture.Log);
+		return go.GetComponent<T>();
+	}
+
+	static Transform Button(Component dialog, string name)
+	{
+		return dialog.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == name).transform;
+	}
+
+	// Ruby held on the server, given through the debug command and read back by /user/my.
+	static int AddRuby(int count)
+	{
+		int ruby = -1;
+		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		bool done = false;
+		WebRequest.sInstance.GetUserData(m => done = true);
+		Assert.True(Host.RunUntil(() => done, 300));
+		return ruby;
+	}
+
+	// ---- E23 spending ruby
+	[Fact]
+	public void CoinsBoughtWithRubyTakeTheRubyOnTheServer()
+	{
+		int ruby = AddRuby(30);
+		long money = PlayerController.GetMoney();
+		UIController.OpenDialog("DialogAddMoney");
+		Host.RunFrames(30);
+		var shop = Dialog<AddMoneyDialog>("DialogAddMoney");
+		var b = Button(shop, "Button_money01");
+		var cam = UICamera.Get();
+		RaycastHit hit; bool any = Physics.Raycast(cam.ScreenPointToRay(cam.WorldToScreenPoint(b.position)), out hit);
+		Host.Press(b);
+		Host.RunFrames(30);
+		var use = Dialog<UseRubyDialog>("DialogUseRuby");
+		Host.Press(Button(use, "ButtonOK"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() < ruby, 300), IslandFixture.Log);
+		Assert.True(PlayerController.GetMoney() > money);
+		NoExceptions();
+	}
+
+	// Types into a dialog's text field: the device keyboard opens with the text and the field's button takes it.
+	static void Type(Component dialog, string field, string text)
+	{
+		var button = Button(dialog, field);
+		button.GetComponent<Keyboard>().InputText = text;
+		Host.Press(button);
+	}
+
+	// ---- E22 buying ruby
+	[Fact]
+	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
+	{
+		int ruby = AddRuby(0);
+		UIController.OpenDialog("DialogAddRuby");
+		Host.RunFrames(20);
+		var quiz = Dialog<ChargeProtectionDialog>("DialogChargeProtection");
+		var question = quiz.m_QuestionText.text.Split(new[] { " x ", "=" }, StringSplitOptions.RemoveEmptyEntries);
+		Type(quiz, "InputAnswer", (int.Parse(question[0]) * int.Parse(question[1])).ToString());
+		Host.Press(Button(quiz, "OKButton"));
+		Host.RunFrames(60);
+		var shop = Dialog<AddRubyDialog>("DialogAddRuby");
+		Assert.Equal("10", shop.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.transform.parent.name == "Button_item01" && t.name == "Amount").text);
+		// No birthday yet: the first pack asks for it.
+		Host.Press(Button(shop, "Button_item01"));
+		Host.RunFrames(60);
+		var birth = Dialog<BirthDialog>("DialogBirth");
+		Type(birth, "InputYear", "1990");
+		Type(birth, "InputMonth", "4");
+		Host.Press(Button(birth, "OKButton"));
+		UserAgeMyModel age = null;
+		WebRequest.sInstance.GetUserAge(m => age = m, null);
+		Assert.True(Host.RunUntil(() => age != null, 300));
+		Assert.Equal("adult", age.ageLimit.name);
+		Host.Press(Button(shop, "Button_item01"));
+		Host.RunFrames(60);
+		Assert.False(shop.m_PanalProtect2.activeSelf);
+		Assert.Equal(ruby, AddRuby(0));
+		Assert.Equal(ruby, PlayerController.GetRuby());
+		NoExceptions();
+	}
+}
