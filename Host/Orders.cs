@@ -21,12 +21,22 @@ public static partial class Host
 			d.m_CoinCountText = Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_money0" + i + "/Coin"))).ToArray();
 			d.m_RubyCountText = Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_money0" + i + "/Ruby"))).ToArray();
 		}, "Button_money01", "Button_money02", "Button_money03", "Button_money04", "Button_money05", "Button_money06", "CloseButton");
-		Dialog<CautionDialog>("DialogCaution", d => d.m_TargetItemSprite = Add<ItemIconSprite>("TargetItemSprite", d.transform), "AddRuby", "RubyButton", "CloseButton");
+		Dialog<CautionDialog>("DialogCaution", d =>
+		{
+			d.m_TargetItemSprite = Add<ItemIconSprite>("TargetItemSprite", d.transform);
+			d.m_TargetItemSprite.gameObject.AddComponent<exSprite>();
+			// The ruby shop button, labelled by its RubyText.
+			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
+			Text(At(d.m_AddRubyButton.transform, "RubyText"));
+		}, "AddRuby", "RubyButton", "CloseButton");
 		// Buying ruby: the quiz gate in front of the ruby shop, the shop, and the age, limit and password gates.
 		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<AddRubyDialog>("DialogAddRuby", d =>
 		{
 			Set(d, "m_ItemAmountFontList", Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_item0" + i + "/Amount"))).ToList());
+			// The panel that blocks taps while the store works on a purchase.
+			d.m_PanalProtect2 = At(d.transform, "PanalProtect2");
+			d.m_PanalProtect2.SetActive(false);
 			Set(d, "m_ItemDescriptionFontList", Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_item0" + i + "/Description"))).ToList());
 		}, "Button_item01", "Button_item02", "Button_item03", "Button_item04", "Button_item05", "Button_item06", "RubyButton", "ShikinButton", "TokuteiButton", "CloseButton");
 		Dialog<BirthDialog>("DialogBirth", d =>

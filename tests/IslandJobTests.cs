@@ -204,18 +204,4 @@ public class IslandJobTests
 		// Placing still works on the reloaded island.
 		Assert.NotNull(MapController.sInstance.GetObject(Bench(300).m_Coord));
 	}
-
-	// ---- 22 buy ruby: the store answers unpaid, so nothing is granted
-	[Fact]
-	public void ARubyPurchaseThroughTheStoreGrantsNothing()
-	{
-		int ruby = PlayerController.GetRuby();
-		Assert.False(Native.RequestPurchase("RUBY", "item01", AddRubyDialog.PURCHASE_URL));
-		UserMyModel my = null;
-		WebRequest.sInstance.GetUserData(m => my = m);
-		Assert.True(Host.RunUntil(() => my != null, 300));
-		Assert.Equal(ruby, my.my.gold);
-		Assert.Equal(ruby, PlayerController.GetRuby());
-		NoExceptions();
-	}
 }

@@ -20,14 +20,22 @@ public class OrdersTests
 
 	static T Dialog<T>(string name) where T : Component
 	{
-		var go = GameObject.Find("UI").transform.Find(name);
-		Assert.True(go != null && go.gameObject.activeSelf, name + " is not open" + IslandFixture.Log);
-		return go.GetComponent<T>();
+		var front = Singleton<DialogManager>.I.ForefrontPanel;
+		Assert.True(front != null && front.name == name, name + " is not in front but " + front + IslandFixture.Log);
+		return front.GetComponent<T>();
 	}
 
 	static Transform Button(Component dialog, string name)
 	{
 		return dialog.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == name).transform;
+	}
+
+	// The dialog's close button, pressed while it is in front.
+	static void Close(Component dialog)
+	{
+		Dialog<DialogBase>(dialog.name);
+		Host.Press(Button(dialog, "CloseButton"));
+		Host.RunFrames(20);
 	}
 
 	// Ruby held on the server, given through the debug command and read back by /user/my.
@@ -49,17 +57,39 @@ public class OrdersTests
 		int ruby = AddRuby(30);
 		long money = PlayerController.GetMoney();
 		UIController.OpenDialog("DialogAddMoney");
-		Host.RunFrames(30);
+		Host.RunFrames(20);
 		var shop = Dialog<AddMoneyDialog>("DialogAddMoney");
-		var b = Button(shop, "Button_money01");
-		var cam = UICamera.Get();
-		RaycastHit hit; bool any = Physics.Raycast(cam.ScreenPointToRay(cam.WorldToScreenPoint(b.position)), out hit);
-		Host.Press(b);
-		Host.RunFrames(30);
+		Assert.Equal("10", shop.m_RubyCountText[0].text);
+		Host.Press(Button(shop, "Button_money01"));
+		Host.RunFrames(20);
+		Host.Press(Button(Dialog<UseRubyDialog>("DialogUseRuby"), "ButtonOK"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 10, 300), IslandFixture.Log);
+		Assert.Equal(money + 10000, PlayerController.GetMoney());
+		Assert.Equal(ruby - 10, AddRuby(0));
+		Close(shop);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void TooLittleRubyIsRefusedWithTheShortageCaution()
+	{
+		int ruby = AddRuby(0);
+		Assert.True(ruby < 800);
+		long money = PlayerController.GetMoney();
+		UIController.OpenDialog("DialogAddMoney");
+		Host.RunFrames(20);
+		var shop = Dialog<AddMoneyDialog>("DialogAddMoney");
+		Host.Press(Button(shop, "Button_money06"));
+		Host.RunFrames(20);
 		var use = Dialog<UseRubyDialog>("DialogUseRuby");
 		Host.Press(Button(use, "ButtonOK"));
-		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() < ruby, 300), IslandFixture.Log);
-		Assert.True(PlayerController.GetMoney() > money);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel.name == "DialogCaution", 300), IslandFixture.Log);
+		Assert.False(use.m_IsPushOkButton);
+		Assert.Equal(ruby, AddRuby(0));
+		Assert.Equal(money, PlayerController.GetMoney());
+		Close(Dialog<CautionDialog>("DialogCaution"));
+		Close(use);
+		Close(shop);
 		NoExceptions();
 	}
 
@@ -101,6 +131,7 @@ public class OrdersTests
 		Assert.False(shop.m_PanalProtect2.activeSelf);
 		Assert.Equal(ruby, AddRuby(0));
 		Assert.Equal(ruby, PlayerController.GetRuby());
+		Close(shop);
 		NoExceptions();
 	}
 }
