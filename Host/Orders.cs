@@ -49,6 +49,34 @@ public static partial class Host
 		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 	}
 
+	static partial void BuildIslandOrders()
+	{
+		// The order tables the scene held, one row per order id.
+		GameController.sInstance.m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
+		// Island 1's line of visitors: they walk in from the spawn point, turn, wait one step before their place, then stand in line.
+		var line = Object.FindObjectOfType<ShopLineManager>();
+		Set(line, "m_ForSpawnPos", new Vector3(-20f, -10f, 0f));
+		Set(line, "m_ForTurnPos", new Vector3(-10f, -10f, 0f));
+		Set(line, "m_BackSpawnPos", new Vector3(20f, -10f, 0f));
+		Set(line, "m_BackTurnPos", new Vector3(10f, -10f, 0f));
+		Set(line, "m_VisitorPosition", Enumerable.Range(0, 16).Select(i => new Vector3(i * 2f, 0f, 0f)).ToList());
+		Set(line, "m_VisitorPrePosition", Enumerable.Range(0, 16).Select(i => new Vector3(i * 2f, -2f, 0f)).ToList());
+		Set(line, "m_OrderCatPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("OrderCat").AddComponent<OrderIsland1CatManager>(), false).gameObject).GetComponent<OrderIsland1CatManager>());
+		Set(line, "m_OrderCharacterPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var go = new GameObject("OrderCharacter", typeof(exSprite), typeof(exSpriteAnimation));
+			return Wire(go.AddComponent<OrderIsland1Character>(), false).gameObject;
+		}).GetComponent<OrderIsland1Character>());
+		// The cat's parts: the eyelids and the options its looks show.
+		Set(line, "m_OrderCharacterOptionPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var options = new GameObject("Option");
+			Add<exSprite>("MABUTA", options.transform).gameObject.AddComponent<CatOptionManager>();
+			return options;
+		}));
+		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar").AddComponent<UIExpStarAnimation>()).gameObject);
+	}
+
 	// A text field the player types into (the device keyboard opens with InputText): its text shown on the button it sits on.
 	static Keyboard Keyboard(Component dialog, string button)
 	{
