@@ -111,31 +111,10 @@ public static partial class Host
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
 		Wire(Add<TutorialController>("TutorialController", ui.transform));
-		var fishing = Add<FishingController>("FishingController", game.transform);
-		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
-		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
-		Wire(fishing);
-		var fisheries = Add<FisheryController>("FisheryController", game.transform);
-		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
-		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
-		fisheries.m_FisheryManager = Wire(boats);
-		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
-		Wire(fisheries);
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
 		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
 		Add<ServerStatusController>("ServerStatusController");
-		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
-		// The digger with its truck, its sandbag and the haul's sprite.
-		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
-		digger.m_TruckParam = new ExplorerManager.TruckParam();
-		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
-		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
-		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
-			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
-		Set(explorer, "m_ExplorerManager", Wire(digger));
-		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
-		Wire(explorer);
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),

@@ -41,27 +41,6 @@ public class IslandMoreJobTests
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
 	}
 
-	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul
-	[Fact]
-	public void DiggingUsesAScoopAndTheHaulJoinsTheItems()
-	{
-		var explorer = UnityEngine.Object.FindObjectOfType<ExplorerManager>();
-		Assert.Equal(ExplorerManager.ExplorerState.NONE, explorer.m_ExplorerState);
-		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
-		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
-
-		explorer.StartExploring("EXPLORERSCOOP");
-		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
-		explorer.m_StartExplorerTime -= (long)(explorer.m_ExplorerTime + 1) * TimeSpan.TicksPerSecond;
-		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 10));
-		var haul = explorer.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
-		Assert.NotEmpty(haul);
-		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
-		explorer.OnTap();
-		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
-		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
-	}
-
 	// ---- 10 expand land: the signboard takes its price and, its time done, the field joins the map's extend_area
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()

@@ -1,0 +1,289 @@
+// The start, area Fishing (jobs F24-F26): what the island scene held for the fishing point, the fishery harbour and the explorer cave, their dialogs and their tables.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	const int FISHING_BUTTONS = 4;
+	const int EXPLORER_HAUL_MAX = 12;
+
+	static partial void RegisterFishing()
+	{
+		// The haul of a dig: one icon, count and count base a place.
+		Dialog<ExplorerItemDialog>("DialogExplorerItem", d =>
+		{
+			d.m_ItemSprites = new List<ItemIconSprite>();
+			d.m_ItemCountFonts = new List<TextMeshHelper>();
+			d.m_ItemCountBgs = new List<exSpriteBorder>();
+			for (int i = 0; i < EXPLORER_HAUL_MAX; i++)
+			{
+				var item = At(d.transform, "Items/Item_" + i);
+				d.m_ItemSprites.Add(Icon(item));
+				var bg = At(item.transform, "CountBg").AddComponent<exSpriteBorder>();
+				d.m_ItemCountBgs.Add(bg);
+				d.m_ItemCountFonts.Add(Text(At(bg.transform, "Count")));
+			}
+			var special = At(d.transform, "SpecialPresentParent");
+			d.m_SpecialPresentSprite = Icon(At(special.transform, "Item"));
+			d.m_SpecialPresentCountBg = At(special.transform, "CountBg").AddComponent<exSpriteBorder>();
+			d.m_SpecialPresentCountFont = Text(At(special.transform, "CountBg/Count"));
+			d.m_CloseButton = d.transform.Find("CloseButton").GetComponent<BoxCollider>();
+		}, "CloseButton");
+		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons.
+		Dialog<FishingRodDialog>("FishingRodPopUp", d =>
+		{
+			Parts(d.transform, "Info:A Info/Name:T Info/Status Info/BrokenText Info/TimeMeter/MeterBtm/MeterMid:B Info/TimeMeter/MeterBtm/Count:T",
+				"Info/TimeMeter/ShortTimeBtn/RubyBase/Number:T Info/Count/CounterFont:T Info/RepairTime/CounterFont:T Menu:A");
+			Wire(d.transform.Find("Info/Status").gameObject.AddComponent<RodStatus>());
+			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
+		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
+		Dialog<FishingResultUI>("UIFishingResult", d => Parts(d.transform,
+			"Bg DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
+			"Achieve_1:S Achieve_1/AnimIcon Achieve_2:S Achieve_2/AnimIcon Achieve_3:S Achieve_3/AnimIcon",
+			"AchieveDetail_1:A AchieveDetail_1/Light AchieveDetail_1/ClearText_us AchieveDetail_1/AchieveText:T",
+			"AchieveDetail_2:A AchieveDetail_2/Light AchieveDetail_2/ClearText_us AchieveDetail_2/AchieveText:T",
+			"AchieveDetail_3:A AchieveDetail_3/Light AchieveDetail_3/ClearText_us AchieveDetail_3/AchieveText:T"), "CloseButton");
+		Dialog<LvUpFishingDialog>("DialogFishingLevelUp", d => Parts(d.transform, "ItemIconBox MainItem:I"), "CloseButton");
+		Dialog<FishDictionaryDialog>("DialogFishDictionary", null, "CloseButton");
+	}
+
+	static partial void BuildIslandFishing()
+	{
+		var game = GameObject.Find("Game").transform;
+		var ui = GameObject.Find("UI").transform;
+		var uic = Object.FindObjectOfType<UIController>();
+		// The item a tap uses rises from the object it is used on (bait on the bucket, a scoop on the cave).
+		var touch = Object.FindObjectOfType<TouchController>();
+		if (touch.m_UseItemSprite == null)
+			touch.m_UseItemSprite = EngineLoop.BuildAsset(() => new GameObject("UseItem", typeof(MeshRenderer), typeof(exSprite), typeof(UseItemAnimation))).GetComponent<UseItemAnimation>();
+		BuildFishingPoint(game, ui);
+		BuildFishery(game, ui, uic);
+		BuildExplorer(game, uic);
+	}
+
+	// ---- F24 the fishing point: bait bucket, rod box, dictionary book, signboard, the sea to cast into and the broken point
+	static void BuildFishingPoint(Transform game, Transform ui)
+	{
+		var baits = ui.Find("FishingPopUp").GetComponent<FishingPopup>();
+		var baitButtons = new ButtonManager[FISHING_BUTTONS];
+		for (int i = 0; i < baitButtons.Length; i++)
+		{
+			baitButtons[i] = Button("Bait_" + i, baits.transform, new Vector3(i * 1.5f - 2f, 0f, 0f), baits.gameObject).GetComponent<ButtonManager>();
+			Icon(At(baitButtons[i].transform, "Item"));
+			Text(At(baitButtons[i].transform, "Count"));
+		}
+		Set(baits, "m_Buttons", baitButtons);
+		Button("CloseButton", baits.transform, new Vector3(0f, -2f, 0f), baits.gameObject);
+
+		var fishing = Add<FishingController>("FishingController", game);
+		fishing.fishRodParam = Params<FishingRodParam, FishingRodParam.Param>();
+		fishing.fishBaitParam = Params<FishingBaitParam, FishingBaitParam.Param>();
+		fishing.fishingLevelParam = Params<FishingLevelParam, FishingLevelParam.Param>();
+		fishing.fishListParam = Table<FishListParam>(Rows<FishListParam.InnerClass>("FishListParam"));
+		fishing.fishMoveParam = Params<FishMoveParam, FishMoveParam.Param>();
+		fishing.fishFightParam = Params<FishFightParam, FishFightParam.Param>();
+
+		var locater = At(game, "FishingPointLocater").transform;
+		locater.localPosition = new Vector3(-5f, 2f, 0.5f);
+		var point = Add<FishingPoint>("FishingPoint", locater);
+		point.Routes = new[] { Vector3.zero };
+		point.watchPoint = new FishingPoint.WatchPoint[0];
+		Set(point, "usedMaterial", new Material[0]);
+		point.bucket = GameTap("Bucket", point.transform, new Vector3(-1f, 0f, 0f), point.gameObject, "TapBucket");
+		At(point.bucket.transform, "image");
+		GameTap("Book", point.transform, new Vector3(1f, 0f, 0f), point.gameObject, "TapBook");
+		GameTap("Sea", point.transform, new Vector3(0f, -1.5f, 0f), point.gameObject, "TapSea");
+		var rodBox = Add<FishingRodBox>("RodBox", point.transform);
+		Set(rodBox, "FishingPoint", point);
+		rodBox.ExtendGoPath = new[] { Vector3.zero };
+		point.rodBox = GameTap("RodBox", point.transform, new Vector3(0f, 1f, 0f), rodBox.gameObject, "PushRodBox");
+		Wire(Add<SignboardController>("Signboard", point.transform));
+		At(point.transform, "FISHBAITFACTORY");
+		var fishManager = Add<FishManager>("FishManager", point.transform);
+		fishManager.gameObject.AddComponent<FishPath>();
+		Set(fishManager, "point", point);
+		Set(fishManager, "fishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("Fish").AddComponent<Fish>(), false).gameObject));
+		Set(point, "m_FishManager", fishManager);
+		Set(point, "fishingFloat", Wire(Add<Float>("Float", point.transform)));
+		Set(point, "fightController", Wire(Add<FightController>("FightController", point.transform), false));
+		Set(point, "fishingCircle", Wire(Add<FishingCircleController>("FishingCircle", point.transform)));
+		Set(point, "linePrefab", EngineLoop.BuildAsset(() => new GameObject("FishingLine", typeof(FishingLine))));
+		Set(point, "returnButton", Add<Animation>("ReturnButton", point.transform).gameObject);
+		fishing.m_FishingPoint = Wire(point);
+
+		var broken = Add<ExtendBuildingObject>("BrokenFishingPoint", locater);
+		broken.gameObject.AddComponent<BrokenFishingObject>();
+		GameTap(null, broken.transform, Vector3.zero, broken.gameObject, "OnTap");
+		Set(broken, "m_Price", 100);
+		Set(broken, "m_BuildTime", 2);
+		fishing.m_BrokenFishingPoint = Wire(broken);
+		Wire(fishing);
+	}
+
+	// ---- F25 the fishery harbour: its boats (named by item), the route pop-up and the result dialog
+	static void BuildFishery(Transform game, Transform ui, UIController uic)
+	{
+		var fisheries = Add<FisheryController>("FisheryController", game);
+		fisheries.m_FisheryBoatParam = Params<FisheryBoatParam, FisheryBoatParam.Param>();
+		fisheries.m_FisheryRouteParam = Params<FisheryRouteParam, FisheryRouteParam.Param>();
+		fisheries.m_FisheryResultParam = Params<FisheryResultParam, FisheryResultParam.Param>();
+		var locater = At(game, "FisheryLocater").transform;
+		locater.localPosition = new Vector3(0f, -3f, 0.5f);
+		Set(fisheries, "m_FisheryLocater", locater.gameObject);
+		var boats = Add<FisheryManager>("FisheryBoat", At(locater, "FisheryHarbor").transform);
+		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
+		boats.m_Bollard = At(boats.transform, "Bollard");
+		fisheries.m_FisheryManager = Wire(boats);
+		Set(fisheries, "m_Boats", fisheries.m_FisheryBoatParam.Params.Select((p, i) =>
+		{
+			var boat = Add<FisheryBoat>(p.Name.ToString(), boats.transform);
+			boat.transform.localPosition = new Vector3(i * 1.5f, 0f, 0f);
+			Tap(boat.gameObject);
+			Set(boat, "m_OutsidePosition", boat.transform.position + new Vector3(-20f, 0f, 0f));
+			boat.m_OriginPosition = boat.transform.position;
+			return Wire(boat);
+		}).ToArray());
+		var broken = Add<ExtendBuildingObject>("BrokenFisheryHarbor", locater);
+		broken.gameObject.AddComponent<BrokenFisheryBoat>();
+		GameTap(null, broken.transform, Vector3.zero, broken.gameObject, "OnTap");
+		Set(broken, "m_Price", 300);
+		Set(broken, "m_BuildTime", 2);
+		Set(fisheries, "m_BrokenFisheryHarbor", Wire(broken));
+		Wire(fisheries);
+
+		// The route pop-up: the routes a page with their icons, the chosen route's info with its start and repair buttons.
+		var popup = ui.Find("FisheryPopup").GetComponent<FisheryBoatDialog>();
+		popup.gameObject.AddComponent<Animation>();
+		Parts(popup.transform, "Info:A Info/Name:T Info/AccountText:T Info/People/CounterFont:T Info/Time/CounterFont:T Info/Materials Menu:A",
+			"Info/Materials/Material_0/Item:I Info/Materials/Material_0/Count:T Info/Materials/Material_1/Item:I Info/Materials/Material_1/Count:T",
+			"Info/Materials/Material_2/Item:I Info/Materials/Material_2/Count:T Count/CounterFont:T Count/Item:I");
+		foreach (var path in new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" })
+			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform, Vector3.zero, popup.gameObject);
+		MenuButtons<FacilityButtonExtend>(popup, "Menu/FrontPage", "Batsu Bg:B New Item:I");
+		popup.gameObject.SetActive(false);
+		uic.m_FisheryPopUp = popup.gameObject;
+
+		var result = Add<FisheryResultDialog>("FisheryResultDialog", ui);
+		result.gameObject.AddComponent<Animation>();
+		Set(result, "m_usedMaterial", new Material[0]);
+		for (int i = 0; i < 6; i++)
+			Parts(result.transform, "Menu/FrontPage/Result_" + i + ":A Menu/FrontPage/Result_" + i + "/Inner/Item:I Menu/FrontPage/Result_" + i + "/Inner/Mask Menu/FrontPage/Result_" + i
+				+ "/Name:T Menu/FrontPage/Result_" + i + "/Count:T Menu/FrontPage/Result_" + i + "/New Menu/FrontPage/Result_" + i + "/Achieve Menu/FrontPage/Result_" + i + "/BackLight Menu/FrontPage/Result_" + i + "/RareLight");
+		foreach (var name in new[] { "CloseButton", "AddPage", "DegPage" })
+			Button(name, At(result.transform, "Menu").transform, Vector3.zero, result.gameObject);
+		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
+		Wire(result);
+		result.gameObject.SetActive(false);
+		uic.m_FisheryResultPopUp = result.gameObject;
+	}
+
+	// ---- F26 the explorer cave (broken until repaired) with the digger, and the scoops of its pop-up, dragged onto it
+	static void BuildExplorer(Transform game, UIController uic)
+	{
+		var explorer = Add<ExplorerController>("ExplorerController", game);
+		var locater = At(game, "ExplorerLocater").transform;
+		locater.localPosition = new Vector3(5f, 2f, 0.5f);
+		var cave = At(locater, "ExplorerCave");
+		// The digger with its truck, its sandbag and the haul's sprite.
+		var digger = Add<ExplorerManager>("ExplorerManager", cave.transform);
+		Tap(digger.gameObject);
+		digger.m_TruckParam = new ExplorerManager.TruckParam();
+		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
+		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
+		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
+			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
+		Set(explorer, "m_ExplorerLocater", locater.gameObject);
+		Set(explorer, "m_ExplorerCave", cave);
+		Set(explorer, "m_ExplorerManager", Wire(digger));
+		// ExtendBuildingObject.FinishExtend knows the cave by this name.
+		var broken = Add<ExtendBuildingObject>("BrokenCave", locater);
+		broken.gameObject.AddComponent<BrokenExplorerCave>();
+		GameTap(null, broken.transform, Vector3.zero, broken.gameObject, "OnTap");
+		Set(broken, "m_Price", 200);
+		Set(broken, "m_BuildTime", 2);
+		Set(explorer, "m_BrokenExplorerCave", Wire(broken));
+		Wire(explorer);
+
+		var popup = uic.m_ExplorerPopUp;
+		popup.AddComponent<Animation>();
+		int n = 0;
+		foreach (Transform tool in popup.transform)
+		{
+			tool.gameObject.tag = "UIObject";
+			tool.gameObject.AddComponent<BoxCollider>();
+			tool.gameObject.AddComponent<Animation>();
+			tool.localPosition = new Vector3(n++ * 1.5f, 0f, 0f);
+		}
+	}
+
+	// ---- building helpers of the area
+	// A table whose rows stand in its Params array, read from Data/<table class>.tsv and its area files, then enabled.
+	static T Params<T, P>() where T : ScriptableObject where P : new()
+	{
+		var table = ScriptableObject.CreateInstance<T>();
+		Set(table, "Params", Rows<P>(typeof(T).Name));
+		typeof(T).GetMethod("OnEnable", ALL)?.Invoke(table, null);
+		return table;
+	}
+
+	// An item icon: its renderer, sprite and ItemIconSprite.
+	static ItemIconSprite Icon(GameObject go)
+	{
+		go.AddComponent<MeshRenderer>();
+		Set(go.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		return go.AddComponent<ItemIconSprite>();
+	}
+
+	// The children a dialog's code finds by path: "path:kinds", kinds T text, S sprite, I item icon, B border, A animation.
+	static void Parts(Transform root, params string[] specs)
+	{
+		foreach (var spec in specs.SelectMany(s => s.Split(' ')))
+		{
+			var parts = spec.Split(':');
+			var go = At(root, parts[0]);
+			foreach (char kind in parts.Length > 1 ? parts[1] : string.Empty)
+				switch (kind)
+				{
+				case 'T': Text(go); break;
+				case 'S': go.AddComponent<MeshRenderer>(); Set(go.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); break;
+				case 'I': Icon(go); break;
+				case 'B': go.AddComponent<exSpriteBorder>(); break;
+				case 'A': go.AddComponent<Animation>(); break;
+				}
+		}
+	}
+
+	// The list buttons of a page (Button_0 ..): pressed, they call the dialog's ButtonPressed; each with its parts.
+	static void MenuButtons<B>(Component dialog, string page, string parts) where B : Component
+	{
+		for (int i = 0; i < FISHING_BUTTONS; i++)
+		{
+			var button = Button("Button_" + i, At(dialog.transform, page).transform, new Vector3(i * 1.5f - 2f, 1f, 0f), dialog.gameObject);
+			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+			Parts(button.transform, parts);
+			Wire(button.gameObject.AddComponent<B>(), false);
+		}
+	}
+
+	// What the touch path picks on the island: a collider tagged as a game object.
+	static void Tap(GameObject go)
+	{
+		go.AddComponent<BoxCollider>();
+		go.tag = "NonColorChangGameObject";
+	}
+
+	// A tap target on the island: its collider and a ButtonOnGame that sends method to target (on name's child, or on parent itself).
+	static GameObject GameTap(string name, Transform parent, Vector3 position, GameObject target, string method)
+	{
+		var go = name == null ? parent.gameObject : At(parent, name);
+		if (name != null) go.transform.localPosition = position;
+		Tap(go);
+		var tap = go.AddComponent<ButtonOnGame>();
+		Set(tap, "callbackObject", target);
+		Set(tap, "method", method);
+		return go;
+	}
+}
