@@ -42,7 +42,35 @@ public class IslandFixture : IDisposable
 		Host.Boot(Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
 		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
 		Host.RunFrames(30);
+		// A fresh island starts in the first tutorial: the player presses through it.
+		TutorialPressed = PassTutorial();
 		BootExceptions = Host.Exceptions;
+	}
+
+	public readonly int TutorialPressed;
+
+	/// <summary>Presses through the tutorial that runs (its speech bubbles and panels) until every line has ended; returns the presses.</summary>
+	public static int PassTutorial()
+	{
+		int presses = 0;
+		for (int i = 0; i < 100 && !TutorialController.IsEnded(); i++)
+		{
+			var target = TutorialButton();
+			if (target == null) { Host.RunFrames(5); continue; }
+			Host.Press(target);
+			presses++;
+		}
+		Host.RunFrames(10);
+		return presses;
+	}
+
+	/// <summary>The button the running tutorial waits for: the shown bubble's box or the panel's close button.</summary>
+	public static Transform TutorialButton()
+	{
+		var speech = UnityEngine.Object.FindObjectsOfType<SpeechManager>().FirstOrDefault(s => s.m_SpeechBg.activeSelf);
+		if (speech != null) return speech.transform.Find("ColliderBox");
+		var close = TutorialController.sInstance.m_CloseButton;
+		return close.gameObject.activeInHierarchy ? close.transform : null;
 	}
 
 	public void Dispose() { Host.Shutdown(); }

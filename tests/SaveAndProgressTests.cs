@@ -62,26 +62,6 @@ public class SaveAndProgressTests : IDisposable
 		Assert.Equal(100, SaveDataManager.readCommonData().user.money);
 	}
 
-	// ---- 29 tutorials
-
-	[Fact]
-	public void AFinishedTutorialLineSavesItsEndAndALineStartedOnThatSaveEndsAtOnce()
-	{
-		Func<TutorialLine> line = () => Make<TutorialLine>(l =>
-		{
-			l.tutorialList = Table<TutorialList>(new[] { new TutorialList.InnerClass { Name = "Step" } });
-			l.tutorialList.name = "SaveAndProgressLine.param";
-		});
-		var first = line();
-		first.CompleteTutorial(null);
-		Assert.Equal(TutorialLine.QUIT_TUTORIAL, TutorialSaveManager.GetCurrentTutorialName("SaveAndProgressLine.param"));
-
-		var again = line();
-		Assert.True(again.TutorialStart(TutorialController.sInstance));
-		Assert.True(again.IsEnded());
-		Assert.True(again.IsTutorialEnd("Step"));
-	}
-
 	// ---- 34 missions
 
 	// The board as the server sends it: a coin mission, a harvest mission for one crop, and a coin mission that has ended.

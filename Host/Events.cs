@@ -1,0 +1,67 @@
+// The start, events and tutorials: what the island scene held for the event buildings, the point and collection events and the tutorials.
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	// The speech bubbles of the tutorials' speakers (TutorialController.GetSpeech*).
+	static readonly string[] s_Speeches = { "SpeechCat", "SpeechNoBgCat", "SpeechAkindoCat", "SpeechVisitorCat" };
+
+	static partial void RegisterEvents()
+	{
+		// A bubble: its text, its background, its next mark and the box the player presses to go on.
+		foreach (var name in s_Speeches)
+			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
+			{
+				var speech = new GameObject(name).AddComponent<SpeechManager>();
+				// The text wakes with its background, when the bubble shows it: its letters then run one by one.
+				speech.m_SpeechBg = At(speech.transform, "SpeechBg");
+				speech.m_SpeechTextMesh = Text(At(speech.m_SpeechBg.transform, "SpeechText"));
+				Button("ColliderBox", speech.transform, Vector3.zero, speech.gameObject);
+				return Wire(speech).gameObject;
+			}));
+	}
+
+	static partial void BuildIslandEvents()
+	{
+		BuildTutorials();
+	}
+
+	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
+	// column Line names the line), the arrows and the box they point with, the panel, its black background and close button.
+	static void BuildTutorials()
+	{
+		var tc = Object.FindObjectOfType<TutorialController>();
+		var uic = UIController.sInstance ?? Object.FindObjectOfType<UIController>();
+		tc.m_UICamera = Object.FindObjectOfType<UICamera>().GetComponent<Camera>();
+		tc.m_ShopButton = uic.m_ShopButton.gameObject;
+		tc.m_OrderLineButton = uic.m_OrderLineButton;
+		tc.m_TutoGhostHand.gameObject.AddComponent<Animation>();
+		var paper = tc.m_BgPaper.transform;
+		tc.m_TutoDialogTitle = Text(At(paper, "TitleBg"));
+		tc.m_TutoDialogComment = Text(At(paper, "CommentText"));
+		var black = Wire(Add<TutorialBlackBackGround>("BgBlack", tc.transform));
+		black.gameObject.SetActive(false);
+		tc.m_BgBlack = black;
+		var close = Button("CloseButton", paper, new Vector3(0f, -3f, 0f), tc.gameObject);
+		close.gameObject.AddComponent<Animation>();
+		tc.m_CloseButton = close.gameObject.AddComponent<exSprite>();
+		close.gameObject.SetActive(false);
+		var uiArrow = EngineLoop.BuildAsset(() => new GameObject("UIArrow", typeof(MeshRenderer), typeof(TutorialArrowObject)));
+		var gameArrow = EngineLoop.BuildAsset(() => new GameObject("GameArrow", typeof(MeshRenderer), typeof(TutorialArrowObject)));
+		var box = EngineLoop.BuildAsset(() => Wire(new GameObject("UIBox", typeof(MeshRenderer)).AddComponent<TutorialUIBoxObject>()).gameObject);
+		foreach (var line in DataRows("tutorials").GroupBy(r => r["Line"]))
+		{
+			var component = tc.gameObject.AddComponent<TutorialLine>();
+			component.tutorialList = Table<TutorialList>(line.Select(r => Fill(new TutorialList.InnerClass(), r.Where(c => c.Key != "Line" && c.Key != "Panel").ToDictionary(c => c.Key, c => c.Value))).ToArray());
+			component.tutorialList.name = line.Key + ".param";
+			Set(component, "uiArrowPrefab", uiArrow);
+			Set(component, "gameArrowPrefab", gameArrow);
+			component.m_UIBoxPrefab = box.GetComponent<TutorialUIBoxObject>();
+			// The pictures the steps' panels show (column Panel).
+			foreach (var row in line.Where(r => r.ContainsKey("Panel") && r["Panel"].Length > 0))
+				At(paper, row["Panel"]);
+		}
+	}
+}
