@@ -1,0 +1,202 @@
+// Stand-in for the game's server, events part: the events held on in events.json (beside this assembly) and the paths of the event buildings, point, score and collection events.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LitJson;
+
+public partial class GameServer
+{
+	// What a user did in the events.
+	partial class User
+	{
+		// Seeks used by hide-and-seek event and island; trades made by exchange trade id; points sent by point event key.
+		public Dictionary<string, int> seeks = new Dictionary<string, int>();
+		public Dictionary<int, int> trades = new Dictionary<int, int>();
+		public Dictionary<string, int> eventPoints = new Dictionary<string, int>();
+		// The event currency totals the client reported, by event id; the day a friend's island last gave its item, by friend.
+		public Dictionary<int, int> eventCurrencies = new Dictionary<int, int>();
+		public Dictionary<string, DateTime> funassyiDays = new Dictionary<string, DateTime>();
+		// Event upgrades started, by eventUpgradeItemId.
+		public Dictionary<int, DateTime> upgrades = new Dictionary<int, DateTime>();
+	}
+
+	/// <summary>The events held on (events.json), read at the start.</summary>
+	public readonly JsonData events = ReadEvents();
+
+	static JsonData ReadEvents()
+	{
+		string file = Path.Combine(Path.GetDirectoryName(typeof(GameServer).Assembly.Location), "events.json");
+		return JsonMapper.ToObject(string.Join("\n", File.ReadAllLines(file).Where(l => !l.StartsWith("#"))));
+	}
+
+	partial void AddEventsPaths()
+	{
+		// The events' parameters go into the /parameter/get reply (and so into the score points /scoreevent/addpoint counts).
+		JsonData param = JsonMapper.ToObject(parameters);
+		foreach (var key in events["parameters"].Keys) param[key] = events["parameters"][key];
+		parameters = param.ToJson();
+		// The hide-and-seek events go with the login and the refresh.
+		var login = m_api["/user/login"];
+		m_api["/user/login"] = c =>
+		{
+			JsonData reply = JsonMapper.ToObject(JsonMapper.ToJson(login(c)));
+			reply["user"]["hideSeeks"] = HideSeeks(c.user);
+			return reply.ToJson();
+		};
+		var refresh = m_api["/user/refresh"];
+		m_api["/user/refresh"] = c =>
+		{
+			JsonData reply = JsonMapper.ToObject(JsonMapper.ToJson(refresh(c)));
+			reply["hideSeeks"] = HideSeeks(c.me);
+			return reply.ToJson();
+		};
+		m_api["/user-hide-seek/seek"] = Seek;
+		m_api["/exchange/show"] = c => Exchange(c.I("exchangeId"), c.me).ToJson();
+		m_api["/exchange/reward"] = Trade;
+		m_ajax["/event/eventcurrencystatus"] = c =>
+		{
+			c.me.eventCurrencies[c.I("eventId")] = c.I("totalCount");
+			return new { eventId = c.I("eventId"), itemId = c.I("itemId"), count = c.I("count"), totalCount = c.user.eventCurrencies[c.I("eventId")] };
+		};
+		m_ajax["/event/getfunassyiitem"] = c =>
+		{
+			DateTime last;
+			if (c.me.funassyiDays.TryGetValue(c.S("targetUser"), out last) && last == DateTime.Today) throw new Refusal(5001, "already got today");
+			c.user.funassyiDays[c.S("targetUser")] = DateTime.Today;
+			return events["funassyiItem"].ToJson();
+		};
+		m_ajax["/fishing/seteventparam"] = c => new { versionId = c.I("version"), alreadyGotPresentNum = AddPoints(c.me, "fishing" + c.I("version"), c.I("length") * c.I("count")) };
+		m_ajax["/flower/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = AddPoints(c.me, "flower" + c.S("key"), c.I("point") * c.I("count")) };
+		m_ajax["/explorer/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = AddPoints(c.me, "explorer" + c.S("key"), c.I("point") * c.I("count")) };
+		// json: the counts made since the last send, {"<List>":[{"eid","c"}]}.
+		m_ajax["/ordercountevent/seteventparam"] = c => new { countedEventList = Counts(c, "OrderCountEventList", "order").Select(x => new { eid = x.Key, alreadyGotPresentNum = x.Value }).ToList() };
+		m_ajax["/itemgetcountevent/seteventparam"] = c => new { recevedList = Counts(c, "ItemGetCountEventList", "itemget").Select(x => new { eventId = x.Key, newPresentCount = x.Value, hasAchieved = x.Value > 0 }).ToList() };
+		// No evolution is held: a rascal or a deco evolves when its score event's total reaches the last present point.
+		m_ajax["/rascalevent/hasevolved"] = c => new { hasEvolved = Evolved(c.me, 1) };
+		m_ajax["/evolveevent/hasevolved"] = c => new { hasEvolved = Evolved(c.me, c.I("scoreEventId")), point = Points(c.me, c.I("scoreEventId")) };
+		m_ajax["/user-event-upgrade/start"] = c =>
+		{
+			int id = c.I("eventUpgradeItemId");
+			if (!events["upgrades"].Keys.Contains(id.ToString())) throw new Refusal(5002, "no upgrade " + id);
+			c.me.upgrades[id] = DateTime.UtcNow;
+			return "{}";
+		};
+		m_ajax["/user-event-upgrade/complete"] = c =>
+		{
+			int id = c.I("eventUpgradeItemId");
+			DateTime start;
+			if (!c.me.upgrades.TryGetValue(id, out start)) throw new Refusal(5003, "upgrade not started " + id);
+			if ((DateTime.UtcNow - start).TotalSeconds < (int)events["upgrades"][id.ToString()]) throw new Refusal(5004, "upgrade not done " + id);
+			c.user.upgrades.Remove(id);
+			return "{}";
+		};
+	}
+
+	static int Points(User u, int scoreEventId)
+	{
+		int total;
+		u.scorePoints.TryGetValue(scoreEventId, out total);
+		return total;
+	}
+
+	bool Evolved(User u, int scoreEventId)
+	{
+		var points = events["presentPoints"];
+		return Points(u, scoreEventId) >= (int)points[points.Count - 1];
+	}
+
+	// Adds points to a point event; answers the presents its total has reached.
+	int AddPoints(User u, string key, int points)
+	{
+		int total;
+		u.eventPoints.TryGetValue(key, out total);
+		u.eventPoints[key] = total += points;
+		return events["presentPoints"].Cast<JsonData>().Count(p => (int)p <= total);
+	}
+
+	// The count events' counts: each event's new total, answered with the presents it has reached.
+	Dictionary<string, int> Counts(Call c, string list, string key)
+	{
+		JsonData counts = JsonMapper.ToObject(c.S("json"))[list];
+		return counts.Cast<JsonData>().ToDictionary(x => x["eid"].ToString(), x => AddPoints(c.me, key + x["eid"], (int)x["c"]));
+	}
+
+	// UserHideSeekEventModel of each event: the seeks the user has left on each island.
+	JsonData HideSeeks(User u)
+	{
+		var list = new JsonData();
+		list.SetJsonType(JsonType.Array);
+		foreach (JsonData e in events["hideSeeks"])
+		{
+			var model = JsonMapper.ToObject(e.ToJson());
+			model.Remove("reward");
+			model["seeks"] = JsonMapper.ToObject(JsonMapper.ToJson(new[] { 1, 2 }.Select(island => new { islandId = island, remainingCount = SeeksLeft(u, e, island) }).ToList()));
+			list.Add(model);
+		}
+		return list;
+	}
+
+	static int SeeksLeft(User u, JsonData e, int island)
+	{
+		int used;
+		u.seeks.TryGetValue(e["id"] + "/" + island, out used);
+		return Math.Max(0, (int)e["seeks"] - used);
+	}
+
+	// hideSeekObjectId, islandId: a seek of the object's event on that island, while the user has seeks left there.
+	object Seek(Call c)
+	{
+		int objectId = c.I("hideSeekObjectId"), island = c.I("islandId");
+		JsonData e = events["hideSeeks"].Cast<JsonData>().FirstOrDefault(x => x["objects"].Cast<JsonData>().Any(o => (int)o["id"] == objectId));
+		if (e == null) throw new Refusal(5005, "no hide-and-seek object " + objectId);
+		if (SeeksLeft(c.me, e, island) <= 0) throw new Refusal(5006, "no seeks left");
+		string key = e["id"] + "/" + island;
+		int used;
+		c.user.seeks.TryGetValue(key, out used);
+		c.user.seeks[key] = used + 1;
+		var reply = new JsonData();
+		reply["id"] = (int)e["id"];
+		reply["reward"] = JsonMapper.ToObject("{\"type\":\"ITEM\",\"itemId\":" + e["reward"]["itemId"] + ",\"itemCount\":" + e["reward"]["itemCount"] + "}");
+		reply["seeks"] = JsonMapper.ToObject(JsonMapper.ToJson(new[] { 1, 2 }.Select(i => new { islandId = i, remainingCount = SeeksLeft(c.user, e, i) }).ToList()));
+		return reply.ToJson();
+	}
+
+	JsonData Exchange(int id, User u)
+	{
+		JsonData exchange = events["exchanges"].Cast<JsonData>().FirstOrDefault(x => (int)x["id"] == id);
+		if (exchange == null) throw new Refusal(5007, "no exchange " + id);
+		exchange = JsonMapper.ToObject(exchange.ToJson());
+		foreach (JsonData trade in Trades(exchange)) trade["limitCount"] = TradesLeft(u, trade);
+		return exchange;
+	}
+
+	static IEnumerable<JsonData> Trades(JsonData exchange)
+	{
+		return exchange["categories"].Cast<JsonData>().SelectMany(g => g["lines"].Cast<JsonData>()).SelectMany(l => l["trades"].Cast<JsonData>());
+	}
+
+	// A trade's limit (-1: none) less the trades the user made.
+	static int TradesLeft(User u, JsonData trade)
+	{
+		int limit = (int)trade["limitCount"], made;
+		u.trades.TryGetValue((int)trade["id"], out made);
+		return limit < 0 ? -1 : Math.Max(0, limit - made);
+	}
+
+	// exchangeId, items (the trade's source items as JSON): the trade with those items, while its limit lasts.
+	object Trade(Call c)
+	{
+		string items = JsonMapper.ToObject(c.S("items")).ToJson();
+		JsonData trade = Trades(Exchange(c.I("exchangeId"), c.me)).FirstOrDefault(t => t["trade"]["items"].ToJson() == items);
+		if (trade == null) throw new Refusal(5008, "no such trade");
+		if ((int)trade["limitCount"] == 0) throw new Refusal(5009, "trade limit reached");
+		int made;
+		c.user.trades.TryGetValue((int)trade["id"], out made);
+		c.user.trades[(int)trade["id"]] = made + 1;
+		var reply = new JsonData();
+		reply["rewards"] = trade["trade"]["rewards"];
+		reply["limitCount"] = TradesLeft(c.user, trade);
+		return reply.ToJson();
+	}
+}
