@@ -82,7 +82,23 @@ public class FriendIslandController : MonoBehaviour
 
 		moveFriendIsland = true;
 
-		_LoadIsland();
+		// 友達の島データを受け取ってから島を切り替える. 取れなければマイ島へ戻る.
+		WebRequest.sInstance.LoadFriendIslandDataPartial(MoveIslandUserId, result =>
+		{
+			int version;
+			if (result.GetErrorCode() != ErrorCode.NON_ERROR || !SetFriendIslandSaveData(result.common, new List<string> { result.island_1, result.island_2 }, out version))
+			{
+				BackToHome(true);
+				return;
+			}
+			IsCatFood = result.isCatfood;
+			IsButterfly = result.isButterfly;
+			IsFunassyi = result.isFunassyi;
+			s_subData = result.subData;
+			UIController.sInstance.SetAlreadyLike(result.alreadyLike);
+			UIController.sInstance.SetAlreadyFriend(result.alreadyFriend);
+			_LoadIsland();
+		}, () => BackToHome(true));
 	}
 
 	/// <summary>

@@ -1,0 +1,71 @@
+// The start, friends area: what the scenes and prefabs held for friend islands, invites, island decorations, travelers and missions.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static partial class Host
+{
+	static partial void RegisterFriends()
+	{
+		Dialog<NetworkErrorDialog>("DialogNetworkError", null, "OKButton");
+		// The friend island map: an island box with one group of ten places, and the island icon it copies.
+		Dialog<MoveFriendIslandDialog>("DialogMoveFriendIsland", d =>
+		{
+			var box = Add<IslandBox>("IslandBox", d.transform);
+			var group = Add<IslandGroup>("IslandGroup", box.transform);
+			group.positions = Enumerable.Range(0, 10).Select(i => new Vector2(i % 5 * 1.5f - 3f, i / 5 * 1.5f)).ToArray();
+			Set(box, "islandScale", new[] { Vector3.one });
+			Set(box, "islandIconPrefab", IslandIcon());
+			Set(d, "m_IslandBox", Wire(box));
+		}, "CloseButton", "NextButton", "PrevButton", "AddFriendButton");
+		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d => Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>()),
+			"VisitButton", "RemoveButton", "CloseButton");
+	}
+
+	// An island on the map: pressed, it opens its menu.
+	static GameObject IslandIcon()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("FriendIslandIcon", typeof(Animation)).AddComponent<FriendIslandIcon>();
+			UIButton(Wire(icon).gameObject, icon.gameObject, "ButtonReleased");
+			return icon.gameObject;
+		});
+	}
+
+	static partial void BuildIslandFriends()
+	{
+		var ui = UIController.sInstance;
+		// The friend island's buttons: like, follow and home, with the marks their handlers switch.
+		foreach (var part in new[] { "Like_After_Icon", "Like_Before_Icon" }) At(ui.m_LikeButton.transform, part);
+		At(ui.m_LikeButton.transform, "Bg").AddComponent<Animation>().gameObject.AddComponent<exSpriteBorder>();
+		foreach (var part in new[] { "Friend_After_Icon", "Friend_Before_Icon" }) At(ui.m_FavoriteButton.transform, part);
+		Text(ui.m_LikeCount);
+		Text(ui.m_FriendAddress);
+		Text(At(ui.m_ExperienceGauge.transform, "FriendIslandBG/FriendName"));
+		UIButton(ui.m_LikeButton, ui.gameObject, "PushLikeButton").localPosition = new Vector3(5f, 3f, 0f);
+		UIButton(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").localPosition = new Vector3(5f, 1.5f, 0f);
+		var home = UIButton(new GameObject("HomeButton"), ui.gameObject, "ReturnHome");
+		home.SetParent(ui.transform, false);
+		home.localPosition = new Vector3(5f, 0f, 0f);
+		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
+		{
+			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();
+			Button("ButtonOK", dialog.transform, new Vector3(-1f, -3f, 0f), dialog.gameObject);
+			Button("ButtonNG", dialog.transform, new Vector3(1f, -3f, 0f), dialog.gameObject);
+			return Wire(dialog).gameObject;
+		});
+	}
+
+	// A UI button that sends its press to method on target.
+	static Transform UIButton(GameObject go, GameObject target, string method)
+	{
+		go.AddComponent<BoxCollider>();
+		go.tag = "Button";
+		var button = go.AddComponent<ButtonManager>();
+		button.CallBackClass = target;
+		button.MethodToEnded = method;
+		return go.transform;
+	}
+}

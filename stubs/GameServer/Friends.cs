@@ -1,0 +1,129 @@
+// Stand-in for the game's server, friends area: follows, friend islands (from each user's backup), likes, island names and fireworks, invites and nearby search.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+public partial class GameServer
+{
+	const int ERR_FRIEND_ALREADY_FOLLOW = 18014;
+	const int ERR_FRIENDISLAND_ALREADY_REGISTERED = 20004;
+	const int ERR_FRIENDISLAND_LACK_GOLD = 20009;
+	const int ERR_FRIENDISLAND_ALREADY_LIKE = 20013;
+	// A search finds the islands whose geohash shares this many leading characters (about 20 km).
+	const int GEO_PREFIX = 4;
+
+	/// <summary>
+	/// /friendisland/setislanddeco: by islandDecoType, its price in ruby and how many seconds it lasts.
+	/// </summary>
+	public Dictionary<int, int[]> islandDecos = new Dictionary<int, int[]> { { 0, new[] { 100, 3600 } }, { 1, new[] { 200, 7200 } } };
+
+	partial class User
+	{
+		public string islandName, geoHash;
+		public int shopLv, extendFieldLv, decoType;
+		public DateTime decoEnd;
+		public List<int> follows = new List<int>(), likedBy = new List<int>();
+	}
+
+	partial void AddFriendsPaths()
+	{
+		m_ajax["/friend/follow"] = c => Follow(c, false);
+		m_ajax["/friend/forcefollow"] = c => Follow(c, true);
+		m_ajax["/friend/unfollow"] = c => { c.me.follows.Remove(Find(c.I("targetUserId")).id); return new { alreadyFriend = false }; };
+		m_ajax["/friend/remove"] = c => { c.me.follows.Remove(Find(c.I("targetUserId")).id); return "{}"; };
+		m_ajax["/friend/quickpermit"] = c => { Follow(c, true); Find(c.I("targetUserId")).follows.Add(c.me.id); return "{}"; };
+		m_ajax["/friend/followlist"] = c =>
+		{
+			c.me.shopLv = c.I("shopLevel");
+			c.me.extendFieldLv = c.I("extendFieldLevel");
+			return new { friends = c.user.follows.Select(id => Island(m_users[id])).ToList(), myIsland = Island(c.user) };
+		};
+		m_ajax["/friend/followerlist"] = c =>
+		{
+			var followers = m_users.Values.Where(u => u.follows.Contains(c.me.id)).ToList();
+			int offset = c.I("offset"), limit = c.I("limit");
+			return new { friends = followers.Skip(offset).Take(limit).Select(u => Island(u)).ToList(), hasNext = offset + limit < followers.Count, followerCount = followers.Count };
+		};
+		// Islands with a name and a backup that the user does not follow yet.
+		m_ajax["/recommenduser/list"] = c => new { randomUsers = Visitable(c.me).Where(u => !c.user.follows.Contains(u.id)).Take(c.I("limit")).Select(u => Island(u)).ToList() };
+		m_ajax["/friendisland/myisland"] = c => new { myIsland = Island(c.me) };
+		m_ajax["/friendisland/create"] = c =>
+		{
+			if (c.me.islandName != null) throw new Refusal(ERR_FRIENDISLAND_ALREADY_REGISTERED, "already registered");
+			c.user.islandName = c.S("name");
+			c.user.shopLv = c.I("shopLevel");
+			c.user.extendFieldLv = c.I("extendFieldLevel");
+			return new { success = true };
+		};
+		m_ajax["/friendisland/changename"] = c => { c.me.islandName = c.S("name"); return new { myIsland = Island(c.user) }; };
+		m_ajax["/friendisland/addlike"] = c =>
+		{
+			User friend = Find(c.I("friendUserId"));
+			if (friend.likedBy.Contains(c.me.id)) throw new Refusal(ERR_FRIENDISLAND_ALREADY_LIKE, "already liked");
+			friend.likedBy.Add(c.user.id);
+			return new { friendIsland = Island(friend) };
+		};
+		m_ajax["/friendisland/getfriendislandinformation"] = c => new { friendIsland = Island(Find(c.I("friendUserId"))) };
+		m_ajax["/friendisland/getfriendislanddivided"] = c =>
+		{
+			User friend = Find(c.I("id"));
+			if (friend.common == null) throw new Refusal(2003, "no island data");
+			string island1, island2;
+			friend.islands.TryGetValue(1, out island1);
+			friend.islands.TryGetValue(2, out island2);
+			return new { common = friend.common, island_1 = island1, island_2 = island2, alreadyLike = friend.likedBy.Contains(c.me.id), alreadyFriend = c.user.follows.Contains(friend.id) };
+		};
+		// The backups hold the divided save only; a single-file save is not kept.
+		m_ajax["/friendisland/getisland"] = m_ajax["/friendisland/getfriendisland"] = c => { throw new Refusal(2003, "no single-file save"); };
+		m_ajax["/friendisland/setislanddeco"] = c =>
+		{
+			int[] deco;
+			if (!islandDecos.TryGetValue(c.I("islandDecoType"), out deco)) throw new Refusal(2003, "no deco " + c.S("islandDecoType"));
+			if (c.me.gold < deco[0]) throw new Refusal(ERR_FRIENDISLAND_LACK_GOLD, "lack gold");
+			c.user.gold -= deco[0];
+			c.user.decoType = c.I("islandDecoType");
+			c.user.decoEnd = DateTime.UtcNow.AddSeconds(deco[1]);
+			return new { my = My(c.user), myIsland = Island(c.user) };
+		};
+		m_ajax["/geo/createfriend"] = c => { c.me.geoHash = c.S("hash"); return new { success = true }; };
+		m_ajax["/geo/searchfriend"] = c => new { userList = Visitable(c.me).Where(u => u.geoHash != null && c.S("hash").Length >= GEO_PREFIX
+			&& u.geoHash.StartsWith(c.S("hash").Substring(0, GEO_PREFIX), StringComparison.Ordinal)).Select(u => Island(u)).ToList() };
+		m_api["/user/show"] = c =>
+		{
+			User u = Find(c.I("userId"));
+			return new { user = new { id = u.id }, liked = u.likedBy.Contains(c.me.id), isFriend = c.user.follows.Contains(u.id), catfoods = new string[0], isButterfly = false };
+		};
+	}
+
+	object Follow(Call c, bool force)
+	{
+		User friend = Find(c.I("targetUserId"));
+		if (c.me.follows.Contains(friend.id))
+		{
+			if (!force) throw new Refusal(ERR_FRIEND_ALREADY_FOLLOW, "already followed");
+		}
+		else c.user.follows.Add(friend.id);
+		return new { alreadyFriend = true };
+	}
+
+	IEnumerable<User> Visitable(User me)
+	{
+		return m_users.Values.Where(u => u != me && u.islandName != null && u.common != null);
+	}
+
+	/// <summary>
+	/// FriendListInfoModel: the island's detail (the level from its backup) and its fireworks.
+	/// </summary>
+	static object Island(User u)
+	{
+		int lv = 0;
+		try { lv = (int)JsonMapper.ToObject(u.common)["user"]["lv"]; } catch (Exception) { }
+		int left = (int)Math.Max(0, (u.decoEnd - DateTime.UtcNow).TotalSeconds);
+		return new
+		{
+			friendDetail = new { userId = u.id, name = u.islandName ?? string.Empty, likeCount = u.likedBy.Count, lv = lv, shopLv = u.shopLv, extendFieldLv = u.extendFieldLv, titleLevel = 0, address = u.id.ToString("D13") },
+			fireworks = new { typeId = u.decoType, on = left > 0, limit = left },
+		};
+	}
+}
