@@ -19,8 +19,12 @@ public static partial class Host
 			Set(box, "islandIconPrefab", IslandIcon());
 			Set(d, "m_IslandBox", Wire(box));
 		}, "CloseButton", "NextButton", "PrevButton", "AddFriendButton");
-		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d => Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>()),
-			"VisitButton", "RemoveButton", "CloseButton");
+		// The menu opens over the map: its buttons stand clear of the map's.
+		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d =>
+		{
+			Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>());
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
+		}, "VisitButton", "RemoveButton", "CloseButton");
 	}
 
 	// An island on the map: pressed, it opens its menu.
@@ -36,7 +40,7 @@ public static partial class Host
 
 	static partial void BuildIslandFriends()
 	{
-		var ui = UIController.sInstance;
+		var ui = Object.FindObjectOfType<UIController>();
 		// The friend island's buttons: like, follow and home, with the marks their handlers switch.
 		foreach (var part in new[] { "Like_After_Icon", "Like_Before_Icon" }) At(ui.m_LikeButton.transform, part);
 		At(ui.m_LikeButton.transform, "Bg").AddComponent<Animation>().gameObject.AddComponent<exSpriteBorder>();

@@ -18,7 +18,8 @@ public static partial class Host
 		var ui = new GameObject("UI");
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		// Behind the dialogs, which DialogManager opens at z -600.
+		uiCamera.transform.position = new Vector3(0f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();

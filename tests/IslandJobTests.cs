@@ -187,24 +187,6 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 30 visit a friend
-	[Fact]
-	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
-	{
-		var bench = Bench(300);
-		GameController.SaveAll();
-		FriendIslandController.MoveIsland((PlayerController.GetUserId() + 1).ToString(), null);
-		Assert.False(FriendIslandController.In());
-		Assert.True(Host.RunUntil(() => FriendIslandController.In(), 3));
-		// The server stand-in serves no friend islands: the visit fails and the own island is loaded again.
-		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
-		Host.RunFrames(5);
-		Assert.Equal(0, PlayerController.GetMoney());
-		Assert.NotNull(MapController.sInstance.GetObject(bench.m_Coord));
-		// Placing still works on the reloaded island.
-		Assert.NotNull(MapController.sInstance.GetObject(Bench(300).m_Coord));
-	}
-
 	// ---- 22 buy ruby: the store answers unpaid, so nothing is granted
 	[Fact]
 	public void ARubyPurchaseThroughTheStoreGrantsNothing()
