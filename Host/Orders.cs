@@ -52,7 +52,7 @@ public static partial class Host
 	static partial void BuildIslandOrders()
 	{
 		// The order tables the scene held, one row per order id.
-		GameController.sInstance.m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
+		Object.FindObjectOfType<GameController>().m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
 		// Island 1's line of visitors: they walk in from the spawn point, turn, wait one step before their place, then stand in line.
 		var line = Object.FindObjectOfType<ShopLineManager>();
 		Set(line, "m_ForSpawnPos", new Vector3(-20f, -10f, 0f));
