@@ -207,7 +207,7 @@ public static partial class Host
 	}
 
 	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
-	// Beside Host.exe where it was built (CodeBase: a test runner may run a shadow copy of it elsewhere).
+	// (CodeBase: where Host.exe stands, also when a test runner shadow-copies it)
 	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath), "Data"); } }
 
 	/// <summary>

@@ -16,15 +16,17 @@ public static partial class Host
 	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
 	static void BuildIsland()
 	{
+		// The UI stands apart from the island (Unity keeps them on their own layers): a ray of one camera meets only its own.
 		var ui = new GameObject("UI");
+		ui.transform.position = new Vector3(100000f, 0f, 0f);
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
-		// In front of the dialogs, which the dialog manager brings forward to z -600 and nearer.
-		uiCamera.transform.position = new Vector3(0f, 0f, -1000f);
+		uiCamera.transform.position = new Vector3(100000f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		// Where the scene held it: in front of the whole map (objects stand at z = y - 10).
+		gameCamera.transform.position = GameCamera.POSITION_DEFAULT;
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
@@ -66,6 +68,7 @@ public static partial class Host
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
 		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
@@ -84,9 +87,13 @@ public static partial class Host
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
 		var touch = Add<TouchController>("TouchController");
+		touch.m_GameCamera = gameCamera;
+		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		touch.m_UICamera = uic.m_UICamera = uiCamera;
+		touch.m_GameCamera = gameCamera;
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
@@ -113,31 +120,10 @@ public static partial class Host
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
 		Wire(Add<TutorialController>("TutorialController", ui.transform));
-		var fishing = Add<FishingController>("FishingController", game.transform);
-		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
-		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
-		Wire(fishing);
-		var fisheries = Add<FisheryController>("FisheryController", game.transform);
-		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
-		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
-		fisheries.m_FisheryManager = Wire(boats);
-		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
-		Wire(fisheries);
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
 		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
 		Add<ServerStatusController>("ServerStatusController");
-		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
-		// The digger with its truck, its sandbag and the haul's sprite.
-		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
-		digger.m_TruckParam = new ExplorerManager.TruckParam();
-		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
-		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
-		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
-			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
-		Set(explorer, "m_ExplorerManager", Wire(digger));
-		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
-		Wire(explorer);
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),

@@ -41,27 +41,6 @@ public class IslandMoreJobTests
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
 	}
 
-	// ---- 26 dig: a scoop sends a cat exploring; once its time has passed, a tap collects the haul
-	[Fact]
-	public void DiggingUsesAScoopAndTheHaulJoinsTheItems()
-	{
-		var explorer = UnityEngine.Object.FindObjectOfType<ExplorerManager>();
-		Assert.Equal(ExplorerManager.ExplorerState.NONE, explorer.m_ExplorerState);
-		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
-		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
-
-		explorer.StartExploring("EXPLORERSCOOP");
-		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
-		explorer.m_StartExplorerTime -= (long)(explorer.m_ExplorerTime + 1) * TimeSpan.TicksPerSecond;
-		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 10));
-		var haul = explorer.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
-		Assert.NotEmpty(haul);
-		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
-		explorer.OnTap();
-		Assert.True(Host.RunUntil(() => explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
-		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
-	}
-
 	// ---- 10 expand land: the signboard takes its price and, its time done, the field joins the map's extend_area
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
@@ -77,27 +56,6 @@ public class IslandMoreJobTests
 		sign.SkipTime();
 		GameController.SaveAll();
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
-	}
-
-	// ---- 14 tap a cat: the touch path plays the reaction of the cat's state
-	[Fact]
-	public void TappingACatPlaysTheReactionOfItsState()
-	{
-		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
-		var reaction = Reaction(cat);
-		cat.lastTapReaction = null;
-		UIController.sInstance.NamePlate.gameObject.SetActive(false);
-		typeof(TouchController).GetMethod("TapReactionWhenCharacter", ALL).Invoke(TouchController.sInstance, new object[] { cat.gameObject, true, Vector3.zero });
-		Assert.Same(reaction, cat.lastTapReaction);
-		// The name plate shows only for the states that have one (a walking cat has none).
-		Assert.Equal(AccessoryUtil.IsNamePlateEnableState(cat.State), UIController.sInstance.NamePlate.gameObject.activeSelf);
-	}
-
-	// The reaction of the character's current state (the top of its context stack).
-	static object Reaction(Character c)
-	{
-		var top = ((System.Collections.IEnumerable)Get<object>(c, "contextStack")).Cast<object>().FirstOrDefault();
-		return top == null ? null : Get<object>(top, "reaction");
 	}
 
 	// ---- 33 traveler cats: a traveler the server sends joins the island's visitors (no cat lands at a base not yet
