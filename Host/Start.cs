@@ -13,7 +13,6 @@ public static partial class Host
 	{
 		// The server's tables: the login-bonus sheet and the serial codes (item by name, as ItemList writes it).
 		s_Server.loginBonus = DataRows("loginbonus").Select(r => Fill(new GameServer.LoginBonusDay { itemId = ItemId(r) }, r)).ToList();
-		s_Server.latestNewsId = DataRows("news").Select(r => int.Parse(r["id"])).DefaultIfEmpty(0).Max();
 		s_Server.serialCodes = DataRows("serialcodes").Select(r => Fill(new GameServer.SerialCode { itemId = ItemId(r) }, r)).ToList();
 		Dialog<ConfigDialog>("DialogConfig", Closed<ConfigDialog>(BuildConfig), "CloseButton", "BackButton",
 			"TopGroup/SEButton", "TopGroup/BGMButton", "TopGroup/PushButton", "TopGroup/StopperButton", "TopGroup/SecurityButton", "TopGroup/SNSButton",
@@ -78,6 +77,10 @@ public static partial class Host
 		// The ship's prefab plays its arrival and departure clips.
 		var ship = Object.FindObjectOfType<ShipController>();
 		if (ship.GetComponent<Animation>() == null) ship.gameObject.AddComponent<Animation>();
+		// A tutorial's speech bubble takes the tutorial controller's local position as its world position: there it
+		// stands where the UI is, before the UI camera that its presses are cast from (the login bonus waits for them).
+		var tutorial = Object.FindObjectOfType<TutorialController>();
+		tutorial.transform.localPosition = tutorial.transform.parent.position;
 	}
 
 	// A text field: its button, the keyboard that opens on it (texts up to 256 characters) and the text it shows.

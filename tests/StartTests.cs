@@ -94,7 +94,8 @@ public class StartTests
 	// The error dialog that a refusal opens, if any, closed with its OK button.
 	internal static void CloseError()
 	{
-		if (!Open("DialogNetworkError")) return;
+		var front = Singleton<DialogManager>.I.ForefrontPanel;
+		if (front == null || front.name != "DialogNetworkError") return;
 		Shown("DialogNetworkError", "OKButton");
 		Press("DialogNetworkError", "OKButton");
 		Assert.True(Host.RunUntil(() => !Open("DialogNetworkError"), 300));
@@ -209,14 +210,16 @@ public class StartTests
 	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
+		// A day passes and a news item is published.
 		Host.Server.clock += TimeSpan.FromDays(1);
+		Host.Server.latestNewsId = PlayerController.GetLatestNewsId() + 1;
 		long money = PlayerController.GetMoney();
 		int ruby = PlayerController.GetRuby();
 		int presents = Presents().list.Count;
 		PlayerController.SetLevel(2);
 		EngineLoop.Pause(true);
 		EngineLoop.Pause(false);
-		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + " touch " + TouchController.m_TouchableFlag + IslandFixture.Log);
 		var bonus = UIController._GetDialog("DialogLoginBonus").GetComponent<LoginBonusDialog>().m_LoginBonusModel;
 		Assert.True(bonus.isAdd && bonus.mark >= 1);
 		// Ruby is granted at once, the other rows come as a present.
@@ -225,7 +228,7 @@ public class StartTests
 		CloseLoginBonus();
 		Assert.False(Open("DialogLoginBonus"));
 		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
-		Assert.Equal(1, PlayerController.GetLatestNewsId());
+		Assert.Equal(Host.Server.latestNewsId, PlayerController.GetLatestNewsId());
 		Close("DialogNews");
 
 		// The same day again: nothing more.
