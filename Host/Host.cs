@@ -105,9 +105,9 @@ public static partial class Host
 			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
 		// The prefabs the island loads from Resources: the name plate and the dialogs its start path opens.
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
-		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
+		Dialog<PresentBoxDialog>("DialogPresentBox", null, "AcceptMultiple", "CloseButton");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
-		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		Dialog<PresentGetDialog>("DialogPresentGet", null, "CloseButton");
 		RegisterItems();
 		RegisterStart();
 		RegisterBuild();

@@ -16,14 +16,18 @@ public static partial class Host
 	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
 	static void BuildIsland()
 	{
+		// The UI and its camera stand apart from the island, as the code's ray casts (no layer masks) need: each camera's
+		// rays meet only its own objects; the UI camera stands in front of the dialogs' depth (DialogManager's z from -600).
 		var ui = new GameObject("UI");
+		ui.transform.position = UI_PLACE;
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		uiCamera.transform.position = UI_PLACE + new Vector3(0f, 0f, -2000f);
+		uiCamera.farClipPlane = 4000f;
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		gameCamera.transform.position = new Vector3(0f, 0f, -100f);
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
@@ -65,6 +69,7 @@ public static partial class Host
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
 		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
@@ -78,11 +83,24 @@ public static partial class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
+		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
+		var hud = At(ui.transform, "DefaultUI").transform;
+		string[] huds = { "SHOP", "PresentBox", "OrderLine", "Achievement", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
+		for (int i = 0; i < huds.Length; i++)
+		{
+			int slash = huds[i].IndexOf('/');
+			var parent = slash < 0 ? hud : At(hud, huds[i].Substring(0, slash)).transform;
+			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
+				.GetComponent<ButtonManager>().MethodToEnded = "Open";
+		}
+		Button("Config", shutter.transform, new Vector3(4f, -4f, 0f), shutter.gameObject);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
 		var touch = Add<TouchController>("TouchController");
+		touch.m_UICamera = uiCamera;
+		touch.m_GameCamera = gameCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
@@ -111,7 +129,8 @@ public static partial class Host
 		customers.characterPrefab = chara;
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
-		Wire(Add<TutorialController>("TutorialController", ui.transform));
+		Add<TutorialController>("TutorialController", ui.transform).m_UICamera = uiCamera;
+		Wire(Object.FindObjectOfType<TutorialController>());
 		var fishing = Add<FishingController>("FishingController", game.transform);
 		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
 		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
@@ -124,7 +143,9 @@ public static partial class Host
 		Wire(fisheries);
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
-		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		var switcher = Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform);
+		switcher.m_DefaultUIBox = hud;
+		Wire(switcher);
 		Add<ServerStatusController>("ServerStatusController");
 		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
 		// The digger with its truck, its sandbag and the haul's sprite.
@@ -161,14 +182,31 @@ public static partial class Host
 		BuildIslandDebug();
 	}
 
-	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	static readonly Vector3 UI_PLACE = new Vector3(1000f, 0f, 0f);
+
+	// The character prefab: the sprite and its animation with a clip (one blank frame, played once) for each name the
+	// character code asks for, the collider tagged "Chara" that taps hit, the animation and accessory managers, the character.
 	static GameObject CharaPrefab()
 	{
 		return EngineLoop.BuildAsset(() =>
 		{
 			var go = new GameObject("Character");
+			go.tag = "Chara";
+			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
 			go.AddComponent<exSprite>();
-			go.AddComponent<exSpriteAnimation>();
+			var clips = go.AddComponent<exSpriteAnimation>();
+			var names = new HashSet<string>();
+			foreach (CharaAnime anime in Enum.GetValues(typeof(CharaAnime)))
+				foreach (var direction in new[] { Character.DIRECTION.Front, Character.DIRECTION.Back })
+					try { names.Add(CharacterAnimeManager.GetAnimeName(anime, direction)); }
+					catch (KeyNotFoundException) { }
+			foreach (var name in names.Where(n => n != null))
+			{
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = name;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				clips.animations.Add(clip);
+			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());

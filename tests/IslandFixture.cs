@@ -31,6 +31,8 @@ public class IslandFixture : IDisposable
 	public readonly bool Booted;
 	public readonly int BootExceptions;
 	public static string Log = string.Empty;
+	/// <summary>The data folder the game was booted on.</summary>
+	public readonly string Folder;
 
 	public IslandFixture()
 	{
@@ -39,7 +41,7 @@ public class IslandFixture : IDisposable
 		// What the earlier collections left, kept across loads too (their Credentials point at their stopped servers), goes first.
 		foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
 			if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-		Host.Boot(Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
+		Host.Boot(Folder = Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
 		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
 		Host.RunFrames(30);
 		BootExceptions = Host.Exceptions;
