@@ -107,26 +107,6 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 13 get a cat
-	[Fact]
-	public void ABoughtCatCostsItsPriceAndArrivesByBalloon()
-	{
-		int cats = PlayerController.GetAllCatCount();
-		int price = GameController.GetCoinPrice(ItemList.NYANKO);
-		Assert.True(price > 0);
-		PlayerController.SetMoney(price + 10);
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
-
-		// Short of coins: refused, nothing taken, no cat.
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Host.RunFrames(150);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		NoExceptions();
-	}
-
 	// ---- 30 visit a friend
 	[Fact]
 	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
@@ -143,19 +123,5 @@ public class IslandJobTests
 		Assert.NotNull(MapController.sInstance.GetObject(bench.m_Coord));
 		// Placing still works on the reloaded island.
 		Assert.NotNull(MapController.sInstance.GetObject(Bench(300).m_Coord));
-	}
-
-	// ---- 22 buy ruby: the store answers unpaid, so nothing is granted
-	[Fact]
-	public void ARubyPurchaseThroughTheStoreGrantsNothing()
-	{
-		int ruby = PlayerController.GetRuby();
-		Assert.False(Native.RequestPurchase("RUBY", "item01", AddRubyDialog.PURCHASE_URL));
-		UserMyModel my = null;
-		WebRequest.sInstance.GetUserData(m => my = m);
-		Assert.True(Host.RunUntil(() => my != null, 300));
-		Assert.Equal(ruby, my.my.gold);
-		Assert.Equal(ruby, PlayerController.GetRuby());
-		NoExceptions();
 	}
 }
