@@ -82,6 +82,17 @@ public static partial class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
+		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
+		var hud = At(ui.transform, "DefaultUI").transform;
+		string[] huds = { "SHOP", "PresentBox", "OrderLine", "Achievement", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
+		for (int i = 0; i < huds.Length; i++)
+		{
+			int slash = huds[i].IndexOf('/');
+			var parent = slash < 0 ? hud : At(hud, huds[i].Substring(0, slash)).transform;
+			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
+				.GetComponent<ButtonManager>().MethodToEnded = "Open";
+		}
+		Button("Config", shutter.transform, new Vector3(4f, -4f, 0f), shutter.gameObject);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
@@ -119,10 +130,13 @@ public static partial class Host
 		customers.characterPrefab = chara;
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
-		Wire(Add<TutorialController>("TutorialController", ui.transform));
+		Add<TutorialController>("TutorialController", ui.transform).m_UICamera = uiCamera;
+		Wire(Object.FindObjectOfType<TutorialController>());
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
-		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		var switcher = Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform);
+		switcher.m_DefaultUIBox = hud;
+		Wire(switcher);
 		Add<ServerStatusController>("ServerStatusController");
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
@@ -148,14 +162,29 @@ public static partial class Host
 		BuildIslandDebug();
 	}
 
-	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	// The character prefab: the sprite and its animation with a clip (one blank frame, played once) for each name the
+	// character code asks for, the collider tagged "Chara" that taps hit, the animation and accessory managers, the character.
 	static GameObject CharaPrefab()
 	{
 		return EngineLoop.BuildAsset(() =>
 		{
 			var go = new GameObject("Character");
+			go.tag = "Chara";
+			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
 			go.AddComponent<exSprite>();
-			go.AddComponent<exSpriteAnimation>();
+			var clips = go.AddComponent<exSpriteAnimation>();
+			var names = new HashSet<string>();
+			foreach (CharaAnime anime in Enum.GetValues(typeof(CharaAnime)))
+				foreach (var direction in new[] { Character.DIRECTION.Front, Character.DIRECTION.Back })
+					try { names.Add(CharacterAnimeManager.GetAnimeName(anime, direction)); }
+					catch (KeyNotFoundException) { }
+			foreach (var name in names.Where(n => n != null))
+			{
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = name;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				clips.animations.Add(clip);
+			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());
