@@ -14,6 +14,9 @@ public static partial class Host
 		ShopLayout();
 		Dialog<ShopDialog>("DialogSHOP", ShopParts, "CloseButton");
 		Dialog<ShopAkindoDialog>("DialogSHOPAkindo", AkindoParts);
+		foreach (var name in new[] { "DialogRepairTram", "DialogBuildingExtend", "DialogExtendCave", "DialogExtendFishery", "DialogRepairTraveler" })
+			Dialog<ExtendBuildingDialog>(name, null, "CloseButton", "ConsumeButton");
+		Dialog<MapChangeDialog>("DialogMapChange", null, "CloseButton", "ButtonOK");
 	}
 
 	static partial void BuildIslandBuild()
@@ -28,6 +31,48 @@ public static partial class Host
 			Set(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i], copy.gameObject);
 			Object.DestroyImmediate(button);
 		}
+
+		// The fishing point and its broken pier stand under their locater (island 2 hides it, Game stays).
+		var game = GameObject.Find("Game").transform;
+		var fishing = Object.FindObjectOfType<FishingController>();
+		foreach (var point in new Component[] { fishing.m_FishingPoint, fishing.m_BrokenFishingPoint })
+			if (point.transform.parent == game) point.transform.SetParent(At(game, "FishingPointLocater").transform, false);
+
+		// The tram to the other island; island 1's is repaired by its builder first.
+		bool second = GameController.LoadMapNo == (int)MAP_TYPE.SECOND_MAP;
+		var tram = Add<TramController>("Tram", game);
+		tram.gameObject.tag = "GameObject";
+		tram.gameObject.AddComponent<BoxCollider>();
+		tram.transform.localPosition = new Vector3(-60f, 0f, 0f);
+		Set(tram, "m_destination", second ? MAP_TYPE.FIRST_MAP : MAP_TYPE.SECOND_MAP);
+		Set(tram, "m_tapAnim", tram.gameObject.AddComponent<Animation>());
+		tram.m_tram = At(tram.transform, "TramBody").transform;
+		if (!second) Set(tram, "m_builder", Building(Add<ExtendBuildingObject>("TramBuilder", tram.transform)));
+		Set(tram, "m_apronTramPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("ApronTram").AddComponent<TramCatController>()).gameObject));
+		Object.FindObjectOfType<MapController>().m_tramObject = Wire(tram, false);
+
+		// The explorer's cave finishes by its object name.
+		FieldValue<ExtendBuildingObject>(Object.FindObjectOfType<ExplorerController>(), "m_BrokenExplorerCave").name = "BrokenCave";
+		// The buildings repaired or built for coins: price, build time and kind from Data/buildings*.tsv, by object name.
+		foreach (var building in Object.FindObjectsOfType<ExtendBuildingObject>())
+			if (building.name != "TramBuilder") Building(building);
+	}
+
+	static ExtendBuildingObject Building(ExtendBuildingObject building)
+	{
+		foreach (var row in DataRows("buildings").Where(r => r["name"] == building.name))
+		{
+			row.Remove("name");
+			Fill(building, row);
+		}
+		// The gate cats walk up, one to each of its four work points, and back.
+		Vector3 at = building.transform.position;
+		Set(building, "m_GateNyan_Prefab", CharaPrefab());
+		Set(building, "m_ToCheckPoints", new[] { at + new Vector3(-4f, 0f, 0f) });
+		Set(building, "m_WorkPoints", new[] { at + new Vector3(-2f, 1f, 0f), at + new Vector3(2f, 1f, 0f), at + new Vector3(-2f, -1f, 0f), at + new Vector3(2f, -1f, 0f) });
+		Set(building, "m_BackCheckPoints", new[] { at + new Vector3(-4f, 0f, 0f), at + new Vector3(-8f, 0f, 0f) });
+		Set(building, "m_ExtendParticle_Prefab", EngineLoop.BuildAsset(() => new GameObject("ExtendParticle")));
+		return building;
 	}
 
 	// ---- the shop layout: the "shop" list of /parameter/get, one category a row of Data/shop*.tsv

@@ -24,7 +24,7 @@ public static partial class Host
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		gameCamera.transform.position = new Vector3(0f, 0f, -1000f);
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
@@ -48,7 +48,7 @@ public static partial class Host
 		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
 
 		var chara = CharaPrefab();
-		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray()) };
+		var tables = new { items = ItemTable(), prices = PriceTable(), levels = Table<LevelController>(Enumerable.Range(0, 101).Select(l => new LevelController.InnerClass()).ToArray()) };
 		var gc = Add<GameController>("GameController");
 		gc.m_ItemList = tables.items;
 		gc.m_ItemPriceListParam = tables.prices;

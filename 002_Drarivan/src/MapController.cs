@@ -710,21 +710,30 @@ public class MapController : MonoBehaviour
 	public void SetLeaveTime(long leaveTime) { m_LeaveTime = leaveTime; }
 	public void UpdateLeaveTime() { m_LeaveTime = DateTime.Now.Ticks; }
 
-	public MapObjectModel GetMapObjectData() { return m_MapObject; }
+	/// <summary>
+	/// The island's objects to save: the tram's repair state from its builder.
+	/// </summary>
+	public MapObjectModel GetMapObjectData()
+	{
+		var tram = GetTramObject();
+		if (tram != null && tram.GetSaveData() != null) m_MapObject.tram = tram.GetSaveData();
+		return m_MapObject;
+	}
 
 	public void LoadMapObjectData(MapObjectModel model)
 	{
 		m_MapObject = model;
+		var tram = GetTramObject();
+		if (tram != null) tram.Load(m_MapObject.tram);
 		if (m_MapObject.tram == null) m_MapObject.tram = new MapObjectModel.TramModel();
 	}
 
 	/// <summary>
-	/// Shows the objects of the functions that have been unlocked (the tram once its function opens).
+	/// Shows the objects of the functions that have been unlocked. The tram stays shown: a tap on it below its level
+	/// gives the level caution, above it the repair.
 	/// </summary>
 	public void OnFunctionLoaded()
 	{
-		var tram = GetTramObject();
-		if (tram != null) tram.gameObject.SetActive(m_MapObject.tram.hasExtended || m_MapType == MAP_TYPE.SECOND_MAP);
 	}
 
 	/// <summary>
