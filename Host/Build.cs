@@ -17,6 +17,8 @@ public static partial class Host
 		foreach (var name in new[] { "DialogRepairTram", "DialogBuildingExtend", "DialogExtendCave", "DialogExtendFishery", "DialogRepairTraveler" })
 			Dialog<ExtendBuildingDialog>(name, null, "CloseButton", "ConsumeButton");
 		Dialog<MapChangeDialog>("DialogMapChange", null, "CloseButton", "ButtonOK");
+		Dialog<ExtendFieldDialog>("DialogExtendField", null, "CloseButton", "ConsumeButton");
+		Dialog<ExtendField2Dialog>("DialogExtendField2", null, "CloseButton", "ConsumeButton");
 	}
 
 	static partial void BuildIslandBuild()
@@ -50,6 +52,35 @@ public static partial class Host
 		if (!second) Set(tram, "m_builder", Building(Add<ExtendBuildingObject>("TramBuilder", tram.transform)));
 		Set(tram, "m_apronTramPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("ApronTram").AddComponent<TramCatController>()).gameObject));
 		Object.FindObjectOfType<MapController>().m_tramObject = Wire(tram, false);
+
+		// Island 1's land to open: the broken bridge, staircase and beach and the bushes' signboards, each with its sign
+		// id, kind, prices and the fields it opens, from Data/extendfields*.tsv.
+		if (!second)
+		{
+			var firstMap = Object.FindObjectOfType<FirstMapManager>();
+			var bushes = Add<BushManager>("BushBox(Clone)", game);
+			var signs = new List<ExtendFieldManager>();
+			foreach (var row in DataRows("extendfields"))
+			{
+				string name = row["name"];
+				var sign = name.StartsWith("Broken") ? FieldValue<ExtendFieldManager>(firstMap, "m_" + name) : Add<ExtendFieldManager>(name, bushes.transform);
+				if (sign.transform.parent == bushes.transform) signs.Add(sign);
+				foreach (var rect in new[] { "FieldPos", "FieldSize" })
+				{
+					Set(sign, "m_" + rect, row[rect].Split(',').Select(c => new Vector2Int(int.Parse(c.Split(':')[0]), int.Parse(c.Split(':')[1]))).ToArray());
+					row.Remove(rect);
+				}
+				row.Remove("name");
+				Fill(sign, row);
+				var first = FieldValue<Vector2Int[]>(sign, "m_FieldPos")[0];
+				sign.transform.position = Object.FindObjectOfType<MapController>().GetPositionByCoord(first);
+				sign.gameObject.tag = "GameObject";
+				sign.gameObject.AddComponent<BoxCollider>();
+			}
+			Set(bushes, "m_signBoardList", signs);
+			Set(Object.FindObjectOfType<MapController>(), "m_BushManager", bushes);
+			Set(firstMap, "m_KanbanList", signs.ToArray());
+		}
 
 		// The explorer's cave finishes by its object name.
 		FieldValue<ExtendBuildingObject>(Object.FindObjectOfType<ExplorerController>(), "m_BrokenExplorerCave").name = "BrokenCave";

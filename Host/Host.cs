@@ -30,6 +30,9 @@ public static partial class Host
 	/// <summary>The exceptions the game logged since Boot.</summary>
 	public static int Exceptions { get { return s_Exceptions; } }
 
+	/// <summary>Whether the Host plays the user's part during boot (PlayUser); a test that plays it itself turns it off.</summary>
+	public static bool PlayBoot = true;
+
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
@@ -95,7 +98,7 @@ public static partial class Host
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
-		s_Server = new GameServer(port);
+		s_Server = new GameServer(port, Path.Combine(dataFolder, "server.dat"));
 		s_Server.Start();
 		// The process's first HTTP request takes longer than the game's frame-counted timeouts allow: made once here.
 		try { new WebClient().DownloadString("http://127.0.0.1:" + port + "/"); } catch (WebException) { }
@@ -108,6 +111,7 @@ public static partial class Host
 		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
 		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		RegisterItems();
 		RegisterStart();
 		RegisterBuild();
 		RegisterFarm();
@@ -155,7 +159,7 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		if (BootController.sInstance == null) return;
+		if (BootController.sInstance == null || !PlayBoot) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)

@@ -1,10 +1,12 @@
-// Stand-in for the game's server: answers the client's /ajax and Api calls over HTTP on 127.0.0.1 from an in-memory record per user.
+// Stand-in for the game's server: answers the client's /ajax and Api calls over HTTP on 127.0.0.1 from a record per user, kept in a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using LitJson;
@@ -15,6 +17,8 @@ using LitJson;
 /// calls (ApiRequester) get their model or a bare number, a refusal as
 /// "error":{"type":...,"message":...}. Form fields come urlencoded: strings raw, numbers as text,
 /// bools as true/false. An unknown path answers 404, which both clients take as a failure.
+/// The record (the users and every other non-public serializable field: id counters, an area's tables) lasts across
+/// restarts in the file given to the constructor: read there, written after each answered call.
 /// </summary>
 public partial class GameServer
 {
@@ -26,6 +30,8 @@ public partial class GameServer
 	const int TRAVELER_STAY = 24 * 3600;
 	// Item presents are client-applied: the client reads the type as 1000 + the item's ObjectId.
 	const int PRESENT_ITEM_TYPE = 1000;
+	// The client's present types: ruby ("gold") is applied here, coins ("money") and cat coins by the client.
+	const int PRESENT_GOLD_TYPE = 1, PRESENT_MONEY_TYPE = 2, PRESENT_CATCOIN_TYPE = 7;
 
 	class Refusal : Exception
 	{
@@ -34,7 +40,7 @@ public partial class GameServer
 	}
 
 	[Serializable]
-	class Present { public long id; public int itemId, count; public string createdAt; }
+	class Present { public long id; public int itemId, count; public string createdAt, type = "product", text = string.Empty; }
 
 	[Serializable]
 	class Traveler { public int id, userId, headId, bodyId; public DateTime arrivedAt; }
@@ -106,6 +112,7 @@ public partial class GameServer
 	}
 
 	readonly int m_port;
+	readonly string m_file;
 	readonly Dictionary<int, User> m_users = new Dictionary<int, User>();
 	readonly Dictionary<string, Func<Call, object>> m_ajax;
 	readonly Dictionary<string, Func<Call, object>> m_api;
@@ -153,19 +160,16 @@ public partial class GameServer
 	/// </summary>
 	public readonly List<string> reports = new List<string>();
 
-	public GameServer(int port)
+	public GameServer(int port, string file = null)
 	{
 		m_port = port;
+		m_file = file;
 		m_ajax = new Dictionary<string, Func<Call, object>>
 		{
 			{ "/user/create", CreateUser },
 			{ "/user/my", c => new { my = My(c.me) } },
 			{ "/present/list", ListPresents },
 			{ "/present/accept", AcceptPresents },
-			// No bonus table is held, so a login adds nothing and only points to the news.
-			{ "/loginBonus/list", c => new { isAdd = false, itemList = new object[0], latestNewsId = latestNewsId, my = c.user == null ? null : My(c.user) } },
-			// No advanced (e-mail) accounts are served here: /register/* is not answered.
-			{ "/advanced/checkstatus", c => new { isNotOpen = true } },
 			{ "/advanced/checkrecommendstatus", c => new { isRecommendedAdvancedUser = false } },
 			{ "/function/getfunctionnote", c => new { elements = functionNotes.Select(f => new { functionKey = f.Key, isEnable = f.Value }).ToList() } },
 			{ "/parameter/get", c => parameters },
@@ -252,6 +256,35 @@ public partial class GameServer
 		AddEventsPaths();
 		AddFriendsPaths();
 		AddDebugPaths();
+		if (m_file != null && File.Exists(m_file))
+		{
+			using (var stream = File.OpenRead(m_file))
+			{
+				var record = (Dictionary<string, object>)new BinaryFormatter().Deserialize(stream);
+				foreach (FieldInfo f in RecordFields())
+				{
+					object value;
+					if (record.TryGetValue(f.Name, out value)) f.SetValue(this, value);
+				}
+			}
+		}
+	}
+
+	// The fields the record file keeps: the non-public ones of serializable data, not the port, file, listener or path tables.
+	IEnumerable<FieldInfo> RecordFields()
+	{
+		return GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType.IsSerializable
+			&& f.Name != "m_port" && f.Name != "m_file" && f.Name != "m_ajax" && f.Name != "m_api");
+	}
+
+	void Save()
+	{
+		if (m_file == null) return;
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(m_file)));
+		using (var stream = File.Create(m_file + ".new"))
+			new BinaryFormatter().Serialize(stream, RecordFields().ToDictionary(f => f.Name, f => f.GetValue(this)));
+		File.Copy(m_file + ".new", m_file, true);
+		File.Delete(m_file + ".new");
 	}
 
 	// Each job area adds its paths to m_ajax and m_api in its own file (stubs/GameServer/<Area>.cs).
@@ -329,9 +362,16 @@ public partial class GameServer
 			{
 				lock (m_users)
 				{
-					object reply = handler(new Call(context, m_users));
-					// Api<int> takes a bare number, which JsonMapper does not write at top level.
-					body = reply as string ?? (reply is int ? reply.ToString() : JsonMapper.ToJson(reply));
+					try
+					{
+						object reply = handler(new Call(context, m_users));
+						// Api<int> takes a bare number, which JsonMapper does not write at top level.
+						body = reply as string ?? (reply is int ? reply.ToString() : JsonMapper.ToJson(reply));
+					}
+					finally
+					{
+						Save();
+					}
 				}
 			}
 		}
@@ -406,6 +446,7 @@ public partial class GameServer
 		List<long> ids = c.Ids("ids");
 		List<Present> taken = c.me.presents.Where(p => ids.Contains(p.id)).ToList();
 		c.user.presents.RemoveAll(taken.Contains);
+		c.user.gold += taken.Where(p => p.type == "gold").Sum(p => p.count);
 		return new { pageNum = 0, hasNext = false, acceptList = Accepted(new List<long>(), taken, c.user), my = My(c.user) };
 	}
 
@@ -414,9 +455,10 @@ public partial class GameServer
 		return new
 		{
 			acceptedIds = confirmed,
-			typeAcceptedNumMap = new object[0],
-			acceptClientIds = taken.Select(p => p.id).ToList(),
-			typeAcceptClientNumMap = taken.GroupBy(p => PRESENT_ITEM_TYPE + p.itemId).Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
+			typeAcceptedNumMap = taken.Where(p => p.type == "gold").GroupBy(p => PRESENT_GOLD_TYPE).Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
+			acceptClientIds = taken.Where(p => p.type != "gold").Select(p => p.id).ToList(),
+			typeAcceptClientNumMap = taken.Where(p => p.type != "gold").GroupBy(p => p.type == "money" ? PRESENT_MONEY_TYPE : p.type == "catcoin" ? PRESENT_CATCOIN_TYPE : PRESENT_ITEM_TYPE + p.itemId)
+				.Select(g => new { type = g.Key, num = g.Sum(p => p.count) }).ToList(),
 			errorMap = new object[0],
 			nextPresents = Details(u),
 			hasNext = false,
@@ -424,11 +466,11 @@ public partial class GameServer
 	}
 
 	/// <summary>
-	/// PresentBoxDialog reads a numeric nm as the item's ObjectId.
+	/// PresentBoxDialog reads a numeric nm as the item's ObjectId; the other kinds are named by their type.
 	/// </summary>
 	static object Details(User u)
 	{
-		return u.presents.Select(p => new { id = p.id, type = "product", nm = p.itemId.ToString(), count = p.count.ToString(), createdAt = p.createdAt }).ToList();
+		return u.presents.Select(p => new { id = p.id, text = p.text, type = p.type, nm = p.type == "product" ? p.itemId.ToString() : p.type, count = p.count.ToString(), createdAt = p.createdAt }).ToList();
 	}
 
 	/// <summary>

@@ -10,9 +10,10 @@ namespace UnityEngine
     // What the Host calls: set the folders, the scene loader and the Resources, feed Input, run frames.
     public static class EngineLoop
     {
-        // persistentDataPath (temporaryCachePath is its "Cache" folder) and the file that keeps PlayerPrefs.
+        // A start of the app: persistentDataPath (temporaryCachePath is its "Cache" folder) and the file that keeps PlayerPrefs.
         public static void SetDataFolder(string persistentDataPath, string playerPrefsFile)
         {
+            QuitRequested = false;
             Directory.CreateDirectory(persistentDataPath);
             Application.s_PersistentDataPath = Path.GetFullPath(persistentDataPath);
             PlayerPrefs.Open(playerPrefsFile);
@@ -31,6 +32,14 @@ namespace UnityEngine
         // Where the last OnGUI pass put the controls with this label: screen rectangles, origin top left.
         public static Rect[] GUIControls(string label) { return GUI.s_LastPass.FindAll(c => c.Key == label).ConvertAll(c => c.Value).ToArray(); }
         public static void FeedKey(KeyCode key, bool down) { if (down) Input.s_NextKeys.Add(key); else Input.s_NextKeys.Remove(key); }
+        // The app going to the background (true) or coming back (false): OnApplicationPause to every live behaviour.
+        public static void Pause(bool pause)
+        {
+            foreach (var b in s_Behaviours.ToArray())
+                if (!b.m_Destroyed && b.m_Live && FindMethod(b.GetType(), "OnApplicationPause", false) != null) CallByName(b, "OnApplicationPause", pause, false);
+        }
+        // Text the user types on the next on-screen keyboard that opens (TouchScreenKeyboard).
+        public static void FeedKeyboard(string text) { TouchScreenKeyboard.s_Typed = text; }
         // Where Debug writes (the console unless set; null for silence).
         public static TextWriter LogOutput = Console.Out;
         // Set by Application.Quit.
