@@ -103,8 +103,6 @@ public static partial class Host
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
-		touch.m_UICamera = uic.m_UICamera = uiCamera;
-		touch.m_GameCamera = gameCamera;
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
@@ -220,7 +218,7 @@ public static partial class Host
 
 	static LevelController LevelTable()
 	{
-		var rows = Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray();
+		var rows = Enumerable.Range(0, 101).Select(l => new LevelController.InnerClass()).ToArray();
 		foreach (var cells in DataRows("levels"))
 		{
 			int level = int.Parse(cells["Level"]);
