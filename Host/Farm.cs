@@ -14,14 +14,8 @@ public static partial class Host
 	{
 		var gc = Object.FindObjectOfType<GameController>();
 		var ui = Object.FindObjectOfType<UIController>();
-		// The experience star a harvest drops: its clips ExpStar_0..3 and the UI star it sends to the meter.
-		gc.m_ExpStar = EngineLoop.BuildAsset(() =>
-		{
-			var star = new GameObject("ExpStar", typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
-			star.m_UIStarObj = new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation));
-			star.m_UIStarObj.transform.SetParent(star.transform, false);
-			return star.gameObject;
-		});
+		// The experience star a harvest drops (see ExpStar): its clips ExpStar_0..3 and the UI star it sends to the meter.
+		gc.m_ExpStar = EngineLoop.BuildAsset(() => ExpStar("ExpStar"));
 		// What a planted seed shows over its field; the experience gauge's star that shakes when a star reaches it.
 		Object.FindObjectOfType<TouchController>().m_UseItemSprite = EngineLoop.BuildAsset(() => new GameObject("UseItem", typeof(MeshRenderer), typeof(exSprite), typeof(UseItemAnimation))).GetComponent<UseItemAnimation>();
 		if (ui.m_ExperienceGauge.transform.Find("Experience") == null) Add<Animation>("Experience", ui.m_ExperienceGauge.transform);
@@ -38,6 +32,21 @@ public static partial class Host
 		helper.m_Bg = Add<exSprite>("Bg", harvest.transform);
 		Set(helper, "m_iconList", gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FUNCTION).Select(r => new HarvestPopUpHelper.IconInfo { m_itemID = r.ObjectName, m_icon = PopUpItem(harvest.transform, r.ObjectName.ToString()) }).ToList());
 		harvest.SetActive(false);
+		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
+		var animals = ui.m_AnimalPopUp;
+		animals.AddComponent<Animation>();
+		animals.AddComponent<AnimalPopUp>();
+		PopUpItem(animals.transform, "Dialog");
+		animals.SetActive(false);
+	}
+
+	// An experience star: its clips ExpStar_0..3 and the UI star it sends to the meter.
+	static GameObject ExpStar(string name)
+	{
+		var star = new GameObject(name, typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
+		star.m_UIStarObj = new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation));
+		star.m_UIStarObj.transform.SetParent(star.transform, false);
+		return star.gameObject;
 	}
 
 	// A pop-up's item the player drags: its sprite and collider ("UIObject"), its animation, its counter.
@@ -51,6 +60,52 @@ public static partial class Host
 		return icon;
 	}
 
+	// The sheds by DomesticAnimalManager.AnimalType, each kind's animal, its food (as the animal pop-up gives it) and its product.
+	static readonly ItemList[] SHEDS = { ItemList.CHICKENCOOP, ItemList.APIARY, ItemList.COWPASTURE, ItemList.PIGPEN };
+	static readonly ItemList[] ANIMALS = { ItemList.CHICKEN, ItemList.BEE, ItemList.COW, ItemList.PIG };
+	static readonly ItemList[] FOODS = { ItemList.WHEAT, ItemList.ASTRAGALUS, ItemList.CORN, ItemList.CARROT };
+	static readonly ItemList[] PRODUCTS = { ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
+
+	// A shed: as many animals as its kind holds (hidden until bought; a new shed shows the first three), each tapped and fed
+	// on its own collider; the products it stacks, the stars they give, the icon that flies to the shutter, the cows' spots.
+	static void Shed(GameObject item, DomesticAnimalManager.AnimalType type)
+	{
+		int kind = (int)type;
+		var shed = item.GetComponent<DomesticAnimalManager>();
+		shed.m_AnimalType = type;
+		shed.m_GrowItem = PRODUCTS[kind];
+		for (int i = 0; i < shed.m_AnimalMax[kind]; i++)
+		{
+			var animal = Add<AnimalManager>(ANIMALS[kind].ToString(), shed.m_AnimalsObject.transform);
+			animal.gameObject.AddComponent<BoxCollider>();
+			animal.tag = "GameObject";
+			animal.transform.localPosition = new Vector3(i % 3 - 1f, i / 3 + 1f, -0.1f);
+			animal.m_AnimalType = (AnimalManager.AnimalType)kind;
+			animal.m_GrowItem = PRODUCTS[kind];
+			animal.m_FoodItem = FOODS[kind];
+			animal.m_ProperId = i;
+			animal.m_Parent = item.transform;
+			Wire(animal, false).m_PopUp.SetActive(false);
+			animal.gameObject.SetActive(false);
+		}
+		shed.m_CompletionItem = Enumerable.Range(0, shed.m_AnimalMax[kind]).Select(i => { var go = Add<exSprite>("CompletionItem" + i, item.transform).gameObject; go.SetActive(false); return go; }).ToArray();
+		shed.m_ExpStarList = Enumerable.Range(0, 3).Select(i => { var go = ExpStar("ExpStar" + i); go.transform.SetParent(item.transform, false); go.SetActive(false); return go; }).ToArray();
+		shed.m_GetItem = EngineLoop.BuildAsset(() =>
+		{
+			// The icon that flies to the shutter, with the parts it finds by name.
+			var icon = new GameObject("GetItem", typeof(exSprite));
+			foreach (var part in new[] { "UIGetItemOption", "BackLight" }) Add<exSprite>(part, icon.transform);
+			At(icon.transform, "Particle");
+			var sprite = icon.AddComponent<ItemIconSprite>();
+			sprite.sprite = icon.GetComponent<exSprite>();
+			sprite.option = icon.transform.Find("UIGetItemOption").GetComponent<exSprite>();
+			Wire(sprite, false);
+			icon.AddComponent<UIGetItemAnimation>();
+			return icon;
+		});
+		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
+	}
+
 	// The touch code reads the sprite's touch texture under the tap: blank art, touchable all over its rect.
 	static Texture2D s_TouchTexture;
 
@@ -61,10 +116,12 @@ public static partial class Host
 			s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
 		}
+		if (item.GetComponent<FieldManager>() != null || item.GetComponent<DomesticAnimalManager>() != null || item.GetComponent<TreeManager>() != null
+			|| item.GetComponent<FlowerBedManager>() != null || item.GetComponent<ProcessingFacilityManager>() != null || row.ObjectName == ItemList.FLORISTFLOWERBOOK)
+			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:
-			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 			// The fountain and stars of a lucky harvest, the crop icon that flies to the shutter.
 			var fountain = Wire(Add<CropFountainManager>("CropFountain", item.transform));
 			fountain.gameObject.SetActive(false);
@@ -72,6 +129,12 @@ public static partial class Host
 			Set(field, "m_CropFountain", fountain);
 			Set(field, "m_UICropPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject).GetComponent<UICropAnimation>());
 			field.m_StarEmitter.gameObject.SetActive(false);
+			break;
+		case ItemList.CHICKENCOOP:
+		case ItemList.APIARY:
+		case ItemList.COWPASTURE:
+		case ItemList.PIGPEN:
+			Shed(item, (DomesticAnimalManager.AnimalType)Array.IndexOf(SHEDS, row.ObjectName));
 			break;
 		}
 	}

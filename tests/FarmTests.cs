@@ -97,4 +97,30 @@ public class FarmTests
 		var top = ((System.Collections.IEnumerable)typeof(Character).GetField("contextStack", ALL).GetValue(c)).Cast<object>().FirstOrDefault();
 		return top == null ? null : top.GetType().GetField("reaction", ALL).GetValue(top);
 	}
+
+	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
+	[Fact]
+	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
+	{
+		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
+		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().First(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
+		var hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().First(a => a.m_State == AnimalManager.AnimalState.NONE);
+		// The next hen costs more than the one before.
+		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), eggs = PlayerController.GetItemCount(ItemList.EGG);
+		Host.Press(hen.transform);
+		var popUp = UIController.sInstance.m_AnimalPopUp;
+		Assert.True(popUp.activeSelf);
+		Drag(popUp.transform.Find("Dialog"), hen.transform);
+		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.NotEqual(AnimalManager.AnimalState.NONE, hen.m_State);
+		Assert.True(Host.RunUntil(() => coop.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.EGG).WaitTime * 30) + 60));
+		int exp = PlayerController.GetExperience();
+		Host.Press(hen.transform);
+		Assert.Equal(eggs + 1, PlayerController.GetItemCount(ItemList.EGG));
+		Assert.Equal(exp + GameController.GetItemParam(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
+		Assert.Equal(AnimalManager.AnimalState.NONE, hen.m_State);
+		NoExceptions();
+	}
 }

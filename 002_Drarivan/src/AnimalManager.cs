@@ -54,11 +54,13 @@ public class AnimalManager : MonoBehaviour
 	public bool CheckAnimal(string item) { return m_FoodItem.ToString() == item; }
 
 	/// <summary>
-	/// えさやり: a hungry animal given its food starts growing.
+	/// えさやり: a hungry animal given its food eats one of it and starts growing.
 	/// </summary>
 	public bool CheckType(string type)
 	{
 		if (!CheckAnimal(type) || m_State != AnimalState.NONE) return false;
+		PlayerController.AddItemCount(m_FoodItem, -1);
+		UIController.SetAnimalItemCount(m_FoodItem);
 		m_CareTime = GameController.GetNowTime();
 		m_FixedTime = 0f;
 		m_State = AnimalState.EATED;

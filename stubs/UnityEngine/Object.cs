@@ -192,7 +192,8 @@ namespace UnityEngine
             if (engine) return v;
             if (!UserSerializable(vt) || depth > 7) return Skip;
             object n;
-            try { n = Activator.CreateInstance(vt, true); } catch { return Skip; }
+            // Unity's serializer needs no constructor: a class without a parameterless one is made uninitialized.
+            try { n = Activator.CreateInstance(vt, true); } catch (MissingMethodException) { n = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(vt); }
             foreach (var f in SerializedFields(vt))
             {
                 var c = CopyValue(f.GetValue(v), f.FieldType, map, depth + 1, false);
