@@ -32,12 +32,27 @@ public static partial class Host
 		helper.m_Bg = Add<exSprite>("Bg", harvest.transform);
 		Set(helper, "m_iconList", gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FUNCTION).Select(r => new HarvestPopUpHelper.IconInfo { m_itemID = r.ObjectName, m_icon = PopUpItem(harvest.transform, r.ObjectName.ToString()) }).ToList());
 		harvest.SetActive(false);
+		// The flower bed pop-up: one seed a FLOWERSEED row, dragged onto an empty bed; the button to the flower dictionary.
+		var flowers = ui.m_FlowerBedPopUp;
+		flowers.AddComponent<Animation>();
+		var seeds = flowers.AddComponent<FlowerBedPopUpHelper>();
+		seeds.m_Bg = Add<exSprite>("Bg", flowers.transform);
+		seeds.m_Icons = gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FLOWERSEED).Select(r => PopUpItem(flowers.transform, r.ObjectName.ToString())).ToArray();
+		Wire(seeds, false);
+		flowers.SetActive(false);
 		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
 		var animals = ui.m_AnimalPopUp;
 		animals.AddComponent<Animation>();
 		animals.AddComponent<AnimalPopUp>();
 		PopUpItem(animals.transform, "Dialog");
 		animals.SetActive(false);
+	}
+
+	// The crop icon that flies from a harvest to the shutter.
+	static GameObject s_UICrop;
+	static GameObject UICrop()
+	{
+		return s_UICrop ?? (s_UICrop = EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject));
 	}
 
 	// An experience star: its clips ExpStar_0..3 and the UI star it sends to the meter.
@@ -127,7 +142,7 @@ public static partial class Host
 			fountain.gameObject.SetActive(false);
 			var field = item.GetComponent<FieldManager>();
 			Set(field, "m_CropFountain", fountain);
-			Set(field, "m_UICropPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject).GetComponent<UICropAnimation>());
+			Set(field, "m_UICropPrefab", UICrop().GetComponent<UICropAnimation>());
 			field.m_StarEmitter.gameObject.SetActive(false);
 			break;
 		case ItemList.CHICKENCOOP:
@@ -135,6 +150,14 @@ public static partial class Host
 		case ItemList.COWPASTURE:
 		case ItemList.PIGPEN:
 			Shed(item, (DomesticAnimalManager.AnimalType)Array.IndexOf(SHEDS, row.ObjectName));
+			break;
+		case ItemList.FLOWERBED:
+			// The sprout's offsets by stage; under the harvest point the lucky fountain and the flowers that fly to the shutter.
+			var bed = item.GetComponent<FlowerBedManager>();
+			Set(bed, "m_TextureOffsets", new Vector2[3]);
+			var harvest = (GameObject)typeof(FlowerBedManager).GetField("m_Harvest", ALL).GetValue(bed);
+			Wire(Add<CropFountainManager>("fountain", harvest.transform)).gameObject.SetActive(false);
+			for (int i = 0; i < 2; i++) Add<FlowerAnimationManager>("Crop_" + i, harvest.transform).m_UICropObj = UICrop();
 			break;
 		}
 	}

@@ -123,4 +123,41 @@ public class FarmTests
 		Assert.Equal(AnimalManager.AnimalState.NONE, hen.m_State);
 		NoExceptions();
 	}
+
+	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary
+	[Fact]
+	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		// Bought as the shop does it (the shop dialog is not opened here).
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var bed = GameController.sInstance.ItemPurchase(ItemList.FLOWERBED, false, false, cell).GetComponent<FlowerBedManager>();
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		// The camera glides to the bought bed: the press waits until it rests.
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
+		PlayerController.AddItemCount(seed, 1);
+		int seeds = PlayerController.GetItemCount(seed);
+		Host.Press(bed.transform);
+		var popUp = UIController.sInstance.m_FlowerBedPopUp;
+		Assert.True(popUp.activeSelf);
+		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
+		Assert.Equal(seeds - 1, PlayerController.GetItemCount(seed));
+		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
+		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60));
+		var flower = bed.m_GrowItem;
+		Assert.Contains(flower, new[] { ItemList.FLOWERRED, ItemList.FLOWERWHITE });
+		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
+		Host.Press(bed.transform);
+		Assert.Equal(count + 1, PlayerController.GetItemCount(flower));
+		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint, PlayerController.GetExperience());
+		Assert.False(FlowerBedController.I.IsFirstGet(flower));
+		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+		NoExceptions();
+	}
 }

@@ -2,11 +2,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 
 public partial class GameServer
 {
 	// CatfoodGetItemModel / FlowerSeedGetItemModel types: 1 ruby, 2 coins, else an item by id.
 	const int GIFT_RUBY = 1, GIFT_COIN = 2, GIFT_ITEM = 3;
+	// The client's item ids of the seeds and flowers named here: FLORISTSEEDSPRINGNORMAL (blooms FLOWERRED 212 or FLOWERWHITE
+	// 213), FLORISTSEEDSPRINGGOOD 202 (FLOWERPINK 210).
+	const int SPRING_SEED = 1141;
 	// The client's ErrorCode for what it has no other code for (unknown gift, taken today).
 	const int ERR_UNKNOWN = 1001;
 
@@ -32,6 +36,15 @@ public partial class GameServer
 
 	partial void AddFarmPaths()
 	{
+		// The flower parameters /parameter/get gives (the client takes them only all together): which seed (item id) the
+		// moles, crabs, butterflies and orders give, out of 10000; which flowers each seed blooms into, by weight.
+		JsonData param = JsonMapper.ToObject(parameters);
+		string seeds = "[{\"per\":10000,\"item\":" + SPRING_SEED + ",\"quantity\":1}]";
+		foreach (var key in new[] { "ORDER_SEED_TYPE_RATE", "NORMAL_MOLE_PARAM", "BIG_MOLE_PARAM", "NORMAL_CRAB_PARAM", "BIG_CRAB_PARAM", "NORMAL_BUTTERFLY_PARAM" })
+			param[key] = JsonMapper.ToObject(seeds);
+		param["FLOWER_POP_RATE"] = JsonMapper.ToObject("[{\"seedId\":" + SPRING_SEED + ",\"flowerWeight\":[{\"flowerId\":212,\"weight\":1},{\"flowerId\":213,\"weight\":1}]},"
+			+ "{\"seedId\":202,\"flowerWeight\":[{\"flowerId\":210,\"weight\":1}]}]");
+		parameters = param.ToJson();
 		m_ajax.Add("/catfood/getitem", c =>
 		{
 			int[] gift;
