@@ -30,6 +30,9 @@ public static partial class Host
 	/// <summary>The exceptions the game logged since Boot.</summary>
 	public static int Exceptions { get { return s_Exceptions; } }
 
+	/// <summary>Whether the Host plays the user's part during boot (PlayUser); a test that plays it itself turns it off.</summary>
+	public static bool PlayBoot = true;
+
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
@@ -156,7 +159,7 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		if (BootController.sInstance == null) return;
+		if (BootController.sInstance == null || !PlayBoot) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
@@ -204,7 +207,7 @@ public static partial class Host
 	}
 
 	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
-	// (CodeBase: a test runner may run a shadow copy of the assembly, without its Data folder.)
+	// (CodeBase: where Host.exe stands, also when a test runner shadow-copies it)
 	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath), "Data"); } }
 
 	/// <summary>
