@@ -8,6 +8,47 @@ public static partial class Host
 {
 	static partial void RegisterFarm()
 	{
+		// The customer book: a photo a customer (its button opens the detail), the counts; the detail's parts, a rank each.
+		Dialog<CustomerBookDialog>("DialogCustomerBook", d =>
+		{
+			Set(d, "m_ScrollerTrans", At(d.transform, "Scroller").transform);
+			Set(d, "m_UI", Parts(new CustomerBookDialog.UI(), d.transform));
+			Set(d, "m_PhotoObjectPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var photo = new GameObject("Photo", typeof(Animation)).AddComponent<CustomerBookDialogPhotoObject>();
+				photo.m_UI.m_Animation = photo.GetComponent<Animation>();
+				photo.m_UI.m_ButtonManager = Button("Photo", photo.transform, Vector3.zero, null).GetComponent<ButtonManager>();
+				Parts(photo.m_UI, photo.transform).m_NewMarkParticle.AddComponent<EllipsoidParticleEmitter>();
+				return photo.gameObject;
+			}).GetComponent<CustomerBookDialogPhotoObject>());
+		}, "CloseButton");
+		Dialog<CustomerBookDetailDialog>("DialogCustomerBookDetail", d =>
+		{
+			Parts(d.m_UI, d.transform);
+			Parts(d.m_FriendlyBoarder, d.transform);
+			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });
+			Set(d, "m_SmokeAndColorfulStarParticlePrefab", EngineLoop.BuildAsset(() => new GameObject("SmokeAndColorfulStar")));
+		}, "CloseButton");
+	}
+
+	// The parts a dialog's serializable group of fields names: each empty one gets a child named after it (a list one a rank).
+	static T Parts<T>(T group, Transform under)
+	{
+		foreach (var f in typeof(T).GetFields(ALL))
+		{
+			if (f.GetValue(group) != null) continue;
+			Type ft = f.FieldType;
+			string name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
+			object v = null;
+			if (ft == typeof(System.Collections.Generic.List<GameObject>)) v = Enumerable.Range(0, CustomerCatBookSetting.TITLE_COUNT).Select(i => At(under, name + i)).ToList();
+			else if (ft == typeof(GameObject)) v = At(under, name);
+			else if (ft == typeof(TextMeshHelper)) v = Text(At(under, name));
+			else if (typeof(Component).IsAssignableFrom(ft)) v = At(under, name).AddComponent(ft);
+			else if (typeof(ScriptableObject).IsAssignableFrom(ft)) v = ScriptableObject.CreateInstance(ft);
+			if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			if (v != null) f.SetValue(group, v);
+		}
+		return group;
 	}
 
 	static partial void BuildIslandFarm()
@@ -25,6 +66,9 @@ public static partial class Host
 			if (prefab.GetComponent<Collider>() == null) prefab.AddComponent<BoxCollider>();
 			prefab.tag = "Chara";
 		}
+		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
+		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
+		Wire(Add<Animation>("CustomerBook", gc.m_Game.transform).gameObject.AddComponent<CustomerBookGameObject>());
 		// The harvest pop-up: one seed a crop (the FUNCTION rows), dragged onto an empty field, with its count.
 		var harvest = ui.m_HarvestPopUp;
 		harvest.AddComponent<Animation>();

@@ -160,4 +160,38 @@ public class FarmTests
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
 		NoExceptions();
 	}
+
+	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
+	// the server once (the rubies come with it)
+	[Fact]
+	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
+	{
+		var book = CustomerBookManager.sInstance;
+		const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
+		book.DebugUnlockRank1();
+		Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
+		int ruby = Ruby();
+		UIController.OpenCustomerBookDialog();
+		Host.RunFrames(30);
+		var photo = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook").GetPhotoObject(customer);
+		Host.Press(photo.transform.Find("Photo"));
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+
+		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+		book.DebugUnlockRank1();
+		UIController.OpenCustomerBookDetailDialog(customer, photo);
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		NoExceptions();
+	}
+
+	// The rubies the server holds, as the client reads them back.
+	static int Ruby()
+	{
+		bool done = false;
+		WebRequest.sInstance.GetUserData(m => done = true);
+		Assert.True(Host.RunUntil(() => done, 300));
+		return PlayerController.GetRuby();
+	}
 }
