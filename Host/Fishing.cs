@@ -46,7 +46,23 @@ public static partial class Host
 			"AchieveDetail_1:A AchieveDetail_1/Light AchieveDetail_1/ClearText_us AchieveDetail_1/AchieveText:T",
 			"AchieveDetail_2:A AchieveDetail_2/Light AchieveDetail_2/ClearText_us AchieveDetail_2/AchieveText:T",
 			"AchieveDetail_3:A AchieveDetail_3/Light AchieveDetail_3/ClearText_us AchieveDetail_3/AchieveText:T"), "CloseButton");
-		Dialog<LvUpFishingDialog>("DialogFishingLevelUp", d => Parts(d.transform, "ItemIconBox MainItem:I"), "CloseButton");
+		// The fishing level-up: its unlocked items and rewards a slot.
+		Dialog<LvUpFishingDialog>("DialogFishingLevelUp", d =>
+		{
+			d.m_UnlockItemList = Enumerable.Range(0, 3).Select(i =>
+			{
+				var slot = At(d.transform, "UnlockItem_" + i).transform;
+				slot.gameObject.AddComponent<exSpriteBorder>();
+				Parts(slot, "Item:I Present/Item:I New BackLight Name:T ItemCount:T");
+				return slot;
+			}).ToArray();
+			Parts(d.transform, "AnimalBox/MainItem:S LankText:A CloseButton:A");
+			d.gameObject.AddComponent<exSpriteBorder>();
+			d.m_AnimalBox = d.transform.Find("AnimalBox");
+			d.m_LankText = d.transform.Find("LankText");
+			d.m_CloseButton = d.transform.Find("CloseButton");
+			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
+		}, "CloseButton");
 		Dialog<FishDictionaryDialog>("DialogFishDictionary", null, "CloseButton");
 	}
 
@@ -170,10 +186,17 @@ public static partial class Host
 		result.gameObject.AddComponent<Animation>();
 		Set(result, "m_usedMaterial", new Material[0]);
 		for (int i = 0; i < 6; i++)
-			Parts(result.transform, "Menu/FrontPage/Result_" + i + ":A Menu/FrontPage/Result_" + i + "/Inner/Item:I Menu/FrontPage/Result_" + i + "/Inner/Mask Menu/FrontPage/Result_" + i
-				+ "/Name:T Menu/FrontPage/Result_" + i + "/Count:T Menu/FrontPage/Result_" + i + "/New Menu/FrontPage/Result_" + i + "/Achieve Menu/FrontPage/Result_" + i + "/BackLight Menu/FrontPage/Result_" + i + "/RareLight");
+			Parts(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:T New Achieve:S BackLight RareLight Stars".Split(' ')
+				.Select(part => "Menu/FrontPage/Result_" + i + (part == "AB" ? ":AB" : "/" + part))));
+		for (int i = 0; i < 6; i++)
+			for (int star = 0; star < 7; star++)
+			{
+				var sprite = At(result.transform, "Menu/FrontPage/Result_" + i + "/Stars/star_" + star).AddComponent<exSprite>();
+				Set(sprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+				sprite.atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n }));
+			}
 		foreach (var name in new[] { "CloseButton", "AddPage", "DegPage" })
-			Button(name, At(result.transform, "Menu").transform, Vector3.zero, result.gameObject);
+			Button(name, At(result.transform, "Menu").transform, new Vector3(name.Length - 4f, -4f, 0f), result.gameObject);
 		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
 		Wire(result);
 		result.gameObject.SetActive(false);
@@ -263,6 +286,8 @@ public static partial class Host
 		{
 			var button = Button("Button_" + i, At(dialog.transform, page).transform, new Vector3(i * 1.5f - 2f, 1f, 0f), dialog.gameObject);
 			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+			button.gameObject.AddComponent<exSpriteBorder>();
+			button.gameObject.AddComponent<Animation>();
 			Parts(button.transform, parts);
 			Wire(button.gameObject.AddComponent<B>(), false);
 		}

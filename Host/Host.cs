@@ -204,7 +204,8 @@ public static partial class Host
 	}
 
 	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
-	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Data"); } }
+	// CodeBase: where Host.exe was built, also when a test runner runs a shadow copy of it.
+	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath), "Data"); } }
 
 	/// <summary>
 	/// The rows of Data/<table>.tsv and of each Data/<table>-<area>.tsv: tab-separated, a header line of field names,

@@ -24,6 +24,16 @@ public class FishingTests
 		return "uihits " + string.Join(",", uh.Select(h => h.transform.name + ":" + h.transform.tag)) + " hit " + f.GetValue(tc) + " win " + UIWindowInGameSceneSwitcher.I.GetWindowType() + " en " + tc.enabled + " " + Singleton<DialogManager>.I.ForefrontPanel + " pos " + t.position + " cam " + cam.transform.position + " sp " + sp + " hits " + string.Join(",", hits.Select(h => h.transform.name + "@" + h.distance));
 	}
 
+	// A button's press; one that its dialog's open animation would scale up or enable (the stand-in plays none) gets its
+	// release from its ButtonManager, as a press would send it.
+	static void Press(Transform button)
+	{
+		if (button.lossyScale.x != 0f && button.GetComponent<Collider>().enabled) { Host.Press(button); return; }
+		var manager = button.GetComponent<ButtonManager>();
+		manager.CallBackClass.SendMessage(manager.MethodToEnded, manager);
+		Host.RunFrames(2);
+	}
+
 	// Whether the UI shows the dialog (or pop-up) of that name.
 	static bool Shown(string name) { var t = GameObject.Find("UI").transform.Find(name); return t != null && t.gameObject.activeInHierarchy; }
 
@@ -78,5 +88,60 @@ public class FishingTests
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
 		Assert.True(ExplorerController.GetRequestFinished());
+	}
+
+	// Fishing experience up to the start of the level, through the game's own AddExp.
+	static void FishingLevel(int level)
+	{
+		while (FishingController.GetLevel() < level)
+			FishingController.sInstance.AddExp(FishingController.GetFishingLevelParam(FishingController.GetLevel()).Exp - FishingController.GetExp());
+	}
+
+	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
+	// started sends it out; back after the route's time, a tap brings its catch, its experience and its records
+	[Fact]
+	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
+	{
+		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
+		Repair("FisheryLocater/BrokenFisheryHarbor");
+		var fishery = FisheryController.sInstance;
+		var manager = fishery.m_FisheryManager;
+		Assert.NotEqual(ItemList.NONE, fishery.m_UsingBoat);
+		var boat = FisheryController.GetUsingBoatTransform();
+		int trips = FisheryController.GetUsingBoatCount();
+
+		Host.Press(boat);
+		var popup = UIController.sInstance.m_FisheryPopUp.transform;
+		Assert.True(popup.gameObject.activeSelf, IslandFixture.Log);
+		var route = popup.Find("Menu/FrontPage/Button_0");
+		var routeItem = route.GetComponent<FacilityButtonExtend>().GetItem();
+		Host.Press(route);
+		Press(popup.Find("Info/StartButton"));
+		Assert.Equal(routeItem, fishery.m_UsingRoute);
+		Assert.True(manager.FisheryFlag, IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => manager.m_FisheryState == FisheryManager.FisheryState.FINISH, 30 * ((int)manager.m_FisheryTime + 5)), manager.m_FisheryState + IslandFixture.Log);
+
+		var catchOf = manager.m_DeliverableItems.ToDictionary(p => p.Key, p => p.Value);
+		Assert.NotEmpty(catchOf);
+		Assert.All(catchOf.Keys, fish => Assert.Contains(fish, fishery.GetResultItemListByUsingRoute().Keys));
+		var before = catchOf.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
+		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
+		Host.Press(boat);
+		Assert.True(Shown("FisheryResultDialog"), IslandFixture.Log);
+		foreach (var fish in catchOf)
+		{
+			Assert.Equal(before[fish.Key] + fish.Value, PlayerController.GetItemCount(fish.Key));
+			Assert.NotNull(FishingController.GetFishRecord(fish.Key));
+		}
+		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
+		Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
+		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
+		Assert.True(FishingController.GetLevel() > level || FishingController.GetExp() > exp);
+		if (FishingController.GetLevel() > level)
+		{
+			Assert.True(Host.RunUntil(() => Shown("DialogFishingLevelUp"), 300));
+			Press(GameObject.Find("UI").transform.Find("DialogFishingLevelUp/CloseButton"));
+			Assert.True(Host.RunUntil(() => !Shown("DialogFishingLevelUp"), 300));
+		}
 	}
 }
