@@ -71,10 +71,6 @@ public static partial class Host
 		var game = GameObject.Find("Game").transform;
 		var ui = GameObject.Find("UI").transform;
 		var uic = Object.FindObjectOfType<UIController>();
-		// The item a tap uses rises from the object it is used on (bait on the bucket, a scoop on the cave).
-		var touch = Object.FindObjectOfType<TouchController>();
-		if (touch.m_UseItemSprite == null)
-			touch.m_UseItemSprite = EngineLoop.BuildAsset(() => new GameObject("UseItem", typeof(MeshRenderer), typeof(exSprite), typeof(UseItemAnimation))).GetComponent<UseItemAnimation>();
 		BuildFishingPoint(game, ui);
 		BuildFishery(game, ui, uic);
 		BuildExplorer(game, uic);
