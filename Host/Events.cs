@@ -21,6 +21,27 @@ public static partial class Host
 				Button("ColliderBox", speech.transform, Vector3.zero, speech.gameObject);
 				return Wire(speech).gameObject;
 			}));
+		// ---- 28 the hide-and-seek objects the server's events name: the character the player taps (its sprite and shadow,
+		// the particles it comes and goes with) and the reward it sends flying to the shutter.
+		foreach (var name in Server.events["hideSeeks"].Cast<LitJson.JsonData>().SelectMany(e => e["objects"].Cast<LitJson.JsonData>()).Select(o => (string)o["name"]))
+			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
+			{
+				var go = new GameObject(name, typeof(BoxCollider)) { tag = "FieldAnimal" };
+				var sprite = At(go.transform, "Sprite");
+				foreach (var t in new[] { typeof(Animation), typeof(exSpriteAnimation), typeof(exSprite), typeof(MeshRenderer) }) sprite.AddComponent(t);
+				At(go.transform, "Shadow").AddComponent<MeshRenderer>();
+				var seek = go.AddComponent<HideSeekEventObjectManager>();
+				var moves = new[] { new HideSeekEventObjectManager.SpriteAnimationNames.Percent { percent = 1f, animation = "Move" } }.ToList();
+				Set(seek, "m_SpriteAnimationNames", new HideSeekEventObjectManager.SpriteAnimationNames { arrives = moves, waits = moves, taps = moves, leaves = moves });
+				var reward = Add<GetItemAnimation>("GetItemAnimation", go.transform);
+				reward.gameObject.SetActive(false);
+				Set(reward, "m_Sprites", new System.Collections.Generic.List<exSprite>());
+				var fly = reward.m_AnimeManager = reward.gameObject.AddComponent<GetItemAnimationManager>();
+				Set(fly, "m_Animation", reward.gameObject.AddComponent<Animation>());
+				Set(fly, "m_UICropObj", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UICropAnimation>()).gameObject));
+				Set(seek, "m_GetItemAnimationPrefab", reward);
+				return Wire(seek).gameObject;
+			}));
 	}
 
 	static partial void BuildIslandEvents()
