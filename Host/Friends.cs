@@ -40,13 +40,17 @@ public static partial class Host
 
 	static partial void BuildIslandFriends()
 	{
-		var ui = Object.FindObjectOfType<UIController>();
+		// The UIController just built: on a switch of islands the old scene's stays until the frame ends.
+		var ui = Object.FindObjectsOfType<UIController>().First(u => u.m_LikeButton.GetComponent<ButtonManager>() == null);
 		// The friend island's buttons: like, follow and home, with the marks their handlers switch.
 		foreach (var part in new[] { "Like_After_Icon", "Like_Before_Icon" }) At(ui.m_LikeButton.transform, part);
 		At(ui.m_LikeButton.transform, "Bg").AddComponent<Animation>().gameObject.AddComponent<exSpriteBorder>();
 		foreach (var part in new[] { "Friend_After_Icon", "Friend_Before_Icon" }) At(ui.m_FavoriteButton.transform, part);
 		Text(ui.m_LikeCount);
 		Text(ui.m_FriendAddress);
+		// The level gauge turns into the friend island's name plate.
+		ui.m_ExperienceGauge.AddComponent<MeshRenderer>();
+		At(ui.m_ExperienceGauge.transform, "Experience");
 		Text(At(ui.m_ExperienceGauge.transform, "FriendIslandBG/FriendName"));
 		UIButton(ui.m_LikeButton, ui.gameObject, "PushLikeButton").localPosition = new Vector3(5f, 3f, 0f);
 		UIButton(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").localPosition = new Vector3(5f, 1.5f, 0f);

@@ -17,7 +17,7 @@ public class FriendsTests
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
 	}
 
-	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, "step 1 " + IslandFixture.Log); }
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
 
 	// A request from another device, by the session cookie it keeps (none at first).
 	static string Post(string path, ref string cookie, params string[] form)
@@ -58,30 +58,33 @@ public class FriendsTests
 		UIController.OpenDialog("DialogMoveFriendIsland");
 		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
 		FriendIslandIcon icon = null;
-		Assert.True(Host.RunUntil(() => (icon = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend)) != null, 300), "step 2 " + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => (icon = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend)) != null, 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(icon.transform);
 		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
-		Assert.True(Host.RunUntil(() => menu.gameObject.activeSelf, 30), "menu " + FriendIslandController.MoveIslandUserId + icon.transform.position + " " + icon.gameObject.activeInHierarchy + " " + map.gameObject.activeSelf + " " + (Singleton<DialogManager>.I.ForefrontPanel == null ? "-" : Singleton<DialogManager>.I.ForefrontPanel.name) + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(menu.transform.Find("VisitButton"));
-		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), "step 3 " + FriendIslandController.In() + Host.OnIsland + SaveDataManager.GetLoadFinishFlag() + FriendIslandController.MoveIslandUserId + FriendIslandController.FaildLoad + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
 		Host.RunFrames(30);
-		Assert.Equal(111, PlayerController.GetMoney());
+		// The friend's save is loaded; the coins shown stay the own ones.
+		Assert.Equal(111, SaveDataManager.GetSaveData().m_commonData.user.money);
+		Assert.Equal(222, PlayerController.GetMoney());
 		Assert.Equal(friend, FriendIslandController.GetFriendUserId());
 
 		var ui = UIController.sInstance;
 		Host.Press(ui.m_LikeButton.transform);
-		Assert.True(Host.RunUntil(() => FriendIslandController.FriendIslandDetail != null && FriendIslandController.FriendIslandDetail.likeCount == 1, 300), "step 4 " + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => FriendIslandController.FriendIslandDetail != null && FriendIslandController.FriendIslandDetail.likeCount == 1, 300), IslandFixture.Log);
 		Host.Press(ui.m_FavoriteButton.transform);
 		SailorYesNoDialog sailor = null;
 		Assert.True(Host.RunUntil(() => (sailor = UnityEngine.Object.FindObjectOfType<SailorYesNoDialog>()) != null, 30));
 		Host.RunFrames(30);
 		Host.Press(sailor.transform.Find("ButtonOK"));
-		Assert.True(Host.RunUntil(() => ui.m_FavoriteButton.transform.Find("Friend_After_Icon").gameObject.activeSelf, 300), "step 5 " + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => ui.m_FavoriteButton.transform.Find("Friend_After_Icon").gameObject.activeSelf, 300), IslandFixture.Log);
 
+		Host.RunFrames(30);
 		Host.Press(ui.transform.Find("HomeButton"));
-		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), "step 6 " + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
 		Host.RunFrames(30);
 		Assert.Equal(222, PlayerController.GetMoney());
 		Assert.False(FriendIslandController.FaildLoad);
