@@ -150,11 +150,12 @@ public static partial class Host
 		Add<WebRequest>("WebRequest");
 		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
 		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
+		// Fishing first: it builds the fishing point, harbour and cave that the building area prices.
+		BuildIslandFishing();
 		BuildIslandStart();
 		BuildIslandBuild();
 		BuildIslandFarm();
 		BuildIslandOrders();
-		BuildIslandFishing();
 		BuildIslandEvents();
 		BuildIslandFriends();
 		BuildIslandDebug();
