@@ -8,20 +8,55 @@ public static partial class Host
 {
 	static partial void RegisterFarm()
 	{
+		// The customer book: a photo a customer (its button opens the detail), the counts; the detail's parts, a rank each.
+		Dialog<CustomerBookDialog>("DialogCustomerBook", d =>
+		{
+			Set(d, "m_ScrollerTrans", At(d.transform, "Scroller").transform);
+			Set(d, "m_UI", Parts(new CustomerBookDialog.UI(), d.transform));
+			Set(d, "m_PhotoObjectPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var photo = new GameObject("Photo", typeof(Animation)).AddComponent<CustomerBookDialogPhotoObject>();
+				photo.m_UI.m_Animation = photo.GetComponent<Animation>();
+				photo.m_UI.m_ButtonManager = Button("Photo", photo.transform, Vector3.zero, null).GetComponent<ButtonManager>();
+				Parts(photo.m_UI, photo.transform).m_NewMarkParticle.AddComponent<EllipsoidParticleEmitter>();
+				return photo.gameObject;
+			}).GetComponent<CustomerBookDialogPhotoObject>());
+		}, "CloseButton");
+		Dialog<CustomerBookDetailDialog>("DialogCustomerBookDetail", d =>
+		{
+			Parts(d.m_UI, d.transform);
+			Parts(d.m_FriendlyBoarder, d.transform);
+			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });
+			Set(d, "m_SmokeAndColorfulStarParticlePrefab", EngineLoop.BuildAsset(() => new GameObject("SmokeAndColorfulStar")));
+		}, "CloseButton");
+	}
+
+	// The parts a dialog's serializable group of fields names: each empty one gets a child named after it (a list one a rank).
+	static T Parts<T>(T group, Transform under)
+	{
+		foreach (var f in typeof(T).GetFields(ALL))
+		{
+			if (f.GetValue(group) != null) continue;
+			Type ft = f.FieldType;
+			string name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
+			object v = null;
+			if (ft == typeof(System.Collections.Generic.List<GameObject>)) v = Enumerable.Range(0, CustomerCatBookSetting.TITLE_COUNT).Select(i => At(under, name + i)).ToList();
+			else if (ft == typeof(GameObject)) v = At(under, name);
+			else if (ft == typeof(TextMeshHelper)) v = Text(At(under, name));
+			else if (typeof(Component).IsAssignableFrom(ft)) v = At(under, name).AddComponent(ft);
+			else if (typeof(ScriptableObject).IsAssignableFrom(ft)) v = ScriptableObject.CreateInstance(ft);
+			if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			if (v != null) f.SetValue(group, v);
+		}
+		return group;
 	}
 
 	static partial void BuildIslandFarm()
 	{
 		var gc = Object.FindObjectOfType<GameController>();
 		var ui = Object.FindObjectOfType<UIController>();
-		// The experience star a harvest drops: its clips ExpStar_0..3 and the UI star it sends to the meter.
-		gc.m_ExpStar = EngineLoop.BuildAsset(() =>
-		{
-			var star = new GameObject("ExpStar", typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
-			star.m_UIStarObj = new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation));
-			star.m_UIStarObj.transform.SetParent(star.transform, false);
-			return star.gameObject;
-		});
+		// The experience star a harvest drops (see ExpStar): its clips ExpStar_0..3 and the UI star it sends to the meter.
+		gc.m_ExpStar = EngineLoop.BuildAsset(() => ExpStar("ExpStar"));
 		// What a planted seed shows over its field; the experience gauge's star that shakes when a star reaches it.
 		Object.FindObjectOfType<TouchController>().m_UseItemSprite = EngineLoop.BuildAsset(() => new GameObject("UseItem", typeof(MeshRenderer), typeof(exSprite), typeof(UseItemAnimation))).GetComponent<UseItemAnimation>();
 		if (ui.m_ExperienceGauge.transform.Find("Experience") == null) Add<Animation>("Experience", ui.m_ExperienceGauge.transform);
@@ -31,6 +66,9 @@ public static partial class Host
 			if (prefab.GetComponent<Collider>() == null) prefab.AddComponent<BoxCollider>();
 			prefab.tag = "Chara";
 		}
+		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
+		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
+		Wire(Add<Animation>("CustomerBook", gc.m_Game.transform).gameObject.AddComponent<CustomerBookGameObject>());
 		// The harvest pop-up: one seed a crop (the FUNCTION rows), dragged onto an empty field, with its count.
 		var harvest = ui.m_HarvestPopUp;
 		harvest.AddComponent<Animation>();
@@ -38,6 +76,36 @@ public static partial class Host
 		helper.m_Bg = Add<exSprite>("Bg", harvest.transform);
 		Set(helper, "m_iconList", gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FUNCTION).Select(r => new HarvestPopUpHelper.IconInfo { m_itemID = r.ObjectName, m_icon = PopUpItem(harvest.transform, r.ObjectName.ToString()) }).ToList());
 		harvest.SetActive(false);
+		// The flower bed pop-up: one seed a FLOWERSEED row, dragged onto an empty bed; the button to the flower dictionary.
+		var flowers = ui.m_FlowerBedPopUp;
+		flowers.AddComponent<Animation>();
+		var seeds = flowers.AddComponent<FlowerBedPopUpHelper>();
+		seeds.m_Bg = Add<exSprite>("Bg", flowers.transform);
+		seeds.m_Icons = gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FLOWERSEED).Select(r => PopUpItem(flowers.transform, r.ObjectName.ToString())).ToArray();
+		Wire(seeds, false);
+		flowers.SetActive(false);
+		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
+		var animals = ui.m_AnimalPopUp;
+		animals.AddComponent<Animation>();
+		animals.AddComponent<AnimalPopUp>();
+		PopUpItem(animals.transform, "Dialog");
+		animals.SetActive(false);
+	}
+
+	// The crop icon that flies from a harvest to the shutter.
+	static GameObject s_UICrop;
+	static GameObject UICrop()
+	{
+		return s_UICrop ?? (s_UICrop = EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject));
+	}
+
+	// An experience star: its clips ExpStar_0..3 and the UI star it sends to the meter.
+	static GameObject ExpStar(string name)
+	{
+		var star = new GameObject(name, typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
+		star.m_UIStarObj = new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation));
+		star.m_UIStarObj.transform.SetParent(star.transform, false);
+		return star.gameObject;
 	}
 
 	// A pop-up's item the player drags: its sprite and collider ("UIObject"), its animation, its counter.
@@ -51,6 +119,52 @@ public static partial class Host
 		return icon;
 	}
 
+	// The sheds by DomesticAnimalManager.AnimalType, each kind's animal, its food (as the animal pop-up gives it) and its product.
+	static readonly ItemList[] SHEDS = { ItemList.CHICKENCOOP, ItemList.APIARY, ItemList.COWPASTURE, ItemList.PIGPEN };
+	static readonly ItemList[] ANIMALS = { ItemList.CHICKEN, ItemList.BEE, ItemList.COW, ItemList.PIG };
+	static readonly ItemList[] FOODS = { ItemList.WHEAT, ItemList.ASTRAGALUS, ItemList.CORN, ItemList.CARROT };
+	static readonly ItemList[] PRODUCTS = { ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
+
+	// A shed: as many animals as its kind holds (hidden until bought; a new shed shows the first three), each tapped and fed
+	// on its own collider; the products it stacks, the stars they give, the icon that flies to the shutter, the cows' spots.
+	static void Shed(GameObject item, DomesticAnimalManager.AnimalType type)
+	{
+		int kind = (int)type;
+		var shed = item.GetComponent<DomesticAnimalManager>();
+		shed.m_AnimalType = type;
+		shed.m_GrowItem = PRODUCTS[kind];
+		for (int i = 0; i < shed.m_AnimalMax[kind]; i++)
+		{
+			var animal = Add<AnimalManager>(ANIMALS[kind].ToString(), shed.m_AnimalsObject.transform);
+			animal.gameObject.AddComponent<BoxCollider>();
+			animal.tag = "GameObject";
+			animal.transform.localPosition = new Vector3(i % 3 - 1f, i / 3 + 1f, -0.1f);
+			animal.m_AnimalType = (AnimalManager.AnimalType)kind;
+			animal.m_GrowItem = PRODUCTS[kind];
+			animal.m_FoodItem = FOODS[kind];
+			animal.m_ProperId = i;
+			animal.m_Parent = item.transform;
+			Wire(animal, false).m_PopUp.SetActive(false);
+			animal.gameObject.SetActive(false);
+		}
+		shed.m_CompletionItem = Enumerable.Range(0, shed.m_AnimalMax[kind]).Select(i => { var go = Add<exSprite>("CompletionItem" + i, item.transform).gameObject; go.SetActive(false); return go; }).ToArray();
+		shed.m_ExpStarList = Enumerable.Range(0, 3).Select(i => { var go = ExpStar("ExpStar" + i); go.transform.SetParent(item.transform, false); go.SetActive(false); return go; }).ToArray();
+		shed.m_GetItem = EngineLoop.BuildAsset(() =>
+		{
+			// The icon that flies to the shutter, with the parts it finds by name.
+			var icon = new GameObject("GetItem", typeof(exSprite));
+			foreach (var part in new[] { "UIGetItemOption", "BackLight" }) Add<exSprite>(part, icon.transform);
+			At(icon.transform, "Particle");
+			var sprite = icon.AddComponent<ItemIconSprite>();
+			sprite.sprite = icon.GetComponent<exSprite>();
+			sprite.option = icon.transform.Find("UIGetItemOption").GetComponent<exSprite>();
+			Wire(sprite, false);
+			icon.AddComponent<UIGetItemAnimation>();
+			return icon;
+		});
+		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
+	}
+
 	// The touch code reads the sprite's touch texture under the tap: blank art, touchable all over its rect.
 	static Texture2D s_TouchTexture;
 
@@ -61,17 +175,33 @@ public static partial class Host
 			s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
 			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
 		}
+		if (item.GetComponent<FieldManager>() != null || item.GetComponent<DomesticAnimalManager>() != null || item.GetComponent<TreeManager>() != null
+			|| item.GetComponent<FlowerBedManager>() != null || item.GetComponent<ProcessingFacilityManager>() != null || row.ObjectName == ItemList.FLORISTFLOWERBOOK)
+			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:
-			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 			// The fountain and stars of a lucky harvest, the crop icon that flies to the shutter.
 			var fountain = Wire(Add<CropFountainManager>("CropFountain", item.transform));
 			fountain.gameObject.SetActive(false);
 			var field = item.GetComponent<FieldManager>();
 			Set(field, "m_CropFountain", fountain);
-			Set(field, "m_UICropPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject).GetComponent<UICropAnimation>());
+			Set(field, "m_UICropPrefab", UICrop().GetComponent<UICropAnimation>());
 			field.m_StarEmitter.gameObject.SetActive(false);
+			break;
+		case ItemList.CHICKENCOOP:
+		case ItemList.APIARY:
+		case ItemList.COWPASTURE:
+		case ItemList.PIGPEN:
+			Shed(item, (DomesticAnimalManager.AnimalType)Array.IndexOf(SHEDS, row.ObjectName));
+			break;
+		case ItemList.FLOWERBED:
+			// The sprout's offsets by stage; under the harvest point the lucky fountain and the flowers that fly to the shutter.
+			var bed = item.GetComponent<FlowerBedManager>();
+			Set(bed, "m_TextureOffsets", new Vector2[3]);
+			var harvest = (GameObject)typeof(FlowerBedManager).GetField("m_Harvest", ALL).GetValue(bed);
+			Wire(Add<CropFountainManager>("fountain", harvest.transform)).gameObject.SetActive(false);
+			for (int i = 0; i < 2; i++) Add<FlowerAnimationManager>("Crop_" + i, harvest.transform).m_UICropObj = UICrop();
 			break;
 		}
 	}

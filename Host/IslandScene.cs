@@ -82,6 +82,17 @@ public static partial class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
+		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
+		var hud = At(ui.transform, "DefaultUI").transform;
+		string[] huds = { "SHOP", "PresentBox", "OrderLine", "Achievement", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
+		for (int i = 0; i < huds.Length; i++)
+		{
+			int slash = huds[i].IndexOf('/');
+			var parent = slash < 0 ? hud : At(hud, huds[i].Substring(0, slash)).transform;
+			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
+				.GetComponent<ButtonManager>().MethodToEnded = "Open";
+		}
+		Button("Config", shutter.transform, new Vector3(4f, -4f, 0f), shutter.gameObject);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
@@ -92,8 +103,6 @@ public static partial class Host
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
-		touch.m_UICamera = uic.m_UICamera = uiCamera;
-		touch.m_GameCamera = gameCamera;
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
@@ -119,10 +128,13 @@ public static partial class Host
 		customers.characterPrefab = chara;
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
-		Wire(Add<TutorialController>("TutorialController", ui.transform));
+		Add<TutorialController>("TutorialController", ui.transform).m_UICamera = uiCamera;
+		Wire(Object.FindObjectOfType<TutorialController>());
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
-		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		var switcher = Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform);
+		switcher.m_DefaultUIBox = hud;
+		Wire(switcher);
 		Add<ServerStatusController>("ServerStatusController");
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
@@ -138,24 +150,40 @@ public static partial class Host
 		Add<WebRequest>("WebRequest");
 		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
 		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
+		// Fishing first: it builds the fishing point, harbour and cave that the building area prices.
+		BuildIslandFishing();
 		BuildIslandStart();
 		BuildIslandBuild();
 		BuildIslandFarm();
 		BuildIslandOrders();
-		BuildIslandFishing();
 		BuildIslandEvents();
 		BuildIslandFriends();
 		BuildIslandDebug();
 	}
 
-	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	// The character prefab: the sprite and its animation with a clip (one blank frame, played once) for each name the
+	// character code asks for, the collider tagged "Chara" that taps hit, the animation and accessory managers, the character.
 	static GameObject CharaPrefab()
 	{
 		return EngineLoop.BuildAsset(() =>
 		{
 			var go = new GameObject("Character");
+			go.tag = "Chara";
+			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
 			go.AddComponent<exSprite>();
-			go.AddComponent<exSpriteAnimation>();
+			var clips = go.AddComponent<exSpriteAnimation>();
+			var names = new HashSet<string>();
+			foreach (CharaAnime anime in Enum.GetValues(typeof(CharaAnime)))
+				foreach (var direction in new[] { Character.DIRECTION.Front, Character.DIRECTION.Back })
+					try { names.Add(CharacterAnimeManager.GetAnimeName(anime, direction)); }
+					catch (KeyNotFoundException) { }
+			foreach (var name in names.Where(n => n != null))
+			{
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = name;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				clips.animations.Add(clip);
+			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());
@@ -191,7 +219,7 @@ public static partial class Host
 
 	static LevelController LevelTable()
 	{
-		var rows = Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray();
+		var rows = Enumerable.Range(0, 101).Select(l => new LevelController.InnerClass()).ToArray();
 		foreach (var cells in DataRows("levels"))
 		{
 			int level = int.Parse(cells["Level"]);
