@@ -201,7 +201,7 @@ public static partial class Host
 
 	static Camera CameraOf(Transform target)
 	{
-		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null || target.GetComponentInParent<SpeechManager>() != null;
+		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
 		if (BootController.sInstance != null) return TitleCamera.Get();
 		return ui ? UICamera.Get() : GameCamera.Get();
 	}

@@ -77,10 +77,6 @@ public static partial class Host
 		// The ship's prefab plays its arrival and departure clips.
 		var ship = Object.FindObjectOfType<ShipController>();
 		if (ship.GetComponent<Animation>() == null) ship.gameObject.AddComponent<Animation>();
-		// A tutorial's speech bubble takes the tutorial controller's local position as its world position: there it
-		// stands where the UI is, before the UI camera that its presses are cast from (the login bonus waits for them).
-		var tutorial = Object.FindObjectOfType<TutorialController>();
-		tutorial.transform.localPosition = tutorial.transform.parent.position;
 	}
 
 	// A text field: its button, the keyboard that opens on it (texts up to 256 characters) and the text it shows.

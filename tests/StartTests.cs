@@ -217,6 +217,14 @@ public class StartTests
 		int ruby = PlayerController.GetRuby();
 		int presents = Presents().list.Count;
 		PlayerController.SetLevel(2);
+		// The bonus waits while a tutorial's speech holds the touch: the player's back key closes each bubble.
+		for (int i = 0; i < 40 && !TouchController.m_TouchableFlag; i++)
+		{
+			EngineLoop.FeedKey(KeyCode.Escape, true);
+			Host.RunFrames(1);
+			EngineLoop.FeedKey(KeyCode.Escape, false);
+			Host.RunFrames(5);
+		}
 		EngineLoop.Pause(true);
 		EngineLoop.Pause(false);
 		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + " touch " + TouchController.m_TouchableFlag + IslandFixture.Log);
