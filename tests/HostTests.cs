@@ -65,11 +65,17 @@ public class HostTests
 	[Fact]
 	public void TheHudOpensThePresentBoxAndItsButtonTakesThePresent()
 	{
+		// A dialog another test left open closes first, as the player would close it.
+		for (var open = Singleton<DialogManager>.I.ForefrontPanel; open != null; open = Singleton<DialogManager>.I.ForefrontPanel)
+		{
+			UIController.CloseDialog(open.name);
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != open, 300), open.name);
+		}
 		int ax = PlayerController.GetItemCount(ItemList.AX);
 		Send(new GetPresent { itemId = (int)ItemList.AX, itemCount = 2 });
 		Host.Press(GameObject.Find("UI/DefaultUI/PresentBox").transform);
 		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == box, 300));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == box, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + " lock " + UIController.sInstance.IsLockDialog + " moving " + TouchController.IsMovingMode() + " touch " + TouchController.m_TouchableFlag);
 		Assert.True(Host.RunUntil(() => box.m_PresentList != null && box.GetState() == PanelState.OPENED, 300), "not open");
 		Host.Press(box.transform.Find("AcceptMultiple"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300), "AX " + PlayerController.GetItemCount(ItemList.AX) + " " + ax);
