@@ -151,10 +151,11 @@ public static partial class Host
 		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
 		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
 		BuildIslandStart();
+		// The fishing point, harbour and cave first: the build area moves the fishing point under its locater.
+		BuildIslandFishing();
 		BuildIslandBuild();
 		BuildIslandFarm();
 		BuildIslandOrders();
-		BuildIslandFishing();
 		BuildIslandEvents();
 		BuildIslandFriends();
 		BuildIslandDebug();
