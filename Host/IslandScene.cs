@@ -153,8 +153,6 @@ public static partial class Host
 		// Fishing first: it builds the fishing point, harbour and cave that the building area prices.
 		BuildIslandFishing();
 		BuildIslandStart();
-		// The fishing point, harbour and cave first: the build area moves the fishing point under its locater.
-		BuildIslandFishing();
 		BuildIslandBuild();
 		BuildIslandFarm();
 		BuildIslandOrders();
