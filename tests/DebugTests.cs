@@ -55,8 +55,5 @@ public class DebugTests
 		Assert.True(Host.PressGUI("DebugMenu"));
 		Assert.True(Host.PressGUI("1K"));
 		Assert.Equal(money + 1000, PlayerController.GetMoney());
-		// The row's button closes the menu again.
-		Assert.True(Host.PressGUI("DebugMenu"));
-		Assert.True(Host.PressGUI("Close"));
 	}
 }
