@@ -14,6 +14,10 @@ public class FarmTests
 	public FarmTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// What the start opened over the island (the present box ...) the player closes first.
+		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.transform.Find("CloseButton") != null))
+			Host.Press(dialog.transform.Find("CloseButton"));
+		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
 	}
 
 	// No exception logged since the test started.
@@ -87,7 +91,7 @@ public class FarmTests
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
 		Host.Press(cat.transform);
-		Assert.Same(reaction, cat.lastTapReaction);
+		Assert.True(reaction == cat.lastTapReaction, "front " + Singleton<DialogManager>.I.ForefrontPanel + " dialogs " + string.Join(",", UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy).Select(d => d.name)) + " touch " + TouchController.m_TouchableFlag + " hits " + string.Join(",", Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(cat.transform.position))).Select(h => h.transform.name)) + " ui " + string.Join(",", Physics.RaycastAll(UICamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(cat.transform.position))).Select(h => h.transform.name)));
 		NoExceptions();
 	}
 
@@ -183,6 +187,10 @@ public class FarmTests
 		UIController.OpenCustomerBookDetailDialog(customer, photo);
 		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		foreach (var dialog in new[] { "DialogCustomerBookDetail", "DialogCustomerBook" })
+			Host.Press(UIController.GetDialog<DialogBase>(dialog).transform.Find("CloseButton"));
+		Host.RunFrames(30);
+		Assert.False(UIController.GetDialog<DialogBase>("DialogCustomerBook").gameObject.activeSelf);
 		NoExceptions();
 	}
 
