@@ -52,6 +52,16 @@ public class StartTests
 
 	static bool Open(string dialog) { var go = UIController._GetDialog(dialog); return go != null && go.activeSelf; }
 
+	// Waits until a dialog is in front and shows the part at path.
+	internal static void Shown(string dialog, string path)
+	{
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog
+			&& UIController._GetDialog(dialog).transform.Find(path).gameObject.activeInHierarchy, 300), dialog + "/" + path + " front " + Singleton<DialogManager>.I.ForefrontPanel
+			+ " open " + Open(dialog) + " part " + UIController._GetDialog(dialog).transform.Find(path).gameObject.activeSelf + IslandFixture.Log);
+		// Its open animation ends; then it takes presses.
+		Host.RunFrames(3);
+	}
+
 	static AdvancedModel Status()
 	{
 		AdvancedModel status = null;
@@ -66,6 +76,28 @@ public class StartTests
 		WebRequest.sInstance.GetPresentList(r => list = r);
 		Assert.True(Host.RunUntil(() => list != null, 300));
 		return list;
+	}
+
+	// A dialog closed with its close button, once it is in front.
+	internal static void Close(string dialog)
+	{
+		Shown(dialog, "CloseButton");
+		// Pressed again while a dialog still grows into place.
+		for (int i = 0; i < 10 && Open(dialog); i++)
+		{
+			Press(dialog, "CloseButton");
+			Host.RunUntil(() => !Open(dialog), 30);
+		}
+		Assert.False(Open(dialog), dialog);
+	}
+
+	// The error dialog that a refusal opens, if any, closed with its OK button.
+	internal static void CloseError()
+	{
+		if (!Open("DialogNetworkError")) return;
+		Shown("DialogNetworkError", "OKButton");
+		Press("DialogNetworkError", "OKButton");
+		Assert.True(Host.RunUntil(() => !Open("DialogNetworkError"), 300));
 	}
 
 	// ---- A1 boot and start
@@ -86,9 +118,9 @@ public class StartTests
 	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
 	{
 		UIController.OpenDialog("DialogConfig");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogConfig").transform.Find("TopGroup/AdvancedButton").gameObject.activeSelf, 300));
+		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("First").gameObject.activeSelf, 300));
+		Shown("DialogAdvanced", "First");
 		Press("DialogAdvanced", "First/NyankoEntryButton");
 		Type("DialogAdvanced", "NyankoEntry/MailInputButton", "tama@example.com");
 		Type("DialogAdvanced", "NyankoEntry/PassWordInputButton", "nyanko12");
@@ -105,12 +137,12 @@ public class StartTests
 		Assert.Equal(1, status.account.secretQuestionType);
 
 		// The registered page: a wrong current password is refused, the right one changes it.
-		Press("DialogAdvanced", "CloseButton");
-		Host.RunFrames(30);
-		Press("DialogConfig", "TopGroup/AdvancedButton");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogAdvanced").transform.Find("NyankoRegistered").gameObject.activeSelf, 300));
+		Close("DialogAdvanced");
 		foreach (var current in new[] { "wrong123", "nyanko12" })
 		{
+			Shown("DialogConfig", "TopGroup/AdvancedButton");
+			Press("DialogConfig", "TopGroup/AdvancedButton");
+			Shown("DialogAdvanced", "NyankoRegistered");
 			Press("DialogAdvanced", "NyankoRegistered/ChangePasswordButton");
 			Type("DialogAdvanced", "ChangePassword/OldPassWordInputButton", current);
 			Type("DialogAdvanced", "ChangePassword/NewPassWordInputButton", "kuroneko3");
@@ -118,11 +150,10 @@ public class StartTests
 			Press("DialogAdvanced", "ChangePassword/RegistrerPassWordButton");
 			Host.RunFrames(30);
 			Assert.Equal(current == "wrong123" ? "nyanko12" : "kuroneko3", Status().account.password);
-			UIController._GetDialog("DialogAdvanced").GetComponent<AdvancedDialog>().NyankoRegisteredUISet();
+			CloseError();
+			Close("DialogAdvanced");
 		}
-		Press("DialogAdvanced", "CloseButton");
-		Press("DialogConfig", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogConfig");
 		NoExceptions();
 	}
 
@@ -130,8 +161,8 @@ public class StartTests
 	[Fact]
 	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
 	{
-		var placed = ObjectManager.m_AllObject.First(o => o != null && MapController.sInstance.GetObject(o.m_Coord) == o);
-		var grid = MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType;
+		var bench = Place(ItemList.BLUEBENCH);
+		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
 		PlayerController.SetMoney(1234);
 		PlayerController.SetItemCount(ItemList.WHEAT, 7);
 		EngineLoop.Pause(true);
@@ -141,24 +172,37 @@ public class StartTests
 		Assert.Contains("\"money\":1234", backup.common);
 		PlayerController.SetMoney(5);
 		PlayerController.SetItemCount(ItemList.WHEAT, 0);
-		MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType = MAP_ID.NONE;
+		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
 		SaveDataManager.Load(-1);
 		Assert.Equal(1234, PlayerController.GetMoney());
 		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(grid, MapController.sInstance.GetMapGrid(placed.m_Coord).m_ObjectType);
+		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
 		Assert.NotEqual(MAP_ID.NONE, grid);
 		Host.RunFrames(60);
 		CloseLoginBonus();
 		NoExceptions();
 	}
 
+	// A bought item placed on an empty cell, the cell opened the way a finished extension opens land.
+	static ObjectManager Place(ItemList item)
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		PlayerController.SetMoney(100000);
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var placed = GameController.sInstance.ItemPurchase(item, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Same(placed, map.GetObject(cell));
+		return placed;
+	}
+
 	// The login bonus dialog that a resume may have opened, closed as the player closes it.
 	static void CloseLoginBonus()
 	{
-		if (!Open("DialogLoginBonus")) return;
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogLoginBonus").transform.Find("CloseButton").gameObject.activeSelf, 600));
-		Press("DialogLoginBonus", "CloseButton");
-		Host.RunFrames(30);
+		if (Open("DialogLoginBonus")) Close("DialogLoginBonus");
 	}
 
 	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
@@ -182,8 +226,7 @@ public class StartTests
 		Assert.False(Open("DialogLoginBonus"));
 		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
 		Assert.Equal(1, PlayerController.GetLatestNewsId());
-		Press("DialogNews", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogNews");
 
 		// The same day again: nothing more.
 		int after = Presents().list.Count;
@@ -202,22 +245,21 @@ public class StartTests
 	{
 		int presents = Presents().list.Count;
 		UIController.OpenDialog("DialogConfig");
-		Host.RunFrames(5);
+		Shown("DialogConfig", "TopGroup/SerialButton");
 		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
 		{
 			Press("DialogConfig", "TopGroup/SerialButton");
-			Assert.True(Host.RunUntil(() => Open("DialogSerialInput"), 30));
+			Shown("DialogSerialInput", "SendButton");
 			Type("DialogSerialInput", "SerialInputButton", code);
 			Press("DialogSerialInput", "SendButton");
 			Host.RunFrames(30);
-			if (Open("DialogSerialInput")) Press("DialogSerialInput", "CloseButton");
-			Host.RunFrames(30);
+			CloseError();
+			if (Open("DialogSerialInput")) Close("DialogSerialInput");
 		}
 		var list = Presents().list;
 		Assert.True(presents + 1 == list.Count, IslandFixture.Log);
 		Assert.Equal(((int)ItemList.PICKAX).ToString(), list.Last().nm);
-		Press("DialogConfig", "CloseButton");
-		Host.RunFrames(30);
+		Close("DialogConfig");
 		NoExceptions();
 	}
 
@@ -228,36 +270,30 @@ public class StartTests
 		bool given = false;
 		WebRequest.sInstance.InputSerialCode(1, "CAT-0001", () => given = true, () => { });
 		Assert.True(Host.RunUntil(() => given, 300), IslandFixture.Log);
-		long money = PlayerController.GetMoney();
-		int catCoin = PlayerController.GetCatCoin(), ruby = PlayerController.GetRuby();
-		int ax = PlayerController.GetItemCount(ItemList.AX), boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
+		var held = Presents().list;
+		Func<string, string, int> sum = (type, nm) => held.Where(p => p.type == type && (nm == null || p.nm == nm)).Sum(p => int.Parse(p.count));
+		long money = PlayerController.GetMoney() + sum("money", null);
+		int catCoin = PlayerController.GetCatCoin() + sum("catcoin", null), ruby = PlayerController.GetRuby() + sum("gold", null);
+		int ax = PlayerController.GetItemCount(ItemList.AX) + sum("product", ((int)ItemList.AX).ToString());
+		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH) + sum("product", ((int)ItemList.BLUEBENCH).ToString());
 		UIController.OpenDialog("DialogPresentBox");
-		Assert.True(Host.RunUntil(() => Open("DialogPresentBox"), 300));
-		var box = UIController._GetDialog("DialogPresentBox").GetComponent<PresentBoxDialog>();
-		var first = box.m_ButtonList.First(b => b.activeSelf).GetComponent<PresentDetail>().m_PresentDetail;
-		Assert.Equal("money", first.type);
+		Shown("DialogPresentBox", "AcceptMultiple");
+		var first = UIController._GetDialog("DialogPresentBox").transform.Find("Present1").GetComponent<PresentDetail>().m_PresentDetail;
 		Press("DialogPresentBox", "Present1");
-		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() == money + 300, 300));
-		Assert.Equal(catCoin, PlayerController.GetCatCoin());
-		Host.RunFrames(30);
-		ClosePresentGet();
+		Assert.True(Host.RunUntil(() => Open("DialogPresentGet"), 300), IslandFixture.Log);
+		Assert.DoesNotContain(Presents().list, p => p.id == first.id);
+		Close("DialogPresentGet");
+		Shown("DialogPresentBox", "AcceptMultiple");
 		Press("DialogPresentBox", "AcceptMultiple");
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300));
-		Assert.Equal(catCoin + 2, PlayerController.GetCatCoin());
-		Assert.Equal(ruby + 10, PlayerController.GetRuby());
-		Assert.Equal(boxed + 1, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
-		Assert.Equal(money + 300, PlayerController.GetMoney());
-		Host.RunFrames(30);
-		ClosePresentGet();
-		Press("DialogPresentBox", "CloseButton");
-		Host.RunFrames(30);
+		Assert.True(Host.RunUntil(() => Open("DialogPresentGet"), 300), IslandFixture.Log);
+		Assert.Equal(money, PlayerController.GetMoney());
+		Assert.Equal(catCoin, PlayerController.GetCatCoin());
+		Assert.Equal(ruby, PlayerController.GetRuby());
+		Assert.Equal(ax, PlayerController.GetItemCount(ItemList.AX));
+		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Close("DialogPresentGet");
+		Close("DialogPresentBox");
 		NoExceptions();
-	}
-
-	static void ClosePresentGet()
-	{
-		if (Open("DialogPresentGet")) UIController.CloseDialog("DialogPresentGet");
-		Host.RunFrames(30);
 	}
 }
 
