@@ -65,6 +65,8 @@ public static partial class Host
 		{
 			if (prefab.GetComponent<Collider>() == null) prefab.AddComponent<BoxCollider>();
 			prefab.tag = "Chara";
+			// The dust a working cat stamps up (CharacterAnimeManager takes its copies from the prefab's child).
+			if (prefab.transform.Find("jidanda") == null) At(prefab.transform, "jidanda").AddComponent<ParticleEmitter>().gameObject.SetActive(false);
 		}
 		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
 		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));

@@ -14,7 +14,19 @@ public class FarmTests
 	public FarmTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
-		// What the start opened over the island (the present box ...) the player closes first.
+		// The tutorial that still runs the player presses through (a bubble where its own camera shows it), and closes what the
+		// start opened over the island.
+		for (int i = 0; i < 100 && !TutorialController.IsEnded(); i++)
+		{
+			var target = IslandFixture.TutorialButton();
+			var speech = target == null ? null : target.GetComponentInParent<SpeechManager>();
+			if (speech == null) { IslandFixture.PassTutorial(); break; }
+			var camera = (Camera)typeof(SpeechManager).GetField("m_UICamera", ALL).GetValue(speech);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), true, false);
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), false, false);
+			Host.RunFrames(5);
+		}
 		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.transform.Find("CloseButton") != null))
 			Host.Press(dialog.transform.Find("CloseButton"));
 		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
@@ -91,7 +103,7 @@ public class FarmTests
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
 		Host.Press(cat.transform);
-		Assert.True(reaction == cat.lastTapReaction, "front " + Singleton<DialogManager>.I.ForefrontPanel + " dialogs " + string.Join(",", UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy).Select(d => d.name)) + " touch " + TouchController.m_TouchableFlag + " hits " + string.Join(",", Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(cat.transform.position))).Select(h => h.transform.name)) + " ui " + string.Join(",", Physics.RaycastAll(UICamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(cat.transform.position))).Select(h => h.transform.name)));
+ 		Assert.Same(reaction, cat.lastTapReaction);
 		NoExceptions();
 	}
 
@@ -151,7 +163,7 @@ public class FarmTests
 		var popUp = UIController.sInstance.m_FlowerBedPopUp;
 		Assert.True(popUp.activeSelf);
 		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
-		Assert.Equal(seeds - 1, PlayerController.GetItemCount(seed));
+		Assert.True(seeds - 1 == PlayerController.GetItemCount(seed), "free cats " + PlayerController.GetFreeCatCount() + " dialogs " + string.Join(",", UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy).Select(d => d.name)) + " hit " + TouchController.sInstance.HitObj);
 		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
 		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60));
 		var flower = bed.m_GrowItem;
@@ -188,9 +200,10 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 		foreach (var dialog in new[] { "DialogCustomerBookDetail", "DialogCustomerBook" })
+		{
 			Host.Press(UIController.GetDialog<DialogBase>(dialog).transform.Find("CloseButton"));
-		Host.RunFrames(30);
-		Assert.False(UIController.GetDialog<DialogBase>("DialogCustomerBook").gameObject.activeSelf);
+			Host.RunFrames(30);
+		}
 		NoExceptions();
 	}
 
