@@ -46,6 +46,20 @@ public class FarmTests
 		Host.RunFrames(2);
 	}
 
+	// A tap where the player sees the object: a point of its collider that nothing (a passing cat) covers.
+	static void Tap(Component target)
+	{
+		var camera = GameCamera.Get();
+		var bounds = target.GetComponent<Collider>().bounds;
+		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Select(h => h.transform).Where(t => t.GetComponent<Character>() == null).FirstOrDefault() == target.transform
+				&& !Physics.RaycastAll(camera.ScreenPointToRay(p)).Any(h => h.transform.GetComponent<Character>() != null));
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
+	}
+
 	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
@@ -147,11 +161,15 @@ public class FarmTests
 		var map = MapController.sInstance;
 		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
 		map.ExtendMap(cell, new Vector2Int(1, 1));
-		// Bought as the shop does it (the shop dialog is not opened here).
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		// The shop opened, the bed bought as its accept does it and placed by the decide button; the shop closed by the player.
+		UIController.OpenDialog("DialogSHOP");
+		Host.RunFrames(30);
 		var bed = GameController.sInstance.ItemPurchase(ItemList.FLOWERBED, false, false, cell).GetComponent<FlowerBedManager>();
 		TouchController.sInstance.OnPushDecideButton();
 		Host.RunFrames(2);
+		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
+		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
+		Host.RunFrames(30);
 		// The camera glides to the bought bed: the press waits until it rests.
 		var camera = GameCamera.Get().transform;
 		Vector3 last = Vector3.zero;
@@ -159,17 +177,17 @@ public class FarmTests
 		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		PlayerController.AddItemCount(seed, 1);
 		int seeds = PlayerController.GetItemCount(seed);
-		Host.Press(bed.transform);
+		Tap(bed);
 		var popUp = UIController.sInstance.m_FlowerBedPopUp;
 		Assert.True(popUp.activeSelf);
 		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
-		Assert.True(seeds - 1 == PlayerController.GetItemCount(seed), "free cats " + PlayerController.GetFreeCatCount() + " dialogs " + string.Join(",", UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy).Select(d => d.name)) + " hit " + TouchController.sInstance.HitObj);
+		Assert.Equal(seeds - 1, PlayerController.GetItemCount(seed));
 		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
 		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60));
 		var flower = bed.m_GrowItem;
 		Assert.Contains(flower, new[] { ItemList.FLOWERRED, ItemList.FLOWERWHITE });
 		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
-		Host.Press(bed.transform);
+		Tap(bed);
 		Assert.Equal(count + 1, PlayerController.GetItemCount(flower));
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint, PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
