@@ -8,6 +8,13 @@ public static partial class Host
 {
 	static partial void RegisterFarm()
 	{
+		// The opened can of cat food: the can's look, the item it held and its count.
+		Dialog<NekocanItemDialog>("DialogNekocan", d =>
+		{
+			var icon = Add<ItemIconSprite>("ItemIcon", d.transform);
+			icon.sprite = icon.gameObject.AddComponent<exSprite>();
+			Set(d, "m_ItemIcon", Wire(icon, false));
+		}, "CloseButton");
 		// The customer book: a photo a customer (its button opens the detail), the counts; the detail's parts, a rank each.
 		Dialog<CustomerBookDialog>("DialogCustomerBook", d =>
 		{
@@ -68,6 +75,14 @@ public static partial class Host
 			// The dust a working cat stamps up (CharacterAnimeManager takes its copies from the prefab's child).
 			if (prefab.transform.Find("jidanda") == null) At(prefab.transform, "jidanda").AddComponent<ParticleEmitter>().gameObject.SetActive(false);
 		}
+		// The can of cat food a friend's island shows: tapped on its collider, it asks the server what it holds.
+		gc.m_CatFood = EngineLoop.BuildAsset(() =>
+		{
+			var can = new GameObject("CatFood", typeof(exSprite), typeof(BoxCollider));
+			can.tag = "GameObject";
+			can.AddComponent<ObjectManager>().m_Item = ItemList.NONE;
+			return Wire(can.AddComponent<CatFood>()).gameObject;
+		});
 		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
 		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
 		Wire(Add<Animation>("CustomerBook", gc.m_Game.transform).gameObject.AddComponent<CustomerBookGameObject>());
