@@ -14,6 +14,22 @@ public class FarmTests
 	public FarmTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// The tutorial that still runs the player presses through (a bubble where its own camera shows it), and closes what the
+		// start opened over the island.
+		for (int i = 0; i < 100 && !TutorialController.IsEnded(); i++)
+		{
+			var target = IslandFixture.TutorialButton();
+			var speech = target == null ? null : target.GetComponentInParent<SpeechManager>();
+			if (speech == null) { IslandFixture.PassTutorial(); break; }
+			var camera = (Camera)typeof(SpeechManager).GetField("m_UICamera", ALL).GetValue(speech);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), true, false);
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), false, false);
+			Host.RunFrames(5);
+		}
+		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.transform.Find("CloseButton") != null))
+			Host.Press(dialog.transform.Find("CloseButton"));
+		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
 	}
 
 	// No exception logged since the test started.
@@ -28,6 +44,20 @@ public class FarmTests
 		Host.RunFrames(3);
 		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), false, false);
 		Host.RunFrames(2);
+	}
+
+	// A tap where the player sees the object: a point of its collider that nothing (a passing cat) covers.
+	static void Tap(Component target)
+	{
+		var camera = GameCamera.Get();
+		var bounds = target.GetComponent<Collider>().bounds;
+		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Select(h => h.transform).Where(t => t.GetComponent<Character>() == null).FirstOrDefault() == target.transform
+				&& !Physics.RaycastAll(camera.ScreenPointToRay(p)).Any(h => h.transform.GetComponent<Character>() != null));
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
 	}
 
 	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
@@ -87,7 +117,7 @@ public class FarmTests
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
 		Host.Press(cat.transform);
-		Assert.Same(reaction, cat.lastTapReaction);
+ 		Assert.Same(reaction, cat.lastTapReaction);
 		NoExceptions();
 	}
 
@@ -131,11 +161,15 @@ public class FarmTests
 		var map = MapController.sInstance;
 		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
 		map.ExtendMap(cell, new Vector2Int(1, 1));
-		// Bought as the shop does it (the shop dialog is not opened here).
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		// The shop opened, the bed bought as its accept does it and placed by the decide button; the shop closed by the player.
+		UIController.OpenDialog("DialogSHOP");
+		Host.RunFrames(30);
 		var bed = GameController.sInstance.ItemPurchase(ItemList.FLOWERBED, false, false, cell).GetComponent<FlowerBedManager>();
 		TouchController.sInstance.OnPushDecideButton();
 		Host.RunFrames(2);
+		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
+		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
+		Host.RunFrames(30);
 		// The camera glides to the bought bed: the press waits until it rests.
 		var camera = GameCamera.Get().transform;
 		Vector3 last = Vector3.zero;
@@ -143,7 +177,7 @@ public class FarmTests
 		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		PlayerController.AddItemCount(seed, 1);
 		int seeds = PlayerController.GetItemCount(seed);
-		Host.Press(bed.transform);
+		Tap(bed);
 		var popUp = UIController.sInstance.m_FlowerBedPopUp;
 		Assert.True(popUp.activeSelf);
 		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
@@ -153,7 +187,7 @@ public class FarmTests
 		var flower = bed.m_GrowItem;
 		Assert.Contains(flower, new[] { ItemList.FLOWERRED, ItemList.FLOWERWHITE });
 		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
-		Host.Press(bed.transform);
+		Tap(bed);
 		Assert.Equal(count + 1, PlayerController.GetItemCount(flower));
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint, PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
@@ -183,6 +217,11 @@ public class FarmTests
 		UIController.OpenCustomerBookDetailDialog(customer, photo);
 		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		foreach (var dialog in new[] { "DialogCustomerBookDetail", "DialogCustomerBook" })
+		{
+			Host.Press(UIController.GetDialog<DialogBase>(dialog).transform.Find("CloseButton"));
+			Host.RunFrames(30);
+		}
 		NoExceptions();
 	}
 
