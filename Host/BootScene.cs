@@ -29,13 +29,17 @@ public static partial class Host
 		lasting.AddComponent<ApiRequester>();
 		Object.DontDestroyOnLoad(Add<UpdateManager>("UpdateManager").gameObject);
 		// The string table from Data/strings*.tsv: each key the code asks for, its text the key in every language.
-		new GameObject("GameString").AddComponent<GameString>().Strings = DataRows("strings").Select(r =>
+		// It reads its table when it wakes, so the object wakes once the table is set.
+		var strings = new GameObject("GameString");
+		strings.SetActive(false);
+		strings.AddComponent<GameString>().Strings = DataRows("strings").Select(r =>
 		{
 			var local = new GameString.LocalStrings { ID = r["key"] };
 			for (int i = 0; i < local.Strings.Length; i++) local.Strings[i] = r["key"];
 			r.Remove("key");
 			return Fill(local, r);
 		}).ToArray();
+		strings.SetActive(true);
 		foreach (var t in new[] { typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
 			typeof(TutorialSkipController), typeof(ServerParamManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));

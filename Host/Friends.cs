@@ -48,6 +48,9 @@ public static partial class Host
 		foreach (var part in new[] { "Friend_After_Icon", "Friend_Before_Icon" }) At(ui.m_FavoriteButton.transform, part);
 		Text(ui.m_LikeCount);
 		Text(ui.m_FriendAddress);
+		// On a friend's island the coin and ruby counters hide: each icon stands in its counter.
+		ui.m_RubyIcon.transform.SetParent(At(ui.transform.root, "DefaultUI/Ruby").transform, false);
+		ui.m_CoinIcon.transform.SetParent(At(ui.transform.root, "DefaultUI/Money").transform, false);
 		// The level gauge turns into the friend island's name plate.
 		ui.m_ExperienceGauge.AddComponent<MeshRenderer>();
 		At(ui.m_ExperienceGauge.transform, "Experience");
@@ -57,6 +60,9 @@ public static partial class Host
 		var home = UIButton(new GameObject("HomeButton"), ui.gameObject, "ReturnHome");
 		home.SetParent(ui.transform, false);
 		home.localPosition = new Vector3(5f, 0f, 0f);
+		// The ship plays its port and voyage clips (it anchors on a friend's island).
+		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<Animation>() == null))
+			ship.gameObject.AddComponent<Animation>();
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();
