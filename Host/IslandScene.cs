@@ -91,7 +91,8 @@ public static partial class Host
 		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
-		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		// An asset: a copy in the scene animates and destroys itself.
+		touch.m_FieldCautionText = EngineLoop.BuildAsset(() => Wire(new GameObject("FieldCautionText").AddComponent<FieldText>()).gameObject);
 		touch.m_UICamera = uic.m_UICamera = uiCamera;
 		touch.m_GameCamera = gameCamera;
 		gc.m_TouchController = Wire(touch);

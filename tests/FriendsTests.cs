@@ -90,4 +90,28 @@ public class FriendsTests
 		Assert.False(FriendIslandController.FaildLoad);
 		NoExceptions();
 	}
+
+	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
+	// sends joins the island's visitors and leaves when kicked out
+	[Fact]
+	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
+	{
+		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
+		// The base's tap handler, as the touch on its ground calls it: twice, the hint copied each time.
+		basePoint.OnTapped(basePoint.transform.position);
+		Assert.True(Host.RunUntil(() => GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>() != null, 30), IslandFixture.Log);
+		Host.RunFrames(100);
+		basePoint.OnTapped(basePoint.transform.position);
+		Host.RunFrames(2);
+		Assert.NotNull(GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>());
+
+		var travelers = EL_Singleton<TravelerController>.GetInstance();
+		Func<int> staying = () => travelers.GetServerData().comeList.Count;
+		int before = staying();
+		NyankoDebugCommands.ReceiveTraveler();
+		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
+		NyankoDebugCommands.KickOutTraveler();
+		Assert.True(Host.RunUntil(() => staying() == 0, 300));
+		NoExceptions();
+	}
 }

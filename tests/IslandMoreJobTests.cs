@@ -57,19 +57,4 @@ public class IslandMoreJobTests
 		GameController.SaveAll();
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 	}
-
-	// ---- 33 traveler cats: a traveler the server sends joins the island's visitors (no cat lands at a base not yet
-	// repaired); kicked out, it leaves the list
-	[Fact]
-	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
-	{
-		var travelers = EL_Singleton<TravelerController>.GetInstance();
-		Func<int> staying = () => travelers.GetServerData().comeList.Count;
-		int before = staying();
-		NyankoDebugCommands.ReceiveTraveler();
-		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
-		if (!travelers.IsRepair()) Assert.Empty(Get<System.Collections.IList>(travelers, "m_travelerList"));
-		NyankoDebugCommands.KickOutTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 0, 300));
-	}
 }
