@@ -82,4 +82,10 @@ public static partial class Host
 		button.MethodToEnded = method;
 		return go.transform;
 	}
+
+	// The mission board: the component the game finds on it when it is placed.
+	static partial void BuildItemFriends(GameObject item, ItemListParam.InnerClass row)
+	{
+		if (row.ObjectName == ItemList.MISSIONBOARD) Wire(item.AddComponent<MissionBoard>(), false);
+	}
 }

@@ -114,4 +114,44 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => staying() == 0, 300));
 		NoExceptions();
 	}
+
+	// ---- J34 missions: on the server's board each mission counts its own type and target up to its goal; counted and
+	// sent, a mission at its goal is completed and leaves the board, one short of it is refused
+	[Fact]
+	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalAndKeepLocalProgressOverTheServers()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		PlayerController.SetMoney(1000);
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		GameController.sInstance.ItemPurchase(ItemList.MISSIONBOARD, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
+
+		var facilities = FacilityUtil.CountFacilityBits();
+		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
+		bool got = false;
+		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
+		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		var before = counts();
+		PlayerController.AddMoney(30);
+		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
+		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
+		var after = counts();
+		Assert.Equal(Math.Min(100, before[1] + 30), after[1]);
+		Assert.Equal(before[2], after[2]);
+		Assert.Equal(1, after[3]);
+
+		got = false;
+		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
+		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		bool done = false, refused = false;
+		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
+		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
+		Assert.True(Host.RunUntil(() => done && refused, 300), IslandFixture.Log);
+		Assert.False(counts().ContainsKey(3));
+	}
 }

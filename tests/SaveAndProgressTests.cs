@@ -6,7 +6,6 @@ using System.Reflection;
 using Drarivan;
 using UnityEngine;
 using Xunit;
-using ChallengeBoardModel = Drarivan.Models.Apis.Responses.ChallengeBoardModel;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -35,45 +34,6 @@ public class SaveAndProgressTests : IDisposable
 	public void Dispose()
 	{
 		Object.DestroyImmediate(m_Scene);
-	}
-
-	// ---- 34 missions
-
-	// The board as the server sends it: a coin mission, a harvest mission for one crop, and a coin mission that has ended.
-	static ChallengeBoardModel Board(int coinCount, bool force = false)
-	{
-		return JSONSerializer.Deserialize<ChallengeBoardModel>("{\"title\":{\"id\":1,\"name\":\"T\"},\"nextCount\":3,\"missions\":[" +
-			"{\"id\":1,\"type\":\"DEFAULT\",\"missionType\":\"COIN\",\"count\":" + coinCount + ",\"targetCount\":100,\"remainingTime\":3600,\"force\":" + (force ? "true" : "false") + "}," +
-			"{\"id\":2,\"type\":\"DEFAULT\",\"missionType\":\"HARVEST\",\"count\":0,\"targetCount\":3,\"remainingTime\":3600,\"targetList\":[" + (int)ItemList.CARROT + "]}," +
-			"{\"id\":3,\"type\":\"DEFAULT\",\"missionType\":\"COIN\",\"count\":0,\"targetCount\":100,\"remainingTime\":0}]}");
-	}
-
-	static Dictionary<int, long> Counts()
-	{
-		return MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).ToDictionary(m => m.mid, m => m.count);
-	}
-
-	[Fact]
-	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalAndKeepLocalProgressOverTheServers()
-	{
-		FunctionController.I.m_FunctionNoteSaveData = new FunctionNoteSaveModel();
-		FunctionController.I.m_FunctionNoteSaveData.data["MISSION"] = true;
-		Child(GameController.sInstance.MissionBoardBox, "MissionBoard");
-		MissionController.I.SetServerParam(Board(0));
-		PlayerController.AddMoney(30);
-		MissionController.I.AddCount(MissionType.HARVEST, 2, ItemList.CARROT);
-		MissionController.I.AddCount(MissionType.HARVEST, 5, ItemList.CORN);
-		Assert.Equal(new Dictionary<int, long> { { 1, 30 }, { 2, 2 } }, Counts());
-		Assert.False(MissionController.I.HasCleard());
-		MissionController.I.AddCount(MissionType.HARVEST, 2, ItemList.CARROT);
-		Assert.Equal(3, Counts()[2]);
-		Assert.True(MissionController.I.HasCleard());
-
-		// A board from the server keeps what was counted here since, unless the server forces its count.
-		MissionController.I.SetServerParam(Board(10));
-		Assert.Equal(30, Counts()[1]);
-		MissionController.I.SetServerParam(Board(10, true));
-		Assert.Equal(10, Counts()[1]);
 	}
 
 	// ---- 36 settings

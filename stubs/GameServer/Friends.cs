@@ -19,8 +19,25 @@ public partial class GameServer
 	/// </summary>
 	public Dictionary<int, int[]> islandDecos = new Dictionary<int, int[]> { { 0, new[] { 100, 3600 } }, { 1, new[] { 200, 7200 } } };
 
+	/// <summary>
+	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal and the items it
+	/// counts (empty: any). Every DEFAULT_PER_TITLE default missions completed raise the board's title.
+	/// </summary>
+	public List<Mission> missions = new List<Mission>
+	{
+		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100 },
+		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 1 } },
+		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1 },
+	};
+	const int DEFAULT_PER_TITLE = 3;
+	const int MISSION_SECONDS = 24 * 3600;
+
+	public class Mission { public int id, targetCount; public string category, missionType; public int[] targetList = new int[0]; }
+
 	partial class User
 	{
+		public Dictionary<int, long> missionCounts = new Dictionary<int, long>();
+		public List<int> missionsDone = new List<int>(), achievementsDeposited = new List<int>();
 		public string islandName, geoHash;
 		public int shopLv, extendFieldLv, decoType;
 		public DateTime decoEnd;
@@ -91,6 +108,36 @@ public partial class GameServer
 		m_ajax["/geo/createfriend"] = c => { c.me.geoHash = c.S("hash"); return new { success = true }; };
 		m_ajax["/geo/searchfriend"] = c => new { userList = Visitable(c.me).Where(u => u.geoHash != null && c.S("hash").Length >= GEO_PREFIX
 			&& u.geoHash.StartsWith(c.S("hash").Substring(0, GEO_PREFIX), StringComparison.Ordinal)).Select(u => Island(u)).ToList() };
+		functionNotes["MISSION"] = true;
+		m_api["/mission/index"] = c => Board(c.me);
+		// missions: [{"id","type","count"}], the counts the client has reached; a count never goes back.
+		m_api["/mission/update"] = c =>
+		{
+			foreach (JsonData m in JsonMapper.ToObject(c.S("missions")).Cast<JsonData>())
+			{
+				long count;
+				c.me.missionCounts.TryGetValue((int)m["id"], out count);
+				c.user.missionCounts[(int)m["id"]] = Math.Max(count, long.Parse(m["count"].ToString()));
+			}
+			return Board(c.user);
+		};
+		foreach (var category in new[] { "level", "daily", "event", "social" })
+			m_api["/mission/complete-" + category] = c =>
+			{
+				Mission m = missions.FirstOrDefault(x => x.id == c.I("missionId") && !c.me.missionsDone.Contains(x.id));
+				long count;
+				c.user.missionCounts.TryGetValue(c.I("missionId"), out count);
+				if (m == null || count < m.targetCount) throw new Refusal(2003, "mission " + c.S("missionId") + " not completable");
+				c.user.missionsDone.Add(m.id);
+				return Board(c.user);
+			};
+		m_api["/mission/archive"] = c => missions.Where(m => c.me.missionsDone.Contains(m.id)).Select(m => MissionModel(m, c.user)).ToList();
+		m_ajax["/achievement/deposit"] = c =>
+		{
+			bool already = c.me.achievementsDeposited.Contains(c.I("id"));
+			if (!already) c.user.achievementsDeposited.Add(c.I("id"));
+			return new { isDeposit = !already, alreadyDeposit = already };
+		};
 		m_api["/user/show"] = c =>
 		{
 			User u = Find(c.I("userId"));
@@ -127,5 +174,27 @@ public partial class GameServer
 			friendDetail = new { userId = u.id, name = u.islandName ?? string.Empty, likeCount = u.likedBy.Count, lv = lv, shopLv = u.shopLv, extendFieldLv = u.extendFieldLv, titleLevel = 0, address = u.id.ToString("D13") },
 			fireworks = new { typeId = u.decoType, on = left > 0, limit = left },
 		};
+	}
+
+	/// <summary>
+	/// ChallengeBoardModel: the missions not yet completed, and the title the completed default missions reach.
+	/// </summary>
+	object Board(User u)
+	{
+		int done = missions.Count(m => m.category == "DEFAULT" && u.missionsDone.Contains(m.id));
+		return new
+		{
+			title = new { id = 1 + done / DEFAULT_PER_TITLE, name = "TITLE_" + (1 + done / DEFAULT_PER_TITLE), text = string.Empty, rewards = new object[0] },
+			nextCount = DEFAULT_PER_TITLE - done % DEFAULT_PER_TITLE,
+			missions = missions.Where(m => !u.missionsDone.Contains(m.id)).Select(m => MissionModel(m, u)).ToList(),
+		};
+	}
+
+	static object MissionModel(Mission m, User u)
+	{
+		long count;
+		u.missionCounts.TryGetValue(m.id, out count);
+		return new { id = m.id, type = m.category, iconName = string.Empty, missionType = m.missionType, description = string.Empty, point = 0, count = count,
+			othersTotalCount = 0, targetList = m.targetList, targetCount = m.targetCount, remainingTime = MISSION_SECONDS, remainingDisplayTime = MISSION_SECONDS, rewards = new object[0], force = false };
 	}
 }
