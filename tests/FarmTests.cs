@@ -97,4 +97,101 @@ public class FarmTests
 		var top = ((System.Collections.IEnumerable)typeof(Character).GetField("contextStack", ALL).GetValue(c)).Cast<object>().FirstOrDefault();
 		return top == null ? null : top.GetType().GetField("reaction", ALL).GetValue(top);
 	}
+
+	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
+	[Fact]
+	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
+	{
+		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
+		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().First(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
+		var hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().First(a => a.m_State == AnimalManager.AnimalState.NONE);
+		// The next hen costs more than the one before.
+		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), eggs = PlayerController.GetItemCount(ItemList.EGG);
+		Host.Press(hen.transform);
+		var popUp = UIController.sInstance.m_AnimalPopUp;
+		Assert.True(popUp.activeSelf);
+		Drag(popUp.transform.Find("Dialog"), hen.transform);
+		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.NotEqual(AnimalManager.AnimalState.NONE, hen.m_State);
+		Assert.True(Host.RunUntil(() => coop.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.EGG).WaitTime * 30) + 60));
+		int exp = PlayerController.GetExperience();
+		Host.Press(hen.transform);
+		Assert.Equal(eggs + 1, PlayerController.GetItemCount(ItemList.EGG));
+		Assert.Equal(exp + GameController.GetItemParam(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
+		Assert.Equal(AnimalManager.AnimalState.NONE, hen.m_State);
+		NoExceptions();
+	}
+
+	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary
+	[Fact]
+	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		// Bought as the shop does it (the shop dialog is not opened here).
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var bed = GameController.sInstance.ItemPurchase(ItemList.FLOWERBED, false, false, cell).GetComponent<FlowerBedManager>();
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		// The camera glides to the bought bed: the press waits until it rests.
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
+		PlayerController.AddItemCount(seed, 1);
+		int seeds = PlayerController.GetItemCount(seed);
+		Host.Press(bed.transform);
+		var popUp = UIController.sInstance.m_FlowerBedPopUp;
+		Assert.True(popUp.activeSelf);
+		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
+		Assert.Equal(seeds - 1, PlayerController.GetItemCount(seed));
+		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
+		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60));
+		var flower = bed.m_GrowItem;
+		Assert.Contains(flower, new[] { ItemList.FLOWERRED, ItemList.FLOWERWHITE });
+		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
+		Host.Press(bed.transform);
+		Assert.Equal(count + 1, PlayerController.GetItemCount(flower));
+		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint, PlayerController.GetExperience());
+		Assert.False(FlowerBedController.I.IsFirstGet(flower));
+		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+		NoExceptions();
+	}
+
+	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
+	// the server once (the rubies come with it)
+	[Fact]
+	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
+	{
+		var book = CustomerBookManager.sInstance;
+		const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
+		book.DebugUnlockRank1();
+		Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
+		int ruby = Ruby();
+		UIController.OpenCustomerBookDialog();
+		Host.RunFrames(30);
+		var photo = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook").GetPhotoObject(customer);
+		Host.Press(photo.transform.Find("Photo"));
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+
+		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+		book.DebugUnlockRank1();
+		UIController.OpenCustomerBookDetailDialog(customer, photo);
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		NoExceptions();
+	}
+
+	// The rubies the server holds, as the client reads them back.
+	static int Ruby()
+	{
+		bool done = false;
+		WebRequest.sInstance.GetUserData(m => done = true);
+		Assert.True(Host.RunUntil(() => done, 300));
+		return PlayerController.GetRuby();
+	}
 }
