@@ -15,9 +15,10 @@ public partial class GameServer
 	const int GEO_PREFIX = 4;
 
 	/// <summary>
-	/// /friendisland/setislanddeco: by islandDecoType, its price in ruby and how many seconds it lasts.
+	/// /friendisland/setislanddeco: by islandDecoType, its price in ruby (0 where the client pays it in coins) and how many
+	/// seconds it lasts.
 	/// </summary>
-	public Dictionary<int, int[]> islandDecos = new Dictionary<int, int[]> { { 0, new[] { 100, 3600 } }, { 1, new[] { 200, 7200 } } };
+	public Dictionary<int, int[]> islandDecos = new Dictionary<int, int[]> { { 0, new[] { 0, 3600 } }, { 1, new[] { 0, 7200 } } };
 
 	/// <summary>
 	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal and the items it
