@@ -47,14 +47,134 @@ public static partial class Host
 		Dialog<PasswordDialog>("DialogPassword", d => d.m_Password = Keyboard(d, "InputPassword"), "InputPassword", "OKButton", "CloseButton");
 		Dialog<HardProtectionDialog>("DialogHardProtection", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
+		// Orders: the list of the customers in line, each on its card, and the order of the one chosen.
+		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
+		Dialog<ShopOrderDialog>("DialogShopOrder", BuildShopOrder, "CloseButton");
+		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", null, "CloseButton");
+		// The present a customer adds to a filled order, shown over the order.
+		EngineLoop.RegisterResource("UISpecialItem", () => EngineLoop.BuildAsset(() =>
+		{
+			var item = new GameObject("UISpecialItem", typeof(Animation)).AddComponent<UISpecialItemManager>();
+			item.m_GetItem = Add<exSprite>("GetItem", item.transform);
+			item.m_GetItem.gameObject.AddComponent<ItemIconSprite>();
+			return Wire(item, false).gameObject;
+		}));
+	}
+
+	static void BuildOrderLine(OrderLineDialog d)
+	{
+		var scroll = At(d.transform, "StartPoint/ScrollObj");
+		Set(d, "m_ScrollObj", scroll);
+		var panel1 = At(scroll.transform, "Island1List").transform;
+		var panel2 = At(scroll.transform, "Island2List").transform;
+		Set(d, "m_Island1ListPanel", panel1);
+		Set(d, "m_Island2ListPanel", panel2);
+		Set(d, "m_Island1Objects", new List<GameObject> { panel1.gameObject });
+		Set(d, "m_Island2Objects", new List<GameObject> { panel2.gameObject });
+		d.m_Island1List = new List<OrderLineDialogIsland1Cat>();
+		d.m_Island2List = new List<OrderLineDialogIsland2Cat>();
+		Set(d, "m_Island1Header", Header(d, "Header1"));
+		Set(d, "m_Island2Header", Header(d, "Header2"));
+		Set(d, "m_OrderLineDialogCat1Prefab", OrderCard<OrderLineDialogIsland1Cat>(card =>
+			card.m_UI = new OrderLineDialogIsland1Cat.UIParts { m_Money = Text(At(card.transform, "Money")), m_Exp = Text(At(card.transform, "Exp")), m_MoneyUpArrow = At(card.transform, "MoneyUpArrow") }));
+		Set(d, "m_OrderLineDialogCat2Prefab", OrderCard<OrderLineDialogIsland2Cat>(null));
+	}
+
+	// An island's tab at the top of the order list.
+	static OrderLineDialog.HeaderButton Header(Component dialog, string name)
+	{
+		var header = At(dialog.transform, name).transform;
+		return new OrderLineDialog.HeaderButton { m_Rocater = header, m_Button = Add<exSprite>("Button", header), m_Icon = Add<exSprite>("Icon", header), m_Text = Text(At(header, "Text")) };
+	}
+
+	// A customer's card in the order list: its buttons, the items asked (icon, count, check), the cat with its options and the presents' slots.
+	static T OrderCard<T>(Action<T> build) where T : OrderLineDialogBase
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var card = new GameObject(typeof(T).Name).AddComponent<T>();
+			card.gameObject.AddComponent<exSpriteBorder>();
+			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
+				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 1.5f, -1f, -1f), card.gameObject);
+			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);
+			Text(At(card.transform, "Title"));
+			for (int i = 0; i < 3; i++)
+			{
+				var item = At(card.transform, "Item_" + i);
+				item.AddComponent<exSprite>();
+				item.AddComponent<ItemIconSprite>();
+				Text(At(item.transform, "Count"));
+				At(item.transform, "Check");
+			}
+			card.m_CatAnimation = At(card.transform, "CatParent/Cat").AddComponent<exSpriteAnimation>();
+			card.m_CatAnimation.gameObject.AddComponent<exSprite>();
+			At(card.m_CatAnimation.transform, "Option");
+			var parts = typeof(OrderLineDialogBase).GetField("m_UIParts", ALL);
+			var slots = Activator.CreateInstance(parts.FieldType);
+			Set(slots, "SpecialBase", At(card.transform, "SpecialItems").transform);
+			Set(slots, "SpecialItems", new List<Transform>());
+			parts.SetValue(card, slots);
+			if (build != null) build(card);
+			return Wire(card, false).gameObject;
+		}).GetComponent<T>();
+	}
+
+	static void BuildShopOrder(ShopOrderDialog d)
+	{
+		d.m_KagoCollider = At(d.transform, "KagoCollider").transform;
+		// The customer and the clerk, each with its idle and clear animations.
+		foreach (var who in new[] { "VisitorCat", "VisitorFunassyi", "VisitorGachapin", "VisitorMukku", "ClerkCat" })
+			Set(d, "m_" + who, Add<Animation>(who, d.transform).transform);
+		d.m_CatBodySprite = new[] { Add<exSprite>("CatBody", d.m_VisitorCat) };
+		Func<string, int, GameObject> part = (name, i) => At(d.transform, "Order/" + name + "_" + i);
+		Func<GameObject, GameObject> icon = go => { go.AddComponent<exSprite>(); go.AddComponent<ItemIconSprite>(); return go; };
+		d.m_OrderSpriteBase = Enumerable.Range(0, 4).Select(i => icon(part("OrderItem", i)).transform).ToArray();
+		d.m_OrderCountFont = Enumerable.Range(0, 4).Select(i => Text(At(d.m_OrderSpriteBase[i], "Count"))).ToArray();
+		d.m_OrderAddCounter = Enumerable.Range(0, 4).Select(i => { var c = part("AddCounter", i); Text(At(c.transform, "Count")); return c.transform; }).ToArray();
+		d.m_ItemCheckMark = Enumerable.Range(0, 4).Select(i => part("CheckMark", i)).ToArray();
+		d.m_SoldOutItemSprite = Enumerable.Range(0, 4).Select(i => icon(part("SoldOutItem", i)).GetComponent<exSprite>()).ToArray();
+		// The player's items for each asked item, dragged into the basket: one slot on its stand.
+		d.m_ShopItemCount = Enumerable.Range(0, 4).Select(i =>
+		{
+			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
+			slot.transform.parent.localPosition = new Vector3(i * 2f - 3f, -2f, 0f);
+			slot.tag = "UIObject";
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<Animation>();
+			var item = slot.AddComponent<OrderUserItem>();
+			item.m_ShopOrderDialog = d;
+			item.m_ThisSprite = slot.GetComponent<exSprite>();
+			item.m_BgItem = Enumerable.Range(0, 5).Select(n => icon(At(slot.transform.parent, "BgItem_" + n))).ToArray();
+			item.m_SoldOut = Add<Animation>("SoldOut", slot.transform.parent).gameObject;
+			item.m_HintIconSprite = icon(At(slot.transform.parent, "HintIcon")).GetComponent<exSprite>();
+			item.m_BagCollider = d.m_KagoCollider;
+			item.m_AddItemPrefab = EngineLoop.BuildAsset(() => new GameObject("AddItem", typeof(exSprite), typeof(ItemIconSprite), typeof(OrderItemAddAnimation)));
+			return Wire(item, false);
+		}).ToArray();
+		d.m_ShopItemSprite = d.m_ShopItemCount.Select(item => item.m_ThisSprite).ToArray();
+		d.m_UseItemObjList = new List<GameObject>();
+		d.m_SpecialItems = new List<GameObject>();
+		d.m_GetSpecialItemCounts = new GameObject[0];
+		d.m_SpecialItemIcon = new GameObject[0];
+		Set(d, "m_MemoUI", new ShopOrderDialog.MemoUI { m_MoneyCount = Text(At(d.transform, "Memo/Money")), m_ExpCount = Text(At(d.transform, "Memo/Exp")), m_MoneyUpArrow = At(d.transform, "Memo/MoneyUpArrow") });
+		// The coins that count up when the order is filled.
+		var money = Add<OrderAddMoney>("NormalOrderAddMoney", d.transform);
+		money.gameObject.AddComponent<MeshRenderer>();
+		Set(money, "m_Billing", Add<Animation>("Billing", money.transform).gameObject);
+		Set(money, "m_Spark", Add<ParticleEmitter>("Spark", money.transform).gameObject);
+		foreach (var f in new[] { "m_Coins", "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(money, f, new GameObject[0]);
+		d.m_NormalOrderAddMoney = Wire(money, false);
 	}
 
 	static partial void BuildIslandOrders()
 	{
 		// The order tables the scene held, one row per order id.
-		GameController.sInstance.m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
+		Object.FindObjectOfType<GameController>().m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
 		// Island 1's line of visitors: they walk in from the spawn point, turn, wait one step before their place, then stand in line.
 		var line = Object.FindObjectOfType<ShopLineManager>();
+		line.m_AllCats = new List<OrderIsland1CatManager>();
+		line.m_WaitCats = new List<OrderIsland1CatManager>();
+		line.m_VisitCats = new List<OrderIsland1CatManager>();
 		Set(line, "m_ForSpawnPos", new Vector3(-20f, -10f, 0f));
 		Set(line, "m_ForTurnPos", new Vector3(-10f, -10f, 0f));
 		Set(line, "m_BackSpawnPos", new Vector3(20f, -10f, 0f));
@@ -74,6 +194,14 @@ public static partial class Host
 			Add<exSprite>("MABUTA", options.transform).gameObject.AddComponent<CatOptionManager>();
 			return options;
 		}));
+		// The HUD's order list button: its icon dims while the list has nothing new.
+		var uic = Object.FindObjectOfType<UIController>();
+		var hud = uic.transform.parent.Find("DefaultUI/OrderLine");
+		if (hud != null) uic.m_OrderLineButton = hud.gameObject;
+		var button = uic.m_OrderLineButton;
+		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
+			if (button.GetComponent(part) == null) button.AddComponent(part);
+		Add<exSprite>("Icon", button.transform);
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar").AddComponent<UIExpStarAnimation>()).gameObject);
 	}
 

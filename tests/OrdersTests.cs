@@ -134,4 +134,41 @@ public class OrdersTests
 		Close(shop);
 		NoExceptions();
 	}
+
+	// ---- E20 island-1 orders
+	[Fact]
+	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
+	{
+		// Orders come from level 5 on, once the shop is open (the tutorial opens it at level 3, which the level set skips).
+		if (PlayerController.GetLevel() < 5) PlayerController.SetLevel(5);
+		ShopLevelController.Open();
+		PlayerController.AddItemCount(ItemList.WHEAT, 5);
+		PlayerController.AddItemCount(ItemList.CARROT, 5);
+		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
+		UIController.OpenDialog("DialogOrderLine");
+		Host.RunFrames(20);
+		var list = Dialog<OrderLineDialog>("DialogOrderLine");
+		var card = list.m_Island1List.First(c => c.gameObject.activeSelf && c.transform.Find("ButtonOK").gameObject.activeSelf);
+		int orderId = card.m_OrderId;
+		var order = GameController.sInstance.m_OrderList.Param[orderId];
+		long money = PlayerController.GetMoney(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
+		Host.Press(Button(card, "ButtonOK"));
+		Host.RunFrames(20);
+		var shop = Dialog<ShopOrderDialog>("DialogShopOrder");
+		foreach (var slot in shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf))
+			for (int i = 0; i < 3; i++) Host.Press(slot.transform);
+		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.Equal(money + order.Money, PlayerController.GetMoney());
+		Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
+		Assert.True(PlayerController.GetLevel() > level || PlayerController.GetExperience() == exp + order.ExperiencePoint, "exp " + exp + " " + PlayerController.GetExperience());
+		Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300);
+		NoExceptions();
+	}
+
+	static int Asked(OrderList.InnerClass order, ItemList item)
+	{
+		return (order.Order_0 == item ? order.OrderCount_0 : 0) + (order.Order_1 == item ? order.OrderCount_1 : 0) + (order.Order_2 == item ? order.OrderCount_2 : 0);
+	}
 }
