@@ -30,6 +30,9 @@ public static partial class Host
 	/// <summary>The exceptions the game logged since Boot.</summary>
 	public static int Exceptions { get { return s_Exceptions; } }
 
+	/// <summary>Whether the Host plays the user's part during boot (PlayUser); a test that plays it itself turns it off.</summary>
+	public static bool PlayBoot = true;
+
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
@@ -105,9 +108,9 @@ public static partial class Host
 			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
 		// The prefabs the island loads from Resources: the name plate and the dialogs its start path opens.
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
-		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
+		Dialog<PresentBoxDialog>("DialogPresentBox", null, "AcceptMultiple", "CloseButton");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
-		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		Dialog<PresentGetDialog>("DialogPresentGet", null, "CloseButton");
 		RegisterItems();
 		RegisterStart();
 		RegisterBuild();
@@ -156,7 +159,7 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		if (BootController.sInstance == null) return;
+		if (BootController.sInstance == null || !PlayBoot) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
@@ -204,7 +207,7 @@ public static partial class Host
 	}
 
 	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
-	// (CodeBase: where the assembly was built to, also when the test runner runs a shadow copy of it)
+	// (CodeBase: where Host.exe stands, also when a test runner shadow-copies it)
 	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath), "Data"); } }
 
 	/// <summary>
