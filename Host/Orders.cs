@@ -199,6 +199,7 @@ public static partial class Host
 		var hud = uic.transform.parent.Find("DefaultUI/OrderLine");
 		if (hud != null) uic.m_OrderLineButton = hud.gameObject;
 		var button = uic.m_OrderLineButton;
+		Object.FindObjectOfType<TutorialController>().m_OrderLineButton = button;
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);

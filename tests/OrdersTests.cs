@@ -30,12 +30,41 @@ public class OrdersTests
 		return dialog.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == name).transform;
 	}
 
+	// Presses a button until the dialog it opens is in front (a tap in the frame a dialog or the HUD is busy is dropped,
+	// as on the device), then lets it finish opening.
+	static T PressFor<T>(Transform button, string dialog) where T : Component
+	{
+		for (int i = 0; i < 3 && !InFront(dialog); i++)
+		{
+			Host.Press(button);
+			Host.RunUntil(() => InFront(dialog), 30);
+		}
+		Host.RunFrames(10);
+		return Dialog<T>(dialog);
+	}
+
+	static bool InFront(string dialog)
+	{
+		var front = Singleton<DialogManager>.I.ForefrontPanel;
+		return front != null && front.name == dialog;
+	}
+
+	// A button of the HUD.
+	static Transform Hud(string path)
+	{
+		return GameObject.Find("UI").transform.Find(path);
+	}
+
 	// The dialog's close button, pressed while it is in front.
 	static void Close(Component dialog)
 	{
 		Dialog<DialogBase>(dialog.name);
-		Host.Press(Button(dialog, "CloseButton"));
-		Host.RunFrames(20);
+		for (int i = 0; i < 3 && InFront(dialog.name); i++)
+		{
+			Host.Press(Button(dialog, "CloseButton"));
+			Host.RunUntil(() => !InFront(dialog.name), 30);
+		}
+		Host.RunFrames(10);
 	}
 
 	// Ruby held on the server, given through the debug command and read back by /user/my.
@@ -56,13 +85,9 @@ public class OrdersTests
 	{
 		int ruby = AddRuby(30);
 		long money = PlayerController.GetMoney();
-		UIController.OpenDialog("DialogAddMoney");
-		Host.RunFrames(20);
-		var shop = Dialog<AddMoneyDialog>("DialogAddMoney");
+		var shop = PressFor<AddMoneyDialog>(Hud("DefaultUI/Money/AddMoney"), "DialogAddMoney");
 		Assert.Equal("10", shop.m_RubyCountText[0].text);
-		Host.Press(Button(shop, "Button_money01"));
-		Host.RunFrames(20);
-		Host.Press(Button(Dialog<UseRubyDialog>("DialogUseRuby"), "ButtonOK"));
+		Host.Press(Button(PressFor<UseRubyDialog>(Button(shop, "Button_money01"), "DialogUseRuby"), "ButtonOK"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 10, 300), IslandFixture.Log);
 		Assert.Equal(money + 10000, PlayerController.GetMoney());
 		Assert.Equal(ruby - 10, AddRuby(0));
@@ -76,12 +101,8 @@ public class OrdersTests
 		int ruby = AddRuby(0);
 		Assert.True(ruby < 800);
 		long money = PlayerController.GetMoney();
-		UIController.OpenDialog("DialogAddMoney");
-		Host.RunFrames(20);
-		var shop = Dialog<AddMoneyDialog>("DialogAddMoney");
-		Host.Press(Button(shop, "Button_money06"));
-		Host.RunFrames(20);
-		var use = Dialog<UseRubyDialog>("DialogUseRuby");
+		var shop = PressFor<AddMoneyDialog>(Hud("DefaultUI/Money/AddMoney"), "DialogAddMoney");
+		var use = PressFor<UseRubyDialog>(Button(shop, "Button_money06"), "DialogUseRuby");
 		Host.Press(Button(use, "ButtonOK"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel.name == "DialogCaution", 300), IslandFixture.Log);
 		Assert.False(use.m_IsPushOkButton);
@@ -106,9 +127,7 @@ public class OrdersTests
 	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
 	{
 		int ruby = AddRuby(0);
-		UIController.OpenDialog("DialogAddRuby");
-		Host.RunFrames(20);
-		var quiz = Dialog<ChargeProtectionDialog>("DialogChargeProtection");
+		var quiz = PressFor<ChargeProtectionDialog>(Hud("DefaultUI/Ruby/AddRuby"), "DialogChargeProtection");
 		var question = quiz.m_QuestionText.text.Split(new[] { " x ", "=" }, StringSplitOptions.RemoveEmptyEntries);
 		Type(quiz, "InputAnswer", (int.Parse(question[0]) * int.Parse(question[1])).ToString());
 		Host.Press(Button(quiz, "OKButton"));
@@ -139,25 +158,26 @@ public class OrdersTests
 	[Fact]
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
-		// Orders come from level 5 on, once the shop is open (the tutorial opens it at level 3, which the level set skips).
-		if (PlayerController.GetLevel() < 5) PlayerController.SetLevel(5);
+		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (the tutorial
+		// opens it at level 3, which the level set skips).
+		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
 		ShopLevelController.Open();
 		PlayerController.AddItemCount(ItemList.WHEAT, 5);
 		PlayerController.AddItemCount(ItemList.CARROT, 5);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
-		UIController.OpenDialog("DialogOrderLine");
-		Host.RunFrames(20);
-		var list = Dialog<OrderLineDialog>("DialogOrderLine");
-		var card = list.m_Island1List.First(c => c.gameObject.activeSelf && c.transform.Find("ButtonOK").gameObject.activeSelf);
+		Assert.True(Hud("DefaultUI/OrderLine").gameObject.activeInHierarchy, "the order list button is hidden");
+		var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		// The card of a customer standing at the shop (the list shows the line in order).
+		var card = list.m_Island1List[ShopLineManager.sInstance.m_VisitCats.FindIndex(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)];
 		int orderId = card.m_OrderId;
 		var order = GameController.sInstance.m_OrderList.Param[orderId];
 		long money = PlayerController.GetMoney(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
-		Host.Press(Button(card, "ButtonOK"));
-		Host.RunFrames(20);
-		var shop = Dialog<ShopOrderDialog>("DialogShopOrder");
-		foreach (var slot in shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf))
-			for (int i = 0; i < 3; i++) Host.Press(slot.transform);
+		var shop = PressFor<ShopOrderDialog>(Button(card, "ButtonOK"), "DialogShopOrder");
+		// Each asked item is dragged into the basket one at a time; a filled one takes no more.
+		var slots = shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).ToList();
+		for (int i = 0; i < 12 && PlayerController.GetMoney() == money; i++)
+			foreach (var slot in slots) Host.Press(slot.transform);
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(money + order.Money, PlayerController.GetMoney());
 		Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
@@ -170,5 +190,45 @@ public class OrdersTests
 	static int Asked(OrderList.InnerClass order, ItemList item)
 	{
 		return (order.Order_0 == item ? order.OrderCount_0 : 0) + (order.Order_1 == item ? order.OrderCount_1 : 0) + (order.Order_2 == item ? order.OrderCount_2 : 0);
+	}
+
+	// ---- L36 settings
+	[Fact]
+	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
+	{
+		bool se = PrefsAccessor.GetUseSE(), bgm = PrefsAccessor.GetUseBGM(), stopper = PrefsAccessor.GetUseStopper();
+		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		Switch(config, "SEButton", PrefsAccessor.GetUseSE);
+		Switch(config, "BGMButton", PrefsAccessor.GetUseBGM);
+		Assert.Equal(!se, PrefsAccessor.GetUseSE());
+		Assert.Equal(!bgm, PrefsAccessor.GetUseBGM());
+		Assert.Equal(bgm, EL_Singleton<SoundManager>.GetInstance().getCurrentBGM().GetComponent<AudioSource>().mute);
+		Switch(config, "StopperButton", PrefsAccessor.GetUseStopper);
+		Assert.Equal(!stopper, PrefsAccessor.GetUseStopper());
+		Assert.Equal(stopper ? "off" : "on", Setting().stopper);
+		Host.Press(Button(config, "BackButton"));
+		Switch(config, "SEButton", PrefsAccessor.GetUseSE);
+		Switch(config, "BGMButton", PrefsAccessor.GetUseBGM);
+		Assert.Equal(se, PrefsAccessor.GetUseSE());
+		Assert.Equal(bgm, PrefsAccessor.GetUseBGM());
+		Close(config);
+		NoExceptions();
+	}
+
+	// Presses a switch of a dialog until the flag it keeps changes.
+	static void Switch(Component dialog, string button, Func<bool> flag)
+	{
+		bool before = flag();
+		for (int i = 0; i < 3 && flag() == before; i++) Host.Press(Button(dialog, button));
+	}
+
+	// The user's settings as the server keeps them.
+	static SettingModel Setting()
+	{
+		UserSettingModel setting = null;
+		Host.RunFrames(5);
+		WebRequest.sInstance.GetUserSetting(m => setting = m, null);
+		Assert.True(Host.RunUntil(() => setting != null, 300));
+		return setting.setting;
 	}
 }

@@ -76,44 +76,6 @@ public class SaveAndProgressTests : IDisposable
 		Assert.Equal(10, Counts()[1]);
 	}
 
-	// ---- 36 settings
-
-	[Fact]
-	public void ConfigSwitchesStoreTheSoundFlagsAndTheSoundPlaysByThem()
-	{
-		EngineLoop.RegisterResource("Prefabs/Sound/BGM", () => new GameObject("BGM", typeof(AudioSource)));
-		if (EL_Singleton<SoundManager>.GetInstance() == null) Child(m_Scene, "SoundManager", typeof(SoundManager));
-		var sound = EL_Singleton<SoundManager>.GetInstance();
-		PrefsAccessor.SetUseBGM(true);
-		PrefsAccessor.SetUseSE(true);
-		var config = Make<ConfigDialog>(c =>
-		{
-			foreach (var f in new[] { "m_SEButton", "m_SEButtonUS", "m_BGMButton", "m_BGMButtonUS" })
-			{
-				var button = Child(c.gameObject, f).AddComponent<OnOffButton>();
-				button.m_ButtonType = f.StartsWith("m_SE") ? OnOffButton.ButtonType.SE : OnOffButton.ButtonType.BGM;
-				button.m_Button = Child(button.gameObject, "Knob").AddComponent<exSprite>();
-				button.m_OnGroup = Child(button.gameObject, "On");
-				button.m_OffGroup = Child(button.gameObject, "Off");
-				button.On();
-				typeof(ConfigDialog).GetField(f).SetValue(c, button);
-			}
-		});
-		Func<string, ButtonManager> press = name => Child(m_Scene, name).AddComponent<ButtonManager>();
-		sound.PlayBGM(BGMClips.BGM_Game);
-		Assert.False(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
-
-		config.ButtonReleased(press("BGMButton"));
-		config.ButtonReleased(press("SEButton"));
-		Assert.False(PrefsAccessor.GetUseBGM());
-		Assert.False(PrefsAccessor.GetUseSE());
-		Assert.True(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
-
-		config.ButtonReleased(press("BGMButton"));
-		Assert.True(PrefsAccessor.GetUseBGM());
-		Assert.False(sound.getCurrentBGM().GetComponent<AudioSource>().mute);
-	}
-
 	// ---- helpers
 
 	static T Table<T>(Array rows) where T : ScriptableObject
