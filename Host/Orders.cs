@@ -30,7 +30,7 @@ public static partial class Host
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
 		}, "AddRuby", "RubyButton", "CloseButton");
 		// Buying ruby: the quiz gate in front of the ruby shop, the shop, and the age, limit and password gates.
-		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
+		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<AddRubyDialog>("DialogAddRuby", d =>
 		{
 			Set(d, "m_ItemAmountFontList", Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_item0" + i + "/Amount"))).ToList());
@@ -41,12 +41,20 @@ public static partial class Host
 		}, "Button_item01", "Button_item02", "Button_item03", "Button_item04", "Button_item05", "Button_item06", "RubyButton", "ShikinButton", "TokuteiButton", "CloseButton");
 		Dialog<BirthDialog>("DialogBirth", d =>
 		{
-			d.m_BirthYear = Keyboard(d, "InputYear");
-			d.m_BirthMonth = Keyboard(d, "InputMonth");
+			d.m_BirthYear = Keys(d, "InputYear");
+			d.m_BirthMonth = Keys(d, "InputMonth");
 		}, "InputYear", "InputMonth", "OKButton", "CloseButton");
-		Dialog<PasswordDialog>("DialogPassword", d => d.m_Password = Keyboard(d, "InputPassword"), "InputPassword", "OKButton", "CloseButton");
-		Dialog<HardProtectionDialog>("DialogHardProtection", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
-		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keyboard(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
+		Dialog<PasswordDialog>("DialogPassword", d => d.m_Password = Keys(d, "InputPassword"), "InputPassword", "OKButton", "CloseButton");
+		Dialog<HardProtectionDialog>("DialogHardProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
+		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
+		// The title's saving settings: sound and decoration parts.
+		Dialog<SavingDialog>("DialogSaving", d =>
+		{
+			d.m_SoundButton = Wire(At(d.transform, "SoundButton").AddComponent<OnOffButton>());
+			d.m_SoundButton.m_ButtonType = OnOffButton.ButtonType.SAVING_SOUND;
+			d.m_DecoPartsButton = Wire(At(d.transform, "DecoPartsButton").AddComponent<OnOffButton>());
+			d.m_DecoPartsButton.m_ButtonType = OnOffButton.ButtonType.SAVING_DECO;
+		}, "SoundButton", "DecoPartsButton", "BackButton", "CloseButton");
 		// Orders: the list of the customers in line, each on its card, and the order of the one chosen.
 		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
 		Dialog<ShopOrderDialog>("DialogShopOrder", BuildShopOrder, "CloseButton");
@@ -204,15 +212,5 @@ public static partial class Host
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar").AddComponent<UIExpStarAnimation>()).gameObject);
-	}
-
-	// A text field the player types into (the device keyboard opens with InputText): its text shown on the button it sits on.
-	static Keyboard Keyboard(Component dialog, string button)
-	{
-		var go = At(dialog.transform, button);
-		go.AddComponent<TextMesh>();
-		var keyboard = go.AddComponent<Keyboard>();
-		keyboard.info = new Keyboard.OpenInfo { text_length_max = 16 };
-		return keyboard;
 	}
 }
