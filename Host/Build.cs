@@ -34,11 +34,7 @@ public static partial class Host
 			Object.DestroyImmediate(button);
 		}
 
-		// The fishing point and its broken pier stand under their locater (island 2 hides it, Game stays).
 		var game = GameObject.Find("Game").transform;
-		var fishing = Object.FindObjectOfType<FishingController>();
-		foreach (var point in new Component[] { fishing.m_FishingPoint, fishing.m_BrokenFishingPoint })
-			if (point.transform.parent == game) point.transform.SetParent(At(game, "FishingPointLocater").transform, false);
 
 		// The tram to the other island; island 1's is repaired by its builder first.
 		bool second = GameController.LoadMapNo == (int)MAP_TYPE.SECOND_MAP;
@@ -82,8 +78,6 @@ public static partial class Host
 			Set(firstMap, "m_KanbanList", signs.ToArray());
 		}
 
-		// The explorer's cave finishes by its object name.
-		FieldValue<ExtendBuildingObject>(Object.FindObjectOfType<ExplorerController>(), "m_BrokenExplorerCave").name = "BrokenCave";
 		// The buildings repaired or built for coins: price, build time and kind from Data/buildings*.tsv, by object name.
 		foreach (var building in Object.FindObjectsOfType<ExtendBuildingObject>())
 			if (building.name != "TramBuilder") Building(building);

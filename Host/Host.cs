@@ -203,6 +203,9 @@ public static partial class Host
 	{
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
 		if (BootController.sInstance != null) return TitleCamera.Get();
+		// What stands in the UI's place without being under it (speech bubbles) is shown by the UI camera too.
+		var uiCamera = UICamera.Get();
+		if (!ui && uiCamera != null) ui = Mathf.Abs(target.position.x - uiCamera.transform.position.x) < Mathf.Abs(target.position.x - GameCamera.Get().transform.position.x);
 		return ui ? UICamera.Get() : GameCamera.Get();
 	}
 

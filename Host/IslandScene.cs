@@ -128,7 +128,10 @@ public static partial class Host
 		customers.characterPrefab = chara;
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
-		Add<TutorialController>("TutorialController", ui.transform).m_UICamera = uiCamera;
+		// The tutorial stands at the UI's place as a root: it makes its speech bubbles at its local position.
+		var tutorial = Add<TutorialController>("TutorialController");
+		tutorial.transform.position = ui.transform.position;
+		tutorial.m_UICamera = uiCamera;
 		Wire(Object.FindObjectOfType<TutorialController>());
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
