@@ -85,6 +85,9 @@ public static partial class Host
 
 	static ExtendBuildingObject Building(ExtendBuildingObject building)
 	{
+		// The gate cats hammer: the nail their animation takes from the character prefab.
+		var chara = Object.FindObjectOfType<CatController>().characterPrefab.transform;
+		if (chara.Find("nail") == null) EngineLoop.BuildAsset(() => Add<exSprite>("nail", chara));
 		foreach (var row in DataRows("buildings").Where(r => r["name"] == building.name))
 		{
 			row.Remove("name");

@@ -1,0 +1,172 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The build jobs of the booted island (B7-B12), each from the player's presses in the Host-built scene.</summary>
+[Collection("Island")]
+public class BuildTests
+{
+	readonly int m_exceptions = Host.Exceptions;
+
+	public BuildTests(IslandFixture island)
+	{
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// Past the first levels the HUD shows the shop.
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+	}
+
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
+
+	static GameObject Dialog(string name) { var ui = GameObject.Find("UI"); var t = ui == null ? null : ui.transform.Find(name); return t == null ? null : t.gameObject; }
+
+	// Open and taking presses.
+	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED; }
+
+	// The caution that refused, closed by its button.
+	static void CloseCaution()
+	{
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 60));
+		Host.Press(Dialog("DialogCaution").GetComponentsInChildren<ButtonManager>().First(b => b.name == "CloseButton").transform);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null || !IsOpen("DialogCaution"), 60));
+	}
+
+	// The HUD's shop button, then the shelf item's icon: the merchant asks.
+	static void TapInShop(ItemList item)
+	{
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		ShopItem shopItem = null;
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
+		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+	}
+
+	// Buys the item through the shop and the merchant; the move assist's decide button places it.
+	static ObjectManager BuyAndPlace(ItemList item)
+	{
+		TapInShop(item);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 60));
+		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		return placed;
+	}
+
+	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
+	[Fact]
+	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
+	{
+		int price = GameController.GetCoinPrice(ItemList.BLUEBENCH);
+		Assert.True(price > 0);
+		PlayerController.SetMoney(price + 50);
+		var bench = BuyAndPlace(ItemList.BLUEBENCH);
+		Assert.Equal(50, PlayerController.GetMoney());
+		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
+		NoExceptions();
+
+		TapInShop(ItemList.BLUEBENCH);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Host.RunFrames(10);
+		Assert.False(TouchController.IsMovingMode());
+		Assert.Equal(50, PlayerController.GetMoney());
+		CloseCaution();
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_NotBuyButton.transform);
+		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90));
+	}
+
+	// ---- B8 move, turn, put away: from the box through the shop, turned, placed; a long press lifts and moves it
+	[Fact]
+	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
+	{
+		PlayerController.AddBoxItemList(ItemList.REDBENCH, 2);
+		int boxed = PlayerController.GetCountInBox(ItemList.REDBENCH);
+		PlayerController.SetMoney(0);
+		TapInShop(ItemList.REDBENCH);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 60));
+		var bench = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("TurnButton"));
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.Equal(boxed - 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.True(bench.HasTurned);
+		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
+
+		// A long press lifts it; dragged two cells on, it is placed there and the old cell is free.
+		var from = bench.m_Coord;
+		var to = new Vector2Int(from.x + 2, from.y);
+		var camera = GameCamera.Get();
+		Vector3 a = camera.WorldToScreenPoint(bench.transform.position), b = camera.WorldToScreenPoint(MapController.sInstance.GetPositionByCoord(to));
+		EngineLoop.FeedMouse(a, true, false);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 90));
+		for (int i = 1; i <= 5; i++) { EngineLoop.FeedMouse(Vector3.Lerp(a, b, i / 5f), true, false); Host.RunFrames(1); }
+		EngineLoop.FeedMouse(b, false, false);
+		Host.RunFrames(2);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.Equal(to, bench.m_Coord);
+		Assert.Null(MapController.sInstance.GetObject(from));
+		GameController.SaveAll();
+		Assert.Contains(to, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
+		NoExceptions();
+	}
+
+	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
+	[Fact]
+	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
+	{
+		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		int id = sign.GetNextExtendId();
+		Assert.True(id >= 0);
+		PlayerController.SetMoney(sign.GetPrice() + 500);
+		Host.Press(sign.transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogExtendField"), 60), "no extend dialog" + IslandFixture.Log);
+		Host.Press(Dialog("DialogExtendField").transform.Find("ConsumeButton"));
+		Assert.Equal(500, PlayerController.GetMoney());
+		Assert.True(sign.m_IsExtending);
+		Assert.True(Host.RunUntil(() => ExtendFieldManager.IsExtendNum(id), sign.GetExtendTime() * 30 + 60));
+		Assert.True(MapController.sInstance.GetMapGrid(new Vector2Int(10, -4)).m_IsExtended);
+		GameController.SaveAll();
+		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
+		NoExceptions();
+	}
+
+	// ---- B12 switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
+	[Fact]
+	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
+	{
+		GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
+		var tram = MapController.sInstance.GetTramObject();
+		if (!tram.HasExtended())
+		{
+			PlayerController.SetMoney(100000);
+			Host.Press(tram.transform);
+			Assert.True(Host.RunUntil(() => IsOpen("DialogRepairTram"), 60), "no repair dialog" + IslandFixture.Log);
+			// The price the dialog shows is what the repair takes.
+			int price = int.Parse(Dialog("DialogRepairTram").GetComponent<ExtendBuildingDialog>().m_PriceFont.GetComponent<TextMesh>().text.Replace(",", ""));
+			Host.Press(Dialog("DialogRepairTram").transform.Find("ConsumeButton"));
+			Assert.True(price > 0);
+			Assert.Equal(100000 - price, PlayerController.GetMoney());
+			Assert.True(Host.RunUntil(() => tram.HasExtended(), 150));
+		}
+		Ride(MapController.sInstance.GetTramObject());
+		Assert.True(PlayerController.sInstance.IsSecondMap());
+		Assert.Equal(MAP_TYPE.SECOND_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+		Ride(MapController.sInstance.GetTramObject());
+		Assert.True(PlayerController.sInstance.IsFirstMap());
+		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+		Assert.True(MapController.sInstance.GetTramObject().HasExtended());
+		Assert.NotNull(SaveDataManager.GetSaveData().m_secondIslandData);
+	}
+
+	static void Ride(TramController tram)
+	{
+		var old = GameController.sInstance;
+		Host.Press(tram.transform);
+		Assert.True(Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900), IslandFixture.Log);
+		Host.RunFrames(10);
+	}
+}
