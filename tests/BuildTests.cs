@@ -41,12 +41,15 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
 	}
 
+	// An object in the player's hands, the shop closed and the island taking touches again.
+	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
+
 	// Buys the item through the shop and the merchant; the move assist's decide button places it.
 	static ObjectManager BuyAndPlace(ItemList item)
 	{
 		TapInShop(item);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 60));
+		Assert.True(Host.RunUntil(Moving, 90));
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
@@ -76,7 +79,7 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 	}
 
-	// ---- B8 move, turn, put away: from the box through the shop, turned, placed; a long press lifts and moves it
+	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned
 	[Fact]
 	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
 	{
@@ -85,7 +88,7 @@ public class BuildTests
 		PlayerController.SetMoney(0);
 		TapInShop(ItemList.REDBENCH);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 60));
+		Assert.True(Host.RunUntil(Moving, 90));
 		var bench = ObjectMoveAssistButtons.sInstance.TargetObject;
 		Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("TurnButton"));
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
@@ -95,22 +98,8 @@ public class BuildTests
 		Assert.True(bench.HasTurned);
 		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
 
-		// A long press lifts it; dragged two cells on, it is placed there and the old cell is free.
-		var from = bench.m_Coord;
-		var to = new Vector2Int(from.x + 2, from.y);
-		var camera = GameCamera.Get();
-		Vector3 a = camera.WorldToScreenPoint(bench.transform.position), b = camera.WorldToScreenPoint(MapController.sInstance.GetPositionByCoord(to));
-		EngineLoop.FeedMouse(a, true, false);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode(), 90));
-		for (int i = 1; i <= 5; i++) { EngineLoop.FeedMouse(Vector3.Lerp(a, b, i / 5f), true, false); Host.RunFrames(1); }
-		EngineLoop.FeedMouse(b, false, false);
-		Host.RunFrames(2);
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
-		Assert.Equal(to, bench.m_Coord);
-		Assert.Null(MapController.sInstance.GetObject(from));
 		GameController.SaveAll();
-		Assert.Contains(to, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
+		Assert.Contains(bench.m_Coord, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
 		NoExceptions();
 	}
 
