@@ -28,7 +28,7 @@ public static partial class Host
 		for (int i = 0; i < 3; i++)
 		{
 			var button = FieldValue<GameObject>(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i]);
-			button.transform.localPosition = new Vector3(i * 1.5f - 1.5f, -1f, 0f);
+			button.transform.localPosition = new Vector3(i * 1.5f + 2f, -1f, 0f);
 			var copy = Button(button.name, button.transform.parent, button.transform.localPosition, assist.gameObject);
 			Set(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i], copy.gameObject);
 			Object.DestroyImmediate(button);
