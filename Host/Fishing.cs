@@ -89,6 +89,7 @@ public static partial class Host
 		}
 		Set(baits, "m_Buttons", baitButtons);
 		Button("CloseButton", baits.transform, new Vector3(0f, -2f, 0f), baits.gameObject);
+		baits.gameObject.SetActive(false);
 
 		var fishing = Add<FishingController>("FishingController", game);
 		fishing.fishRodParam = Params<FishingRodParam, FishingRodParam.Param>();
@@ -99,7 +100,7 @@ public static partial class Host
 		fishing.fishFightParam = Params<FishFightParam, FishFightParam.Param>();
 
 		var locater = At(game, "FishingPointLocater").transform;
-		locater.localPosition = new Vector3(-5f, 2f, 0.5f);
+		locater.localPosition = new Vector3(-5f, 2f, -20f);
 		var point = Add<FishingPoint>("FishingPoint", locater);
 		point.Routes = new[] { Vector3.zero };
 		point.watchPoint = new FishingPoint.WatchPoint[0];
@@ -143,7 +144,7 @@ public static partial class Host
 		fisheries.m_FisheryRouteParam = Params<FisheryRouteParam, FisheryRouteParam.Param>();
 		fisheries.m_FisheryResultParam = Params<FisheryResultParam, FisheryResultParam.Param>();
 		var locater = At(game, "FisheryLocater").transform;
-		locater.localPosition = new Vector3(0f, -3f, 0.5f);
+		locater.localPosition = new Vector3(0f, -3f, -20f);
 		Set(fisheries, "m_FisheryLocater", locater.gameObject);
 		var boats = Add<FisheryManager>("FisheryBoat", At(locater, "FisheryHarbor").transform);
 		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
@@ -204,7 +205,7 @@ public static partial class Host
 	{
 		var explorer = Add<ExplorerController>("ExplorerController", game);
 		var locater = At(game, "ExplorerLocater").transform;
-		locater.localPosition = new Vector3(5f, 2f, 0.5f);
+		locater.localPosition = new Vector3(5f, 2f, -20f);
 		var cave = At(locater, "ExplorerCave");
 		// The digger with its truck, its sandbag and the haul's sprite.
 		var digger = Add<ExplorerManager>("ExplorerManager", cave.transform);
