@@ -37,6 +37,8 @@ public static partial class Host
 		{
 			Parts(d.transform, "Info:A Info/Name:T Info/Status Info/BrokenText Info/TimeMeter/MeterBtm/MeterMid:B Info/TimeMeter/MeterBtm/Count:T",
 				"Info/TimeMeter/ShortTimeBtn/RubyBase/Number:T Info/Count/CounterFont:T Info/RepairTime/CounterFont:T Menu:A");
+			// The menu's open clip, which the dialog rewinds before it plays it.
+			d.transform.Find("Menu").GetComponent<Animation>().clip = new AnimationClip { name = "OpenPopUp" };
 			Wire(d.transform.Find("Info/Status").gameObject.AddComponent<RodStatus>());
 			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
@@ -64,6 +66,8 @@ public static partial class Host
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
 		Dialog<FishDictionaryDialog>("DialogFishDictionary", null, "CloseButton");
+		// The notice of a boat broken by its last trip.
+		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
 	}
 
 	static partial void BuildIslandFishing()
@@ -118,10 +122,23 @@ public static partial class Host
 		var fishManager = Add<FishManager>("FishManager", point.transform);
 		fishManager.gameObject.AddComponent<FishPath>();
 		Set(fishManager, "point", point);
-		Set(fishManager, "fishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("Fish").AddComponent<Fish>(), false).gameObject));
+		// A fish: its movers, its shadow, body and name plate.
+		Set(fishManager, "fishPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var fish = new GameObject("Fish", typeof(FishMover2), typeof(FishMover5), typeof(FishMover7), typeof(LookToFront));
+			Text(At(fish.transform, "NamePlate"));
+			var shadow = At(fish.transform, "Shadow");
+			shadow.AddComponent<MeshRenderer>();
+			Set(shadow.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			shadow.AddComponent<FishShadowAnimeSprite>();
+			var component = fish.AddComponent<Fish>();
+			component.shadow = Wire(shadow.AddComponent<FishShadow>(), false);
+			return Wire(component, false).gameObject;
+		}));
 		Set(point, "m_FishManager", fishManager);
 		Set(point, "fishingFloat", Wire(Add<Float>("Float", point.transform)));
 		Set(point, "fightController", Wire(Add<FightController>("FightController", point.transform), false));
+		At(ui, "UIFishingFight/FishGauge/MeterInner/FishIcon").transform.parent.gameObject.AddComponent<exSpriteBorder>();
 		Set(point, "fishingCircle", Wire(Add<FishingCircleController>("FishingCircle", point.transform)));
 		Set(point, "linePrefab", EngineLoop.BuildAsset(() => new GameObject("FishingLine", typeof(FishingLine))));
 		Set(point, "returnButton", Add<Animation>("ReturnButton", point.transform).gameObject);

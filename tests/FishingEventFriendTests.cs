@@ -14,9 +14,6 @@ using Object = UnityEngine.Object;
 public class FishingEventFriendTests : IDisposable
 {
 	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-	// Item ids the item table leaves free; the fishing tables name their rods by such ids.
-	const ItemList ROD1 = (ItemList)16, ROD2 = (ItemList)17;
-
 	readonly GameObject m_Scene = new GameObject("FishingEventFriendScene");
 	readonly ItemListParam m_Items;
 
@@ -43,102 +40,6 @@ public class FishingEventFriendTests : IDisposable
 	public void Dispose()
 	{
 		Object.DestroyImmediate(m_Scene);
-	}
-
-	// ---- 24 fishing
-
-	[Fact]
-	public void FishingExpCarriesOverIntoTheNextLevelAndStopsAtTheLastRow()
-	{
-		var fishing = Fishing();
-		fishing.AddExp(25);
-		Assert.Equal(2, FishingController.GetLevel());
-		Assert.Equal(15, FishingController.GetExp());
-		Assert.True(FishingController.GetLvUpFlag());
-		fishing.AddExp(100);
-		Assert.Equal(3, FishingController.GetLevel());
-		Assert.Equal(30, FishingController.GetExp());
-	}
-
-	[Fact]
-	public void ABoughtRodIsEquippedWearsOutAndIsRepairedWhenItsTimeIsUp()
-	{
-		m_Items.Param[(int)ROD1].WaitTime = 2f;
-		Fishing();
-		FishingController.BuyRod("16");
-		FishingController.BuyRod("17");
-		Assert.Equal(ROD1, FishingController.sInstance.m_UsingRod);
-		Assert.Equal(2, FishingController.GetRodCount("16"));
-		for (int i = 0; i < 3; i++) FishingController.UseFishingRod("16");
-		Assert.Equal(0, FishingController.GetRodCount("16"));
-		Assert.True(FishingController.IsCurrentRodBroken());
-		FishingController.EquipRod(ROD2);
-		Assert.False(FishingController.IsCurrentRodBroken());
-
-		FishingController.StartRepairRod(ROD1);
-		Assert.True(FishingController.IsRodRepairing("16"));
-		EngineLoop.RunFrame(1.5f);
-		Assert.True(FishingController.IsRodBroken("16"));
-		Thread.Sleep(1100);
-		EngineLoop.RunFrame(1.5f);
-		Assert.Equal(2, FishingController.GetRodCount("16"));
-		Assert.False(FishingController.IsRodRepairing("16"));
-	}
-
-	[Fact]
-	public void RodsAndBaitUnlockWithTheFishingLevel()
-	{
-		var fishing = Fishing();
-		Assert.True(FishingController.IsUnlockRod(ROD1));
-		Assert.False(FishingController.IsUnlockRod(ROD2));
-		Assert.False(FishingController.IsUnlockBait(ItemList.FISHBAIT15));
-		Assert.True(FishingController.IsUnlockBait(ItemList.FISHBAIT14));
-		Assert.True(FishingController.IsUnlockBait(ItemList.CORN));
-		Assert.Equal(ROD1, FishingController.GetBuyableRod(true, false));
-		fishing.AddExp(30);
-		Assert.True(FishingController.IsUnlockRod(ROD2));
-		Assert.True(FishingController.IsUnlockBait(ItemList.FISHBAIT15));
-		FishingController.BuyRod("16");
-		Assert.Equal(ROD2, FishingController.GetBuyableRod(true, true));
-	}
-
-	// ---- 25 fishery boats
-
-	[Fact]
-	public void ABoughtBoatBreaksAfterItsTripsAndATripDrawsItsCatchFromTheRoute()
-	{
-		const ItemList route = (ItemList)31;
-		foreach (var cache in new[] { "m_FisheryBoatParams", "m_FisheryRouteParam", "m_FisheryResultParam" })
-			typeof(FisherySettingsBase).GetField(cache, ALL).SetValue(null, null);
-		var fishing = Fishing();
-		fishing.fishListParam = Rows<FishListParam>(new[] { new FishListParam.InnerClass { Name = ItemList.FISHFISHCLAM, MinSize = 10, MaxSize = 20 } });
-		var fishery = Make<FisheryController>(f =>
-		{
-			f.m_FisheryBoatParam = Table<FisheryBoatParam>(t => t.Params = new[] {
-				new FisheryBoatParam.Param { Name = ItemList.FISHERYBOAT1, MaxUseCount = 2, MinResultCount = 3, MaxResultCount = 3 },
-				new FisheryBoatParam.Param { Name = ItemList.FISHERYBOAT2, MaxUseCount = 4, UnlockFishingLevel = 3 } });
-			f.m_FisheryRouteParam = Table<FisheryRouteParam>(t => t.Params = new FisheryRouteParam.Param[0]);
-			f.m_FisheryResultParam = Table<FisheryResultParam>(t => t.Params = new[] { new FisheryResultParam.Param { Name = route, FishName = ItemList.FISHFISHCLAM, Rate = 1f } });
-			Child(f.gameObject, "FisheryManager", typeof(FisheryManager)).GetComponent<FisheryManager>().enabled = false;
-		}, run: true);
-		EngineLoop.RunFrame(0.1f);
-		Assert.False(FisheryController.GetBoatBuyStatus("FISHERYBOAT1"));
-		Assert.Equal(ItemList.FISHERYBOAT1, fishery.GetNextBoatInShop());
-		FisheryController.BuyBoat("FISHERYBOAT1");
-		fishery.ChangeUsingBoat(false);
-		Assert.Equal(ItemList.FISHERYBOAT1, fishery.m_UsingBoat);
-		Assert.Equal(ItemList.NONE, fishery.GetNextBoatInShop());
-		FisheryController.UseUsingBoat();
-		Assert.False(FisheryManager.IsBrokenUsingBoat());
-		FisheryController.UseUsingBoat();
-		FisheryController.UseUsingBoat();
-		Assert.Equal(0, FisheryController.GetUsingBoatCount());
-		Assert.True(FisheryManager.IsBrokenUsingBoat());
-
-		fishery.m_UsingRoute = route;
-		var trip = fishery.m_FisheryManager.SelectDeliverableItems();
-		Assert.Equal(3, trip[ItemList.FISHFISHCLAM]);
-		Assert.Single(trip);
 	}
 
 	// ---- 27 event buildings
@@ -219,20 +120,6 @@ public class FishingEventFriendTests : IDisposable
 		ScoreEventPrefsAccessor.SetScoreEventMasterServerModel(new ScoreEventMasterServerModel { scoreEventId = id, eventRemaining = 3600f, playableRemaining = 3600f });
 		ScoreEventPrefsAccessor.SetScoreEventItemPointMasterServerModel(new System.Collections.Generic.List<ScoreEventItemPointMasterServerModel> { new ScoreEventItemPointMasterServerModel { scoreEventId = id, itemId = (int)item, point = point } });
 	}
-
-	// The fishing tables: three levels; rod 1 (2 uses) from level 1, rod 2 (5 uses) and bait 15 from level 3.
-	FishingController Fishing()
-	{
-		m_Items.Param[(int)ROD2].WaitTime = 5f;
-		return Make<FishingController>(f =>
-		{
-			f.fishingLevelParam = Table<FishingLevelParam>(t => t.Params = new[] { Level(1, 10), Level(2, 20), Level(3, 30) });
-			f.fishRodParam = Table<FishingRodParam>(t => t.Params = new[] { new FishingRodParam.Param { Name = ROD1, UnlockFishingLevel = 1, MaxCount = 2 }, new FishingRodParam.Param { Name = ROD2, UnlockFishingLevel = 3, MaxCount = 5 } });
-			f.fishBaitParam = Table<FishingBaitParam>(t => t.Params = new[] { new FishingBaitParam.Param { ObjectName = ItemList.FISHBAIT14, UnlockLevel = 1 }, new FishingBaitParam.Param { ObjectName = ItemList.FISHBAIT15, UnlockLevel = 3 } });
-		});
-	}
-
-	static FishingLevelParam.Param Level(int level, int exp) { return new FishingLevelParam.Param { Level = level, Exp = exp }; }
 
 	// A table asset as the scene held it: filled, then enabled (its OnEnable indexes the rows).
 	static T Table<T>(Action<T> fill) where T : ScriptableObject

@@ -158,4 +158,95 @@ public class FishingTests
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
 	}
+
+	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
+	[Fact]
+	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var point = FishingController.sInstance.m_FishingPoint;
+		Assert.True(point.gameObject.activeInHierarchy);
+		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		FishingController.EquipRod(ItemList.FISHINGROD1);
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
+
+		Host.Press(Show(point.bucket.transform));
+		Assert.True(Shown("FishingPopUp"), "bait pop-up" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/Bait_0"));
+		Assert.False(Shown("FishingPopUp"));
+		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => point.transform.Find("FishManager").childCount > 0, 60), "fish" + IslandFixture.Log);
+		Assert.Equal(baits, PlayerController.GetItemCount(ItemList.FISHBAIT14));
+		FishingController.AbortFishing();
+		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
+		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
+		if (Shown("DialogCaution")) Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
+	}
+
+	// ---- the rules fishing rests on: experience carries over into the next level and stops at the level table's last row;
+	// rods and bait unlock with the fishing level
+	[Fact]
+	public void ExperienceCarriesOverUpToTheLastLevelAndRodsAndBaitUnlockWithTheLevel()
+	{
+		var fishing = FishingController.sInstance;
+		Action unlocks = () =>
+		{
+			foreach (var rod in fishing.fishRodParam.Params) Assert.Equal(rod.UnlockFishingLevel <= FishingController.GetLevel(), FishingController.IsUnlockRod(rod.Name));
+			foreach (var bait in fishing.fishBaitParam.Params) Assert.Equal(bait.UnlockLevel <= FishingController.GetLevel(), FishingController.IsUnlockBait(bait.ObjectName));
+		};
+		unlocks();
+		int last = fishing.fishingLevelParam.Params.Max(l => l.Level);
+		if (FishingController.GetLevel() < last)
+		{
+			int level = FishingController.GetLevel();
+			fishing.AddExp(FishingController.GetFishingLevelParam(level).Exp - FishingController.GetExp() + 3);
+			Assert.Equal(level + 1, FishingController.GetLevel());
+			Assert.Equal(3, FishingController.GetExp());
+			Assert.True(FishingController.GetLvUpFlag());
+			unlocks();
+		}
+		fishing.AddExp(fishing.fishingLevelParam.Params.Sum(l => l.Exp));
+		Assert.Equal(last, FishingController.GetLevel());
+		Assert.Equal(FishingController.GetFishingLevelParam(last).Exp, FishingController.GetExp());
+		unlocks();
+		FishingController.SetLvUpFlag(false);
+	}
+
+	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
+	// its trips
+	[Fact]
+	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
+	{
+		const ItemList rod = ItemList.FISHINGROD2;
+		FishingController.BuyRod(rod.ToString());
+		int uses = FishingController.GetRodParam(rod).MaxCount;
+		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
+		for (int i = 0; i <= uses; i++) FishingController.UseFishingRod(rod.ToString());
+		Assert.True(FishingController.IsRodBroken(rod.ToString()));
+		FishingController.StartRepairRod(rod);
+		Assert.True(FishingController.IsRodRepairing(rod.ToString()));
+		Host.RunFrames(30);
+		Assert.True(FishingController.IsRodBroken(rod.ToString()));
+		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
+		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
+
+		var fishery = FisheryController.sInstance;
+		var boat = fishery.m_FisheryBoatParam.Params[0].Name;
+		FisheryController.BuyBoat(boat.ToString());
+		fishery.ChangeUsingBoat(false);
+		Assert.Equal(boat, fishery.m_UsingBoat);
+		for (int trips = fishery.GetUsingBoatParamByName().MaxUseCount; trips > 0; trips--)
+		{
+			Assert.False(FisheryManager.IsBrokenUsingBoat());
+			FisheryController.UseUsingBoat();
+		}
+		Assert.True(FisheryManager.IsBrokenUsingBoat());
+		// The broken boat's notice, closed.
+		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
+		FisheryController.BuyBoat(boat.ToString());
+	}
 }
