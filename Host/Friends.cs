@@ -40,19 +40,29 @@ public static partial class Host
 
 	static partial void BuildIslandFriends()
 	{
-		var ui = Object.FindObjectOfType<UIController>();
+		// The UIController just built: on a switch of islands the old scene's stays until the frame ends.
+		var ui = Object.FindObjectsOfType<UIController>().First(u => u.m_LikeButton.GetComponent<ButtonManager>() == null);
 		// The friend island's buttons: like, follow and home, with the marks their handlers switch.
 		foreach (var part in new[] { "Like_After_Icon", "Like_Before_Icon" }) At(ui.m_LikeButton.transform, part);
 		At(ui.m_LikeButton.transform, "Bg").AddComponent<Animation>().gameObject.AddComponent<exSpriteBorder>();
 		foreach (var part in new[] { "Friend_After_Icon", "Friend_Before_Icon" }) At(ui.m_FavoriteButton.transform, part);
 		Text(ui.m_LikeCount);
 		Text(ui.m_FriendAddress);
+		// On a friend's island the coin and ruby counters hide: each icon stands in its counter.
+		ui.m_RubyIcon.transform.SetParent(At(ui.transform.root, "DefaultUI/Ruby").transform, false);
+		ui.m_CoinIcon.transform.SetParent(At(ui.transform.root, "DefaultUI/Money").transform, false);
+		// The level gauge turns into the friend island's name plate.
+		ui.m_ExperienceGauge.AddComponent<MeshRenderer>();
+		At(ui.m_ExperienceGauge.transform, "Experience");
 		Text(At(ui.m_ExperienceGauge.transform, "FriendIslandBG/FriendName"));
 		UIButton(ui.m_LikeButton, ui.gameObject, "PushLikeButton").localPosition = new Vector3(5f, 3f, 0f);
 		UIButton(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").localPosition = new Vector3(5f, 1.5f, 0f);
 		var home = UIButton(new GameObject("HomeButton"), ui.gameObject, "ReturnHome");
 		home.SetParent(ui.transform, false);
 		home.localPosition = new Vector3(5f, 0f, 0f);
+		// The ship plays its port and voyage clips (it anchors on a friend's island).
+		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<Animation>() == null))
+			ship.gameObject.AddComponent<Animation>();
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();
@@ -71,5 +81,11 @@ public static partial class Host
 		button.CallBackClass = target;
 		button.MethodToEnded = method;
 		return go.transform;
+	}
+
+	// The mission board: the component the game finds on it when it is placed.
+	static partial void BuildItemFriends(GameObject item, ItemListParam.InnerClass row)
+	{
+		if (row.ObjectName == ItemList.MISSIONBOARD) Wire(item.AddComponent<MissionBoard>(), false);
 	}
 }

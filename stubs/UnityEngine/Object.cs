@@ -44,7 +44,8 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
+            // As Unity: only a root object lasts; on a child it does nothing.
+            if (go != null && go.transform.parent == null) go.m_DontDestroy = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -192,7 +193,8 @@ namespace UnityEngine
             if (engine) return v;
             if (!UserSerializable(vt) || depth > 7) return Skip;
             object n;
-            try { n = Activator.CreateInstance(vt, true); } catch { return Skip; }
+            // Unity's serializer needs no constructor: a class without a parameterless one is made uninitialized.
+            try { n = Activator.CreateInstance(vt, true); } catch (MissingMethodException) { n = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(vt); }
             foreach (var f in SerializedFields(vt))
             {
                 var c = CopyValue(f.GetValue(v), f.FieldType, map, depth + 1, false);
