@@ -47,6 +47,40 @@ public static partial class Host
 	static partial void BuildIslandEvents()
 	{
 		BuildTutorials();
+		// ---- 27 the event breed pop-up: its feed icons (each with its count) laid out in its box; the score counter the
+		// reward flies to.
+		var uic = Object.FindObjectOfType<UIController>();
+		var breedPopUp = uic.m_EventBreedPopUp;
+		breedPopUp.m_ItemBox = At(breedPopUp.transform, "ItemBox").transform;
+		breedPopUp.m_ItemPrefab = EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("Item", typeof(BoxCollider), typeof(exSprite), typeof(MeshRenderer), typeof(Animation)) { tag = "Button" };
+			Text(At(At(icon.transform, "Counter").AddComponent<exSpriteBorder>().transform, "Count"));
+			return icon;
+		});
+		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
+		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
+	}
+
+	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)
+	{
+		var breed = item.GetComponent<EventBreedManager>();
+		if (breed == null) return;
+		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
+		// star and the reward icon that flies to the score counter.
+		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
+		// Its taps land on its box (the sides of its diamond).
+		var box = item.AddComponent<BoxCollider>();
+		box.center = new Vector3(0f, row.DiamondSide, 0f);
+		box.size = new Vector3(4f * row.DiamondSide, 2f * row.DiamondSide, 0.1f);
+		breed.m_CompletionItem = new System.Collections.Generic.List<exSprite> { At(item.transform, "CompletionItem").AddComponent<exSprite>() };
+		breed.m_CompletionItem[0].gameObject.AddComponent<MeshRenderer>();
+		breed.m_CompletionItem[0].transform.localPosition = new Vector3(0f, 1f, -0.1f);
+		var star = At(item.transform, "ExpStar");
+		Wire(star.AddComponent<ExperienceStar>(), false);
+		star.SetActive(false);
+		breed.m_ExpStarList = new System.Collections.Generic.List<GameObject> { star };
+		Set(breed, "m_UIGetItemPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIGetItem", typeof(exSprite), typeof(MeshRenderer), typeof(ItemIconSprite)).AddComponent<UIGetItemAnimation>()).gameObject));
 	}
 
 	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
@@ -54,7 +88,7 @@ public static partial class Host
 	static void BuildTutorials()
 	{
 		var tc = Object.FindObjectOfType<TutorialController>();
-		var uic = UIController.sInstance ?? Object.FindObjectOfType<UIController>();
+		var uic = Object.FindObjectOfType<UIController>();
 		tc.m_UICamera = Object.FindObjectOfType<UICamera>().GetComponent<Camera>();
 		tc.m_ShopButton = uic.m_ShopButton.gameObject;
 		tc.m_OrderLineButton = uic.m_OrderLineButton;

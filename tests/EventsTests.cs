@@ -11,6 +11,69 @@ public class EventsTests
 
 	public EventsTests(IslandFixture island) { m_Island = island; }
 
+	// Open cells, the way a finished extension opens land (the new save holds no open ground): the free cell nearest the
+	// view's centre with the free cells within reach around it.
+	static Vector2Int OpenCell(int reach)
+	{
+		var map = MapController.sInstance;
+		Vector3 view = GameCamera.Get().transform.position;
+		var cell = map.GetAllGridCoords().OrderBy(c => Vector2.Distance(map.GetPositionByCoord(c), view)).First(c => Enumerable.Range(-reach, 2 * reach + 1).All(x => Enumerable.Range(-reach, 2 * reach + 1).All(y =>
+		{
+			var g = map.GetMapGrid(c + new Vector2Int(x, y));
+			return g != null && g.m_ObjectType == MAP_ID.NONE && g.m_TileType == MAP_ID.NONE_TILE && map.GetObject(g.m_Coord) == null && !ObjectManager.m_AllObject.Any(o => o.m_Coord == g.m_Coord);
+		})));
+		map.ExtendMap(cell - new Vector2Int(reach, reach), new Vector2Int(2 * reach + 1, 2 * reach + 1));
+		map.SetTransientPuttableCoords();
+		return cell;
+	}
+
+	static void Drag(Transform item, Transform target)
+	{
+		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(item.position), true, false);
+		Host.RunFrames(2);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), true, false);
+		Host.RunFrames(3);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), false, false);
+		Host.RunFrames(2);
+	}
+
+	// ---- 27 event buildings
+
+	[Fact]
+	public void ARascalHouseBreedsTheDraggedFeedAndItsGrownRewardScoresTheEventsPoints()
+	{
+		PlayerController.SetItemCount(ItemList.CORN, 2);
+		// The purchase starts from the shop dialog.
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		var house = GameController.sInstance.ItemPurchase(ItemList.RASCALEVENTHOUSE, false, false, OpenCell(0));
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		var breed = house.GetComponent<EventBreedManager>();
+		Assert.True(breed.IsBreedable());
+		// The player scrolls to it (the camera at the game's own depth, in front of the whole island).
+		GameCamera.InstantMove(new Vector3(house.transform.position.x, house.transform.position.y + 1f, GameCamera.POSITION_DEFAULT.z));
+		Host.RunFrames(2);
+
+		// The house's tap opens the feed pop-up; the corn dragged onto the house starts the breed. (Taps go to the middle
+		// of the house, where its grown item shows.)
+		var middle = house.transform.Find("CompletionItem");
+		Host.Press(middle);
+		var popUp = UIController.sInstance.m_EventBreedPopUp;
+		Assert.True(popUp.gameObject.activeSelf, middle.position + " prefab " + string.Join(";", Resources.Load<GameObject>("RASCALEVENTHOUSE").GetComponents<Collider>().Select(c => c.GetType().Name + c.bounds.min + c.bounds.max)) + " cols " + string.Join(";", house.GetComponents<Collider>().Select(c => c.GetType().Name + c.enabled + c.bounds.min + c.bounds.max)) + " layer " + house.gameObject.layer + " hits " + string.Join(",", Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(middle.position))).Select(h => h.transform.name)) + " cam " + GameCamera.Get().transform.position + IslandFixture.Log);
+		Drag(popUp.m_ItemBox.Find("CORN"), middle);
+		Assert.True(breed.IsBreeding(), IslandFixture.Log);
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
+
+		// Grown (the ruby skip's own step), the tap collects the rascal item; its points go to the server and come back as the total.
+		breed.SkipTime();
+		Assert.True(Host.RunUntil(() => breed.HasCompletionItem(), 60));
+		int items = PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1), points = ScoreEventPrefsAccessor.GetTotalPoint(1);
+		Host.Press(middle);
+		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
+		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150), IslandFixture.Log);
+		Assert.False(breed.IsBreeding());
+	}
+
 	// ---- 29 tutorials
 
 	[Fact]
@@ -30,6 +93,7 @@ public class EventsTests
 	[Fact]
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()
 	{
+		OpenCell(1);
 		PlayerController.SetLevel(HideSeekEventConfig.MIN_LEVEL);
 		int coins = PlayerController.GetItemCount(ItemList.PANDACOIN);
 		HideSeekEventObjectManager seek = null;
