@@ -69,10 +69,12 @@ public static partial class Host
 		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
 		// star and the reward icon that flies to the score counter.
 		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
-		// Its taps land on its box (the sides of its diamond).
+		// Its taps land on a box over its diamond (a blank sprite has no touch texture for a mesh collider), kept when placed.
+		Object.DestroyImmediate(item.GetComponent<MeshCollider>());
 		var box = item.AddComponent<BoxCollider>();
 		box.center = new Vector3(0f, row.DiamondSide, 0f);
 		box.size = new Vector3(4f * row.DiamondSide, 2f * row.DiamondSide, 0.1f);
+		item.GetComponent<ObjectManager>().m_freezeChangeCollider = true;
 		breed.m_CompletionItem = new System.Collections.Generic.List<exSprite> { At(item.transform, "CompletionItem").AddComponent<exSprite>() };
 		breed.m_CompletionItem[0].gameObject.AddComponent<MeshRenderer>();
 		breed.m_CompletionItem[0].transform.localPosition = new Vector3(0f, 1f, -0.1f);

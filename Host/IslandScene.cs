@@ -83,6 +83,8 @@ public static partial class Host
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
 		var touch = Add<TouchController>("TouchController");
+		touch.m_GameCamera = gameCamera;
+		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;

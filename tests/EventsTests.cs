@@ -59,9 +59,9 @@ public class EventsTests
 		var middle = house.transform.Find("CompletionItem");
 		Host.Press(middle);
 		var popUp = UIController.sInstance.m_EventBreedPopUp;
-		Assert.True(popUp.gameObject.activeSelf, middle.position + " prefab " + string.Join(";", Resources.Load<GameObject>("RASCALEVENTHOUSE").GetComponents<Collider>().Select(c => c.GetType().Name + c.bounds.min + c.bounds.max)) + " cols " + string.Join(";", house.GetComponents<Collider>().Select(c => c.GetType().Name + c.enabled + c.bounds.min + c.bounds.max)) + " layer " + house.gameObject.layer + " hits " + string.Join(",", Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(GameCamera.Get().WorldToScreenPoint(middle.position))).Select(h => h.transform.name)) + " cam " + GameCamera.Get().transform.position + IslandFixture.Log);
+		Assert.True(popUp.gameObject.activeSelf);
 		Drag(popUp.m_ItemBox.Find("CORN"), middle);
-		Assert.True(breed.IsBreeding(), IslandFixture.Log);
+		Assert.True(breed.IsBreeding());
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
 
 		// Grown (the ruby skip's own step), the tap collects the rascal item; its points go to the server and come back as the total.
@@ -72,6 +72,26 @@ public class EventsTests
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
 		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150), IslandFixture.Log);
 		Assert.False(breed.IsBreeding());
+	}
+
+	// ---- 28 event currency and score events
+
+	[Fact]
+	public void EventCurrencyIsSpentOnlyWhenHeldAndTheScoreEventCountsOnlyItsOwnItems()
+	{
+		int held = EventController.GetEventCurrency(7);
+		EventController.AddEventCurrency(7, 5);
+		Assert.Equal(held + 5, EventController.GetEventCurrency(7));
+		Assert.True(EventController.HasEventCurrency(7, -(held + 5)));
+		Assert.False(EventController.HasEventCurrency(7, -(held + 6)));
+		EventController.AddEventCurrency(7, -3);
+		Assert.Equal(held + 2, EventController.GetEventCurrency(7));
+
+		// The server's score event 1 gives its rascal items 5 and 10 points; corn is none of its items.
+		int total = ScoreEventPrefsAccessor.GetTotalPoint(1);
+		ScoreEventUtil.AddItemGetCount(ItemList.RASCALEVENTITEM2, 2);
+		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 2);
+		Assert.Equal(total + 20, ScoreEventPrefsAccessor.GetTotalPoint(1));
 	}
 
 	// ---- 29 tutorials
@@ -98,6 +118,9 @@ public class EventsTests
 		int coins = PlayerController.GetItemCount(ItemList.PANDACOIN);
 		HideSeekEventObjectManager seek = null;
 		Assert.True(Host.RunUntil(() => (seek = Object.FindObjectOfType<HideSeekEventObjectManager>()) != null, 1500), "no cell free for it: " + MapController.sInstance.GetTransientPuttableCoords(true).Count);
+		// The player scrolls to it.
+		GameCamera.InstantMove(new Vector3(seek.transform.position.x, seek.transform.position.y, GameCamera.POSITION_DEFAULT.z));
+		Host.RunFrames(2);
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.

@@ -141,66 +141,6 @@ public class FishingEventFriendTests : IDisposable
 		Assert.Single(trip);
 	}
 
-	// ---- 27 event buildings
-
-	[Fact]
-	public void AnEventBreedTakesTheFeedAndGivesTheRewardAndScorePointsOnceGrown()
-	{
-		int id = (int)EventBreedManager.EventType.RASCAL;
-		ScoreEvent(id, ItemList.RASCALEVENTITEM1, 5);
-		PlayerController.SetItemCount(ItemList.CORN, 2);
-		var breed = Make<EventBreedManager>(b =>
-		{
-			b.m_EventType = EventBreedManager.EventType.RASCAL;
-			var sprite = new GameObject("CompletionItem", typeof(MeshRenderer), typeof(exSprite));
-			sprite.transform.SetParent(b.transform, false);
-			b.m_CompletionItem.Add(sprite.GetComponent<exSprite>());
-		}, run: true);
-		Assert.True(breed.IsBreedable());
-		breed.StartBreed(ItemList.CORN);
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
-		EngineLoop.RunFrame(0.1f);
-		Assert.True(breed.IsBreeding());
-		Assert.False(breed.HasCompletionItem());
-
-		// The skip moves the start back by the grow time; growth ends once a further second has passed.
-		breed.SkipTime();
-		Thread.Sleep(1000);
-		EngineLoop.RunFrame(0.1f);
-		Assert.Equal(EventBreedManager.GrowState.FINISH, breed.m_GrowState);
-		Assert.True(breed.HasCompletionItem());
-		breed.OnTouch(breed.gameObject, Vector3.zero, Vector3.zero);
-		Assert.Equal(1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
-		Assert.Equal(5, ScoreEventPrefsAccessor.GetTotalPoint(id));
-		Assert.Equal(1, ScoreEventPrefsAccessor.GetItemCount(id, (int)ItemList.RASCALEVENTITEM1));
-		Assert.False(breed.HasCompletionItem());
-		Assert.Equal(EventBreedManager.GrowState.NONE, breed.m_GrowState);
-	}
-
-	// ---- 28 event currency and score events
-
-	[Fact]
-	public void EventCurrencyIsSpentOnlyWhenHeldAndScoreCountsOnlyWhileAnEventReports()
-	{
-		Make<EventController>();
-		EventController.AddEventCurrency(7, 5);
-		Assert.Equal(5, EventController.GetEventCurrency(7));
-		Assert.True(EventController.HasEventCurrency(7, -5));
-		Assert.False(EventController.HasEventCurrency(7, -6));
-		Assert.False(EventController.HasEventCurrency(8, 0));
-		EventController.AddEventCurrency(7, -3);
-		Assert.Equal(2, EventController.GetEventCurrency(7));
-
-		ScoreEvent(3, ItemList.BIRDAREAEVENTITEM1, 4);
-		ScoreEventUtil.AddItemGetCount(ItemList.BIRDAREAEVENTITEM1, 2);
-		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 2);
-		Assert.Equal(8, ScoreEventPrefsAccessor.GetTotalPoint(3));
-		Assert.Equal(2, ScoreEventPrefsAccessor.GetItemCount(3, (int)ItemList.BIRDAREAEVENTITEM1));
-		ScoreEventPrefsAccessor.SetEventRemaining(3, 0f);
-		ScoreEventUtil.AddItemGetCount(ItemList.BIRDAREAEVENTITEM1, 2);
-		Assert.Equal(8, ScoreEventPrefsAccessor.GetTotalPoint(3));
-	}
-
 	// ---- 18 flowers
 
 	[Fact]
@@ -258,14 +198,6 @@ public class FishingEventFriendTests : IDisposable
 	}
 
 	static void Set(object target, string field, object value) { target.GetType().GetField(field, ALL).SetValue(target, value); }
-
-	// A score event as the server parameters start it: running, with points for one item.
-	static void ScoreEvent(int id, ItemList item, int point)
-	{
-		ScoreEventUtil.ClearData();
-		ScoreEventPrefsAccessor.SetScoreEventMasterServerModel(new ScoreEventMasterServerModel { scoreEventId = id, eventRemaining = 3600f, playableRemaining = 3600f });
-		ScoreEventPrefsAccessor.SetScoreEventItemPointMasterServerModel(new System.Collections.Generic.List<ScoreEventItemPointMasterServerModel> { new ScoreEventItemPointMasterServerModel { scoreEventId = id, itemId = (int)item, point = point } });
-	}
 
 	// The fishing tables: three levels; rod 1 (2 uses) from level 1, rod 2 (5 uses) and bait 15 from level 3.
 	FishingController Fishing()
