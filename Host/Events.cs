@@ -54,7 +54,7 @@ public static partial class Host
 		breedPopUp.m_ItemBox = At(breedPopUp.transform, "ItemBox").transform;
 		breedPopUp.m_ItemPrefab = EngineLoop.BuildAsset(() =>
 		{
-			var icon = new GameObject("Item", typeof(BoxCollider), typeof(exSprite), typeof(MeshRenderer), typeof(Animation)) { tag = "Button" };
+			var icon = new GameObject("Item", typeof(BoxCollider), typeof(exSprite), typeof(MeshRenderer), typeof(Animation)) { tag = "UIObject" };
 			Text(At(At(icon.transform, "Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 			return icon;
 		});
@@ -75,6 +75,8 @@ public static partial class Host
 		box.center = new Vector3(0f, row.DiamondSide, 0f);
 		box.size = new Vector3(4f * row.DiamondSide, 2f * row.DiamondSide, 0.1f);
 		item.GetComponent<ObjectManager>().m_freezeChangeCollider = true;
+		// Nothing grows in it yet (the field a save reads).
+		breed.m_GrowItem = ItemList.NONE;
 		breed.m_CompletionItem = new System.Collections.Generic.List<exSprite> { At(item.transform, "CompletionItem").AddComponent<exSprite>() };
 		breed.m_CompletionItem[0].gameObject.AddComponent<MeshRenderer>();
 		breed.m_CompletionItem[0].transform.localPosition = new Vector3(0f, 1f, -0.1f);

@@ -12,12 +12,12 @@ public class EventsTests
 	public EventsTests(IslandFixture island) { m_Island = island; }
 
 	// Open cells, the way a finished extension opens land (the new save holds no open ground): the free cell nearest the
-	// view's centre with the free cells within reach around it.
+	// view's centre, above it (the island's depth follows its height), with the free cells within reach around it.
 	static Vector2Int OpenCell(int reach)
 	{
 		var map = MapController.sInstance;
 		Vector3 view = GameCamera.Get().transform.position;
-		var cell = map.GetAllGridCoords().OrderBy(c => Vector2.Distance(map.GetPositionByCoord(c), view)).First(c => Enumerable.Range(-reach, 2 * reach + 1).All(x => Enumerable.Range(-reach, 2 * reach + 1).All(y =>
+		var cell = map.GetAllGridCoords().Where(c => map.GetPositionByCoord(c).y > view.y).OrderBy(c => Vector2.Distance(map.GetPositionByCoord(c), view)).First(c => Enumerable.Range(-reach, 2 * reach + 1).All(x => Enumerable.Range(-reach, 2 * reach + 1).All(y =>
 		{
 			var g = map.GetMapGrid(c + new Vector2Int(x, y));
 			return g != null && g.m_ObjectType == MAP_ID.NONE && g.m_TileType == MAP_ID.NONE_TILE && map.GetObject(g.m_Coord) == null && !ObjectManager.m_AllObject.Any(o => o.m_Coord == g.m_Coord);
@@ -50,9 +50,6 @@ public class EventsTests
 		Host.RunFrames(2);
 		var breed = house.GetComponent<EventBreedManager>();
 		Assert.True(breed.IsBreedable());
-		// The player scrolls to it (the camera at the game's own depth, in front of the whole island).
-		GameCamera.InstantMove(new Vector3(house.transform.position.x, house.transform.position.y + 1f, GameCamera.POSITION_DEFAULT.z));
-		Host.RunFrames(2);
 
 		// The house's tap opens the feed pop-up; the corn dragged onto the house starts the breed. (Taps go to the middle
 		// of the house, where its grown item shows.)
@@ -70,7 +67,7 @@ public class EventsTests
 		int items = PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1), points = ScoreEventPrefsAccessor.GetTotalPoint(1);
 		Host.Press(middle);
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
-		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150));
 		Assert.False(breed.IsBreeding());
 	}
 
@@ -114,18 +111,17 @@ public class EventsTests
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()
 	{
 		OpenCell(1);
+		int level = PlayerController.GetLevel();
 		PlayerController.SetLevel(HideSeekEventConfig.MIN_LEVEL);
 		int coins = PlayerController.GetItemCount(ItemList.PANDACOIN);
 		HideSeekEventObjectManager seek = null;
 		Assert.True(Host.RunUntil(() => (seek = Object.FindObjectOfType<HideSeekEventObjectManager>()) != null, 1500), "no cell free for it: " + MapController.sInstance.GetTransientPuttableCoords(true).Count);
-		// The player scrolls to it.
-		GameCamera.InstantMove(new Vector3(seek.transform.position.x, seek.transform.position.y, GameCamera.POSITION_DEFAULT.z));
-		Host.RunFrames(2);
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300));
 		Assert.Equal(coins + 10, PlayerController.GetItemCount(ItemList.PANDACOIN));
 		Assert.Equal(left - 1, HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount);
+		PlayerController.SetLevel(level);
 	}
 }
