@@ -30,6 +30,9 @@ public static partial class Host
 	/// <summary>The exceptions the game logged since Boot.</summary>
 	public static int Exceptions { get { return s_Exceptions; } }
 
+	/// <summary>Whether the Host plays the user's part during boot (PlayUser); a test that plays it itself turns it off.</summary>
+	public static bool PlayBoot = true;
+
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
@@ -105,9 +108,9 @@ public static partial class Host
 			EngineLoop.RegisterResource("Prefabs/Sound/" + sound, () => new GameObject(sound, typeof(AudioSource)));
 		// The prefabs the island loads from Resources: the name plate and the dialogs its start path opens.
 		Prefab<UINamePlate>("Prefabs/UINamePlate");
-		Prefab<PresentBoxDialog>("Dialog/DialogPresentBox");
+		Dialog<PresentBoxDialog>("DialogPresentBox", null, "AcceptMultiple", "CloseButton");
 		Prefab<ShopDialog>("Dialog/DialogSHOP");
-		Prefab<PresentGetDialog>("Dialog/DialogPresentGet");
+		Dialog<PresentGetDialog>("DialogPresentGet", null, "CloseButton");
 		RegisterItems();
 		RegisterStart();
 		RegisterBuild();
@@ -156,7 +159,7 @@ public static partial class Host
 	/// </summary>
 	static void PlayUser(int frame)
 	{
-		if (BootController.sInstance == null) return;
+		if (BootController.sInstance == null || !PlayBoot) return;
 		Transform target = null;
 		var agreement = BootController.sInstance.m_AgreementDialog;
 		if (agreement != null && agreement.gameObject.activeInHierarchy && !WebRequest.sInstance.m_CreateFlag)
@@ -198,13 +201,22 @@ public static partial class Host
 
 	static Camera CameraOf(Transform target)
 	{
+		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
+		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
+		foreach (Camera c in Object.FindObjectsOfType<Camera>())
+		{
+			RaycastHit hit;
+			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
+				for (var t = hit.transform; t != null; t = t.parent) if (t == target) return c;
+		}
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
 		if (BootController.sInstance != null) return TitleCamera.Get();
 		return ui ? UICamera.Get() : GameCamera.Get();
 	}
 
 	// ---- data files: the tables the scenes held as assets, in plain form under Host/Data (copied beside Host.exe)
-	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(typeof(Host).Assembly.Location), "Data"); } }
+	// (CodeBase: where Host.exe stands, also when a test runner shadow-copies it)
+	static string DataFolder { get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Host).Assembly.CodeBase).LocalPath), "Data"); } }
 
 	/// <summary>
 	/// The rows of Data/<table>.tsv and of each Data/<table>-<area>.tsv: tab-separated, a header line of field names,

@@ -16,14 +16,17 @@ public static partial class Host
 	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
 	static void BuildIsland()
 	{
+		// The UI stands apart from the island (Unity keeps them on their own layers): a ray of one camera meets only its own.
 		var ui = new GameObject("UI");
+		ui.transform.position = new Vector3(100000f, 0f, 0f);
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
-		uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+		uiCamera.transform.position = new Vector3(100000f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
-		gameCamera.transform.position = new Vector3(0f, 0f, -10f);
+		// Where the scene held it: in front of the whole map (objects stand at z = y - 10).
+		gameCamera.transform.position = GameCamera.POSITION_DEFAULT;
 		Add<exSpriteBorder>("Bg", new GameObject("BgParent").transform);
 		var game = new GameObject("Game");
 
@@ -65,6 +68,7 @@ public static partial class Host
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);
+		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
 		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
@@ -78,6 +82,17 @@ public static partial class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		Wire(uic);
+		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
+		var hud = At(ui.transform, "DefaultUI").transform;
+		string[] huds = { "SHOP", "PresentBox", "OrderLine", "Achievement", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
+		for (int i = 0; i < huds.Length; i++)
+		{
+			int slash = huds[i].IndexOf('/');
+			var parent = slash < 0 ? hud : At(hud, huds[i].Substring(0, slash)).transform;
+			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
+				.GetComponent<ButtonManager>().MethodToEnded = "Open";
+		}
+		Button("Config", shutter.transform, new Vector3(4f, -4f, 0f), shutter.gameObject);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
@@ -87,7 +102,8 @@ public static partial class Host
 		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
-		touch.m_FieldCautionText = Wire(Add<FieldText>("FieldCautionText", touch.transform)).gameObject;
+		// An asset: a copy in the scene animates and destroys itself.
+		touch.m_FieldCautionText = EngineLoop.BuildAsset(() => Wire(new GameObject("FieldCautionText").AddComponent<FieldText>()).gameObject);
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;
@@ -113,32 +129,14 @@ public static partial class Host
 		customers.characterPrefab = chara;
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
-		Wire(Add<TutorialController>("TutorialController", ui.transform));
-		var fishing = Add<FishingController>("FishingController", game.transform);
-		fishing.m_FishingPoint = Wire(Add<FishingPoint>("FishingPoint", game.transform));
-		fishing.m_BrokenFishingPoint = Wire(Add<ExtendBuildingObject>("BrokenFishingPoint", game.transform));
-		Wire(fishing);
-		var fisheries = Add<FisheryController>("FisheryController", game.transform);
-		var boats = Add<FisheryManager>("FisheryBoat", At(fisheries.transform, "FisheryHarbor").transform);
-		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
-		fisheries.m_FisheryManager = Wire(boats);
-		Set(fisheries, "m_BrokenFisheryHarbor", Wire(Add<ExtendBuildingObject>("BrokenFisheryHarbor", fisheries.transform)));
-		Wire(fisheries);
+		Add<TutorialController>("TutorialController", ui.transform).m_UICamera = uiCamera;
+		Wire(Object.FindObjectOfType<TutorialController>());
 		Add<AchievementController>("AchievementController");
 		Wire(Add<PutAwayModeController>("PutAwayModeController"));
-		Wire(Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform));
+		var switcher = Add<UIWindowInGameSceneSwitcher>("UIWindowInGameSceneSwitcher", ui.transform);
+		switcher.m_DefaultUIBox = hud;
+		Wire(switcher);
 		Add<ServerStatusController>("ServerStatusController");
-		var explorer = Add<ExplorerController>("ExplorerController", game.transform);
-		// The digger with its truck, its sandbag and the haul's sprite.
-		var digger = Add<ExplorerManager>("ExplorerManager", explorer.transform);
-		digger.m_TruckParam = new ExplorerManager.TruckParam();
-		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
-		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
-		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
-			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
-		Set(explorer, "m_ExplorerManager", Wire(digger));
-		Set(explorer, "m_BrokenExplorerCave", Wire(Add<ExtendBuildingObject>("BrokenExplorerCave", explorer.transform)));
-		Wire(explorer);
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
@@ -153,24 +151,40 @@ public static partial class Host
 		Add<WebRequest>("WebRequest");
 		// A switch of islands loads the scene alone: the boot scene's dialog manager is gone with it.
 		if (Object.FindObjectOfType<DialogManager>() == null) Add<DialogManager>("DialogManager");
+		// Fishing first: it builds the fishing point, harbour and cave that the building area prices.
+		BuildIslandFishing();
 		BuildIslandStart();
 		BuildIslandBuild();
 		BuildIslandFarm();
 		BuildIslandOrders();
-		BuildIslandFishing();
 		BuildIslandEvents();
 		BuildIslandFriends();
 		BuildIslandDebug();
 	}
 
-	// The character prefab: the sprite and its animation, the animation and accessory managers, the character.
+	// The character prefab: the sprite and its animation with a clip (one blank frame, played once) for each name the
+	// character code asks for, the collider tagged "Chara" that taps hit, the animation and accessory managers, the character.
 	static GameObject CharaPrefab()
 	{
 		return EngineLoop.BuildAsset(() =>
 		{
 			var go = new GameObject("Character");
+			go.tag = "Chara";
+			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
 			go.AddComponent<exSprite>();
-			go.AddComponent<exSpriteAnimation>();
+			var clips = go.AddComponent<exSpriteAnimation>();
+			var names = new HashSet<string>();
+			foreach (CharaAnime anime in Enum.GetValues(typeof(CharaAnime)))
+				foreach (var direction in new[] { Character.DIRECTION.Front, Character.DIRECTION.Back })
+					try { names.Add(CharacterAnimeManager.GetAnimeName(anime, direction)); }
+					catch (KeyNotFoundException) { }
+			foreach (var name in names.Where(n => n != null))
+			{
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = name;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				clips.animations.Add(clip);
+			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
 			Wire(go.AddComponent<Character>());
@@ -206,7 +220,7 @@ public static partial class Host
 
 	static LevelController LevelTable()
 	{
-		var rows = Enumerable.Range(0, 100).Select(l => new LevelController.InnerClass()).ToArray();
+		var rows = Enumerable.Range(0, 101).Select(l => new LevelController.InnerClass()).ToArray();
 		foreach (var cells in DataRows("levels"))
 		{
 			int level = int.Parse(cells["Level"]);

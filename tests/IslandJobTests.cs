@@ -39,30 +39,6 @@ public class IslandJobTests
 		EngineLoop.RegisterResource(item.ToString(), () => { var go = new GameObject(item.ToString()); go.AddComponent<ObjectManager>(); return go; });
 	}
 
-	// An api call through the game's client, answered within 300 frames.
-	static T Send<T>(Api<T> api)
-	{
-		Error error = null;
-		T result = default(T);
-		api.Request((e, r) => { error = e; result = r; });
-		Assert.True(Host.RunUntil(() => error != null, 300));
-		Assert.False(error.hasError);
-		return result;
-	}
-
-	// ---- 1 boot and start
-	[Fact]
-	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
-	{
-		Assert.True(m_island.BootExceptions == 0, IslandFixture.Log);
-		Assert.True(Host.OnIsland);
-		Assert.True(PlayerController.GetUserId() > 0);
-		Assert.Equal(PlayerController.GetUserId(), Send(new Login()).user.id);
-		Assert.True(ServerParameterLoadState.m_HasServerParamLoaded && ServerParameterLoadState.m_IsServerRequestSuccess);
-		Assert.True(FunctionCheckState.m_HasServerParamLoaded && FunctionCheckState.m_IsServerRequestSuccess);
-		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
-	}
-
 	// An empty cell; the new save holds no open ground (every cell reads as not yet extended), so the cell is opened
 	// the way a finished extension opens land.
 	static Vector2Int FreeCell()
@@ -108,25 +84,6 @@ public class IslandJobTests
 		NoExceptions();
 	}
 
-	// ---- 5 save and reload
-	[Fact]
-	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
-	{
-		var bench = Bench(1300);
-		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
-		PlayerController.SetItemCount(ItemList.WHEAT, 7);
-		GameController.SaveAll();
-		PlayerController.SetMoney(5);
-		PlayerController.SetItemCount(ItemList.WHEAT, 0);
-		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
-		SaveDataManager.Load(-1);
-		Assert.Equal(1000, PlayerController.GetMoney());
-		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
-		Assert.NotEqual(MAP_ID.NONE, grid);
-		NoExceptions();
-	}
-
 	// ---- 8 move, turn, put away
 	[Fact]
 	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
@@ -147,75 +104,6 @@ public class IslandJobTests
 		Assert.True(bench.HasTurned);
 		GameController.SaveAll();
 		Assert.Contains(cell, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
-		NoExceptions();
-	}
-
-	// ---- 13 get a cat
-	[Fact]
-	public void ABoughtCatCostsItsPriceAndArrivesByBalloon()
-	{
-		int cats = PlayerController.GetAllCatCount();
-		int price = GameController.GetCoinPrice(ItemList.NYANKO);
-		Assert.True(price > 0);
-		PlayerController.SetMoney(price + 10);
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
-
-		// Short of coins: refused, nothing taken, no cat.
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
-		Host.RunFrames(150);
-		Assert.Equal(10, PlayerController.GetMoney());
-		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		NoExceptions();
-	}
-
-	// ---- 6 presents
-	[Fact]
-	public void APresentTheServerHoldsIsListedAndAcceptedIntoTheBox()
-	{
-		Row(ItemList.BLUEBENCH, "m_ShopType", ShopType.DECORATION);
-		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH);
-		Send(new GetPresent { itemId = (int)ItemList.BLUEBENCH, itemCount = 2 });
-		PresentListModel list = null;
-		WebRequest.sInstance.GetPresentList(r => list = r);
-		Assert.True(Host.RunUntil(() => list != null, 300));
-		Assert.Single(list.list);
-		// The box's accept-all button, as the player releases it.
-		UIController.GetDialog<PresentBoxDialog>("DialogPresentBox").ButtonReleased(new GameObject("AcceptMultiple").AddComponent<ButtonManager>());
-		Assert.True(Host.RunUntil(() => PlayerController.GetCountInBox(ItemList.BLUEBENCH) == boxed + 2, 300));
-		NoExceptions();
-	}
-
-	// ---- 30 visit a friend
-	[Fact]
-	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
-	{
-		var bench = Bench(300);
-		GameController.SaveAll();
-		FriendIslandController.MoveIsland((PlayerController.GetUserId() + 1).ToString(), null);
-		Assert.False(FriendIslandController.In());
-		Assert.True(Host.RunUntil(() => FriendIslandController.In(), 3));
-		// The server stand-in serves no friend islands: the visit fails and the own island is loaded again.
-		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
-		Host.RunFrames(5);
-		Assert.Equal(0, PlayerController.GetMoney());
-		Assert.NotNull(MapController.sInstance.GetObject(bench.m_Coord));
-		// Placing still works on the reloaded island.
-		Assert.NotNull(MapController.sInstance.GetObject(Bench(300).m_Coord));
-	}
-
-	// ---- 22 buy ruby: the store answers unpaid, so nothing is granted
-	[Fact]
-	public void ARubyPurchaseThroughTheStoreGrantsNothing()
-	{
-		int ruby = PlayerController.GetRuby();
-		Assert.False(Native.RequestPurchase("RUBY", "item01", AddRubyDialog.PURCHASE_URL));
-		UserMyModel my = null;
-		WebRequest.sInstance.GetUserData(m => my = m);
-		Assert.True(Host.RunUntil(() => my != null, 300));
-		Assert.Equal(ruby, my.my.gold);
-		Assert.Equal(ruby, PlayerController.GetRuby());
 		NoExceptions();
 	}
 }

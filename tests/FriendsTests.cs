@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Friend islands, invites, island decorations, travelers and missions, on the shared booted island.</summary>
+[Collection("Island")]
+public class FriendsTests
+{
+	readonly int m_exceptions = Host.Exceptions;
+
+	public FriendsTests(IslandFixture island)
+	{
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+	}
+
+	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
+
+	// A request from another device, by the session cookie it keeps (none at first).
+	static string Post(string path, ref string cookie, params string[] form)
+	{
+		using (var web = new WebClient())
+		{
+			web.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+			if (cookie != null) web.Headers[HttpRequestHeader.Cookie] = cookie;
+			var pairs = Enumerable.Range(0, form.Length / 2).Select(i => form[2 * i] + "=" + Uri.EscapeDataString(form[2 * i + 1]));
+			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + "/ajax" + path, string.Join("&", pairs));
+			cookie = cookie ?? web.ResponseHeaders[HttpResponseHeader.SetCookie].Split(';')[0];
+			return body;
+		}
+	}
+
+	// A friend on another device: made by the server's create path, its island named and backed up from this island's
+	// save as it stood with the given coins.
+	static int Friend(string name, long money)
+	{
+		PlayerController.SetMoney(money);
+		GameController.SaveAll();
+		var save = SaveDataManager.GetAllSaveData();
+		string cookie = null;
+		string my = Post("/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
+		Post("/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
+		Post("/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
+		return int.Parse(Regex.Match(my, "\"id\":(\\d+)").Groups[1].Value);
+	}
+
+	// ---- I30 visit, like, follow: the friend's island is picked on the island map and visited; a like and a follow
+	// reach the server; home again, the own island is as it was
+	[Fact]
+	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
+	{
+		int friend = Friend("Nekojima", 111);
+		PlayerController.SetMoney(222);
+		GameController.SaveAll();
+		UIController.OpenDialog("DialogMoveFriendIsland");
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		FriendIslandIcon icon = null;
+		Assert.True(Host.RunUntil(() => (icon = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend)) != null, 300), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(icon.transform);
+		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(menu.transform.Find("VisitButton"));
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
+		Host.RunFrames(30);
+		// The friend's save is loaded; the coins shown stay the own ones.
+		Assert.Equal(111, SaveDataManager.GetSaveData().m_commonData.user.money);
+		Assert.Equal(222, PlayerController.GetMoney());
+		Assert.Equal(friend, FriendIslandController.GetFriendUserId());
+
+		var ui = UIController.sInstance;
+		Host.Press(ui.m_LikeButton.transform);
+		Assert.True(Host.RunUntil(() => FriendIslandController.FriendIslandDetail != null && FriendIslandController.FriendIslandDetail.likeCount == 1, 300), IslandFixture.Log);
+		Host.Press(ui.m_FavoriteButton.transform);
+		SailorYesNoDialog sailor = null;
+		Assert.True(Host.RunUntil(() => (sailor = UnityEngine.Object.FindObjectOfType<SailorYesNoDialog>()) != null, 30));
+		Host.RunFrames(30);
+		Host.Press(sailor.transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => ui.m_FavoriteButton.transform.Find("Friend_After_Icon").gameObject.activeSelf, 300), IslandFixture.Log);
+
+		Host.RunFrames(30);
+		Host.Press(ui.transform.Find("HomeButton"));
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
+		Host.RunFrames(30);
+		Assert.Equal(222, PlayerController.GetMoney());
+		Assert.False(FriendIslandController.FaildLoad);
+		NoExceptions();
+	}
+
+	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
+	// sends joins the island's visitors and leaves when kicked out
+	[Fact]
+	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
+	{
+		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
+		// The base's tap handler, as the touch on its ground calls it: twice, the hint copied each time.
+		basePoint.OnTapped(basePoint.transform.position);
+		Assert.True(Host.RunUntil(() => GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>() != null, 30), IslandFixture.Log);
+		Host.RunFrames(100);
+		basePoint.OnTapped(basePoint.transform.position);
+		Host.RunFrames(2);
+		Assert.NotNull(GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>());
+
+		var travelers = EL_Singleton<TravelerController>.GetInstance();
+		Func<int> staying = () => travelers.GetServerData().comeList.Count;
+		int before = staying();
+		NyankoDebugCommands.ReceiveTraveler();
+		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
+		NyankoDebugCommands.KickOutTraveler();
+		Assert.True(Host.RunUntil(() => staying() == 0, 300));
+		NoExceptions();
+	}
+
+	// ---- J34 missions: on the server's board each mission counts its own type and target up to its goal; counted and
+	// sent, a mission at its goal is completed and leaves the board, one short of it is refused
+	[Fact]
+	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalAndKeepLocalProgressOverTheServers()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		PlayerController.SetMoney(1000);
+		UIController.GetDialog<ShopDialog>("DialogSHOP");
+		GameController.sInstance.ItemPurchase(ItemList.MISSIONBOARD, false, false, cell);
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
+
+		var facilities = FacilityUtil.CountFacilityBits();
+		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
+		bool got = false;
+		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
+		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		var before = counts();
+		PlayerController.AddMoney(30);
+		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
+		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
+		var after = counts();
+		Assert.Equal(Math.Min(100, before[1] + 30), after[1]);
+		Assert.Equal(before[2], after[2]);
+		Assert.Equal(1, after[3]);
+
+		got = false;
+		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
+		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		bool done = false, refused = false;
+		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
+		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
+		Assert.True(Host.RunUntil(() => done && refused, 300), IslandFixture.Log);
+		Assert.False(counts().ContainsKey(3));
+	}
+}
