@@ -348,20 +348,23 @@ public class StartTestsOnTheirOwnStarts
 		Directory.CreateDirectory(other);
 		File.Copy(Path.Combine(first, "server.dat"), Path.Combine(other, "server.dat"));
 		Host.PlayBoot = false;
-		Boot(other);
-		Func<Transform> transfer = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>()?.transform.Find("AdvancedButton");
-		Assert.True(Host.RunUntil(() => transfer() != null && transfer().gameObject.activeInHierarchy, 600));
-		Host.Press(transfer());
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogModelChange") != null && UIController._GetDialog("DialogModelChange").activeSelf, 60));
-		foreach (var password in new[] { "kuro1234", "shiro123" })
+		try
 		{
-			StartTests.Type("DialogModelChange", "Mail/MailInputButton", "hachi@example.com");
-			StartTests.Type("DialogModelChange", "Mail/PassWordInputButton", password);
-			StartTests.Press("DialogModelChange", "Mail/LoginButton");
-			Host.RunFrames(60);
-			Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+			Boot(other);
+			Func<Transform> transfer = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>()?.transform.Find("AdvancedButton");
+			Assert.True(Host.RunUntil(() => transfer() != null && transfer().gameObject.activeInHierarchy, 600));
+			Host.Press(transfer());
+			Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogModelChange") != null && UIController._GetDialog("DialogModelChange").activeSelf, 60));
+			foreach (var password in new[] { "kuro1234", "shiro123" })
+			{
+				StartTests.Type("DialogModelChange", "Mail/MailInputButton", "hachi@example.com");
+				StartTests.Type("DialogModelChange", "Mail/PassWordInputButton", password);
+				StartTests.Press("DialogModelChange", "Mail/LoginButton");
+				Host.RunFrames(60);
+				Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+			}
 		}
-		Host.PlayBoot = true;
+		finally { Host.PlayBoot = true; }
 		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
