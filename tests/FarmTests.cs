@@ -27,7 +27,7 @@ public class FarmTests
 			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), false, false);
 			Host.RunFrames(5);
 		}
-		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.transform.Find("CloseButton") != null))
+		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED && d.transform.Find("CloseButton") != null))
 			Host.Press(dialog.transform.Find("CloseButton"));
 		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
 	}
