@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using LitJson;
 
 public partial class GameServer
 {
@@ -54,8 +55,21 @@ public partial class GameServer
 	/// <summary>The monthly limit in yen once an adult has unlocked it (/userage/unlocklimit).</summary>
 	public int unlockLimitYen = 50000;
 
+	/// <summary>
+	/// The accessories on sale (item ids): heads CLHEADCINDERELLAPRINCE, CLHEADFUNASSYI1, bodies CLBODYAPRON1BLUE,
+	/// CLBODYCINDERELLAPRINCE; the seconds each stays on sale.
+	/// </summary>
+	public int[] accessoryHeads = { 100, 102 }, accessoryBodies = { 95, 97 };
+	public int accessorySaleSeconds = 365 * 24 * 3600;
+
 	partial void AddOrdersPaths()
 	{
+		// /parameter/get: SHOP_ACCESSORY (what may be bought, for how long) and the head and body shelves of the accessory shop.
+		JsonData param = JsonMapper.ToObject(parameters);
+		param["SHOP_ACCESSORY"] = JsonMapper.ToObject(JsonMapper.ToJson(accessoryHeads.Concat(accessoryBodies).Select(id => new { id = id, isBuyable = true, rem = accessorySaleSeconds }).ToList()));
+		param["ACCESSORY_HEAD_SPACE"] = JsonMapper.ToObject(JsonMapper.ToJson(new[] { new { items = accessoryHeads } }));
+		param["ACCESSORY_BODY_SPACE"] = JsonMapper.ToObject(JsonMapper.ToJson(new[] { new { items = accessoryBodies } }));
+		parameters = param.ToJson();
 		for (int i = 1; i <= 6; i++)
 			products.Add(new Product { productId = "ruby" + i, goldCount = i * 10, priceTaxInclude = i * 100 });
 		ageLimits.Add(new AgeLimit { name = "notset", fromAge = 0, toAge = 0 });
