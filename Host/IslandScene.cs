@@ -171,7 +171,10 @@ public static partial class Host
 			var go = new GameObject("Character");
 			go.tag = "Chara";
 			go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
-			go.AddComponent<exSprite>();
+			// Its frames show one element of a blank atlas, named as the accessories that follow it look it up.
+			var atlas = ScriptableObject.CreateInstance<exAtlas>();
+			atlas.elements.Add(new exAtlas.Element { name = "cat" });
+			go.AddComponent<exSprite>().SetSprite(atlas, 0);
 			var clips = go.AddComponent<exSpriteAnimation>();
 			var names = new HashSet<string>();
 			foreach (CharaAnime anime in Enum.GetValues(typeof(CharaAnime)))
@@ -182,7 +185,7 @@ public static partial class Host
 			{
 				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
 				clip.name = name;
-				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { atlas = atlas, index = 0, length = 1f / 3f });
 				clips.animations.Add(clip);
 			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;

@@ -59,6 +59,43 @@ public static partial class Host
 		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
 		Dialog<ShopOrderDialog>("DialogShopOrder", BuildShopOrder, "CloseButton");
 		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", null, "CloseButton");
+		// Accessories: the name plate's buttons, the accessory shop with its shelves and mannequins, the purchase speech.
+		EngineLoop.RegisterResource("Prefabs/UINamePlate", () => EngineLoop.BuildAsset(() =>
+		{
+			var plate = new GameObject("UINamePlate", typeof(Animation)).AddComponent<UINamePlate>();
+			foreach (var icon in new[] { "accShopIcon/ClosetButton", "movingIcon/MoveButton" })
+				Button(icon.Split('/')[1], At(plate.transform, icon.Split('/')[0]).transform, Vector3.zero, plate.gameObject).GetComponent<ButtonManager>().MethodToEnded = "ButtonPressed";
+			return Wire(plate).gameObject;
+		}));
+		Dialog<AccessoryShopDialog>("DialogAccessoryShop", BuildAccessoryShop, "CloseButton", "PositiveButton", "AllSetButton", "UndressButton", "Header/AnchorButton_Web");
+		Dialog<AccessorySpeechDialog>("DialogAccessorySpeech", d =>
+		{
+			d.m_Total = SpeechParts(d.transform, "Total");
+			d.m_UIParts = SpeechParts(d.transform, "Parts");
+			d.m_EditorPartsListTrans = new List<Transform>();
+			var mannequin = Mannequin(null);
+			mannequin.transform.SetParent(d.transform, false);
+			Set(d, "m_AccessoryMannequin", mannequin);
+			Set(d, "m_CharacterAccessory", mannequin.NormalCharacterAccessoryManager);
+			Set(d, "m_CharacterAnime", mannequin.NormalCharacterAnimeManager);
+		}, "PurchaseButton", "CancelButton", "CloseButton");
+		// Each accessory on sale: its WearAccessoryInfo and the one Accessory it puts on, both named after the item.
+		foreach (var row in DataRows("items-orders"))
+		{
+			string name = row["ObjectName"];
+			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
+			{
+				var wear = new GameObject(name).AddComponent<WearAccessoryInfo>();
+				var accessory = wear.gameObject.AddComponent<Accessory>();
+				accessory.part = name.StartsWith("CLHEAD") ? AccessoryPart.HEAD : AccessoryPart.BODYUP;
+				accessory.wearAccessoryInfo = wear;
+				accessory.drawObjectTable = new GameObject[0];
+				accessory.m_BaseTransformName = AccessoryBase;
+				wear.AccessoryList.Add(accessory);
+				Set(wear, "m_AccessoryParts", new List<AccessoryPart> { accessory.part });
+				return wear.gameObject;
+			}));
+		}
 		// The present a customer adds to a filled order, shown over the order.
 		EngineLoop.RegisterResource("UISpecialItem", () => EngineLoop.BuildAsset(() =>
 		{
@@ -67,6 +104,57 @@ public static partial class Host
 			item.m_GetItem.gameObject.AddComponent<ItemIconSprite>();
 			return Wire(item, false).gameObject;
 		}));
+	}
+
+	// The frames an accessory takes from the cat it is worn on: one placement for every frame of the cat.
+	const string AccessoryBase = "Nyanko";
+
+	static void BuildAccessoryShop(AccessoryShopDialog d)
+	{
+		var scroll = At(d.transform, "ScrollObj");
+		Set(d, "m_ScrollObj", scroll);
+		Func<string, GameObject> shelf = name => EngineLoop.BuildAsset(() => new GameObject(name, typeof(AccessoryShopShelf)));
+		var coordinate = shelf("CoordinateShelf");
+		Wire(coordinate.AddComponent<CoordinateShelf>(), false);
+		Set(d, "m_Prefabs", new AccessoryDialogBase.Prefabs { AccessoryMannequin = Mannequin(d), CoordinateShelf = coordinate, RecommendShelf = shelf("RecommendShelf"), HeadShelf = shelf("HeadShelf"), FaceShelf = shelf("FaceShelf"), BodyShelf = shelf("BodyShelf") });
+		Set(d, "m_Badges", new AccessoryDialogBase.Badges { Coordinate = At(scroll.transform, "Coordinate"), Recommend = At(scroll.transform, "Recommend"), Head = At(scroll.transform, "Head"), Face = At(scroll.transform, "Face"), Body = At(scroll.transform, "Body") });
+		// The cat being dressed, shown in the fitting room.
+		var cat = CharaPrefab();
+		cat.transform.SetParent(d.transform, false);
+		Set(d, "m_UICharacter", cat.GetComponent<Character>());
+		Set(d, "m_UICharacterAccessory", cat.GetComponent<CharacterAccessoryManager>());
+		Set(d, "m_UICharacterAnime", cat.GetComponent<CharacterAnimeManager>());
+		Set(d, "m_UICharacterButtonReaction", cat.AddComponent<UICharacterButtonReaction>());
+		// The scrolling background: a quad whose material's texture offset moves with the shelves.
+		var background = Add<ShopBackground>("ShopBackground", d.transform);
+		var quad = background.gameObject.AddComponent<MeshRenderer>();
+		quad.sharedMaterial = (Material)Activator.CreateInstance(typeof(Material), true);
+		Set(background, "m_BackgroundRenderer", quad);
+		Set(d, "m_ShopBackground", background);
+		Set(d, "m_OKButton", d.transform.Find("PositiveButton").gameObject);
+		Set(d, "m_OKButtonText", Text(At(d.transform, "PositiveButton/Text")));
+	}
+
+	// A mannequin: the cat that wears the accessory (its button calls the shop back), its price and stock marks.
+	static AccessoryMannequin Mannequin(Component shop)
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var mannequin = new GameObject("Mannequin").AddComponent<AccessoryMannequin>();
+			var cat = CharaPrefab();
+			cat.transform.SetParent(mannequin.transform, false);
+			Set(mannequin, "m_NormalCharacter", cat.GetComponent<Character>());
+			Set(mannequin, "m_NormalCharacterAccessoryManager", cat.GetComponent<CharacterAccessoryManager>());
+			Set(mannequin, "m_NormalCharacterAnimeManager", cat.GetComponent<CharacterAnimeManager>());
+			Set(mannequin, "m_NormalCharacterButton", Button("Button", mannequin.transform, Vector3.zero, shop == null ? null : shop.gameObject).GetComponent<ButtonManager>());
+			return Wire(mannequin, false);
+		});
+	}
+
+	static AccessorySpeechDialog.Parts SpeechParts(Transform dialog, string name)
+	{
+		var root = At(dialog, name).transform;
+		return new AccessorySpeechDialog.Parts { nameText = Text(At(root, "Name")), coinSprite = Add<exSprite>("Coin", root), coinPrice = Text(At(root, "CoinPrice")), rubySprite = Add<exSprite>("Ruby", root), rubyPrice = Text(At(root, "RubyPrice")), saleEndDateText = Text(At(root, "SaleEnd")) };
 	}
 
 	static void BuildOrderLine(OrderLineDialog d)
@@ -176,6 +264,10 @@ public static partial class Host
 
 	static partial void BuildIslandOrders()
 	{
+		var placement = ScriptableObject.CreateInstance<AccessoryTransform>();
+		placement.name = AccessoryBase;
+		placement.frameInfoArray = new List<AccessoryTransform.FrameInfo> { new AccessoryTransform.FrameInfo { scale = Vector3.one } };
+		Object.FindObjectOfType<AccessoryManager>().m_AccessoryTransform[AccessoryBase] = placement;
 		// The order tables the scene held, one row per order id.
 		Object.FindObjectOfType<GameController>().m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
 		// Island 1's line of visitors: they walk in from the spawn point, turn, wait one step before their place, then stand in line.

@@ -231,4 +231,28 @@ public class OrdersTests
 		Assert.True(Host.RunUntil(() => setting != null, 300));
 		return setting.setting;
 	}
+
+	// ---- K35 accessories
+	[Fact]
+	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
+	{
+		var cat = CatController.GetAllCat().First(c => c.IsNormal());
+		PlayerController.AddMoney(1000);
+		long money = PlayerController.GetMoney();
+		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1);
+		UIController.OpenDialogAccessoryShop(cat);
+		Host.RunUntil(() => InFront("DialogAccessoryShop"), 60);
+		Host.RunFrames(30);
+		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
+		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
+		Host.Press(mannequin);
+		Host.RunFrames(30);
+		var speech = PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech");
+		Host.Press(Button(speech, "PurchaseButton"));
+		Host.RunFrames(30);
+		Assert.Equal(money - 300, PlayerController.GetMoney());
+		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
+		Assert.True(cat.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1"));
+		NoExceptions();
+	}
 }
