@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// Fishing, fishery boats and digging (jobs F24-F26) on the booted island (the "Island" collection's fixture), through the
@@ -14,20 +13,11 @@ public class FishingTests
 	public FishingTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
-		TouchController.m_TouchableFlag = true; // TEMP: touch stays off after the start boot since the merge (start area)
+		// TEMP (lead: drop once the start area turns touch on after the first boot): touch stays off since the merge.
+		TouchController.m_TouchableFlag = true;
 	}
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
-
-	static string Probe(Transform t)
-	{
-		var cam = GameCamera.Get();
-		var sp = cam.WorldToScreenPoint(t.position);
-		var hits = Physics.RaycastAll(cam.ScreenPointToRay(sp));
-		var tc = TouchController.sInstance; var f = typeof(TouchController).GetField("m_HitObj", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-		var uh = Physics.RaycastAll(UICamera.Get().ScreenPointToRay(sp));
-		return "tcam " + tc.m_GameCamera.transform.position + " same " + (tc.m_GameCamera == cam) + " touchable " + TouchController.m_TouchableFlag + " uihits " + string.Join(",", uh.Select(h => h.transform.name + ":" + h.transform.tag)) + " hit " + f.GetValue(tc) + " win " + UIWindowInGameSceneSwitcher.I.GetWindowType() + " en " + tc.enabled + " " + Singleton<DialogManager>.I.ForefrontPanel + " pos " + t.position + " cam " + cam.transform.position + " sp " + sp + " hits " + string.Join(",", hits.Select(h => h.transform.name + "@" + h.distance));
-	}
 
 	// A button's press; one that its dialog's open animation would scale up or enable (the stand-in plays none) gets its
 	// release from its ButtonManager, as a press would send it.
@@ -80,6 +70,7 @@ public class FishingTests
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul()
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
+		if (!Game("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>().HasExtended()) Assert.False(digger.gameObject.activeInHierarchy);
 		Repair("ExplorerLocater/BrokenCave");
 		Assert.True(digger.gameObject.activeInHierarchy, "digger " + IslandFixture.Log);
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
@@ -87,7 +78,7 @@ public class FishingTests
 
 		Host.Press(Show(digger.transform));
 		var popup = UIController.sInstance.m_ExplorerPopUp;
-		Assert.True(popup.activeSelf, Probe(digger.transform) + IslandFixture.Log);
+		Assert.True(popup.activeSelf, IslandFixture.Log);
 		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
