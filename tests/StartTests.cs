@@ -78,17 +78,23 @@ public class StartTests
 		return list;
 	}
 
+	static bool Closing(string dialog)
+	{
+		var state = typeof(DialogBase).GetField("m_State", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIController._GetDialog(dialog).GetComponent<DialogBase>()).ToString();
+		return state.Contains("CLOSE");
+	}
+
 	// A dialog closed with its close button, once it is in front.
 	internal static void Close(string dialog)
 	{
 		Shown(dialog, "CloseButton");
-		// Pressed again while a dialog still grows into place.
-		for (int i = 0; i < 10 && Open(dialog); i++)
+		// Pressed again while a dialog still grows into place, not once it closes (a press then reaches the one behind).
+		for (int i = 0; i < 10 && Open(dialog) && !Closing(dialog); i++)
 		{
 			Press(dialog, "CloseButton");
 			Host.RunUntil(() => !Open(dialog), 30);
 		}
-		Assert.False(Open(dialog), dialog);
+		Assert.True(Host.RunUntil(() => !Open(dialog), 300), dialog);
 	}
 
 	// The error dialog that a refusal opens, if any, closed with its OK button.
