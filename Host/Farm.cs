@@ -8,6 +8,15 @@ public static partial class Host
 {
 	static partial void RegisterFarm()
 	{
+		// The panel a facility's tap opens, the cover of a facility being built.
+		EngineLoop.RegisterResource("Dialog/FacilityPopUpEnhance", () => EngineLoop.BuildAsset(FacilityPanel));
+		EngineLoop.RegisterResource("BuildingCover", () => EngineLoop.BuildAsset(() =>
+		{
+			var cover = new GameObject("BuildingCover").AddComponent<BuildingCoverAnimationManager>();
+			foreach (var path in new[] { "isBuilding", "isPresent" }) At(cover.transform, path);
+			Set(At(cover.transform, "CoverLeft/Panel/BuildingIcon").AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			return cover.gameObject;
+		}));
 		// The opened can of cat food: the can's look, the item it held and its count.
 		Dialog<NekocanItemDialog>("DialogNekocan", d =>
 		{
@@ -36,6 +45,68 @@ public static partial class Host
 			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });
 			Set(d, "m_SmokeAndColorfulStarParticlePrefab", EngineLoop.BuildAsset(() => new GameObject("SmokeAndColorfulStar")));
 		}, "CloseButton");
+	}
+
+	// The facility panel: the menu (a button an item, pressed to choose it), the chosen item's materials and its cook button, the
+	// waiting row of frames (each item in work, its meter and timer), the enhance button with its stars.
+	static GameObject FacilityPanel()
+	{
+		var ui = new GameObject("FacilityPopUp", typeof(Animation)).AddComponent<ProcessingFacilityUI>();
+		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
+		{
+			var button = Button("Menu" + i, At(ui.transform, "Menu").transform, new Vector3(i * 1.5f - 5f, 2f, 0f), ui.gameObject).gameObject;
+			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+			button.GetComponent<ButtonManager>().MethodToEnded = null;
+			button.AddComponent<exSpriteBorder>();
+			button.AddComponent<Animation>();
+			Add<exSpriteBorder>("Bg", button.transform);
+			Add<exSprite>("Item", button.transform).gameObject.AddComponent<ItemIconSprite>().sprite = button.transform.Find("Item").GetComponent<exSprite>();
+			Text(At(button.transform, "ItemCount"));
+			foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
+			button.AddComponent<FacilityButton>();
+			return button;
+		}).ToArray();
+		var buttons = new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Menu/EnhanceButton" };
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			int slash = buttons[i].LastIndexOf('/');
+			Button(buttons[i].Substring(slash + 1), slash < 0 ? ui.transform : At(ui.transform, buttons[i].Substring(0, slash)).transform, new Vector3(i * 1.5f - 5f, -3f, 0f), ui.gameObject);
+		}
+		var cook = ui.transform.Find("CookButton").gameObject.AddComponent<CookButtonAnimationManager>();
+		Wire(cook, false);
+		ui.m_AddPageButton = ui.transform.Find("AddPage").gameObject;
+		ui.m_DegPageButton = ui.transform.Find("DegPage").gameObject;
+		ui.m_ReserveAddSpace = ui.transform.Find("AddSpace").gameObject;
+		ui.m_ReserveShortTimeBtn = ui.transform.Find("ShortTimeBtn").gameObject;
+		ui.m_ReserveAddSpaceRubyFont = Text(At(At(ui.m_ReserveAddSpace.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count"));
+		ui.m_ReserveGrowMeter = At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>();
+		ui.m_ReserveFrameList = Enumerable.Range(0, ProcessingFacilityManager.MAX_FRAME_COUNT).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
+		ui.m_ReserveItemList = ui.m_ReserveFrameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); return item; }).ToArray();
+		ui.m_ReserveEnhanceFrameList = ui.m_ReserveFrameList.Select(f => Add<exSpriteBorder>("EnhanceFrame", f.transform)).ToArray();
+		ui.m_Info = new ProcessingFacilityUI.Informations();
+		ui.m_Info.m_GoodsInfromation = Add<Animation>("GoodsInformation", ui.transform).gameObject;
+		ui.m_Info.m_Material = Enumerable.Range(0, 4).Select(i =>
+		{
+			var icon = Add<exSprite>("Material" + i, ui.m_Info.m_GoodsInfromation.transform).gameObject.AddComponent<ItemIconSprite>();
+			icon.sprite = icon.GetComponent<exSprite>();
+			Text(At(icon.transform, "Number"));
+			return Wire(icon, false);
+		}).ToArray();
+		ui.m_Info.m_ColorPalettes = new FlowerColorPalette[0];
+		Parts(ui.m_Info, ui.m_Info.m_GoodsInfromation.transform);
+		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
+		ui.m_Info.m_CookButtonSprite = cook.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
+		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		var enhance = (ProcessingFacilityUI.EnhanceUI)typeof(ProcessingFacilityUI).GetField("m_EnhanceUI", ALL).GetValue(ui);
+		enhance.m_BaseButton = ui.transform.Find("Menu/EnhanceButton").gameObject;
+		foreach (var stars in new[] { "StarsLock", "StarsUnlock" })
+			for (int i = 0; i < 5; i++) Add<exSprite>("Star" + i, At(enhance.m_BaseButton.transform, "EnhanceLevel/" + stars).transform);
+		Set(ui, "m_UsedMaterials", new Material[0]);
+		ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<FacilityReserveAnimation>();
+		Set(ui, "m_EnhanceParticle", EngineLoop.BuildAsset(() => new GameObject("StarParticle", typeof(EllipsoidParticleEmitter), typeof(OneShot))).GetComponent<OneShot>());
+		Wire(ui, false);
+		ui.gameObject.SetActive(false);
+		return ui.gameObject;
 	}
 
 	// The parts a dialog's serializable group of fields names: each empty one gets a child named after it (a list one a rank).
@@ -166,9 +237,16 @@ public static partial class Host
 		}
 		shed.m_CompletionItem = Enumerable.Range(0, shed.m_AnimalMax[kind]).Select(i => { var go = Add<exSprite>("CompletionItem" + i, item.transform).gameObject; go.SetActive(false); return go; }).ToArray();
 		shed.m_ExpStarList = Enumerable.Range(0, 3).Select(i => { var go = ExpStar("ExpStar" + i); go.transform.SetParent(item.transform, false); go.SetActive(false); return go; }).ToArray();
-		shed.m_GetItem = EngineLoop.BuildAsset(() =>
+		shed.m_GetItem = GetItemIcon();
+		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
+	}
+
+	// The icon that flies to the shutter, with the parts it finds by name.
+	static GameObject s_GetItem;
+	static GameObject GetItemIcon()
+	{
+		return s_GetItem ?? (s_GetItem = EngineLoop.BuildAsset(() =>
 		{
-			// The icon that flies to the shutter, with the parts it finds by name.
 			var icon = new GameObject("GetItem", typeof(exSprite));
 			foreach (var part in new[] { "UIGetItemOption", "BackLight" }) Add<exSprite>(part, icon.transform);
 			At(icon.transform, "Particle");
@@ -178,8 +256,25 @@ public static partial class Host
 			Wire(sprite, false);
 			icon.AddComponent<UIGetItemAnimation>();
 			return icon;
-		});
-		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
+		}));
+	}
+
+	// A facility: its id, its sprite, the row of finished goods it shows (tapped to collect), the icon that flies to the shutter;
+	// the lists of parts it shows or hides start empty.
+	static void Facility(GameObject item, ProcessingFacilityManager facility)
+	{
+		facility.m_ProcessingFacilityId = (int)FacilityUtil.ItemList2FacilityId((ItemList)Enum.Parse(typeof(ItemList), item.name));
+		// Blank art of a plain size: after its building cover the collider takes the sprite's quad.
+		facility.m_ThisSprite = item.GetComponent<exSprite>();
+		facility.m_ThisSprite.customSize = true;
+		facility.m_ThisSprite.width = facility.m_ThisSprite.height = 128f;
+		facility.m_GetItem = GetItemIcon();
+		facility.m_CompleteItemSettings.prefab = EngineLoop.BuildAsset(() => new GameObject("CompletionItem", typeof(exSprite))).GetComponent<exSprite>();
+		facility.m_CompleteItemSettings.box = At(item.transform, "CompletionItems").transform;
+		facility.m_CompleteItemSettings.positions = Enumerable.Range(0, ProcessingFacilityManager.MAX_FRAME_COUNT).Select(i => new Vector3(i * 0.5f, 0f, -0.1f)).ToList();
+		foreach (var f in typeof(ProcessingFacilityManager).GetFields(ALL))
+			if (f.GetValue(facility) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType))
+				f.SetValue(facility, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
 	}
 
 	// The touch code reads the sprite's touch texture under the tap: blank art, touchable all over its rect.
@@ -195,6 +290,8 @@ public static partial class Host
 		if (item.GetComponent<FieldManager>() != null || item.GetComponent<DomesticAnimalManager>() != null || item.GetComponent<TreeManager>() != null
 			|| item.GetComponent<FlowerBedManager>() != null || item.GetComponent<ProcessingFacilityManager>() != null || row.ObjectName == ItemList.FLORISTFLOWERBOOK)
 			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
+		var processing = item.GetComponent<ProcessingFacilityManager>();
+		if (processing != null) Facility(item, processing);
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:

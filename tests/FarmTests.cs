@@ -195,6 +195,50 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
+	// the bread's time a tap on the bakery collects it
+	[Fact]
+	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
+	{
+		var map = MapController.sInstance;
+		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		map.ExtendMap(cell, new Vector2Int(1, 1));
+		UIController.OpenDialog("DialogSHOP");
+		Host.RunFrames(30);
+		var bakery = GameController.sInstance.ItemPurchase(ItemList.BAKERY, false, false, cell).GetComponent<ProcessingFacilityManager>();
+		TouchController.sInstance.OnPushDecideButton();
+		Host.RunFrames(2);
+		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
+		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), "building " + bakery.IsBuilding + " wrapping " + bakery.IsWrapping() + IslandFixture.Log);
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		// Its opening (a tap on the finished building) gives ten times its experience, then the show runs with touches blocked.
+		int opened = PlayerController.GetExperience();
+		Tap(bakery);
+		Assert.False(bakery.IsWrapping());
+		Assert.Equal(opened + GameController.GetItemParam(ItemList.BAKERY).ExperiencePoint * 10, PlayerController.GetExperience());
+		Host.RunFrames(30);
+		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag, 300));
+
+		PlayerController.AddItemCount(ItemList.WHEAT, 2);
+		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), bread = PlayerController.GetItemCount(ItemList.BREAD);
+		Tap(bakery);
+		var panel = ProcessingFacilityUI.sInstance;
+		Assert.True(panel != null && panel.gameObject.activeSelf, "panel" + IslandFixture.Log);
+		Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.BREAD)].transform);
+		Assert.Equal(ItemList.BREAD, panel.m_TargetItem);
+		Host.Press(panel.transform.Find("CookButton"));
+		Assert.True(wheat - 2 == PlayerController.GetItemCount(ItemList.WHEAT), "res " + bakery.GetFacilityReservableCount() + " free " + PlayerController.GetFreeCatCount() + " wait " + bakery.m_WaitTimeList.Count + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.BREAD).WaitTime * 30) + 60));
+		int exp = PlayerController.GetExperience();
+		Tap(bakery);
+		Assert.Equal(bread + 1, PlayerController.GetItemCount(ItemList.BREAD));
+		Assert.Equal(exp + GameController.GetItemParam(ItemList.BREAD).ExperiencePoint, PlayerController.GetExperience());
+		NoExceptions();
+	}
+
 	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
 	// the server once (the rubies come with it)
 	[Fact]
