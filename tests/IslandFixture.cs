@@ -12,7 +12,7 @@ using Xunit;
 using Xunit.Abstractions;
 using Login = Drarivan.Models.Apis.Login;
 
-// The island collection boots the game once and runs after the collections that set up their own objects.
+// The island collection boots the game once and runs first, on the fresh state of the process as a start of the app has it.
 [assembly: TestCollectionOrderer("IslandLastOrderer", "Tests")]
 
 public class IslandLastOrderer : ITestCollectionOrderer
@@ -21,7 +21,7 @@ public class IslandLastOrderer : ITestCollectionOrderer
 
 	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
 	{
-		return collections.OrderBy(c => c.DisplayName == "Island").ThenBy(c => c.DisplayName, StringComparer.Ordinal);
+		return collections.OrderBy(c => c.DisplayName != "Island").ThenBy(c => c.DisplayName, StringComparer.Ordinal);
 	}
 }
 
