@@ -202,8 +202,9 @@ public static partial class Host
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
-		foreach (Camera c in Object.FindObjectsOfType<Camera>())
+		// the UI camera; the UI camera is asked first, as the dialogs and the HUD read their touches through it); else the UI
+		// camera for the UI and dialogs, the title camera at boot, the game camera.
+		foreach (Camera c in Object.FindObjectsOfType<Camera>().OrderBy(c => c != UICamera.Get()))
 		{
 			RaycastHit hit;
 			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
@@ -298,8 +299,26 @@ public static partial class Host
 				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 1.5f - 4f, -3f, 0f), dialog.gameObject);
 			}
 			if (build != null) build(dialog);
+			if (dialog is DialogBase) dialog.gameObject.AddComponent<CloseClip>();
 			return Wire(dialog).gameObject;
 		}));
+	}
+
+	/// <summary>
+	/// What a dialog prefab's close clip did at its end: the dialog, once its close has finished (DialogManager took it
+	/// from the front), goes inactive.
+	/// </summary>
+	public class CloseClip : MonoBehaviour
+	{
+		bool m_Front;
+
+		void LateUpdate()
+		{
+			var dialog = GetComponent<DialogBase>();
+			bool front = Singleton<DialogManager>.I.IsForefront(dialog);
+			if (m_Front && !front && dialog.GetState() == PanelState.FINISH_CLOSE) gameObject.SetActive(false);
+			m_Front = front;
+		}
 	}
 
 	// ---- building helpers

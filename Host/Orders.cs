@@ -57,8 +57,9 @@ public static partial class Host
 		}, "SoundButton", "DecoPartsButton", "BackButton", "CloseButton");
 		// Orders: the list of the customers in line, each on its card, and the order of the one chosen.
 		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
-		Dialog<ShopOrderDialog>("DialogShopOrder", BuildShopOrder, "CloseButton");
-		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", null, "CloseButton");
+		// The island loads both order dialogs at its start; they stay closed until an order opens them.
+		Dialog<ShopOrderDialog>("DialogShopOrder", Closed<ShopOrderDialog>(BuildShopOrder), "CloseButton");
+		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", Closed<ShopOrderIsland2Dialog>(d => { }), "CloseButton");
 		// The present a customer adds to a filled order, shown over the order.
 		EngineLoop.RegisterResource("UISpecialItem", () => EngineLoop.BuildAsset(() =>
 		{
