@@ -13,7 +13,6 @@ public static partial class Host
 	{
 		// The server's tables: the login-bonus sheet and the serial codes (item by name, as ItemList writes it).
 		s_Server.loginBonus = DataRows("loginbonus").Select(r => Fill(new GameServer.LoginBonusDay { itemId = ItemId(r) }, r)).ToList();
-		s_Server.latestNewsId = DataRows("news").Select(r => int.Parse(r["id"])).DefaultIfEmpty(0).Max();
 		s_Server.serialCodes = DataRows("serialcodes").Select(r => Fill(new GameServer.SerialCode { itemId = ItemId(r) }, r)).ToList();
 		Dialog<ConfigDialog>("DialogConfig", Closed<ConfigDialog>(BuildConfig), "CloseButton", "BackButton",
 			"TopGroup/SEButton", "TopGroup/BGMButton", "TopGroup/PushButton", "TopGroup/StopperButton", "TopGroup/SecurityButton", "TopGroup/SNSButton",

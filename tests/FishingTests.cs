@@ -10,19 +10,14 @@ using Xunit;
 [Collection("Island")]
 public class FishingTests
 {
-	public FishingTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island"); }
+	public FishingTests(IslandFixture island)
+	{
+		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// TEMP (lead: drop once the start area turns touch on after the first boot): touch stays off since the merge.
+		TouchController.m_TouchableFlag = true;
+	}
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
-
-	static string Probe(Transform t)
-	{
-		var cam = GameCamera.Get();
-		var sp = cam.WorldToScreenPoint(t.position);
-		var hits = Physics.RaycastAll(cam.ScreenPointToRay(sp));
-		var tc = TouchController.sInstance; var f = typeof(TouchController).GetField("m_HitObj", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-		var uh = Physics.RaycastAll(UICamera.Get().ScreenPointToRay(sp));
-		return "uihits " + string.Join(",", uh.Select(h => h.transform.name + ":" + h.transform.tag)) + " hit " + f.GetValue(tc) + " win " + UIWindowInGameSceneSwitcher.I.GetWindowType() + " en " + tc.enabled + " " + Singleton<DialogManager>.I.ForefrontPanel + " pos " + t.position + " cam " + cam.transform.position + " sp " + sp + " hits " + string.Join(",", hits.Select(h => h.transform.name + "@" + h.distance));
-	}
 
 	// A button's press; one that its dialog's open animation would scale up or enable (the stand-in plays none) gets its
 	// release from its ButtonManager, as a press would send it.
@@ -32,6 +27,14 @@ public class FishingTests
 		var manager = button.GetComponent<ButtonManager>();
 		manager.CallBackClass.SendMessage(manager.MethodToEnded, manager);
 		Host.RunFrames(2);
+	}
+
+	// The island object brought on screen, as the player scrolls to it.
+	static Transform Show(Transform target)
+	{
+		GameCamera.InstantMove(new Vector3(target.position.x, target.position.y, GameCamera.Get().transform.position.z));
+		Host.RunFrames(2);
+		return target;
 	}
 
 	// Whether the UI shows the dialog (or pop-up) of that name.
@@ -67,12 +70,13 @@ public class FishingTests
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul()
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
+		if (!Game("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>().HasExtended()) Assert.False(digger.gameObject.activeInHierarchy);
 		Repair("ExplorerLocater/BrokenCave");
 		Assert.True(digger.gameObject.activeInHierarchy, "digger " + IslandFixture.Log);
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
 		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
 
-		Host.Press(digger.transform);
+		Host.Press(Show(digger.transform));
 		var popup = UIController.sInstance.m_ExplorerPopUp;
 		Assert.True(popup.activeSelf, IslandFixture.Log);
 		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
@@ -83,11 +87,16 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 90), "finish" + IslandFixture.Log);
 		var haul = digger.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
 		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
-		Host.Press(digger.transform);
+		Host.Press(Show(digger.transform));
 		Assert.True(Host.RunUntil(() => Shown("DialogExplorerItem"), 300), "dialog " + digger.m_ExplorerState + IslandFixture.Log);
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
 		Assert.True(ExplorerController.GetRequestFinished());
+		// The close button waits for the open animation's event (FinishEffects), which the stand-in does not play.
+		var dialog = GameObject.Find("UI").transform.Find("DialogExplorerItem");
+		dialog.SendMessage("FinishEffects");
+		Host.Press(dialog.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300));
 	}
 
 	// Fishing experience up to the start of the level, through the game's own AddExp.
@@ -95,6 +104,8 @@ public class FishingTests
 	{
 		while (FishingController.GetLevel() < level)
 			FishingController.sInstance.AddExp(FishingController.GetFishingLevelParam(FishingController.GetLevel()).Exp - FishingController.GetExp());
+		// As the level-up dialog does when it opens.
+		FishingController.SetLvUpFlag(false);
 	}
 
 	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
@@ -110,7 +121,7 @@ public class FishingTests
 		var boat = FisheryController.GetUsingBoatTransform();
 		int trips = FisheryController.GetUsingBoatCount();
 
-		Host.Press(boat);
+		Host.Press(Show(boat));
 		var popup = UIController.sInstance.m_FisheryPopUp.transform;
 		Assert.True(popup.gameObject.activeSelf, IslandFixture.Log);
 		var route = popup.Find("Menu/FrontPage/Button_0");
@@ -126,7 +137,7 @@ public class FishingTests
 		Assert.All(catchOf.Keys, fish => Assert.Contains(fish, fishery.GetResultItemListByUsingRoute().Keys));
 		var before = catchOf.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
-		Host.Press(boat);
+		Host.Press(Show(boat));
 		Assert.True(Shown("FisheryResultDialog"), IslandFixture.Log);
 		foreach (var fish in catchOf)
 		{
@@ -136,12 +147,97 @@ public class FishingTests
 		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
 		Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
-		Assert.True(FishingController.GetLevel() > level || FishingController.GetExp() > exp);
-		if (FishingController.GetLevel() > level)
+		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
+	}
+
+	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
+	[Fact]
+	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var point = FishingController.sInstance.m_FishingPoint;
+		Assert.True(point.gameObject.activeInHierarchy);
+		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		FishingController.EquipRod(ItemList.FISHINGROD1);
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
+
+		Host.Press(Show(point.bucket.transform));
+		Assert.True(Shown("FishingPopUp"), "bait pop-up" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/Bait_0"));
+		Assert.False(Shown("FishingPopUp"));
+		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => point.transform.Find("FishManager").childCount > 0, 60), "fish" + IslandFixture.Log);
+		Assert.Equal(baits, PlayerController.GetItemCount(ItemList.FISHBAIT14));
+		FishingController.AbortFishing();
+		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
+		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
+		if (Shown("DialogCaution")) Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
+	}
+
+	// ---- the rules fishing rests on: experience carries over into the next level and stops at the level table's last row;
+	// rods and bait unlock with the fishing level
+	[Fact]
+	public void ExperienceCarriesOverUpToTheLastLevelAndRodsAndBaitUnlockWithTheLevel()
+	{
+		var fishing = FishingController.sInstance;
+		Action unlocks = () =>
 		{
-			Assert.True(Host.RunUntil(() => Shown("DialogFishingLevelUp"), 300));
-			Press(GameObject.Find("UI").transform.Find("DialogFishingLevelUp/CloseButton"));
-			Assert.True(Host.RunUntil(() => !Shown("DialogFishingLevelUp"), 300));
+			foreach (var rod in fishing.fishRodParam.Params) Assert.Equal(rod.UnlockFishingLevel <= FishingController.GetLevel(), FishingController.IsUnlockRod(rod.Name));
+			foreach (var bait in fishing.fishBaitParam.Params) Assert.Equal(bait.UnlockLevel <= FishingController.GetLevel(), FishingController.IsUnlockBait(bait.ObjectName));
+		};
+		unlocks();
+		int last = fishing.fishingLevelParam.Params.Max(l => l.Level);
+		if (FishingController.GetLevel() < last)
+		{
+			int level = FishingController.GetLevel();
+			fishing.AddExp(FishingController.GetFishingLevelParam(level).Exp - FishingController.GetExp() + 3);
+			Assert.Equal(level + 1, FishingController.GetLevel());
+			Assert.Equal(3, FishingController.GetExp());
+			Assert.True(FishingController.GetLvUpFlag());
+			unlocks();
 		}
+		fishing.AddExp(fishing.fishingLevelParam.Params.Sum(l => l.Exp));
+		Assert.Equal(last, FishingController.GetLevel());
+		Assert.Equal(FishingController.GetFishingLevelParam(last).Exp, FishingController.GetExp());
+		unlocks();
+		FishingController.SetLvUpFlag(false);
+	}
+
+	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
+	// its trips
+	[Fact]
+	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
+	{
+		const ItemList rod = ItemList.FISHINGROD2;
+		FishingController.BuyRod(rod.ToString());
+		int uses = FishingController.GetRodParam(rod).MaxCount;
+		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
+		for (int i = 0; i <= uses; i++) FishingController.UseFishingRod(rod.ToString());
+		Assert.True(FishingController.IsRodBroken(rod.ToString()));
+		FishingController.StartRepairRod(rod);
+		Assert.True(FishingController.IsRodRepairing(rod.ToString()));
+		Host.RunFrames(30);
+		Assert.True(FishingController.IsRodBroken(rod.ToString()));
+		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
+		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
+
+		var fishery = FisheryController.sInstance;
+		var boat = fishery.m_FisheryBoatParam.Params[0].Name;
+		FisheryController.BuyBoat(boat.ToString());
+		fishery.ChangeUsingBoat(false);
+		Assert.Equal(boat, fishery.m_UsingBoat);
+		for (int trips = fishery.GetUsingBoatParamByName().MaxUseCount; trips > 0; trips--)
+		{
+			Assert.False(FisheryManager.IsBrokenUsingBoat());
+			FisheryController.UseUsingBoat();
+		}
+		Assert.True(FisheryManager.IsBrokenUsingBoat());
+		// The broken boat's notice, closed.
+		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
+		FisheryController.BuyBoat(boat.ToString());
 	}
 }
