@@ -202,9 +202,8 @@ public static partial class Host
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera; the UI camera is asked first, as the dialogs and the HUD read their touches through it); else the UI
-		// camera for the UI and dialogs, the title camera at boot, the game camera.
-		foreach (Camera c in Object.FindObjectsOfType<Camera>().OrderBy(c => c != UICamera.Get()))
+		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
+		foreach (Camera c in Object.FindObjectsOfType<Camera>())
 		{
 			RaycastHit hit;
 			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
