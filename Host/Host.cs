@@ -301,8 +301,26 @@ public static partial class Host
 				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 1.5f - 4f, -3f, 0f), dialog.gameObject);
 			}
 			if (build != null) build(dialog);
+			if (dialog is DialogBase) dialog.gameObject.AddComponent<CloseClip>();
 			return Wire(dialog).gameObject;
 		}));
+	}
+
+	/// <summary>
+	/// What a dialog prefab's close clip did at its end: the dialog, once its close has finished (DialogManager took it
+	/// from the front), goes inactive.
+	/// </summary>
+	public class CloseClip : MonoBehaviour
+	{
+		bool m_Front;
+
+		void LateUpdate()
+		{
+			var dialog = GetComponent<DialogBase>();
+			bool front = Singleton<DialogManager>.I.IsForefront(dialog);
+			if (m_Front && !front && dialog.GetState() == PanelState.FINISH_CLOSE) gameObject.SetActive(false);
+			m_Front = front;
+		}
 	}
 
 	// ---- building helpers
