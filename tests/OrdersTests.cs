@@ -236,6 +236,8 @@ public class OrdersTests
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
+		// The shop opens for a cat as the name plate's ClosetButton and a tap on the accessory shop open it (no shop stands
+		// on a fresh first island); the rest is pressed: the mannequin, the dress button, the purchase.
 		var cat = CatController.GetAllCat().First(c => c.IsNormal());
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
@@ -245,14 +247,22 @@ public class OrdersTests
 		Host.RunFrames(30);
 		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
-		Host.Press(mannequin);
-		Host.RunFrames(30);
+		// The cat in the fitting room tries it on.
+		for (int i = 0; i < 3 && !Tried(shop); i++)
+		{
+			Host.Press(mannequin);
+			Host.RunUntil(() => Tried(shop), 30);
+		}
+		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
 		var speech = PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech");
 		Host.Press(Button(speech, "PurchaseButton"));
 		Host.RunFrames(30);
 		Assert.Equal(money - 300, PlayerController.GetMoney());
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
 		Assert.True(cat.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		NoExceptions();
 	}
+
+	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
 }
