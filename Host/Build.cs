@@ -28,13 +28,12 @@ public static partial class Host
 		for (int i = 0; i < 3; i++)
 		{
 			var button = FieldValue<GameObject>(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i]);
-			button.transform.localPosition = new Vector3(i * 1.5f - 1.5f, -1f, 0f);
+			button.transform.localPosition = new Vector3(i * 1.5f + 2f, -1f, 0f);
 			var copy = Button(button.name, button.transform.parent, button.transform.localPosition, assist.gameObject);
 			Set(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i], copy.gameObject);
 			Object.DestroyImmediate(button);
 		}
 
-		// (The fishing point and its broken pier stand under their locater: Host/Fishing.cs builds them there.)
 		var game = GameObject.Find("Game").transform;
 
 		// The tram to the other island; island 1's is repaired by its builder first.
@@ -86,6 +85,9 @@ public static partial class Host
 
 	static ExtendBuildingObject Building(ExtendBuildingObject building)
 	{
+		// The gate cats hammer: the nail their animation takes from the character prefab.
+		var chara = Object.FindObjectOfType<CatController>().characterPrefab.transform;
+		if (chara.Find("nail") == null) EngineLoop.BuildAsset(() => Add<exSprite>("nail", chara));
 		foreach (var row in DataRows("buildings").Where(r => r["name"] == building.name))
 		{
 			row.Remove("name");
