@@ -25,6 +25,27 @@ public static partial class Host
 			Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>());
 			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
 		}, "VisitButton", "RemoveButton", "CloseButton");
+		// The island decoration shop: six item buttons with their name, price and in-use parts, and its table.
+		Dialog<IslandDecoShopDialog>("DialogIslandDecoShop", d =>
+		{
+			d.m_ButtonObjects = Enumerable.Range(0, 6).Select(i => d.transform.Find("Button" + i).gameObject).ToArray();
+			foreach (var button in d.m_ButtonObjects)
+			{
+				foreach (var part in new[] { "Name", "MoneySpace/Price", "SoldOutSpace/SoldOut", "SoldOutSpace/Remain" }) Text(At(button.transform, part));
+				At(button.transform, "MoneySpace").AddComponent<exSpriteBorder>();
+				At(button.transform, "MoneySpace/CoinIcon");
+				Set(At(button.transform, "Decoparts/Icon").AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			}
+			d.m_PagePrevButton = d.transform.Find("PagePrev").gameObject;
+			d.m_PageNextButton = d.transform.Find("PageNext").gameObject;
+		}, "Button0", "Button1", "Button2", "Button3", "Button4", "Button5", "PagePrev", "PageNext", "CloseButton");
+		EngineLoop.RegisterResource("IslandDecoShopList.param", () => Table<IslandDecoShopList>(Rows<IslandDecoShopList.InnerClass>("IslandDecoShopList")));
+		// The preview opens over the shop: its buttons stand clear of the shop's.
+		Dialog<PreviewIslandDeco>("DialogPreviewIslandDeco", d =>
+		{
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
+		}, "ButtonOK", "ButtonByeBye");
+		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
 	}
 
 	// An island on the map: pressed, it opens its menu.
@@ -63,6 +84,9 @@ public static partial class Host
 		// The ship plays its port and voyage clips (it anchors on a friend's island).
 		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<Animation>() == null))
 			ship.gameObject.AddComponent<Animation>();
+		// The fireworks the decoration shop sells, named as its table names them.
+		var fireworks = Rows<IslandDecoShopList.InnerClass>("IslandDecoShopList").Select(r => EngineLoop.BuildAsset(() => new GameObject(r.DecoPrefabName).AddComponent<Fireworks>().gameObject)).ToArray();
+		foreach (var island in Object.FindObjectsOfType<FriendIslandController>()) Set(island, "fireworksPrefab", fireworks);
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();

@@ -91,6 +91,52 @@ public class FriendsTests
 		NoExceptions();
 	}
 
+	// The own island as the server keeps it.
+	static FriendListInfoModel MyIsland()
+	{
+		FriendListInfoModel mine = null;
+		WebRequest.sInstance.GetMyIsland(r => mine = r.myIsland, null);
+		Assert.True(Host.RunUntil(() => mine != null, 300), IslandFixture.Log);
+		return mine;
+	}
+
+	static void Open(string dialog)
+	{
+		UIController.OpenDialog(dialog);
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>(dialog).GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Host.RunFrames(30);
+	}
+
+	// ---- I32 island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
+	// coins drop by its price; the name typed in the island name dialog is the server's
+	[Fact]
+	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
+	{
+		PlayerController.SetMoney(1000);
+		Open("DialogIslandDecoShop");
+		var shop = UIController._GetDialog("DialogIslandDecoShop").transform;
+		Assert.True(Host.RunUntil(() => shop.Find("Button1").gameObject.activeSelf, 300), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(shop.Find("Button1"));
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 300), IslandFixture.Log);
+		Assert.Equal(800, PlayerController.GetMoney());
+		var fireworks = MyIsland().fireworks;
+		Assert.True(fireworks.on && fireworks.typeId == 1);
+
+		Open("DialogIslandName");
+		EngineLoop.FeedKeyboard("Nyanjima");
+		var input = UIController._GetDialog("DialogIslandName").transform.Find("InputName");
+		Host.Press(input);
+		Assert.True(Host.RunUntil(() => input.GetComponent<Keyboard>().GetText() == "Nyanjima", 30), IslandFixture.Log);
+		Host.Press(UIController._GetDialog("DialogIslandName").transform.Find("OKButton"));
+		Assert.True(Host.RunUntil(() => !UIController._GetDialog("DialogIslandName").activeSelf, 300), IslandFixture.Log);
+		Assert.Equal("Nyanjima", MyIsland().friendDetail.name);
+		NoExceptions();
+	}
+
 	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
 	// sends joins the island's visitors and leaves when kicked out
 	[Fact]

@@ -1541,6 +1541,7 @@ public class WebRequest : MonoBehaviour
 			if (errorCode == ErrorCode.NON_ERROR)
 			{
 				Debug.Log("success");
+				PlayerController.sInstance.m_MyIslandInfo = result.myIsland;
 				onSuccess(result);
 			}
 			else if (!isBackground)
