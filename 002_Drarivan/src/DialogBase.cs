@@ -71,7 +71,9 @@ public abstract class DialogBase : MonoBehaviour
 	public abstract bool IsMoneyEnable ();
 
 	public static void ResetStaticValues ()
-	{}
+	{
+		Singleton<DialogManager>.I.ResetStaticValues();
+	}
 
 	protected virtual void Awake ()
 	{
