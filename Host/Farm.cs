@@ -54,7 +54,7 @@ public static partial class Host
 		var ui = new GameObject("FacilityPopUp", typeof(Animation)).AddComponent<ProcessingFacilityUI>();
 		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
 		{
-			var button = Button("Menu" + i, At(ui.transform, "Menu").transform, new Vector3(i * 1.5f - 5f, 2f, 0f), ui.gameObject).gameObject;
+			var button = Button("Menu" + i, At(ui.transform, "Menu").transform, new Vector3(i * 100f - 350f, 150f, -1f), ui.gameObject).gameObject;
 			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
 			button.GetComponent<ButtonManager>().MethodToEnded = null;
 			button.AddComponent<exSpriteBorder>();
@@ -70,7 +70,7 @@ public static partial class Host
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			int slash = buttons[i].LastIndexOf('/');
-			Button(buttons[i].Substring(slash + 1), slash < 0 ? ui.transform : At(ui.transform, buttons[i].Substring(0, slash)).transform, new Vector3(i * 1.5f - 5f, -3f, 0f), ui.gameObject);
+			Button(buttons[i].Substring(slash + 1), slash < 0 ? ui.transform : At(ui.transform, buttons[i].Substring(0, slash)).transform, new Vector3(i * 100f - 350f, -250f, -1f), ui.gameObject);
 		}
 		var cook = ui.transform.Find("CookButton").gameObject.AddComponent<CookButtonAnimationManager>();
 		Wire(cook, false);
@@ -172,6 +172,20 @@ public static partial class Host
 		seeds.m_Icons = gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FLOWERSEED).Select(r => PopUpItem(flowers.transform, r.ObjectName.ToString())).ToArray();
 		Wire(seeds, false);
 		flowers.SetActive(false);
+		// The storage shutter a facility sorts: its shelf (three boxes, an item's icon and count each) that the shutter copies
+		// a row, and the frames round the materials the chosen good needs.
+		var shutter = ui.m_ShutterParent.GetComponent<ShutterParentManager>();
+		var normal = shutter.GetComponentInChildren<ShutterNormalManager>(true);
+		var shelf = normal.m_ShutterTanaBg.gameObject.AddComponent<ShutterShelf>();
+		Set(shelf, "m_Items", Enumerable.Range(0, 3).Select(i =>
+		{
+			var box = At(shelf.transform, "Box" + i);
+			var icon = Add<exSprite>("Icon", box.transform).gameObject.AddComponent<ItemIconSprite>();
+			icon.sprite = icon.GetComponent<exSprite>();
+			return new ShutterShelf.Item { box = box, icon = Wire(icon, false), counter = Text(At(box.transform, "Count")) };
+		}).ToArray());
+		normal.m_ShutterTanaBg.gameObject.SetActive(false);
+		Set(shutter, "m_SortFrameObjects", Enumerable.Range(0, 4).Select(i => At(shutter.transform, "SortFrame" + i)).ToArray());
 		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
 		var animals = ui.m_AnimalPopUp;
 		animals.AddComponent<Animation>();

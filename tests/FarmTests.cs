@@ -51,9 +51,11 @@ public class FarmTests
 	{
 		var camera = GameCamera.Get();
 		var bounds = target.GetComponent<Collider>().bounds;
-		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
-			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Select(h => h.transform).Where(t => t.GetComponent<Character>() == null).FirstOrDefault() == target.transform
-				&& !Physics.RaycastAll(camera.ScreenPointToRay(p)).Any(h => h.transform.GetComponent<Character>() != null));
+		var points = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f))).ToList();
+		Func<Vector3, RaycastHit[]> hits = p => Physics.RaycastAll(camera.ScreenPointToRay(p));
+		// Where no cat covers it, else where it stands in front.
+		var point = points.Where(p => hits(p).Select(h => h.transform).FirstOrDefault(t => t.GetComponent<Character>() == null) == target.transform && !hits(p).Any(h => h.transform.GetComponent<Character>() != null))
+			.Concat(points.Where(p => hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform)).First();
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
@@ -116,7 +118,7 @@ public class FarmTests
 		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
-		Host.Press(cat.transform);
+		Tap(cat);
  		Assert.Same(reaction, cat.lastTapReaction);
 		NoExceptions();
 	}
@@ -210,7 +212,7 @@ public class FarmTests
 		Host.RunFrames(2);
 		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
 		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), "building " + bakery.IsBuilding + " wrapping " + bakery.IsWrapping() + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), IslandFixture.Log);
 		var camera = GameCamera.Get().transform;
 		Vector3 last = Vector3.zero;
 		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
@@ -226,12 +228,16 @@ public class FarmTests
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), bread = PlayerController.GetItemCount(ItemList.BREAD);
 		Tap(bakery);
 		var panel = ProcessingFacilityUI.sInstance;
-		Assert.True(panel != null && panel.gameObject.activeSelf, "panel" + IslandFixture.Log);
+		Assert.True(panel.gameObject.activeSelf, IslandFixture.Log);
 		Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.BREAD)].transform);
 		Assert.Equal(ItemList.BREAD, panel.m_TargetItem);
 		Host.Press(panel.transform.Find("CookButton"));
-		Assert.True(wheat - 2 == PlayerController.GetItemCount(ItemList.WHEAT), "res " + bakery.GetFacilityReservableCount() + " free " + PlayerController.GetFreeCatCount() + " wait " + bakery.m_WaitTimeList.Count + IslandFixture.Log);
-		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.BREAD).WaitTime * 30) + 60));
+		Assert.Equal(wheat - 2, PlayerController.GetItemCount(ItemList.WHEAT));
+		float time = GameController.GetItemParam(ItemList.BREAD).WaitTime;
+		Host.RunFrames((int)(time * 30) / 2);
+		Assert.Equal(0, bakery.GetCompletionItemCount());
+		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(time * 30) + 60));
+		Assert.False(panel.gameObject.activeSelf);
 		int exp = PlayerController.GetExperience();
 		Tap(bakery);
 		Assert.Equal(bread + 1, PlayerController.GetItemCount(ItemList.BREAD));
