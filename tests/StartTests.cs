@@ -78,23 +78,30 @@ public class StartTests
 		return list;
 	}
 
+	static bool Closing(string dialog)
+	{
+		var state = typeof(DialogBase).GetField("m_State", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIController._GetDialog(dialog).GetComponent<DialogBase>()).ToString();
+		return state.Contains("CLOSE");
+	}
+
 	// A dialog closed with its close button, once it is in front.
 	internal static void Close(string dialog)
 	{
 		Shown(dialog, "CloseButton");
-		// Pressed again while a dialog still grows into place.
-		for (int i = 0; i < 10 && Open(dialog); i++)
+		// Pressed again while a dialog still grows into place, not once it closes (a press then reaches the one behind).
+		for (int i = 0; i < 10 && Open(dialog) && !Closing(dialog); i++)
 		{
 			Press(dialog, "CloseButton");
 			Host.RunUntil(() => !Open(dialog), 30);
 		}
-		Assert.False(Open(dialog), dialog);
+		Assert.True(Host.RunUntil(() => !Open(dialog), 300), dialog);
 	}
 
 	// The error dialog that a refusal opens, if any, closed with its OK button.
 	internal static void CloseError()
 	{
-		if (!Open("DialogNetworkError")) return;
+		var front = Singleton<DialogManager>.I.ForefrontPanel;
+		if (front == null || front.name != "DialogNetworkError") return;
 		Shown("DialogNetworkError", "OKButton");
 		Press("DialogNetworkError", "OKButton");
 		Assert.True(Host.RunUntil(() => !Open("DialogNetworkError"), 300));
@@ -209,14 +216,24 @@ public class StartTests
 	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
+		// A day passes and a news item is published.
 		Host.Server.clock += TimeSpan.FromDays(1);
+		Host.Server.latestNewsId = PlayerController.GetLatestNewsId() + 1;
 		long money = PlayerController.GetMoney();
 		int ruby = PlayerController.GetRuby();
 		int presents = Presents().list.Count;
 		PlayerController.SetLevel(2);
+		// The bonus waits while a tutorial's speech holds the touch: the player's back key closes each bubble.
+		for (int i = 0; i < 40 && !TouchController.m_TouchableFlag; i++)
+		{
+			EngineLoop.FeedKey(KeyCode.Escape, true);
+			Host.RunFrames(1);
+			EngineLoop.FeedKey(KeyCode.Escape, false);
+			Host.RunFrames(5);
+		}
 		EngineLoop.Pause(true);
 		EngineLoop.Pause(false);
-		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Open("DialogLoginBonus"), 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + " touch " + TouchController.m_TouchableFlag + IslandFixture.Log);
 		var bonus = UIController._GetDialog("DialogLoginBonus").GetComponent<LoginBonusDialog>().m_LoginBonusModel;
 		Assert.True(bonus.isAdd && bonus.mark >= 1);
 		// Ruby is granted at once, the other rows come as a present.
@@ -225,7 +242,7 @@ public class StartTests
 		CloseLoginBonus();
 		Assert.False(Open("DialogLoginBonus"));
 		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
-		Assert.Equal(1, PlayerController.GetLatestNewsId());
+		Assert.Equal(Host.Server.latestNewsId, PlayerController.GetLatestNewsId());
 		Close("DialogNews");
 
 		// The same day again: nothing more.
@@ -348,20 +365,23 @@ public class StartTestsOnTheirOwnStarts
 		Directory.CreateDirectory(other);
 		File.Copy(Path.Combine(first, "server.dat"), Path.Combine(other, "server.dat"));
 		Host.PlayBoot = false;
-		Boot(other);
-		Func<Transform> transfer = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>()?.transform.Find("AdvancedButton");
-		Assert.True(Host.RunUntil(() => transfer() != null && transfer().gameObject.activeInHierarchy, 600));
-		Host.Press(transfer());
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogModelChange") != null && UIController._GetDialog("DialogModelChange").activeSelf, 60));
-		foreach (var password in new[] { "kuro1234", "shiro123" })
+		try
 		{
-			StartTests.Type("DialogModelChange", "Mail/MailInputButton", "hachi@example.com");
-			StartTests.Type("DialogModelChange", "Mail/PassWordInputButton", password);
-			StartTests.Press("DialogModelChange", "Mail/LoginButton");
-			Host.RunFrames(60);
-			Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+			Boot(other);
+			Func<Transform> transfer = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>()?.transform.Find("AdvancedButton");
+			Assert.True(Host.RunUntil(() => transfer() != null && transfer().gameObject.activeInHierarchy, 600));
+			Host.Press(transfer());
+			Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogModelChange") != null && UIController._GetDialog("DialogModelChange").activeSelf, 60));
+			foreach (var password in new[] { "kuro1234", "shiro123" })
+			{
+				StartTests.Type("DialogModelChange", "Mail/MailInputButton", "hachi@example.com");
+				StartTests.Type("DialogModelChange", "Mail/PassWordInputButton", password);
+				StartTests.Press("DialogModelChange", "Mail/LoginButton");
+				Host.RunFrames(60);
+				Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+			}
 		}
-		Host.PlayBoot = true;
+		finally { Host.PlayBoot = true; }
 		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
