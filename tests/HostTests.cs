@@ -33,7 +33,7 @@ public class HostTests
 	}
 
 	// A1: a server started again on the record file knows the user by the session the game keeps, with its ruby.
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheServerRecordOutlastsARestart()
 	{
 		int gold = Send(new AddGold { itemCount = 7 });
@@ -62,7 +62,7 @@ public class HostTests
 
 	// The HUD's present box button opens the box through ButtonManager and UIController.Open; its accept-all button,
 	// pressed over the dialog, takes the server's present into the items; the close buttons close both dialogs.
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheHudOpensThePresentBoxAndItsButtonTakesThePresent()
 	{
 		// A dialog another test left open closes first, as the player would close it.

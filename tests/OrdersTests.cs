@@ -80,7 +80,7 @@ public class OrdersTests
 	}
 
 	// ---- E23 spending ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void CoinsBoughtWithRubyTakeTheRubyOnTheServer()
 	{
 		int ruby = AddRuby(30);
@@ -95,7 +95,7 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TooLittleRubyIsRefusedWithTheShortageCaution()
 	{
 		int ruby = AddRuby(0);
@@ -123,7 +123,7 @@ public class OrdersTests
 	}
 
 	// ---- E22 buying ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
 	{
 		int ruby = AddRuby(0);

@@ -108,7 +108,7 @@ public class StartTests
 	}
 
 	// ---- A1 boot and start
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
 	{
 		Assert.True(m_island.BootExceptions == 0, IslandFixture.Log);
@@ -213,7 +213,7 @@ public class StartTests
 	}
 
 	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
 		// A day passes and a news item is published.
@@ -257,7 +257,7 @@ public class StartTests
 	}
 
 	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
 		int presents = Presents().list.Count;
@@ -281,7 +281,7 @@ public class StartTests
 	}
 
 	// ---- A6 presents: one taken from its slot, the rest with accept-all; coins, cat coins, ruby, items and a decoration
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
 	{
 		bool given = false;
@@ -336,7 +336,7 @@ public class StartTestsOnTheirOwnStarts
 			File.WriteAllText(file, "size[6]broken");
 	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ASecondStartLogsInToTheSameUserOnABrokenSaveAndAnotherDeviceTakesTheAccountOver()
 	{
 		string first = NewFolder();
