@@ -12,7 +12,8 @@ using Xunit;
 using Xunit.Abstractions;
 using Login = Drarivan.Models.Apis.Login;
 
-// The island collection boots the game once and runs first, on the fresh state of the process as a start of the app has it.
+// The island collection boots the game once and runs on the fresh state of the process as a start of the app has it,
+// after the library's own tests (they read its pages empty).
 [assembly: TestCollectionOrderer("IslandLastOrderer", "Tests")]
 
 public class IslandLastOrderer : ITestCollectionOrderer
@@ -21,7 +22,7 @@ public class IslandLastOrderer : ITestCollectionOrderer
 
 	public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
 	{
-		return collections.OrderBy(c => c.DisplayName != "Island").ThenBy(c => c.DisplayName, StringComparer.Ordinal);
+		return collections.OrderBy(c => c.DisplayName.Contains("DynamicAtlas") ? 0 : c.DisplayName == "Island" ? 1 : 2).ThenBy(c => c.DisplayName, StringComparer.Ordinal);
 	}
 }
 
