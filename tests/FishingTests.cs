@@ -13,8 +13,6 @@ public class FishingTests
 	public FishingTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
-		// TEMP (lead: drop once the start area turns touch on after the first boot): touch stays off since the merge.
-		TouchController.m_TouchableFlag = true;
 	}
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
