@@ -1,8 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Drarivan;
 using Drarivan.Models;
 using Drarivan.Models.Apis;
