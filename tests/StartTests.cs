@@ -56,6 +56,7 @@ public class StartTests
 	internal static void Shown(string dialog, string path)
 	{
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog
+			&& UIController._GetDialog(dialog).GetComponent<DialogBase>().GetState() == PanelState.OPENED
 			&& UIController._GetDialog(dialog).transform.Find(path).gameObject.activeInHierarchy, 300), dialog + "/" + path + " front " + Singleton<DialogManager>.I.ForefrontPanel
 			+ " open " + Open(dialog) + " part " + UIController._GetDialog(dialog).transform.Find(path).gameObject.activeSelf + IslandFixture.Log);
 		// Its open animation ends; then it takes presses.
@@ -120,23 +121,31 @@ public class StartTests
 		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
 	}
 
-	// ---- A4 account: settings → account → entry; the account's password changed
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
-	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
+	// The settings' account page: an e-mail account entered with its password, the second secret question and its answer.
+	internal static void MakeAccount(string mail, string password, string answer)
 	{
 		UIController.OpenDialog("DialogConfig");
 		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
 		Shown("DialogAdvanced", "First");
 		Press("DialogAdvanced", "First/NyankoEntryButton");
-		Type("DialogAdvanced", "NyankoEntry/MailInputButton", "tama@example.com");
-		Type("DialogAdvanced", "NyankoEntry/PassWordInputButton", "nyanko12");
-		Type("DialogAdvanced", "NyankoEntry/RePassWordInputButton", "nyanko12");
+		Type("DialogAdvanced", "NyankoEntry/MailInputButton", mail);
+		Type("DialogAdvanced", "NyankoEntry/PassWordInputButton", password);
+		Type("DialogAdvanced", "NyankoEntry/RePassWordInputButton", password);
 		Press("DialogAdvanced", "NyankoEntry/QuestionButton");
 		Press("DialogAdvanced", "NyankoEntry/Questions/Question2");
-		Type("DialogAdvanced", "NyankoEntry/QuestionAnswerInputButton", "mike");
+		Type("DialogAdvanced", "NyankoEntry/QuestionAnswerInputButton", answer);
 		Press("DialogAdvanced", "NyankoEntry/EntryButton");
-		Host.RunFrames(60);
+		// The entry succeeds: the game marks the device as having an account.
+		Assert.True(Host.RunUntil(() => PlayerPrefs.GetInt("Advanced", 0) == 1, 300), IslandFixture.Log);
+		Close("DialogAdvanced");
+	}
+
+	// ---- A4 account: settings → account → entry; the account's password changed
+	[Fact]
+	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
+	{
+		MakeAccount("tama@example.com", "nyanko12", "mike");
 		var status = Status();
 		Assert.False(status.isNotOpen);
 		Assert.Equal(PlayerController.GetUserId(), status.guestUser.userId);
@@ -144,7 +153,6 @@ public class StartTests
 		Assert.Equal(1, status.account.secretQuestionType);
 
 		// The registered page: a wrong current password is refused, the right one changes it.
-		Close("DialogAdvanced");
 		foreach (var current in new[] { "wrong123", "nyanko12" })
 		{
 			Shown("DialogConfig", "TopGroup/AdvancedButton");
@@ -164,46 +172,21 @@ public class StartTests
 		NoExceptions();
 	}
 
-	// ---- A5 save and reload; going to the background backs up to the server
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
-	public void MoneyItemsAndAPlacedObjectSurviveASaveAndReload()
+	// ---- A5 going to the background saves and backs up to the server (the reload from it: StartTestsOnTheirOwnStarts)
+	[Fact]
+	public void GoingToTheBackgroundBacksTheSaveUpToTheServer()
 	{
-		var bench = Place(ItemList.BLUEBENCH);
-		var grid = MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType;
+		long money = PlayerController.GetMoney();
 		PlayerController.SetMoney(1234);
-		PlayerController.SetItemCount(ItemList.WHEAT, 7);
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		EngineLoop.Pause(false);
 		var backup = Send(new GetBackup { userId = PlayerController.GetUserId() });
 		Assert.Contains("\"money\":1234", backup.common);
-		PlayerController.SetMoney(5);
-		PlayerController.SetItemCount(ItemList.WHEAT, 0);
-		MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType = MAP_ID.NONE;
-		SaveDataManager.Load(-1);
-		Assert.Equal(1234, PlayerController.GetMoney());
-		Assert.Equal(7, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(grid, MapController.sInstance.GetMapGrid(bench.m_Coord).m_ObjectType);
-		Assert.NotEqual(MAP_ID.NONE, grid);
 		Host.RunFrames(60);
 		CloseLoginBonus();
+		PlayerController.SetMoney(money);
 		NoExceptions();
-	}
-
-	// A bought item placed on an empty cell, the cell opened the way a finished extension opens land.
-	static ObjectManager Place(ItemList item)
-	{
-		var map = MapController.sInstance;
-		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
-			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		map.ExtendMap(cell, new Vector2Int(1, 1));
-		PlayerController.SetMoney(100000);
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
-		var placed = GameController.sInstance.ItemPurchase(item, false, false, cell);
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
-		Assert.Same(placed, map.GetObject(cell));
-		return placed;
 	}
 
 	// The login bonus dialog that a resume may have opened, closed as the player closes it.
@@ -213,7 +196,7 @@ public class StartTests
 	}
 
 	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
 		// A day passes and a news item is published.
@@ -257,7 +240,7 @@ public class StartTests
 	}
 
 	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
 		int presents = Presents().list.Count;
@@ -281,7 +264,7 @@ public class StartTests
 	}
 
 	// ---- A6 presents: one taken from its slot, the rest with accept-all; coins, cat coins, ruby, items and a decoration
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
 	{
 		bool given = false;
@@ -293,7 +276,9 @@ public class StartTests
 		int catCoin = PlayerController.GetCatCoin() + sum("catcoin", null), ruby = PlayerController.GetRuby() + sum("gold", null);
 		int ax = PlayerController.GetItemCount(ItemList.AX) + sum("product", ((int)ItemList.AX).ToString());
 		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH) + sum("product", ((int)ItemList.BLUEBENCH).ToString());
-		UIController.OpenDialog("DialogPresentBox");
+		// The HUD's present box button, once the island takes touches.
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/PresentBox"));
 		Shown("DialogPresentBox", "AcceptMultiple");
 		var first = UIController._GetDialog("DialogPresentBox").transform.Find("Present1").GetComponent<PresentDetail>().m_PresentDetail;
 		Press("DialogPresentBox", "Present1");
@@ -336,7 +321,7 @@ public class StartTestsOnTheirOwnStarts
 			File.WriteAllText(file, "size[6]broken");
 	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ASecondStartLogsInToTheSameUserOnABrokenSaveAndAnotherDeviceTakesTheAccountOver()
 	{
 		string first = NewFolder();
@@ -345,9 +330,9 @@ public class StartTestsOnTheirOwnStarts
 		int user = PlayerController.GetUserId();
 		PlayerController.SetMoney(4321);
 		StartTests.Send(new AddGold { itemCount = 25 });
-		bool made = false;
-		GameController.CreateAdvancedAccount("hachi@example.com", "shiro123", "shiro123", "0", "tora", () => made = true);
-		Assert.True(Host.RunUntil(() => made, 300));
+		IslandFixture.PassTutorial();
+		StartTests.MakeAccount("hachi@example.com", "shiro123", "tora");
+		StartTests.Close("DialogConfig");
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		Host.Shutdown();
