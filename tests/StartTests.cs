@@ -29,7 +29,8 @@ public class StartTests
 		Error error = null;
 		T result = default(T);
 		api.Request((e, r) => { error = e; result = r; });
-		Assert.True(Host.RunUntil(() => error != null, 300));
+		var requester = ApiRequester.Instance;
+		Assert.True(Host.RunUntil(() => error != null, 300), api.GetURL() + " server " + Host.Server.port + " requester " + requester.gameObject.activeInHierarchy + " " + requester.isWorking + IslandFixture.Log);
 		Assert.False(error.hasError);
 		return result;
 	}
@@ -61,6 +62,12 @@ public class StartTests
 			+ " open " + Open(dialog) + " part " + UIController._GetDialog(dialog).transform.Find(path).gameObject.activeSelf + IslandFixture.Log);
 		// Its open animation ends; then it takes presses.
 		Host.RunFrames(3);
+	}
+
+	// Waits until no dialog is in front and the island takes touches.
+	static void Idle()
+	{
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 	}
 
 	static AdvancedModel Status()
@@ -124,6 +131,7 @@ public class StartTests
 	// The settings' account page: an e-mail account entered with its password, the second secret question and its answer.
 	internal static void MakeAccount(string mail, string password, string answer)
 	{
+		Idle();
 		UIController.OpenDialog("DialogConfig");
 		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
@@ -244,6 +252,7 @@ public class StartTests
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
 		int presents = Presents().list.Count;
+		Idle();
 		UIController.OpenDialog("DialogConfig");
 		Shown("DialogConfig", "TopGroup/SerialButton");
 		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
@@ -277,7 +286,7 @@ public class StartTests
 		int ax = PlayerController.GetItemCount(ItemList.AX) + sum("product", ((int)ItemList.AX).ToString());
 		int boxed = PlayerController.GetCountInBox(ItemList.BLUEBENCH) + sum("product", ((int)ItemList.BLUEBENCH).ToString());
 		// The HUD's present box button, once the island takes touches.
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), IslandFixture.Log);
+		Idle();
 		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/PresentBox"));
 		Shown("DialogPresentBox", "AcceptMultiple");
 		var first = UIController._GetDialog("DialogPresentBox").transform.Find("Present1").GetComponent<PresentDetail>().m_PresentDetail;
