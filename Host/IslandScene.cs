@@ -146,6 +146,9 @@ public static partial class Host
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
+		// The order shop's per-level parts (blank art): an option parts prefab and a texture name for each shop level.
+		Set(Object.FindObjectOfType<OrderShopPositionManager>(), "m_OptionPartsPrefab", Enumerable.Range(0, 7).Select(l => EngineLoop.BuildAsset(() => new GameObject("OptionParts" + l))).ToList());
+		Set(Object.FindObjectOfType<OrderShopPositionManager>(), "m_TextureName", Enumerable.Range(0, 7).Select(l => "OrderShop" + l).ToArray());
 		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
 		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
 		var cruise = Object.FindObjectOfType<CruiseShipManager>();
