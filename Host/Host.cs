@@ -193,11 +193,20 @@ public static partial class Host
 	{
 		Camera camera = CameraOf(target);
 		Vector3 point = camera.WorldToScreenPoint(target.position);
+		// An island object off the screen is brought into view first, as the player scrolls to it (the game camera's own move).
+		if (!OnScreen(point) && BootController.sInstance == null && camera == GameCamera.Get())
+		{
+			GameCamera.InstantMove(new Vector3(target.position.x, target.position.y, camera.transform.position.z));
+			RunFrames(1);
+			point = camera.WorldToScreenPoint(target.position);
+		}
 		EngineLoop.FeedMouse(point, true, false);
 		RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		RunFrames(1);
 	}
+
+	static bool OnScreen(Vector3 point) { return point.x >= 0f && point.y >= 0f && point.x <= Screen.width && point.y <= Screen.height; }
 
 	static Camera CameraOf(Transform target)
 	{
@@ -206,7 +215,8 @@ public static partial class Host
 		foreach (Camera c in Object.FindObjectsOfType<Camera>())
 		{
 			RaycastHit hit;
-			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
+			// (Only a camera that has the object on its screen shows it: any camera's ray through it meets it.)
+			if (c.enabled && c.gameObject.activeInHierarchy && OnScreen(c.WorldToScreenPoint(target.position)) && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
 				for (var t = hit.transform; t != null; t = t.parent) if (t == target) return c;
 		}
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
