@@ -188,9 +188,13 @@ public static partial class Host
 	/// <summary>
 	/// A press and release over target's position, one frame each, through the game's own input path: the camera that shows
 	/// it (the UI camera for the UI and dialogs, the title camera at boot, else the game camera) turns it to a screen point.
+	/// As the player does, it waits for the object's dialog to finish opening and scrolls an island object into view.
 	/// </summary>
 	public static void Press(Transform target)
 	{
+		// A dialog's buttons take presses once it has opened (the game drops them during its open animation): the player waits.
+		var dialog = target.GetComponentInParent<DialogBase>();
+		if (dialog != null && dialog.GetState() >= PanelState.START_OPEN && dialog.GetState() < PanelState.OPENED) RunUntil(() => dialog.GetState() == PanelState.OPENED, 90);
 		Camera camera = CameraOf(target);
 		Vector3 point = camera.WorldToScreenPoint(target.position);
 		// An island object off the screen is brought into view first, as the player scrolls to it (the game camera's own move).
