@@ -66,6 +66,8 @@ public static partial class Host
 		var ui = At(agreement.transform, "UI").transform;
 		foreach (var part in new[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
 			At(ui, "DefaultUI/" + part);
+		// and the dimmed background it lays behind an opening dialog.
+		Wire(Add<BackGroundAnimation>("DialogBackGround", ui));
 		// The agreement's account transfer button, hidden until /advanced/checkstatus answers open.
 		Object.Destroy(agreement.m_AdvancedButton);
 		agreement.m_AdvancedButton = Button("AdvancedButton", agreement.transform, new Vector3(0f, 2f, 0f), agreement.gameObject).gameObject;
