@@ -324,6 +324,14 @@ public class StartTestsOnTheirOwnStarts
 		Host.Boot(folder);
 	}
 
+	// The start's end, with no exception logged since it booted.
+	static void Stop()
+	{
+		int exceptions = Host.Exceptions;
+		Host.Shutdown();
+		Assert.Equal(0, exceptions);
+	}
+
 	static void Break(string folder, Func<string, bool> which)
 	{
 		foreach (var file in Directory.GetFiles(Path.Combine(folder, "persistent"), "*.dat").Where(which))
@@ -344,7 +352,7 @@ public class StartTestsOnTheirOwnStarts
 		StartTests.Close("DialogConfig");
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
-		Host.Shutdown();
+		Stop();
 
 		// Second start on a broken save: the same user, the server's ruby, the save repaired from its local backup.
 		File.WriteAllText(Path.Combine(first, "persistent", Path.GetFileName(SaveDataManager.ToolGetCommonDataPath())), "size[6]broken");
@@ -352,7 +360,7 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(Host.RunUntil(() => Host.OnIsland && PlayerController.GetRuby() == 25, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
-		Host.Shutdown();
+		Stop();
 
 		// Another device on the same server: the agreement's transfer button, a wrong password, then the right one.
 		string other = NewFolder();
@@ -379,13 +387,13 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
-		Host.Shutdown();
+		Stop();
 
 		// The save and every local backup broken: the start gives up.
 		Break(first, f => true);
 		Boot(first);
 		Assert.True(Host.RunUntil(() => EngineLoop.QuitRequested, 600));
 		Assert.False(Host.OnIsland);
-		Host.Shutdown();
+		Stop();
 	}
 }
