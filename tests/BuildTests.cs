@@ -21,17 +21,21 @@ public class BuildTests
 	static GameObject Dialog(string name) { var ui = GameObject.Find("UI"); var t = ui == null ? null : ui.transform.Find(name); return t == null ? null : t.gameObject; }
 
 	// Open and taking presses.
-	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED; }
+	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(d.GetComponent<DialogBase>()); }
 
 	// The HUD's shop button, then the shelf item's icon: the merchant asks.
 	static void TapInShop(ItemList item)
 	{
+		Assert.True(Host.RunUntil(Idle, 150), "not idle");
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
 	}
+
+	// Nothing in front, the island taking touches.
+	static bool Idle() { return Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag && !TouchController.IsMovingMode() && !UIController.sInstance.IsLockDialog; }
 
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
@@ -44,6 +48,23 @@ public class BuildTests
 		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(40f + i * 30f, 600f, 0f), true, false); Host.RunFrames(1); }
 		EngineLoop.FeedMouse(new Vector3(220f, 600f, 0f), false, false);
 		Host.RunFrames(30);
+	}
+
+	// The player drags the island until the object stands in view.
+	static void Show(Transform target)
+	{
+		var camera = GameCamera.Get();
+		var center = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+		Func<Vector3> at = () => camera.WorldToScreenPoint(target.position);
+		for (int n = 0; n < 8 && (Mathf.Abs(at().x - center.x) > Screen.width / 3f || Mathf.Abs(at().y - center.y) > Screen.height / 3f); n++)
+		{
+			var way = center - at();
+			way = new Vector3(way.x, way.y, 0f).normalized * Mathf.Min(new Vector3(way.x, way.y, 0f).magnitude, Screen.height / 2f);
+			for (int i = 0; i <= 8; i++) { EngineLoop.FeedMouse(center - way / 2f + way * i / 8f, true, false); Host.RunFrames(1); }
+			Host.RunFrames(5);
+			EngineLoop.FeedMouse(center + way / 2f, false, false);
+			Host.RunFrames(30);
+		}
 	}
 
 	// Buys the item through the shop and the merchant; the move assist's decide button places it.
@@ -60,7 +81,7 @@ public class BuildTests
 	}
 
 	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
 		int price = GameController.GetCoinPrice(ItemList.BLUEBENCH);
@@ -76,12 +97,14 @@ public class BuildTests
 		Host.RunFrames(10);
 		Assert.False(TouchController.IsMovingMode());
 		Assert.Equal(50, PlayerController.GetMoney());
-		Assert.True(Host.RunUntil(() => Dialog("DialogCaution") != null && Dialog("DialogCaution").activeInHierarchy, 60));
-		// The dialogs put away for the next test.
-		UIController.CloseDialog("DialogCaution");
-		UIController.CloseShopAkindoDialog();
-		UIController.CloseDialog("DialogSHOP");
-		Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 120);
+		// Refused: the caution; the dialogs closed by their own buttons for the next test.
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 60));
+		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
+		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
 	}
 
 	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned
@@ -110,13 +133,14 @@ public class BuildTests
 	}
 
 	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
 	{
 		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
 		int id = sign.GetNextExtendId();
 		Assert.True(id >= 0);
 		PlayerController.SetMoney(sign.GetPrice() + 500);
+		Show(sign.transform);
 		Host.Press(sign.transform);
 		Assert.True(Host.RunUntil(() => IsOpen("DialogExtendField"), 60), "no extend dialog" + IslandFixture.Log);
 		Host.Press(Dialog("DialogExtendField").transform.Find("ConsumeButton"));
@@ -139,6 +163,7 @@ public class BuildTests
 		if (!tram.HasExtended())
 		{
 			PlayerController.SetMoney(100000);
+			Show(tram.transform);
 			Host.Press(tram.transform);
 			Assert.True(Host.RunUntil(() => IsOpen("DialogRepairTram"), 60), "no repair dialog" + IslandFixture.Log);
 			// The price the dialog shows is what the repair takes.
@@ -161,6 +186,7 @@ public class BuildTests
 	static void Ride(TramController tram)
 	{
 		var old = GameController.sInstance;
+		Show(tram.transform);
 		Host.Press(tram.transform);
 		Assert.True(Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900), IslandFixture.Log);
 		Host.RunFrames(10);

@@ -62,7 +62,8 @@ namespace UnityEngine
                 if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
                 near = Math.Max(near, t1);
                 far = Math.Min(far, t2);
-                if (near > far) return false;
+                // (a box at a NaN place is met by no ray)
+                if (!(near <= far)) return false;
             }
             dist = near;
             return true;
