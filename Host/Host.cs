@@ -188,26 +188,39 @@ public static partial class Host
 	/// <summary>
 	/// A press and release over target's position, one frame each, through the game's own input path: the camera that shows
 	/// it (the UI camera for the UI and dialogs, the title camera at boot, else the game camera) turns it to a screen point.
+	/// As the player does, it waits for the object's dialog to finish opening and scrolls an island object into view.
 	/// </summary>
 	public static void Press(Transform target)
 	{
+		// A dialog's buttons take presses once it has opened (the game drops them during its open animation): the player waits.
+		var dialog = target.GetComponentInParent<DialogBase>();
+		if (dialog != null && dialog.GetState() >= PanelState.START_OPEN && dialog.GetState() < PanelState.OPENED) RunUntil(() => dialog.GetState() == PanelState.OPENED, 90);
 		Camera camera = CameraOf(target);
 		Vector3 point = camera.WorldToScreenPoint(target.position);
+		// An island object off the screen is brought into view first, as the player scrolls to it (the game camera's own move).
+		if (!OnScreen(point) && BootController.sInstance == null && camera == GameCamera.Get())
+		{
+			GameCamera.InstantMove(new Vector3(target.position.x, target.position.y, camera.transform.position.z));
+			RunFrames(1);
+			point = camera.WorldToScreenPoint(target.position);
+		}
 		EngineLoop.FeedMouse(point, true, false);
 		RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		RunFrames(1);
 	}
 
+	static bool OnScreen(Vector3 point) { return point.x >= 0f && point.y >= 0f && point.x <= Screen.width && point.y <= Screen.height; }
+
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera) at a point on the screen; else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
+		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
 		foreach (Camera c in Object.FindObjectsOfType<Camera>())
 		{
 			RaycastHit hit;
-			Vector3 p = c.WorldToScreenPoint(target.position);
-			if (c.enabled && c.gameObject.activeInHierarchy && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height && Physics.Raycast(c.ScreenPointToRay(p), out hit))
+			// (Only a camera that has the object on its screen shows it: any camera's ray through it meets it.)
+			if (c.enabled && c.gameObject.activeInHierarchy && OnScreen(c.WorldToScreenPoint(target.position)) && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
 				for (var t = hit.transform; t != null; t = t.parent) if (t == target) return c;
 		}
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;
