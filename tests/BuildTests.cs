@@ -50,23 +50,6 @@ public class BuildTests
 		Host.RunFrames(30);
 	}
 
-	// The player drags the island until the object stands in view.
-	static void Show(Transform target)
-	{
-		var camera = GameCamera.Get();
-		var center = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-		Func<Vector3> at = () => camera.WorldToScreenPoint(target.position);
-		for (int n = 0; n < 8 && (Mathf.Abs(at().x - center.x) > Screen.width / 3f || Mathf.Abs(at().y - center.y) > Screen.height / 3f); n++)
-		{
-			var way = center - at();
-			way = new Vector3(way.x, way.y, 0f).normalized * Mathf.Min(new Vector3(way.x, way.y, 0f).magnitude, Screen.height / 2f);
-			for (int i = 0; i <= 8; i++) { EngineLoop.FeedMouse(center - way / 2f + way * i / 8f, true, false); Host.RunFrames(1); }
-			Host.RunFrames(5);
-			EngineLoop.FeedMouse(center + way / 2f, false, false);
-			Host.RunFrames(30);
-		}
-	}
-
 	// Buys the item through the shop and the merchant; the move assist's decide button places it.
 	static ObjectManager BuyAndPlace(ItemList item)
 	{
@@ -140,7 +123,6 @@ public class BuildTests
 		int id = sign.GetNextExtendId();
 		Assert.True(id >= 0);
 		PlayerController.SetMoney(sign.GetPrice() + 500);
-		Show(sign.transform);
 		Host.Press(sign.transform);
 		Assert.True(Host.RunUntil(() => IsOpen("DialogExtendField"), 60), "no extend dialog" + IslandFixture.Log);
 		Host.Press(Dialog("DialogExtendField").transform.Find("ConsumeButton"));
@@ -163,7 +145,6 @@ public class BuildTests
 		if (!tram.HasExtended())
 		{
 			PlayerController.SetMoney(100000);
-			Show(tram.transform);
 			Host.Press(tram.transform);
 			Assert.True(Host.RunUntil(() => IsOpen("DialogRepairTram"), 60), "no repair dialog" + IslandFixture.Log);
 			// The price the dialog shows is what the repair takes.
@@ -186,7 +167,6 @@ public class BuildTests
 	static void Ride(TramController tram)
 	{
 		var old = GameController.sInstance;
-		Show(tram.transform);
 		Host.Press(tram.transform);
 		Assert.True(Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900), IslandFixture.Log);
 		Host.RunFrames(10);
