@@ -136,10 +136,10 @@ public class BuildTests
 	}
 
 	// ---- B12 switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
-	// (the way back stops while island 1's order shop has no option-part prefabs: OrderShopPositionManager.GenerateOptionParts)
-	[Fact(Skip = "island 1's reload throws in OrderShopPositionManager.GenerateOptionParts (m_OptionPartsPrefab empty)")]
+	[Fact]
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
+		int level = PlayerController.GetLevel();
 		GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
 		var tram = MapController.sInstance.GetTramObject();
 		if (!tram.HasExtended())
@@ -162,6 +162,8 @@ public class BuildTests
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
 		Assert.True(MapController.sInstance.GetTramObject().HasExtended());
 		Assert.NotNull(SaveDataManager.GetSaveData().m_secondIslandData);
+		// The level the other tests found.
+		PlayerController.SetLevel(level);
 	}
 
 	static void Ride(TramController tram)
