@@ -81,7 +81,7 @@ public static partial class Host
 			Set(d, "m_CharacterAnime", mannequin.NormalCharacterAnimeManager);
 		}, "PurchaseButton", "CancelButton", "CloseButton");
 		// Each accessory on sale: its WearAccessoryInfo and the one Accessory it puts on, both named after the item.
-		foreach (var row in DataRows("items-orders"))
+		foreach (var row in DataRows("items-orders").Where(r => r["ShopType"] == "ACCESSORIES_BUYABLE"))
 		{
 			string name = row["ObjectName"];
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -103,6 +103,11 @@ public static partial class Host
 			var item = new GameObject("UISpecialItem", typeof(Animation)).AddComponent<UISpecialItemManager>();
 			item.m_GetItem = Add<exSprite>("GetItem", item.transform);
 			item.m_GetItem.gameObject.AddComponent<ItemIconSprite>();
+			// The present's lid and the item that come out, each with its clips.
+			Add<Animation>("PresentFuta", item.transform);
+			Add<Animation>("Item", item.transform);
+			Set(item, "m_UseMaterials", new Material[0]);
+			Set(item, "m_LoadSprites", new exSprite[0]);
 			return Wire(item, false).gameObject;
 		}));
 	}
@@ -263,8 +268,30 @@ public static partial class Host
 		d.m_NormalOrderAddMoney = Wire(money, false);
 	}
 
+	// The accessory shop: an amuse building, touchable all over (the farm's touch texture), with no advertising balloons.
+	static partial void BuildItemOrders(GameObject item, ItemListParam.InnerClass row)
+	{
+		if (row.ObjectName != ItemList.ACCESSORYSHOP) return;
+		var sprite = item.GetComponent<exSprite>();
+		sprite.atlas.touchTexture = s_TouchTexture;
+		// Blank art of a plain size: under its building cover the collider takes the sprite's quad.
+		sprite.customSize = true;
+		sprite.width = sprite.height = 128f;
+		var amuse = item.AddComponent<AmuseBuildingManager>();
+		Set(amuse, "m_ThisSprite", sprite);
+		amuse.m_ItemListID = row.ObjectName;
+		amuse.m_AmuseBuildingID = AMUSE_BUILDING_ID.ACCESSORYSHOP;
+		Set(amuse, "m_AdBalloons", new List<AmuseAdBalloonManager>());
+		Wire(amuse, false);
+		// The cover the building cats hammer on while it is built.
+		amuse.m_BuildingCoverAnimationManager = amuse.m_BuildingCover.AddComponent<BuildingCoverAnimationManager>();
+	}
+
 	static partial void BuildIslandOrders()
 	{
+		// The hammer the cats building the accessory shop swing.
+		var chara = Object.FindObjectOfType<CatController>().characterPrefab.transform;
+		if (chara.Find("hamme") == null) EngineLoop.BuildAsset(() => Add<exSprite>("hamme", chara).gameObject.AddComponent<exSpriteAnimation>());
 		var placement = ScriptableObject.CreateInstance<AccessoryTransform>();
 		placement.name = AccessoryBase;
 		placement.frameInfoArray = new List<AccessoryTransform.FrameInfo> { new AccessoryTransform.FrameInfo { scale = Vector3.one } };

@@ -80,7 +80,7 @@ public class OrdersTests
 	}
 
 	// ---- E23 spending ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void CoinsBoughtWithRubyTakeTheRubyOnTheServer()
 	{
 		int ruby = AddRuby(30);
@@ -95,7 +95,7 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TooLittleRubyIsRefusedWithTheShortageCaution()
 	{
 		int ruby = AddRuby(0);
@@ -114,16 +114,17 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// Types into a dialog's text field: the device keyboard opens with the text and the field's button takes it.
+	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
 	static void Type(Component dialog, string field, string text)
 	{
 		var button = Button(dialog, field);
-		button.GetComponent<Keyboard>().InputText = text;
+		EngineLoop.FeedKeyboard(text);
 		Host.Press(button);
+		Assert.True(Host.RunUntil(() => button.GetComponent<Keyboard>().GetText() == text, 30), field + IslandFixture.Log);
 	}
 
 	// ---- E22 buying ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
 	{
 		int ruby = AddRuby(0);
@@ -135,9 +136,7 @@ public class OrdersTests
 		var shop = Dialog<AddRubyDialog>("DialogAddRuby");
 		Assert.Equal("10", shop.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.transform.parent.name == "Button_item01" && t.name == "Amount").text);
 		// No birthday yet: the first pack asks for it.
-		Host.Press(Button(shop, "Button_item01"));
-		Host.RunFrames(60);
-		var birth = Dialog<BirthDialog>("DialogBirth");
+		var birth = PressFor<BirthDialog>(Button(shop, "Button_item01"), "DialogBirth");
 		Type(birth, "InputYear", "1990");
 		Type(birth, "InputMonth", "4");
 		Host.Press(Button(birth, "OKButton"));
@@ -155,7 +154,7 @@ public class OrdersTests
 	}
 
 	// ---- E20 island-1 orders
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (the tutorial
@@ -193,7 +192,7 @@ public class OrdersTests
 	}
 
 	// ---- L36 settings
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
 	{
 		bool se = PrefsAccessor.GetUseSE(), bgm = PrefsAccessor.GetUseBGM(), stopper = PrefsAccessor.GetUseStopper();
@@ -233,19 +232,27 @@ public class OrdersTests
 	}
 
 	// ---- K35 accessories
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
-		// The shop opens for a cat as the name plate's ClosetButton and a tap on the accessory shop open it (no shop stands
-		// on a fresh first island); the rest is pressed: the mannequin, the dress button, the purchase.
-		var cat = CatController.GetAllCat().First(c => c.IsNormal());
+		// The dress-up opens from a cat's name plate once an accessory shop stands on the island (none on a fresh first
+		// island): it is bought in the shop, built, and opened by a tap.
+		if (GameController.GetAmuseTransform("ACCESSORYSHOP") == null) BuildAccessoryShop();
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1);
-		UIController.OpenDialogAccessoryShop(cat);
-		Host.RunUntil(() => InFront("DialogAccessoryShop"), 60);
-		Host.RunFrames(30);
-		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
+		// A long press on a cat shows its name plate; its ClosetButton sends it to the shop.
+		Character cat = null;
+		Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State) && HitFirst(c.transform))) != null, 300), IslandFixture.Log);
+		var plate = UIController.sInstance.NamePlate;
+		for (int i = 0; i < 90 && !plate.gameObject.activeSelf; i++)
+		{
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), true, false);
+			Host.RunFrames(1);
+		}
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), false, false);
+		Host.RunFrames(2);
+		var shop = PressFor<AccessoryShopDialog>(Button(plate, "ClosetButton"), "DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
 		// The cat in the fitting room tries it on.
 		for (int i = 0; i < 3 && !Tried(shop); i++)
@@ -262,6 +269,39 @@ public class OrdersTests
 		Assert.True(cat.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		NoExceptions();
+	}
+
+	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
+	static void BuildAccessoryShop()
+	{
+		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
+		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
+		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Host.Press(akindo.m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), IslandFixture.Log);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
+		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
+		// Where no cat stands in front of it, once the camera has come to rest.
+		var camera = GameCamera.Get();
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.transform.position == last; last = camera.transform.position; return still; }, 600);
+		var bounds = amuse.GetComponent<Collider>().bounds;
+		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() && TouchController.m_TouchableFlag, 600), IslandFixture.Log);
+	}
+
+	// Whether a tap on the object's place meets it first.
+	static bool HitFirst(Transform target)
+	{
+		var camera = GameCamera.Get();
+		return Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(target.position))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target;
 	}
 
 	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
