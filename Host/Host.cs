@@ -321,6 +321,9 @@ public static partial class Host
 			if (m_Front && !front && dialog.GetState() == PanelState.FINISH_CLOSE) gameObject.SetActive(false);
 			m_Front = front;
 		}
+
+		// A dialog that put itself away (its FinishClose) was last seen in front: shown again, it starts unseen.
+		void OnDisable() { m_Front = false; }
 	}
 
 	// ---- building helpers

@@ -45,6 +45,8 @@ public static partial class Host
 			d.m_BirthMonth = Keys(d, "InputMonth");
 		}, "InputYear", "InputMonth", "OKButton", "CloseButton");
 		Dialog<PasswordDialog>("DialogPassword", d => d.m_Password = Keys(d, "InputPassword"), "InputPassword", "OKButton", "CloseButton");
+		// A message with its OK (close) button: the refused password.
+		Dialog<OkDialog>("DialogOk", null, "CloseButton");
 		Dialog<HardProtectionDialog>("DialogHardProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		// The title's saving settings: sound and decoration parts.

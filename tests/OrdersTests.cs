@@ -22,6 +22,8 @@ public class OrdersTests
 	{
 		var front = Singleton<DialogManager>.I.ForefrontPanel;
 		Assert.True(front != null && front.name == name, name + " is not in front but " + front + IslandFixture.Log);
+		// Its buttons take presses once it has opened (the game drops them during the open animation).
+		Host.RunUntil(() => front.GetState() == PanelState.OPENED, 90);
 		return front.GetComponent<T>();
 	}
 
@@ -41,6 +43,17 @@ public class OrdersTests
 		}
 		Host.RunFrames(10);
 		return Dialog<T>(dialog);
+	}
+
+	// Presses a button until what it does is seen (a press in a busy frame is dropped).
+	static bool PressUntil(Transform button, Func<bool> done)
+	{
+		for (int i = 0; i < 3 && !done(); i++)
+		{
+			Host.Press(button);
+			Host.RunUntil(done, 100);
+		}
+		return done();
 	}
 
 	static bool InFront(string dialog)
@@ -72,7 +85,7 @@ public class OrdersTests
 	{
 		int ruby = -1;
 		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "DIAG " + Singleton<DialogManager>.I.ForefrontPanel + " quit=" + EngineLoop.QuitRequested + " ts=" + Time.timeScale + IslandFixture.Log);
 		bool done = false;
 		WebRequest.sInstance.GetUserData(m => done = true);
 		Assert.True(Host.RunUntil(() => done, 300));
@@ -118,9 +131,26 @@ public class OrdersTests
 	static void Type(Component dialog, string field, string text)
 	{
 		var button = Button(dialog, field);
-		EngineLoop.FeedKeyboard(text);
-		Host.Press(button);
-		Assert.True(Host.RunUntil(() => button.GetComponent<Keyboard>().GetText() == text, 30), field + IslandFixture.Log);
+		Host.RunUntil(() => ((DialogBase)dialog).GetState() == PanelState.OPENED, 90);
+		for (int i = 0; i < 3 && button.GetComponent<Keyboard>().GetText() != text; i++)
+		{
+			EngineLoop.FeedKeyboard(text);
+			Host.Press(button);
+			Host.RunUntil(() => button.GetComponent<Keyboard>().GetText() == text, 30);
+		}
+		Assert.True(button.GetComponent<Keyboard>().GetText() == text, field + " " + Singleton<DialogManager>.I.ForefrontPanel + " " + ((DialogBase)dialog).GetState() + IslandFixture.Log);
+	}
+
+	// The HUD's ruby button opens the quiz gate; its answer, typed, opens the ruby shop with the store's packs.
+	static AddRubyDialog OpenRubyShop()
+	{
+		var quiz = PressFor<ChargeProtectionDialog>(Hud("DefaultUI/Ruby/AddRuby"), "DialogChargeProtection");
+		var question = quiz.m_QuestionText.text.Split(new[] { " x ", "=" }, StringSplitOptions.RemoveEmptyEntries);
+		Type(quiz, "InputAnswer", (int.Parse(question[0]) * int.Parse(question[1])).ToString());
+		Host.Press(Button(quiz, "OKButton"));
+		Assert.True(Host.RunUntil(() => InFront("DialogAddRuby"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.RunFrames(60);
+		return Dialog<AddRubyDialog>("DialogAddRuby");
 	}
 
 	// ---- E22 buying ruby
@@ -128,18 +158,16 @@ public class OrdersTests
 	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
 	{
 		int ruby = AddRuby(0);
-		var quiz = PressFor<ChargeProtectionDialog>(Hud("DefaultUI/Ruby/AddRuby"), "DialogChargeProtection");
-		var question = quiz.m_QuestionText.text.Split(new[] { " x ", "=" }, StringSplitOptions.RemoveEmptyEntries);
-		Type(quiz, "InputAnswer", (int.Parse(question[0]) * int.Parse(question[1])).ToString());
-		Host.Press(Button(quiz, "OKButton"));
-		Host.RunFrames(60);
-		var shop = Dialog<AddRubyDialog>("DialogAddRuby");
+		var shop = OpenRubyShop();
 		Assert.Equal("10", shop.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.transform.parent.name == "Button_item01" && t.name == "Amount").text);
 		// No birthday yet: the first pack asks for it.
 		var birth = PressFor<BirthDialog>(Button(shop, "Button_item01"), "DialogBirth");
 		Type(birth, "InputYear", "1990");
 		Type(birth, "InputMonth", "4");
 		Host.Press(Button(birth, "OKButton"));
+		// Kept: the age check's message, closed by its button.
+		Assert.True(Host.RunUntil(() => InFront("DialogOk"), 300), "no age message " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<OkDialog>("DialogOk"));
 		UserAgeMyModel age = null;
 		WebRequest.sInstance.GetUserAge(m => age = m, null);
 		Assert.True(Host.RunUntil(() => age != null, 300));
@@ -231,6 +259,45 @@ public class OrdersTests
 		return setting.setting;
 	}
 
+	// ---- L36 family safety: a password set in the settings is asked before a ruby pack (a wrong one refused); given again
+	// in the settings it turns safety off
+	[Fact]
+	public void AFamilySafetyPasswordSetInTheSettingsGuardsTheRubyPacksUntilItIsGivenToTurnItOff()
+	{
+		int ruby = AddRuby(0);
+		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
+		Type(config, "NewPassword", "2468");
+		Type(config, "ConfirmPassword", "2468");
+		Assert.True(PressUntil(Button(config, "SetPasswordButton"), PrefsAccessor.GetUseSecurity), "not set");
+		Assert.Equal("on", Setting().safety);
+		Host.Press(Button(config, "BackButton"));
+		Close(config);
+
+		var shop = OpenRubyShop();
+		var password = PressFor<PasswordDialog>(Button(shop, "Button_item01"), "DialogPassword");
+		Type(password, "InputPassword", "1357");
+		Assert.True(PressUntil(Button(password, "OKButton"), () => InFront("DialogOk")), "no refusal: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<OkDialog>("DialogOk"));
+		Type(password, "InputPassword", "2468");
+		Assert.True(PressUntil(Button(password, "OKButton"), () => !InFront("DialogPassword")), "not taken");
+		// Past it: the birthday is asked if none is kept yet, else the store takes the pack unpaid.
+		Host.RunFrames(30);
+		if (InFront("DialogBirth")) Close(Dialog<BirthDialog>("DialogBirth"));
+		Assert.True(InFront("DialogAddRuby"), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(ruby, AddRuby(0));
+		Close(shop);
+
+		config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
+		Type(config, "InputPassword", "2468");
+		Assert.True(PressUntil(Button(config, "OKButton"), () => !PrefsAccessor.GetUseSecurity()), "not reset");
+		Assert.Equal("off", Setting().safety);
+		Host.Press(Button(config, "BackButton"));
+		Close(config);
+		NoExceptions();
+	}
+
 	// ---- K35 accessories
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
@@ -279,9 +346,22 @@ public class OrdersTests
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Host.Press(akindo.m_BuyButton.transform);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), "not moving" + IslandFixture.Log);
+		// Where it comes down is taken (by what other tests placed): the player drags it to the nearest free place.
+		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
+		var map = MapController.sInstance;
+		int edge = (int)Mathf.Sqrt(placed.m_SideDiamond);
+		if (!map.IsSpaced(placed.m_Coord, edge, placed))
+		{
+			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, edge, placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
+			var view = GameCamera.Get();
+			Vector3 from = view.WorldToScreenPoint(placed.transform.position + Vector3.up), to = view.WorldToScreenPoint(map.GetPositionByCoord(free));
+			for (int i = 0; i <= 10; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 10f), true, false); Host.RunFrames(1); }
+			EngineLoop.FeedMouse(to, false, false);
+			Host.RunFrames(2);
+		}
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "not placed at " + placed.m_Coord + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
 		// Where no cat stands in front of it, once the camera has come to rest.
