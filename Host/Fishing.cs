@@ -31,6 +31,8 @@ public static partial class Host
 			d.m_SpecialPresentCountBg = At(special.transform, "CountBg").AddComponent<exSpriteBorder>();
 			d.m_SpecialPresentCountFont = Text(At(special.transform, "CountBg/Count"));
 			d.m_CloseButton = d.transform.Find("CloseButton").GetComponent<BoxCollider>();
+			// The open clip's event lets the close button work.
+			OnClipEnd(d.gameObject, "OpenExplorerItemDialog", false, "FinishEffects");
 		}, "CloseButton");
 		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons.
 		Dialog<FishingRodDialog>("FishingRodPopUp", d =>
@@ -166,6 +168,8 @@ public static partial class Host
 		var boats = Add<FisheryManager>("FisheryBoat", At(locater, "FisheryHarbor").transform);
 		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
 		boats.m_Bollard = At(boats.transform, "Bollard");
+		// Where the crew waits on the pier, one point a cat in boarding order.
+		boats.m_WaitPoint = Enumerable.Range(0, FISHING_BUTTONS).Select(i => new Vector3(i * 0.5f, 0f, 0f)).ToList();
 		fisheries.m_FisheryManager = Wire(boats);
 		Set(fisheries, "m_Boats", fisheries.m_FisheryBoatParam.Params.Select((p, i) =>
 		{
@@ -174,6 +178,10 @@ public static partial class Host
 			Tap(boat.gameObject);
 			Set(boat, "m_OutsidePosition", boat.transform.position + new Vector3(-20f, 0f, 0f));
 			boat.m_OriginPosition = boat.transform.position;
+			// A cat's way aboard (straight from the pier) with its one action and one result pose.
+			var pose = new List<FisheryBoat.CharaAnimeData> { new FisheryBoat.CharaAnimeData { minActionTime = 1f, maxActionTime = 2f } };
+			Set(boat, "m_CompleteRoute", new FisheryBoat.CompleteRouteParam { middlePoint = new List<Vector3>(), boatMiddlePoint = new List<FisheryBoat.PointData>(),
+				boatReturnPoint = new List<FisheryBoat.PointData>(), actionAnime = pose, resultAnime = pose, jumpMoveSpeed = 5f });
 			return Wire(boat);
 		}).ToArray());
 		var broken = Add<ExtendBuildingObject>("BrokenFisheryHarbor", locater);
@@ -193,6 +201,8 @@ public static partial class Host
 		foreach (var path in new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" })
 			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform, Vector3.zero, popup.gameObject);
 		MenuButtons<FacilityButtonExtend>(popup, "Menu/FrontPage", "Batsu Bg:B New Item:I");
+		// The route's info opens to its full size.
+		OnClipEnd(popup.transform.Find("Info").gameObject, "OpenDialog", true, null);
 		popup.gameObject.SetActive(false);
 		uic.m_FisheryPopUp = popup.gameObject;
 
@@ -257,6 +267,39 @@ public static partial class Host
 	}
 
 	// ---- building helpers of the area
+	/// <summary>
+	/// What a clip of the scene did at its end (the stand-in plays none): once the clip, played, has stopped, the object
+	/// takes the clip's end scale and the clip's event (a method of the object) is sent.
+	/// </summary>
+	public class ClipEnd : MonoBehaviour
+	{
+		public string m_Clip, m_Event;
+		public bool m_Scale;
+		bool m_Playing;
+
+		void LateUpdate()
+		{
+			bool playing = GetComponent<Animation>().IsPlaying(m_Clip);
+			if (m_Playing && !playing)
+			{
+				if (m_Scale) transform.localScale = Vector3.one;
+				if (m_Event != null) SendMessage(m_Event);
+			}
+			m_Playing = playing;
+		}
+	}
+
+	// The object's clip (a few frames long) and what it did at its end.
+	static void OnClipEnd(GameObject go, string clip, bool scale, string method)
+	{
+		var animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+		animation.clip = new AnimationClip { name = clip, length = 0.1f };
+		var end = go.AddComponent<ClipEnd>();
+		end.m_Clip = clip;
+		end.m_Scale = scale;
+		end.m_Event = method;
+	}
+
 	// A table whose rows stand in its Params array, read from Data/<table class>.tsv and its area files, then enabled.
 	static T Params<T, P>() where T : ScriptableObject where P : new()
 	{

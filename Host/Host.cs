@@ -202,11 +202,12 @@ public static partial class Host
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
+		// the UI camera) within its view; else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
 		foreach (Camera c in Object.FindObjectsOfType<Camera>())
 		{
 			RaycastHit hit;
-			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
+			Vector3 view = c.WorldToViewportPoint(target.position);
+			if (c.enabled && c.gameObject.activeInHierarchy && view.x >= 0f && view.x <= 1f && view.y >= 0f && view.y <= 1f && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
 				for (var t = hit.transform; t != null; t = t.parent) if (t == target) return c;
 		}
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;

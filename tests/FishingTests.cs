@@ -17,14 +17,12 @@ public class FishingTests
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
 
-	// A button's press; one that its dialog's open animation would scale up or enable (the stand-in plays none) gets its
-	// release from its ButtonManager, as a press would send it.
-	static void Press(Transform button)
+	// A press on a dialog's button once the dialog stands open in front (a press while it opens goes nowhere).
+	static void PressOpen(Transform button)
 	{
-		if (button.lossyScale.x != 0f && button.GetComponent<Collider>().enabled) { Host.Press(button); return; }
-		var manager = button.GetComponent<ButtonManager>();
-		manager.CallBackClass.SendMessage(manager.MethodToEnded, manager);
-		Host.RunFrames(2);
+		var dialog = button.GetComponentInParent<DialogBase>();
+		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(dialog) && button.GetComponent<Collider>().enabled, 300), "open " + dialog.name);
+		Host.Press(button);
 	}
 
 	// The island object brought on screen, as the player scrolls to it.
@@ -59,12 +57,12 @@ public class FishingTests
 		var broken = Game(path).GetComponent<ExtendBuildingObject>();
 		if (broken.HasExtended()) return;
 		broken.StartExtend();
-		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)));
+		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
 	// ---- F26 dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
 	// collects the haul into the items and shows it in the collect dialog
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul()
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
@@ -76,7 +74,7 @@ public class FishingTests
 
 		Host.Press(Show(digger.transform));
 		var popup = UIController.sInstance.m_ExplorerPopUp;
-		Assert.True(popup.activeSelf, IslandFixture.Log);
+		Assert.True(popup.activeSelf, "pop-up " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
@@ -88,13 +86,10 @@ public class FishingTests
 		Host.Press(Show(digger.transform));
 		Assert.True(Host.RunUntil(() => Shown("DialogExplorerItem"), 300), "dialog " + digger.m_ExplorerState + IslandFixture.Log);
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
-		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
-		Assert.True(ExplorerController.GetRequestFinished());
-		// The close button waits for the open animation's event (FinishEffects), which the stand-in does not play.
-		var dialog = GameObject.Find("UI").transform.Find("DialogExplorerItem");
-		dialog.SendMessage("FinishEffects");
-		Host.Press(dialog.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300));
+		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300), "collected");
+		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
+		PressOpen(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
 	// Fishing experience up to the start of the level, through the game's own AddExp.
@@ -108,7 +103,7 @@ public class FishingTests
 
 	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
 	// started sends it out; back after the route's time, a tap brings its catch, its experience and its records
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
 	{
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
@@ -125,7 +120,7 @@ public class FishingTests
 		var route = popup.Find("Menu/FrontPage/Button_0");
 		var routeItem = route.GetComponent<FacilityButtonExtend>().GetItem();
 		Host.Press(route);
-		Press(popup.Find("Info/StartButton"));
+		Host.Press(popup.Find("Info/StartButton"));
 		Assert.Equal(routeItem, fishery.m_UsingRoute);
 		Assert.True(manager.FisheryFlag, IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => manager.m_FisheryState == FisheryManager.FisheryState.FINISH, 30 * ((int)manager.m_FisheryTime + 5)), manager.m_FisheryState + IslandFixture.Log);
@@ -143,13 +138,13 @@ public class FishingTests
 			Assert.NotNull(FishingController.GetFishRecord(fish.Key));
 		}
 		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
-		Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
+		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint");
@@ -170,7 +165,7 @@ public class FishingTests
 		FishingController.AbortFishing();
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
-		if (Shown("DialogCaution")) Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		if (Shown("DialogCaution")) PressOpen(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
@@ -205,7 +200,7 @@ public class FishingTests
 
 	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
 	// its trips
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
 	{
 		const ItemList rod = ItemList.FISHINGROD2;
@@ -234,7 +229,7 @@ public class FishingTests
 		Assert.True(FisheryManager.IsBrokenUsingBoat());
 		// The broken boat's notice, closed.
 		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
+		PressOpen(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
 		FisheryController.BuyBoat(boat.ToString());
 	}
