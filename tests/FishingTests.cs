@@ -13,6 +13,8 @@ public class FishingTests
 	public FishingTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// Each test starts on a free island: no dialog in front (an earlier test's leftover would take the presses).
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 	}
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
