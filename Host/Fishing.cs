@@ -42,7 +42,15 @@ public static partial class Host
 			// The menu's open clip, which the dialog rewinds before it plays it.
 			d.transform.Find("Menu").GetComponent<Animation>().clip = new AnimationClip { name = "OpenPopUp" };
 			Wire(d.transform.Find("Info/Status").gameObject.AddComponent<RodStatus>());
+			// The chosen rod's info opens to its full size.
+			OnClipEnd(d.transform.Find("Info").gameObject, "OpenDialog", true, null);
 			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
+			// A rod button's icon shows the prefab's placeholder picture until its rod's is loaded.
+			foreach (var icon in d.transform.Find("Menu/FrontPage").GetComponentsInChildren<exSprite>(true))
+			{
+				icon.atlas.elements.Add(new exAtlas.Element { name = "Item0000" });
+				Set(icon, "m_Index", 0);
+			}
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
 		Dialog<FishingResultUI>("UIFishingResult", d => Parts(d.transform,
 			"Bg DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
@@ -67,7 +75,21 @@ public static partial class Host
 			d.m_CloseButton = d.transform.Find("CloseButton");
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
-		Dialog<FishDictionaryDialog>("DialogFishDictionary", null, "CloseButton");
+		// The fish dictionary: a page scrolled up and down with a photo a fish, made from the photo prefab.
+		Dialog<FishDictionaryDialog>("DialogFishDictionary", d =>
+		{
+			d.m_ScrollObj = At(d.transform, "ScrollObj");
+			d.m_ScrollState = ScrollState.HEIGHT;
+			var photo = new GameObject("PhotoObject");
+			photo.transform.SetParent(d.transform, false);
+			var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
+			press.gameObject.AddComponent<exSpriteBorder>();
+			Parts(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
+			foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
+				mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
+			photo.SetActive(false);
+			d.m_PhotoObject = photo;
+		}, "CloseButton");
 		// The notice of a boat broken by its last trip.
 		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
 	}
@@ -113,7 +135,8 @@ public static partial class Host
 		Set(point, "usedMaterial", new Material[0]);
 		point.bucket = GameTap("Bucket", point.transform, new Vector3(-1f, 0f, 0f), point.gameObject, "TapBucket");
 		At(point.bucket.transform, "image");
-		GameTap("Book", point.transform, new Vector3(1f, 0f, 0f), point.gameObject, "TapBook");
+		// The dictionary's book, which pops while a record has something to take.
+		Wire(GameTap("Book", point.transform, new Vector3(1f, 0f, 0f), point.gameObject, "TapBook").AddComponent<Animation>().gameObject.AddComponent<FishDictionaryObject>());
 		GameTap("Sea", point.transform, new Vector3(0f, -1.5f, 0f), point.gameObject, "TapSea");
 		var rodBox = Add<FishingRodBox>("RodBox", point.transform);
 		Set(rodBox, "FishingPoint", point);

@@ -171,6 +171,43 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
+	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
+	[Fact]
+	public void ARodChosenInTheRodBoxDialogIsEquipped()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		foreach (var bought in new[] { "FISHINGROD1", "FISHINGROD2" })
+			if (!FishingController.GetRodBuyStatus(bought)) FishingController.BuyRod(bought);
+		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
+		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
+		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
+		var rods = dialog.Find("Menu/FrontPage").Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.GetComponent<FacilityButton>()).ToList();
+		Assert.Equal(FishingController.sInstance.m_RodList.Count(r => r.Value.isBuy), rods.Count);
+		var other = rods.First(b => b.GetItem() != FishingController.sInstance.m_UsingRod);
+		Host.Press(other.transform);
+		Host.Press(dialog.Find("Info/EquipButton"));
+		Assert.Equal(other.GetItem(), FishingController.sInstance.m_UsingRod);
+		Host.Press(dialog.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
+	}
+
+	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record
+	[Fact]
+	public void TheBookShowsEachFishInColourOnceItsRecordIsKept()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var fishes = FishingController.sInstance.fishListParam.Param;
+		if (fishes.All(f => FishingController.GetFishRecord(f.Name) == null)) FishingController.sInstance.SetFishRecord(fishes[0], fishes[0].MinSize, 0);
+		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
+		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
+		var page = GameObject.Find("UI").transform.Find("DialogFishDictionary/ScrollObj");
+		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
+		foreach (var fish in fishes)
+			Assert.Equal(FishingController.GetFishRecord(fish.Name) != null, page.Find(fish.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
+		PressOpen(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
+	}
+
 	// ---- the rules fishing rests on: experience carries over into the next level and stops at the level table's last row;
 	// rods and bait unlock with the fishing level
 	[Fact]
