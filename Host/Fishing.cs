@@ -31,6 +31,8 @@ public static partial class Host
 			d.m_SpecialPresentCountBg = At(special.transform, "CountBg").AddComponent<exSpriteBorder>();
 			d.m_SpecialPresentCountFont = Text(At(special.transform, "CountBg/Count"));
 			d.m_CloseButton = d.transform.Find("CloseButton").GetComponent<BoxCollider>();
+			// The open clip's event lets the close button work.
+			OnClipEnd(d.gameObject, "OpenExplorerItemDialog", false, "FinishEffects");
 		}, "CloseButton");
 		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons.
 		Dialog<FishingRodDialog>("FishingRodPopUp", d =>
@@ -40,7 +42,15 @@ public static partial class Host
 			// The menu's open clip, which the dialog rewinds before it plays it.
 			d.transform.Find("Menu").GetComponent<Animation>().clip = new AnimationClip { name = "OpenPopUp" };
 			Wire(d.transform.Find("Info/Status").gameObject.AddComponent<RodStatus>());
+			// The chosen rod's info opens to its full size.
+			OnClipEnd(d.transform.Find("Info").gameObject, "OpenDialog", true, null);
 			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
+			// A rod button's icon shows the prefab's placeholder picture until its rod's is loaded.
+			foreach (var icon in d.transform.Find("Menu/FrontPage").GetComponentsInChildren<exSprite>(true))
+			{
+				icon.atlas.elements.Add(new exAtlas.Element { name = "Item0000" });
+				Set(icon, "m_Index", 0);
+			}
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
 		Dialog<FishingResultUI>("UIFishingResult", d => Parts(d.transform,
 			"Bg DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
@@ -65,7 +75,21 @@ public static partial class Host
 			d.m_CloseButton = d.transform.Find("CloseButton");
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
-		Dialog<FishDictionaryDialog>("DialogFishDictionary", null, "CloseButton");
+		// The fish dictionary: a page scrolled up and down with a photo a fish, made from the photo prefab.
+		Dialog<FishDictionaryDialog>("DialogFishDictionary", d =>
+		{
+			d.m_ScrollObj = At(d.transform, "ScrollObj");
+			d.m_ScrollState = ScrollState.HEIGHT;
+			var photo = new GameObject("PhotoObject");
+			photo.transform.SetParent(d.transform, false);
+			var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
+			press.gameObject.AddComponent<exSpriteBorder>();
+			Parts(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
+			foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
+				mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
+			photo.SetActive(false);
+			d.m_PhotoObject = photo;
+		}, "CloseButton");
 		// The notice of a boat broken by its last trip.
 		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
 	}
@@ -111,7 +135,8 @@ public static partial class Host
 		Set(point, "usedMaterial", new Material[0]);
 		point.bucket = GameTap("Bucket", point.transform, new Vector3(-1f, 0f, 0f), point.gameObject, "TapBucket");
 		At(point.bucket.transform, "image");
-		GameTap("Book", point.transform, new Vector3(1f, 0f, 0f), point.gameObject, "TapBook");
+		// The dictionary's book, which pops while a record has something to take.
+		Wire(GameTap("Book", point.transform, new Vector3(1f, 0f, 0f), point.gameObject, "TapBook").AddComponent<Animation>().gameObject.AddComponent<FishDictionaryObject>());
 		GameTap("Sea", point.transform, new Vector3(0f, -1.5f, 0f), point.gameObject, "TapSea");
 		var rodBox = Add<FishingRodBox>("RodBox", point.transform);
 		Set(rodBox, "FishingPoint", point);
@@ -166,6 +191,8 @@ public static partial class Host
 		var boats = Add<FisheryManager>("FisheryBoat", At(locater, "FisheryHarbor").transform);
 		boats.m_BuoyParent = Wire(Add<Buoy>("Buoy", boats.transform)).gameObject;
 		boats.m_Bollard = At(boats.transform, "Bollard");
+		// Where the crew waits on the pier, one point a cat in boarding order.
+		boats.m_WaitPoint = Enumerable.Range(0, FISHING_BUTTONS).Select(i => new Vector3(i * 0.5f, 0f, 0f)).ToList();
 		fisheries.m_FisheryManager = Wire(boats);
 		Set(fisheries, "m_Boats", fisheries.m_FisheryBoatParam.Params.Select((p, i) =>
 		{
@@ -174,6 +201,10 @@ public static partial class Host
 			Tap(boat.gameObject);
 			Set(boat, "m_OutsidePosition", boat.transform.position + new Vector3(-20f, 0f, 0f));
 			boat.m_OriginPosition = boat.transform.position;
+			// A cat's way aboard (straight from the pier) with its one action and one result pose.
+			var pose = new List<FisheryBoat.CharaAnimeData> { new FisheryBoat.CharaAnimeData { minActionTime = 1f, maxActionTime = 2f } };
+			Set(boat, "m_CompleteRoute", new FisheryBoat.CompleteRouteParam { middlePoint = new List<Vector3>(), boatMiddlePoint = new List<FisheryBoat.PointData>(),
+				boatReturnPoint = new List<FisheryBoat.PointData>(), actionAnime = pose, resultAnime = pose, jumpMoveSpeed = 5f });
 			return Wire(boat);
 		}).ToArray());
 		var broken = Add<ExtendBuildingObject>("BrokenFisheryHarbor", locater);
@@ -193,6 +224,8 @@ public static partial class Host
 		foreach (var path in new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" })
 			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform, Vector3.zero, popup.gameObject);
 		MenuButtons<FacilityButtonExtend>(popup, "Menu/FrontPage", "Batsu Bg:B New Item:I");
+		// The route's info opens to its full size.
+		OnClipEnd(popup.transform.Find("Info").gameObject, "OpenDialog", true, null);
 		popup.gameObject.SetActive(false);
 		uic.m_FisheryPopUp = popup.gameObject;
 
@@ -257,6 +290,39 @@ public static partial class Host
 	}
 
 	// ---- building helpers of the area
+	/// <summary>
+	/// What a clip of the scene did at its end (the stand-in plays none): once the clip, played, has stopped, the object
+	/// takes the clip's end scale and the clip's event (a method of the object) is sent.
+	/// </summary>
+	public class ClipEnd : MonoBehaviour
+	{
+		public string m_Clip, m_Event;
+		public bool m_Scale;
+		bool m_Playing;
+
+		void LateUpdate()
+		{
+			bool playing = GetComponent<Animation>().IsPlaying(m_Clip);
+			if (m_Playing && !playing)
+			{
+				if (m_Scale) transform.localScale = Vector3.one;
+				if (m_Event != null) SendMessage(m_Event);
+			}
+			m_Playing = playing;
+		}
+	}
+
+	// The object's clip (a few frames long) and what it did at its end.
+	static void OnClipEnd(GameObject go, string clip, bool scale, string method)
+	{
+		var animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+		animation.clip = new AnimationClip { name = clip, length = 0.1f };
+		var end = go.AddComponent<ClipEnd>();
+		end.m_Clip = clip;
+		end.m_Scale = scale;
+		end.m_Event = method;
+	}
+
 	// A table whose rows stand in its Params array, read from Data/<table class>.tsv and its area files, then enabled.
 	static T Params<T, P>() where T : ScriptableObject where P : new()
 	{

@@ -13,18 +13,18 @@ public class FishingTests
 	public FishingTests(IslandFixture island)
 	{
 		Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log);
+		// Each test starts on a free island: no dialog in front (an earlier test's leftover would take the presses).
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 	}
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
 
-	// A button's press; one that its dialog's open animation would scale up or enable (the stand-in plays none) gets its
-	// release from its ButtonManager, as a press would send it.
-	static void Press(Transform button)
+	// A press on a dialog's button once the dialog stands open in front (a press while it opens goes nowhere).
+	static void PressOpen(Transform button)
 	{
-		if (button.lossyScale.x != 0f && button.GetComponent<Collider>().enabled) { Host.Press(button); return; }
-		var manager = button.GetComponent<ButtonManager>();
-		manager.CallBackClass.SendMessage(manager.MethodToEnded, manager);
-		Host.RunFrames(2);
+		var dialog = button.GetComponentInParent<DialogBase>();
+		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(dialog) && button.GetComponent<Collider>().enabled, 300), "open " + dialog.name);
+		Host.Press(button);
 	}
 
 	// The island object brought on screen, as the player scrolls to it.
@@ -59,12 +59,12 @@ public class FishingTests
 		var broken = Game(path).GetComponent<ExtendBuildingObject>();
 		if (broken.HasExtended()) return;
 		broken.StartExtend();
-		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)));
+		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
 	// ---- F26 dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
 	// collects the haul into the items and shows it in the collect dialog
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul()
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
@@ -76,7 +76,7 @@ public class FishingTests
 
 		Host.Press(Show(digger.transform));
 		var popup = UIController.sInstance.m_ExplorerPopUp;
-		Assert.True(popup.activeSelf, IslandFixture.Log);
+		Assert.True(popup.activeSelf, "pop-up " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
@@ -88,13 +88,10 @@ public class FishingTests
 		Host.Press(Show(digger.transform));
 		Assert.True(Host.RunUntil(() => Shown("DialogExplorerItem"), 300), "dialog " + digger.m_ExplorerState + IslandFixture.Log);
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
-		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300));
-		Assert.True(ExplorerController.GetRequestFinished());
-		// The close button waits for the open animation's event (FinishEffects), which the stand-in does not play.
-		var dialog = GameObject.Find("UI").transform.Find("DialogExplorerItem");
-		dialog.SendMessage("FinishEffects");
-		Host.Press(dialog.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300));
+		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300), "collected");
+		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
+		PressOpen(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
 	// Fishing experience up to the start of the level, through the game's own AddExp.
@@ -108,7 +105,7 @@ public class FishingTests
 
 	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
 	// started sends it out; back after the route's time, a tap brings its catch, its experience and its records
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
 	{
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
@@ -125,7 +122,7 @@ public class FishingTests
 		var route = popup.Find("Menu/FrontPage/Button_0");
 		var routeItem = route.GetComponent<FacilityButtonExtend>().GetItem();
 		Host.Press(route);
-		Press(popup.Find("Info/StartButton"));
+		Host.Press(popup.Find("Info/StartButton"));
 		Assert.Equal(routeItem, fishery.m_UsingRoute);
 		Assert.True(manager.FisheryFlag, IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => manager.m_FisheryState == FisheryManager.FisheryState.FINISH, 30 * ((int)manager.m_FisheryTime + 5)), manager.m_FisheryState + IslandFixture.Log);
@@ -143,13 +140,13 @@ public class FishingTests
 			Assert.NotNull(FishingController.GetFishRecord(fish.Key));
 		}
 		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
-		Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
+		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint");
@@ -170,8 +167,45 @@ public class FishingTests
 		FishingController.AbortFishing();
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
-		if (Shown("DialogCaution")) Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		if (Shown("DialogCaution")) PressOpen(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
+	}
+
+	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
+	[Fact]
+	public void ARodChosenInTheRodBoxDialogIsEquipped()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		foreach (var bought in new[] { "FISHINGROD1", "FISHINGROD2" })
+			if (!FishingController.GetRodBuyStatus(bought)) FishingController.BuyRod(bought);
+		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
+		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
+		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
+		var rods = dialog.Find("Menu/FrontPage").Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.GetComponent<FacilityButton>()).ToList();
+		Assert.Equal(FishingController.sInstance.m_RodList.Count(r => r.Value.isBuy), rods.Count);
+		var other = rods.First(b => b.GetItem() != FishingController.sInstance.m_UsingRod);
+		Host.Press(other.transform);
+		Host.Press(dialog.Find("Info/EquipButton"));
+		Assert.Equal(other.GetItem(), FishingController.sInstance.m_UsingRod);
+		Host.Press(dialog.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
+	}
+
+	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record
+	[Fact]
+	public void TheBookShowsEachFishInColourOnceItsRecordIsKept()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var fishes = FishingController.sInstance.fishListParam.Param;
+		if (fishes.All(f => FishingController.GetFishRecord(f.Name) == null)) FishingController.sInstance.SetFishRecord(fishes[0], fishes[0].MinSize, 0);
+		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
+		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
+		var page = GameObject.Find("UI").transform.Find("DialogFishDictionary/ScrollObj");
+		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
+		foreach (var fish in fishes)
+			Assert.Equal(FishingController.GetFishRecord(fish.Name) != null, page.Find(fish.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
+		PressOpen(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
 	}
 
 	// ---- the rules fishing rests on: experience carries over into the next level and stops at the level table's last row;
@@ -205,7 +239,7 @@ public class FishingTests
 
 	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
 	// its trips
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
 	{
 		const ItemList rod = ItemList.FISHINGROD2;
@@ -234,7 +268,7 @@ public class FishingTests
 		Assert.True(FisheryManager.IsBrokenUsingBoat());
 		// The broken boat's notice, closed.
 		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
+		PressOpen(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
 		FisheryController.BuyBoat(boat.ToString());
 	}
