@@ -51,6 +51,7 @@ public static partial class Host
 		// reward flies to.
 		var uic = Object.FindObjectOfType<UIController>();
 		var breedPopUp = uic.m_EventBreedPopUp;
+		breedPopUp.gameObject.AddComponent<Animation>();
 		breedPopUp.m_ItemBox = At(breedPopUp.transform, "ItemBox").transform;
 		breedPopUp.m_ItemPrefab = EngineLoop.BuildAsset(() =>
 		{
@@ -84,7 +85,15 @@ public static partial class Host
 		Wire(star.AddComponent<ExperienceStar>(), false);
 		star.SetActive(false);
 		breed.m_ExpStarList = new System.Collections.Generic.List<GameObject> { star };
-		Set(breed, "m_UIGetItemPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIGetItem", typeof(exSprite), typeof(MeshRenderer), typeof(ItemIconSprite)).AddComponent<UIGetItemAnimation>()).gameObject));
+		Set(breed, "m_UIGetItemPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("UIGetItem", typeof(exSprite), typeof(MeshRenderer), typeof(ItemIconSprite));
+			foreach (var part in new[] { "UIGetItemOption", "BackLight" }) Add<exSprite>(part, icon.transform);
+			At(icon.transform, "Particle");
+			return Wire(icon.AddComponent<UIGetItemAnimation>()).gameObject;
+		}));
+		// The rascal's house: where the rascal and the visiting cat walk, wait and play (the states of its cat read it).
+		if (breed.m_EventType == EventBreedManager.EventType.RASCAL) Wire(item.AddComponent<RascalEventHouse>());
 	}
 
 	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,

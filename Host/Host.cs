@@ -202,8 +202,9 @@ public static partial class Host
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
-		foreach (Camera c in Object.FindObjectsOfType<Camera>())
+		// the UI camera); where both meet it first, the one nearer to it; else the UI camera for the UI and dialogs, the
+		// title camera at boot, the game camera.
+		foreach (Camera c in Object.FindObjectsOfType<Camera>().OrderBy(c => Mathf.Abs(target.position.x - c.transform.position.x)))
 		{
 			RaycastHit hit;
 			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))

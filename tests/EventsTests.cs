@@ -27,38 +27,81 @@ public class EventsTests
 		return cell;
 	}
 
-	static void Drag(Transform item, Transform target)
+	// ---- 27 event buildings
+
+	// The island idle: no dialog in front, touches taken, nothing in the player's hands.
+	static bool Idle() { return Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag && !TouchController.IsMovingMode(); }
+
+	static void Drag(Camera from, Vector3 start, Vector3 end)
 	{
-		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(item.position), true, false);
+		EngineLoop.FeedMouse(from.WorldToScreenPoint(start), true, false);
 		Host.RunFrames(2);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), true, false);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(end), true, false);
 		Host.RunFrames(3);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), false, false);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(end), false, false);
 		Host.RunFrames(2);
 	}
 
-	// ---- 27 event buildings
+	// A point of the object's box (around a part of it) that the game camera sees first: where the player touches it.
+	static Vector3 Shown(Transform part)
+	{
+		var camera = GameCamera.Get();
+		var house = part.GetComponentInParent<ObjectManager>().transform;
+		return Enumerable.Range(0, 15).Select(i => part.position + new Vector3((i % 5 - 2) * 0.7f, (i / 5 - 1) * 0.6f, 0f)).First(p =>
+		{
+			RaycastHit hit;
+			return Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(p)), out hit) && hit.transform == house;
+		});
+	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the merchant's button takes
+	// it out, the player drags it to the open cell farthest from the view (away from the other jobs' taps) and sets it down.
+	static EventBreedManager PlaceFromBox(ItemList item)
+	{
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		PlayerController.AddBoxItemList(item, 1);
+		Assert.True(Host.RunUntil(Idle, 300));
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		ShopItem shopItem = null;
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
+		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
+		ShopAkindoDialog akindo = null;
+		Assert.True(Host.RunUntil(() => (akindo = Object.FindObjectOfType<ShopAkindoDialog>()) != null && akindo.GetState() == PanelState.OPENED, 60));
+		Host.Press(akindo.m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
+		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
+		var map = MapController.sInstance;
+		Vector3 view = GameCamera.Get().transform.position;
+		// (where the game lets it stand: its nearest point is the cell's own, and the cells under it are free)
+		Vector2Int near;
+		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house))
+			.OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
+		Drag(GameCamera.Get(), Shown(house.transform.Find("CompletionItem")), (Vector3)far.m_MapPoint);
+		Assert.Equal(far.m_Coord, house.m_Coord);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.Same(house, map.GetObject(far.m_Coord));
+		return house.GetComponent<EventBreedManager>();
+	}
+
+	[Fact]
 	public void ARascalHouseBreedsTheDraggedFeedAndItsGrownRewardScoresTheEventsPoints()
 	{
-		PlayerController.SetItemCount(ItemList.CORN, 2);
-		// The purchase starts from the shop dialog.
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
-		var house = GameController.sInstance.ItemPurchase(ItemList.RASCALEVENTHOUSE, false, false, OpenCell(0));
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
-		var breed = house.GetComponent<EventBreedManager>();
+		int boxed = PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE), exceptions = Host.Exceptions;
+		var breed = PlaceFromBox(ItemList.RASCALEVENTHOUSE);
+		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE));
 		Assert.True(breed.IsBreedable());
+		PlayerController.SetItemCount(ItemList.CORN, 2);
 
 		// The house's tap opens the feed pop-up; the corn dragged onto the house starts the breed. (Taps go to the middle
 		// of the house, where its grown item shows.)
-		var middle = house.transform.Find("CompletionItem");
+		var middle = breed.transform.Find("CompletionItem");
 		Host.Press(middle);
 		var popUp = UIController.sInstance.m_EventBreedPopUp;
 		Assert.True(popUp.gameObject.activeSelf);
-		Drag(popUp.m_ItemBox.Find("CORN"), middle);
+		Drag(UICamera.Get(), popUp.m_ItemBox.Find("CORN").position, middle.position);
 		Assert.True(breed.IsBreeding());
+		Assert.False(popUp.gameObject.activeSelf);
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
 
 		// Grown (the ruby skip's own step), the tap collects the rascal item; its points go to the server and come back as the total.
@@ -69,6 +112,8 @@ public class EventsTests
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
 		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150));
 		Assert.False(breed.IsBreeding());
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
 	// ---- 28 event currency and score events
@@ -107,7 +152,7 @@ public class EventsTests
 
 	// ---- 28 point, score and collection events
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()
 	{
 		OpenCell(1);
