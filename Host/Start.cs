@@ -207,7 +207,8 @@ public static partial class Host
 		d.m_Cat = Add<exSpriteAnimation>("Cat", d.transform).gameObject;
 		d.m_Star = Part(d, "Star");
 		d.m_Star.AddComponent<exSpriteAnimation>();
-		Wire(d.m_Star.AddComponent<Star>());
+		// The star's camera is the scene's, which the prefab does not hold: none (a camera of its own would stand in the UI).
+		Object.DestroyImmediate(Wire(d.m_Star.AddComponent<Star>()).transform.Find("mainCamera").gameObject);
 		d.m_ItemDetailPopup = Add<Animation>("ItemDetailPopup", d.transform).gameObject;
 		var popup = Add<exSprite>("Item", d.m_ItemDetailPopup.transform);
 		Set(popup, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());

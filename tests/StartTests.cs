@@ -146,6 +146,8 @@ public class StartTests
 		Press("DialogAdvanced", "NyankoEntry/EntryButton");
 		// The entry succeeds: the game marks the device as having an account.
 		Assert.True(Host.RunUntil(() => PlayerPrefs.GetInt("Advanced", 0) == 1, 300), IslandFixture.Log);
+		// Its message, closed with its button.
+		Close("DialogOk");
 		Close("DialogAdvanced");
 	}
 
@@ -171,9 +173,10 @@ public class StartTests
 			Type("DialogAdvanced", "ChangePassword/NewPassWordInputButton", "kuroneko3");
 			Type("DialogAdvanced", "ChangePassword/ChangePasswordRePassWordInputButton", "kuroneko3");
 			Press("DialogAdvanced", "ChangePassword/RegistrerPassWordButton");
-			Host.RunFrames(30);
 			Assert.Equal(current == "wrong123" ? "nyanko12" : "kuroneko3", Status().account.password);
+			// The refusal's error, or the change's message.
 			CloseError();
+			if (current != "wrong123") Close("DialogOk");
 			Close("DialogAdvanced");
 		}
 		Close("DialogConfig");
