@@ -29,8 +29,7 @@ public class StartTests
 		Error error = null;
 		T result = default(T);
 		api.Request((e, r) => { error = e; result = r; });
-		var requester = ApiRequester.Instance;
-		Assert.True(Host.RunUntil(() => error != null, 300), api.GetURL() + " server " + Host.Server.port + " requester " + requester.gameObject.activeInHierarchy + " " + requester.isWorking + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => error != null, 300), "no answer from " + api.GetURL() + " (requests in flight: " + ApiRequester.Instance.isWorking + ")" + IslandFixture.Log);
 		Assert.False(error.hasError);
 		return result;
 	}
@@ -349,10 +348,10 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
 		int user = PlayerController.GetUserId();
 		PlayerController.SetMoney(4321);
-		StartTests.Send(new AddGold { itemCount = 25 });
 		IslandFixture.PassTutorial();
 		StartTests.MakeAccount("hachi@example.com", "shiro123", "tora");
 		StartTests.Close("DialogConfig");
+		StartTests.Send(new AddGold { itemCount = 25 });
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		Stop();
