@@ -62,15 +62,9 @@ public class HostTests
 
 	// The HUD's present box button opens the box through ButtonManager and UIController.Open; its accept-all button,
 	// pressed over the dialog, takes the server's present into the items; the close buttons close both dialogs.
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TheHudOpensThePresentBoxAndItsButtonTakesThePresent()
 	{
-		// A dialog another test left open closes first, as the player would close it.
-		for (var open = Singleton<DialogManager>.I.ForefrontPanel; open != null; open = Singleton<DialogManager>.I.ForefrontPanel)
-		{
-			UIController.CloseDialog(open.name);
-			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != open, 300), open.name);
-		}
 		int ax = PlayerController.GetItemCount(ItemList.AX);
 		Send(new GetPresent { itemId = (int)ItemList.AX, itemCount = 2 });
 		Host.Press(GameObject.Find("UI/DefaultUI/PresentBox").transform);

@@ -15,6 +15,8 @@ using Login = Drarivan.Models.Apis.Login;
 // The island collection boots the game once and runs on the fresh state of the process as a start of the app has it,
 // after the library's own tests (they read its pages empty).
 [assembly: TestCollectionOrderer("IslandLastOrderer", "Tests")]
+// Each island test starts on the island as the player leaves it between jobs (IslandFixture.Reset).
+[assembly: IslandReset]
 
 public class IslandLastOrderer : ITestCollectionOrderer
 {
@@ -48,6 +50,48 @@ public class IslandFixture : IDisposable
 		// A fresh island starts in the first tutorial: the player presses through it.
 		TutorialPressed = PassTutorial();
 		BootExceptions = Host.Exceptions;
+		s_View = GameCamera.Get().transform.position;
+	}
+
+	// Where the game camera looked once the island had started.
+	static Vector3 s_View;
+
+	/// <summary>
+	/// Brings the island back to where the player starts a job, through the game's own paths: home from a friend's island,
+	/// an object in the hands put back (the move assist's cancel), the dialogs in front closed one by one (a close button
+	/// pressed, else the game's close), the pop-ups closed, the camera back at the start view; then waits for touch.
+	/// </summary>
+	public static void Reset()
+	{
+		if (FriendIslandController.In())
+		{
+			FriendIslandController.BackToHome();
+			Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900);
+			Host.RunFrames(30);
+		}
+		if (TouchController.IsMovingMode())
+		{
+			TouchController.sInstance.OnPushCancelButton();
+			Host.RunFrames(2);
+		}
+		// (A dialog in front that went inactive before its close finished cannot be closed by the game: that test's fault stays.)
+		for (int i = 0; i < 10 && Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.gameObject.activeInHierarchy; i++)
+		{
+			var front = Singleton<DialogManager>.I.ForefrontPanel;
+			var close = front.GetComponentsInChildren<ButtonManager>().FirstOrDefault(b => new[] { "CloseButton", "ButtonClose", "CancelButton", "ButtonCancel", "ButtonNO", "NoButton" }.Contains(b.name));
+			if (close != null)
+			{
+				Host.Press(close.transform);
+				Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != front, 30);
+			}
+			if (Singleton<DialogManager>.I.ForefrontPanel == front) UIController.CloseDialog(front.name);
+			if (!Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != front, 90)) break;
+		}
+		UIController.AllPopUpClose();
+		if (GameCamera.Get().transform.position != s_View) GameCamera.InstantMove(s_View);
+		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
+		Host.RunFrames(2);
+		Log = string.Empty;
 	}
 
 	public readonly int TutorialPressed;
@@ -81,3 +125,13 @@ public class IslandFixture : IDisposable
 
 [CollectionDefinition("Island")]
 public class IslandCollection : ICollectionFixture<IslandFixture> { }
+
+/// <summary>Runs IslandFixture.Reset before each test of the "Island" collection (on the booted island, when it still runs).</summary>
+public class IslandResetAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+{
+	public override void Before(MethodInfo test)
+	{
+		bool island = test.DeclaringType.GetCustomAttributesData().Any(a => a.AttributeType == typeof(CollectionAttribute) && (string)a.ConstructorArguments[0].Value == "Island");
+		if (island && Host.OnIsland && !EngineLoop.QuitRequested) IslandFixture.Reset();
+	}
+}
