@@ -22,6 +22,8 @@ public class OrdersTests
 	{
 		var front = Singleton<DialogManager>.I.ForefrontPanel;
 		Assert.True(front != null && front.name == name, name + " is not in front but " + front + IslandFixture.Log);
+		// Its buttons take presses once it has opened (the game drops them during the open animation).
+		Host.RunUntil(() => front.GetState() == PanelState.OPENED, 90);
 		return front.GetComponent<T>();
 	}
 
@@ -41,6 +43,17 @@ public class OrdersTests
 		}
 		Host.RunFrames(10);
 		return Dialog<T>(dialog);
+	}
+
+	// Presses a button until what it does is seen (a press in a busy frame is dropped).
+	static bool PressUntil(Transform button, Func<bool> done)
+	{
+		for (int i = 0; i < 3 && !done(); i++)
+		{
+			Host.Press(button);
+			Host.RunUntil(done, 100);
+		}
+		return done();
 	}
 
 	static bool InFront(string dialog)
@@ -72,7 +85,7 @@ public class OrdersTests
 	{
 		int ruby = -1;
 		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "DIAG " + Singleton<DialogManager>.I.ForefrontPanel + " quit=" + EngineLoop.QuitRequested + " ts=" + Time.timeScale + IslandFixture.Log);
 		bool done = false;
 		WebRequest.sInstance.GetUserData(m => done = true);
 		Assert.True(Host.RunUntil(() => done, 300));
@@ -80,7 +93,7 @@ public class OrdersTests
 	}
 
 	// ---- E23 spending ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void CoinsBoughtWithRubyTakeTheRubyOnTheServer()
 	{
 		int ruby = AddRuby(30);
@@ -95,7 +108,7 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TooLittleRubyIsRefusedWithTheShortageCaution()
 	{
 		int ruby = AddRuby(0);
@@ -114,33 +127,47 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// Types into a dialog's text field: the device keyboard opens with the text and the field's button takes it.
+	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
 	static void Type(Component dialog, string field, string text)
 	{
 		var button = Button(dialog, field);
-		button.GetComponent<Keyboard>().InputText = text;
-		Host.Press(button);
+		Host.RunUntil(() => ((DialogBase)dialog).GetState() == PanelState.OPENED, 90);
+		for (int i = 0; i < 3 && button.GetComponent<Keyboard>().GetText() != text; i++)
+		{
+			EngineLoop.FeedKeyboard(text);
+			Host.Press(button);
+			Host.RunUntil(() => button.GetComponent<Keyboard>().GetText() == text, 30);
+		}
+		Assert.True(button.GetComponent<Keyboard>().GetText() == text, field + " " + Singleton<DialogManager>.I.ForefrontPanel + " " + ((DialogBase)dialog).GetState() + IslandFixture.Log);
 	}
 
-	// ---- E22 buying ruby
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
-	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
+	// The HUD's ruby button opens the quiz gate; its answer, typed, opens the ruby shop with the store's packs.
+	static AddRubyDialog OpenRubyShop()
 	{
-		int ruby = AddRuby(0);
 		var quiz = PressFor<ChargeProtectionDialog>(Hud("DefaultUI/Ruby/AddRuby"), "DialogChargeProtection");
 		var question = quiz.m_QuestionText.text.Split(new[] { " x ", "=" }, StringSplitOptions.RemoveEmptyEntries);
 		Type(quiz, "InputAnswer", (int.Parse(question[0]) * int.Parse(question[1])).ToString());
 		Host.Press(Button(quiz, "OKButton"));
+		Assert.True(Host.RunUntil(() => InFront("DialogAddRuby"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Host.RunFrames(60);
-		var shop = Dialog<AddRubyDialog>("DialogAddRuby");
+		return Dialog<AddRubyDialog>("DialogAddRuby");
+	}
+
+	// ---- E22 buying ruby
+	[Fact]
+	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
+	{
+		int ruby = AddRuby(0);
+		var shop = OpenRubyShop();
 		Assert.Equal("10", shop.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.transform.parent.name == "Button_item01" && t.name == "Amount").text);
 		// No birthday yet: the first pack asks for it.
-		Host.Press(Button(shop, "Button_item01"));
-		Host.RunFrames(60);
-		var birth = Dialog<BirthDialog>("DialogBirth");
+		var birth = PressFor<BirthDialog>(Button(shop, "Button_item01"), "DialogBirth");
 		Type(birth, "InputYear", "1990");
 		Type(birth, "InputMonth", "4");
 		Host.Press(Button(birth, "OKButton"));
+		// Kept: the age check's message, closed by its button.
+		Assert.True(Host.RunUntil(() => InFront("DialogOk"), 300), "no age message " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<OkDialog>("DialogOk"));
 		UserAgeMyModel age = null;
 		WebRequest.sInstance.GetUserAge(m => age = m, null);
 		Assert.True(Host.RunUntil(() => age != null, 300));
@@ -155,7 +182,7 @@ public class OrdersTests
 	}
 
 	// ---- E20 island-1 orders
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (the tutorial
@@ -193,7 +220,7 @@ public class OrdersTests
 	}
 
 	// ---- L36 settings
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
 	{
 		bool se = PrefsAccessor.GetUseSE(), bgm = PrefsAccessor.GetUseBGM(), stopper = PrefsAccessor.GetUseStopper();
@@ -232,20 +259,67 @@ public class OrdersTests
 		return setting.setting;
 	}
 
+	// ---- L36 family safety: a password set in the settings is asked before a ruby pack (a wrong one refused); given again
+	// in the settings it turns safety off
+	[Fact]
+	public void AFamilySafetyPasswordSetInTheSettingsGuardsTheRubyPacksUntilItIsGivenToTurnItOff()
+	{
+		int ruby = AddRuby(0);
+		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
+		Type(config, "NewPassword", "2468");
+		Type(config, "ConfirmPassword", "2468");
+		Assert.True(PressUntil(Button(config, "SetPasswordButton"), PrefsAccessor.GetUseSecurity), "not set");
+		Assert.Equal("on", Setting().safety);
+		Host.Press(Button(config, "BackButton"));
+		Close(config);
+
+		var shop = OpenRubyShop();
+		var password = PressFor<PasswordDialog>(Button(shop, "Button_item01"), "DialogPassword");
+		Type(password, "InputPassword", "1357");
+		Assert.True(PressUntil(Button(password, "OKButton"), () => InFront("DialogOk")), "no refusal: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<OkDialog>("DialogOk"));
+		Type(password, "InputPassword", "2468");
+		Assert.True(PressUntil(Button(password, "OKButton"), () => !InFront("DialogPassword")), "not taken");
+		// Past it: the birthday is asked if none is kept yet, else the store takes the pack unpaid.
+		Host.RunFrames(30);
+		if (InFront("DialogBirth")) Close(Dialog<BirthDialog>("DialogBirth"));
+		Assert.True(InFront("DialogAddRuby"), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(ruby, AddRuby(0));
+		Close(shop);
+
+		config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
+		Type(config, "InputPassword", "2468");
+		Assert.True(PressUntil(Button(config, "OKButton"), () => !PrefsAccessor.GetUseSecurity()), "not reset");
+		Assert.Equal("off", Setting().safety);
+		Host.Press(Button(config, "BackButton"));
+		Close(config);
+		NoExceptions();
+	}
+
 	// ---- K35 accessories
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
-		// The shop opens for a cat as the name plate's ClosetButton and a tap on the accessory shop open it (no shop stands
-		// on a fresh first island); the rest is pressed: the mannequin, the dress button, the purchase.
-		var cat = CatController.GetAllCat().First(c => c.IsNormal());
+		// The dress-up opens from a cat's name plate once an accessory shop stands on the island (none on a fresh first
+		// island): it is bought in the shop, built, and opened by a tap.
+		if (GameController.GetAmuseTransform("ACCESSORYSHOP") == null) BuildAccessoryShop();
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1);
-		UIController.OpenDialogAccessoryShop(cat);
-		Host.RunUntil(() => InFront("DialogAccessoryShop"), 60);
-		Host.RunFrames(30);
-		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
+		// A long press on a cat shows its name plate; its ClosetButton sends it to the shop.
+		Character cat = null;
+		Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State) && HitFirst(c.transform))) != null, 300), IslandFixture.Log);
+		var plate = UIController.sInstance.NamePlate;
+		for (int i = 0; i < 90 && !plate.gameObject.activeSelf; i++)
+		{
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), true, false);
+			Host.RunFrames(1);
+		}
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), false, false);
+		Host.RunFrames(2);
+		var shop = PressFor<AccessoryShopDialog>(Button(plate, "ClosetButton"), "DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
 		// The cat in the fitting room tries it on.
 		for (int i = 0; i < 3 && !Tried(shop); i++)
@@ -262,6 +336,52 @@ public class OrdersTests
 		Assert.True(cat.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		NoExceptions();
+	}
+
+	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
+	static void BuildAccessoryShop()
+	{
+		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
+		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
+		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Host.Press(akindo.m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), "not moving" + IslandFixture.Log);
+		// Where it comes down is taken (by what other tests placed): the player drags it to the nearest free place.
+		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
+		var map = MapController.sInstance;
+		int edge = (int)Mathf.Sqrt(placed.m_SideDiamond);
+		if (!map.IsSpaced(placed.m_Coord, edge, placed))
+		{
+			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, edge, placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
+			var view = GameCamera.Get();
+			Vector3 from = view.WorldToScreenPoint(placed.transform.position + Vector3.up), to = view.WorldToScreenPoint(map.GetPositionByCoord(free));
+			for (int i = 0; i <= 10; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 10f), true, false); Host.RunFrames(1); }
+			EngineLoop.FeedMouse(to, false, false);
+			Host.RunFrames(2);
+		}
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "not placed at " + placed.m_Coord + IslandFixture.Log);
+		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
+		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
+		// Where no cat stands in front of it, once the camera has come to rest.
+		var camera = GameCamera.Get();
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.transform.position == last; last = camera.transform.position; return still; }, 600);
+		var bounds = amuse.GetComponent<Collider>().bounds;
+		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() && TouchController.m_TouchableFlag, 600), IslandFixture.Log);
+	}
+
+	// Whether a tap on the object's place meets it first.
+	static bool HitFirst(Transform target)
+	{
+		var camera = GameCamera.Get();
+		return Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(target.position))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target;
 	}
 
 	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
