@@ -78,9 +78,49 @@ public static partial class Host
 			Set(firstMap, "m_KanbanList", signs.ToArray());
 		}
 
+		// The first map's trees and rocks stand under Game (the debug tools find them there); a new star rock is the
+		// ROCKSTAR item; the axe and pickaxe pop-ups hold the tools the player drags onto a tree or a rock.
+		var gc = Object.FindObjectOfType<GameController>();
+		gc.m_TreeBox.transform.SetParent(game, false);
+		gc.m_RockBox.transform.SetParent(game, false);
+		gc.m_RockStar = (GameObject)Resources.Load("ROCKSTAR");
+		var uic = Object.FindObjectOfType<UIController>();
+		Tools(uic.m_AXPopUp, "AX");
+		Tools(uic.m_PickaxPopUp, "PICKAX");
+
 		// The buildings repaired or built for coins: price, build time and kind from Data/buildings*.tsv, by object name.
 		foreach (var building in Object.FindObjectsOfType<ExtendBuildingObject>())
 			if (building.name != "TramBuilder") Building(building);
+	}
+
+	// A tool pop-up: five of the tool (one shown for a single tool), each dragged as the item it is named after.
+	static void Tools(ToolPopUp popUp, string tool)
+	{
+		var icons = new List<exSprite>();
+		for (int i = 0; i < 5; i++)
+		{
+			var icon = Add<exSprite>(tool, popUp.transform);
+			icon.gameObject.AddComponent<BoxCollider>();
+			icon.gameObject.AddComponent<Animation>();
+			icon.tag = "UIObject";
+			icons.Add(icon);
+		}
+		Set(popUp, "m_Sprites", icons);
+		// (in front of the shutter's clip collider)
+		Set(popUp, "m_SpritePositionsSingle", new List<Vector3> { new Vector3(0f, 0f, -1f) });
+		Set(popUp, "m_SpritePositionsPenta", Enumerable.Range(0, 5).Select(i => new Vector3(i * 1.2f - 2.4f, 0f, -1f)).ToList());
+		popUp.gameObject.SetActive(false);
+	}
+
+	// Blank art is touchable all over its rect: the touch code reads an item's touch texture under a tap or a long press.
+	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
+	{
+		if (s_TouchTexture == null)
+		{
+			s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
+		}
+		item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 	}
 
 	static ExtendBuildingObject Building(ExtendBuildingObject building)

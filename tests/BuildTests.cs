@@ -135,6 +135,33 @@ public class BuildTests
 		NoExceptions();
 	}
 
+	// ---- B11 trees and rocks: a tapped tree shows the axe; dragged onto it, the axe is spent and a cat fells it, freeing its cell
+	[Fact]
+	public void AnAxeDraggedOntoATreeIsSpentAndTheTreeIsFelled()
+	{
+		// The tree nearest the view that nothing stands in front of.
+		var camera = GameCamera.Get();
+		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
+			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward))[0].transform == t.transform);
+		var coord = tree.GetComponent<ObjectManager>().m_Coord;
+		PlayerController.AddItemCount(ItemList.AX, 1);
+		int axes = PlayerController.GetItemCount(ItemList.AX);
+		Assert.True(Host.RunUntil(Idle, 150));
+		Host.Press(tree.transform);
+		var ax = UIController.sInstance.m_AXPopUp.transform.Find("AX");
+		Assert.True(ax.gameObject.activeInHierarchy);
+		// Pressed on the pop-up's axe, moved over the tree, released.
+		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(ax.position), true, false);
+		Host.RunFrames(2);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), true, false);
+		Host.RunFrames(3);
+		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), false, false);
+		Host.RunFrames(2);
+		Assert.Equal(axes - 1, PlayerController.GetItemCount(ItemList.AX));
+		Assert.True(Host.RunUntil(() => tree == null && MapController.sInstance.GetObject(coord) == null, 900), IslandFixture.Log);
+		NoExceptions();
+	}
+
 	// ---- B12 switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
 	[Fact]
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
