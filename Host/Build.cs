@@ -54,6 +54,14 @@ public static partial class Host
 		if (!second)
 		{
 			var firstMap = Object.FindObjectOfType<FirstMapManager>();
+			// The broken bridge and staircase stand in the background, as the debug tools and the staircase's cat find them.
+			var background = new GameObject("BackGround").transform;
+			firstMap.GetBrokenBridge().name = "BrokenBridgeBase";
+			firstMap.GetBrokenBridge().transform.SetParent(background, false);
+			var staircase = FieldValue<ExtendFieldManager>(firstMap, "m_BrokenStaircase");
+			staircase.name = "BrokenStaircaseBase";
+			staircase.transform.SetParent(background, false);
+			At(staircase.transform, "BrokenStaircaseSprite");
 			var bushes = Add<BushManager>("BushBox(Clone)", game);
 			var signs = new List<ExtendFieldManager>();
 			foreach (var row in DataRows("extendfields"))
