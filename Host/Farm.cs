@@ -145,6 +145,19 @@ public static partial class Host
 			prefab.tag = "Chara";
 			// The dust a working cat stamps up (CharacterAnimeManager takes its copies from the prefab's child).
 			if (prefab.transform.Find("jidanda") == null) At(prefab.transform, "jidanda").AddComponent<ParticleEmitter>().gameObject.SetActive(false);
+			// The hammer a building cat swings (its copies too), with its clip.
+			if (prefab.transform.Find("hamme") == null)
+			{
+				var hammer = Add<exSprite>("hamme", prefab.transform);
+				var atlas = ScriptableObject.CreateInstance<exAtlas>();
+				atlas.elements.Add(new exAtlas.Element { name = "hamme" });
+				hammer.SetSprite(atlas, 0);
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = "hamme";
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { atlas = atlas, index = 0, length = 1f / 3f });
+				hammer.gameObject.AddComponent<exSpriteAnimation>().animations.Add(clip);
+				hammer.gameObject.SetActive(false);
+			}
 		}
 		// The can of cat food a friend's island shows: tapped on its collider, it asks the server what it holds.
 		gc.m_CatFood = EngineLoop.BuildAsset(() =>
@@ -153,6 +166,42 @@ public static partial class Host
 			can.tag = "GameObject";
 			can.AddComponent<ObjectManager>().m_Item = ItemList.NONE;
 			return Wire(can.AddComponent<CatFood>()).gameObject;
+		});
+		// The critters: moles on open ground, crabs on the beach, butterflies over the flower beds; a tap on their collider
+		// ("FieldAnimal") sends them off with a seed that flies to the shutter.
+		var critters = Object.FindObjectOfType<AnimalController>();
+		critters.m_FlowerBedBox = gc.m_FlowerBedBox.transform;
+		var seed = EngineLoop.BuildAsset(() =>
+		{
+			var flowerSeed = new GameObject("FlowerSeed", typeof(exSprite)).AddComponent<FlowerSeed>();
+			Set(flowerSeed, "m_Sprites", new System.Collections.Generic.List<exSprite> { flowerSeed.GetComponent<exSprite>() });
+			flowerSeed.m_AnimeManager = flowerSeed.gameObject.AddComponent<FlowerSeedAnimationManager>();
+			flowerSeed.m_AnimeManager.m_UICropObj = UICrop();
+			flowerSeed.m_AnimeManager.m_FlowerSeed = flowerSeed;
+			return flowerSeed.gameObject;
+		}).GetComponent<FlowerSeed>();
+		foreach (var big in new[] { false, true })
+		{
+			critters.GetType().GetField(big ? "m_BigMole" : "m_Mole").SetValue(critters, Critter<MoleAnimationManager>(big ? "BigMole" : "Mole", big, mole =>
+			{
+				mole.m_IsBigAnimal = big;
+				mole.m_MoleSprite = Add<exSprite>("Mole", mole.transform);
+				mole.m_MoleSprite.gameObject.AddComponent<exSpriteAnimation>();
+				mole.m_Particle = big ? Add<EllipsoidParticleEmitter>("Particle", mole.transform) : null;
+				mole.m_FlowerSeedPrefab = seed;
+			}));
+			critters.GetType().GetField(big ? "m_BigCrab" : "m_Crab").SetValue(critters, Critter<CrabAnimationManager>(big ? "BigCrab" : "Crab", big, crab =>
+			{
+				crab.m_IsBigAnimal = big;
+				crab.m_CrabSprite = Add<exSprite>("Crab", crab.transform);
+				crab.m_CrabShadow = Add<exSprite>("Shadow", crab.transform);
+				crab.m_FlowerSeedPrefab = seed;
+			}));
+		}
+		critters.m_Butterfly = Critter<ButterflyAnimationManager>("Butterfly", false, butterfly =>
+		{
+			butterfly.m_Sprite = butterfly.gameObject.AddComponent<exSprite>();
+			butterfly.m_FlowerSeedPrefab = seed;
 		});
 		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
 		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
@@ -192,6 +241,22 @@ public static partial class Host
 		animals.AddComponent<AnimalPopUp>();
 		PopUpItem(animals.transform, "Dialog");
 		animals.SetActive(false);
+	}
+
+	// A critter: its collider tagged "FieldAnimal", the big ones' tap counter (a text with its clip), its parts set by build.
+	static T Critter<T>(string name, bool big, Action<T> build) where T : MonoBehaviour
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var critter = new GameObject(name, typeof(BoxCollider)).AddComponent<T>();
+			critter.tag = "FieldAnimal";
+			var counter = big ? Text(At(critter.transform, "Counter")) : null;
+			if (counter != null) counter.gameObject.AddComponent<Animation>();
+			var field = typeof(T).GetField("m_Counter");
+			if (field != null) field.SetValue(critter, counter);
+			build(critter);
+			return critter.gameObject;
+		}).GetComponent<T>();
 	}
 
 	// The crop icon that flies from a harvest to the shutter.

@@ -27,61 +27,169 @@ public class FarmTests
 			EngineLoop.FeedMouse(camera.WorldToScreenPoint(target.position), false, false);
 			Host.RunFrames(5);
 		}
-		foreach (var dialog in UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED && d.transform.Find("CloseButton") != null))
-			Host.Press(dialog.transform.Find("CloseButton"));
-		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
+		Close();
+	}
+
+	// The dialogs in front closed by their close (the merchant's: not buy) buttons, front first, until the island takes touches.
+	static void Close()
+	{
+		for (int i = 0; i < 10; i++)
+		{
+			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null || Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90);
+			var front = Singleton<DialogManager>.I.ForefrontPanel;
+			var close = front == null ? null : front.transform.Find("CloseButton") ?? front.transform.Find("NotBuyButton");
+			if (close == null) break;
+			Host.Press(close);
+		}
+		Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
+	}
+
+	// What stands in front of the island: for the messages of failed waits.
+	static string s_Hits;
+	static string Front()
+	{
+		return " hits " + s_Hits + " cam " + GameCamera.Get().transform.position + " touchable " + TouchController.m_TouchableFlag + " moving " + TouchController.IsMovingMode() + " front " + Singleton<DialogManager>.I.ForefrontPanel
+			+ " active " + string.Join(",", UnityEngine.Object.FindObjectsOfType<DialogBase>().Where(d => d.gameObject.activeInHierarchy).Select(d => d.name + ":" + d.GetState()))
+			+ " panel " + (ProcessingFacilityUI.sInstance != null && ProcessingFacilityUI.sInstance.gameObject.activeInHierarchy) + IslandFixture.Log;
+	}
+
+	// Runs frames for that many seconds of the clock the growing things count (frames run slower than it under load).
+	static void RunSeconds(float seconds)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		Host.RunUntil(() => clock.Elapsed.TotalSeconds >= seconds, int.MaxValue);
+	}
+
+	// The HUD's shop button (shown past the first levels), the item's shelf icon, the merchant's buy button.
+	static void Buy(ItemList item)
+	{
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		Host.RunUntil(() => GameObject.Find("UI/DefaultUI/SHOP") != null && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
+		ShopItem shelf = null;
+		Assert.True(Host.RunUntil(() => shop.GetState() == PanelState.OPENED && (shelf = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 90), "shop" + Front());
+		Host.Press(shelf.GetComponentInChildren<ButtonManager>().transform);
+		var merchant = UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo");
+		Assert.True(Host.RunUntil(() => merchant.GetState() == PanelState.OPENED, 90), "merchant" + Front());
+		Host.Press(merchant.m_BuyButton.transform);
+	}
+
+	// Bought and set down: the camera brought first over free ground (the nearest square of seven free cells), the object
+	// comes down where it looks; where that is taken, the player drags it onto the square; the move assist's decide
+	// button places it.
+	static T BuyAndPlace<T>(ItemList item) where T : Component
+	{
+		var map = MapController.sInstance;
+		var camera = GameCamera.Get().transform;
+		Vector2Int near;
+		TouchController.sInstance.CheckNearPoint(camera.position, out near);
+		var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(3, 3), 7, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).First();
+		var point = map.GetMapGrid(free).m_MapPoint;
+		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+		Buy(item);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 150), "not moving" + Front());
+		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
+		string landed = " landed " + placed.m_Coord + " cam " + camera.position + " spaced " + map.IsSpaced(placed.m_Coord, (int)Mathf.Sqrt(placed.m_SideDiamond), placed) + " side " + placed.m_SideDiamond;
+		if (!map.IsSpaced(placed.m_Coord, (int)Mathf.Sqrt(placed.m_SideDiamond), placed))
+		{
+			var from = Seen(placed);
+			var to = GameCamera.Get().WorldToScreenPoint(point);
+			EngineLoop.FeedMouse(from, true, false);
+			Host.RunFrames(2);
+			for (int i = 1; i <= 5; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 5f), true, false); Host.RunFrames(1); }
+			EngineLoop.FeedMouse(to, false, false);
+			Host.RunFrames(2);
+		}
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving at " + placed.m_Coord + " free " + free + landed + Front());
+		// What the game offers next to it (one more of the same, a free one) is turned down by the cancel button.
+		Host.RunFrames(5);
+		if (TouchController.IsMovingMode()) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving" + Front());
+		Close();
+		return placed.GetComponent<T>();
 	}
 
 	// No exception logged since the test started.
 	void NoExceptions() { Assert.True(Host.Exceptions == m_exceptions, IslandFixture.Log); }
 
 	// A drag as the player makes it: pressed on a pop-up's item (UI camera), moved over the target (game camera), released.
-	static void Drag(Transform item, Transform target)
+	static void Drag(Transform item, Component target)
 	{
 		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(item.position), true, false);
 		Host.RunFrames(2);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), true, false);
+		var point = Seen(target);
+		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(3);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(target.position), false, false);
+		EngineLoop.FeedMouse(point, false, false);
 		Host.RunFrames(2);
 	}
 
-	// A tap where the player sees the object: a point of its collider that nothing (a passing cat) covers.
+	// A tap where the player sees the object.
 	static void Tap(Component target)
 	{
-		var camera = GameCamera.Get();
-		var bounds = target.GetComponent<Collider>().bounds;
-		var points = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f))).ToList();
-		Func<Vector3, RaycastHit[]> hits = p => Physics.RaycastAll(camera.ScreenPointToRay(p));
-		// Where no cat covers it, else where it stands in front.
-		var point = points.Where(p => hits(p).Select(h => h.transform).FirstOrDefault(t => t.GetComponent<Character>() == null) == target.transform && !hits(p).Any(h => h.transform.GetComponent<Character>() != null))
-			.Concat(points.Where(p => hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform)).First();
+		var point = Seen(target);
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		Host.RunFrames(1);
 	}
 
+	// The screen point of a part of the object's collider that nothing (a passing cat) covers, the nearest its middle; taken
+	// once the camera rests (it glides to what was tapped or bought).
+	static Vector3 Seen(Component target)
+	{
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		var seen = Points(target).Take(1).ToList();
+		// Out of sight (under the HUD), the player brings it to the middle of the screen.
+		if (seen.Count == 0)
+		{
+			GameCamera.InstantMove(new Vector3(target.transform.position.x, target.transform.position.y, camera.position.z));
+			Host.RunFrames(2);
+			seen = Points(target).Take(1).ToList();
+		}
+		Assert.True(seen.Count == 1, target.name + " at " + target.transform.position + " unseen:" + string.Join(",", Hits(GameCamera.Get().WorldToScreenPoint(target.transform.position)).Select(h => h.transform.name + "/" + h.distance)) + Front());
+		var point = seen[0];
+		s_Hits = string.Join(",", Hits(point).Select(h => h.transform.name + "/" + h.transform.tag));
+		return point;
+	}
+
+	static RaycastHit[] Hits(Vector3 point) { return Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point)); }
+
+	// The points of the object where no cat or HUD button covers it, then those where it stands in front.
+	static System.Collections.Generic.IEnumerable<Vector3> Points(Component target)
+	{
+		var bounds = target.GetComponent<Collider>().bounds;
+		var points = Enumerable.Range(0, 25).Select(i => new Vector3(i % 5 - 2, i / 5 - 2, 0f)).OrderBy(o => o.sqrMagnitude).Select(o => GameCamera.Get().WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, o * 0.2f))).ToList();
+		// (a HUD button over it takes the press)
+		points = points.Where(p => Physics.RaycastAll(UICamera.Get().ScreenPointToRay(p)).Length == 0).ToList();
+		return points.Where(p => Hits(p).Select(h => h.transform).FirstOrDefault(t => t.GetComponent<Character>() == null) == target.transform && !Hits(p).Any(h => h.transform.GetComponent<Character>() != null))
+			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
+	}
+
 	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
 		// The front one of the start fields (they overlap on the screen).
 		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State == FieldManager.FieldState.FINISH && f.m_GrowItem == ItemList.WHEAT).OrderBy(f => f.transform.position.z).First();
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), exp = PlayerController.GetExperience();
-		Host.Press(field.transform);
-		Assert.Equal(wheat + 2, PlayerController.GetItemCount(ItemList.WHEAT));
+		Tap(field);
+		Assert.True(wheat + 2 == PlayerController.GetItemCount(ItemList.WHEAT), Front());
 		Assert.Equal(exp + GameController.GetItemParam(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
 
 		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
-		Host.Press(field.transform);
-		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf);
-		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field.transform);
+		Tap(field);
+		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
+		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
 		Assert.Equal(wheat + 1, PlayerController.GetItemCount(ItemList.WHEAT));
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
-		Host.RunFrames((int)(grow * 30) / 2);
+		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
 		NoExceptions();
@@ -96,7 +204,7 @@ public class FarmTests
 		Assert.True(price > 0);
 		PlayerController.SetMoney(price + 10);
 		var before = UnityEngine.Object.FindObjectsOfType<Character>();
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Buy(ItemList.NYANKO);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.True(Host.RunUntil(() => PlayerController.GetAllCatCount() == cats + 1, 150));
 		Assert.True(GameController.GetCoinPrice(ItemList.NYANKO) > price, "price " + price + " now " + GameController.GetCoinPrice(ItemList.NYANKO));
@@ -105,21 +213,40 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => cat.State != CharacterState.Purchase, 300), IslandFixture.Log);
 
 		// Short of coins: refused, nothing taken, no cat.
-		UIController.GetDialog<ShopDialog>("DialogSHOP").OnTappedPurchaseButton(ItemList.NYANKO);
+		Buy(ItemList.NYANKO);
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+		Close();
+		NoExceptions();
 	}
 
 	// ---- C14 taps: a tap on a cat plays the reaction of its state
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
-		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null);
+		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null && Points(c).Any());
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
 		Tap(cat);
  		Assert.Same(reaction, cat.lastTapReaction);
+		NoExceptions();
+	}
+
+	// ---- C14 critters: a mole that pops up on open ground (past level 4), tapped, drops the seed the server's weights draw
+	// and goes
+	[Fact]
+	public void ATappedMoleDropsItsSeedAndGoes()
+	{
+		if (PlayerController.GetLevel() < 5) GameController.DeBugAddLevel(5 - PlayerController.GetLevel());
+		Close();
+		MoleAnimationManager mole = null;
+		Assert.True(Host.RunUntil(() => (mole = UnityEngine.Object.FindObjectsOfType<MoleAnimationManager>().FirstOrDefault(m => !m.m_IsBigAnimal && Points(m).Any())) != null, 30 * 120), "no mole" + Front());
+		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
+		int seeds = PlayerController.GetItemCount(seed);
+		Tap(mole);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(seed) == seeds + 1, 150), Front());
+		Assert.True(Host.RunUntil(() => mole == null, 300));
 		NoExceptions();
 	}
 
@@ -131,7 +258,7 @@ public class FarmTests
 	}
 
 	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
@@ -141,15 +268,15 @@ public class FarmTests
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), eggs = PlayerController.GetItemCount(ItemList.EGG);
-		Host.Press(hen.transform);
+		Tap(hen);
 		var popUp = UIController.sInstance.m_AnimalPopUp;
-		Assert.True(popUp.activeSelf);
-		Drag(popUp.transform.Find("Dialog"), hen.transform);
+		Assert.True(popUp.activeSelf, Front());
+		Drag(popUp.transform.Find("Dialog"), hen);
 		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
 		Assert.NotEqual(AnimalManager.AnimalState.NONE, hen.m_State);
-		Assert.True(Host.RunUntil(() => coop.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.EGG).WaitTime * 30) + 60));
+		Assert.True(Host.RunUntil(() => coop.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.EGG).WaitTime * 30) + 60), Front());
 		int exp = PlayerController.GetExperience();
-		Host.Press(hen.transform);
+		Tap(hen);
 		Assert.Equal(eggs + 1, PlayerController.GetItemCount(ItemList.EGG));
 		Assert.Equal(exp + GameController.GetItemParam(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
 		Assert.Equal(AnimalManager.AnimalState.NONE, hen.m_State);
@@ -157,35 +284,21 @@ public class FarmTests
 	}
 
 	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
 	{
-		var map = MapController.sInstance;
-		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		map.ExtendMap(cell, new Vector2Int(1, 1));
-		// The shop opened, the bed bought as its accept does it and placed by the decide button; the shop closed by the player.
-		UIController.OpenDialog("DialogSHOP");
-		Host.RunFrames(30);
-		var bed = GameController.sInstance.ItemPurchase(ItemList.FLOWERBED, false, false, cell).GetComponent<FlowerBedManager>();
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
-		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
-		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
-		Host.RunFrames(30);
-		// The camera glides to the bought bed: the press waits until it rests.
-		var camera = GameCamera.Get().transform;
-		Vector3 last = Vector3.zero;
-		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		var bed = BuyAndPlace<FlowerBedManager>(ItemList.FLOWERBED);
 		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		PlayerController.AddItemCount(seed, 1);
 		int seeds = PlayerController.GetItemCount(seed);
 		Tap(bed);
 		var popUp = UIController.sInstance.m_FlowerBedPopUp;
-		Assert.True(popUp.activeSelf);
-		Drag(popUp.transform.Find(seed.ToString()), bed.transform);
+		Assert.True(popUp.activeSelf, Front());
+		Assert.True(popUp.activeSelf, bed.m_GrowState + " hit " + typeof(TouchController).GetField("m_HitObj", ALL).GetValue(TouchController.sInstance) + " cats " + PlayerController.GetFreeCatCount() + Front());
+		Drag(popUp.transform.Find(seed.ToString()), bed);
 		Assert.Equal(seeds - 1, PlayerController.GetItemCount(seed));
 		Assert.Equal(FlowerBedManager.GrowState.GROWING, bed.m_GrowState);
-		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60));
+		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(seed).WaitTime * 30) + 60), Front());
 		var flower = bed.m_GrowItem;
 		Assert.Contains(flower, new[] { ItemList.FLOWERRED, ItemList.FLOWERWHITE });
 		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
@@ -199,23 +312,19 @@ public class FarmTests
 
 	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
 	// the bread's time a tap on the bakery collects it
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
 	{
-		var map = MapController.sInstance;
-		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null && map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		map.ExtendMap(cell, new Vector2Int(1, 1));
-		UIController.OpenDialog("DialogSHOP");
-		Host.RunFrames(30);
-		var bakery = GameController.sInstance.ItemPurchase(ItemList.BAKERY, false, false, cell).GetComponent<ProcessingFacilityManager>();
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
-		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
-		if (shop.gameObject.activeSelf) Host.Press(shop.transform.Find("CloseButton"));
+		// A cat builds it: one is bought when none is free.
+		if (PlayerController.GetFreeCatCount() < 1)
+		{
+			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.NYANKO));
+			Buy(ItemList.NYANKO);
+			Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
+		}
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.BAKERY));
+		var bakery = BuyAndPlace<ProcessingFacilityManager>(ItemList.BAKERY);
 		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), IslandFixture.Log);
-		var camera = GameCamera.Get().transform;
-		Vector3 last = Vector3.zero;
-		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
 		// Its opening (a tap on the finished building) gives ten times its experience, then the show runs with touches blocked.
 		int opened = PlayerController.GetExperience();
 		Tap(bakery);
@@ -234,9 +343,9 @@ public class FarmTests
 		Host.Press(panel.transform.Find("CookButton"));
 		Assert.Equal(wheat - 2, PlayerController.GetItemCount(ItemList.WHEAT));
 		float time = GameController.GetItemParam(ItemList.BREAD).WaitTime;
-		Host.RunFrames((int)(time * 30) / 2);
-		Assert.Equal(0, bakery.GetCompletionItemCount());
-		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(time * 30) + 60));
+		RunSeconds(time / 2);
+		Assert.True(bakery.GetCompletionItemCount() == 0, bakery.GetCompletionItemCount() + " done after " + time / 2 + " s" + Front());
+		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(time * 30) + 60), Front());
 		Assert.False(panel.gameObject.activeSelf);
 		int exp = PlayerController.GetExperience();
 		Tap(bakery);
@@ -247,7 +356,7 @@ public class FarmTests
 
 	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
 	// the server once (the rubies come with it)
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
 		var book = CustomerBookManager.sInstance;

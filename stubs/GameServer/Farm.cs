@@ -37,11 +37,14 @@ public partial class GameServer
 	partial void AddFarmPaths()
 	{
 		// The flower parameters /parameter/get gives (the client takes them only all together): which seed (item id) the
-		// moles, crabs, butterflies and orders give, out of 10000; which flowers each seed blooms into, by weight.
+		// moles, crabs, butterflies and orders give, out of 10000, and how often; which flowers each seed blooms into, by weight.
 		JsonData param = JsonMapper.ToObject(parameters);
 		string seeds = "[{\"per\":10000,\"item\":" + SPRING_SEED + ",\"quantity\":1}]";
 		foreach (var key in new[] { "ORDER_SEED_TYPE_RATE", "NORMAL_MOLE_PARAM", "BIG_MOLE_PARAM", "NORMAL_CRAB_PARAM", "BIG_CRAB_PARAM", "NORMAL_BUTTERFLY_PARAM" })
 			param[key] = JsonMapper.ToObject(seeds);
+		// A tapped mole or crab always drops its seed.
+		param["NORMAL_MOLE_SEED_RATE"] = 1.0;
+		param["NORMAL_CRAB_SEED_RATE"] = 1.0;
 		param["FLOWER_POP_RATE"] = JsonMapper.ToObject("[{\"seedId\":" + SPRING_SEED + ",\"flowerWeight\":[{\"flowerId\":212,\"weight\":1},{\"flowerId\":213,\"weight\":1}]},"
 			+ "{\"seedId\":202,\"flowerWeight\":[{\"flowerId\":210,\"weight\":1}]}]");
 		parameters = param.ToJson();
