@@ -310,10 +310,8 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
-	// the bread's time a tap on the bakery collects it
-	[Fact]
-	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
+	// A bakery bought, built and opened (a tap on the finished building); experience is what the player had before the opening.
+	static ProcessingFacilityManager OpenedBakery(out int experience)
 	{
 		// A cat builds it: one is bought when none is free.
 		if (PlayerController.GetFreeCatCount() < 1)
@@ -325,13 +323,23 @@ public class FarmTests
 		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.BAKERY));
 		var bakery = BuyAndPlace<ProcessingFacilityManager>(ItemList.BAKERY);
 		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), IslandFixture.Log);
-		// Its opening (a tap on the finished building) gives ten times its experience, then the show runs with touches blocked.
-		int opened = PlayerController.GetExperience();
+		// Its opening gives ten times its experience, then the show runs with touches blocked.
+		experience = PlayerController.GetExperience();
 		Tap(bakery);
 		Assert.False(bakery.IsWrapping());
-		Assert.Equal(opened + GameController.GetItemParam(ItemList.BAKERY).ExperiencePoint * 10, PlayerController.GetExperience());
 		Host.RunFrames(30);
 		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag, 300));
+		return bakery;
+	}
+
+	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
+	// the bread's time a tap on the bakery collects it
+	[Fact]
+	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
+	{
+		int opened;
+		var bakery = OpenedBakery(out opened);
+		Assert.Equal(opened + GameController.GetItemParam(ItemList.BAKERY).ExperiencePoint * 10, PlayerController.GetExperience());
 
 		PlayerController.AddItemCount(ItemList.WHEAT, 2);
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), bread = PlayerController.GetItemCount(ItemList.BREAD);
@@ -376,11 +384,8 @@ public class FarmTests
 		UIController.OpenCustomerBookDetailDialog(customer, photo);
 		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
-		foreach (var dialog in new[] { "DialogCustomerBookDetail", "DialogCustomerBook" })
-		{
-			Host.Press(UIController.GetDialog<DialogBase>(dialog).transform.Find("CloseButton"));
-			Host.RunFrames(30);
-		}
+		Close();
+		Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
 		NoExceptions();
 	}
 
