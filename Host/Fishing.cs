@@ -145,18 +145,25 @@ public static partial class Host
 		Wire(Add<SignboardController>("Signboard", point.transform));
 		At(point.transform, "FISHBAITFACTORY");
 		var fishManager = Add<FishManager>("FishManager", point.transform);
-		fishManager.gameObject.AddComponent<FishPath>();
+		// The fish swim round the sea in front of the point.
+		fishManager.gameObject.AddComponent<FishPath>().Points = new[] { new Vector3(-2f, -1f, 0f), new Vector3(2f, -1f, 0f), new Vector3(2f, -3f, 0f), new Vector3(-2f, -3f, 0f) };
 		Set(fishManager, "point", point);
 		// A fish: its movers, its shadow, body and name plate.
 		Set(fishManager, "fishPrefab", EngineLoop.BuildAsset(() =>
 		{
-			var fish = new GameObject("Fish", typeof(FishMover2), typeof(FishMover5), typeof(FishMover7), typeof(LookToFront));
+			var fish = new GameObject("Fish", typeof(LookToFront));
 			Text(At(fish.transform, "NamePlate"));
 			var shadow = At(fish.transform, "Shadow");
 			shadow.AddComponent<MeshRenderer>();
 			Set(shadow.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
-			shadow.AddComponent<FishShadowAnimeSprite>();
+			Wire(shadow.AddComponent<FishShadowAnimeSprite>(), false);
+			// Its swim; its approach to the float and its fight, off until they start; its jump and its shake.
+			Wire(fish.AddComponent<FishMover2>(), false);
+			Wire(fish.AddComponent<FishMover5>(), false).enabled = false;
+			Wire(fish.AddComponent<FishMover7>(), false).enabled = false;
 			var component = fish.AddComponent<Fish>();
+			Set(component, "jump", Wire(fish.AddComponent<FishJump>(), false));
+			Set(component, "shake", Wire(fish.AddComponent<FishShake>(), false));
 			component.shadow = Wire(shadow.AddComponent<FishShadow>(), false);
 			return Wire(component, false).gameObject;
 		}));

@@ -19,22 +19,6 @@ public class FishingTests
 
 	static Transform Game(string path) { return GameObject.Find("Game").transform.Find(path); }
 
-	// A press on a dialog's button once the dialog stands open in front (a press while it opens goes nowhere).
-	static void PressOpen(Transform button)
-	{
-		var dialog = button.GetComponentInParent<DialogBase>();
-		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(dialog) && button.GetComponent<Collider>().enabled, 300), "open " + dialog.name);
-		Host.Press(button);
-	}
-
-	// The island object brought on screen, as the player scrolls to it.
-	static Transform Show(Transform target)
-	{
-		GameCamera.InstantMove(new Vector3(target.position.x, target.position.y, GameCamera.Get().transform.position.z));
-		Host.RunFrames(2);
-		return target;
-	}
-
 	// Whether the UI shows the dialog (or pop-up) of that name.
 	static bool Shown(string name) { var t = GameObject.Find("UI").transform.Find(name); return t != null && t.gameObject.activeInHierarchy; }
 
@@ -74,7 +58,7 @@ public class FishingTests
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
 		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
 
-		Host.Press(Show(digger.transform));
+		Host.Press(digger.transform);
 		var popup = UIController.sInstance.m_ExplorerPopUp;
 		Assert.True(popup.activeSelf, "pop-up " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
@@ -85,12 +69,12 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 90), "finish" + IslandFixture.Log);
 		var haul = digger.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
 		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
-		Host.Press(Show(digger.transform));
+		Host.Press(digger.transform);
 		Assert.True(Host.RunUntil(() => Shown("DialogExplorerItem"), 300), "dialog " + digger.m_ExplorerState + IslandFixture.Log);
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300), "collected");
 		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
-		PressOpen(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
+		Host.Press(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
@@ -116,7 +100,7 @@ public class FishingTests
 		var boat = FisheryController.GetUsingBoatTransform();
 		int trips = FisheryController.GetUsingBoatCount();
 
-		Host.Press(Show(boat));
+		Host.Press(boat);
 		var popup = UIController.sInstance.m_FisheryPopUp.transform;
 		Assert.True(popup.gameObject.activeSelf, IslandFixture.Log);
 		var route = popup.Find("Menu/FrontPage/Button_0");
@@ -132,7 +116,7 @@ public class FishingTests
 		Assert.All(catchOf.Keys, fish => Assert.Contains(fish, fishery.GetResultItemListByUsingRoute().Keys));
 		var before = catchOf.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
-		Host.Press(Show(boat));
+		Host.Press(boat);
 		Assert.True(Shown("FisheryResultDialog"), IslandFixture.Log);
 		foreach (var fish in catchOf)
 		{
@@ -157,7 +141,7 @@ public class FishingTests
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
 
-		Host.Press(Show(point.bucket.transform));
+		Host.Press(point.bucket.transform);
 		Assert.True(Shown("FishingPopUp"), "bait pop-up" + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/Bait_0"));
 		Assert.False(Shown("FishingPopUp"));
@@ -167,7 +151,7 @@ public class FishingTests
 		FishingController.AbortFishing();
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
-		if (Shown("DialogCaution")) PressOpen(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		if (Shown("DialogCaution")) Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
@@ -204,7 +188,7 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
 		foreach (var fish in fishes)
 			Assert.Equal(FishingController.GetFishRecord(fish.Name) != null, page.Find(fish.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
-		PressOpen(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
+		Host.Press(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
 	}
 
@@ -268,7 +252,7 @@ public class FishingTests
 		Assert.True(FisheryManager.IsBrokenUsingBoat());
 		// The broken boat's notice, closed.
 		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		PressOpen(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
+		Host.Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
 		FisheryController.BuyBoat(boat.ToString());
 	}
