@@ -40,6 +40,14 @@ public static partial class Host
 				Set(fly, "m_Animation", reward.gameObject.AddComponent<Animation>());
 				Set(fly, "m_UICropObj", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UICropAnimation>()).gameObject));
 				Set(seek, "m_GetItemAnimationPrefab", reward);
+				// Its coming and going effects: one short burst each.
+				foreach (var effect in new[] { "m_ArriveParticlePrefab", "m_LeaveParticlePrefab" })
+				{
+					var particle = Add<ParticleSystem>(effect.Substring(2), go.transform);
+					particle.loop = false;
+					particle.duration = 0.5f;
+					Set(seek, effect, particle);
+				}
 				return Wire(seek).gameObject;
 			}));
 	}

@@ -42,16 +42,35 @@ public class EventsTests
 		Host.RunFrames(2);
 	}
 
-	// A point of the object's box (around a part of it) that the game camera sees first: where the player touches it.
-	static Vector3 Shown(Transform part)
+	// A point of the object's box that the game camera sees first (nothing stands in front of it there): where the player
+	// touches it.
+	static Vector3 Shown(ObjectManager item)
 	{
 		var camera = GameCamera.Get();
-		var house = part.GetComponentInParent<ObjectManager>().transform;
-		return Enumerable.Range(0, 15).Select(i => part.position + new Vector3((i % 5 - 2) * 0.7f, (i / 5 - 1) * 0.6f, 0f)).First(p =>
+		var box = item.GetComponent<BoxCollider>();
+		return Enumerable.Range(0, 45).Select(i => item.transform.TransformPoint(box.center + Vector3.Scale(box.size, new Vector3((i % 9 - 4) / 9f, (i / 9 - 2) / 5f, 0f)))).First(p =>
 		{
 			RaycastHit hit;
-			return Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(p)), out hit) && hit.transform == house;
+			return Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(p)), out hit) && hit.transform == item.transform;
 		});
+	}
+
+	// The player's tap on the island at a point (as Host.Press taps an object's middle).
+	static void Tap(Vector3 at)
+	{
+		Vector3 point = GameCamera.Get().WorldToScreenPoint(at);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
+	}
+
+	// The player slides the island along by dx screen points (the view follows the finger back).
+	static void Slide(float dx)
+	{
+		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(568f + i * dx / 6f, 600f, 0f), true, false); Host.RunFrames(1); }
+		EngineLoop.FeedMouse(new Vector3(568f + dx, 600f, 0f), false, false);
+		Host.RunFrames(30);
 	}
 
 	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the merchant's button takes
@@ -61,6 +80,8 @@ public class EventsTests
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.AddBoxItemList(item, 1);
 		Assert.True(Host.RunUntil(Idle, 300));
+		// (slid aside first, so it comes down on ground the other jobs leave free, and back after)
+		Slide(-400f);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
@@ -76,11 +97,12 @@ public class EventsTests
 		Vector2Int near;
 		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house))
 			.OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
-		Drag(GameCamera.Get(), Shown(house.transform.Find("CompletionItem")), (Vector3)far.m_MapPoint);
+		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
 		Assert.Same(house, map.GetObject(far.m_Coord));
+		Slide(400f);
 		return house.GetComponent<EventBreedManager>();
 	}
 
@@ -93,13 +115,12 @@ public class EventsTests
 		Assert.True(breed.IsBreedable());
 		PlayerController.SetItemCount(ItemList.CORN, 2);
 
-		// The house's tap opens the feed pop-up; the corn dragged onto the house starts the breed. (Taps go to the middle
-		// of the house, where its grown item shows.)
-		var middle = breed.transform.Find("CompletionItem");
-		Host.Press(middle);
+		// The house's tap opens the feed pop-up; the corn dragged onto the house starts the breed.
+		var house = breed.GetComponent<ObjectManager>();
+		Tap(Shown(house));
 		var popUp = UIController.sInstance.m_EventBreedPopUp;
 		Assert.True(popUp.gameObject.activeSelf);
-		Drag(UICamera.Get(), popUp.m_ItemBox.Find("CORN").position, middle.position);
+		Drag(UICamera.Get(), popUp.m_ItemBox.Find("CORN").position, Shown(house));
 		Assert.True(breed.IsBreeding());
 		Assert.False(popUp.gameObject.activeSelf);
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
@@ -108,7 +129,7 @@ public class EventsTests
 		breed.SkipTime();
 		Assert.True(Host.RunUntil(() => breed.HasCompletionItem(), 60));
 		int items = PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1), points = ScoreEventPrefsAccessor.GetTotalPoint(1);
-		Host.Press(middle);
+		Tap(Shown(house));
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
 		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150));
 		Assert.False(breed.IsBreeding());
@@ -162,11 +183,15 @@ public class EventsTests
 		HideSeekEventObjectManager seek = null;
 		Assert.True(Host.RunUntil(() => (seek = Object.FindObjectOfType<HideSeekEventObjectManager>()) != null, 1500), "no cell free for it: " + MapController.sInstance.GetTransientPuttableCoords(true).Count);
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
+		// (pressed where nothing stands in front of it, a walking cat gone by)
+		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); return !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(seek.transform.position))).Any(h => h.transform.tag == "Chara"); }, 600));
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300));
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + IslandFixture.Log);
 		Assert.Equal(coins + 10, PlayerController.GetItemCount(ItemList.PANDACOIN));
 		Assert.Equal(left - 1, HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount);
+		// Seeked, it leaves the island.
+		Assert.True(Host.RunUntil(() => seek == null, 600), seek.m_State.ToString());
 		PlayerController.SetLevel(level);
 	}
 }

@@ -12,10 +12,14 @@ namespace UnityEngine
         public float emissionRate { get; set; } = 10f;
         public float time { get; set; }
         public int particleCount { get; private set; }
-        public bool isPlaying { get { return m_Playing; } }
+        // A system that does not loop stops by itself once its duration has passed since Play.
+        public bool loop { get; set; } = true;
+        public float duration { get; set; } = 5f;
+        float m_PlayedAt;
+        public bool isPlaying { get { return m_Playing && (loop || Time.time - m_PlayedAt < duration); } }
 
         public void Play() { Play(true); }
-        public void Play(bool withChildren) { foreach (var p in Family(withChildren)) p.m_Playing = true; }
+        public void Play(bool withChildren) { foreach (var p in Family(withChildren)) { p.m_Playing = true; p.m_PlayedAt = Time.time; } }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (var p in Family(withChildren)) p.m_Playing = false; }
         public void Clear() { Clear(true); }
