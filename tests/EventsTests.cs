@@ -65,6 +65,13 @@ public class EventsTests
 		Host.RunFrames(1);
 	}
 
+	// Nothing the touch code takes stands at a point of the island or in front of it (the ray through it and above meets none).
+	static bool Clear(Vector3 at)
+	{
+		var camera = GameCamera.Get();
+		return Enumerable.Range(0, 3).All(i => !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(at + new Vector3(0f, i, 0f)))).Any());
+	}
+
 	// The player slides the island along by dx screen points (the view follows the finger back).
 	static void Slide(float dx)
 	{
@@ -84,7 +91,7 @@ public class EventsTests
 		Slide(-400f);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " " + Object.FindObjectOfType<ShopDialog>().GetState() + IslandFixture.Log);
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
 		ShopAkindoDialog akindo = null;
 		Assert.True(Host.RunUntil(() => (akindo = Object.FindObjectOfType<ShopAkindoDialog>()) != null && akindo.GetState() == PanelState.OPENED, 60));
@@ -93,9 +100,10 @@ public class EventsTests
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
 		var map = MapController.sInstance;
 		Vector3 view = GameCamera.Get().transform.position;
-		// (where the game lets it stand: its nearest point is the cell's own, and the cells under it are free)
+		// (where the game lets it stand: its nearest point is the cell's own, the cells under it are free and nothing stands
+		// in front of it)
 		Vector2Int near;
-		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house))
+		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house) && Clear(g.m_MapPoint))
 			.OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
 		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
@@ -185,9 +193,10 @@ public class EventsTests
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
 		// (pressed where nothing stands in front of it, a walking cat gone by)
 		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); return !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(seek.transform.position))).Any(h => h.transform.tag == "Chara"); }, 600));
+		var cam = GameCamera.Get(); string hits = string.Join(",", Physics.RaycastAll(cam.ScreenPointToRay(cam.WorldToScreenPoint(seek.transform.position))).Select(h => h.transform.name + "/" + h.transform.tag + "/" + h.transform.root.name));
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + " " + Singleton<DialogManager>.I.ForefrontPanel + hits + IslandFixture.Log);
 		Assert.Equal(coins + 10, PlayerController.GetItemCount(ItemList.PANDACOIN));
 		Assert.Equal(left - 1, HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount);
 		// Seeked, it leaves the island.
