@@ -45,6 +45,15 @@ public static partial class Host
 		{
 			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
 		}, "ButtonOK", "ButtonByeBye");
+		// The mission board: its list of rows (each a mission's text and progress) and its title (no background art).
+		Dialog<MissionDialog>("DialogMissionBoard", d =>
+		{
+			Set(d, "m_ObjectPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("MissionObject").AddComponent<MissionObject>()).gameObject));
+			d.m_ScrollObj = At(d.transform, "Scroller");
+			Set(d, "m_scroller", d.m_ScrollObj.transform);
+			foreach (var list in new[] { "m_tabList", "m_dailySprites", "m_eventSprites", "m_normalSprites" })
+				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
+		}, "CloseButton");
 		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
 	}
 
@@ -87,6 +96,12 @@ public static partial class Host
 		// The fireworks the decoration shop sells, named as its table names them.
 		var fireworks = Rows<IslandDecoShopList.InnerClass>("IslandDecoShopList").Select(r => EngineLoop.BuildAsset(() => new GameObject(r.DecoPrefabName).AddComponent<Fireworks>().gameObject)).ToArray();
 		foreach (var island in Object.FindObjectsOfType<FriendIslandController>()) Set(island, "fireworksPrefab", fireworks);
+		// The traveler base's ground, which a tap hits.
+		foreach (var travelerBase in Object.FindObjectsOfType<TravelerBasePoint>().Where(b => b.GetComponent<Collider>() == null))
+		{
+			travelerBase.gameObject.AddComponent<BoxCollider>();
+			travelerBase.gameObject.tag = "GameObject";
+		}
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();
@@ -107,9 +122,12 @@ public static partial class Host
 		return go.transform;
 	}
 
-	// The mission board: the component the game finds on it when it is placed.
+	// The mission board: the component the game finds on it when it is placed, and the farm area's blank touch texture
+	// (touchable all over) that the touch code reads under a tap.
 	static partial void BuildItemFriends(GameObject item, ItemListParam.InnerClass row)
 	{
-		if (row.ObjectName == ItemList.MISSIONBOARD) Wire(item.AddComponent<MissionBoard>(), false);
+		if (row.ObjectName != ItemList.MISSIONBOARD) return;
+		Wire(item.AddComponent<MissionBoard>(), false);
+		item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 	}
 }

@@ -202,11 +202,14 @@ public static partial class Host
 	static Camera CameraOf(Transform target)
 	{
 		// The camera whose ray through the object meets it first (a speech bubble stands outside the UI but is seen by
-		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera.
+		// the UI camera); else the UI camera for the UI and dialogs, the title camera at boot, the game camera. A camera
+		// that shows it outside the screen does not count.
 		foreach (Camera c in Object.FindObjectsOfType<Camera>())
 		{
 			RaycastHit hit;
-			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(c.WorldToScreenPoint(target.position)), out hit))
+			Vector3 point = c.WorldToScreenPoint(target.position);
+			if (point.x < 0f || point.y < 0f || point.x > Screen.width || point.y > Screen.height) continue;
+			if (c.enabled && c.gameObject.activeInHierarchy && Physics.Raycast(c.ScreenPointToRay(point), out hit))
 				for (var t = hit.transform; t != null; t = t.parent) if (t == target) return c;
 		}
 		bool ui = target.root.name == "UI" || target.GetComponentInParent<DialogBase>() != null;

@@ -49,7 +49,7 @@ public class FriendsTests
 
 	// ---- I30 visit, like, follow: the friend's island is picked on the island map and visited; a like and a follow
 	// reach the server; home again, the own island is as it was
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
 	{
 		int friend = Friend("Nekojima", 111);
@@ -59,6 +59,7 @@ public class FriendsTests
 		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
 		FriendIslandIcon icon = null;
 		Assert.True(Host.RunUntil(() => (icon = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend)) != null, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(map), 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(icon.transform);
 		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
@@ -66,6 +67,7 @@ public class FriendsTests
 		Host.RunFrames(30);
 		Host.Press(menu.transform.Find("VisitButton"));
 		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		// The friend's save is loaded; the coins shown stay the own ones.
 		Assert.Equal(111, SaveDataManager.GetSaveData().m_commonData.user.money);
@@ -82,13 +84,25 @@ public class FriendsTests
 		Host.Press(sailor.transform.Find("ButtonOK"));
 		Assert.True(Host.RunUntil(() => ui.m_FavoriteButton.transform.Find("Friend_After_Icon").gameObject.activeSelf, 300), IslandFixture.Log);
 
+		Assert.True(Host.RunUntil(() => Idle(null) && !sailor, 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(ui.transform.Find("HomeButton"));
 		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
+		// Home again, the game shows the island map: closed by its own button.
+		map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), IslandFixture.Log);
 		Host.RunFrames(30);
+		Host.Press(map.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !map.gameObject.activeSelf && Singleton<DialogManager>.I.ForefrontPanel == null, 300), IslandFixture.Log);
 		Assert.Equal(222, PlayerController.GetMoney());
 		Assert.False(FriendIslandController.FaildLoad);
 		NoExceptions();
+	}
+
+	// The game waits for no input but the given dialog's: nothing else in front, the island taking touches, the camera still.
+	static bool Idle(DialogBase front)
+	{
+		return Singleton<DialogManager>.I.ForefrontPanel == front && (front == null ? TouchController.m_TouchableFlag : front.GetState() == PanelState.OPENED) && !GameCamera.IsMoved();
 	}
 
 	// The own island as the server keeps it.
@@ -109,7 +123,7 @@ public class FriendsTests
 
 	// ---- I32 island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
 	// coins drop by its price; the name typed in the island name dialog is the server's
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
 	{
 		PlayerController.SetMoney(1000);
@@ -139,17 +153,21 @@ public class FriendsTests
 
 	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
 	// sends joins the island's visitors and leaves when kicked out
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
 	{
 		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
-		// The base's tap handler, as the touch on its ground calls it: twice, the hint copied each time.
-		basePoint.OnTapped(basePoint.transform.position);
+		// The player looks at the base and taps its ground, twice: the hint is copied each time.
+		Vector3 view = GameCamera.Get().transform.position;
+		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
+		GameCamera.InstantMove(new Vector3(basePoint.transform.position.x, basePoint.transform.position.y, view.z));
+		Host.RunFrames(2);
+		Host.Press(basePoint.transform);
 		Assert.True(Host.RunUntil(() => GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>() != null, 30), IslandFixture.Log);
 		Host.RunFrames(100);
-		basePoint.OnTapped(basePoint.transform.position);
-		Host.RunFrames(2);
+		Host.Press(basePoint.transform);
 		Assert.NotNull(GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>());
+		GameCamera.InstantMove(view);
 
 		var travelers = EL_Singleton<TravelerController>.GetInstance();
 		Func<int> staying = () => travelers.GetServerData().comeList.Count;
@@ -161,10 +179,24 @@ public class FriendsTests
 		NoExceptions();
 	}
 
-	// ---- J34 missions: on the server's board each mission counts its own type and target up to its goal; counted and
-	// sent, a mission at its goal is completed and leaves the board, one short of it is refused
+	// A tap on the island where the game camera shows target clear of what walks in front of it (a point of its ground
+	// that the first ray hits), pressed one frame and released the next.
+	static void Tap(Transform target)
+	{
+		var camera = GameCamera.Get();
+		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(target.position + new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.4f))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
+	}
+
+	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
+	// progress; on the server's board each mission counts its own type and target up to its goal; counted and sent, a
+	// mission at its goal is completed and leaves the board, one short of it is refused
 	[Fact]
-	public void MissionsCountTheirOwnTypeAndTargetUpToTheirGoalAndKeepLocalProgressOverTheServers()
+	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
 	{
 		var map = MapController.sInstance;
 		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
@@ -191,6 +223,23 @@ public class FriendsTests
 		Assert.Equal(before[2], after[2]);
 		Assert.Equal(1, after[3]);
 
+		// The player looks at the board and taps it: the board opens on its daily list, the fireworks mission at 1/1.
+		var board = GameController.sInstance.MissionBoardBox.transform.GetChild(0);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
+		Vector3 view = GameCamera.Get().transform.position;
+		GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, view.z));
+		Host.RunFrames(2);
+		Tap(board);
+		var dialog = UIController.GetDialog<MissionDialog>("DialogMissionBoard");
+		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		var row = dialog.GetComponentsInChildren<MissionObject>().Single();
+		Assert.Equal(3, row.mission.mid);
+		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
+		Host.RunFrames(30);
+		Host.Press(dialog.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), IslandFixture.Log);
+		GameCamera.InstantMove(view);
+
 		got = false;
 		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
 		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
@@ -199,5 +248,6 @@ public class FriendsTests
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
 		Assert.True(Host.RunUntil(() => done && refused, 300), IslandFixture.Log);
 		Assert.False(counts().ContainsKey(3));
+		NoExceptions();
 	}
 }

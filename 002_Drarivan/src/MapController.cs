@@ -60,11 +60,6 @@ public class MapController : MonoBehaviour
 		}
 	}
 
-	private void OnDestroy()
-	{
-		if (sInstance == this) sInstance = null;
-	}
-
 	/// <summary>
 	/// マップ初期化: every cell of the rect, empty.
 	/// </summary>
