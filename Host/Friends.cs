@@ -96,6 +96,13 @@ public static partial class Host
 		// The fireworks the decoration shop sells, named as its table names them.
 		var fireworks = Rows<IslandDecoShopList.InnerClass>("IslandDecoShopList").Select(r => EngineLoop.BuildAsset(() => new GameObject(r.DecoPrefabName).AddComponent<Fireworks>().gameObject)).ToArray();
 		foreach (var island in Object.FindObjectsOfType<FriendIslandController>()) Set(island, "fireworksPrefab", fireworks);
+		// The order shop's parts and texture for each of its levels (0-5), which it shows once it opens: an island loaded after
+		// that (a friend's, or the own one back home) sets them up. (The integ helper does the same in IslandScene.cs: one goes.)
+		foreach (var orderShop in Object.FindObjectsOfType<OrderShopPositionManager>())
+		{
+			Set(orderShop, "m_OptionPartsPrefab", Enumerable.Range(0, 6).Select(l => EngineLoop.BuildAsset(() => new GameObject("OptionParts" + l))).ToList());
+			Set(orderShop, "m_TextureName", Enumerable.Range(0, 6).Select(l => "OrderShop" + l).ToArray());
+		}
 		// The traveler base's ground, which a tap hits.
 		foreach (var travelerBase in Object.FindObjectsOfType<TravelerBasePoint>().Where(b => b.GetComponent<Collider>() == null))
 		{

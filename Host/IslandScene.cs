@@ -145,11 +145,7 @@ public static partial class Host
 		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
-		var orderShop = Object.FindObjectOfType<OrderShopPositionManager>();
-		orderShop.m_waitCharaPrefab = chara;
-		// The order shop's parts and texture for each of its levels (0-5), which it shows once it opens.
-		Set(orderShop, "m_OptionPartsPrefab", Enumerable.Range(0, 6).Select(l => EngineLoop.BuildAsset(() => new GameObject("OptionParts" + l))).ToList());
-		Set(orderShop, "m_TextureName", Enumerable.Range(0, 6).Select(l => "OrderShop" + l).ToArray());
+		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
 		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
 		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
 		var cruise = Object.FindObjectOfType<CruiseShipManager>();
