@@ -120,15 +120,19 @@ public static partial class Host
 		popUp.gameObject.SetActive(false);
 	}
 
-	// Blank art is touchable all over its rect: the touch code reads an item's touch texture under a tap or a long press.
+	// A tree's or a rock's blank art: the touch code reads the touch texture under a tap; its middle fifth (the trunk,
+	// the stone) is touchable, the sides let taps through to what stands behind.
+	static Texture2D s_ObstacleTouchTexture;
+
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
 	{
-		if (s_TouchTexture == null)
+		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null) return;
+		if (s_ObstacleTouchTexture == null)
 		{
-			s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
+			s_ObstacleTouchTexture = new Texture2D(5, 1, TextureFormat.ARGB32, false);
+			Set(s_ObstacleTouchTexture, "m_Pixels", new[] { Color.clear, Color.clear, Color.white, Color.clear, Color.clear });
 		}
-		item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
+		item.GetComponent<exSprite>().atlas.touchTexture = s_ObstacleTouchTexture;
 	}
 
 	static ExtendBuildingObject Building(ExtendBuildingObject building)
