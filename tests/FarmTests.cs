@@ -30,16 +30,18 @@ public class FarmTests
 		Close();
 	}
 
-	// The dialogs in front closed by their close (the merchant's: not buy) buttons, front first, until the island takes touches.
+	// The dialogs in front closed by their close (the merchant's: not buy) buttons, front first, until the island takes touches;
+	// then a dialog left open under a closed one (the merchant and the shop under the short-of-coins caution), the shop last.
 	static void Close()
 	{
+		Func<DialogBase, Transform> button = d => new[] { "NotBuyButton", "CloseButton" }.Select(n => d.transform.Find(n)).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy && t.GetComponent<Collider>() != null);
 		for (int i = 0; i < 10; i++)
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null || Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90);
-			var front = Singleton<DialogManager>.I.ForefrontPanel;
-			var close = front == null ? null : front.transform.Find("CloseButton") ?? front.transform.Find("NotBuyButton");
-			if (close == null) break;
-			Host.Press(close);
+			var front = new[] { Singleton<DialogManager>.I.ForefrontPanel }.Where(d => d != null).Concat(UnityEngine.Object.FindObjectsOfType<DialogBase>()
+				.Where(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED).OrderBy(d => d is ShopDialog)).FirstOrDefault(d => button(d) != null);
+			if (front == null) break;
+			Host.Press(button(front));
 		}
 		Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
 	}
@@ -217,7 +219,11 @@ public class FarmTests
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+		// The caution closed by its button, the merchant (it shows no not-buy button for a cat) by the game's own close, the shop by its button.
 		Close();
+		UIController.CloseShopAkindoDialog();
+		Close();
+		Assert.False(UnityEngine.Object.FindObjectsOfType<DialogBase>().Any(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED), "left open" + Front());
 		NoExceptions();
 	}
 
@@ -380,9 +386,12 @@ public class FarmTests
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 
 		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+		// The detail closed by its button, the photo pressed again.
+		Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == UIController.GetDialog<DialogBase>("DialogCustomerBook"), 90), Front());
 		book.DebugUnlockRank1();
-		UIController.OpenCustomerBookDetailDialog(customer, photo);
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Host.Press(photo.transform.Find("Photo"));
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 		Close();
 		Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
