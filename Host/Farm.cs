@@ -235,6 +235,9 @@ public static partial class Host
 		}).ToArray());
 		normal.m_ShutterTanaBg.gameObject.SetActive(false);
 		Set(shutter, "m_SortFrameObjects", Enumerable.Range(0, 4).Select(i => At(shutter.transform, "SortFrame" + i)).ToArray());
+		// The tree pop-up a tap on a young tree opens.
+		if (ui.m_TreePopUp.GetComponent<Animation>() == null) ui.m_TreePopUp.AddComponent<Animation>();
+		ui.m_TreePopUp.SetActive(false);
 		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
 		var animals = ui.m_AnimalPopUp;
 		animals.AddComponent<Animation>();

@@ -142,9 +142,7 @@ public class FarmTests
 	// once the camera rests (it glides to what was tapped or bought).
 	static Vector3 Seen(Component target)
 	{
-		var camera = GameCamera.Get().transform;
-		Vector3 last = Vector3.zero;
-		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		var camera = Rest();
 		var seen = Points(target).Take(1).ToList();
 		// Out of sight (under the HUD), the player brings it to the middle of the screen.
 		if (seen.Count == 0)
@@ -157,6 +155,15 @@ public class FarmTests
 		var point = seen[0];
 		s_Hits = string.Join(",", Hits(point).Select(h => h.transform.name + "/" + h.transform.tag));
 		return point;
+	}
+
+	// The game camera once it rests.
+	static Transform Rest()
+	{
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		return camera;
 	}
 
 	static RaycastHit[] Hits(Vector3 point) { return Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point)); }
@@ -176,25 +183,37 @@ public class FarmTests
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
-		// The front one of the start fields (they overlap on the screen).
-		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State == FieldManager.FieldState.FINISH && f.m_GrowItem == ItemList.WHEAT).OrderBy(f => f.transform.position.z).First();
-		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), exp = PlayerController.GetExperience();
+		// A ripe field (the front one: the start fields overlap on the screen), else one that grows and ripens in its time, else
+		// an empty one, planted first as below.
+		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().OrderBy(f => f.m_State == FieldManager.FieldState.FINISH ? 0 : f.m_State == FieldManager.FieldState.GROWING ? 1 : 2).ThenBy(f => f.transform.position.z).FirstOrDefault();
+		Assert.True(field != null, "no field" + Front());
+		if (field.m_State == FieldManager.FieldState.NONE) Plant(field);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(field.m_GrowItem).WaitTime * 30) + 60), Front());
+		var crop = field.m_GrowItem;
+		int crops = PlayerController.GetItemCount(crop), exp = PlayerController.GetExperience();
 		Tap(field);
-		Assert.True(wheat + 2 == PlayerController.GetItemCount(ItemList.WHEAT), Front());
-		Assert.Equal(exp + GameController.GetItemParam(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
+		Assert.True(crops + 2 == PlayerController.GetItemCount(crop), Front());
+		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint, PlayerController.GetExperience());
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
-
-		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
-		Tap(field);
-		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
-		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
-		Assert.Equal(wheat + 1, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
+		Plant(field);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
 		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
 		NoExceptions();
+	}
+
+	// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
+	static void Plant(FieldManager field)
+	{
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		int wheat = PlayerController.GetItemCount(ItemList.WHEAT);
+		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
+		Tap(field);
+		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
+		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
+		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 	}
 
 	// ---- C13 cats: the shop's accept takes the price (it counts the cats); the cat lands by balloon, is glad, then goes about its work
@@ -231,10 +250,18 @@ public class FarmTests
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
-		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null && Points(c).Any());
+		// (chosen where the camera rests, and tapped at once: the cats walk)
+		Rest();
+		Character cat = null;
+		Vector3 point = Vector3.zero;
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && Reaction(c) != null && Points(c).Any())) != null, 150), "no cat" + Front());
+		point = Points(cat).First();
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
-		Tap(cat);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
  		Assert.Same(reaction, cat.lastTapReaction);
 		NoExceptions();
 	}
@@ -268,8 +295,15 @@ public class FarmTests
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
-		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().First(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
-		var hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().First(a => a.m_State == AnimalManager.AnimalState.NONE);
+		// The start coop, else one bought.
+		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().FirstOrDefault(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
+		if (coop == null)
+		{
+			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.CHICKENCOOP));
+			coop = BuyAndPlace<DomesticAnimalManager>(ItemList.CHICKENCOOP);
+		}
+		AnimalManager hen = null;
+		Assert.True(Host.RunUntil(() => (hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().FirstOrDefault(a => a.m_State == AnimalManager.AnimalState.NONE)) != null, 300), "no hungry hen" + Front());
 		// The next hen costs more than the one before.
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
