@@ -295,13 +295,8 @@ public class FarmTests
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
-		// The start coop, else one bought.
 		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().FirstOrDefault(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
-		if (coop == null)
-		{
-			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.CHICKENCOOP));
-			coop = BuyAndPlace<DomesticAnimalManager>(ItemList.CHICKENCOOP);
-		}
+		Assert.True(coop != null, "no coop" + Front());
 		AnimalManager hen = null;
 		Assert.True(Host.RunUntil(() => (hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().FirstOrDefault(a => a.m_State == AnimalManager.AnimalState.NONE)) != null, 300), "no hungry hen" + Front());
 		// The next hen costs more than the one before.
