@@ -104,7 +104,15 @@ public class FarmTests
 			Host.RunFrames(2);
 		}
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving at " + placed.m_Coord + " free " + free + landed + Front());
+		if (!Host.RunUntil(() => !TouchController.IsMovingMode(), 60))
+		{
+			// Not placed: the purchase is called off by the cancel button (the island as it was) before the test fails.
+			string state = "still moving at " + placed.m_Coord + " free " + free + landed + Front();
+			Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+			Host.RunUntil(() => !TouchController.IsMovingMode(), 60);
+			Close();
+			Assert.True(false, state);
+		}
 		// What the game offers next to it (one more of the same, a free one) is turned down by the cancel button.
 		Host.RunFrames(5);
 		if (TouchController.IsMovingMode()) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
