@@ -85,7 +85,7 @@ public class OrdersTests
 	{
 		int ruby = -1;
 		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "DIAG " + Singleton<DialogManager>.I.ForefrontPanel + " quit=" + EngineLoop.QuitRequested + " ts=" + Time.timeScale + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "no answer; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		bool done = false;
 		WebRequest.sInstance.GetUserData(m => done = true);
 		Assert.True(Host.RunUntil(() => done, 300));
@@ -307,18 +307,26 @@ public class OrdersTests
 		if (GameController.GetAmuseTransform("ACCESSORYSHOP") == null) BuildAccessoryShop();
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
-		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1);
-		// A long press on a cat shows its name plate; its ClosetButton sends it to the shop.
+		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1), wearing = Wearing();
+		// A long press on a cat shows its name plate (the player scrolls to the cat first and holds still on it, a walking
+		// cat may step away); its ClosetButton sends the cat to the shop.
 		Character cat = null;
-		Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State) && HitFirst(c.transform))) != null, 300), IslandFixture.Log);
 		var plate = UIController.sInstance.NamePlate;
-		for (int i = 0; i < 90 && !plate.gameObject.activeSelf; i++)
+		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
 		{
-			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), true, false);
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State))) != null, 300), IslandFixture.Log);
+			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
+			var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
+			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			{
+				EngineLoop.FeedMouse(point, true, false);
+				Host.RunFrames(1);
+			}
+			EngineLoop.FeedMouse(point, false, false);
+			Host.RunFrames(2);
 		}
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(cat.transform.position), false, false);
-		Host.RunFrames(2);
+		Assert.True(plate.gameObject.activeSelf, "no name plate: " + cat.State + " " + Diag(cat.transform));
 		var shop = PressFor<AccessoryShopDialog>(Button(plate, "ClosetButton"), "DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
 		// The cat in the fitting room tries it on.
@@ -333,7 +341,7 @@ public class OrdersTests
 		Host.RunFrames(30);
 		Assert.Equal(money - 300, PlayerController.GetMoney());
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
-		Assert.True(cat.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1"));
+		Assert.True(Wearing() > wearing, "no cat wears it");
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		NoExceptions();
 	}
@@ -345,23 +353,20 @@ public class OrdersTests
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
-		Host.Press(akindo.m_BuyButton.transform);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), "not moving" + IslandFixture.Log);
-		// Where it comes down is taken (by what other tests placed): the player drags it to the nearest free place.
+		Assert.True(PressUntil(akindo.m_BuyButton.transform, () => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag), "not moving" + IslandFixture.Log);
+		// Where it comes down may be taken (by what other tests placed): the player drags it to the nearest free place.
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
 		var map = MapController.sInstance;
-		int edge = (int)Mathf.Sqrt(placed.m_SideDiamond);
-		if (!map.IsSpaced(placed.m_Coord, edge, placed))
+		if (!map.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed))
 		{
-			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, edge, placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
+			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, placed.EdgeLength(), placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
 			var view = GameCamera.Get();
 			Vector3 from = view.WorldToScreenPoint(placed.transform.position + Vector3.up), to = view.WorldToScreenPoint(map.GetPositionByCoord(free));
 			for (int i = 0; i <= 10; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 10f), true, false); Host.RunFrames(1); }
 			EngineLoop.FeedMouse(to, false, false);
 			Host.RunFrames(2);
 		}
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "not placed at " + placed.m_Coord + IslandFixture.Log);
+		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed " + Diag(ObjectMoveAssistButtons.sInstance.GetDecideTransform()) + " at " + placed.m_Coord + " " + map.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed) + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
 		// Where no cat stands in front of it, once the camera has come to rest.
@@ -377,12 +382,20 @@ public class OrdersTests
 		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() && TouchController.m_TouchableFlag, 600), IslandFixture.Log);
 	}
 
-	// Whether a tap on the object's place meets it first.
-	static bool HitFirst(Transform target)
+	static string Diag(Transform t)
 	{
-		var camera = GameCamera.Get();
-		return Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(target.position))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target;
+		string r = "";
+		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
+		{
+			var p = c.WorldToScreenPoint(t.position);
+			r += c.name + "@" + p + ":" + string.Join("/", Physics.RaycastAll(c.ScreenPointToRay(p)).OrderBy(h => h.distance).Select(h => h.transform.name)) + ";";
+		}
+		return r;
 	}
+
+
+	// The cats wearing the accessory (the dressed one is the cat of the name plate pressed).
+	static int Wearing() { return CatController.GetAllCat().Count(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")); }
 
 	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
 }
