@@ -21,17 +21,21 @@ public class BuildTests
 	static GameObject Dialog(string name) { var ui = GameObject.Find("UI"); var t = ui == null ? null : ui.transform.Find(name); return t == null ? null : t.gameObject; }
 
 	// Open and taking presses.
-	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED; }
+	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(d.GetComponent<DialogBase>()); }
 
 	// The HUD's shop button, then the shelf item's icon: the merchant asks.
 	static void TapInShop(ItemList item)
 	{
+		Assert.True(Host.RunUntil(Idle, 150), "not idle");
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
 	}
+
+	// Nothing in front, the island taking touches.
+	static bool Idle() { return Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag && !TouchController.IsMovingMode() && !UIController.sInstance.IsLockDialog; }
 
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
@@ -60,7 +64,7 @@ public class BuildTests
 	}
 
 	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
 		int price = GameController.GetCoinPrice(ItemList.BLUEBENCH);
@@ -76,12 +80,14 @@ public class BuildTests
 		Host.RunFrames(10);
 		Assert.False(TouchController.IsMovingMode());
 		Assert.Equal(50, PlayerController.GetMoney());
-		Assert.True(Host.RunUntil(() => Dialog("DialogCaution") != null && Dialog("DialogCaution").activeInHierarchy, 60));
-		// The dialogs put away for the next test.
-		UIController.CloseDialog("DialogCaution");
-		UIController.CloseShopAkindoDialog();
-		UIController.CloseDialog("DialogSHOP");
-		Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 120);
+		// Refused: the caution; the dialogs closed by their own buttons for the next test.
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 60));
+		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
+		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
 	}
 
 	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned
@@ -110,7 +116,7 @@ public class BuildTests
 	}
 
 	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
-	[Fact(Skip = "Passes on its own; in the full run of the shared island it fails after other areas' tests (integration open)")]
+	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
 	{
 		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
@@ -130,10 +136,10 @@ public class BuildTests
 	}
 
 	// ---- B12 switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
-	// (the way back stops while island 1's order shop has no option-part prefabs: OrderShopPositionManager.GenerateOptionParts)
-	[Fact(Skip = "island 1's reload throws in OrderShopPositionManager.GenerateOptionParts (m_OptionPartsPrefab empty)")]
+	[Fact]
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
+		int level = PlayerController.GetLevel();
 		GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
 		var tram = MapController.sInstance.GetTramObject();
 		if (!tram.HasExtended())
@@ -156,6 +162,8 @@ public class BuildTests
 		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
 		Assert.True(MapController.sInstance.GetTramObject().HasExtended());
 		Assert.NotNull(SaveDataManager.GetSaveData().m_secondIslandData);
+		// The level the other tests found.
+		PlayerController.SetLevel(level);
 	}
 
 	static void Ride(TramController tram)
