@@ -326,7 +326,7 @@ public class OrdersTests
 			EngineLoop.FeedMouse(point, false, false);
 			Host.RunFrames(2);
 		}
-		Assert.True(plate.gameObject.activeSelf, "no name plate: " + cat.State + " " + Diag(cat.transform));
+		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
 		var shop = PressFor<AccessoryShopDialog>(Button(plate, "ClosetButton"), "DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
 		// The cat in the fitting room tries it on.
@@ -366,7 +366,7 @@ public class OrdersTests
 			EngineLoop.FeedMouse(to, false, false);
 			Host.RunFrames(2);
 		}
-		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed " + Diag(ObjectMoveAssistButtons.sInstance.GetDecideTransform()) + " at " + placed.m_Coord + " " + map.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed) + IslandFixture.Log);
+		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
 		// Where no cat stands in front of it, once the camera has come to rest.
@@ -381,18 +381,6 @@ public class OrdersTests
 		EngineLoop.FeedMouse(point, false, false);
 		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() && TouchController.m_TouchableFlag, 600), IslandFixture.Log);
 	}
-
-	static string Diag(Transform t)
-	{
-		string r = "";
-		foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
-		{
-			var p = c.WorldToScreenPoint(t.position);
-			r += c.name + "@" + p + ":" + string.Join("/", Physics.RaycastAll(c.ScreenPointToRay(p)).OrderBy(h => h.distance).Select(h => h.transform.name)) + ";";
-		}
-		return r;
-	}
-
 
 	// The cats wearing the accessory (the dressed one is the cat of the name plate pressed).
 	static int Wearing() { return CatController.GetAllCat().Count(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")); }
