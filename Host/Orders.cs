@@ -291,9 +291,6 @@ public static partial class Host
 
 	static partial void BuildIslandOrders()
 	{
-		// The hammer the cats building the accessory shop swing.
-		var chara = Object.FindObjectOfType<CatController>().characterPrefab.transform;
-		if (chara.Find("hamme") == null) EngineLoop.BuildAsset(() => Add<exSprite>("hamme", chara).gameObject.AddComponent<exSpriteAnimation>());
 		var placement = ScriptableObject.CreateInstance<AccessoryTransform>();
 		placement.name = AccessoryBase;
 		placement.frameInfoArray = new List<AccessoryTransform.FrameInfo> { new AccessoryTransform.FrameInfo { scale = Vector3.one } };
