@@ -10,6 +10,7 @@ public static partial class Host
 
 	static partial void RegisterEvents()
 	{
+		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -52,6 +53,72 @@ public static partial class Host
 			}));
 	}
 
+	// ---- 28 the exchange: the dialog's shelves (each icon with its price; the badge of a group's first shelf), the trade's
+	// detail view (its trade and back buttons) and the money the trades are paid in.
+	static void BuildExchange(ExchangeDialog d)
+	{
+		var scroll = Add<ExchangeScroll>("Scroll", d.transform);
+		Set(scroll, "m_scrollTrans", At(scroll.transform, "Shelves").transform);
+		Set(scroll, "m_borderList", new exGUIBorder[0]);
+		Set(scroll, "m_shelfPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var shelf = new GameObject("Shelf").AddComponent<CommonBadgeShelf>();
+			Set(shelf, "m_iconRoot", At(shelf.transform, "Icons").transform);
+			Set(shelf, "m_shelfSprite", Add<exSpriteBorder>("ShelfSprite", shelf.transform));
+			Set(shelf, "m_badgePrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("Badge").AddComponent<CommonBadge>()).gameObject));
+			Set(shelf, "m_iconPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var icon = new GameObject("Icon").AddComponent<CommonIcon>();
+				var unlocked = At(icon.transform, "Unlocked");
+				var button = Button("Button", unlocked.transform, Vector3.zero, icon.gameObject);
+				button.GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
+				Set(icon, "m_UnlockedParam", new CommonIcon.UnlockedParam { parent = unlocked, itemIcon = ItemIcon("Item", unlocked.transform), collider = button });
+				var locked = At(icon.transform, "Locked");
+				Set(icon, "m_LockedParam", new CommonIcon.LockedParam { parent = locked, itemIcon = ItemIcon("Item", locked.transform), level = Text(At(locked.transform, "Level")) });
+				Set(Wire(icon.gameObject.AddComponent<CommonPrice>()), "m_priceItemIcon", ItemIcon("PriceItem", icon.transform));
+				return icon.gameObject;
+			}));
+			return shelf.gameObject;
+		}));
+		Set(d, "m_scroll", scroll);
+		var view = Add<ExchangeView>("Detail", d.transform);
+		for (int i = 0; i < 2; i++)
+		{
+			var button = Button(i == 1 ? "ExchangeButton" : "BackButton", view.transform, new Vector3(i * 2f - 1f, -2f, 0f), view.gameObject).GetComponent<ButtonManager>();
+			button.MethodToEnded = "OnPressed";
+			button.ButtonNo = i;
+		}
+		Set(view, "m_srcSprite", ItemIcon("Source", view.transform));
+		Set(view, "m_dstSprite", ItemIcon("Destination", view.transform));
+		Set(view, "m_currencyIcon", ItemIcon("Currency", view.transform));
+		var mannequin = Add<ExchangeMannequin>("Mannequin", view.transform);
+		var cat = CharaPrefab();
+		cat.transform.SetParent(mannequin.transform, false);
+		Set(mannequin, "m_NormalCharacter", cat.GetComponent<Character>());
+		Set(mannequin, "m_NormalCharacterAccessoryManager", cat.GetComponent<CharacterAccessoryManager>());
+		Set(mannequin, "m_NormalCharacterAnimeManager", cat.GetComponent<CharacterAnimeManager>());
+		Set(view, "m_dstMannequin", Wire(mannequin, false));
+		Set(d, "m_detail", Wire(view));
+		Set(d, "m_detailView", view.transform);
+		Set(d, "m_moneyIcon", ItemIcon("Money", d.transform));
+		var background = Add<ShopBackground>("ShopBackground", d.transform);
+		var quad = background.gameObject.AddComponent<MeshRenderer>();
+		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);
+		Set(background, "m_BackgroundRenderer", quad);
+		Set(d, "m_bg", background);
+	}
+
+	// An item's icon: its sprite and the option sprite beside it.
+	static ItemIconSprite ItemIcon(string name, Transform parent)
+	{
+		var sprite = Add<exSprite>(name, parent);
+		sprite.gameObject.AddComponent<MeshRenderer>();
+		var icon = sprite.gameObject.AddComponent<ItemIconSprite>();
+		icon.sprite = sprite;
+		icon.option = Add<exSprite>("Option", sprite.transform);
+		return Wire(icon, false);
+	}
+
 	static partial void BuildIslandEvents()
 	{
 		BuildTutorials();
@@ -69,6 +136,16 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
+		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
+		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-4f, 2f, 0f), null);
+		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";
+		exchange.GetComponent<ButtonManager>().CallBackClass = exchange.gameObject;
+		var exchangeButton = exchange.gameObject.AddComponent<ExchangeButtonManager>();
+		Set(exchangeButton, "m_ButtonSprite", Add<exSprite>("Bg", exchange.transform));
+		var exchangeIcon = Add<exSprite>("Icon", exchange.transform);
+		Set(exchangeButton, "m_IconSprite", exchangeIcon);
+		Set(exchangeButton, "m_IconSpriteRenderer", exchangeIcon.gameObject.AddComponent<MeshRenderer>());
+		Set(exchangeButton, "m_BoxCollider", exchange);
 	}
 
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)

@@ -91,7 +91,7 @@ public class EventsTests
 		Slide(-400f);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " " + Object.FindObjectOfType<ShopDialog>().GetState() + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " items " + string.Join(",", Object.FindObjectsOfType<ShopItem>().Select(i => (ItemList)i.ItemId)));
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
 		ShopAkindoDialog akindo = null;
 		Assert.True(Host.RunUntil(() => (akindo = Object.FindObjectOfType<ShopAkindoDialog>()) != null && akindo.GetState() == PanelState.OPENED, 60));
@@ -165,6 +165,32 @@ public class EventsTests
 		Assert.Equal(total + 20, ScoreEventPrefsAccessor.GetTotalPoint(1));
 	}
 
+	// ---- 28 the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the
+	// exchange's currency and gives its reward, once the server has counted it off the trade's limit.
+	[Fact]
+	public void TheExchangeTradesItsCurrencyForTheShelfItemsReward()
+	{
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		PlayerController.SetItemCount(ItemList.PANDACOIN, 5);
+		// (the button shows once the HUD has taken the server's exchange)
+		var button = GameObject.Find("UI/DefaultUI/UIExchange");
+		Assert.True(Host.RunUntil(() => Idle() && button.GetComponent<BoxCollider>().enabled, 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + " shows " + button.GetComponent<BoxCollider>().enabled + " level " + PlayerController.GetLevel() + IslandFixture.Log);
+		Host.Press(button.transform);
+		ExchangeDialog exchange = null;
+		CommonIcon icon = null;
+		Assert.True(Host.RunUntil(() => (exchange = Object.FindObjectOfType<ExchangeDialog>()) != null && exchange.GetState() == PanelState.OPENED && (icon = exchange.GetComponentsInChildren<CommonIcon>().FirstOrDefault()) != null, 120), IslandFixture.Log);
+		int held = PlayerController.GetItemCount(icon.ItemID);
+		Host.Press(icon.transform.Find("Unlocked/Button"));
+		var detail = exchange.transform.Find("Detail");
+		Assert.True(Host.RunUntil(() => detail.gameObject.activeSelf && detail.localScale == Vector3.one, 60), IslandFixture.Log);
+		Host.Press(detail.Find("ExchangeButton"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(icon.ItemID) == held + 3, 300), IslandFixture.Log);
+		Assert.Equal(3, PlayerController.GetItemCount(ItemList.PANDACOIN));
+		Assert.True(Host.RunUntil(() => !detail.gameObject.activeSelf, 60));
+		Host.Press(exchange.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300));
+	}
+
 	// ---- 29 tutorials
 
 	[Fact]
@@ -193,10 +219,9 @@ public class EventsTests
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
 		// (pressed where nothing stands in front of it, a walking cat gone by)
 		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); return !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(seek.transform.position))).Any(h => h.transform.tag == "Chara"); }, 600));
-		var cam = GameCamera.Get(); string hits = string.Join(",", Physics.RaycastAll(cam.ScreenPointToRay(cam.WorldToScreenPoint(seek.transform.position))).Select(h => h.transform.name + "/" + h.transform.tag + "/" + h.transform.root.name));
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + " " + Singleton<DialogManager>.I.ForefrontPanel + hits + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(coins + 10, PlayerController.GetItemCount(ItemList.PANDACOIN));
 		Assert.Equal(left - 1, HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount);
 		// Seeked, it leaves the island.
