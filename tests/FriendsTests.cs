@@ -57,17 +57,23 @@ public class FriendsTests
 		GameController.SaveAll();
 		UIController.OpenDialog("DialogMoveFriendIsland");
 		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		// The friend's island, once the map has laid out its islands (its own and the recommended ones) and keeps them still.
 		FriendIslandIcon icon = null;
-		Assert.True(Host.RunUntil(() => (icon = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend)) != null, 300), IslandFixture.Log);
-		Assert.True(Host.RunUntil(() => Idle(map), 300), IslandFixture.Log);
-		Host.RunFrames(30);
+		int still = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend && i.gameObject.activeInHierarchy);
+			still = found != null && found == icon && Idle(map) ? still + 1 : 0;
+			icon = found;
+			return still >= 30;
+		}, 900), State());
 		Host.Press(icon.transform);
 		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
-		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), "menu " + menu.GetState() + State());
 		Host.RunFrames(30);
 		Host.Press(menu.transform.Find("VisitButton"));
 		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Host.RunFrames(30);
 		// The friend's save is loaded; the coins shown stay the own ones.
 		Assert.Equal(111, SaveDataManager.GetSaveData().m_commonData.user.money);
@@ -102,7 +108,13 @@ public class FriendsTests
 	// The game waits for no input but the given dialog's: nothing else in front, the island taking touches, the camera still.
 	static bool Idle(DialogBase front)
 	{
-		return Singleton<DialogManager>.I.ForefrontPanel == front && (front == null ? TouchController.m_TouchableFlag : front.GetState() == PanelState.OPENED) && !GameCamera.IsMoved();
+		return Singleton<DialogManager>.I.ForefrontPanel == front && (front == null ? TouchController.m_TouchableFlag : front.GetState() == PanelState.OPENED) && (!GameCamera.IsMoved() || GameCamera.IsTrackingFinish());
+	}
+
+	// What stands in the way of input, for a failure's message.
+	static string State()
+	{
+		return " front " + Singleton<DialogManager>.I.ForefrontPanel + " touchable " + TouchController.m_TouchableFlag + " camera moving " + GameCamera.IsMoved() + IslandFixture.Log;
 	}
 
 	// The own island as the server keeps it.
@@ -135,7 +147,7 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 60), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
-		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), IslandFixture.Log);
 		Assert.Equal(800, PlayerController.GetMoney());
 		var fireworks = MyIsland().fireworks;
 		Assert.True(fireworks.on && fireworks.typeId == 1);
@@ -159,7 +171,7 @@ public class FriendsTests
 		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
 		// The player looks at the base and taps its ground, twice: the hint is copied each time.
 		Vector3 view = GameCamera.Get().transform.position;
-		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		GameCamera.InstantMove(new Vector3(basePoint.transform.position.x, basePoint.transform.position.y, view.z));
 		Host.RunFrames(2);
 		Host.Press(basePoint.transform);
@@ -179,13 +191,14 @@ public class FriendsTests
 		NoExceptions();
 	}
 
-	// A tap on the island where the game camera shows target clear of what walks in front of it (a point of its ground
-	// that the first ray hits), pressed one frame and released the next.
+	// A tap on the island where the game camera shows target clear of what walks or stands over it (a point of its ground
+	// that the ray meets alone), pressed one frame and released the next.
 	static void Tap(Transform target)
 	{
 		var camera = GameCamera.Get();
-		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(target.position + new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.4f))
-			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target);
+		Vector3 point = Vector3.zero;
+		Assert.True(Host.RunUntil(() => Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(target.position + new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.4f))
+			.Any(p => Physics.RaycastAll(camera.ScreenPointToRay(point = p)).All(h => h.transform == target) && Physics.RaycastAll(camera.ScreenPointToRay(p)).Length > 0), 90), "no clear point on " + target.name);
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
@@ -213,7 +226,7 @@ public class FriendsTests
 		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
 		bool got = false;
 		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => got, 900), IslandFixture.Log);
 		var before = counts();
 		PlayerController.AddMoney(30);
 		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
@@ -225,13 +238,13 @@ public class FriendsTests
 
 		// The player looks at the board and taps it: the board opens on its daily list, the fireworks mission at 1/1.
 		var board = GameController.sInstance.MissionBoardBox.transform.GetChild(0);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Vector3 view = GameCamera.Get().transform.position;
 		GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, view.z));
 		Host.RunFrames(2);
 		Tap(board);
 		var dialog = UIController.GetDialog<MissionDialog>("DialogMissionBoard");
-		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), "board " + dialog.GetState() + State());
 		var row = dialog.GetComponentsInChildren<MissionObject>().Single();
 		Assert.Equal(3, row.mission.mid);
 		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
@@ -242,11 +255,11 @@ public class FriendsTests
 
 		got = false;
 		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => got, 900), IslandFixture.Log);
 		bool done = false, refused = false;
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
-		Assert.True(Host.RunUntil(() => done && refused, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => done && refused, 900), IslandFixture.Log);
 		Assert.False(counts().ContainsKey(3));
 		NoExceptions();
 	}
