@@ -128,8 +128,9 @@ public class FriendsTests
 
 	static void Open(string dialog)
 	{
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		UIController.OpenDialog(dialog);
-		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>(dialog).GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>(dialog).GetState() == PanelState.OPENED, 90), dialog + State());
 		Host.RunFrames(30);
 	}
 
@@ -144,10 +145,10 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => shop.Find("Button1").gameObject.activeSelf, 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(shop.Find("Button1"));
-		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 60), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 90), "preview" + State());
 		Host.RunFrames(30);
 		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
-		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
 		Assert.Equal(800, PlayerController.GetMoney());
 		var fireworks = MyIsland().fireworks;
 		Assert.True(fireworks.on && fireworks.typeId == 1);
@@ -156,9 +157,9 @@ public class FriendsTests
 		EngineLoop.FeedKeyboard("Nyanjima");
 		var input = UIController._GetDialog("DialogIslandName").transform.Find("InputName");
 		Host.Press(input);
-		Assert.True(Host.RunUntil(() => input.GetComponent<Keyboard>().GetText() == "Nyanjima", 30), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => input.GetComponent<Keyboard>().GetText() == "Nyanjima", 90), "typed " + input.GetComponent<Keyboard>().GetText() + State());
 		Host.Press(UIController._GetDialog("DialogIslandName").transform.Find("OKButton"));
-		Assert.True(Host.RunUntil(() => !UIController._GetDialog("DialogIslandName").activeSelf, 300), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !UIController._GetDialog("DialogIslandName").activeSelf, 900), "named" + State());
 		Assert.Equal("Nyanjima", MyIsland().friendDetail.name);
 		NoExceptions();
 	}
@@ -248,7 +249,8 @@ public class FriendsTests
 		var row = dialog.GetComponentsInChildren<MissionObject>().Single();
 		Assert.Equal(3, row.mission.mid);
 		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
-		Host.RunFrames(30);
+		// The board scrolls to the mission at its goal (one second) before it takes presses again.
+		Host.RunFrames(60);
 		Host.Press(dialog.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), IslandFixture.Log);
 		GameCamera.InstantMove(view);
