@@ -227,7 +227,7 @@ public class FriendsTests
 		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
 		bool got = false;
 		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => got, 900), "missions fetched" + State());
 		var before = counts();
 		PlayerController.AddMoney(30);
 		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
@@ -252,16 +252,16 @@ public class FriendsTests
 		// The board scrolls to the mission at its goal (one second) before it takes presses again.
 		Host.RunFrames(60);
 		Host.Press(dialog.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), "board closed" + State());
 		GameCamera.InstantMove(view);
 
 		got = false;
 		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => got, 900), "missions sent" + State());
 		bool done = false, refused = false;
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
-		Assert.True(Host.RunUntil(() => done && refused, 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => done && refused, 900), "completed and refused" + State());
 		Assert.False(counts().ContainsKey(3));
 		NoExceptions();
 	}
