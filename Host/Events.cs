@@ -40,6 +40,14 @@ public static partial class Host
 				Set(fly, "m_Animation", reward.gameObject.AddComponent<Animation>());
 				Set(fly, "m_UICropObj", EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UICropAnimation>()).gameObject));
 				Set(seek, "m_GetItemAnimationPrefab", reward);
+				// Its coming and going effects: one short burst each.
+				foreach (var effect in new[] { "m_ArriveParticlePrefab", "m_LeaveParticlePrefab" })
+				{
+					var particle = Add<ParticleSystem>(effect.Substring(2), go.transform);
+					particle.loop = false;
+					particle.duration = 0.5f;
+					Set(seek, effect, particle);
+				}
 				return Wire(seek).gameObject;
 			}));
 	}
@@ -51,6 +59,7 @@ public static partial class Host
 		// reward flies to.
 		var uic = Object.FindObjectOfType<UIController>();
 		var breedPopUp = uic.m_EventBreedPopUp;
+		breedPopUp.gameObject.AddComponent<Animation>();
 		breedPopUp.m_ItemBox = At(breedPopUp.transform, "ItemBox").transform;
 		breedPopUp.m_ItemPrefab = EngineLoop.BuildAsset(() =>
 		{
@@ -84,7 +93,15 @@ public static partial class Host
 		Wire(star.AddComponent<ExperienceStar>(), false);
 		star.SetActive(false);
 		breed.m_ExpStarList = new System.Collections.Generic.List<GameObject> { star };
-		Set(breed, "m_UIGetItemPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIGetItem", typeof(exSprite), typeof(MeshRenderer), typeof(ItemIconSprite)).AddComponent<UIGetItemAnimation>()).gameObject));
+		Set(breed, "m_UIGetItemPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("UIGetItem", typeof(exSprite), typeof(MeshRenderer), typeof(ItemIconSprite));
+			foreach (var part in new[] { "UIGetItemOption", "BackLight" }) Add<exSprite>(part, icon.transform);
+			At(icon.transform, "Particle");
+			return Wire(icon.AddComponent<UIGetItemAnimation>()).gameObject;
+		}));
+		// The rascal's house: where the rascal and the visiting cat walk, wait and play (the states of its cat read it).
+		if (breed.m_EventType == EventBreedManager.EventType.RASCAL) Wire(item.AddComponent<RascalEventHouse>());
 	}
 
 	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
