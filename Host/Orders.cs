@@ -330,6 +330,6 @@ public static partial class Host
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);
-		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar").AddComponent<UIExpStarAnimation>()).gameObject);
+		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 	}
 }
