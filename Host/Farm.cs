@@ -377,8 +377,9 @@ public static partial class Host
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:
-			// The fountain and stars of a lucky harvest, the crop icon that flies to the shutter.
+			// The fountain (its particles pulled down as it falls) and stars of a lucky harvest, the crop icon that flies to the shutter.
 			var fountain = Wire(Add<CropFountainManager>("CropFountain", item.transform));
+			fountain.gameObject.AddComponent<ParticleAnimator>();
 			fountain.gameObject.SetActive(false);
 			var field = item.GetComponent<FieldManager>();
 			Set(field, "m_CropFountain", fountain);
@@ -396,7 +397,9 @@ public static partial class Host
 			var bed = item.GetComponent<FlowerBedManager>();
 			Set(bed, "m_TextureOffsets", new Vector2[3]);
 			var harvest = (GameObject)typeof(FlowerBedManager).GetField("m_Harvest", ALL).GetValue(bed);
-			Wire(Add<CropFountainManager>("fountain", harvest.transform)).gameObject.SetActive(false);
+			var bedFountain = Wire(Add<CropFountainManager>("fountain", harvest.transform)).gameObject;
+			bedFountain.AddComponent<ParticleAnimator>();
+			bedFountain.SetActive(false);
 			for (int i = 0; i < 2; i++) Add<FlowerAnimationManager>("Crop_" + i, harvest.transform).m_UICropObj = UICrop();
 			break;
 		}
