@@ -201,7 +201,9 @@ public class FarmTests
 		int crops = PlayerController.GetItemCount(crop), exp = PlayerController.GetExperience();
 		Tap(field);
 		Assert.True(crops + 2 == PlayerController.GetItemCount(crop), Front());
-		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint, PlayerController.GetExperience());
+		// (a lucky harvest, past level 10, shows its fountain and gives five times the experience)
+		bool lucky = field.transform.Find("CropFountain").gameObject.activeSelf;
+		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
 		Plant(field);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
