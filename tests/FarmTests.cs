@@ -349,7 +349,9 @@ public class FarmTests
 		int count = PlayerController.GetItemCount(flower), exp = PlayerController.GetExperience();
 		Tap(bed);
 		Assert.Equal(count + 1, PlayerController.GetItemCount(flower));
-		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint, PlayerController.GetExperience());
+		// (a lucky harvest, past level 10, shows its fountain and gives five times the experience)
+		bool lucky = bed.GetComponentsInChildren<CropFountainManager>(true).Any(f => f.gameObject.activeSelf);
+		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
 		NoExceptions();
