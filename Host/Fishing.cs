@@ -90,6 +90,22 @@ public static partial class Host
 			photo.SetActive(false);
 			d.m_PhotoObject = photo;
 		}, "CloseButton");
+		// The rods the cat holds, loaded by the rod's item name: the rod's sprite that bends at its joint and the tip the line hangs from.
+		foreach (var rod in Rows<FishingRodParam.Param>("FishingRodParam"))
+			EngineLoop.RegisterResource(rod.Name.ToString(), () =>
+			{
+				var go = new GameObject(rod.Name.ToString());
+				var joint = At(go.transform, "Joint").transform;
+				var sprite = go.AddComponent<RodAnimeSprite>();
+				Set(sprite, "m_Joints", new[] { joint });
+				Set(sprite, "m_TopPoint", At(joint, "TopPoint").transform);
+				sprite.transform.Find("Joint/TopPoint").localPosition = new Vector3(-1f, 1.5f, 0f);
+				var component = go.AddComponent<FishingRod>();
+				component.MinLineLength = 1f;
+				component.MaxLineLength = 10f;
+				component.MaxBendSyncLineLength = 1f;
+				return go;
+			});
 		// The notice of a boat broken by its last trip.
 		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
 	}
@@ -99,6 +115,18 @@ public static partial class Host
 		var game = GameObject.Find("Game").transform;
 		var ui = GameObject.Find("UI").transform;
 		var uic = Object.FindObjectOfType<UIController>();
+		// The cat's rod holder, its object animation, and the cast clip's event at its fifth frame that throws the float.
+		var chara = Object.FindObjectOfType<CatController>().characterPrefab;
+		if (chara.transform.Find("FishingRod") == null) At(chara.transform, "FishingRod").AddComponent<ObjectAnimation>().clips = new ObjectAnimationClip[0];
+		if (chara.GetComponent<ObjectAnimationManager>() == null) chara.AddComponent<ObjectAnimationManager>();
+		var cast = new[] { Character.DIRECTION.Front, Character.DIRECTION.Back }.Select(d => CharacterAnimeManager.GetAnimeName(CharaAnime.FishingStart, d)).ToList();
+		foreach (var clip in chara.GetComponent<exSpriteAnimation>().animations.Where(c => cast.Contains(c.name) && c.eventInfos.Count == 0))
+		{
+			var frame = clip.frameInfos[0];
+			clip.frameInfos.Clear();
+			for (int i = 0; i < 6; i++) clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { atlas = frame.atlas, index = frame.index, length = 1f / 12f });
+			clip.eventInfos.Add(new exSpriteAnimClip.EventInfo { time = 5f / 12f, methodName = "AnimeEvent", intParam = 5 });
+		}
 		BuildFishingPoint(game, ui);
 		BuildFishery(game, ui, uic);
 		BuildExplorer(game, uic);
@@ -159,19 +187,41 @@ public static partial class Host
 			Wire(shadow.AddComponent<FishShadowAnimeSprite>(), false);
 			// Its swim; its approach to the float and its fight, off until they start; its jump and its shake.
 			Wire(fish.AddComponent<FishMover2>(), false);
-			Wire(fish.AddComponent<FishMover5>(), false).enabled = false;
+			// (it sees the float within its vision times this radius)
+			Set(Wire(fish.AddComponent<FishMover5>(), false), "discoveryRadius", 1f);
+			fish.GetComponent<FishMover5>().enabled = false;
 			Wire(fish.AddComponent<FishMover7>(), false).enabled = false;
 			var component = fish.AddComponent<Fish>();
 			Set(component, "jump", Wire(fish.AddComponent<FishJump>(), false));
 			Set(component, "shake", Wire(fish.AddComponent<FishShake>(), false));
+			component.GetComponent<FishShake>().enabled = false;
 			component.shadow = Wire(shadow.AddComponent<FishShadow>(), false);
 			return Wire(component, false).gameObject;
 		}));
 		Set(point, "m_FishManager", fishManager);
-		Set(point, "fishingFloat", Wire(Add<Float>("Float", point.transform)));
-		Set(point, "fightController", Wire(Add<FightController>("FightController", point.transform), false));
+		// The float: fish whose head enters its trigger (through the field's depth) come to it.
+		var fishingFloat = Add<Float>("Float", point.transform);
+		var near = fishingFloat.gameObject.AddComponent<BoxCollider>();
+		near.isTrigger = true;
+		near.size = new Vector3(4f, 4f, 1000f);
+		Set(point, "fishingFloat", Wire(fishingFloat));
+		// The fight in the sea before the point: its rings (the fish circles their centre), the tap pointer, the hit marks,
+		// the paths its camera frames; the gauge in the UI; the screen-wide collider that takes the taps.
+		var fight = Add<FightController>("FightController", point.transform);
+		fight.transform.localPosition = new Vector3(0f, -2f, 0f);
+		Parts(fight.transform, "CircleBox HitEffectBox CameraSuport Point:SA HitEffectObjects/StarSmall HitEffectObjects/StarBig HitEffectObjects/Batsu FishingCircle/CircleList/Circle_0");
+		fight.transform.Find("Point").GetComponent<Animation>().clip = new AnimationClip { name = "PointerAnimation", length = 0.5f };
+		foreach (var mark in fight.transform.Find("HitEffectObjects")) ((Transform)mark).gameObject.SetActive(false);
+		At(fight.transform, "FishingCircle/Particle").AddComponent<ParticleSystem>();
+		At(fight.transform, "FightPath").AddComponent<FishPath>().Points = new[] { new Vector3(-3f, 0f, 0f), new Vector3(3f, 0f, 0f), new Vector3(0f, 2f, 0f) };
+		Set(point, "fightController", Wire(fight, false));
 		At(ui, "UIFishingFight/FishGauge/MeterInner/FishIcon").transform.parent.gameObject.AddComponent<exSpriteBorder>();
-		Set(point, "fishingCircle", Wire(Add<FishingCircleController>("FishingCircle", point.transform)));
+		Set(point, "fishingCircle", Wire(fight.transform.Find("FishingCircle").gameObject.AddComponent<FishingCircleController>()));
+		var taps = ui.Find("FishingCollider");
+		taps.gameObject.tag = "Button";
+		taps.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+		taps.localPosition = new Vector3(0f, 0f, 5f);
+		taps.gameObject.SetActive(false);
 		Set(point, "linePrefab", EngineLoop.BuildAsset(() => new GameObject("FishingLine", typeof(FishingLine))));
 		Set(point, "returnButton", Add<Animation>("ReturnButton", point.transform).gameObject);
 		fishing.m_FishingPoint = Wire(point);

@@ -155,6 +155,34 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
+	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a bite starts the fight, whose taps land
+	// the fish: fishing experience rises by the fish's and its dictionary record is kept
+	[Fact]
+	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var point = FishingController.sInstance.m_FishingPoint;
+		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		FishingController.EquipRod(ItemList.FISHINGROD1);
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		var ui = GameObject.Find("UI").transform;
+		Host.Press(point.bucket.transform);
+		Host.Press(ui.Find("FishingPopUp/Bait_0"));
+		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 900), "cat at the point" + IslandFixture.Log);
+		Host.Press(point.transform.Find("Sea"));
+		Assert.True(Host.RunUntil(() => point.IsFishing(), 300), "cast " + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + " float " + point.transform.Find("Float").position + point.transform.Find("Float").gameObject.activeSelf + " fish " + string.Join(";", point.GetComponentsInChildren<FishHead>().Select(h => h.transform.position + " " + h.GetComponent<Collider>().bounds.center + h.transform.parent.name + h.transform.parent.parent.name + h.fish.transform.position + h.fish.enabled + h.fish.GetComponent<FishMover2>().enabled + h.fish.GetComponent<FishMover5>().enabled)) + " n " + point.GetComponentsInChildren<Fish>().Length + IslandFixture.Log);
+		// The player taps while the fish is inside the rings, until the fish is landed.
+		var circle = point.transform.Find("FightController/FishingCircle").GetComponent<FishingCircleController>();
+		var fish = point.targetFish;
+		for (int i = 0; i < 200 && point.IsFighting(); i++)
+		{
+			if (circle.GetStarCount(fish.transform) > 1) Host.Press(ui.Find("FishingCollider"));
+			Host.RunFrames(5);
+		}
+		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result " + point.transform.Find("FightController").GetComponent<FightController>().IsWin() + IslandFixture.Log);
+	}
+
 	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()

@@ -58,6 +58,7 @@ namespace UnityEngine
                 Broadcast("FixedUpdate", true);
                 Time.s_DeltaTime = dt;
             }
+            Physics.SendTriggers();
             foreach (var b in s_Behaviours.ToArray())
                 if (!b.m_Destroyed && !b.m_Started && b.m_Live) { b.m_Started = true; if (CallByName(b, "Start", null, true) is IEnumerator r) StartCoroutine(b, r, null); }
             Broadcast("Update", true);

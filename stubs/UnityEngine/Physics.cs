@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: ray casts against the collider boxes in the scene.
+// Stand-in for the Unity engine: ray casts against the collider boxes in the scene, and the trigger messages of overlapping boxes.
 using System;
 using System.Collections.Generic;
 
@@ -44,6 +44,41 @@ namespace UnityEngine
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
+        }
+
+        // The trigger pairs that overlapped at the last step: a collider of a rigid body's object and a trigger (either one a trigger).
+        static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+        // After the physics step: OnTriggerEnter / OnTriggerExit (with the other collider) to both objects of a pair whose boxes began / ceased to overlap.
+        internal static void SendTriggers()
+        {
+            var now = new HashSet<(Collider, Collider)>();
+            Rigidbody.s_All.RemoveAll(r => r == null);
+            var bodies = Rigidbody.s_All.FindAll(r => r.gameObject.activeInHierarchy);
+            var all = bodies.Count == 0 ? new Collider[0] : Object.FindObjectsOfType<Collider>();
+            foreach (var body in bodies)
+                foreach (var a in body.GetComponents<Collider>())
+                {
+                    if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
+                    foreach (var b in all)
+                        if (b != a && b.gameObject != a.gameObject && (a.isTrigger || b.isTrigger) && b.enabled && b.gameObject.activeInHierarchy && Overlap(a.bounds, b.bounds)) now.Add((a, b));
+                }
+            foreach (var pair in now)
+                if (s_Touching.Add(pair)) Send(pair, "OnTriggerEnter");
+            foreach (var pair in new List<(Collider, Collider)>(s_Touching))
+                if (!now.Contains(pair)) { s_Touching.Remove(pair); Send(pair, "OnTriggerExit"); }
+        }
+
+        static void Send((Collider, Collider) pair, string message)
+        {
+            if (pair.Item1 != null && pair.Item2 != null) pair.Item1.gameObject.SendMessage(message, pair.Item2, SendMessageOptions.DontRequireReceiver);
+            if (pair.Item1 != null && pair.Item2 != null) pair.Item2.gameObject.SendMessage(message, pair.Item1, SendMessageOptions.DontRequireReceiver);
+        }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+            return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
         }
 
         // Slab test; the distance is 0 when the origin is inside.

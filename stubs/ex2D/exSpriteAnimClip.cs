@@ -17,7 +17,17 @@ public class exSpriteAnimClip : ScriptableObject
 		}
 	}
 
+	// A method of the object that the clip calls when its playing time passes the event's time.
+	[System.Serializable]
+	public class EventInfo
+	{
+		public float time;
+		public string methodName;
+		public int intParam;
+	}
+
 	public List<FrameInfo> frameInfos = new List<FrameInfo>();
+	public List<EventInfo> eventInfos = new List<EventInfo>();
 	public WrapMode wrapMode = WrapMode.Once;
 	public float speed = 1.0f;
 

@@ -123,7 +123,19 @@ public class exSpriteAnimation : MonoBehaviour
 	internal void Step(float deltaTime)
 	{
 		if (!m_Playing) return;
+		float from = m_Current.time;
 		m_Current.time += deltaTime;
+		// The events whose time the step passes (a looping clip's on each pass), sent to the object's components.
+		var state = m_Current;
+		float speed = Mathf.Max(state.clip.speed, 0.0001f);
+		foreach (var e in state.clip.eventInfos.ToArray())
+		{
+			float t = e.time / speed;
+			if (state.clip.wrapMode == WrapMode.Loop && state.length > 0) t += Mathf.Floor(from / state.length) * state.length;
+			if ((from <= t && t < state.time) || (state.clip.wrapMode == WrapMode.Loop && from <= t + state.length && t + state.length < state.time))
+				SendMessage(e.methodName, e.intParam, SendMessageOptions.DontRequireReceiver);
+		}
+		if (m_Current != state) return;
 		if (m_Current.clip.wrapMode != WrapMode.Loop && m_Current.time >= m_Current.length)
 		{
 			m_Current.time = m_Current.length;
