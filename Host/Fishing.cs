@@ -52,12 +52,18 @@ public static partial class Host
 				Set(icon, "m_Index", 0);
 			}
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
-		Dialog<FishingResultUI>("UIFishingResult", d => Parts(d.transform,
-			"Bg DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
-			"Achieve_1:S Achieve_1/AnimIcon Achieve_2:S Achieve_2/AnimIcon Achieve_3:S Achieve_3/AnimIcon",
+		// The result of a catch, and the star that carries the fish's experience to the fishing gauge once it has opened.
+		Dialog<FishingResultUI>("UIFishingResult", d =>
+		{
+			Set(d, "m_UIFishPrefab", EngineLoop.BuildAsset(() => new GameObject("UIFish", typeof(exSprite), typeof(UIExpFishingAnimation))));
+			Parts(d.transform,
+			"Bg:B DetailContents:A DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
+			"Achieve_1:SA Achieve_1/AnimIcon Achieve_2:SA Achieve_2/AnimIcon Achieve_3:SA Achieve_3/AnimIcon",
 			"AchieveDetail_1:A AchieveDetail_1/Light AchieveDetail_1/ClearText_us AchieveDetail_1/AchieveText:T",
 			"AchieveDetail_2:A AchieveDetail_2/Light AchieveDetail_2/ClearText_us AchieveDetail_2/AchieveText:T",
-			"AchieveDetail_3:A AchieveDetail_3/Light AchieveDetail_3/ClearText_us AchieveDetail_3/AchieveText:T"), "CloseButton");
+			"AchieveDetail_3:A AchieveDetail_3/Light AchieveDetail_3/ClearText_us AchieveDetail_3/AchieveText:T");
+			d.transform.Find("RareLight").gameObject.AddComponent<ParticleEmitter>();
+		}, "CloseButton");
 		// The fishing level-up: its unlocked items and rewards a slot.
 		Dialog<LvUpFishingDialog>("DialogFishingLevelUp", d =>
 		{
@@ -191,6 +197,10 @@ public static partial class Host
 			Set(Wire(fish.AddComponent<FishMover5>(), false), "discoveryRadius", 1f);
 			fish.GetComponent<FishMover5>().enabled = false;
 			Wire(fish.AddComponent<FishMover7>(), false).enabled = false;
+			// The icon of the catch that flies to the shutter once the result closes (off in the prefab).
+			var got = At(fish.transform, "UIGetItem");
+			Parts(Icon(got).transform, "UIGetItemOption:S BackLight:S Particle");
+			got.SetActive(false);
 			var component = fish.AddComponent<Fish>();
 			Set(component, "jump", Wire(fish.AddComponent<FishJump>(), false));
 			Set(component, "shake", Wire(fish.AddComponent<FishShake>(), false));
@@ -217,6 +227,8 @@ public static partial class Host
 		Set(point, "fightController", Wire(fight, false));
 		At(ui, "UIFishingFight/FishGauge/MeterInner/FishIcon").transform.parent.gameObject.AddComponent<exSpriteBorder>();
 		Set(point, "fishingCircle", Wire(fight.transform.Find("FishingCircle").gameObject.AddComponent<FishingCircleController>()));
+		At(ui, "UIFishingFight/FishingExp/FishIcon").AddComponent<Animation>();
+		At(ui, "ShutterEntryPoint");
 		var taps = ui.Find("FishingCollider");
 		taps.gameObject.tag = "Button";
 		taps.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);

@@ -155,8 +155,8 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
-	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a bite starts the fight, whose taps land
-	// the fish: fishing experience rises by the fish's and its dictionary record is kept
+	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
+	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
 	[Fact]
 	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
 	{
@@ -170,17 +170,38 @@ public class FishingTests
 		Host.Press(ui.Find("FishingPopUp/Bait_0"));
 		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 900), "cat at the point" + IslandFixture.Log);
 		Host.Press(point.transform.Find("Sea"));
-		Assert.True(Host.RunUntil(() => point.IsFishing(), 300), "cast " + IslandFixture.Log);
-		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + " float " + point.transform.Find("Float").position + point.transform.Find("Float").gameObject.activeSelf + " fish " + string.Join(";", point.GetComponentsInChildren<FishHead>().Select(h => h.transform.position + " " + h.GetComponent<Collider>().bounds.center + h.transform.parent.name + h.transform.parent.parent.name + h.fish.transform.position + h.fish.enabled + h.fish.GetComponent<FishMover2>().enabled + h.fish.GetComponent<FishMover5>().enabled)) + " n " + point.GetComponentsInChildren<Fish>().Length + IslandFixture.Log);
-		// The player taps while the fish is inside the rings, until the fish is landed.
-		var circle = point.transform.Find("FightController/FishingCircle").GetComponent<FishingCircleController>();
+		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + IslandFixture.Log);
+
 		var fish = point.targetFish;
+		var caught = fish.GetItemList();
+		var record = FishingController.GetFishRecord(caught);
+		int count = record == null ? 0 : record.count, held = PlayerController.GetItemCount(caught);
+		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
+		// The player taps while the fish is well inside the rings, until it is landed.
+		var circle = point.transform.Find("FightController/FishingCircle").GetComponent<FishingCircleController>();
 		for (int i = 0; i < 200 && point.IsFighting(); i++)
 		{
 			if (circle.GetStarCount(fish.transform) > 1) Host.Press(ui.Find("FishingCollider"));
 			Host.RunFrames(5);
 		}
-		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result " + point.transform.Find("FightController").GetComponent<FightController>().IsWin() + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result" + IslandFixture.Log);
+		Assert.Equal(held + 1, PlayerController.GetItemCount(caught));
+		Assert.Equal(count + 1, FishingController.GetFishRecord(caught).count);
+		// (at the level table's last row the experience stays at its top)
+		if (FishingController.GetFishingLevelParam(level + 1) != null)
+		{
+			Assert.True(Host.RunUntil(() => FishingController.GetLevel() > level || FishingController.GetExp() > exp, 600), "experience" + IslandFixture.Log);
+			if (FishingController.GetLevel() == level) Assert.Equal(exp + FishingController.GetFishParam(caught).Exp, FishingController.GetExp());
+		}
+		Host.Press(ui.Find("UIFishingResult/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed");
+
+		// A level-up shows its dialog; then the bait pop-up asks again, and closing it sends the cat home.
+		if (Host.RunUntil(() => Shown("DialogFishingLevelUp") || Shown("FishingPopUp"), 900) && Shown("DialogFishingLevelUp"))
+			Host.Press(ui.Find("DialogFishingLevelUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => Shown("FishingPopUp"), 900), "bait again" + IslandFixture.Log);
+		Host.Press(ui.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 	}
 
 	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
