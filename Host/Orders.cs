@@ -291,9 +291,6 @@ public static partial class Host
 
 	static partial void BuildIslandOrders()
 	{
-		// The hammer the cats building the accessory shop swing.
-		var chara = Object.FindObjectOfType<CatController>().characterPrefab.transform;
-		if (chara.Find("hamme") == null) EngineLoop.BuildAsset(() => Add<exSprite>("hamme", chara).gameObject.AddComponent<exSpriteAnimation>());
 		var placement = ScriptableObject.CreateInstance<AccessoryTransform>();
 		placement.name = AccessoryBase;
 		placement.frameInfoArray = new List<AccessoryTransform.FrameInfo> { new AccessoryTransform.FrameInfo { scale = Vector3.one } };
@@ -333,6 +330,6 @@ public static partial class Host
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);
-		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar").AddComponent<UIExpStarAnimation>()).gameObject);
+		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 	}
 }

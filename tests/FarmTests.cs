@@ -30,16 +30,18 @@ public class FarmTests
 		Close();
 	}
 
-	// The dialogs in front closed by their close (the merchant's: not buy) buttons, front first, until the island takes touches.
+	// The dialogs in front closed by their close (the merchant's: not buy) buttons, front first, until the island takes touches;
+	// then a dialog left open under a closed one (the merchant and the shop under the short-of-coins caution), the shop last.
 	static void Close()
 	{
+		Func<DialogBase, Transform> button = d => new[] { "NotBuyButton", "CloseButton" }.Select(n => d.transform.Find(n)).FirstOrDefault(t => t != null && t.gameObject.activeInHierarchy && t.GetComponent<Collider>() != null);
 		for (int i = 0; i < 10; i++)
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null || Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90);
-			var front = Singleton<DialogManager>.I.ForefrontPanel;
-			var close = front == null ? null : front.transform.Find("CloseButton") ?? front.transform.Find("NotBuyButton");
-			if (close == null) break;
-			Host.Press(close);
+			var front = new[] { Singleton<DialogManager>.I.ForefrontPanel }.Where(d => d != null).Concat(UnityEngine.Object.FindObjectsOfType<DialogBase>()
+				.Where(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED).OrderBy(d => d is ShopDialog)).FirstOrDefault(d => button(d) != null);
+			if (front == null) break;
+			Host.Press(button(front));
 		}
 		Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
 	}
@@ -102,7 +104,15 @@ public class FarmTests
 			Host.RunFrames(2);
 		}
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving at " + placed.m_Coord + " free " + free + landed + Front());
+		if (!Host.RunUntil(() => !TouchController.IsMovingMode(), 60))
+		{
+			// Not placed: the purchase is called off by the cancel button (the island as it was) before the test fails.
+			string state = "still moving at " + placed.m_Coord + " free " + free + landed + Front();
+			Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+			Host.RunUntil(() => !TouchController.IsMovingMode(), 60);
+			Close();
+			Assert.True(false, state);
+		}
 		// What the game offers next to it (one more of the same, a free one) is turned down by the cancel button.
 		Host.RunFrames(5);
 		if (TouchController.IsMovingMode()) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
@@ -140,9 +150,7 @@ public class FarmTests
 	// once the camera rests (it glides to what was tapped or bought).
 	static Vector3 Seen(Component target)
 	{
-		var camera = GameCamera.Get().transform;
-		Vector3 last = Vector3.zero;
-		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		var camera = Rest();
 		var seen = Points(target).Take(1).ToList();
 		// Out of sight (under the HUD), the player brings it to the middle of the screen.
 		if (seen.Count == 0)
@@ -155,6 +163,15 @@ public class FarmTests
 		var point = seen[0];
 		s_Hits = string.Join(",", Hits(point).Select(h => h.transform.name + "/" + h.transform.tag));
 		return point;
+	}
+
+	// The game camera once it rests.
+	static Transform Rest()
+	{
+		var camera = GameCamera.Get().transform;
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.position == last; last = camera.position; return still; }, 600);
+		return camera;
 	}
 
 	static RaycastHit[] Hits(Vector3 point) { return Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point)); }
@@ -174,25 +191,39 @@ public class FarmTests
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
-		// The front one of the start fields (they overlap on the screen).
-		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State == FieldManager.FieldState.FINISH && f.m_GrowItem == ItemList.WHEAT).OrderBy(f => f.transform.position.z).First();
-		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), exp = PlayerController.GetExperience();
+		// A ripe field (the front one: the start fields overlap on the screen), else one that grows and ripens in its time, else
+		// an empty one, planted first as below.
+		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().OrderBy(f => f.m_State == FieldManager.FieldState.FINISH ? 0 : f.m_State == FieldManager.FieldState.GROWING ? 1 : 2).ThenBy(f => f.transform.position.z).FirstOrDefault();
+		Assert.True(field != null, "no field" + Front());
+		if (field.m_State == FieldManager.FieldState.NONE) Plant(field);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(field.m_GrowItem).WaitTime * 30) + 60), Front());
+		var crop = field.m_GrowItem;
+		int crops = PlayerController.GetItemCount(crop), exp = PlayerController.GetExperience();
 		Tap(field);
-		Assert.True(wheat + 2 == PlayerController.GetItemCount(ItemList.WHEAT), Front());
-		Assert.Equal(exp + GameController.GetItemParam(ItemList.WHEAT).ExperiencePoint, PlayerController.GetExperience());
+		Assert.True(crops + 2 == PlayerController.GetItemCount(crop), Front());
+		// (a lucky harvest, past level 10, shows its fountain and gives five times the experience)
+		bool lucky = field.transform.Find("CropFountain").gameObject.activeSelf;
+		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
-
-		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
-		Tap(field);
-		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
-		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
-		Assert.Equal(wheat + 1, PlayerController.GetItemCount(ItemList.WHEAT));
-		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
+		Plant(field);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
 		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
 		NoExceptions();
+	}
+
+	// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
+	static void Plant(FieldManager field)
+	{
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		int wheat = PlayerController.GetItemCount(ItemList.WHEAT);
+		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
+		Tap(field);
+		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
+		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
+		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
+		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 	}
 
 	// ---- C13 cats: the shop's accept takes the price (it counts the cats); the cat lands by balloon, is glad, then goes about its work
@@ -217,7 +248,11 @@ public class FarmTests
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
+		// The caution closed by its button, the merchant (it shows no not-buy button for a cat) by the game's own close, the shop by its button.
 		Close();
+		UIController.CloseShopAkindoDialog();
+		Close();
+		Assert.False(UnityEngine.Object.FindObjectsOfType<DialogBase>().Any(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED), "left open" + Front());
 		NoExceptions();
 	}
 
@@ -225,10 +260,18 @@ public class FarmTests
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
-		var cat = UnityEngine.Object.FindObjectsOfType<Character>().First(c => c.IsNormal() && Reaction(c) != null && Points(c).Any());
+		// (chosen where the camera rests, and tapped at once: the cats walk)
+		Rest();
+		Character cat = null;
+		Vector3 point = Vector3.zero;
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && Reaction(c) != null && Points(c).Any())) != null, 150), "no cat" + Front());
+		point = Points(cat).First();
 		var reaction = Reaction(cat);
 		cat.lastTapReaction = null;
-		Tap(cat);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
  		Assert.Same(reaction, cat.lastTapReaction);
 		NoExceptions();
 	}
@@ -262,8 +305,10 @@ public class FarmTests
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
-		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().First(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
-		var hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().First(a => a.m_State == AnimalManager.AnimalState.NONE);
+		var coop = UnityEngine.Object.FindObjectsOfType<DomesticAnimalManager>().FirstOrDefault(d => d.m_AnimalType == DomesticAnimalManager.AnimalType.CHICKEN);
+		Assert.True(coop != null, "no coop" + Front());
+		AnimalManager hen = null;
+		Assert.True(Host.RunUntil(() => (hen = coop.m_AnimalsObject.GetComponentsInChildren<AnimalManager>().FirstOrDefault(a => a.m_State == AnimalManager.AnimalState.NONE)) != null, 300), "no hungry hen" + Front());
 		// The next hen costs more than the one before.
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
@@ -380,9 +425,12 @@ public class FarmTests
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 
 		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+		// The detail closed by its button, the photo pressed again.
+		Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == UIController.GetDialog<DialogBase>("DialogCustomerBook"), 90), Front());
 		book.DebugUnlockRank1();
-		UIController.OpenCustomerBookDetailDialog(customer, photo);
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+		Host.Press(photo.transform.Find("Photo"));
+		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 		Close();
 		Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
