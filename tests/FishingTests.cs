@@ -193,6 +193,8 @@ public class FishingTests
 			Assert.True(Host.RunUntil(() => FishingController.GetLevel() > level || FishingController.GetExp() > exp, 600), "experience" + IslandFixture.Log);
 			if (FishingController.GetLevel() == level) Assert.Equal(exp + FishingController.GetFishParam(caught).Exp, FishingController.GetExp());
 		}
+		// (the result takes the close once its opening has played)
+		Assert.True(Host.RunUntil(() => !ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying, 300), "result opened");
 		Host.Press(ui.Find("UIFishingResult/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed");
 
