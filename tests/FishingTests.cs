@@ -155,6 +155,57 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
+	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
+	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
+	[Fact]
+	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint");
+		var point = FishingController.sInstance.m_FishingPoint;
+		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		FishingController.EquipRod(ItemList.FISHINGROD1);
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		var ui = GameObject.Find("UI").transform;
+		Host.Press(point.bucket.transform);
+		Host.Press(ui.Find("FishingPopUp/Bait_0"));
+		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 900), "cat at the point" + IslandFixture.Log);
+		Host.Press(point.transform.Find("Sea"));
+		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + IslandFixture.Log);
+
+		var fish = point.targetFish;
+		var caught = fish.GetItemList();
+		var record = FishingController.GetFishRecord(caught);
+		int count = record == null ? 0 : record.count, held = PlayerController.GetItemCount(caught);
+		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
+		// The player taps while the fish is well inside the rings, until it is landed.
+		var circle = point.transform.Find("FightController/FishingCircle").GetComponent<FishingCircleController>();
+		for (int i = 0; i < 200 && point.IsFighting(); i++)
+		{
+			if (circle.GetStarCount(fish.transform) > 1) Host.Press(ui.Find("FishingCollider"));
+			Host.RunFrames(5);
+		}
+		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result" + IslandFixture.Log);
+		Assert.Equal(held + 1, PlayerController.GetItemCount(caught));
+		Assert.Equal(count + 1, FishingController.GetFishRecord(caught).count);
+		// (at the level table's last row the experience stays at its top)
+		if (FishingController.GetFishingLevelParam(level + 1) != null)
+		{
+			Assert.True(Host.RunUntil(() => FishingController.GetLevel() > level || FishingController.GetExp() > exp, 600), "experience" + IslandFixture.Log);
+			if (FishingController.GetLevel() == level) Assert.Equal(exp + FishingController.GetFishParam(caught).Exp, FishingController.GetExp());
+		}
+		// (the result takes the close once its opening has played)
+		Assert.True(Host.RunUntil(() => !ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying, 300), "result opened");
+		Host.Press(ui.Find("UIFishingResult/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed");
+
+		// A level-up shows its dialog; then the bait pop-up asks again, and closing it sends the cat home.
+		if (Host.RunUntil(() => Shown("DialogFishingLevelUp") || Shown("FishingPopUp"), 900) && Shown("DialogFishingLevelUp"))
+			Host.Press(ui.Find("DialogFishingLevelUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => Shown("FishingPopUp"), 900), "bait again" + IslandFixture.Log);
+		Host.Press(ui.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
+	}
+
 	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()
