@@ -195,8 +195,10 @@ public class FishingTests
 		}
 		// (the result takes the close once its opening has played)
 		Assert.True(Host.RunUntil(() => !ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying, 300), "result opened");
+		// (a level-up's dialog may come in front of it first: the player closes that one first)
+		if (Shown("DialogFishingLevelUp")) Host.Press(ui.Find("DialogFishingLevelUp/CloseButton"));
 		Host.Press(ui.Find("UIFishingResult/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed");
+		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed; in front " + Singleton<DialogManager>.I.ForefrontPanel + " level-up " + Shown("DialogFishingLevelUp") + " playing " + ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying);
 
 		// A level-up shows its dialog; then the bait pop-up asks again, and closing it sends the cat home.
 		if (Host.RunUntil(() => Shown("DialogFishingLevelUp") || Shown("FishingPopUp"), 900) && Shown("DialogFishingLevelUp"))
