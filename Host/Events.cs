@@ -195,6 +195,8 @@ public static partial class Host
 		tc.m_TutoDialogTitle = Text(At(paper, "TitleBg"));
 		tc.m_TutoDialogComment = Text(At(paper, "CommentText"));
 		var black = Wire(Add<TutorialBlackBackGround>("BgBlack", tc.transform));
+		// (its sprite's own name: "BackGround" is the island's background, which GameObject.Find must reach)
+		black.m_BackGround.name = "BgBlackSprite";
 		black.gameObject.SetActive(false);
 		tc.m_BgBlack = black;
 		var close = Button("CloseButton", paper, new Vector3(0f, -3f, 0f), tc.gameObject);

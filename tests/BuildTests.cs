@@ -40,20 +40,22 @@ public class BuildTests
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
 
-	// The player slides the island along, so a new object comes down on other ground.
-	static void Slide()
+	// The player scrolls the island over free ground (the nearest square of five free cells), where a new object comes down.
+	static void OverFreeGround()
 	{
-		var camera = GameCamera.Get();
-		Vector3 start = camera.transform.position;
-		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(40f + i * 30f, 600f, 0f), true, false); Host.RunFrames(1); }
-		EngineLoop.FeedMouse(new Vector3(220f, 600f, 0f), false, false);
-		Host.RunFrames(30);
+		var map = MapController.sInstance;
+		var camera = GameCamera.Get().transform;
+		Vector2Int near;
+		TouchController.sInstance.CheckNearPoint(camera.position, out near);
+		var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(2, 2), 5, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).First();
+		var point = map.GetMapGrid(free).m_MapPoint;
+		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
 	}
 
 	// Buys the item through the shop and the merchant; the move assist's decide button places it.
 	static ObjectManager BuyAndPlace(ItemList item)
 	{
-		Slide();
+		OverFreeGround();
 		TapInShop(item);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90), "not moving: " + TouchController.IsMovingMode() + " " + Singleton<DialogManager>.I.ForefrontPanel + " " + TouchController.m_TouchableFlag + " money " + PlayerController.GetMoney() + IslandFixture.Log);
@@ -64,7 +66,7 @@ public class BuildTests
 	}
 
 	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
-	[Fact(Skip = "Passes on its own; in the full run it fails after the other build tests: the move assist's decide press is not taken (open)")]
+	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
 		int price = GameController.GetCoinPrice(ItemList.BLUEBENCH);
@@ -97,7 +99,7 @@ public class BuildTests
 		PlayerController.AddBoxItemList(ItemList.REDBENCH, 2);
 		int boxed = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		PlayerController.SetMoney(0);
-		Slide();
+		OverFreeGround();
 		TapInShop(ItemList.REDBENCH);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90));
@@ -119,7 +121,11 @@ public class BuildTests
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
 	{
-		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		// The bridge, else the staircase or the beach (what is still closed).
+		var firstMap = MapController.sInstance.GetFirstMapManager();
+		var sign = new[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() }.First(s => s.GetNextExtendId() >= 0);
+		Vector2Int field;
+		TouchController.sInstance.CheckNearPoint(sign.transform.position, out field);
 		int id = sign.GetNextExtendId();
 		Assert.True(id >= 0);
 		PlayerController.SetMoney(sign.GetPrice() + 500);
@@ -129,7 +135,7 @@ public class BuildTests
 		Assert.Equal(500, PlayerController.GetMoney());
 		Assert.True(sign.m_IsExtending);
 		Assert.True(Host.RunUntil(() => ExtendFieldManager.IsExtendNum(id), sign.GetExtendTime() * 30 + 60));
-		Assert.True(MapController.sInstance.GetMapGrid(new Vector2Int(10, -4)).m_IsExtended);
+		Assert.True(MapController.sInstance.GetMapGrid(field).m_IsExtended);
 		GameController.SaveAll();
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 		NoExceptions();
