@@ -19,6 +19,24 @@ public static partial class Host
 		Dialog<MapChangeDialog>("DialogMapChange", null, "CloseButton", "ButtonOK");
 		Dialog<ExtendFieldDialog>("DialogExtendField", null, "CloseButton", "ConsumeButton");
 		Dialog<ExtendField2Dialog>("DialogExtendField2", null, "CloseButton", "ConsumeButton");
+		RockStarItems();
+		// A star rock's present from the server: its icon and count; the open clip's event lets the close button work.
+		Dialog<RockStarItemDialog>("DialogRockStarItem", d =>
+		{
+			d.m_ItemSprite = ItemIcon("Item", d.transform);
+			d.m_ItemCountBg = At(d.transform, "CountBg").AddComponent<exSpriteBorder>();
+			d.m_ItemCountFont = Text(At(d.transform, "CountBg/Count"));
+			d.m_CloseButton = d.transform.Find("CloseButton").GetComponent<BoxCollider>();
+			Set(d, "m_LoadSprites", new exSprite[0]);
+			OnClipEnd(d.gameObject, "OpenRockStarItemDialog", false, "FinishEffects");
+		}, "CloseButton");
+	}
+
+	// ---- the star rocks' presents (Data/rockstar*.tsv: item, count, weight), which the server draws from or lists.
+	static void RockStarItems()
+	{
+		s_Server.rockstarItems = DataRows("rockstar").Select(r => new[] { (int)(ItemList)Enum.Parse(typeof(ItemList), r["item"]), int.Parse(r["count"]), int.Parse(r["weight"]) }).ToList();
+		s_Server.rockstarServerItems = new[] { (int)ItemList.RUBY, (int)ItemList.COIN };
 	}
 
 	static partial void BuildIslandBuild()
@@ -96,6 +114,17 @@ public static partial class Host
 		Tools(uic.m_AXPopUp, "AX");
 		Tools(uic.m_PickaxPopUp, "PICKAX");
 
+		// The cat's pickaxe swing: the clip's event at its sixth frame (the rock's dust, then its crush).
+		var chara = Object.FindObjectOfType<CatController>().characterPrefab;
+		var swing = new[] { Character.DIRECTION.Front, Character.DIRECTION.Back }.Select(d => CharacterAnimeManager.GetAnimeName(CharaAnime.Pickaxe, d)).ToList();
+		foreach (var clip in chara.GetComponent<exSpriteAnimation>().animations.Where(c => swing.Contains(c.name) && c.eventInfos.Count == 0))
+		{
+			var frame = clip.frameInfos[0];
+			clip.frameInfos.Clear();
+			for (int i = 0; i < 8; i++) clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { atlas = frame.atlas, index = frame.index, length = 1f / 12f });
+			clip.eventInfos.Add(new exSpriteAnimClip.EventInfo { time = 6f / 12f, methodName = "AnimeEvent", intParam = 6 });
+		}
+
 		// The buildings repaired or built for coins: price, build time and kind from Data/buildings*.tsv, by object name.
 		foreach (var building in Object.FindObjectsOfType<ExtendBuildingObject>())
 			if (building.name != "TramBuilder") Building(building);
@@ -126,6 +155,20 @@ public static partial class Host
 
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
 	{
+		// A star rock: its present, shown once it is broken, is the server's (a new one draws its own from the master's
+		// list); the item of it that the player taps, in front of the rock.
+		if (row.ObjectName == ItemList.ROCKSTAR)
+		{
+			var rock = item.GetComponent<RockManager>();
+			rock.m_RockType = RockManager.RockType.STAR;
+			rock.m_IsNetworkPresent = true;
+			foreach (var present in new[] { rock.m_LocalItem.gameObject, rock.m_NetworkItem })
+			{
+				present.AddComponent<BoxCollider>();
+				present.transform.localPosition = new Vector3(0f, 1f, -1f);
+				present.SetActive(false);
+			}
+		}
 		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null) return;
 		if (s_ObstacleTouchTexture == null)
 		{

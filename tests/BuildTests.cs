@@ -148,7 +148,7 @@ public class BuildTests
 		// The tree nearest the view that nothing stands in front of.
 		var camera = GameCamera.Get();
 		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
-			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward))[0].transform == t.transform);
+			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward)).Select(h => h.transform).FirstOrDefault() == t.transform);
 		var coord = tree.GetComponent<ObjectManager>().m_Coord;
 		PlayerController.AddItemCount(ItemList.AX, 1);
 		int axes = PlayerController.GetItemCount(ItemList.AX);
@@ -165,6 +165,36 @@ public class BuildTests
 		Host.RunFrames(2);
 		Assert.Equal(axes - 1, PlayerController.GetItemCount(ItemList.AX));
 		Assert.True(Host.RunUntil(() => tree == null && MapController.sInstance.GetObject(coord) == null, 900), IslandFixture.Log);
+		NoExceptions();
+	}
+
+	// ---- B11 star rocks: the star rock crushed with a pickaxe holds the server's present; its tap shows it, the close takes it in
+	[Fact]
+	public void AStarRocksPresentIsTheServersAndItsDialogShowsIt()
+	{
+		var rock = GameController.sInstance.m_StarRockBox.GetComponentsInChildren<RockManager>().First(r => r.m_IsNetworkPresent);
+		if (!rock.m_IsBroken)
+		{
+			PlayerController.AddItemCount(ItemList.PICKAX, 1);
+			Assert.True(Host.RunUntil(Idle, 150));
+			Host.Press(rock.transform);
+			var pickax = UIController.sInstance.m_PickaxPopUp.transform.Find("PICKAX");
+			Assert.True(pickax.gameObject.activeInHierarchy);
+			EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(pickax.position), true, false);
+			Host.RunFrames(2);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(rock.transform.position), true, false);
+			Host.RunFrames(3);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(rock.transform.position), false, false);
+			Host.RunFrames(2);
+			Assert.True(Host.RunUntil(() => rock.m_IsBroken, 900), "not crushed " + rock.GetState() + IslandFixture.Log);
+		}
+		int ruby = PlayerController.GetRuby();
+		Host.Press(rock.m_NetworkItem.transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogRockStarItem"), 120), "no present" + IslandFixture.Log);
+		int count = int.Parse(Dialog("DialogRockStarItem").GetComponent<RockStarItemDialog>().m_ItemCountFont.GetComponent<TextMesh>().text);
+		Assert.True(count > 0);
+		Host.Press(Dialog("DialogRockStarItem").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby + count && rock == null, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
 		NoExceptions();
 	}
 

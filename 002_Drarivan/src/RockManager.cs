@@ -30,13 +30,11 @@ public class RockManager : MonoBehaviour
 	public RockState GetState() { return m_State; }
 
 	/// <summary>
-	/// The pickaxes are paid: a cat comes to crush the rock.
+	/// The pickaxes are paid: the rock waits for the cat the touch code sends (GoCat) to crush it.
 	/// </summary>
 	public void SetDestroy()
 	{
 		m_State = RockState.DESTROY;
-		if (m_RockType == RockType.OBSTRACLE_BIG) CatController.RockBigDestroy(gameObject);
-		else CatController.RockDestroy(gameObject);
 	}
 
 	/// <summary>
@@ -121,9 +119,9 @@ public class RockManager : MonoBehaviour
 			{
 				m_Requesting = false;
 				m_IsNetworkPresent = false;
-				m_RockStarItem = (ItemList)result.type;
+				// The server gives it (ruby onto the account); the dialog's close takes it in.
+				m_RockStarItem = result.GetItemType();
 				m_RockStarItemCount = result.count;
-				PlayerController.AddItemCount(m_RockStarItem, m_RockStarItemCount);
 				UIController.OpenRockStarItemDialog(this);
 				m_RockStarItemCount = 0;
 				SettingRockStar();
