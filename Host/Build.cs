@@ -20,6 +20,13 @@ public static partial class Host
 		Dialog<ExtendFieldDialog>("DialogExtendField", null, "CloseButton", "ConsumeButton");
 		Dialog<ExtendField2Dialog>("DialogExtendField2", null, "CloseButton", "ConsumeButton");
 		RockStarItems();
+		Dialog<ShopAkindoCDPDialog>("DialogSHOPAkindoCDP", CDPParts);
+		// A custom deco item's base, under its parts.
+		foreach (var item in DataRows("cdp").Select(r => r["item"]).Distinct())
+		{
+			string name = item + "_BASE";
+			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() => Add<exSprite>("Sprite", new GameObject(name).transform).transform.parent.gameObject));
+		}
 		// A star rock's present from the server: its icon and count; the open clip's event lets the close button work.
 		Dialog<RockStarItemDialog>("DialogRockStarItem", d =>
 		{
@@ -155,6 +162,15 @@ public static partial class Host
 
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
 	{
+		// A custom deco item: its parts' genres (Data/cdp*.tsv), the object that holds the parts and their manager.
+		if (row.ShopType == ShopType.CDP_MAIN)
+		{
+			var genres = DataRows("cdp").Where(r => r["item"] == row.ObjectName.ToString())
+				.Select(r => new CustomDecoPartsInfo.CustomDecoPartsGenre { name = r["genre"], objects = r["parts"].Split(',').ToList() }).ToList();
+			Set(item.AddComponent<CustomDecoPartsInfo>(), "m_Genres", genres);
+			item.AddComponent<CustomDecoPartsObject>();
+			Wire(item.AddComponent<CDPDecopartsManager>(), false);
+		}
 		// A star rock: its present, shown once it is broken, is the server's (a new one draws its own from the master's
 		// list); the item of it that the player taps, in front of the rock.
 		if (row.ObjectName == ItemList.ROCKSTAR)
@@ -219,6 +235,16 @@ public static partial class Host
 						if (cell.Key == "islandIds") { list.Add(int.Parse(part)); continue; }
 						var item = new JsonData();
 						item["itemId"] = (int)(ItemList)Enum.Parse(typeof(ItemList), part.Trim());
+						// A custom deco item is sold with all its parts.
+						var parts = new JsonData();
+						parts.SetJsonType(JsonType.Array);
+						foreach (var sold in DataRows("cdp").Where(r => r["item"] == part.Trim()).SelectMany(r => r["parts"].Split(',')))
+						{
+							var soldPart = new JsonData();
+							soldPart["itemId"] = (int)(ItemList)Enum.Parse(typeof(ItemList), sold);
+							parts.Add(soldPart);
+						}
+						item["parts"] = parts;
 						list.Add(item);
 					}
 					category[cell.Key] = list;
@@ -298,6 +324,91 @@ public static partial class Host
 			Wire(new GameObject("ExtendShopIcon", typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>())));
 		akindo.m_ExtendCruiseShipIcon = Wire(Add<ExtendCruiseShipIconManager>("ExtendCruiseShipIcon", akindo.transform));
 		WireSettings(akindo);
+	}
+
+	// ---- the custom deco merchant: the genre tabs, the parts' buttons (four a page), the chosen parts shown on the base,
+	// the parts to buy with their ruby prices, and the buttons of its three modes (choose, the price, use ruby).
+	const int CDP_GENRES = 3, CDP_PAGE = 4;
+
+	static void CDPParts(ShopAkindoCDPDialog d)
+	{
+		var select = At(d.transform, "SelectMode").transform;
+		var result = At(d.transform, "ResultMode").transform;
+		var useRuby = At(d.transform, "UseRubyMode").transform;
+		Set(d, "m_SelectMode", select.gameObject);
+		Set(d, "m_ResultMode", result.gameObject);
+		Set(d, "m_UseRubyMode", useRuby.gameObject);
+		var tabs = new List<ShopAkindoCDPDialog.TabButtonParts>();
+		for (int i = 0; i < CDP_GENRES; i++)
+		{
+			var tab = CDPButton(i.ToString(), At(select, "Tabs").transform, new Vector3(i * 2f - 2f, 3f, -1f), d, "OnGenreButtonTapped");
+			tabs.Add(new ShopAkindoCDPDialog.TabButtonParts { parent = tab.transform, button = tab, text = Text(At(tab.transform, "Text")), color = At(tab.transform, "Color").AddComponent<exSpriteBorder>(), stamp = At(tab.transform, "Stamp").AddComponent<Animation>() });
+		}
+		Set(d, "m_TabButtonList", tabs);
+		Set(d, "m_ItemButtonParent", At(select, "Items").transform);
+		Set(d, "m_ItemButtonPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var button = CDPButton("ItemButton", null, Vector3.zero, d, "OnPartsButtonTapped");
+			CDPItemParts(button.transform);
+			return button.gameObject;
+		}));
+		Set(d, "m_ItemButtonPosition", Enumerable.Range(0, CDP_PAGE).Select(i => new Vector3(i * 1.5f - 2.25f, 1f, -1f)).ToList());
+		Set(d, "m_ResultItemList", Enumerable.Range(0, CDP_GENRES).Select(i => CDPItemParts(At(result, "Item_" + i).transform)).ToList());
+		Set(d, "m_ResultPriceList", Enumerable.Range(0, CDP_GENRES).Select(i =>
+		{
+			var price = At(result, "Price_" + i).transform;
+			return new ShopAkindoCDPDialog.PriceParts { parent = price, name = Text(At(price, "Name")), price = Text(At(price, "Price")) };
+		}).ToList());
+		var shown = At(select, "Result").transform;
+		Set(d, "m_SelectItemResult", shown);
+		Set(d, "m_SelectItemResultParam", Enumerable.Range(0, 4).Select(i => new ShopAkindoCDPDialog.SelectItemResultParam { position = new Vector3(0f, -1f, -1f), scale = 1f / (i + 1) }).ToList());
+		Set(d, "m_ResultBox", At(shown, "Box").transform);
+		// (the right arrow, button 0, turns to the next page; the left one back)
+		var left = CDPButton("LeftArrow", select, new Vector3(-3.5f, 1f, -1f), d, "OnPageButtonTapped");
+		left.ButtonNo = 1;
+		Set(d, "m_SelectItemLeftArrow", left);
+		Set(d, "m_SelectItemRightArrow", CDPButton("RightArrow", select, new Vector3(3.5f, 1f, -1f), d, "OnPageButtonTapped"));
+		var info = At(select, "Info").transform;
+		Set(d, "m_SelectModeParts", new ShopAkindoCDPDialog.SelectModeParts
+		{
+			name = Text(At(info, "Name")), price = Text(At(info, "Price")), priceLabel = At(info, "PriceLabel").AddComponent<exSpriteBorder>(),
+			priceIcon = CDPSprite(At(info, "PriceIcon")), selected = At(info, "Selected"), totalPrice = Text(At(info, "TotalPrice"))
+		});
+		Set(d, "m_ResultModeParts", new ShopAkindoCDPDialog.ResultModeParts { totalPrice = Text(At(result, "TotalPrice")) });
+		Set(d, "m_UseRubyModeParts", new ShopAkindoCDPDialog.UseRubyModeParts { totalPrice = Text(At(useRuby, "TotalPrice")) });
+		foreach (var mode in new[] { select, result, useRuby })
+		{
+			string method = mode == select ? "OnMainButtonTapped" : mode == result ? "OnResultButtonTapped" : "OnUseRubyButtonTapped";
+			CDPButton(mode == select ? "YesButton" : "BuyButton", mode, new Vector3(1.5f, -3f, -1f), d, method);
+			CDPButton(mode == select ? "NoButton" : "CancelButton", mode, new Vector3(-1.5f, -3f, -1f), d, method);
+		}
+	}
+
+	static ButtonManager CDPButton(string name, Transform parent, Vector3 position, ShopAkindoCDPDialog d, string method)
+	{
+		var button = Button(name, parent, position, d.gameObject).GetComponent<ButtonManager>();
+		button.MethodToEnded = method;
+		return button;
+	}
+
+	// A part's icon, frame, count and "now" mark.
+	static ShopAkindoCDPDialog.ItemButtonParts CDPItemParts(Transform parent)
+	{
+		var sprite = At(parent, "Sprite");
+		sprite.AddComponent<MeshRenderer>();
+		return new ShopAkindoCDPDialog.ItemButtonParts
+		{
+			parent = parent, item = CDPSprite(sprite), frame = At(parent, "Frame").AddComponent<exSpriteBorder>(),
+			countSprite = CDPSprite(At(parent, "CountSprite")), countText = Text(At(parent, "CountSprite/CountText")), now = CDPSprite(At(parent, "Now"))
+		};
+	}
+
+	// A sprite with its (blank) atlas.
+	static exSprite CDPSprite(GameObject go)
+	{
+		var sprite = go.AddComponent<exSprite>();
+		Set(sprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		return sprite;
 	}
 
 	// ---- helpers

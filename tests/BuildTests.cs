@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Drarivan.Models.Apis;
 
 /// <summary>The build jobs of the booted island (B7-B12), each from the player's presses in the Host-built scene.</summary>
 [Collection("Island")]
@@ -24,14 +25,14 @@ public class BuildTests
 	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(d.GetComponent<DialogBase>()); }
 
 	// The HUD's shop button, then the shelf item's icon: the merchant asks.
-	static void TapInShop(ItemList item)
+	static void TapInShop(ItemList item, string merchant = "DialogSHOPAkindo")
 	{
 		Assert.True(Host.RunUntil(Idle, 150), "not idle");
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
-		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+		Assert.True(Host.RunUntil(() => IsOpen(merchant), 60), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 	}
 
 	// Nothing in front, the island taking touches.
@@ -40,14 +41,16 @@ public class BuildTests
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
 
-	// The player scrolls the island over free ground (the nearest square of five free cells), where a new object comes down.
+	// The player scrolls the island to the nearest place where a new object comes down (the cell the game picks under the
+	// view) amid free ground (a square of five free cells).
 	static void OverFreeGround()
 	{
 		var map = MapController.sInstance;
 		var camera = GameCamera.Get().transform;
-		Vector2Int near;
+		Vector2Int near, landing = Vector2Int.zero;
 		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(2, 2), 5, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).First();
+		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
 		var point = map.GetMapGrid(free).m_MapPoint;
 		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
 	}
@@ -117,6 +120,39 @@ public class BuildTests
 		NoExceptions();
 	}
 
+	// ---- B9 custom deco parts: a part chosen in each genre, the missing parts' ruby taken on the server; it stands with them
+	[Fact]
+	public void ACustomDecoItemStandsWithTheChosenPartsAndTheirRubyLeavesTheServer()
+	{
+		int ruby = -1;
+		new AddGold { itemCount = 20 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		OverFreeGround();
+		TapInShop(ItemList.EUROPEANHOUSE, "DialogSHOPAkindoCDP");
+		var merchant = Dialog("DialogSHOPAkindoCDP").transform;
+		for (int genre = 0; genre < 2; genre++)
+		{
+			Host.Press(merchant.Find("SelectMode/Tabs/" + genre));
+			Host.Press(merchant.Find("SelectMode/Items/0"));
+		}
+		Host.Press(merchant.Find("SelectMode/YesButton"));
+		Assert.True(Host.RunUntil(() => merchant.Find("ResultMode").gameObject.activeInHierarchy, 30));
+		int price = int.Parse(merchant.Find("ResultMode/TotalPrice").GetComponent<TextMesh>().text);
+		Assert.Equal(GameController.GetRubyPriceAfterFixed(ItemList.BRICKHOUSE) + GameController.GetRubyPriceAfterFixed(ItemList.WOODHOUSE), price);
+		Host.Press(merchant.Find("ResultMode/BuyButton"));
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 120), "not placed" + IslandFixture.Log);
+		Assert.Same(house, MapController.sInstance.GetObject(house.m_Coord));
+		Assert.Equal(new[] { ItemList.BRICKHOUSE, ItemList.WOODHOUSE }, house.GetComponent<CustomDecoPartsObject>().GetSubObjectsItem().ToArray());
+		bool read = false;
+		WebRequest.sInstance.GetUserData(m => read = true);
+		Assert.True(Host.RunUntil(() => read, 300));
+		Assert.Equal(ruby - price, PlayerController.GetRuby());
+		NoExceptions();
+	}
+
 	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
@@ -124,8 +160,7 @@ public class BuildTests
 		// The bridge, else the staircase or the beach (what is still closed).
 		var firstMap = MapController.sInstance.GetFirstMapManager();
 		var sign = new[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() }.First(s => s.GetNextExtendId() >= 0);
-		Vector2Int field;
-		TouchController.sInstance.CheckNearPoint(sign.transform.position, out field);
+		var field = MapController.sInstance.GetNearCoord(sign.transform.position);
 		int id = sign.GetNextExtendId();
 		Assert.True(id >= 0);
 		PlayerController.SetMoney(sign.GetPrice() + 500);

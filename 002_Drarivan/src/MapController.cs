@@ -81,9 +81,8 @@ public class MapController : MonoBehaviour
 				grid.m_Coord = coord;
 				grid.m_ObjectType = MAP_ID.NONE;
 				grid.m_TileType = MAP_ID.NONE_TILE;
-				// The map point is flat (the touch code snaps to it by x and y, and sets the depth from y itself).
-				grid.m_CharaWalkPoint = GetPositionByCoord(x, y) + new Vector3(0f, 0f, -0.01f);
-				grid.m_MapPoint = new Vector3(grid.m_CharaWalkPoint.x, grid.m_CharaWalkPoint.y, 0f);
+				grid.m_MapPoint = GetPositionByCoord(x, y);
+				grid.m_CharaWalkPoint = grid.m_MapPoint + new Vector3(0f, 0f, -0.01f);
 				m_Grids.Add(coord, grid);
 			}
 		}

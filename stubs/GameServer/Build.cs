@@ -1,7 +1,8 @@
-// Stand-in for the game's server, area Build: the star rocks' presents (/rockstar/getparameter's item list, /rockstar/getitem).
+// Stand-in for the game's server, area Build: the star rocks' presents (/rockstar/getparameter's item list, /rockstar/getitem) and a custom deco item's missing parts bought for ruby (/building/buy).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 
 public partial class GameServer
 {
@@ -19,6 +20,15 @@ public partial class GameServer
 
 	partial void AddBuildPaths()
 	{
+		// A custom deco item's missing parts: their ruby price ("gold" of price) checked against the user's gold, and
+		// taken from it when doConsume; too little is refused.
+		m_api.Add("/building/buy", c =>
+		{
+			int price = (int)JsonMapper.ToObject(c.S("price"))["gold"];
+			if (c.me.gold < price) throw new Refusal(ERR_GOLD_LACK_GOLD, "lack of gold");
+			if (c.B("doConsume")) c.me.gold -= price;
+			return "{}";
+		});
 		m_ajax["/rockstar/getparameter"] = c => new
 		{
 			maxStarNum = rockstarMaxStars,
