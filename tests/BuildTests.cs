@@ -41,16 +41,16 @@ public class BuildTests
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
 
-	// The player scrolls the island to the nearest place where a new object comes down (the cell the game picks under the
-	// view) amid free ground (a square of five free cells).
+	// The player scrolls the island to a place where a new object comes down (the cell the game picks under the view) amid
+	// free ground (a square of three free cells), the farthest from the start view (away from what the other jobs place).
 	static void OverFreeGround()
 	{
 		var map = MapController.sInstance;
 		var camera = GameCamera.Get().transform;
 		Vector2Int near, landing = Vector2Int.zero;
 		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
-			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
+		var free = map.GetAllGridCoords().OrderByDescending(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(1, 1), 3, null); });
 		var point = map.GetMapGrid(free).m_MapPoint;
 		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
 	}
