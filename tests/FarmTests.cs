@@ -188,7 +188,7 @@ public class FarmTests
 	}
 
 	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
-	[Fact(Skip = "Passes on its own; in the full run it fails after the island switch test: island 1 comes back without its start fields (open)")]
+	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
 		// A ripe field (the front one: the start fields overlap on the screen), else one that grows and ripens in its time, else
@@ -301,7 +301,7 @@ public class FarmTests
 	}
 
 	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
-	[Fact(Skip = "Passes on its own; in the full run it fails after the island switch test: island 1 comes back without its start coop (open)")]
+	[Fact]
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
