@@ -75,8 +75,14 @@ public static partial class Host
 		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
 		uic.m_EventBreedPopUp = Wire(Add<EventBreedPopUp>("EventBreedPopUp", ui.transform), false);
 		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
-		// The item shutter: its frame, its clip collider and the shelf list with its header line.
-		var shutter = Add<ShutterParentManager>("ShutterParent", At(ui.transform, "Shutter").transform);
+		// The item shutter: its frame, its clip collider and the shelf list with its header line. It counts in the UI's pixels
+		// (the game's UI camera shows 800 of them high, ours 10 units) and rests shut 600 of them left of its open place,
+		// off the screen's left edge but for its grip.
+		var shutterRoot = At(ui.transform, "Shutter").transform;
+		shutterRoot.localPosition = new Vector3(-8f, 0f, 0f);
+		shutterRoot.localScale = Vector3.one * (uiCamera.orthographicSize / 400f);
+		var shutter = Add<ShutterParentManager>("ShutterParent", shutterRoot);
+		shutter.transform.localPosition = new Vector3(-600f, 0f, 0f);
 		At(Wire(Add<ShutterNormalManager>("NormalShutter", shutter.transform)).transform, "HeaderLine");
 		shutter.m_ItemInformation = Wire(Add<ShutterItemInfomation>("ItemInformation", shutter.transform), false);
 		uic.m_ShutterParent = Wire(shutter).gameObject;
@@ -92,7 +98,12 @@ public static partial class Host
 			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
 				.GetComponent<ButtonManager>().MethodToEnded = "Open";
 		}
-		Button("Config", shutter.transform, new Vector3(4f, -4f, 0f), shutter.gameObject);
+		// The shutter's grip (tapped or pulled, it slides the shutter open or shut) on its right edge, and its Config button.
+		var grip = Add<BoxCollider>("Grip", shutter.transform);
+		grip.tag = "UI";
+		grip.transform.localPosition = new Vector3(620f, 0f, 0f);
+		grip.size = new Vector3(40f, 200f, 1f);
+		Button("Config", shutter.transform, new Vector3(300f, -160f, 0f), shutter.gameObject).size = new Vector3(80f, 80f, 1f);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));

@@ -9,12 +9,11 @@ using UnityEngine;
 using Xunit;
 using Login = Drarivan.Models.Apis.Login;
 
-/// <summary>The shared parts every job rests on: the server record across restarts, the HUD and a dialog pressed through the game's input.</summary>
+/// <summary>The shared parts every job rests on: the server record across restarts.</summary>
 [Collection("Island")]
 public class HostTests
 {
 	readonly IslandFixture m_island;
-	readonly int m_exceptions = Host.Exceptions;
 
 	public HostTests(IslandFixture island)
 	{
@@ -58,30 +57,5 @@ public class HostTests
 			credentials.apiHost = credentials.toolHost = host;
 			again.Stop();
 		}
-	}
-
-	// The HUD's present box button opens the box through ButtonManager and UIController.Open; its accept-all button,
-	// pressed over the dialog, takes the server's present into the items; the close buttons close both dialogs.
-	[Fact]
-	public void TheHudOpensThePresentBoxAndItsButtonTakesThePresent()
-	{
-		int ax = PlayerController.GetItemCount(ItemList.AX);
-		Send(new GetPresent { itemId = (int)ItemList.AX, itemCount = 2 });
-		Host.Press(GameObject.Find("UI/DefaultUI/PresentBox").transform);
-		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == box, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + " lock " + UIController.sInstance.IsLockDialog + " moving " + TouchController.IsMovingMode() + " touch " + TouchController.m_TouchableFlag);
-		Assert.True(Host.RunUntil(() => box.m_PresentList != null && box.GetState() == PanelState.OPENED, 300), "not open");
-		Host.Press(box.transform.Find("AcceptMultiple"));
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.AX) == ax + 2, 300), "AX " + PlayerController.GetItemCount(ItemList.AX) + " " + ax);
-		// What was taken shows over the box; each closes by its close button.
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel is PresentGetDialog, 300));
-		for (var front = Singleton<DialogManager>.I.ForefrontPanel; front != null; front = Singleton<DialogManager>.I.ForefrontPanel)
-		{
-			Assert.True(Host.RunUntil(() => front.GetState() == PanelState.OPENED, 300));
-			Host.Press(front.transform.Find("CloseButton"));
-			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != front, 300), front.name);
-		}
-		Assert.False(box.gameObject.activeSelf);
-		Assert.Equal(m_exceptions, Host.Exceptions);
 	}
 }

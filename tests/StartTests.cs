@@ -127,11 +127,22 @@ public class StartTests
 		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
 	}
 
+	// The settings, as the player opens them: the HUD shutter's grip tapped, the shutter slides open (to 600 of its units
+	// right of its shut place: ShutterParentManager.Start), its Config button pressed.
+	internal static void OpenConfig()
+	{
+		Idle();
+		var shutter = GameObject.Find("UI").transform.Find("Shutter/ShutterParent");
+		float shut = shutter.localPosition.x;
+		Host.Press(shutter.Find("Grip"));
+		Assert.True(Host.RunUntil(() => shutter.localPosition.x == shut + 600f, 120), "shutter at " + shutter.localPosition.x + IslandFixture.Log);
+		Host.Press(shutter.Find("Config"));
+	}
+
 	// The settings' account page: an e-mail account entered with its password, the second secret question and its answer.
 	internal static void MakeAccount(string mail, string password, string answer)
 	{
-		Idle();
-		UIController.OpenDialog("DialogConfig");
+		OpenConfig();
 		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
 		Shown("DialogAdvanced", "First");
@@ -249,24 +260,27 @@ public class StartTests
 		NoExceptions();
 	}
 
+	// A serial code typed in the settings' serial dialog and sent; its refusal or the dialog closed after.
+	static void EnterSerial(string code)
+	{
+		Shown("DialogConfig", "TopGroup/SerialButton");
+		Press("DialogConfig", "TopGroup/SerialButton");
+		Shown("DialogSerialInput", "SendButton");
+		Type("DialogSerialInput", "SerialInputButton", code);
+		Press("DialogSerialInput", "SendButton");
+		Host.RunFrames(30);
+		CloseError();
+		if (Open("DialogSerialInput")) Close("DialogSerialInput");
+	}
+
 	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
 	[Fact]
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
 		int presents = Presents().list.Count;
-		Idle();
-		UIController.OpenDialog("DialogConfig");
-		Shown("DialogConfig", "TopGroup/SerialButton");
+		OpenConfig();
 		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
-		{
-			Press("DialogConfig", "TopGroup/SerialButton");
-			Shown("DialogSerialInput", "SendButton");
-			Type("DialogSerialInput", "SerialInputButton", code);
-			Press("DialogSerialInput", "SendButton");
-			Host.RunFrames(30);
-			CloseError();
-			if (Open("DialogSerialInput")) Close("DialogSerialInput");
-		}
+			EnterSerial(code);
 		var list = Presents().list;
 		Assert.True(presents + 1 == list.Count, IslandFixture.Log);
 		Assert.Equal(((int)ItemList.PICKAX).ToString(), list.Last().nm);
@@ -278,10 +292,12 @@ public class StartTests
 	[Fact]
 	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
 	{
-		bool given = false;
-		WebRequest.sInstance.InputSerialCode(1, "CAT-0001", () => given = true, () => { });
-		Assert.True(Host.RunUntil(() => given, 300), IslandFixture.Log);
+		// The presents a serial code grants, entered in the settings.
+		OpenConfig();
+		EnterSerial("CAT-0001");
+		Close("DialogConfig");
 		var held = Presents().list;
+		Assert.Contains(held, p => p.type == "catcoin");
 		Func<string, string, int> sum = (type, nm) => held.Where(p => p.type == type && (nm == null || p.nm == nm)).Sum(p => int.Parse(p.count));
 		long money = PlayerController.GetMoney() + sum("money", null);
 		int catCoin = PlayerController.GetCatCoin() + sum("catcoin", null), ruby = PlayerController.GetRuby() + sum("gold", null);
