@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Drarivan;
 using NyankoDebug;
 using UnityEngine;
@@ -12,13 +13,22 @@ public class DebugTests
 
 	static DebugCommandGUI Console() { return UnityEngine.Object.FindObjectOfType<DebugCommandGUI>(); }
 
-	// Opens the console with Return, types the line and presses its OK button.
-	static void RunLine(string line)
+	// Opens the console with Return (or three fingers held on the screen over two seconds), types the line and presses its OK button.
+	static void RunLine(string line, bool threeFingers = false)
 	{
-		EngineLoop.FeedKey(KeyCode.Return, true);
-		Host.RunFrames(1);
-		EngineLoop.FeedKey(KeyCode.Return, false);
-		Host.RunFrames(1);
+		if (threeFingers)
+			for (int frame = 0; frame < 300 && !Console().IsGUIOpen; frame++)
+			{
+				EngineLoop.FeedTouches(new[] { 100f, 150f, 200f }.Select(x => new Touch { position = new Vector2(x, 20f), phase = frame == 0 ? TouchPhase.Began : TouchPhase.Stationary }).ToArray());
+				Host.RunFrames(1);
+			}
+		else
+		{
+			EngineLoop.FeedKey(KeyCode.Return, true);
+			Host.RunFrames(1);
+			EngineLoop.FeedKey(KeyCode.Return, false);
+			Host.RunFrames(1);
+		}
 		Assert.True(Console().IsGUIOpen);
 		Host.Type(line);
 		Assert.True(Host.PressGUI("OK"));
@@ -43,17 +53,31 @@ public class DebugTests
 		Assert.Equal(before + 7, ruby);
 		Assert.False(Console().IsGUIOpen);
 
-		RunLine("no-such-command 5");
+		RunLine("no-such-command 5", true);
 		Assert.Equal(level + 1, PlayerController.GetLevel());
 		Assert.Equal(money, PlayerController.GetMoney());
 	}
 
 	[Fact]
-	public void TheMenusMoneyButtonAddsAThousandCoins()
+	public void TheMenusMoneyTimeAndItemButtonsAddCoinsAnHourAndItems()
 	{
-		long money = PlayerController.GetMoney();
+		int exceptions = Host.Exceptions;
+		long money = PlayerController.GetMoney(), time = GameController.sInstance.m_DeltaTime;
+		int carrots = PlayerController.GetItemCount(ItemList.CARROT);
 		Assert.True(Host.PressGUI("DebugMenu"));
 		Assert.True(Host.PressGUI("1K"));
 		Assert.Equal(money + 1000, PlayerController.GetMoney());
+		Assert.True(Host.PressGUI("DebugMenu"));
+		Assert.True(Host.PressGUI("+1h"));
+		// The game's clock offset, in 100 ns ticks.
+		Assert.Equal(time + 3600L * 10000000, GameController.sInstance.m_DeltaTime);
+		// The item picker: the list shown, an item chosen, ten added (the last "+10" of the menu is the items' one).
+		Assert.True(Host.PressGUI("DebugMenu"));
+		Assert.True(Host.PressGUI("Show ItemList"));
+		Assert.True(Host.PressGUI("CARROT"));
+		Assert.True(Host.PressGUI("+10", EngineLoop.GUIControls("+10").Length - 1));
+		Assert.Equal(carrots + 10, PlayerController.GetItemCount(ItemList.CARROT));
+		Assert.True(Host.PressGUI("Close"));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 }
