@@ -127,15 +127,16 @@ public class StartTests
 		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
 	}
 
-	// The settings, as the player opens them: the HUD shutter's grip tapped, the shutter slides open (to 600 of its units
-	// right of its shut place: ShutterParentManager.Start), its Config button pressed.
+	// The settings, as the player opens them: the HUD shutter's grip tapped (unless the shutter stands open), the shutter
+	// slides open until its Config button shows and stands still, that button pressed.
 	internal static void OpenConfig()
 	{
 		Idle();
 		var shutter = GameObject.Find("UI").transform.Find("Shutter/ShutterParent");
-		float shut = shutter.localPosition.x;
-		Host.Press(shutter.Find("Grip"));
-		Assert.True(Host.RunUntil(() => shutter.localPosition.x == shut + 600f, 120), "shutter at " + shutter.localPosition.x + IslandFixture.Log);
+		Func<bool> shown = () => { float x = UICamera.Get().WorldToScreenPoint(shutter.Find("Config").position).x; return x >= 0f && x <= Screen.width; };
+		if (!shown()) Host.Press(shutter.Find("Grip"));
+		float last = float.NaN;
+		Assert.True(Host.RunUntil(() => { bool still = shutter.localPosition.x == last; last = shutter.localPosition.x; return still && shown(); }, 120), "shutter at " + last + IslandFixture.Log);
 		Host.Press(shutter.Find("Config"));
 	}
 
