@@ -235,7 +235,11 @@ public static partial class Host
 		taps.localPosition = new Vector3(0f, 0f, 5f);
 		taps.gameObject.SetActive(false);
 		Set(point, "linePrefab", EngineLoop.BuildAsset(() => new GameObject("FishingLine", typeof(FishingLine))));
-		Set(point, "returnButton", Add<Animation>("ReturnButton", point.transform).gameObject);
+		// The return button shown while the cat waits for a tap on the sea: it grows in (its clip), pressed it sends the cat home.
+		var back = GameTap("ReturnButton", point.transform, new Vector3(2f, 1f, 0f), point.gameObject, "_PushReturnButton");
+		OnClipEnd(back, "OpenButton", true, null);
+		back.SetActive(false);
+		Set(point, "returnButton", back);
 		fishing.m_FishingPoint = Wire(point);
 
 		var broken = Add<ExtendBuildingObject>("BrokenFishingPoint", locater);

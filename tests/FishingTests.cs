@@ -130,7 +130,7 @@ public class FishingTests
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
-	[Fact(Skip = "Passes on its own; in the full run the cat sometimes does not go home after the bait pop-up closes (open)")]
+	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint");
@@ -148,16 +148,16 @@ public class FishingTests
 		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => point.transform.Find("FishManager").childCount > 0, 60), "fish" + IslandFixture.Log);
 		Assert.Equal(baits, PlayerController.GetItemCount(ItemList.FISHBAIT14));
-		FishingController.AbortFishing();
+		// Once the cat waits at the point for a tap on the sea, its return button sends it home.
+		var back = point.transform.Find("ReturnButton");
+		Assert.True(Host.RunUntil(() => FishingPoint.IsEnabledQuitButton() && back.gameObject.activeSelf && back.localScale == Vector3.one, 900), "return button" + IslandFixture.Log);
+		Host.Press(back);
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
-		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
-		if (Shown("DialogCaution")) Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
 	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
 	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
-	[Fact(Skip = "Passes on its own and with the other fishing tests; in the full run it fails after the island switch test: the result's close press is not taken, or the rod finds no holder on the cat (open)")]
+	[Fact]
 	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint");
