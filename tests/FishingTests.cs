@@ -37,12 +37,20 @@ public class FishingTests
 		Host.RunFrames(2);
 	}
 
-	// A repair as the repair dialog's OK starts it; it ends once its build time has passed.
-	static void Repair(string path)
+	// A repair as the player makes it: a tap on the broken building opens its repair dialog, whose OK pays the price in
+	// coins and starts it; it ends once its build time has passed.
+	static void Repair(string path, string dialog)
 	{
 		var broken = Game(path).GetComponent<ExtendBuildingObject>();
 		if (broken.HasExtended()) return;
-		broken.StartExtend();
+		if (!broken.IsExtending())
+		{
+			PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), broken.Price));
+			Host.Press(broken.transform);
+			Assert.True(Host.RunUntil(() => Shown(dialog), 60), dialog + IslandFixture.Log);
+			Host.Press(GameObject.Find("UI").transform.Find(dialog + "/ConsumeButton"));
+			Assert.True(broken.IsExtending(), "repair started");
+		}
 		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
@@ -53,7 +61,17 @@ public class FishingTests
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
 		if (!Game("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>().HasExtended()) Assert.False(digger.gameObject.activeInHierarchy);
-		Repair("ExplorerLocater/BrokenCave");
+		// The cave is reached over the bridge: the player opens it first.
+		var bridge = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		if (!bridge.HasOpenedBridge())
+		{
+			PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), bridge.GetPrice()));
+			Host.Press(bridge.transform);
+			Assert.True(Host.RunUntil(() => Shown("DialogExtendField"), 60), "bridge" + IslandFixture.Log);
+			Host.Press(GameObject.Find("UI").transform.Find("DialogExtendField/ConsumeButton"));
+			Assert.True(Host.RunUntil(bridge.HasOpenedBridge, bridge.GetExtendTime() * 30 + 60), "bridge opened");
+		}
+		Repair("ExplorerLocater/BrokenCave", "DialogExtendCave");
 		Assert.True(digger.gameObject.activeInHierarchy, "digger " + IslandFixture.Log);
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
 		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
@@ -93,7 +111,8 @@ public class FishingTests
 	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
 	{
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
-		Repair("FisheryLocater/BrokenFisheryHarbor");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
+		Repair("FisheryLocater/BrokenFisheryHarbor", "DialogExtendFishery");
 		var fishery = FisheryController.sInstance;
 		var manager = fishery.m_FisheryManager;
 		Assert.NotEqual(ItemList.NONE, fishery.m_UsingBoat);
@@ -133,7 +152,7 @@ public class FishingTests
 	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		Assert.True(point.gameObject.activeInHierarchy);
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
@@ -160,7 +179,7 @@ public class FishingTests
 	[Fact]
 	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
 		FishingController.EquipRod(ItemList.FISHINGROD1);
@@ -212,7 +231,7 @@ public class FishingTests
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		foreach (var bought in new[] { "FISHINGROD1", "FISHINGROD2" })
 			if (!FishingController.GetRodBuyStatus(bought)) FishingController.BuyRod(bought);
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
@@ -232,7 +251,7 @@ public class FishingTests
 	[Fact]
 	public void TheBookShowsEachFishInColourOnceItsRecordIsKept()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var fishes = FishingController.sInstance.fishListParam.Param;
 		if (fishes.All(f => FishingController.GetFishRecord(f.Name) == null)) FishingController.sInstance.SetFishRecord(fishes[0], fishes[0].MinSize, 0);
 		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
