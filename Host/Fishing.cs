@@ -86,16 +86,37 @@ public static partial class Host
 		{
 			d.m_ScrollObj = At(d.transform, "ScrollObj");
 			d.m_ScrollState = ScrollState.HEIGHT;
-			var photo = new GameObject("PhotoObject");
-			photo.transform.SetParent(d.transform, false);
+			// (the template the photos are copied from stands out of view; its copies take their places on the page)
+			var photo = At(d.transform, "PhotoObject");
+			photo.transform.localPosition = new Vector3(0f, 5000f, 0f);
 			var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
 			press.gameObject.AddComponent<exSpriteBorder>();
 			Parts(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
 			foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
 				mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
-			photo.SetActive(false);
 			d.m_PhotoObject = photo;
 		}, "CloseButton");
+		// A fish's page in the dictionary: its photo and shadow, name, tips and records, its three achievements with their
+		// stamps, the bait that draws it and its rarity stars.
+		Dialog<FishDictionaryDetailDialog>("DialogFishDictionaryDetail", d =>
+		{
+			d.gameObject.AddComponent<exSpriteBorder>();
+			Parts(d.transform, "PhotoBg/FishSprite:S PhotoBg/FishShadow:S NumberText:T PhotoBg/NameBg/NameText:T DetailBg/TipsText:T DetailBg/LureText PhotoBg/Bubbles",
+				"RecordBg/RecordSizeTitleText:T RecordBg/RecordSizeTitleText/RecordSizeText:T RecordBg/RecordCountTitleText:T RecordBg/RecordCountTitleText/RecordCountText:T");
+			for (int i = 1; i <= 3; i++)
+			{
+				Parts(d.transform, "AchieveBg/Achieve_" + i + ":S AchieveBg/Achieve_" + i + "/Light AchieveBg/Achieve_" + i + "/AchieveText:T AchieveBg/AchieveStamp_" + i + ":SA AchieveBg/AchieveStamp_" + i + "_us");
+				d.transform.Find("AchieveBg/Achieve_" + i).GetComponent<exSprite>().atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
+				Parts(d.transform, "DetailBg/Lures/Lure_" + i + ":S");
+			}
+			for (int star = 0; star < 5; star++)
+				Parts(d.transform, "PhotoBg/Stars/star_" + star + ":S");
+			foreach (Transform star in d.transform.Find("PhotoBg/Stars"))
+				star.GetComponent<exSprite>().atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n }));
+			Set(d, "m_LureTextPos", Enumerable.Range(0, 3).Select(i => new Vector3(i * -50f, 0f, 0f)).ToArray());
+		}, "CloseButton");
+		// What the server answered to an achievement's reward: taken, taken before, or no answer.
+		Dialog<FishingAchieveAcceptDialog>("DialogFishingAchieveAccept", d => Parts(d.transform, "MessageText:T AchieveAccept AchieveExist AchieveNetworkError"), "CloseButton");
 		// The rods the cat holds, loaded by the rod's item name: the rod's sprite that bends at its joint and the tip the line hangs from.
 		foreach (var rod in Rows<FishingRodParam.Param>("FishingRodParam"))
 			EngineLoop.RegisterResource(rod.Name.ToString(), () =>

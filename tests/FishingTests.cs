@@ -247,20 +247,41 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
 	}
 
-	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record
+	// Whether the fish's record has an achievement reached whose reward is not yet taken (1 reached, 2 shown, 3 taken).
+	static bool Pending(ItemList fish)
+	{
+		var record = FishingController.GetFishRecord(fish);
+		return record != null && new[] { record.achieve1_state, record.achieve2_state, record.achieve3_state }.Any(a => a == 1 || a == 2);
+	}
+
+	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record; a
+	// fish's page takes the rewards of its reached achievements from the server, once
 	[Fact]
-	public void TheBookShowsEachFishInColourOnceItsRecordIsKept()
+	public void TheBookShowsEachFishInColourOnceItsRecordIsKeptAndItsPageTakesTheAchievementsRewards()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var fishes = FishingController.sInstance.fishListParam.Param;
-		if (fishes.All(f => FishingController.GetFishRecord(f.Name) == null)) FishingController.sInstance.SetFishRecord(fishes[0], fishes[0].MinSize, 0);
+		// (a catch of a fish not yet caught reaches its first achievement)
+		var fish = fishes.FirstOrDefault(f => Pending(f.Name)) ?? fishes.First(f => FishingController.GetFishRecord(f.Name) == null);
+		if (!Pending(fish.Name)) FishingController.sInstance.SetFishRecord(fish, fish.MinSize, 0);
 		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
 		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
-		var page = GameObject.Find("UI").transform.Find("DialogFishDictionary/ScrollObj");
+		var ui = GameObject.Find("UI").transform;
+		var page = ui.Find("DialogFishDictionary/ScrollObj");
 		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
-		foreach (var fish in fishes)
-			Assert.Equal(FishingController.GetFishRecord(fish.Name) != null, page.Find(fish.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
-		Host.Press(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
+		foreach (var f in fishes)
+			Assert.Equal(FishingController.GetFishRecord(f.Name) != null, page.Find(f.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
+
+		Host.Press(page.Find(fish.Name + "/Photo"));
+		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionaryDetail"), 60), "page" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Shown("DialogFishingAchieveAccept"), 300), "reward" + IslandFixture.Log);
+		Assert.True(ui.Find("DialogFishingAchieveAccept/AchieveAccept").gameObject.activeSelf);
+		Assert.False(Pending(fish.Name));
+		Host.Press(ui.Find("DialogFishingAchieveAccept/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishingAchieveAccept"), 90), "reward closed");
+		Host.Press(ui.Find("DialogFishDictionaryDetail/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionaryDetail"), 90), "page closed");
+		Host.Press(ui.Find("DialogFishDictionary/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
 	}
 

@@ -24,8 +24,8 @@ public partial class GameServer
 
 	readonly Random m_random = new Random();
 
-	// An achievement's state as the client keeps it: 0 not reached, 1 reached, 2 its reward taken.
-	const int ACHIEVE_REACHED = 1, ACHIEVE_TAKEN = 2;
+	// An achievement's state as the client keeps it: 0 not reached, 1 reached, 2 shown in the catch's result, 3 its reward taken.
+	const int ACHIEVE_REACHED = 1, ACHIEVE_TAKEN = 3;
 
 	[Serializable]
 	class FishingEvent { public int version, length, count, presents; }
