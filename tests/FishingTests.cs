@@ -85,6 +85,7 @@ public class FishingTests
 
 		digger.SkipTime();
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 90), "finish" + IslandFixture.Log);
+		var ui = GameObject.Find("UI").transform;
 		var haul = digger.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
 		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		Host.Press(digger.transform);
@@ -92,7 +93,7 @@ public class FishingTests
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300), "collected");
 		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
-		Host.Press(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
+		Host.Press(ui.Find("DialogExplorerItem/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
@@ -156,7 +157,6 @@ public class FishingTests
 		var point = FishingController.sInstance.m_FishingPoint;
 		Assert.True(point.gameObject.activeInHierarchy);
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
-		FishingController.EquipRod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
 
@@ -182,7 +182,6 @@ public class FishingTests
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
-		FishingController.EquipRod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		var ui = GameObject.Find("UI").transform;
 		Host.Press(point.bucket.transform);
