@@ -133,6 +133,8 @@ public static partial class Host
 				component.MaxBendSyncLineLength = 1f;
 				return go;
 			});
+		// The notice of a rod broken by its last catch (the fishing goes on once it is closed).
+		Dialog<FishingBrokenDialog>("DialogFishingBroken", d => Set(d, "m_RodIcon", Icon(At(d.transform, "RodIcon"))), "CloseButton");
 		// The notice of a boat broken by its last trip.
 		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
 	}
