@@ -54,6 +54,35 @@ public static partial class Host
 			foreach (var list in new[] { "m_tabList", "m_dailySprites", "m_eventSprites", "m_normalSprites" })
 				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
 		}, "CloseButton");
+		// The own traveler's dialog: its pages (menu, trip times, dressing), each page's numbered buttons pressed to the page.
+		Dialog<MyTravelerDialog>("DialogMyTraveler", d =>
+		{
+			foreach (var page in new[] { "m_menu", "m_setTime", "m_customMenu", "m_customAcc", "m_customCol" })
+			{
+				var part = (TravelerDialogBase)At(d.transform, page.Substring(2)).AddComponent(typeof(MyTravelerDialog).GetField(page, ALL).FieldType);
+				Set(part, "m_parent", d);
+				for (int i = 0; i < 3; i++) Button("Button" + i, part.transform, new Vector3(i * 1.5f - 1.5f, 0f, 0f), part.gameObject).GetComponent<ButtonManager>().ButtonNo = i;
+				foreach (var button in part.GetComponentsInChildren<ButtonManager>()) button.MethodToEnded = "OnPressed";
+				Set(d, page, Wire(part, false));
+			}
+		}, "CloseButton");
+		// A visiting traveler's dialog: its island's visit (button 0) and the nice icon (button 1).
+		Dialog<OtherTravelerDialog>("DialogOtherTraveler", d =>
+		{
+			Button("VisitButton", d.transform, new Vector3(-1f, -1f, 0f), d.gameObject);
+			var like = Button("LikeIcon", d.transform, new Vector3(1f, -1f, 0f), d.gameObject);
+			like.GetComponent<ButtonManager>().ButtonNo = 1;
+			Set(d, "m_likeIconCollider", like);
+			var icon = like.gameObject.AddComponent<exSprite>();
+			Set(icon, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			Set(d, "m_likeIcon", icon);
+		}, "CloseButton");
+		// A treasure brought home: its icon, name, text and three rarity stars.
+		Dialog<GetTreasureDialog>("DialogGetTreasure", d =>
+		{
+			Set(d, "m_item", Wire(At(d.transform, "Item").AddComponent<ItemIconSprite>(), false));
+			Set(d, "m_rareStar", Enumerable.Range(0, 3).Select(i => { var star = At(d.transform, "Star" + i).AddComponent<exSprite>(); Set(star, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); return star; }).ToArray());
+		}, "CloseButton");
 		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
 	}
 
@@ -101,7 +130,26 @@ public static partial class Host
 		{
 			travelerBase.gameObject.AddComponent<BoxCollider>();
 			travelerBase.gameObject.tag = "GameObject";
+			// The own traveler's walk at home: five points in a row, each joined to the next.
+			var path = Enumerable.Range(0, 5).Select(i => At(travelerBase.transform, "Path" + i).AddComponent<TransNode>()).ToList();
+			for (int i = 0; i < 5; i++)
+			{
+				path[i].transform.localPosition = new Vector3(i - 2f, -1f, 0f);
+				if (i > 0) { path[i].connectNodes.Add(path[i - 1]); path[i - 1].connectNodes.Add(path[i]); }
+			}
+			Set(travelerBase, "m_movePath", path);
+			// The cannon that sends the traveler off, with its smoke.
+			Set(travelerBase, "m_cannonParticles", new[] { At(travelerBase.transform, "CannonSmoke").AddComponent<ParticleSystem>() });
+			// The repair's timer, which a tap during the repair shows on the grow meter.
+			Set(travelerBase.gameObject.AddComponent<TravelerAreaTimer>(), "m_parent", travelerBase);
 		}
+		// The treasures a traveler brings home.
+		var treasures = ScriptableObject.CreateInstance<TravelerTreasureParam>();
+		Set(treasures, "m_Params", Rows<TravelerTreasureParam.Param>("TravelerTreasure"));
+		foreach (var travelers in Object.FindObjectsOfType<TravelerController>().Where(t => t.masterData.Params.Length == 0)) Set(travelers, "m_masterData", treasures);
+		// The grow meter's ruby button, which skips the time of what the meter shows.
+		// The meter comes up 100 to the left of the tap and 20 below it (UI units): the button stands where the player tapped.
+		UIButton(ui.m_GrowMeter.m_ShortageButton, ui.m_GrowMeter.gameObject, "ButtonPressed").localPosition = new Vector3(100f, 20f, 0f);
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();

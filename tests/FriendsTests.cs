@@ -164,32 +164,102 @@ public class FriendsTests
 		NoExceptions();
 	}
 
-	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
-	// sends joins the island's visitors and leaves when kicked out
+	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
+	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
+	// skipped, it comes home with a treasure of the book
 	[Fact]
-	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
+	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
+		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
+		AddRuby(100);
+		// The base stands on field 2: the first signboard's third field, opened field by field.
+		var sign = MapController.sInstance.GetBushManager().GetSignBoards().First(b => b.m_SignboardId == 0);
+		while (!MapController.sInstance.HasExtendedArea(2))
+		{
+			PlayerController.SetMoney(sign.GetPrice() + 100);
+			int id = sign.GetNextExtendId();
+			PressFor(sign.transform, "DialogExtendField");
+			Host.Press(UIController._GetDialog("DialogExtendField").transform.Find("ConsumeButton"));
+			Skip(sign.transform, () => ExtendFieldManager.IsExtendNum(id));
+		}
 		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
-		// The player looks at the base and taps its ground, twice: the hint is copied each time.
-		Vector3 view = GameCamera.Get().transform.position;
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		GameCamera.InstantMove(new Vector3(basePoint.transform.position.x, basePoint.transform.position.y, view.z));
-		Host.RunFrames(2);
-		Host.Press(basePoint.transform);
-		Assert.True(Host.RunUntil(() => GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>() != null, 30), IslandFixture.Log);
-		Host.RunFrames(100);
-		Host.Press(basePoint.transform);
-		Assert.NotNull(GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>());
-		GameCamera.InstantMove(view);
-
 		var travelers = EL_Singleton<TravelerController>.GetInstance();
-		Func<int> staying = () => travelers.GetServerData().comeList.Count;
-		int before = staying();
-		NyankoDebugCommands.ReceiveTraveler();
-		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
-		NyankoDebugCommands.KickOutTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 0, 300));
+		if (!travelers.IsRepair())
+		{
+			PlayerController.SetMoney(5000);
+			PressFor(basePoint.transform, "DialogRepairTraveler");
+			Host.Press(UIController._GetDialog("DialogRepairTraveler").transform.Find("ConsumeButton"));
+			Skip(basePoint.transform, travelers.IsRepair);
+		}
+		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), State());
+
+		var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
+		Host.Press(dialog.Find("menu/Button0"));
+		Assert.True(Host.RunUntil(() => dialog.Find("setTime").gameObject.activeSelf, 60), State());
+		Host.RunFrames(10);
+		Host.Press(dialog.Find("setTime/Button0"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && basePoint.IsDeparture(), 300), "departed" + State());
+		var away = Refresh().self;
+		Assert.InRange(away.leaveTime, 3000, 3600);
+
+		// Back by the ruby on its travel timer's meter: it lands with its present, tapped for it.
+		Skip(basePoint.transform, () => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTravelerPresent, 1500);
+		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
+		int before = treasures();
+		Host.Press(basePoint.transform);
+		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
+		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "present" + State());
+		Host.Press(treasure.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
+		Assert.Equal(before + 1, treasures());
+		Assert.Equal(0, Refresh().self.leaveTime);
 		NoExceptions();
+	}
+
+	// A press on an island object that opens the dialog: the dialog once it takes presses.
+	static DialogBase PressFor(Transform target, string dialog)
+	{
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(target);
+		var d = UIController.GetDialog<DialogBase>(dialog);
+		Assert.True(Host.RunUntil(() => d != null && d.GetState() == PanelState.OPENED, 90), dialog + State());
+		Host.RunFrames(10);
+		return d;
+	}
+
+	// The time of what target waits for, skipped: its grow meter's ruby button, then the ruby dialog's OK.
+	static void Skip(Transform target, Func<bool> done, int frames = 300)
+	{
+		if (Host.RunUntil(done, 90)) return;
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(target);
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(Host.RunUntil(() => meter.gameObject.activeSelf, 30), "meter" + State());
+		Host.Press(meter.m_ShortageButton.transform);
+		var ruby = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => ruby.GetState() == PanelState.OPENED, 90), "ruby" + State());
+		Host.Press(ruby.transform.Find("NormalButtonList/ButtonOK"));
+		Assert.True(Host.RunUntil(done, frames), "skipped" + State());
+	}
+
+	// Ruby held on the server, given through the debug command.
+	static void AddRuby(int count)
+	{
+		int ruby = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = count }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), IslandFixture.Log);
+		bool done = false;
+		WebRequest.sInstance.GetUserData(m => done = true);
+		Assert.True(Host.RunUntil(() => done, 300));
+	}
+
+	// The travelers as the server keeps them.
+	static Drarivan.Models.UserTravelerModel Refresh()
+	{
+		Drarivan.Models.UserTravelerModel travel = null;
+		new Drarivan.Models.Apis.Refresh().Request((e, r) => travel = r.traveler);
+		Assert.True(Host.RunUntil(() => travel != null, 300), IslandFixture.Log);
+		return travel;
 	}
 
 	// A tap on the island where the game camera shows target clear of what walks or stands over it (a point of its ground

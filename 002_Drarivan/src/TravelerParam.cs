@@ -11,6 +11,7 @@ public class TravelerParam : OtherParamBase
 	private bool m_isSpeech = false;
 	private Transform m_speechAnchor;
 	private float m_speechWait;
+	private const float GOTO_UI_TIME = 0.3f;
 
 	private TravelerCharaModel Model
 	{
@@ -66,6 +67,11 @@ public class TravelerParam : OtherParamBase
 		if (m_speechWait > 0f)
 		{
 			m_speechWait -= Time.deltaTime;
+			if (m_speechWait <= 0f)
+			{
+				// The traveller comes up to the speech (or the screen's corner) and stays there until the speech ends.
+				m_chara.ChangeState(CharacterState.GotoUI, new CharacterState_GotoUI.Parameter { time = GOTO_UI_TIME, target = m_speechAnchor, isComplete = () => !m_isSpeech });
+			}
 			return;
 		}
 		m_chara.SetFront();

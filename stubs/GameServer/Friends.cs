@@ -43,7 +43,25 @@ public partial class GameServer
 		public int shopLv, extendFieldLv, decoType;
 		public DateTime decoEnd;
 		public List<int> follows = new List<int>(), likedBy = new List<int>();
+		// The own traveler: away for departSeconds from departedAt (0: at home), in the colour and clothes it left in; the
+		// nices it got on the islands it visited, the book items it brought home, the achievements taken, its mails.
+		public DateTime departedAt;
+		public int departSeconds, travelHeadId, travelBodyId, travelNice, assignedAction = -1;
+		public string travelColor = string.Empty;
+		public List<int> bookItems = new List<int>(), bookRewarded = new List<int>(), nicedTravelers = new List<int>();
+		public List<TravelMail> travelMails = new List<TravelMail>();
 	}
+
+	[Serializable]
+	public class TravelMail { public long id; public bool isLock; public string subject, body; }
+
+	/// <summary>
+	/// The traveler book (/data/travel-nya-book): the items (the client's item ids) a traveler brings home, one a trip, in
+	/// this order. Its achievements: by id, how many book items reach it and the item id and count it rewards.
+	/// </summary>
+	public List<int> travelerBook = new List<int> { 490, 491 };
+	public Dictionary<int, int[]> bookAchievements = new Dictionary<int, int[]> { { 1, new[] { 1, 490, 1 } }, { 2, new[] { 2, 491, 1 } } };
+	long m_nextMailId = 1;
 
 	partial void AddFriendsPaths()
 	{
@@ -109,6 +127,7 @@ public partial class GameServer
 		m_ajax["/geo/createfriend"] = c => { c.me.geoHash = c.S("hash"); return new { success = true }; };
 		m_ajax["/geo/searchfriend"] = c => new { userList = Visitable(c.me).Where(u => u.geoHash != null && c.S("hash").Length >= GEO_PREFIX
 			&& u.geoHash.StartsWith(c.S("hash").Substring(0, GEO_PREFIX), StringComparison.Ordinal)).Select(u => Island(u)).ToList() };
+		AddTravelerPaths();
 		functionNotes["MISSION"] = true;
 		m_api["/mission/index"] = c => Board(c.me);
 		// missions: [{"id","type","count"}], the counts the client has reached; a count never goes back.
@@ -144,6 +163,92 @@ public partial class GameServer
 			User u = Find(c.I("userId"));
 			return new { user = new { id = u.id }, liked = u.likedBy.Contains(c.me.id), isFriend = c.user.follows.Contains(u.id), catfoods = new string[0], isButterfly = false };
 		};
+	}
+
+	void AddTravelerPaths()
+	{
+		// The traveler visits the island of a user it follows (else of anyone with an island), where it stays.
+		m_api["/user-travel-nya/depart"] = c =>
+		{
+			if (c.me.departSeconds > 0) throw new Refusal(2003, "already away");
+			c.user.departedAt = DateTime.UtcNow;
+			c.user.departSeconds = c.I("timeId");
+			c.user.travelColor = c.S("colorCode");
+			c.user.travelHeadId = c.I("headId");
+			c.user.travelBodyId = c.I("bodyId");
+			User host = c.user.follows.Select(id => m_users[id]).Concat(Visitable(c.user)).FirstOrDefault();
+			if (host != null) host.travelers.Add(new Traveler { id = m_nextTravelerId++, userId = c.user.id, headId = c.user.travelHeadId, bodyId = c.user.travelBodyId, arrivedAt = DateTime.UtcNow });
+			return "{}";
+		};
+		// Home again (the client asks once its timer is done, skipped with ruby or not): the next book item as its present and a mail.
+		m_api["/user-travel-nya/back"] = c =>
+		{
+			if (c.me.departSeconds == 0) throw new Refusal(2003, "not away");
+			c.user.departSeconds = 0;
+			int item = travelerBook.FirstOrDefault(i => !c.user.bookItems.Contains(i));
+			if (item == 0) item = travelerBook.Last();
+			c.user.bookItems.Add(item);
+			c.user.travelMails.Insert(0, new TravelMail { id = m_nextMailId++, subject = "TRAVELER_MAIL", body = item.ToString() });
+			foreach (var u in m_users.Values) u.travelers.RemoveAll(t => t.userId == c.user.id);
+			return TravelNya(c.user, new[] { new { type = "ITEM", itemId = item, itemCount = 1 } });
+		};
+		// A nice for a traveler staying here, once: counted for its owner.
+		m_api["/user-travel-nya/nice"] = c =>
+		{
+			Traveler t = c.me.travelers.FirstOrDefault(x => x.id == c.I("userTravelNyaId"));
+			if (t == null || c.user.nicedTravelers.Contains(t.id)) throw new Refusal(2003, "no traveler to nice " + c.S("userTravelNyaId"));
+			c.user.nicedTravelers.Add(t.id);
+			Find(t.userId).travelNice++;
+			return new object[0];
+		};
+		// A traveler that did its work here leaves and counts as cared for.
+		m_api["/user-travel-nya-port/receive"] = c =>
+		{
+			if (c.me.travelers.RemoveAll(t => t.id == c.I("userTravelNyaId")) == 0) throw new Refusal(2003, "no traveler " + c.S("userTravelNyaId"));
+			c.user.visitedCount++;
+			return "{}";
+		};
+		m_api["/user-travel-nya-port/assign"] = c => { c.me.assignedAction = c.I("actionType"); return "{}"; };
+		m_api["/user-travel-nya-message/lock"] = c => LockMail(c, true);
+		m_api["/user-travel-nya-message/unlock"] = c => LockMail(c, false);
+		m_api["/data/travel-nya-book"] = c => travelerBook.Select((item, i) => new { id = i + 1, itemId = item }).ToList();
+		m_api["/user-travel-nya-book-achievement/index"] = c => new
+		{
+			total = bookAchievements.Select(a => new { id = a.Key, itemCount = a.Value[0], description = string.Empty, accepted = c.me.bookRewarded.Contains(a.Key),
+				rewards = new[] { new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] } } }).ToList(),
+			collect = new object[0],
+		};
+		// The rewards of the achievements the book items reach, each once.
+		m_api["/user-travel-nya-book/reward"] = c =>
+		{
+			var reached = bookAchievements.Where(a => c.me.bookItems.Distinct().Count() >= a.Value[0] && !c.user.bookRewarded.Contains(a.Key)).ToList();
+			c.user.bookRewarded.AddRange(reached.Select(a => a.Key));
+			return reached.Select(a => new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] }).ToList();
+		};
+		// An item's achievement: the count the client holds of a book item, rewarded once it holds one.
+		m_api["/user-travel-nya-book-item-achievement/reward"] = c =>
+		{
+			if (!c.me.bookItems.Contains(c.I("itemId")) || c.I("itemCount") < 1) throw new Refusal(2003, "item " + c.S("itemId") + " not collected");
+			return new { type = "ITEM", itemId = c.I("itemId"), itemCount = 1 };
+		};
+	}
+
+	object LockMail(Call c, bool isLock)
+	{
+		TravelMail mail = c.me.travelMails.FirstOrDefault(m => m.id == long.Parse(c.S("userTravelNyaMessageId")));
+		if (mail == null) throw new Refusal(2003, "no mail " + c.S("userTravelNyaMessageId"));
+		mail.isLock = isLock;
+		return "{}";
+	}
+
+	/// <summary>
+	/// UserTravelerCharacterModel of the own traveler: away (its time left) or at home, with the presents it brought.
+	/// </summary>
+	object TravelSelf(User u, object presents)
+	{
+		double left = u.departSeconds == 0 ? 0 : Math.Max(0, u.departSeconds - (DateTime.UtcNow - u.departedAt).TotalSeconds);
+		return new { id = u.id, userId = u.id, remainingTime = left, canNice = false, niceCount = u.travelNice, travelNyaColorCode = u.travelColor, headId = u.travelHeadId,
+			bodyId = u.travelBodyId, comment = string.Empty, presents = presents ?? new object[0] };
 	}
 
 	object Follow(Call c, bool force)

@@ -523,17 +523,18 @@ public partial class GameServer
 	/// <summary>
 	/// UserTravelerModel: the travelers staying on the user's island as others.
 	/// </summary>
-	object TravelNya(User u)
+	object TravelNya(User u, object presents = null)
 	{
 		return new
 		{
+			self = TravelSelf(u, presents),
 			others = u.travelers.Select(t => new
 			{
 				id = t.id,
 				userId = t.userId,
 				remainingTime = Math.Max(0, TRAVELER_STAY - (DateTime.UtcNow - t.arrivedAt).TotalSeconds),
-				canNice = true,
-				niceCount = 0,
+				canNice = !u.nicedTravelers.Contains(t.id),
+				niceCount = Find(t.userId).travelNice,
 				travelNyaColorCode = string.Empty,
 				headId = t.headId,
 				bodyId = t.bodyId,
@@ -541,8 +542,8 @@ public partial class GameServer
 				island = new { userId = t.userId, name = string.Empty, likeCount = 0 },
 			}).ToList(),
 			visitedCount = u.visitedCount,
-			messages = new object[0],
-			bookItems = new object[0],
+			messages = u.travelMails.Select(m => new { id = m.id, type = 0, isLock = m.isLock, subject = m.subject, body = m.body }).ToList(),
+			bookItems = u.bookItems.GroupBy(i => i).Select(g => new { travelNyaBookItemId = travelerBook.IndexOf(g.Key) + 1, itemId = g.Key, itemCount = g.Count() }).ToList(),
 		};
 	}
 
