@@ -18,7 +18,26 @@ public static partial class Host
 			Set(box, "islandScale", new[] { Vector3.one });
 			Set(box, "islandIconPrefab", IslandIcon());
 			Set(d, "m_IslandBox", Wire(box));
+			// Its buttons stand below the row where the dialogs opened over it (parental gate, ways to add) have theirs.
+			foreach (var button in d.GetComponentsInChildren<ButtonManager>(true)) button.transform.localPosition += new Vector3(0f, -2f, 0f);
 		}, "CloseButton", "NextButton", "PrevButton", "AddFriendButton");
+		// Adding a friend: by sound nearby or by a LINE invitation; the LINE dialog's share and copy (or its retry), the
+		// matching menu a received invitation opens, the nearby search's list (a row pressed: its island followed).
+		Dialog<ConnectMethodSelect>("DialogConnectMethodSelect", null, "VoiceButton", "LineButton", "CloseButton");
+		Dialog<ConnectMethodMeowing>("DialogConnectMethodMeowing", null, "Button_Start", "CloseButton");
+		Dialog<ConnectMethodLINE>("DialogConnectMethodLINE", d =>
+		{
+			d.LineObjects = d.transform.Find("LineObjects").gameObject;
+			d.RetryObjects = d.transform.Find("RetryObjects").gameObject;
+			d.m_LineButton = d.transform.Find("LineObjects/LINEButton").gameObject;
+		}, "LineObjects/LINEButton", "LineObjects/CopyButton", "RetryObjects/RetryButton", "CloseButton");
+		Dialog<LineMatchingMenuDialog>("DialogLineMatchingMenu", null, "OKButton", "LineButton", "CloseButton");
+		Dialog<SearchMeowingDialog>("DialogSearchMeowing", d =>
+		{
+			var row = Button("MeowingFriendList", d.transform, Vector3.zero, d.gameObject).gameObject;
+			row.SetActive(false);
+			Set(d, "m_RowPrefab", Wire(row.AddComponent<MeowingFriendList>()));
+		}, "CloseButton");
 		// The menu opens over the map: its buttons stand clear of the map's.
 		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d =>
 		{
@@ -157,6 +176,18 @@ public static partial class Host
 			Button("ButtonNG", dialog.transform, new Vector3(1f, -3f, 0f), dialog.gameObject);
 			return Wire(dialog).gameObject;
 		});
+	}
+
+	/// <summary>
+	/// The device opens the game from a link (an invitation another player shared): its link handler keeps the link under
+	/// the link's k parameter, and the game comes back to the front.
+	/// </summary>
+	public static void OpenLink(string url)
+	{
+		EngineLoop.Pause(true);
+		PlayerPrefs.SetString(System.Text.RegularExpressions.Regex.Match(url, "[?&]k=([^&]*)").Groups[1].Value, url);
+		PlayerPrefs.Save();
+		EngineLoop.Pause(false);
 	}
 
 	// A UI button that sends its press to method on target.

@@ -134,6 +134,59 @@ public class FriendsTests
 		Host.RunFrames(30);
 	}
 
+	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
+	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
+	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens
+	[Fact]
+	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
+	{
+		int friend = Friend("Inviter", 100);
+		Open("DialogMoveFriendIsland");
+		var map = UIController._GetDialog("DialogMoveFriendIsland").transform;
+		Host.Press(map.Find("AddFriendButton"));
+		var gate = InFront("DialogParentalGate");
+		string[] question = gate.Find("QuestionText").GetComponent<TextMeshHelper>().text.TrimEnd('=').Split('x');
+		string answer = (int.Parse(question[0]) * int.Parse(question[1])).ToString();
+		EngineLoop.FeedKeyboard(answer);
+		Host.Press(gate.Find("InputAnswer"));
+		Assert.True(Host.RunUntil(() => gate.Find("InputAnswer").GetComponent<Keyboard>().GetText() == answer, 90), "typed " + gate.Find("InputAnswer").GetComponent<Keyboard>().GetText() + " for " + answer + State());
+		Host.Press(gate.Find("OKButton"));
+		Host.Press(InFront("DialogConnectMethodSelect").Find("LineButton"));
+		var line = InFront("DialogConnectMethodLINE");
+		Assert.True(Host.RunUntil(() => line.Find("LineObjects").gameObject.activeSelf, 300), State());
+		Host.Press(line.Find("LineObjects/LINEButton"));
+		Host.Press(line.Find("CloseButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
+		// Coming back to the front the game may show its other dialogs first: closed by the player.
+		Assert.True(Host.RunUntil(() =>
+		{
+			var front = Singleton<DialogManager>.I.ForefrontPanel;
+			if (front != null && front.name != "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED)
+				Host.Press(front.GetComponentsInChildren<ButtonManager>().First(b => b.name == "CloseButton" || b.name == "ButtonClose").transform);
+			return front != null && front.name == "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED;
+		}, 900), State());
+		Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		FriendFollowListModel follows = null;
+		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
+		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
+		Assert.Contains(follows.friends, f => f.friendDetail.userId == friend);
+		Assert.False(LINEMatching.CheckLineMatchingToken());
+		NoExceptions();
+	}
+
+	// The dialog once it is in front and takes presses.
+	static Transform InFront(string dialog)
+	{
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog
+			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 300), dialog + State());
+		Host.RunFrames(10);
+		return Singleton<DialogManager>.I.ForefrontPanel.transform;
+	}
+
 	// ---- I32 island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
 	// coins drop by its price; the name typed in the island name dialog is the server's
 	[Fact]

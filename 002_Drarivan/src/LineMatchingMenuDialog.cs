@@ -1,10 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// LINE で友達とつながるメニュー。招待を送る画面へ進む。
+/// LINE で友達とつながるメニュー。招待してくれた人とつながるか、招待を送る画面へ進む。
 /// </summary>
 public class LineMatchingMenuDialog : DialogBase
 {
+	// つながった経路: LINE の招待
+	private const int FRIEND_TYPE_LINE = 1;
+
 	protected override void StartOpen()
 	{
 		MoveFriendIslandDialog.SetCatPosition(base.transform.position.z, -5f);
@@ -25,6 +28,10 @@ public class LineMatchingMenuDialog : DialogBase
 	{
 		switch (iButton.name)
 		{
+		case "OKButton":
+			// 招待してくれた人(リンクの送り主)とすぐにつながる
+			WebRequest.sInstance.FriendQuickPermit(int.Parse(LINEMatching.GetUserIdInScheme(LINEMatching.GetPartnerLineToken())), FRIEND_TYPE_LINE, GameController.FriendQuickPermitSuccessInGameScene);
+			break;
 		case "LineButton":
 			UIController.OpenConnectMethodLINE();
 			UIController.CloseDialog(base.name, null);

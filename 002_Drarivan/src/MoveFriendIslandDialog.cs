@@ -262,7 +262,9 @@ public class MoveFriendIslandDialog : DialogBase
 				}
 				break;
 			case "AddFriendButton":
-				UIController.OpenParentalGateDialogStartCoroutine(() => UIController.OpenDialog("DialogConnectMethodSelect"));
+				// The gate opens the ways to add a friend once it has closed (its next panel).
+				UIController.GetDialog<ParentalGateDialog>("DialogParentalGate").m_NextPanel = UIController.GetDialog<DialogBase>("DialogConnectMethodSelect");
+				UIController.OpenParentalGateDialogStartCoroutine(null);
 				break;
 		}
 	}

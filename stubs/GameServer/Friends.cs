@@ -11,6 +11,10 @@ public partial class GameServer
 	const int ERR_FRIENDISLAND_ALREADY_REGISTERED = 20004;
 	const int ERR_FRIENDISLAND_LACK_GOLD = 20009;
 	const int ERR_FRIENDISLAND_ALREADY_LIKE = 20013;
+	const int ERR_SNS_TWITTER_ALREADY_DEPOSIT = 25002;
+	// The client's reward types: 2 is coins.
+	const int TWEET_REWARD_TYPE = 2;
+	public int tweetCoins = 100;
 	// A search finds the islands whose geohash shares this many leading characters (about 20 km).
 	const int GEO_PREFIX = 4;
 
@@ -40,6 +44,7 @@ public partial class GameServer
 		public Dictionary<int, long> missionCounts = new Dictionary<int, long>();
 		public List<int> missionsDone = new List<int>(), achievementsDeposited = new List<int>();
 		public string islandName, geoHash;
+		public bool tweetDeposited;
 		public int shopLv, extendFieldLv, decoType;
 		public DateTime decoEnd;
 		public List<int> follows = new List<int>(), likedBy = new List<int>();
@@ -123,6 +128,13 @@ public partial class GameServer
 			c.user.decoType = c.I("islandDecoType");
 			c.user.decoEnd = DateTime.UtcNow.AddSeconds(deco[1]);
 			return new { my = My(c.user), myIsland = Island(c.user) };
+		};
+		// A tweet of the game rewards its coins once.
+		m_ajax["/sns/twitterdeposit"] = c =>
+		{
+			if (c.me.tweetDeposited) throw new Refusal(ERR_SNS_TWITTER_ALREADY_DEPOSIT, "already deposited");
+			c.user.tweetDeposited = true;
+			return new { type = TWEET_REWARD_TYPE, itemId = 0, count = tweetCoins };
 		};
 		m_ajax["/geo/createfriend"] = c => { c.me.geoHash = c.S("hash"); return new { success = true }; };
 		m_ajax["/geo/searchfriend"] = c => new { userList = Visitable(c.me).Where(u => u.geoHash != null && c.S("hash").Length >= GEO_PREFIX
