@@ -331,7 +331,7 @@ public class FriendsTests
 
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
 	// progress; on the server's board each mission counts its own type and target up to its goal; counted and sent, a
-	// mission at its goal is completed and leaves the board, one short of it is refused
+	// mission at its goal is completed and leaves the board, one short of it is refused with the network error
 	[Fact]
 	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
 	{
@@ -386,6 +386,10 @@ public class FriendsTests
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
 		Assert.True(Host.RunUntil(() => done && refused, 900), "completed and refused" + State());
 		Assert.False(counts().ContainsKey(3));
+		// The refusal shows the network error; its OK closes it.
+		var error = InFront("DialogNetworkError");
+		Host.Press(error.Find("OKButton"));
+		Assert.True(Host.RunUntil(() => !error.gameObject.activeSelf && Idle(null), 300), "error closed" + State());
 		NoExceptions();
 	}
 }
