@@ -335,15 +335,24 @@ public class FriendsTests
 	[Fact]
 	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
 	{
-		var map = MapController.sInstance;
-		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
-			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		map.ExtendMap(cell, new Vector2Int(1, 1));
+		// The board bought in the shop (past the first levels the HUD shows it) and put down where it comes, on free ground.
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.SetMoney(1000);
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
-		GameController.sInstance.ItemPurchase(ItemList.MISSIONBOARD, false, false, cell);
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		// The player scrolls to open ground where nothing stands.
+		var map = MapController.sInstance;
+		var free = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_IsExtended && map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		var shop = InFront("DialogSHOP");
+		ShopItem item = null;
+		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.MISSIONBOARD)) != null, 60), State());
+		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
+		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
 		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
 
 		var facilities = FacilityUtil.CountFacilityBits();
