@@ -134,6 +134,59 @@ public class FriendsTests
 		Host.RunFrames(30);
 	}
 
+	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
+	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
+	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens
+	[Fact]
+	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
+	{
+		int friend = Friend("Inviter", 100);
+		Open("DialogMoveFriendIsland");
+		var map = UIController._GetDialog("DialogMoveFriendIsland").transform;
+		Host.Press(map.Find("AddFriendButton"));
+		var gate = InFront("DialogParentalGate");
+		string[] question = gate.Find("QuestionText").GetComponent<TextMeshHelper>().text.TrimEnd('=').Split('x');
+		string answer = (int.Parse(question[0]) * int.Parse(question[1])).ToString();
+		EngineLoop.FeedKeyboard(answer);
+		Host.Press(gate.Find("InputAnswer"));
+		Assert.True(Host.RunUntil(() => gate.Find("InputAnswer").GetComponent<Keyboard>().GetText() == answer, 90), "typed " + gate.Find("InputAnswer").GetComponent<Keyboard>().GetText() + " for " + answer + State());
+		Host.Press(gate.Find("OKButton"));
+		Host.Press(InFront("DialogConnectMethodSelect").Find("LineButton"));
+		var line = InFront("DialogConnectMethodLINE");
+		Assert.True(Host.RunUntil(() => line.Find("LineObjects").gameObject.activeSelf, 300), State());
+		Host.Press(line.Find("LineObjects/LINEButton"));
+		Host.Press(line.Find("CloseButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
+		// Coming back to the front the game may show its other dialogs first: closed by the player.
+		Assert.True(Host.RunUntil(() =>
+		{
+			var front = Singleton<DialogManager>.I.ForefrontPanel;
+			if (front != null && front.name != "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED)
+				Host.Press(front.GetComponentsInChildren<ButtonManager>().First(b => b.name == "CloseButton" || b.name == "ButtonClose").transform);
+			return front != null && front.name == "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED;
+		}, 900), State());
+		Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		FriendFollowListModel follows = null;
+		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
+		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
+		Assert.Contains(follows.friends, f => f.friendDetail.userId == friend);
+		Assert.False(LINEMatching.CheckLineMatchingToken());
+		NoExceptions();
+	}
+
+	// The dialog once it is in front and takes presses.
+	static Transform InFront(string dialog)
+	{
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog
+			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 300), dialog + State());
+		Host.RunFrames(10);
+		return Singleton<DialogManager>.I.ForefrontPanel.transform;
+	}
+
 	// ---- I32 island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
 	// coins drop by its price; the name typed in the island name dialog is the server's
 	[Fact]
@@ -164,32 +217,102 @@ public class FriendsTests
 		NoExceptions();
 	}
 
-	// ---- I33 traveler cats: a tap on the base not yet repaired shows its hint on the field; a traveler the server
-	// sends joins the island's visitors and leaves when kicked out
+	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
+	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
+	// skipped, it comes home with a treasure of the book
 	[Fact]
-	public void AReceivedTravelerJoinsTheVisitorsAndLeavesWhenKickedOut()
+	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
+		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
+		AddRuby(100);
+		// The base stands on field 2: the first signboard's third field, opened field by field.
+		var sign = MapController.sInstance.GetBushManager().GetSignBoards().First(b => b.m_SignboardId == 0);
+		while (!MapController.sInstance.HasExtendedArea(2))
+		{
+			PlayerController.SetMoney(sign.GetPrice() + 100);
+			int id = sign.GetNextExtendId();
+			PressFor(sign.transform, "DialogExtendField");
+			Host.Press(UIController._GetDialog("DialogExtendField").transform.Find("ConsumeButton"));
+			Skip(sign.transform, () => ExtendFieldManager.IsExtendNum(id));
+		}
 		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
-		// The player looks at the base and taps its ground, twice: the hint is copied each time.
-		Vector3 view = GameCamera.Get().transform.position;
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		GameCamera.InstantMove(new Vector3(basePoint.transform.position.x, basePoint.transform.position.y, view.z));
-		Host.RunFrames(2);
-		Host.Press(basePoint.transform);
-		Assert.True(Host.RunUntil(() => GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>() != null, 30), IslandFixture.Log);
-		Host.RunFrames(100);
-		Host.Press(basePoint.transform);
-		Assert.NotNull(GameController.sInstance.m_GameTextBox.GetComponentInChildren<FieldText>());
-		GameCamera.InstantMove(view);
-
 		var travelers = EL_Singleton<TravelerController>.GetInstance();
-		Func<int> staying = () => travelers.GetServerData().comeList.Count;
-		int before = staying();
-		NyankoDebugCommands.ReceiveTraveler();
-		Assert.True(Host.RunUntil(() => staying() == before + 1, 300));
-		NyankoDebugCommands.KickOutTraveler();
-		Assert.True(Host.RunUntil(() => staying() == 0, 300));
+		if (!travelers.IsRepair())
+		{
+			PlayerController.SetMoney(5000);
+			PressFor(basePoint.transform, "DialogRepairTraveler");
+			Host.Press(UIController._GetDialog("DialogRepairTraveler").transform.Find("ConsumeButton"));
+			Skip(basePoint.transform, travelers.IsRepair);
+		}
+		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), State());
+
+		var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
+		Host.Press(dialog.Find("menu/Button0"));
+		Assert.True(Host.RunUntil(() => dialog.Find("setTime").gameObject.activeSelf, 60), State());
+		Host.RunFrames(10);
+		Host.Press(dialog.Find("setTime/Button0"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && basePoint.IsDeparture(), 300), "departed" + State());
+		var away = Refresh().self;
+		Assert.InRange(away.leaveTime, 3000, 3600);
+
+		// Back by the ruby on its travel timer's meter: it lands with its present, tapped for it.
+		Skip(basePoint.transform, () => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTravelerPresent, 1500);
+		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
+		int before = treasures();
+		Host.Press(basePoint.transform);
+		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
+		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "present" + State());
+		Host.Press(treasure.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
+		Assert.Equal(before + 1, treasures());
+		Assert.Equal(0, Refresh().self.leaveTime);
 		NoExceptions();
+	}
+
+	// A press on an island object that opens the dialog: the dialog once it takes presses.
+	static DialogBase PressFor(Transform target, string dialog)
+	{
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(target);
+		var d = UIController.GetDialog<DialogBase>(dialog);
+		Assert.True(Host.RunUntil(() => d != null && d.GetState() == PanelState.OPENED, 90), dialog + State());
+		Host.RunFrames(10);
+		return d;
+	}
+
+	// The time of what target waits for, skipped: its grow meter's ruby button, then the ruby dialog's OK.
+	static void Skip(Transform target, Func<bool> done, int frames = 300)
+	{
+		if (Host.RunUntil(done, 90)) return;
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(target);
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(Host.RunUntil(() => meter.gameObject.activeSelf, 30), "meter" + State());
+		Host.Press(meter.m_ShortageButton.transform);
+		var ruby = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => ruby.GetState() == PanelState.OPENED, 90), "ruby" + State());
+		Host.Press(ruby.transform.Find("NormalButtonList/ButtonOK"));
+		Assert.True(Host.RunUntil(done, frames), "skipped" + State());
+	}
+
+	// Ruby held on the server, given through the debug command.
+	static void AddRuby(int count)
+	{
+		int ruby = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = count }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), IslandFixture.Log);
+		bool done = false;
+		WebRequest.sInstance.GetUserData(m => done = true);
+		Assert.True(Host.RunUntil(() => done, 300));
+	}
+
+	// The travelers as the server keeps them.
+	static Drarivan.Models.UserTravelerModel Refresh()
+	{
+		Drarivan.Models.UserTravelerModel travel = null;
+		new Drarivan.Models.Apis.Refresh().Request((e, r) => travel = r.traveler);
+		Assert.True(Host.RunUntil(() => travel != null, 300), IslandFixture.Log);
+		return travel;
 	}
 
 	// A tap on the island where the game camera shows target clear of what walks or stands over it (a point of its ground
@@ -208,19 +331,28 @@ public class FriendsTests
 
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
 	// progress; on the server's board each mission counts its own type and target up to its goal; counted and sent, a
-	// mission at its goal is completed and leaves the board, one short of it is refused
+	// mission at its goal is completed and leaves the board, one short of it is refused with the network error
 	[Fact]
 	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
 	{
-		var map = MapController.sInstance;
-		var cell = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
-			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !map.GetTransientPuttableCoords(false).Contains(c) && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		map.ExtendMap(cell, new Vector2Int(1, 1));
+		// The board bought in the shop (past the first levels the HUD shows it) and put down where it comes, on free ground.
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.SetMoney(1000);
-		UIController.GetDialog<ShopDialog>("DialogSHOP");
-		GameController.sInstance.ItemPurchase(ItemList.MISSIONBOARD, false, false, cell);
-		TouchController.sInstance.OnPushDecideButton();
-		Host.RunFrames(2);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		// The player scrolls to open ground where nothing stands.
+		var map = MapController.sInstance;
+		var free = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_IsExtended && map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
+			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		var shop = InFront("DialogSHOP");
+		ShopItem item = null;
+		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.MISSIONBOARD)) != null, 60), State());
+		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
+		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
 		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
 
 		var facilities = FacilityUtil.CountFacilityBits();
@@ -263,6 +395,10 @@ public class FriendsTests
 		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
 		Assert.True(Host.RunUntil(() => done && refused, 900), "completed and refused" + State());
 		Assert.False(counts().ContainsKey(3));
+		// The refusal shows the network error; its OK closes it.
+		var error = InFront("DialogNetworkError");
+		Host.Press(error.Find("OKButton"));
+		Assert.True(Host.RunUntil(() => !error.gameObject.activeSelf && Idle(null), 300), "error closed" + State());
 		NoExceptions();
 	}
 }
