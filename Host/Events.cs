@@ -136,6 +136,23 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
+		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
+		// step's press starts it), laid out in its box in the pop-up's units; the cost icon of the current step.
+		var upgrade = uic.m_UpgradeEventPopUpHelper;
+		upgrade.m_ItemBox.localScale = new Vector3(0.01f, 0.01f, 1f);
+		upgrade.m_ItemPrefab = EngineLoop.BuildAsset(() =>
+		{
+			var step = Button("Step", null, Vector3.zero, upgrade.gameObject);
+			step.size = new Vector3(100f, 100f, 1f);
+			step.enabled = false;
+			step.GetComponent<ButtonManager>().MethodToEnded = "OnStart";
+			Add<exSpriteBorder>("Bg", step.transform);
+			Add<exSprite>("Item", step.transform).gameObject.AddComponent<MeshRenderer>();
+			foreach (var mark in new[] { "lock", "clear" }) At(step.transform, mark);
+			foreach (var t in new[] { typeof(exSpriteBorder), typeof(Animation), typeof(FacilityButton) }) step.gameObject.AddComponent(t);
+			return step.gameObject;
+		});
+		upgrade.useItemSprite.gameObject.AddComponent<MeshRenderer>();
 		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
 		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-4f, 2f, 0f), null);
 		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";
@@ -151,16 +168,17 @@ public static partial class Host
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)
 	{
 		var breed = item.GetComponent<EventBreedManager>();
-		if (breed == null) return;
-		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
-		// star and the reward icon that flies to the score counter.
-		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
+		if (breed == null && item.GetComponent<UpgradeEventManager>() == null) return;
 		// Its taps land on a box over its diamond (a blank sprite has no touch texture for a mesh collider), kept when placed.
 		Object.DestroyImmediate(item.GetComponent<MeshCollider>());
 		var box = item.AddComponent<BoxCollider>();
 		box.center = new Vector3(0f, row.DiamondSide, 0f);
 		box.size = new Vector3(4f * row.DiamondSide, 2f * row.DiamondSide, 0.1f);
 		item.GetComponent<ObjectManager>().m_freezeChangeCollider = true;
+		if (breed == null) return;
+		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
+		// star and the reward icon that flies to the score counter.
+		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
 		// Nothing grows in it yet (the field a save reads).
 		breed.m_GrowItem = ItemList.NONE;
 		breed.m_CompletionItem = new System.Collections.Generic.List<exSprite> { At(item.transform, "CompletionItem").AddComponent<exSprite>() };

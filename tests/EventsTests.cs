@@ -82,7 +82,7 @@ public class EventsTests
 
 	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the merchant's button takes
 	// it out, the player drags it to the open cell farthest from the view (away from the other jobs' taps) and sets it down.
-	static EventBreedManager PlaceFromBox(ItemList item)
+	static ObjectManager PlaceFromBox(ItemList item)
 	{
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.AddBoxItemList(item, 1);
@@ -111,14 +111,14 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
 		Assert.Same(house, map.GetObject(far.m_Coord));
 		Slide(400f);
-		return house.GetComponent<EventBreedManager>();
+		return house;
 	}
 
 	[Fact]
 	public void ARascalHouseBreedsTheDraggedFeedAndItsGrownRewardScoresTheEventsPoints()
 	{
 		int boxed = PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE), exceptions = Host.Exceptions;
-		var breed = PlaceFromBox(ItemList.RASCALEVENTHOUSE);
+		var breed = PlaceFromBox(ItemList.RASCALEVENTHOUSE).GetComponent<EventBreedManager>();
 		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE));
 		Assert.True(breed.IsBreedable());
 		PlayerController.SetItemCount(ItemList.CORN, 2);
@@ -141,6 +141,34 @@ public class EventsTests
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
 		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150));
 		Assert.False(breed.IsBreeding());
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after 3 seconds.
+	[Fact]
+	public void AnUpgradeStartedFromItsPopUpAndCollectedWhenDoneTurnsTheBuildingIntoItsNextStep()
+	{
+		int exceptions = Host.Exceptions;
+		var building = PlaceFromBox(ItemList.UPGRADE_HW17PUMPKIN_1);
+		var upgrade = building.GetComponent<UpgradeEventManager>();
+		Vector2Int coord = building.m_Coord;
+		PlayerController.SetItemCount(ItemList.CORN, 5);
+
+		// The tap shows the event's steps; the press on the building's own step starts it for its corn, on the server too.
+		Tap(Shown(building));
+		var popUp = UIController.sInstance.m_UpgradeEventPopUpHelper;
+		Assert.True(popUp.gameObject.activeSelf);
+		Host.Press(popUp.m_ItemBox.GetComponentsInChildren<BoxCollider>().Single(c => c.enabled).transform);
+		Assert.True(Host.RunUntil(() => upgrade.IsUpgrading(), 120), IslandFixture.Log);
+		Assert.False(popUp.gameObject.activeSelf);
+		Assert.Equal(3, PlayerController.GetItemCount(ItemList.CORN));
+
+		// Its time up, the tap collects it once the server agrees: the next step's building stands in its place.
+		Assert.True(Host.RunUntil(() => upgrade.IsUpgradable(), 600));
+		Tap(Shown(building));
+		Assert.True(Host.RunUntil(() => building == null, 120), IslandFixture.Log);
+		Assert.Equal(ItemList.UPGRADE_HW17PUMPKIN_2, MapController.sInstance.GetObject(coord).m_Item);
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}

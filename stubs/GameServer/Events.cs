@@ -78,7 +78,7 @@ public partial class GameServer
 		m_ajax["/user-event-upgrade/start"] = c =>
 		{
 			int id = c.I("eventUpgradeItemId");
-			if (!events["upgrades"].Keys.Contains(id.ToString())) throw new Refusal(5002, "no upgrade " + id);
+			if (UpgradeTarget(id) == null) throw new Refusal(5002, "no upgrade " + id);
 			c.me.upgrades[id] = DateTime.UtcNow;
 			return "{}";
 		};
@@ -87,10 +87,16 @@ public partial class GameServer
 			int id = c.I("eventUpgradeItemId");
 			DateTime start;
 			if (!c.me.upgrades.TryGetValue(id, out start)) throw new Refusal(5003, "upgrade not started " + id);
-			if ((DateTime.UtcNow - start).TotalSeconds < (int)events["upgrades"][id.ToString()]) throw new Refusal(5004, "upgrade not done " + id);
+			if ((DateTime.UtcNow - start).TotalSeconds < (int)UpgradeTarget(id)["time"]) throw new Refusal(5004, "upgrade not done " + id);
 			c.user.upgrades.Remove(id);
 			return "{}";
 		};
+	}
+
+	// The step of the upgrade events with this id (eventUpgradeItemId), or null.
+	JsonData UpgradeTarget(int id)
+	{
+		return events["parameters"]["upgradeEvent"].Cast<JsonData>().SelectMany(e => e["targets"].Cast<JsonData>()).FirstOrDefault(t => (int)t["id"] == id);
 	}
 
 	static int Points(User u, int scoreEventId)
