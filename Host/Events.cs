@@ -11,6 +11,7 @@ public static partial class Host
 	static partial void RegisterEvents()
 	{
 		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
+		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -108,6 +109,47 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
+	// ---- 28 the puzzle dictionary: its puzzles' icons (each with the pieces held of its puzzle), the puzzle's detail view
+	// (its picture, the pieces still missing, the counts and its close button), the easel view and the background.
+	static void BuildPuzzleDictionary(PuzzleDictionaryDialog d)
+	{
+		Set(d, "m_manager", Add<PuzzleManager>("PuzzleManager", d.transform));
+		Set(d, "m_iconPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("Icon").AddComponent<PuzzleDictionaryIcon>();
+			Set(icon, "m_icon", ItemIcon("Thumbnail", icon.transform));
+			Set(icon, "m_pieceIcon", ItemIcon("Piece", icon.transform));
+			Set(icon, "m_eventParticle", EngineLoop.BuildAsset(() => new GameObject("EventParticle", typeof(ParticleSystem))));
+			return Wire(icon, false).gameObject;
+		}));
+		var view = At(d.transform, "DetailView").transform;
+		var detail = Add<PuzzleDictionaryDetail>("Detail", view);
+		Set(detail, "m_icon", ItemIcon("Picture", detail.transform));
+		Set(detail, "m_pieceIconSprite", ItemIcon("Piece", detail.transform));
+		Set(detail, "m_bonusPieceIcon", ItemIcon("BonusPiece", detail.transform));
+		Set(detail, "m_useBonusPieceIcons", new[] { ItemIcon("UseBonusPiece", detail.transform) });
+		Set(detail, "m_piecePrefab", EngineLoop.BuildAsset(() =>
+		{
+			var piece = Add<exSprite>("Piece");
+			Set(piece, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			return piece.gameObject;
+		}));
+		foreach (var particle in new[] { "m_particlePrefab", "m_unlockParticlePrefab" })
+			Set(detail, particle, EngineLoop.BuildAsset(() => new GameObject(particle.Substring(2))));
+		Button("CloseButton", detail.transform, new Vector3(3f, 3f, -1f), detail.gameObject).GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
+		Set(d, "m_detail", Wire(detail, false));
+		Set(d, "m_detailView", view);
+		var easel = Add<EaselView>("EaselView", d.transform);
+		Set(easel, "m_parent", d);
+		Set(d, "m_easelDialog", Wire(easel, false));
+		Set(d, "m_getCountIcon", ItemIcon("BonusPiece", d.transform));
+		var background = Add<ShopBackground>("ShopBackground", d.transform);
+		var quad = background.gameObject.AddComponent<MeshRenderer>();
+		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);
+		Set(background, "m_BackgroundRenderer", quad);
+		Set(d, "m_bg", background);
+	}
+
 	// An item's icon: its sprite and the option sprite beside it.
 	static ItemIconSprite ItemIcon(string name, Transform parent)
 	{
@@ -122,6 +164,10 @@ public static partial class Host
 	static partial void BuildIslandEvents()
 	{
 		BuildTutorials();
+		// ---- 28 the puzzles the dictionary knows (Data/puzzles*.tsv: PuzzleParam rows).
+		var puzzles = ScriptableObject.CreateInstance<PuzzleParam>();
+		puzzles.Params = Rows<PuzzleParam.Param>("puzzles").ToList();
+		Set(Object.FindObjectOfType<GameController>(), "m_puzzleMasterData", puzzles);
 		// ---- 27 the event breed pop-up: its feed icons (each with its count) laid out in its box; the score counter the
 		// reward flies to.
 		var uic = Object.FindObjectOfType<UIController>();
@@ -168,7 +214,8 @@ public static partial class Host
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)
 	{
 		var breed = item.GetComponent<EventBreedManager>();
-		if (breed == null && item.GetComponent<UpgradeEventManager>() == null) return;
+		if (row.ShopType == ShopType.EASEL) BuildEasel(item);
+		if (breed == null && item.GetComponent<UpgradeEventManager>() == null && row.ShopType != ShopType.EASEL) return;
 		// Its taps land on a box over its diamond (a blank sprite has no touch texture for a mesh collider), kept when placed.
 		Object.DestroyImmediate(item.GetComponent<MeshCollider>());
 		var box = item.AddComponent<BoxCollider>();
@@ -197,6 +244,22 @@ public static partial class Host
 		}));
 		// The rascal's house: where the rascal and the visiting cat walk, wait and play (the states of its cat read it).
 		if (breed.m_EventType == EventBreedManager.EventType.RASCAL) Wire(item.AddComponent<RascalEventHouse>());
+	}
+
+	// ---- 28 an easel: its book (the tap on it opens the puzzle dictionary) and the picture the player chose to show; no
+	// seat for the cats.
+	static void BuildEasel(GameObject item)
+	{
+		var book = Add<BoxCollider>("Book", item.transform);
+		book.gameObject.tag = "GameObject";
+		book.transform.localPosition = new Vector3(0f, 1.5f, -0.5f);
+		var controller = book.gameObject.AddComponent<EaselController>();
+		Set(controller, "m_picture", ItemIcon("Picture", item.transform));
+		var easel = item.AddComponent<Easel>();
+		Set(controller, "m_parent", easel);
+		Set(easel, "m_easelController", controller);
+		Set(easel, "m_entryPoints", new Vector3[0]);
+		Set(easel, "m_movePoints", new Vector3[0]);
 	}
 
 	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -65,30 +66,49 @@ public class EventsTests
 		Host.RunFrames(1);
 	}
 
-	// Nothing the touch code takes stands at a point of the island or in front of it (the ray through it and above meets none).
-	static bool Clear(Vector3 at)
+	// A point inside the screen (where the finger can carry an object to without the view moving on).
+	static bool OnScreen(Vector3 at)
 	{
-		var camera = GameCamera.Get();
-		return Enumerable.Range(0, 3).All(i => !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(at + new Vector3(0f, i, 0f)))).Any());
+		Vector3 point = GameCamera.Get().WorldToScreenPoint(at);
+		return point.x > Screen.width * 0.1f && point.x < Screen.width * 0.9f && point.y > Screen.height * 0.1f && point.y < Screen.height * 0.9f;
 	}
 
 	// The player slides the island along by dx screen points (the view follows the finger back).
+	// (in strokes of at most 400 points, slow and held still before the finger lifts, so the view does not glide on)
 	static void Slide(float dx)
 	{
-		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(568f + i * dx / 6f, 600f, 0f), true, false); Host.RunFrames(1); }
-		EngineLoop.FeedMouse(new Vector3(568f + dx, 600f, 0f), false, false);
+		for (float left = dx; Mathf.Abs(left) > 0.5f; left -= Mathf.Clamp(left, -400f, 400f))
+		{
+			float stroke = Mathf.Clamp(left, -400f, 400f);
+			for (int i = 0; i <= 16; i++) { EngineLoop.FeedMouse(new Vector3(568f + (i / 16f - 0.5f) * stroke, 600f, 0f), true, false); Host.RunFrames(1); }
+			Host.RunFrames(5);
+			EngineLoop.FeedMouse(new Vector3(568f + stroke / 2f, 600f, 0f), false, false);
+			Host.RunFrames(2);
+		}
 		Host.RunFrames(30);
 	}
 
-	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the merchant's button takes
-	// it out, the player drags it to the open cell farthest from the view (away from the other jobs' taps) and sets it down.
+	// The open cells where the game lets an object of this edge stand: its nearest point is the cell's own and the cells
+	// under it are free.
+	static IEnumerable<MapGridController> Free(int edge, ObjectManager self)
+	{
+		var map = MapController.sInstance;
+		Vector2Int near;
+		return map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, edge, self));
+	}
+
+	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the player slides the island
+	// along to the open ground farthest from the view (away from the other jobs' taps), the merchant's button takes it out,
+	// the player drags it to the open cell there and sets it down, and slides back.
 	static ObjectManager PlaceFromBox(ItemList item)
 	{
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.AddBoxItemList(item, 1);
 		Assert.True(Host.RunUntil(Idle, 300));
-		// (slid aside first, so it comes down on ground the other jobs leave free, and back after)
-		Slide(-400f);
+		Vector3 view = GameCamera.Get().transform.position;
+		var target = Free(1, null).Where(g => OnScreen(new Vector3(view.x, g.m_MapPoint.y, 0f))).OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
+		float dx = Screen.width / 2f - GameCamera.Get().WorldToScreenPoint(target.m_MapPoint).x;
+		Slide(dx);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " items " + string.Join(",", Object.FindObjectsOfType<ShopItem>().Select(i => (ItemList)i.ItemId)));
@@ -98,19 +118,13 @@ public class EventsTests
 		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		var map = MapController.sInstance;
-		Vector3 view = GameCamera.Get().transform.position;
-		// (where the game lets it stand: its nearest point is the cell's own, the cells under it are free and nothing stands
-		// in front of it)
-		Vector2Int near;
-		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house) && Clear(g.m_MapPoint))
-			.OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
+		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint)).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
 		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
-		Assert.Same(house, map.GetObject(far.m_Coord));
-		Slide(400f);
+		Assert.Same(house, MapController.sInstance.GetObject(far.m_Coord));
+		Slide(-dx);
 		return house;
 	}
 
@@ -169,6 +183,36 @@ public class EventsTests
 		Tap(Shown(building));
 		Assert.True(Host.RunUntil(() => building == null, 120), IslandFixture.Log);
 		Assert.Equal(ItemList.UPGRADE_HW17PUMPKIN_2, MapController.sInstance.GetObject(coord).m_Item);
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// ---- 28 the puzzle: the easel's book opens the dictionary; the pieces held beyond those put go into the puzzle.
+	static int PiecesPut(int puzzle)
+	{
+		var put = SaveDataManager.GetSaveData().m_commonData.puzzleData.puzzleList.FirstOrDefault(p => p.id == puzzle);
+		return put == null ? 0 : Enumerable.Range(0, 24).Count(i => new Bits(put.pieces)[i]);
+	}
+
+	[Fact]
+	public void ATapOnTheEaselsBookOpensThePuzzleDictionaryWhichPutsInThePiecesTheUserHolds()
+	{
+		int exceptions = Host.Exceptions;
+		var easel = PlaceFromBox(ItemList.EASEL_WOOD);
+		int put = PiecesPut(1);
+		PlayerController.SetItemCount(ItemList.VALENTINE17EVENTITEM1, put + 2);
+
+		Host.Press(easel.transform.Find("Book"));
+		PuzzleDictionaryDialog dictionary = null;
+		Assert.True(Host.RunUntil(() => (dictionary = Object.FindObjectOfType<PuzzleDictionaryDialog>()) != null && dictionary.GetComponentInChildren<PuzzleDictionaryIcon>() != null, 120), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.Equal((put + 2).ToString(), dictionary.GetComponentInChildren<PuzzleDictionaryIcon>().transform.Find("pieceCountText").GetComponent<TextMeshHelper>().text);
+		// (the dictionary opens the puzzle with new pieces by itself and puts them in, one by one)
+		Assert.True(Host.RunUntil(() => PiecesPut(1) == put + 2, 600), IslandFixture.Log);
+		var detail = dictionary.GetComponentInChildren<PuzzleDictionaryDetail>();
+		Assert.True(Host.RunUntil(() => !detail.IsBlocking(), 300));
+		Host.Press(detail.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
+		Host.Press(dictionary.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
