@@ -12,22 +12,6 @@ public class EventsTests
 
 	public EventsTests(IslandFixture island) { m_Island = island; }
 
-	// Open cells, the way a finished extension opens land (the new save holds no open ground): the free cell nearest the
-	// view's centre, above it (the island's depth follows its height), with the free cells within reach around it.
-	static Vector2Int OpenCell(int reach)
-	{
-		var map = MapController.sInstance;
-		Vector3 view = GameCamera.Get().transform.position;
-		var cell = map.GetAllGridCoords().Where(c => map.GetPositionByCoord(c).y > view.y).OrderBy(c => Vector2.Distance(map.GetPositionByCoord(c), view)).First(c => Enumerable.Range(-reach, 2 * reach + 1).All(x => Enumerable.Range(-reach, 2 * reach + 1).All(y =>
-		{
-			var g = map.GetMapGrid(c + new Vector2Int(x, y));
-			return g != null && g.m_ObjectType == MAP_ID.NONE && g.m_TileType == MAP_ID.NONE_TILE && map.GetObject(g.m_Coord) == null && !ObjectManager.m_AllObject.Any(o => o.m_Coord == g.m_Coord);
-		})));
-		map.ExtendMap(cell - new Vector2Int(reach, reach), new Vector2Int(2 * reach + 1, 2 * reach + 1));
-		map.SetTransientPuttableCoords();
-		return cell;
-	}
-
 	// ---- 27 event buildings
 
 	// The island idle: no dialog in front, touches taken, nothing in the player's hands.
@@ -282,7 +266,6 @@ public class EventsTests
 	[Fact]
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()
 	{
-		OpenCell(1);
 		int level = PlayerController.GetLevel();
 		PlayerController.SetLevel(HideSeekEventConfig.MIN_LEVEL);
 		int coins = PlayerController.GetItemCount(ItemList.PANDACOIN);
