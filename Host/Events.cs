@@ -12,6 +12,10 @@ public static partial class Host
 	{
 		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
 		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton");
+		// ---- 27 the event facility's panel and its ticket dialogs (using a ticket held, buying one for ruby).
+		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
+		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
+		Dialog<BuyEventFacilityTicketDialog>("DialogBuyEventFacilityTicket", null, "ButtonOK", "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -150,6 +154,87 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
+	// ---- 27 the event facility's panel: the menu (a button an item, with its points; pressed to choose it), the chosen
+	// item's materials and its cook button, the waiting row of frames (each with its fever mark), the ticket button.
+	static GameObject EventFacilityPanel()
+	{
+		var ui = new GameObject("EventFacilityPopUp").AddComponent<EventFacilityUI>();
+		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
+		{
+			var menu = At(At(ui.transform, "Menu").transform, "Button_" + i);
+			var button = Button("Button_" + i, menu.transform, Vector3.zero, ui.gameObject);
+			button.size = new Vector3(100f, 100f, 1f);
+			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+			button.gameObject.AddComponent<exSpriteBorder>();
+			button.gameObject.AddComponent<Animation>();
+			Add<exSpriteBorder>("Bg", button.transform);
+			Add<exSprite>("Item", button.transform).gameObject.AddComponent<MeshRenderer>();
+			Text(At(button.transform, "ItemCount"));
+			foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
+			button.gameObject.AddComponent<EventFacilityButton>();
+			Text(At(At(menu.transform, "Point").AddComponent<exSpriteBorder>().transform, "Count"));
+			return menu;
+		}).ToArray();
+		At(ui.transform, "Menu").transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+		var buttons = new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" };
+		for (int i = 0; i < buttons.Length; i++) Button(buttons[i], ui.transform, new Vector3(i - 4f, -3f, -1f), ui.gameObject);
+		ui.m_CookButton = ui.transform.Find("CookButton").gameObject;
+		var cook = Wire(ui.m_CookButton.AddComponent<CookButtonAnimationManager>(), false);
+		ui.m_AddPageButton = ui.transform.Find("AddPage").gameObject;
+		ui.m_DegPageButton = ui.transform.Find("DegPage").gameObject;
+		ui.m_ReserveAddSpace = ui.transform.Find("AddSpace").gameObject;
+		ui.m_ReserveShortTimeBtn = ui.transform.Find("ShortTimeBtn").gameObject;
+		ui.m_ReserveAddSpaceRubyFont = Text(At(At(ui.m_ReserveAddSpace.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count"));
+		ui.m_ReserveGrowMeter = At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>();
+		ui.m_ReserveFrameList = Enumerable.Range(0, EventFacilityManager.MAX_FRAME_COUNT + 1).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
+		foreach (var frame in ui.m_ReserveFrameList) At(frame.transform, "Fever").SetActive(false);
+		ui.m_ReserveItemList = ui.m_ReserveFrameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); item.gameObject.AddComponent<MeshRenderer>(); return item; }).ToArray();
+		ui.m_ReserveEffect = EngineLoop.BuildAsset(() => new GameObject("ReserveEffect"));
+		ui.m_Info = new EventFacilityUI.Informations();
+		ui.m_Info.m_GoodsInfromation = Add<Animation>("GoodsInformation", ui.transform).gameObject;
+		ui.m_Info.m_Material = Enumerable.Range(0, 4).Select(i =>
+		{
+			var icon = ItemIcon("Material" + i, ui.m_Info.m_GoodsInfromation.transform);
+			Text(At(icon.transform, "Number"));
+			return icon;
+		}).ToArray();
+		ui.m_Info.m_ColorPalettes = new FlowerColorPalette[0];
+		ui.m_Info.m_TargetName = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetName"));
+		ui.m_Info.m_TargetTime = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetTime"));
+		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
+		ui.m_Info.m_CookButtonSprite = cook.gameObject.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
+		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		Set(ui, "m_UsedMaterials", new Material[0]);
+		ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<EventFacilityReserveAnimation>();
+		Set(ui, "m_EnhanceParticle", EngineLoop.BuildAsset(() => new GameObject("StarParticle", typeof(EllipsoidParticleEmitter), typeof(OneShot))).GetComponent<OneShot>());
+		Wire(ui, false);
+		ui.gameObject.SetActive(false);
+		return ui.gameObject;
+	}
+
+	// An event facility (the item named as its EVENT_FACILITY_ID): the event's ticket and point items, the finished items it
+	// shows (up to six, over its front), the point icon that flies from them, its experience star; the shop a cat works in.
+	static void BuildEventFacility(GameObject item, EventFacilityManager facility, ItemListParam.InnerClass row)
+	{
+		facility.eventFacilityId = (EVENT_FACILITY_ID)System.Enum.Parse(typeof(EVENT_FACILITY_ID), row.ObjectName.ToString());
+		facility.ticketItem = ItemList.WELSATEC_TICKET;
+		facility.pointItem = ItemList.WELSATEC_POINT;
+		facility.expStarParent = At(item.transform, "ExpStar");
+		facility.getItem = EngineLoop.BuildAsset(() => Wire(new GameObject("GetItem", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UIGetDropItemAnimation>(), false).gameObject);
+		facility.completeItemSettings = new EventFacilityManager.CompleteItemSettings
+		{
+			prefab = EngineLoop.BuildAsset(() => { var done = Add<exSprite>("CompletionItem"); done.gameObject.AddComponent<MeshRenderer>(); Set(done, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); return done; }),
+			box = At(item.transform, "CompletionItems").transform,
+			positions = Enumerable.Range(0, 6).Select(i => new Vector3(i * 0.5f - 1.25f, 1f, -0.1f)).ToList(),
+		};
+		var shop = item.AddComponent<WelsatecShop>();
+		shop.entryPoints = new[] { new Vector3(0f, -0.5f, 0f) };
+		shop.routeParam = new[] { new WelsatecShop.RouteParam { type = WelsatecShop.ActionType.SHOP_IN, path = new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f) } } };
+		shop.shopActionParam = new WelsatecShop.ShopActionParam[0];
+		shop.particles = new ParticleEmitter[0];
+		Wire(shop, false);
+	}
+
 	// An item's icon: its sprite and the option sprite beside it.
 	static ItemIconSprite ItemIcon(string name, Transform parent)
 	{
@@ -214,8 +299,10 @@ public static partial class Host
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)
 	{
 		var breed = item.GetComponent<EventBreedManager>();
+		var facility = item.GetComponent<EventFacilityManager>();
 		if (row.ShopType == ShopType.EASEL) BuildEasel(item);
-		if (breed == null && item.GetComponent<UpgradeEventManager>() == null && row.ShopType != ShopType.EASEL) return;
+		if (facility != null) BuildEventFacility(item, facility, row);
+		if (breed == null && facility == null && item.GetComponent<UpgradeEventManager>() == null && row.ShopType != ShopType.EASEL) return;
 		// Its taps land on a box over its diamond (a blank sprite has no touch texture for a mesh collider), kept when placed.
 		Object.DestroyImmediate(item.GetComponent<MeshCollider>());
 		var box = item.AddComponent<BoxCollider>();

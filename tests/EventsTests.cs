@@ -29,7 +29,7 @@ public class EventsTests
 
 	// A point of the object's box that the game camera sees first (nothing stands in front of it there): where the player
 	// touches it.
-	static Vector3 Shown(ObjectManager item)
+	static Vector3 Shown(Component item)
 	{
 		var camera = GameCamera.Get();
 		var box = item.GetComponent<BoxCollider>();
@@ -171,6 +171,38 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
+	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
+	// used on the item in work makes it a fever item, which comes out twice.
+	[Fact]
+	public void AnEventFacilityMakesTheChosenItemAndATicketUsedOnItMakesItTwice()
+	{
+		int exceptions = Host.Exceptions;
+		var shop = PlaceFromBox(ItemList.LAWSONSHOP);
+		var facility = shop.GetComponent<EventFacilityManager>();
+		PlayerController.SetItemCount(ItemList.CORN, 3);
+		PlayerController.SetItemCount(ItemList.WELSATEC_TICKET, 1);
+
+		Tap(Shown(shop));
+		Assert.True(Host.RunUntil(() => EventFacilityUI.isActive(), 60), IslandFixture.Log);
+		var panel = EventFacilityUI.sInstance;
+		Host.Press(panel.m_MenuItemButton[0].transform.Find("Button_0"));
+		Assert.Equal(ItemList.LAWSONNYANKOTILE1, panel.m_TargetItem);
+		Host.Press(panel.m_CookButton.transform);
+		Assert.True(Host.RunUntil(() => facility.IsCreating(), 60), IslandFixture.Log);
+		Assert.Equal(2, PlayerController.GetItemCount(ItemList.CORN));
+		Assert.False(facility.IsCreatingFever());
+
+		Host.Press(panel.transform.Find("Ticket"));
+		UseEventFacilityTicketDialog use = null;
+		Assert.True(Host.RunUntil(() => (use = Object.FindObjectOfType<UseEventFacilityTicketDialog>()) != null && use.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(use.transform.Find("ButtonOK"));
+		Assert.True(facility.IsCreatingFever());
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WELSATEC_TICKET));
+		Assert.True(Host.RunUntil(() => facility.GetCompletionItemList().Count == 2, 1500), IslandFixture.Log);
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 28 the puzzle: the easel's book opens the dictionary; the pieces held beyond those put go into the puzzle.
 	static int PiecesPut(int puzzle)
 	{
@@ -186,7 +218,7 @@ public class EventsTests
 		int put = PiecesPut(1);
 		PlayerController.SetItemCount(ItemList.VALENTINE17EVENTITEM1, put + 2);
 
-		Host.Press(easel.transform.Find("Book"));
+		Tap(Shown(easel.transform.Find("Book")));
 		PuzzleDictionaryDialog dictionary = null;
 		Assert.True(Host.RunUntil(() => (dictionary = Object.FindObjectOfType<PuzzleDictionaryDialog>()) != null && dictionary.GetComponentInChildren<PuzzleDictionaryIcon>() != null, 120), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal((put + 2).ToString(), dictionary.GetComponentInChildren<PuzzleDictionaryIcon>().transform.Find("pieceCountText").GetComponent<TextMeshHelper>().text);
