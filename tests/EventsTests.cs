@@ -172,15 +172,18 @@ public class EventsTests
 	}
 
 	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
-	// used on the item in work makes it a fever item, which comes out twice.
+	// bought for ruby and used on the item in work makes it a fever item, which comes out twice.
 	[Fact]
-	public void AnEventFacilityMakesTheChosenItemAndATicketUsedOnItMakesItTwice()
+	public void AnEventFacilityMakesTheChosenItemAndATicketBoughtForItMakesItTwice()
 	{
 		int exceptions = Host.Exceptions;
 		var shop = PlaceFromBox(ItemList.LAWSONSHOP);
 		var facility = shop.GetComponent<EventFacilityManager>();
 		PlayerController.SetItemCount(ItemList.CORN, 3);
-		PlayerController.SetItemCount(ItemList.WELSATEC_TICKET, 1);
+		PlayerController.SetItemCount(ItemList.WELSATEC_TICKET, 0);
+		int ruby = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = 5 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "gold");
 
 		Tap(Shown(shop));
 		Assert.True(Host.RunUntil(() => EventFacilityUI.isActive(), 60), IslandFixture.Log);
@@ -195,9 +198,13 @@ public class EventsTests
 		Host.Press(panel.transform.Find("Ticket"));
 		UseEventFacilityTicketDialog use = null;
 		Assert.True(Host.RunUntil(() => (use = Object.FindObjectOfType<UseEventFacilityTicketDialog>()) != null && use.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		// (no ticket held: the offer goes on to buy one for its 5 ruby, taken on the server)
 		Host.Press(use.transform.Find("ButtonOK"));
-		Assert.True(facility.IsCreatingFever());
-		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WELSATEC_TICKET));
+		BuyEventFacilityTicketDialog buy = null;
+		Assert.True(Host.RunUntil(() => (buy = Object.FindObjectOfType<BuyEventFacilityTicketDialog>()) != null && buy.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(buy.transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => facility.IsCreatingFever(), 300), IslandFixture.Log);
+		Assert.Equal(ruby - 5, PlayerController.GetRuby());
 		Assert.True(Host.RunUntil(() => facility.GetCompletionItemList().Count == 2, 1500), IslandFixture.Log);
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
