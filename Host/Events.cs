@@ -11,6 +11,11 @@ public static partial class Host
 	static partial void RegisterEvents()
 	{
 		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
+		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton");
+		// ---- 27 the event facility's panel and its ticket dialogs (using a ticket held, buying one for ruby).
+		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
+		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
+		Dialog<BuyEventFacilityTicketDialog>("DialogBuyEventFacilityTicket", null, "ButtonOK", "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -108,6 +113,128 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
+	// ---- 28 the puzzle dictionary: its puzzles' icons (each with the pieces held of its puzzle), the puzzle's detail view
+	// (its picture, the pieces still missing, the counts and its close button), the easel view and the background.
+	static void BuildPuzzleDictionary(PuzzleDictionaryDialog d)
+	{
+		Set(d, "m_manager", Add<PuzzleManager>("PuzzleManager", d.transform));
+		Set(d, "m_iconPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("Icon").AddComponent<PuzzleDictionaryIcon>();
+			Set(icon, "m_icon", ItemIcon("Thumbnail", icon.transform));
+			Set(icon, "m_pieceIcon", ItemIcon("Piece", icon.transform));
+			Set(icon, "m_eventParticle", EngineLoop.BuildAsset(() => new GameObject("EventParticle", typeof(ParticleSystem))));
+			return Wire(icon, false).gameObject;
+		}));
+		var view = At(d.transform, "DetailView").transform;
+		var detail = Add<PuzzleDictionaryDetail>("Detail", view);
+		Set(detail, "m_icon", ItemIcon("Picture", detail.transform));
+		Set(detail, "m_pieceIconSprite", ItemIcon("Piece", detail.transform));
+		Set(detail, "m_bonusPieceIcon", ItemIcon("BonusPiece", detail.transform));
+		Set(detail, "m_useBonusPieceIcons", new[] { ItemIcon("UseBonusPiece", detail.transform) });
+		Set(detail, "m_piecePrefab", EngineLoop.BuildAsset(() =>
+		{
+			var piece = Add<exSprite>("Piece");
+			Set(piece, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			return piece.gameObject;
+		}));
+		foreach (var particle in new[] { "m_particlePrefab", "m_unlockParticlePrefab" })
+			Set(detail, particle, EngineLoop.BuildAsset(() => new GameObject(particle.Substring(2))));
+		Button("CloseButton", detail.transform, new Vector3(3f, 3f, -1f), detail.gameObject).GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
+		Set(d, "m_detail", Wire(detail, false));
+		Set(d, "m_detailView", view);
+		var easel = Add<EaselView>("EaselView", d.transform);
+		Set(easel, "m_parent", d);
+		Set(d, "m_easelDialog", Wire(easel, false));
+		Set(d, "m_getCountIcon", ItemIcon("BonusPiece", d.transform));
+		var background = Add<ShopBackground>("ShopBackground", d.transform);
+		var quad = background.gameObject.AddComponent<MeshRenderer>();
+		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);
+		Set(background, "m_BackgroundRenderer", quad);
+		Set(d, "m_bg", background);
+	}
+
+	// ---- 27 the event facility's panel: the menu (a button an item, with its points; pressed to choose it), the chosen
+	// item's materials and its cook button, the waiting row of frames (each with its fever mark), the ticket button.
+	static GameObject EventFacilityPanel()
+	{
+		var ui = new GameObject("EventFacilityPopUp").AddComponent<EventFacilityUI>();
+		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
+		{
+			var menu = At(At(ui.transform, "Menu").transform, "Button_" + i);
+			var button = Button("Button_" + i, menu.transform, Vector3.zero, ui.gameObject);
+			button.size = new Vector3(100f, 100f, 1f);
+			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+			button.gameObject.AddComponent<exSpriteBorder>();
+			button.gameObject.AddComponent<Animation>();
+			Add<exSpriteBorder>("Bg", button.transform);
+			Add<exSprite>("Item", button.transform).gameObject.AddComponent<MeshRenderer>();
+			Text(At(button.transform, "ItemCount"));
+			foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
+			button.gameObject.AddComponent<EventFacilityButton>();
+			Text(At(At(menu.transform, "Point").AddComponent<exSpriteBorder>().transform, "Count"));
+			return menu;
+		}).ToArray();
+		At(ui.transform, "Menu").transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+		var buttons = new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" };
+		for (int i = 0; i < buttons.Length; i++) Button(buttons[i], ui.transform, new Vector3(i - 4f, -3f, -1f), ui.gameObject);
+		ui.m_CookButton = ui.transform.Find("CookButton").gameObject;
+		var cook = Wire(ui.m_CookButton.AddComponent<CookButtonAnimationManager>(), false);
+		ui.m_AddPageButton = ui.transform.Find("AddPage").gameObject;
+		ui.m_DegPageButton = ui.transform.Find("DegPage").gameObject;
+		ui.m_ReserveAddSpace = ui.transform.Find("AddSpace").gameObject;
+		ui.m_ReserveShortTimeBtn = ui.transform.Find("ShortTimeBtn").gameObject;
+		ui.m_ReserveAddSpaceRubyFont = Text(At(At(ui.m_ReserveAddSpace.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count"));
+		ui.m_ReserveGrowMeter = At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>();
+		ui.m_ReserveFrameList = Enumerable.Range(0, EventFacilityManager.MAX_FRAME_COUNT + 1).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
+		foreach (var frame in ui.m_ReserveFrameList) At(frame.transform, "Fever").SetActive(false);
+		ui.m_ReserveItemList = ui.m_ReserveFrameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); item.gameObject.AddComponent<MeshRenderer>(); return item; }).ToArray();
+		ui.m_ReserveEffect = EngineLoop.BuildAsset(() => new GameObject("ReserveEffect"));
+		ui.m_Info = new EventFacilityUI.Informations();
+		ui.m_Info.m_GoodsInfromation = Add<Animation>("GoodsInformation", ui.transform).gameObject;
+		ui.m_Info.m_Material = Enumerable.Range(0, 4).Select(i =>
+		{
+			var icon = ItemIcon("Material" + i, ui.m_Info.m_GoodsInfromation.transform);
+			Text(At(icon.transform, "Number"));
+			return icon;
+		}).ToArray();
+		ui.m_Info.m_ColorPalettes = new FlowerColorPalette[0];
+		ui.m_Info.m_TargetName = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetName"));
+		ui.m_Info.m_TargetTime = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetTime"));
+		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
+		ui.m_Info.m_CookButtonSprite = cook.gameObject.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
+		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		Set(ui, "m_UsedMaterials", new Material[0]);
+		ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<EventFacilityReserveAnimation>();
+		Set(ui, "m_EnhanceParticle", EngineLoop.BuildAsset(() => new GameObject("StarParticle", typeof(EllipsoidParticleEmitter), typeof(OneShot))).GetComponent<OneShot>());
+		Wire(ui, false);
+		ui.gameObject.SetActive(false);
+		return ui.gameObject;
+	}
+
+	// An event facility (the item named as its EVENT_FACILITY_ID): the event's ticket and point items, the finished items it
+	// shows (up to six, over its front), the point icon that flies from them, its experience star; the shop a cat works in.
+	static void BuildEventFacility(GameObject item, EventFacilityManager facility, ItemListParam.InnerClass row)
+	{
+		facility.eventFacilityId = (EVENT_FACILITY_ID)System.Enum.Parse(typeof(EVENT_FACILITY_ID), row.ObjectName.ToString());
+		facility.ticketItem = ItemList.WELSATEC_TICKET;
+		facility.pointItem = ItemList.WELSATEC_POINT;
+		facility.expStarParent = At(item.transform, "ExpStar");
+		facility.getItem = EngineLoop.BuildAsset(() => Wire(new GameObject("GetItem", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UIGetDropItemAnimation>(), false).gameObject);
+		facility.completeItemSettings = new EventFacilityManager.CompleteItemSettings
+		{
+			prefab = EngineLoop.BuildAsset(() => { var done = Add<exSprite>("CompletionItem"); done.gameObject.AddComponent<MeshRenderer>(); Set(done, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); return done; }),
+			box = At(item.transform, "CompletionItems").transform,
+			positions = Enumerable.Range(0, 6).Select(i => new Vector3(i * 0.5f - 1.25f, 1f, -0.1f)).ToList(),
+		};
+		var shop = item.AddComponent<WelsatecShop>();
+		shop.entryPoints = new[] { new Vector3(0f, -0.5f, 0f) };
+		shop.routeParam = new[] { new WelsatecShop.RouteParam { type = WelsatecShop.ActionType.SHOP_IN, path = new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f) } } };
+		shop.shopActionParam = new WelsatecShop.ShopActionParam[0];
+		shop.particles = new ParticleEmitter[0];
+		Wire(shop, false);
+	}
+
 	// An item's icon: its sprite and the option sprite beside it.
 	static ItemIconSprite ItemIcon(string name, Transform parent)
 	{
@@ -122,6 +249,10 @@ public static partial class Host
 	static partial void BuildIslandEvents()
 	{
 		BuildTutorials();
+		// ---- 28 the puzzles the dictionary knows (Data/puzzles*.tsv: PuzzleParam rows).
+		var puzzles = ScriptableObject.CreateInstance<PuzzleParam>();
+		puzzles.Params = Rows<PuzzleParam.Param>("puzzles").ToList();
+		Set(Object.FindObjectOfType<GameController>(), "m_puzzleMasterData", puzzles);
 		// ---- 27 the event breed pop-up: its feed icons (each with its count) laid out in its box; the score counter the
 		// reward flies to.
 		var uic = Object.FindObjectOfType<UIController>();
@@ -136,6 +267,23 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
+		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
+		// step's press starts it), laid out in its box in the pop-up's units; the cost icon of the current step.
+		var upgrade = uic.m_UpgradeEventPopUpHelper;
+		upgrade.m_ItemBox.localScale = new Vector3(0.01f, 0.01f, 1f);
+		upgrade.m_ItemPrefab = EngineLoop.BuildAsset(() =>
+		{
+			var step = Button("Step", null, Vector3.zero, upgrade.gameObject);
+			step.size = new Vector3(100f, 100f, 1f);
+			step.enabled = false;
+			step.GetComponent<ButtonManager>().MethodToEnded = "OnStart";
+			Add<exSpriteBorder>("Bg", step.transform);
+			Add<exSprite>("Item", step.transform).gameObject.AddComponent<MeshRenderer>();
+			foreach (var mark in new[] { "lock", "clear" }) At(step.transform, mark);
+			foreach (var t in new[] { typeof(exSpriteBorder), typeof(Animation), typeof(FacilityButton) }) step.gameObject.AddComponent(t);
+			return step.gameObject;
+		});
+		upgrade.useItemSprite.gameObject.AddComponent<MeshRenderer>();
 		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
 		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-4f, 2f, 0f), null);
 		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";
@@ -151,16 +299,20 @@ public static partial class Host
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)
 	{
 		var breed = item.GetComponent<EventBreedManager>();
-		if (breed == null) return;
-		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
-		// star and the reward icon that flies to the score counter.
-		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
+		var facility = item.GetComponent<EventFacilityManager>();
+		if (row.ShopType == ShopType.EASEL) BuildEasel(item);
+		if (facility != null) BuildEventFacility(item, facility, row);
+		if (breed == null && facility == null && item.GetComponent<UpgradeEventManager>() == null && row.ShopType != ShopType.EASEL) return;
 		// Its taps land on a box over its diamond (a blank sprite has no touch texture for a mesh collider), kept when placed.
 		Object.DestroyImmediate(item.GetComponent<MeshCollider>());
 		var box = item.AddComponent<BoxCollider>();
 		box.center = new Vector3(0f, row.DiamondSide, 0f);
 		box.size = new Vector3(4f * row.DiamondSide, 2f * row.DiamondSide, 0.1f);
 		item.GetComponent<ObjectManager>().m_freezeChangeCollider = true;
+		if (breed == null) return;
+		// The event the building breeds for, named at the start of the item's name; the grown item it shows, its experience
+		// star and the reward icon that flies to the score counter.
+		breed.m_EventType = (EventBreedManager.EventType)System.Enum.Parse(typeof(EventBreedManager.EventType), System.Enum.GetNames(typeof(EventBreedManager.EventType)).First(n => row.ObjectName.ToString().StartsWith(n)));
 		// Nothing grows in it yet (the field a save reads).
 		breed.m_GrowItem = ItemList.NONE;
 		breed.m_CompletionItem = new System.Collections.Generic.List<exSprite> { At(item.transform, "CompletionItem").AddComponent<exSprite>() };
@@ -179,6 +331,22 @@ public static partial class Host
 		}));
 		// The rascal's house: where the rascal and the visiting cat walk, wait and play (the states of its cat read it).
 		if (breed.m_EventType == EventBreedManager.EventType.RASCAL) Wire(item.AddComponent<RascalEventHouse>());
+	}
+
+	// ---- 28 an easel: its book (the tap on it opens the puzzle dictionary) and the picture the player chose to show; no
+	// seat for the cats.
+	static void BuildEasel(GameObject item)
+	{
+		var book = Add<BoxCollider>("Book", item.transform);
+		book.gameObject.tag = "GameObject";
+		book.transform.localPosition = new Vector3(0f, 1.5f, -0.5f);
+		var controller = book.gameObject.AddComponent<EaselController>();
+		Set(controller, "m_picture", ItemIcon("Picture", item.transform));
+		var easel = item.AddComponent<Easel>();
+		Set(controller, "m_parent", easel);
+		Set(easel, "m_easelController", controller);
+		Set(easel, "m_entryPoints", new Vector3[0]);
+		Set(easel, "m_movePoints", new Vector3[0]);
 	}
 
 	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
