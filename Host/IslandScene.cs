@@ -126,7 +126,8 @@ public static partial class Host
 		Set(cats, "m_travelerParachutePrefab", EngineLoop.BuildAsset(() => new GameObject("TravelerParachute")));
 		Wire(cats);
 		var customers = Add<CustomerManager>("CustomerManager", game.transform);
-		customers.characterPrefab = chara;
+		// Island 2's customers: the character prefab with the Customer kind of character.
+		customers.characterPrefab = CharaPrefab(typeof(Customer));
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
 		// The tutorial stands at the UI's place as a root: it makes its speech bubbles at its local position.
@@ -170,7 +171,7 @@ public static partial class Host
 
 	// The character prefab: the sprite and its animation with a clip (one blank frame, played once) for each name the
 	// character code asks for, the collider tagged "Chara" that taps hit, the animation and accessory managers, the character.
-	static GameObject CharaPrefab()
+	static GameObject CharaPrefab(Type kind = null)
 	{
 		return EngineLoop.BuildAsset(() =>
 		{
@@ -196,7 +197,7 @@ public static partial class Host
 			}
 			go.AddComponent<CharacterAnimeManager>().shadow = Add<exSprite>("Shadow", go.transform).gameObject;
 			go.AddComponent<CharacterAccessoryManager>();
-			Wire(go.AddComponent<Character>());
+			Wire((Character)go.AddComponent(kind ?? typeof(Character)));
 			return go;
 		});
 	}

@@ -61,7 +61,7 @@ public static partial class Host
 		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
 		// The island loads both order dialogs at its start; they stay closed until an order opens them.
 		Dialog<ShopOrderDialog>("DialogShopOrder", Closed<ShopOrderDialog>(BuildShopOrder), "CloseButton");
-		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", Closed<ShopOrderIsland2Dialog>(d => { }), "CloseButton");
+		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", Closed<ShopOrderIsland2Dialog>(BuildShopOrderIsland2), "CloseButton");
 		// Accessories: the name plate's buttons, the accessory shop with its shelves and mannequins, the purchase speech.
 		EngineLoop.RegisterResource("Prefabs/UINamePlate", () => EngineLoop.BuildAsset(() =>
 		{
@@ -270,6 +270,93 @@ public static partial class Host
 		d.m_NormalOrderAddMoney = Wire(money, false);
 	}
 
+	// Island 2's order: the customer and the clerk, the asked items with their counts and checks, the player's items on
+	// their stands (dragged into the basket), the cat coins and experience it gives, the presents' slots.
+	static void BuildShopOrderIsland2(ShopOrderIsland2Dialog d)
+	{
+		d.m_KagoCollider = At(d.transform, "KagoCollider").transform;
+		d.m_VisitorCat = Add<Animation>("VisitorCat", d.transform).transform;
+		d.m_ClerkCat = Add<Animation>("ClerkCat", d.transform).transform;
+		d.m_CatBodySprite = new[] { Add<exSprite>("Cat", d.m_VisitorCat) };
+		Func<string, int, GameObject> part = (name, i) => At(d.transform, "Order/" + name + "_" + i);
+		Func<GameObject, GameObject> icon = go => { go.AddComponent<exSprite>(); go.AddComponent<ItemIconSprite>(); return go; };
+		d.m_OrderSpriteBase = Enumerable.Range(0, 2).Select(i => icon(part("OrderItem", i)).transform).ToArray();
+		d.m_OrderCountFont = Enumerable.Range(0, 2).Select(i => Text(At(d.m_OrderSpriteBase[i], "Count"))).ToArray();
+		d.m_OrderAddCounter = Enumerable.Range(0, 2).Select(i => { var c = part("AddCounter", i); Text(At(c.transform, "Count")); return c.transform; }).ToArray();
+		d.m_ItemCheckMark = Enumerable.Range(0, 2).Select(i => part("CheckMark", i)).ToArray();
+		d.m_SoldOutItemSprite = Enumerable.Range(0, 2).Select(i => icon(part("SoldOutItem", i)).GetComponent<exSprite>()).ToArray();
+		d.m_ShopItemCount = Enumerable.Range(0, 2).Select(i =>
+		{
+			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
+			slot.transform.parent.localPosition = new Vector3(i * 2f - 1f, -2f, 0f);
+			slot.tag = "UIObject";
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<Animation>();
+			var item = slot.AddComponent<OrderUserItemIsland2>();
+			item.m_ShopOrderDialog = d;
+			item.m_ThisSprite = slot.GetComponent<exSprite>();
+			item.m_BgItem = Enumerable.Range(0, 5).Select(n => icon(At(slot.transform.parent, "BgItem_" + n))).ToArray();
+			item.m_SoldOut = Add<Animation>("SoldOut", slot.transform.parent).gameObject;
+			item.m_HintIconSprite = icon(At(slot.transform.parent, "HintIcon")).GetComponent<exSprite>();
+			item.m_BagCollider = d.m_KagoCollider;
+			item.m_AddItemPrefab = EngineLoop.BuildAsset(() => new GameObject("AddItem", typeof(exSprite), typeof(ItemIconSprite), typeof(OrderItemAddAnimation)));
+			return Wire(item, false);
+		}).ToArray();
+		d.m_ShopItemSprite = d.m_ShopItemCount.Select(item => item.m_ThisSprite).ToArray();
+		d.m_UseItemObjList = new List<GameObject>();
+		d.m_GetSpecialItemCounts = new GameObject[0];
+		d.m_SpecialItemIcon = new GameObject[0];
+		Set(d, "m_NyanCoinUI", new ShopOrderIsland2Dialog.NyanCoinUI { CountText = Text(At(d.transform, "Memo/NyanCoin")), AnimationCountText = Text(At(d.transform, "Memo/NyanCoinCount")), m_MoneyUpArrow = At(d.transform, "Memo/MoneyUpArrow") });
+		Set(d, "m_ExpUI", new ShopOrderIsland2Dialog.ExpUI { m_ExpCount = Text(At(d.transform, "Memo/Exp")) });
+		// The cat coins that count up when the order is filled.
+		var coins = Add<OrderAddMoneyIsland2>("NormalOrderAddMoney", d.transform);
+		coins.gameObject.AddComponent<MeshRenderer>();
+		Set(coins, "m_Billing", Add<Animation>("Billing", coins.transform).gameObject);
+		Set(coins, "m_Spark", Add<ParticleEmitter>("Spark", coins.transform).gameObject);
+		Set(coins, "m_Coins", new Animation[0]);
+		foreach (var f in new[] { "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(coins, f, new GameObject[0]);
+		d.NormalOrderAddMoney = Wire(coins, false);
+	}
+
+	// Island 2's customers (Data/customers*.tsv): how they look and pay (CustomerCatSetting), the lot that brings them
+	// (group and weight), and how much each likes an order (one point each).
+	static void BuildCustomers(GameController gc)
+	{
+		var rows = DataRows("customers");
+		var settings = rows.Select(r => Fill(new CustomerCatSetting.InnerClass(), r.Where(c => c.Key != "Group" && c.Key != "Weight" && c.Key != "NyanCoinRate").ToDictionary(c => c.Key, c => c.Value))).ToArray();
+		for (int i = 0; i < rows.Count; i++)
+		{
+			var rate = rows[i]["NyanCoinRate"].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+			Set(settings[i], "m_NyanCoinRate", new NyanCoinRateParam(rate[0], rate[1]));
+		}
+		var table = Table<CustomerCatSetting>(settings);
+		Set(gc, "m_CustomerCatSetting", table);
+		var customers = Object.FindObjectOfType<CustomerManager>();
+		customers.customerSettingData = table;
+		var lot = customers.GetComponentInChildren<CustomerLotController>();
+		var lots = ScriptableObject.CreateInstance<CustomerLotParam>();
+		var groups = ScriptableObject.CreateInstance<CustomerGroupParam>();
+		foreach (var r in rows)
+		{
+			lots.param.Add(new CustomerLotParam.InnerClass { customerID = (Customer.CUSTOMER_ID)Enum.Parse(typeof(Customer.CUSTOMER_ID), r["CustomerId"]), groupID = int.Parse(r["Group"]), weight = int.Parse(r["Weight"]) });
+			if (groups.GetParam(int.Parse(r["Group"])) == null) groups.param.Add(new CustomerGroupParam.InnerClass { customerID = int.Parse(r["Group"]), weight = 100 });
+		}
+		Set(lot, "m_lotParam", lots);
+		Set(lot, "m_groupParam", groups);
+		// Island 2's orders (Data/orderlistisland2*.tsv), items by name.
+		var orders = DataRows("orderlistisland2").Select(r => Fill(new OrderListIsland2.InnerClass(), r.Where(c => c.Value.Length > 0).ToDictionary(c => c.Key, c => c.Key.StartsWith("Item") && !c.Key.StartsWith("ItemCount") ? ((short)(ItemList)Enum.Parse(typeof(ItemList), c.Value)).ToString() : c.Value))).ToArray();
+		var list = Table<OrderListIsland2>(orders);
+		list.CustomerIdList = lots.param.Select(p => p.customerID).ToList();
+		var points = typeof(OrderListIsland2).GetField("m_PreferencePointTable", ALL);
+		var row = Activator.CreateInstance(points.FieldType.GetElementType());
+		Set(row, "points", list.CustomerIdList.Select(c => 1).ToArray());
+		var rowsOfPoints = Array.CreateInstance(points.FieldType.GetElementType(), 1);
+		rowsOfPoints.SetValue(row, 0);
+		points.SetValue(list, rowsOfPoints);
+		list.Init();
+		Set(gc, "m_OrderListIsland2", list);
+	}
+
 	// The accessory shop: an amuse building, touchable all over (the farm's touch texture), with no advertising balloons.
 	static partial void BuildItemOrders(GameObject item, ItemListParam.InnerClass row)
 	{
@@ -297,6 +384,7 @@ public static partial class Host
 		Object.FindObjectOfType<AccessoryManager>().m_AccessoryTransform[AccessoryBase] = placement;
 		// The order tables the scene held, one row per order id.
 		Object.FindObjectOfType<GameController>().m_OrderList = Table<OrderList>(Rows<OrderList.InnerClass>("orderlist"));
+		BuildCustomers(Object.FindObjectOfType<GameController>());
 		// Island 1's line of visitors: they walk in from the spawn point, turn, wait one step before their place, then stand in line.
 		var line = Object.FindObjectOfType<ShopLineManager>();
 		line.m_AllCats = new List<OrderIsland1CatManager>();
@@ -331,5 +419,7 @@ public static partial class Host
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
+		// Island 2's customers send the same star to the meter.
+		Set(Object.FindObjectOfType<CustomerManager>(), "m_UIExpPrefab", line.m_ExpObj);
 	}
 }

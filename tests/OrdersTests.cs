@@ -214,6 +214,71 @@ public class OrdersTests
 		NoExceptions();
 	}
 
+	// ---- E21 island-2 orders
+	[Fact]
+	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
+	{
+		// Island 2 is reached by the tram (repaired for its price at its level); the test comes back to island 1 at its end.
+		int level = PlayerController.GetLevel();
+		GameController.DeBugAddLevel(Math.Max(0, Island2Settings.TRAM_UNLOCK_LEVEL - level));
+		var tram = MapController.sInstance.GetTramObject();
+		if (!tram.HasExtended())
+		{
+			PlayerController.AddMoney(100000);
+			var repair = PressFor<ExtendBuildingDialog>(tram.transform, "DialogRepairTram");
+			Assert.True(PressUntil(repair.transform.Find("ConsumeButton"), tram.HasExtended), IslandFixture.Log);
+		}
+		Ride();
+		Assert.True(PlayerController.sInstance.IsSecondMap());
+		try
+		{
+			PlayerController.AddItemCount(ItemList.WHEAT, 5);
+			PlayerController.AddItemCount(ItemList.CARROT, 5);
+			// A customer comes off the cruise ship and waits for the order.
+			Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(c => c.IsWaiting()), 3000), IslandFixture.Log);
+			var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+			var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting());
+			var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+			Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
+			var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
+			int coins = PlayerController.GetCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+			var shop = PressFor<ShopOrderIsland2Dialog>(Button(card, "ButtonOK"), "DialogShopOrderIsland2");
+			// Each asked item is dragged into the basket one at a time; a filled one takes no more.
+			var slots = shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).ToList();
+			for (int i = 0; i < 12 && PlayerController.GetCatCoin() == coins; i++)
+				foreach (var slot in slots) Host.Press(slot.transform);
+			Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
+			Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
+			Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
+			Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+			NoExceptions();
+		}
+		finally
+		{
+			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300);
+			if (PlayerController.sInstance.IsSecondMap()) Ride(false);
+			PlayerController.SetLevel(level);
+		}
+		Assert.True(PlayerController.sInstance.IsFirstMap());
+	}
+
+	// The tram to the other island: pressed, the other island's scene loads.
+	static void Ride(bool check = true)
+	{
+		var old = GameController.sInstance;
+		Host.Press(MapController.sInstance.GetTramObject().transform);
+		bool arrived = Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900);
+		if (check) Assert.True(arrived, "no ride; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.RunFrames(10);
+	}
+
+	static int Asked(OrderListIsland2.InnerClass order, ItemList item)
+	{
+		return Enumerable.Range(0, order.GetItemCount()).Where(i => order.GetOrderItem(i) == item).Sum(i => order.GetOrderItemCount(i));
+	}
+
 	static int Asked(OrderList.InnerClass order, ItemList item)
 	{
 		return (order.Order_0 == item ? order.OrderCount_0 : 0) + (order.Order_1 == item ? order.OrderCount_1 : 0) + (order.Order_2 == item ? order.OrderCount_2 : 0);
@@ -386,4 +451,5 @@ public class OrdersTests
 	static int Wearing() { return CatController.GetAllCat().Count(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")); }
 
 	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
+
 }
