@@ -45,6 +45,45 @@ public static partial class Host
 			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });
 			Set(d, "m_SmokeAndColorfulStarParticlePrefab", EngineLoop.BuildAsset(() => new GameObject("SmokeAndColorfulStar")));
 		}, "CloseButton");
+		// The flower dictionary: a photo a flower of the table (its button opens the detail), the scroller's lines, the counts;
+		// the detail: its two challenges (pedestal and light, text, stamp); the achievement's answer.
+		Dialog<FlowerDictionaryDialog>("DialogFlowerDictionary", d =>
+		{
+			Set(d, "m_FlowerParams", GameController.sInstance.m_FlowerParam);
+			d.m_ScrollObj = At(d.transform, "BgBase/Scroller");
+			At(d.transform, "BgBase/Scroller/Lines/Line");
+			foreach (var count in new[] { "AllCount/Flower/CountText", "AllCount/Achieve/CountText" }) Text(At(d.transform, count));
+			d.m_PhotoObject = EngineLoop.BuildAsset(() =>
+			{
+				var photo = new GameObject("Photo").AddComponent<FlowerDictionaryObject>();
+				Button("Photo", photo.transform, Vector3.zero, photo.gameObject);
+				Set(photo, "m_AchieveObjectList", Achievements(photo.transform));
+				return Wire(photo, false).gameObject;
+			});
+		}, "CloseButton");
+		Dialog<FlowerDictionaryDetailDialog>("DialogFlowerDictionaryDetail", d =>
+		{
+			Set(d, "m_AchieveObjectList", Achievements(d.transform));
+			Set(d, "m_ChallengeTextList", Enumerable.Range(1, 2).Select(i => Text(At(d.transform, "Challenge_" + i))).ToList());
+			Set(d, "m_ChallengeStampList", Enumerable.Range(1, 2).Select(i => Add<exSprite>("AchieveStamp_" + i, d.transform).gameObject.AddComponent<Animation>().gameObject).ToList());
+		}, "CloseButton");
+		Dialog<FishingAchieveAcceptDialog>("DialogFishingAchieveAccept", d =>
+		{
+			Text(At(d.transform, "MessageText"));
+			foreach (var part in new[] { "AchieveAccept", "AchieveExist", "AchieveNetworkError" }) At(d.transform, part);
+		}, "CloseButton");
+	}
+
+	// A flower's two achievements: a pedestal each (achieve_off / achieve_on) with its light.
+	static System.Collections.Generic.List<GameObject> Achievements(Transform under)
+	{
+		return Enumerable.Range(1, 2).Select(i =>
+		{
+			var pedestal = Add<exSprite>("Achieve_" + i, under);
+			Set(pedestal, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+			At(pedestal.transform, "Light");
+			return pedestal.gameObject;
+		}).ToList();
 	}
 
 	// The facility panel: the menu (a button an item, pressed to choose it), the chosen item's materials and its cook button, the
@@ -203,6 +242,10 @@ public static partial class Host
 			butterfly.m_Sprite = butterfly.gameObject.AddComponent<exSprite>();
 			butterfly.m_FlowerSeedPrefab = seed;
 		});
+		// The flowers the dictionary lists (Data/flowers*.tsv): number, season, the two achievements.
+		gc.m_FlowerParam = ScriptableObject.CreateInstance<FlowerParam>();
+		gc.m_FlowerParam.Params = Rows<FlowerParam.Param>("flowers");
+		typeof(FlowerParam).GetMethod("OnEnable", ALL).Invoke(gc.m_FlowerParam, null);
 		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
 		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
 		Wire(Add<Animation>("CustomerBook", gc.m_Game.transform).gameObject.AddComponent<CustomerBookGameObject>());
@@ -385,6 +428,12 @@ public static partial class Host
 			Set(field, "m_CropFountain", fountain);
 			Set(field, "m_UICropPrefab", UICrop().GetComponent<UICropAnimation>());
 			field.m_StarEmitter.gameObject.SetActive(false);
+			break;
+		case ItemList.FLORISTFLOWERBOOK:
+			// The book (it pops with its particles while a flower is new); a tap opens the dictionary.
+			var book = item.AddComponent<FlowerDictionary>();
+			Set(book, "m_Particle", Add<EllipsoidParticleEmitter>("Particle", item.transform));
+			Set(book, "m_FlowerDictionary", Add<Animation>("FlowerDictionary", item.transform).gameObject);
 			break;
 		case ItemList.CHICKENCOOP:
 		case ItemList.APIARY:

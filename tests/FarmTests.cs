@@ -354,6 +354,33 @@ public class FarmTests
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+
+		// The dictionary, bought and tapped, shows the flower; its photo opens the detail, which takes the first harvest's
+		// achievement gift from the server once (the rubies come with it); opened again, nothing more comes.
+		Close();
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.FLORISTFLOWERBOOK));
+		var book = BuyAndPlace<FlowerDictionary>(ItemList.FLORISTFLOWERBOOK);
+		int ruby = Ruby();
+		Tap(book);
+		var dictionary = UIController.GetDialog<FlowerDictionaryDialog>("DialogFlowerDictionary");
+		Transform photo = null;
+		Assert.True(Host.RunUntil(() => dictionary.GetState() == PanelState.OPENED && (photo = dictionary.m_ScrollObj.transform.Find(flower.ToString())) != null, 150), Front());
+		Assert.Equal(Color.white, photo.Find("ImageSprite").GetComponent<exSprite>().color);
+		Host.Press(photo.Find("Photo"));
+		var accept = UIController.GetDialog<DialogBase>("DialogFishingAchieveAccept");
+		Assert.True(Host.RunUntil(() => accept.gameObject.activeInHierarchy && accept.GetState() == PanelState.OPENED, 300), Front());
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		Host.Press(accept.transform.Find("CloseButton"));
+		var detail = UIController.GetDialog<DialogBase>("DialogFlowerDictionaryDetail");
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == detail, 90), Front());
+		Host.Press(detail.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dictionary, 90), Front());
+		Host.Press(photo.Find("Photo"));
+		Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+		Host.RunFrames(60);
+		Assert.False(accept.gameObject.activeInHierarchy, Front());
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		Close();
 		NoExceptions();
 	}
 
