@@ -72,6 +72,53 @@ public static partial class Host
 			Text(At(d.transform, "MessageText"));
 			foreach (var part in new[] { "AchieveAccept", "AchieveExist", "AchieveNetworkError" }) At(d.transform, part);
 		}, "CloseButton");
+		// Enhancing a facility: the tables of what each ability gives by level and of each facility's abilities and costs
+		// (Data/enhanceabilities*.tsv, Data/enhancefacilities*.tsv); the detail dialog the panel's enhance button opens: a
+		// button an ability (its border is the button), the chosen ability's page with its OK and NG buttons, the blueprints.
+		EngineLoop.RegisterResource("Parameter/FacilityEnhanceAbilitySetting.param", () => Table<FacilityEnhanceAbilitySetting>(Rows<FacilityEnhanceAbilitySetting.InnerClass>("enhanceabilities")));
+		EngineLoop.RegisterResource("Parameter/FacilityEnhanceFacilitySetting.param", () => Table<FacilityEnhanceFacilitySetting>(Rows<FacilityEnhanceFacilitySetting.InnerClass>("enhancefacilities")));
+		var abilities = new[] { "COINUP", "NYANCOINUP", "SHORTENTIME", "DROPRAREITEM" };
+		Dialog<FacilityEnhanceDetailDialog>("DialogFacilityEnhanceDetail", d =>
+		{
+			Set(d, "m_GatenyanPrefab", EngineLoop.BuildAsset(() => new GameObject("Gatenyan")));
+			var select = d.m_SelectContentsUI = new FacilityEnhanceDetailDialog.SelectContentsUI { m_Base = At(d.transform, "SelectContents") };
+			Parts(select, select.m_Base.transform);
+			foreach (var ability in abilities)
+			{
+				var button = select.m_Base.transform.Find(ability).gameObject;
+				var objects = Parts(new FacilityEnhanceDetailDialog.SelectContentsUI.ButtonObjects { m_Base = button, m_Border = button.AddComponent<exSpriteBorder>() }, button.transform);
+				typeof(FacilityEnhanceDetailDialog.SelectContentsUI).GetField("m_" + new[] { "Coin", "NyanCoin", "ShortenTime", "DropRareItem" }[Array.IndexOf(abilities, ability)] + "Button").SetValue(select, objects);
+			}
+			var power = d.m_PowerUpContentsUI = new FacilityEnhanceDetailDialog.PowerUpContentsUI { m_Base = At(d.transform, "PowerUpContents") };
+			Parts(power, power.m_Base.transform);
+			foreach (var sub in new[] { "Coin", "NyanCoin", "ShortenTime", "DropRareItem" })
+				typeof(FacilityEnhanceDetailDialog.PowerUpContentsUI).GetField("m_" + sub).SetValue(power, new FacilityEnhanceDetailDialog.PowerUpContentsUI.AbilitySubContents { m_Base = At(power.m_Base.transform, sub) });
+			d.m_BlueprintUI = Parts(new FacilityEnhanceDetailDialog.BlueprintCountUI(), At(d.transform, "Blueprint").transform);
+		}, new[] { "CloseButton", "Hint", "PowerUpContents/PowerUpOKButton", "PowerUpContents/PowerUpNGButton" }.Concat(abilities.Select(a => "SelectContents/" + a)).ToArray());
+		// The enhancer's list: a shelf each four facilities, a cell each facility (its icon is the button to its detail, its stars).
+		Dialog<FacilityEnhanceDialog>("DialogFacilityEnhance", d =>
+		{
+			Set(d, "m_GatenyanPrefab", EngineLoop.BuildAsset(() => new GameObject("Gatenyan")));
+			Set(d, "m_ShelfPrefab", EngineLoop.BuildAsset(() => new GameObject("Shelf")));
+			Set(d, "m_ObjectPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var cell = new GameObject("Facility").AddComponent<FacilityEnhanceDetailDialogObject>();
+				cell.m_UI.m_ItemIconSprite = Add<exSprite>("Icon", cell.transform);
+				cell.m_UI.m_ItemIconShadowSprite = Add<exSprite>("IconShadow", cell.transform);
+				foreach (var sprite in new[] { cell.m_UI.m_ItemIconSprite, cell.m_UI.m_ItemIconShadowSprite }) sprite.gameObject.AddComponent<MeshRenderer>();
+				cell.m_UI.m_StarLock = Enumerable.Range(0, 4).Select(i => Add<exSprite>("StarLock" + i, cell.transform)).ToList();
+				cell.m_UI.m_StarUnlock = Enumerable.Range(0, 4).Select(i => Add<exSprite>("StarUnlock" + i, cell.transform)).ToList();
+				cell.m_UI.m_ButtonManager = Button("ItemIcon", cell.transform, Vector3.zero, null).GetComponent<ButtonManager>();
+				return cell;
+			}));
+			d.m_ScrollObj = At(d.transform, "Scroller");
+			Set(d, "m_ScrollerTrans", d.m_ScrollObj.transform);
+			Set(d, "m_ShelfSetting", new FacilityEnhanceDialog.ShelfSettings { posX = 0f, posYStart = 1f, posYWehgit = 2f });
+			Set(d, "m_ObjectSetting", new FacilityEnhanceDialog.ObjectSettings { posXList = new System.Collections.Generic.List<float> { -3f, -1f, 1f, 3f }, posY = 0f });
+			Set(d, "m_ShopBackground", Add<ShopBackground>("Background", d.transform));
+		}, "CloseButton");
+		// The repair of a broken facility: its icon (drawn once loaded), its price, the repair button.
+		Dialog<RepairFacilityDialog>("DialogRepairFacility", d => Set(d, "m_ItemIcon", Add<MeshRenderer>("ItemIcon", d.transform).gameObject.AddComponent<exSprite>()), "CloseButton", "ConsumeButton");
 	}
 
 	// A flower's two achievements: a pedestal each (achieve_off / achieve_on) with its light.
@@ -160,6 +207,7 @@ public static partial class Host
 			if (ft == typeof(System.Collections.Generic.List<GameObject>)) v = Enumerable.Range(0, CustomerCatBookSetting.TITLE_COUNT).Select(i => At(under, name + i)).ToList();
 			else if (ft == typeof(GameObject)) v = At(under, name);
 			else if (ft == typeof(TextMeshHelper)) v = Text(At(under, name));
+			else if (ft == typeof(Transform)) v = At(under, name).transform;
 			else if (typeof(Component).IsAssignableFrom(ft)) v = At(under, name).AddComponent(ft);
 			else if (typeof(ScriptableObject).IsAssignableFrom(ft)) v = ScriptableObject.CreateInstance(ft);
 			if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
@@ -242,6 +290,8 @@ public static partial class Host
 			butterfly.m_Sprite = butterfly.gameObject.AddComponent<exSprite>();
 			butterfly.m_FlowerSeedPrefab = seed;
 		});
+		// The opening show's effect: its background, hidden when an enhancement's show ends.
+		At(gc.m_OpenEffectsPrefab.transform, "Bg");
 		// The flowers the dictionary lists (Data/flowers*.tsv): number, season, the two achievements.
 		gc.m_FlowerParam = ScriptableObject.CreateInstance<FlowerParam>();
 		gc.m_FlowerParam.Params = Rows<FlowerParam.Param>("flowers");
@@ -388,7 +438,8 @@ public static partial class Host
 	// the lists of parts it shows or hides start empty.
 	static void Facility(GameObject item, ProcessingFacilityManager facility)
 	{
-		facility.m_ProcessingFacilityId = (int)FacilityUtil.ItemList2FacilityId((ItemList)Enum.Parse(typeof(ItemList), item.name));
+		var name = (ItemList)Enum.Parse(typeof(ItemList), item.name);
+		facility.m_ProcessingFacilityId = (int)FacilityUtil.ItemList2FacilityId(name);
 		// Blank art of a plain size: after its building cover the collider takes the sprite's quad.
 		facility.m_ThisSprite = item.GetComponent<exSprite>();
 		facility.m_ThisSprite.customSize = true;
@@ -397,6 +448,12 @@ public static partial class Host
 		facility.m_CompleteItemSettings.prefab = EngineLoop.BuildAsset(() => new GameObject("CompletionItem", typeof(exSprite))).GetComponent<exSprite>();
 		facility.m_CompleteItemSettings.box = At(item.transform, "CompletionItems").transform;
 		facility.m_CompleteItemSettings.positions = Enumerable.Range(0, ProcessingFacilityManager.MAX_FRAME_COUNT).Select(i => new Vector3(i * 0.5f, 0f, -0.1f)).ToList();
+		// A facility the enhance table lists shows its enhancements: a mark a level, the trophy when all are taken.
+		if (FacilityEnhanceUtil.GetFacilitySettings().ContainsKey(name))
+		{
+			var marks = At(item.transform, "Enhance");
+			facility.m_EnhanceDecoration = new ProcessingFacilityManager.EnhanceDecoration { spriteBase = marks, lv = Enumerable.Range(0, 4).Select(i => Add<exSprite>("Lv" + i, marks.transform)).ToList(), trophy = Add<exSprite>("Trophy", marks.transform) };
+		}
 		foreach (var f in typeof(ProcessingFacilityManager).GetFields(ALL))
 			if (f.GetValue(facility) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType))
 				f.SetValue(facility, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
@@ -413,7 +470,7 @@ public static partial class Host
 			Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
 		}
 		if (item.GetComponent<FieldManager>() != null || item.GetComponent<DomesticAnimalManager>() != null || item.GetComponent<TreeManager>() != null
-			|| item.GetComponent<FlowerBedManager>() != null || item.GetComponent<ProcessingFacilityManager>() != null || row.ObjectName == ItemList.FLORISTFLOWERBOOK)
+			|| item.GetComponent<FlowerBedManager>() != null || item.GetComponent<ProcessingFacilityManager>() != null || row.ObjectName == ItemList.FLORISTFLOWERBOOK || row.ObjectName == ItemList.FACILITYENHANCER)
 			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 		var processing = item.GetComponent<ProcessingFacilityManager>();
 		if (processing != null) Facility(item, processing);
@@ -434,6 +491,10 @@ public static partial class Host
 			var book = item.AddComponent<FlowerDictionary>();
 			Set(book, "m_Particle", Add<EllipsoidParticleEmitter>("Particle", item.transform));
 			Set(book, "m_FlowerDictionary", Add<Animation>("FlowerDictionary", item.transform).gameObject);
+			break;
+		case ItemList.FACILITYENHANCER:
+			// The enhancer: a tap opens its list of the facilities to enhance.
+			item.AddComponent<FacilityEnhancer>().m_ObjectManager = item.GetComponent<ObjectManager>();
 			break;
 		case ItemList.CHICKENCOOP:
 		case ItemList.APIARY:

@@ -436,6 +436,35 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// ---- D19 enhancing: a tap on the enhancer lists the bakery; its icon opens its detail; an ability chosen and taken by OK
+	// raises its level and takes its coins
+	[Fact]
+	public void AFacilityEnhancedThroughItsDialogRaisesItsLevelAndTakesItsCost()
+	{
+		int opened;
+		var bakery = UnityEngine.Object.FindObjectsOfType<ProcessingFacilityManager>().FirstOrDefault(f => f.m_ProcessingFacilityItemList == ItemList.BAKERY && f.IsOpening) ?? OpenedBakery(out opened);
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.FACILITYENHANCER));
+		var enhancer = UnityEngine.Object.FindObjectOfType<FacilityEnhancer>() ?? BuyAndPlace<FacilityEnhancer>(ItemList.FACILITYENHANCER);
+		var model = new FacilityEnhanceDataModel((FACILITY_ID)bakery.m_ProcessingFacilityId);
+		int cost = model.GetUpgradeCoin(FacilityEnhanceUtil.ABILITY.COINUP), level = model.GetAbilityLevel(FacilityEnhanceUtil.ABILITY.COINUP);
+		Assert.True(cost > 0);
+		PlayerController.SetMoney(cost + 10);
+		Tap(enhancer);
+		var list = UIController.GetDialog<FacilityEnhanceDialog>("DialogFacilityEnhance");
+		FacilityEnhanceDetailDialogObject cell = null;
+		Assert.True(Host.RunUntil(() => list.GetState() == PanelState.OPENED && (cell = list.GetComponentsInChildren<FacilityEnhanceDetailDialogObject>().FirstOrDefault(c => c.m_FacilityId == model.m_FacilityId)) != null, 150), Front());
+		Host.Press(cell.transform.Find("ItemIcon"));
+		var detail = UIController.GetDialog<FacilityEnhanceDetailDialog>("DialogFacilityEnhanceDetail");
+		Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+		Host.Press(detail.transform.Find("SelectContents/COINUP"));
+		Host.Press(detail.transform.Find("PowerUpContents/PowerUpOKButton"));
+		Assert.Equal(level + 1, model.GetAbilityLevel(FacilityEnhanceUtil.ABILITY.COINUP));
+		Assert.Equal(10, PlayerController.GetMoney());
+		// (both dialogs close; the level-up show runs with touches blocked)
+		Assert.True(Host.RunUntil(() => !list.gameObject.activeInHierarchy && !detail.gameObject.activeInHierarchy && TouchController.m_TouchableFlag, 600), Front());
+		NoExceptions();
+	}
+
 	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
 	// the server once (the rubies come with it)
 	[Fact]
