@@ -77,7 +77,7 @@ public class FarmTests
 		Host.Press(merchant.m_BuyButton.transform);
 	}
 
-	// Bought and set down: the camera brought first over free ground (the nearest square of seven free cells), the object
+	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells), the object
 	// comes down where it looks; where that is taken, the player drags it onto the square; the move assist's decide
 	// button places it.
 	static T BuyAndPlace<T>(ItemList item) where T : Component
@@ -86,9 +86,18 @@ public class FarmTests
 		var camera = GameCamera.Get().transform;
 		Vector2Int near;
 		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(3, 3), 7, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).First();
-		var point = map.GetMapGrid(free).m_MapPoint;
-		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+		// (only ground the touch code snaps to: the nearest map point to the camera is the cell itself)
+		Vector2Int free = near;
+		Vector3 point = Vector3.zero;
+		foreach (var c in map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).Take(40))
+		{
+			free = c;
+			point = map.GetMapGrid(free).m_MapPoint;
+			GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+			Vector2Int seen;
+			TouchController.sInstance.CheckNearPoint(camera.position, out seen);
+			if (seen == c) break;
+		}
 		Buy(item);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 150), "not moving" + Front());
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
@@ -293,6 +302,87 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// ---- C14 cat food: on a friend's island the visitor finds a can the server has not given today; a tap opens it and its
+	// coins come to the player; the can is gone, and the next visit finds none
+	[Fact]
+	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
+	{
+		int friend = Friend("Nekomura");
+		Visit(friend);
+		CatFood can = null;
+		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+		long money = PlayerController.GetMoney();
+		Tap(can);
+		var nekocan = UIController.GetDialog<DialogBase>("DialogNekocan");
+		Assert.True(Host.RunUntil(() => nekocan.GetState() == PanelState.OPENED, 300), Front());
+		Assert.Equal(money + Host.Server.catfoods["CATFOOD"][1], PlayerController.GetMoney());
+		Host.Press(nekocan.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => can == null && TouchController.m_TouchableFlag, 300), Front());
+		Home();
+		Visit(friend);
+		Host.RunFrames(60);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<CatFood>());
+		Home();
+		NoExceptions();
+	}
+
+	// A friend on another device: made by the server's create path, its island backed up from this island's save.
+	static int Friend(string name)
+	{
+		GameController.SaveAll();
+		var save = SaveDataManager.GetAllSaveData();
+		string cookie = null;
+		string me = Post("/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
+		Post("/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
+		Post("/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
+		return int.Parse(System.Text.RegularExpressions.Regex.Match(me, "\"id\":(\\d+)").Groups[1].Value);
+	}
+
+	static string Post(string path, ref string cookie, params string[] form)
+	{
+		using (var web = new System.Net.WebClient())
+		{
+			web.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+			if (cookie != null) web.Headers[System.Net.HttpRequestHeader.Cookie] = cookie;
+			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + "/ajax" + path, string.Join("&", Enumerable.Range(0, form.Length / 2).Select(i => form[2 * i] + "=" + Uri.EscapeDataString(form[2 * i + 1]))));
+			cookie = cookie ?? web.ResponseHeaders[System.Net.HttpResponseHeader.SetCookie].Split(';')[0];
+			return body;
+		}
+	}
+
+	// The friend's island picked on the island map (once it keeps its icons still), visited from its menu.
+	static void Visit(int friend)
+	{
+		UIController.OpenDialog("DialogMoveFriendIsland");
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		FriendIslandIcon icon = null;
+		int still = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend && i.gameObject.activeInHierarchy);
+			still = found != null && found == icon && map.GetState() == PanelState.OPENED ? still + 1 : 0;
+			icon = found;
+			return still >= 30;
+		}, 900), "no island" + Front());
+		Host.Press(icon.transform);
+		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), Front());
+		Host.Press(menu.transform.Find("VisitButton"));
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && TouchController.m_TouchableFlag, 900), Front());
+		Host.RunFrames(30);
+	}
+
+	// Home by the HUD's home button; the island map the game shows on the way closed.
+	static void Home()
+	{
+		Host.Press(UIController.sInstance.transform.Find("HomeButton"));
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), Front());
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), Front());
+		Host.Press(map.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300), Front());
+	}
+
 	// The reaction of the character's current state (the top of its context stack).
 	static object Reaction(Character c)
 	{
@@ -408,7 +498,7 @@ public class FarmTests
 
 	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
 	// the bread's time a tap on the bakery collects it
-	[Fact(Skip = "Passes on its own; in the full run the bakery sometimes comes down on ground that other tests took and is not set down (open)")]
+	[Fact]
 	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
 	{
 		int opened;

@@ -98,6 +98,13 @@ public partial class GameServer
 		});
 	}
 
+	// Whether the visitor finds a can of cat food on the friend's island: not yet opened there today.
+	static bool CatfoodLeft(User u, int friend)
+	{
+		DateTime last;
+		return !u.friendGifts.TryGetValue("CATFOOD:" + friend, out last) || last != DateTime.UtcNow.Date;
+	}
+
 	static void TakeOncePerDay(User u, string gift)
 	{
 		DateTime last;

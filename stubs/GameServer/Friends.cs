@@ -92,7 +92,7 @@ public partial class GameServer
 			friend.islands.TryGetValue(1, out island1);
 			friend.islands.TryGetValue(2, out island2);
 			// The client unescapes this reply's text once before it reads it, so the saves inside keep their quotes.
-			return Regex.Escape(JsonMapper.ToJson(new { common = friend.common, island_1 = island1, island_2 = island2, alreadyLike = friend.likedBy.Contains(c.me.id), alreadyFriend = c.user.follows.Contains(friend.id) }));
+			return Regex.Escape(JsonMapper.ToJson(new { common = friend.common, island_1 = island1, island_2 = island2, alreadyLike = friend.likedBy.Contains(c.me.id), alreadyFriend = c.user.follows.Contains(friend.id), isCatfood = CatfoodLeft(c.me, friend.id) }));
 		};
 		// The backups hold the divided save only; a single-file save is not kept.
 		m_ajax["/friendisland/getisland"] = m_ajax["/friendisland/getfriendisland"] = c => { throw new Refusal(2003, "no single-file save"); };
