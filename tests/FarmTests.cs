@@ -77,7 +77,8 @@ public class FarmTests
 		Host.Press(merchant.m_BuyButton.transform);
 	}
 
-	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells), the object
+	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells, away from the
+	// start view), the object
 	// comes down where it looks; where that is taken, the player drags it onto the square; the move assist's decide
 	// button places it.
 	static T BuyAndPlace<T>(ItemList item) where T : Component
@@ -86,10 +87,12 @@ public class FarmTests
 		var camera = GameCamera.Get().transform;
 		Vector2Int near;
 		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		// (only ground the touch code snaps to: the nearest map point to the camera is the cell itself)
+		// (only ground the touch code snaps to, where the camera's nearest cell is the cell itself; the ground round the start
+		// view is left to what the other jobs buy there)
 		Vector2Int free = near;
 		Vector3 point = Vector3.zero;
-		foreach (var c in map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).Take(40))
+		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y);
+		foreach (var c in map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null)).OrderBy(c => away(c) < 8 ? 1000 + away(c) : away(c)))
 		{
 			free = c;
 			point = map.GetMapGrid(free).m_MapPoint;
@@ -323,6 +326,8 @@ public class FarmTests
 		Host.RunFrames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<CatFood>());
 		Home();
+		// (the island map's list is not kept past the test: the next voyage fetches it anew, as the ship's tap has it)
+		MoveFriendIslandDialog.ClearRecommendIsland();
 		NoExceptions();
 	}
 
