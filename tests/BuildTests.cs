@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Drarivan.Models.Apis;
 
 /// <summary>The build jobs of the booted island (B7-B12), each from the player's presses in the Host-built scene.</summary>
 [Collection("Island")]
@@ -24,14 +25,14 @@ public class BuildTests
 	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(d.GetComponent<DialogBase>()); }
 
 	// The HUD's shop button, then the shelf item's icon: the merchant asks.
-	static void TapInShop(ItemList item)
+	static void TapInShop(ItemList item, string merchant = "DialogSHOPAkindo")
 	{
 		Assert.True(Host.RunUntil(Idle, 150), "not idle");
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
 		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
-		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+		Assert.True(Host.RunUntil(() => IsOpen(merchant), 60), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 	}
 
 	// Nothing in front, the island taking touches.
@@ -40,20 +41,24 @@ public class BuildTests
 	// An object in the player's hands, the shop closed and the island taking touches again.
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
 
-	// The player slides the island along, so a new object comes down on other ground.
-	static void Slide()
+	// The player scrolls the island to the nearest place where a new object comes down (the cell the game picks under the
+	// view) amid free ground (a square of five free cells).
+	static void OverFreeGround()
 	{
-		var camera = GameCamera.Get();
-		Vector3 start = camera.transform.position;
-		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(40f + i * 30f, 600f, 0f), true, false); Host.RunFrames(1); }
-		EngineLoop.FeedMouse(new Vector3(220f, 600f, 0f), false, false);
-		Host.RunFrames(30);
+		var map = MapController.sInstance;
+		var camera = GameCamera.Get().transform;
+		Vector2Int near, landing = Vector2Int.zero;
+		TouchController.sInstance.CheckNearPoint(camera.position, out near);
+		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
+		var point = map.GetMapGrid(free).m_MapPoint;
+		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
 	}
 
 	// Buys the item through the shop and the merchant; the move assist's decide button places it.
 	static ObjectManager BuyAndPlace(ItemList item)
 	{
-		Slide();
+		OverFreeGround();
 		TapInShop(item);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90), "not moving: " + TouchController.IsMovingMode() + " " + Singleton<DialogManager>.I.ForefrontPanel + " " + TouchController.m_TouchableFlag + " money " + PlayerController.GetMoney() + IslandFixture.Log);
@@ -64,7 +69,7 @@ public class BuildTests
 	}
 
 	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
-	[Fact(Skip = "Passes on its own; in the full run it fails after the other build tests: the move assist's decide press is not taken (open)")]
+	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
 		int price = GameController.GetCoinPrice(ItemList.BLUEBENCH);
@@ -97,7 +102,7 @@ public class BuildTests
 		PlayerController.AddBoxItemList(ItemList.REDBENCH, 2);
 		int boxed = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		PlayerController.SetMoney(0);
-		Slide();
+		OverFreeGround();
 		TapInShop(ItemList.REDBENCH);
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90));
@@ -115,11 +120,47 @@ public class BuildTests
 		NoExceptions();
 	}
 
+	// ---- B9 custom deco parts: a part chosen in each genre, the missing parts' ruby taken on the server; it stands with them
+	[Fact]
+	public void ACustomDecoItemStandsWithTheChosenPartsAndTheirRubyLeavesTheServer()
+	{
+		int ruby = -1;
+		new AddGold { itemCount = 20 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		OverFreeGround();
+		TapInShop(ItemList.EUROPEANHOUSE, "DialogSHOPAkindoCDP");
+		var merchant = Dialog("DialogSHOPAkindoCDP").transform;
+		for (int genre = 0; genre < 2; genre++)
+		{
+			Host.Press(merchant.Find("SelectMode/Tabs/" + genre));
+			Host.Press(merchant.Find("SelectMode/Items/0"));
+		}
+		Host.Press(merchant.Find("SelectMode/YesButton"));
+		Assert.True(Host.RunUntil(() => merchant.Find("ResultMode").gameObject.activeInHierarchy, 30));
+		int price = int.Parse(merchant.Find("ResultMode/TotalPrice").GetComponent<TextMesh>().text);
+		Assert.Equal(GameController.GetRubyPriceAfterFixed(ItemList.BRICKHOUSE) + GameController.GetRubyPriceAfterFixed(ItemList.WOODHOUSE), price);
+		Host.Press(merchant.Find("ResultMode/BuyButton"));
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 120), "not placed" + IslandFixture.Log);
+		Assert.Same(house, MapController.sInstance.GetObject(house.m_Coord));
+		Assert.Equal(new[] { ItemList.BRICKHOUSE, ItemList.WOODHOUSE }, house.GetComponent<CustomDecoPartsObject>().GetSubObjectsItem().ToArray());
+		bool read = false;
+		WebRequest.sInstance.GetUserData(m => read = true);
+		Assert.True(Host.RunUntil(() => read, 300));
+		Assert.Equal(ruby - price, PlayerController.GetRuby());
+		NoExceptions();
+	}
+
 	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
 	{
-		var sign = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		// The bridge, else the staircase or the beach (what is still closed).
+		var firstMap = MapController.sInstance.GetFirstMapManager();
+		var sign = new[] { firstMap.GetBrokenBridge(), firstMap.GetBrokenStaircase(), firstMap.GetBrokenSandyBeach() }.First(s => s.GetNextExtendId() >= 0);
+		var field = MapController.sInstance.GetNearCoord(sign.transform.position);
 		int id = sign.GetNextExtendId();
 		Assert.True(id >= 0);
 		PlayerController.SetMoney(sign.GetPrice() + 500);
@@ -129,7 +170,7 @@ public class BuildTests
 		Assert.Equal(500, PlayerController.GetMoney());
 		Assert.True(sign.m_IsExtending);
 		Assert.True(Host.RunUntil(() => ExtendFieldManager.IsExtendNum(id), sign.GetExtendTime() * 30 + 60));
-		Assert.True(MapController.sInstance.GetMapGrid(new Vector2Int(10, -4)).m_IsExtended);
+		Assert.True(MapController.sInstance.GetMapGrid(field).m_IsExtended);
 		GameController.SaveAll();
 		Assert.Contains(id, SaveDataManager.GetSaveData().m_firstIslandData.map.extend_area);
 		NoExceptions();
@@ -142,7 +183,7 @@ public class BuildTests
 		// The tree nearest the view that nothing stands in front of.
 		var camera = GameCamera.Get();
 		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
-			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward))[0].transform == t.transform);
+			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward)).Select(h => h.transform).FirstOrDefault() == t.transform);
 		var coord = tree.GetComponent<ObjectManager>().m_Coord;
 		PlayerController.AddItemCount(ItemList.AX, 1);
 		int axes = PlayerController.GetItemCount(ItemList.AX);
@@ -159,6 +200,36 @@ public class BuildTests
 		Host.RunFrames(2);
 		Assert.Equal(axes - 1, PlayerController.GetItemCount(ItemList.AX));
 		Assert.True(Host.RunUntil(() => tree == null && MapController.sInstance.GetObject(coord) == null, 900), IslandFixture.Log);
+		NoExceptions();
+	}
+
+	// ---- B11 star rocks: the star rock crushed with a pickaxe holds the server's present; its tap shows it, the close takes it in
+	[Fact]
+	public void AStarRocksPresentIsTheServersAndItsDialogShowsIt()
+	{
+		var rock = GameController.sInstance.m_StarRockBox.GetComponentsInChildren<RockManager>().First(r => r.m_IsNetworkPresent);
+		if (!rock.m_IsBroken)
+		{
+			PlayerController.AddItemCount(ItemList.PICKAX, 1);
+			Assert.True(Host.RunUntil(Idle, 150));
+			Host.Press(rock.transform);
+			var pickax = UIController.sInstance.m_PickaxPopUp.transform.Find("PICKAX");
+			Assert.True(pickax.gameObject.activeInHierarchy);
+			EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(pickax.position), true, false);
+			Host.RunFrames(2);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(rock.transform.position), true, false);
+			Host.RunFrames(3);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(rock.transform.position), false, false);
+			Host.RunFrames(2);
+			Assert.True(Host.RunUntil(() => rock.m_IsBroken, 900), "not crushed " + rock.GetState() + IslandFixture.Log);
+		}
+		int ruby = PlayerController.GetRuby();
+		Host.Press(rock.m_NetworkItem.transform);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogRockStarItem"), 120), "no present" + IslandFixture.Log);
+		int count = int.Parse(Dialog("DialogRockStarItem").GetComponent<RockStarItemDialog>().m_ItemCountFont.GetComponent<TextMesh>().text);
+		Assert.True(count > 0);
+		Host.Press(Dialog("DialogRockStarItem").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby + count && rock == null, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
 		NoExceptions();
 	}
 
