@@ -41,7 +41,7 @@ public partial class GameController : MonoBehaviour
 			{
 				if (value.transform.name == "FIELD")
 				{
-					num = (int)ItemList.FIELD;
+					num = 13;
 					// Four clones form a 2x2 block at x 12–13, y 2–3. Field ids 0–3 follow the
 					// case order, e.g. id 2 sits at (12, 3).
 					for (int i = 0; i < 4; i++)
@@ -83,7 +83,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (value.transform.name == "CHICKENCOOP")
 				{
-					num = (int)ItemList.CHICKENCOOP;
+					num = 14;
 					zero = new Vector2Int(12, 8);
 					GameObject gameObject2 = UnityEngine.Object.Instantiate(value) as GameObject;
 					gameObject2.transform.parent = m_ChickenCoopBox.transform;
@@ -105,7 +105,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (value.transform.name == "ROCK")
 				{
-					num = (int)ItemList.ROCK;
+					num = 38;
 					Vector2Int[] array = new Vector2Int[]
 					{
 						new Vector2Int(26, 0),
@@ -451,7 +451,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (value.transform.name == "GODDESSSTATUES")
 				{
-					num = (int)ItemList.GODDESSSTATUES;
+					num = 377;
 					zero = GODDESSSTATUES_MAP_COORD;
 					GameObject gameObject5 = UnityEngine.Object.Instantiate(value) as GameObject;
 					gameObject5.transform.parent = m_Game.transform;
@@ -470,7 +470,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (value.transform.name == "FLOWERPINK")
 				{
-					num = (int)ItemList.FLOWERPINK;
+					num = 223;
 					Vector2Int[] array2 = new Vector2Int[4]
 					{
 						new Vector2Int(14, 33),
@@ -504,7 +504,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (value.transform.name == "ROCKSTAR")
 				{
-					num = (int)ItemList.ROCKSTAR;
+					num = 43;
 					zero = new Vector2Int(14, 25);
 					GameObject gameObject8 = (UnityEngine.Object.Instantiate(value) as GameObject);
 					gameObject8.transform.parent = m_StarRockBox.transform;
