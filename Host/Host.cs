@@ -317,6 +317,8 @@ public static partial class Host
 			}
 			if (build != null) build(dialog);
 			if (dialog is DialogBase) dialog.gameObject.AddComponent<CloseClip>();
+			// Saved closed: a dialog the game takes from Resources without opening it stays unseen until opened.
+			dialog.gameObject.SetActive(false);
 			return Wire(dialog).gameObject;
 		}));
 	}
