@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,22 +11,6 @@ public class EventsTests
 	readonly IslandFixture m_Island;
 
 	public EventsTests(IslandFixture island) { m_Island = island; }
-
-	// Open cells, the way a finished extension opens land (the new save holds no open ground): the free cell nearest the
-	// view's centre, above it (the island's depth follows its height), with the free cells within reach around it.
-	static Vector2Int OpenCell(int reach)
-	{
-		var map = MapController.sInstance;
-		Vector3 view = GameCamera.Get().transform.position;
-		var cell = map.GetAllGridCoords().Where(c => map.GetPositionByCoord(c).y > view.y).OrderBy(c => Vector2.Distance(map.GetPositionByCoord(c), view)).First(c => Enumerable.Range(-reach, 2 * reach + 1).All(x => Enumerable.Range(-reach, 2 * reach + 1).All(y =>
-		{
-			var g = map.GetMapGrid(c + new Vector2Int(x, y));
-			return g != null && g.m_ObjectType == MAP_ID.NONE && g.m_TileType == MAP_ID.NONE_TILE && map.GetObject(g.m_Coord) == null && !ObjectManager.m_AllObject.Any(o => o.m_Coord == g.m_Coord);
-		})));
-		map.ExtendMap(cell - new Vector2Int(reach, reach), new Vector2Int(2 * reach + 1, 2 * reach + 1));
-		map.SetTransientPuttableCoords();
-		return cell;
-	}
 
 	// ---- 27 event buildings
 
@@ -44,7 +29,7 @@ public class EventsTests
 
 	// A point of the object's box that the game camera sees first (nothing stands in front of it there): where the player
 	// touches it.
-	static Vector3 Shown(ObjectManager item)
+	static Vector3 Shown(Component item)
 	{
 		var camera = GameCamera.Get();
 		var box = item.GetComponent<BoxCollider>();
@@ -65,30 +50,49 @@ public class EventsTests
 		Host.RunFrames(1);
 	}
 
-	// Nothing the touch code takes stands at a point of the island or in front of it (the ray through it and above meets none).
-	static bool Clear(Vector3 at)
+	// A point inside the screen (where the finger can carry an object to without the view moving on).
+	static bool OnScreen(Vector3 at)
 	{
-		var camera = GameCamera.Get();
-		return Enumerable.Range(0, 3).All(i => !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(at + new Vector3(0f, i, 0f)))).Any());
+		Vector3 point = GameCamera.Get().WorldToScreenPoint(at);
+		return point.x > Screen.width * 0.1f && point.x < Screen.width * 0.9f && point.y > Screen.height * 0.1f && point.y < Screen.height * 0.9f;
 	}
 
 	// The player slides the island along by dx screen points (the view follows the finger back).
+	// (in strokes of at most 400 points, slow and held still before the finger lifts, so the view does not glide on)
 	static void Slide(float dx)
 	{
-		for (int i = 0; i <= 6; i++) { EngineLoop.FeedMouse(new Vector3(568f + i * dx / 6f, 600f, 0f), true, false); Host.RunFrames(1); }
-		EngineLoop.FeedMouse(new Vector3(568f + dx, 600f, 0f), false, false);
+		for (float left = dx; Mathf.Abs(left) > 0.5f; left -= Mathf.Clamp(left, -400f, 400f))
+		{
+			float stroke = Mathf.Clamp(left, -400f, 400f);
+			for (int i = 0; i <= 16; i++) { EngineLoop.FeedMouse(new Vector3(568f + (i / 16f - 0.5f) * stroke, 600f, 0f), true, false); Host.RunFrames(1); }
+			Host.RunFrames(5);
+			EngineLoop.FeedMouse(new Vector3(568f + stroke / 2f, 600f, 0f), false, false);
+			Host.RunFrames(2);
+		}
 		Host.RunFrames(30);
 	}
 
-	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the merchant's button takes
-	// it out, the player drags it to the open cell farthest from the view (away from the other jobs' taps) and sets it down.
-	static EventBreedManager PlaceFromBox(ItemList item)
+	// The open cells where the game lets an object of this edge stand: its nearest point is the cell's own and the cells
+	// under it are free.
+	static IEnumerable<MapGridController> Free(int edge, ObjectManager self)
+	{
+		var map = MapController.sInstance;
+		Vector2Int near;
+		return map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, edge, self));
+	}
+
+	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the player slides the island
+	// along to the open ground farthest from the view (away from the other jobs' taps), the merchant's button takes it out,
+	// the player drags it to the open cell there and sets it down, and slides back.
+	static ObjectManager PlaceFromBox(ItemList item)
 	{
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.AddBoxItemList(item, 1);
 		Assert.True(Host.RunUntil(Idle, 300));
-		// (slid aside first, so it comes down on ground the other jobs leave free, and back after)
-		Slide(-400f);
+		Vector3 view = GameCamera.Get().transform.position;
+		var target = Free(1, null).Where(g => OnScreen(new Vector3(view.x, g.m_MapPoint.y, 0f))).OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
+		float dx = Screen.width / 2f - GameCamera.Get().WorldToScreenPoint(target.m_MapPoint).x;
+		Slide(dx);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopItem shopItem = null;
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " items " + string.Join(",", Object.FindObjectsOfType<ShopItem>().Select(i => (ItemList)i.ItemId)));
@@ -98,27 +102,21 @@ public class EventsTests
 		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		var map = MapController.sInstance;
-		Vector3 view = GameCamera.Get().transform.position;
-		// (where the game lets it stand: its nearest point is the cell's own, the cells under it are free and nothing stands
-		// in front of it)
-		Vector2Int near;
-		var far = map.GetAllGridCoords().Select(c => map.GetMapGrid(c)).Where(g => TouchController.sInstance.CheckNearPoint(g.m_MapPoint, out near) == g.m_MapPoint && near == g.m_Coord && map.IsSpaced(g.m_Coord, house.EdgeLength(), house) && Clear(g.m_MapPoint))
-			.OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
+		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint)).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
 		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
-		Assert.Same(house, map.GetObject(far.m_Coord));
-		Slide(400f);
-		return house.GetComponent<EventBreedManager>();
+		Assert.Same(house, MapController.sInstance.GetObject(far.m_Coord));
+		Slide(-dx);
+		return house;
 	}
 
 	[Fact]
 	public void ARascalHouseBreedsTheDraggedFeedAndItsGrownRewardScoresTheEventsPoints()
 	{
 		int boxed = PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE), exceptions = Host.Exceptions;
-		var breed = PlaceFromBox(ItemList.RASCALEVENTHOUSE);
+		var breed = PlaceFromBox(ItemList.RASCALEVENTHOUSE).GetComponent<EventBreedManager>();
 		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.RASCALEVENTHOUSE));
 		Assert.True(breed.IsBreedable());
 		PlayerController.SetItemCount(ItemList.CORN, 2);
@@ -141,6 +139,103 @@ public class EventsTests
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
 		Assert.True(Host.RunUntil(() => ScoreEventPrefsAccessor.GetTotalPoint(1) == points + 5 && ScoreEventPrefsAccessor.GetItemCount(1, (int)ItemList.RASCALEVENTITEM1) == 0, 150));
 		Assert.False(breed.IsBreeding());
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after 3 seconds.
+	[Fact]
+	public void AnUpgradeStartedFromItsPopUpAndCollectedWhenDoneTurnsTheBuildingIntoItsNextStep()
+	{
+		int exceptions = Host.Exceptions;
+		var building = PlaceFromBox(ItemList.UPGRADE_HW17PUMPKIN_1);
+		var upgrade = building.GetComponent<UpgradeEventManager>();
+		Vector2Int coord = building.m_Coord;
+		PlayerController.SetItemCount(ItemList.CORN, 5);
+
+		// The tap shows the event's steps; the press on the building's own step starts it for its corn, on the server too.
+		Tap(Shown(building));
+		var popUp = UIController.sInstance.m_UpgradeEventPopUpHelper;
+		Assert.True(popUp.gameObject.activeSelf);
+		Host.Press(popUp.m_ItemBox.GetComponentsInChildren<BoxCollider>().Single(c => c.enabled).transform);
+		Assert.True(Host.RunUntil(() => upgrade.IsUpgrading(), 120), IslandFixture.Log);
+		Assert.False(popUp.gameObject.activeSelf);
+		Assert.Equal(3, PlayerController.GetItemCount(ItemList.CORN));
+
+		// Its time up, the tap collects it once the server agrees: the next step's building stands in its place.
+		Assert.True(Host.RunUntil(() => upgrade.IsUpgradable(), 600));
+		Tap(Shown(building));
+		Assert.True(Host.RunUntil(() => building == null, 120), IslandFixture.Log);
+		Assert.Equal(ItemList.UPGRADE_HW17PUMPKIN_2, MapController.sInstance.GetObject(coord).m_Item);
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
+	// bought for ruby and used on the item in work makes it a fever item, which comes out twice.
+	[Fact]
+	public void AnEventFacilityMakesTheChosenItemAndATicketBoughtForItMakesItTwice()
+	{
+		int exceptions = Host.Exceptions;
+		var shop = PlaceFromBox(ItemList.LAWSONSHOP);
+		var facility = shop.GetComponent<EventFacilityManager>();
+		PlayerController.SetItemCount(ItemList.CORN, 3);
+		PlayerController.SetItemCount(ItemList.WELSATEC_TICKET, 0);
+		int ruby = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = 5 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "gold");
+
+		Tap(Shown(shop));
+		Assert.True(Host.RunUntil(() => EventFacilityUI.isActive(), 60), IslandFixture.Log);
+		var panel = EventFacilityUI.sInstance;
+		Host.Press(panel.m_MenuItemButton[0].transform.Find("Button_0"));
+		Assert.Equal(ItemList.LAWSONNYANKOTILE1, panel.m_TargetItem);
+		Host.Press(panel.m_CookButton.transform);
+		Assert.True(Host.RunUntil(() => facility.IsCreating(), 60), IslandFixture.Log);
+		Assert.Equal(2, PlayerController.GetItemCount(ItemList.CORN));
+		Assert.False(facility.IsCreatingFever());
+
+		Host.Press(panel.transform.Find("Ticket"));
+		UseEventFacilityTicketDialog use = null;
+		Assert.True(Host.RunUntil(() => (use = Object.FindObjectOfType<UseEventFacilityTicketDialog>()) != null && use.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		// (no ticket held: the offer goes on to buy one for its 5 ruby, taken on the server)
+		Host.Press(use.transform.Find("ButtonOK"));
+		BuyEventFacilityTicketDialog buy = null;
+		Assert.True(Host.RunUntil(() => (buy = Object.FindObjectOfType<BuyEventFacilityTicketDialog>()) != null && buy.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(buy.transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => facility.IsCreatingFever(), 300), IslandFixture.Log);
+		Assert.Equal(ruby - 5, PlayerController.GetRuby());
+		Assert.True(Host.RunUntil(() => facility.GetCompletionItemList().Count == 2, 1500), IslandFixture.Log);
+		Assert.True(Host.RunUntil(Idle, 300));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// ---- 28 the puzzle: the easel's book opens the dictionary; the pieces held beyond those put go into the puzzle.
+	static int PiecesPut(int puzzle)
+	{
+		var put = SaveDataManager.GetSaveData().m_commonData.puzzleData.puzzleList.FirstOrDefault(p => p.id == puzzle);
+		return put == null ? 0 : Enumerable.Range(0, 24).Count(i => new Bits(put.pieces)[i]);
+	}
+
+	[Fact]
+	public void ATapOnTheEaselsBookOpensThePuzzleDictionaryWhichPutsInThePiecesTheUserHolds()
+	{
+		int exceptions = Host.Exceptions;
+		var easel = PlaceFromBox(ItemList.EASEL_WOOD);
+		int put = PiecesPut(1);
+		PlayerController.SetItemCount(ItemList.VALENTINE17EVENTITEM1, put + 2);
+
+		Tap(Shown(easel.transform.Find("Book")));
+		PuzzleDictionaryDialog dictionary = null;
+		Assert.True(Host.RunUntil(() => (dictionary = Object.FindObjectOfType<PuzzleDictionaryDialog>()) != null && dictionary.GetComponentInChildren<PuzzleDictionaryIcon>() != null, 120), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.Equal((put + 2).ToString(), dictionary.GetComponentInChildren<PuzzleDictionaryIcon>().transform.Find("pieceCountText").GetComponent<TextMeshHelper>().text);
+		// (the dictionary opens the puzzle with new pieces by itself and puts them in, one by one)
+		Assert.True(Host.RunUntil(() => PiecesPut(1) == put + 2, 600), IslandFixture.Log);
+		var detail = dictionary.GetComponentInChildren<PuzzleDictionaryDetail>();
+		Assert.True(Host.RunUntil(() => !detail.IsBlocking(), 300));
+		Host.Press(detail.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
+		Host.Press(dictionary.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
@@ -210,7 +305,6 @@ public class EventsTests
 	[Fact]
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()
 	{
-		OpenCell(1);
 		int level = PlayerController.GetLevel();
 		PlayerController.SetLevel(HideSeekEventConfig.MIN_LEVEL);
 		int coins = PlayerController.GetItemCount(ItemList.PANDACOIN);

@@ -77,7 +77,8 @@ public class FarmTests
 		Host.Press(merchant.m_BuyButton.transform);
 	}
 
-	// Bought and set down: the camera brought first over free ground (the nearest square of seven free cells), the object
+	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells, away from the
+	// start view), the object
 	// comes down where it looks; where that is taken, the player drags it onto the square; the move assist's decide
 	// button places it.
 	static T BuyAndPlace<T>(ItemList item) where T : Component
@@ -86,9 +87,20 @@ public class FarmTests
 		var camera = GameCamera.Get().transform;
 		Vector2Int near;
 		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(3, 3), 7, null)).OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y)).First();
-		var point = map.GetMapGrid(free).m_MapPoint;
-		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+		// (only ground the touch code snaps to, where the camera's nearest cell is the cell itself; the ground round the start
+		// view is left to what the other jobs buy there)
+		Vector2Int free = near;
+		Vector3 point = Vector3.zero;
+		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y);
+		foreach (var c in map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null)).OrderBy(c => away(c) < 8 ? 1000 + away(c) : away(c)))
+		{
+			free = c;
+			point = map.GetMapGrid(free).m_MapPoint;
+			GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+			Vector2Int seen;
+			TouchController.sInstance.CheckNearPoint(camera.position, out seen);
+			if (seen == c) break;
+		}
 		Buy(item);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 150), "not moving" + Front());
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
@@ -188,7 +200,7 @@ public class FarmTests
 	}
 
 	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
-	[Fact(Skip = "Passes on its own; in the full run it fails after the island switch test: island 1 comes back without its start fields (open)")]
+	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
 		// A ripe field (the front one: the start fields overlap on the screen), else one that grows and ripens in its time, else
@@ -293,6 +305,89 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// ---- C14 cat food: on a friend's island the visitor finds a can the server has not given today; a tap opens it and its
+	// coins come to the player; the can is gone, and the next visit finds none
+	[Fact]
+	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
+	{
+		int friend = Friend("Nekomura");
+		Visit(friend);
+		CatFood can = null;
+		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+		long money = PlayerController.GetMoney();
+		Tap(can);
+		var nekocan = UIController.GetDialog<DialogBase>("DialogNekocan");
+		Assert.True(Host.RunUntil(() => nekocan.GetState() == PanelState.OPENED, 300), Front());
+		Assert.Equal(money + Host.Server.catfoods["CATFOOD"][1], PlayerController.GetMoney());
+		Host.Press(nekocan.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => can == null && TouchController.m_TouchableFlag, 300), Front());
+		Home();
+		Visit(friend);
+		Host.RunFrames(60);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<CatFood>());
+		Home();
+		// (the island map's list is not kept past the test: the next voyage fetches it anew, as the ship's tap has it)
+		MoveFriendIslandDialog.ClearRecommendIsland();
+		NoExceptions();
+	}
+
+	// A friend on another device: made by the server's create path, its island backed up from this island's save.
+	static int Friend(string name)
+	{
+		GameController.SaveAll();
+		var save = SaveDataManager.GetAllSaveData();
+		string cookie = null;
+		string me = Post("/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
+		Post("/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
+		Post("/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
+		return int.Parse(System.Text.RegularExpressions.Regex.Match(me, "\"id\":(\\d+)").Groups[1].Value);
+	}
+
+	static string Post(string path, ref string cookie, params string[] form)
+	{
+		using (var web = new System.Net.WebClient())
+		{
+			web.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+			if (cookie != null) web.Headers[System.Net.HttpRequestHeader.Cookie] = cookie;
+			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + "/ajax" + path, string.Join("&", Enumerable.Range(0, form.Length / 2).Select(i => form[2 * i] + "=" + Uri.EscapeDataString(form[2 * i + 1]))));
+			cookie = cookie ?? web.ResponseHeaders[System.Net.HttpResponseHeader.SetCookie].Split(';')[0];
+			return body;
+		}
+	}
+
+	// The friend's island picked on the island map (once it keeps its icons still), visited from its menu.
+	static void Visit(int friend)
+	{
+		UIController.OpenDialog("DialogMoveFriendIsland");
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		FriendIslandIcon icon = null;
+		int still = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend && i.gameObject.activeInHierarchy);
+			still = found != null && found == icon && map.GetState() == PanelState.OPENED ? still + 1 : 0;
+			icon = found;
+			return still >= 30;
+		}, 900), "no island" + Front());
+		Host.Press(icon.transform);
+		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), Front());
+		Host.Press(menu.transform.Find("VisitButton"));
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && TouchController.m_TouchableFlag, 900), Front());
+		Host.RunFrames(30);
+	}
+
+	// Home by the HUD's home button; the island map the game shows on the way closed.
+	static void Home()
+	{
+		Host.Press(UIController.sInstance.transform.Find("HomeButton"));
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), Front());
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), Front());
+		Host.Press(map.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300), Front());
+	}
+
 	// The reaction of the character's current state (the top of its context stack).
 	static object Reaction(Character c)
 	{
@@ -301,7 +396,7 @@ public class FarmTests
 	}
 
 	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
-	[Fact(Skip = "Passes on its own; in the full run it fails after the island switch test: island 1 comes back without its start coop (open)")]
+	[Fact]
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKENCOOP) > 0);
@@ -354,6 +449,33 @@ public class FarmTests
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+
+		// The dictionary, bought and tapped, shows the flower; its photo opens the detail, which takes the first harvest's
+		// achievement gift from the server once (the rubies come with it); opened again, nothing more comes.
+		Close();
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.FLORISTFLOWERBOOK));
+		var book = BuyAndPlace<FlowerDictionary>(ItemList.FLORISTFLOWERBOOK);
+		int ruby = Ruby();
+		Tap(book);
+		var dictionary = UIController.GetDialog<FlowerDictionaryDialog>("DialogFlowerDictionary");
+		Transform photo = null;
+		Assert.True(Host.RunUntil(() => dictionary.GetState() == PanelState.OPENED && (photo = dictionary.m_ScrollObj.transform.Find(flower.ToString())) != null, 150), Front());
+		Assert.Equal(Color.white, photo.Find("ImageSprite").GetComponent<exSprite>().color);
+		Host.Press(photo.Find("Photo"));
+		var accept = UIController.GetDialog<DialogBase>("DialogFishingAchieveAccept");
+		Assert.True(Host.RunUntil(() => accept.gameObject.activeInHierarchy && accept.GetState() == PanelState.OPENED, 300), Front());
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		Host.Press(accept.transform.Find("CloseButton"));
+		var detail = UIController.GetDialog<DialogBase>("DialogFlowerDictionaryDetail");
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == detail, 90), Front());
+		Host.Press(detail.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dictionary, 90), Front());
+		Host.Press(photo.Find("Photo"));
+		Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+		Host.RunFrames(60);
+		Assert.False(accept.gameObject.activeInHierarchy, Front());
+		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		Close();
 		NoExceptions();
 	}
 
@@ -381,7 +503,7 @@ public class FarmTests
 
 	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
 	// the bread's time a tap on the bakery collects it
-	[Fact(Skip = "Passes on its own; in the full run the bakery sometimes comes down on ground that other tests took and is not set down (open)")]
+	[Fact]
 	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
 	{
 		int opened;
@@ -406,6 +528,35 @@ public class FarmTests
 		Tap(bakery);
 		Assert.Equal(bread + 1, PlayerController.GetItemCount(ItemList.BREAD));
 		Assert.Equal(exp + GameController.GetItemParam(ItemList.BREAD).ExperiencePoint, PlayerController.GetExperience());
+		NoExceptions();
+	}
+
+	// ---- D19 enhancing: a tap on the enhancer lists the bakery; its icon opens its detail; an ability chosen and taken by OK
+	// raises its level and takes its coins
+	[Fact]
+	public void AFacilityEnhancedThroughItsDialogRaisesItsLevelAndTakesItsCost()
+	{
+		int opened;
+		var bakery = UnityEngine.Object.FindObjectsOfType<ProcessingFacilityManager>().FirstOrDefault(f => f.m_ProcessingFacilityItemList == ItemList.BAKERY && f.IsOpening) ?? OpenedBakery(out opened);
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.FACILITYENHANCER));
+		var enhancer = UnityEngine.Object.FindObjectOfType<FacilityEnhancer>() ?? BuyAndPlace<FacilityEnhancer>(ItemList.FACILITYENHANCER);
+		var model = new FacilityEnhanceDataModel((FACILITY_ID)bakery.m_ProcessingFacilityId);
+		int cost = model.GetUpgradeCoin(FacilityEnhanceUtil.ABILITY.COINUP), level = model.GetAbilityLevel(FacilityEnhanceUtil.ABILITY.COINUP);
+		Assert.True(cost > 0);
+		PlayerController.SetMoney(cost + 10);
+		Tap(enhancer);
+		var list = UIController.GetDialog<FacilityEnhanceDialog>("DialogFacilityEnhance");
+		FacilityEnhanceDetailDialogObject cell = null;
+		Assert.True(Host.RunUntil(() => list.GetState() == PanelState.OPENED && (cell = list.GetComponentsInChildren<FacilityEnhanceDetailDialogObject>().FirstOrDefault(c => c.m_FacilityId == model.m_FacilityId)) != null, 150), Front());
+		Host.Press(cell.transform.Find("ItemIcon"));
+		var detail = UIController.GetDialog<FacilityEnhanceDetailDialog>("DialogFacilityEnhanceDetail");
+		Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+		Host.Press(detail.transform.Find("SelectContents/COINUP"));
+		Host.Press(detail.transform.Find("PowerUpContents/PowerUpOKButton"));
+		Assert.Equal(level + 1, model.GetAbilityLevel(FacilityEnhanceUtil.ABILITY.COINUP));
+		Assert.Equal(10, PlayerController.GetMoney());
+		// (both dialogs close; the level-up show runs with touches blocked)
+		Assert.True(Host.RunUntil(() => !list.gameObject.activeInHierarchy && !detail.gameObject.activeInHierarchy && TouchController.m_TouchableFlag, 600), Front());
 		NoExceptions();
 	}
 

@@ -37,12 +37,20 @@ public class FishingTests
 		Host.RunFrames(2);
 	}
 
-	// A repair as the repair dialog's OK starts it; it ends once its build time has passed.
-	static void Repair(string path)
+	// A repair as the player makes it: a tap on the broken building opens its repair dialog, whose OK pays the price in
+	// coins and starts it; it ends once its build time has passed.
+	static void Repair(string path, string dialog)
 	{
 		var broken = Game(path).GetComponent<ExtendBuildingObject>();
 		if (broken.HasExtended()) return;
-		broken.StartExtend();
+		if (!broken.IsExtending())
+		{
+			PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), broken.Price));
+			Host.Press(broken.transform);
+			Assert.True(Host.RunUntil(() => Shown(dialog), 60), dialog + IslandFixture.Log);
+			Host.Press(GameObject.Find("UI").transform.Find(dialog + "/ConsumeButton"));
+			Assert.True(broken.IsExtending(), "repair started");
+		}
 		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
@@ -53,7 +61,17 @@ public class FishingTests
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
 		if (!Game("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>().HasExtended()) Assert.False(digger.gameObject.activeInHierarchy);
-		Repair("ExplorerLocater/BrokenCave");
+		// The cave is reached over the bridge: the player opens it first.
+		var bridge = MapController.sInstance.GetFirstMapManager().GetBrokenBridge();
+		if (!bridge.HasOpenedBridge())
+		{
+			PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), bridge.GetPrice()));
+			Host.Press(bridge.transform);
+			Assert.True(Host.RunUntil(() => Shown("DialogExtendField"), 60), "bridge" + IslandFixture.Log);
+			Host.Press(GameObject.Find("UI").transform.Find("DialogExtendField/ConsumeButton"));
+			Assert.True(Host.RunUntil(bridge.HasOpenedBridge, bridge.GetExtendTime() * 30 + 60), "bridge opened");
+		}
+		Repair("ExplorerLocater/BrokenCave", "DialogExtendCave");
 		Assert.True(digger.gameObject.activeInHierarchy, "digger " + IslandFixture.Log);
 		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
 		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
@@ -67,6 +85,7 @@ public class FishingTests
 
 		digger.SkipTime();
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 90), "finish" + IslandFixture.Log);
+		var ui = GameObject.Find("UI").transform;
 		var haul = digger.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
 		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		Host.Press(digger.transform);
@@ -74,7 +93,7 @@ public class FishingTests
 		foreach (var item in haul) Assert.Equal(before[item.Key] + item.Value, PlayerController.GetItemCount(item.Key));
 		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.NONE, 300), "collected");
 		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
-		Host.Press(GameObject.Find("UI").transform.Find("DialogExplorerItem/CloseButton"));
+		Host.Press(ui.Find("DialogExplorerItem/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
@@ -93,7 +112,8 @@ public class FishingTests
 	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
 	{
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
-		Repair("FisheryLocater/BrokenFisheryHarbor");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
+		Repair("FisheryLocater/BrokenFisheryHarbor", "DialogExtendFishery");
 		var fishery = FisheryController.sInstance;
 		var manager = fishery.m_FisheryManager;
 		Assert.NotEqual(ItemList.NONE, fishery.m_UsingBoat);
@@ -130,14 +150,13 @@ public class FishingTests
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
-	[Fact(Skip = "Passes on its own; in the full run the cat sometimes does not go home after the bait pop-up closes (open)")]
+	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		Assert.True(point.gameObject.activeInHierarchy);
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
-		FishingController.EquipRod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
 
@@ -148,22 +167,21 @@ public class FishingTests
 		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => point.transform.Find("FishManager").childCount > 0, 60), "fish" + IslandFixture.Log);
 		Assert.Equal(baits, PlayerController.GetItemCount(ItemList.FISHBAIT14));
-		FishingController.AbortFishing();
+		// Once the cat waits at the point for a tap on the sea, its return button sends it home.
+		var back = point.transform.Find("ReturnButton");
+		Assert.True(Host.RunUntil(() => FishingPoint.IsEnabledQuitButton() && back.gameObject.activeSelf && back.localScale == Vector3.one, 900), "return button" + IslandFixture.Log);
+		Host.Press(back);
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
-		// A session ended early may leave the empty-bait notice (the bait pop-up asks again once the cat is there).
-		if (Shown("DialogCaution")) Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 300));
 	}
 
 	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
 	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
-	[Fact(Skip = "Passes on its own and with the other fishing tests; in the full run it fails after the island switch test: the result's close press is not taken, or the rod finds no holder on the cat (open)")]
+	[Fact]
 	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
-		FishingController.EquipRod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		var ui = GameObject.Find("UI").transform;
 		Host.Press(point.bucket.transform);
@@ -212,7 +230,7 @@ public class FishingTests
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		foreach (var bought in new[] { "FISHINGROD1", "FISHINGROD2" })
 			if (!FishingController.GetRodBuyStatus(bought)) FishingController.BuyRod(bought);
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
@@ -228,20 +246,41 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
 	}
 
-	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record
-	[Fact]
-	public void TheBookShowsEachFishInColourOnceItsRecordIsKept()
+	// Whether the fish's record has an achievement reached whose reward is not yet taken (1 reached, 2 shown, 3 taken).
+	static bool Pending(ItemList fish)
 	{
-		Repair("FishingPointLocater/BrokenFishingPoint");
+		var record = FishingController.GetFishRecord(fish);
+		return record != null && new[] { record.achieve1_state, record.achieve2_state, record.achieve3_state }.Any(a => a == 1 || a == 2);
+	}
+
+	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record; a
+	// fish's page takes the rewards of its reached achievements from the server, once
+	[Fact]
+	public void TheBookShowsEachFishInColourOnceItsRecordIsKeptAndItsPageTakesTheAchievementsRewards()
+	{
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var fishes = FishingController.sInstance.fishListParam.Param;
-		if (fishes.All(f => FishingController.GetFishRecord(f.Name) == null)) FishingController.sInstance.SetFishRecord(fishes[0], fishes[0].MinSize, 0);
+		// (a catch of a fish not yet caught reaches its first achievement)
+		var fish = fishes.FirstOrDefault(f => Pending(f.Name)) ?? fishes.First(f => FishingController.GetFishRecord(f.Name) == null);
+		if (!Pending(fish.Name)) FishingController.sInstance.SetFishRecord(fish, fish.MinSize, 0);
 		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
 		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
-		var page = GameObject.Find("UI").transform.Find("DialogFishDictionary/ScrollObj");
+		var ui = GameObject.Find("UI").transform;
+		var page = ui.Find("DialogFishDictionary/ScrollObj");
 		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
-		foreach (var fish in fishes)
-			Assert.Equal(FishingController.GetFishRecord(fish.Name) != null, page.Find(fish.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
-		Host.Press(GameObject.Find("UI").transform.Find("DialogFishDictionary/CloseButton"));
+		foreach (var f in fishes)
+			Assert.Equal(FishingController.GetFishRecord(f.Name) != null, page.Find(f.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
+
+		Host.Press(page.Find(fish.Name + "/Photo"));
+		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionaryDetail"), 60), "page" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Shown("DialogFishingAchieveAccept"), 300), "reward" + IslandFixture.Log);
+		Assert.True(ui.Find("DialogFishingAchieveAccept/AchieveAccept").gameObject.activeSelf);
+		Assert.False(Pending(fish.Name));
+		Host.Press(ui.Find("DialogFishingAchieveAccept/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishingAchieveAccept"), 90), "reward closed");
+		Host.Press(ui.Find("DialogFishDictionaryDetail/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionaryDetail"), 90), "page closed");
+		Host.Press(ui.Find("DialogFishDictionary/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
 	}
 

@@ -127,11 +127,23 @@ public class StartTests
 		Assert.True(TutorialSkipController.I.m_HasServerParamLoaded && TutorialSkipController.I.m_IsServerRequestSuccess);
 	}
 
+	// The settings, as the player opens them: the HUD shutter's grip tapped (unless the shutter stands open), the shutter
+	// slides open until its Config button shows and stands still, that button pressed.
+	internal static void OpenConfig()
+	{
+		Idle();
+		var shutter = GameObject.Find("UI").transform.Find("Shutter/ShutterParent");
+		Func<bool> shown = () => { float x = UICamera.Get().WorldToScreenPoint(shutter.Find("Config").position).x; return x >= 0f && x <= Screen.width; };
+		if (!shown()) Host.Press(shutter.Find("Grip"));
+		float last = float.NaN;
+		Assert.True(Host.RunUntil(() => { bool still = shutter.localPosition.x == last; last = shutter.localPosition.x; return still && shown(); }, 120), "shutter at " + last + IslandFixture.Log);
+		Host.Press(shutter.Find("Config"));
+	}
+
 	// The settings' account page: an e-mail account entered with its password, the second secret question and its answer.
 	internal static void MakeAccount(string mail, string password, string answer)
 	{
-		Idle();
-		UIController.OpenDialog("DialogConfig");
+		OpenConfig();
 		Shown("DialogConfig", "TopGroup/AdvancedButton");
 		Press("DialogConfig", "TopGroup/AdvancedButton");
 		Shown("DialogAdvanced", "First");
@@ -249,24 +261,27 @@ public class StartTests
 		NoExceptions();
 	}
 
+	// A serial code typed in the settings' serial dialog and sent; its refusal or the dialog closed after.
+	static void EnterSerial(string code)
+	{
+		Shown("DialogConfig", "TopGroup/SerialButton");
+		Press("DialogConfig", "TopGroup/SerialButton");
+		Shown("DialogSerialInput", "SendButton");
+		Type("DialogSerialInput", "SerialInputButton", code);
+		Press("DialogSerialInput", "SendButton");
+		Host.RunFrames(30);
+		CloseError();
+		if (Open("DialogSerialInput")) Close("DialogSerialInput");
+	}
+
 	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
 	[Fact]
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
 		int presents = Presents().list.Count;
-		Idle();
-		UIController.OpenDialog("DialogConfig");
-		Shown("DialogConfig", "TopGroup/SerialButton");
+		OpenConfig();
 		foreach (var code in new[] { "NOT-A-CODE", "CAT-0002", "CAT-0002" })
-		{
-			Press("DialogConfig", "TopGroup/SerialButton");
-			Shown("DialogSerialInput", "SendButton");
-			Type("DialogSerialInput", "SerialInputButton", code);
-			Press("DialogSerialInput", "SendButton");
-			Host.RunFrames(30);
-			CloseError();
-			if (Open("DialogSerialInput")) Close("DialogSerialInput");
-		}
+			EnterSerial(code);
 		var list = Presents().list;
 		Assert.True(presents + 1 == list.Count, IslandFixture.Log);
 		Assert.Equal(((int)ItemList.PICKAX).ToString(), list.Last().nm);
@@ -278,10 +293,12 @@ public class StartTests
 	[Fact]
 	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
 	{
-		bool given = false;
-		WebRequest.sInstance.InputSerialCode(1, "CAT-0001", () => given = true, () => { });
-		Assert.True(Host.RunUntil(() => given, 300), IslandFixture.Log);
+		// The presents a serial code grants, entered in the settings.
+		OpenConfig();
+		EnterSerial("CAT-0001");
+		Close("DialogConfig");
 		var held = Presents().list;
+		Assert.Contains(held, p => p.type == "catcoin");
 		Func<string, string, int> sum = (type, nm) => held.Where(p => p.type == type && (nm == null || p.nm == nm)).Sum(p => int.Parse(p.count));
 		long money = PlayerController.GetMoney() + sum("money", null);
 		int catCoin = PlayerController.GetCatCoin() + sum("catcoin", null), ruby = PlayerController.GetRuby() + sum("gold", null);
