@@ -56,6 +56,13 @@ public class DebugTests
 		RunLine("no-such-command 5", true);
 		Assert.Equal(level + 1, PlayerController.GetLevel());
 		Assert.Equal(money, PlayerController.GetMoney());
+
+		// The land opened at once: the bridge, the staircase, the bushes' six signboards and the fishing point.
+		RunLine("extend-area");
+		var firstMap = MapController.sInstance.GetFirstMapManager();
+		Assert.True(firstMap.GetBrokenBridge().GetNextExtendId() < 0 && firstMap.GetBrokenStaircase().GetNextExtendId() < 0);
+		Assert.True(ExtendFieldManager.IsExtendNum(5 * 5 + 4));
+		Assert.True(GameObject.Find("Game").transform.Find("FishingPointLocater/BrokenFishingPoint").GetComponent<ExtendBuildingObject>().HasExtended());
 	}
 
 	[Fact]
