@@ -79,33 +79,33 @@ public class FarmTests
 
 	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells, away from the
 	// start view), the object
-	// comes down where it looks; where that is taken, the player drags it onto the square; the move assist's decide
+	// comes down where it looks; where it came down elsewhere, the player drags it onto the square; the move assist's decide
 	// button places it.
 	static T BuyAndPlace<T>(ItemList item) where T : Component
 	{
 		var map = MapController.sInstance;
 		var camera = GameCamera.Get().transform;
 		Vector2Int near;
-		TouchController.sInstance.CheckNearPoint(camera.position, out near);
-		// (only ground the touch code snaps to, where the camera's nearest cell is the cell itself; the ground round the start
-		// view is left to what the other jobs buy there)
+		TouchController.sInstance.CheckNearPoint(GameCamera.POSITION_DEFAULT, out near);
+		// (the cell the touch code snaps the camera's point to is where it comes down: that one free; the ground round the
+		// start view is left to what the other jobs buy there)
 		Vector2Int free = near;
 		Vector3 point = Vector3.zero;
 		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y);
-		foreach (var c in map.GetAllGridCoords().Where(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null)).OrderBy(c => away(c) < 8 ? 1000 + away(c) : away(c)))
+		Func<Vector2Int, bool> spaced = c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null);
+		foreach (var c in map.GetAllGridCoords().Where(spaced).OrderBy(c => away(c) < 6 ? 1000 + away(c) : away(c)))
 		{
-			free = c;
-			point = map.GetMapGrid(free).m_MapPoint;
+			point = map.GetMapGrid(c).m_MapPoint;
 			GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
-			Vector2Int seen;
-			TouchController.sInstance.CheckNearPoint(camera.position, out seen);
-			if (seen == c) break;
+			TouchController.sInstance.CheckNearPoint(camera.position, out free);
+			point = map.GetMapGrid(free).m_MapPoint;
+			if (spaced(free) && (away(free) >= 6 || away(c) < 6)) break;
 		}
 		Buy(item);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 150), "not moving" + Front());
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
 		string landed = " landed " + placed.m_Coord + " cam " + camera.position + " spaced " + map.IsSpaced(placed.m_Coord, (int)Mathf.Sqrt(placed.m_SideDiamond), placed) + " side " + placed.m_SideDiamond;
-		if (!map.IsSpaced(placed.m_Coord, (int)Mathf.Sqrt(placed.m_SideDiamond), placed))
+		if (placed.m_Coord != free)
 		{
 			var from = Seen(placed);
 			var to = GameCamera.Get().WorldToScreenPoint(point);
