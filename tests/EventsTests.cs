@@ -131,9 +131,20 @@ public class EventsTests
 		Assert.False(popUp.gameObject.activeSelf);
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.CORN));
 
-		// Grown (the ruby skip's own step), the tap collects the rascal item; its points go to the server and come back as the total.
-		breed.SkipTime();
-		Assert.True(Host.RunUntil(() => breed.HasCompletionItem(), 60));
+		// The tap on the house at work shows its meter; its ruby button's skip, paid on the server, grows the feed at once.
+		int ruby = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = 50 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "gold");
+		Tap(Shown(house));
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(meter.gameObject.activeSelf);
+		Host.Press(meter.m_ShortageButton.transform);
+		UseRubyDialog skip = null;
+		Assert.True(Host.RunUntil(() => (skip = Object.FindObjectOfType<UseRubyDialog>()) != null && skip.GetState() == PanelState.OPENED, 90), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(skip.transform.Find("NormalButtonList/ButtonOK"));
+		Assert.True(Host.RunUntil(() => breed.HasCompletionItem(), 300), IslandFixture.Log);
+		Assert.True(PlayerController.GetRuby() < ruby);
+		// Grown, the tap collects the rascal item; its points go to the server and come back as the total.
 		int items = PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1), points = ScoreEventPrefsAccessor.GetTotalPoint(1);
 		Tap(Shown(house));
 		Assert.Equal(items + 1, PlayerController.GetItemCount(ItemList.RASCALEVENTITEM1));
