@@ -8,8 +8,7 @@ public static partial class Host
 {
 	static partial void RegisterFriends()
 	{
-		// Built inactive: the game shows it only when it is not already up.
-		Dialog<NetworkErrorDialog>("DialogNetworkError", d => d.gameObject.SetActive(false), "OKButton");
+		Dialog<NetworkErrorDialog>("DialogNetworkError", null, "OKButton");
 		// The friend island map: an island box with one group of ten places, and the island icon it copies.
 		Dialog<MoveFriendIslandDialog>("DialogMoveFriendIsland", d =>
 		{
