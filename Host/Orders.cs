@@ -58,8 +58,7 @@ public static partial class Host
 			d.m_DecoPartsButton.m_ButtonType = OnOffButton.ButtonType.SAVING_DECO;
 		}, "SoundButton", "DecoPartsButton", "BackButton", "CloseButton");
 		// Orders: the list of the customers in line, each on its card, and the order of the one chosen.
-		// (made by the customers in line before it opens: it stays closed until the order line opens it)
-		Dialog<OrderLineDialog>("DialogOrderLine", Closed<OrderLineDialog>(BuildOrderLine), "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
+		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
 		// The island loads both order dialogs at its start; they stay closed until an order opens them.
 		Dialog<ShopOrderDialog>("DialogShopOrder", Closed<ShopOrderDialog>(BuildShopOrder), "CloseButton");
 		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", Closed<ShopOrderIsland2Dialog>(BuildShopOrderIsland2), "CloseButton");

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Drarivan.Models.Apis;
 using UnityEngine;
 using Xunit;
 
@@ -83,9 +84,17 @@ public class FishingTests
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
 
-		digger.SkipTime();
-		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 90), "finish" + IslandFixture.Log);
+		// A tap on the digging cave shows its time meter; the meter's ruby button, confirmed, skips the rest of the dig.
+		int ruby = -1;
+		new AddGold { itemCount = 10 }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "ruby" + IslandFixture.Log);
 		var ui = GameObject.Find("UI").transform;
+		Host.Press(digger.transform);
+		Assert.True(UIController.sInstance.m_GrowMeter.gameObject.activeSelf, "meter" + IslandFixture.Log);
+		Host.Press(UIController.sInstance.m_GrowMeter.m_ShortageButton.transform);
+		Assert.True(Host.RunUntil(() => Shown("DialogUseRuby"), 60), "use ruby" + IslandFixture.Log);
+		Host.Press(ui.Find("DialogUseRuby/NormalButtonList/ButtonOK"));
+		Assert.True(Host.RunUntil(() => digger.m_ExplorerState == ExplorerManager.ExplorerState.FINISH, 300), "finish" + IslandFixture.Log);
 		var haul = digger.m_DeliverableItems.GroupBy(i => i).ToDictionary(g => g.Key, g => g.Count());
 		var before = haul.Keys.ToDictionary(i => i, PlayerController.GetItemCount);
 		Host.Press(digger.transform);
