@@ -6,9 +6,9 @@ using System.Linq;
 public partial class GameServer
 {
 	/// <summary>
-	/// The present an achievement of the fish dictionary gives when its reward is taken: item id and count.
+	/// The present an achievement of the fish dictionary gives when its reward is taken: item id (159, a bait) and count.
 	/// </summary>
-	public int fishingAchieveRewardItem = 1, fishingAchieveRewardCount = 1;
+	public int fishingAchieveRewardItem = 159, fishingAchieveRewardCount = 1;
 
 	/// <summary>
 	/// The fishing campaign's version (0: none) and the length (cm) fished over which each of its presents is given.
