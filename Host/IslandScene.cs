@@ -77,9 +77,9 @@ public static partial class Host
 		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
 		// The item shutter: its frame, its clip collider and the shelf list with its header line. It counts in the UI's pixels
 		// (the game's UI camera shows 800 of them high, ours 10 units) and rests shut 600 of them left of its open place,
-		// off the screen's left edge but for its grip.
+		// off the screen's left edge but for its grip; it lies behind the HUD's other buttons.
 		var shutterRoot = At(ui.transform, "Shutter").transform;
-		shutterRoot.localPosition = new Vector3(-8f, 0f, 0f);
+		shutterRoot.localPosition = new Vector3(-8f, 0f, 1f);
 		shutterRoot.localScale = Vector3.one * (uiCamera.orthographicSize / 400f);
 		var shutter = Add<ShutterParentManager>("ShutterParent", shutterRoot);
 		shutter.transform.localPosition = new Vector3(-600f, 0f, 0f);
