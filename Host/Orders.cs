@@ -15,7 +15,12 @@ public static partial class Host
 			// Its open moves the ruby icon to the bounds of the description text.
 			d.m_DescriptionFont = Text(At(d.transform, "DescriptionFont"));
 			d.m_DescriptionFont.gameObject.AddComponent<MeshRenderer>();
-		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "CloseButton");
+			// The buttons show the items the ruby is spent on: the one item, and every item of a skip of all the waits.
+			foreach (var path in new[] { "SkipTimeButtonList/ButtonOK/ItemSprite", "SkipTimeSingleButtonList/ButtonOK/ItemSprite" }.Concat(Enumerable.Range(0, 4).Select(i => "SkipTimeButtonList/ButtonOKAll/Items/Item" + i)))
+				At(d.transform, path).AddComponent<exSprite>().gameObject.AddComponent<ItemIconSprite>();
+			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList" })
+				Set(d, "m_" + list, d.transform.Find(list).gameObject);
+		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "SkipTimeSingleButtonList/ButtonOK", "CloseButton");
 		Dialog<AddMoneyDialog>("DialogAddMoney", d =>
 		{
 			d.m_CoinCountText = Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_money0" + i + "/Coin"))).ToArray();
@@ -165,8 +170,15 @@ public static partial class Host
 		return new AccessorySpeechDialog.Parts { nameText = Text(At(root, "Name")), coinSprite = Add<exSprite>("Coin", root), coinPrice = Text(At(root, "CoinPrice")), rubySprite = Add<exSprite>("Ruby", root), rubyPrice = Text(At(root, "RubyPrice")), saleEndDateText = Text(At(root, "SaleEnd")) };
 	}
 
+	// What the order list's open clip did: shown again, the list (put away at no size when an order opens) opens at full size.
+	public class OpenClip : MonoBehaviour
+	{
+		void OnEnable() { transform.localScale = Vector3.one; }
+	}
+
 	static void BuildOrderLine(OrderLineDialog d)
 	{
+		d.gameObject.AddComponent<OpenClip>();
 		var scroll = At(d.transform, "StartPoint/ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
 		var panel1 = At(scroll.transform, "Island1List").transform;
@@ -201,6 +213,8 @@ public static partial class Host
 			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
 				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 1.5f, -1f, -1f), card.gameObject);
 			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);
+			// A waiting place's timer offers its skip.
+			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -1f, -1f), card.gameObject).gameObject);
 			Text(At(card.transform, "Title"));
 			for (int i = 0; i < 3; i++)
 			{

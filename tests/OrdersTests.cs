@@ -127,6 +127,36 @@ public class OrdersTests
 		NoExceptions();
 	}
 
+	// A visitor sent away leaves its place in the line waiting; the wait skipped for ruby (all the waits at once) brings
+	// the next visitor and takes the ruby on the server.
+	[Fact]
+	public void AVisitorsWaitSkippedWithRubyTakesTheRubyAndBringsTheNextVisitor()
+	{
+		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		ShopLevelController.Open();
+		// The line settled: every visitor at its place, none about to come (one coming after a filled order takes the place).
+		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)
+			&& ShopLineManager.sInstance.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000), IslandFixture.Log);
+		int ruby = AddRuby(50);
+		var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		int waits = ShopLineManager.sInstance.m_CatWaitTimeList.Count, visits = ShopLineManager.sInstance.m_VisitCats.Count;
+		var card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && Button(c, "ButtonByeBye").gameObject.activeInHierarchy);
+		Assert.True(PressUntil(Button(card, "ButtonByeBye"), () => ShopLineManager.sInstance.m_CatWaitTimeList.Count > waits), "not sent away" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		// Its place counts down; its skip asks the ruby for all the waits.
+		list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		var waiting = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime);
+		var use = PressFor<UseRubyDialog>(Button(waiting, "ShortageButton"), "DialogUseRuby");
+		int price = int.Parse(use.m_SkipTimeCountAllFont.text);
+		Assert.True(price > 0 && price <= ruby, "price " + price + " ruby " + ruby);
+		Host.Press(Button(use, "ButtonOKAll"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - price, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
+		Assert.Equal(ruby - price, AddRuby(0));
+		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count == visits && !list.m_Island1List.Any(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime), 300), "no visitor came" + IslandFixture.Log);
+		Close(list);
+		NoExceptions();
+	}
+
 	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
 	static void Type(Component dialog, string field, string text)
 	{
