@@ -234,6 +234,7 @@ public static partial class Host
 		var item = WireSettings(new GameObject("ShopItem").AddComponent<ShopItem>());
 		foreach (var level in new[] { "m_NextUnlockLevelIcon", "m_NextUnlockFishingLevelIcon" })
 			Text(At(FieldValue<Component>(item, level).transform, "NextUnlockLevelText"));
+		Set(item, "m_setOptionPrefab", SetOptionPrefab());
 		var icon = FieldValue<exSprite>(item, "m_unlockedItemIcon").gameObject;
 		icon.AddComponent<BoxCollider>();
 		icon.tag = "Button";

@@ -34,6 +34,20 @@ public static partial class Host
 			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
 		}, "AddRuby", "RubyButton", "CloseButton");
+		// An item pack sold for ruby: its items laid out, its price, and the confirmation (yes, no) of the purchase.
+		Dialog<ShopItemPackDialog>("DialogShopItemPack", Closed<ShopItemPackDialog>(d =>
+		{
+			Set(d, "m_itemPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var item = new GameObject("PackItem").AddComponent<ShopPackItem>();
+				Set(item, "m_itemIcon", Add<exSprite>("Icon", item.transform));
+				item.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+				Set(item, "m_iconOptions", new exSprite[0]);
+				return Wire(item, false).gameObject;
+			}));
+			Set(d, "m_confirmRoot", At(d.transform, "Confirm"));
+			Set(d, "m_bonusItemIcon", Add<exSprite>("BonusItem", d.transform).gameObject.AddComponent<ItemIconSprite>());
+		}), "PurchaseButton", "CancelButton", "Confirm/ButtonYes", "Confirm/ButtonNo", "CloseButton");
 		// Buying ruby: the quiz gate in front of the ruby shop, the shop, and the age, limit and password gates.
 		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<AddRubyDialog>("DialogAddRuby", d =>
@@ -117,6 +131,19 @@ public static partial class Host
 			Set(item, "m_LoadSprites", new exSprite[0]);
 			return Wire(item, false).gameObject;
 		}));
+	}
+
+	// A shop item's set label over an item pack: the label on its board and the strike over the items' own price.
+	static GameObject SetOptionPrefab()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var option = new GameObject("SetOption").AddComponent<ShopItemSetOption>();
+			Set(option, "m_priceStrike", Add<exSprite>("PriceStrike", option.transform).gameObject);
+			Set(option, "m_setLabel", Add<exSpriteBorder>("SetLabel", option.transform).gameObject);
+			Set(option, "m_setLabelText", Text(At(option.transform, "SetLabel/Text")));
+			return option.gameObject;
+		});
 	}
 
 	// The frames an accessory takes from the cat it is worn on: one placement for every frame of the cat.

@@ -157,6 +157,29 @@ public class OrdersTests
 		NoExceptions();
 	}
 
+	// An item pack bought for ruby in the shop: confirmed, it takes its ruby on the server and puts its items in the box.
+	[Fact]
+	public void AnItemPackBoughtForRubyPutsItsItemsInTheBox()
+	{
+		// Past the first levels the HUD shows the shop.
+		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		int ruby = AddRuby(30);
+		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
+		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
+		var pack = PressFor<ShopItemPackDialog>(shop.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.PACK_SECOND_ANI).GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
+		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
+		Host.Press(Button(pack, "ButtonYes"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 20, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
+		Assert.Equal(ruby - 20, AddRuby(0));
+		Assert.Equal(blue + 2, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(red + 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		// Its bonus comes with it.
+		Assert.True(PlayerController.InBox(ItemList.SECONDANNIVAKINDOSTATUE));
+		Assert.True(Host.RunUntil(() => !InFront("DialogShopItemPack"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<ShopDialog>("DialogSHOP"));
+		NoExceptions();
+	}
+
 	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
 	static void Type(Component dialog, string field, string text)
 	{
