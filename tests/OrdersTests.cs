@@ -80,16 +80,28 @@ public class OrdersTests
 		Host.RunFrames(10);
 	}
 
-	// Ruby held on the server, given through the debug command and read back by /user/my.
+	// Ruby held on the server: given by the debug console's add-gold (typed, as a developer gives it), read back by /user/my.
 	static int AddRuby(int count)
 	{
-		int ruby = -1;
-		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "no answer; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		int before = Ruby();
+		if (count == 0) return before;
+		EngineLoop.FeedKey(KeyCode.Return, true);
+		Host.RunFrames(1);
+		EngineLoop.FeedKey(KeyCode.Return, false);
+		Host.RunFrames(1);
+		Host.Type("add-gold " + count);
+		Assert.True(Host.PressGUI("OK"), "no debug console");
+		for (int i = 0; i < 10 && Ruby() != before + count; i++) Host.RunFrames(10);
+		Assert.Equal(before + count, PlayerController.GetRuby());
+		return before + count;
+	}
+
+	static int Ruby()
+	{
 		bool done = false;
 		WebRequest.sInstance.GetUserData(m => done = true);
-		Assert.True(Host.RunUntil(() => done, 300));
-		return ruby;
+		Assert.True(Host.RunUntil(() => done, 300), "no answer; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		return PlayerController.GetRuby();
 	}
 
 	// ---- E23 spending ruby
