@@ -354,7 +354,7 @@ public class OrdersTests
 	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
 	{
 		bool se = PrefsAccessor.GetUseSE(), bgm = PrefsAccessor.GetUseBGM(), stopper = PrefsAccessor.GetUseStopper();
-		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		var config = OpenConfig();
 		Switch(config, "SEButton", PrefsAccessor.GetUseSE);
 		Switch(config, "BGMButton", PrefsAccessor.GetUseBGM);
 		Assert.Equal(!se, PrefsAccessor.GetUseSE());
@@ -370,6 +370,15 @@ public class OrdersTests
 		Assert.Equal(bgm, PrefsAccessor.GetUseBGM());
 		Close(config);
 		NoExceptions();
+	}
+
+	// The settings as the player opens them: the HUD shutter slid open by its grip, its Config button pressed.
+	static ConfigDialog OpenConfig()
+	{
+		StartTests.OpenConfig();
+		Assert.True(Host.RunUntil(() => InFront("DialogConfig"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.RunFrames(10);
+		return Dialog<ConfigDialog>("DialogConfig");
 	}
 
 	// Presses a switch of a dialog until the flag it keeps changes.
@@ -395,7 +404,7 @@ public class OrdersTests
 	public void AFamilySafetyPasswordSetInTheSettingsGuardsTheRubyPacksUntilItIsGivenToTurnItOff()
 	{
 		int ruby = AddRuby(0);
-		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		var config = OpenConfig();
 		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
 		Type(config, "NewPassword", "2468");
 		Type(config, "ConfirmPassword", "2468");
@@ -418,7 +427,7 @@ public class OrdersTests
 		Assert.Equal(ruby, AddRuby(0));
 		Close(shop);
 
-		config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		config = OpenConfig();
 		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
 		Type(config, "InputPassword", "2468");
 		Assert.True(PressUntil(Button(config, "OKButton"), () => !PrefsAccessor.GetUseSecurity()), "not reset");
@@ -481,21 +490,18 @@ public class OrdersTests
 	{
 		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
+		// The player first scrolls to where it comes down amid free ground (the cell the game picks under the view, with a
+		// square of five free cells around it).
+		var map = MapController.sInstance;
+		var view = GameCamera.Get().transform;
+		Vector2Int near, landing = Vector2Int.zero;
+		TouchController.sInstance.CheckNearPoint(view.position, out near);
+		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
+		GameCamera.InstantMove(new Vector3(map.GetMapGrid(free).m_MapPoint.x, map.GetMapGrid(free).m_MapPoint.y, view.position.z));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Assert.True(PressUntil(akindo.m_BuyButton.transform, () => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag), "not moving" + IslandFixture.Log);
-		// Where it comes down may be taken (by what other tests placed): the player drags it to the nearest free place.
-		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
-		var map = MapController.sInstance;
-		if (!map.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed))
-		{
-			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, placed.EdgeLength(), placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
-			var view = GameCamera.Get();
-			Vector3 from = view.WorldToScreenPoint(placed.transform.position + Vector3.up), to = view.WorldToScreenPoint(map.GetPositionByCoord(free));
-			for (int i = 0; i <= 10; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 10f), true, false); Host.RunFrames(1); }
-			EngineLoop.FeedMouse(to, false, false);
-			Host.RunFrames(2);
-		}
 		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
