@@ -15,7 +15,12 @@ public static partial class Host
 			// Its open moves the ruby icon to the bounds of the description text.
 			d.m_DescriptionFont = Text(At(d.transform, "DescriptionFont"));
 			d.m_DescriptionFont.gameObject.AddComponent<MeshRenderer>();
-		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "CloseButton");
+			// The buttons show the items the ruby is spent on: the one item, and every item of a skip of all the waits.
+			foreach (var path in new[] { "SkipTimeButtonList/ButtonOK/ItemSprite", "SkipTimeSingleButtonList/ButtonOK/ItemSprite" }.Concat(Enumerable.Range(0, 4).Select(i => "SkipTimeButtonList/ButtonOKAll/Items/Item" + i)))
+				At(d.transform, path).AddComponent<exSprite>().gameObject.AddComponent<ItemIconSprite>();
+			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList" })
+				Set(d, "m_" + list, d.transform.Find(list).gameObject);
+		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "SkipTimeSingleButtonList/ButtonOK", "CloseButton");
 		Dialog<AddMoneyDialog>("DialogAddMoney", d =>
 		{
 			d.m_CoinCountText = Enumerable.Range(1, 6).Select(i => Text(At(d.transform, "Button_money0" + i + "/Coin"))).ToArray();
@@ -29,6 +34,20 @@ public static partial class Host
 			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
 		}, "AddRuby", "RubyButton", "CloseButton");
+		// An item pack sold for ruby: its items laid out, its price, and the confirmation (yes, no) of the purchase.
+		Dialog<ShopItemPackDialog>("DialogShopItemPack", Closed<ShopItemPackDialog>(d =>
+		{
+			Set(d, "m_itemPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var item = new GameObject("PackItem").AddComponent<ShopPackItem>();
+				Set(item, "m_itemIcon", Add<exSprite>("Icon", item.transform));
+				item.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+				Set(item, "m_iconOptions", new exSprite[0]);
+				return Wire(item, false).gameObject;
+			}));
+			Set(d, "m_confirmRoot", At(d.transform, "Confirm"));
+			Set(d, "m_bonusItemIcon", Add<exSprite>("BonusItem", d.transform).gameObject.AddComponent<ItemIconSprite>());
+		}), "PurchaseButton", "CancelButton", "Confirm/ButtonYes", "Confirm/ButtonNo", "CloseButton");
 		// Buying ruby: the quiz gate in front of the ruby shop, the shop, and the age, limit and password gates.
 		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<AddRubyDialog>("DialogAddRuby", d =>
@@ -114,6 +133,19 @@ public static partial class Host
 		}));
 	}
 
+	// A shop item's set label over an item pack: the label on its board and the strike over the items' own price.
+	static GameObject SetOptionPrefab()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var option = new GameObject("SetOption").AddComponent<ShopItemSetOption>();
+			Set(option, "m_priceStrike", Add<exSprite>("PriceStrike", option.transform).gameObject);
+			Set(option, "m_setLabel", Add<exSpriteBorder>("SetLabel", option.transform).gameObject);
+			Set(option, "m_setLabelText", Text(At(option.transform, "SetLabel/Text")));
+			return option.gameObject;
+		});
+	}
+
 	// The frames an accessory takes from the cat it is worn on: one placement for every frame of the cat.
 	const string AccessoryBase = "Nyanko";
 
@@ -165,8 +197,15 @@ public static partial class Host
 		return new AccessorySpeechDialog.Parts { nameText = Text(At(root, "Name")), coinSprite = Add<exSprite>("Coin", root), coinPrice = Text(At(root, "CoinPrice")), rubySprite = Add<exSprite>("Ruby", root), rubyPrice = Text(At(root, "RubyPrice")), saleEndDateText = Text(At(root, "SaleEnd")) };
 	}
 
+	// What the order list's open clip did: shown again, the list (put away at no size when an order opens) opens at full size.
+	public class OpenClip : MonoBehaviour
+	{
+		void OnEnable() { transform.localScale = Vector3.one; }
+	}
+
 	static void BuildOrderLine(OrderLineDialog d)
 	{
+		d.gameObject.AddComponent<OpenClip>();
 		var scroll = At(d.transform, "StartPoint/ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
 		var panel1 = At(scroll.transform, "Island1List").transform;
@@ -201,6 +240,8 @@ public static partial class Host
 			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
 				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 1.5f, -1f, -1f), card.gameObject);
 			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);
+			// A waiting place's timer offers its skip.
+			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -1f, -1f), card.gameObject).gameObject);
 			Text(At(card.transform, "Title"));
 			for (int i = 0; i < 3; i++)
 			{

@@ -80,16 +80,28 @@ public class OrdersTests
 		Host.RunFrames(10);
 	}
 
-	// Ruby held on the server, given through the debug command and read back by /user/my.
+	// Ruby held on the server: given by the debug console's add-gold (typed, as a developer gives it), read back by /user/my.
 	static int AddRuby(int count)
 	{
-		int ruby = -1;
-		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300), "no answer; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		int before = Ruby();
+		if (count == 0) return before;
+		EngineLoop.FeedKey(KeyCode.Return, true);
+		Host.RunFrames(1);
+		EngineLoop.FeedKey(KeyCode.Return, false);
+		Host.RunFrames(1);
+		Host.Type("add-gold " + count);
+		Assert.True(Host.PressGUI("OK"), "no debug console");
+		for (int i = 0; i < 10 && Ruby() != before + count; i++) Host.RunFrames(10);
+		Assert.Equal(before + count, PlayerController.GetRuby());
+		return before + count;
+	}
+
+	static int Ruby()
+	{
 		bool done = false;
 		WebRequest.sInstance.GetUserData(m => done = true);
-		Assert.True(Host.RunUntil(() => done, 300));
-		return ruby;
+		Assert.True(Host.RunUntil(() => done, 300), "no answer; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		return PlayerController.GetRuby();
 	}
 
 	// ---- E23 spending ruby
@@ -124,6 +136,59 @@ public class OrdersTests
 		Close(Dialog<CautionDialog>("DialogCaution"));
 		Close(use);
 		Close(shop);
+		NoExceptions();
+	}
+
+	// A visitor sent away leaves its place in the line waiting; the wait skipped for ruby (all the waits at once) brings
+	// the next visitor and takes the ruby on the server.
+	[Fact]
+	public void AVisitorsWaitSkippedWithRubyTakesTheRubyAndBringsTheNextVisitor()
+	{
+		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		ShopLevelController.Open();
+		// The line settled: every visitor at its place, none about to come (one coming after a filled order takes the place).
+		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)
+			&& ShopLineManager.sInstance.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000), IslandFixture.Log);
+		int ruby = AddRuby(50);
+		var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		int waits = ShopLineManager.sInstance.m_CatWaitTimeList.Count, visits = ShopLineManager.sInstance.m_VisitCats.Count;
+		var card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && Button(c, "ButtonByeBye").gameObject.activeInHierarchy);
+		Assert.True(PressUntil(Button(card, "ButtonByeBye"), () => ShopLineManager.sInstance.m_CatWaitTimeList.Count > waits), "not sent away" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		// Its place counts down; its skip asks the ruby for all the waits.
+		list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		var waiting = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime);
+		var use = PressFor<UseRubyDialog>(Button(waiting, "ShortageButton"), "DialogUseRuby");
+		int price = int.Parse(use.m_SkipTimeCountAllFont.text);
+		Assert.True(price > 0 && price <= ruby, "price " + price + " ruby " + ruby);
+		Host.Press(Button(use, "ButtonOKAll"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - price, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
+		Assert.Equal(ruby - price, AddRuby(0));
+		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count == visits && !list.m_Island1List.Any(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime), 300), "no visitor came" + IslandFixture.Log);
+		Close(list);
+		NoExceptions();
+	}
+
+	// An item pack bought for ruby in the shop: confirmed, it takes its ruby on the server and puts its items in the box.
+	[Fact]
+	public void AnItemPackBoughtForRubyPutsItsItemsInTheBox()
+	{
+		// Past the first levels the HUD shows the shop.
+		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		int ruby = AddRuby(30);
+		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
+		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
+		var pack = PressFor<ShopItemPackDialog>(shop.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.PACK_SECOND_ANI).GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
+		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
+		Host.Press(Button(pack, "ButtonYes"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 20, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
+		Assert.Equal(ruby - 20, AddRuby(0));
+		Assert.Equal(blue + 2, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(red + 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		// Its bonus comes with it.
+		Assert.True(PlayerController.InBox(ItemList.SECONDANNIVAKINDOSTATUE));
+		Assert.True(Host.RunUntil(() => !InFront("DialogShopItemPack"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Close(Dialog<ShopDialog>("DialogSHOP"));
 		NoExceptions();
 	}
 
@@ -289,7 +354,7 @@ public class OrdersTests
 	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
 	{
 		bool se = PrefsAccessor.GetUseSE(), bgm = PrefsAccessor.GetUseBGM(), stopper = PrefsAccessor.GetUseStopper();
-		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		var config = OpenConfig();
 		Switch(config, "SEButton", PrefsAccessor.GetUseSE);
 		Switch(config, "BGMButton", PrefsAccessor.GetUseBGM);
 		Assert.Equal(!se, PrefsAccessor.GetUseSE());
@@ -305,6 +370,15 @@ public class OrdersTests
 		Assert.Equal(bgm, PrefsAccessor.GetUseBGM());
 		Close(config);
 		NoExceptions();
+	}
+
+	// The settings as the player opens them: the HUD shutter slid open by its grip, its Config button pressed.
+	static ConfigDialog OpenConfig()
+	{
+		StartTests.OpenConfig();
+		Assert.True(Host.RunUntil(() => InFront("DialogConfig"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.RunFrames(10);
+		return Dialog<ConfigDialog>("DialogConfig");
 	}
 
 	// Presses a switch of a dialog until the flag it keeps changes.
@@ -330,7 +404,7 @@ public class OrdersTests
 	public void AFamilySafetyPasswordSetInTheSettingsGuardsTheRubyPacksUntilItIsGivenToTurnItOff()
 	{
 		int ruby = AddRuby(0);
-		var config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		var config = OpenConfig();
 		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
 		Type(config, "NewPassword", "2468");
 		Type(config, "ConfirmPassword", "2468");
@@ -353,7 +427,7 @@ public class OrdersTests
 		Assert.Equal(ruby, AddRuby(0));
 		Close(shop);
 
-		config = PressFor<ConfigDialog>(Hud("Shutter/ShutterParent/Config"), "DialogConfig");
+		config = OpenConfig();
 		Assert.True(PressUntil(Button(config, "SecurityButton"), () => config.m_SecurityGroup.activeSelf));
 		Type(config, "InputPassword", "2468");
 		Assert.True(PressUntil(Button(config, "OKButton"), () => !PrefsAccessor.GetUseSecurity()), "not reset");
@@ -416,21 +490,18 @@ public class OrdersTests
 	{
 		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
+		// The player first scrolls to where it comes down amid free ground (the cell the game picks under the view, with a
+		// square of five free cells around it).
+		var map = MapController.sInstance;
+		var view = GameCamera.Get().transform;
+		Vector2Int near, landing = Vector2Int.zero;
+		TouchController.sInstance.CheckNearPoint(view.position, out near);
+		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
+		GameCamera.InstantMove(new Vector3(map.GetMapGrid(free).m_MapPoint.x, map.GetMapGrid(free).m_MapPoint.y, view.position.z));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Assert.True(PressUntil(akindo.m_BuyButton.transform, () => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag), "not moving" + IslandFixture.Log);
-		// Where it comes down may be taken (by what other tests placed): the player drags it to the nearest free place.
-		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
-		var map = MapController.sInstance;
-		if (!map.IsSpaced(placed.m_Coord, placed.EdgeLength(), placed))
-		{
-			var free = map.GetAllGridCoords().Where(c => map.IsSpaced(c, placed.EdgeLength(), placed)).OrderBy(c => Vector2.Distance(new Vector2(c.x, c.y), new Vector2(placed.m_Coord.x, placed.m_Coord.y))).First();
-			var view = GameCamera.Get();
-			Vector3 from = view.WorldToScreenPoint(placed.transform.position + Vector3.up), to = view.WorldToScreenPoint(map.GetPositionByCoord(free));
-			for (int i = 0; i <= 10; i++) { EngineLoop.FeedMouse(Vector3.Lerp(from, to, i / 10f), true, false); Host.RunFrames(1); }
-			EngineLoop.FeedMouse(to, false, false);
-			Host.RunFrames(2);
-		}
 		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
