@@ -267,16 +267,6 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
-		// The grow meter's ruby button, the skip of what grows in the building (another area may make it too).
-		var skip = uic.m_GrowMeter.m_ShortageButton;
-		if (skip.GetComponent<ButtonManager>() == null)
-		{
-			skip.AddComponent<BoxCollider>();
-			skip.tag = "Button";
-			var skipButton = skip.AddComponent<ButtonManager>();
-			skipButton.CallBackClass = uic.m_GrowMeter.gameObject;
-			skipButton.MethodToEnded = "ButtonPressed";
-		}
 		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
 		// step's press starts it), laid out in its box in the pop-up's units; the cost icon of the current step.
 		var upgrade = uic.m_UpgradeEventPopUpHelper;

@@ -166,11 +166,6 @@ public static partial class Host
 		var treasures = ScriptableObject.CreateInstance<TravelerTreasureParam>();
 		Set(treasures, "m_Params", Rows<TravelerTreasureParam.Param>("TravelerTreasure"));
 		foreach (var travelers in Object.FindObjectsOfType<TravelerController>().Where(t => t.masterData.Params.Length == 0)) Set(travelers, "m_masterData", treasures);
-		// The grow meter's ruby button, which skips the time of what the meter shows.
-		// The meter comes up 100 to the left of the tap and 20 below it (UI units): the button stands where the player tapped.
-		var skip = ui.m_GrowMeter.m_ShortageButton;
-		if (skip.GetComponent<ButtonManager>() == null) UIButton(skip, ui.m_GrowMeter.gameObject, "ButtonPressed");
-		skip.transform.localPosition = new Vector3(100f, 20f, 0f);
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();

@@ -35,7 +35,7 @@ public static partial class Host
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
 		}, "AddRuby", "RubyButton", "CloseButton");
 		// An item pack sold for ruby: its items laid out, its price, and the confirmation (yes, no) of the purchase.
-		Dialog<ShopItemPackDialog>("DialogShopItemPack", Closed<ShopItemPackDialog>(d =>
+		Dialog<ShopItemPackDialog>("DialogShopItemPack", d =>
 		{
 			Set(d, "m_itemPrefab", EngineLoop.BuildAsset(() =>
 			{
@@ -47,7 +47,7 @@ public static partial class Host
 			}));
 			Set(d, "m_confirmRoot", At(d.transform, "Confirm"));
 			Set(d, "m_bonusItemIcon", Add<exSprite>("BonusItem", d.transform).gameObject.AddComponent<ItemIconSprite>());
-		}), "PurchaseButton", "CancelButton", "Confirm/ButtonYes", "Confirm/ButtonNo", "CloseButton");
+		}, "PurchaseButton", "CancelButton", "Confirm/ButtonYes", "Confirm/ButtonNo", "CloseButton");
 		// Buying ruby: the quiz gate in front of the ruby shop, the shop, and the age, limit and password gates.
 		Dialog<ChargeProtectionDialog>("DialogChargeProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<AddRubyDialog>("DialogAddRuby", d =>
@@ -79,8 +79,8 @@ public static partial class Host
 		// Orders: the list of the customers in line, each on its card, and the order of the one chosen.
 		Dialog<OrderLineDialog>("DialogOrderLine", BuildOrderLine, "CloseButton", "Header1/ChangeIsland1Button", "Header2/ChangeIsland2Button");
 		// The island loads both order dialogs at its start; they stay closed until an order opens them.
-		Dialog<ShopOrderDialog>("DialogShopOrder", Closed<ShopOrderDialog>(BuildShopOrder), "CloseButton");
-		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", Closed<ShopOrderIsland2Dialog>(BuildShopOrderIsland2), "CloseButton");
+		Dialog<ShopOrderDialog>("DialogShopOrder", BuildShopOrder, "CloseButton");
+		Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2", BuildShopOrderIsland2, "CloseButton");
 		// Accessories: the name plate's buttons, the accessory shop with its shelves and mannequins, the purchase speech.
 		EngineLoop.RegisterResource("Prefabs/UINamePlate", () => EngineLoop.BuildAsset(() =>
 		{

@@ -14,42 +14,37 @@ public static partial class Host
 		// The server's tables: the login-bonus sheet and the serial codes (item by name, as ItemList writes it).
 		s_Server.loginBonus = DataRows("loginbonus").Select(r => Fill(new GameServer.LoginBonusDay { itemId = ItemId(r) }, r)).ToList();
 		s_Server.serialCodes = DataRows("serialcodes").Select(r => Fill(new GameServer.SerialCode { itemId = ItemId(r) }, r)).ToList();
-		Dialog<ConfigDialog>("DialogConfig", Closed<ConfigDialog>(BuildConfig), "CloseButton", "BackButton",
+		Dialog<ConfigDialog>("DialogConfig", BuildConfig, "CloseButton", "BackButton",
 			"TopGroup/SEButton", "TopGroup/BGMButton", "TopGroup/PushButton", "TopGroup/StopperButton", "TopGroup/SecurityButton", "TopGroup/SNSButton",
 			"TopGroup/UseButton", "TopGroup/RubyButton", "TopGroup/PrivacyButton", "TopGroup/TokuteiButton", "TopGroup/ShikinButton", "TopGroup/HelpButton",
 			"TopGroup/LicenseButton", "TopGroup/ItemizeButton", "TopGroup/PresentBoxButton", "TopGroup/SerialButton", "TopGroup/AdvancedButton", "TopGroup/AchievementButton",
 			"TopGroupUS/SEButton", "TopGroupUS/BGMButton", "TopGroupUS/PushButton", "TopGroupUS/PresentBoxButton", "TopGroupUS/AdvancedButton",
 			"SecurityGroup/SetPasswordGroup/NewPassword", "SecurityGroup/SetPasswordGroup/ConfirmPassword", "SecurityGroup/SetPasswordGroup/SetPasswordButton",
 			"SecurityGroup/InputPasswordGroup/InputPassword", "SecurityGroup/InputPasswordGroup/OKButton");
-		Dialog<AdvancedDialog>("DialogAdvanced", Closed<AdvancedDialog>(BuildAdvanced), "CloseButton", "First/NyankoEntryButton", "First/GoogleEntryButton", "Encourage/EncourageEntryButton",
+		Dialog<AdvancedDialog>("DialogAdvanced", BuildAdvanced, "CloseButton", "First/NyankoEntryButton", "First/GoogleEntryButton", "Encourage/EncourageEntryButton",
 			"NyankoEntry/MailInputButton", "NyankoEntry/PassWordInputButton", "NyankoEntry/RePassWordInputButton", "NyankoEntry/QuestionButton",
 			"NyankoEntry/Questions/Question1", "NyankoEntry/Questions/Question2", "NyankoEntry/Questions/Question3", "NyankoEntry/Questions/Question4",
 			"NyankoEntry/QuestionAnswerInputButton", "NyankoEntry/EntryButton", "NyankoRegistered/ChangePasswordButton", "NyankoRegistered/ChangeSecretQuestionButton",
 			"ChangePassword/OldPassWordInputButton", "ChangePassword/NewPassWordInputButton", "ChangePassword/ChangePasswordRePassWordInputButton", "ChangePassword/RegistrerPassWordButton");
-		Dialog<ModelChangeDialog>("DialogModelChange", Closed<ModelChangeDialog>(BuildModelChange), "CloseButton", "First/MailButton", "Mail/MailInputButton", "Mail/PassWordInputButton",
+		Dialog<ModelChangeDialog>("DialogModelChange", BuildModelChange, "CloseButton", "First/MailButton", "Mail/MailInputButton", "Mail/PassWordInputButton",
 			"Mail/LoginButton", "Mail/InquiryButton", "Forget/MailForgetInputButton", "Forget/QuestionForgetButton",
 			"Forget/Questions/Question1", "Forget/Questions/Question2", "Forget/Questions/Question3", "Forget/Questions/Question4",
 			"Forget/QuestionAnswerForgetInputButton", "Forget/SendMailButton");
-		Dialog<PresentBoxDialog>("DialogPresentBox", Closed<PresentBoxDialog>(BuildPresentBox), "Present1", "Present2", "Present3", "Present4", "AcceptMultiple", "PageNext", "PagePrev", "CloseButton");
+		Dialog<PresentBoxDialog>("DialogPresentBox", BuildPresentBox, "Present1", "Present2", "Present3", "Present4", "AcceptMultiple", "PageNext", "PagePrev", "CloseButton");
 		// Filled before it opens, so it is kept awake (open dialogs come forward, in front of its button).
 		Dialog<PresentGetDialog>("DialogPresentGet", null, "CloseButton");
-		Dialog<LoginBonusDialog>("DialogLoginBonus", Closed<LoginBonusDialog>(BuildLoginBonus), "CloseButton", "Star");
+		Dialog<LoginBonusDialog>("DialogLoginBonus", BuildLoginBonus, "CloseButton", "Star");
 		// The stars the news dialog throws as it opens and closes.
 		EngineLoop.RegisterResource("Prefabs/DialogNewsStarParticles", () => new GameObject("DialogNewsStarParticles", typeof(ParticleSystem)));
-		Dialog<NewsDialog>("DialogNews", Closed<NewsDialog>(d => d.m_WebViewViewportLandscape = new MarginSet()), "CloseButton");
-		Dialog<SerialInputDialog>("DialogSerialInput", Closed<SerialInputDialog>(d =>
+		Dialog<NewsDialog>("DialogNews", d => d.m_WebViewViewportLandscape = new MarginSet(), "CloseButton");
+		Dialog<SerialInputDialog>("DialogSerialInput", d =>
 		{
 			d.transform.localPosition = OVER_DIALOG;
 			d.m_SerialInputButton = Keys(d, "SerialInputButton");
-		}), "SerialInputButton", "SendButton", "CloseButton");
+		}, "SerialInputButton", "SendButton", "CloseButton");
 	}
 
 	// A dialog's prefab is kept closed: opening it shows it, so until then its buttons take no press.
-	static Action<T> Closed<T>(Action<T> build) where T : Component
-	{
-		return d => { build(d); d.gameObject.SetActive(false); };
-	}
-
 	static int ItemId(System.Collections.Generic.Dictionary<string, string> row)
 	{
 		string item;
