@@ -357,7 +357,7 @@ public class StartTestsOnTheirOwnStarts
 			File.WriteAllText(file, "size[6]broken");
 	}
 
-	[Fact(Skip = "Passes about two runs in three; a request after its own restart sometimes gets no answer (open)")]
+	[Fact]
 	public void ASecondStartLogsInToTheSameUserOnABrokenSaveAndAnotherDeviceTakesTheAccountOver()
 	{
 		string first = NewFolder();

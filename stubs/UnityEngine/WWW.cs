@@ -24,7 +24,9 @@ namespace UnityEngine
         {
             m_Url = url;
             var h = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
-            ThreadPool.QueueUserWorkItem(_ => Send(postData, h));
+            // A thread of its own, not the thread pool's: the blocking request waits on work that Mono's HttpWebRequest runs on
+            // pool threads, so a burst of requests holding every pool thread stood still until the pool grew (seconds).
+            new Thread(() => Send(postData, h)) { IsBackground = true }.Start();
         }
 
         void Send(byte[] postData, Dictionary<string, string> headers)
