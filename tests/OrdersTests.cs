@@ -491,13 +491,13 @@ public class OrdersTests
 		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
 		// The player first scrolls to where it comes down amid free ground (the cell the game picks under the view, with a
-		// square of five free cells around it).
+		// square of three free cells around it: the shop's two-cell edge).
 		var map = MapController.sInstance;
 		var view = GameCamera.Get().transform;
 		Vector2Int near, landing = Vector2Int.zero;
 		TouchController.sInstance.CheckNearPoint(view.position, out near);
 		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
-			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(2, 2), 5, null); });
+			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(1, 1), 3, null); });
 		GameCamera.InstantMove(new Vector3(map.GetMapGrid(free).m_MapPoint.x, map.GetMapGrid(free).m_MapPoint.y, view.position.z));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
