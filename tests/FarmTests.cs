@@ -310,7 +310,7 @@ public class FarmTests
 	[Fact]
 	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
 	{
-		int friend = Friend("Nekomura");
+		int friend = FriendsTests.Friend("Nekomura", PlayerController.GetMoney());
 		Visit(friend);
 		CatFood can = null;
 		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
@@ -329,30 +329,6 @@ public class FarmTests
 		// (the island map's list is not kept past the test: the next voyage fetches it anew, as the ship's tap has it)
 		MoveFriendIslandDialog.ClearRecommendIsland();
 		NoExceptions();
-	}
-
-	// A friend on another device: made by the server's create path, its island backed up from this island's save.
-	static int Friend(string name)
-	{
-		GameController.SaveAll();
-		var save = SaveDataManager.GetAllSaveData();
-		string cookie = null;
-		string me = Post("/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
-		Post("/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
-		Post("/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
-		return int.Parse(System.Text.RegularExpressions.Regex.Match(me, "\"id\":(\\d+)").Groups[1].Value);
-	}
-
-	static string Post(string path, ref string cookie, params string[] form)
-	{
-		using (var web = new System.Net.WebClient())
-		{
-			web.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-			if (cookie != null) web.Headers[System.Net.HttpRequestHeader.Cookie] = cookie;
-			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + "/ajax" + path, string.Join("&", Enumerable.Range(0, form.Length / 2).Select(i => form[2 * i] + "=" + Uri.EscapeDataString(form[2 * i + 1]))));
-			cookie = cookie ?? web.ResponseHeaders[System.Net.HttpResponseHeader.SetCookie].Split(';')[0];
-			return body;
-		}
 	}
 
 	// The friend's island picked on the island map (once it keeps its icons still), visited from its menu.

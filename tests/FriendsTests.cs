@@ -35,7 +35,7 @@ public class FriendsTests
 
 	// A friend on another device: made by the server's create path, its island named and backed up from this island's
 	// save as it stood with the given coins.
-	static int Friend(string name, long money)
+	internal static int Friend(string name, long money)
 	{
 		PlayerController.SetMoney(money);
 		GameController.SaveAll();
