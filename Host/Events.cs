@@ -229,8 +229,9 @@ public static partial class Host
 		};
 		var shop = item.AddComponent<WelsatecShop>();
 		shop.entryPoints = new[] { new Vector3(0f, -0.5f, 0f) };
-		shop.routeParam = new[] { new WelsatecShop.RouteParam { type = WelsatecShop.ActionType.SHOP_IN, path = new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f) } } };
-		shop.shopActionParam = new WelsatecShop.ShopActionParam[0];
+		// The way in: the door, inside, then the ring of places in the shop (from the third point on); one place to stand at.
+		shop.routeParam = new[] { new WelsatecShop.RouteParam { type = WelsatecShop.ActionType.SHOP_IN, path = new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f), new Vector3(0f, 1f, 0f), new Vector3(0.5f, 1f, 0f) } } };
+		shop.shopActionParam = new[] { new WelsatecShop.ShopActionParam { type = WelsatecShop.ShopActionType.BOOK, path = new Vector3(0.5f, 1f, 0f), index = 3 } };
 		shop.particles = new ParticleEmitter[0];
 		Wire(shop, false);
 	}
