@@ -93,7 +93,6 @@ public static partial class Host
 		EngineLoop.SetDataFolder(Path.Combine(dataFolder, "persistent"), Path.Combine(dataFolder, "PlayerPrefs.txt"));
 		// The engine's web requests run side by side, with no per-host connection cap.
 		ServicePointManager.DefaultConnectionLimit = 64;
-		System.Threading.ThreadPool.SetMinThreads(32, 32);
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
