@@ -135,8 +135,8 @@ public static partial class Host
 			});
 		// The notice of a rod broken by its last catch (the fishing goes on once it is closed).
 		Dialog<FishingBrokenDialog>("DialogFishingBroken", d => Set(d, "m_RodIcon", Icon(At(d.transform, "RodIcon"))), "CloseButton");
-		// The notice of a boat broken by its last trip.
-		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", null, "CloseButton");
+		// The notice of a boat broken by its last trip: the broken boat and its summon icon.
+		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", d => Parts(d.transform, "BoatSprite:I Hint/Sprite:I"), "CloseButton");
 	}
 
 	static partial void BuildIslandFishing()

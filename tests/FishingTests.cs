@@ -159,7 +159,7 @@ public class FishingTests
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
-	[Fact(Skip = "Passes on its own and in about half of the full runs; in the others the cat is not at the point waiting for the sea's tap within its wait (open)")]
+	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
@@ -178,14 +178,14 @@ public class FishingTests
 		Assert.Equal(baits, PlayerController.GetItemCount(ItemList.FISHBAIT14));
 		// Once the cat waits at the point for a tap on the sea, its return button sends it home.
 		var back = point.transform.Find("ReturnButton");
-		Assert.True(Host.RunUntil(() => FishingPoint.IsEnabledQuitButton() && back.gameObject.activeSelf && back.localScale == Vector3.one, 3000), "return button" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => FishingPoint.IsEnabledQuitButton() && back.gameObject.activeSelf && back.localScale == Vector3.one, 900), "return button" + IslandFixture.Log);
 		Host.Press(back);
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 	}
 
 	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
 	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
-	[Fact(Skip = "Passes on its own and in most full runs; in some the cat is not at the point waiting for the sea's tap within its wait (open)")]
+	[Fact]
 	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
@@ -195,7 +195,7 @@ public class FishingTests
 		var ui = GameObject.Find("UI").transform;
 		Host.Press(point.bucket.transform);
 		Host.Press(ui.Find("FishingPopUp/Bait_0"));
-		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 3000), "cat at the point" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 900), "cat at the point" + IslandFixture.Log);
 		Host.Press(point.transform.Find("Sea"));
 		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + IslandFixture.Log);
 

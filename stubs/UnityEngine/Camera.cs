@@ -27,6 +27,21 @@ namespace UnityEngine
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
 
+        static readonly System.Collections.Generic.List<Camera> s_All = new System.Collections.Generic.List<Camera>();
+        public Camera() { s_All.Add(this); }
+        // Whether the box lies (in part) in the view of an enabled camera.
+        internal static bool Sees(Bounds box)
+        {
+            s_All.RemoveAll(c => c.m_Destroyed);
+            foreach (var c in s_All)
+            {
+                if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
+                Vector3 min = c.WorldToViewportPoint(box.min), max = c.WorldToViewportPoint(box.max);
+                if (max.x >= 0f && min.x <= 1f && max.y >= 0f && min.y <= 1f) return true;
+            }
+            return false;
+        }
+
         // Viewport (0..1, z = distance along the view) <-> world.
         public Vector3 ViewportToWorldPoint(Vector3 v)
         {

@@ -7,7 +7,8 @@ namespace UnityEngine
         int m_InstancedBy;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+        // Seen by a camera: its box lies in an enabled camera's view (the game hurries what walks out of sight).
+        public bool isVisible { get { return enabled && gameObject.activeInHierarchy && Camera.Sees(bounds); } }
 
         public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_InstancedBy = 0; } }
 
