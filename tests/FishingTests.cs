@@ -328,13 +328,19 @@ public class FishingTests
 	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
 	{
 		const ItemList rod = ItemList.FISHINGROD2;
-		FishingController.BuyRod(rod.ToString());
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
+		if (!FishingController.GetRodBuyStatus(rod.ToString())) FishingController.BuyRod(rod.ToString());
 		int uses = FishingController.GetRodParam(rod).MaxCount;
-		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
-		for (int i = 0; i <= uses; i++) FishingController.UseFishingRod(rod.ToString());
+		for (int i = FishingController.GetRodCount(rod.ToString()); i >= 0; i--) FishingController.UseFishingRod(rod.ToString());
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
-		FishingController.StartRepairRod(rod);
-		Assert.True(FishingController.IsRodRepairing(rod.ToString()));
+		// The broken rod chosen in the rod box's dialog, its repair button sends a cat to mend it.
+		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
+		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
+		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
+		Host.Press(dialog.Find("Menu/FrontPage").GetComponentsInChildren<FacilityButton>().First(b => b.GetItem() == rod).transform);
+		Host.Press(dialog.Find("Info/RepairButton"));
+		Assert.True(FishingController.IsRodRepairing(rod.ToString()), "repairing" + IslandFixture.Log);
+		Host.Press(dialog.Find("CloseButton"));
 		Host.RunFrames(30);
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
 		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
