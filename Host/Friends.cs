@@ -44,6 +44,11 @@ public static partial class Host
 			Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>());
 			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
 		}, "VisitButton", "RemoveButton", "CloseButton");
+		// The own island's menu, opened over the map: its buttons stand clear of the map's and of the dialogs it opens.
+		Dialog<MyIslandMenuDialog>("DialogMyIslandMenu", d =>
+		{
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(9f, 4.5f, 0f);
+		}, "IslandDecoShop", "IslandName", "CloseButton");
 		// The island decoration shop: six item buttons with their name, price and in-use parts, and its table.
 		Dialog<IslandDecoShopDialog>("DialogIslandDecoShop", d =>
 		{
@@ -138,9 +143,14 @@ public static partial class Host
 		var home = UIButton(new GameObject("HomeButton"), ui.gameObject, "ReturnHome");
 		home.SetParent(ui.transform, false);
 		home.localPosition = new Vector3(5f, 0f, 0f);
-		// The ship plays its port and voyage clips (it anchors on a friend's island).
-		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<Animation>() == null))
-			ship.gameObject.AddComponent<Animation>();
+		// The ship at its anchorage: tapped (its hull a collider the touch takes), it sails off on its voyage clip.
+		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<VoyageClip>() == null))
+		{
+			(ship.GetComponent<Animation>() ?? ship.gameObject.AddComponent<Animation>()).clip = new AnimationClip { name = "ShipStartVoyage", length = 2f };
+			ship.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 3f, 1f);
+			ship.gameObject.tag = "GameObject";
+			ship.gameObject.AddComponent<VoyageClip>();
+		}
 		// The fireworks the decoration shop sells, named as its table names them.
 		var fireworks = Rows<IslandDecoShopList.InnerClass>("IslandDecoShopList").Select(r => EngineLoop.BuildAsset(() => new GameObject(r.DecoPrefabName).AddComponent<Fireworks>().gameObject)).ToArray();
 		foreach (var island in Object.FindObjectsOfType<FriendIslandController>()) Set(island, "fireworksPrefab", fireworks);
@@ -185,6 +195,29 @@ public static partial class Host
 		PlayerPrefs.SetString(System.Text.RegularExpressions.Regex.Match(url, "[?&]k=([^&]*)").Groups[1].Value, url);
 		PlayerPrefs.Save();
 		EngineLoop.Pause(false);
+	}
+
+	/// <summary>
+	/// What the ship's voyage clip did: half way (the ship at the relay point, out of sight) and at its end it called the
+	/// ship's events.
+	/// </summary>
+	public class VoyageClip : MonoBehaviour
+	{
+		bool m_Playing, m_Relayed;
+
+		void LateUpdate()
+		{
+			var voyage = GetComponent<Animation>()["ShipStartVoyage"];
+			bool playing = voyage.enabled;
+			if (playing && !m_Playing) m_Relayed = false;
+			if (!m_Relayed && (playing ? voyage.normalizedTime >= 0.5f : m_Playing))
+			{
+				m_Relayed = true;
+				SendMessage("OnReachRelayPointVoyage");
+			}
+			if (m_Playing && !playing) SendMessage("OnFinishStartVoyage");
+			m_Playing = playing;
+		}
 	}
 
 	// A UI button that sends its press to method on target.

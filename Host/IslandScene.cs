@@ -144,6 +144,8 @@ public static partial class Host
 		customers.characterPrefab = CharaPrefab(typeof(Customer));
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
+		// The ship starts before the tutorial, which decides whether it shows (the island named).
+		Wire(Add<ShipController>("ShipController"));
 		// The tutorial stands at the UI's place as a root: it makes its speech bubbles at its local position.
 		var tutorial = Add<TutorialController>("TutorialController");
 		tutorial.transform.position = ui.transform.position;
@@ -157,7 +159,7 @@ public static partial class Host
 		Add<ServerStatusController>("ServerStatusController");
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
-		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
+		foreach (var t in new[] { typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;

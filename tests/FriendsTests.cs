@@ -47,6 +47,45 @@ public class FriendsTests
 		return int.Parse(Regex.Match(my, "\"id\":(\\d+)").Groups[1].Value);
 	}
 
+	// ---- The way to another island, as the player goes: the ship at the anchorage tapped, it sails off and the island map opens.
+	internal static MoveFriendIslandDialog IslandMap()
+	{
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(ShipController.I.transform);
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		Assert.True(Host.RunUntil(() => map != null && map.GetState() == PanelState.OPENED, 300), "island map" + State());
+		return map;
+	}
+
+	// An island on the map, once the map has laid out its islands (the own one, the friends' and the recommended ones)
+	// and keeps them still.
+	internal static FriendIslandIcon Island(MoveFriendIslandDialog map, Func<FriendIslandIcon, bool> which)
+	{
+		FriendIslandIcon icon = null;
+		int still = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => which(i) && i.gameObject.activeInHierarchy);
+			still = found != null && found == icon && Idle(map) ? still + 1 : 0;
+			icon = found;
+			return still >= 30;
+		}, 900), "no island" + State());
+		return icon;
+	}
+
+	/// <summary>The friend's island visited: its island on the island map pressed, then its menu's visit; arrived.</summary>
+	internal static void Visit(int friend)
+	{
+		Host.Press(Island(IslandMap(), i => i.userId == friend).transform);
+		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
+		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), "menu " + menu.GetState() + State());
+		Host.RunFrames(30);
+		Host.Press(menu.transform.Find("VisitButton"));
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.RunFrames(30);
+	}
+
 	// ---- I30 visit, like, follow: the friend's island is picked on the island map and visited; a like and a follow
 	// reach the server; home again, the own island is as it was
 	[Fact]
@@ -55,26 +94,7 @@ public class FriendsTests
 		int friend = Friend("Nekojima", 111);
 		PlayerController.SetMoney(222);
 		GameController.SaveAll();
-		UIController.OpenDialog("DialogMoveFriendIsland");
-		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
-		// The friend's island, once the map has laid out its islands (its own and the recommended ones) and keeps them still.
-		FriendIslandIcon icon = null;
-		int still = 0;
-		Assert.True(Host.RunUntil(() =>
-		{
-			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend && i.gameObject.activeInHierarchy);
-			still = found != null && found == icon && Idle(map) ? still + 1 : 0;
-			icon = found;
-			return still >= 30;
-		}, 900), State());
-		Host.Press(icon.transform);
-		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
-		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), "menu " + menu.GetState() + State());
-		Host.RunFrames(30);
-		Host.Press(menu.transform.Find("VisitButton"));
-		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		Host.RunFrames(30);
+		Visit(friend);
 		// The friend's save is loaded; the coins shown stay the own ones.
 		Assert.Equal(111, SaveDataManager.GetSaveData().m_commonData.user.money);
 		Assert.Equal(222, PlayerController.GetMoney());
@@ -95,7 +115,7 @@ public class FriendsTests
 		Host.Press(ui.transform.Find("HomeButton"));
 		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
 		// Home again, the game shows the island map: closed by its own button.
-		map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
+		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
 		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(map.transform.Find("CloseButton"));
@@ -126,12 +146,11 @@ public class FriendsTests
 		return mine;
 	}
 
-	static void Open(string dialog)
+	// The own island's menu: the own island pressed on the island map.
+	static Transform MyIslandMenu()
 	{
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		UIController.OpenDialog(dialog);
-		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>(dialog).GetState() == PanelState.OPENED, 90), dialog + State());
-		Host.RunFrames(30);
+		Host.Press(Island(IslandMap(), i => i.MyIsland).transform);
+		return InFront("DialogMyIslandMenu");
 	}
 
 	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
@@ -141,8 +160,7 @@ public class FriendsTests
 	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
 	{
 		int friend = Friend("Inviter", 100);
-		Open("DialogMoveFriendIsland");
-		var map = UIController._GetDialog("DialogMoveFriendIsland").transform;
+		var map = IslandMap().transform;
 		Host.Press(map.Find("AddFriendButton"));
 		var gate = InFront("DialogParentalGate");
 		string[] question = gate.Find("QuestionText").GetComponent<TextMeshHelper>().text.TrimEnd('=').Split('x');
@@ -193,8 +211,9 @@ public class FriendsTests
 	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
 	{
 		PlayerController.SetMoney(1000);
-		Open("DialogIslandDecoShop");
-		var shop = UIController._GetDialog("DialogIslandDecoShop").transform;
+		var menu = MyIslandMenu();
+		Host.Press(menu.Find("IslandDecoShop"));
+		var shop = InFront("DialogIslandDecoShop");
 		Assert.True(Host.RunUntil(() => shop.Find("Button1").gameObject.activeSelf, 300), IslandFixture.Log);
 		Host.RunFrames(30);
 		Host.Press(shop.Find("Button1"));
@@ -206,7 +225,8 @@ public class FriendsTests
 		var fireworks = MyIsland().fireworks;
 		Assert.True(fireworks.on && fireworks.typeId == 1);
 
-		Open("DialogIslandName");
+		Host.Press(InFront("DialogMyIslandMenu").Find("IslandName"));
+		InFront("DialogIslandName");
 		EngineLoop.FeedKeyboard("Nyanjima");
 		var input = UIController._GetDialog("DialogIslandName").transform.Find("InputName");
 		Host.Press(input);
@@ -214,6 +234,9 @@ public class FriendsTests
 		Host.Press(UIController._GetDialog("DialogIslandName").transform.Find("OKButton"));
 		Assert.True(Host.RunUntil(() => !UIController._GetDialog("DialogIslandName").activeSelf, 900), "named" + State());
 		Assert.Equal("Nyanjima", MyIsland().friendDetail.name);
+		Host.Press(InFront("DialogMyIslandMenu").Find("CloseButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		NoExceptions();
 	}
 
