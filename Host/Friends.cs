@@ -172,6 +172,13 @@ public static partial class Host
 			// The repair's timer, which a tap during the repair shows on the grow meter.
 			Set(travelerBase.gameObject.AddComponent<TravelerAreaTimer>(), "m_parent", travelerBase);
 		}
+		// The bubble a visiting traveler speaks in when tapped: the cat's bubble, with the anchor the traveler turns to.
+		Set(Object.FindObjectOfType<CatController>(), "m_speechPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var speech = Object.Instantiate(Resources.Load<GameObject>("SpeechCat"));
+			At(speech.transform, "CatAnchor");
+			return speech;
+		}));
 		// The treasures a traveler brings home.
 		var treasures = ScriptableObject.CreateInstance<TravelerTreasureParam>();
 		Set(treasures, "m_Params", Rows<TravelerTreasureParam.Param>("TravelerTreasure"));

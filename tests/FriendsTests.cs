@@ -243,7 +243,7 @@ public class FriendsTests
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
 	// skipped, it comes home with a treasure of the book
-	[Fact(Skip = "Passes on its own and in most full runs; in some the press on the traveler base does not open its repair dialog (open)")]
+	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
 		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
@@ -298,7 +298,10 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Host.Press(target);
 		var d = UIController.GetDialog<DialogBase>(dialog);
-		Assert.True(Host.RunUntil(() => d != null && d.GetState() == PanelState.OPENED, 90), dialog + State());
+		// (what the press met there, for a failure's message)
+		var camera = GameCamera.Get();
+		string met = string.Join(",", Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(target.position))).Select(h => h.transform.name));
+		Assert.True(Host.RunUntil(() => d != null && d.GetState() == PanelState.OPENED, 90), dialog + " met " + met + State());
 		Host.RunFrames(10);
 		return d;
 	}
