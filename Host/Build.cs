@@ -162,6 +162,17 @@ public static partial class Host
 
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
 	{
+		// A decoration and the goddess statue: blank art, touchable all over (the farm's touch texture), as a tap or a
+		// long press (to move it) finds them.
+		if (row.ShopType == ShopType.DECORATION || row.ShopType == ShopType.CDP_MAIN || row.ObjectName == ItemList.GODDESSSTATUES)
+		{
+			if (s_TouchTexture == null)
+			{
+				s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+				Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
+			}
+			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
+		}
 		// A custom deco item: its parts' genres (Data/cdp*.tsv), the object that holds the parts and their manager.
 		if (row.ShopType == ShopType.CDP_MAIN)
 		{
@@ -184,6 +195,18 @@ public static partial class Host
 				present.transform.localPosition = new Vector3(0f, 1f, -1f);
 				present.SetActive(false);
 			}
+		}
+		// The goddess statue: its tap counter (the "Counter" text, with its clip), the figure its ten taps play, the
+		// caution text of a failed call (the touch code's).
+		var goddess = item.GetComponent<RockStarGenerator>();
+		if (goddess != null)
+		{
+			var counter = item.transform.Find("Counter");
+			counter.gameObject.AddComponent<Animation>();
+			Set(goddess, "m_CounterHelper", counter.GetComponent<TextMeshHelper>());
+			Set(goddess, "m_CounterMesh", counter.GetComponent<TextMesh>());
+			FieldValue<GameObject>(goddess, "m_AnimateTarget").AddComponent<Animation>();
+			Set(goddess, "m_FieldCautionText", Object.FindObjectOfType<TouchController>().m_FieldCautionText);
 		}
 		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null) return;
 		if (s_ObstacleTouchTexture == null)

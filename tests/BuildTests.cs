@@ -120,6 +120,39 @@ public class BuildTests
 		NoExceptions();
 	}
 
+	// ---- B8 move: a placed object held down is lifted, dragged onto free ground and decided there; it leaves its cell
+	[Fact]
+	public void ALongPressedObjectIsDraggedOntoFreeGroundAndStandsThere()
+	{
+		PlayerController.AddBoxItemList(ItemList.REDBENCH, 1);
+		PlayerController.SetMoney(0);
+		var bench = BuyAndPlace(ItemList.REDBENCH);
+		var from = bench.m_Coord;
+		Assert.True(Host.RunUntil(Idle, 150));
+		// The nearest free ground on the screen, a few cells away.
+		var map = MapController.sInstance;
+		var camera = GameCamera.Get();
+		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - from.x) + Mathf.Abs(c.y - from.y);
+		var free = map.GetAllGridCoords().Where(c => away(c) >= 2 && map.IsSpaced(c, 1, null))
+			.Where(c => { var p = camera.WorldToScreenPoint(map.GetMapGrid(c).m_MapPoint); return p.x > 0f && p.y > 0f && p.x < Screen.width && p.y < Screen.height; }).ToList();
+		Assert.True(free.Count > 0, "no free ground on the screen, camera at " + camera.transform.position);
+		var to = free.OrderBy(away).First();
+		// Held on the bench until it is lifted, moved over the free cell, released; the move assist's decide button.
+		EngineLoop.FeedMouse(camera.WorldToScreenPoint(bench.GetComponent<Collider>().bounds.center), true, false);
+		Assert.True(Host.RunUntil(TouchController.IsMovingMode, 30), "not lifted" + IslandFixture.Log);
+		var over = camera.WorldToScreenPoint(map.GetMapGrid(to).m_MapPoint);
+		EngineLoop.FeedMouse(over, true, false);
+		Host.RunFrames(2);
+		EngineLoop.FeedMouse(over, false, false);
+		Host.RunFrames(2);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.Equal(to, bench.m_Coord);
+		Assert.Same(bench, map.GetObject(to));
+		Assert.Null(map.GetObject(from));
+		NoExceptions();
+	}
+
 	// ---- B9 custom deco parts: a part chosen in each genre, the missing parts' ruby taken on the server; it stands with them
 	[Fact]
 	public void ACustomDecoItemStandsWithTheChosenPartsAndTheirRubyLeavesTheServer()
@@ -230,6 +263,21 @@ public class BuildTests
 		Assert.True(count > 0);
 		Host.Press(Dialog("DialogRockStarItem").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby + count && rock == null, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
+
+		// The star rocks' clock runs from then: after the server's interval (hours) away, back in the game, one comes back.
+		var box = GameController.sInstance.m_StarRockBox.transform;
+		int rocks = box.childCount;
+		Assert.True(GameController.GetStarRockTime() > 0);
+		GameController.SetStarRockTime(GameController.GetStarRockTime() - TimeSpan.FromHours(GameController.sInstance.ROCKSTAR_RESPAWN_TIME).Ticks);
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(Host.RunUntil(() => box.childCount == rocks + 1, 150), "no star rock came back" + IslandFixture.Log);
+
+		// The goddess statue tapped ten times calls down another.
+		var statue = UnityEngine.Object.FindObjectOfType<RockStarGenerator>();
+		Assert.True(Host.RunUntil(Idle, 150));
+		for (int i = 0; i < 10; i++) Host.Press(statue.transform);
+		Assert.True(Host.RunUntil(() => box.childCount == rocks + 2 && TouchController.m_TouchableFlag, 600), "no star rock from the statue" + IslandFixture.Log);
 		NoExceptions();
 	}
 

@@ -144,6 +144,8 @@ public class RockManager : MonoBehaviour
 
 	private void RemoveRockStar()
 	{
+		// The first star rock gone, the clock of the next ones starts (GameController.CreateStarRock counts from it).
+		if (GameController.IsFirstStarRockExisting()) GameController.SetStarRockTime(GameController.GetNowTime());
 		var obj = GetComponent<ObjectManager>();
 		if (obj != null && MapController.sInstance != null) MapController.sInstance.SetObjectType(obj.m_Coord, obj.EdgeLength(), MAP_ID.NONE, obj);
 		Destroy(gameObject);
