@@ -156,23 +156,13 @@ public static partial class Host
 		popUp.gameObject.SetActive(false);
 	}
 
-	// A tree's or a rock's blank art: the touch code reads the touch texture under a tap; its middle fifth (the trunk,
-	// the stone) is touchable, the sides let taps through to what stands behind.
+	// A tree's, a rock's, a decoration's or the goddess statue's blank art: the touch code reads the touch texture under a
+	// tap; its middle fifth (the trunk, the stone, the figure) is touchable, the sides (where the neighbours' rects
+	// overlap) let taps through to what stands behind.
 	static Texture2D s_ObstacleTouchTexture;
 
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
 	{
-		// A decoration and the goddess statue: blank art, touchable all over (the farm's touch texture), as a tap or a
-		// long press (to move it) finds them.
-		if (row.ShopType == ShopType.DECORATION || row.ShopType == ShopType.CDP_MAIN || row.ObjectName == ItemList.GODDESSSTATUES)
-		{
-			if (s_TouchTexture == null)
-			{
-				s_TouchTexture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-				Set(s_TouchTexture, "m_Pixels", new[] { Color.white });
-			}
-			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
-		}
 		// A custom deco item: its parts' genres (Data/cdp*.tsv), the object that holds the parts and their manager.
 		if (row.ShopType == ShopType.CDP_MAIN)
 		{
@@ -206,9 +196,11 @@ public static partial class Host
 			Set(goddess, "m_CounterHelper", counter.GetComponent<TextMeshHelper>());
 			Set(goddess, "m_CounterMesh", counter.GetComponent<TextMesh>());
 			FieldValue<GameObject>(goddess, "m_AnimateTarget").AddComponent<Animation>();
-			Set(goddess, "m_FieldCautionText", Object.FindObjectOfType<TouchController>().m_FieldCautionText);
+			var touch = Object.FindObjectOfType<TouchController>();
+			if (touch != null) Set(goddess, "m_FieldCautionText", touch.m_FieldCautionText);
 		}
-		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null) return;
+		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null && goddess == null
+			&& row.ShopType != ShopType.DECORATION && row.ShopType != ShopType.CDP_MAIN) return;
 		if (s_ObstacleTouchTexture == null)
 		{
 			s_ObstacleTouchTexture = new Texture2D(5, 1, TextureFormat.ARGB32, false);

@@ -277,7 +277,14 @@ public static partial class Host
 		var mesh = new Mesh();
 		mesh.SetVertices(new List<Vector3> { new Vector3(-2f * side, 0f, 0f), new Vector3(2f * side, 2f * side, 0f) });
 		go.AddComponent<MeshCollider>().sharedMesh = mesh;
-		Set(go.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		var sprite = go.AddComponent<exSprite>();
+		Set(sprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		// The blank sprite's quad is that rect too: the collider the touch code makes anew on a placed object
+		// (TouchController.ColliderChange) takes the sprite's mesh.
+		sprite.customSize = true;
+		sprite.anchor = exPlane.Anchor.LowerCenter;
+		sprite.width = 4f * side;
+		sprite.height = 2f * side;
 		var manager = go.AddComponent<ObjectManager>();
 		manager.m_Item = row.ObjectName;
 		manager.m_SideDiamond = side;

@@ -129,18 +129,25 @@ public class BuildTests
 		var bench = BuyAndPlace(ItemList.REDBENCH);
 		var from = bench.m_Coord;
 		Assert.True(Host.RunUntil(Idle, 150));
-		// The nearest free ground on the screen, a few cells away.
+		// The player scrolls to the bench; a point on the screen over free ground a few cells away (the cell the game
+		// takes under the finger).
 		var map = MapController.sInstance;
 		var camera = GameCamera.Get();
+		GameCamera.InstantMove(new Vector3(bench.transform.position.x, bench.transform.position.y, camera.transform.position.z));
+		Host.RunFrames(1);
 		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - from.x) + Mathf.Abs(c.y - from.y);
-		var free = map.GetAllGridCoords().Where(c => away(c) >= 2 && map.IsSpaced(c, 1, null))
-			.Where(c => { var p = camera.WorldToScreenPoint(map.GetMapGrid(c).m_MapPoint); return p.x > 0f && p.y > 0f && p.x < Screen.width && p.y < Screen.height; }).ToList();
-		Assert.True(free.Count > 0, "no free ground on the screen, camera at " + camera.transform.position);
-		var to = free.OrderBy(away).First();
-		// Held on the bench until it is lifted, moved over the free cell, released; the move assist's decide button.
-		EngineLoop.FeedMouse(camera.WorldToScreenPoint(bench.GetComponent<Collider>().bounds.center), true, false);
-		Assert.True(Host.RunUntil(TouchController.IsMovingMode, 30), "not lifted" + IslandFixture.Log);
-		var over = camera.WorldToScreenPoint(map.GetMapGrid(to).m_MapPoint);
+		Func<Vector3, Vector2Int> under = p => { Vector2Int c; TouchController.sInstance.CheckNearPoint(camera.ScreenToWorldPoint(p), out c); return c; };
+		var over = map.GetAllGridCoords().Select(c => camera.WorldToScreenPoint(map.GetMapGrid(c).m_MapPoint))
+			.Where(p => p.x > 0f && p.y > 0f && p.x < Screen.width && p.y < Screen.height && away(under(p)) >= 2 && map.IsSpaced(under(p), 1, null))
+			.OrderBy(p => away(under(p))).FirstOrDefault();
+		Assert.True(over != Vector3.zero, "no free ground on the screen");
+		var to = under(over);
+		// Held on the bench (its foot) until it is lifted, moved over the free cell, released; the move assist's decide button.
+		EngineLoop.FeedMouse(camera.WorldToScreenPoint(bench.transform.position + Vector3.up * 0.5f), true, false);
+		bool lifted = Host.RunUntil(TouchController.IsMovingMode, 30);
+		if (!lifted) EngineLoop.FeedMouse(over, false, false);
+		Assert.True(lifted, "not lifted" + IslandFixture.Log);
+		Assert.Same(bench, ObjectMoveAssistButtons.sInstance.TargetObject);
 		EngineLoop.FeedMouse(over, true, false);
 		Host.RunFrames(2);
 		EngineLoop.FeedMouse(over, false, false);
