@@ -296,9 +296,18 @@ public static partial class Host
 		gc.m_FlowerParam = ScriptableObject.CreateInstance<FlowerParam>();
 		gc.m_FlowerParam.Params = Rows<FlowerParam.Param>("flowers");
 		typeof(FlowerParam).GetMethod("OnEnable", ALL).Invoke(gc.m_FlowerParam, null);
-		// The customers the book lists (Data/customerbook*.tsv) and the book on the island that shows when one has news.
-		Set(Object.FindObjectOfType<CustomerBookManager>(), "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
-		Wire(Add<Animation>("CustomerBook", gc.m_Game.transform).gameObject.AddComponent<CustomerBookGameObject>());
+		// The customers the book lists (Data/customerbook*.tsv) and the book that pops when one has news; on island 2 the book
+		// stands in the game (as its tutorial finds it) on open ground beside the order shop, and its tap opens the book.
+		var book = Object.FindObjectOfType<CustomerBookManager>();
+		Set(book, "m_BookSettings", Table<CustomerCatBookSetting>(Rows<CustomerCatBookSetting.InnerClass>("customerbook")));
+		Wire(book.gameObject.AddComponent<Animation>().gameObject.AddComponent<CustomerBookGameObject>());
+		if (GameController.LoadMapNo == (int)MAP_TYPE.SECOND_MAP)
+		{
+			book.name = "CustomerBook(Clone)";
+			book.transform.SetParent(gc.m_Game.transform, false);
+			book.transform.position = new Vector3(-10f, 1f, -9f);
+			GameTap(null, book.transform, Vector3.zero, book.gameObject, "TapBook");
+		}
 		// The harvest pop-up: one seed a crop (the FUNCTION rows), dragged onto an empty field, with its count.
 		var harvest = ui.m_HarvestPopUp;
 		harvest.AddComponent<Animation>();

@@ -264,7 +264,7 @@ public class BuildTests
 		PlayerController.SetLevel(level);
 	}
 
-	static void Ride(TramController tram)
+	internal static void Ride(TramController tram)
 	{
 		var old = GameController.sInstance;
 		Host.Press(tram.transform);

@@ -536,34 +536,66 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
-	// the server once (the rubies come with it)
+	// ---- C15 customer book: on island 2 (the tram rides there), a served customer's rank is cleared; the book's tap opens it,
+	// its photo the detail, which takes the rank's gift from the server once (the rubies come with it); the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
-		var book = CustomerBookManager.sInstance;
-		const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
-		book.DebugUnlockRank1();
-		Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
-		int ruby = Ruby();
-		UIController.OpenCustomerBookDialog();
-		Host.RunFrames(30);
-		var photo = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook").GetPhotoObject(customer);
-		Host.Press(photo.transform.Find("Photo"));
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
-		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		int level = PlayerController.GetLevel();
+		ToIsland2();
+		try
+		{
+			var book = CustomerBookManager.sInstance;
+			const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
+			book.DebugUnlockRank1();
+			Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
+			int ruby = Ruby();
+			Tap(book);
+			var dialog = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook");
+			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 90), Front());
+			var photo = dialog.GetPhotoObject(customer);
+			Host.Press(photo.transform.Find("Photo"));
+			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 
-		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
-		// The detail closed by its button, the photo pressed again.
-		Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == UIController.GetDialog<DialogBase>("DialogCustomerBook"), 90), Front());
-		book.DebugUnlockRank1();
-		Host.Press(photo.transform.Find("Photo"));
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
-		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
-		Close();
-		Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
+			// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+			// The detail closed by its button, the photo pressed again.
+			Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
+			book.DebugUnlockRank1();
+			Host.Press(photo.transform.Find("Photo"));
+			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
+			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+			Close();
+			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
+		}
+		finally
+		{
+			// (back on island 1, at the level the other tests found)
+			Close();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			PlayerController.SetLevel(level);
+		}
+		Assert.True(PlayerController.sInstance.IsFirstMap());
 		NoExceptions();
+	}
+
+	// To island 2 as the player goes: past the tram's level, the tram repaired for its price (its dialog's button), ridden.
+	static void ToIsland2()
+	{
+		if (PlayerController.GetLevel() < Island2Settings.TRAM_UNLOCK_LEVEL) GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
+		var tram = MapController.sInstance.GetTramObject();
+		if (!tram.HasExtended())
+		{
+			PlayerController.SetMoney(100000);
+			Host.Press(tram.transform);
+			var repair = UIController.GetDialog<DialogBase>("DialogRepairTram");
+			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 60), "no repair dialog" + Front());
+			Host.Press(repair.transform.Find("ConsumeButton"));
+			Assert.True(Host.RunUntil(() => tram.HasExtended(), 150), Front());
+		}
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
 	}
 
 	// The rubies the server holds, as the client reads them back.
