@@ -199,7 +199,8 @@ public class FarmTests
 			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
 	}
 
-	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
+	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time; the grow
+	// meter's ruby skip ripens it at once
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
@@ -222,6 +223,26 @@ public class FarmTests
 		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
+
+		// Planted again, its tap shows the grow meter; the meter's ruby button and the ruby dialog's OK ripen it at once, for
+		// ruby the server takes (given first through the debug command).
+		int given = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = 50 }.Request((e, r) => given = r);
+		Assert.True(Host.RunUntil(() => given >= 0, 300));
+		int ruby = Ruby();
+		Tap(field);
+		Plant(field);
+		Tap(field);
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(meter.gameObject.activeSelf, Front());
+		Host.Press(meter.m_ShortageButton.transform);
+		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), Front());
+		// (the OK of the button row the dialog shows for this skip)
+		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK").transform);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, 90), Front());
+		Assert.True(Ruby() < ruby, "ruby " + ruby);
+		Close();
 		NoExceptions();
 	}
 
