@@ -337,8 +337,9 @@ public static partial class Host
 		}).ToArray());
 		normal.m_ShutterTanaBg.gameObject.SetActive(false);
 		Set(shutter, "m_SortFrameObjects", Enumerable.Range(0, 4).Select(i => At(shutter.transform, "SortFrame" + i)).ToArray());
-		// The tree pop-up a tap on a young tree opens.
+		// The tree pop-up a tap on a young or bare fruit tree opens: its watering can, dragged onto the tree.
 		if (ui.m_TreePopUp.GetComponent<Animation>() == null) ui.m_TreePopUp.AddComponent<Animation>();
+		if (ui.m_TreePopUp.transform.Find("WateringCan") == null) PopUpItem(ui.m_TreePopUp.transform, "WateringCan");
 		ui.m_TreePopUp.SetActive(false);
 		// The animal pop-up: the shed's food ("Dialog", its sprite names the item) dragged onto a hungry animal, with its count.
 		var animals = ui.m_AnimalPopUp;
@@ -425,6 +426,24 @@ public static partial class Host
 		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
 	}
 
+	// A fruit tree: the fruit its name gives (APPLETREE: APPLE); three fruits over its crown, hung when it is ripe, each cut by a
+	// tap on the tree: its collider, the icon that flies to the shutter, its experience star.
+	static void FruitTree(GameObject item, TreeManager tree, ItemList fruitItem)
+	{
+		tree.m_GrowItem = fruitItem;
+		for (int i = 0; i < 3; i++)
+		{
+			var fruit = Add<FruitManager>("Fruit" + i, item.transform);
+			fruit.transform.localPosition = new Vector3(i - 1f, 3f, -0.1f);
+			fruit.m_GrowItem = fruitItem;
+			fruit.m_GetItem = GetItemIcon();
+			fruit.gameObject.AddComponent<BoxCollider>();
+			ExpStar("ExpStar_0").transform.SetParent(fruit.transform, false);
+			tree.m_Fruits.Add(fruit.gameObject.AddComponent<exSprite>());
+			fruit.gameObject.SetActive(false);
+		}
+	}
+
 	// The icon that flies to the shutter, with the parts it finds by name.
 	static GameObject s_GetItem;
 	static GameObject GetItemIcon()
@@ -483,6 +502,9 @@ public static partial class Host
 			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
 		var processing = item.GetComponent<ProcessingFacilityManager>();
 		if (processing != null) Facility(item, processing);
+		var tree = item.GetComponent<TreeManager>();
+		string fruit = row.ObjectName.ToString().Replace("TREE", "");
+		if (tree != null && Enum.IsDefined(typeof(ItemList), fruit)) FruitTree(item, tree, (ItemList)Enum.Parse(typeof(ItemList), fruit));
 		switch (row.ObjectName)
 		{
 		case ItemList.FIELD:

@@ -476,16 +476,49 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// A free cat for a job: one is bought when none is free.
+	static void FreeCat()
+	{
+		if (PlayerController.GetFreeCatCount() > 0) return;
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.NYANKO));
+		Buy(ItemList.NYANKO);
+		Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
+	}
+
+	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat and ripens for
+	// its grow time; each tap on the ripe tree cuts a fruit into the player's items with its experience; cut bare, it waits
+	// for water again
+	[Fact]
+	public void AWateredFruitTreeRipensAndItsTapsCutItsFruits()
+	{
+		FreeCat();
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.APPLETREE));
+		var tree = BuyAndPlace<TreeManager>(ItemList.APPLETREE);
+		Tap(tree);
+		var popUp = UIController.sInstance.m_TreePopUp;
+		Assert.True(popUp.activeSelf, tree.m_State + Front());
+		Drag(popUp.transform.Find("WateringCan"), tree);
+		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
+		float grow = GameController.GetItemParam(ItemList.APPLE).WaitTime;
+		RunSeconds(grow / 2);
+		Assert.NotEqual(TreeManager.TreeState.FINISH, tree.m_State);
+		Assert.True(Host.RunUntil(() => tree.m_State == TreeManager.TreeState.FINISH, (int)(grow * 30) + 60), Front());
+		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
+		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
+		Assert.True(fruits > 0);
+		for (int i = 0; i < fruits; i++) Tap(tree);
+		Assert.Equal(apples + fruits, PlayerController.GetItemCount(ItemList.APPLE));
+		Assert.Equal(exp + fruits * GameController.GetItemParam(ItemList.APPLE).ExperiencePoint, PlayerController.GetExperience());
+		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+		Close();
+		NoExceptions();
+	}
+
 	// A bakery bought, built and opened (a tap on the finished building); experience is what the player had before the opening.
 	static ProcessingFacilityManager OpenedBakery(out int experience)
 	{
-		// A cat builds it: one is bought when none is free.
-		if (PlayerController.GetFreeCatCount() < 1)
-		{
-			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.NYANKO));
-			Buy(ItemList.NYANKO);
-			Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
-		}
+		// A cat builds it.
+		FreeCat();
 		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.BAKERY));
 		var bakery = BuyAndPlace<ProcessingFacilityManager>(ItemList.BAKERY);
 		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), IslandFixture.Log);
