@@ -336,7 +336,10 @@ public class FarmTests
 		CatFood can = null;
 		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
 		long money = PlayerController.GetMoney();
-		Tap(can);
+		// (pressed at its middle: the can comes down on a random free cell, at times behind the edges of rocks, which the
+		// touch code's texture test lets a tap through)
+		Rest();
+		Host.Press(can.transform);
 		var nekocan = UIController.GetDialog<DialogBase>("DialogNekocan");
 		Assert.True(Host.RunUntil(() => nekocan.GetState() == PanelState.OPENED, 300), Front());
 		Assert.Equal(money + Host.Server.catfoods["CATFOOD"][1], PlayerController.GetMoney());
