@@ -20,18 +20,16 @@ public partial class GameServer
 	public Dictionary<string, int[]> catfoods = new Dictionary<string, int[]> { { "CATFOOD", new[] { GIFT_COIN, 100 } }, { "EASTEREGG2016", new[] { GIFT_RUBY, 1 } } };
 
 	/// <summary>
-	/// The seeds a friend's butterfly drops (item ids), one drawn by the visitor's level; each achievement's gift in rubies; the flower event's points per present.
+	/// The seeds a friend's butterfly drops (item ids), one drawn by the visitor's level; each achievement's gift in rubies.
 	/// </summary>
 	public List<int> butterflySeeds = new List<int>();
 	public int achievementGold = 5;
-	public int flowerEventPointsPerPresent = 100;
 
 	partial class User
 	{
-		// "<kind>:<friend>" → the day it was last taken; "<book>:<id>:<rank>" achievements granted; flower event points by key.
+		// "<kind>:<friend>" → the day it was last taken; "<book>:<id>:<rank>" achievements granted.
 		public Dictionary<string, DateTime> friendGifts = new Dictionary<string, DateTime>();
 		public HashSet<string> achievements = new HashSet<string>();
-		public Dictionary<string, int> flowerEventPoints = new Dictionary<string, int>();
 	}
 
 	partial void AddFarmPaths()
@@ -84,17 +82,6 @@ public partial class GameServer
 				states[i] = 2;
 			}
 			return new { acceptCount = accepted, achieve1 = states[0], achieve2 = states[1] };
-		});
-		// key: the event; point adds up; one present (in rubies) for each flowerEventPointsPerPresent points.
-		m_ajax.Add("/flower/seteventparam", c =>
-		{
-			string key = c.S("key");
-			int before, after;
-			c.me.flowerEventPoints.TryGetValue(key, out before);
-			after = before + c.I("point");
-			c.user.flowerEventPoints[key] = after;
-			c.user.gold += achievementGold * (after / flowerEventPointsPerPresent - before / flowerEventPointsPerPresent);
-			return new { key = key, alreadyGotPresentNum = after / flowerEventPointsPerPresent };
 		});
 	}
 
