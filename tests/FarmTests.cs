@@ -332,14 +332,19 @@ public class FarmTests
 	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
 	{
 		int friend = FriendsTests.Friend("Nekomura", PlayerController.GetMoney());
-		Visit(friend);
+		// The can comes down on a random free cell, at times hidden behind a tree or rock: the player, finding none to tap, comes
+		// back (a can not yet opened is set down again).
 		CatFood can = null;
-		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+		for (int visit = 0; visit < 4 && (can == null || !Points(can).Any()); visit++)
+		{
+			if (visit > 0) Home();
+			Visit(friend);
+			Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+			GameCamera.InstantMove(new Vector3(can.transform.position.x, can.transform.position.y, Rest().position.z));
+			Host.RunFrames(2);
+		}
 		long money = PlayerController.GetMoney();
-		// (pressed at its middle: the can comes down on a random free cell, at times behind the edges of rocks, which the
-		// touch code's texture test lets a tap through)
-		Rest();
-		Host.Press(can.transform);
+		Tap(can);
 		var nekocan = UIController.GetDialog<DialogBase>("DialogNekocan");
 		Assert.True(Host.RunUntil(() => nekocan.GetState() == PanelState.OPENED, 300), Front());
 		Assert.Equal(money + Host.Server.catfoods["CATFOOD"][1], PlayerController.GetMoney());
