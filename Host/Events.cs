@@ -220,7 +220,16 @@ public static partial class Host
 		facility.ticketItem = ItemList.WELSATEC_TICKET;
 		facility.pointItem = ItemList.WELSATEC_POINT;
 		facility.expStarParent = At(item.transform, "ExpStar");
-		facility.getItem = EngineLoop.BuildAsset(() => Wire(new GameObject("GetItem", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UIGetDropItemAnimation>(), false).gameObject);
+		facility.getItem = EngineLoop.BuildAsset(() =>
+		{
+			// (the point item's icon: its own sprite and option, as the flight shrinks and spins them)
+			var drop = new GameObject("GetItem", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UIGetDropItemAnimation>();
+			var icon = drop.gameObject.AddComponent<ItemIconSprite>();
+			drop.thisSprite = icon.sprite = drop.GetComponent<exSprite>();
+			drop.itemOption = icon.option = Add<exSprite>("Option", drop.transform);
+			Wire(icon, false);
+			return Wire(drop, false).gameObject;
+		});
 		facility.completeItemSettings = new EventFacilityManager.CompleteItemSettings
 		{
 			prefab = EngineLoop.BuildAsset(() => { var done = Add<exSprite>("CompletionItem"); done.gameObject.AddComponent<MeshRenderer>(); Set(done, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); return done; }),
@@ -268,6 +277,20 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
+		// ---- 27 the event facility's point counter on the HUD (the SPECIALPOINT button): its total and the icon the points
+		// of a collected item fly to (Objects/UITarget/IconParent/Icon).
+		var counter = At(uic.transform.parent, "DefaultUI/EventFacilityPoint").AddComponent<EventFacilityPointCounterManager>();
+		var objects = At(counter.transform, "Objects");
+		var pointIcon = Add<exSprite>("Icon", At(objects.transform, "UITarget/IconParent").transform);
+		pointIcon.gameObject.AddComponent<MeshRenderer>();
+		Set(pointIcon, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		var pointCount = Text(At(objects.transform, "Count"));
+		Set(counter, "m_Objects", objects);
+		Set(counter, "m_UITarget", objects.transform.Find("UITarget"));
+		Set(counter, "m_IconSprite", pointIcon);
+		Set(counter, "m_CountTransform", pointCount.transform);
+		Set(counter, "m_CountFont", pointCount);
+		Set(counter, "m_CountMesh", pointCount.GetComponent<TextMesh>());
 		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
 		// step's press starts it), laid out in its box in the pop-up's units; the cost icon of the current step.
 		var upgrade = uic.m_UpgradeEventPopUpHelper;

@@ -154,7 +154,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after 3 seconds.
+	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after a second.
 	[Fact]
 	public void AnUpgradeStartedFromItsPopUpAndCollectedWhenDoneTurnsTheBuildingIntoItsNextStep()
 	{
@@ -217,6 +217,15 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => facility.IsCreatingFever(), 300), IslandFixture.Log);
 		Assert.Equal(ruby - 5, PlayerController.GetRuby());
 		Assert.True(Host.RunUntil(() => facility.GetCompletionItemList().Count == 2, 1500), IslandFixture.Log);
+		Assert.True(Host.RunUntil(Idle, 300));
+
+		// A tap on it collects a finished item: its points go to the event's point item, which the HUD's counter counts.
+		int points = PlayerController.GetItemCount(ItemList.WELSATEC_POINT);
+		Tap(Shown(shop));
+		Assert.Equal(points + 5, PlayerController.GetItemCount(ItemList.WELSATEC_POINT));
+		Assert.Single(facility.GetCompletionItemList());
+		var counter = GameObject.Find("UI/DefaultUI/EventFacilityPoint/Objects/Count").GetComponent<TextMeshHelper>();
+		Assert.True(Host.RunUntil(() => counter.text == Util.Number2StringComma(points + 5), 150), counter.text + IslandFixture.Log);
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
