@@ -331,8 +331,10 @@ public class EventsTests
 		HideSeekEventObjectManager seek = null;
 		Assert.True(Host.RunUntil(() => (seek = Object.FindObjectOfType<HideSeekEventObjectManager>()) != null, 1500), "no cell free for it: " + MapController.sInstance.GetTransientPuttableCoords(true).Count);
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
-		// (pressed where nothing stands in front of it, a walking cat gone by)
-		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); return !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(seek.transform.position))).Any(h => h.transform.tag == "Chara"); }, 600));
+		// (the player scrolls it to the middle, clear of the HUD's buttons, and presses it where nothing stands in front of
+		// it, a walking cat gone by)
+		GameCamera.InstantMove(new Vector3(seek.transform.position.x, seek.transform.position.y, GameCamera.Get().transform.position.z));
+		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); var at = camera.WorldToScreenPoint(seek.transform.position); return !Physics.RaycastAll(camera.ScreenPointToRay(at)).Any(h => h.transform.tag == "Chara") && Physics.RaycastAll(UICamera.Get().ScreenPointToRay(at)).Length == 0; }, 600));
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
