@@ -183,7 +183,7 @@ public class EventsTests
 	}
 
 	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
-	// bought for ruby and used on the item in work makes it a fever item, which comes out twice.
+	// bought for ruby and used on the item in work makes it a fever item, which comes out twice; a tap collects an item's points.
 	[Fact]
 	public void AnEventFacilityMakesTheChosenItemAndATicketBoughtForItMakesItTwice()
 	{
