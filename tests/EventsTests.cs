@@ -154,7 +154,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after 3 seconds.
+	// The server's upgrade event: its first step turns the first pumpkin into the second for 2 corn after a second.
 	[Fact]
 	public void AnUpgradeStartedFromItsPopUpAndCollectedWhenDoneTurnsTheBuildingIntoItsNextStep()
 	{
@@ -183,7 +183,7 @@ public class EventsTests
 	}
 
 	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
-	// bought for ruby and used on the item in work makes it a fever item, which comes out twice.
+	// bought for ruby and used on the item in work makes it a fever item, which comes out twice; a tap collects an item's points.
 	[Fact]
 	public void AnEventFacilityMakesTheChosenItemAndATicketBoughtForItMakesItTwice()
 	{
@@ -217,6 +217,15 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => facility.IsCreatingFever(), 300), IslandFixture.Log);
 		Assert.Equal(ruby - 5, PlayerController.GetRuby());
 		Assert.True(Host.RunUntil(() => facility.GetCompletionItemList().Count == 2, 1500), IslandFixture.Log);
+		Assert.True(Host.RunUntil(Idle, 300));
+
+		// A tap on it collects a finished item: its points go to the event's point item, which the HUD's counter counts.
+		int points = PlayerController.GetItemCount(ItemList.WELSATEC_POINT);
+		Tap(Shown(shop));
+		Assert.Equal(points + 5, PlayerController.GetItemCount(ItemList.WELSATEC_POINT));
+		Assert.Single(facility.GetCompletionItemList());
+		var counter = GameObject.Find("UI/DefaultUI/EventFacilityPoint/Objects/Count").GetComponent<TextMeshHelper>();
+		Assert.True(Host.RunUntil(() => counter.text == Util.Number2StringComma(points + 5), 150), counter.text + IslandFixture.Log);
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
@@ -322,8 +331,10 @@ public class EventsTests
 		HideSeekEventObjectManager seek = null;
 		Assert.True(Host.RunUntil(() => (seek = Object.FindObjectOfType<HideSeekEventObjectManager>()) != null, 1500), "no cell free for it: " + MapController.sInstance.GetTransientPuttableCoords(true).Count);
 		int left = HideSeekEventController.GetInstance().GetModel()[0].seeks.First(x => x.islandId == 1).remainingCount;
-		// (pressed where nothing stands in front of it, a walking cat gone by)
-		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); return !Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(seek.transform.position))).Any(h => h.transform.tag == "Chara"); }, 600));
+		// (the player scrolls it to the middle, clear of the HUD's buttons, and presses it where nothing stands in front of
+		// it, a walking cat gone by)
+		GameCamera.InstantMove(new Vector3(seek.transform.position.x, seek.transform.position.y, GameCamera.Get().transform.position.z));
+		Assert.True(Host.RunUntil(() => { var camera = GameCamera.Get(); var at = camera.WorldToScreenPoint(seek.transform.position); return !Physics.RaycastAll(camera.ScreenPointToRay(at)).Any(h => h.transform.tag == "Chara") && Physics.RaycastAll(UICamera.Get().ScreenPointToRay(at)).Length == 0; }, 600));
 		Host.Press(seek.transform);
 		// The server gives the reward (a panda coin icon counts 10) and counts the seek off the island's seeks.
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.PANDACOIN) > coins, 300), seek.m_State + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
