@@ -156,8 +156,9 @@ public static partial class Host
 		popUp.gameObject.SetActive(false);
 	}
 
-	// A tree's or a rock's blank art: the touch code reads the touch texture under a tap; its middle fifth (the trunk,
-	// the stone) is touchable, the sides let taps through to what stands behind.
+	// A tree's, a rock's, a decoration's or the goddess statue's blank art: the touch code reads the touch texture under a
+	// tap; its middle fifth (the trunk, the stone, the figure) is touchable, the sides (where the neighbours' rects
+	// overlap) let taps through to what stands behind.
 	static Texture2D s_ObstacleTouchTexture;
 
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row)
@@ -185,7 +186,21 @@ public static partial class Host
 				present.SetActive(false);
 			}
 		}
-		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null) return;
+		// The goddess statue: its tap counter (the "Counter" text, with its clip), the figure its ten taps play, the
+		// caution text of a failed call (the touch code's).
+		var goddess = item.GetComponent<RockStarGenerator>();
+		if (goddess != null)
+		{
+			var counter = item.transform.Find("Counter");
+			counter.gameObject.AddComponent<Animation>();
+			Set(goddess, "m_CounterHelper", counter.GetComponent<TextMeshHelper>());
+			Set(goddess, "m_CounterMesh", counter.GetComponent<TextMesh>());
+			FieldValue<GameObject>(goddess, "m_AnimateTarget").AddComponent<Animation>();
+			var touch = Object.FindObjectOfType<TouchController>();
+			if (touch != null) Set(goddess, "m_FieldCautionText", touch.m_FieldCautionText);
+		}
+		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null && goddess == null
+			&& row.ShopType != ShopType.DECORATION && row.ShopType != ShopType.CDP_MAIN) return;
 		if (s_ObstacleTouchTexture == null)
 		{
 			s_ObstacleTouchTexture = new Texture2D(5, 1, TextureFormat.ARGB32, false);

@@ -144,6 +144,8 @@ public static partial class Host
 		customers.characterPrefab = CharaPrefab(typeof(Customer));
 		Wire(Add<CustomerLotController>("CustomerLotController", customers.transform));
 		Wire(customers);
+		// The ship starts before the tutorial, which decides whether it shows (the island named).
+		Wire(Add<ShipController>("ShipController"));
 		// The tutorial stands at the UI's place as a root: it makes its speech bubbles at its local position.
 		var tutorial = Add<TutorialController>("TutorialController");
 		tutorial.transform.position = ui.transform.position;
@@ -157,7 +159,7 @@ public static partial class Host
 		Add<ServerStatusController>("ServerStatusController");
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
-		foreach (var t in new[] { typeof(ShipController), typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
+		foreach (var t in new[] { typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
 			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
@@ -277,7 +279,14 @@ public static partial class Host
 		var mesh = new Mesh();
 		mesh.SetVertices(new List<Vector3> { new Vector3(-2f * side, 0f, 0f), new Vector3(2f * side, 2f * side, 0f) });
 		go.AddComponent<MeshCollider>().sharedMesh = mesh;
-		Set(go.AddComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		var sprite = go.AddComponent<exSprite>();
+		Set(sprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		// The blank sprite's quad is that rect too: the collider the touch code makes anew on a placed object
+		// (TouchController.ColliderChange) takes the sprite's mesh.
+		sprite.customSize = true;
+		sprite.anchor = exPlane.Anchor.LowerCenter;
+		sprite.width = 4f * side;
+		sprite.height = 2f * side;
 		var manager = go.AddComponent<ObjectManager>();
 		manager.m_Item = row.ObjectName;
 		manager.m_SideDiamond = side;

@@ -199,7 +199,8 @@ public class FarmTests
 			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
 	}
 
-	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time
+	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time; the grow
+	// meter's ruby skip ripens it at once
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
 	{
@@ -222,6 +223,26 @@ public class FarmTests
 		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
+
+		// Planted again, its tap shows the grow meter; the meter's ruby button and the ruby dialog's OK ripen it at once, for
+		// ruby the server takes (given first through the debug command).
+		int given = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = 50 }.Request((e, r) => given = r);
+		Assert.True(Host.RunUntil(() => given >= 0, 300));
+		int ruby = Ruby();
+		Tap(field);
+		Plant(field);
+		Tap(field);
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(meter.gameObject.activeSelf, Front());
+		Host.Press(meter.m_ShortageButton.transform);
+		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), Front());
+		// (the OK of the button row the dialog shows for this skip)
+		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK").transform);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, 90), Front());
+		Assert.True(Ruby() < ruby, "ruby " + ruby);
+		Close();
 		NoExceptions();
 	}
 
@@ -311,9 +332,17 @@ public class FarmTests
 	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
 	{
 		int friend = FriendsTests.Friend("Nekomura", PlayerController.GetMoney());
-		Visit(friend);
+		// The can comes down on a random free cell, at times hidden behind a tree or rock: the player, finding none to tap, comes
+		// back (a can not yet opened is set down again).
 		CatFood can = null;
-		Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+		for (int visit = 0; visit < 4 && (can == null || !Points(can).Any()); visit++)
+		{
+			if (visit > 0) Home();
+			Visit(friend);
+			Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
+			GameCamera.InstantMove(new Vector3(can.transform.position.x, can.transform.position.y, Rest().position.z));
+			Host.RunFrames(2);
+		}
 		long money = PlayerController.GetMoney();
 		Tap(can);
 		var nekocan = UIController.GetDialog<DialogBase>("DialogNekocan");
@@ -455,16 +484,49 @@ public class FarmTests
 		NoExceptions();
 	}
 
+	// A free cat for a job: one is bought when none is free.
+	static void FreeCat()
+	{
+		if (PlayerController.GetFreeCatCount() > 0) return;
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.NYANKO));
+		Buy(ItemList.NYANKO);
+		Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
+	}
+
+	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat and ripens for
+	// its grow time; each tap on the ripe tree cuts a fruit into the player's items with its experience; cut bare, it waits
+	// for water again
+	[Fact]
+	public void AWateredFruitTreeRipensAndItsTapsCutItsFruits()
+	{
+		FreeCat();
+		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.APPLETREE));
+		var tree = BuyAndPlace<TreeManager>(ItemList.APPLETREE);
+		Tap(tree);
+		var popUp = UIController.sInstance.m_TreePopUp;
+		Assert.True(popUp.activeSelf, tree.m_State + Front());
+		Drag(popUp.transform.Find("WateringCan"), tree);
+		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
+		float grow = GameController.GetItemParam(ItemList.APPLE).WaitTime;
+		RunSeconds(grow / 2);
+		Assert.NotEqual(TreeManager.TreeState.FINISH, tree.m_State);
+		Assert.True(Host.RunUntil(() => tree.m_State == TreeManager.TreeState.FINISH, (int)(grow * 30) + 60), Front());
+		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
+		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
+		Assert.True(fruits > 0);
+		for (int i = 0; i < fruits; i++) Tap(tree);
+		Assert.Equal(apples + fruits, PlayerController.GetItemCount(ItemList.APPLE));
+		Assert.Equal(exp + fruits * GameController.GetItemParam(ItemList.APPLE).ExperiencePoint, PlayerController.GetExperience());
+		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+		Close();
+		NoExceptions();
+	}
+
 	// A bakery bought, built and opened (a tap on the finished building); experience is what the player had before the opening.
 	static ProcessingFacilityManager OpenedBakery(out int experience)
 	{
-		// A cat builds it: one is bought when none is free.
-		if (PlayerController.GetFreeCatCount() < 1)
-		{
-			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.NYANKO));
-			Buy(ItemList.NYANKO);
-			Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
-		}
+		// A cat builds it.
+		FreeCat();
 		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.BAKERY));
 		var bakery = BuyAndPlace<ProcessingFacilityManager>(ItemList.BAKERY);
 		Assert.True(Host.RunUntil(() => !bakery.IsBuilding && bakery.IsWrapping(), (int)(GameController.GetItemParam(ItemList.BAKERY).WaitTime * 30) + 900), IslandFixture.Log);
@@ -536,34 +598,66 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C15 customer book: a served customer's rank is cleared; its photo opens the detail, which takes the rank's gift from
-	// the server once (the rubies come with it)
+	// ---- C15 customer book: on island 2 (the tram rides there), a served customer's rank is cleared; the book's tap opens it,
+	// its photo the detail, which takes the rank's gift from the server once (the rubies come with it); the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
-		var book = CustomerBookManager.sInstance;
-		const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
-		book.DebugUnlockRank1();
-		Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
-		int ruby = Ruby();
-		UIController.OpenCustomerBookDialog();
-		Host.RunFrames(30);
-		var photo = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook").GetPhotoObject(customer);
-		Host.Press(photo.transform.Find("Photo"));
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
-		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+		int level = PlayerController.GetLevel();
+		ToIsland2();
+		try
+		{
+			var book = CustomerBookManager.sInstance;
+			const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
+			book.DebugUnlockRank1();
+			Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
+			int ruby = Ruby();
+			Tap(book);
+			var dialog = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook");
+			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 90), Front());
+			var photo = dialog.GetPhotoObject(customer);
+			Host.Press(photo.transform.Find("Photo"));
+			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 
-		// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
-		// The detail closed by its button, the photo pressed again.
-		Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == UIController.GetDialog<DialogBase>("DialogCustomerBook"), 90), Front());
-		book.DebugUnlockRank1();
-		Host.Press(photo.transform.Find("Photo"));
-		Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
-		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
-		Close();
-		Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
+			// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
+			// The detail closed by its button, the photo pressed again.
+			Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
+			book.DebugUnlockRank1();
+			Host.Press(photo.transform.Find("Photo"));
+			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
+			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+			Close();
+			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
+		}
+		finally
+		{
+			// (back on island 1, at the level the other tests found)
+			Close();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			PlayerController.SetLevel(level);
+		}
+		Assert.True(PlayerController.sInstance.IsFirstMap());
 		NoExceptions();
+	}
+
+	// To island 2 as the player goes: past the tram's level, the tram repaired for its price (its dialog's button), ridden.
+	static void ToIsland2()
+	{
+		if (PlayerController.GetLevel() < Island2Settings.TRAM_UNLOCK_LEVEL) GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
+		var tram = MapController.sInstance.GetTramObject();
+		if (!tram.HasExtended())
+		{
+			PlayerController.SetMoney(100000);
+			Host.Press(tram.transform);
+			var repair = UIController.GetDialog<DialogBase>("DialogRepairTram");
+			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 60), "no repair dialog" + Front());
+			Host.Press(repair.transform.Find("ConsumeButton"));
+			Assert.True(Host.RunUntil(() => tram.HasExtended(), 150), Front());
+		}
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
 	}
 
 	// The rubies the server holds, as the client reads them back.
