@@ -312,6 +312,8 @@ public class EventsTests
 	public void AFreshIslandRunsTheFirstTutorialThroughThePlayersPressesAndRecordsItsEnd()
 	{
 		Assert.True(m_Island.Booted);
+		// Begun from no saved step at level 1, it keeps the HUD's SHOP button hidden (TutorialController.Start).
+		Assert.False(m_Island.ShopShownAtStart);
 		// Its bubble and its panel each went on at a press.
 		Assert.True(m_Island.TutorialPressed >= 2);
 		Assert.True(TutorialController.IsEnded());

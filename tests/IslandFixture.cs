@@ -47,6 +47,7 @@ public class IslandFixture : IDisposable
 		Host.Boot(Folder = Path.Combine(Path.GetTempPath(), "IslandJobTests-" + Guid.NewGuid().ToString("N")));
 		Booted = Host.RunUntil(() => Host.OnIsland, 1500);
 		Host.RunFrames(30);
+		ShopShownAtStart = UIController.sInstance.m_ShopButton.gameObject.activeSelf;
 		// A fresh island starts in the first tutorial: the player presses through it.
 		TutorialPressed = PassTutorial();
 		BootExceptions = Host.Exceptions;
@@ -95,6 +96,8 @@ public class IslandFixture : IDisposable
 	}
 
 	public readonly int TutorialPressed;
+	/// <summary>Whether the HUD's SHOP button showed on the fresh island, its first tutorial just begun.</summary>
+	public readonly bool ShopShownAtStart;
 
 	/// <summary>Presses through the tutorial that runs (its speech bubbles and panels) until every line has ended; returns the presses.</summary>
 	public static int PassTutorial()
