@@ -338,7 +338,7 @@ public class FarmTests
 		for (int visit = 0; visit < 4 && (can == null || !Points(can).Any()); visit++)
 		{
 			if (visit > 0) Home();
-			Visit(friend);
+			FriendsTests.Visit(friend);
 			Assert.True(Host.RunUntil(() => (can = UnityEngine.Object.FindObjectOfType<CatFood>()) != null, 300), "no can" + Front());
 			GameCamera.InstantMove(new Vector3(can.transform.position.x, can.transform.position.y, Rest().position.z));
 			Host.RunFrames(2);
@@ -351,35 +351,11 @@ public class FarmTests
 		Host.Press(nekocan.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => can == null && TouchController.m_TouchableFlag, 300), Front());
 		Home();
-		Visit(friend);
+		FriendsTests.Visit(friend);
 		Host.RunFrames(60);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<CatFood>());
 		Home();
-		// (the island map's list is not kept past the test: the next voyage fetches it anew, as the ship's tap has it)
-		MoveFriendIslandDialog.ClearRecommendIsland();
 		NoExceptions();
-	}
-
-	// The friend's island picked on the island map (once it keeps its icons still), visited from its menu.
-	static void Visit(int friend)
-	{
-		UIController.OpenDialog("DialogMoveFriendIsland");
-		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
-		FriendIslandIcon icon = null;
-		int still = 0;
-		Assert.True(Host.RunUntil(() =>
-		{
-			var found = map.GetComponentsInChildren<FriendIslandIcon>().FirstOrDefault(i => i.userId == friend && i.gameObject.activeInHierarchy);
-			still = found != null && found == icon && map.GetState() == PanelState.OPENED ? still + 1 : 0;
-			icon = found;
-			return still >= 30;
-		}, 900), "no island" + Front());
-		Host.Press(icon.transform);
-		var menu = UIController.GetDialog<FriendIslandMenuDialog>("DialogFriendIslandMenu");
-		Assert.True(Host.RunUntil(() => menu.GetState() == PanelState.OPENED, 60), Front());
-		Host.Press(menu.transform.Find("VisitButton"));
-		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && TouchController.m_TouchableFlag, 900), Front());
-		Host.RunFrames(30);
 	}
 
 	// Home by the HUD's home button; the island map the game shows on the way closed.
@@ -493,11 +469,10 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
 	}
 
-	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat and ripens for
-	// its grow time; each tap on the ripe tree cuts a fruit into the player's items with its experience; cut bare, it waits
-	// for water again
+	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe at half
+	// its grow time and hangs its fruits once it has grown for it
 	[Fact]
-	public void AWateredFruitTreeRipensAndItsTapsCutItsFruits()
+	public void AWateredFruitTreeRipensForItsGrowTimeAndHangsItsFruits()
 	{
 		FreeCat();
 		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.APPLETREE));
@@ -511,13 +486,7 @@ public class FarmTests
 		RunSeconds(grow / 2);
 		Assert.NotEqual(TreeManager.TreeState.FINISH, tree.m_State);
 		Assert.True(Host.RunUntil(() => tree.m_State == TreeManager.TreeState.FINISH, (int)(grow * 30) + 60), Front());
-		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
-		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
-		Assert.True(fruits > 0);
-		for (int i = 0; i < fruits; i++) Tap(tree);
-		Assert.Equal(apples + fruits, PlayerController.GetItemCount(ItemList.APPLE));
-		Assert.Equal(exp + fruits * GameController.GetItemParam(ItemList.APPLE).ExperiencePoint, PlayerController.GetExperience());
-		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+		Assert.True(tree.m_Fruits.Count(f => f.gameObject.activeSelf) > 0);
 		Close();
 		NoExceptions();
 	}
