@@ -36,13 +36,36 @@ public class OrdersTests
 	// as on the device), then lets it finish opening.
 	static T PressFor<T>(Transform button, string dialog) where T : Component
 	{
+		string seen = "";
 		for (int i = 0; i < 3 && !InFront(dialog); i++)
 		{
+			// A button outside the dialogs (the HUD's, the island's) is pressed once the island takes touches again and no
+			// dialog stands in front, as the player waits.
+			if (button.GetComponentInParent<DialogBase>() == null)
+				Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null && !TouchController.IsMovingMode() && !UIController.sInstance.IsLockDialog, 300);
+			seen += "\npress " + i + ": " + Blockers(button);
 			Host.Press(button);
 			Host.RunUntil(() => InFront(dialog), 30);
 		}
 		Host.RunFrames(10);
+		Assert.True(InFront(dialog), dialog + " not opened by " + button.name + seen + IslandFixture.Log);
 		return Dialog<T>(dialog);
+	}
+
+	// What can drop a press on the button: the game's own gates and the collider that stands first at its point.
+	static string Blockers(Transform button)
+	{
+		var camera = button.root.name == "UI" || button.GetComponentInParent<DialogBase>() != null ? UICamera.Get() : GameCamera.Get();
+		RaycastHit hit;
+		string at = "nothing";
+		if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(button.position)), out hit))
+		{
+			at = hit.transform.name;
+			for (var t = hit.transform.parent; t != null; t = t.parent) at = t.name + "/" + at;
+		}
+		return "touchable " + TouchController.m_TouchableFlag + ", moving mode " + TouchController.IsMovingMode() + ", dialogs locked " + UIController.sInstance.IsLockDialog
+			+ ", start blocked " + BootController.startGameBlocked + ", window " + UIWindowInGameSceneSwitcher.I.GetWindowType() + ", active " + button.gameObject.activeInHierarchy
+			+ ", in front " + Singleton<DialogManager>.I.ForefrontPanel + ", at its point " + at;
 	}
 
 	// Presses a button until what it does is seen (a press in a busy frame is dropped).
