@@ -272,6 +272,18 @@ public static partial class Host
 		}
 		parameters["shop"] = shop;
 		s_Server.parameters = parameters.ToJson();
+		// The same categories are the bundled layout the game falls back on when /parameter/get fails.
+		var bundled = new List<ShopLayoutParam.InnerClass>();
+		foreach (JsonData category in shop)
+		{
+			var row = new ShopLayoutParam.InnerClass { id = (int)category["id"], partial = (bool)category["partial"], categoryType = (string)category["categoryType"], badge = (string)category["badge"],
+				badgeType = (string)category["badgeType"], label = (string)category["label"], labelType = (string)category["labelType"], fileName = (string)category["fileName"] };
+			foreach (JsonData island in category["islandIds"]) row.islandIds.Add((int)island);
+			foreach (JsonData item in category["items"])
+				row.items.Add(new Drarivan.Models.StoreBuildingCategoryItemModel((int)item["itemId"], item["parts"].Cast<JsonData>().Select(part => new Drarivan.Models.StoreBuildingCategoryItemPartModel((int)part["itemId"])).ToList()));
+			bundled.Add(row);
+		}
+		EngineLoop.RegisterResource("Parameter/ShopLayoutParam.param", () => Table<ShopLayoutParam>(bundled.ToArray()));
 	}
 
 	// ---- the shop dialog: the main and the detail shelf controllers (each lays out shelves from the shelf prefab),
