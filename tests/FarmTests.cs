@@ -470,9 +470,9 @@ public class FarmTests
 	}
 
 	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe at half
-	// its grow time and hangs its fruits once it has grown for it
+	// its grow time and hangs its fruits once it has grown for it; its taps cut them
 	[Fact]
-	public void AWateredFruitTreeRipensForItsGrowTimeAndHangsItsFruits()
+	public void AWateredFruitTreeRipensForItsGrowTimeAndItsTapsCutItsFruits()
 	{
 		FreeCat();
 		PlayerController.SetMoney(PlayerController.GetMoney() + GameController.GetCoinPrice(ItemList.APPLETREE));
@@ -486,7 +486,20 @@ public class FarmTests
 		RunSeconds(grow / 2);
 		Assert.NotEqual(TreeManager.TreeState.FINISH, tree.m_State);
 		Assert.True(Host.RunUntil(() => tree.m_State == TreeManager.TreeState.FINISH, (int)(grow * 30) + 60), Front());
-		Assert.True(tree.m_Fruits.Count(f => f.gameObject.activeSelf) > 0);
+		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
+		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
+		Assert.True(fruits > 0);
+		// Each tap cuts a fruit into the player's items with its experience; cut bare, the release on it opens its pop-up: it
+		// waits for water again (the can dragged onto it, which also closes the pop-up, else left over the screen's middle)
+		for (int i = 0; i < fruits; i++) Tap(tree);
+		Assert.Equal(apples + fruits, PlayerController.GetItemCount(ItemList.APPLE));
+		Assert.Equal(exp + fruits * GameController.GetItemParam(ItemList.APPLE).ExperiencePoint, PlayerController.GetExperience());
+		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
+		Assert.True(popUp.activeSelf, Front());
+		FreeCat();
+		Drag(popUp.transform.Find("WateringCan"), tree);
+		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
+		Assert.False(popUp.activeSelf);
 		Close();
 		NoExceptions();
 	}
