@@ -107,6 +107,36 @@ public static partial class Host
 			Set(d, "m_item", Wire(At(d.transform, "Item").AddComponent<ItemIconSprite>(), false));
 			Set(d, "m_rareStar", Enumerable.Range(0, 3).Select(i => { var star = At(d.transform, "Star" + i).AddComponent<exSprite>(); Set(star, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>()); return star; }).ToArray());
 		}, "CloseButton");
+		// The traveler's mailbox: the list page (its rows on four shelves, 100 units apart) and the page of one mail, whose
+		// button 0 goes back to the list and button 1 locks or unlocks the mail.
+		Dialog<TravelerMailBoxDialog>("DialogTravelerMailBox", d =>
+		{
+			var menu = At(d.transform, "MailMenu").AddComponent<TravelerDialogMailMenu>();
+			Set(menu, "m_parent", d);
+			var mails = At(menu.transform, "MailController").AddComponent<TravelerMailController>();
+			mails.transform.localScale = Vector3.one * 0.01f;
+			var shelves = Enumerable.Range(0, 4).Select(i => At(mails.transform, "Shelf" + i).AddComponent<TravelerMailShelf>()).ToList();
+			foreach (var shelf in shelves) Set(shelf, "m_mailController", mails);
+			Set(mails, "m_shelfList", shelves.Select(s => s.transform).ToList());
+			Set(mails, "m_mailPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var mail = new GameObject("TravelerMail").AddComponent<TravelerMail>();
+				UIButton(mail.gameObject, mail.gameObject, "OnPressed");
+				mail.GetComponent<BoxCollider>().size = new Vector3(300f, 80f, 1f);
+				return Wire(mail).gameObject;
+			}));
+			Set(menu, "m_mailController", mails);
+			Set(d, "m_mailMenu", Wire(menu, false));
+			var view = At(d.transform, "MailView").AddComponent<TravelerDialogMailView>();
+			Set(view, "m_parent", d);
+			for (int i = 0; i < 2; i++)
+			{
+				var button = Button(i == 0 ? "BackButton" : "LockButton", view.transform, new Vector3(i * 1.5f - 1f, -2f, 0f), view.gameObject).GetComponent<ButtonManager>();
+				button.ButtonNo = i;
+				button.MethodToEnded = "OnPressed";
+			}
+			Set(d, "m_mailView", Wire(view, false));
+		}, "CloseButton");
 		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
 	}
 
@@ -169,6 +199,14 @@ public static partial class Host
 			Set(travelerBase, "m_movePath", path);
 			// The cannon that sends the traveler off, with its smoke.
 			Set(travelerBase, "m_cannonParticles", new[] { At(travelerBase.transform, "CannonSmoke").AddComponent<ParticleSystem>() });
+			// The mailbox beside the base: tapped, it opens the mail list.
+			var mailBox = travelerBase.transform.Find("MailBox").gameObject;
+			mailBox.transform.localPosition = new Vector3(1.5f, 0f, 0f);
+			mailBox.AddComponent<BoxCollider>();
+			mailBox.tag = "GameObject";
+			var tap = mailBox.AddComponent<ButtonOnGame>();
+			Set(tap, "callbackObject", travelerBase.gameObject);
+			Set(tap, "method", "OnTappedMailBox");
 			// The repair's timer, which a tap during the repair shows on the grow meter.
 			Set(travelerBase.gameObject.AddComponent<TravelerAreaTimer>(), "m_parent", travelerBase);
 		}

@@ -288,7 +288,19 @@ public class FriendsTests
 		Host.Press(treasure.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
 		Assert.Equal(before + 1, treasures());
-		Assert.Equal(0, Refresh().self.leaveTime);
+		var travel = Refresh();
+		Assert.Equal(0, travel.self.leaveTime);
+
+		// The letter it sent lies in the mailbox, newest first; opened and its lock pressed, the server's mail is locked
+		// (or unlocked).
+		var box = PressFor(basePoint.transform.Find("MailBox"), "DialogTravelerMailBox").transform;
+		var row = box.Find("MailMenu/MailController/Shelf0").GetComponentInChildren<TravelerMail>();
+		Assert.Equal(travel.mails[0].title, row.GetComponentInChildren<TextMeshHelper>().text);
+		Host.Press(row.transform);
+		Assert.True(Host.RunUntil(() => box.Find("MailView").gameObject.activeSelf, 30), State());
+		Host.RunFrames(15);
+		Host.Press(box.Find("MailView/LockButton"));
+		Assert.True(Host.RunUntil(() => Refresh().mails[0].isFavorite != travel.mails[0].isFavorite, 30), State());
 		NoExceptions();
 	}
 
