@@ -242,7 +242,7 @@ public class FriendsTests
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
-	// skipped, it comes home with a treasure of the book
+	// skipped, it comes home with a treasure of the book and a letter in the mailbox, which a press locks on the server
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
