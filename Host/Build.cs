@@ -111,6 +111,23 @@ public static partial class Host
 			Set(firstMap, "m_KanbanList", signs.ToArray());
 		}
 
+		// Island 2's bushes, one prefab a bush type of ExtendAreaManager's table (0-20): the ground the player taps (a
+		// "BushCollider" over its 5x3 cells) asks the price; its cats clear it (ExtendCat2). The manager
+		// stands in the island's scene, made anew (with its bushes) for each island.
+		var areas = Add<ExtendAreaManager>("ExtendAreaManager", game);
+		Set(areas, "m_bushPrefabList", Enumerable.Range(0, 21).Select(i => (Object)EngineLoop.BuildAsset(() =>
+		{
+			var bush = new GameObject("Bush" + i, typeof(Animation)).AddComponent<ExtendAreaObject>();
+			var ground = Add<BoxCollider>("BushCollider", bush.transform);
+			// (the ground lies behind what stands on and around it: the tram, the trees and rocks)
+			ground.transform.localPosition = new Vector3(-2f, 3f, 50f);
+			ground.size = new Vector3(16f, 8f, 1f);
+			ground.tag = "GameObject";
+			return bush.gameObject;
+		})).ToList());
+		Set(areas, "m_extendCatPrefab", CharaPrefab());
+		Set(areas, "m_particlePrefab", EngineLoop.BuildAsset(() => new GameObject("ExtendParticle")));
+
 		// The first map's trees and rocks stand under Game (the debug tools find them there); a new star rock is the
 		// ROCKSTAR item; the axe and pickaxe pop-ups hold the tools the player drags onto a tree or a rock.
 		var gc = Object.FindObjectOfType<GameController>();
