@@ -59,6 +59,21 @@ public static partial class Host
 			Object.DestroyImmediate(button);
 		}
 
+		// Put-away mode: the HUD's button starts it; its bar holds the close, put-back-one and put-back-all buttons (the
+		// controller's ButtonNo 100-102, each a sprite and an icon) and the box icon.
+		var putAway = Object.FindObjectOfType<PutAwayModeController>();
+		var hud = GameObject.Find("UI/DefaultUI").transform;
+		Button("PutAway", hud, new Vector3(4.4f, 4f, 0f), putAway.gameObject).GetComponent<ButtonManager>().MethodToEnded = "StartMode";
+		var bar = Object.FindObjectOfType<UIWindowInGameSceneSwitcher>().m_PutAwayModeUIBox;
+		Button("CloseButton", bar, new Vector3(4.4f, 4f, 0f), putAway.gameObject).GetComponent<ButtonManager>().ButtonNo = 100;
+		foreach (var name in new[] { "One", "All" })
+		{
+			var button = Button(name + "Button", bar, new Vector3(name == "One" ? -4.4f : -3.2f, -4f, 0f), putAway.gameObject).GetComponent<ButtonManager>();
+			button.ButtonNo = name == "One" ? 101 : 102;
+			Set(putAway, "m_" + name, new PutAwayModeController.ReverseButton { button = button, sprite = button.gameObject.AddComponent<exSprite>(), iconSprite = Add<exSprite>("Icon", button.transform) });
+		}
+		Object.FindObjectOfType<UIController>().m_PutAwayModeBoxIcon.transform.SetParent(bar, false);
+
 		var game = GameObject.Find("Game").transform;
 
 		// The tram to the other island; island 1's is repaired by its builder first.

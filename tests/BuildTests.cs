@@ -95,9 +95,23 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
 	}
 
-	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned
+	// The decide button: placed once the server has checked the rubies, which read back from the server less the price.
+	static void DecidedForRuby(ObjectManager placed, int ruby, int price)
+	{
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 120), "not placed" + IslandFixture.Log);
+		Assert.Same(placed, MapController.sInstance.GetObject(placed.m_Coord));
+		bool read = false;
+		WebRequest.sInstance.GetUserData(m => read = true);
+		Assert.True(Host.RunUntil(() => read, 300));
+		Assert.Equal(ruby - price, PlayerController.GetRuby());
+	}
+
+	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned. In put-away
+	// mode (the HUD's button) a press puts it in the box; put back one restores it turned; put away again, the mode closed,
+	// it stays in the box and off the map
 	[Fact]
-	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndLeavesTheBox()
+	public void AnObjectTakenOutOfTheBoxAndTurnedStandsTurnedAndPutAwayModeReturnsIt()
 	{
 		PlayerController.AddBoxItemList(ItemList.REDBENCH, 2);
 		int boxed = PlayerController.GetCountInBox(ItemList.REDBENCH);
@@ -113,11 +127,42 @@ public class BuildTests
 		Assert.Equal(boxed - 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
 		Assert.Equal(0, PlayerController.GetMoney());
 		Assert.True(bench.HasTurned);
-		Assert.Same(bench, MapController.sInstance.GetObject(bench.m_Coord));
-
+		var at = bench.m_Coord;
+		var map = MapController.sInstance;
+		Assert.Same(bench, map.GetObject(at));
 		GameController.SaveAll();
-		Assert.Contains(bench.m_Coord, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
+		Assert.Contains(at, SaveDataManager.GetSaveData().m_firstIslandData.obj.object_turn2);
+
+		Assert.True(Host.RunUntil(Idle, 150));
+		Host.Press(GameObject.Find("UI/DefaultUI/PutAway").transform);
+		Assert.True(PutAwayModeController.I.isMode);
+		var bar = UIWindowInGameSceneSwitcher.I.m_PutAwayModeUIBox;
+		PressOn(bench);
+		Assert.True(Host.RunUntil(() => bench == null && map.GetObject(at) == null, 10), "not put away" + IslandFixture.Log);
+		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		Host.Press(bar.Find("OneButton"));
+		Assert.True(Host.RunUntil(() => !PutAwayModeController.I.isResponeLock && map.GetObject(at) != null, 60), "not put back" + IslandFixture.Log);
+		bench = map.GetObject(at);
+		Assert.True(bench.HasTurned);
+		Assert.Equal(boxed - 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		PressOn(bench);
+		Assert.True(Host.RunUntil(() => bench == null, 10));
+		Host.Press(bar.Find("CloseButton"));
+		Assert.False(PutAwayModeController.I.isMode);
+		Assert.Equal(WindowType.DEFAULT, UIWindowInGameSceneSwitcher.I.GetWindowType());
+		Assert.Null(map.GetObject(at));
+		Assert.Equal(boxed, PlayerController.GetCountInBox(ItemList.REDBENCH));
 		NoExceptions();
+	}
+
+	// A press on a placed object (its foot, where its art is).
+	static void PressOn(ObjectManager o)
+	{
+		var point = GameCamera.Get().WorldToScreenPoint(o.transform.position + Vector3.up * 0.5f);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(1);
 	}
 
 	// ---- B8 move: a placed object held down is lifted, dragged onto free ground and decided there; it leaves its cell
@@ -129,14 +174,13 @@ public class BuildTests
 		var bench = BuyAndPlace(ItemList.REDBENCH);
 		var from = bench.m_Coord;
 		Assert.True(Host.RunUntil(Idle, 150));
-		// The player scrolls to the bench; a point on the screen over free ground a few cells away (the cell the game
-		// takes under the finger).
+		// The player scrolls to the bench; a point on the screen over free ground a few cells away (a cell's middle).
 		var map = MapController.sInstance;
 		var camera = GameCamera.Get();
 		GameCamera.InstantMove(new Vector3(bench.transform.position.x, bench.transform.position.y, camera.transform.position.z));
 		Host.RunFrames(1);
 		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - from.x) + Mathf.Abs(c.y - from.y);
-		Func<Vector3, Vector2Int> under = p => { Vector2Int c; TouchController.sInstance.CheckNearPoint(camera.ScreenToWorldPoint(p), out c); return c; };
+		Func<Vector3, Vector2Int> under = p => map.GetNearCoord(camera.ScreenToWorldPoint(p));
 		var over = map.GetAllGridCoords().Select(c => camera.WorldToScreenPoint(map.GetMapGrid(c).m_MapPoint))
 			.Where(p => p.x > 0f && p.y > 0f && p.x < Screen.width && p.y < Screen.height && away(under(p)) >= 2 && map.IsSpaced(under(p), 1, null))
 			.OrderBy(p => away(under(p))).FirstOrDefault();
@@ -182,14 +226,8 @@ public class BuildTests
 		Host.Press(merchant.Find("ResultMode/BuyButton"));
 		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 120), "not placed" + IslandFixture.Log);
-		Assert.Same(house, MapController.sInstance.GetObject(house.m_Coord));
+		DecidedForRuby(house, ruby, price);
 		Assert.Equal(new[] { ItemList.BRICKHOUSE, ItemList.WOODHOUSE }, house.GetComponent<CustomDecoPartsObject>().GetSubObjectsItem().ToArray());
-		bool read = false;
-		WebRequest.sInstance.GetUserData(m => read = true);
-		Assert.True(Host.RunUntil(() => read, 300));
-		Assert.Equal(ruby - price, PlayerController.GetRuby());
 		NoExceptions();
 	}
 

@@ -81,8 +81,9 @@ public class MapController : MonoBehaviour
 				grid.m_Coord = coord;
 				grid.m_ObjectType = MAP_ID.NONE;
 				grid.m_TileType = MAP_ID.NONE_TILE;
-				grid.m_MapPoint = GetPositionByCoord(x, y);
-				grid.m_CharaWalkPoint = grid.m_MapPoint + new Vector3(0f, 0f, -0.01f);
+				// (the cell's point lies flat: the touch code measures a finger's nearest cell in x and y)
+				grid.m_CharaWalkPoint = GetPositionByCoord(x, y) + new Vector3(0f, 0f, -0.01f);
+				grid.m_MapPoint = new Vector3(grid.m_CharaWalkPoint.x, grid.m_CharaWalkPoint.y, 0f);
 				m_Grids.Add(coord, grid);
 			}
 		}

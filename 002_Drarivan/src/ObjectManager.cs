@@ -220,11 +220,12 @@ public class ObjectManager : MonoBehaviour
 	public void SetDefaultScale() { transform.localScale = m_DefaultScale; }
 
 	/// <summary>
-	/// Into storage: off the map and gone.
+	/// Into storage: off the map and gone; in put-away mode it is kept for the mode's undo.
 	/// </summary>
 	public void PutAway()
 	{
 		m_IsBlink = false;
+		PutAwayModeController.I.EnqueueInfo(this);
 		Destroy();
 	}
 

@@ -483,6 +483,14 @@ public class PutAwayModeController : MonoBehaviour {
     }
 
     /// <summary>
+    /// モード開始処理 (the HUD's put-away button)
+    /// </summary>
+    public void StartMode(ButtonManager iButton) {
+        UIWindowInGameSceneSwitcher.I.SetWindowType(WindowType.PUTAWAY);
+        I.isMode = true;
+    }
+
+    /// <summary>
     /// モード終了処理
     /// </summary>
     private void FinishMode() {
