@@ -95,6 +95,32 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
 	}
 
+	// ---- B7 a ruby-priced decoration: placed with too few rubies on the server, it is refused with the caution and stays
+	// in hand; with enough, decided again, it stands and the server's rubies drop by its price
+	[Fact]
+	public void ARubyPricedDecorationStandsOnlyForItsRubyOnTheServer()
+	{
+		int price = GameController.GetRubyPrice(ItemList.WHITEBENCH);
+		Assert.Equal(-1, GameController.GetCoinPrice(ItemList.WHITEBENCH));
+		Assert.True(price > PlayerController.GetRuby());
+		OverFreeGround();
+		TapInShop(ItemList.WHITEBENCH);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		var bench = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 120), "no caution" + IslandFixture.Log);
+		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Moving, 60));
+		Assert.Null(MapController.sInstance.GetObject(bench.m_Coord));
+
+		int ruby = -1;
+		new AddGold { itemCount = price }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		DecidedForRuby(bench, ruby, price);
+		NoExceptions();
+	}
+
 	// The decide button: placed once the server has checked the rubies, which read back from the server less the price.
 	static void DecidedForRuby(ObjectManager placed, int ruby, int price)
 	{
