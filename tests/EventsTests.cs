@@ -58,12 +58,14 @@ public class EventsTests
 	}
 
 	// The player slides the island along by dx screen points (the view follows the finger back).
-	// (in strokes of at most 400 points, slow and held still before the finger lifts, so the view does not glide on)
+	// (in equal strokes of at most 400 points, slow and held still before the finger lifts, so the view does not glide on;
+	// a short last stroke would be a long press that lifts what lies under the finger)
 	static void Slide(float dx)
 	{
-		for (float left = dx; Mathf.Abs(left) > 0.5f; left -= Mathf.Clamp(left, -400f, 400f))
+		int strokes = Mathf.Abs(dx) > 0.5f ? Mathf.CeilToInt(Mathf.Abs(dx) / 400f) : 0;
+		for (int s = 0; s < strokes; s++)
 		{
-			float stroke = Mathf.Clamp(left, -400f, 400f);
+			float stroke = dx / strokes;
 			for (int i = 0; i <= 16; i++) { EngineLoop.FeedMouse(new Vector3(568f + (i / 16f - 0.5f) * stroke, 600f, 0f), true, false); Host.RunFrames(1); }
 			Host.RunFrames(5);
 			EngineLoop.FeedMouse(new Vector3(568f + stroke / 2f, 600f, 0f), false, false);
