@@ -24,10 +24,13 @@ public static partial class Host
 			icon.sprite = icon.gameObject.AddComponent<exSprite>();
 			Set(d, "m_ItemIcon", Wire(icon, false));
 		}, "CloseButton");
-		// The customer book: a photo a customer (its button opens the detail), the counts; the detail's parts, a rank each.
+		// The customer book: a photo a customer (its button opens the detail) in rows of five, the counts; the detail's parts, a
+		// rank each.
 		Dialog<CustomerBookDialog>("DialogCustomerBook", d =>
 		{
 			Set(d, "m_ScrollerTrans", At(d.transform, "Scroller").transform);
+			Set(d, "m_RowPosList", new[] { -4f, -2f, 0f, 2f, 4f });
+			Set(d, "m_ColWeight", -2.5f);
 			Set(d, "m_UI", Parts(new CustomerBookDialog.UI(), d.transform));
 			Set(d, "m_PhotoObjectPrefab", EngineLoop.BuildAsset(() =>
 			{

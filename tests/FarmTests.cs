@@ -281,9 +281,7 @@ public class FarmTests
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		// The caution closed by its button, the merchant (it shows no not-buy button for a cat) by the game's own close, the shop by its button.
-		Close();
-		UIController.CloseShopAkindoDialog();
+		// The caution closed by its button, the shop (the merchant over it) by its close button.
 		Close();
 		Assert.False(UnityEngine.Object.FindObjectsOfType<DialogBase>().Any(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED), "left open" + Front());
 		NoExceptions();
@@ -580,18 +578,85 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C15 customer book: on island 2 (the tram rides there), a served customer's rank is cleared; the book's tap opens it,
-	// its photo the detail, which takes the rank's gift from the server once (the rubies come with it); the tram rides back
+	// ---- D19 repair: island 2's dressmaker stands broken in area 13; the area cleared (bushes 3, 7 and 13 in turn, each paid
+	// and its clearing skipped for rubies), the dressmaker's tap opens its repair, whose button takes its price; a cat rebuilds
+	// it and it opens
+	[Fact]
+	public void TheBrokenDressmakerIsRepairedForItsPriceOnceItsAreaIsCleared()
+	{
+		int level = PlayerController.GetLevel();
+		BuildTests.RepairedTram();
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		try
+		{
+			var dressmaker = UnityEngine.Object.FindObjectsOfType<ProcessingFacilityManager>().Single(f => f.m_ProcessingFacilityItemList == ItemList.DRESSMAKER);
+			Assert.True(dressmaker.m_HadBroken);
+			int given = -1;
+			new Drarivan.Models.Apis.AddGold { itemCount = 1000 }.Request((e, r) => given = r);
+			Assert.True(Host.RunUntil(() => given >= 0, 300));
+			foreach (int id in new[] { 3, 7, 13 }) ClearArea(id);
+			FreeCat();
+			int price = GameController.GetCoinPrice(ItemList.DRESSMAKER);
+			PlayerController.SetMoney(price + 10);
+			Tap(dressmaker);
+			var repair = UIController.GetDialog<RepairFacilityDialog>("DialogRepairFacility");
+			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 90), Front());
+			Host.Press(repair.transform.Find("ConsumeButton"));
+			Assert.Equal(10, PlayerController.GetMoney());
+			Assert.False(dressmaker.m_HadBroken);
+			Assert.True(Host.RunUntil(() => !dressmaker.IsBuilding && dressmaker.IsWrapping(), (int)(GameController.GetItemParam(ItemList.DRESSMAKER).WaitTime * 30) + 900), Front());
+			Tap(dressmaker);
+			Assert.False(dressmaker.IsWrapping());
+			Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag, 300));
+		}
+		finally
+		{
+			Close();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			PlayerController.SetLevel(level);
+		}
+		NoExceptions();
+	}
+
+	// An island-2 bush cleared as the player clears it: its ground tapped, the price paid in its dialog; tapped again while
+	// its cats work, its meter's ruby button and the ruby dialog's OK end the clearing.
+	static void ClearArea(int id)
+	{
+		var bush = UnityEngine.Object.FindObjectsOfType<ExtendAreaObject>().First(b => b.GetID() == id);
+		var ground = bush.transform.Find("BushCollider");
+		Assert.True(bush.CanExtend() == ExtendAreaObject.Type.Enable, "bush " + id + " " + bush.CanExtend() + "; open: " + string.Join(",", UnityEngine.Object.FindObjectsOfType<ExtendAreaObject>().Where(b => b.CanExtend() == ExtendAreaObject.Type.Enable).Select(b => b.GetID())));
+		PlayerController.SetMoney(30000000);
+		Tap(ground);
+		var dialog = UIController.GetDialog<DialogBase>("DialogExtendField2");
+		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 90), "bush " + id + Front());
+		Host.Press(dialog.transform.Find("ConsumeButton"));
+		Assert.True(bush.IsExtending(), "bush " + id + Front());
+		Close();
+		Tap(ground);
+		var meter = UIController.sInstance.m_GrowMeter;
+		Assert.True(meter.gameObject.activeSelf, "bush " + id + Front());
+		Host.Press(meter.m_ShortageButton.transform);
+		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), Front());
+		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK").transform);
+		Assert.True(Host.RunUntil(() => EL_Singleton<ExtendAreaManager>.GetInstance().IsExtended(id), 300), "bush " + id + Front());
+		Close();
+	}
+
+	// ---- C15 customer book: on island 2 (the tram rides there), a customer's first served order clears her first rank; the
+	// book's tap opens it, her photo the detail, which takes the rank's gift from the server (the rubies come with it); opened
+	// again, nothing more comes; the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
 		int level = PlayerController.GetLevel();
-		ToIsland2();
+		BuildTests.RepairedTram();
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
 		try
 		{
 			var book = CustomerBookManager.sInstance;
-			const Customer.CUSTOMER_ID customer = Customer.CUSTOMER_ID.PATTERN001;
-			book.DebugUnlockRank1();
+			var customer = Serve();
 			Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
 			int ruby = Ruby();
 			Tap(book);
@@ -599,16 +664,16 @@ public class FarmTests
 			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 90), Front());
 			var photo = dialog.GetPhotoObject(customer);
 			Host.Press(photo.transform.Find("Photo"));
-			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300));
+			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
 			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 
-			// Cleared again (the served orders replayed): the server has given that gift, so nothing more comes.
 			// The detail closed by its button, the photo pressed again.
-			Host.Press(UIController.GetDialog<DialogBase>("DialogCustomerBookDetail").transform.Find("CloseButton"));
+			var detail = UIController.GetDialog<DialogBase>("DialogCustomerBookDetail");
+			Host.Press(detail.transform.Find("CloseButton"));
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
-			book.DebugUnlockRank1();
 			Host.Press(photo.transform.Find("Photo"));
-			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
+			Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+			Host.RunFrames(60);
 			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 			Close();
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
@@ -624,22 +689,25 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// To island 2 as the player goes: past the tram's level, the tram repaired for its price (its dialog's button), ridden.
-	static void ToIsland2()
+	// An island-2 order served as the player serves it: a customer waits off the cruise ship; the HUD's order line shows her
+	// card, whose OK opens her order; each asked item is pressed into the basket until she pays. The customer served.
+	static Customer.CUSTOMER_ID Serve()
 	{
-		if (PlayerController.GetLevel() < Island2Settings.TRAM_UNLOCK_LEVEL) GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
-		var tram = MapController.sInstance.GetTramObject();
-		if (!tram.HasExtended())
-		{
-			PlayerController.SetMoney(100000);
-			Host.Press(tram.transform);
-			var repair = UIController.GetDialog<DialogBase>("DialogRepairTram");
-			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 60), "no repair dialog" + Front());
-			Host.Press(repair.transform.Find("ConsumeButton"));
-			Assert.True(Host.RunUntil(() => tram.HasExtended(), 150), Front());
-		}
-		BuildTests.Ride(MapController.sInstance.GetTramObject());
-		Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
+		foreach (var crop in new[] { ItemList.WHEAT, ItemList.CARROT }) PlayerController.AddItemCount(crop, 5);
+		OrderShopModel.CustomerData data = null;
+		Assert.True(Host.RunUntil(() => (data = CustomerManager.m_CustomerData.FirstOrDefault(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting())) != null, 3000), "no customer" + Front());
+		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/OrderLine"));
+		var list = UIController.GetDialog<OrderLineDialog>("DialogOrderLine");
+		Assert.True(Host.RunUntil(() => list.GetState() == PanelState.OPENED, 90), Front());
+		var card = list.m_Island2List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+		Host.Press(card.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "ButtonOK").transform);
+		var order = UIController.GetDialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2");
+		Assert.True(Host.RunUntil(() => order.GetState() == PanelState.OPENED, 90), Front());
+		int coins = PlayerController.GetCatCoin();
+		for (int i = 0; i < 12 && PlayerController.GetCatCoin() == coins; i++)
+			foreach (var slot in order.m_ShopItemCount.Where(c => c.transform.parent.gameObject.activeSelf)) Host.Press(slot.transform);
+		Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins && Singleton<DialogManager>.I.ForefrontPanel == null, 600), Front());
+		return data.CustomerId;
 	}
 
 	// The rubies the server holds, as the client reads them back.

@@ -626,6 +626,10 @@ public partial class GameController : MonoBehaviour
 				}
 				break;
 			}
+			case ItemList.DRESSMAKER:
+				// Broken from its Awake; repaired once its area is cleared.
+				SetObject(obstacle, allGridCoord, FacilityBox.transform);
+				break;
 			}
 		}
 	}

@@ -26,6 +26,7 @@ public class RepairFacilityDialog : DialogBase
 
 	void Update()
 	{
+		base.Update();
 		// ロードできたのでblitできたらデフォルトにする
 		if(m_ItemIcon.IsLoadComplete())
 		{

@@ -46,6 +46,8 @@ public partial class GameServer
 		param["FLOWER_POP_RATE"] = JsonMapper.ToObject("[{\"seedId\":" + SPRING_SEED + ",\"flowerWeight\":[{\"flowerId\":212,\"weight\":1},{\"flowerId\":213,\"weight\":1}]},"
 			+ "{\"seedId\":202,\"flowerWeight\":[{\"flowerId\":210,\"weight\":1}]}]");
 		parameters = param.ToJson();
+		// The dressmaker's function is open: island 2's broken one may be repaired.
+		functionNotes["DRESSMAKER"] = true;
 		m_ajax.Add("/catfood/getitem", c =>
 		{
 			int[] gift;
