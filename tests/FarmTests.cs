@@ -581,9 +581,9 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D19 repair: island 2's dressmaker stands broken in area 13; the area cleared (bushes 3, 7 and 13 in turn, each paid
-	// and its clearing skipped for rubies), the dressmaker's tap opens its repair, whose button takes its price; a cat rebuilds
-	// it and it opens
+	// ---- D19 repair: island 2's dressmaker stands broken in area 13, its tap only cautions until the area is cleared (bushes
+	// 3, 7 and 13 in turn, each paid and its clearing skipped for rubies); then its tap opens its repair, whose button takes its
+	// price; a cat rebuilds it and it opens
 	[Fact]
 	public void TheBrokenDressmakerIsRepairedForItsPriceOnceItsAreaIsCleared()
 	{
@@ -597,12 +597,18 @@ public class FarmTests
 			int given = -1;
 			new Drarivan.Models.Apis.AddGold { itemCount = 1000 }.Request((e, r) => given = r);
 			Assert.True(Host.RunUntil(() => given >= 0, 300));
-			foreach (int id in new[] { 3, 7, 13 }) ClearArea(id);
+			foreach (int id in new[] { 3, 7 }) ClearArea(id);
+			// (its area still in bushes, its tap only cautions)
+			var repair = UIController.GetDialog<RepairFacilityDialog>("DialogRepairFacility");
+			Tap(dressmaker);
+			Assert.True(GameController.sInstance.m_GameTextBox.GetComponentsInChildren<FieldText>().Any(t => (Vector2)t.transform.position == (Vector2)dressmaker.transform.position), "no caution" + Front());
+			Host.RunFrames(30);
+			Assert.False(repair.gameObject.activeInHierarchy, Front());
+			ClearArea(13);
 			FreeCat();
 			int price = GameController.GetCoinPrice(ItemList.DRESSMAKER);
 			PlayerController.SetMoney(price + 10);
 			Tap(dressmaker);
-			var repair = UIController.GetDialog<RepairFacilityDialog>("DialogRepairFacility");
 			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 90), Front());
 			Host.Press(repair.transform.Find("ConsumeButton"));
 			Assert.Equal(10, PlayerController.GetMoney());
