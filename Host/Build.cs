@@ -326,7 +326,14 @@ public static partial class Host
 		}
 		Set(shop, "m_shopHeader", headers);
 		Set(shop, "m_NyasuRightPrefab", EngineLoop.BuildAsset(() => new GameObject("NyasuRight")));
-		At(shop.transform, "FishingShopSpeech");
+		FishingShopSpeech(shop);
+		// A drag on the shelves scrolls them up and down, and the background with them: a quad whose texture offset moves.
+		shop.m_ScrollState = ScrollState.HEIGHT;
+		var background = Add<ShopBackground>("ShopBackground", shop.transform);
+		var quad = background.gameObject.AddComponent<MeshRenderer>();
+		quad.sharedMaterial = (Material)Activator.CreateInstance(typeof(Material), true);
+		Set(background, "m_BackgroundRenderer", quad);
+		Set(shop, "m_shopBackground", background);
 	}
 
 	// A shelf: its category button and the prefab of the items it lays out.
@@ -337,6 +344,11 @@ public static partial class Host
 			var shelf = new GameObject("Shelf").AddComponent<ShopShelf>();
 			Set(shelf, "m_categoryButton", Wire(Add<ShopShelfCategoryButton>("CategoryButton", shelf.transform)));
 			Set(shelf, "m_shopItemPrefab", ShopItemPrefab());
+			// Its board, which the player drags to scroll (behind the items and the dialog's buttons).
+			var board = Add<BoxCollider>("Board", shelf.transform);
+			board.size = new Vector3(960f, 350f, 1f);
+			board.transform.localPosition = new Vector3(0f, 0f, 3f);
+			board.gameObject.tag = "Scroller";
 			return WireSettings(shelf).gameObject;
 		});
 	}

@@ -137,6 +137,34 @@ public static partial class Host
 		Dialog<FishingBrokenDialog>("DialogFishingBroken", d => Set(d, "m_RodIcon", Icon(At(d.transform, "RodIcon"))), "CloseButton");
 		// The notice of a boat broken by its last trip: the broken boat and its summon icon.
 		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", d => Parts(d.transform, "BoatSprite:I Hint/Sprite:I"), "CloseButton");
+		// A rod bought in the shop: its icon, name and uses, and the button that equips it at once.
+		Dialog<GetFishingRodDialog>("DialogGetFishingRod", d =>
+		{
+			Set(d, "m_RodIcon", Icon(At(d.transform, "RodIcon")));
+			Set(d, "m_RodName", Text(At(d.transform, "RodName")));
+			Set(d, "m_CountText", Text(At(d.transform, "CountText")));
+		}, "EquipButton", "CloseButton");
+		// The merchant's offer of the shop's next boat: its icon, name and price, and the buy and don't-buy buttons (the shop
+		// dialog takes their presses).
+		Dialog<ShopAkindoDialog>("DialogSHOPAkindoFisheryBoat", d =>
+		{
+			Parts(d.transform, "Purchase/ItemIcon:I Purchase/ItemName:T Purchase/PriceIcon:I Purchase/PriceIcon/PriceText:T");
+			var buttons = new[] { "FisheryBoatBuyButton", "PurchaseText", "NonPurchaseBoatButton", "NonPurchaseText" };
+			for (int i = 0; i < buttons.Length; i += 2)
+				Text(At(Button(buttons[i], d.transform.Find("Purchase"), new Vector3(1.5f - i * 1.5f, -3f, -1f), d.gameObject).transform, buttons[i + 1]));
+			WireSettings(d);
+		});
+	}
+
+	// The shop's speech of a rod on its shelf: its tips, icon, uses, name, price and status, and the buy and back buttons.
+	static void FishingShopSpeech(ShopDialog shop)
+	{
+		var info = At(shop.transform, "FishingShopSpeech/Info").transform;
+		Parts(info, "TipsText:T ItemIcon:I CounterText:T ItemName:T PriceIcon:I PriceIcon/PriceText:T");
+		Wire(At(info, "Status").AddComponent<RodStatus>());
+		var buttons = new[] { "FishingBuyButton", "FishingBackButton" };
+		for (int i = 0; i < buttons.Length; i++)
+			Text(At(Button(buttons[i], info, new Vector3(1.5f - i * 3f, -3f, -1f), shop.gameObject).transform, "Text"));
 	}
 
 	static partial void BuildIslandFishing()

@@ -55,6 +55,72 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
+	// The shop opened from the HUD (its button shows from the second level), and the item pressed on its shelf.
+	static ShopDialog PressInShop(ItemList item)
+	{
+		GameController.DeBugAddLevel(Math.Max(0, 2 - PlayerController.GetLevel()));
+		Func<bool> open = () => Shown("DialogSHOP") && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogSHOP" && ShopDialog.sInstance.GetState() == PanelState.OPENED;
+		// (a press in a frame the HUD is busy is dropped: the player presses again)
+		for (int i = 0; i < 3 && !open(); i++)
+		{
+			Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/SHOP"));
+			Host.RunUntil(open, 60);
+		}
+		Assert.True(open(), "shop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		var shop = ShopDialog.sInstance;
+		Host.Press(shop.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)item).GetComponentInChildren<ButtonManager>().transform);
+		return shop;
+	}
+
+	// The price a merchant's offer shows.
+	static int Price(Transform offer) { return int.Parse(offer.Find("PriceIcon/PriceText").GetComponent<TextMesh>().text.Replace(",", "")); }
+
+	// A rod as the player gets it where none is held (its fishing level reached): pressed on the shop's shelf, the shop's
+	// speech offers it; its buy button takes the price in coins and brings the rod's dialog, whose button equips it.
+	static void Rod(ItemList rod)
+	{
+		if (FishingController.GetRodBuyStatus(rod.ToString())) return;
+		FishingLevel(FishingController.GetRodParam(rod).UnlockFishingLevel);
+		PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), 100000));
+		var shop = PressInShop(rod);
+		var speech = shop.transform.Find("FishingShopSpeech/Info");
+		Assert.True(speech.gameObject.activeInHierarchy, "rod speech" + IslandFixture.Log);
+		var coins = PlayerController.GetMoney();
+		Host.Press(speech.Find("FishingBuyButton"));
+		Assert.True(FishingController.GetRodBuyStatus(rod.ToString()), "bought" + IslandFixture.Log);
+		Assert.Equal(coins - Price(speech), PlayerController.GetMoney());
+		Assert.True(Host.RunUntil(() => Shown("DialogGetFishingRod"), 90), "rod dialog" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("DialogGetFishingRod/EquipButton"));
+		Assert.Equal(rod, FishingController.sInstance.m_UsingRod);
+		Assert.True(Host.RunUntil(() => !Shown("DialogGetFishingRod"), 90), "rod dialog closed");
+		Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogSHOP"), 90), "shop closed" + IslandFixture.Log);
+	}
+
+	// ---- F25 the harbour's next boat, pressed on the shop's shelf, is offered by the merchant; bought, it takes its price in
+	// coins and is the boat at the harbour
+	[Fact]
+	public void TheShopsNextBoatBoughtForItsPriceIsTheBoatAtTheHarbour()
+	{
+		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
+		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
+		Repair("FisheryLocater/BrokenFisheryHarbor", "DialogExtendFishery");
+		var fishery = FisheryController.sInstance;
+		var boat = fishery.m_FisheryBoatParam.Params.Select(p => p.Name).First(b => !FisheryController.GetBoatBuyStatus(b.ToString()));
+		FishingLevel(fishery.GetBoatParamByName(boat).UnlockFishingLevel);
+		PlayerController.SetMoney(Math.Max(PlayerController.GetMoney(), 100000));
+		PressInShop(boat);
+		Assert.True(Host.RunUntil(() => Shown("DialogSHOPAkindoFisheryBoat"), 60), "offer" + IslandFixture.Log);
+		var offer = GameObject.Find("UI").transform.Find("DialogSHOPAkindoFisheryBoat/Purchase");
+		var coins = PlayerController.GetMoney();
+		Host.Press(offer.Find("FisheryBoatBuyButton"));
+		Assert.True(FisheryController.GetBoatBuyStatus(boat.ToString()), "bought" + IslandFixture.Log);
+		Assert.Equal(coins - Price(offer), PlayerController.GetMoney());
+		Assert.Equal(boat, fishery.m_UsingBoat);
+		Assert.True(FisheryController.GetUsingBoatTransform().gameObject.activeInHierarchy);
+		Assert.True(Host.RunUntil(() => !Shown("DialogSHOPAkindoFisheryBoat") && !Shown("DialogSHOP"), 90), "shop closed " + Singleton<DialogManager>.I.ForefrontPanel);
+	}
+
 	// ---- F26 dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
 	// collects the haul into the items and shows it in the collect dialog
 	[Fact]
@@ -156,6 +222,8 @@ public class FishingTests
 		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
+		// Once its crew is ashore, the boat is free for the next trip.
+		Assert.True(Host.RunUntil(() => manager.m_FisheryState == FisheryManager.FisheryState.NONE, 900), "ashore " + manager.m_FisheryState);
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
@@ -165,7 +233,7 @@ public class FishingTests
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
 		Assert.True(point.gameObject.activeInHierarchy);
-		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		Rod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
 
@@ -190,7 +258,7 @@ public class FishingTests
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var point = FishingController.sInstance.m_FishingPoint;
-		if (!FishingController.GetRodBuyStatus("FISHINGROD1")) FishingController.BuyRod("FISHINGROD1");
+		Rod(ItemList.FISHINGROD1);
 		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
 		var ui = GameObject.Find("UI").transform;
 		Host.Press(point.bucket.transform);
@@ -235,13 +303,13 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 	}
 
-	// ---- F24 rods: the rod box's dialog lists the bought rods; the one chosen there and equipped is the rod in use
+	// ---- F24 rods: bought in the shop, the rod box's dialog lists them; the one chosen there and equipped is the rod in use
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
-		foreach (var bought in new[] { "FISHINGROD1", "FISHINGROD2" })
-			if (!FishingController.GetRodBuyStatus(bought)) FishingController.BuyRod(bought);
+		Rod(ItemList.FISHINGROD1);
+		Rod(ItemList.FISHINGROD2);
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
 		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
 		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
@@ -253,6 +321,10 @@ public class FishingTests
 		Assert.Equal(other.GetItem(), FishingController.sInstance.m_UsingRod);
 		Host.Press(dialog.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
+		// Equipped with no cat at the point, the bait pop-up asks for bait; the player closes it.
+		Assert.True(Host.RunUntil(() => Shown("FishingPopUp"), 90), "bait pop-up" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingPopUp"), 90), "bait pop-up closed");
 	}
 
 	// Whether the fish's record has an achievement reached whose reward is not yet taken (1 reached, 2 shown, 3 taken).
@@ -329,7 +401,7 @@ public class FishingTests
 	{
 		const ItemList rod = ItemList.FISHINGROD2;
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
-		if (!FishingController.GetRodBuyStatus(rod.ToString())) FishingController.BuyRod(rod.ToString());
+		Rod(rod);
 		int uses = FishingController.GetRodParam(rod).MaxCount;
 		for (int i = FishingController.GetRodCount(rod.ToString()); i >= 0; i--) FishingController.UseFishingRod(rod.ToString());
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
@@ -347,7 +419,9 @@ public class FishingTests
 		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
 
 		var fishery = FisheryController.sInstance;
-		var boat = fishery.m_FisheryBoatParam.Params[0].Name;
+		// (the boat in use, or the first where the harbour has given none; made whole by a direct buy, the shop's being the
+		// boat test's)
+		var boat = fishery.m_UsingBoat == ItemList.NONE ? fishery.m_FisheryBoatParam.Params[0].Name : fishery.m_UsingBoat;
 		FisheryController.BuyBoat(boat.ToString());
 		fishery.ChangeUsingBoat(false);
 		Assert.Equal(boat, fishery.m_UsingBoat);
