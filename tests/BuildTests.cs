@@ -345,7 +345,7 @@ public class BuildTests
 	}
 
 	// The tram to island 2, repaired for the price its dialog shows where it is still broken (at the level it opens).
-	static void RepairedTram()
+	internal static void RepairedTram()
 	{
 		GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
 		var tram = MapController.sInstance.GetTramObject();

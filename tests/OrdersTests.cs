@@ -201,7 +201,7 @@ public class OrdersTests
 		int ruby = AddRuby(30);
 		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
-		var pack = PressFor<ShopItemPackDialog>(shop.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.PACK_SECOND_ANI).GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
+		var pack = PressFor<ShopItemPackDialog>(Shelved(shop, ItemList.PACK_SECOND_ANI).GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
 		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
 		Host.Press(Button(pack, "ButtonYes"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 20, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
@@ -213,6 +213,29 @@ public class OrdersTests
 		Assert.True(Host.RunUntil(() => !InFront("DialogShopItemPack"), 90), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Close(Dialog<ShopDialog>("DialogSHOP"));
 		NoExceptions();
+	}
+
+	// The item on the shop's shelves: the player drags the shelves up (a drag on the lowest shelf's board, the shop's own
+	// scrolling) until its shelf is laid out.
+	static ShopItem Shelved(ShopDialog shop, ItemList item)
+	{
+		Func<ShopItem> shelved = () => shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item);
+		var camera = UICamera.Get();
+		for (int drag = 0; drag < 10 && shelved() == null; drag++)
+		{
+			var board = shop.GetComponentsInChildren<ShopShelf>().OrderBy(s => s.transform.position.y).First().transform.Find("Board").position;
+			for (int step = 0; step <= 6; step++)
+			{
+				EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, step * 100f, 0f)), true, false);
+				Host.RunFrames(1);
+			}
+			// (held still before it is let go, the shelves stop with the finger)
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, 600f, 0f)), false, false);
+			Host.RunUntil(() => !shop.GetComponentsInChildren<ShopShelfController>().Any(c => c.IsAutoScroll), 90);
+		}
+		Assert.True(shelved() != null, item + " not on the shelves" + IslandFixture.Log);
+		return shelved();
 	}
 
 	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
@@ -308,15 +331,8 @@ public class OrdersTests
 	{
 		// Island 2 is reached by the tram (repaired for its price at its level); the test comes back to island 1 at its end.
 		int level = PlayerController.GetLevel();
-		GameController.DeBugAddLevel(Math.Max(0, Island2Settings.TRAM_UNLOCK_LEVEL - level));
-		var tram = MapController.sInstance.GetTramObject();
-		if (!tram.HasExtended())
-		{
-			PlayerController.AddMoney(100000);
-			var repair = PressFor<ExtendBuildingDialog>(tram.transform, "DialogRepairTram");
-			Assert.True(PressUntil(repair.transform.Find("ConsumeButton"), tram.HasExtended), IslandFixture.Log);
-		}
-		Ride();
+		BuildTests.RepairedTram();
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
 		Assert.True(PlayerController.sInstance.IsSecondMap());
 		try
 		{
@@ -346,20 +362,10 @@ public class OrdersTests
 		finally
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300);
-			if (PlayerController.sInstance.IsSecondMap()) Ride(false);
+			if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
 			PlayerController.SetLevel(level);
 		}
 		Assert.True(PlayerController.sInstance.IsFirstMap());
-	}
-
-	// The tram to the other island: pressed, the other island's scene loads.
-	static void Ride(bool check = true)
-	{
-		var old = GameController.sInstance;
-		Host.Press(MapController.sInstance.GetTramObject().transform);
-		bool arrived = Host.RunUntil(() => Host.OnIsland && GameController.sInstance != old && SaveDataManager.LoadFinishFlag, 900);
-		if (check) Assert.True(arrived, "no ride; in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		Host.RunFrames(10);
 	}
 
 	static int Asked(OrderListIsland2.InnerClass order, ItemList item)
