@@ -430,7 +430,7 @@ public static partial class Host
 			if (m_Playing && !playing)
 			{
 				if (m_Scale) transform.localScale = Vector3.one;
-				if (m_Event != null) SendMessage(m_Event);
+				if (!string.IsNullOrEmpty(m_Event)) SendMessage(m_Event);
 			}
 			m_Playing = playing;
 		}

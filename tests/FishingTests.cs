@@ -395,7 +395,7 @@ public class FishingTests
 	}
 
 	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
-	// its trips
+	// its trips and is whole again once repaired
 	[Fact]
 	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
 	{
@@ -418,14 +418,11 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
 		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
 
+		// The harbour's boat (repaired at its fishing level): its trips used up, it breaks.
+		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
+		Repair("FisheryLocater/BrokenFisheryHarbor", "DialogExtendFishery");
 		var fishery = FisheryController.sInstance;
-		// (the boat in use, or the first where the harbour has given none; made whole by a direct buy, the shop's being the
-		// boat test's)
-		var boat = fishery.m_UsingBoat == ItemList.NONE ? fishery.m_FisheryBoatParam.Params[0].Name : fishery.m_UsingBoat;
-		FisheryController.BuyBoat(boat.ToString());
-		fishery.ChangeUsingBoat(false);
-		Assert.Equal(boat, fishery.m_UsingBoat);
-		for (int trips = fishery.GetUsingBoatParamByName().MaxUseCount; trips > 0; trips--)
+		for (int trips = FisheryController.GetUsingBoatCount(); trips > 0; trips--)
 		{
 			Assert.False(FisheryManager.IsBrokenUsingBoat());
 			FisheryController.UseUsingBoat();
@@ -435,6 +432,17 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
-		FisheryController.BuyBoat(boat.ToString());
+		// Tapped, the broken boat's pop-up offers its repair, which sends a cat; once its repair time has passed, the boat
+		// has all its trips again.
+		Host.Press(FisheryController.GetUsingBoatTransform());
+		var popup = UIController.sInstance.m_FisheryPopUp.transform;
+		Assert.True(popup.gameObject.activeSelf, "pop-up" + IslandFixture.Log);
+		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
+		Host.Press(popup.Find("Info/RepairButton"));
+		Assert.True(FisheryManager.IsUsingBoatRepairing(), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		var boat = fishery.GetUsingBoatParamByName();
+		Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing(), 30 * ((int)boat.RepairTime + 5)), "repaired" + IslandFixture.Log);
+		Assert.Equal(boat.MaxUseCount, FisheryController.GetUsingBoatCount());
+		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf, 90), "pop-up closed");
 	}
 }
