@@ -594,9 +594,6 @@ public class FarmTests
 		{
 			var dressmaker = UnityEngine.Object.FindObjectsOfType<ProcessingFacilityManager>().Single(f => f.m_ProcessingFacilityItemList == ItemList.DRESSMAKER);
 			Assert.True(dressmaker.m_HadBroken);
-			int given = -1;
-			new Drarivan.Models.Apis.AddGold { itemCount = 1000 }.Request((e, r) => given = r);
-			Assert.True(Host.RunUntil(() => given >= 0, 300));
 			foreach (int id in new[] { 3, 7 }) ClearArea(id);
 			// (its area still in bushes, its tap only cautions)
 			var repair = UIController.GetDialog<RepairFacilityDialog>("DialogRepairFacility");
@@ -647,6 +644,10 @@ public class FarmTests
 		Host.Press(meter.m_ShortageButton.transform);
 		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");
 		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), Front());
+		// (the rubies the skip asks for, given on the server)
+		int given = -1;
+		new Drarivan.Models.Apis.AddGold { itemCount = int.Parse(skip.GetComponent<UseRubyDialog>().m_NormalCountFont.text) }.Request((e, r) => given = r);
+		Assert.True(Host.RunUntil(() => given >= 0, 300));
 		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK").transform);
 		Assert.True(Host.RunUntil(() => EL_Singleton<ExtendAreaManager>.GetInstance().IsExtended(id), 300), "bush " + id + Front());
 		Close();
