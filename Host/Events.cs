@@ -16,6 +16,10 @@ public static partial class Host
 		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
 		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
 		Dialog<BuyEventFacilityTicketDialog>("DialogBuyEventFacilityTicket", null, "ButtonOK", "CloseButton");
+		// ---- 28 a point event's news (its page loads once the server has the event's points) and the explorer event's notice
+		// of a target reached.
+		Dialog<EventNewsDialog>("DialogEventNews", d => d.m_WebViewViewportLandscape = new MarginSet(), "CloseButton");
+		Dialog<ExplorerPointEventDialog>("DialogExplorerPointEvent", null, "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -308,6 +312,13 @@ public static partial class Host
 			return step.gameObject;
 		});
 		upgrade.useItemSprite.gameObject.AddComponent<MeshRenderer>();
+		// ---- 28 the point events' board on the island (shown while the server's board and a point event are on): its tap
+		// sends the event's points and opens its news.
+		var board = Add<EventBoard>("EventBoard", GameObject.Find("Game").transform);
+		board.transform.localPosition = new Vector3(8f, -1f, -20f);
+		board.gameObject.AddComponent<Animation>();
+		Set(board, "m_Collider", GameTap("Collider", board.transform, Vector3.zero, board.gameObject, "TapAction"));
+		Object.FindObjectOfType<GameController>().m_EventBoard = Wire(board);
 		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
 		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-4f, 2f, 0f), null);
 		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";

@@ -399,7 +399,8 @@ public static partial class Host
 	/// The scene's plain parts of a component: each serialized field left empty that holds a GameObject or a Transform
 	/// gets a blank child object named after the field; a game component field the one in the scene, if any (not when
 	/// find is false: there such fields name targets set later); an engine or sprite component or a text a new one on
-	/// such a child (a text gets its TextMesh, a sprite a blank atlas); a table a blank table.
+	/// such a child (a text gets its TextMesh, a sprite a blank atlas; not a web view, which a dialog makes as it loads its
+	/// page); a table a blank table.
 	/// </summary>
 	static T Wire<T>(T c, bool find = true) where T : Component
 	{
@@ -413,7 +414,7 @@ public static partial class Host
 				if (ft == typeof(GameObject)) v = Child(c, f.Name);
 				else if (ft == typeof(Transform)) v = Child(c, f.Name).transform;
 				else if (own && typeof(Component).IsAssignableFrom(ft) && ft != typeof(TextMeshHelper)) v = find ? Object.FindObjectOfType(ft) : null;
-				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+				else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(WebViewObject))
 				{
 					var go = Child(c, f.Name);
 					if (ft == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();

@@ -306,6 +306,40 @@ public class EventsTests
 		Assert.True(Host.RunUntil(Idle, 300));
 	}
 
+	// ---- 28 the explorer point event (the server's, from level 35): a dig's ores count as its points, shown on the HUD;
+	// the first target reached shows its notice; the board's tap sends the points, and the server, holding them, answers
+	// the present their target gives.
+	[Fact]
+	public void ADigsOresCountAsTheExplorerEventsPointsWhichTheBoardSendsToTheServerForItsPresent()
+	{
+		int level = PlayerController.GetLevel(), exceptions = Host.Exceptions;
+		PlayerController.SetLevel(ExplorerParameterSettings.EXPLORER_UNLOCK_LV);
+		var ores = new[] { ItemList.EXPLORERSILVER, ItemList.EXPLORERGOLD, ItemList.EXPLORERDIAMOND };
+		var held = ores.Select(PlayerController.GetItemCount).ToArray();
+		var saved = ExplorerPointEventController.I.m_SaveData;
+		int points = saved.point, presents = saved.presentNum;
+		// (a dig as the player makes it: the fishing job's test)
+		new FishingTests(m_Island).ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul();
+		int dug = new[] { 1, 2, 10 }.Select((p, i) => p * (PlayerController.GetItemCount(ores[i]) - held[i])).Sum();
+		Assert.True(dug > 0);
+		Assert.Equal(points + dug, saved.point);
+		Assert.Equal(saved.point.ToString(), EventCurrencyCounterManager.sInstance.GetComponent<TextMeshHelper>().text);
+		ExplorerPointEventDialog notice = null;
+		Assert.True(Host.RunUntil(() => (notice = Object.FindObjectOfType<ExplorerPointEventDialog>()) != null && notice.GetState() == PanelState.OPENED, 120), IslandFixture.Log);
+		Host.Press(notice.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300));
+
+		Host.Press(GameController.sInstance.m_EventBoard.transform.Find("Collider"));
+		EventNewsDialog news = null;
+		Assert.True(Host.RunUntil(() => (news = Object.FindObjectOfType<EventNewsDialog>()) != null && news.m_WebViewObject != null, 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.Equal(presents + 1, saved.presentNum);
+		Host.Press(news.transform.Find("CloseButton"));
+		// (the tap moved the view to the board)
+		Assert.True(Host.RunUntil(() => Idle() && !GameCamera.IsMoved(), 300));
+		PlayerController.SetLevel(level);
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 29 tutorials
 
 	[Fact]

@@ -10,10 +10,11 @@ public partial class GameServer
 	// What a user did in the events.
 	partial class User
 	{
-		// Seeks used by hide-and-seek event and island; trades made by exchange trade id; points sent by point event key.
+		// Seeks used by hide-and-seek event and island; trades made by exchange trade id; points sent and presents given by
+		// point event key.
 		public Dictionary<string, int> seeks = new Dictionary<string, int>();
 		public Dictionary<int, int> trades = new Dictionary<int, int>();
-		public Dictionary<string, int> eventPoints = new Dictionary<string, int>();
+		public Dictionary<string, int> eventPoints = new Dictionary<string, int>(), eventPresents = new Dictionary<string, int>();
 		// The event currency totals the client reported, by event id; the day a friend's island last gave its item, by friend.
 		public Dictionary<int, int> eventCurrencies = new Dictionary<int, int>();
 		public Dictionary<string, DateTime> funassyiDays = new Dictionary<string, DateTime>();
@@ -66,9 +67,8 @@ public partial class GameServer
 			c.user.funassyiDays[c.S("targetUser")] = DateTime.Today;
 			return events["funassyiItem"].ToJson();
 		};
-		m_ajax["/fishing/seteventparam"] = c => new { versionId = c.I("version"), alreadyGotPresentNum = AddPoints(c.me, "fishing" + c.I("version"), c.I("length") * c.I("count")) };
-		m_ajax["/flower/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = AddPoints(c.me, "flower" + c.S("key"), c.I("point") * c.I("count")) };
-		m_ajax["/explorer/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = AddPoints(c.me, "explorer" + c.S("key"), c.I("point") * c.I("count")) };
+		m_ajax["/flower/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "FLOWER_POINT_EVENT") };
+		m_ajax["/explorer/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "EXPLORER_POINT_EVENT") };
 		// json: the counts made since the last send, {"<List>":[{"eid","c"}]}.
 		m_ajax["/ordercountevent/seteventparam"] = c => new { countedEventList = Counts(c, "OrderCountEventList", "order").Select(x => new { eid = x.Key, alreadyGotPresentNum = x.Value }).ToList() };
 		m_ajax["/itemgetcountevent/seteventparam"] = c => new { recevedList = Counts(c, "ItemGetCountEventList", "itemget").Select(x => new { eventId = x.Key, newPresentCount = x.Value, hasAchieved = x.Value > 0 }).ToList() };
@@ -119,6 +119,21 @@ public partial class GameServer
 		u.eventPoints.TryGetValue(key, out total);
 		u.eventPoints[key] = total += points;
 		return events["presentPoints"].Cast<JsonData>().Count(p => (int)p <= total);
+	}
+
+	// A point event's (flower, explorer) total as the client counts it (point, under its key): a present for each of the
+	// event's targets it has reached; answers the presents given.
+	int PointEvent(Call c, string name)
+	{
+		string key = name + "/" + c.S("key");
+		int points, given;
+		c.me.eventPoints.TryGetValue(key, out points);
+		c.user.eventPoints[key] = points = Math.Max(points, c.I("point"));
+		c.me.eventPresents.TryGetValue(key, out given);
+		JsonData e = events["parameters"].Keys.Contains(name) ? events["parameters"][name] : null;
+		for (int due = e == null || (string)e["key"] != c.S("key") ? 0 : e["targets"].Cast<JsonData>().Count(t => (int)t <= points); given < due; given++)
+			c.user.presents.Add(new Present { id = m_nextPresentId++, itemId = (int)events["pointEventPresent"]["itemId"], count = (int)events["pointEventPresent"]["itemCount"], createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+		return c.user.eventPresents[key] = given;
 	}
 
 	// The count events' counts: each event's new total, answered with the presents it has reached.

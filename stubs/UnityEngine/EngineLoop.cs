@@ -250,8 +250,10 @@ namespace UnityEngine
                 return null;
             }
             var c = new Coroutine { m_Owner = owner, m_Routine = routine, m_Name = name };
-            s_Coroutines.Add(c);
-            Step(c);
+            // (one started by a running coroutine yields before it, and so goes on before it, as the engine queues them)
+            int at = s_Stepping == null ? -1 : s_Coroutines.IndexOf(s_Stepping);
+            s_Coroutines.Insert(at < 0 ? s_Coroutines.Count : at, c);
+            Stepping(c);
             return c;
         }
         internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> which)
@@ -276,6 +278,14 @@ namespace UnityEngine
                 return;
             }
         }
+        static Coroutine s_Stepping;
+        static void Stepping(Coroutine c)
+        {
+            var outer = s_Stepping;
+            s_Stepping = c;
+            Step(c);
+            s_Stepping = outer;
+        }
         static void Finish(Coroutine c)
         {
             c.m_Done = true;
@@ -293,7 +303,7 @@ namespace UnityEngine
                 else if (c.m_Wait is WaitForSeconds) go = Time.time >= c.m_WakeTime;
                 else if (c.m_Wait is AsyncOperation op) go = op.isDone;
                 else go = true;
-                if (go) Step(c);
+                if (go) Stepping(c);
             }
         }
     }
