@@ -333,6 +333,9 @@ public class EventsTests
 		EventNewsDialog news = null;
 		Assert.True(Host.RunUntil(() => (news = Object.FindObjectOfType<EventNewsDialog>()) != null && news.m_WebViewObject != null, 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(presents + 1, saved.presentNum);
+		// (the answer had the present box fetched anew: it holds the target's present, the server's corn)
+		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
+		Assert.True(Host.RunUntil(() => box.m_PresentList != null && box.m_PresentList.list.Any(p => p.type == "product" && p.nm == ((int)ItemList.CORN).ToString()), 300), IslandFixture.Log);
 		Host.Press(news.transform.Find("CloseButton"));
 		// (the tap moved the view to the board)
 		Assert.True(Host.RunUntil(() => Idle() && !GameCamera.IsMoved(), 300));
