@@ -110,7 +110,7 @@ public static partial class Host
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));
-		// The touch controller's move-assist arrow and buttons and the caution text prefab it copies onto fields.
+		// The touch controller's move-assist arrow and buttons and the caution text prefabs it copies onto fields and the UI.
 		var touch = Add<TouchController>("TouchController");
 		touch.m_GameCamera = gameCamera;
 		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
@@ -118,6 +118,7 @@ public static partial class Host
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		// An asset: a copy in the scene animates and destroys itself.
 		touch.m_FieldCautionText = EngineLoop.BuildAsset(() => Wire(new GameObject("FieldCautionText").AddComponent<FieldText>()).gameObject);
+		touch.m_UICautionText = EngineLoop.BuildAsset(() => { var text = Text(new GameObject("UICautionText")); text.gameObject.AddComponent<UICautionText>().m_TextMeshHelper = text; return text.gameObject; });
 		gc.m_TouchController = Wire(touch);
 		var pc = Add<PlayerController>("PlayerController");
 		pc.m_ItemList = tables.items;

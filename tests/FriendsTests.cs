@@ -27,7 +27,7 @@ public class FriendsTests
 			web.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 			if (cookie != null) web.Headers[HttpRequestHeader.Cookie] = cookie;
 			var pairs = Enumerable.Range(0, form.Length / 2).Select(i => form[2 * i] + "=" + Uri.EscapeDataString(form[2 * i + 1]));
-			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + "/ajax" + path, string.Join("&", pairs));
+			string body = web.UploadString("http://127.0.0.1:" + Host.Server.port + path, string.Join("&", pairs));
 			cookie = cookie ?? web.ResponseHeaders[HttpResponseHeader.SetCookie].Split(';')[0];
 			return body;
 		}
@@ -35,15 +35,17 @@ public class FriendsTests
 
 	// A friend on another device: made by the server's create path, its island named and backed up from this island's
 	// save as it stood with the given coins.
-	internal static int Friend(string name, long money)
+	internal static int Friend(string name, long money) { string cookie; return Friend(name, money, out cookie); }
+
+	static int Friend(string name, long money, out string cookie)
 	{
 		PlayerController.SetMoney(money);
 		GameController.SaveAll();
 		var save = SaveDataManager.GetAllSaveData();
-		string cookie = null;
-		string my = Post("/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
-		Post("/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
-		Post("/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
+		cookie = null;
+		string my = Post("/ajax/user/create", ref cookie, "agreement", "1", "d", Guid.NewGuid().ToString("N"));
+		Post("/ajax/friendisland/create", ref cookie, "name", name, "shopLevel", "1", "extendFieldLevel", "0");
+		Post("/ajax/save/backupdivided", ref cookie, "common", save["CMM"], "island1", save["LAND1"], "island2", save["LAND2"] ?? string.Empty, "isEnableOnlyAdvanced", "0");
 		return int.Parse(Regex.Match(my, "\"id\":(\\d+)").Groups[1].Value);
 	}
 
@@ -178,14 +180,8 @@ public class FriendsTests
 
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
-		// Coming back to the front the game may show its other dialogs first: closed by the player.
-		Assert.True(Host.RunUntil(() =>
-		{
-			var front = Singleton<DialogManager>.I.ForefrontPanel;
-			if (front != null && front.name != "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED)
-				Host.Press(front.GetComponentsInChildren<ButtonManager>().First(b => b.name == "CloseButton" || b.name == "ButtonClose").transform);
-			return front != null && front.name == "DialogLineMatchingMenu" && front.GetState() == PanelState.OPENED;
-		}, 900), State());
+		ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
+			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
 		Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		FriendFollowListModel follows = null;
@@ -194,6 +190,19 @@ public class FriendsTests
 		Assert.Contains(follows.friends, f => f.friendDetail.userId == friend);
 		Assert.False(LINEMatching.CheckLineMatchingToken());
 		NoExceptions();
+	}
+
+	// Coming back to the front the game may show its other dialogs first: closed by the player until done.
+	static void ClosingOthers(Func<bool> done)
+	{
+		Assert.True(Host.RunUntil(() =>
+		{
+			if (done()) return true;
+			var front = Singleton<DialogManager>.I.ForefrontPanel;
+			if (front != null && front.GetState() == PanelState.OPENED)
+				Host.Press(front.GetComponentsInChildren<ButtonManager>().First(b => b.name == "CloseButton" || b.name == "ButtonClose").transform);
+			return false;
+		}, 900), State());
 	}
 
 	// The dialog once it is in front and takes presses.
@@ -246,27 +255,7 @@ public class FriendsTests
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
-		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
-		AddRuby(100);
-		// The base stands on field 2: the first signboard's third field, opened field by field.
-		var sign = MapController.sInstance.GetBushManager().GetSignBoards().First(b => b.m_SignboardId == 0);
-		while (!MapController.sInstance.HasExtendedArea(2))
-		{
-			PlayerController.SetMoney(sign.GetPrice() + 100);
-			int id = sign.GetNextExtendId();
-			PressFor(sign.transform, "DialogExtendField");
-			Host.Press(UIController._GetDialog("DialogExtendField").transform.Find("ConsumeButton"));
-			Skip(sign.transform, () => ExtendFieldManager.IsExtendNum(id));
-		}
-		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
-		var travelers = EL_Singleton<TravelerController>.GetInstance();
-		if (!travelers.IsRepair())
-		{
-			PlayerController.SetMoney(5000);
-			PressFor(basePoint.transform, "DialogRepairTraveler");
-			Host.Press(UIController._GetDialog("DialogRepairTraveler").transform.Find("ConsumeButton"));
-			Skip(basePoint.transform, travelers.IsRepair);
-		}
+		var basePoint = RepairedBase();
 		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), State());
 
 		var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
@@ -302,6 +291,78 @@ public class FriendsTests
 		Host.Press(box.Find("MailView/LockButton"));
 		Assert.True(Host.RunUntil(() => Refresh().mails[0].isFavorite != travel.mails[0].isFavorite, 30), State());
 		NoExceptions();
+	}
+
+	// ---- I33 a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
+	// lands it at the repaired base; tapped, it speaks, and its dialog's nice reaches the server, counted for its owner
+	// once; the traveler thanks with a treasure of the book
+	[Fact]
+	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithATreasure()
+	{
+		var basePoint = RepairedBase();
+		string cookie;
+		int friend = Friend("Tabineko", 100, out cookie);
+		Post("/ajax/friend/follow", ref cookie, "targetUserId", PlayerController.GetUserId().ToString());
+		Post("/user-travel-nya/depart", ref cookie, "timeId", "3600", "colorCode", "FFFFFF", "headId", "3090", "bodyId", "3091");
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		// It lands by parachute and walks about.
+		Character visitor = null;
+		ClosingOthers(() => (visitor = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsTraveler() && !c.IsMyTraveler())) != null
+			&& visitor.State != CharacterState.None && !visitor.IsWorking() && Idle(null));
+		Host.Press(visitor.transform);
+		Assert.True(Host.RunUntil(() => IslandFixture.TutorialButton() != null, 90), "speech " + visitor.State + State());
+		// Its speech pressed through (the first press ends the typing, the next the bubble): its dialog opens.
+		for (int i = 0; i < 5 && IslandFixture.TutorialButton() != null; i++) Host.Press(IslandFixture.TutorialButton());
+		var dialog = InFront("DialogOtherTraveler");
+		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
+		int before = treasures();
+		Host.Press(dialog.Find("LikeIcon"));
+		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
+		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "thanks" + State());
+		Host.Press(treasure.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => treasures() == before + 1, 60), "treasure " + treasure.GetState() + " " + before + "/" + treasures() + State());
+		var stay = Refresh().others.Single(o => o.islandID == friend);
+		Assert.False(stay.canNice);
+		Assert.Equal(1, stay.goodCount);
+		// A second nice: the icon shows the limit, nothing is sent.
+		Host.Press(InFront("DialogOtherTraveler").Find("LikeIcon"));
+		Host.RunFrames(30);
+		Assert.Equal(1, Refresh().others.Single(o => o.islandID == friend).goodCount);
+		Host.Press(InFront("DialogOtherTraveler").Find("CloseButton"));
+		// Its owner calls it home: back in front, the game lets it leave the island.
+		Post("/user-travel-nya/back", ref cookie);
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		ClosingOthers(() => visitor == null && Idle(null));
+		NoExceptions();
+	}
+
+	// The traveler base, its ground opened and the base repaired (its time skipped with ruby on the grow meter).
+	static TravelerBasePoint RepairedBase()
+	{
+		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
+		AddRuby(100);
+		// The base stands on field 2: the first signboard's third field, opened field by field.
+		var sign = MapController.sInstance.GetBushManager().GetSignBoards().First(b => b.m_SignboardId == 0);
+		while (!MapController.sInstance.HasExtendedArea(2))
+		{
+			PlayerController.SetMoney(sign.GetPrice() + 100);
+			int id = sign.GetNextExtendId();
+			PressFor(sign.transform, "DialogExtendField");
+			Host.Press(UIController._GetDialog("DialogExtendField").transform.Find("ConsumeButton"));
+			Skip(sign.transform, () => ExtendFieldManager.IsExtendNum(id));
+		}
+		var basePoint = UnityEngine.Object.FindObjectOfType<TravelerBasePoint>();
+		var travelers = EL_Singleton<TravelerController>.GetInstance();
+		if (!travelers.IsRepair())
+		{
+			PlayerController.SetMoney(5000);
+			PressFor(basePoint.transform, "DialogRepairTraveler");
+			Host.Press(UIController._GetDialog("DialogRepairTraveler").transform.Find("ConsumeButton"));
+			Skip(basePoint.transform, travelers.IsRepair);
+		}
+		return basePoint;
 	}
 
 	// A press on an island object that opens the dialog: the dialog once it takes presses.

@@ -197,21 +197,19 @@ public partial class GameServer
 		{
 			if (c.me.departSeconds == 0) throw new Refusal(2003, "not away");
 			c.user.departSeconds = 0;
-			int item = travelerBook.FirstOrDefault(i => !c.user.bookItems.Contains(i));
-			if (item == 0) item = travelerBook.Last();
-			c.user.bookItems.Add(item);
+			int item = BookItem(c.user);
 			c.user.travelMails.Insert(0, new TravelMail { id = m_nextMailId++, subject = "TRAVELER_MAIL", body = item.ToString() });
 			foreach (var u in m_users.Values) u.travelers.RemoveAll(t => t.userId == c.user.id);
 			return TravelNya(c.user, new[] { new { type = "ITEM", itemId = item, itemCount = 1 } });
 		};
-		// A nice for a traveler staying here, once: counted for its owner.
+		// A nice for a traveler staying here, once: counted for its owner; the traveler thanks with the next book item.
 		m_api["/user-travel-nya/nice"] = c =>
 		{
 			Traveler t = c.me.travelers.FirstOrDefault(x => x.id == c.I("userTravelNyaId"));
 			if (t == null || c.user.nicedTravelers.Contains(t.id)) throw new Refusal(2003, "no traveler to nice " + c.S("userTravelNyaId"));
 			c.user.nicedTravelers.Add(t.id);
 			Find(t.userId).travelNice++;
-			return new object[0];
+			return new[] { new { type = "ITEM", itemId = BookItem(c.user), itemCount = 1 } };
 		};
 		// A traveler that did its work here leaves and counts as cared for.
 		m_api["/user-travel-nya-port/receive"] = c =>
@@ -243,6 +241,15 @@ public partial class GameServer
 			if (!c.me.bookItems.Contains(c.I("itemId")) || c.I("itemCount") < 1) throw new Refusal(2003, "item " + c.S("itemId") + " not collected");
 			return new { type = "ITEM", itemId = c.I("itemId"), itemCount = 1 };
 		};
+	}
+
+	// The book item the user has not yet (else the last), now held.
+	int BookItem(User u)
+	{
+		int item = travelerBook.FirstOrDefault(i => !u.bookItems.Contains(i));
+		if (item == 0) item = travelerBook.Last();
+		u.bookItems.Add(item);
+		return item;
 	}
 
 	object LockMail(Call c, bool isLock)
