@@ -321,7 +321,7 @@ public class FriendsTests
 		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
 		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "thanks" + State());
 		Host.Press(treasure.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => treasures() == before + 1, 60), "treasure " + treasure.GetState() + " " + before + "/" + treasures() + State());
+		Assert.True(Host.RunUntil(() => treasures() == before + 1, 60), "treasure" + State());
 		var stay = Refresh().others.Single(o => o.islandID == friend);
 		Assert.False(stay.canNice);
 		Assert.Equal(1, stay.goodCount);
