@@ -137,6 +137,26 @@ public static partial class Host
 			}
 			Set(d, "m_mailView", Wire(view, false));
 		}, "CloseButton");
+		// The traveler dictionary: the treasures of the book as icons on its scroller's lines, the counts, the detail view
+		// (an icon's treasure) and the rewards page (hidden).
+		Dialog<TravelerDictionaryDialog>("DialogTravelerDictionary", d =>
+		{
+			d.m_ScrollObj = At(d.transform, "BgBase/Scroller");
+			At(d.transform, "BgBase/Scroller/Lines/Line");
+			Set(d, "m_iconPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var icon = new GameObject("TravelerDictionaryIcon").AddComponent<TravelerDictionaryIcon>();
+				Set(icon, "m_icon", Wire(At(icon.transform, "Icon").AddComponent<ItemIconSprite>(), false));
+				UIButton(icon.gameObject, icon.gameObject, "ButtonReleased");
+				return Wire(icon).gameObject;
+			}));
+			var detail = At(d.transform, "DetailView");
+			Set(d, "m_detailView", detail.transform);
+			Set(d, "m_detail", Wire(At(detail.transform, "Detail").AddComponent<TravelerDictionaryDetail>(), false));
+			var hint = At(d.transform, "Hint");
+			hint.SetActive(false);
+			Set(d, "m_hintDialog", Wire(hint.AddComponent<TravelerDialogDictionaryHint>(), false));
+		}, "CloseButton");
 		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
 	}
 
@@ -207,6 +227,12 @@ public static partial class Host
 			var tap = mailBox.AddComponent<ButtonOnGame>();
 			Set(tap, "callbackObject", travelerBase.gameObject);
 			Set(tap, "method", "OnTappedMailBox");
+			// The traveler dictionary on the base, hidden until unlocked: a tap on it opens the dictionary.
+			var dictionary = travelerBase.transform.Find("dictionary");
+			dictionary.name = "Dictionary";
+			dictionary.localPosition = new Vector3(-1.5f, 1f, 0f);
+			dictionary.gameObject.AddComponent<BoxCollider>();
+			dictionary.gameObject.SetActive(false);
 			// The repair's timer, which a tap during the repair shows on the grow meter.
 			Set(travelerBase.gameObject.AddComponent<TravelerAreaTimer>(), "m_parent", travelerBase);
 		}

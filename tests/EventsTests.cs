@@ -316,7 +316,7 @@ public class EventsTests
 		Assert.False(m_Island.ShopShownAtStart);
 		// Its bubble and its panel each went on at a press.
 		Assert.True(m_Island.TutorialPressed >= 2);
-		Assert.True(TutorialController.IsEnded());
+		Assert.True(TutorialController.IsTutorialEnd("TwiceCrop"));
 		Assert.Equal(TutorialLine.QUIT_TUTORIAL, TutorialSaveManager.GetCurrentTutorialName("Opening.param"));
 		Assert.True(SaveDataManager.IsTutorialEnd("Opening"));
 		Assert.Equal(0, m_Island.BootExceptions);

@@ -251,7 +251,8 @@ public class FriendsTests
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
-	// skipped, it comes home with a treasure of the book and a letter in the mailbox, which a press locks on the server
+	// skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the dictionary, whose tap lists
+	// the book) and a letter in the mailbox, which a press locks on the server
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
@@ -279,6 +280,23 @@ public class FriendsTests
 		Assert.Equal(before + 1, treasures());
 		var travel = Refresh();
 		Assert.Equal(0, travel.self.leaveTime);
+
+		// The first book item home, the dictionary's tutorial speaks and shows the dictionary at the base; tapped, the
+		// dictionary opens on the server's book, and the book's reward for the items collected is given and kept there.
+		Speeches();
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Host.Press(basePoint.transform.Find("Dictionary"));
+		var book = InFront("DialogTravelerDictionary");
+		Assert.Equal(TutorialLine.QUIT_TUTORIAL, TutorialSaveManager.GetCurrentTutorialName("TravelerDictionary.param"));
+		List<Drarivan.Models.TravelerBookItemModel> items = null;
+		new Drarivan.Models.Apis.GetTravelerBook().Request((e, r) => items = r);
+		Assert.True(Host.RunUntil(() => items != null && book.GetComponentsInChildren<TravelerDictionaryIcon>().Length > 0, 300), State());
+		Assert.Equal(items.Select(i => i.item), book.GetComponentsInChildren<TravelerDictionaryIcon>().Select(i => i.GetID()));
+		Drarivan.Models.TravelerBookItemAchievementModel rewards = null;
+		WebRequest.sInstance.ReqTravelerRewardList(r => rewards = r, null);
+		Assert.True(Host.RunUntil(() => rewards != null, 300), IslandFixture.Log);
+		Assert.True(rewards.total[0].accepted);
+		Host.Press(book.Find("CloseButton"));
 
 		// The letter it sent lies in the mailbox, newest first; opened and its lock pressed, the server's mail is locked
 		// (or unlocked).
@@ -312,8 +330,8 @@ public class FriendsTests
 			&& visitor.State != CharacterState.None && !visitor.IsWorking() && Idle(null));
 		Host.Press(visitor.transform);
 		Assert.True(Host.RunUntil(() => IslandFixture.TutorialButton() != null, 90), "speech " + visitor.State + State());
-		// Its speech pressed through (the first press ends the typing, the next the bubble): its dialog opens.
-		for (int i = 0; i < 5 && IslandFixture.TutorialButton() != null; i++) Host.Press(IslandFixture.TutorialButton());
+		// Its speech pressed through: its dialog opens.
+		Speeches();
 		var dialog = InFront("DialogOtherTraveler");
 		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
 		int before = treasures();
@@ -322,6 +340,7 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "thanks" + State());
 		Host.Press(treasure.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => treasures() == before + 1, 60), "treasure" + State());
+		Speeches();
 		var stay = Refresh().others.Single(o => o.islandID == friend);
 		Assert.False(stay.canNice);
 		Assert.Equal(1, stay.goodCount);
@@ -336,6 +355,13 @@ public class FriendsTests
 		EngineLoop.Pause(false);
 		ClosingOthers(() => visitor == null && Idle(null));
 		NoExceptions();
+	}
+
+	// The speech bubbles shown (a traveler's, or the dictionary tutorial's once the first book item is home) pressed through:
+	// the first press ends the typing, the next the bubble.
+	static void Speeches()
+	{
+		for (int i = 0; i < 20 && Host.RunUntil(() => IslandFixture.TutorialButton() != null, 30); i++) Host.Press(IslandFixture.TutorialButton());
 	}
 
 	// The traveler base, its ground opened and the base repaired (its time skipped with ruby on the grow meter).

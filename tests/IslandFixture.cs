@@ -99,11 +99,11 @@ public class IslandFixture : IDisposable
 	/// <summary>Whether the HUD's SHOP button showed on the fresh island, its first tutorial just begun.</summary>
 	public readonly bool ShopShownAtStart;
 
-	/// <summary>Presses through the tutorial that runs (its speech bubbles and panels) until every line has ended; returns the presses.</summary>
+	/// <summary>Presses through the first tutorial (its speech bubbles and panels) until it has ended; returns the presses.</summary>
 	public static int PassTutorial()
 	{
 		int presses = 0;
-		for (int i = 0; i < 100 && !TutorialController.IsEnded(); i++)
+		for (int i = 0; i < 100 && !TutorialController.IsTutorialEnd("TwiceCrop"); i++)
 		{
 			var target = TutorialButton();
 			if (target == null) { Host.RunFrames(5); continue; }

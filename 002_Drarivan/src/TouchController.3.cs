@@ -85,6 +85,7 @@ public partial class TouchController : MonoBehaviour
                         if (_tr.name == "Dictionary")
                         {
                             UIController.OpenTravelerDictionary();
+                            Tutorial_TravelerDictionary.OnTapDictionary();
                         }
                         else
                         {

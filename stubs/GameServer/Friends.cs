@@ -221,7 +221,13 @@ public partial class GameServer
 		m_api["/user-travel-nya-port/assign"] = c => { c.me.assignedAction = c.I("actionType"); return "{}"; };
 		m_api["/user-travel-nya-message/lock"] = c => LockMail(c, true);
 		m_api["/user-travel-nya-message/unlock"] = c => LockMail(c, false);
-		m_api["/data/travel-nya-book"] = c => travelerBook.Select((item, i) => new { id = i + 1, itemId = item }).ToList();
+		var book = travelerBook.Select((item, i) => new { id = i + 1, itemId = item }).ToList();
+		m_api["/data/travel-nya-book"] = c => book;
+		// The traveler is open from the start; /parameter/get carries the book as above (the entries the dictionary lists).
+		functionNotes["TRAVELER"] = true;
+		JsonData param = JsonMapper.ToObject(parameters);
+		param["travelNya"] = JsonMapper.ToObject(JsonMapper.ToJson(new { colors = new object[0], bookItems = book }));
+		parameters = param.ToJson();
 		m_api["/user-travel-nya-book-achievement/index"] = c => new
 		{
 			total = bookAchievements.Select(a => new { id = a.Key, itemCount = a.Value[0], description = string.Empty, accepted = c.me.bookRewarded.Contains(a.Key),
