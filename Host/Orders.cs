@@ -66,6 +66,8 @@ public static partial class Host
 		Dialog<PasswordDialog>("DialogPassword", d => d.m_Password = Keys(d, "InputPassword"), "InputPassword", "OKButton", "CloseButton");
 		// A message with its OK (close) button: the refused password.
 		Dialog<OkDialog>("DialogOk", null, "CloseButton");
+		// A notice with its close button: an exchange's result, a dictionary's reward.
+		Dialog<CommonTextDialog>("DialogCommonText", null, "CloseButton");
 		Dialog<HardProtectionDialog>("DialogHardProtection", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		Dialog<ParentalGateDialog>("DialogParentalGate", d => d.m_InputAnswer = Keys(d, "InputAnswer"), "InputAnswer", "OKButton", "CloseButton");
 		// The title's saving settings: sound and decoration parts.

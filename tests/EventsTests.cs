@@ -304,6 +304,10 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(icon.ItemID) == held + 3, 300), IslandFixture.Log);
 		Assert.Equal(3, PlayerController.GetItemCount(ItemList.PANDACOIN));
 		Assert.True(Host.RunUntil(() => !detail.gameObject.activeSelf, 60));
+		var notice = UIController.GetDialog<CommonTextDialog>("DialogCommonText");
+		Assert.True(Host.RunUntil(() => notice.GetState() == PanelState.OPENED, 120), IslandFixture.Log);
+		Host.Press(notice.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !notice.gameObject.activeSelf, 120));
 		Host.Press(exchange.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 	}

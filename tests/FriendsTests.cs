@@ -286,6 +286,8 @@ public class FriendsTests
 		Speeches();
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Host.Press(basePoint.transform.Find("Dictionary"));
+		// (the reward's notice comes in front of it)
+		Host.Press(InFront("DialogCommonText").Find("CloseButton"));
 		var book = InFront("DialogTravelerDictionary");
 		Assert.Equal(TutorialLine.QUIT_TUTORIAL, TutorialSaveManager.GetCurrentTutorialName("TravelerDictionary.param"));
 		List<Drarivan.Models.TravelerBookItemModel> items = null;
