@@ -125,15 +125,16 @@ public partial class GameServer
 	// event's targets it has reached; answers the presents given.
 	int PointEvent(Call c, string name)
 	{
+		User u = c.me;
 		string key = name + "/" + c.S("key");
 		int points, given;
-		c.me.eventPoints.TryGetValue(key, out points);
-		c.user.eventPoints[key] = points = Math.Max(points, c.I("point"));
-		c.me.eventPresents.TryGetValue(key, out given);
+		u.eventPoints.TryGetValue(key, out points);
+		u.eventPoints[key] = points = Math.Max(points, c.I("point"));
+		u.eventPresents.TryGetValue(key, out given);
 		JsonData e = events["parameters"].Keys.Contains(name) ? events["parameters"][name] : null;
 		for (int due = e == null || (string)e["key"] != c.S("key") ? 0 : e["targets"].Cast<JsonData>().Count(t => (int)t <= points); given < due; given++)
-			c.user.presents.Add(new Present { id = m_nextPresentId++, itemId = (int)events["pointEventPresent"]["itemId"], count = (int)events["pointEventPresent"]["itemCount"], createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
-		return c.user.eventPresents[key] = given;
+			u.presents.Add(new Present { id = m_nextPresentId++, itemId = (int)events["pointEventPresent"]["itemId"], count = (int)events["pointEventPresent"]["itemCount"], createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+		return u.eventPresents[key] = given;
 	}
 
 	// The count events' counts: each event's new total, answered with the presents it has reached.
