@@ -413,14 +413,14 @@ public static partial class Host
 		var tabs = new List<ShopAkindoCDPDialog.TabButtonParts>();
 		for (int i = 0; i < CDP_GENRES; i++)
 		{
-			var tab = CDPButton(i.ToString(), At(select, "Tabs").transform, new Vector3(i * 2f - 2f, 3f, -1f), d, "OnGenreButtonTapped");
+			var tab = Button(i.ToString(), At(select, "Tabs").transform, new Vector3(i * 2f - 2f, 3f, -1f), d.gameObject, "OnGenreButtonTapped").GetComponent<ButtonManager>();
 			tabs.Add(new ShopAkindoCDPDialog.TabButtonParts { parent = tab.transform, button = tab, text = Text(At(tab.transform, "Text")), color = At(tab.transform, "Color").AddComponent<exSpriteBorder>(), stamp = At(tab.transform, "Stamp").AddComponent<Animation>() });
 		}
 		Set(d, "m_TabButtonList", tabs);
 		Set(d, "m_ItemButtonParent", At(select, "Items").transform);
 		Set(d, "m_ItemButtonPrefab", EngineLoop.BuildAsset(() =>
 		{
-			var button = CDPButton("ItemButton", null, Vector3.zero, d, "OnPartsButtonTapped");
+			var button = Button("ItemButton", null, Vector3.zero, d.gameObject, "OnPartsButtonTapped").GetComponent<ButtonManager>();
 			CDPItemParts(button.transform);
 			return button.gameObject;
 		}));
@@ -436,10 +436,10 @@ public static partial class Host
 		Set(d, "m_SelectItemResultParam", Enumerable.Range(0, 4).Select(i => new ShopAkindoCDPDialog.SelectItemResultParam { position = new Vector3(0f, -1f, -1f), scale = 1f / (i + 1) }).ToList());
 		Set(d, "m_ResultBox", At(shown, "Box").transform);
 		// (the right arrow, button 0, turns to the next page; the left one back)
-		var left = CDPButton("LeftArrow", select, new Vector3(-3.5f, 1f, -1f), d, "OnPageButtonTapped");
+		var left = Button("LeftArrow", select, new Vector3(-3.5f, 1f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>();
 		left.ButtonNo = 1;
 		Set(d, "m_SelectItemLeftArrow", left);
-		Set(d, "m_SelectItemRightArrow", CDPButton("RightArrow", select, new Vector3(3.5f, 1f, -1f), d, "OnPageButtonTapped"));
+		Set(d, "m_SelectItemRightArrow", Button("RightArrow", select, new Vector3(3.5f, 1f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>());
 		var info = At(select, "Info").transform;
 		Set(d, "m_SelectModeParts", new ShopAkindoCDPDialog.SelectModeParts
 		{
@@ -451,16 +451,9 @@ public static partial class Host
 		foreach (var mode in new[] { select, result, useRuby })
 		{
 			string method = mode == select ? "OnMainButtonTapped" : mode == result ? "OnResultButtonTapped" : "OnUseRubyButtonTapped";
-			CDPButton(mode == select ? "YesButton" : "BuyButton", mode, new Vector3(1.5f, -3f, -1f), d, method);
-			CDPButton(mode == select ? "NoButton" : "CancelButton", mode, new Vector3(-1.5f, -3f, -1f), d, method);
+			Button(mode == select ? "YesButton" : "BuyButton", mode, new Vector3(1.5f, -3f, -1f), d.gameObject, method);
+			Button(mode == select ? "NoButton" : "CancelButton", mode, new Vector3(-1.5f, -3f, -1f), d.gameObject, method);
 		}
-	}
-
-	static ButtonManager CDPButton(string name, Transform parent, Vector3 position, ShopAkindoCDPDialog d, string method)
-	{
-		var button = Button(name, parent, position, d.gameObject).GetComponent<ButtonManager>();
-		button.MethodToEnded = method;
-		return button;
 	}
 
 	// A part's icon, frame, count and "now" mark.

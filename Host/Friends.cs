@@ -121,7 +121,7 @@ public static partial class Host
 			Set(mails, "m_mailPrefab", EngineLoop.BuildAsset(() =>
 			{
 				var mail = new GameObject("TravelerMail").AddComponent<TravelerMail>();
-				UIButton(mail.gameObject, mail.gameObject, "OnPressed");
+				Button(mail.gameObject, mail.gameObject, "OnPressed");
 				mail.GetComponent<BoxCollider>().size = new Vector3(300f, 80f, 1f);
 				return Wire(mail).gameObject;
 			}));
@@ -147,7 +147,7 @@ public static partial class Host
 			{
 				var icon = new GameObject("TravelerDictionaryIcon").AddComponent<TravelerDictionaryIcon>();
 				Set(icon, "m_icon", Wire(At(icon.transform, "Icon").AddComponent<ItemIconSprite>(), false));
-				UIButton(icon.gameObject, icon.gameObject, "ButtonReleased");
+				Button(icon.gameObject, icon.gameObject, "ButtonReleased");
 				return Wire(icon).gameObject;
 			}));
 			var detail = At(d.transform, "DetailView");
@@ -166,7 +166,7 @@ public static partial class Host
 		return EngineLoop.BuildAsset(() =>
 		{
 			var icon = new GameObject("FriendIslandIcon", typeof(Animation)).AddComponent<FriendIslandIcon>();
-			UIButton(Wire(icon).gameObject, icon.gameObject, "ButtonReleased");
+			Button(Wire(icon).gameObject, icon.gameObject, "ButtonReleased");
 			return icon.gameObject;
 		});
 	}
@@ -188,11 +188,9 @@ public static partial class Host
 		ui.m_ExperienceGauge.AddComponent<MeshRenderer>();
 		At(ui.m_ExperienceGauge.transform, "Experience");
 		Text(At(ui.m_ExperienceGauge.transform, "FriendIslandBG/FriendName"));
-		UIButton(ui.m_LikeButton, ui.gameObject, "PushLikeButton").localPosition = new Vector3(5f, 3f, 0f);
-		UIButton(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").localPosition = new Vector3(5f, 1.5f, 0f);
-		var home = UIButton(new GameObject("HomeButton"), ui.gameObject, "ReturnHome");
-		home.SetParent(ui.transform, false);
-		home.localPosition = new Vector3(5f, 0f, 0f);
+		Button(ui.m_LikeButton, ui.gameObject, "PushLikeButton").transform.localPosition = new Vector3(5f, 3f, 0f);
+		Button(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").transform.localPosition = new Vector3(5f, 1.5f, 0f);
+		Button("HomeButton", ui.transform, new Vector3(5f, 0f, 0f), ui.gameObject, "ReturnHome");
 		// The ship at its anchorage: tapped (its hull a collider the touch takes), it sails off on its voyage clip.
 		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<VoyageClip>() == null))
 		{
@@ -289,17 +287,6 @@ public static partial class Host
 			if (m_Playing && !playing) SendMessage("OnFinishStartVoyage");
 			m_Playing = playing;
 		}
-	}
-
-	// A UI button that sends its press to method on target.
-	static Transform UIButton(GameObject go, GameObject target, string method)
-	{
-		go.AddComponent<BoxCollider>();
-		go.tag = "Button";
-		var button = go.AddComponent<ButtonManager>();
-		button.CallBackClass = target;
-		button.MethodToEnded = method;
-		return go.transform;
 	}
 
 	// The mission board: the component the game finds on it when it is placed, and the farm area's blank touch texture

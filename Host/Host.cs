@@ -359,15 +359,22 @@ public static partial class Host
 		return go.AddComponent<T>();
 	}
 
-	// A button the player presses: its collider under the title camera, a ButtonManager that sends ButtonReleased.
-	static BoxCollider Button(string name, Transform parent, Vector3 position, GameObject callBack)
+	// A button the player presses: its collider, a ButtonManager that sends method (ButtonReleased) to callBack.
+	static BoxCollider Button(string name, Transform parent, Vector3 position, GameObject callBack, string method = "ButtonReleased")
 	{
-		var collider = Add<BoxCollider>(name, parent);
-		collider.transform.localPosition = position;
-		collider.gameObject.tag = "Button";
-		var button = collider.gameObject.AddComponent<ButtonManager>();
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.transform.localPosition = position;
+		return Button(go, callBack, method);
+	}
+
+	static BoxCollider Button(GameObject go, GameObject callBack, string method = "ButtonReleased")
+	{
+		var collider = go.AddComponent<BoxCollider>();
+		go.tag = "Button";
+		var button = go.AddComponent<ButtonManager>();
 		button.CallBackClass = callBack;
-		button.MethodToEnded = "ButtonReleased";
+		button.MethodToEnded = method;
 		return collider;
 	}
 

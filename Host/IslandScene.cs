@@ -72,7 +72,7 @@ public static partial class Host
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
 		// Its ruby button skips the time of what the meter shows. The meter comes up 100 to the left of the tap and 20 below
 		// it (UI units): the button stands where the player tapped.
-		UIButton(uic.m_GrowMeter.m_ShortageButton, uic.m_GrowMeter.gameObject, "ButtonPressed").localPosition = new Vector3(100f, 20f, 0f);
+		Button(uic.m_GrowMeter.m_ShortageButton, uic.m_GrowMeter.gameObject, "ButtonPressed").transform.localPosition = new Vector3(100f, 20f, 0f);
 		uic.m_TreeSignPopup = Wire(Add<ToolPopUp>("TreeSignPopUp", ui.transform));
 		uic.m_AXPopUp = Wire(Add<ToolPopUp>("AXPopUp", ui.transform));
 		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
