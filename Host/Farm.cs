@@ -375,12 +375,12 @@ public static partial class Host
 		return s_UICrop ?? (s_UICrop = EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject));
 	}
 
-	// An experience star: its clips ExpStar_0..3 and the UI star it sends to the meter.
+	// An experience star: its clips ExpStar_0..3 and the UI star (a prefab) it sends to the meter.
+	static GameObject s_UIExpStar;
 	static GameObject ExpStar(string name)
 	{
 		var star = new GameObject(name, typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
-		star.m_UIStarObj = new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation));
-		star.m_UIStarObj.transform.SetParent(star.transform, false);
+		star.m_UIStarObj = s_UIExpStar ?? (s_UIExpStar = EngineLoop.BuildAsset(() => new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation))));
 		return star.gameObject;
 	}
 

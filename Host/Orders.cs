@@ -30,6 +30,9 @@ public static partial class Host
 		{
 			d.m_TargetItemSprite = Add<ItemIconSprite>("TargetItemSprite", d.transform);
 			d.m_TargetItemSprite.gameObject.AddComponent<exSprite>();
+			// The materials short of a facility's or an event building's input: an icon each (Item_0..Item_3) with its count.
+			d.m_FacilityMaterialItems = At(d.transform, "FacilityMaterialItems").transform;
+			for (int i = 0; i < 4; i++) Text(At(ItemIcon("Item_" + i, d.m_FacilityMaterialItems).transform, "CounterBorder/CounterText"));
 			// The ruby shop button, labelled by its RubyText.
 			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));

@@ -164,12 +164,22 @@ public class EventsTests
 		var building = PlaceFromBox(ItemList.UPGRADE_HW17PUMPKIN_1);
 		var upgrade = building.GetComponent<UpgradeEventManager>();
 		Vector2Int coord = building.m_Coord;
-		PlayerController.SetItemCount(ItemList.CORN, 5);
+		PlayerController.SetItemCount(ItemList.CORN, 1);
 
 		// The tap shows the event's steps; the press on the building's own step starts it for its corn, on the server too.
+		// With 1 corn it starts nothing: the caution shows the corn the step asks.
 		Tap(Shown(building));
 		var popUp = UIController.sInstance.m_UpgradeEventPopUpHelper;
 		Assert.True(popUp.gameObject.activeSelf);
+		Host.Press(popUp.m_ItemBox.GetComponentsInChildren<BoxCollider>().Single(c => c.enabled).transform);
+		var caution = UIController.GetDialog<CautionDialog>("DialogCaution");
+		Assert.True(Host.RunUntil(() => caution.GetState() == PanelState.OPENED, 90), IslandFixture.Log);
+		Assert.False(upgrade.IsUpgrading());
+		Assert.Equal("2", caution.m_FacilityMaterialItems.Find("Item_0/CounterBorder/CounterText").GetComponent<TextMesh>().text);
+		Host.Press(caution.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90));
+		PlayerController.SetItemCount(ItemList.CORN, 5);
+		if (!popUp.gameObject.activeSelf) Tap(Shown(building));
 		Host.Press(popUp.m_ItemBox.GetComponentsInChildren<BoxCollider>().Single(c => c.enabled).transform);
 		Assert.True(Host.RunUntil(() => upgrade.IsUpgrading(), 120), IslandFixture.Log);
 		Assert.False(popUp.gameObject.activeSelf);

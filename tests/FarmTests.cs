@@ -431,6 +431,17 @@ public class FarmTests
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+		// The good seed blooms into the pink flower (the server's one weight for it).
+		const ItemList good = ItemList.FLORISTSEEDSPRINGGOOD;
+		PlayerController.AddItemCount(good, 1);
+		Tap(bed);
+		Assert.True(popUp.activeSelf, Front());
+		Drag(popUp.transform.Find(good.ToString()), bed);
+		Assert.True(Host.RunUntil(() => bed.m_GrowState == FlowerBedManager.GrowState.FINISH, (int)(GameController.GetItemParam(good).WaitTime * 30) + 60), Front());
+		Assert.Equal(ItemList.FLOWERPINK, bed.m_GrowItem);
+		int pink = PlayerController.GetItemCount(ItemList.FLOWERPINK);
+		Tap(bed);
+		Assert.Equal(pink + 1, PlayerController.GetItemCount(ItemList.FLOWERPINK));
 
 		// The dictionary, bought and tapped, shows the flower; its photo opens the detail, which takes the first harvest's
 		// achievement gift from the server once (the rubies come with it); opened again, nothing more comes.
@@ -490,11 +501,14 @@ public class FarmTests
 		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
 		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
 		Assert.True(fruits > 0);
-		// Each tap cuts a fruit into the player's items with its experience; cut bare, the release on it opens its pop-up: it
-		// waits for water again (the can dragged onto it, which also closes the pop-up, else left over the screen's middle)
+		// Each tap, late (past the few seconds a star's flight to the meter takes), cuts a fruit into the player's items with its
+		// experience; cut bare, the release on it opens its pop-up: it waits for water again (the can dragged onto it, which also
+		// closes the pop-up, else left over the screen's middle)
+		Host.RunFrames(90);
 		for (int i = 0; i < fruits; i++) Tap(tree);
 		Assert.Equal(apples + fruits, PlayerController.GetItemCount(ItemList.APPLE));
 		Assert.Equal(exp + fruits * GameController.GetItemParam(ItemList.APPLE).ExperiencePoint, PlayerController.GetExperience());
+		Assert.DoesNotContain(tree.m_Fruits, f => f.gameObject.activeSelf);
 		Assert.Equal(TreeManager.TreeState.WAIT, tree.m_State);
 		Assert.True(popUp.activeSelf, Front());
 		FreeCat();
@@ -531,15 +545,26 @@ public class FarmTests
 		var bakery = OpenedBakery(out opened);
 		Assert.Equal(opened + GameController.GetItemParam(ItemList.BAKERY).ExperiencePoint * 10, PlayerController.GetExperience());
 
-		PlayerController.AddItemCount(ItemList.WHEAT, 2);
-		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), bread = PlayerController.GetItemCount(ItemList.BREAD);
+		// Bread takes 2 wheat: with 1 the cook button cooks nothing and the caution shows the wheat short, with its count.
+		PlayerController.SetItemCount(ItemList.WHEAT, 1);
+		int bread = PlayerController.GetItemCount(ItemList.BREAD);
 		Tap(bakery);
 		var panel = ProcessingFacilityUI.sInstance;
 		Assert.True(panel.gameObject.activeSelf, IslandFixture.Log);
 		Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.BREAD)].transform);
 		Assert.Equal(ItemList.BREAD, panel.m_TargetItem);
 		Host.Press(panel.transform.Find("CookButton"));
-		Assert.Equal(wheat - 2, PlayerController.GetItemCount(ItemList.WHEAT));
+		var caution = UIController.GetDialog<CautionDialog>("DialogCaution");
+		Assert.True(Host.RunUntil(() => caution.GetState() == PanelState.OPENED, 90), Front());
+		Assert.Equal(1, PlayerController.GetItemCount(ItemList.WHEAT));
+		var short0 = caution.m_FacilityMaterialItems.Find("Item_0");
+		Assert.True(short0.gameObject.activeSelf && !caution.m_FacilityMaterialItems.Find("Item_1").gameObject.activeSelf);
+		Assert.Equal("1", short0.Find("CounterBorder/CounterText").GetComponent<TextMesh>().text);
+		Host.Press(caution.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90), Front());
+		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		Host.Press(panel.transform.Find("CookButton"));
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
 		float time = GameController.GetItemParam(ItemList.BREAD).WaitTime;
 		RunSeconds(time / 2);
 		Assert.True(bakery.GetCompletionItemCount() == 0, bakery.GetCompletionItemCount() + " done after " + time / 2 + " s" + Front());

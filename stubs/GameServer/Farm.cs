@@ -9,7 +9,7 @@ public partial class GameServer
 	// CatfoodGetItemModel / FlowerSeedGetItemModel types: 1 ruby, 2 coins, else an item by id.
 	const int GIFT_RUBY = 1, GIFT_COIN = 2, GIFT_ITEM = 3;
 	// The client's item ids of the seeds and flowers named here: FLORISTSEEDSPRINGNORMAL (blooms FLOWERRED 212 or FLOWERWHITE
-	// 213), FLORISTSEEDSPRINGGOOD 202 (FLOWERPINK 210).
+	// 213), FLORISTSEEDSPRINGGOOD 202 (FLOWERPINK 223).
 	const int SPRING_SEED = 1141;
 	// The client's ErrorCode for what it has no other code for (unknown gift, taken today).
 	const int ERR_UNKNOWN = 1001;
@@ -44,7 +44,7 @@ public partial class GameServer
 		param["NORMAL_MOLE_SEED_RATE"] = 1.0;
 		param["NORMAL_CRAB_SEED_RATE"] = 1.0;
 		param["FLOWER_POP_RATE"] = JsonMapper.ToObject("[{\"seedId\":" + SPRING_SEED + ",\"flowerWeight\":[{\"flowerId\":212,\"weight\":1},{\"flowerId\":213,\"weight\":1}]},"
-			+ "{\"seedId\":202,\"flowerWeight\":[{\"flowerId\":210,\"weight\":1}]}]");
+			+ "{\"seedId\":202,\"flowerWeight\":[{\"flowerId\":223,\"weight\":1}]}]");
 		parameters = param.ToJson();
 		// The dressmaker's function is open: island 2's broken one may be repaired.
 		functionNotes["DRESSMAKER"] = true;
