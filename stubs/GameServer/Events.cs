@@ -15,9 +15,6 @@ public partial class GameServer
 		public Dictionary<string, int> seeks = new Dictionary<string, int>();
 		public Dictionary<int, int> trades = new Dictionary<int, int>();
 		public Dictionary<string, int> eventPoints = new Dictionary<string, int>(), eventPresents = new Dictionary<string, int>();
-		// The event currency totals the client reported, by event id; the day a friend's island last gave its item, by friend.
-		public Dictionary<int, int> eventCurrencies = new Dictionary<int, int>();
-		public Dictionary<string, DateTime> funassyiDays = new Dictionary<string, DateTime>();
 		// Event upgrades started, by eventUpgradeItemId.
 		public Dictionary<int, DateTime> upgrades = new Dictionary<int, DateTime>();
 	}
@@ -55,18 +52,6 @@ public partial class GameServer
 		m_api["/user-hide-seek/seek"] = Seek;
 		m_api["/exchange/show"] = c => Exchange(c.I("exchangeId"), c.me).ToJson();
 		m_api["/exchange/reward"] = Trade;
-		m_ajax["/event/eventcurrencystatus"] = c =>
-		{
-			c.me.eventCurrencies[c.I("eventId")] = c.I("totalCount");
-			return new { eventId = c.I("eventId"), itemId = c.I("itemId"), count = c.I("count"), totalCount = c.user.eventCurrencies[c.I("eventId")] };
-		};
-		m_ajax["/event/getfunassyiitem"] = c =>
-		{
-			DateTime last;
-			if (c.me.funassyiDays.TryGetValue(c.S("targetUser"), out last) && last == DateTime.Today) throw new Refusal(5001, "already got today");
-			c.user.funassyiDays[c.S("targetUser")] = DateTime.Today;
-			return events["funassyiItem"].ToJson();
-		};
 		m_ajax["/flower/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "FLOWER_POINT_EVENT") };
 		m_ajax["/explorer/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "EXPLORER_POINT_EVENT") };
 		// json: the counts made since the last send, {"<List>":[{"eid","c"}]}.

@@ -1,4 +1,4 @@
-// Stand-in for the game's server, farm and cat paths: cat food and flower seeds found on a friend's island, the customer book's and the flower dictionary's achievements, the flower point event.
+// Stand-in for the game's server, farm and cat paths: cat food found on a friend's island, the customer book's and the flower dictionary's achievements, the flower point event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,8 +6,8 @@ using LitJson;
 
 public partial class GameServer
 {
-	// CatfoodGetItemModel / FlowerSeedGetItemModel types: 1 ruby, 2 coins, else an item by id.
-	const int GIFT_RUBY = 1, GIFT_COIN = 2, GIFT_ITEM = 3;
+	// CatfoodGetItemModel types: 1 ruby, 2 coins.
+	const int GIFT_RUBY = 1, GIFT_COIN = 2;
 	// The client's item ids of the seeds and flowers named here: FLORISTSEEDSPRINGNORMAL (blooms FLOWERRED 212 or FLOWERWHITE
 	// 213), FLORISTSEEDSPRINGGOOD 202 (FLOWERPINK 223).
 	const int SPRING_SEED = 1141;
@@ -20,9 +20,8 @@ public partial class GameServer
 	public Dictionary<string, int[]> catfoods = new Dictionary<string, int[]> { { "CATFOOD", new[] { GIFT_COIN, 100 } }, { "EASTEREGG2016", new[] { GIFT_RUBY, 1 } } };
 
 	/// <summary>
-	/// The seeds a friend's butterfly drops (item ids), one drawn by the visitor's level; each achievement's gift in rubies.
+	/// Each achievement's gift in rubies.
 	/// </summary>
-	public List<int> butterflySeeds = new List<int>();
 	public int achievementGold = 5;
 
 	partial class User
@@ -55,14 +54,6 @@ public partial class GameServer
 			TakeOncePerDay(c.me, c.S("type") + ":" + c.S("targetUser"));
 			if (gift[0] == GIFT_RUBY) c.user.gold += gift[1];
 			return new { type = gift[0], itemId = 0, count = gift[1], text = string.Empty };
-		});
-		m_ajax.Add("/flower/getitem", c =>
-		{
-			if (butterflySeeds.Count == 0) throw new Refusal(ERR_UNKNOWN, "no seeds");
-			TakeOncePerDay(c.me, "flower:" + c.S("targetUser"));
-			int seed = butterflySeeds[c.I("userLevel") % butterflySeeds.Count];
-			c.user.presents.Add(new Present { id = m_nextPresentId++, itemId = seed, count = 1, createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
-			return new { type = GIFT_ITEM, itemId = seed, count = 1 };
 		});
 		// The client sends the ranks from 1; a rank's gift is granted once.
 		m_ajax.Add("/customer/getachieve", c =>
