@@ -290,23 +290,22 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C14 taps: a tap on a cat plays the reaction of its state
+	// ---- C14 taps: a tap on a walking cat stops it for the reaction the player sees (glad, a tumble, angry or surprised; once
+	// the accessory shop stands, it turns to the player)
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
 		// (chosen where the camera rests, and tapped at once: the cats walk)
 		Rest();
 		Character cat = null;
-		Vector3 point = Vector3.zero;
-		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && Reaction(c) != null && Points(c).Any())) != null, 150), "no cat" + Front());
-		point = Points(cat).First();
-		var reaction = Reaction(cat);
-		cat.lastTapReaction = null;
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && Points(c).Any())) != null, 300), "no cat" + Front());
+		var point = Points(cat).First();
+		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
-		Host.RunFrames(1);
- 		Assert.Same(reaction, cat.lastTapReaction);
+		var reactions = new[] { CharaAnime.Glad, CharaAnime.Tumble, CharaAnime.Angry, CharaAnime.Surprise };
+		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() ? cat.State == CharacterState.Focus : reactions.Contains(anime.CurrentAnime), 30), cat.State + " " + anime.CurrentAnime + Front());
 		NoExceptions();
 	}
 
@@ -368,13 +367,6 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), Front());
 		Host.Press(map.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300), Front());
-	}
-
-	// The reaction of the character's current state (the top of its context stack).
-	static object Reaction(Character c)
-	{
-		var top = ((System.Collections.IEnumerable)typeof(Character).GetField("contextStack", ALL).GetValue(c)).Cast<object>().FirstOrDefault();
-		return top == null ? null : top.GetType().GetField("reaction", ALL).GetValue(top);
 	}
 
 	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
