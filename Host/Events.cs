@@ -158,62 +158,24 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
-	// ---- 27 the event facility's panel: the menu (a button an item, with its points; pressed to choose it), the chosen
-	// item's materials and its cook button, the waiting row of frames (each with its fever mark), the ticket button.
+	// ---- 27 the event facility's panel: the menu (a button an item, with its points; the menu in the panel's units), the
+	// ticket button, the fever mark of each frame, the chosen item's cook button.
 	static GameObject EventFacilityPanel()
 	{
-		var ui = new GameObject("EventFacilityPopUp").AddComponent<EventFacilityUI>();
-		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
+		return FacilityPanel<EventFacilityUI, EventFacilityUI.Informations>("EventFacilityPopUp", (ui, i) =>
 		{
 			var menu = At(At(ui.transform, "Menu").transform, "Button_" + i);
-			var button = Button("Button_" + i, menu.transform, Vector3.zero, ui.gameObject);
-			button.size = new Vector3(100f, 100f, 1f);
-			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
-			button.gameObject.AddComponent<exSpriteBorder>();
-			button.gameObject.AddComponent<Animation>();
-			Add<exSpriteBorder>("Bg", button.transform);
-			Add<exSprite>("Item", button.transform).gameObject.AddComponent<MeshRenderer>();
-			Text(At(button.transform, "ItemCount"));
-			foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
-			button.gameObject.AddComponent<EventFacilityButton>();
+			MenuButton<EventFacilityButton>("Button_" + i, menu.transform, Vector3.zero, ui.gameObject, "ButtonReleased").size = new Vector3(100f, 100f, 1f);
 			Text(At(At(menu.transform, "Point").AddComponent<exSpriteBorder>().transform, "Count"));
 			return menu;
-		}).ToArray();
-		At(ui.transform, "Menu").transform.localScale = new Vector3(0.01f, 0.01f, 1f);
-		var buttons = new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" };
-		for (int i = 0; i < buttons.Length; i++) Button(buttons[i], ui.transform, new Vector3(i - 4f, -3f, -1f), ui.gameObject);
-		ui.m_CookButton = ui.transform.Find("CookButton").gameObject;
-		var cook = Wire(ui.m_CookButton.AddComponent<CookButtonAnimationManager>(), false);
-		ui.m_AddPageButton = ui.transform.Find("AddPage").gameObject;
-		ui.m_DegPageButton = ui.transform.Find("DegPage").gameObject;
-		ui.m_ReserveAddSpace = ui.transform.Find("AddSpace").gameObject;
-		ui.m_ReserveShortTimeBtn = ui.transform.Find("ShortTimeBtn").gameObject;
-		ui.m_ReserveAddSpaceRubyFont = Text(At(At(ui.m_ReserveAddSpace.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count"));
-		ui.m_ReserveGrowMeter = At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>();
-		ui.m_ReserveFrameList = Enumerable.Range(0, EventFacilityManager.MAX_FRAME_COUNT + 1).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
-		foreach (var frame in ui.m_ReserveFrameList) At(frame.transform, "Fever").SetActive(false);
-		ui.m_ReserveItemList = ui.m_ReserveFrameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); item.gameObject.AddComponent<MeshRenderer>(); return item; }).ToArray();
-		ui.m_ReserveEffect = EngineLoop.BuildAsset(() => new GameObject("ReserveEffect"));
-		ui.m_Info = new EventFacilityUI.Informations();
-		ui.m_Info.m_GoodsInfromation = Add<Animation>("GoodsInformation", ui.transform).gameObject;
-		ui.m_Info.m_Material = Enumerable.Range(0, 4).Select(i =>
+		}, new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" }, new Vector3(-4f, -3f, -1f), 1f, EventFacilityManager.MAX_FRAME_COUNT + 1, ui =>
 		{
-			var icon = ItemIcon("Material" + i, ui.m_Info.m_GoodsInfromation.transform);
-			Text(At(icon.transform, "Number"));
-			return icon;
-		}).ToArray();
-		ui.m_Info.m_ColorPalettes = new FlowerColorPalette[0];
-		ui.m_Info.m_TargetName = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetName"));
-		ui.m_Info.m_TargetTime = Text(At(ui.m_Info.m_GoodsInfromation.transform, "TargetTime"));
-		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
-		ui.m_Info.m_CookButtonSprite = cook.gameObject.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
-		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
-		Set(ui, "m_UsedMaterials", new Material[0]);
-		ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<EventFacilityReserveAnimation>();
-		Set(ui, "m_EnhanceParticle", EngineLoop.BuildAsset(() => new GameObject("StarParticle", typeof(EllipsoidParticleEmitter), typeof(OneShot))).GetComponent<OneShot>());
-		Wire(ui, false);
-		ui.gameObject.SetActive(false);
-		return ui.gameObject;
+			At(ui.transform, "Menu").transform.localScale = new Vector3(0.01f, 0.01f, 1f);
+			ui.m_CookButton = ui.transform.Find("CookButton").gameObject;
+			foreach (var frame in ui.m_ReserveFrameList) At(frame.transform, "Fever").SetActive(false);
+			ui.m_ReserveEffect = EngineLoop.BuildAsset(() => new GameObject("ReserveEffect"));
+			ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<EventFacilityReserveAnimation>();
+		});
 	}
 
 	// An event facility (the item named as its EVENT_FACILITY_ID): the event's ticket and point items, the finished items it
@@ -227,11 +189,10 @@ public static partial class Host
 		facility.getItem = EngineLoop.BuildAsset(() =>
 		{
 			// (the point item's icon: its own sprite and option, as the flight shrinks and spins them)
-			var drop = new GameObject("GetItem", typeof(exSprite), typeof(MeshRenderer)).AddComponent<UIGetDropItemAnimation>();
-			var icon = drop.gameObject.AddComponent<ItemIconSprite>();
-			drop.thisSprite = icon.sprite = drop.GetComponent<exSprite>();
-			drop.itemOption = icon.option = Add<exSprite>("Option", drop.transform);
-			Wire(icon, false);
+			var icon = ItemIcon("GetItem", null);
+			var drop = icon.gameObject.AddComponent<UIGetDropItemAnimation>();
+			drop.thisSprite = icon.sprite;
+			drop.itemOption = icon.option;
 			return Wire(drop, false).gameObject;
 		});
 		facility.completeItemSettings = new EventFacilityManager.CompleteItemSettings
@@ -247,17 +208,6 @@ public static partial class Host
 		shop.shopActionParam = new[] { new WelsatecShop.ShopActionParam { type = WelsatecShop.ShopActionType.BOOK, path = new Vector3(0.5f, 1f, 0f), index = 3 } };
 		shop.particles = new ParticleEmitter[0];
 		Wire(shop, false);
-	}
-
-	// An item's icon: its sprite and the option sprite beside it.
-	static ItemIconSprite ItemIcon(string name, Transform parent)
-	{
-		var sprite = Add<exSprite>(name, parent);
-		sprite.gameObject.AddComponent<MeshRenderer>();
-		var icon = sprite.gameObject.AddComponent<ItemIconSprite>();
-		icon.sprite = sprite;
-		icon.option = Add<exSprite>("Option", sprite.transform);
-		return Wire(icon, false);
 	}
 
 	static partial void BuildIslandEvents()

@@ -20,9 +20,7 @@ public static partial class Host
 		// The opened can of cat food: the can's look, the item it held and its count.
 		Dialog<NekocanItemDialog>("DialogNekocan", d =>
 		{
-			var icon = Add<ItemIconSprite>("ItemIcon", d.transform);
-			icon.sprite = icon.gameObject.AddComponent<exSprite>();
-			Set(d, "m_ItemIcon", Wire(icon, false));
+			Set(d, "m_ItemIcon", ItemIcon("ItemIcon", d.transform));
 		}, "CloseButton");
 		// The customer book: a photo a customer (its button opens the detail) in rows of five, the counts; the detail's parts, a
 		// rank each.
@@ -31,20 +29,20 @@ public static partial class Host
 			Set(d, "m_ScrollerTrans", At(d.transform, "Scroller").transform);
 			Set(d, "m_RowPosList", new[] { -4f, -2f, 0f, 2f, 4f });
 			Set(d, "m_ColWeight", -2.5f);
-			Set(d, "m_UI", Parts(new CustomerBookDialog.UI(), d.transform));
+			Set(d, "m_UI", GroupParts(new CustomerBookDialog.UI(), d.transform));
 			Set(d, "m_PhotoObjectPrefab", EngineLoop.BuildAsset(() =>
 			{
 				var photo = new GameObject("Photo", typeof(Animation)).AddComponent<CustomerBookDialogPhotoObject>();
 				photo.m_UI.m_Animation = photo.GetComponent<Animation>();
 				photo.m_UI.m_ButtonManager = Button("Photo", photo.transform, Vector3.zero, null).GetComponent<ButtonManager>();
-				Parts(photo.m_UI, photo.transform).m_NewMarkParticle.AddComponent<EllipsoidParticleEmitter>();
+				GroupParts(photo.m_UI, photo.transform).m_NewMarkParticle.AddComponent<EllipsoidParticleEmitter>();
 				return photo.gameObject;
 			}).GetComponent<CustomerBookDialogPhotoObject>());
 		}, "CloseButton");
 		Dialog<CustomerBookDetailDialog>("DialogCustomerBookDetail", d =>
 		{
-			Parts(d.m_UI, d.transform);
-			Parts(d.m_FriendlyBoarder, d.transform);
+			GroupParts(d.m_UI, d.transform);
+			GroupParts(d.m_FriendlyBoarder, d.transform);
 			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });
 			Set(d, "m_SmokeAndColorfulStarParticlePrefab", EngineLoop.BuildAsset(() => new GameObject("SmokeAndColorfulStar")));
 		}, "CloseButton");
@@ -85,18 +83,18 @@ public static partial class Host
 		{
 			Set(d, "m_GatenyanPrefab", EngineLoop.BuildAsset(() => new GameObject("Gatenyan")));
 			var select = d.m_SelectContentsUI = new FacilityEnhanceDetailDialog.SelectContentsUI { m_Base = At(d.transform, "SelectContents") };
-			Parts(select, select.m_Base.transform);
+			GroupParts(select, select.m_Base.transform);
 			foreach (var ability in abilities)
 			{
 				var button = select.m_Base.transform.Find(ability).gameObject;
-				var objects = Parts(new FacilityEnhanceDetailDialog.SelectContentsUI.ButtonObjects { m_Base = button, m_Border = button.AddComponent<exSpriteBorder>() }, button.transform);
+				var objects = GroupParts(new FacilityEnhanceDetailDialog.SelectContentsUI.ButtonObjects { m_Base = button, m_Border = button.AddComponent<exSpriteBorder>() }, button.transform);
 				typeof(FacilityEnhanceDetailDialog.SelectContentsUI).GetField("m_" + new[] { "Coin", "NyanCoin", "ShortenTime", "DropRareItem" }[Array.IndexOf(abilities, ability)] + "Button").SetValue(select, objects);
 			}
 			var power = d.m_PowerUpContentsUI = new FacilityEnhanceDetailDialog.PowerUpContentsUI { m_Base = At(d.transform, "PowerUpContents") };
-			Parts(power, power.m_Base.transform);
+			GroupParts(power, power.m_Base.transform);
 			foreach (var sub in new[] { "Coin", "NyanCoin", "ShortenTime", "DropRareItem" })
 				typeof(FacilityEnhanceDetailDialog.PowerUpContentsUI).GetField("m_" + sub).SetValue(power, new FacilityEnhanceDetailDialog.PowerUpContentsUI.AbilitySubContents { m_Base = At(power.m_Base.transform, sub) });
-			d.m_BlueprintUI = Parts(new FacilityEnhanceDetailDialog.BlueprintCountUI(), At(d.transform, "Blueprint").transform);
+			d.m_BlueprintUI = GroupParts(new FacilityEnhanceDetailDialog.BlueprintCountUI(), At(d.transform, "Blueprint").transform);
 		}, new[] { "CloseButton", "Hint", "PowerUpContents/PowerUpOKButton", "PowerUpContents/PowerUpNGButton" }.Concat(abilities.Select(a => "SelectContents/" + a)).ToArray());
 		// The enhancer's list: a shelf each four facilities, a cell each facility (its icon is the button to its detail, its stars).
 		Dialog<FacilityEnhanceDialog>("DialogFacilityEnhance", d =>
@@ -136,70 +134,85 @@ public static partial class Host
 		}).ToList();
 	}
 
-	// The facility panel: the menu (a button an item, pressed to choose it), the chosen item's materials and its cook button, the
-	// waiting row of frames (each item in work, its meter and timer), the enhance button with its stars.
+	// The facility panel: the menu (a button an item), the enhance button with its stars, the enhance mark of each frame.
 	static GameObject FacilityPanel()
 	{
-		var ui = new GameObject("FacilityPopUp", typeof(Animation)).AddComponent<ProcessingFacilityUI>();
-		ui.m_MenuItemButton = Enumerable.Range(0, 8).Select(i =>
+		return FacilityPanel<ProcessingFacilityUI, ProcessingFacilityUI.Informations>("FacilityPopUp", (ui, i) => MenuButton<FacilityButton>("Menu" + i, At(ui.transform, "Menu").transform, new Vector3(i * 100f - 350f, 150f, -1f), ui.gameObject, null).gameObject,
+			new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Menu/EnhanceButton" }, new Vector3(-350f, -250f, -1f), 100f, ProcessingFacilityManager.MAX_FRAME_COUNT, ui =>
 		{
-			var button = Button("Menu" + i, At(ui.transform, "Menu").transform, new Vector3(i * 100f - 350f, 150f, -1f), ui.gameObject).gameObject;
-			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
-			button.GetComponent<ButtonManager>().MethodToEnded = null;
-			button.AddComponent<exSpriteBorder>();
-			button.AddComponent<Animation>();
-			Add<exSpriteBorder>("Bg", button.transform);
-			Add<exSprite>("Item", button.transform).gameObject.AddComponent<ItemIconSprite>().sprite = button.transform.Find("Item").GetComponent<exSprite>();
-			Text(At(button.transform, "ItemCount"));
-			foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
-			button.AddComponent<FacilityButton>();
-			return button;
-		}).ToArray();
-		var buttons = new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Menu/EnhanceButton" };
+			ui.gameObject.AddComponent<Animation>();
+			ui.m_ReserveEnhanceFrameList = ui.m_ReserveFrameList.Select(f => Add<exSpriteBorder>("EnhanceFrame", f.transform)).ToArray();
+			var enhance = (ProcessingFacilityUI.EnhanceUI)typeof(ProcessingFacilityUI).GetField("m_EnhanceUI", ALL).GetValue(ui);
+			enhance.m_BaseButton = ui.transform.Find("Menu/EnhanceButton").gameObject;
+			foreach (var stars in new[] { "StarsLock", "StarsUnlock" })
+				for (int i = 0; i < 5; i++) Add<exSprite>("Star" + i, At(enhance.m_BaseButton.transform, "EnhanceLevel/" + stars).transform);
+			ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<FacilityReserveAnimation>();
+		});
+	}
+
+	// A facility's panel, the farm's (ProcessingFacilityUI) and the event's (EventFacilityUI): the menu (menu builds button i),
+	// the buttons along its foot (the first at first, step apart), the chosen item's materials and its cook button, the waiting
+	// row of frames (each item in work, its meter and timer); kind adds what the kind has of its own.
+	static GameObject FacilityPanel<T, TInfo>(string name, Func<T, int, GameObject> menu, string[] buttons, Vector3 first, float step, int frames, Action<T> kind) where T : Component where TInfo : new()
+	{
+		var ui = new GameObject(name).AddComponent<T>();
+		Set(ui, "m_MenuItemButton", Enumerable.Range(0, 8).Select(i => menu(ui, i)).ToArray());
 		for (int i = 0; i < buttons.Length; i++)
 		{
 			int slash = buttons[i].LastIndexOf('/');
-			Button(buttons[i].Substring(slash + 1), slash < 0 ? ui.transform : At(ui.transform, buttons[i].Substring(0, slash)).transform, new Vector3(i * 100f - 350f, -250f, -1f), ui.gameObject);
+			Button(buttons[i].Substring(slash + 1), slash < 0 ? ui.transform : At(ui.transform, buttons[i].Substring(0, slash)).transform, first + new Vector3(i * step, 0f, 0f), ui.gameObject);
 		}
-		var cook = ui.transform.Find("CookButton").gameObject.AddComponent<CookButtonAnimationManager>();
-		Wire(cook, false);
-		ui.m_AddPageButton = ui.transform.Find("AddPage").gameObject;
-		ui.m_DegPageButton = ui.transform.Find("DegPage").gameObject;
-		ui.m_ReserveAddSpace = ui.transform.Find("AddSpace").gameObject;
-		ui.m_ReserveShortTimeBtn = ui.transform.Find("ShortTimeBtn").gameObject;
-		ui.m_ReserveAddSpaceRubyFont = Text(At(At(ui.m_ReserveAddSpace.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count"));
-		ui.m_ReserveGrowMeter = At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>();
-		ui.m_ReserveFrameList = Enumerable.Range(0, ProcessingFacilityManager.MAX_FRAME_COUNT).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
-		ui.m_ReserveItemList = ui.m_ReserveFrameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); return item; }).ToArray();
-		ui.m_ReserveEnhanceFrameList = ui.m_ReserveFrameList.Select(f => Add<exSpriteBorder>("EnhanceFrame", f.transform)).ToArray();
-		ui.m_Info = new ProcessingFacilityUI.Informations();
-		ui.m_Info.m_GoodsInfromation = Add<Animation>("GoodsInformation", ui.transform).gameObject;
-		ui.m_Info.m_Material = Enumerable.Range(0, 4).Select(i =>
+		var cook = Wire(ui.transform.Find("CookButton").gameObject.AddComponent<CookButtonAnimationManager>(), false);
+		foreach (var page in new[] { "AddPage", "DegPage" }) Set(ui, "m_" + page + "Button", ui.transform.Find(page).gameObject);
+		var space = ui.transform.Find("AddSpace").gameObject;
+		Set(ui, "m_ReserveAddSpace", space);
+		Set(ui, "m_ReserveShortTimeBtn", ui.transform.Find("ShortTimeBtn").gameObject);
+		Set(ui, "m_ReserveAddSpaceRubyFont", Text(At(At(space.transform, "Ruby").AddComponent<exSpriteBorder>().transform, "Count")));
+		Set(ui, "m_ReserveGrowMeter", At(At(ui.transform, "GrowMeter").transform, "Meter").AddComponent<exSpriteBorder>());
+		var frameList = Enumerable.Range(0, frames).Select(i => Add<exSpriteBorder>("Frame" + i, At(ui.transform, "Reserve").transform)).ToArray();
+		Set(ui, "m_ReserveFrameList", frameList);
+		Set(ui, "m_ReserveItemList", frameList.Select(f => { var item = Add<exSprite>("Item", f.transform); item.gameObject.AddComponent<Animation>(); item.gameObject.AddComponent<MeshRenderer>(); return item; }).ToArray());
+		var info = new TInfo();
+		var goods = Add<Animation>("GoodsInformation", ui.transform).gameObject;
+		Set(info, "m_GoodsInfromation", goods);
+		Set(info, "m_Material", Enumerable.Range(0, 4).Select(i =>
 		{
-			var icon = Add<exSprite>("Material" + i, ui.m_Info.m_GoodsInfromation.transform).gameObject.AddComponent<ItemIconSprite>();
-			icon.sprite = icon.GetComponent<exSprite>();
+			var icon = ItemIcon("Material" + i, goods.transform);
 			Text(At(icon.transform, "Number"));
-			return Wire(icon, false);
-		}).ToArray();
-		ui.m_Info.m_ColorPalettes = new FlowerColorPalette[0];
-		Parts(ui.m_Info, ui.m_Info.m_GoodsInfromation.transform);
-		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
-		ui.m_Info.m_CookButtonSprite = cook.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
-		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
-		var enhance = (ProcessingFacilityUI.EnhanceUI)typeof(ProcessingFacilityUI).GetField("m_EnhanceUI", ALL).GetValue(ui);
-		enhance.m_BaseButton = ui.transform.Find("Menu/EnhanceButton").gameObject;
-		foreach (var stars in new[] { "StarsLock", "StarsUnlock" })
-			for (int i = 0; i < 5; i++) Add<exSprite>("Star" + i, At(enhance.m_BaseButton.transform, "EnhanceLevel/" + stars).transform);
+			return icon;
+		}).ToArray());
+		Set(info, "m_ColorPalettes", new FlowerColorPalette[0]);
+		Set(info, "m_CookButtonText", Text(At(cook.transform, "Text")));
+		var cookSprite = cook.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
+		Set(cookSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		Set(info, "m_CookButtonSprite", cookSprite);
+		Set(ui, "m_Info", GroupParts(info, goods.transform));
 		Set(ui, "m_UsedMaterials", new Material[0]);
-		ui.m_ReserveAnimation = At(ui.transform, "Reserve").AddComponent<FacilityReserveAnimation>();
 		Set(ui, "m_EnhanceParticle", EngineLoop.BuildAsset(() => new GameObject("StarParticle", typeof(EllipsoidParticleEmitter), typeof(OneShot))).GetComponent<OneShot>());
+		kind(ui);
 		Wire(ui, false);
 		ui.gameObject.SetActive(false);
 		return ui.gameObject;
 	}
 
+	// A facility panel's menu button: pressed, it sends ButtonPressed to the panel (released, method); its frame, colour, item
+	// icon, count and level keys; TButton shows the item.
+	static BoxCollider MenuButton<TButton>(string name, Transform parent, Vector3 position, GameObject ui, string method) where TButton : Component
+	{
+		var button = Button(name, parent, position, ui, method);
+		button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+		button.gameObject.AddComponent<exSpriteBorder>();
+		button.gameObject.AddComponent<Animation>();
+		Add<exSpriteBorder>("Bg", button.transform);
+		ItemIcon("Item", button.transform);
+		Text(At(button.transform, "ItemCount"));
+		foreach (var level in new[] { "Key/Star/Level", "Key/Fish/Level" }) Text(At(button.transform, level));
+		button.gameObject.AddComponent<TButton>();
+		return button;
+	}
+
 	// The parts a dialog's serializable group of fields names: each empty one gets a child named after it (a list one a rank).
-	static T Parts<T>(T group, Transform under)
+	static T GroupParts<T>(T group, Transform under)
 	{
 		foreach (var f in typeof(T).GetFields(ALL))
 		{
@@ -334,9 +347,7 @@ public static partial class Host
 		Set(shelf, "m_Items", Enumerable.Range(0, 3).Select(i =>
 		{
 			var box = At(shelf.transform, "Box" + i);
-			var icon = Add<exSprite>("Icon", box.transform).gameObject.AddComponent<ItemIconSprite>();
-			icon.sprite = icon.GetComponent<exSprite>();
-			return new ShutterShelf.Item { box = box, icon = Wire(icon, false), counter = Text(At(box.transform, "Count")) };
+			return new ShutterShelf.Item { box = box, icon = ItemIcon("Icon", box.transform), counter = Text(At(box.transform, "Count")) };
 		}).ToArray());
 		normal.m_ShutterTanaBg.gameObject.SetActive(false);
 		Set(shutter, "m_SortFrameObjects", Enumerable.Range(0, 4).Select(i => At(shutter.transform, "SortFrame" + i)).ToArray());

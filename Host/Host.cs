@@ -359,6 +359,17 @@ public static partial class Host
 		return go.AddComponent<T>();
 	}
 
+	// An item's icon: its sprite and the option sprite beside it.
+	static ItemIconSprite ItemIcon(string name, Transform parent)
+	{
+		var sprite = Add<exSprite>(name, parent);
+		sprite.gameObject.AddComponent<MeshRenderer>();
+		var icon = sprite.gameObject.AddComponent<ItemIconSprite>();
+		icon.sprite = sprite;
+		icon.option = Add<exSprite>("Option", sprite.transform);
+		return Wire(icon, false);
+	}
+
 	// A button the player presses: its collider, a ButtonManager that sends method (ButtonReleased) to callBack.
 	static BoxCollider Button(string name, Transform parent, Vector3 position, GameObject callBack, string method = "ButtonReleased")
 	{
