@@ -69,14 +69,38 @@ public static partial class Host
 		{
 			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
 		}, "ButtonOK", "ButtonByeBye");
-		// The mission board: its list of rows (each a mission's text and progress) and its title (no background art).
+		// The mission board: its list of rows (each a mission's text and progress, and its complete button on the right) on a
+		// scroller that lays them out 2 units apart, and its title (no background art).
 		Dialog<MissionDialog>("DialogMissionBoard", d =>
 		{
-			Set(d, "m_ObjectPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("MissionObject").AddComponent<MissionObject>()).gameObject));
+			Set(d, "m_ObjectPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var row = Wire(new GameObject("MissionObject").AddComponent<MissionObject>());
+				var complete = row.transform.Find("CompleteButton");
+				complete.localPosition = new Vector3(200f, 0f, 0f);
+				Button(complete.gameObject, row.gameObject, "OnPressedComplete").size = new Vector3(100f, 100f, 1f);
+				return row.gameObject;
+			}));
 			d.m_ScrollObj = At(d.transform, "Scroller");
+			d.m_ScrollObj.transform.localScale = Vector3.one * 0.01f;
 			Set(d, "m_scroller", d.m_ScrollObj.transform);
 			foreach (var list in new[] { "m_tabList", "m_dailySprites", "m_eventSprites", "m_normalSprites" })
 				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
+		}, "CloseButton");
+		// A completed mission's notice, opened over the board (its button clear of the board's): its text, the accept and the
+		// error parts, the present box where its reward icons stand, and the icon they copy.
+		Dialog<MissionAcceptDialog>("DialogMissionAccept", d =>
+		{
+			Text(At(d.transform, "MessageText"));
+			At(d.transform, "AchieveAccept/Presentbox");
+			At(d.transform, "AchieveNetworkError");
+			Set(d, "m_rewardItemPrefab", EngineLoop.BuildAsset(() =>
+			{
+				var icon = new GameObject("RewardItem").AddComponent<exSprite>();
+				Set(icon, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+				return icon.gameObject;
+			}));
+			d.transform.Find("CloseButton").localPosition += new Vector3(0f, 6f, 0f);
 		}, "CloseButton");
 		// The own traveler's dialog: its pages (menu, trip times, dressing), each page's numbered buttons pressed to the page.
 		Dialog<MyTravelerDialog>("DialogMyTraveler", d =>

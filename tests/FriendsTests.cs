@@ -220,16 +220,7 @@ public class FriendsTests
 	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
 	{
 		PlayerController.SetMoney(1000);
-		var menu = MyIslandMenu();
-		Host.Press(menu.Find("IslandDecoShop"));
-		var shop = InFront("DialogIslandDecoShop");
-		Assert.True(Host.RunUntil(() => shop.Find("Button1").gameObject.activeSelf, 300), IslandFixture.Log);
-		Host.RunFrames(30);
-		Host.Press(shop.Find("Button1"));
-		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 90), "preview" + State());
-		Host.RunFrames(30);
-		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
-		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
+		BuyFirework("Button1");
 		Assert.Equal(800, PlayerController.GetMoney());
 		var fireworks = MyIsland().fireworks;
 		Assert.True(fireworks.on && fireworks.typeId == 1);
@@ -247,6 +238,21 @@ public class FriendsTests
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		NoExceptions();
+	}
+
+	// A firework bought in the decoration shop from the own island's menu on the island map: its button, then the
+	// preview's OK; the shop closes over the menu.
+	static void BuyFirework(string button)
+	{
+		Host.Press(MyIslandMenu().Find("IslandDecoShop"));
+		var shop = InFront("DialogIslandDecoShop");
+		Assert.True(Host.RunUntil(() => shop.Find(button).gameObject.activeSelf, 300), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(shop.Find(button));
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 90), "preview" + State());
+		Host.RunFrames(30);
+		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
 	}
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
@@ -457,10 +463,11 @@ public class FriendsTests
 	}
 
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
-	// progress; on the server's board each mission counts its own type and target up to its goal; counted and sent, a
-	// mission at its goal is completed and leaves the board, one short of it is refused with the network error
+	// progress; a row short of its goal has no complete button; a firework bought counts the daily mission, and at its
+	// goal its row's complete button completes it on the server: the accept notice shows, the row leaves the board and
+	// the reward is in the present box
 	[Fact]
-	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
+	public void AMissionCountedByAFireworkIsCompletedByItsRowsButtonAndRewarded()
 	{
 		// The board bought in the shop (past the first levels the HUD shows it) and put down where it comes, on free ground.
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
@@ -481,51 +488,74 @@ public class FriendsTests
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
 		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
+		Assert.True(Host.RunUntil(() => MissionController.I.GetMissionList(MissionModel.Category.DAILY) != null, 900), "missions" + State());
 
-		var facilities = FacilityUtil.CountFacilityBits();
-		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
-		bool got = false;
-		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), "missions fetched" + State());
-		var before = counts();
-		PlayerController.AddMoney(30);
-		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
-		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
-		var after = counts();
-		Assert.Equal(Math.Min(100, before[1] + 30), after[1]);
-		Assert.Equal(before[2], after[2]);
-		Assert.Equal(1, after[3]);
-
-		// The player looks at the board and taps it: the board opens on its daily list, the fireworks mission at 1/1.
+		// The player looks at the board and taps it: the board opens on its daily list, its row (the fireworks mission) in
+		// view once the board has scrolled to it.
 		var board = GameController.sInstance.MissionBoardBox.transform.GetChild(0);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		Vector3 view = GameCamera.Get().transform.position;
-		GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, view.z));
-		Host.RunFrames(2);
-		Tap(board);
 		var dialog = UIController.GetDialog<MissionDialog>("DialogMissionBoard");
-		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), "board " + dialog.GetState() + State());
-		var row = dialog.GetComponentsInChildren<MissionObject>().Single();
+		MissionObject row = null;
+		Action open = () =>
+		{
+			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+			GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, GameCamera.Get().transform.position.z));
+			Host.RunFrames(2);
+			Tap(board);
+			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), "board " + dialog.GetState() + State());
+			row = dialog.GetComponentsInChildren<MissionObject>().Single();
+			Vector3 at = Vector3.zero;
+			int still = 0;
+			Assert.True(Host.RunUntil(() => { still = row.transform.position == at ? still + 1 : 0; at = row.transform.position; return still > 10; }, 120), "scrolled" + State());
+		};
+		open();
 		Assert.Equal(3, row.mission.mid);
-		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
-		// The board scrolls to the mission at its goal (one second) before it takes presses again.
-		Host.RunFrames(60);
+		Assert.Equal("0/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
+		// Short of its goal, the row has no complete button.
+		Assert.False(row.transform.Find("CompleteButton").gameObject.activeSelf);
 		Host.Press(dialog.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), "board closed" + State());
-		GameCamera.InstantMove(view);
 
-		got = false;
-		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), "missions sent" + State());
-		bool done = false, refused = false;
-		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
-		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
-		Assert.True(Host.RunUntil(() => done && refused, 900), "completed and refused" + State());
-		Assert.False(counts().ContainsKey(3));
-		// The refusal shows the network error; its OK closes it.
-		var error = InFront("DialogNetworkError");
-		Host.Press(error.Find("OKButton"));
-		Assert.True(Host.RunUntil(() => !error.gameObject.activeSelf && Idle(null), 300), "error closed" + State());
+		// A firework bought (one not in use) counts the daily mission.
+		var fireworks = MyIsland().fireworks;
+		BuyFirework(fireworks.on && fireworks.typeId == 0 ? "Button1" : "Button0");
+		Host.Press(InFront("DialogMyIslandMenu").Find("CloseButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		int presents = Presents().Count;
+
+		// The board again: the row at its goal shows its complete button. The board's open sends the count, which the
+		// server holds before the player presses.
+		open();
+		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
+		for (int i = 0; i < 30 && ServerMission(3).progressCount < 1; i++) Host.RunFrames(10);
+		Assert.Equal(1, ServerMission(3).progressCount);
+		Host.Press(row.transform.Find("CompleteButton"));
+		var accept = InFront("DialogMissionAccept");
+		Assert.True(accept.Find("AchieveAccept").gameObject.activeSelf && !accept.Find("AchieveNetworkError").gameObject.activeSelf);
+		Assert.Empty(dialog.GetComponentsInChildren<MissionObject>());
+		Assert.Null(ServerMission(3));
+		var reward = Presents();
+		Assert.Equal(presents + 1, reward.Count);
+		Assert.Contains(reward, p => p.nm == "0" && p.count == "3");
+		Host.Press(accept.Find("CloseButton"));
+		Host.Press(InFront("DialogMissionBoard").Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && Idle(null), 300), "board closed" + State());
 		NoExceptions();
+	}
+
+	static List<PresentDetailModel> Presents()
+	{
+		PresentListModel list = null;
+		WebRequest.sInstance.GetPresentList(r => list = r);
+		Assert.True(Host.RunUntil(() => list != null, 300), IslandFixture.Log);
+		return list.list;
+	}
+
+	// A mission on the server's board (null once completed), asked as another request would.
+	static Drarivan.Models.MissionModel ServerMission(int id)
+	{
+		Drarivan.Models.Apis.Responses.ChallengeBoardModel kept = null;
+		new Drarivan.Models.Apis.GetMissions(PlayerController.GetLevel(), 0, FacilityUtil.CountFacilityBits()).Request((e, d) => kept = d);
+		Assert.True(Host.RunUntil(() => kept != null, 300), IslandFixture.Log);
+		return kept.missions.FirstOrDefault(m => m.id == id);
 	}
 }

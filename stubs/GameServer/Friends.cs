@@ -11,10 +11,6 @@ public partial class GameServer
 	const int ERR_FRIENDISLAND_ALREADY_REGISTERED = 20004;
 	const int ERR_FRIENDISLAND_LACK_GOLD = 20009;
 	const int ERR_FRIENDISLAND_ALREADY_LIKE = 20013;
-	const int ERR_SNS_TWITTER_ALREADY_DEPOSIT = 25002;
-	// The client's reward types: 2 is coins.
-	const int TWEET_REWARD_TYPE = 2;
-	public int tweetCoins = 100;
 	// A search finds the islands whose geohash shares this many leading characters (about 20 km).
 	const int GEO_PREFIX = 4;
 
@@ -25,26 +21,26 @@ public partial class GameServer
 	public Dictionary<int, int[]> islandDecos = new Dictionary<int, int[]> { { 0, new[] { 0, 3600 } }, { 1, new[] { 0, 7200 } } };
 
 	/// <summary>
-	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal and the items it
-	/// counts (empty: any). Every DEFAULT_PER_TITLE default missions completed raise the board's title.
+	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal, the items it
+	/// counts (empty: any; the client's item ids, here WHEAT 0) and its reward (an item id and count, put in the present box
+	/// on completion). Every DEFAULT_PER_TITLE default missions completed raise the board's title.
 	/// </summary>
 	public List<Mission> missions = new List<Mission>
 	{
-		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100 },
-		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 1 } },
-		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1 },
+		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100, reward = new[] { 0, 5 } },
+		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 0, 5 } },
+		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 0, 3 } },
 	};
 	const int DEFAULT_PER_TITLE = 3;
 	const int MISSION_SECONDS = 24 * 3600;
 
-	public class Mission { public int id, targetCount; public string category, missionType; public int[] targetList = new int[0]; }
+	public class Mission { public int id, targetCount; public string category, missionType; public int[] targetList = new int[0], reward; }
 
 	partial class User
 	{
 		public Dictionary<int, long> missionCounts = new Dictionary<int, long>();
-		public List<int> missionsDone = new List<int>(), achievementsDeposited = new List<int>();
+		public List<int> missionsDone = new List<int>();
 		public string islandName, geoHash;
-		public bool tweetDeposited;
 		public int shopLv, extendFieldLv, decoType;
 		public DateTime decoEnd;
 		public List<int> follows = new List<int>(), likedBy = new List<int>();
@@ -53,7 +49,7 @@ public partial class GameServer
 		public DateTime departedAt;
 		public int departSeconds, travelHeadId, travelBodyId, travelNice, assignedAction = -1;
 		public string travelColor = string.Empty;
-		public List<int> bookItems = new List<int>(), bookRewarded = new List<int>(), nicedTravelers = new List<int>();
+		public List<int> bookItems = new List<int>(), bookRewarded = new List<int>(), bookCollected = new List<int>(), nicedTravelers = new List<int>();
 		public List<TravelMail> travelMails = new List<TravelMail>();
 	}
 
@@ -62,30 +58,31 @@ public partial class GameServer
 
 	/// <summary>
 	/// The traveler book (/data/travel-nya-book): the items (the client's item ids) a traveler brings home, one a trip, in
-	/// this order. Its achievements: by id, how many book items reach it and the item id and count it rewards.
+	/// this order. Its achievements: by id, how many book items reach it and the item id and count it rewards; its
+	/// collections the same, by how many book items the traveler has brought home in all (a repeat too).
 	/// </summary>
 	public List<int> travelerBook = new List<int> { 490, 491 };
 	public Dictionary<int, int[]> bookAchievements = new Dictionary<int, int[]> { { 1, new[] { 1, 490, 1 } }, { 2, new[] { 2, 491, 1 } } };
+	public Dictionary<int, int[]> bookCollections = new Dictionary<int, int[]> { { 1, new[] { 2, 490, 1 } } };
 	long m_nextMailId = 1;
 
 	partial void AddFriendsPaths()
 	{
 		m_ajax["/friend/follow"] = c => Follow(c, false);
-		m_ajax["/friend/forcefollow"] = c => Follow(c, true);
 		m_ajax["/friend/unfollow"] = c => { c.me.follows.Remove(Find(c.I("targetUserId")).id); return new { alreadyFriend = false }; };
 		m_ajax["/friend/remove"] = c => { c.me.follows.Remove(Find(c.I("targetUserId")).id); return "{}"; };
-		m_ajax["/friend/quickpermit"] = c => { Follow(c, true); Find(c.I("targetUserId")).follows.Add(c.me.id); return "{}"; };
+		m_ajax["/friend/quickpermit"] = c =>
+		{
+			Follow(c, true);
+			User inviter = Find(c.I("targetUserId"));
+			if (!inviter.follows.Contains(c.me.id)) inviter.follows.Add(c.me.id);
+			return "{}";
+		};
 		m_ajax["/friend/followlist"] = c =>
 		{
 			c.me.shopLv = c.I("shopLevel");
 			c.me.extendFieldLv = c.I("extendFieldLevel");
 			return new { friends = c.user.follows.Select(id => Island(m_users[id])).ToList(), myIsland = Island(c.user) };
-		};
-		m_ajax["/friend/followerlist"] = c =>
-		{
-			var followers = m_users.Values.Where(u => u.follows.Contains(c.me.id)).ToList();
-			int offset = c.I("offset"), limit = c.I("limit");
-			return new { friends = followers.Skip(offset).Take(limit).Select(u => Island(u)).ToList(), hasNext = offset + limit < followers.Count, followerCount = followers.Count };
 		};
 		// Islands with a name and a backup that the user does not follow yet.
 		m_ajax["/recommenduser/list"] = c => new { randomUsers = Visitable(c.me).Where(u => !c.user.follows.Contains(u.id)).Take(c.I("limit")).Select(u => Island(u)).ToList() };
@@ -115,10 +112,11 @@ public partial class GameServer
 			friend.islands.TryGetValue(1, out island1);
 			friend.islands.TryGetValue(2, out island2);
 			// The client unescapes this reply's text once before it reads it, so the saves inside keep their quotes.
-			return Regex.Escape(JsonMapper.ToJson(new { common = friend.common, island_1 = island1, island_2 = island2, alreadyLike = friend.likedBy.Contains(c.me.id), alreadyFriend = c.user.follows.Contains(friend.id), isCatfood = CatfoodLeft(c.me, friend.id) }));
+			return Regex.Escape(JsonMapper.ToJson(new { common = friend.common, island_1 = island1, island_2 = island2, alreadyLike = friend.likedBy.Contains(c.me.id), alreadyFriend = c.user.follows.Contains(friend.id), isCatfood = CatfoodLeft(c.me, friend.id),
+				isButterfly = FlowerBed(island1) && ButterflyLeft(c.me, friend.id) }));
 		};
 		// The backups hold the divided save only; a single-file save is not kept.
-		m_ajax["/friendisland/getisland"] = m_ajax["/friendisland/getfriendisland"] = c => { throw new Refusal(2003, "no single-file save"); };
+		m_ajax["/friendisland/getisland"] = c => { throw new Refusal(2003, "no single-file save"); };
 		m_ajax["/friendisland/setislanddeco"] = c =>
 		{
 			int[] deco;
@@ -128,13 +126,6 @@ public partial class GameServer
 			c.user.decoType = c.I("islandDecoType");
 			c.user.decoEnd = DateTime.UtcNow.AddSeconds(deco[1]);
 			return new { my = My(c.user), myIsland = Island(c.user) };
-		};
-		// A tweet of the game rewards its coins once.
-		m_ajax["/sns/twitterdeposit"] = c =>
-		{
-			if (c.me.tweetDeposited) throw new Refusal(ERR_SNS_TWITTER_ALREADY_DEPOSIT, "already deposited");
-			c.user.tweetDeposited = true;
-			return new { type = TWEET_REWARD_TYPE, itemId = 0, count = tweetCoins };
 		};
 		m_ajax["/geo/createfriend"] = c => { c.me.geoHash = c.S("hash"); return new { success = true }; };
 		m_ajax["/geo/searchfriend"] = c => new { userList = Visitable(c.me).Where(u => u.geoHash != null && c.S("hash").Length >= GEO_PREFIX
@@ -161,20 +152,10 @@ public partial class GameServer
 				c.user.missionCounts.TryGetValue(c.I("missionId"), out count);
 				if (m == null || count < m.targetCount) throw new Refusal(2003, "mission " + c.S("missionId") + " not completable");
 				c.user.missionsDone.Add(m.id);
+				Give(c.user, "product", m.reward[0], m.reward[1], "MISSION " + m.id);
 				return Board(c.user);
 			};
 		m_api["/mission/archive"] = c => missions.Where(m => c.me.missionsDone.Contains(m.id)).Select(m => MissionModel(m, c.user)).ToList();
-		m_ajax["/achievement/deposit"] = c =>
-		{
-			bool already = c.me.achievementsDeposited.Contains(c.I("id"));
-			if (!already) c.user.achievementsDeposited.Add(c.I("id"));
-			return new { isDeposit = !already, alreadyDeposit = already };
-		};
-		m_api["/user/show"] = c =>
-		{
-			User u = Find(c.I("userId"));
-			return new { user = new { id = u.id }, liked = u.likedBy.Contains(c.me.id), isFriend = c.user.follows.Contains(u.id), catfoods = new string[0], isButterfly = false };
-		};
 	}
 
 	void AddTravelerPaths()
@@ -232,14 +213,17 @@ public partial class GameServer
 		{
 			total = bookAchievements.Select(a => new { id = a.Key, itemCount = a.Value[0], description = string.Empty, accepted = c.me.bookRewarded.Contains(a.Key),
 				rewards = new[] { new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] } } }).ToList(),
-			collect = new object[0],
+			collect = bookCollections.Select(a => new { id = a.Key, collectCount = a.Value[0], description = string.Empty, accepted = c.me.bookCollected.Contains(a.Key),
+				rewards = new[] { new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] } } }).ToList(),
 		};
-		// The rewards of the achievements the book items reach, each once.
+		// The rewards of the achievements and collections the book items reach, each once.
 		m_api["/user-travel-nya-book/reward"] = c =>
 		{
 			var reached = bookAchievements.Where(a => c.me.bookItems.Distinct().Count() >= a.Value[0] && !c.user.bookRewarded.Contains(a.Key)).ToList();
+			var collected = bookCollections.Where(a => c.me.bookItems.Count >= a.Value[0] && !c.user.bookCollected.Contains(a.Key)).ToList();
 			c.user.bookRewarded.AddRange(reached.Select(a => a.Key));
-			return reached.Select(a => new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] }).ToList();
+			c.user.bookCollected.AddRange(collected.Select(a => a.Key));
+			return reached.Concat(collected).Select(a => new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] }).ToList();
 		};
 		// An item's achievement: the count the client holds of a book item, rewarded once it holds one.
 		m_api["/user-travel-nya-book-item-achievement/reward"] = c =>
@@ -287,6 +271,20 @@ public partial class GameServer
 		return new { alreadyFriend = true };
 	}
 
+	// Whether an island's save has a flower bed (FLOWERBED 1135) among its grids, where a friend's butterflies fly.
+	static bool FlowerBed(string island)
+	{
+		try { return JsonMapper.ToObject(island)["map"]["grid2"]["type"].Cast<JsonData>().Any(t => (int)t == 1135); } catch (Exception) { return false; }
+	}
+
+	// Whether the visitor finds butterflies on the friend's island: the flower gift there not yet taken today (kept as
+	// "flower:<friend>" with the cat food's days).
+	static bool ButterflyLeft(User u, int friend)
+	{
+		DateTime last;
+		return !u.friendGifts.TryGetValue("flower:" + friend, out last) || last != DateTime.UtcNow.Date;
+	}
+
 	IEnumerable<User> Visitable(User me)
 	{
 		return m_users.Values.Where(u => u != me && u.islandName != null && u.common != null);
@@ -295,14 +293,14 @@ public partial class GameServer
 	/// <summary>
 	/// FriendListInfoModel: the island's detail (the level from its backup) and its fireworks.
 	/// </summary>
-	static object Island(User u)
+	object Island(User u)
 	{
 		int lv = 0;
 		try { lv = (int)JsonMapper.ToObject(u.common)["user"]["lv"]; } catch (Exception) { }
 		int left = (int)Math.Max(0, (u.decoEnd - DateTime.UtcNow).TotalSeconds);
 		return new
 		{
-			friendDetail = new { userId = u.id, name = u.islandName ?? string.Empty, likeCount = u.likedBy.Count, lv = lv, shopLv = u.shopLv, extendFieldLv = u.extendFieldLv, titleLevel = 0, address = u.id.ToString("D13") },
+			friendDetail = new { userId = u.id, name = u.islandName ?? string.Empty, likeCount = u.likedBy.Count, lv = lv, shopLv = u.shopLv, extendFieldLv = u.extendFieldLv, titleLevel = 1 + DefaultsDone(u) / DEFAULT_PER_TITLE, address = u.id.ToString("D13") },
 			fireworks = new { typeId = u.decoType, on = left > 0, limit = left },
 		};
 	}
@@ -312,7 +310,7 @@ public partial class GameServer
 	/// </summary>
 	object Board(User u)
 	{
-		int done = missions.Count(m => m.category == "DEFAULT" && u.missionsDone.Contains(m.id));
+		int done = DefaultsDone(u);
 		return new
 		{
 			title = new { id = 1 + done / DEFAULT_PER_TITLE, name = "TITLE_" + (1 + done / DEFAULT_PER_TITLE), text = string.Empty, rewards = new object[0] },
@@ -321,11 +319,16 @@ public partial class GameServer
 		};
 	}
 
+	int DefaultsDone(User u)
+	{
+		return missions.Count(m => m.category == "DEFAULT" && u.missionsDone.Contains(m.id));
+	}
+
 	static object MissionModel(Mission m, User u)
 	{
 		long count;
 		u.missionCounts.TryGetValue(m.id, out count);
 		return new { id = m.id, type = m.category, iconName = string.Empty, missionType = m.missionType, description = string.Empty, point = 0, count = count,
-			othersTotalCount = 0, targetList = m.targetList, targetCount = m.targetCount, remainingTime = MISSION_SECONDS, remainingDisplayTime = MISSION_SECONDS, rewards = new object[0], force = false };
+			othersTotalCount = 0, targetList = m.targetList, targetCount = m.targetCount, remainingTime = MISSION_SECONDS, remainingDisplayTime = MISSION_SECONDS, rewards = new[] { new { id = m.reward[0], c = m.reward[1] } }, force = false };
 	}
 }
