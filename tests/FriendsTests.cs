@@ -462,6 +462,27 @@ public class FriendsTests
 		Host.RunFrames(1);
 	}
 
+	// ---- C14 butterflies: a friend whose island has a flower bed (backed up with one) is visited by a player past the
+	// flower bed's level: a butterfly flies there
+	[Fact]
+	public void AFriendsIslandWithAFlowerBedHasAButterfly()
+	{
+		Put(ItemList.FLOWERBED);
+		int level = PlayerController.GetLevel();
+		PlayerController.SetLevel(Math.Max(level, FlowerBedSettings.FLOWERBED_UNLOCK_LV));
+		int friend = Friend("Hanajima", PlayerController.GetMoney());
+		Visit(friend);
+		Assert.True(Host.RunUntil(() => AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>() != null, 300), "no butterfly" + State());
+		var ui = UIController.sInstance;
+		Host.Press(ui.transform.Find("HomeButton"));
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		// The level the other tests found.
+		PlayerController.SetLevel(level);
+		NoExceptions();
+	}
+
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
 	// progress; a row short of its goal has no complete button; a firework bought counts the daily mission, and at its
 	// goal its row's complete button completes it on the server: the accept notice shows, the row leaves the board and
@@ -469,24 +490,7 @@ public class FriendsTests
 	[Fact]
 	public void AMissionCountedByAFireworkIsCompletedByItsRowsButtonAndRewarded()
 	{
-		// The board bought in the shop (past the first levels the HUD shows it) and put down where it comes, on free ground.
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
-		PlayerController.SetMoney(1000);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		// The player scrolls to open ground where nothing stands.
-		var map = MapController.sInstance;
-		var free = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_IsExtended && map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
-			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
-		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
-		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		var shop = InFront("DialogSHOP");
-		ShopItem item = null;
-		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.MISSIONBOARD)) != null, 60), State());
-		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
-		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
-		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
+		Put(ItemList.MISSIONBOARD);
 		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
 		Assert.True(Host.RunUntil(() => MissionController.I.GetMissionList(MissionModel.Category.DAILY) != null, 900), "missions" + State());
 
@@ -540,6 +544,35 @@ public class FriendsTests
 		Host.Press(InFront("DialogMissionBoard").Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && Idle(null), 300), "board closed" + State());
 		NoExceptions();
+	}
+
+	// Bought in the shop (past the first levels the HUD shows it) and put down where it comes: the player first scrolls to
+	// open ground where nothing stands round it (away from the ship), and back after.
+	static void Put(ItemList what)
+	{
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		PlayerController.SetMoney(1000);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		var map = MapController.sInstance;
+		Vector3 view = GameCamera.Get().transform.position;
+		Vector3 ship = ShipController.I.transform.position;
+		var free = map.GetAllGridCoords().First(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null) && !ObjectManager.m_AllObject.Any(o => Mathf.Abs(o.m_Coord.x - c.x) <= 1 && Mathf.Abs(o.m_Coord.y - c.y) <= 1)
+			&& Mathf.Abs(map.GetPositionByCoord(c).x - ship.x) + Mathf.Abs(map.GetPositionByCoord(c).y - ship.y) > 12f);
+		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		var shop = InFront("DialogSHOP");
+		ShopItem item = null;
+		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)what)) != null, 60), State());
+		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
+		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
+		// One more of the same, which the game offers the next frame (a flower bed), is turned down by the cancel button.
+		Host.RunFrames(5);
+		if (TouchController.IsMovingMode()) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving" + State());
+		GameCamera.InstantMove(view);
 	}
 
 	static List<PresentDetailModel> Presents()
