@@ -157,11 +157,13 @@ public class FriendsTests
 
 	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
 	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
-	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens
+	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens; the same invitation
+	// opened and taken again leaves the inviter following the player once
 	[Fact]
 	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
 	{
-		int friend = Friend("Inviter", 100);
+		string cookie;
+		int friend = Friend("Inviter", 100, out cookie);
 		var map = IslandMap().transform;
 		Host.Press(map.Find("AddFriendButton"));
 		var gate = InFront("DialogParentalGate");
@@ -178,12 +180,19 @@ public class FriendsTests
 		Host.Press(line.Find("CloseButton"));
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
-		ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
-			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
-		Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
-		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		for (int taken = 0; taken < 2; taken++)
+		{
+			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+			Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
+			ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
+				&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
+			Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
+			Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		}
+		// The inviter's follows, as its device asks for them (its own island after them): the player once.
+		var theirs = Regex.Matches(Post("/ajax/friend/followlist", ref cookie, "shopLevel", "1", "extendFieldLevel", "0"), "\"userId\":(\\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+		Assert.Equal(2, theirs.Count);
+		Assert.Equal(2, theirs.Distinct().Count());
 		FriendFollowListModel follows = null;
 		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
 		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
