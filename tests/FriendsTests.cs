@@ -157,11 +157,13 @@ public class FriendsTests
 
 	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
 	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
-	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens
+	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens; the same invitation
+	// opened and taken again leaves the inviter following the player once
 	[Fact]
 	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
 	{
-		int friend = Friend("Inviter", 100);
+		string cookie;
+		int friend = Friend("Inviter", 100, out cookie);
 		var map = IslandMap().transform;
 		Host.Press(map.Find("AddFriendButton"));
 		var gate = InFront("DialogParentalGate");
@@ -178,12 +180,19 @@ public class FriendsTests
 		Host.Press(line.Find("CloseButton"));
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
-		ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
-			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
-		Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
-		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		for (int taken = 0; taken < 2; taken++)
+		{
+			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+			Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
+			ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
+				&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
+			Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
+			Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		}
+		// The inviter's follows, as its device asks for them (its own island after them): the player once.
+		var theirs = Regex.Matches(Post("/ajax/friend/followlist", ref cookie, "shopLevel", "1", "extendFieldLevel", "0"), "\"userId\":(\\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+		Assert.Equal(2, theirs.Count);
+		Assert.Equal(2, theirs.Distinct().Count());
 		FriendFollowListModel follows = null;
 		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
 		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
@@ -220,16 +229,7 @@ public class FriendsTests
 	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
 	{
 		PlayerController.SetMoney(1000);
-		var menu = MyIslandMenu();
-		Host.Press(menu.Find("IslandDecoShop"));
-		var shop = InFront("DialogIslandDecoShop");
-		Assert.True(Host.RunUntil(() => shop.Find("Button1").gameObject.activeSelf, 300), IslandFixture.Log);
-		Host.RunFrames(30);
-		Host.Press(shop.Find("Button1"));
-		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 90), "preview" + State());
-		Host.RunFrames(30);
-		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
-		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
+		BuyFirework("Button1");
 		Assert.Equal(800, PlayerController.GetMoney());
 		var fireworks = MyIsland().fireworks;
 		Assert.True(fireworks.on && fireworks.typeId == 1);
@@ -247,6 +247,21 @@ public class FriendsTests
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		NoExceptions();
+	}
+
+	// A firework bought in the decoration shop from the own island's menu on the island map: its button, then the
+	// preview's OK; the shop closes over the menu.
+	static void BuyFirework(string button)
+	{
+		Host.Press(MyIslandMenu().Find("IslandDecoShop"));
+		var shop = InFront("DialogIslandDecoShop");
+		Assert.True(Host.RunUntil(() => shop.Find(button).gameObject.activeSelf, 300), IslandFixture.Log);
+		Host.RunFrames(30);
+		Host.Press(shop.Find(button));
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogPreviewIslandDeco").GetState() == PanelState.OPENED, 90), "preview" + State());
+		Host.RunFrames(30);
+		Host.Press(UIController._GetDialog("DialogPreviewIslandDeco").transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
 	}
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
@@ -456,76 +471,133 @@ public class FriendsTests
 		Host.RunFrames(1);
 	}
 
-	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
-	// progress; on the server's board each mission counts its own type and target up to its goal; counted and sent, a
-	// mission at its goal is completed and leaves the board, one short of it is refused with the network error
+	// ---- C14 butterflies: a friend whose island has a flower bed (backed up with one) is visited by a player past the
+	// flower bed's level: a butterfly flies there
 	[Fact]
-	public void TheTappedMissionBoardListsEachMissionsCountAndOnlyAMissionAtItsGoalIsCompleted()
+	public void AFriendsIslandWithAFlowerBedHasAButterfly()
 	{
-		// The board bought in the shop (past the first levels the HUD shows it) and put down where it comes, on free ground.
+		Put(ItemList.FLOWERBED);
+		int level = PlayerController.GetLevel();
+		PlayerController.SetLevel(Math.Max(level, FlowerBedSettings.FLOWERBED_UNLOCK_LV));
+		int friend = Friend("Hanajima", PlayerController.GetMoney());
+		Visit(friend);
+		Assert.True(Host.RunUntil(() => AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>() != null, 300), "no butterfly" + State());
+		var ui = UIController.sInstance;
+		Host.Press(ui.transform.Find("HomeButton"));
+		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		// The level the other tests found.
+		PlayerController.SetLevel(level);
+		NoExceptions();
+	}
+
+	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
+	// progress; a row short of its goal has no complete button; a firework bought counts the daily mission, and at its
+	// goal its row's complete button completes it on the server: the accept notice shows, the row leaves the board and
+	// the reward is in the present box
+	[Fact]
+	public void AMissionCountedByAFireworkIsCompletedByItsRowsButtonAndRewarded()
+	{
+		Put(ItemList.MISSIONBOARD);
+		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
+		Assert.True(Host.RunUntil(() => MissionController.I.GetMissionList(MissionModel.Category.DAILY) != null, 900), "missions" + State());
+
+		// The player looks at the board and taps it: the board opens on its daily list, its row (the fireworks mission) in
+		// view once the board has scrolled to it.
+		var board = GameController.sInstance.MissionBoardBox.transform.GetChild(0);
+		var dialog = UIController.GetDialog<MissionDialog>("DialogMissionBoard");
+		MissionObject row = null;
+		Action open = () =>
+		{
+			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+			GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, GameCamera.Get().transform.position.z));
+			Host.RunFrames(2);
+			Tap(board);
+			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), "board " + dialog.GetState() + State());
+			row = dialog.GetComponentsInChildren<MissionObject>().Single();
+			Vector3 at = Vector3.zero;
+			int still = 0;
+			Assert.True(Host.RunUntil(() => { still = row.transform.position == at ? still + 1 : 0; at = row.transform.position; return still > 10; }, 120), "scrolled" + State());
+		};
+		open();
+		Assert.Equal(3, row.mission.mid);
+		Assert.Equal("0/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
+		// Short of its goal, the row has no complete button.
+		Assert.False(row.transform.Find("CompleteButton").gameObject.activeSelf);
+		Host.Press(dialog.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), "board closed" + State());
+
+		// A firework bought (one not in use) counts the daily mission.
+		var fireworks = MyIsland().fireworks;
+		BuyFirework(fireworks.on && fireworks.typeId == 0 ? "Button1" : "Button0");
+		Host.Press(InFront("DialogMyIslandMenu").Find("CloseButton"));
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
+		int presents = Presents().Count;
+
+		// The board again: the row at its goal shows its complete button. The board's open sends the count, which the
+		// server holds before the player presses.
+		open();
+		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
+		for (int i = 0; i < 30 && ServerMission(3).progressCount < 1; i++) Host.RunFrames(10);
+		Assert.Equal(1, ServerMission(3).progressCount);
+		Host.Press(row.transform.Find("CompleteButton"));
+		var accept = InFront("DialogMissionAccept");
+		Assert.True(accept.Find("AchieveAccept").gameObject.activeSelf && !accept.Find("AchieveNetworkError").gameObject.activeSelf);
+		Assert.Empty(dialog.GetComponentsInChildren<MissionObject>());
+		Assert.Null(ServerMission(3));
+		var reward = Presents();
+		Assert.Equal(presents + 1, reward.Count);
+		Assert.Contains(reward, p => p.nm == "0" && p.count == "3");
+		Host.Press(accept.Find("CloseButton"));
+		Host.Press(InFront("DialogMissionBoard").Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && Idle(null), 300), "board closed" + State());
+		NoExceptions();
+	}
+
+	// Bought in the shop (past the first levels the HUD shows it) and put down where it comes: the player first scrolls to
+	// open ground where nothing stands round it (away from the ship), and back after.
+	static void Put(ItemList what)
+	{
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.SetMoney(1000);
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		// The player scrolls to open ground where nothing stands.
 		var map = MapController.sInstance;
-		var free = map.GetAllGridCoords().First(c => map.GetMapGrid(c).m_IsExtended && map.GetMapGrid(c).m_ObjectType == MAP_ID.NONE && map.GetObject(c) == null
-			&& map.GetMapGrid(c).m_TileType == MAP_ID.NONE_TILE && !ObjectManager.m_AllObject.Any(o => o.m_Coord == c));
+		Vector3 view = GameCamera.Get().transform.position;
+		Vector3 ship = ShipController.I.transform.position;
+		var free = map.GetAllGridCoords().First(c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null) && !ObjectManager.m_AllObject.Any(o => Mathf.Abs(o.m_Coord.x - c.x) <= 1 && Mathf.Abs(o.m_Coord.y - c.y) <= 1)
+			&& Mathf.Abs(map.GetPositionByCoord(c).x - ship.x) + Mathf.Abs(map.GetPositionByCoord(c).y - ship.y) > 12f);
 		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		var shop = InFront("DialogSHOP");
 		ShopItem item = null;
-		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.MISSIONBOARD)) != null, 60), State());
+		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)what)) != null, 60), State());
 		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
 		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());
-		Assert.Equal(1, GameController.sInstance.MissionBoardBox.transform.childCount);
-
-		var facilities = FacilityUtil.CountFacilityBits();
-		Func<Dictionary<int, long>> counts = () => MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).Concat(MissionController.I.GetMissionList(MissionModel.Category.DAILY)).ToDictionary(m => m.mid, m => m.count);
-		bool got = false;
-		WebRequest.sInstance.ReqGetMissions(facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), "missions fetched" + State());
-		var before = counts();
-		PlayerController.AddMoney(30);
-		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
-		MissionController.I.AddCount(MissionType.FIREWORKS, 1, 3);
-		var after = counts();
-		Assert.Equal(Math.Min(100, before[1] + 30), after[1]);
-		Assert.Equal(before[2], after[2]);
-		Assert.Equal(1, after[3]);
-
-		// The player looks at the board and taps it: the board opens on its daily list, the fireworks mission at 1/1.
-		var board = GameController.sInstance.MissionBoardBox.transform.GetChild(0);
-		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		Vector3 view = GameCamera.Get().transform.position;
-		GameCamera.InstantMove(new Vector3(board.position.x, board.position.y, view.z));
-		Host.RunFrames(2);
-		Tap(board);
-		var dialog = UIController.GetDialog<MissionDialog>("DialogMissionBoard");
-		Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 60), "board " + dialog.GetState() + State());
-		var row = dialog.GetComponentsInChildren<MissionObject>().Single();
-		Assert.Equal(3, row.mission.mid);
-		Assert.Equal("1/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
-		// The board scrolls to the mission at its goal (one second) before it takes presses again.
-		Host.RunFrames(60);
-		Host.Press(dialog.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 60), "board closed" + State());
+		// One more of the same, which the game offers the next frame (a flower bed), is turned down by the cancel button.
+		Host.RunFrames(5);
+		if (TouchController.IsMovingMode()) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 60), "still moving" + State());
 		GameCamera.InstantMove(view);
+	}
 
-		got = false;
-		WebRequest.sInstance.ReqUpdateMissions(MissionController.I.GetMissionList(MissionModel.Category.DAILY), facilities, d => got = true);
-		Assert.True(Host.RunUntil(() => got, 900), "missions sent" + State());
-		bool done = false, refused = false;
-		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DAILY).First(m => m.mid == 3), () => done = true);
-		WebRequest.sInstance.ReqCompleteMission(facilities, MissionController.I.GetMissionList(MissionModel.Category.DEFAULT).First(m => m.mid == 2), null, () => refused = true);
-		Assert.True(Host.RunUntil(() => done && refused, 900), "completed and refused" + State());
-		Assert.False(counts().ContainsKey(3));
-		// The refusal shows the network error; its OK closes it.
-		var error = InFront("DialogNetworkError");
-		Host.Press(error.Find("OKButton"));
-		Assert.True(Host.RunUntil(() => !error.gameObject.activeSelf && Idle(null), 300), "error closed" + State());
-		NoExceptions();
+	static List<PresentDetailModel> Presents()
+	{
+		PresentListModel list = null;
+		WebRequest.sInstance.GetPresentList(r => list = r);
+		Assert.True(Host.RunUntil(() => list != null, 300), IslandFixture.Log);
+		return list.list;
+	}
+
+	// A mission on the server's board (null once completed), asked as another request would.
+	static Drarivan.Models.MissionModel ServerMission(int id)
+	{
+		Drarivan.Models.Apis.Responses.ChallengeBoardModel kept = null;
+		new Drarivan.Models.Apis.GetMissions(PlayerController.GetLevel(), 0, FacilityUtil.CountFacilityBits()).Request((e, d) => kept = d);
+		Assert.True(Host.RunUntil(() => kept != null, 300), IslandFixture.Log);
+		return kept.missions.FirstOrDefault(m => m.id == id);
 	}
 }
