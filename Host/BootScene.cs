@@ -41,7 +41,7 @@ public static partial class Host
 		}).ToArray();
 		strings.SetActive(true);
 		foreach (var t in new[] { typeof(SoundManager), typeof(FunctionController), typeof(ServerParameterController),
-			typeof(TutorialSkipController), typeof(ServerParamManager) })
+			typeof(TutorialSkipController), typeof(ServerParamManager), typeof(EventController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		foreach (var t in new[] { typeof(GameService), typeof(LocationManager), typeof(NativeReceiver), typeof(ShopReceiver) })
 			Object.DontDestroyOnLoad(new GameObject(t.Name).AddComponent(t).gameObject);
@@ -59,6 +59,19 @@ public static partial class Host
 		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
 		Wire(title);
 		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
+		// Its other buttons: the opening movie, the settings, the friend's invitation, the cache clear and the energy saving.
+		var titleButtons = new[] { "PlayMovie", "Config", "Friend", "CacheClear", "Saving" };
+		for (int i = 0; i < titleButtons.Length; i++)
+			Button(titleButtons[i], title.transform, new Vector3(i * 1.5f - 3f, -3.5f, 0f), title.gameObject);
+		// The boot scene's UI root, where the dialogs opened over the agreement and the title go, with the parts of the common
+		// UI the dialog manager finds there and the dimmed background it lays behind an opening dialog; it goes as the game
+		// starts, before the island's own.
+		var bootUI = At(title.transform, "UI");
+		foreach (var part in new[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
+			At(bootUI.transform, "DefaultUI/" + part);
+		Wire(Add<BackGroundAnimation>("DialogBackGround", bootUI.transform));
+		bootUI.AddComponent<Animation>();
+		Set(title, "fallObjectsWhenGameStart", new[] { new Title.FallObjectInfo { obj = bootUI, clip = new AnimationClip(), hideDisplay = true } });
 
 		var agreement = Add<AgreementDialog>("DialogAgreement");
 		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);

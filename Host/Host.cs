@@ -90,9 +90,10 @@ public static partial class Host
 	public static void Boot(string dataFolder)
 	{
 		s_Exceptions = 0;
-		// A start is a new process: the tutorial's button locks are as the game's statics begin.
+		// A start is a new process: the tutorial's button locks and the lasting event controller are as the game's statics begin.
 		TutorialController.ButtonFlag1 = false;
 		TutorialController.IsOrderLineButtonLock = false;
+		EventController.sInstance = null;
 		EngineLoop.SetDataFolder(Path.Combine(dataFolder, "persistent"), Path.Combine(dataFolder, "PlayerPrefs.txt"));
 		// The engine's web requests run side by side, with no per-host connection cap.
 		ServicePointManager.DefaultConnectionLimit = 64;

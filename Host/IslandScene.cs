@@ -64,7 +64,7 @@ public static partial class Host
 		gc.m_BalloonCat = EngineLoop.BuildAsset(() => new GameObject("BalloonCat", typeof(CatBalloonAnimationManager)));
 		Wire(gc);
 		// The EL_Singletons of the island: they read the tables and the save from here on and outlive the scene.
-		foreach (var t in new[] { typeof(AccessoryManager), typeof(EventController), typeof(TravelerController) })
+		foreach (var t in new[] { typeof(AccessoryManager), typeof(TravelerController) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Wire(Add<BackGroundAnimation>("DialogBackGround", ui.transform));
 		var uic = Add<UIController>("UIController", ui.transform);

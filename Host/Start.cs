@@ -14,6 +14,7 @@ public static partial class Host
 		// The server's tables: the login-bonus sheet and the serial codes (item by name, as ItemList writes it).
 		s_Server.loginBonus = DataRows("loginbonus").Select(r => Fill(new GameServer.LoginBonusDay { itemId = ItemId(r) }, r)).ToList();
 		s_Server.serialCodes = DataRows("serialcodes").Select(r => Fill(new GameServer.SerialCode { itemId = ItemId(r) }, r)).ToList();
+		s_Server.news = DataRows("news").Select(r => Fill(new GameServer.News(), r)).ToList();
 		Dialog<ConfigDialog>("DialogConfig", BuildConfig, "CloseButton", "BackButton",
 			"TopGroup/SEButton", "TopGroup/BGMButton", "TopGroup/PushButton", "TopGroup/StopperButton", "TopGroup/SecurityButton", "TopGroup/SNSButton",
 			"TopGroup/UseButton", "TopGroup/RubyButton", "TopGroup/PrivacyButton", "TopGroup/TokuteiButton", "TopGroup/ShikinButton", "TopGroup/HelpButton",
@@ -37,6 +38,18 @@ public static partial class Host
 		// The stars the news dialog throws as it opens and closes.
 		EngineLoop.RegisterResource("Prefabs/DialogNewsStarParticles", () => new GameObject("DialogNewsStarParticles", typeof(ParticleSystem)));
 		Dialog<NewsDialog>("DialogNews", d => d.m_WebViewViewportLandscape = new MarginSet(), "CloseButton");
+		// The settings' pages on the web (terms, help, license ...): the web view it makes as it opens shows the page's address.
+		Dialog<WebViewDialog>("DialogWebView", d =>
+		{
+			d.transform.localPosition = OVER_DIALOG;
+			d.m_WebViewViewportLandscape = new MarginSet();
+		}, "CloseButton");
+		// The title's energy saving: the sound and decoration switches.
+		Dialog<SavingDialog>("DialogSaving", d =>
+		{
+			d.m_SoundButton = OnOff(d, "SoundButton", OnOffButton.ButtonType.SAVING_SOUND);
+			d.m_DecoPartsButton = OnOff(d, "DecoPartsButton", OnOffButton.ButtonType.SAVING_DECO);
+		}, "SoundButton", "DecoPartsButton", "CloseButton");
 		Dialog<SerialInputDialog>("DialogSerialInput", d =>
 		{
 			d.transform.localPosition = OVER_DIALOG;
@@ -55,14 +68,7 @@ public static partial class Host
 
 	static partial void BuildBootStart()
 	{
-		// The agreement's UI root, where the dialogs opened over it go (the account transfer's sign-in), with the parts of the
-		// common UI the dialog manager finds there; it is found only while the agreement shows.
 		var agreement = Object.FindObjectOfType<AgreementDialog>();
-		var ui = At(agreement.transform, "UI").transform;
-		foreach (var part in new[] { "Ruby", "Money", "CatCoin", "EventCurrency", "UIUpgradeEvent" })
-			At(ui, "DefaultUI/" + part);
-		// and the dimmed background it lays behind an opening dialog.
-		Wire(Add<BackGroundAnimation>("DialogBackGround", ui));
 		// The agreement's account transfer button, hidden until /advanced/checkstatus answers open.
 		Object.Destroy(agreement.m_AdvancedButton);
 		agreement.m_AdvancedButton = Button("AdvancedButton", agreement.transform, new Vector3(0f, 2f, 0f), agreement.gameObject).gameObject;
@@ -86,35 +92,36 @@ public static partial class Host
 		return keyboard;
 	}
 
-	static GameObject Part(Component dialog, string path) { return At(dialog.transform, path); }
+	// A switch of a settings dialog, of its kind.
+	static OnOffButton OnOff(Component dialog, string path, OnOffButton.ButtonType type)
+	{
+		var button = At(dialog.transform, path).AddComponent<OnOffButton>();
+		button.m_ButtonType = type;
+		return Wire(button);
+	}
 
 	static void BuildConfig(ConfigDialog d)
 	{
 		d.transform.localPosition = new Vector3(0f, 0f, -1f);
-		d.m_TopGroup = Part(d, "TopGroup");
-		d.m_TopGroupUS = Part(d, "TopGroupUS");
-		d.m_BackButton = Part(d, "BackButton");
-		d.m_SecurityGroup = Part(d, "SecurityGroup");
-		d.m_SetPasswordGroup = Part(d, "SecurityGroup/SetPasswordGroup");
-		d.m_InputPasswordGroup = Part(d, "SecurityGroup/InputPasswordGroup");
-		d.m_PresentBoxButton = Part(d, "TopGroup/PresentBoxButton");
-		d.m_PresentBoxButtonUS = Part(d, "TopGroupUS/PresentBoxButton");
-		d.m_SerialButton = Part(d, "TopGroup/SerialButton");
-		d.m_AchievementButton = Part(d, "TopGroup/AchievementButton");
-		d.m_AdvancedButton = Part(d, "TopGroup/AdvancedButton");
-		d.m_AdvancedButtonUS = Part(d, "TopGroupUS/AdvancedButton");
+		d.m_TopGroup = At(d.transform, "TopGroup");
+		d.m_TopGroupUS = At(d.transform, "TopGroupUS");
+		d.m_BackButton = At(d.transform, "BackButton");
+		d.m_SecurityGroup = At(d.transform, "SecurityGroup");
+		d.m_SetPasswordGroup = At(d.transform, "SecurityGroup/SetPasswordGroup");
+		d.m_InputPasswordGroup = At(d.transform, "SecurityGroup/InputPasswordGroup");
+		d.m_PresentBoxButton = At(d.transform, "TopGroup/PresentBoxButton");
+		d.m_PresentBoxButtonUS = At(d.transform, "TopGroupUS/PresentBoxButton");
+		d.m_SerialButton = At(d.transform, "TopGroup/SerialButton");
+		d.m_AchievementButton = At(d.transform, "TopGroup/AchievementButton");
+		d.m_AdvancedButton = At(d.transform, "TopGroup/AdvancedButton");
+		d.m_AdvancedButtonUS = At(d.transform, "TopGroupUS/AdvancedButton");
 		// Shown once /advanced/checkstatus answers open.
 		d.m_AdvancedButton.SetActive(false);
 		d.m_AdvancedButtonUS.SetActive(false);
 		d.m_NewPassword = Keys(d, "SecurityGroup/SetPasswordGroup/NewPassword");
 		d.m_ConfirmPassword = Keys(d, "SecurityGroup/SetPasswordGroup/ConfirmPassword");
 		d.m_InputPassword = Keys(d, "SecurityGroup/InputPasswordGroup/InputPassword");
-		Func<string, OnOffButton.ButtonType, OnOffButton> onOff = (path, type) =>
-		{
-			var button = Part(d, path).AddComponent<OnOffButton>();
-			button.m_ButtonType = type;
-			return Wire(button);
-		};
+		Func<string, OnOffButton.ButtonType, OnOffButton> onOff = (path, type) => OnOff(d, path, type);
 		d.m_SEButton = onOff("TopGroup/SEButton", OnOffButton.ButtonType.SE);
 		d.m_BGMButton = onOff("TopGroup/BGMButton", OnOffButton.ButtonType.BGM);
 		d.m_PushButton = onOff("TopGroup/PushButton", OnOffButton.ButtonType.PUSH);
@@ -130,11 +137,11 @@ public static partial class Host
 	{
 		d.transform.localPosition = OVER_DIALOG;
 		foreach (var part in new[] { "First", "Encourage", "NyankoEntry", "NyankoRegistered", "ChangePassword" })
-			Set(d, "m_" + part, Part(d, part));
-		d.m_GoogleEntry = Part(d, "GoogleEntry");
-		d.m_Questions = Part(d, "NyankoEntry/Questions");
+			Set(d, "m_" + part, At(d.transform, part));
+		d.m_GoogleEntry = At(d.transform, "GoogleEntry");
+		d.m_Questions = At(d.transform, "NyankoEntry/Questions");
 		d.m_Questions.SetActive(false);
-		d.m_QuestionButton = Part(d, "NyankoEntry/QuestionButton").AddComponent<exSpriteBorder>();
+		d.m_QuestionButton = At(d.transform, "NyankoEntry/QuestionButton").AddComponent<exSpriteBorder>();
 		foreach (var field in new[] { "MailInputButton", "PassWordInputButton", "RePassWordInputButton", "QuestionAnswerInputButton" })
 			Set(d, "m_" + field, Keys(d, "NyankoEntry/" + field));
 		foreach (var field in new[] { "OldPassWordInputButton", "NewPassWordInputButton", "ChangePasswordRePassWordInputButton" })
@@ -143,12 +150,12 @@ public static partial class Host
 
 	static void BuildModelChange(ModelChangeDialog d)
 	{
-		d.m_First = Part(d, "First");
-		d.m_Mail = Part(d, "Mail");
-		d.m_Forget = Part(d, "Forget");
-		d.m_Questions = Part(d, "Forget/Questions");
+		d.m_First = At(d.transform, "First");
+		d.m_Mail = At(d.transform, "Mail");
+		d.m_Forget = At(d.transform, "Forget");
+		d.m_Questions = At(d.transform, "Forget/Questions");
 		d.m_Questions.SetActive(false);
-		d.m_QuestionButton = Part(d, "Forget/QuestionForgetButton").AddComponent<exSpriteBorder>();
+		d.m_QuestionButton = At(d.transform, "Forget/QuestionForgetButton").AddComponent<exSpriteBorder>();
 		d.m_MailInputButton = Keys(d, "Mail/MailInputButton");
 		d.m_PassWordInputButton = Keys(d, "Mail/PassWordInputButton");
 		d.m_ForgetMailInputButton = Keys(d, "Forget/MailForgetInputButton");
@@ -161,7 +168,7 @@ public static partial class Host
 		d.transform.localPosition = OVER_DIALOG;
 		d.m_ButtonList = Enumerable.Range(1, 4).Select(i =>
 		{
-			var slot = Part(d, "Present" + i);
+			var slot = At(d.transform, "Present" + i);
 			slot.AddComponent<PresentDetail>();
 			Text(At(slot.transform, "PresentName"));
 			Text(At(slot.transform, "PresentDetail"));
@@ -170,9 +177,9 @@ public static partial class Host
 			icon.gameObject.AddComponent<ItemIconSprite>();
 			return slot;
 		}).ToArray();
-		d.m_AcceptAllButton = Part(d, "AcceptMultiple");
-		d.m_PageNextButton = Part(d, "PageNext");
-		d.m_PagePrevButton = Part(d, "PagePrev");
+		d.m_AcceptAllButton = At(d.transform, "AcceptMultiple");
+		d.m_PageNextButton = At(d.transform, "PageNext");
+		d.m_PagePrevButton = At(d.transform, "PagePrev");
 	}
 
 	// The bonus sheet: the cat's starting point, the two stamp bases the later days are copied from and the first two days' stamps, each with its
@@ -180,27 +187,27 @@ public static partial class Host
 	// pop-up that shows today's item.
 	static void BuildLoginBonus(LoginBonusDialog d)
 	{
-		d.m_SheetObject = Part(d, "Sheet");
+		d.m_SheetObject = At(d.transform, "Sheet");
 		foreach (var stamp in new[] { "Base1", "Base2", "Bonus_1", "Bonus_2" })
 		{
-			var go = Part(d, "Sheet/" + stamp);
-			Text(Part(go.transform, "Number"));
-			Part(go.transform, "border");
-			Part(go.transform, "Present/Futa");
+			var go = At(d.transform, "Sheet/" + stamp);
+			Text(At(go.transform, "Number"));
+			At(go.transform, "border");
+			At(go.transform, "Present/Futa");
 			var item = Add<exSprite>("GetItem", go.transform);
 			Set(item, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 			item.gameObject.AddComponent<ItemIconSprite>();
-			Text(Part(item, "ItemCount"));
-			Part(item, "BackLight");
+			Text(At(item.transform, "ItemCount"));
+			At(item.transform, "BackLight");
 		}
 		// Where the cat stands before the first day.
-		Part(d, "Sheet/Bonus_0").transform.localPosition = new Vector3(-280f, -120f, -1f);
+		At(d.transform, "Sheet/Bonus_0").transform.localPosition = new Vector3(-280f, -120f, -1f);
 		d.m_SheetObject.transform.Find("Base1").gameObject.SetActive(false);
 		d.m_SheetObject.transform.Find("Base2").gameObject.SetActive(false);
 		d.m_SheetObject.transform.Find("Bonus_2").localPosition = new Vector3(280f, -50f, -1f);
-		d.m_CloseButton = Part(d, "CloseButton");
+		d.m_CloseButton = At(d.transform, "CloseButton");
 		d.m_Cat = Add<exSpriteAnimation>("Cat", d.transform).gameObject;
-		d.m_Star = Part(d, "Star");
+		d.m_Star = At(d.transform, "Star");
 		d.m_Star.AddComponent<exSpriteAnimation>();
 		// The star's camera is the scene's, which the prefab does not hold: none (a camera of its own would stand in the UI).
 		Object.DestroyImmediate(Wire(d.m_Star.AddComponent<Star>()).transform.Find("mainCamera").gameObject);
@@ -208,7 +215,7 @@ public static partial class Host
 		var popup = Add<exSprite>("Item", d.m_ItemDetailPopup.transform);
 		Set(popup, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 		popup.gameObject.AddComponent<ItemIconSprite>();
-		Text(Part(popup, "ItemCount"));
-		Text(Part(popup, "ItemName"));
+		Text(At(popup.transform, "ItemCount"));
+		Text(At(popup.transform, "ItemName"));
 	}
 }

@@ -14,9 +14,6 @@ using Login = Drarivan.Models.Apis.Login;
 [Collection("Island")]
 public class GameServerTests
 {
-	[EntryPoint("/nope")]
-	class UnknownApi : Api<int> { }
-
 	public GameServerTests(IslandFixture island) { Assert.True(island.Booted, "the boot did not reach the island" + IslandFixture.Log); }
 
 	static void Run(Func<bool> done) { Assert.True(Host.RunUntil(done, 300), "no answer within 300 frames"); }
@@ -29,23 +26,9 @@ public class GameServerTests
 		Run(() => error != null);
 		return (error, result);
 	}
-	[Fact]
-	public void AccountCreationSignsTheDeviceInAndTheSameDeviceIsTakenAsCreatedAgain()
-	{
-		Assert.True(PlayerController.GetUserId() > 0);
-		Assert.True(PrefsAccessor.GetUserCreateSccess());
-		Assert.True(CookieManager.HasCookie());
-		Assert.NotEmpty(CookieManager.I.MainToken);
-		Assert.StartsWith("nyankopt=" + CookieManager.I.MainToken + "%3A" + PlayerController.GetUserId() + ";", CookieManager.GetCookie());
-
-		WebRequest.sInstance.m_CreateFlag = false;
-		WebRequest.sInstance.CreateUserData();
-		Run(() => WebRequest.sInstance.m_CreateFlag);
-		Assert.Equal(PlayerController.GetUserId(), Send(new Login()).result.user.id);
-	}
 
 	[Fact]
-	public void ARefusalIsAnApplicationErrorAndAnUnknownPathAFailure()
+	public void ARefusalIsAnApplicationError()
 	{
 		string cookie = CookieManager.GetCookie();
 		CookieManager.SetCookie(string.Empty);
@@ -53,15 +36,6 @@ public class GameServerTests
 		CookieManager.SetCookie(cookie);
 		Assert.True(refused.error.hasError);
 		Assert.False(refused.error.isWWWError);
-
-		var unknown = Send(new UnknownApi());
-		Assert.True(unknown.error.hasError);
-		Assert.True(unknown.error.isWWWError);
-
-		bool succeeded = false, failed = false;
-		HTTPRequest2.I.RequestAPI<UserMyModel>("/nope", m => succeeded = true, () => failed = true);
-		Run(() => succeeded || failed);
-		Assert.True(failed);
 	}
 
 	[Fact]

@@ -85,11 +85,7 @@ public class StartTests
 		return list;
 	}
 
-	static bool Closing(string dialog)
-	{
-		var state = typeof(DialogBase).GetField("m_State", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(UIController._GetDialog(dialog).GetComponent<DialogBase>()).ToString();
-		return state.Contains("CLOSE");
-	}
+	static bool Closing(string dialog) { return UIController._GetDialog(dialog).GetComponent<DialogBase>().GetState() >= PanelState.START_CLOSE; }
 
 	// A dialog closed with its close button, once it is in front.
 	internal static void Close(string dialog)
@@ -194,6 +190,32 @@ public class StartTests
 		NoExceptions();
 	}
 
+	// ---- L36 settings: the push switch hands the device's token and choice to the server; Help shows its page in the web view
+	[Fact]
+	public void ThePushSwitchReachesTheServerAndHelpOpensItsPageInTheWebView()
+	{
+		int level = PlayerController.GetLevel();
+		// Push is offered from its level on.
+		PlayerController.SetLevel(PlayerController.UNLOCK_NOTIFY_LEVEL);
+		OpenConfig();
+		foreach (bool on in new[] { !PrefsAccessor.GetUsePush(), PrefsAccessor.GetUsePush() })
+		{
+			Shown("DialogConfig", "TopGroup/PushButton");
+			Press("DialogConfig", "TopGroup/PushButton");
+			for (int i = 0; i < 10 && Send(new Login()).user.setting.useNotify != on; i++) Host.RunFrames(10);
+			Assert.Equal(on, Send(new Login()).user.setting.useNotify);
+		}
+		Press("DialogConfig", "TopGroup/HelpButton");
+		Shown("DialogWebView", "CloseButton");
+		var page = UIController.GetDialog<WebViewDialog>("DialogWebView").m_WebViewObject;
+		Assert.True(page.visibility);
+		Assert.EndsWith("/help/inquiry", page.url);
+		Close("DialogWebView");
+		Close("DialogConfig");
+		PlayerController.SetLevel(level);
+		NoExceptions();
+	}
+
 	// ---- A5 going to the background saves and backs up to the server (the reload from it: StartTestsOnTheirOwnStarts)
 	[Fact]
 	public void GoingToTheBackgroundBacksTheSaveUpToTheServer()
@@ -221,9 +243,9 @@ public class StartTests
 	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
-		// A day passes and a news item is published.
-		Host.Server.clock += TimeSpan.FromDays(1);
-		Host.Server.latestNewsId = PlayerController.GetLatestNewsId() + 1;
+		// The server's calendar comes to the day its latest news item is published.
+		Host.Server.clock = Host.Server.news.Max(n => n.date) - DateTime.Now.Date;
+		Assert.True(Host.Server.latestNewsId > PlayerController.GetLatestNewsId());
 		long money = PlayerController.GetMoney();
 		int ruby = PlayerController.GetRuby();
 		int presents = Presents().list.Count;
@@ -357,6 +379,51 @@ public class StartTestsOnTheirOwnStarts
 			File.WriteAllText(file, "size[6]broken");
 	}
 
+	// Pressed until done, as the player presses again a button that took no press yet.
+	static void PressUntil(Transform button, Func<bool> done)
+	{
+		for (int i = 0; i < 30 && !done(); i++)
+		{
+			Host.Press(button);
+			Host.RunUntil(done, 10);
+		}
+		Assert.True(done(), button.name + IslandFixture.Log);
+	}
+
+	// ---- The title: the player agrees, then opens the settings and the energy saving from the title's buttons
+	[Fact]
+	public void TheTitlesSettingsAndEnergySavingOpenOverTheTitleAndKeepTheirSwitches()
+	{
+		Host.PlayBoot = false;
+		try
+		{
+			Boot(NewFolder());
+			Func<AgreementDialog> agreement = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>();
+			// Shown, unticked.
+			Assert.True(Host.RunUntil(() => agreement() != null && agreement().gameObject.activeInHierarchy && !agreement().CheckIcon.activeSelf, 600), IslandFixture.Log);
+			PressUntil(agreement().transform.Find("CheckBox"), () => agreement().CheckIcon.activeSelf);
+			Host.Press(agreement().transform.Find("AgreeButton"));
+			Assert.True(Host.RunUntil(() => WebRequest.sInstance.m_CreateFlag, 300), "agreed" + IslandFixture.Log);
+			Func<string, bool> open = d => UIController._GetDialog(d) != null && UIController._GetDialog(d).activeSelf;
+			var title = Title.sInstance.transform;
+			bool se = PrefsAccessor.GetUseSE(), sound = PrefsAccessor.GetSavingSound();
+			PressUntil(title.Find("Config"), () => open("DialogConfig"));
+			StartTests.Shown("DialogConfig", "TopGroup/SEButton");
+			StartTests.Press("DialogConfig", "TopGroup/SEButton");
+			Assert.Equal(!se, PrefsAccessor.GetUseSE());
+			StartTests.Close("DialogConfig");
+			PressUntil(title.Find("Saving"), () => open("DialogSaving"));
+			StartTests.Shown("DialogSaving", "SoundButton");
+			StartTests.Press("DialogSaving", "SoundButton");
+			Assert.Equal(!sound, PrefsAccessor.GetSavingSound());
+			StartTests.Close("DialogSaving");
+		}
+		finally { Host.PlayBoot = true; }
+		// Then Start, and the island.
+		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
+		Stop();
+	}
+
 	[Fact]
 	public void ASecondStartLogsInToTheSameUserOnABrokenSaveAndAnotherDeviceTakesTheAccountOver()
 	{
@@ -402,6 +469,10 @@ public class StartTestsOnTheirOwnStarts
 				StartTests.Press("DialogModelChange", "Mail/LoginButton");
 				Host.RunFrames(60);
 				Assert.Equal(password == "shiro123", WebRequest.sInstance.m_CreateFlag);
+				if (password == "shiro123") continue;
+				// The refusal's notice over the agreement, closed with its OK button.
+				Assert.Equal("DialogNetworkError", Singleton<DialogManager>.I.ForefrontPanel?.name);
+				StartTests.CloseError();
 			}
 		}
 		finally { Host.PlayBoot = true; }

@@ -66,10 +66,12 @@ public static class CampaignDecoPartsController
 
 	/// <summary>
 	/// Before any word from the server the Snoopy parts leave the season shelf; the shop list (or, offline, the saved
-	/// one) puts back those on sale.
+	/// one) puts back those on sale. The item table comes with the island: before it (the lasting EventController wakes in the
+	/// boot scene) there is nothing to move.
 	/// </summary>
 	public static void CheckSnoopyDecoparts()
 	{
+		if (GameController.sInstance == null) return;
 		ItemListParam items = GameController.sInstance.m_ItemList;
 		for (int i = 0; i < items.Param.Length; i++)
 		{

@@ -1211,7 +1211,8 @@ public class EventController : EL_Singleton<EventController>
 			return;
 		}
 
-		if (!FriendIslandController.In())
+		// The event currency UI is the island's: none in the boot scene, where this lasting controller wakes.
+		if (!FriendIslandController.In() && UIController.sInstance != null)
 		{
 			UIController.sInstance.DisableEventCurrencyUI();
 		}
@@ -1225,7 +1226,8 @@ public class EventController : EL_Singleton<EventController>
 			return;
 		}
 
-		if (!FriendIslandController.In())
+		// The event currency UI is the island's: none in the boot scene, where this lasting controller wakes.
+		if (!FriendIslandController.In() && UIController.sInstance != null)
 		{
 			UIController.sInstance.DisableEventCurrencyUI();
 		}

@@ -6,6 +6,8 @@ public static class NetworkNative
 {
     //シミュレート時の端末ID保存キー
     const string DEVICE_ID_KEY = "SimulatedUniqueDeviceId";
+    //シミュレート時のプッシュ通知登録ID保存キー
+    const string REGISTRATION_ID_KEY = "SimulatedRegistrationId";
 
     //Androidのみ
     static int versionCode = 1;
@@ -56,10 +58,20 @@ public static class NetworkNative
     /// <summary>
     /// プッシュ通知の登録IDを発行する。結果は NativeReceiver.setGCMRegistrationId に届く
     /// </summary>
+    /// <remarks>
+    /// Simulated: made once as a new GUID and kept in PlayerPrefs, as the device id is, and handed on at once.
+    /// </remarks>
     public static void createRegistrationId()
     {
         if (!Property.release)
         {
+            string id = PlayerPrefs.GetString(REGISTRATION_ID_KEY, string.Empty);
+            if (string.IsNullOrEmpty(id))
+            {
+                id = System.Guid.NewGuid().ToString("N");
+                PlayerPrefs.SetString(REGISTRATION_ID_KEY, id);
+            }
+            Singleton<NativeReceiver>.I.setGCMRegistrationId(id);
             return;
         }
         AndroidJavaClass obj = new AndroidJavaClass(Property.BundleIdentifier + ".NetworkHelper");

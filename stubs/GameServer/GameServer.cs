@@ -137,8 +137,6 @@ public partial class GameServer
 	/// </summary>
 	public Dictionary<string, Dictionary<string, int>> assets = new Dictionary<string, Dictionary<string, int>>();
 
-	public int latestNewsId;
-
 	/// <summary>
 	/// /tutorialskip/getskipnote: by tutorial name, the users who may skip it.
 	/// </summary>

@@ -23,6 +23,14 @@ public partial class GameServer
 	/// <summary>The serial codes the server takes.</summary>
 	public List<SerialCode> serialCodes = new List<SerialCode>();
 
+	/// <summary>A news item and the day it is published.</summary>
+	public class News { public int id; public DateTime date; }
+
+	/// <summary>The news; the login bonus's reply points to the latest one published by the server's calendar.</summary>
+	public List<News> news = new List<News>();
+
+	public int latestNewsId { get { DateTime today = (DateTime.Now + clock).Date; return news.Where(n => n.date <= today).Select(n => n.id).DefaultIfEmpty(0).Max(); } }
+
 	/// <summary>How far this server's calendar runs ahead of the machine's clock (the login bonus counts its days).</summary>
 	public TimeSpan clock;
 
