@@ -1,4 +1,4 @@
-// The start, start area: the settings dialog with the account transfer dialogs, the present box, the login bonus, the news and the serial code dialogs, the boot scene's UI root and the ship's animation.
+// The start, start area: the settings dialog with the account transfer dialogs, the present box, the login bonus, the news, the serial code, web view and energy saving dialogs, the agreement's transfer button and the ship's animation.
 using System;
 using System.Linq;
 using UnityEngine;
