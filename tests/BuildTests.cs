@@ -89,7 +89,7 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 60));
 		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
-		UIController.CloseShopAkindoDialog();
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_NotBuyButton.transform);
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
 		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));

@@ -281,10 +281,7 @@ public class FarmTests
 		Host.RunFrames(150);
 		Assert.Equal(10, PlayerController.GetMoney());
 		Assert.Equal(cats + 1, PlayerController.GetAllCatCount());
-		// The caution closed by its button, the merchant (its not-buy button is hidden for a purchase and it has no close
-		// button) by the game's own close, the shop by its button.
-		Close();
-		UIController.CloseShopAkindoDialog();
+		// The caution, the merchant (its not-buy button) and the shop closed by their buttons.
 		Close();
 		Assert.False(UnityEngine.Object.FindObjectsOfType<DialogBase>().Any(d => d.gameObject.activeInHierarchy && d.GetState() == PanelState.OPENED), "left open" + Front());
 		NoExceptions();

@@ -283,9 +283,9 @@ public class ShopAkindoDialog : DialogBase
 		// 共通処理
 		ItemListParam itemParam = GameController.sInstance.m_ItemList;
 
-		if(type == AkindoShopType.FacilityToDecoDepot)
+		if(type == AkindoShopType.Purchase || type == AkindoShopType.AkindoPurchase || type == AkindoShopType.FacilityToDecoDepot)
 		{
-			// 施設アイテムをデコパーツに変換
+			// 購入、施設アイテムをデコパーツに変換
 			SetDialog(itemParam, item, type, extendCruiseShip);
 		}
 		else if(type == AkindoShopType.FacilitySoldOut)
