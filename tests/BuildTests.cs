@@ -114,10 +114,7 @@ public class BuildTests
 		Assert.True(Host.RunUntil(Moving, 60));
 		Assert.Null(MapController.sInstance.GetObject(bench.m_Coord));
 
-		int ruby = -1;
-		new AddGold { itemCount = price }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
-		DecidedForRuby(bench, ruby, price);
+		DecidedForRuby(bench, AddGold(price), price);
 		NoExceptions();
 	}
 
@@ -230,13 +227,22 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B9 custom deco parts: a part chosen in each genre, the missing parts' ruby taken on the server; it stands with them
+	// The server's rubies after the debug API's add (a negative one takes them away).
+	static int AddGold(int count)
+	{
+		int ruby = -1;
+		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		return ruby;
+	}
+
+	// ---- B9 custom deco parts: a part chosen in each genre; with no rubies on the server the decide is refused with the
+	// ruby caution and the house stays in hand, off the map; with enough, the missing parts' ruby is taken on the server
+	// and it stands with them
 	[Fact]
 	public void ACustomDecoItemStandsWithTheChosenPartsAndTheirRubyLeavesTheServer()
 	{
-		int ruby = -1;
-		new AddGold { itemCount = 20 }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		AddGold(-AddGold(0));
 		OverFreeGround();
 		TapInShop(ItemList.EUROPEANHOUSE, "DialogSHOPAkindoCDP");
 		var merchant = Dialog("DialogSHOPAkindoCDP").transform;
@@ -252,7 +258,13 @@ public class BuildTests
 		Host.Press(merchant.Find("ResultMode/BuyButton"));
 		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		DecidedForRuby(house, ruby, price);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 120), "no caution" + IslandFixture.Log);
+		Assert.True(Dialog("DialogCaution").GetComponent<CautionDialog>().m_AddRubyButton.activeInHierarchy);
+		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Moving, 60));
+		Assert.Null(MapController.sInstance.GetObject(house.m_Coord));
+		DecidedForRuby(house, AddGold(price + 20), price);
 		Assert.Equal(new[] { ItemList.BRICKHOUSE, ItemList.WOODHOUSE }, house.GetComponent<CustomDecoPartsObject>().GetSubObjectsItem().ToArray());
 		NoExceptions();
 	}

@@ -21,11 +21,11 @@ public partial class GameServer
 	partial void AddBuildPaths()
 	{
 		// A custom deco item's missing parts: their ruby price ("gold" of price) checked against the user's gold, and
-		// taken from it when doConsume; too little is refused.
+		// taken from it when doConsume; too little is refused with the missing amount.
 		m_api.Add("/building/buy", c =>
 		{
 			int price = (int)JsonMapper.ToObject(c.S("price"))["gold"];
-			if (c.me.gold < price) throw new Refusal(ERR_GOLD_LACK_GOLD, "lack of gold");
+			if (c.me.gold < price) throw new Refusal(ERR_GOLD_LACK_GOLD, (price - c.me.gold).ToString());
 			if (c.B("doConsume")) c.me.gold -= price;
 			return "{}";
 		});

@@ -378,7 +378,8 @@ public partial class GameServer
 		catch (Refusal e)
 		{
 			body = ajax ? JsonMapper.ToJson(new { error = new[] { e.code.ToString(), e.Message } })
-				: JsonMapper.ToJson(new { error = new { type = "CRITICAL", message = e.Message } });
+				// An Api refusal of too little gold names the missing amount, which the client shows in its ruby caution.
+				: JsonMapper.ToJson(new { error = new { type = e.code == ERR_GOLD_LACK_GOLD ? "SHORTAGE_GOLD" : "CRITICAL", message = e.Message } });
 		}
 		catch (Exception e)
 		{
