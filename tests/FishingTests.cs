@@ -437,10 +437,16 @@ public class FishingTests
 		Host.Press(FisheryController.GetUsingBoatTransform());
 		var popup = UIController.sInstance.m_FisheryPopUp.transform;
 		Assert.True(popup.gameObject.activeSelf, "pop-up" + IslandFixture.Log);
+		// It takes the boat's repair materials, held through the game's own setter.
+		var boat = fishery.GetUsingBoatParamByName();
+		var row = GameController.GetItemParam(boat.Name);
+		PlayerController.AddItemCount(row.Material_0, row.MaterialCount_0);
+		PlayerController.AddItemCount(row.Material_1, row.MaterialCount_1);
+		int held = PlayerController.GetItemCount(row.Material_0);
 		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
 		Host.Press(popup.Find("Info/RepairButton"));
 		Assert.True(FisheryManager.IsUsingBoatRepairing(), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		var boat = fishery.GetUsingBoatParamByName();
+		Assert.Equal(held - row.MaterialCount_0, PlayerController.GetItemCount(row.Material_0));
 		Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing(), 30 * ((int)boat.RepairTime + 5)), "repaired" + IslandFixture.Log);
 		Assert.Equal(boat.MaxUseCount, FisheryController.GetUsingBoatCount());
 		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf, 90), "pop-up closed");
