@@ -93,7 +93,7 @@ public static partial class Host
 		Wire(uic);
 		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
 		var hud = At(ui.transform, "DefaultUI").transform;
-		string[] huds = { "SHOP", "PresentBox", "OrderLine", "Achievement", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
+		string[] huds = { "SHOP", "PresentBox", "OrderLine", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };
 		for (int i = 0; i < huds.Length; i++)
 		{
 			int slash = huds[i].IndexOf('/');
@@ -101,6 +101,15 @@ public static partial class Host
 			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
 				.GetComponent<ButtonManager>().MethodToEnded = "Open";
 		}
+		// The SHOP button is the one the game hides and shows, with its badges (one a BadgeType, each with its count's text).
+		var shop = hud.Find("SHOP");
+		uic.m_ShopButton = shop.gameObject.AddComponent<exSpriteBorder>();
+		uic.m_ShopBadges = Enumerable.Range(0, (int)UIController.BadgeType.Max).Select(i =>
+		{
+			var badge = Add<exSprite>("Badge_" + i, shop);
+			badge.gameObject.SetActive(false);
+			return new UIController.BadgeContainer { badge = badge, text = Text(At(badge.transform, "Text")) };
+		}).ToArray();
 		// The shutter's grip (tapped or pulled, it slides the shutter open or shut) on its right edge, and its Config button.
 		var grip = Add<BoxCollider>("Grip", shutter.transform);
 		grip.tag = "UI";

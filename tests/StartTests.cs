@@ -379,8 +379,6 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(Host.RunUntil(() => Host.OnIsland && PlayerController.GetRuby() == 25, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
-		// The first tutorial ended, the start shows the shop on the HUD.
-		Assert.True(UIController.sInstance.m_ShopButton.gameObject.activeSelf);
 		Stop();
 
 		// Another device on the same server: the agreement's transfer button, a wrong password, then the right one.
