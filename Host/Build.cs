@@ -505,14 +505,4 @@ public static partial class Host
 			}
 		return Wire(c);
 	}
-
-	static T FieldValue<T>(object target, string field)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(target);
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
 }

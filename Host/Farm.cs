@@ -186,7 +186,7 @@ public static partial class Host
 		ui.m_Info.m_CookButtonText = Text(At(cook.transform, "Text"));
 		ui.m_Info.m_CookButtonSprite = cook.GetComponent<exSprite>() ?? cook.gameObject.AddComponent<exSprite>();
 		Set(ui.m_Info.m_CookButtonSprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
-		var enhance = (ProcessingFacilityUI.EnhanceUI)typeof(ProcessingFacilityUI).GetField("m_EnhanceUI", ALL).GetValue(ui);
+		var enhance = FieldValue<ProcessingFacilityUI.EnhanceUI>(ui, "m_EnhanceUI");
 		enhance.m_BaseButton = ui.transform.Find("Menu/EnhanceButton").gameObject;
 		foreach (var stars in new[] { "StarsLock", "StarsUnlock" })
 			for (int i = 0; i < 5; i++) Add<exSprite>("Star" + i, At(enhance.m_BaseButton.transform, "EnhanceLevel/" + stars).transform);

@@ -392,12 +392,17 @@ public static partial class Host
 
 	static TextMeshHelper Text(GameObject go) { go.AddComponent<TextMesh>(); return go.AddComponent<TextMeshHelper>(); }
 
-	static void Set(object target, string field, object value)
+	static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
+
+	static T FieldValue<T>(object target, string field) { return (T)Field(target, field).GetValue(target); }
+
+	// The field of that name on the target's class or a base class.
+	static FieldInfo Field(object target, string field)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)
 		{
 			var f = t.GetField(field, ALL | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
+			if (f != null) return f;
 		}
 		throw new MissingFieldException(target.GetType().Name, field);
 	}
