@@ -170,7 +170,7 @@ public static partial class Host
 		Add<AutoSave>("AutoSave");
 		Wire(Add<FriendIslandController>("FriendIslandController"));
 		foreach (var t in new[] { typeof(TileDecopartsManager), typeof(WelComeManager), typeof(ShopLevelController),
-			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(AnimalController), typeof(CustomerBookManager) })
+			typeof(CruiseShipManager), typeof(ShopLineManager), typeof(OrderShopPositionManager), typeof(ShopOrderManager), typeof(AnimalController), typeof(CustomerBookManager) })
 			Wire(new GameObject(t.Name).AddComponent(t));
 		Object.FindObjectOfType<OrderShopPositionManager>().m_waitCharaPrefab = chara;
 		// The order shop's per-level parts (blank art): an option parts prefab and a texture name for each shop level.

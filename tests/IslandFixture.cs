@@ -50,8 +50,14 @@ public class IslandFixture : IDisposable
 		ShopShownAtStart = UIController.sInstance.m_ShopButton.gameObject.activeSelf;
 		// A fresh island starts in the first tutorial: the player presses through it.
 		TutorialPressed = PassTutorial();
-		BootExceptions = Host.Exceptions;
 		s_View = GameCamera.Get().transform.position;
+		// Level 3 (the game's level setter) opens the player's shop through its tutorial: its bubble pressed, the opening
+		// (which moves the camera to the shop) waited for.
+		GameController.DeBugAddLevel(3 - PlayerController.GetLevel());
+		for (int i = 0; i < 30 && !Host.RunUntil(() => TutorialController.IsTutorialEnd("ShopOpen") && TouchController.m_TouchableFlag, 30); i++)
+			if (TutorialButton() != null) Host.Press(TutorialButton());
+		Host.RunFrames(30);
+		BootExceptions = Host.Exceptions;
 	}
 
 	// Where the game camera looked once the island had started.

@@ -168,7 +168,6 @@ public class OrdersTests
 	public void AVisitorsWaitSkippedWithRubyTakesTheRubyAndBringsTheNextVisitor()
 	{
 		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
-		ShopLevelController.Open();
 		// The line settled: every visitor at its place, none about to come (one coming after a filled order takes the place).
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)
 			&& ShopLineManager.sInstance.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000), IslandFixture.Log);
@@ -296,10 +295,9 @@ public class OrdersTests
 	[Fact]
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
-		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (the tutorial
-		// opens it at level 3, which the level set skips).
+		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
+		// opened it at level 3, when the island fixture levelled up).
 		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
-		ShopLevelController.Open();
 		PlayerController.AddItemCount(ItemList.WHEAT, 5);
 		PlayerController.AddItemCount(ItemList.CARROT, 5);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
