@@ -297,10 +297,10 @@ public class BuildTests
 	[Fact]
 	public void AnAxeDraggedOntoATreeIsSpentAndTheTreeIsFelled()
 	{
-		// The tree nearest the view that nothing stands in front of.
+		// The tree nearest the view that the camera's ray through it meets first (nothing in front, not on its edge).
 		var camera = GameCamera.Get();
 		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
-			.First(t => Physics.RaycastAll(new Ray(t.transform.position - Vector3.forward * 100f, Vector3.forward)).Select(h => h.transform).FirstOrDefault() == t.transform);
+			.First(t => Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(t.transform.position))).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == t.transform);
 		var coord = tree.GetComponent<ObjectManager>().m_Coord;
 		PlayerController.AddItemCount(ItemList.AX, 1);
 		int axes = PlayerController.GetItemCount(ItemList.AX);
