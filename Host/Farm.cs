@@ -142,7 +142,7 @@ public static partial class Host
 		{
 			ui.gameObject.AddComponent<Animation>();
 			ui.m_ReserveEnhanceFrameList = ui.m_ReserveFrameList.Select(f => Add<exSpriteBorder>("EnhanceFrame", f.transform)).ToArray();
-			var enhance = (ProcessingFacilityUI.EnhanceUI)typeof(ProcessingFacilityUI).GetField("m_EnhanceUI", ALL).GetValue(ui);
+			var enhance = FieldValue<ProcessingFacilityUI.EnhanceUI>(ui, "m_EnhanceUI");
 			enhance.m_BaseButton = ui.transform.Find("Menu/EnhanceButton").gameObject;
 			foreach (var stars in new[] { "StarsLock", "StarsUnlock" })
 				for (int i = 0; i < 5; i++) Add<exSprite>("Star" + i, At(enhance.m_BaseButton.transform, "EnhanceLevel/" + stars).transform);
