@@ -222,7 +222,8 @@ public static partial class Host
 		Set(d, "m_Island2Header", Header(d, "Header2"));
 		Set(d, "m_OrderLineDialogCat1Prefab", OrderCard<OrderLineDialogIsland1Cat>(card =>
 			card.m_UI = new OrderLineDialogIsland1Cat.UIParts { m_Money = Text(At(card.transform, "Money")), m_Exp = Text(At(card.transform, "Exp")), m_MoneyUpArrow = At(card.transform, "MoneyUpArrow") }));
-		Set(d, "m_OrderLineDialogCat2Prefab", OrderCard<OrderLineDialogIsland2Cat>(null));
+		Set(d, "m_OrderLineDialogCat2Prefab", OrderCard<OrderLineDialogIsland2Cat>(card =>
+			Set(card, "m_UI", new OrderLineDialogIsland2Cat.UI { m_NyanCoin = Text(At(card.transform, "NyanCoin")), m_Exp = Text(At(card.transform, "Exp")), m_MoneyUpArrow = At(card.transform, "MoneyUpArrow") })));
 	}
 
 	// An island's tab at the top of the order list.
@@ -296,8 +297,10 @@ public static partial class Host
 			item.m_HintIconSprite = icon(At(slot.transform.parent, "HintIcon")).GetComponent<exSprite>();
 			item.m_BagCollider = d.m_KagoCollider;
 			item.m_AddItemPrefab = EngineLoop.BuildAsset(() => new GameObject("AddItem", typeof(exSprite), typeof(ItemIconSprite), typeof(OrderItemAddAnimation)));
+			item.m_HintButton = HeldSlot(slot, item.gameObject);
 			return Wire(item, false);
 		}).ToArray();
+		HeldSlotsBasket(d);
 		d.m_ShopItemSprite = d.m_ShopItemCount.Select(item => item.m_ThisSprite).ToArray();
 		d.m_UseItemObjList = new List<GameObject>();
 		d.m_SpecialItems = new List<GameObject>();
@@ -311,6 +314,27 @@ public static partial class Host
 		Set(money, "m_Spark", Add<ParticleEmitter>("Spark", money.transform).gameObject);
 		foreach (var f in new[] { "m_Coins", "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(money, f, new GameObject[0]);
 		d.m_NormalOrderAddMoney = Wire(money, false);
+	}
+
+	// A slot held or dragged (DialogBase lifts it 30 units above the finger): a kinematic body, so that it sets off the
+	// basket's trigger; and on its stand the hint button that an empty slot shows (it opens the item-shortage caution).
+	static GameObject HeldSlot(GameObject slot, GameObject item)
+	{
+		slot.AddComponent<Rigidbody>().isKinematic = true;
+		return Button("HintButton", slot.transform.parent, new Vector3(0f, 0f, -3f), item).gameObject;
+	}
+
+	// What the finger meets while it holds a lifted slot: a backdrop over the dialog, behind the slots (the dialog takes a
+	// touch only where its ray meets a collider); and the basket, a trigger that stands as far over the stands as a held
+	// slot is lifted, so that a slot dragged upward drops into it.
+	static void HeldSlotsBasket(DialogBase d)
+	{
+		Add<BoxCollider>("Backdrop", d.transform).size = new Vector3(20f, 12f, 1f);
+		d.transform.Find("Backdrop").localPosition = new Vector3(0f, 0f, 5f);
+		var basket = d.transform.Find("KagoCollider").gameObject.AddComponent<BoxCollider>();
+		basket.isTrigger = true;
+		basket.size = new Vector3(10f, 2f, 10f);
+		basket.transform.localPosition = new Vector3(0f, 31f, 0f);
 	}
 
 	// Island 2's order: the customer and the clerk, the asked items with their counts and checks, the player's items on
@@ -343,8 +367,10 @@ public static partial class Host
 			item.m_HintIconSprite = icon(At(slot.transform.parent, "HintIcon")).GetComponent<exSprite>();
 			item.m_BagCollider = d.m_KagoCollider;
 			item.m_AddItemPrefab = EngineLoop.BuildAsset(() => new GameObject("AddItem", typeof(exSprite), typeof(ItemIconSprite), typeof(OrderItemAddAnimation)));
+			item.m_HintButton = HeldSlot(slot, item.gameObject);
 			return Wire(item, false);
 		}).ToArray();
+		HeldSlotsBasket(d);
 		d.m_ShopItemSprite = d.m_ShopItemCount.Select(item => item.m_ThisSprite).ToArray();
 		d.m_UseItemObjList = new List<GameObject>();
 		d.m_GetSpecialItemCounts = new GameObject[0];
@@ -366,7 +392,7 @@ public static partial class Host
 	static void BuildCustomers(GameController gc)
 	{
 		var rows = DataRows("customers");
-		var settings = rows.Select(r => Fill(new CustomerCatSetting.InnerClass(), r.Where(c => c.Key != "Group" && c.Key != "Weight" && c.Key != "NyanCoinRate").ToDictionary(c => c.Key, c => c.Value))).ToArray();
+		var settings = rows.Select(r => Fill(new CustomerCatSetting.InnerClass(), r.Where(c => c.Key != "Group" && c.Key != "Weight" && c.Key != "NyanCoinRate" && c.Key != "Unlock").ToDictionary(c => c.Key, c => c.Value))).ToArray();
 		for (int i = 0; i < rows.Count; i++)
 		{
 			var rate = rows[i]["NyanCoinRate"].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
@@ -381,7 +407,11 @@ public static partial class Host
 		var groups = ScriptableObject.CreateInstance<CustomerGroupParam>();
 		foreach (var r in rows)
 		{
-			lots.param.Add(new CustomerLotParam.InnerClass { customerID = (Customer.CUSTOMER_ID)Enum.Parse(typeof(Customer.CUSTOMER_ID), r["CustomerId"]), groupID = int.Parse(r["Group"]), weight = int.Parse(r["Weight"]) });
+			var entry = new CustomerLotParam.InnerClass { customerID = (Customer.CUSTOMER_ID)Enum.Parse(typeof(Customer.CUSTOMER_ID), r["CustomerId"]), groupID = int.Parse(r["Group"]), weight = int.Parse(r["Weight"]) };
+			// The condition that unlocks her: so many orders (itemID ORDER) served to the customer named.
+			var unlock = r["Unlock"].Split(',');
+			if (unlock.Length == 2) entry.lotParam.Add(new CustomerLotParam.InnerClass.LotParam { customerID = (int)Enum.Parse(typeof(Customer.CUSTOMER_ID), unlock[0]), itemID = (int)CustomerLotParam.InnerClass.LotParam.Item.ORDER, count = int.Parse(unlock[1]) });
+			lots.param.Add(entry);
 			if (groups.GetParam(int.Parse(r["Group"])) == null) groups.param.Add(new CustomerGroupParam.InnerClass { customerID = int.Parse(r["Group"]), weight = 100 });
 		}
 		Set(lot, "m_lotParam", lots);
@@ -461,6 +491,8 @@ public static partial class Host
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
 		Add<exSprite>("Icon", button.transform);
+		// Where a closed order dialog puts the button back: its place on the HUD.
+		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 		// Island 2's customers send the same star to the meter.
 		Set(Object.FindObjectOfType<CustomerManager>(), "m_UIExpPrefab", line.m_ExpObj);
