@@ -333,7 +333,7 @@ public static partial class Host
 		d.transform.Find("Backdrop").localPosition = new Vector3(0f, 0f, 5f);
 		var basket = d.transform.Find("KagoCollider").gameObject.AddComponent<BoxCollider>();
 		basket.isTrigger = true;
-		basket.size = new Vector3(10f, 2f, 10f);
+		basket.size = new Vector3(10f, 3f, 10f);
 		basket.transform.localPosition = new Vector3(0f, 31f, 0f);
 	}
 

@@ -293,6 +293,9 @@ public class OrdersTests
 	}
 
 	// ---- E20 island-1 orders
+	// An order is handed over as the player does: the first slot held still (an item each 0.1 s while held, one more at the
+	// release), the second dragged up into the basket. An asked item the player lacks shows the hint that opens the shortage
+	// caution; the order closed and opened again from the HUD's button, back in its place, is then filled.
 	[Fact]
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
@@ -300,22 +303,34 @@ public class OrdersTests
 		// opens it at level 3, which the level set skips).
 		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
 		ShopLevelController.Open();
-		PlayerController.AddItemCount(ItemList.WHEAT, 5);
-		PlayerController.AddItemCount(ItemList.CARROT, 5);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
-		Assert.True(Hud("DefaultUI/OrderLine").gameObject.activeInHierarchy, "the order list button is hidden");
-		var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
+		var hud = Hud("DefaultUI/OrderLine");
+		Vector3 place = hud.position;
+		Assert.True(hud.gameObject.activeInHierarchy, "the order list button is hidden");
+		var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 		// The card of a customer standing at the shop (the list shows the line in order).
 		var card = list.m_Island1List[ShopLineManager.sInstance.m_VisitCats.FindIndex(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)];
 		int orderId = card.m_OrderId;
 		var order = GameController.sInstance.m_OrderList.Param[orderId];
-		long money = PlayerController.GetMoney(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
-		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
+		// Mistake: none of the first asked item held.
+		PlayerController.SetItemCount(order.Order_0, 0);
+		long money = PlayerController.GetMoney();
 		var shop = PressFor<ShopOrderDialog>(Button(card, "ButtonOK"), "DialogShopOrder");
-		// Each asked item is dragged into the basket one at a time; a filled one takes no more.
-		var slots = shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).ToList();
-		for (int i = 0; i < 12 && PlayerController.GetMoney() == money; i++)
-			foreach (var slot in slots) Host.Press(slot.transform);
+		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount[0].m_HintButton.transform, "DialogCaution");
+		Close(caution);
+		Close(shop);
+		Assert.Equal(money, PlayerController.GetMoney());
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(place, hud.position);
+
+		PlayerController.AddItemCount(ItemList.WHEAT, 5);
+		PlayerController.AddItemCount(ItemList.CARROT, 5);
+		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
+		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
+		card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == orderId);
+		shop = PressFor<ShopOrderDialog>(Button(card, "ButtonOK"), "DialogShopOrder");
+		HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(money + order.Money, PlayerController.GetMoney());
 		Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
@@ -325,7 +340,35 @@ public class OrdersTests
 		NoExceptions();
 	}
 
+	// The two slots of an open order (their counters: the items left to give), handed over by the finger: the first held
+	// still, which gives one item while it is held and one at the release; the second dragged up into the basket and let go
+	// at once, which gives all it asks (a release alone gives one).
+	static void HandOver(System.Collections.Generic.List<TextMeshHelper> counters)
+	{
+		var camera = UICamera.Get();
+		int before = int.Parse(counters[0].text);
+		Vector3 point = camera.WorldToScreenPoint(counters[0].transform.parent.position);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(8);
+		Assert.Equal(before - 1, int.Parse(counters[0].text));
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(2);
+		Assert.Equal(before - 2, int.Parse(counters[0].text));
+		point = camera.WorldToScreenPoint(counters[1].transform.parent.position);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		for (int i = 1; i <= 4; i++)
+		{
+			EngineLoop.FeedMouse(point + Vector3.up * 40f * i, true, false);
+			Host.RunFrames(1);
+		}
+		EngineLoop.FeedMouse(point + Vector3.up * 160f, false, false);
+		Host.RunFrames(30);
+	}
+
 	// ---- E21 island-2 orders
+	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
+	// then the customer book's photo of a customer who never came shows her unlock condition.
 	[Fact]
 	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
 	{
@@ -336,27 +379,39 @@ public class OrdersTests
 		Assert.True(PlayerController.sInstance.IsSecondMap());
 		try
 		{
-			PlayerController.AddItemCount(ItemList.WHEAT, 5);
-			PlayerController.AddItemCount(ItemList.CARROT, 5);
-			// A customer comes off the cruise ship and waits for the order.
-			Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(c => c.IsWaiting()), 3000), IslandFixture.Log);
-			var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
-			var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting());
-			var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
-			Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
-			var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
-			int coins = PlayerController.GetCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
-			var shop = PressFor<ShopOrderIsland2Dialog>(Button(card, "ButtonOK"), "DialogShopOrderIsland2");
-			// Each asked item is dragged into the basket one at a time; a filled one takes no more.
-			var slots = shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).ToList();
-			for (int i = 0; i < 12 && PlayerController.GetCatCoin() == coins; i++)
-				foreach (var slot in slots) Host.Press(slot.transform);
-			Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-			Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
-			Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
-			Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
-			Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
-			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+			var hud = Hud("DefaultUI/OrderLine");
+			Vector3 place = hud.position;
+			for (int n = 0; n < 2; n++)
+			{
+				PlayerController.AddItemCount(ItemList.WHEAT, 5);
+				PlayerController.AddItemCount(ItemList.CARROT, 5);
+				// A customer comes off the cruise ship and waits for the order.
+				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(c => c.IsWaiting()), 3000), "order " + n + IslandFixture.Log);
+				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
+				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting());
+				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
+				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
+				int coins = PlayerController.GetCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+				var shop = PressFor<ShopOrderIsland2Dialog>(Button(card, "ButtonOK"), "DialogShopOrderIsland2");
+				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
+				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
+				Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
+				Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
+				Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
+				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+				Assert.Equal(place, hud.position);
+			}
+			// Mistake: the book's customer who never came (PATTERN001, not yet unlocked): her photo opens her detail.
+			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN001));
+			Host.RunUntil(() => TouchController.m_TouchableFlag, 300);
+			Host.Press(CustomerBookManager.sInstance.transform);
+			var book = Dialog<CustomerBookDialog>("DialogCustomerBook");
+			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN001);
+			var detail = PressFor<DialogBase>(photo.transform.Find("Photo"), "DialogCustomerBookDetail");
+			Close(detail);
+			Close(book);
 			NoExceptions();
 		}
 		finally
