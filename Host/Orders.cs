@@ -313,6 +313,8 @@ public static partial class Host
 		Set(money, "m_Billing", Add<Animation>("Billing", money.transform).gameObject);
 		Set(money, "m_Spark", Add<ParticleEmitter>("Spark", money.transform).gameObject);
 		foreach (var f in new[] { "m_Coins", "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(money, f, new GameObject[0]);
+		// Its clip of the order's clear credits the coins to the money shown (without it the HUD's count fell back by the pay).
+		OnClipEnd(money.gameObject, "NormalOrderAddMoney_clearAnimation", false, "AddMoneyCounter");
 		d.m_NormalOrderAddMoney = Wire(money, false);
 	}
 
@@ -384,6 +386,7 @@ public static partial class Host
 		Set(coins, "m_Spark", Add<ParticleEmitter>("Spark", coins.transform).gameObject);
 		Set(coins, "m_Coins", new Animation[0]);
 		foreach (var f in new[] { "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(coins, f, new GameObject[0]);
+		OnClipEnd(coins.gameObject, "NormalOrderAddMoney_clearAnimation", false, "AddNyanCoinCounter");
 		d.NormalOrderAddMoney = Wire(coins, false);
 	}
 

@@ -333,6 +333,8 @@ public class OrdersTests
 		HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(money + order.Money, PlayerController.GetMoney());
+		// The money shown (the HUD's count) takes the pay as well.
+		Assert.True(Host.RunUntil(() => PlayerController.GetDummyMoney() == PlayerController.GetMoney(), 300), "shown " + PlayerController.GetDummyMoney() + " of " + PlayerController.GetMoney());
 		Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
 		Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
 		Assert.True(PlayerController.GetLevel() > level || PlayerController.GetExperience() == exp + order.ExperiencePoint, "exp " + exp + " " + PlayerController.GetExperience());
@@ -397,6 +399,7 @@ public class OrdersTests
 				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
+				Assert.True(Host.RunUntil(() => PlayerController.GetDisplayCatCoin() == PlayerController.GetCatCoin(), 300), "shown " + PlayerController.GetDisplayCatCoin() + " of " + PlayerController.GetCatCoin());
 				Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
 				Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
 				Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
