@@ -325,7 +325,7 @@ public class OrdersTests
 
 		PlayerController.AddItemCount(ItemList.WHEAT, 5);
 		PlayerController.AddItemCount(ItemList.CARROT, 5);
-		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT), shown = PlayerController.GetDummyMoney();
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 		card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == orderId);
@@ -334,7 +334,7 @@ public class OrdersTests
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(money + order.Money, PlayerController.GetMoney());
 		// The money shown (the HUD's count) takes the pay as well.
-		Assert.True(Host.RunUntil(() => PlayerController.GetDummyMoney() == PlayerController.GetMoney(), 300), "shown " + PlayerController.GetDummyMoney() + " of " + PlayerController.GetMoney());
+		Assert.True(Host.RunUntil(() => PlayerController.GetDummyMoney() == shown + order.Money, 300), "shown " + shown + " -> " + PlayerController.GetDummyMoney());
 		Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
 		Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
 		Assert.True(PlayerController.GetLevel() > level || PlayerController.GetExperience() == exp + order.ExperiencePoint, "exp " + exp + " " + PlayerController.GetExperience());
@@ -394,12 +394,12 @@ public class OrdersTests
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
 				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
-				int coins = PlayerController.GetCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
+				int coins = PlayerController.GetCatCoin(), shown = PlayerController.GetDisplayCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
 				var shop = PressFor<ShopOrderIsland2Dialog>(Button(card, "ButtonOK"), "DialogShopOrderIsland2");
 				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
-				Assert.True(Host.RunUntil(() => PlayerController.GetDisplayCatCoin() == PlayerController.GetCatCoin(), 300), "shown " + PlayerController.GetDisplayCatCoin() + " of " + PlayerController.GetCatCoin());
+				Assert.True(Host.RunUntil(() => PlayerController.GetDisplayCatCoin() == shown + data.NyanCoinCount, 300), "shown " + shown + " -> " + PlayerController.GetDisplayCatCoin());
 				Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
 				Assert.Equal(wheat - Asked(order, ItemList.WHEAT), PlayerController.GetItemCount(ItemList.WHEAT));
 				Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
