@@ -4,7 +4,7 @@ using UnityEngine;
 /// Every item of the game. The value is the item id: the index of its row in ItemListParam, the id in save data and
 /// on the server (0..3899). NONE is -1 (saved as -1 for an empty field; GetItemParam gives null for it), and item 0 is
 /// the first crop. Values are explicit so that saved ids stay fixed. The ids that the code names as numbers keep them
-/// (39 EXTENDSHOP, 47..50 the products of the four animal sheds, 1135 FLOWERBED, 1141 the default flower bed seed,
+/// (33 RUBY, 39 EXTENDSHOP, 47..50 the products of the four animal sheds, 1135 FLOWERBED, 1141 the default flower bed seed,
 /// 1243 EXPLORERCAVE, 1917, 2228, 2371), as do the first map's objects that it places by id (13 FIELD, 14 CHICKENCOOP,
 /// 38 ROCK, 43 ROCKSTAR, 223 FLOWERPINK, 377 GODDESSSTATUES, 411 SLOPE); the other ids it names (16, 17, 31, 32, 34, 35,
 /// 135, 231, 232, 2381) are left free for the items of the tables.
@@ -40,7 +40,7 @@ public enum ItemList
 	BALLTOSSGAMEBLUE = 28,
 	BALLTOSSGAMERED = 29,
 	BALLTOSSGAMEWHITE = 30,
-	BALLTOSSGAMEYELLOW = 33,
+	BALLTOSSGAMEYELLOW = 423,
 	BANANA = 36,
 	BANANATIP = 37,
 	BANANATREE = 414,
@@ -429,7 +429,7 @@ public enum ItemList
 	ROSE = 420,
 	ROSEBLUE = 421,
 	ROSERED = 422,
-	RUBY = 423,
+	RUBY = 33,
 	RYOTEI = 424,
 	RYUGUFISHEVENTITEM0 = 425,
 	RYUGUFISHEVENTITEM1 = 426,
