@@ -19,19 +19,4 @@ public class PKidsParameterModel
 	public static float ORDER_PKIDSCOIN_RATE = 1f;
 
 	public static List<DropPerItem> ORDER_PKIDSCOIN_TYPE_RATE = PKidsParameterBase.ORDER_PKIDSCOIN_TYPE_RATE;
-
-	/// <summary>
-	/// Takes the event's values from the server parameters; without its item list the event keeps the built-in defaults.
-	/// </summary>
-	public static void SetServerPKidsParameters(ServerParameterModel param)
-	{
-		IsEnable = param != null && param.ORDER_PKIDSCOIN_TYPE_RATE != null;
-		if (!IsEnable) return;
-		ORDER_PKIDSCOIN_RATE = param.ORDER_PKIDSCOIN_RATE;
-		ORDER_PKIDSCOIN_TYPE_RATE = new List<DropPerItem>();
-		foreach (DropPerItemModel rate in param.ORDER_PKIDSCOIN_TYPE_RATE)
-		{
-			ORDER_PKIDSCOIN_TYPE_RATE.Add(new DropPerItem(rate.per, ItemUtility.GetItemListById(rate.item), rate.quantity));
-		}
-	}
 }

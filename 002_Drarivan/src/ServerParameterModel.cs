@@ -109,9 +109,6 @@ public class ServerParameterModel : BaseModel<ServerParameterModel> {
 	public List<DropPerItemModel> BIG_CRAB_PARAM;
 
 	public List<DropPerItemModel> NORMAL_BUTTERFLY_PARAM;
-
-	public float ORDER_PKIDSCOIN_RATE = 1f;
-	public List<DropPerItemModel> ORDER_PKIDSCOIN_TYPE_RATE;
 	public List<FlowerPopRateModel> FLOWER_POP_RATE;
 	public List<FisheryBoatParamSettingsModel> FISHERY_BOAT_PARAMS;
 	public List<FisheryRouteParamSettingsModel> FISHERY_ROUTE_PARAMS;

@@ -29,7 +29,6 @@ public class ServerStatusController : MonoBehaviour {
                 FishingController.sInstance.RAREFISH_SPAWN_INTERVAL = result.RareFishInterval;
                 EventController.SetServerEventParameters(result);
                 FlowerBedSettingsModel.SetServerFlowerParameters(result);
-                PKidsParameterModel.SetServerPKidsParameters(result);
                 ExplorerParameterModel.SetServerExplorerParameters(null);
                 FisherySettingsModel.SetServerFisheryParameters(result);
                 ShopLayoutSettings.I.SetServerShopLayoutParameters(result.shop);
@@ -58,7 +57,6 @@ public class ServerStatusController : MonoBehaviour {
                     EventController.sInstance.ShopDecoPartsUpdateForOffline();
                 }
                 ExplorerParameterModel.IsEnable = false;
-                PKidsParameterModel.IsEnable = false;
                 
                 if(ServerParamManager.I != null)
                 {
