@@ -725,8 +725,8 @@ public class MapController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the objects of the functions that have been unlocked. The tram stays shown: a tap on it below its level
-	/// gives the level caution, above it the repair.
+	/// Called once the unlocked functions have loaded. It does nothing: no object on the map waits for them (the tram
+	/// stays shown: a tap on it below its level gives the level caution, above it the repair).
 	/// </summary>
 	public void OnFunctionLoaded()
 	{
