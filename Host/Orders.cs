@@ -460,6 +460,8 @@ public static partial class Host
 		Object.FindObjectOfType<TutorialController>().m_OrderLineButton = button;
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
+		// Its place on the screen, where the order dialogs put it back as they close.
+		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
 		Add<exSprite>("Icon", button.transform);
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 		// Island 2's customers send the same star to the meter.
