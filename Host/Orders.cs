@@ -496,6 +496,8 @@ public static partial class Host
 		Object.FindObjectOfType<TutorialController>().m_OrderLineButton = button;
 		foreach (var part in new[] { typeof(exSprite), typeof(BoxCollider), typeof(Animation), typeof(ScreenPlacement) })
 			if (button.GetComponent(part) == null) button.AddComponent(part);
+		// Its place on the screen, where the order dialogs put it back as they close.
+		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
 		Add<exSprite>("Icon", button.transform);
 		// Where a closed order dialog puts the button back: its place on the HUD.
 		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
