@@ -499,8 +499,6 @@ public static partial class Host
 		// Its place on the screen, where the order dialogs put it back as they close.
 		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
 		Add<exSprite>("Icon", button.transform);
-		// Where a closed order dialog puts the button back: its place on the HUD.
-		button.GetComponent<ScreenPlacement>().m_DefaultPosition = button.transform.position;
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 		// Island 2's customers send the same star to the meter.
 		Set(Object.FindObjectOfType<CustomerManager>(), "m_UIExpPrefab", line.m_ExpObj);
