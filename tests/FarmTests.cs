@@ -697,8 +697,7 @@ public class FarmTests
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
 			Host.Press(photo.transform.Find("Photo"));
 			Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
-			Host.RunFrames(60);
-			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+			Assert.True(Host.RunUntil(() => Ruby() == ruby + Host.Server.achievementGold, 300), "rubies " + Ruby());
 			Close();
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
 		}

@@ -506,7 +506,7 @@ public class OrdersTests
 		Type(password, "InputPassword", "2468");
 		Assert.True(PressUntil(Button(password, "OKButton"), () => !InFront("DialogPassword")), "not taken");
 		// Past it: the birthday is asked if none is kept yet, else the store takes the pack unpaid.
-		Host.RunFrames(30);
+		Assert.True(Host.RunUntil(() => InFront("DialogBirth") || InFront("DialogAddRuby"), 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		if (InFront("DialogBirth")) Close(Dialog<BirthDialog>("DialogBirth"));
 		Assert.True(InFront("DialogAddRuby"), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.Equal(ruby, AddRuby(0));
