@@ -1,4 +1,4 @@
-// Stand-in for the game's server, area Fishing: the fish dictionary's achievement rewards, the fishing campaign's counts, the event dictionary's save and the explorer's ruby lottery.
+// Stand-in for the game's server, area Fishing: the fish dictionary's achievement rewards, the event dictionary's save and the explorer's ruby lottery.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,12 +11,6 @@ public partial class GameServer
 	public int fishingAchieveRewardItem = 159, fishingAchieveRewardCount = 1;
 
 	/// <summary>
-	/// The fishing campaign's version (0: none) and the length (cm) fished over which each of its presents is given.
-	/// </summary>
-	public int fishingEventVersion;
-	public int fishingEventPresentLength = 100;
-
-	/// <summary>
 	/// The explorer's ruby lottery: the chance that a collected haul wins, and the rubies it wins.
 	/// </summary>
 	public double explorerRubyRate = 0.1;
@@ -27,14 +21,10 @@ public partial class GameServer
 	// An achievement's state as the client keeps it: 0 not reached, 1 reached, 2 shown in the catch's result, 3 its reward taken.
 	const int ACHIEVE_REACHED = 1, ACHIEVE_TAKEN = 3;
 
-	[Serializable]
-	class FishingEvent { public int version, length, count, presents; }
-
 	partial class User
 	{
 		// By dictionary ("" the fish dictionary, else the event's name) and fish id: the achievements whose reward was taken.
 		public Dictionary<string, Dictionary<int, int[]>> fishAchieves = new Dictionary<string, Dictionary<int, int[]>>();
-		public FishingEvent fishingEvent = new FishingEvent();
 		public Dictionary<string, string> fishDictionaries = new Dictionary<string, string>();
 	}
 
@@ -42,7 +32,6 @@ public partial class GameServer
 	{
 		m_ajax.Add("/fishing/getachieve", c => TakeAchieves(c, string.Empty));
 		m_ajax.Add("/fishing/geteventachieve", c => TakeAchieves(c, c.S("eventName")));
-		m_ajax.Add("/fishing/seteventparam", SetFishingEvent);
 		m_ajax.Add("/fishing/setsavedata", c =>
 		{
 			c.me.fishDictionaries[c.S("eventName")] = c.S("saveData");
@@ -75,20 +64,5 @@ public partial class GameServer
 			}
 		}
 		return new { acceptCount = accepted, achieve1 = Math.Max(taken[0], c.I("achieve1")), achieve2 = Math.Max(taken[1], c.I("achieve2")), achieve3 = Math.Max(taken[2], c.I("achieve3")) };
-	}
-
-	// The campaign's totals as the client counts them; a present for each further fishingEventPresentLength cm.
-	object SetFishingEvent(Call c)
-	{
-		FishingEvent e = c.me.fishingEvent;
-		if (e.version != fishingEventVersion) c.user.fishingEvent = e = new FishingEvent { version = fishingEventVersion };
-		if (fishingEventVersion != 0 && c.I("version") == fishingEventVersion)
-		{
-			e.length = Math.Max(e.length, c.I("length"));
-			e.count = Math.Max(e.count, c.I("count"));
-			for (int due = e.length / Math.Max(1, fishingEventPresentLength); e.presents < due; e.presents++)
-				c.user.presents.Add(new Present { id = m_nextPresentId++, itemId = fishingAchieveRewardItem, count = fishingAchieveRewardCount, createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
-		}
-		return new { versionId = e.version, alreadyGotPresentNum = e.presents };
 	}
 }
