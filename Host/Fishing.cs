@@ -37,7 +37,7 @@ public static partial class Host
 		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons.
 		Dialog<FishingRodDialog>("FishingRodPopUp", d =>
 		{
-			Parts(d.transform, "Info:A Info/Name:T Info/Status Info/BrokenText Info/TimeMeter/MeterBtm/MeterMid:B Info/TimeMeter/MeterBtm/Count:T",
+			AddChildren(d.transform, "Info:A Info/Name:T Info/Status Info/BrokenText Info/TimeMeter/MeterBtm/MeterMid:B Info/TimeMeter/MeterBtm/Count:T",
 				"Info/TimeMeter/ShortTimeBtn/RubyBase/Number:T Info/Count/CounterFont:T Info/RepairTime/CounterFont:T Menu:A");
 			// The menu's open clip, which the dialog rewinds before it plays it.
 			d.transform.Find("Menu").GetComponent<Animation>().clip = new AnimationClip { name = "OpenPopUp" };
@@ -56,7 +56,7 @@ public static partial class Host
 		Dialog<FishingResultUI>("UIFishingResult", d =>
 		{
 			Set(d, "m_UIFishPrefab", EngineLoop.BuildAsset(() => new GameObject("UIFish", typeof(exSprite), typeof(UIExpFishingAnimation))));
-			Parts(d.transform,
+			AddChildren(d.transform,
 			"Bg:B DetailContents:A DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
 			"Achieve_1:SA Achieve_1/AnimIcon Achieve_2:SA Achieve_2/AnimIcon Achieve_3:SA Achieve_3/AnimIcon",
 			"AchieveDetail_1:A AchieveDetail_1/Light AchieveDetail_1/ClearText_us AchieveDetail_1/AchieveText:T",
@@ -71,10 +71,10 @@ public static partial class Host
 			{
 				var slot = At(d.transform, "UnlockItem_" + i).transform;
 				slot.gameObject.AddComponent<exSpriteBorder>();
-				Parts(slot, "Item:I Present/Item:I New BackLight Name:T ItemCount:T");
+				AddChildren(slot, "Item:I Present/Item:I New BackLight Name:T ItemCount:T");
 				return slot;
 			}).ToArray();
-			Parts(d.transform, "AnimalBox/MainItem:S LankText:A CloseButton:A");
+			AddChildren(d.transform, "AnimalBox/MainItem:S LankText:A CloseButton:A");
 			d.gameObject.AddComponent<exSpriteBorder>();
 			d.m_AnimalBox = d.transform.Find("AnimalBox");
 			d.m_LankText = d.transform.Find("LankText");
@@ -91,7 +91,7 @@ public static partial class Host
 			photo.transform.localPosition = new Vector3(0f, 5000f, 0f);
 			var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
 			press.gameObject.AddComponent<exSpriteBorder>();
-			Parts(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
+			AddChildren(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
 			foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
 				mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
 			d.m_PhotoObject = photo;
@@ -101,22 +101,22 @@ public static partial class Host
 		Dialog<FishDictionaryDetailDialog>("DialogFishDictionaryDetail", d =>
 		{
 			d.gameObject.AddComponent<exSpriteBorder>();
-			Parts(d.transform, "PhotoBg/FishSprite:S PhotoBg/FishShadow:S NumberText:T PhotoBg/NameBg/NameText:T DetailBg/TipsText:T DetailBg/LureText PhotoBg/Bubbles",
+			AddChildren(d.transform, "PhotoBg/FishSprite:S PhotoBg/FishShadow:S NumberText:T PhotoBg/NameBg/NameText:T DetailBg/TipsText:T DetailBg/LureText PhotoBg/Bubbles",
 				"RecordBg/RecordSizeTitleText:T RecordBg/RecordSizeTitleText/RecordSizeText:T RecordBg/RecordCountTitleText:T RecordBg/RecordCountTitleText/RecordCountText:T");
 			for (int i = 1; i <= 3; i++)
 			{
-				Parts(d.transform, "AchieveBg/Achieve_" + i + ":S AchieveBg/Achieve_" + i + "/Light AchieveBg/Achieve_" + i + "/AchieveText:T AchieveBg/AchieveStamp_" + i + ":SA AchieveBg/AchieveStamp_" + i + "_us");
+				AddChildren(d.transform, "AchieveBg/Achieve_" + i + ":S AchieveBg/Achieve_" + i + "/Light AchieveBg/Achieve_" + i + "/AchieveText:T AchieveBg/AchieveStamp_" + i + ":SA AchieveBg/AchieveStamp_" + i + "_us");
 				d.transform.Find("AchieveBg/Achieve_" + i).GetComponent<exSprite>().atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
-				Parts(d.transform, "DetailBg/Lures/Lure_" + i + ":S");
+				AddChildren(d.transform, "DetailBg/Lures/Lure_" + i + ":S");
 			}
 			for (int star = 0; star < 5; star++)
-				Parts(d.transform, "PhotoBg/Stars/star_" + star + ":S");
+				AddChildren(d.transform, "PhotoBg/Stars/star_" + star + ":S");
 			foreach (Transform star in d.transform.Find("PhotoBg/Stars"))
 				star.GetComponent<exSprite>().atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n }));
 			Set(d, "m_LureTextPos", Enumerable.Range(0, 3).Select(i => new Vector3(i * -50f, 0f, 0f)).ToArray());
 		}, "CloseButton");
 		// What the server answered to an achievement's reward: taken, taken before, or no answer.
-		Dialog<FishingAchieveAcceptDialog>("DialogFishingAchieveAccept", d => Parts(d.transform, "MessageText:T AchieveAccept AchieveExist AchieveNetworkError"), "CloseButton");
+		Dialog<FishingAchieveAcceptDialog>("DialogFishingAchieveAccept", d => AddChildren(d.transform, "MessageText:T AchieveAccept AchieveExist AchieveNetworkError"), "CloseButton");
 		// The rods the cat holds, loaded by the rod's item name: the rod's sprite that bends at its joint and the tip the line hangs from.
 		foreach (var rod in Rows<FishingRodParam.Param>("FishingRodParam"))
 			EngineLoop.RegisterResource(rod.Name.ToString(), () =>
@@ -136,7 +136,7 @@ public static partial class Host
 		// The notice of a rod broken by its last catch (the fishing goes on once it is closed).
 		Dialog<FishingBrokenDialog>("DialogFishingBroken", d => Set(d, "m_RodIcon", Icon(At(d.transform, "RodIcon"))), "CloseButton");
 		// The notice of a boat broken by its last trip: the broken boat and its summon icon.
-		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", d => Parts(d.transform, "BoatSprite:I Hint/Sprite:I"), "CloseButton");
+		Dialog<DialogFisheryBoatBroken>("DialogFisheryBoatBroken", d => AddChildren(d.transform, "BoatSprite:I Hint/Sprite:I"), "CloseButton");
 		// A rod bought in the shop: its icon, name and uses, and the button that equips it at once.
 		Dialog<GetFishingRodDialog>("DialogGetFishingRod", d =>
 		{
@@ -148,7 +148,7 @@ public static partial class Host
 		// dialog takes their presses).
 		Dialog<ShopAkindoDialog>("DialogSHOPAkindoFisheryBoat", d =>
 		{
-			Parts(d.transform, "Purchase/ItemIcon:I Purchase/ItemName:T Purchase/PriceIcon:I Purchase/PriceIcon/PriceText:T");
+			AddChildren(d.transform, "Purchase/ItemIcon:I Purchase/ItemName:T Purchase/PriceIcon:I Purchase/PriceIcon/PriceText:T");
 			var buttons = new[] { "FisheryBoatBuyButton", "PurchaseText", "NonPurchaseBoatButton", "NonPurchaseText" };
 			for (int i = 0; i < buttons.Length; i += 2)
 				Text(At(Button(buttons[i], d.transform.Find("Purchase"), new Vector3(1.5f - i * 1.5f, -3f, -1f), d.gameObject).transform, buttons[i + 1]));
@@ -160,7 +160,7 @@ public static partial class Host
 	static void FishingShopSpeech(ShopDialog shop)
 	{
 		var info = At(shop.transform, "FishingShopSpeech/Info").transform;
-		Parts(info, "TipsText:T ItemIcon:I CounterText:T ItemName:T PriceIcon:I PriceIcon/PriceText:T");
+		AddChildren(info, "TipsText:T ItemIcon:I CounterText:T ItemName:T PriceIcon:I PriceIcon/PriceText:T");
 		Wire(At(info, "Status").AddComponent<RodStatus>());
 		var buttons = new[] { "FishingBuyButton", "FishingBackButton" };
 		for (int i = 0; i < buttons.Length; i++)
@@ -250,7 +250,7 @@ public static partial class Host
 			Wire(fish.AddComponent<FishMover7>(), false).enabled = false;
 			// The icon of the catch that flies to the shutter once the result closes (off in the prefab).
 			var got = At(fish.transform, "UIGetItem");
-			Parts(Icon(got).transform, "UIGetItemOption:S BackLight:S Particle");
+			AddChildren(Icon(got).transform, "UIGetItemOption:S BackLight:S Particle");
 			got.SetActive(false);
 			var component = fish.AddComponent<Fish>();
 			Set(component, "jump", Wire(fish.AddComponent<FishJump>(), false));
@@ -270,7 +270,7 @@ public static partial class Host
 		// the paths its camera frames; the gauge in the UI; the screen-wide collider that takes the taps.
 		var fight = Add<FightController>("FightController", point.transform);
 		fight.transform.localPosition = new Vector3(0f, -2f, 0f);
-		Parts(fight.transform, "CircleBox HitEffectBox CameraSuport Point:SA HitEffectObjects/StarSmall HitEffectObjects/StarBig HitEffectObjects/Batsu FishingCircle/CircleList/Circle_0");
+		AddChildren(fight.transform, "CircleBox HitEffectBox CameraSuport Point:SA HitEffectObjects/StarSmall HitEffectObjects/StarBig HitEffectObjects/Batsu FishingCircle/CircleList/Circle_0");
 		fight.transform.Find("Point").GetComponent<Animation>().clip = new AnimationClip { name = "PointerAnimation", length = 0.5f };
 		foreach (var mark in fight.transform.Find("HitEffectObjects")) ((Transform)mark).gameObject.SetActive(false);
 		At(fight.transform, "FishingCircle/Particle").AddComponent<ParticleSystem>();
@@ -342,7 +342,7 @@ public static partial class Host
 		// The route pop-up: the routes a page with their icons, the chosen route's info with its start and repair buttons.
 		var popup = ui.Find("FisheryPopup").GetComponent<FisheryBoatDialog>();
 		popup.gameObject.AddComponent<Animation>();
-		Parts(popup.transform, "Info:A Info/Name:T Info/AccountText:T Info/People/CounterFont:T Info/Time/CounterFont:T Info/Materials Menu:A",
+		AddChildren(popup.transform, "Info:A Info/Name:T Info/AccountText:T Info/People/CounterFont:T Info/Time/CounterFont:T Info/Materials Menu:A",
 			"Info/Materials/Material_0/Item:I Info/Materials/Material_0/Count:T Info/Materials/Material_1/Item:I Info/Materials/Material_1/Count:T",
 			"Info/Materials/Material_2/Item:I Info/Materials/Material_2/Count:T Count/CounterFont:T Count/Item:I");
 		foreach (var path in new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" })
@@ -357,7 +357,7 @@ public static partial class Host
 		result.gameObject.AddComponent<Animation>();
 		Set(result, "m_usedMaterial", new Material[0]);
 		for (int i = 0; i < 6; i++)
-			Parts(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:T New Achieve:S BackLight RareLight Stars".Split(' ')
+			AddChildren(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:T New Achieve:S BackLight RareLight Stars".Split(' ')
 				.Select(part => "Menu/FrontPage/Result_" + i + (part == "AB" ? ":AB" : "/" + part))));
 		for (int i = 0; i < 6; i++)
 			for (int star = 0; star < 7; star++)
@@ -465,7 +465,7 @@ public static partial class Host
 	}
 
 	// The children a dialog's code finds by path: "path:kinds", kinds T text, S sprite, I item icon, B border, A animation.
-	static void Parts(Transform root, params string[] specs)
+	static void AddChildren(Transform root, params string[] specs)
 	{
 		foreach (var spec in specs.SelectMany(s => s.Split(' ')))
 		{
@@ -492,7 +492,7 @@ public static partial class Host
 			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
 			button.gameObject.AddComponent<exSpriteBorder>();
 			button.gameObject.AddComponent<Animation>();
-			Parts(button.transform, parts);
+			AddChildren(button.transform, parts);
 			Wire(button.gameObject.AddComponent<B>(), false);
 		}
 	}
