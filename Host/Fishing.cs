@@ -79,6 +79,8 @@ public static partial class Host
 			d.m_AnimalBox = d.transform.Find("AnimalBox");
 			d.m_LankText = d.transform.Find("LankText");
 			d.m_CloseButton = d.transform.Find("CloseButton");
+			// The close button's clip gives it back its collider at its end.
+			OnClipEnd(d.m_CloseButton.gameObject, "CloseButtonAnimation", false, "SetEnableCollider");
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
 		// The fish dictionary: a page scrolled up and down with a photo a fish, made from the photo prefab.
@@ -357,7 +359,7 @@ public static partial class Host
 		result.gameObject.AddComponent<Animation>();
 		Set(result, "m_usedMaterial", new Material[0]);
 		for (int i = 0; i < 6; i++)
-			AddChildren(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:T New Achieve:S BackLight RareLight Stars".Split(' ')
+			AddChildren(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:TA New Achieve:SA BackLight RareLight Stars:A".Split(' ')
 				.Select(part => "Menu/FrontPage/Result_" + i + (part == "AB" ? ":AB" : "/" + part))));
 		for (int i = 0; i < 6; i++)
 			for (int star = 0; star < 7; star++)
@@ -401,16 +403,19 @@ public static partial class Host
 		Set(explorer, "m_BrokenExplorerCave", Wire(broken));
 		Wire(explorer);
 
+		// The scoops' pop-up: its helper shows and lays out the scoops the level unlocks each time it opens (a drag hides the
+		// others).
 		var popup = uic.m_ExplorerPopUp;
 		popup.AddComponent<Animation>();
-		int n = 0;
-		foreach (Transform tool in popup.transform)
+		var helper = popup.AddComponent<ExplorerPopUpHelper>();
+		helper.m_Icons = popup.transform.Cast<Transform>().Select(tool =>
 		{
 			tool.gameObject.tag = "UIObject";
 			tool.gameObject.AddComponent<BoxCollider>();
 			tool.gameObject.AddComponent<Animation>();
-			tool.localPosition = new Vector3(n++ * 1.5f, 0f, 0f);
-		}
+			return tool.gameObject.AddComponent<exSprite>();
+		}).ToArray();
+		helper.m_Bg = Add<exSprite>("Bg", popup.transform);
 	}
 
 	// ---- building helpers of the area

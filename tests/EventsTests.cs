@@ -325,7 +325,7 @@ public class EventsTests
 		var saved = ExplorerPointEventController.I.m_SaveData;
 		int points = saved.point, presents = saved.presentNum;
 		// (a dig as the player makes it: the fishing job's test)
-		new FishingTests(m_Island).ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul();
+		FishingTests.Dig(FishingTests.Cave(), ItemList.EXPLORERSCOOP);
 		int dug = new[] { 1, 2, 10 }.Select((p, i) => p * (PlayerController.GetItemCount(ores[i]) - held[i])).Sum();
 		Assert.True(dug > 0);
 		Assert.Equal(points + dug, saved.point);

@@ -122,9 +122,17 @@ public class FishingTests
 	}
 
 	// ---- F26 dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
-	// collects the haul into the items and shows it in the collect dialog
+	// collects the haul into the items and shows it in the collect dialog; once it is closed, the next scoop digs again
 	[Fact]
-	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaul()
+	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaulThenDigsAgain()
+	{
+		var digger = Cave();
+		Dig(digger, ItemList.EXPLORERSCOOP);
+		Dig(digger, ItemList.EXPLORERSCOOPGOOD);
+	}
+
+	// The cave as the player reaches it: over the bridge, opened first, and repaired.
+	public static ExplorerManager Cave()
 	{
 		var digger = Game("ExplorerLocater/ExplorerCave/ExplorerManager").GetComponent<ExplorerManager>();
 		if (!Game("ExplorerLocater/BrokenCave").GetComponent<ExtendBuildingObject>().HasExtended()) Assert.False(digger.gameObject.activeInHierarchy);
@@ -140,15 +148,23 @@ public class FishingTests
 		}
 		Repair("ExplorerLocater/BrokenCave", "DialogExtendCave");
 		Assert.True(digger.gameObject.activeInHierarchy, "digger " + IslandFixture.Log);
-		PlayerController.AddItemCount(ItemList.EXPLORERSCOOP, 1);
-		int scoops = PlayerController.GetItemCount(ItemList.EXPLORERSCOOP);
+		return digger;
+	}
 
+	// A dig as the player makes it: the cave pressed, a scoop dragged from its pop-up onto it, its time skipped with
+	// rubies from the meter, and the haul collected with a tap and its dialog closed.
+	public static void Dig(ExplorerManager digger, ItemList scoop)
+	{
+		PlayerController.AddItemCount(scoop, 1);
+		int scoops = PlayerController.GetItemCount(scoop);
+		// (the cave takes a scoop once the last dig's cat is home)
+		Assert.True(Host.RunUntil(() => !digger.IsWorkingCat, 900), "cat home");
 		Host.Press(digger.transform);
 		var popup = UIController.sInstance.m_ExplorerPopUp;
 		Assert.True(popup.activeSelf, "pop-up " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		Drag(popup.transform.Find("EXPLORERSCOOP"), digger.transform);
+		Drag(popup.transform.Find(scoop.ToString()), digger.transform);
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
-		Assert.Equal(scoops - 1, PlayerController.GetItemCount(ItemList.EXPLORERSCOOP));
+		Assert.Equal(scoops - 1, PlayerController.GetItemCount(scoop));
 
 		// A tap on the digging cave shows its time meter; the meter's ruby button, confirmed, skips the rest of the dig.
 		int ruby = -1;
@@ -172,17 +188,38 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
 	}
 
-	// Fishing experience up to the start of the level, through the game's own AddExp.
+	// Fishing experience up to the start of the level, through the game's own AddExp (its level-up dialog shows after the
+	// next catch or trip, where the player closes it).
 	static void FishingLevel(int level)
 	{
 		while (FishingController.GetLevel() < level)
 			FishingController.sInstance.AddExp(FishingController.GetFishingLevelParam(FishingController.GetLevel()).Exp - FishingController.GetExp());
-		// As the level-up dialog does when it opens.
-		FishingController.SetLvUpFlag(false);
+	}
+
+	// The notices that come one after another once a result closes (a level-up, a broken rod or boat), closed by the player
+	// until done holds; their names.
+	static string[] CloseNotices(Func<bool> done, int frames)
+	{
+		var seen = new System.Collections.Generic.List<string>();
+		var ui = GameObject.Find("UI").transform;
+		for (int i = 0; i < 10 && !done(); i++)
+		{
+			var notice = new[] { "DialogFishingLevelUp", "DialogFishingBroken", "DialogFisheryBoatBroken" }.FirstOrDefault(Shown);
+			if (notice == null) { Host.RunUntil(() => done() || new[] { "DialogFishingLevelUp", "DialogFishingBroken", "DialogFisheryBoatBroken" }.Any(Shown), frames); continue; }
+			// (a notice takes the close once it has opened and its close button has come in)
+			var close = ui.Find(notice + "/CloseButton");
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == notice && Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED && close.GetComponent<BoxCollider>().enabled, 300), notice + " opened" + IslandFixture.Log);
+			Host.Press(close);
+			Assert.True(Host.RunUntil(() => !Shown(notice), 300), notice + " closed" + IslandFixture.Log);
+			seen.Add(notice);
+		}
+		Assert.True(done(), "after the notices " + string.Join(",", seen) + " in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		return seen.ToArray();
 	}
 
 	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
-	// started sends it out; back after the route's time, a tap brings its catch, its experience and its records
+	// started sends it out; back after the route's time, a tap brings its catch (the route's fish, a rarer one with its
+	// stars), its experience and its records
 	[Fact]
 	public void ABoatSentOnARouteBringsItsCatchAndFishingExperience()
 	{
@@ -190,17 +227,36 @@ public class FishingTests
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		Repair("FisheryLocater/BrokenFisheryHarbor", "DialogExtendFishery");
 		var fishery = FisheryController.sInstance;
-		var manager = fishery.m_FisheryManager;
 		Assert.NotEqual(ItemList.NONE, fishery.m_UsingBoat);
-		var boat = FisheryController.GetUsingBoatTransform();
+		if (FisheryManager.IsBrokenUsingBoat())
+		{
+			Host.Press(FisheryController.GetUsingBoatTransform());
+			Host.Press(UIController.sInstance.m_FisheryPopUp.transform.Find("Menu/FrontPage/Button_0"));
+			Host.Press(UIController.sInstance.m_FisheryPopUp.transform.Find("Info/RepairButton"));
+			Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing() && !UIController.sInstance.m_FisheryPopUp.activeSelf, 30 * ((int)fishery.GetUsingBoatParamByName().RepairTime + 5)), "repaired" + IslandFixture.Log);
+		}
 		int trips = FisheryController.GetUsingBoatCount();
+		string[] notices;
+		// The second route's fish are rarer than the first's.
+		var catchOf = Trip(1, out notices);
+		Assert.Contains(catchOf.Keys, f => FishingController.GetFishParam(f).Rare == FishRare.B);
+		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
+	}
 
+	// A trip as the player sends it: the boat pressed, the route's button in its pop-up and its start; back after the
+	// route's time, a tap on the boat brings the catch into the items and records and shows it; its dialog closed (and the
+	// notices after it), the crew comes ashore. The catch; the notices closed.
+	static System.Collections.Generic.Dictionary<ItemList, int> Trip(int route, out string[] notices)
+	{
+		var fishery = FisheryController.sInstance;
+		var manager = fishery.m_FisheryManager;
+		var boat = FisheryController.GetUsingBoatTransform();
 		Host.Press(boat);
 		var popup = UIController.sInstance.m_FisheryPopUp.transform;
 		Assert.True(popup.gameObject.activeSelf, IslandFixture.Log);
-		var route = popup.Find("Menu/FrontPage/Button_0");
-		var routeItem = route.GetComponent<FacilityButtonExtend>().GetItem();
-		Host.Press(route);
+		var button = popup.Find("Menu/FrontPage/Button_" + route);
+		var routeItem = button.GetComponent<FacilityButtonExtend>().GetItem();
+		Host.Press(button);
 		Host.Press(popup.Find("Info/StartButton"));
 		Assert.Equal(routeItem, fishery.m_UsingRoute);
 		Assert.True(manager.FisheryFlag, IslandFixture.Log);
@@ -218,12 +274,16 @@ public class FishingTests
 			Assert.Equal(before[fish.Key] + fish.Value, PlayerController.GetItemCount(fish.Key));
 			Assert.NotNull(FishingController.GetFishRecord(fish.Key));
 		}
-		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
+		// (its catch shown one by one, the result takes the close)
+		Assert.True(Host.RunUntil(() => GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/FrontPage").Cast<Transform>().Count(r => r.gameObject.activeSelf && r.Find("Stars").localScale == Vector3.one) == catchOf.Count, 300), "catch shown" + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
-		Assert.Equal(exp + catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), FishingController.GetExp());
+		int gained = catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), last = FishingController.sInstance.fishingLevelParam.Params.Max(l => l.Level);
+		if (level == last) Assert.Equal(exp, FishingController.GetExp());
+		else if (FishingController.GetLevel() == level) Assert.Equal(exp + gained, FishingController.GetExp());
 		// Once its crew is ashore, the boat is free for the next trip.
-		Assert.True(Host.RunUntil(() => manager.m_FisheryState == FisheryManager.FisheryState.NONE, 900), "ashore " + manager.m_FisheryState);
+		notices = CloseNotices(() => manager.m_FisheryState == FisheryManager.FisheryState.NONE && Singleton<DialogManager>.I.ForefrontPanel == null, 900);
+		return catchOf;
 	}
 
 	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
@@ -251,28 +311,58 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 	}
 
-	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts; a fish comes to the float and bites, the
-	// fight's taps land it: its result shows, fishing experience rises by the fish's and its dictionary record is kept
+	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts (a bait and a use of the rod); a fish comes
+	// to the float and bites, the fight's taps land it: its result shows, its dictionary record is kept and fishing
+	// experience rises by the fish's, into a level-up and its dialog once the level's experience is reached
 	[Fact]
-	public void ATapOnTheSeaCastsAndTheFightsTapsLandAFishForExperienceAndARecord()
+	public void CastsOnTheSeaLandFishForExperienceAndARecordUntilTheFishingLevelRises()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
-		var point = FishingController.sInstance.m_FishingPoint;
 		Rod(ItemList.FISHINGROD1);
-		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		int level = FishingController.GetLevel(), last = FishingController.sInstance.fishingLevelParam.Params.Max(l => l.Level);
+		for (int casts = 0; casts < 20 && (casts == 0 || FishingController.GetLevel() == level && level < last); casts++)
+		{
+			int exp = FishingController.GetExp(), baits = PlayerController.GetItemCount(ItemList.FISHBAIT14) + 1;
+			var rod = FishingController.sInstance.m_UsingRod.ToString();
+			int uses = FishingController.GetRodCount(rod);
+			Func<ItemList, int> count = f => FishingController.GetFishRecord(f) == null ? 0 : FishingController.GetFishRecord(f).count;
+			var fishes = FishingController.sInstance.fishListParam.Param.ToDictionary(f => f.Name, f => new[] { count(f.Name), PlayerController.GetItemCount(f.Name) });
+			string[] notices;
+			var caught = Catch(out notices);
+			Assert.Equal(baits - 1, PlayerController.GetItemCount(ItemList.FISHBAIT14));
+			Assert.Equal(uses - 1, FishingController.GetRodCount(rod));
+			Assert.Equal(fishes[caught][0] + 1, count(caught));
+			Assert.Equal(fishes[caught][1] + 1, PlayerController.GetItemCount(caught));
+			if (FishingController.GetLevel() == level)
+				Assert.Equal(level == last ? exp : exp + FishingController.GetFishParam(caught).Exp, FishingController.GetExp());
+			else
+			{
+				Assert.Equal(level + 1, FishingController.GetLevel());
+				Assert.Equal(exp + FishingController.GetFishParam(caught).Exp - FishingController.GetFishingLevelParam(level).Exp, FishingController.GetExp());
+				Assert.Contains("DialogFishingLevelUp", notices);
+			}
+		}
+		Assert.True(level == last || FishingController.GetLevel() == level + 1, "level " + FishingController.GetLevel());
+	}
+
+	// A catch as the player makes it, from the point with no cat: a bait from the bucket's pop-up sends the cat, a tap on the
+	// sea casts once it waits, the fight's taps while the fish is well inside the rings land it; the result closed, then the
+	// notices after it, and the bait pop-up that asks again closed, the cat goes home. (A rod broken by earlier casts is
+	// mended first in the rod box.) The fish landed; the notices closed.
+	static ItemList Catch(out string[] notices)
+	{
+		var point = FishingController.sInstance.m_FishingPoint;
 		var ui = GameObject.Find("UI").transform;
+		if (FishingController.IsCurrentRodBroken()) RepairRod(FishingController.sInstance.m_UsingRod);
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 1);
 		Host.Press(point.bucket.transform);
+		Assert.True(Shown("FishingPopUp"), "bait pop-up" + IslandFixture.Log);
 		Host.Press(ui.Find("FishingPopUp/Bait_0"));
 		Assert.True(Host.RunUntil(FishingPoint.IsEnabledQuitButton, 900), "cat at the point" + IslandFixture.Log);
 		Host.Press(point.transform.Find("Sea"));
 		Assert.True(Host.RunUntil(() => point.IsFighting(), 3000), "bite " + point.state + IslandFixture.Log);
-
 		var fish = point.targetFish;
 		var caught = fish.GetItemList();
-		var record = FishingController.GetFishRecord(caught);
-		int count = record == null ? 0 : record.count, held = PlayerController.GetItemCount(caught);
-		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
-		// The player taps while the fish is well inside the rings, until it is landed.
 		var circle = point.transform.Find("FightController/FishingCircle").GetComponent<FishingCircleController>();
 		for (int i = 0; i < 200 && point.IsFighting(); i++)
 		{
@@ -280,27 +370,37 @@ public class FishingTests
 			Host.RunFrames(5);
 		}
 		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result" + IslandFixture.Log);
-		Assert.Equal(held + 1, PlayerController.GetItemCount(caught));
-		Assert.Equal(count + 1, FishingController.GetFishRecord(caught).count);
-		// (at the level table's last row the experience stays at its top)
+		// (its star carries the fish's experience to the fishing gauge)
+		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
 		if (FishingController.GetFishingLevelParam(level + 1) != null)
-		{
 			Assert.True(Host.RunUntil(() => FishingController.GetLevel() > level || FishingController.GetExp() > exp, 600), "experience" + IslandFixture.Log);
-			if (FishingController.GetLevel() == level) Assert.Equal(exp + FishingController.GetFishParam(caught).Exp, FishingController.GetExp());
-		}
 		// (the result takes the close once its opening has played)
 		Assert.True(Host.RunUntil(() => !ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying, 300), "result opened");
-		// (a level-up's dialog may come in front of it first: the player closes that one first)
-		if (Shown("DialogFishingLevelUp")) Host.Press(ui.Find("DialogFishingLevelUp/CloseButton"));
 		Host.Press(ui.Find("UIFishingResult/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed; in front " + Singleton<DialogManager>.I.ForefrontPanel + " level-up " + Shown("DialogFishingLevelUp") + " playing " + ui.Find("UIFishingResult").GetComponent<Animation>().isPlaying);
+		Assert.True(Host.RunUntil(() => !Shown("UIFishingResult"), 300), "result closed; in front " + Singleton<DialogManager>.I.ForefrontPanel);
+		Func<bool> home = () => !point.HasCatSummoned() && !FishingPoint.IsActive;
+		notices = CloseNotices(() => Shown("FishingPopUp") || home(), 900);
+		if (Shown("FishingPopUp")) Host.Press(ui.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(home, 900), "back" + IslandFixture.Log);
+		return caught;
+	}
 
-		// A level-up shows its dialog; then the bait pop-up asks again, and closing it sends the cat home.
-		if (Host.RunUntil(() => Shown("DialogFishingLevelUp") || Shown("FishingPopUp"), 900) && Shown("DialogFishingLevelUp"))
-			Host.Press(ui.Find("DialogFishingLevelUp/CloseButton"));
-		Assert.True(Host.RunUntil(() => Shown("FishingPopUp"), 900), "bait again" + IslandFixture.Log);
-		Host.Press(ui.Find("FishingPopUp/CloseButton"));
-		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
+	// A broken rod mended as the player mends it: chosen in the rod box's dialog, its repair button sends a cat; once its
+	// repair time has passed, it has all its uses again.
+	static void RepairRod(ItemList rod)
+	{
+		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
+		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
+		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
+		Host.Press(dialog.Find("Menu/FrontPage").GetComponentsInChildren<FacilityButton>().First(b => b.GetItem() == rod).transform);
+		Host.Press(dialog.Find("Info/RepairButton"));
+		Assert.True(FishingController.IsRodRepairing(rod.ToString()), "repairing" + IslandFixture.Log);
+		Host.Press(dialog.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
+		Assert.Equal(FishingController.GetRodParam(rod).MaxCount, FishingController.GetRodCount(rod.ToString()));
+		// Equipped with no cat at the point, the bait pop-up asks for bait; the player closes it.
+		if (Host.RunUntil(() => Shown("FishingPopUp"), 90)) Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingPopUp") && !Shown("FishingRodPopUp"), 90), "pop-ups closed");
 	}
 
 	// ---- F24 rods: bought in the shop, the rod box's dialog lists them; the one chosen there and equipped is the rod in use
@@ -341,9 +441,14 @@ public class FishingTests
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		var fishes = FishingController.sInstance.fishListParam.Param;
-		// (a catch of a fish not yet caught reaches its first achievement)
-		var fish = fishes.FirstOrDefault(f => Pending(f.Name)) ?? fishes.First(f => FishingController.GetFishRecord(f.Name) == null);
-		if (!Pending(fish.Name)) FishingController.sInstance.SetFishRecord(fish, fish.MinSize, 0);
+		// (a catch reaches its fish's first achievement, if no record has one pending)
+		if (!fishes.Any(f => Pending(f.Name)))
+		{
+			Rod(ItemList.FISHINGROD1);
+			string[] notices;
+			Catch(out notices);
+		}
+		var fish = fishes.First(f => Pending(f.Name));
 		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
 		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
 		var ui = GameObject.Find("UI").transform;
@@ -365,10 +470,10 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
 	}
 
-	// ---- the rules fishing rests on: experience carries over into the next level and stops at the level table's last row;
-	// rods and bait unlock with the fishing level
+	// ---- the rules fishing rests on: experience carries over into the next level; rods and bait unlock with the fishing
+	// level
 	[Fact]
-	public void ExperienceCarriesOverUpToTheLastLevelAndRodsAndBaitUnlockWithTheLevel()
+	public void ExperienceCarriesOverIntoTheNextLevelAndRodsAndBaitUnlockWithTheLevel()
 	{
 		var fishing = FishingController.sInstance;
 		Action unlocks = () =>
@@ -377,46 +482,32 @@ public class FishingTests
 			foreach (var bait in fishing.fishBaitParam.Params) Assert.Equal(bait.UnlockLevel <= FishingController.GetLevel(), FishingController.IsUnlockBait(bait.ObjectName));
 		};
 		unlocks();
-		int last = fishing.fishingLevelParam.Params.Max(l => l.Level);
-		if (FishingController.GetLevel() < last)
-		{
-			int level = FishingController.GetLevel();
-			fishing.AddExp(FishingController.GetFishingLevelParam(level).Exp - FishingController.GetExp() + 3);
-			Assert.Equal(level + 1, FishingController.GetLevel());
-			Assert.Equal(3, FishingController.GetExp());
-			Assert.True(FishingController.GetLvUpFlag());
-			unlocks();
-		}
-		fishing.AddExp(fishing.fishingLevelParam.Params.Sum(l => l.Exp));
-		Assert.Equal(last, FishingController.GetLevel());
-		Assert.Equal(FishingController.GetFishingLevelParam(last).Exp, FishingController.GetExp());
+		int level = FishingController.GetLevel();
+		fishing.AddExp(FishingController.GetFishingLevelParam(level).Exp - FishingController.GetExp() + 3);
+		Assert.Equal(level + 1, FishingController.GetLevel());
+		Assert.Equal(3, FishingController.GetExp());
+		Assert.True(FishingController.GetLvUpFlag());
 		unlocks();
-		FishingController.SetLvUpFlag(false);
 	}
 
-	// ---- a bought rod wears out with its uses and is whole again once its repair time has passed; a boat breaks after
-	// its trips and is whole again once repaired
+	// ---- a rod wears out with its casts, shows its broken notice and is whole again once its repair time has passed; a
+	// boat breaks after its trips, shows its notice and is whole again once repaired
 	[Fact]
-	public void ARodWearsOutAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
+	public void ARodWearsOutWithItsCastsAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
 	{
-		const ItemList rod = ItemList.FISHINGROD2;
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
-		Rod(rod);
-		int uses = FishingController.GetRodParam(rod).MaxCount;
-		for (int i = FishingController.GetRodCount(rod.ToString()); i >= 0; i--) FishingController.UseFishingRod(rod.ToString());
+		Rod(ItemList.FISHINGROD1);
+		var rod = FishingController.sInstance.m_UsingRod;
+		if (FishingController.IsRodBroken(rod.ToString())) RepairRod(rod);
+		string[] notices = null;
+		for (int casts = FishingController.GetRodCount(rod.ToString()); casts > 0; casts--)
+		{
+			Assert.False(FishingController.IsRodBroken(rod.ToString()));
+			Catch(out notices);
+		}
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
-		// The broken rod chosen in the rod box's dialog, its repair button sends a cat to mend it.
-		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
-		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
-		var dialog = GameObject.Find("UI").transform.Find("FishingRodPopUp");
-		Host.Press(dialog.Find("Menu/FrontPage").GetComponentsInChildren<FacilityButton>().First(b => b.GetItem() == rod).transform);
-		Host.Press(dialog.Find("Info/RepairButton"));
-		Assert.True(FishingController.IsRodRepairing(rod.ToString()), "repairing" + IslandFixture.Log);
-		Host.Press(dialog.Find("CloseButton"));
-		Host.RunFrames(30);
-		Assert.True(FishingController.IsRodBroken(rod.ToString()));
-		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
-		Assert.Equal(uses, FishingController.GetRodCount(rod.ToString()));
+		Assert.Contains("DialogFishingBroken", notices);
+		RepairRod(rod);
 
 		// The harbour's boat (repaired at its fishing level): its trips used up, it breaks.
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
@@ -425,13 +516,10 @@ public class FishingTests
 		for (int trips = FisheryController.GetUsingBoatCount(); trips > 0; trips--)
 		{
 			Assert.False(FisheryManager.IsBrokenUsingBoat());
-			FisheryController.UseUsingBoat();
+			Trip(0, out notices);
 		}
 		Assert.True(FisheryManager.IsBrokenUsingBoat());
-		// The broken boat's notice, closed.
-		Assert.True(Host.RunUntil(() => Shown("DialogFisheryBoatBroken"), 90), "notice " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		Host.Press(GameObject.Find("UI").transform.Find("DialogFisheryBoatBroken/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogFisheryBoatBroken"), 300), "notice closed");
+		Assert.Contains("DialogFisheryBoatBroken", notices);
 		// Tapped, the broken boat's pop-up offers its repair, which sends a cat; once its repair time has passed, the boat
 		// has all its trips again.
 		Host.Press(FisheryController.GetUsingBoatTransform());
