@@ -329,7 +329,10 @@ public class FishingTests
 			var fishes = FishingController.sInstance.fishListParam.Param.ToDictionary(f => f.Name, f => new[] { count(f.Name), PlayerController.GetItemCount(f.Name) });
 			string[] notices;
 			var caught = Catch(out notices);
-			Assert.Equal(baits - 1, PlayerController.GetItemCount(ItemList.FISHBAIT14));
+			// (a level-up's dialog gives the level's presents)
+			var presents = FishingController.GetFishingLevelParam(FishingController.GetLevel());
+			int given = notices.Contains("DialogFishingLevelUp") ? presents.Present.Select((p, i) => p == ItemList.FISHBAIT14 ? presents.PresentCount[i] : 0).Sum() : 0;
+			Assert.Equal(baits - 1 + given, PlayerController.GetItemCount(ItemList.FISHBAIT14));
 			Assert.Equal(uses - 1, FishingController.GetRodCount(rod));
 			Assert.Equal(fishes[caught][0] + 1, count(caught));
 			Assert.Equal(fishes[caught][1] + 1, PlayerController.GetItemCount(caught));
