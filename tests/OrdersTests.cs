@@ -585,7 +585,7 @@ public class OrdersTests
 			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(1, 1), 3, null); });
 		GameCamera.InstantMove(new Vector3(map.GetMapGrid(free).m_MapPoint.x, map.GetMapGrid(free).m_MapPoint.y, view.position.z));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
-		var akindo = PressFor<ShopAkindoDialog>(list.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		var akindo = PressFor<ShopAkindoDialog>(Shelved(list, ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Assert.True(PressUntil(akindo.m_BuyButton.transform, () => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag), "not moving" + IslandFixture.Log);
 		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
