@@ -88,8 +88,14 @@ public class EventsTests
 	// the player drags it to the open cell there and sets it down, and slides back.
 	static ObjectManager PlaceFromBox(ItemList item)
 	{
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		PlayerController.AddBoxItemList(item, 1);
+		return PlaceFromShop(item);
+	}
+
+	// The same from the shop's shelf, bought (the merchant's button buys it, the decide button pays its price).
+	static ObjectManager PlaceFromShop(ItemList item)
+	{
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		Assert.True(Host.RunUntil(Idle, 300));
 		Vector3 view = GameCamera.Get().transform.position;
 		var target = Free(1, null).Where(g => OnScreen(new Vector3(view.x, g.m_MapPoint.y, 0f))).OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
@@ -290,6 +296,75 @@ public class EventsTests
 		ScoreEventUtil.AddItemGetCount(ItemList.RASCALEVENTITEM2, 2);
 		ScoreEventUtil.AddItemGetCount(ItemList.CORN, 2);
 		Assert.Equal(total + 20, ScoreEventPrefsAccessor.GetTotalPoint(1));
+	}
+
+	// The player presses the button until the dialog it opens is in front (a press in a busy frame is dropped), opened.
+	static T Open<T>(Transform button, string dialog) where T : Component
+	{
+		System.Func<bool> front = () => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == dialog;
+		for (int i = 0; i < 3 && !front(); i++) { Host.Press(button); Host.RunUntil(front, 60); }
+		Assert.True(front() && Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90), dialog + " not opened by " + button.name + ", in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		return Singleton<DialogManager>.I.ForefrontPanel.GetComponent<T>();
+	}
+
+	// The player serves the order of a customer waiting at the shop: the HUD's order list, the card's OK, each asked item
+	// pressed into the basket until the order pays; then waits until the order dialog has closed.
+	static void ServeOrder()
+	{
+		Assert.True(Host.RunUntil(() => Idle() && ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
+		var list = Open<OrderLineDialog>(GameObject.Find("UI/DefaultUI/OrderLine").transform, "DialogOrderLine");
+		var card = list.m_Island1List[ShopLineManager.sInstance.m_VisitCats.FindIndex(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)];
+		var order = Open<ShopOrderDialog>(card.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "ButtonOK").transform, "DialogShopOrder");
+		long money = PlayerController.GetMoney();
+		var slots = order.m_ShopItemCount.Where(c => c.transform.parent.gameObject.activeSelf).ToList();
+		for (int i = 0; i < 12 && PlayerController.GetMoney() == money; i++)
+			foreach (var slot in slots) Host.Press(slot.transform);
+		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "the order did not pay" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(Idle, 600), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+	}
+
+	// ---- 28 event currency: during the order reward event an island-1 order asking for a carrot gives the event's currency
+	// as its special reward (event 2's, held as an item); the shop's event item priced in it is refused with the caution
+	// while too little is held, and with enough it is bought and placed, which takes its price.
+	[Fact]
+	public void TheEventsCurrencyIsEarnedByOrdersAndSpentOnTheShopsEventItem()
+	{
+		int exceptions = Host.Exceptions;
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		// (an order gives a special reward from shop level 1, the shop's first extension)
+		ShopLevelController.Open();
+		if (ShopLevelController.GetShopLevel() < 1) ShopLevelController.AddShopLevel();
+		PlayerController.AddItemCount(ItemList.WHEAT, 30);
+		PlayerController.AddItemCount(ItemList.CARROT, 30);
+		PlayerController.SetItemCount(ItemList.PEARFUNASSYI, 0);
+		int price = GameController.GetEventCurrencyPrice(ItemList.FUNASSYICHAIR);
+		for (int i = 0; i < 10 && PlayerController.GetItemCount(ItemList.PEARFUNASSYI) == 0; i++) ServeOrder();
+		int held = PlayerController.GetItemCount(ItemList.PEARFUNASSYI);
+		Assert.True(held > 0 && held < price, "held " + held + IslandFixture.Log);
+
+		// Too little: the merchant's buy shows the caution, and nothing comes into the player's hands.
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		ShopItem chair = null;
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (chair = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.FUNASSYICHAIR)) != null, 150));
+		var akindo = Open<ShopAkindoDialog>(chair.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		var caution = Open<CautionDialog>(akindo.m_BuyButton.transform, "DialogCaution");
+		Assert.False(TouchController.IsMovingMode());
+		Host.Press(caution.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == akindo && akindo.GetState() == PanelState.OPENED, 90));
+		// (closed as the B7 test closes it: a purchase's merchant hides its not-buy button, ShopAkindoDialog.SetUI)
+		UIController.CloseShopAkindoDialog();
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel is ShopDialog && Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90));
+		Host.Press(Object.FindObjectOfType<ShopDialog>().transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(held, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+
+		for (int i = 0; i < 10 && PlayerController.GetItemCount(ItemList.PEARFUNASSYI) < price; i++) ServeOrder();
+		held = PlayerController.GetItemCount(ItemList.PEARFUNASSYI);
+		Assert.True(held >= price, "held " + held);
+		var placed = PlaceFromShop(ItemList.FUNASSYICHAIR);
+		Assert.Equal(ItemList.FUNASSYICHAIR, placed.m_Item);
+		Assert.Equal(held - price, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
 	// ---- 28 the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the

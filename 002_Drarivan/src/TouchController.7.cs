@@ -599,6 +599,21 @@ public partial class TouchController : MonoBehaviour {
 							PlayerController.SubCatCoin( catCoinPrice, ((int)hitObjInfo.m_Item).ToString());	// ネココインを消費
 							PlayerController.SetDisplayCatCoin( PlayerController.GetCatCoin(), true );
 
+							// イベント限定品は ShopDialog が所持数を確かめたイベント通貨を消費
+							int eventPrice = GameController.GetEventCurrencyPrice( ( ItemList )hitObjInfo.m_ObjectType );
+							if ( eventPrice > 0 ) {
+								int eventId = GameController.GetEventId( ( ItemList )hitObjInfo.m_ObjectType );
+								ItemList heldCurrency = ( eventId == 2 ) ? ItemList.PEARFUNASSYI : ItemList.PKIDSCOIN;
+								if ( eventId == 1 ) {
+									EventController.AddEventCurrency( eventId, -eventPrice );
+								}
+								else {
+									PlayerController.AddItemCount( heldCurrency, -eventPrice );
+									UIController.SetEventCurrency( eventId );
+								}
+								WebRequest.sInstance.sendUseEventCurrencyActionLog( eventId, hitObjInfo.m_ObjectType, eventPrice, ( eventId == 1 ) ? EventController.GetEventCurrency( eventId ) : PlayerController.GetItemCount( heldCurrency ) );
+							}
+
 							// 使ってたらレジ音を出す
 							if ( coinPrice != 0 || catCoinPrice != 0 )
 								EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.SE.Casher );
