@@ -351,8 +351,7 @@ public class EventsTests
 		Assert.False(TouchController.IsMovingMode());
 		Host.Press(caution.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == akindo && akindo.GetState() == PanelState.OPENED, 90));
-		// (closed as the B7 test closes it: a purchase's merchant hides its not-buy button, ShopAkindoDialog.SetUI)
-		UIController.CloseShopAkindoDialog();
+		Host.Press(akindo.m_NotBuyButton.transform);
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel is ShopDialog && Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED, 90));
 		Host.Press(Object.FindObjectOfType<ShopDialog>().transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel);

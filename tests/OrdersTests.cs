@@ -533,25 +533,33 @@ public class OrdersTests
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1), wearing = Wearing();
 		// A long press on a cat shows its name plate (the player scrolls to the cat first and holds still on it, a walking
-		// cat may step away); its ClosetButton sends the cat to the shop.
+		// cat may step away); its ClosetButton sends the cat to the shop. The plate walks with its cat: where the press
+		// missed its button and closed the plate, the player shows it again and presses once more.
 		Character cat = null;
 		var plate = UIController.sInstance.NamePlate;
-		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
+		for (int tries = 0; tries < 3 && !InFront("DialogAccessoryShop"); tries++)
 		{
-			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State))) != null, 300), IslandFixture.Log);
-			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
-			Host.RunFrames(1);
-			var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
-			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
 			{
-				EngineLoop.FeedMouse(point, true, false);
+				Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State))) != null, 300), IslandFixture.Log);
+				GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 				Host.RunFrames(1);
+				var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
+				for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+				{
+					EngineLoop.FeedMouse(point, true, false);
+					Host.RunFrames(1);
+				}
+				EngineLoop.FeedMouse(point, false, false);
+				Host.RunFrames(2);
 			}
-			EngineLoop.FeedMouse(point, false, false);
-			Host.RunFrames(2);
+			Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
+			Host.Press(Button(plate, "ClosetButton"));
+			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
 		}
-		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
-		var shop = PressFor<AccessoryShopDialog>(Button(plate, "ClosetButton"), "DialogAccessoryShop");
+		Host.RunFrames(10);
+		Assert.True(InFront("DialogAccessoryShop"), "DialogAccessoryShop not opened by ClosetButton" + IslandFixture.Log);
+		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
 		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
 		// The cat in the fitting room tries it on.
 		for (int i = 0; i < 3 && !Tried(shop); i++)
