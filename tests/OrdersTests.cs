@@ -583,7 +583,9 @@ public class OrdersTests
 	{
 		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
-		// The player first scrolls to where it comes down amid free ground (the cell the game picks under the view, with a
+		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
+		var akindo = PressFor<ShopAkindoDialog>(Shelved(list, ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		// (the shop's scrolled shelves behind,) the player then scrolls to where it comes down amid free ground (the cell the game picks under the view, with a
 		// square of three free cells around it: the shop's two-cell edge).
 		var map = MapController.sInstance;
 		var view = GameCamera.Get().transform;
@@ -592,8 +594,6 @@ public class OrdersTests
 		var free = map.GetAllGridCoords().OrderBy(c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y))
 			.First(c => { TouchController.sInstance.CheckNearPoint(map.GetMapGrid(c).m_MapPoint, out landing); return map.IsSpaced(landing - new Vector2Int(1, 1), 3, null); });
 		GameCamera.InstantMove(new Vector3(map.GetMapGrid(free).m_MapPoint.x, map.GetMapGrid(free).m_MapPoint.y, view.position.z));
-		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
-		var akindo = PressFor<ShopAkindoDialog>(Shelved(list, ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Assert.True(PressUntil(akindo.m_BuyButton.transform, () => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag), "not moving" + IslandFixture.Log);
 		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
