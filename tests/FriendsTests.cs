@@ -569,10 +569,10 @@ public class FriendsTests
 			&& Mathf.Abs(map.GetPositionByCoord(c).x - ship.x) + Mathf.Abs(map.GetPositionByCoord(c).y - ship.y) > 12f);
 		GameCamera.InstantMove(new Vector3(map.GetPositionByCoord(free).x, map.GetPositionByCoord(free).y, GameCamera.Get().transform.position.z));
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		var shop = InFront("DialogSHOP");
-		ShopItem item = null;
-		Assert.True(Host.RunUntil(() => (item = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)what)) != null, 60), State());
-		Host.Press(item.GetComponentInChildren<ButtonManager>().transform);
+		var shop = InFront("DialogSHOP").GetComponent<ShopDialog>();
+		Assert.True(Host.RunUntil(() => shop.GetState() == PanelState.OPENED, 60), State());
+		// (its shelf scrolled into the laid-out shelves, as the player drags them)
+		Host.Press(OrdersTests.Shelved(shop, what).GetComponentInChildren<ButtonManager>().transform);
 		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());

@@ -216,7 +216,7 @@ public class OrdersTests
 
 	// The item on the shop's shelves: the player drags the shelves up (a drag on the lowest shelf's board, the shop's own
 	// scrolling) until its shelf is laid out.
-	static ShopItem Shelved(ShopDialog shop, ItemList item)
+	internal static ShopItem Shelved(ShopDialog shop, ItemList item)
 	{
 		Func<ShopItem> shelved = () => shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item);
 		var camera = UICamera.Get();
