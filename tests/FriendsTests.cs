@@ -572,8 +572,8 @@ public class FriendsTests
 		var shop = InFront("DialogSHOP").GetComponent<ShopDialog>();
 		Assert.True(Host.RunUntil(() => shop.GetState() == PanelState.OPENED, 60), State());
 		// (its shelf scrolled into the laid-out shelves, as the player drags them)
-		Host.Press(OrdersTests.Shelved(shop, what).GetComponentInChildren<ButtonManager>().transform);
-		Host.Press(InFront("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(shop, what).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), State());
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30), "placed" + State());

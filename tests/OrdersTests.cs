@@ -34,7 +34,7 @@ public class OrdersTests
 
 	// Presses a button until the dialog it opens is in front (a tap in the frame a dialog or the HUD is busy is dropped,
 	// as on the device), then lets it finish opening.
-	static T PressFor<T>(Transform button, string dialog) where T : Component
+	internal static T PressFor<T>(Transform button, string dialog) where T : Component
 	{
 		string seen = "";
 		for (int i = 0; i < 3 && !InFront(dialog); i++)
