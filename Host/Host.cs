@@ -191,7 +191,8 @@ public static partial class Host
 	/// <summary>
 	/// A press and release over target's position, one frame each, through the game's own input path: the camera that shows
 	/// it (the UI camera for the UI and dialogs, the title camera at boot, else the game camera) turns it to a screen point.
-	/// As the player does, it waits for the object's dialog to finish opening and scrolls an island object into view.
+	/// As the player does, it waits for the object's dialog to finish opening and scrolls an island object into view; what
+	/// stands off the screen else is refused.
 	/// </summary>
 	public static void Press(Transform target)
 	{
@@ -207,6 +208,8 @@ public static partial class Host
 			RunFrames(1);
 			point = camera.WorldToScreenPoint(target.position);
 		}
+		// The player presses only what the screen shows.
+		if (!OnScreen(point)) throw new InvalidOperationException("Host.Press: " + target.name + " stands off the screen, at " + point);
 		EngineLoop.FeedMouse(point, true, false);
 		RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);

@@ -21,6 +21,8 @@ public static partial class Host
 		ui.transform.position = new Vector3(100000f, 0f, 0f);
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
+		// The UI counts in pixels: the scene's UI camera takes its size from the screen's aspect (500 on a wide screen).
+		uiCamera.gameObject.AddComponent<CameraSizeSwitch>();
 		uiCamera.transform.position = new Vector3(100000f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
@@ -78,12 +80,10 @@ public static partial class Host
 		uic.m_PickaxPopUp = Wire(Add<ToolPopUp>("PickaxPopUp", ui.transform));
 		uic.m_EventBreedPopUp = Wire(Add<EventBreedPopUp>("EventBreedPopUp", ui.transform), false);
 		uic.m_UpgradeEventPopUpHelper = Wire(Add<UpgradeEventPopUpHelper>("UpgradeEventPopUp", ui.transform), false);
-		// The item shutter: its frame, its clip collider and the shelf list with its header line. It counts in the UI's pixels
-		// (the game's UI camera shows 800 of them high, ours 10 units) and rests shut 600 of them left of its open place,
-		// off the screen's left edge but for its grip; it lies behind the HUD's other buttons.
+		// The item shutter: its frame, its clip collider and the shelf list with its header line. It rests shut 600 pixels
+		// left of its open place, off the screen's left edge but for its grip; it lies behind the HUD's other buttons.
 		var shutterRoot = At(ui.transform, "Shutter").transform;
-		shutterRoot.localPosition = new Vector3(-8f, 0f, 1f);
-		shutterRoot.localScale = Vector3.one * (uiCamera.orthographicSize / 400f);
+		shutterRoot.localPosition = new Vector3(-800f, 0f, 1f);
 		var shutter = Add<ShutterParentManager>("ShutterParent", shutterRoot);
 		shutter.transform.localPosition = new Vector3(-600f, 0f, 0f);
 		At(Wire(Add<ShutterNormalManager>("NormalShutter", shutter.transform)).transform, "HeaderLine");
@@ -98,7 +98,7 @@ public static partial class Host
 		{
 			int slash = huds[i].IndexOf('/');
 			var parent = slash < 0 ? hud : At(hud, huds[i].Substring(0, slash)).transform;
-			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 1.2f - 4f, 4f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
+			Button(huds[i].Substring(slash + 1), parent, new Vector3(i * 120f - 400f, 400f, 0f) - (parent == hud ? Vector3.zero : parent.localPosition), uic.gameObject)
 				.GetComponent<ButtonManager>().MethodToEnded = "Open";
 		}
 		// The SHOP button is the one the game hides and shows, with its badges (one a BadgeType, each with its count's text).
@@ -122,7 +122,12 @@ public static partial class Host
 		// The touch controller's move-assist arrow and buttons and the caution text prefabs it copies onto fields and the UI.
 		var touch = Add<TouchController>("TouchController");
 		touch.m_GameCamera = gameCamera;
-		touch.m_UICamera = touch.m_TouchAssistCamera = uiCamera;
+		touch.m_UICamera = uiCamera;
+		// The camera that turns the player's drags on the island into the game camera's moves: it keeps the game camera's
+		// size and draws nothing.
+		touch.m_TouchAssistCamera = Add<Camera>("TouchAssistCamera");
+		touch.m_TouchAssistCamera.enabled = false;
+		touch.m_TouchAssistCamera.gameObject.AddComponent<TouchAssist>();
 		touch.m_ObjectMoveAssist = Wire(Add<Animation>("ObjectMoveAssist", ui.transform).gameObject.AddComponent<AssistArrow>());
 		Wire(Add<Animation>("ObjectMoveAssistButtons", ui.transform).gameObject.AddComponent<ObjectMoveAssistButtons>());
 		// An asset: a copy in the scene animates and destroys itself.
