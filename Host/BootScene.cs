@@ -54,15 +54,17 @@ public static partial class Host
 		// In front of the dialogs, which the dialog manager brings forward to z -600 and nearer.
 		titleCamera.transform.position = new Vector3(0f, 0f, -1000f);
 		titleCamera.gameObject.AddComponent<TitleCamera>();
+		// The title and the dialogs over it count in the UI's pixels, as the island's UI camera does.
+		titleCamera.gameObject.AddComponent<CameraSizeSwitch>();
 
 		var title = Add<Title>("Title");
 		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
 		Wire(title);
-		Button("Start", title.transform, new Vector3(0f, -2f, 0f), title.gameObject);
+		Button("Start", title.transform, new Vector3(0f, -200f, 0f), title.gameObject);
 		// Its other buttons: the opening movie, the settings, the friend's invitation, the cache clear and the energy saving.
 		var titleButtons = new[] { "PlayMovie", "Config", "Friend", "CacheClear", "Saving" };
 		for (int i = 0; i < titleButtons.Length; i++)
-			Button(titleButtons[i], title.transform, new Vector3(i * 1.5f - 3f, -3.5f, 0f), title.gameObject);
+			Button(titleButtons[i], title.transform, new Vector3(i * 150f - 300f, -350f, 0f), title.gameObject);
 		// The boot scene's UI root, where the dialogs opened over the agreement and the title go, with the parts of the common
 		// UI the dialog manager finds there and the dimmed background it lays behind an opening dialog; it goes as the game
 		// starts, before the island's own.
@@ -74,9 +76,9 @@ public static partial class Host
 		Set(title, "fallObjectsWhenGameStart", new[] { new Title.FallObjectInfo { obj = bootUI, clip = new AnimationClip(), hideDisplay = true } });
 
 		var agreement = Add<AgreementDialog>("DialogAgreement");
-		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(2f, 0f, 0f), agreement.gameObject);
+		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(200f, 0f, 0f), agreement.gameObject);
 		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
-		Button("CheckBox", agreement.transform, new Vector3(-2f, 0f, 0f), agreement.gameObject);
+		Button("CheckBox", agreement.transform, new Vector3(-200f, 0f, 0f), agreement.gameObject);
 		agreement.gameObject.AddComponent<Animation>();
 		Wire(agreement);
 

@@ -319,7 +319,7 @@ public static partial class Host
 			{
 				int slash = buttons[i].LastIndexOf('/');
 				Transform parent = slash < 0 ? dialog.transform : At(dialog.transform, buttons[i].Substring(0, slash)).transform;
-				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 1.5f - 4f, -3f, 0f), dialog.gameObject);
+				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 150f - 400f, -300f, 0f), dialog.gameObject);
 			}
 			if (build != null) build(dialog);
 			if (dialog is DialogBase) dialog.gameObject.AddComponent<CloseClip>();

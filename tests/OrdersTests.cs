@@ -214,26 +214,33 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// The item on the shop's shelves: the player drags the shelves up (a drag on the lowest shelf's board, the shop's own
-	// scrolling) until its shelf is laid out.
+	// The item on the shop's shelves, in view: the player drags the shelves (on a shelf's board that the screen shows, off
+	// its items: the shop's own scrolling) up until the item's shelf is laid out and the item stands in the screen's middle,
+	// down where it went past it.
 	internal static ShopItem Shelved(ShopDialog shop, ItemList item)
 	{
 		Func<ShopItem> shelved = () => shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item);
 		var camera = UICamera.Get();
-		for (int drag = 0; drag < 10 && shelved() == null; drag++)
+		// (how high a point stands on the screen: 0 at its bottom, 1 at its top)
+		Func<Vector3, float> height = p => camera.WorldToScreenPoint(p).y / Screen.height;
+		Func<float> at = () => height(shelved().GetComponentInChildren<ButtonManager>().transform.position);
+		for (int drag = 0; drag < 20 && (shelved() == null || at() < 0.25f || at() > 0.75f); drag++)
 		{
-			var board = shop.GetComponentsInChildren<ShopShelf>().OrderBy(s => s.transform.position.y).First().transform.Find("Board").position;
+			float way = shelved() == null || at() < 0.5f ? 1f : -1f;
+			var board = shop.GetComponentsInChildren<ShopShelf>().Select(s => s.transform.Find("Board")).Where(b => height(b.position) > 0.15f && height(b.position) < 0.85f)
+				.OrderBy(b => Mathf.Abs(height(b.position) - 0.5f + way * 0.2f)).First().position + new Vector3(420f, 100f, 0f);
 			for (int step = 0; step <= 6; step++)
 			{
-				EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, step * 100f, 0f)), true, false);
+				EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, way * step * 40f, 0f)), true, false);
 				Host.RunFrames(1);
 			}
 			// (held still before it is let go, the shelves stop with the finger)
 			Host.RunFrames(1);
-			EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, 600f, 0f)), false, false);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, way * 240f, 0f)), false, false);
+			Host.RunFrames(1);
 			Host.RunUntil(() => !shop.GetComponentsInChildren<ShopShelfController>().Any(c => c.IsAutoScroll), 90);
 		}
-		Assert.True(shelved() != null, item + " not on the shelves" + IslandFixture.Log);
+		Assert.True(shelved() != null && at() >= 0.25f && at() <= 0.75f, item + " not in view on the shelves" + IslandFixture.Log);
 		return shelved();
 	}
 
