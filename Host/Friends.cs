@@ -14,12 +14,12 @@ public static partial class Host
 		{
 			var box = Add<IslandBox>("IslandBox", d.transform);
 			var group = Add<IslandGroup>("IslandGroup", box.transform);
-			group.positions = Enumerable.Range(0, 10).Select(i => new Vector2(i % 5 * 1.5f - 3f, i / 5 * 1.5f)).ToArray();
+			group.positions = Enumerable.Range(0, 10).Select(i => new Vector2(i % 5 * 150f - 300f, i / 5 * 150f)).ToArray();
 			Set(box, "islandScale", new[] { Vector3.one });
 			Set(box, "islandIconPrefab", IslandIcon());
 			Set(d, "m_IslandBox", Wire(box));
 			// Its buttons stand below the row where the dialogs opened over it (parental gate, ways to add) have theirs.
-			foreach (var button in d.GetComponentsInChildren<ButtonManager>(true)) button.transform.localPosition += new Vector3(0f, -2f, 0f);
+			foreach (var button in d.GetComponentsInChildren<ButtonManager>(true)) button.transform.localPosition += new Vector3(0f, -200f, 0f);
 		}, "CloseButton", "NextButton", "PrevButton", "AddFriendButton");
 		// Adding a friend: by sound nearby or by a LINE invitation; the LINE dialog's share and copy (or its retry), the
 		// matching menu a received invitation opens, the nearby search's list (a row pressed: its island followed).
@@ -42,12 +42,12 @@ public static partial class Host
 		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d =>
 		{
 			Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>());
-			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 600f, 0f);
 		}, "VisitButton", "RemoveButton", "CloseButton");
 		// The own island's menu, opened over the map: its buttons stand clear of the map's and of the dialogs it opens.
 		Dialog<MyIslandMenuDialog>("DialogMyIslandMenu", d =>
 		{
-			foreach (Transform button in d.transform) button.localPosition += new Vector3(9f, 4.5f, 0f);
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(900f, 450f, 0f);
 		}, "IslandDecoShop", "IslandName", "CloseButton");
 		// The island decoration shop: six item buttons with their name, price and in-use parts, and its table.
 		Dialog<IslandDecoShopDialog>("DialogIslandDecoShop", d =>
@@ -67,10 +67,10 @@ public static partial class Host
 		// The preview opens over the shop: its buttons stand clear of the shop's.
 		Dialog<PreviewIslandDeco>("DialogPreviewIslandDeco", d =>
 		{
-			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 6f, 0f);
+			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 600f, 0f);
 		}, "ButtonOK", "ButtonByeBye");
 		// The mission board: its list of rows (each a mission's text and progress, and its complete button on the right) on a
-		// scroller that lays them out 2 units apart, and its title (no background art).
+		// scroller that lays them out 200 pixels apart, and its title (no background art).
 		Dialog<MissionDialog>("DialogMissionBoard", d =>
 		{
 			Set(d, "m_ObjectPrefab", EngineLoop.BuildAsset(() =>
@@ -82,7 +82,6 @@ public static partial class Host
 				return row.gameObject;
 			}));
 			d.m_ScrollObj = At(d.transform, "Scroller");
-			d.m_ScrollObj.transform.localScale = Vector3.one * 0.01f;
 			Set(d, "m_scroller", d.m_ScrollObj.transform);
 			foreach (var list in new[] { "m_tabList", "m_dailySprites", "m_eventSprites", "m_normalSprites" })
 				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
@@ -100,7 +99,7 @@ public static partial class Host
 				Set(icon, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 				return icon.gameObject;
 			}));
-			d.transform.Find("CloseButton").localPosition += new Vector3(0f, 6f, 0f);
+			d.transform.Find("CloseButton").localPosition += new Vector3(0f, 600f, 0f);
 		}, "CloseButton");
 		// The own traveler's dialog: its pages (menu, trip times, dressing), each page's numbered buttons pressed to the page.
 		Dialog<MyTravelerDialog>("DialogMyTraveler", d =>
@@ -109,7 +108,7 @@ public static partial class Host
 			{
 				var part = (TravelerDialogBase)At(d.transform, page.Substring(2)).AddComponent(typeof(MyTravelerDialog).GetField(page, ALL).FieldType);
 				Set(part, "m_parent", d);
-				for (int i = 0; i < 3; i++) Button("Button" + i, part.transform, new Vector3(i * 1.5f - 1.5f, 0f, 0f), part.gameObject).GetComponent<ButtonManager>().ButtonNo = i;
+				for (int i = 0; i < 3; i++) Button("Button" + i, part.transform, new Vector3(i * 150f - 150f, 0f, 0f), part.gameObject).GetComponent<ButtonManager>().ButtonNo = i;
 				foreach (var button in part.GetComponentsInChildren<ButtonManager>()) button.MethodToEnded = "OnPressed";
 				Set(d, page, Wire(part, false));
 			}
@@ -117,8 +116,8 @@ public static partial class Host
 		// A visiting traveler's dialog: its island's visit (button 0) and the nice icon (button 1).
 		Dialog<OtherTravelerDialog>("DialogOtherTraveler", d =>
 		{
-			Button("VisitButton", d.transform, new Vector3(-1f, -1f, 0f), d.gameObject);
-			var like = Button("LikeIcon", d.transform, new Vector3(1f, -1f, 0f), d.gameObject);
+			Button("VisitButton", d.transform, new Vector3(-100f, -100f, 0f), d.gameObject);
+			var like = Button("LikeIcon", d.transform, new Vector3(100f, -100f, 0f), d.gameObject);
 			like.GetComponent<ButtonManager>().ButtonNo = 1;
 			Set(d, "m_likeIconCollider", like);
 			var icon = like.gameObject.AddComponent<exSprite>();
@@ -138,7 +137,6 @@ public static partial class Host
 			var menu = At(d.transform, "MailMenu").AddComponent<TravelerDialogMailMenu>();
 			Set(menu, "m_parent", d);
 			var mails = At(menu.transform, "MailController").AddComponent<TravelerMailController>();
-			mails.transform.localScale = Vector3.one * 0.01f;
 			var shelves = Enumerable.Range(0, 4).Select(i => At(mails.transform, "Shelf" + i).AddComponent<TravelerMailShelf>()).ToList();
 			foreach (var shelf in shelves) Set(shelf, "m_mailController", mails);
 			Set(mails, "m_shelfList", shelves.Select(s => s.transform).ToList());
@@ -155,7 +153,7 @@ public static partial class Host
 			Set(view, "m_parent", d);
 			for (int i = 0; i < 2; i++)
 			{
-				var button = Button(i == 0 ? "BackButton" : "LockButton", view.transform, new Vector3(i * 1.5f - 1f, -2f, 0f), view.gameObject).GetComponent<ButtonManager>();
+				var button = Button(i == 0 ? "BackButton" : "LockButton", view.transform, new Vector3(i * 150f - 100f, -200f, 0f), view.gameObject).GetComponent<ButtonManager>();
 				button.ButtonNo = i;
 				button.MethodToEnded = "OnPressed";
 			}
@@ -212,9 +210,9 @@ public static partial class Host
 		ui.m_ExperienceGauge.AddComponent<MeshRenderer>();
 		At(ui.m_ExperienceGauge.transform, "Experience");
 		Text(At(ui.m_ExperienceGauge.transform, "FriendIslandBG/FriendName"));
-		Button(ui.m_LikeButton, ui.gameObject, "PushLikeButton").transform.localPosition = new Vector3(5f, 3f, 0f);
-		Button(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").transform.localPosition = new Vector3(5f, 1.5f, 0f);
-		Button("HomeButton", ui.transform, new Vector3(5f, 0f, 0f), ui.gameObject, "ReturnHome");
+		Button(ui.m_LikeButton, ui.gameObject, "PushLikeButton").transform.localPosition = new Vector3(500f, 300f, 0f);
+		Button(ui.m_FavoriteButton, ui.gameObject, "PushFriendButton").transform.localPosition = new Vector3(500f, 150f, 0f);
+		Button("HomeButton", ui.transform, new Vector3(500f, 0f, 0f), ui.gameObject, "ReturnHome");
 		// The ship at its anchorage: tapped (its hull a collider the touch takes), it sails off on its voyage clip.
 		foreach (var ship in Object.FindObjectsOfType<ShipController>().Where(s => s.GetComponent<VoyageClip>() == null))
 		{
@@ -272,8 +270,8 @@ public static partial class Host
 		ui.m_SailorSpeechYesNo = EngineLoop.BuildAsset(() =>
 		{
 			var dialog = new GameObject("SailorSpeechYesNo", typeof(Animation)).AddComponent<SailorYesNoDialog>();
-			Button("ButtonOK", dialog.transform, new Vector3(-1f, -3f, 0f), dialog.gameObject);
-			Button("ButtonNG", dialog.transform, new Vector3(1f, -3f, 0f), dialog.gameObject);
+			Button("ButtonOK", dialog.transform, new Vector3(-100f, -300f, 0f), dialog.gameObject);
+			Button("ButtonNG", dialog.transform, new Vector3(100f, -300f, 0f), dialog.gameObject);
 			return Wire(dialog).gameObject;
 		});
 	}
