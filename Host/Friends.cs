@@ -19,7 +19,7 @@ public static partial class Host
 			Set(box, "islandIconPrefab", IslandIcon());
 			Set(d, "m_IslandBox", Wire(box));
 			// Its buttons stand below the row where the dialogs opened over it (parental gate, ways to add) have theirs.
-			foreach (var button in d.GetComponentsInChildren<ButtonManager>(true)) button.transform.localPosition += new Vector3(0f, -200f, 0f);
+			foreach (var button in d.GetComponentsInChildren<ButtonManager>(true)) button.transform.localPosition += new Vector3(0f, -150f, 0f);
 		}, "CloseButton", "NextButton", "PrevButton", "AddFriendButton");
 		// Adding a friend: by sound nearby or by a LINE invitation; the LINE dialog's share and copy (or its retry), the
 		// matching menu a received invitation opens, the nearby search's list (a row pressed: its island followed).
