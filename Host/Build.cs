@@ -53,7 +53,7 @@ public static partial class Host
 		for (int i = 0; i < 3; i++)
 		{
 			var button = FieldValue<GameObject>(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i]);
-			button.transform.localPosition = new Vector3(i * 1.5f + 2f, -1f, 0f);
+			button.transform.localPosition = new Vector3(i * 150f + 200f, -100f, 0f);
 			var copy = Button(button.name, button.transform.parent, button.transform.localPosition, assist.gameObject);
 			Set(assist, new[] { "m_DecideButton", "m_CancelButton", "m_TurnButton" }[i], copy.gameObject);
 			Object.DestroyImmediate(button);
@@ -63,12 +63,12 @@ public static partial class Host
 		// controller's ButtonNo 100-102, each a sprite and an icon) and the box icon.
 		var putAway = Object.FindObjectOfType<PutAwayModeController>();
 		var hud = GameObject.Find("UI/DefaultUI").transform;
-		Button("PutAway", hud, new Vector3(4.4f, 4f, 0f), putAway.gameObject).GetComponent<ButtonManager>().MethodToEnded = "StartMode";
+		Button("PutAway", hud, new Vector3(440f, 400f, 0f), putAway.gameObject).GetComponent<ButtonManager>().MethodToEnded = "StartMode";
 		var bar = Object.FindObjectOfType<UIWindowInGameSceneSwitcher>().m_PutAwayModeUIBox;
-		Button("CloseButton", bar, new Vector3(4.4f, 4f, 0f), putAway.gameObject).GetComponent<ButtonManager>().ButtonNo = 100;
+		Button("CloseButton", bar, new Vector3(440f, 400f, 0f), putAway.gameObject).GetComponent<ButtonManager>().ButtonNo = 100;
 		foreach (var name in new[] { "One", "All" })
 		{
-			var button = Button(name + "Button", bar, new Vector3(name == "One" ? -4.4f : -3.2f, -4f, 0f), putAway.gameObject).GetComponent<ButtonManager>();
+			var button = Button(name + "Button", bar, new Vector3(name == "One" ? -440f : -320f, -400f, 0f), putAway.gameObject).GetComponent<ButtonManager>();
 			button.ButtonNo = name == "One" ? 101 : 102;
 			Set(putAway, "m_" + name, new PutAwayModeController.ReverseButton { button = button, sprite = button.gameObject.AddComponent<exSprite>(), iconSprite = Add<exSprite>("Icon", button.transform) });
 		}
@@ -184,7 +184,7 @@ public static partial class Host
 		Set(popUp, "m_Sprites", icons);
 		// (in front of the shutter's clip collider)
 		Set(popUp, "m_SpritePositionsSingle", new List<Vector3> { new Vector3(0f, 0f, -1f) });
-		Set(popUp, "m_SpritePositionsPenta", Enumerable.Range(0, 5).Select(i => new Vector3(i * 1.2f - 2.4f, 0f, -1f)).ToList());
+		Set(popUp, "m_SpritePositionsPenta", Enumerable.Range(0, 5).Select(i => new Vector3(i * 120f - 240f, 0f, -1f)).ToList());
 		popUp.gameObject.SetActive(false);
 	}
 
@@ -387,9 +387,9 @@ public static partial class Host
 	// ---- the merchant's confirmation: buy and don't-buy buttons, the price boards.
 	static void AkindoParts(ShopAkindoDialog akindo)
 	{
-		akindo.m_BuyButton = Button("BuyButton", akindo.transform, new Vector3(1.5f, -3f, -1f), akindo.gameObject).gameObject;
+		akindo.m_BuyButton = Button("BuyButton", akindo.transform, new Vector3(150f, -300f, -1f), akindo.gameObject).gameObject;
 		akindo.m_BuyButton.GetComponent<ButtonManager>().MethodToEnded = "OnTappedAcceptButton";
-		akindo.m_NotBuyButton = Button("NotBuyButton", akindo.transform, new Vector3(-1.5f, -3f, -1f), akindo.gameObject).gameObject;
+		akindo.m_NotBuyButton = Button("NotBuyButton", akindo.transform, new Vector3(-150f, -300f, -1f), akindo.gameObject).gameObject;
 		akindo.m_NotBuyButton.GetComponent<ButtonManager>().MethodToEnded = "OnTappedCancelButton";
 		At(akindo.transform, "Purchase");
 		Set(akindo, "m_ExtendShopIconPrefab", EngineLoop.BuildAsset(() =>
@@ -413,7 +413,7 @@ public static partial class Host
 		var tabs = new List<ShopAkindoCDPDialog.TabButtonParts>();
 		for (int i = 0; i < CDP_GENRES; i++)
 		{
-			var tab = Button(i.ToString(), At(select, "Tabs").transform, new Vector3(i * 2f - 2f, 3f, -1f), d.gameObject, "OnGenreButtonTapped").GetComponent<ButtonManager>();
+			var tab = Button(i.ToString(), At(select, "Tabs").transform, new Vector3(i * 200f - 200f, 300f, -1f), d.gameObject, "OnGenreButtonTapped").GetComponent<ButtonManager>();
 			tabs.Add(new ShopAkindoCDPDialog.TabButtonParts { parent = tab.transform, button = tab, text = Text(At(tab.transform, "Text")), color = At(tab.transform, "Color").AddComponent<exSpriteBorder>(), stamp = At(tab.transform, "Stamp").AddComponent<Animation>() });
 		}
 		Set(d, "m_TabButtonList", tabs);
@@ -424,7 +424,7 @@ public static partial class Host
 			CDPItemParts(button.transform);
 			return button.gameObject;
 		}));
-		Set(d, "m_ItemButtonPosition", Enumerable.Range(0, CDP_PAGE).Select(i => new Vector3(i * 1.5f - 2.25f, 1f, -1f)).ToList());
+		Set(d, "m_ItemButtonPosition", Enumerable.Range(0, CDP_PAGE).Select(i => new Vector3(i * 150f - 225f, 100f, -1f)).ToList());
 		Set(d, "m_ResultItemList", Enumerable.Range(0, CDP_GENRES).Select(i => CDPItemParts(At(result, "Item_" + i).transform)).ToList());
 		Set(d, "m_ResultPriceList", Enumerable.Range(0, CDP_GENRES).Select(i =>
 		{
@@ -433,13 +433,13 @@ public static partial class Host
 		}).ToList());
 		var shown = At(select, "Result").transform;
 		Set(d, "m_SelectItemResult", shown);
-		Set(d, "m_SelectItemResultParam", Enumerable.Range(0, 4).Select(i => new ShopAkindoCDPDialog.SelectItemResultParam { position = new Vector3(0f, -1f, -1f), scale = 1f / (i + 1) }).ToList());
+		Set(d, "m_SelectItemResultParam", Enumerable.Range(0, 4).Select(i => new ShopAkindoCDPDialog.SelectItemResultParam { position = new Vector3(0f, -100f, -1f), scale = 1f / (i + 1) }).ToList());
 		Set(d, "m_ResultBox", At(shown, "Box").transform);
 		// (the right arrow, button 0, turns to the next page; the left one back)
-		var left = Button("LeftArrow", select, new Vector3(-3.5f, 1f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>();
+		var left = Button("LeftArrow", select, new Vector3(-350f, 100f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>();
 		left.ButtonNo = 1;
 		Set(d, "m_SelectItemLeftArrow", left);
-		Set(d, "m_SelectItemRightArrow", Button("RightArrow", select, new Vector3(3.5f, 1f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>());
+		Set(d, "m_SelectItemRightArrow", Button("RightArrow", select, new Vector3(350f, 100f, -1f), d.gameObject, "OnPageButtonTapped").GetComponent<ButtonManager>());
 		var info = At(select, "Info").transform;
 		Set(d, "m_SelectModeParts", new ShopAkindoCDPDialog.SelectModeParts
 		{
@@ -451,8 +451,8 @@ public static partial class Host
 		foreach (var mode in new[] { select, result, useRuby })
 		{
 			string method = mode == select ? "OnMainButtonTapped" : mode == result ? "OnResultButtonTapped" : "OnUseRubyButtonTapped";
-			Button(mode == select ? "YesButton" : "BuyButton", mode, new Vector3(1.5f, -3f, -1f), d.gameObject, method);
-			Button(mode == select ? "NoButton" : "CancelButton", mode, new Vector3(-1.5f, -3f, -1f), d.gameObject, method);
+			Button(mode == select ? "YesButton" : "BuyButton", mode, new Vector3(150f, -300f, -1f), d.gameObject, method);
+			Button(mode == select ? "NoButton" : "CancelButton", mode, new Vector3(-150f, -300f, -1f), d.gameObject, method);
 		}
 	}
 
