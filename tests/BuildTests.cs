@@ -24,14 +24,12 @@ public class BuildTests
 	// Open and taking presses.
 	static bool IsOpen(string name) { var d = Dialog(name); return d != null && d.activeInHierarchy && d.GetComponent<DialogBase>().GetState() == PanelState.OPENED && Singleton<DialogManager>.I.IsForefront(d.GetComponent<DialogBase>()); }
 
-	// The HUD's shop button, then the shelf item's icon: the merchant asks.
+	// The HUD's shop button, then the shelf item's icon, scrolled into view: the merchant asks.
 	static void TapInShop(ItemList item, string merchant = "DialogSHOPAkindo")
 	{
 		Assert.True(Host.RunUntil(Idle, 150), "not idle");
-		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		ShopItem shopItem = null;
-		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP") && (shopItem = Dialog("DialogSHOP").GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 60));
-		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
+		var shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP");
+		OrdersTests.PressFor<DialogBase>(OrdersTests.Shelved(shop, item).GetComponentInChildren<ButtonManager>().transform, merchant);
 		Assert.True(Host.RunUntil(() => IsOpen(merchant), 60), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 	}
 
