@@ -59,7 +59,10 @@ public class StartTests
 			&& UIController._GetDialog(dialog).GetComponent<DialogBase>().GetState() == PanelState.OPENED
 			&& UIController._GetDialog(dialog).transform.Find(path).gameObject.activeInHierarchy, 300), dialog + "/" + path + " front " + Singleton<DialogManager>.I.ForefrontPanel
 			+ " open " + Open(dialog) + " part " + UIController._GetDialog(dialog).transform.Find(path).gameObject.activeSelf + IslandFixture.Log);
-		// Its open animation ends; then it takes presses.
+		// Its open animation ends (the part stands still where it shows); then it takes presses.
+		var part = UIController._GetDialog(dialog).transform.Find(path);
+		Vector3 at = Vector3.zero, size = Vector3.zero;
+		Assert.True(Host.RunUntil(() => { bool still = part.position == at && part.lossyScale == size; at = part.position; size = part.lossyScale; return still; }, 120), dialog + "/" + path + " moves" + IslandFixture.Log);
 		Host.RunFrames(3);
 	}
 
