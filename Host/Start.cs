@@ -100,17 +100,9 @@ public static partial class Host
 		return Wire(button);
 	}
 
-	// A dialog's buttons, more than one row of the screen holds, laid out in rows of eight (their groups stand at the dialog's place).
-	static void InRows(Component d)
-	{
-		var buttons = d.GetComponentsInChildren<ButtonManager>(true);
-		for (int i = 0; i < buttons.Length; i++) buttons[i].transform.localPosition = new Vector3(i % 8 * 150f - 400f, i / 8 * 100f - 300f, 0f);
-	}
-
 	static void BuildConfig(ConfigDialog d)
 	{
 		d.transform.localPosition = new Vector3(0f, 0f, -1f);
-		InRows(d);
 		d.m_TopGroup = At(d.transform, "TopGroup");
 		d.m_TopGroupUS = At(d.transform, "TopGroupUS");
 		d.m_BackButton = At(d.transform, "BackButton");
@@ -144,7 +136,6 @@ public static partial class Host
 	static void BuildAdvanced(AdvancedDialog d)
 	{
 		d.transform.localPosition = OVER_DIALOG;
-		InRows(d);
 		foreach (var part in new[] { "First", "Encourage", "NyankoEntry", "NyankoRegistered", "ChangePassword" })
 			Set(d, "m_" + part, At(d.transform, part));
 		d.m_GoogleEntry = At(d.transform, "GoogleEntry");
@@ -159,7 +150,6 @@ public static partial class Host
 
 	static void BuildModelChange(ModelChangeDialog d)
 	{
-		InRows(d);
 		d.m_First = At(d.transform, "First");
 		d.m_Mail = At(d.transform, "Mail");
 		d.m_Forget = At(d.transform, "Forget");
