@@ -153,7 +153,7 @@ public static partial class Host
 			AddChildren(d.transform, "Purchase/ItemIcon:I Purchase/ItemName:T Purchase/PriceIcon:I Purchase/PriceIcon/PriceText:T");
 			var buttons = new[] { "FisheryBoatBuyButton", "PurchaseText", "NonPurchaseBoatButton", "NonPurchaseText" };
 			for (int i = 0; i < buttons.Length; i += 2)
-				Text(At(Button(buttons[i], d.transform.Find("Purchase"), new Vector3(1.5f - i * 1.5f, -3f, -1f), d.gameObject).transform, buttons[i + 1]));
+				Text(At(Button(buttons[i], d.transform.Find("Purchase"), new Vector3(150f - i * 150f, -300f, -1f), d.gameObject).transform, buttons[i + 1]));
 			WireSettings(d);
 		});
 	}
@@ -166,7 +166,7 @@ public static partial class Host
 		Wire(At(info, "Status").AddComponent<RodStatus>());
 		var buttons = new[] { "FishingBuyButton", "FishingBackButton" };
 		for (int i = 0; i < buttons.Length; i++)
-			Text(At(Button(buttons[i], info, new Vector3(1.5f - i * 3f, -3f, -1f), shop.gameObject).transform, "Text"));
+			Text(At(Button(buttons[i], info, new Vector3(150f - i * 300f, -300f, -1f), shop.gameObject).transform, "Text"));
 	}
 
 	static partial void BuildIslandFishing()
@@ -198,12 +198,12 @@ public static partial class Host
 		var baitButtons = new ButtonManager[FISHING_BUTTONS];
 		for (int i = 0; i < baitButtons.Length; i++)
 		{
-			baitButtons[i] = Button("Bait_" + i, baits.transform, new Vector3(i * 1.5f - 2f, 0f, 0f), baits.gameObject).GetComponent<ButtonManager>();
+			baitButtons[i] = Button("Bait_" + i, baits.transform, new Vector3(i * 150f - 200f, 0f, 0f), baits.gameObject).GetComponent<ButtonManager>();
 			Icon(At(baitButtons[i].transform, "Item"));
 			Text(At(baitButtons[i].transform, "Count"));
 		}
 		Set(baits, "m_Buttons", baitButtons);
-		Button("CloseButton", baits.transform, new Vector3(0f, -2f, 0f), baits.gameObject);
+		Button("CloseButton", baits.transform, new Vector3(0f, -200f, 0f), baits.gameObject);
 		baits.gameObject.SetActive(false);
 
 		var fishing = Add<FishingController>("FishingController", game);
@@ -284,7 +284,7 @@ public static partial class Host
 		At(ui, "ShutterEntryPoint");
 		var taps = ui.Find("FishingCollider");
 		taps.gameObject.tag = "Button";
-		taps.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+		taps.gameObject.AddComponent<BoxCollider>().size = new Vector3(10000f, 10000f, 1f);
 		taps.localPosition = new Vector3(0f, 0f, 5f);
 		taps.gameObject.SetActive(false);
 		Set(point, "linePrefab", EngineLoop.BuildAsset(() => new GameObject("FishingLine", typeof(FishingLine))));
@@ -369,7 +369,7 @@ public static partial class Host
 				sprite.atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n }));
 			}
 		foreach (var name in new[] { "CloseButton", "AddPage", "DegPage" })
-			Button(name, At(result.transform, "Menu").transform, new Vector3(name.Length - 4f, -4f, 0f), result.gameObject);
+			Button(name, At(result.transform, "Menu").transform, new Vector3(name.Length * 100f - 400f, -400f, 0f), result.gameObject);
 		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
 		Wire(result);
 		result.gameObject.SetActive(false);
@@ -493,7 +493,7 @@ public static partial class Host
 	{
 		for (int i = 0; i < FISHING_BUTTONS; i++)
 		{
-			var button = Button("Button_" + i, At(dialog.transform, page).transform, new Vector3(i * 1.5f - 2f, 1f, 0f), dialog.gameObject);
+			var button = Button("Button_" + i, At(dialog.transform, page).transform, new Vector3(i * 150f - 200f, 100f, 0f), dialog.gameObject);
 			button.GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
 			button.gameObject.AddComponent<exSpriteBorder>();
 			button.gameObject.AddComponent<Animation>();

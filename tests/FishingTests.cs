@@ -55,20 +55,13 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => broken.HasExtended(), 30 * (broken.BuildTime + 2)), "repair");
 	}
 
-	// The shop opened from the HUD (its button shows from the second level), and the item pressed on its shelf.
+	// The shop opened from the HUD (its button shows from the second level), and the item pressed on its shelf once the
+	// player has scrolled the shelves to it.
 	static ShopDialog PressInShop(ItemList item)
 	{
 		GameController.DeBugAddLevel(Math.Max(0, 2 - PlayerController.GetLevel()));
-		Func<bool> open = () => Shown("DialogSHOP") && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogSHOP" && ShopDialog.sInstance.GetState() == PanelState.OPENED;
-		// (a press in a frame the HUD is busy is dropped: the player presses again)
-		for (int i = 0; i < 3 && !open(); i++)
-		{
-			Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/SHOP"));
-			Host.RunUntil(open, 60);
-		}
-		Assert.True(open(), "shop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-		var shop = ShopDialog.sInstance;
-		Host.Press(shop.GetComponentsInChildren<ShopItem>().First(i => i.ItemId == (int)item).GetComponentInChildren<ButtonManager>().transform);
+		var shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI").transform.Find("DefaultUI/SHOP"), "DialogSHOP");
+		Host.Press(OrdersTests.Shelved(shop, item).GetComponentInChildren<ButtonManager>().transform);
 		return shop;
 	}
 
