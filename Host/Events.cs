@@ -93,7 +93,7 @@ public static partial class Host
 		var view = Add<ExchangeView>("Detail", d.transform);
 		for (int i = 0; i < 2; i++)
 		{
-			var button = Button(i == 1 ? "ExchangeButton" : "BackButton", view.transform, new Vector3(i * 2f - 1f, -2f, 0f), view.gameObject).GetComponent<ButtonManager>();
+			var button = Button(i == 1 ? "ExchangeButton" : "BackButton", view.transform, new Vector3(i * 200f - 100f, -200f, 0f), view.gameObject).GetComponent<ButtonManager>();
 			button.MethodToEnded = "OnPressed";
 			button.ButtonNo = i;
 		}
@@ -144,7 +144,7 @@ public static partial class Host
 		}));
 		foreach (var particle in new[] { "m_particlePrefab", "m_unlockParticlePrefab" })
 			Set(detail, particle, EngineLoop.BuildAsset(() => new GameObject(particle.Substring(2))));
-		Button("CloseButton", detail.transform, new Vector3(3f, 3f, -1f), detail.gameObject).GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
+		Button("CloseButton", detail.transform, new Vector3(300f, 300f, -1f), detail.gameObject).GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
 		Set(d, "m_detail", Wire(detail, false));
 		Set(d, "m_detailView", view);
 		var easel = Add<EaselView>("EaselView", d.transform);
@@ -158,7 +158,7 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
-	// ---- 27 the event facility's panel: the menu (a button an item, with its points; the menu in the panel's units), the
+	// ---- 27 the event facility's panel: the menu (a button an item, with its points), the
 	// ticket button, the fever mark of each frame, the chosen item's cook button.
 	static GameObject EventFacilityPanel()
 	{
@@ -168,9 +168,8 @@ public static partial class Host
 			MenuButton<EventFacilityButton>("Button_" + i, menu.transform, Vector3.zero, ui.gameObject, "ButtonReleased").size = new Vector3(100f, 100f, 1f);
 			Text(At(At(menu.transform, "Point").AddComponent<exSpriteBorder>().transform, "Count"));
 			return menu;
-		}, new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" }, new Vector3(-4f, -3f, -1f), 1f, EventFacilityManager.MAX_FRAME_COUNT + 1, ui =>
+		}, new[] { "CloseButton", "CookButton", "AddPage", "DegPage", "ReturnButton", "AddSpace", "ShortTimeBtn", "Ticket" }, new Vector3(-400f, -300f, -1f), 100f, EventFacilityManager.MAX_FRAME_COUNT + 1, ui =>
 		{
-			At(ui.transform, "Menu").transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 			ui.m_CookButton = ui.transform.Find("CookButton").gameObject;
 			foreach (var frame in ui.m_ReserveFrameList) At(frame.transform, "Fever").SetActive(false);
 			ui.m_ReserveEffect = EngineLoop.BuildAsset(() => new GameObject("ReserveEffect"));
@@ -229,7 +228,7 @@ public static partial class Host
 			Text(At(At(icon.transform, "Counter").AddComponent<exSpriteBorder>().transform, "Count"));
 			return icon;
 		});
-		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 1.5f - 2f, 0f)).ToArray() } });
+		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 150f - 200f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
 		// ---- 27 the event facility's point counter on the HUD (the SPECIALPOINT button): its total and the icon the points
 		// of a collected item fly to (Objects/UITarget/IconParent/Icon).
@@ -246,9 +245,8 @@ public static partial class Host
 		Set(counter, "m_CountFont", pointCount);
 		Set(counter, "m_CountMesh", pointCount.GetComponent<TextMesh>());
 		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
-		// step's press starts it), laid out in its box in the pop-up's units; the cost icon of the current step.
+		// step's press starts it), laid out in its box; the cost icon of the current step.
 		var upgrade = uic.m_UpgradeEventPopUpHelper;
-		upgrade.m_ItemBox.localScale = new Vector3(0.01f, 0.01f, 1f);
 		upgrade.m_ItemPrefab = EngineLoop.BuildAsset(() =>
 		{
 			var step = Button("Step", null, Vector3.zero, upgrade.gameObject);
@@ -270,7 +268,7 @@ public static partial class Host
 		Set(board, "m_Collider", GameTap("Collider", board.transform, Vector3.zero, board.gameObject, "TapAction"));
 		Object.FindObjectOfType<GameController>().m_EventBoard = Wire(board);
 		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
-		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-4f, 2f, 0f), null);
+		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-400f, 200f, 0f), null);
 		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";
 		exchange.GetComponent<ButtonManager>().CallBackClass = exchange.gameObject;
 		var exchangeButton = exchange.gameObject.AddComponent<ExchangeButtonManager>();
@@ -352,7 +350,7 @@ public static partial class Host
 		black.m_BackGround.name = "BgBlackSprite";
 		black.gameObject.SetActive(false);
 		tc.m_BgBlack = black;
-		var close = Button("CloseButton", paper, new Vector3(0f, -3f, 0f), tc.gameObject);
+		var close = Button("CloseButton", paper, new Vector3(0f, -300f, 0f), tc.gameObject);
 		close.gameObject.AddComponent<Animation>();
 		tc.m_CloseButton = close.gameObject.AddComponent<exSprite>();
 		close.gameObject.SetActive(false);

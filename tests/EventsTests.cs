@@ -84,8 +84,8 @@ public class EventsTests
 	}
 
 	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the player slides the island
-	// along to the open ground farthest from the view (away from the other jobs' taps), the merchant's button takes it out,
-	// the player drags it to the open cell there and sets it down, and slides back.
+	// along to the open ground farthest from the view (away from the other jobs' taps), scrolls the shelves to it, the
+	// merchant's button takes it out, the player drags it to the open cell there and sets it down, and stays there to tap it.
 	static ObjectManager PlaceFromBox(ItemList item)
 	{
 		PlayerController.AddBoxItemList(item, 1);
@@ -102,11 +102,8 @@ public class EventsTests
 		float dx = Screen.width / 2f - GameCamera.Get().WorldToScreenPoint(target.m_MapPoint).x;
 		Slide(dx);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		ShopItem shopItem = null;
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (shopItem = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + " items " + string.Join(",", Object.FindObjectsOfType<ShopItem>().Select(i => (ItemList)i.ItemId)));
-		Host.Press(shopItem.GetComponentInChildren<ButtonManager>().transform);
-		ShopAkindoDialog akindo = null;
-		Assert.True(Host.RunUntil(() => (akindo = Object.FindObjectOfType<ShopAkindoDialog>()) != null && akindo.GetState() == PanelState.OPENED, 60));
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel);
+		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), item).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
@@ -116,7 +113,6 @@ public class EventsTests
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
 		Assert.Same(house, MapController.sInstance.GetObject(far.m_Coord));
-		Slide(-dx);
 		return house;
 	}
 
@@ -344,9 +340,8 @@ public class EventsTests
 
 		// Too little: the merchant's buy shows the caution, and nothing comes into the player's hands.
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		ShopItem chair = null;
-		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED && (chair = Object.FindObjectsOfType<ShopItem>().FirstOrDefault(i => i.ItemId == (int)ItemList.FUNASSYICHAIR)) != null, 150));
-		var akindo = Open<ShopAkindoDialog>(chair.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150));
+		var akindo = Open<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), ItemList.FUNASSYICHAIR).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		var caution = Open<CautionDialog>(akindo.m_BuyButton.transform, "DialogCaution");
 		Assert.False(TouchController.IsMovingMode());
 		Host.Press(caution.transform.Find("CloseButton"));
