@@ -307,7 +307,7 @@ public static partial class Host
 	// ---- dialogs
 	/// <summary>
 	/// Registers "Dialog/<name>" for Resources.Load: an object with its Animation and the dialog's class T; each button path
-	/// gets a button (collider, ButtonManager that sends ButtonReleased to the dialog) laid out side by side; build adds
+	/// gets a button (collider, ButtonManager that sends ButtonReleased to the dialog) laid out side by side, nine a row; build adds
 	/// the other parts that the dialog's code finds; then its fields are wired.
 	/// </summary>
 	static void Dialog<T>(string name, Action<T> build, params string[] buttons) where T : Component
@@ -319,7 +319,7 @@ public static partial class Host
 			{
 				int slash = buttons[i].LastIndexOf('/');
 				Transform parent = slash < 0 ? dialog.transform : At(dialog.transform, buttons[i].Substring(0, slash)).transform;
-				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i * 150f - 400f, -300f, 0f), dialog.gameObject);
+				Button(buttons[i].Substring(slash + 1), parent, new Vector3(i % 9 * 150f - 400f, i / 9 * 100f - 300f, 0f), dialog.gameObject);
 			}
 			if (build != null) build(dialog);
 			if (dialog is DialogBase) dialog.gameObject.AddComponent<CloseClip>();

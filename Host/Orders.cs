@@ -244,10 +244,10 @@ public static partial class Host
 			var card = new GameObject(typeof(T).Name).AddComponent<T>();
 			card.gameObject.AddComponent<exSpriteBorder>();
 			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
-				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 1.5f, -1f, -1f), card.gameObject);
+				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 150f, -100f, -1f), card.gameObject);
 			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);
 			// A waiting place's timer offers its skip.
-			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -1f, -1f), card.gameObject).gameObject);
+			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -100f, -1f), card.gameObject).gameObject);
 			Text(At(card.transform, "Title"));
 			for (int i = 0; i < 3; i++)
 			{
@@ -288,7 +288,7 @@ public static partial class Host
 		d.m_ShopItemCount = Enumerable.Range(0, 4).Select(i =>
 		{
 			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
-			slot.transform.parent.localPosition = new Vector3(i * 2f - 3f, -2f, 0f);
+			slot.transform.parent.localPosition = new Vector3(i * 200f - 300f, -200f, 0f);
 			slot.tag = "UIObject";
 			slot.AddComponent<BoxCollider>();
 			slot.AddComponent<Animation>();
@@ -330,16 +330,16 @@ public static partial class Host
 	}
 
 	// What the finger meets while it holds a lifted slot: a backdrop over the dialog, behind the slots (the dialog takes a
-	// touch only where its ray meets a collider); and the basket, a trigger that stands as far over the stands as a held
-	// slot is lifted, so that a slot dragged upward drops into it.
+	// touch only where its ray meets a collider); and the basket, a trigger over the stands, above a held slot, so that a
+	// slot dragged upward drops into it.
 	static void HeldSlotsBasket(DialogBase d)
 	{
-		Add<BoxCollider>("Backdrop", d.transform).size = new Vector3(20f, 12f, 1f);
+		Add<BoxCollider>("Backdrop", d.transform).size = new Vector3(2000f, 1200f, 1f);
 		d.transform.Find("Backdrop").localPosition = new Vector3(0f, 0f, 5f);
 		var basket = d.transform.Find("KagoCollider").gameObject.AddComponent<BoxCollider>();
 		basket.isTrigger = true;
-		basket.size = new Vector3(10f, 3f, 10f);
-		basket.transform.localPosition = new Vector3(0f, 31f, 0f);
+		basket.size = new Vector3(1000f, 300f, 10f);
+		basket.transform.localPosition = new Vector3(0f, 100f, 0f);
 	}
 
 	// Island 2's order: the customer and the clerk, the asked items with their counts and checks, the player's items on
@@ -360,7 +360,7 @@ public static partial class Host
 		d.m_ShopItemCount = Enumerable.Range(0, 2).Select(i =>
 		{
 			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
-			slot.transform.parent.localPosition = new Vector3(i * 2f - 1f, -2f, 0f);
+			slot.transform.parent.localPosition = new Vector3(i * 200f - 100f, -200f, 0f);
 			slot.tag = "UIObject";
 			slot.AddComponent<BoxCollider>();
 			slot.AddComponent<Animation>();
