@@ -213,6 +213,10 @@ public static partial class Host
 		d.gameObject.AddComponent<OpenClip>();
 		var scroll = At(d.transform, "StartPoint/ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
+		// The cards stand 380 pixels apart in a row that the player drags sideways; the three it shows at once (its
+		// ORDER_MENU_IN) stand centred on the screen.
+		d.m_ScrollState = ScrollState.WIDTH;
+		scroll.transform.parent.localPosition = new Vector3(-380f, 0f, 0f);
 		var panel1 = At(scroll.transform, "Island1List").transform;
 		var panel2 = At(scroll.transform, "Island2List").transform;
 		Set(d, "m_Island1ListPanel", panel1);
@@ -243,6 +247,11 @@ public static partial class Host
 		{
 			var card = new GameObject(typeof(T).Name).AddComponent<T>();
 			card.gameObject.AddComponent<exSpriteBorder>();
+			// Its board, which the player drags to scroll the row (behind its buttons).
+			var board = card.gameObject.AddComponent<BoxCollider>();
+			board.size = new Vector3(360f, 500f, 1f);
+			board.center = new Vector3(0f, 0f, 1f);
+			card.gameObject.tag = "Scroller";
 			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
 				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 150f, -100f, -1f), card.gameObject);
 			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);

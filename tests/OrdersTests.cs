@@ -175,12 +175,12 @@ public class OrdersTests
 		var list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
 		int waits = ShopLineManager.sInstance.m_CatWaitTimeList.Count, visits = ShopLineManager.sInstance.m_VisitCats.Count;
 		var card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && Button(c, "ButtonByeBye").gameObject.activeInHierarchy);
-		Assert.True(PressUntil(Button(card, "ButtonByeBye"), () => ShopLineManager.sInstance.m_CatWaitTimeList.Count > waits), "not sent away" + IslandFixture.Log);
+		Assert.True(PressUntil(OnCard(card, "ButtonByeBye"), () => ShopLineManager.sInstance.m_CatWaitTimeList.Count > waits), "not sent away" + IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		// Its place counts down; its skip asks the ruby for all the waits.
 		list = PressFor<OrderLineDialog>(Hud("DefaultUI/OrderLine"), "DialogOrderLine");
 		var waiting = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime);
-		var use = PressFor<UseRubyDialog>(Button(waiting, "ShortageButton"), "DialogUseRuby");
+		var use = PressFor<UseRubyDialog>(OnCard(waiting, "ShortageButton"), "DialogUseRuby");
 		int price = int.Parse(use.m_SkipTimeCountAllFont.text);
 		Assert.True(price > 0 && price <= ruby, "price " + price + " ruby " + ruby);
 		Host.Press(Button(use, "ButtonOKAll"));
@@ -242,6 +242,31 @@ public class OrdersTests
 		}
 		Assert.True(shelved() != null && at() >= 0.25f && at() <= 0.75f, item + " not in view on the shelves" + IslandFixture.Log);
 		return shelved();
+	}
+
+	// A button of a card in the order list, in view: the player drags the row of cards sideways (on the board of the card
+	// nearest the screen's middle, off its buttons) until the button stands on the screen.
+	static Transform OnCard(OrderLineDialogBase card, string name)
+	{
+		var camera = UICamera.Get();
+		var button = Button(card, name);
+		Func<Transform, float> across = t => camera.WorldToScreenPoint(t.position).x / Screen.width;
+		for (int drag = 0; drag < 10 && (across(button) < 0.1f || across(button) > 0.9f); drag++)
+		{
+			float way = across(button) > 0.5f ? -1f : 1f;
+			var board = card.transform.parent.GetComponentsInChildren<OrderLineDialogBase>().OrderBy(c => Mathf.Abs(across(c.transform) - 0.5f)).First().transform.position + new Vector3(0f, 150f, 0f);
+			for (int step = 0; step <= 6; step++)
+			{
+				EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(way * step * 50f, 0f, 0f)), true, false);
+				Host.RunFrames(1);
+			}
+			// (held still before it is let go, the row stops with the finger)
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(way * 300f, 0f, 0f)), false, false);
+			Host.RunFrames(30);
+		}
+		Assert.True(across(button) >= 0.1f && across(button) <= 0.9f, name + " of " + card.name + " not in view" + IslandFixture.Log);
+		return button;
 	}
 
 	// Types into a dialog's text field: its button opens the device keyboard, the user types and the field takes it.
@@ -320,7 +345,7 @@ public class OrdersTests
 		// Mistake: none of the first asked item held.
 		PlayerController.SetItemCount(order.Order_0, 0);
 		long money = PlayerController.GetMoney();
-		var shop = PressFor<ShopOrderDialog>(Button(card, "ButtonOK"), "DialogShopOrder");
+		var shop = PressFor<ShopOrderDialog>(OnCard(card, "ButtonOK"), "DialogShopOrder");
 		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount[0].m_HintButton.transform, "DialogCaution");
 		Close(caution);
 		Close(shop);
@@ -334,7 +359,7 @@ public class OrdersTests
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 		card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == orderId);
-		shop = PressFor<ShopOrderDialog>(Button(card, "ButtonOK"), "DialogShopOrder");
+		shop = PressFor<ShopOrderDialog>(OnCard(card, "ButtonOK"), "DialogShopOrder");
 		HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(money + order.Money, PlayerController.GetMoney());
@@ -400,7 +425,7 @@ public class OrdersTests
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
 				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
 				int coins = PlayerController.GetCatCoin(), shown = PlayerController.GetDisplayCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
-				var shop = PressFor<ShopOrderIsland2Dialog>(Button(card, "ButtonOK"), "DialogShopOrderIsland2");
+				var shop = PressFor<ShopOrderIsland2Dialog>(OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
 				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
