@@ -158,7 +158,17 @@ public static partial class Host
 	{
 		var scroll = At(d.transform, "ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
-		Func<string, GameObject> shelf = name => EngineLoop.BuildAsset(() => new GameObject(name, typeof(AccessoryShopShelf)));
+		// A drag on a shelf's board (behind its mannequins) scrolls the shelves up and down, as far as the shop counts its
+		// limit from their number.
+		d.m_ScrollState = ScrollState.HEIGHT;
+		Func<string, GameObject> shelf = name => EngineLoop.BuildAsset(() =>
+		{
+			var board = new GameObject(name, typeof(AccessoryShopShelf)).AddComponent<BoxCollider>();
+			board.size = new Vector3(960f, 350f, 1f);
+			board.center = new Vector3(0f, 0f, 3f);
+			board.tag = "Scroller";
+			return board.gameObject;
+		});
 		var coordinate = shelf("CoordinateShelf");
 		Wire(coordinate.AddComponent<CoordinateShelf>(), false);
 		Set(d, "m_Prefabs", new AccessoryDialogBase.Prefabs { AccessoryMannequin = Mannequin(d), CoordinateShelf = coordinate, RecommendShelf = shelf("RecommendShelf"), HeadShelf = shelf("HeadShelf"), FaceShelf = shelf("FaceShelf"), BodyShelf = shelf("BodyShelf") });
