@@ -246,7 +246,7 @@ public class OrdersTests
 
 	// A button of a card in the order list, in view: the player drags the row of cards sideways (on the board of the card
 	// nearest the screen's middle, off its buttons) until the button stands on the screen.
-	static Transform OnCard(OrderLineDialogBase card, string name)
+	internal static Transform OnCard(OrderLineDialogBase card, string name)
 	{
 		var camera = UICamera.Get();
 		var button = Button(card, name);
