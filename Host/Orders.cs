@@ -158,7 +158,17 @@ public static partial class Host
 	{
 		var scroll = At(d.transform, "ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
-		Func<string, GameObject> shelf = name => EngineLoop.BuildAsset(() => new GameObject(name, typeof(AccessoryShopShelf)));
+		// A drag on a shelf's board (behind its mannequins) scrolls the shelves up and down, as far as the shop counts its
+		// limit from their number.
+		d.m_ScrollState = ScrollState.HEIGHT;
+		Func<string, GameObject> shelf = name => EngineLoop.BuildAsset(() =>
+		{
+			var board = new GameObject(name, typeof(AccessoryShopShelf)).AddComponent<BoxCollider>();
+			board.size = new Vector3(960f, 350f, 1f);
+			board.center = new Vector3(0f, 0f, 3f);
+			board.tag = "Scroller";
+			return board.gameObject;
+		});
 		var coordinate = shelf("CoordinateShelf");
 		Wire(coordinate.AddComponent<CoordinateShelf>(), false);
 		Set(d, "m_Prefabs", new AccessoryDialogBase.Prefabs { AccessoryMannequin = Mannequin(d), CoordinateShelf = coordinate, RecommendShelf = shelf("RecommendShelf"), HeadShelf = shelf("HeadShelf"), FaceShelf = shelf("FaceShelf"), BodyShelf = shelf("BodyShelf") });
@@ -213,6 +223,10 @@ public static partial class Host
 		d.gameObject.AddComponent<OpenClip>();
 		var scroll = At(d.transform, "StartPoint/ScrollObj");
 		Set(d, "m_ScrollObj", scroll);
+		// The cards stand 380 pixels apart in a row that the player drags sideways; the three it shows at once (its
+		// ORDER_MENU_IN) stand centred on the screen.
+		d.m_ScrollState = ScrollState.WIDTH;
+		scroll.transform.parent.localPosition = new Vector3(-380f, 0f, 0f);
 		var panel1 = At(scroll.transform, "Island1List").transform;
 		var panel2 = At(scroll.transform, "Island2List").transform;
 		Set(d, "m_Island1ListPanel", panel1);
@@ -243,11 +257,16 @@ public static partial class Host
 		{
 			var card = new GameObject(typeof(T).Name).AddComponent<T>();
 			card.gameObject.AddComponent<exSpriteBorder>();
+			// Its board, which the player drags to scroll the row (behind its buttons).
+			var board = card.gameObject.AddComponent<BoxCollider>();
+			board.size = new Vector3(360f, 500f, 1f);
+			board.center = new Vector3(0f, 0f, 1f);
+			card.gameObject.tag = "Scroller";
 			foreach (var button in new[] { "ButtonOK", "ButtonByeBye" })
-				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 1.5f, -1f, -1f), card.gameObject);
+				Button(button, card.transform, new Vector3(button == "ButtonOK" ? 0f : 150f, -100f, -1f), card.gameObject);
 			foreach (var part in new[] { "Lines", "Timer", "CatParent" }) At(card.transform, part);
 			// A waiting place's timer offers its skip.
-			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -1f, -1f), card.gameObject).gameObject);
+			Set(card, "m_ShortageButton", Button("ShortageButton", card.transform.Find("Timer"), new Vector3(0f, -100f, -1f), card.gameObject).gameObject);
 			Text(At(card.transform, "Title"));
 			for (int i = 0; i < 3; i++)
 			{
@@ -288,7 +307,7 @@ public static partial class Host
 		d.m_ShopItemCount = Enumerable.Range(0, 4).Select(i =>
 		{
 			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
-			slot.transform.parent.localPosition = new Vector3(i * 2f - 3f, -2f, 0f);
+			slot.transform.parent.localPosition = new Vector3(i * 200f - 300f, -200f, 0f);
 			slot.tag = "UIObject";
 			slot.AddComponent<BoxCollider>();
 			slot.AddComponent<Animation>();
@@ -330,16 +349,16 @@ public static partial class Host
 	}
 
 	// What the finger meets while it holds a lifted slot: a backdrop over the dialog, behind the slots (the dialog takes a
-	// touch only where its ray meets a collider); and the basket, a trigger that stands as far over the stands as a held
-	// slot is lifted, so that a slot dragged upward drops into it.
+	// touch only where its ray meets a collider); and the basket, a trigger over the stands, above a held slot, so that a
+	// slot dragged upward drops into it.
 	static void HeldSlotsBasket(DialogBase d)
 	{
-		Add<BoxCollider>("Backdrop", d.transform).size = new Vector3(20f, 12f, 1f);
+		Add<BoxCollider>("Backdrop", d.transform).size = new Vector3(2000f, 1200f, 1f);
 		d.transform.Find("Backdrop").localPosition = new Vector3(0f, 0f, 5f);
 		var basket = d.transform.Find("KagoCollider").gameObject.AddComponent<BoxCollider>();
 		basket.isTrigger = true;
-		basket.size = new Vector3(10f, 3f, 10f);
-		basket.transform.localPosition = new Vector3(0f, 31f, 0f);
+		basket.size = new Vector3(1000f, 300f, 10f);
+		basket.transform.localPosition = new Vector3(0f, 100f, 0f);
 	}
 
 	// Island 2's order: the customer and the clerk, the asked items with their counts and checks, the player's items on
@@ -360,7 +379,7 @@ public static partial class Host
 		d.m_ShopItemCount = Enumerable.Range(0, 2).Select(i =>
 		{
 			var slot = icon(At(d.transform, "ShopItems/ShopItem_" + i + "/Item"));
-			slot.transform.parent.localPosition = new Vector3(i * 2f - 1f, -2f, 0f);
+			slot.transform.parent.localPosition = new Vector3(i * 200f - 100f, -200f, 0f);
 			slot.tag = "UIObject";
 			slot.AddComponent<BoxCollider>();
 			slot.AddComponent<Animation>();
