@@ -27,8 +27,8 @@ public static partial class Host
 		Dialog<CustomerBookDialog>("DialogCustomerBook", d =>
 		{
 			Set(d, "m_ScrollerTrans", At(d.transform, "Scroller").transform);
-			Set(d, "m_RowPosList", new[] { -4f, -2f, 0f, 2f, 4f });
-			Set(d, "m_ColWeight", -2.5f);
+			Set(d, "m_RowPosList", new[] { -400f, -200f, 0f, 200f, 400f });
+			Set(d, "m_ColWeight", -250f);
 			Set(d, "m_UI", GroupParts(new CustomerBookDialog.UI(), d.transform));
 			Set(d, "m_PhotoObjectPrefab", EngineLoop.BuildAsset(() =>
 			{
@@ -114,8 +114,8 @@ public static partial class Host
 			}));
 			d.m_ScrollObj = At(d.transform, "Scroller");
 			Set(d, "m_ScrollerTrans", d.m_ScrollObj.transform);
-			Set(d, "m_ShelfSetting", new FacilityEnhanceDialog.ShelfSettings { posX = 0f, posYStart = 1f, posYWehgit = 2f });
-			Set(d, "m_ObjectSetting", new FacilityEnhanceDialog.ObjectSettings { posXList = new System.Collections.Generic.List<float> { -3f, -1f, 1f, 3f }, posY = 0f });
+			Set(d, "m_ShelfSetting", new FacilityEnhanceDialog.ShelfSettings { posX = 0f, posYStart = 100f, posYWehgit = 200f });
+			Set(d, "m_ObjectSetting", new FacilityEnhanceDialog.ObjectSettings { posXList = new System.Collections.Generic.List<float> { -300f, -100f, 100f, 300f }, posY = 0f });
 			Set(d, "m_ShopBackground", Add<ShopBackground>("Background", d.transform));
 		}, "CloseButton");
 		// The repair of a broken facility: its icon (drawn once loaded), its price, the repair button.
@@ -482,10 +482,8 @@ public static partial class Host
 	{
 		var name = (ItemList)Enum.Parse(typeof(ItemList), item.name);
 		facility.m_ProcessingFacilityId = (int)FacilityUtil.ItemList2FacilityId(name);
-		// Blank art of a plain size: after its building cover the collider takes the sprite's quad.
+		// (after its building cover the collider takes the sprite's quad: the blank sprite the size of its diamond)
 		facility.m_ThisSprite = item.GetComponent<exSprite>();
-		facility.m_ThisSprite.customSize = true;
-		facility.m_ThisSprite.width = facility.m_ThisSprite.height = 128f;
 		facility.m_GetItem = GetItemIcon();
 		facility.m_CompleteItemSettings.prefab = EngineLoop.BuildAsset(() => new GameObject("CompletionItem", typeof(exSprite))).GetComponent<exSprite>();
 		facility.m_CompleteItemSettings.box = At(item.transform, "CompletionItems").transform;
