@@ -62,23 +62,21 @@ public class FarmTests
 		Host.RunUntil(() => clock.Elapsed.TotalSeconds >= seconds, int.MaxValue);
 	}
 
-	// The HUD's shop button (shown past the first levels), the item's shelf icon, the merchant's buy button.
-	static void Buy(ItemList item)
+	// The HUD's shop button (shown past the first levels), the item's shelf icon (the shelves scrolled to it), the merchant's
+	// buy button.
+	static void Buy(ItemList item, Action scroll = null)
 	{
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
 		Host.RunUntil(() => GameObject.Find("UI/DefaultUI/SHOP") != null && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
-		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
-		var shop = UIController.GetDialog<ShopDialog>("DialogSHOP");
-		ShopItem shelf = null;
-		Assert.True(Host.RunUntil(() => shop.GetState() == PanelState.OPENED && (shelf = shop.GetComponentsInChildren<ShopItem>().FirstOrDefault(i => i.ItemId == (int)item)) != null, 90), "shop" + Front());
-		Host.Press(shelf.GetComponentInChildren<ButtonManager>().transform);
-		var merchant = UIController.GetDialog<ShopAkindoDialog>("DialogSHOPAkindo");
-		Assert.True(Host.RunUntil(() => merchant.GetState() == PanelState.OPENED, 90), "merchant" + Front());
+		var shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP");
+		var merchant = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(shop, item).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		// (where the object comes down where the view looks, the player scrolls the island there once the shelves are scrolled)
+		if (scroll != null) scroll();
 		Host.Press(merchant.m_BuyButton.transform);
 	}
 
-	// Bought and set down: the camera brought first over free ground (the nearest square of three free cells, away from the
-	// start view), the object
+	// Bought and set down: the camera brought over free ground once the shelves are scrolled (the nearest square of three
+	// free cells, away from the start view), the object
 	// comes down where it looks; where it came down elsewhere, the player drags it onto the square; the move assist's decide
 	// button places it.
 	static T BuyAndPlace<T>(ItemList item) where T : Component
@@ -93,15 +91,17 @@ public class FarmTests
 		Vector3 point = Vector3.zero;
 		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y);
 		Func<Vector2Int, bool> spaced = c => map.IsSpaced(c - new Vector2Int(1, 1), 3, null);
-		foreach (var c in map.GetAllGridCoords().Where(spaced).OrderBy(c => away(c) < 6 ? 1000 + away(c) : away(c)))
+		Buy(item, () =>
 		{
-			point = map.GetMapGrid(c).m_MapPoint;
-			GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
-			TouchController.sInstance.CheckNearPoint(camera.position, out free);
-			point = map.GetMapGrid(free).m_MapPoint;
-			if (spaced(free) && (away(free) >= 6 || away(c) < 6)) break;
-		}
-		Buy(item);
+			foreach (var c in map.GetAllGridCoords().Where(spaced).OrderBy(c => away(c) < 6 ? 1000 + away(c) : away(c)))
+			{
+				point = map.GetMapGrid(c).m_MapPoint;
+				GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
+				TouchController.sInstance.CheckNearPoint(camera.position, out free);
+				point = map.GetMapGrid(free).m_MapPoint;
+				if (spaced(free) && (away(free) >= 6 || away(c) < 6)) break;
+			}
+		});
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 150), "not moving" + Front());
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
 		string landed = " landed " + placed.m_Coord + " cam " + camera.position + " spaced " + map.IsSpaced(placed.m_Coord, (int)Mathf.Sqrt(placed.m_SideDiamond), placed) + " side " + placed.m_SideDiamond;
@@ -139,7 +139,9 @@ public class FarmTests
 	// A drag as the player makes it: pressed on a pop-up's item (UI camera), moved over the target (game camera), released.
 	static void Drag(Transform item, Component target)
 	{
-		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(item.position), true, false);
+		var from = UICamera.Get().WorldToScreenPoint(item.position);
+		Assert.True(from.x >= 0f && from.y >= 0f && from.x <= Screen.width && from.y <= Screen.height, item.name + " stands off the screen, at " + from);
+		EngineLoop.FeedMouse(from, true, false);
 		Host.RunFrames(2);
 		var point = Seen(target);
 		EngineLoop.FeedMouse(point, true, false);
@@ -186,15 +188,23 @@ public class FarmTests
 		return camera;
 	}
 
+	// Whether the player sees the object on the screen, once brought to its middle where it stood off it.
+	static bool InSight(Component target)
+	{
+		if (Points(target).Any()) return true;
+		GameCamera.InstantMove(new Vector3(target.transform.position.x, target.transform.position.y, GameCamera.Get().transform.position.z));
+		return Points(target).Any();
+	}
+
 	static RaycastHit[] Hits(Vector3 point) { return Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point)); }
 
-	// The points of the object where no cat or HUD button covers it, then those where it stands in front.
+	// The points of the object on the screen where no cat or HUD button covers it, then those where it stands in front.
 	static System.Collections.Generic.IEnumerable<Vector3> Points(Component target)
 	{
 		var bounds = target.GetComponent<Collider>().bounds;
 		var points = Enumerable.Range(0, 25).Select(i => new Vector3(i % 5 - 2, i / 5 - 2, 0f)).OrderBy(o => o.sqrMagnitude).Select(o => GameCamera.Get().WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, o * 0.2f))).ToList();
-		// (a HUD button over it takes the press)
-		points = points.Where(p => Physics.RaycastAll(UICamera.Get().ScreenPointToRay(p)).Length == 0).ToList();
+		// (the player taps only what the screen shows; a HUD button over it takes the press)
+		points = points.Where(p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height && Physics.RaycastAll(UICamera.Get().ScreenPointToRay(p)).Length == 0).ToList();
 		return points.Where(p => Hits(p).Select(h => h.transform).FirstOrDefault(t => t.GetComponent<Character>() == null) == target.transform && !Hits(p).Any(h => h.transform.GetComponent<Character>() != null))
 			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
 	}
@@ -292,10 +302,11 @@ public class FarmTests
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
-		// (chosen where the camera rests, and tapped at once: the cats walk)
+		// (chosen where the camera rests, brought to the middle of the screen where it walks off it, and tapped at once: the cats
+		// walk; one on its way, not jumping)
 		Rest();
 		Character cat = null;
-		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && Points(c).Any())) != null, 300), "no cat" + Front());
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 300), "no cat" + Front());
 		var point = Points(cat).First();
 		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);
@@ -314,7 +325,7 @@ public class FarmTests
 		if (PlayerController.GetLevel() < 5) GameController.DeBugAddLevel(5 - PlayerController.GetLevel());
 		Close();
 		MoleAnimationManager mole = null;
-		Assert.True(Host.RunUntil(() => (mole = UnityEngine.Object.FindObjectsOfType<MoleAnimationManager>().FirstOrDefault(m => !m.m_IsBigAnimal && Points(m).Any())) != null, 30 * 120), "no mole" + Front());
+		Assert.True(Host.RunUntil(() => (mole = UnityEngine.Object.FindObjectsOfType<MoleAnimationManager>().FirstOrDefault(m => !m.m_IsBigAnimal && InSight(m))) != null, 30 * 120), "no mole" + Front());
 		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		int seeds = PlayerController.GetItemCount(seed);
 		Tap(mole);
@@ -379,6 +390,10 @@ public class FarmTests
 		Assert.True(GameController.GetCoinPrice(ItemList.CHICKEN) > GameController.GetCoinPriceAfterFixed(ItemList.CHICKEN));
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT), eggs = PlayerController.GetItemCount(ItemList.EGG);
+		// (the coop's pop-up opens six units over the coop: the player scrolls the island until both stand on the screen, the
+		// view's middle halfway between them)
+		GameCamera.InstantMove(new Vector3(coop.transform.position.x, coop.transform.position.y + 3f, Rest().position.z));
+		Host.RunFrames(2);
 		Tap(hen);
 		var popUp = UIController.sInstance.m_AnimalPopUp;
 		Assert.True(popUp.activeSelf, Front());
