@@ -107,7 +107,8 @@ public class EventsTests
 		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint)).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
+		// (high enough on the screen that the move assist's buttons under it stand on it too)
+		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint) && GameCamera.Get().WorldToScreenPoint(g.m_MapPoint).y > Screen.height * 0.3f).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
 		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
