@@ -122,9 +122,13 @@ public class BuildTests
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
 		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 120), "not placed" + IslandFixture.Log);
 		Assert.Same(placed, MapController.sInstance.GetObject(placed.m_Coord));
-		bool read = false;
-		WebRequest.sInstance.GetUserData(m => read = true);
-		Assert.True(Host.RunUntil(() => read, 300));
+		// (the game places it, then asks the server to take the rubies: read back until that request has been answered)
+		for (int i = 0; i < 5 && (i == 0 || PlayerController.GetRuby() != ruby - price); i++)
+		{
+			bool read = false;
+			WebRequest.sInstance.GetUserData(m => read = true);
+			Assert.True(Host.RunUntil(() => read, 300));
+		}
 		Assert.Equal(ruby - price, PlayerController.GetRuby());
 	}
 

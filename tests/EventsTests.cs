@@ -60,15 +60,18 @@ public class EventsTests
 	// The player slides the island along by dx screen points (the view follows the finger back).
 	// (in equal strokes of at most 400 points, slow and held still before the finger lifts, so the view does not glide on;
 	// a short last stroke would be a long press that lifts what lies under the finger)
-	static void Slide(float dx)
+	// (a slide up or down by dy is made right of the middle)
+	static void Slide(float dx, float dy = 0f)
 	{
-		int strokes = Mathf.Abs(dx) > 0.5f ? Mathf.CeilToInt(Mathf.Abs(dx) / 400f) : 0;
+		var d = new Vector2(dx, dy);
+		int strokes = d.magnitude > 0.5f ? Mathf.CeilToInt(d.magnitude / 400f) : 0;
+		var middle = dy == 0f ? new Vector2(568f, 600f) : new Vector2(868f, 320f);
 		for (int s = 0; s < strokes; s++)
 		{
-			float stroke = dx / strokes;
-			for (int i = 0; i <= 16; i++) { EngineLoop.FeedMouse(new Vector3(568f + (i / 16f - 0.5f) * stroke, 600f, 0f), true, false); Host.RunFrames(1); }
+			Vector2 stroke = d / strokes;
+			for (int i = 0; i <= 16; i++) { EngineLoop.FeedMouse(middle + (i / 16f - 0.5f) * stroke, true, false); Host.RunFrames(1); }
 			Host.RunFrames(5);
-			EngineLoop.FeedMouse(new Vector3(568f + stroke / 2f, 600f, 0f), false, false);
+			EngineLoop.FeedMouse(middle + stroke / 2f, false, false);
 			Host.RunFrames(2);
 		}
 		Host.RunFrames(30);
@@ -101,14 +104,15 @@ public class EventsTests
 		var target = Free(1, null).Where(g => OnScreen(new Vector3(view.x, g.m_MapPoint.y, 0f))).OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
 		float dx = Screen.width / 2f - GameCamera.Get().WorldToScreenPoint(target.m_MapPoint).x;
 		Slide(dx);
+		// (and up or down until it stands a little above the middle, so that the move assist's buttons under it show too)
+		Slide(0f, Screen.height * 0.6f - GameCamera.Get().WorldToScreenPoint(target.m_MapPoint).y);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel);
 		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), item).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Host.Press(akindo.m_BuyButton.transform);
 		Assert.True(Host.RunUntil(() => TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null, 90));
 		var house = ObjectMoveAssistButtons.sInstance.TargetObject;
-		// (high enough on the screen that the move assist's buttons under it stand on it too)
-		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint) && GameCamera.Get().WorldToScreenPoint(g.m_MapPoint).y > Screen.height * 0.3f).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
+		var far = Free(house.EdgeLength(), house).Where(g => OnScreen(g.m_MapPoint)).OrderBy(g => Vector2.Distance(g.m_MapPoint, target.m_MapPoint)).First();
 		Drag(GameCamera.Get(), Shown(house), (Vector3)far.m_MapPoint);
 		Assert.Equal(far.m_Coord, house.m_Coord);
 		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
