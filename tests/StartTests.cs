@@ -183,6 +183,8 @@ public class StartTests
 			Type("DialogAdvanced", "ChangePassword/NewPassWordInputButton", "kuroneko3");
 			Type("DialogAdvanced", "ChangePassword/ChangePasswordRePassWordInputButton", "kuroneko3");
 			Press("DialogAdvanced", "ChangePassword/RegistrerPassWordButton");
+			// (read once the server has answered the change: its refusal's error or its message shows)
+			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != null && (Singleton<DialogManager>.I.ForefrontPanel.name == "DialogNetworkError" || Singleton<DialogManager>.I.ForefrontPanel.name == "DialogOk"), 300);
 			Assert.Equal(current == "wrong123" ? "nyanko12" : "kuroneko3", Status().account.password);
 			// The refusal's error, or the change's message.
 			CloseError();
