@@ -1,4 +1,4 @@
-// The start, start area: the settings dialog with the account transfer dialogs, the present box, the login bonus, the news, the serial code, web view and energy saving dialogs, the agreement's transfer button and the ship's animation.
+// The start, start area: the settings dialog with the account transfer dialogs, the present box, the login bonus, the news, the serial code, web view, energy saving, no-connection and yes/no dialogs, the agreement's transfer button and terms link and the ship's animation.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -50,6 +50,11 @@ public static partial class Host
 			d.m_SoundButton = OnOff(d, "SoundButton", OnOffButton.ButtonType.SAVING_SOUND);
 			d.m_DecoPartsButton = OnOff(d, "DecoPartsButton", OnOffButton.ButtonType.SAVING_DECO);
 		}, "SoundButton", "DecoPartsButton", "CloseButton");
+		// No connection (a login bonus the server did not answer at the start): its notice and OK.
+		Dialog<NetworkNoConnectionDialog>("DialogNetworkNoConnection", null, "OKButton");
+		// A question and its yes (ButtonOK) and no (CloseButton), with its message and the buttons' texts.
+		Dialog<YesNoDialog>("DialogYesNo", null, "ButtonOK", "CloseButton");
+		Dialog<YesNoDialog>("DialogYesNoText", null, "ButtonOK", "CloseButton");
 		Dialog<SerialInputDialog>("DialogSerialInput", d =>
 		{
 			d.transform.localPosition = OVER_DIALOG;
@@ -73,6 +78,8 @@ public static partial class Host
 		Object.Destroy(agreement.m_AdvancedButton);
 		agreement.m_AdvancedButton = Button("AdvancedButton", agreement.transform, new Vector3(0f, 200f, 0f), agreement.gameObject).gameObject;
 		agreement.m_AdvancedButton.SetActive(false);
+		// The agreement text's link to the terms, under the text.
+		Button("AgreementTextButton", agreement.transform, new Vector3(0f, -100f, 0f), agreement.gameObject);
 	}
 
 	static partial void BuildIslandStart()
