@@ -2251,16 +2251,17 @@ public class WebRequest : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The gift indicator is reset at once, but the dialog waits until the screen is idle.
+	/// Waits until the island is up and the screen is idle (a start's login bonus fails on the title), then resets the
+	/// gift indicator and shows the dialog.
 	/// </summary>
 	public IEnumerator OpenNetworkNoConnection(string type)
 	{
-		PlayerController.I.HasPresent = false;
-		UIWindowInGameSceneSwitcher.I.UpdateWindowType(WindowType.DEFAULT);
 		while (true)
 		{
 			if (!TouchController.GetTouchingFlag() && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null && BootController.QuitBootScene)
 			{
+				PlayerController.I.HasPresent = false;
+				UIWindowInGameSceneSwitcher.I.UpdateWindowType(WindowType.DEFAULT);
 				UIController.OpenNetworkNoConnection(type);
 				break;
 			}
