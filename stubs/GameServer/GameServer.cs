@@ -123,9 +123,10 @@ public partial class GameServer
 	long m_nextPresentId = 1;
 
 	/// <summary>
-	/// The /parameter/get reply (ServerParameterModel). The lists the client iterates start empty.
+	/// The /parameter/get reply (ServerParameterModel). The lists the client iterates start empty; the shop's badge
+	/// version is 1, newer than a fresh save's 0 (the shop's NEW badge shows until the shop is opened).
 	/// </summary>
-	public string parameters = "{\"shop\":[],\"ui\":[],\"SHOP_ACCESSORY\":[]}";
+	public string parameters = "{\"shop\":[],\"ui\":[],\"SHOP_ACCESSORY\":[],\"BADGE_PARAMS\":{\"badgeVersion\":1}}";
 
 	/// <summary>
 	/// /function/getfunctionnote: function key and whether it is enabled.
