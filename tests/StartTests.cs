@@ -395,10 +395,13 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(done(), button.name + IslandFixture.Log);
 	}
 
-	// ---- The title: the player agrees, then opens the settings and the energy saving from the title's buttons
+	// ---- The title: the player reads the agreement's terms and agrees, then opens the settings and the energy saving from
+	// the title's buttons; the start's login bonus, asked as the title opens, finds the server down: the island shows the
+	// no-connection notice, whose OK lets the held tutorial go on
 	[Fact]
 	public void TheTitlesSettingsAndEnergySavingOpenOverTheTitleAndKeepTheirSwitches()
 	{
+		Func<string, bool> open = d => UIController._GetDialog(d) != null && UIController._GetDialog(d).activeSelf;
 		Host.PlayBoot = false;
 		try
 		{
@@ -406,10 +409,22 @@ public class StartTestsOnTheirOwnStarts
 			Func<AgreementDialog> agreement = () => UnityEngine.Object.FindObjectOfType<AgreementDialog>();
 			// Shown, unticked.
 			Assert.True(Host.RunUntil(() => agreement() != null && agreement().gameObject.activeInHierarchy && !agreement().CheckIcon.activeSelf, 600), IslandFixture.Log);
+			// The terms link: the terms page in the web view.
+			PressUntil(agreement().transform.Find("AgreementTextButton"), () => open("DialogWebView"));
+			StartTests.Shown("DialogWebView", "CloseButton");
+			var page = UIController.GetDialog<WebViewDialog>("DialogWebView").m_WebViewObject;
+			Assert.True(page.visibility);
+			Assert.EndsWith("/help/terms", page.url);
+			StartTests.Close("DialogWebView");
 			PressUntil(agreement().transform.Find("CheckBox"), () => agreement().CheckIcon.activeSelf);
 			Host.Press(agreement().transform.Find("AgreeButton"));
 			Assert.True(Host.RunUntil(() => WebRequest.sInstance.m_CreateFlag, 300), "agreed" + IslandFixture.Log);
-			Func<string, bool> open = d => UIController._GetDialog(d) != null && UIController._GetDialog(d).activeSelf;
+			// The server stops answering until the login bonus's request has gone unanswered (its connecting mark set, then
+			// cleared by its failure).
+			Host.Server.Stop();
+			Assert.True(Host.RunUntil(() => !WebRequest.sInstance.m_VisibleConnectingPanel, 300), "login bonus asked" + IslandFixture.Log);
+			Assert.True(Host.RunUntil(() => WebRequest.sInstance.m_VisibleConnectingPanel, 300), "login bonus failed" + IslandFixture.Log);
+			Host.Server.Start();
 			var title = Title.sInstance.transform;
 			bool se = PrefsAccessor.GetUseSE(), sound = PrefsAccessor.GetSavingSound();
 			PressUntil(title.Find("Config"), () => open("DialogConfig"));
@@ -424,8 +439,14 @@ public class StartTestsOnTheirOwnStarts
 			StartTests.Close("DialogSaving");
 		}
 		finally { Host.PlayBoot = true; }
-		// Then Start, and the island.
+		// Then Start, and the island, where the no-connection notice shows; its OK closes it.
 		Assert.True(Host.RunUntil(() => Host.OnIsland, 1500), IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => open("DialogNetworkNoConnection"), 300), IslandFixture.Log);
+		Assert.True(TutorialLine.StopTutorialByNews);
+		StartTests.Shown("DialogNetworkNoConnection", "OKButton");
+		StartTests.Press("DialogNetworkNoConnection", "OKButton");
+		Assert.True(Host.RunUntil(() => !open("DialogNetworkNoConnection"), 300), IslandFixture.Log);
+		Assert.False(TutorialLine.StopTutorialByNews);
 		Stop();
 	}
 
@@ -441,6 +462,8 @@ public class StartTestsOnTheirOwnStarts
 		StartTests.MakeAccount("hachi@example.com", "shiro123", "tora");
 		StartTests.Close("DialogConfig");
 		StartTests.Send(new AddGold { itemCount = 25 });
+		// (The shop's NEW badge shows from level 10.)
+		PlayerController.SetLevel(10);
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		Stop();
@@ -451,6 +474,13 @@ public class StartTestsOnTheirOwnStarts
 		Assert.True(Host.RunUntil(() => Host.OnIsland && PlayerController.GetRuby() == 25, 1500), IslandFixture.Log);
 		Assert.Equal(user, PlayerController.GetUserId());
 		Assert.Equal(4321, PlayerController.GetMoney());
+		// The server's badge version is newer than the save's: the HUD's shop shows its NEW badge; the shop's open clears it.
+		var badges = UIController.sInstance.m_ShopBadges;
+		Assert.True(Host.RunUntil(() => badges[(int)UIController.BadgeType.NEW].badge.gameObject.activeSelf, 300), IslandFixture.Log);
+		OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP");
+		Assert.DoesNotContain(badges, b => b.badge.gameObject.activeSelf);
+		Assert.False(ServerParamManager.I.IsNewBadge());
+		StartTests.Close("DialogSHOP");
 		Stop();
 
 		// Another device on the same server: the agreement's transfer button, a wrong password, then the right one.
