@@ -51,7 +51,8 @@ public class IslandFixture : IDisposable
 		// A fresh island starts in the first tutorial: the player presses through it.
 		TutorialPressed = PassTutorial();
 		s_View = GameCamera.Get().transform.position;
-		// Level 3 (the game's level setter) opens the player's shop through its tutorial: its bubble pressed, the opening
+		// The player's shop opens through its tutorial (ShopOpen goes on at level 3 or once Seed2, which no line here holds, has
+		// ended: so already in the first tutorial); level 3 (the game's level setter), any bubble of it pressed, the opening
 		// (which moves the camera to the shop) waited for.
 		GameController.DeBugAddLevel(3 - PlayerController.GetLevel());
 		for (int i = 0; i < 30 && !Host.RunUntil(() => TutorialController.IsTutorialEnd("ShopOpen") && TouchController.m_TouchableFlag, 30); i++)

@@ -124,7 +124,7 @@ public partial class GameServer
 
 	/// <summary>
 	/// The /parameter/get reply (ServerParameterModel). The lists the client iterates start empty; the shop's badge
-	/// version is 1, newer than a fresh save's 0 (the shop's NEW badge shows until the shop is opened).
+	/// version is 1, newer than a fresh save's 0 (from level 10 the shop's NEW badge shows until the shop is opened).
 	/// </summary>
 	public string parameters = "{\"shop\":[],\"ui\":[],\"SHOP_ACCESSORY\":[],\"BADGE_PARAMS\":{\"badgeVersion\":1}}";
 
