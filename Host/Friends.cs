@@ -44,6 +44,8 @@ public static partial class Host
 			Set(d, "m_FriendIslandIcon_Prefab", IslandIcon().GetComponent<FriendIslandIcon>());
 			foreach (Transform button in d.transform) button.localPosition += new Vector3(0f, 600f, 0f);
 		}, "VisitButton", "RemoveButton", "CloseButton");
+		// Asked before a friend is removed (or unfollowed): its text, and the yes and back buttons with theirs.
+		Dialog<YesBackDialog>("DialogYesBack", null, "ButtonOK", "ButtonByeBye");
 		// The own island's menu, opened over the map: its buttons stand clear of the map's and of the dialogs it opens.
 		Dialog<MyIslandMenuDialog>("DialogMyIslandMenu", d =>
 		{
@@ -83,8 +85,20 @@ public static partial class Host
 			}));
 			d.m_ScrollObj = At(d.transform, "Scroller");
 			Set(d, "m_scroller", d.m_ScrollObj.transform);
-			foreach (var list in new[] { "m_tabList", "m_dailySprites", "m_eventSprites", "m_normalSprites" })
+			foreach (var list in new[] { "m_dailySprites", "m_eventSprites", "m_normalSprites" })
 				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
+			// Its tabs along the top (buttons 0 daily, 1 event, 2 default), and at their right the completed list's button and
+			// the button back to the lists, one shown at a time.
+			var tabs = new[] { "m_dailyTabRoot", "m_eventTabRoot", "m_normalTabRoot" }.Select((tab, i) =>
+			{
+				var button = Button(tab.Substring(2), d.transform, new Vector3(i * 150f - 300f, 350f, 0f), d.gameObject, "OnPressedTab").GetComponent<ButtonManager>();
+				button.ButtonNo = i;
+				Set(d, tab, button.transform);
+				return button.gameObject;
+			}).ToArray();
+			Set(d, "m_tabList", tabs);
+			Set(d, "m_completedTab", Button("CompletedTab", d.transform, new Vector3(300f, 350f, 0f), d.gameObject, "OnReleasedShowCompleted").gameObject);
+			Set(d, "m_normalTab", Button("NormalTab", d.transform, new Vector3(300f, 350f, 0f), d.gameObject, "OnPressedShowList").gameObject);
 		}, "CloseButton");
 		// A completed mission's notice, opened over the board (its button clear of the board's): its text, the accept and the
 		// error parts, the present box where its reward icons stand, and the icon they copy.
@@ -101,6 +115,9 @@ public static partial class Host
 			}));
 			d.transform.Find("CloseButton").localPosition += new Vector3(0f, 600f, 0f);
 		}, "CloseButton");
+		// The mission level a completed mission reached, opened over the board (its button clear of the board's): its medal,
+		// title and the crackers.
+		Dialog<MissionLevelUpDialog>("DialogMissionLevelUp", d => d.transform.Find("CloseButton").localPosition += new Vector3(0f, 600f, 0f), "CloseButton");
 		// The own traveler's dialog: its pages (menu, trip times, dressing), each page's numbered buttons pressed to the page.
 		Dialog<MyTravelerDialog>("DialogMyTraveler", d =>
 		{
@@ -124,6 +141,8 @@ public static partial class Host
 			Set(icon, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 			Set(d, "m_likeIcon", icon);
 		}, "CloseButton");
+		// An item (not a treasure) a traveler brought or gave: its icon and text.
+		Dialog<GetItemDialog>("DialogGetItem", d => Set(d, "m_item", ItemIcon("Item", d.transform)), "CloseButton");
 		// A treasure brought home: its icon, name, text and three rarity stars.
 		Dialog<GetTreasureDialog>("DialogGetTreasure", d =>
 		{
@@ -175,11 +194,40 @@ public static partial class Host
 			var detail = At(d.transform, "DetailView");
 			Set(d, "m_detailView", detail.transform);
 			Set(d, "m_detail", Wire(At(detail.transform, "Detail").AddComponent<TravelerDictionaryDetail>(), false));
-			var hint = At(d.transform, "Hint");
-			hint.SetActive(false);
-			Set(d, "m_hintDialog", Wire(hint.AddComponent<TravelerDialogDictionaryHint>(), false));
+			// The reward button (button 1) opens the hint: the total list's and the collect list's tabs (buttons 10 and 11, each
+			// with its sign), its back button, and the two lists on their shelves.
+			Button("RewardButton", d.transform, new Vector3(400f, 350f, 0f), d.gameObject).GetComponent<ButtonManager>().ButtonNo = 1;
+			var hint = At(d.transform, "Hint").AddComponent<TravelerDialogDictionaryHint>();
+			Set(hint, "m_parent", d);
+			foreach (var tab in new[] { "Total", "Kind" })
+			{
+				var button = Button(tab + "Tab", hint.transform, new Vector3(tab == "Total" ? -300f : -150f, 300f, 0f), hint.gameObject, "OnPressed").GetComponent<ButtonManager>();
+				button.ButtonNo = tab == "Total" ? 10 : 11;
+				Set(hint, "m_" + tab.ToLower() + "Root", button.transform);
+				Set(hint, "m_" + tab.ToLower() + "Sign", new[] { button.gameObject.AddComponent<exSprite>() });
+			}
+			Button("BackButton", hint.transform, new Vector3(300f, 300f, 0f), hint.gameObject, "OnPressed").GetComponent<ButtonManager>().ButtonNo = 2;
+			Set(hint, "m_hintController", HintList<TravelerHintController, TravelerHintShelf, TravelerHintObj>(hint, "m_hintController"));
+			Set(hint, "m_rewardKindController", HintList<TravelerRewardKindController, TravelerRewardKindShelf, TravelerRewardKindObj>(hint, "m_rewardController"));
+			hint.gameObject.SetActive(false);
+			Set(d, "m_hintDialog", Wire(hint, false));
 		}, "CloseButton");
 		Dialog<UpdateIslandNameDialog>("DialogIslandName", d => Set(d, "m_NameInput", Keys(d, "InputName")), "InputName", "OKButton", "CloseButton");
+	}
+
+	// A list of the dictionary's hint: its controller with two shelves (each finding the controller by its field) and the
+	// row it copies onto them.
+	static C HintList<C, S, R>(Component hint, string shelfField) where C : Component where S : Component where R : Component
+	{
+		var list = Add<C>(typeof(C).Name, hint.transform);
+		Set(list, "m_shelfList", Enumerable.Range(0, 2).Select(i => { var shelf = Add<S>("Shelf" + i, list.transform); Set(shelf, shelfField, list); return shelf.transform; }).ToList());
+		Set(list, "m_lineObj", EngineLoop.BuildAsset(() =>
+		{
+			var row = new GameObject(typeof(R).Name).AddComponent<R>();
+			Set(row, "m_rewardIcon", ItemIcon("RewardIcon", row.transform));
+			return Wire(row, false).gameObject;
+		}));
+		return list;
 	}
 
 	// An island on the map: pressed, it opens its menu.
