@@ -23,7 +23,7 @@ public partial class GameServer
 	/// <summary>
 	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal, the items it
 	/// counts (empty: any; the client's item ids, here WHEAT 0) and its reward (an item id and count, put in the present box
-	/// on completion). Every DEFAULT_PER_TITLE default missions completed raise the board's title.
+	/// on completion). Each default mission completed raises the board's title (the mission level).
 	/// </summary>
 	public List<Mission> missions = new List<Mission>
 	{
@@ -31,7 +31,7 @@ public partial class GameServer
 		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 0, 5 } },
 		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 0, 3 } },
 	};
-	const int DEFAULT_PER_TITLE = 3;
+	const int DEFAULT_PER_TITLE = 1;
 	const int MISSION_SECONDS = 24 * 3600;
 
 	public class Mission { public int id, targetCount; public string category, missionType; public int[] targetList = new int[0], reward; }
@@ -183,14 +183,16 @@ public partial class GameServer
 			foreach (var u in m_users.Values) u.travelers.RemoveAll(t => t.userId == c.user.id);
 			return TravelNya(c.user, new[] { new { type = "ITEM", itemId = item, itemCount = 1 } });
 		};
-		// A nice for a traveler staying here, once: counted for its owner; the traveler thanks with the next book item.
+		// A nice for a traveler staying here, once: counted for its owner; the traveler thanks with an item (not of the book:
+		// WHEAT 0), put in the present box.
 		m_api["/user-travel-nya/nice"] = c =>
 		{
 			Traveler t = c.me.travelers.FirstOrDefault(x => x.id == c.I("userTravelNyaId"));
 			if (t == null || c.user.nicedTravelers.Contains(t.id)) throw new Refusal(2003, "no traveler to nice " + c.S("userTravelNyaId"));
 			c.user.nicedTravelers.Add(t.id);
 			Find(t.userId).travelNice++;
-			return new[] { new { type = "ITEM", itemId = BookItem(c.user), itemCount = 1 } };
+			Give(c.user, "product", 0, 1, "TRAVELER");
+			return new[] { new { type = "ITEM", itemId = 0, itemCount = 1 } };
 		};
 		// A traveler that did its work here leaves and counts as cared for.
 		m_api["/user-travel-nya-port/receive"] = c =>
@@ -216,13 +218,14 @@ public partial class GameServer
 			collect = bookCollections.Select(a => new { id = a.Key, collectCount = a.Value[0], description = string.Empty, accepted = c.me.bookCollected.Contains(a.Key),
 				rewards = new[] { new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] } } }).ToList(),
 		};
-		// The rewards of the achievements and collections the book items reach, each once.
+		// The rewards of the achievements and collections the book items reach, each once, put in the present box.
 		m_api["/user-travel-nya-book/reward"] = c =>
 		{
 			var reached = bookAchievements.Where(a => c.me.bookItems.Distinct().Count() >= a.Value[0] && !c.user.bookRewarded.Contains(a.Key)).ToList();
 			var collected = bookCollections.Where(a => c.me.bookItems.Count >= a.Value[0] && !c.user.bookCollected.Contains(a.Key)).ToList();
 			c.user.bookRewarded.AddRange(reached.Select(a => a.Key));
 			c.user.bookCollected.AddRange(collected.Select(a => a.Key));
+			foreach (var a in reached.Concat(collected)) Give(c.user, "product", a.Value[1], a.Value[2], "TRAVELER BOOK");
 			return reached.Concat(collected).Select(a => new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] }).ToList();
 		};
 		// An item's achievement: the count the client holds of a book item, rewarded once it holds one.
