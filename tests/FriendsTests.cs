@@ -116,11 +116,19 @@ public class FriendsTests
 		Host.RunFrames(30);
 		Host.Press(ui.transform.Find("HomeButton"));
 		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
-		// Home again, the game shows the island map: closed by its own button.
+		// Home again, the game shows the island map: the friend, removed from its menu there through the yes/back dialog's
+		// yes, is no follow on the server; the map closed by its own button.
 		var map = UIController.GetDialog<MoveFriendIslandDialog>("DialogMoveFriendIsland");
 		Assert.True(Host.RunUntil(() => map.GetState() == PanelState.OPENED, 300), IslandFixture.Log);
-		Host.RunFrames(30);
-		Host.Press(map.transform.Find("CloseButton"));
+		Host.Press(Island(map, i => i.userId == friend).transform);
+		Host.Press(InFront("DialogFriendIslandMenu").Find("RemoveButton"));
+		Host.Press(InFront("DialogYesBack").Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => !UIController._GetDialog("DialogFriendIslandMenu").activeSelf, 300), "removed" + State());
+		FriendFollowListModel follows = null;
+		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
+		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
+		Assert.DoesNotContain(follows.friends, f => f.friendDetail.userId == friend);
+		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !map.gameObject.activeSelf && Singleton<DialogManager>.I.ForefrontPanel == null, 300), IslandFixture.Log);
 		Assert.Equal(222, PlayerController.GetMoney());
 		Assert.False(FriendIslandController.FaildLoad);
@@ -297,7 +305,8 @@ public class FriendsTests
 		Assert.Equal(0, travel.self.leaveTime);
 
 		// The first book item home, the dictionary's tutorial speaks and shows the dictionary at the base; tapped, the
-		// dictionary opens on the server's book, and the book's reward for the items collected is given and kept there.
+		// dictionary opens on the server's book, and the book's reward for the items collected is given into the present box.
+		int presents = Presents().Count;
 		Speeches();
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Host.Press(basePoint.transform.Find("Dictionary"));
@@ -313,6 +322,17 @@ public class FriendsTests
 		WebRequest.sInstance.ReqTravelerRewardList(r => rewards = r, null);
 		Assert.True(Host.RunUntil(() => rewards != null, 300), IslandFixture.Log);
 		Assert.True(rewards.total[0].accepted);
+		Assert.Equal(presents + 1, Presents().Count);
+		Assert.Contains(Presents(), p => p.nm == ((int)ItemList.TREASURE_001).ToString() && p.count == "1");
+		// Its reward button shows the reward lists; the collect list's tab shows each collection with its accepted mark.
+		Host.Press(book.Find("RewardButton"));
+		var hint = book.Find("Hint");
+		Assert.True(Host.RunUntil(() => hint.localScale == Vector3.one && hint.GetComponentInChildren<TravelerHintObj>() != null, 60), "hint" + State());
+		Host.Press(hint.Find("KindTab"));
+		Assert.True(Host.RunUntil(() => hint.Find("TravelerRewardKindController").gameObject.activeSelf, 30), "collect list" + State());
+		Assert.Equal(rewards.collect.Select(c => c.accepted), hint.GetComponentsInChildren<TravelerRewardKindObj>().Select(r => r.transform.Find("acceptedObj").gameObject.activeSelf));
+		Host.Press(hint.Find("BackButton"));
+		Assert.True(Host.RunUntil(() => hint.localScale == Vector3.zero, 30), "hint closed" + State());
 		Host.Press(book.Find("CloseButton"));
 
 		// The letter it sent lies in the mailbox, newest first; opened and its lock pressed, the server's mail is locked
@@ -330,9 +350,9 @@ public class FriendsTests
 
 	// ---- I33 a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
 	// lands it at the repaired base; tapped, it speaks, and its dialog's nice reaches the server, counted for its owner
-	// once; the traveler thanks with a treasure of the book
+	// once; the traveler thanks with an item, shown by the get-item dialog and put in the present box
 	[Fact]
-	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithATreasure()
+	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithAnItem()
 	{
 		var basePoint = RepairedBase();
 		string cookie;
@@ -350,13 +370,13 @@ public class FriendsTests
 		// Its speech pressed through: its dialog opens.
 		Speeches();
 		var dialog = InFront("DialogOtherTraveler");
-		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
-		int before = treasures();
+		int presents = Presents().Count;
 		Host.Press(dialog.Find("LikeIcon"));
-		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
-		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "thanks" + State());
-		Host.Press(treasure.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => treasures() == before + 1, 60), "treasure" + State());
+		var thanks = UIController.GetDialog<DialogBase>("DialogGetItem");
+		Assert.True(Host.RunUntil(() => thanks != null && thanks.GetState() == PanelState.OPENED, 300), "thanks" + State());
+		Host.Press(thanks.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !thanks.gameObject.activeSelf, 60), "thanks closed" + State());
+		Assert.Equal(presents + 1, Presents().Count);
 		Speeches();
 		var stay = Refresh().others.Single(o => o.islandID == friend);
 		Assert.False(stay.canNice);
@@ -534,6 +554,8 @@ public class FriendsTests
 		Host.Press(InFront("DialogMyIslandMenu").Find("CloseButton"));
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		int presents = Presents().Count;
+		// Coins earned count the default coin mission (m1) to its goal.
+		PlayerController.AddMoney(100);
 
 		// The board again: the row at its goal shows its complete button. The board's open sends the count, which the
 		// server holds before the player presses.
@@ -550,7 +572,30 @@ public class FriendsTests
 		Assert.Equal(presents + 1, reward.Count);
 		Assert.Contains(reward, p => p.nm == "0" && p.count == "3");
 		Host.Press(accept.Find("CloseButton"));
-		Host.Press(InFront("DialogMissionBoard").Find("CloseButton"));
+
+		// The default tab shows the default missions; m1's complete button completes it, which raises the mission level:
+		// the level-up dialog follows the accept notice and closes by its button.
+		Host.Press(InFront("DialogMissionBoard").Find("normalTabRoot"));
+		Assert.True(Host.RunUntil(() => dialog.GetComponentsInChildren<MissionObject>().Length == 2, 60), "default tab" + State());
+		var rows = dialog.GetComponentsInChildren<MissionObject>().OrderBy(r => r.mission.mid).ToList();
+		Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.mission.mid));
+		for (int i = 0; i < 30 && ServerMission(1).progressCount < 100; i++) Host.RunFrames(10);
+		Host.Press(rows[0].transform.Find("CompleteButton"));
+		Host.Press(InFront("DialogMissionAccept").Find("CloseButton"));
+		var levelUp = InFront("DialogMissionLevelUp");
+		Host.Press(levelUp.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !levelUp.gameObject.activeSelf, 60), "level-up closed" + State());
+		Assert.Equal(2, MissionController.I.GetLevel());
+		Assert.Null(ServerMission(1));
+		Assert.Equal(presents + 2, Presents().Count);
+		// The completed tab lists the completed missions in place of the list; the back button brings the list back.
+		var boardShown = InFront("DialogMissionBoard");
+		Host.Press(boardShown.Find("CompletedTab"));
+		Assert.True(Host.RunUntil(() => boardShown.Find("NormalTab").gameObject.activeSelf, 300), "completed" + State());
+		Assert.Equal(new[] { 1, 3 }, dialog.GetComponentsInChildren<MissionObject>().Select(r => r.mission.mid).OrderBy(i => i));
+		Host.Press(boardShown.Find("NormalTab"));
+		Assert.True(Host.RunUntil(() => dialog.GetComponentsInChildren<MissionObject>().Length == 1, 60), "list" + State());
+		Host.Press(boardShown.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && Idle(null), 300), "board closed" + State());
 		NoExceptions();
 	}
