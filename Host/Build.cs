@@ -37,6 +37,26 @@ public static partial class Host
 			Set(d, "m_LoadSprites", new exSprite[0]);
 			OnClipEnd(d.gameObject, "OpenRockStarItemDialog", false, "FinishEffects");
 		}, "CloseButton");
+		// The level-up: the level and its text, six slots for the unlocked items (the first in its own box, which the layout
+		// moves, beside the others), the box of an animal's three icons; the close button's clip gives it back its collider.
+		Dialog<LvUpDialog>("DialogLevelUp", d =>
+		{
+			d.gameObject.AddComponent<exSpriteBorder>();
+			var icons = At(d.transform, "ItemIconBox").transform;
+			At(icons, "Box_0").AddComponent<exSpriteBorder>();
+			d.m_UnlockItemList = Enumerable.Range(0, 6).Select(i =>
+			{
+				var slot = At(i == 0 ? icons.Find("Box_0") : icons, "UnlockItem_" + i).transform;
+				slot.gameObject.AddComponent<exSpriteBorder>();
+				AddChildren(slot, "Item:I New BackLight Name:T Name_r:T");
+				return slot;
+			}).ToArray();
+			AddChildren(d.transform, "AnimalBox/MainItem:S AnimalBox/SubItem_0:S AnimalBox/SubItem_1:S AnimalBox/New AnimalBox/BackLight AnimalBox/Name:T AnimalBox/Name_r:T");
+			d.m_AnimalBox = d.transform.Find("AnimalBox");
+			d.m_CloseButton = d.transform.Find("CloseButton");
+			OnClipEnd(d.m_CloseButton.gameObject, "CloseButtonAnimation", false, "SetEnableCollider");
+			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
+		}, "CloseButton");
 	}
 
 	// ---- the star rocks' presents (Data/rockstar*.tsv: item, count, weight), which the server draws from or lists.

@@ -132,6 +132,25 @@ public class BuildTests
 		Assert.Equal(ruby - price, PlayerController.GetRuby());
 	}
 
+	// ---- level-up: each level-up opens its dialog; its close (a press) clears the game's level-up flag, so the next opens it again
+	[Fact]
+	public void EachLevelUpOpensTheLevelUpDialogUntilItsCloseIsPressed()
+	{
+		int level = PlayerController.GetLevel();
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.True(Host.RunUntil(Idle, 150), "not idle: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			GameController.DeBugAddLevel(1);
+			// (its close button taken once it has come in)
+			Assert.True(Host.RunUntil(() => IsOpen("DialogLevelUp") && Dialog("DialogLevelUp").transform.Find("CloseButton").GetComponent<Collider>().enabled, 90), "no level-up dialog" + IslandFixture.Log);
+			Assert.Equal((level + i + 1).ToString(), Dialog("DialogLevelUp").GetComponent<LvUpDialog>().m_LevelFont.GetComponent<TextMesh>().text);
+			Host.Press(Dialog("DialogLevelUp").transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "not closed" + IslandFixture.Log);
+		}
+		PlayerController.SetLevel(level);
+		NoExceptions();
+	}
+
 	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned. In put-away
 	// mode (the HUD's button) a press puts it in the box; put back one restores it turned; put away again, the mode closed,
 	// it stays in the box and off the map
