@@ -57,6 +57,17 @@ public static partial class Host
 			OnClipEnd(d.m_CloseButton.gameObject, "CloseButtonAnimation", false, "SetEnableCollider");
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
+		// Placing again what was just bought: its icon and price, buy and close.
+		Dialog<SuccessionBuyDialog>("DialogSuccessionBuy", d => Set(d, "m_ItemIcon", ItemIcon("ItemIcon", d.transform)), "BuyButton", "CloseButton");
+		// An item pack sold for coins: its items laid out (the pack's materials), its title and price; buy and cancel.
+		Dialog<ShopItemPackCoinDialog>("DialogShopItemPackCoin", d => Set(d, "m_itemPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var item = new GameObject("PackItem").AddComponent<ShopPackItem>();
+			Set(item, "m_itemIcon", Add<exSprite>("Icon", item.transform));
+			item.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+			Set(item, "m_iconOptions", new exSprite[0]);
+			return Wire(item, false).gameObject;
+		})), "PurchaseButton", "CancelButton");
 	}
 
 	// ---- the star rocks' presents (Data/rockstar*.tsv: item, count, weight), which the server draws from or lists.
