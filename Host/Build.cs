@@ -180,6 +180,8 @@ public static partial class Host
 		gc.m_TreeBox.transform.SetParent(game, false);
 		gc.m_RockBox.transform.SetParent(game, false);
 		gc.m_RockStar = (GameObject)Resources.Load("ROCKSTAR");
+		// The price that rises over what a succession buys.
+		Set(gc, "m_FieldText", EngineLoop.BuildAsset(() => Wire(new GameObject("FieldText").AddComponent<FieldText>()).gameObject));
 		var uic = Object.FindObjectOfType<UIController>();
 		Tools(uic.m_AXPopUp, "AX");
 		Tools(uic.m_PickaxPopUp, "PICKAX");

@@ -66,7 +66,8 @@ public class BuildTests
 		return placed;
 	}
 
-	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
+	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused. A fruit
+	// tree placed brings another to hand, whose decide asks to buy it again
 	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
@@ -91,6 +92,25 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
 		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
+
+		// A fruit tree placed brings a second to hand beside it; its decide asks to buy it again, whose yes places it.
+		PlayerController.SetMoney(100000);
+		OverFreeGround();
+		TapInShop(ItemList.APPLETREE);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		var first = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => Moving() && ObjectMoveAssistButtons.sInstance.TargetObject != first, 60), "no second in hand" + IslandFixture.Log);
+		var second = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSuccessionBuy"), 60), "not asked" + IslandFixture.Log);
+		Host.Press(Dialog("DialogSuccessionBuy").transform.Find("BuyButton"));
+		Assert.True(Host.RunUntil(() => MapController.sInstance.GetObject(second.m_Coord) == second, 60), "not placed" + IslandFixture.Log);
+		Assert.Same(first, MapController.sInstance.GetObject(first.m_Coord));
+		// (the next one that comes to hand put back by the move assist's cancel)
+		if (Host.RunUntil(Moving, 30)) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+		NoExceptions();
 	}
 
 	// ---- B7 a ruby-priced decoration: placed with too few rubies on the server, it is refused with the caution and stays
@@ -137,18 +157,24 @@ public class BuildTests
 	public void EachLevelUpOpensTheLevelUpDialogUntilItsCloseIsPressed()
 	{
 		int level = PlayerController.GetLevel();
-		for (int i = 0; i < 2; i++)
+		PlayerController.SetLevel(10);
+		for (int i = 11; i <= 12; i++)
 		{
 			Assert.True(Host.RunUntil(Idle, 150), "not idle: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
-			GameController.DeBugAddLevel(1);
-			// (its close button taken once it has come in)
-			Assert.True(Host.RunUntil(() => IsOpen("DialogLevelUp") && Dialog("DialogLevelUp").transform.Find("CloseButton").GetComponent<Collider>().enabled, 90), "no level-up dialog" + IslandFixture.Log);
-			Assert.Equal((level + i + 1).ToString(), Dialog("DialogLevelUp").GetComponent<LvUpDialog>().m_LevelFont.GetComponent<TextMesh>().text);
-			Host.Press(Dialog("DialogLevelUp").transform.Find("CloseButton"));
-			Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "not closed" + IslandFixture.Log);
+			LevelUp(1);
+			Assert.Equal(i.ToString(), Dialog("DialogLevelUp").GetComponent<LvUpDialog>().m_LevelFont.GetComponent<TextMesh>().text);
 		}
 		PlayerController.SetLevel(level);
 		NoExceptions();
+	}
+
+	// Levels added by the game's level setter: the level-up dialog, once its close button has come in, closed by a press.
+	internal static void LevelUp(int levels)
+	{
+		GameController.DeBugAddLevel(levels);
+		Assert.True(Host.RunUntil(() => IsOpen("DialogLevelUp") && Dialog("DialogLevelUp").transform.Find("CloseButton").GetComponent<Collider>().enabled, 90), "no level-up dialog" + IslandFixture.Log);
+		Host.Press(Dialog("DialogLevelUp").transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "not closed" + IslandFixture.Log);
 	}
 
 	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned. In put-away
@@ -323,20 +349,31 @@ public class BuildTests
 		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
 			.First(t => Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(t.transform.position))).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == t.transform);
 		var coord = tree.GetComponent<ObjectManager>().m_Coord;
-		PlayerController.AddItemCount(ItemList.AX, 1);
-		int axes = PlayerController.GetItemCount(ItemList.AX);
-		Assert.True(Host.RunUntil(Idle, 150));
-		Host.Press(tree.transform);
-		var ax = UIController.sInstance.m_AXPopUp.transform.Find("AX");
-		Assert.True(ax.gameObject.activeInHierarchy);
-		// Pressed on the pop-up's axe, moved over the tree, released.
-		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(ax.position), true, false);
-		Host.RunFrames(2);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), true, false);
-		Host.RunFrames(3);
-		EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), false, false);
-		Host.RunFrames(2);
-		Assert.Equal(axes - 1, PlayerController.GetItemCount(ItemList.AX));
+		// The tree tapped, the pop-up's axe pressed, moved over the tree, released.
+		Action dragged = () =>
+		{
+			Assert.True(Host.RunUntil(Idle, 150));
+			Host.Press(tree.transform);
+			var ax = UIController.sInstance.m_AXPopUp.transform.Find("AX");
+			Assert.True(ax.gameObject.activeInHierarchy);
+			EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(ax.position), true, false);
+			Host.RunFrames(2);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), true, false);
+			Host.RunFrames(3);
+			EngineLoop.FeedMouse(GameCamera.Get().WorldToScreenPoint(tree.transform.position), false, false);
+			Host.RunFrames(2);
+		};
+		// With no axe, the caution offers the missing ones for their ruby price.
+		PlayerController.AddItemCount(ItemList.AX, -PlayerController.GetItemCount(ItemList.AX));
+		dragged();
+		Assert.True(Host.RunUntil(() => IsOpen("DialogCaution"), 60), "no caution" + IslandFixture.Log);
+		int need = tree.m_NecessaryAxCount;
+		Assert.Equal((GameController.GetRubyPrice(ItemList.AX) * need).ToString(), Dialog("DialogCaution").GetComponent<CautionDialog>().m_RubyCountFont.GetComponent<TextMesh>().text);
+		Assert.True(GameController.GetRubyPrice(ItemList.AX) > 0);
+		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
+		PlayerController.AddItemCount(ItemList.AX, need);
+		dragged();
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.AX));
 		Assert.True(Host.RunUntil(() => tree == null && MapController.sInstance.GetObject(coord) == null, 900), IslandFixture.Log);
 		NoExceptions();
 	}
@@ -444,7 +481,7 @@ public class BuildTests
 	// The tram to island 2, repaired for the price its dialog shows where it is still broken (at the level it opens).
 	internal static void RepairedTram()
 	{
-		GameController.DeBugAddLevel(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
+		LevelUp(Island2Settings.TRAM_UNLOCK_LEVEL - PlayerController.GetLevel());
 		var tram = MapController.sInstance.GetTramObject();
 		if (!tram.HasExtended())
 		{
