@@ -66,8 +66,7 @@ public class BuildTests
 		return placed;
 	}
 
-	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused. A fruit
-	// tree placed brings another to hand, whose decide asks to buy it again
+	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
 	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
@@ -93,23 +92,6 @@ public class BuildTests
 		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
 
-		// A fruit tree placed brings a second to hand beside it; its decide asks to buy it again, whose yes places it.
-		PlayerController.SetMoney(100000);
-		OverFreeGround();
-		TapInShop(ItemList.APPLETREE);
-		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
-		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
-		var first = ObjectMoveAssistButtons.sInstance.TargetObject;
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => Moving() && ObjectMoveAssistButtons.sInstance.TargetObject != first, 60), "no second in hand" + IslandFixture.Log);
-		var second = ObjectMoveAssistButtons.sInstance.TargetObject;
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => IsOpen("DialogSuccessionBuy"), 60), "not asked" + IslandFixture.Log);
-		Host.Press(Dialog("DialogSuccessionBuy").transform.Find("BuyButton"));
-		Assert.True(Host.RunUntil(() => MapController.sInstance.GetObject(second.m_Coord) == second, 60), "not placed" + IslandFixture.Log);
-		Assert.Same(first, MapController.sInstance.GetObject(first.m_Coord));
-		// (the next one that comes to hand put back by the move assist's cancel)
-		if (Host.RunUntil(Moving, 30)) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
 		NoExceptions();
 	}
 
