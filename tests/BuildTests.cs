@@ -91,7 +91,6 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
 		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
-
 		NoExceptions();
 	}
 
