@@ -37,6 +37,37 @@ public static partial class Host
 			Set(d, "m_LoadSprites", new exSprite[0]);
 			OnClipEnd(d.gameObject, "OpenRockStarItemDialog", false, "FinishEffects");
 		}, "CloseButton");
+		// The level-up: the level and its text, six slots for the unlocked items (the first in its own box, which the layout
+		// moves, beside the others), the box of an animal's three icons; the close button's clip gives it back its collider.
+		Dialog<LvUpDialog>("DialogLevelUp", d =>
+		{
+			d.gameObject.AddComponent<exSpriteBorder>();
+			var icons = At(d.transform, "ItemIconBox").transform;
+			At(icons, "Box_0").AddComponent<exSpriteBorder>();
+			d.m_UnlockItemList = Enumerable.Range(0, 6).Select(i =>
+			{
+				var slot = At(i == 0 ? icons.Find("Box_0") : icons, "UnlockItem_" + i).transform;
+				slot.gameObject.AddComponent<exSpriteBorder>();
+				AddChildren(slot, "Item:I New BackLight Name:T Name_r:T");
+				return slot;
+			}).ToArray();
+			AddChildren(d.transform, "AnimalBox/MainItem:S AnimalBox/SubItem_0:S AnimalBox/SubItem_1:S AnimalBox/New AnimalBox/BackLight AnimalBox/Name:T AnimalBox/Name_r:T");
+			d.m_AnimalBox = d.transform.Find("AnimalBox");
+			d.m_CloseButton = d.transform.Find("CloseButton");
+			OnClipEnd(d.m_CloseButton.gameObject, "CloseButtonAnimation", false, "SetEnableCollider");
+			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
+		}, "CloseButton");
+		// Placing again what was just bought: its icon and price, buy and close.
+		Dialog<SuccessionBuyDialog>("DialogSuccessionBuy", d => Set(d, "m_ItemIcon", ItemIcon("ItemIcon", d.transform)), "BuyButton", "CloseButton");
+		// An item pack sold for coins: its items laid out (the pack's materials), its title and price; buy and cancel.
+		Dialog<ShopItemPackCoinDialog>("DialogShopItemPackCoin", d => Set(d, "m_itemPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var item = new GameObject("PackItem").AddComponent<ShopPackItem>();
+			Set(item, "m_itemIcon", Add<exSprite>("Icon", item.transform));
+			item.transform.Find("Icon").gameObject.AddComponent<ItemIconSprite>();
+			Set(item, "m_iconOptions", new exSprite[0]);
+			return Wire(item, false).gameObject;
+		})), "PurchaseButton", "CancelButton");
 	}
 
 	// ---- the star rocks' presents (Data/rockstar*.tsv: item, count, weight), which the server draws from or lists.
@@ -149,6 +180,8 @@ public static partial class Host
 		gc.m_TreeBox.transform.SetParent(game, false);
 		gc.m_RockBox.transform.SetParent(game, false);
 		gc.m_RockStar = (GameObject)Resources.Load("ROCKSTAR");
+		// The price that rises over what a succession buys.
+		Set(gc, "m_FieldText", EngineLoop.BuildAsset(() => Wire(new GameObject("FieldText").AddComponent<FieldText>()).gameObject));
 		var uic = Object.FindObjectOfType<UIController>();
 		Tools(uic.m_AXPopUp, "AX");
 		Tools(uic.m_PickaxPopUp, "PICKAX");
