@@ -52,10 +52,12 @@ public static partial class Host
 				Set(icon, "m_Index", 0);
 			}
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
-		// The result of a catch, and the star that carries the fish's experience to the fishing gauge once it has opened.
+		// The result of a catch, and the star that carries the fish's experience to the fishing gauge once it has opened (in the
+		// fishing event, another carries its size to the signboard).
 		Dialog<FishingResultUI>("UIFishingResult", d =>
 		{
 			Set(d, "m_UIFishPrefab", EngineLoop.BuildAsset(() => new GameObject("UIFish", typeof(exSprite), typeof(UIExpFishingAnimation))));
+			Set(d, "m_GameEventFishPrefab", EngineLoop.BuildAsset(() => new GameObject("GameEventFish", typeof(exSprite), typeof(EventExpFishingAnimation))));
 			AddChildren(d.transform,
 			"Bg:B DetailContents:A DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:TA",
 			"Achieve_1:SA Achieve_1/AnimIcon Achieve_2:SA Achieve_2/AnimIcon Achieve_3:SA Achieve_3/AnimIcon",
@@ -83,21 +85,16 @@ public static partial class Host
 			OnClipEnd(d.m_CloseButton.gameObject, "CloseButtonAnimation", false, "SetEnableCollider");
 			d.m_LevelBackLight = Add<BackLightAnimation>("LevelBackLight", d.transform);
 		}, "CloseButton");
-		// The fish dictionary: a page scrolled up and down with a photo a fish, made from the photo prefab.
+		// The fish dictionary: a page scrolled up and down with a photo a fish, made from the photo prefab; its button to the
+		// event's dictionary shows while one is held.
 		Dialog<FishDictionaryDialog>("DialogFishDictionary", d =>
 		{
-			d.m_ScrollObj = At(d.transform, "ScrollObj");
-			d.m_ScrollState = ScrollState.HEIGHT;
-			// (the template the photos are copied from stands out of view; its copies take their places on the page)
-			var photo = At(d.transform, "PhotoObject");
-			photo.transform.localPosition = new Vector3(0f, 5000f, 0f);
-			var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
-			press.gameObject.AddComponent<exSpriteBorder>();
-			AddChildren(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
-			foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
-				mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
-			d.m_PhotoObject = photo;
-		}, "CloseButton");
+			d.m_PhotoObject = Photos(d);
+			Set(d, "m_EventButton", d.transform.Find("EventButton").gameObject);
+		}, "CloseButton", "EventButton");
+		// The event's fish dictionary: the same page of the fish caught in the event, its buttons to the fish dictionary and to
+		// the event's news.
+		Dialog<EventFishDictionaryDialog>("DialogEventFishDictionary", d => d.m_PhotoObject = Photos(d), "CloseButton", "NormalButton", "EventPageButton");
 		// A fish's page in the dictionary: its photo and shadow, name, tips and records, its three achievements with their
 		// stamps, the bait that draws it and its rarity stars.
 		Dialog<FishDictionaryDetailDialog>("DialogFishDictionaryDetail", d =>
@@ -229,7 +226,12 @@ public static partial class Host
 		Set(rodBox, "FishingPoint", point);
 		rodBox.ExtendGoPath = new[] { Vector3.zero };
 		point.rodBox = GameTap("RodBox", point.transform, new Vector3(0f, 1f, 0f), rodBox.gameObject, "PushRodBox");
-		Wire(Add<SignboardController>("Signboard", point.transform));
+		// The fishing event's signboard (its board shown while the event runs), which plays its clip as a catch's star reaches it.
+		var sign = Add<SignboardController>("Signboard", point.transform);
+		sign.transform.localPosition = new Vector3(-2f, 1f, 0f);
+		sign.gameObject.AddComponent<Animation>();
+		AddChildren(sign.transform, "Board:S");
+		Wire(sign);
 		At(point.transform, "FISHBAITFACTORY");
 		var fishManager = Add<FishManager>("FishManager", point.transform);
 		// The fish swim round the sea in front of the point.
@@ -370,7 +372,7 @@ public static partial class Host
 			}
 		foreach (var name in new[] { "CloseButton", "AddPage", "DegPage" })
 			Button(name, At(result.transform, "Menu").transform, new Vector3(name.Length * 100f - 400f, -400f, 0f), result.gameObject);
-		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
+		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(exSprite), typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
 		Wire(result);
 		result.gameObject.SetActive(false);
 		uic.m_FisheryResultPopUp = result.gameObject;
@@ -419,6 +421,22 @@ public static partial class Host
 	}
 
 	// ---- building helpers of the area
+	// A dictionary's page, scrolled up and down, and the photo its photos are copied from (it stands out of view; its copies
+	// take their places on the page).
+	static GameObject Photos(DialogBase d)
+	{
+		d.m_ScrollObj = At(d.transform, "ScrollObj");
+		d.m_ScrollState = ScrollState.HEIGHT;
+		var photo = At(d.transform, "PhotoObject");
+		photo.transform.localPosition = new Vector3(0f, 5000f, 0f);
+		var press = Button("Photo", photo.transform, Vector3.zero, d.gameObject);
+		press.gameObject.AddComponent<exSpriteBorder>();
+		AddChildren(press.transform, "FishSprite:S NumberText:T New Achieve_1:S Achieve_1/Light Achieve_2:S Achieve_2/Light Achieve_3:S Achieve_3/Light");
+		foreach (var mark in press.GetComponentsInChildren<exSprite>(true).Where(m => m.name.StartsWith("Achieve")))
+			mark.atlas.elements.AddRange(new[] { "achieve_off", "achieve_on" }.Select(n => new exAtlas.Element { name = n }));
+		return photo;
+	}
+
 	/// <summary>
 	/// What a clip of the scene did at its end (the stand-in plays none): once the clip, played, has stopped, the object
 	/// takes the clip's end scale and the clip's event (a method of the object) is sent.

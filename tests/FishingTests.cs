@@ -120,8 +120,13 @@ public class FishingTests
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaulThenDigsAgain()
 	{
 		var digger = Cave();
+		// The player scrolls the cave into the lower middle of the screen, where its taps and drags leave the camera.
+		var camera = GameCamera.Get();
+		GameCamera.InstantMove(new Vector3(digger.transform.position.x, digger.transform.position.y + camera.orthographicSize / 2f, camera.transform.position.z));
+		var view = camera.transform.position;
 		Dig(digger, ItemList.EXPLORERSCOOP);
 		Dig(digger, ItemList.EXPLORERSCOOPGOOD);
+		Assert.Equal(view, camera.transform.position);
 	}
 
 	// The cave as the player reaches it: over the bridge, opened first, and repaired.
@@ -228,12 +233,13 @@ public class FishingTests
 			Host.Press(UIController.sInstance.m_FisheryPopUp.transform.Find("Info/RepairButton"));
 			Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing() && !UIController.sInstance.m_FisheryPopUp.activeSelf, 30 * ((int)fishery.GetUsingBoatParamByName().RepairTime + 5)), "repaired" + IslandFixture.Log);
 		}
-		int trips = FisheryController.GetUsingBoatCount();
+		int trips = FisheryController.GetUsingBoatCount(), exceptions = Host.Exceptions;
 		string[] notices;
-		// The second route's fish are rarer than the first's.
+		// The second route's fish are rarer than the first's (their experience flies to the gauge as stars).
 		var catchOf = Trip(1, out notices);
 		Assert.Contains(catchOf.Keys, f => FishingController.GetFishParam(f).Rare == FishRare.B);
 		Assert.Equal(trips - 1, FisheryController.GetUsingBoatCount());
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
 	// A trip as the player sends it: the boat pressed, the route's button in its pop-up and its start; back after the
@@ -366,6 +372,14 @@ public class FishingTests
 			Host.RunFrames(5);
 		}
 		Assert.True(Host.RunUntil(() => Shown("UIFishingResult"), 600), "result" + IslandFixture.Log);
+		// In the fishing event the fish's size is its score: the result shows it with the event's particle and adds it to the
+		// event's total; the event's first catch puts up the point's signboard.
+		var signboard = FishingController.GetSignBoard().Find("Board");
+		bool first = FishingController.GetFishingEventModel().length == 0f;
+		float total = FishingController.GetFishingEventModel().length + fish.m_Size;
+		Assert.True(ui.Find("UIFishingResult/EventParticle").gameObject.activeSelf, "event" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Math.Abs(total - FishingController.GetFishingEventModel().length) < 0.01f, 90), "event score");
+		Assert.True(!first || signboard.gameObject.activeInHierarchy, "signboard");
 		// (its star carries the fish's experience to the fishing gauge)
 		int level = FishingController.GetLevel(), exp = FishingController.GetExp();
 		if (FishingController.GetFishingLevelParam(level + 1) != null)
@@ -445,10 +459,26 @@ public class FishingTests
 			Catch(out notices);
 		}
 		var fish = fishes.First(f => Pending(f.Name));
-		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
-		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
+		// The event's dictionary is held: its save of the fish caught in the event has reached the server, which gives it back
+		// once the app is back in front.
+		var caught = EventFishDictionaryController.I.GetFishRecord(fish.Name);
+		Assert.NotNull(caught);
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(Host.RunUntil(() => EventFishDictionarySettings.I.GetEventModelFromServer().record.ContainsKey(fish.Name.ToString())
+			&& EventFishDictionarySettings.I.GetEventModelFromServer().record[fish.Name.ToString()].count == caught.count, 300), "event save" + IslandFixture.Log);
+		// The book opens the event's dictionary, which shows the fish caught in the event in colour; its button leads to the
+		// fish dictionary.
 		var ui = GameObject.Find("UI").transform;
-		var page = ui.Find("DialogFishDictionary/ScrollObj");
+		Host.Press(FishingController.sInstance.m_FishingPoint.transform.Find("Book"));
+		Assert.True(Host.RunUntil(() => Shown("DialogEventFishDictionary"), 30), "event dictionary" + IslandFixture.Log);
+		var page = ui.Find("DialogEventFishDictionary/ScrollObj");
+		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "event photos " + page.childCount);
+		foreach (var f in fishes)
+			Assert.Equal(EventFishDictionaryController.I.GetFishRecord(f.Name) != null, page.Find(f.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
+		Host.Press(ui.Find("DialogEventFishDictionary/NormalButton"));
+		Assert.True(Host.RunUntil(() => Shown("DialogFishDictionary"), 30), "dictionary" + IslandFixture.Log);
+		page = ui.Find("DialogFishDictionary/ScrollObj");
 		Assert.True(Host.RunUntil(() => page.childCount == fishes.Length, 30), "photos " + page.childCount);
 		foreach (var f in fishes)
 			Assert.Equal(FishingController.GetFishRecord(f.Name) != null, page.Find(f.Name + "/Photo/FishSprite").GetComponent<exSprite>().color == Color.white);
@@ -462,8 +492,11 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishingAchieveAccept"), 90), "reward closed");
 		Host.Press(ui.Find("DialogFishDictionaryDetail/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionaryDetail"), 90), "page closed");
-		Host.Press(ui.Find("DialogFishDictionary/CloseButton"));
-		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary"), 90), "dictionary closed" + IslandFixture.Log);
+		// Its event button leads back to the event's dictionary.
+		Host.Press(ui.Find("DialogFishDictionary/EventButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogFishDictionary") && Shown("DialogEventFishDictionary"), 90), "back to the event dictionary" + IslandFixture.Log);
+		Host.Press(ui.Find("DialogEventFishDictionary/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogEventFishDictionary"), 90), "event dictionary closed" + IslandFixture.Log);
 	}
 
 	// ---- the rules fishing rests on: experience carries over into the next level; rods and bait unlock with the fishing
@@ -521,12 +554,23 @@ public class FishingTests
 		Host.Press(FisheryController.GetUsingBoatTransform());
 		var popup = UIController.sInstance.m_FisheryPopUp.transform;
 		Assert.True(popup.gameObject.activeSelf, "pop-up" + IslandFixture.Log);
-		// It takes the boat's repair materials, held through the game's own setter.
+		// It takes the boat's repair materials, held through the game's own setter: short of a fish caught with bait, its
+		// caution shows and no repair starts.
 		var boat = fishery.GetUsingBoatParamByName();
 		var row = GameController.GetItemParam(boat.Name);
 		PlayerController.AddItemCount(row.Material_0, row.MaterialCount_0);
+		PlayerController.AddItemCount(row.Material_1, -PlayerController.GetItemCount(row.Material_1));
+		int exceptions = Host.Exceptions;
+		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
+		Host.Press(popup.Find("Info/RepairButton"));
+		Assert.True(Host.RunUntil(() => Shown("DialogCaution"), 60), "caution" + IslandFixture.Log);
+		Assert.False(FisheryManager.IsUsingBoatRepairing());
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("DialogCaution") && !popup.gameObject.activeSelf, 90), "caution closed");
 		PlayerController.AddItemCount(row.Material_1, row.MaterialCount_1);
 		int held = PlayerController.GetItemCount(row.Material_0);
+		Host.Press(FisheryController.GetUsingBoatTransform());
 		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
 		Host.Press(popup.Find("Info/RepairButton"));
 		Assert.True(FisheryManager.IsUsingBoatRepairing(), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);

@@ -1,7 +1,8 @@
-// Stand-in for the game's server, area Fishing: the fish dictionary's achievement rewards, the event dictionary's save and the explorer's ruby lottery.
+// Stand-in for the game's server, area Fishing: the fish dictionary's achievement rewards, the event dictionary's save (given back in the parameters) and the explorer's ruby lottery.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 
 public partial class GameServer
 {
@@ -37,6 +38,16 @@ public partial class GameServer
 			c.me.fishDictionaries[c.S("eventName")] = c.S("saveData");
 			return new { success = true };
 		});
+		// The event fish dictionary's record in the parameters is the user's, as last saved.
+		var parameters = m_ajax["/parameter/get"];
+		m_ajax["/parameter/get"] = c =>
+		{
+			JsonData reply = JsonMapper.ToObject((string)parameters(c));
+			string saved;
+			if (c.user != null && reply.Keys.Contains("EVENT_FISH_DICTIONARY") && c.user.fishDictionaries.TryGetValue((string)reply["EVENT_FISH_DICTIONARY"]["EventName"], out saved))
+				reply["EVENT_FISH_DICTIONARY"]["record"] = JsonMapper.ToObject(saved);
+			return reply.ToJson();
+		};
 		m_ajax.Add("/explorer/rubylottery", c =>
 		{
 			bool win = m_random.NextDouble() < explorerRubyRate;
