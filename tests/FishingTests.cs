@@ -273,8 +273,11 @@ public class FishingTests
 			Assert.Equal(before[fish.Key] + fish.Value, PlayerController.GetItemCount(fish.Key));
 			Assert.NotNull(FishingController.GetFishRecord(fish.Key));
 		}
-		// (its catch shown one by one, the result takes the close)
+		// (its catch shown one by one and its experience flown to the gauge as stars, the result takes the close)
 		Assert.True(Host.RunUntil(() => GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/FrontPage").Cast<Transform>().Count(r => r.gameObject.activeSelf && r.Find("Stars").localScale == Vector3.one) == catchOf.Count, 300), "catch shown" + IslandFixture.Log);
+		var gauge = GameObject.Find("UI").transform.Find("UIFishingFight/FishingExp/FishIcon");
+		Assert.True(Host.RunUntil(() => gauge.GetComponentsInChildren<UIExpFishingAnimation>(true).Length > 0, 300), "stars" + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => gauge.GetComponentsInChildren<UIExpFishingAnimation>(true).Length == 0, 300), "stars arrived" + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		int gained = catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), last = FishingController.sInstance.fishingLevelParam.Params.Max(l => l.Level);
