@@ -226,9 +226,8 @@ public static partial class Host
 		Set(rodBox, "FishingPoint", point);
 		rodBox.ExtendGoPath = new[] { Vector3.zero };
 		point.rodBox = GameTap("RodBox", point.transform, new Vector3(0f, 1f, 0f), rodBox.gameObject, "PushRodBox");
-		// The fishing event's signboard (its board shown while the event runs), which plays its clip as a catch's star reaches it.
+		// The fishing event's signboard (the event puts up its board), which plays its clip as a catch's star reaches it.
 		var sign = Add<SignboardController>("Signboard", point.transform);
-		sign.transform.localPosition = new Vector3(-2f, 1f, 0f);
 		sign.gameObject.AddComponent<Animation>();
 		AddChildren(sign.transform, "Board:S");
 		Wire(sign);
