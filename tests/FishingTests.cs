@@ -59,7 +59,7 @@ public class FishingTests
 	// player has scrolled the shelves to it.
 	static ShopDialog PressInShop(ItemList item)
 	{
-		GameController.DeBugAddLevel(Math.Max(0, 2 - PlayerController.GetLevel()));
+		if (PlayerController.GetLevel() < 2) BuildTests.LevelUp(2 - PlayerController.GetLevel());
 		var shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI").transform.Find("DefaultUI/SHOP"), "DialogSHOP");
 		Host.Press(OrdersTests.Shelved(shop, item).GetComponentInChildren<ButtonManager>().transform);
 		return shop;

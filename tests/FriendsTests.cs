@@ -404,7 +404,7 @@ public class FriendsTests
 	// The traveler base, its ground opened and the base repaired (its time skipped with ruby on the grow meter).
 	static TravelerBasePoint RepairedBase()
 	{
-		if (PlayerController.GetLevel() < 2) GameController.DeBugAddLevel(2 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 2) BuildTests.LevelUp(2 - PlayerController.GetLevel());
 		AddRuby(100);
 		// The base stands on field 2: the first signboard's third field, opened field by field.
 		var sign = MapController.sInstance.GetBushManager().GetSignBoards().First(b => b.m_SignboardId == 0);
@@ -604,7 +604,7 @@ public class FriendsTests
 	// open ground where nothing stands round it (away from the ship), and back after.
 	static void Put(ItemList what)
 	{
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		PlayerController.SetMoney(1000);
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		var map = MapController.sInstance;
