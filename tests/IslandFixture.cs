@@ -52,9 +52,9 @@ public class IslandFixture : IDisposable
 		TutorialPressed = PassTutorial();
 		s_View = GameCamera.Get().transform.position;
 		// The player's shop opens through its tutorial (ShopOpen goes on at level 3 or once Seed2, which no line here holds, has
-		// ended: so already in the first tutorial); level 3 (the game's level setter), any bubble of it pressed, the opening
+		// ended: so already in the first tutorial); level 3 (the game's level setter, its level-up dialog closed by its press), any bubble of it pressed, the opening
 		// (which moves the camera to the shop) waited for.
-		GameController.DeBugAddLevel(3 - PlayerController.GetLevel());
+		BuildTests.LevelUp(3 - PlayerController.GetLevel());
 		for (int i = 0; i < 30 && !Host.RunUntil(() => TutorialController.IsTutorialEnd("ShopOpen") && TouchController.m_TouchableFlag, 30); i++)
 			if (TutorialButton() != null) Host.Press(TutorialButton());
 		Host.RunFrames(30);
