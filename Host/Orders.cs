@@ -94,7 +94,17 @@ public static partial class Host
 				Button(icon.Split('/')[1], At(plate.transform, icon.Split('/')[0]).transform, Vector3.zero, plate.gameObject).GetComponent<ButtonManager>().MethodToEnded = "ButtonPressed";
 			return Wire(plate).gameObject;
 		}));
-		Dialog<AccessoryShopDialog>("DialogAccessoryShop", BuildAccessoryShop, "CloseButton", "PositiveButton", "AllSetButton", "UndressButton", "Header/AnchorButton_Web");
+		Dialog<AccessoryShopDialog>("DialogAccessoryShop", BuildAccessoryShop, "CloseButton", "PositiveButton", "AllSetButton", "UndressButton", "Header/AnchorButton_Web", "ChangeNameButton");
+		// Dressing all the cats asks first (yes, no).
+		Dialog<AccessoryAllSetDialog>("DialogAccessoryAllSet", null, "PurchaseButton", "CancelButton");
+		// Renaming the cat: its name typed, the cat shown in what it wears.
+		Dialog<UpdateNyankoNameDialog>("DialogUpdateNyankoName", d =>
+		{
+			Set(d, "m_NameInput", Keys(d, "InputName"));
+			var cat = CharaPrefab();
+			cat.transform.SetParent(d.transform, false);
+			Set(d, "m_UICharacterAccessory", cat.GetComponent<CharacterAccessoryManager>());
+		}, "InputName", "OKButton", "CloseButton");
 		Dialog<AccessorySpeechDialog>("DialogAccessorySpeech", d =>
 		{
 			d.m_Total = SpeechParts(d.transform, "Total");
@@ -123,6 +133,8 @@ public static partial class Host
 				return wear.gameObject;
 			}));
 		}
+		// What the server answered to a customer's rank reward in the customer book: taken, taken before, or no answer.
+		Dialog<CustomerBookAchieveAcceptDialog>("DialogCustomerBookAchieveAccept", d => AddChildren(d.transform, "MessageText:T AchieveAccept AchieveExist AchieveNetworkError"), "CloseButton");
 		// The present a customer adds to a filled order, shown over the order.
 		EngineLoop.RegisterResource("UISpecialItem", () => EngineLoop.BuildAsset(() =>
 		{
@@ -521,5 +533,18 @@ public static partial class Host
 		line.m_ExpObj = EngineLoop.BuildAsset(() => Wire(new GameObject("ExpStar", typeof(exSprite)).AddComponent<UIExpStarAnimation>()).gameObject);
 		// Island 2's customers send the same star to the meter.
 		Set(Object.FindObjectOfType<CustomerManager>(), "m_UIExpPrefab", line.m_ExpObj);
+		// A new customer's greeting in her welcome show: the cat's bubble, at the UI's place, with the customer in her colours
+		// (the cat with its body and eyes, her accessories).
+		Set(Object.FindObjectOfType<WelComeManager>(), "m_SpeechDialogPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var speech = Object.Instantiate(Resources.Load<GameObject>("SpeechCat"));
+			speech.transform.position = uic.transform.parent.position;
+			var customer = Wire(speech.AddComponent<CustomerUISprite>(), false);
+			var cat = FieldValue<GameObject>(customer, "m_cat").transform;
+			Set(customer, "m_bodySprite", new List<exSprite> { Add<exSprite>("Cat", cat) });
+			Set(customer, "m_accessorySprite", Enumerable.Range(0, 3).Select(i => Add<exSprite>("Equip" + i, cat)).ToList());
+			FieldValue<exSprite>(customer, "m_eyeSprite").transform.SetParent(cat, false);
+			return speech;
+		}));
 	}
 }

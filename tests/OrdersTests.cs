@@ -398,9 +398,10 @@ public class OrdersTests
 		Host.RunFrames(30);
 	}
 
-	// ---- E21 island-2 orders
+	// ---- E21 island-2 orders, C15 a new customer's welcome
 	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
-	// then the customer book's photo of a customer who never came shows her unlock condition.
+	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 3rd
+	// order unlocks PATTERN001: she comes in her welcome show, is served, and her 2nd order brings PATTERN002 the same way.
 	[Fact]
 	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
 	{
@@ -413,14 +414,15 @@ public class OrdersTests
 		{
 			var hud = Hud("DefaultUI/OrderLine");
 			Vector3 place = hud.position;
-			for (int n = 0; n < 2; n++)
+			Func<Customer, bool> waiting = c => c.IsWaiting() && !Singleton<WelComeManager>.I.CheckNewCustomer();
+			Action serve = () =>
 			{
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
 				PlayerController.AddItemCount(ItemList.CARROT, 5);
 				// A customer comes off the cruise ship and waits for the order.
-				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(c => c.IsWaiting()), 3000), "order " + n + IslandFixture.Log);
+				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
 				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
-				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting());
+				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
 				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
@@ -435,18 +437,32 @@ public class OrdersTests
 				Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
 				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 				Assert.Equal(place, hud.position);
-			}
-			// Mistake: the book's customer who never came (PATTERN001, not yet unlocked): her photo opens her detail.
-			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN001));
+			};
+			for (int n = 0; n < 2; n++) serve();
+			// Mistake: the book's customer who never came (PATTERN002, not yet unlocked): her photo opens her detail.
+			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN002));
 			Host.RunUntil(() => TouchController.m_TouchableFlag, 300);
 			Host.Press(CustomerBookManager.sInstance.transform);
 			var book = Dialog<CustomerBookDialog>("DialogCustomerBook");
-			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN001);
+			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN002);
 			var detail = PressFor<DialogBase>(photo.transform.Find("Photo"), "DialogCustomerBookDetail");
 			Close(detail);
 			Close(book);
+			// Served on until PATTERN002 has had her first order; each new customer is welcomed as she comes.
+			var lot = CustomerLotController.sInstance;
+			var welcomed = new System.Collections.Generic.List<Customer.CUSTOMER_ID>();
+			for (int n = 0; n < 40 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN002) == 0; n++)
+			{
+				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
+				System.IO.File.AppendAllText("/tmp/dbg.txt", n + " new " + Singleton<WelComeManager>.I.CheckNewCustomer() + " counts " + lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN006) + "," + lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN001) + " ex " + Host.Exceptions + "\n");
+				if (Singleton<WelComeManager>.I.CheckNewCustomer()) welcomed.Add(Welcome(hud));
+				else serve();
+			}
+			Assert.True(welcomed.SequenceEqual(new[] { Customer.CUSTOMER_ID.PATTERN001, Customer.CUSTOMER_ID.PATTERN002 }), "welcomed " + string.Join(", ", welcomed));
+			Assert.True(lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN006) >= 3 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN001) >= 2, IslandFixture.Log);
 			NoExceptions();
 		}
+		catch (Exception e) { System.IO.File.AppendAllText("/tmp/dbg.txt", e + IslandFixture.Log); throw; }
 		finally
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300);
@@ -454,6 +470,31 @@ public class OrdersTests
 			PlayerController.SetLevel(level);
 		}
 		Assert.True(PlayerController.sInstance.IsFirstMap());
+	}
+
+	// A new customer's welcome show, called in by the HUD's order line (on island 2 it taps the cruise ship that brings
+	// her); her greeting's bubble pressed through (the first press ends its running letters, the next the bubble); the
+	// show over. The customer welcomed.
+	static Customer.CUSTOMER_ID Welcome(Transform hud)
+	{
+		var welcome = Singleton<WelComeManager>.I;
+		var customer = welcome.GetCustomerList()[0];
+		for (int i = 0; i < 3 && welcome.IsReady(); i++)
+		{
+			Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300);
+			Host.Press(hud);
+			Host.RunUntil(() => !welcome.IsReady(), 30);
+		}
+		Assert.False(welcome.IsReady(), "no welcome show" + IslandFixture.Log);
+		SpeechManager speech = null;
+		Assert.True(Host.RunUntil(() => (speech = UnityEngine.Object.FindObjectsOfType<CustomerUISprite>().Select(c => c.GetComponent<SpeechManager>()).FirstOrDefault(s => s.m_SpeechBg.activeSelf)) != null, 900), "no greeting" + IslandFixture.Log);
+		for (int i = 0; i < 5 && speech != null; i++)
+		{
+			Host.Press(speech.transform.Find("ColliderBox"));
+			Host.RunFrames(10);
+		}
+		Assert.True(Host.RunUntil(() => welcome.IsReady() && TouchController.m_TouchableFlag, 900), "the show goes on" + IslandFixture.Log);
+		return customer;
 	}
 
 	static int Asked(OrderListIsland2.InnerClass order, ItemList item)
@@ -555,6 +596,8 @@ public class OrdersTests
 	}
 
 	// ---- K35 accessories
+	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed)
+	// keeps its name, and is dressed in it with all the cats (the all-set button asks first, its yes dresses each cat).
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -564,42 +607,8 @@ public class OrdersTests
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1), wearing = Wearing();
-		// A long press on a cat shows its name plate (the player scrolls to the cat first and holds still on it, a walking
-		// cat may step away); its ClosetButton sends the cat to the shop. The plate walks with its cat: where the press
-		// missed its button and closed the plate, the player shows it again and presses once more.
-		Character cat = null;
-		var plate = UIController.sInstance.NamePlate;
-		for (int tries = 0; tries < 3 && !InFront("DialogAccessoryShop"); tries++)
-		{
-			for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
-			{
-				Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State))) != null, 300), IslandFixture.Log);
-				GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
-				Host.RunFrames(1);
-				var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
-				for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
-				{
-					EngineLoop.FeedMouse(point, true, false);
-					Host.RunFrames(1);
-				}
-				EngineLoop.FeedMouse(point, false, false);
-				Host.RunFrames(2);
-			}
-			Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
-			Host.Press(Button(plate, "ClosetButton"));
-			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
-		}
-		Host.RunFrames(10);
-		Assert.True(InFront("DialogAccessoryShop"), "DialogAccessoryShop not opened by ClosetButton" + IslandFixture.Log);
-		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
-		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
-		// The cat in the fitting room tries it on.
-		for (int i = 0; i < 3 && !Tried(shop); i++)
-		{
-			Host.Press(mannequin);
-			Host.RunUntil(() => Tried(shop), 30);
-		}
-		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
+		var shop = Closet(c => true);
+		TryOn(shop);
 		var speech = PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech");
 		Host.Press(Button(speech, "PurchaseButton"));
 		Host.RunFrames(30);
@@ -607,7 +616,71 @@ public class OrdersTests
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
 		Assert.True(Wearing() > wearing, "no cat wears it");
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+
+		Character cat = null;
+		shop = Closet(c => !c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1") && (cat = c) != null);
+		var name = PressFor<UpdateNyankoNameDialog>(Button(shop, "ChangeNameButton"), "DialogUpdateNyankoName");
+		Type(name, "InputName", "Tama");
+		Assert.True(PressUntil(Button(name, "OKButton"), () => !InFront("DialogUpdateNyankoName")), "not renamed" + IslandFixture.Log);
+		TryOn(shop);
+		var all = PressFor<AccessoryAllSetDialog>(Button(shop, "AllSetButton"), "DialogAccessoryAllSet");
+		Host.Press(Button(all, "PurchaseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
+		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
+		Assert.Equal("Tama", cat.m_NName);
+		Assert.Equal("Tama", Plate(c => c == cat).m_NName.text);
 		NoExceptions();
+	}
+
+	// A long press on a walking cat (the first that which takes) shows its name plate: the player scrolls to the cat first
+	// and holds still on it (a walking cat may step away).
+	static UINamePlate Plate(Func<Character, bool> which)
+	{
+		Character cat = null;
+		var plate = UIController.sInstance.NamePlate;
+		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
+		{
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && which(c))) != null, 300), IslandFixture.Log);
+			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
+			Host.RunFrames(1);
+			var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
+			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			{
+				EngineLoop.FeedMouse(point, true, false);
+				Host.RunFrames(1);
+			}
+			EngineLoop.FeedMouse(point, false, false);
+			Host.RunFrames(2);
+		}
+		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
+		return plate;
+	}
+
+	// The dress-up of a cat: its name plate's ClosetButton sends the cat to the shop. The plate walks with its cat: where
+	// the press missed its button and closed the plate, the player shows it again and presses once more.
+	static AccessoryShopDialog Closet(Func<Character, bool> which)
+	{
+		for (int tries = 0; tries < 3 && !InFront("DialogAccessoryShop"); tries++)
+		{
+			Host.Press(Button(Plate(which), "ClosetButton"));
+			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
+		}
+		Host.RunFrames(10);
+		Assert.True(InFront("DialogAccessoryShop"), "DialogAccessoryShop not opened by ClosetButton" + IslandFixture.Log);
+		return Dialog<AccessoryShopDialog>("DialogAccessoryShop");
+	}
+
+	// The cat in the fitting room tries the accessory on (its mannequin pressed).
+	static void TryOn(AccessoryShopDialog shop)
+	{
+		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
+		for (int i = 0; i < 3 && !Tried(shop); i++)
+		{
+			Host.Press(mannequin);
+			Host.RunUntil(() => Tried(shop), 30);
+		}
+		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
 	}
 
 	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
