@@ -683,8 +683,8 @@ public class FarmTests
 	}
 
 	// ---- C15 customer book: on island 2 (the tram rides there), a customer's first served order clears her first rank; the
-	// book's tap opens it, her photo the detail, which takes the rank's gift from the server (the rubies come with it); opened
-	// again, nothing more comes; the tram rides back
+	// book's tap opens it, her photo the detail, which takes the rank's gift from the server (the rubies come with it, its
+	// answer shown over the detail); opened again, nothing more comes; the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
@@ -705,9 +705,15 @@ public class FarmTests
 			Host.Press(photo.transform.Find("Photo"));
 			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
 			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
+			// The server's answer shows over the detail (the rank taken), closed by its button.
+			var detail = UIController.GetDialog<DialogBase>("DialogCustomerBookDetail");
+			var accept = UIController.GetDialog<DialogBase>("DialogCustomerBookAchieveAccept");
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == accept && accept.GetState() == PanelState.OPENED, 300), Front());
+			Assert.True(accept.transform.Find("AchieveAccept").gameObject.activeSelf);
+			Host.Press(accept.transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == detail, 90), Front());
 
 			// The detail closed by its button, the photo pressed again.
-			var detail = UIController.GetDialog<DialogBase>("DialogCustomerBookDetail");
 			Host.Press(detail.transform.Find("CloseButton"));
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
 			Host.Press(photo.transform.Find("Photo"));

@@ -633,24 +633,26 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// A long press on a walking cat (the first that which takes) shows its name plate: the player scrolls to the cat first
-	// and holds still on it (a walking cat may step away).
+	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
+	// player scrolls to the cat first and holds still on it (a walking cat may step away).
 	static UINamePlate Plate(Func<Character, bool> which)
 	{
 		Character cat = null;
 		var plate = UIController.sInstance.NamePlate;
+		Func<Character, Vector3> point = c => GameCamera.Get().WorldToScreenPoint(c.transform.position + new Vector3(0f, 0.5f, 0f));
+		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
 		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
 		{
-			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && which(c))) != null, 300), IslandFixture.Log);
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && seen(c) && which(c))) != null, 600), IslandFixture.Log);
 			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
-			var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
+			var at = point(cat);
 			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
 			{
-				EngineLoop.FeedMouse(point, true, false);
+				EngineLoop.FeedMouse(at, true, false);
 				Host.RunFrames(1);
 			}
-			EngineLoop.FeedMouse(point, false, false);
+			EngineLoop.FeedMouse(at, false, false);
 			Host.RunFrames(2);
 		}
 		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
