@@ -414,7 +414,9 @@ public class OrdersTests
 		{
 			var hud = Hud("DefaultUI/OrderLine");
 			Vector3 place = hud.position;
-			Func<Customer, bool> waiting = c => c.IsWaiting() && !Singleton<WelComeManager>.I.CheckNewCustomer();
+			// (the first in line, the one the game finds by her id; while a new customer waits to be welcomed, the HUD's
+			// button calls her in instead)
+			Func<Customer, bool> waiting = c => c.IsWaiting() && c.State == CharacterState.Customer_WaitLine && CustomerManager.sInstance.GetCustomerID(c.CustomerId) == c && !Singleton<WelComeManager>.I.CheckNewCustomer();
 			Action serve = () =>
 			{
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
@@ -425,11 +427,13 @@ public class OrdersTests
 				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
-				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
 				int coins = PlayerController.GetCatCoin(), shown = PlayerController.GetDisplayCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
 				var shop = PressFor<ShopOrderIsland2Dialog>(OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
+				// (the customer of the card pressed: another may have the same order)
+				data = shop.GetOrderCat();
+				var order = GameController.sInstance.OrderListIsland2.Param[data.OrderId];
 				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
-				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + data.OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
 				Assert.True(Host.RunUntil(() => PlayerController.GetDisplayCatCoin() == shown + data.NyanCoinCount, 300), "shown " + shown + " -> " + PlayerController.GetDisplayCatCoin());
 				Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
@@ -454,7 +458,6 @@ public class OrdersTests
 			for (int n = 0; n < 40 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN002) == 0; n++)
 			{
 				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
-				System.IO.File.AppendAllText("/tmp/dbg.txt", n + " new " + Singleton<WelComeManager>.I.CheckNewCustomer() + " counts " + lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN006) + "," + lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN001) + " ex " + Host.Exceptions + "\n");
 				if (Singleton<WelComeManager>.I.CheckNewCustomer()) welcomed.Add(Welcome(hud));
 				else serve();
 			}
@@ -462,7 +465,6 @@ public class OrdersTests
 			Assert.True(lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN006) >= 3 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN001) >= 2, IslandFixture.Log);
 			NoExceptions();
 		}
-		catch (Exception e) { System.IO.File.AppendAllText("/tmp/dbg.txt", e + IslandFixture.Log); throw; }
 		finally
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300);
