@@ -79,6 +79,12 @@ public class OrdersTests
 		return done();
 	}
 
+	// The level raised to at least level through the game's setter; its level-up dialog closed by its press.
+	static void Level(int level)
+	{
+		if (PlayerController.GetLevel() < level) BuildTests.LevelUp(level - PlayerController.GetLevel());
+	}
+
 	static bool InFront(string dialog)
 	{
 		var front = Singleton<DialogManager>.I.ForefrontPanel;
@@ -167,7 +173,7 @@ public class OrdersTests
 	[Fact]
 	public void AVisitorsWaitSkippedWithRubyTakesTheRubyAndBringsTheNextVisitor()
 	{
-		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		Level(5);
 		// The line settled: every visitor at its place, none about to come (one coming after a filled order takes the place).
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)
 			&& ShopLineManager.sInstance.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000), IslandFixture.Log);
@@ -196,7 +202,7 @@ public class OrdersTests
 	public void AnItemPackBoughtForRubyPutsItsItemsInTheBox()
 	{
 		// Past the first levels the HUD shows the shop.
-		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		Level(10);
 		int ruby = AddRuby(30);
 		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
@@ -332,7 +338,7 @@ public class OrdersTests
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
 		// opened it at level 3, when the island fixture levelled up).
-		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		Level(5);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
 		var hud = Hud("DefaultUI/OrderLine");
 		Vector3 place = hud.position;
@@ -690,7 +696,7 @@ public class OrdersTests
 	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
 	static void BuildAccessoryShop()
 	{
-		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		Level(10);
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(Shelved(list, ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
