@@ -79,6 +79,12 @@ public class OrdersTests
 		return done();
 	}
 
+	// The level raised to at least level through the game's setter; its level-up dialog closed by its press.
+	static void Level(int level)
+	{
+		if (PlayerController.GetLevel() < level) BuildTests.LevelUp(level - PlayerController.GetLevel());
+	}
+
 	static bool InFront(string dialog)
 	{
 		var front = Singleton<DialogManager>.I.ForefrontPanel;
@@ -167,7 +173,7 @@ public class OrdersTests
 	[Fact]
 	public void AVisitorsWaitSkippedWithRubyTakesTheRubyAndBringsTheNextVisitor()
 	{
-		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		Level(5);
 		// The line settled: every visitor at its place, none about to come (one coming after a filled order takes the place).
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count > 0 && ShopLineManager.sInstance.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)
 			&& ShopLineManager.sInstance.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000), IslandFixture.Log);
@@ -196,7 +202,7 @@ public class OrdersTests
 	public void AnItemPackBoughtForRubyPutsItsItemsInTheBox()
 	{
 		// Past the first levels the HUD shows the shop.
-		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		Level(10);
 		int ruby = AddRuby(30);
 		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
@@ -332,7 +338,7 @@ public class OrdersTests
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
 		// opened it at level 3, when the island fixture levelled up).
-		GameController.DeBugAddLevel(Math.Max(0, 5 - PlayerController.GetLevel()));
+		Level(5);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
 		var hud = Hud("DefaultUI/OrderLine");
 		Vector3 place = hud.position;
@@ -398,9 +404,10 @@ public class OrdersTests
 		Host.RunFrames(30);
 	}
 
-	// ---- E21 island-2 orders
+	// ---- E21 island-2 orders, C15 a new customer's welcome
 	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
-	// then the customer book's photo of a customer who never came shows her unlock condition.
+	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 3rd
+	// order unlocks PATTERN001: she comes in her welcome show, is served, and her 2nd order brings PATTERN002 the same way.
 	[Fact]
 	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
 	{
@@ -413,21 +420,26 @@ public class OrdersTests
 		{
 			var hud = Hud("DefaultUI/OrderLine");
 			Vector3 place = hud.position;
-			for (int n = 0; n < 2; n++)
+			// (the first in line, the one the game finds by her id; while a new customer waits to be welcomed, the HUD's
+			// button calls her in instead)
+			Func<Customer, bool> waiting = c => c.IsWaiting() && c.State == CharacterState.Customer_WaitLine && CustomerManager.sInstance.GetCustomerID(c.CustomerId) == c && !Singleton<WelComeManager>.I.CheckNewCustomer();
+			Action serve = () =>
 			{
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
 				PlayerController.AddItemCount(ItemList.CARROT, 5);
 				// A customer comes off the cruise ship and waits for the order.
-				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(c => c.IsWaiting()), 3000), "order " + n + IslandFixture.Log);
+				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
 				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
-				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && CustomerManager.sInstance.GetCustomerID(c.CustomerId).IsWaiting());
+				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
-				var order = GameController.sInstance.OrderListIsland2.Param[card.m_OrderId];
 				int coins = PlayerController.GetCatCoin(), shown = PlayerController.GetDisplayCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
 				var shop = PressFor<ShopOrderIsland2Dialog>(OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
+				// (the customer of the card pressed: another may have the same order)
+				data = shop.GetOrderCat();
+				var order = GameController.sInstance.OrderListIsland2.Param[data.OrderId];
 				HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
-				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + card.m_OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+				Assert.True(Host.RunUntil(() => PlayerController.GetCatCoin() > coins, 300), "no cat coins for order " + data.OrderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 				Assert.Equal(coins + data.NyanCoinCount, PlayerController.GetCatCoin());
 				Assert.True(Host.RunUntil(() => PlayerController.GetDisplayCatCoin() == shown + data.NyanCoinCount, 300), "shown " + shown + " -> " + PlayerController.GetDisplayCatCoin());
 				Assert.Equal(exp + order.ExperiencePoint, PlayerController.GetExperience());
@@ -435,16 +447,28 @@ public class OrdersTests
 				Assert.Equal(carrot - Asked(order, ItemList.CARROT), PlayerController.GetItemCount(ItemList.CARROT));
 				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 				Assert.Equal(place, hud.position);
-			}
-			// Mistake: the book's customer who never came (PATTERN001, not yet unlocked): her photo opens her detail.
-			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN001));
+			};
+			for (int n = 0; n < 2; n++) serve();
+			// Mistake: the book's customer who never came (PATTERN002, not yet unlocked): her photo opens her detail.
+			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN002));
 			Host.RunUntil(() => TouchController.m_TouchableFlag, 300);
 			Host.Press(CustomerBookManager.sInstance.transform);
 			var book = Dialog<CustomerBookDialog>("DialogCustomerBook");
-			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN001);
+			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN002);
 			var detail = PressFor<DialogBase>(photo.transform.Find("Photo"), "DialogCustomerBookDetail");
 			Close(detail);
 			Close(book);
+			// Served on until PATTERN002 has had her first order; each new customer is welcomed as she comes.
+			var lot = CustomerLotController.sInstance;
+			var welcomed = new System.Collections.Generic.List<Customer.CUSTOMER_ID>();
+			for (int n = 0; n < 40 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN002) == 0; n++)
+			{
+				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
+				if (Singleton<WelComeManager>.I.CheckNewCustomer()) welcomed.Add(Welcome(hud));
+				else serve();
+			}
+			Assert.True(welcomed.SequenceEqual(new[] { Customer.CUSTOMER_ID.PATTERN001, Customer.CUSTOMER_ID.PATTERN002 }), "welcomed " + string.Join(", ", welcomed));
+			Assert.True(lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN006) >= 3 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN001) >= 2, IslandFixture.Log);
 			NoExceptions();
 		}
 		finally
@@ -454,6 +478,31 @@ public class OrdersTests
 			PlayerController.SetLevel(level);
 		}
 		Assert.True(PlayerController.sInstance.IsFirstMap());
+	}
+
+	// A new customer's welcome show, called in by the HUD's order line (on island 2 it taps the cruise ship that brings
+	// her); her greeting's bubble pressed through (the first press ends its running letters, the next the bubble); the
+	// show over. The customer welcomed.
+	static Customer.CUSTOMER_ID Welcome(Transform hud)
+	{
+		var welcome = Singleton<WelComeManager>.I;
+		var customer = welcome.GetCustomerList()[0];
+		for (int i = 0; i < 3 && welcome.IsReady(); i++)
+		{
+			Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300);
+			Host.Press(hud);
+			Host.RunUntil(() => !welcome.IsReady(), 30);
+		}
+		Assert.False(welcome.IsReady(), "no welcome show" + IslandFixture.Log);
+		SpeechManager speech = null;
+		Assert.True(Host.RunUntil(() => (speech = UnityEngine.Object.FindObjectsOfType<CustomerUISprite>().Select(c => c.GetComponent<SpeechManager>()).FirstOrDefault(s => s.m_SpeechBg.activeSelf)) != null, 900), "no greeting" + IslandFixture.Log);
+		for (int i = 0; i < 5 && speech != null; i++)
+		{
+			Host.Press(speech.transform.Find("ColliderBox"));
+			Host.RunFrames(10);
+		}
+		Assert.True(Host.RunUntil(() => welcome.IsReady() && TouchController.m_TouchableFlag, 900), "the show goes on" + IslandFixture.Log);
+		return customer;
 	}
 
 	static int Asked(OrderListIsland2.InnerClass order, ItemList item)
@@ -555,6 +604,8 @@ public class OrdersTests
 	}
 
 	// ---- K35 accessories
+	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed)
+	// keeps its name, and is dressed in it with all the cats (the all-set button asks first, its yes dresses each cat).
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -564,42 +615,8 @@ public class OrdersTests
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1), wearing = Wearing();
-		// A long press on a cat shows its name plate (the player scrolls to the cat first and holds still on it, a walking
-		// cat may step away); its ClosetButton sends the cat to the shop. The plate walks with its cat: where the press
-		// missed its button and closed the plate, the player shows it again and presses once more.
-		Character cat = null;
-		var plate = UIController.sInstance.NamePlate;
-		for (int tries = 0; tries < 3 && !InFront("DialogAccessoryShop"); tries++)
-		{
-			for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
-			{
-				Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && AccessoryUtil.IsNamePlateEnableState(c.State))) != null, 300), IslandFixture.Log);
-				GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
-				Host.RunFrames(1);
-				var point = GameCamera.Get().WorldToScreenPoint(cat.transform.position + new Vector3(0f, 0.5f, 0f));
-				for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
-				{
-					EngineLoop.FeedMouse(point, true, false);
-					Host.RunFrames(1);
-				}
-				EngineLoop.FeedMouse(point, false, false);
-				Host.RunFrames(2);
-			}
-			Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
-			Host.Press(Button(plate, "ClosetButton"));
-			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
-		}
-		Host.RunFrames(10);
-		Assert.True(InFront("DialogAccessoryShop"), "DialogAccessoryShop not opened by ClosetButton" + IslandFixture.Log);
-		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
-		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
-		// The cat in the fitting room tries it on.
-		for (int i = 0; i < 3 && !Tried(shop); i++)
-		{
-			Host.Press(mannequin);
-			Host.RunUntil(() => Tried(shop), 30);
-		}
-		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
+		var shop = Closet(c => true);
+		TryOn(shop);
 		var speech = PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech");
 		Host.Press(Button(speech, "PurchaseButton"));
 		Host.RunFrames(30);
@@ -607,13 +624,79 @@ public class OrdersTests
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
 		Assert.True(Wearing() > wearing, "no cat wears it");
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+
+		Character cat = null;
+		shop = Closet(c => !c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1") && (cat = c) != null);
+		var name = PressFor<UpdateNyankoNameDialog>(Button(shop, "ChangeNameButton"), "DialogUpdateNyankoName");
+		Type(name, "InputName", "Tama");
+		Assert.True(PressUntil(Button(name, "OKButton"), () => !InFront("DialogUpdateNyankoName")), "not renamed" + IslandFixture.Log);
+		TryOn(shop);
+		var all = PressFor<AccessoryAllSetDialog>(Button(shop, "AllSetButton"), "DialogAccessoryAllSet");
+		Host.Press(Button(all, "PurchaseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
+		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
+		Assert.Equal("Tama", cat.m_NName);
+		Assert.Equal("Tama", Plate(c => c == cat).m_NName.text);
 		NoExceptions();
+	}
+
+	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
+	// player scrolls to the cat first and holds still on it (a walking cat may step away).
+	static UINamePlate Plate(Func<Character, bool> which)
+	{
+		Character cat = null;
+		var plate = UIController.sInstance.NamePlate;
+		Func<Character, Vector3> point = c => GameCamera.Get().WorldToScreenPoint(c.transform.position + new Vector3(0f, 0.5f, 0f));
+		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
+		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
+		{
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && seen(c) && which(c))) != null, 600), IslandFixture.Log);
+			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
+			Host.RunFrames(1);
+			var at = point(cat);
+			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			{
+				EngineLoop.FeedMouse(at, true, false);
+				Host.RunFrames(1);
+			}
+			EngineLoop.FeedMouse(at, false, false);
+			Host.RunFrames(2);
+		}
+		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
+		return plate;
+	}
+
+	// The dress-up of a cat: its name plate's ClosetButton sends the cat to the shop. The plate walks with its cat: where
+	// the press missed its button and closed the plate, the player shows it again and presses once more.
+	static AccessoryShopDialog Closet(Func<Character, bool> which)
+	{
+		for (int tries = 0; tries < 3 && !InFront("DialogAccessoryShop"); tries++)
+		{
+			Host.Press(Button(Plate(which), "ClosetButton"));
+			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
+		}
+		Host.RunFrames(10);
+		Assert.True(InFront("DialogAccessoryShop"), "DialogAccessoryShop not opened by ClosetButton" + IslandFixture.Log);
+		return Dialog<AccessoryShopDialog>("DialogAccessoryShop");
+	}
+
+	// The cat in the fitting room tries the accessory on (its mannequin pressed).
+	static void TryOn(AccessoryShopDialog shop)
+	{
+		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
+		for (int i = 0; i < 3 && !Tried(shop); i++)
+		{
+			Host.Press(mannequin);
+			Host.RunUntil(() => Tried(shop), 30);
+		}
+		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
 	}
 
 	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
 	static void BuildAccessoryShop()
 	{
-		GameController.DeBugAddLevel(Math.Max(0, 10 - PlayerController.GetLevel()));
+		Level(10);
 		PlayerController.AddMoney(GameController.GetCoinPrice(ItemList.ACCESSORYSHOP));
 		var list = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var akindo = PressFor<ShopAkindoDialog>(Shelved(list, ItemList.ACCESSORYSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
