@@ -375,6 +375,11 @@ public static partial class Host
 		foreach (var level in new[] { "m_NextUnlockLevelIcon", "m_NextUnlockFishingLevelIcon" })
 			Text(At(FieldValue<Component>(item, level).transform, "NextUnlockLevelText"));
 		Set(item, "m_setOptionPrefab", SetOptionPrefab());
+		// The shop extension's icon, the button it shows in place of the item's.
+		var extend = ExtendShopIcon();
+		extend.tag = "Button";
+		extend.GetComponent<ButtonManager>().MethodToEnded = "ButtonReleased";
+		Set(item, "m_ExtendShopIconPrefab", extend);
 		var icon = FieldValue<exSprite>(item, "m_unlockedItemIcon").gameObject;
 		icon.AddComponent<BoxCollider>();
 		icon.tag = "Button";
@@ -382,6 +387,17 @@ public static partial class Host
 		button.CallBackClass = item.gameObject;
 		button.MethodToEnded = "ButtonReleased";
 		return item.gameObject;
+	}
+
+	// The shop extension's icon: its sprite and one option part a shop level.
+	static ExtendShopIconManager ExtendShopIcon()
+	{
+		return EngineLoop.BuildAsset(() =>
+		{
+			var icon = Wire(new GameObject("ExtendShopIcon", typeof(exSprite), typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>());
+			Set(icon, "m_OptionPartsPrefab", Enumerable.Range(0, 5).Select(l => new GameObject("OptionParts" + l)).ToList());
+			return icon;
+		});
 	}
 
 	// ---- the merchant's confirmation: buy and don't-buy buttons, the price boards.
@@ -392,8 +408,7 @@ public static partial class Host
 		akindo.m_NotBuyButton = Button("NotBuyButton", akindo.transform, new Vector3(-150f, -300f, -1f), akindo.gameObject).gameObject;
 		akindo.m_NotBuyButton.GetComponent<ButtonManager>().MethodToEnded = "OnTappedCancelButton";
 		At(akindo.transform, "Purchase");
-		Set(akindo, "m_ExtendShopIconPrefab", EngineLoop.BuildAsset(() =>
-			Wire(new GameObject("ExtendShopIcon", typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>())));
+		Set(akindo, "m_ExtendShopIconPrefab", ExtendShopIcon());
 		akindo.m_ExtendCruiseShipIcon = Wire(Add<ExtendCruiseShipIconManager>("ExtendCruiseShipIcon", akindo.transform));
 		WireSettings(akindo);
 	}

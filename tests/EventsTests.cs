@@ -332,9 +332,19 @@ public class EventsTests
 	{
 		int exceptions = Host.Exceptions;
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
-		// (an order gives a special reward from shop level 1, the shop's first extension)
-		ShopLevelController.Open();
-		if (ShopLevelController.GetShopLevel() < 1) ShopLevelController.AddShopLevel();
+		// (an order gives a special reward from shop level 1: the player buys the shop's first extension on its shelf, for coins)
+		if (ShopLevelController.GetShopLevel() < 1)
+		{
+			Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			int level = ShopLevelController.GetShopLevel(), fee = GameController.GetCoinPrice(ItemList.EXTENDSHOP);
+			PlayerController.SetMoney(fee + 100);
+			Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+			Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			var extend = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), ItemList.EXTENDSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+			Host.Press(extend.m_BuyButton.transform);
+			Assert.True(Host.RunUntil(() => ShopLevelController.GetShopLevel() == level + 1 && Idle(), 300), "shop level " + ShopLevelController.GetShopLevel() + IslandFixture.Log);
+			Assert.True(fee > 0 && PlayerController.GetMoney() == 100);
+		}
 		PlayerController.AddItemCount(ItemList.WHEAT, 30);
 		PlayerController.AddItemCount(ItemList.CARROT, 30);
 		PlayerController.SetItemCount(ItemList.PEARFUNASSYI, 0);
