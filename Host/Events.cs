@@ -277,6 +277,11 @@ public static partial class Host
 		Set(exchangeButton, "m_IconSprite", exchangeIcon);
 		Set(exchangeButton, "m_IconSpriteRenderer", exchangeIcon.gameObject.AddComponent<MeshRenderer>());
 		Set(exchangeButton, "m_BoxCollider", exchange);
+		// ---- 28 the HUD's order line button shows its sprite (the order present event's while it runs).
+		var orderLine = uic.m_OrderLineButton.GetComponent<exSprite>();
+		Set(orderLine, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+		orderLine.atlas.elements.AddRange(new[] { "order_btnBaseGreen", "order_btnBaseGold", "order_btnBasePink" }.Select(n => new exAtlas.Element { name = n, guid = n }));
+		Set(uic, "m_OrderLineButtonSprite", orderLine);
 	}
 
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)

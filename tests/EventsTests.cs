@@ -327,6 +327,8 @@ public class EventsTests
 	// ---- 28 event currency: during the order reward event an island-1 order asking for a carrot gives the event's currency
 	// as its special reward (event 2's, held as an item); the shop's event item priced in it is refused with the caution
 	// while too little is held, and with enough it is bought and placed, which takes its price.
+	// (The order present event shows on the HUD's order line; the item get count event counts the currency got, and the
+	// server's present for its first target reaches the present box.)
 	[Fact]
 	public void TheEventsCurrencyIsEarnedByOrdersAndSpentOnTheShopsEventItem()
 	{
@@ -348,10 +350,16 @@ public class EventsTests
 		PlayerController.AddItemCount(ItemList.WHEAT, 30);
 		PlayerController.AddItemCount(ItemList.CARROT, 30);
 		PlayerController.SetItemCount(ItemList.PEARFUNASSYI, 0);
+		Assert.Equal("order_btnBaseGold", GameObject.Find("UI/DefaultUI/OrderLine").GetComponent<exSprite>().textureName);
+		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
+		System.Func<int> presents = () => box.m_PresentList.list.Count(p => p.type == "product" && p.nm == ((int)ItemList.CORN).ToString());
+		Assert.True(Host.RunUntil(() => box.m_PresentList != null, 300));
+		int presented = presents();
 		int price = GameController.GetEventCurrencyPrice(ItemList.FUNASSYICHAIR);
 		for (int i = 0; i < 10 && PlayerController.GetItemCount(ItemList.PEARFUNASSYI) == 0; i++) ServeOrder();
 		int held = PlayerController.GetItemCount(ItemList.PEARFUNASSYI);
 		Assert.True(held > 0 && held < price, "held " + held + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => presents() > presented, 300), IslandFixture.Log);
 
 		// Too little: the merchant's buy shows the caution, and nothing comes into the player's hands.
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);

@@ -55,8 +55,8 @@ public partial class GameServer
 		m_ajax["/flower/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "FLOWER_POINT_EVENT") };
 		m_ajax["/explorer/seteventparam"] = c => new { key = c.S("key"), alreadyGotPresentNum = PointEvent(c, "EXPLORER_POINT_EVENT") };
 		// json: the counts made since the last send, {"<List>":[{"eid","c"}]}.
-		m_ajax["/ordercountevent/seteventparam"] = c => new { countedEventList = Counts(c, "OrderCountEventList", "order").Select(x => new { eid = x.Key, alreadyGotPresentNum = x.Value }).ToList() };
-		m_ajax["/itemgetcountevent/seteventparam"] = c => new { recevedList = Counts(c, "ItemGetCountEventList", "itemget").Select(x => new { eventId = x.Key, newPresentCount = x.Value, hasAchieved = x.Value > 0 }).ToList() };
+		m_ajax["/ordercountevent/seteventparam"] = c => new { countedEventList = Counts(c, "OrderCountEventList", "order").Select(x => new { eid = x.Key, alreadyGotPresentNum = x.Value[0] }).ToList() };
+		m_ajax["/itemgetcountevent/seteventparam"] = c => new { recevedList = Counts(c, "ItemGetCountEventList", "itemget").Select(x => new { eventId = x.Key, newPresentCount = x.Value[1], hasAchieved = x.Value[0] == events["countPoints"].Count }).ToList() };
 		// No evolution is held: a rascal or a deco evolves when its score event's total reaches the last present point.
 		m_ajax["/rascalevent/hasevolved"] = c => new { hasEvolved = Evolved(c.me, 1) };
 		m_ajax["/evolveevent/hasevolved"] = c => new { hasEvolved = Evolved(c.me, c.I("scoreEventId")), point = Points(c.me, c.I("scoreEventId")) };
@@ -97,13 +97,24 @@ public partial class GameServer
 		return Points(u, scoreEventId) >= (int)points[points.Count - 1];
 	}
 
-	// Adds points to a point event; answers the presents its total has reached.
-	int AddPoints(User u, string key, int points)
+	// Adds a count event's count; gives a present for each of countPoints that its total has reached; answers the presents
+	// given in all and now.
+	int[] AddCount(User u, string key, int count)
 	{
-		int total;
+		int total, given;
 		u.eventPoints.TryGetValue(key, out total);
-		u.eventPoints[key] = total += points;
-		return events["presentPoints"].Cast<JsonData>().Count(p => (int)p <= total);
+		u.eventPoints[key] = total += count;
+		u.eventPresents.TryGetValue(key, out given);
+		int before = given;
+		for (int due = events["countPoints"].Cast<JsonData>().Count(p => (int)p <= total); given < due; given++) EventPresent(u);
+		u.eventPresents[key] = given;
+		return new[] { given, given - before };
+	}
+
+	// The present of a point or count event (pointEventPresent) into the user's present box.
+	void EventPresent(User u)
+	{
+		u.presents.Add(new Present { id = m_nextPresentId++, itemId = (int)events["pointEventPresent"]["itemId"], count = (int)events["pointEventPresent"]["itemCount"], createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 	}
 
 	// A point event's (flower, explorer) total as the client counts it (point, under its key): a present for each of the
@@ -118,15 +129,15 @@ public partial class GameServer
 		u.eventPresents.TryGetValue(key, out given);
 		JsonData e = events["parameters"].Keys.Contains(name) ? events["parameters"][name] : null;
 		for (int due = e == null || (string)e["key"] != c.S("key") ? 0 : e["targets"].Cast<JsonData>().Count(t => (int)t <= points); given < due; given++)
-			u.presents.Add(new Present { id = m_nextPresentId++, itemId = (int)events["pointEventPresent"]["itemId"], count = (int)events["pointEventPresent"]["itemCount"], createdAt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+			EventPresent(u);
 		return u.eventPresents[key] = given;
 	}
 
-	// The count events' counts: each event's new total, answered with the presents it has reached.
-	Dictionary<string, int> Counts(Call c, string list, string key)
+	// The count events' counts (each event's count since the last send), answered with the presents each has given.
+	Dictionary<string, int[]> Counts(Call c, string list, string key)
 	{
 		JsonData counts = JsonMapper.ToObject(c.S("json"))[list];
-		return counts.Cast<JsonData>().ToDictionary(x => x["eid"].ToString(), x => AddPoints(c.me, key + x["eid"], (int)x["c"]));
+		return counts.Cast<JsonData>().ToDictionary(x => x["eid"].ToString(), x => AddCount(c.me, key + x["eid"], (int)x["c"]));
 	}
 
 	// UserHideSeekEventModel of each event: the seeks the user has left on each island.
