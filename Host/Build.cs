@@ -395,6 +395,7 @@ public static partial class Host
 		return EngineLoop.BuildAsset(() =>
 		{
 			var icon = Wire(new GameObject("ExtendShopIcon", typeof(exSprite), typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>());
+			Set(icon.GetComponent<exSprite>(), "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 			Set(icon, "m_OptionPartsPrefab", Enumerable.Range(0, 5).Select(l => new GameObject("OptionParts" + l)).ToList());
 			return icon;
 		});

@@ -181,6 +181,9 @@ public static partial class Host
 		// The order shop's per-level parts (blank art): an option parts prefab and a texture name for each shop level.
 		Set(Object.FindObjectOfType<OrderShopPositionManager>(), "m_OptionPartsPrefab", Enumerable.Range(0, 7).Select(l => EngineLoop.BuildAsset(() => new GameObject("OptionParts" + l))).ToList());
 		Set(Object.FindObjectOfType<OrderShopPositionManager>(), "m_TextureName", Enumerable.Range(0, 7).Select(l => "OrderShop" + l).ToArray());
+		// It stands on the island as Game/CATHOUSE, where the shop's extension and its icon find it.
+		Object.FindObjectOfType<OrderShopPositionManager>().name = "CATHOUSE";
+		Object.FindObjectOfType<OrderShopPositionManager>().transform.SetParent(game.transform, false);
 		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
 		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
 		var cruise = Object.FindObjectOfType<CruiseShipManager>();

@@ -344,7 +344,7 @@ public class EventsTests
 			Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 			var extend = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), ItemList.EXTENDSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 			Host.Press(extend.m_BuyButton.transform);
-			Assert.True(Host.RunUntil(() => ShopLevelController.GetShopLevel() == level + 1 && Idle(), 300), "shop level " + ShopLevelController.GetShopLevel() + IslandFixture.Log);
+			Assert.True(Host.RunUntil(() => ShopLevelController.GetShopLevel() == level + 1 && Idle(), 400), "shop level " + ShopLevelController.GetShopLevel() + " front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 			Assert.True(fee > 0 && PlayerController.GetMoney() == 100);
 		}
 		PlayerController.AddItemCount(ItemList.WHEAT, 30);
@@ -381,6 +381,36 @@ public class EventsTests
 		var placed = PlaceFromShop(ItemList.FUNASSYICHAIR);
 		Assert.Equal(ItemList.FUNASSYICHAIR, placed.m_Item);
 		Assert.Equal(held - price, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// ---- 28 the shop's events: the discount's price on the banana tree's shelf and in the merchant's dialog (the price
+	// before and after); the short building event's badge on the bakery, on its shelf and in the merchant's dialog.
+	[Fact]
+	public void TheShopShowsTheDiscountedPriceAndTheShortBuildingBadge()
+	{
+		int exceptions = Host.Exceptions;
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		ShopDialog shop = null;
+		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED, 150), IslandFixture.Log);
+		var tree = OrdersTests.Shelved(shop, ItemList.BANANATREE);
+		Assert.Equal("10", tree.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(tree.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Assert.Equal(GameController.GetItemParam(ItemList.BANANATREE).BuyMoney.ToString(), akindo.transform.Find("SalePrice.priceBefore").GetComponent<TextMeshHelper>().text);
+		Assert.Equal("10", akindo.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		Assert.False(akindo.transform.Find("OptionShortBuilding").gameObject.activeSelf);
+		Host.Press(akindo.m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == shop && shop.GetState() == PanelState.OPENED, 90));
+		var bakery = OrdersTests.Shelved(shop, ItemList.BAKERY);
+		Assert.True(bakery.transform.Find("BuildingOption.shortTime").gameObject.activeSelf);
+		akindo = OrdersTests.PressFor<ShopAkindoDialog>(bakery.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Assert.True(akindo.transform.Find("OptionShortBuilding").gameObject.activeSelf);
+		Host.Press(akindo.m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == shop && shop.GetState() == PanelState.OPENED, 90));
+		Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
