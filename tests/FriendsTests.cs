@@ -472,24 +472,51 @@ public class FriendsTests
 	}
 
 	// ---- C14 butterflies: a friend whose island has a flower bed (backed up with one) is visited by a player past the
-	// flower bed's level: a butterfly flies there
+	// flower bed's level: a butterfly flies there; its tap has the server give the day's seed, which the player takes from
+	// the present box at home; a second visit the same day finds no butterfly
 	[Fact]
-	public void AFriendsIslandWithAFlowerBedHasAButterfly()
+	public void AFriendsButterflyGivesItsSeedOnceADayToThePresentBox()
 	{
 		Put(ItemList.FLOWERBED);
 		int level = PlayerController.GetLevel();
 		PlayerController.SetLevel(Math.Max(level, FlowerBedSettings.FLOWERBED_UNLOCK_LV));
-		int friend = Friend("Hanajima", PlayerController.GetMoney());
+		int friend = Friend("Hanajima", PlayerController.GetMoney()), boxed = Presents().Count;
 		Visit(friend);
-		Assert.True(Host.RunUntil(() => AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>() != null, 300), "no butterfly" + State());
+		ButterflyAnimationManager butterfly = null;
+		Assert.True(Host.RunUntil(() => (butterfly = AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>()) != null, 300), "no butterfly" + State());
+		GameCamera.InstantMove(new Vector3(butterfly.transform.position.x, butterfly.transform.position.y, GameCamera.Get().transform.position.z));
+		Host.RunFrames(2);
+		Tap(butterfly.transform);
+		Assert.True(Host.RunUntil(() => GameController.sInstance.m_FlowerSeedBox.GetComponentInChildren<FlowerSeed>() != null, 300), "no seed" + State());
+		Home();
+		var presents = Presents();
+		Assert.Equal(boxed + 1, presents.Count);
+		var seed = (ItemList)int.Parse(presents.Last().nm);
+		int seeds = PlayerController.GetItemCount(seed);
+		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/PresentBox"));
+		StartTests.Shown("DialogPresentBox", "AcceptMultiple");
+		StartTests.Press("DialogPresentBox", "AcceptMultiple");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogPresentGet").activeSelf, 300), State());
+		Assert.Equal(seeds + 1, PlayerController.GetItemCount(seed));
+		StartTests.Close("DialogPresentGet");
+		StartTests.Close("DialogPresentBox");
+		Visit(friend);
+		Host.RunFrames(60);
+		Assert.Null(AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>());
+		Home();
+		// The level the other tests found.
+		PlayerController.SetLevel(level);
+		NoExceptions();
+	}
+
+	// Home by the HUD's home button; the island map the game shows on the way closed.
+	static void Home()
+	{
 		var ui = UIController.sInstance;
 		Host.Press(ui.transform.Find("HomeButton"));
 		Assert.True(Host.RunUntil(() => !FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag() && UIController.sInstance != ui, 900), IslandFixture.Log);
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
-		// The level the other tests found.
-		PlayerController.SetLevel(level);
-		NoExceptions();
 	}
 
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's

@@ -140,11 +140,20 @@ public class ButterflyAnimationManager : MonoBehaviour
 		SetAlpha(1.0f);
 		GameController.CreateExpStar(gameObject, ItemList.WHEAT);
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.BarnEnter2);
-		Pair<ItemList, int> seed = FlowerBedSettingsUtil.I.LotButterfly();
-		WebRequest.sInstance.sendTapButterflyActionLog((int)seed.Key, seed.Value);
-		StartCoroutine(_AutoGetSeedAnimation(seed));
 		m_DeltaTime = 0;
 		m_State = AnimeState.TOUCH;
+		// On a friend's island the server gives the day's seed (into the visitor's present box); at home it is drawn here.
+		if (FriendIslandController.In()) {
+			WebRequest.sInstance.GetFlowerSeedItem((FlowerSeedGetItemModel result) => GetSeed(new Pair<ItemList, int>(result.GetItemType(), result.count)), null);
+			return;
+		}
+		GetSeed(FlowerBedSettingsUtil.I.LotButterfly());
+	}
+
+	private void GetSeed(Pair<ItemList, int> seed)
+	{
+		WebRequest.sInstance.sendTapButterflyActionLog((int)seed.Key, seed.Value);
+		StartCoroutine(_AutoGetSeedAnimation(seed));
 	}
 
 	private IEnumerator WaitDestroy()

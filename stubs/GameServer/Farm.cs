@@ -1,4 +1,4 @@
-// Stand-in for the game's server, farm and cat paths: cat food found on a friend's island, the customer book's and the flower dictionary's achievements, the flower point event.
+// Stand-in for the game's server, farm and cat paths: cat food and flower seeds found on a friend's island, the customer book's and the flower dictionary's achievements, the flower point event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,8 +6,8 @@ using LitJson;
 
 public partial class GameServer
 {
-	// CatfoodGetItemModel types: 1 ruby, 2 coins.
-	const int GIFT_RUBY = 1, GIFT_COIN = 2;
+	// CatfoodGetItemModel / FlowerSeedGetItemModel types: 1 ruby, 2 coins, else an item by id.
+	const int GIFT_RUBY = 1, GIFT_COIN = 2, GIFT_ITEM = 3;
 	// The client's item ids of the seeds and flowers named here: FLORISTSEEDSPRINGNORMAL (blooms FLOWERRED 212 or FLOWERWHITE
 	// 213), FLORISTSEEDSPRINGGOOD 202 (FLOWERPINK 223).
 	const int SPRING_SEED = 1141;
@@ -54,6 +54,16 @@ public partial class GameServer
 			TakeOncePerDay(c.me, c.S("type") + ":" + c.S("targetUser"));
 			if (gift[0] == GIFT_RUBY) c.user.gold += gift[1];
 			return new { type = gift[0], itemId = 0, count = gift[1], text = string.Empty };
+		});
+		// A friend's butterfly gives once a day the seed its weights draw, into the visitor's present box.
+		JsonData butterfly = param["NORMAL_BUTTERFLY_PARAM"];
+		m_ajax.Add("/flower/getitem", c =>
+		{
+			TakeOncePerDay(c.me, "flower:" + c.S("targetUser"));
+			int r = m_random.Next(butterfly.Cast<JsonData>().Sum(d => (int)d["per"]));
+			JsonData seed = butterfly.Cast<JsonData>().First(d => (r -= (int)d["per"]) < 0);
+			Give(c.user, "product", (int)seed["item"], (int)seed["quantity"], string.Empty);
+			return new { type = GIFT_ITEM, itemId = (int)seed["item"], count = (int)seed["quantity"] };
 		});
 		// The client sends the ranks from 1; a rank's gift is granted once.
 		m_ajax.Add("/customer/getachieve", c =>
