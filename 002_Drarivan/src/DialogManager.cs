@@ -180,7 +180,7 @@ public class DialogManager : Singleton<DialogManager>
 	public void Open(DialogBase nextOpenPanel)
 	{
 		// 最前面にダイアログが表示している　！= NULL
-		if (m_ForefrontPanel != null)
+		if (m_ForefrontPanel != null && m_ForefrontPanel != nextOpenPanel)
 		{
 			//ボタン等と違いスマホの戻るボタンの実装のためにパネルを全て管理する
 			//最前面に表示しているダイアログの参照が登録されていなければプッシュする

@@ -1204,9 +1204,9 @@ public class EventController : EL_Singleton<EventController>
 	//花イベントフラグチェック
 	public void CheckFlowerPointEventFlag()
 	{
-		// While the event is running, this does nothing. Otherwise the event currency UI is
-		// hidden, except on a friend's island.
-		if (IsFlowerPointEventEnable())
+		// While either point event is running, this does nothing. Otherwise the event currency UI
+		// is hidden, except on a friend's island.
+		if (IsFlowerPointEventEnable() || IsExplorerPointEventEnable())
 		{
 			return;
 		}
@@ -1221,7 +1221,7 @@ public class EventController : EL_Singleton<EventController>
 	//エクスプローラーイベントフラグチェック
 	public void CheckExplorerPointEventFlag()
 	{
-		if (IsExplorerPointEventEnable())
+		if (IsExplorerPointEventEnable() || IsFlowerPointEventEnable())
 		{
 			return;
 		}
