@@ -68,6 +68,12 @@ public static partial class Host
 			Set(d, "m_ChallengeTextList", Enumerable.Range(1, 2).Select(i => Text(At(d.transform, "Challenge_" + i))).ToList());
 			Set(d, "m_ChallengeStampList", Enumerable.Range(1, 2).Select(i => Add<exSprite>("AchieveStamp_" + i, d.transform).gameObject.AddComponent<Animation>().gameObject).ToList());
 		}, "CloseButton");
+		// A flower kind's first bloom: its icon and name.
+		Dialog<NewFlowerDialog>("DialogNewFlower", d => Set(d, "m_FlowerIcon", ItemIcon("FlowerIcon", d.transform)), "CloseButton");
+		// What each flower is (Data/flowermaterials*.tsv): its variety, the seed it blooms from, its rank.
+		foreach (var row in DataRows("flowermaterials"))
+			FlowerBedSettingsBase.FLOWER_MATERIAL[(ItemList)Enum.Parse(typeof(ItemList), row["Name"])] = new FlowerBedSettingsBase.FlowerMaterial((FlowerBedSettingsBase.VARIETY)Enum.Parse(typeof(FlowerBedSettingsBase.VARIETY), row["Variety"]),
+				(ItemList)Enum.Parse(typeof(ItemList), row["Seed"]), (FlowerBedSettingsBase.RANK)Enum.Parse(typeof(FlowerBedSettingsBase.RANK), row["Rank"]));
 		Dialog<FishingAchieveAcceptDialog>("DialogFishingAchieveAccept", d =>
 		{
 			Text(At(d.transform, "MessageText"));
@@ -96,6 +102,8 @@ public static partial class Host
 				typeof(FacilityEnhanceDetailDialog.PowerUpContentsUI).GetField("m_" + sub).SetValue(power, new FacilityEnhanceDetailDialog.PowerUpContentsUI.AbilitySubContents { m_Base = At(power.m_Base.transform, sub) });
 			d.m_BlueprintUI = GroupParts(new FacilityEnhanceDetailDialog.BlueprintCountUI(), At(d.transform, "Blueprint").transform);
 		}, new[] { "CloseButton", "Hint", "PowerUpContents/PowerUpOKButton", "PowerUpContents/PowerUpNGButton" }.Concat(abilities.Select(a => "SelectContents/" + a)).ToArray());
+		// The hint the detail's Hint button opens: its close button only.
+		Dialog<FacilityEnhanceHintDialog>("DialogFacilityEnhanceHint", null, "CloseButton");
 		// The enhancer's list: a shelf each four facilities, a cell each facility (its icon is the button to its detail, its stars).
 		Dialog<FacilityEnhanceDialog>("DialogFacilityEnhance", d =>
 		{
@@ -554,6 +562,8 @@ public static partial class Host
 			bedFountain.AddComponent<ParticleAnimator>();
 			bedFountain.SetActive(false);
 			for (int i = 0; i < 2; i++) Add<FlowerAnimationManager>("Crop_" + i, harvest.transform).m_UICropObj = UICrop();
+			// The flower that flies to the HUD's event currency while the flower point event runs.
+			Set(bed, "m_UIFlowerEvent", EngineLoop.BuildAsset(() => Wire(new GameObject("UIFlowerEvent", typeof(exSprite)).AddComponent<UIFlowerEventAnimation>()).gameObject).GetComponent<UIFlowerEventAnimation>());
 			break;
 		}
 	}

@@ -409,10 +409,20 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary
+	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary;
+	// a kind's first harvest shows its notice. While the flower point event runs (from the flower beds' level) each harvest
+	// counts its flower's points, and the event board's tap sends them to the server, which gives the present of the target
+	// they reached.
 	[Fact]
 	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
 	{
+		// (a level-up to the flower beds' level, or past it, shows the event on the HUD)
+		int level = PlayerController.GetLevel();
+		GameController.DeBugAddLevel(Math.Max(1, FlowerBedSettings.FLOWERBED_UNLOCK_LV - level));
+		// (the event's record, new at its first harvest)
+		var saved = FlowerPointEventController.I.m_SaveData;
+		bool held = saved.key == EventController.FLOWER_POINT_EVENT.key;
+		int counted = held ? saved.count : 0, points = held ? saved.point : 0, presents = held ? saved.presentNum : 0;
 		var bed = BuyAndPlace<FlowerBedManager>(ItemList.FLOWERBED);
 		const ItemList seed = ItemList.FLORISTSEEDSPRINGNORMAL;
 		PlayerController.AddItemCount(seed, 1);
@@ -435,6 +445,7 @@ public class FarmTests
 		Assert.Equal(exp + GameController.GetItemParam(flower).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
+		NewFlower(flower);
 		// The good seed blooms into the pink flower (the server's one weight for it).
 		const ItemList good = ItemList.FLORISTSEEDSPRINGGOOD;
 		PlayerController.AddItemCount(good, 1);
@@ -446,6 +457,20 @@ public class FarmTests
 		int pink = PlayerController.GetItemCount(ItemList.FLOWERPINK);
 		Tap(bed);
 		Assert.Equal(pink + 1, PlayerController.GetItemCount(ItemList.FLOWERPINK));
+		NewFlower(ItemList.FLOWERPINK);
+		// (a normal flower counts 1 point, the pink 3; the first target is 1)
+		Assert.True(Host.RunUntil(() => saved.count == counted + 2, 150), "counted " + saved.count + Front());
+		Assert.Equal(points + 4, saved.point);
+		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
+		string present = Host.Server.events["pointEventPresent"]["itemId"].ToString();
+		int boxed = box.m_PresentList.list.Count(p => p.nm == present);
+		Host.Press(GameController.sInstance.m_EventBoard.transform.Find("Collider"));
+		var news = UIController.GetDialog<EventNewsDialog>("DialogEventNews");
+		Assert.True(Host.RunUntil(() => news.GetState() == PanelState.OPENED && saved.presentNum == presents + 1, 300), Front());
+		Assert.True(Host.RunUntil(() => box.m_PresentList.list.Count(p => p.nm == present) > boxed, 300), Front());
+		Host.Press(news.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !news.gameObject.activeSelf && TouchController.m_TouchableFlag, 300), Front());
+		PlayerController.SetLevel(level);
 
 		// The dictionary, bought and tapped, shows the flower; its photo opens the detail, which takes the first harvest's
 		// achievement gift from the server once (the rubies come with it); opened again, nothing more comes.
@@ -521,6 +546,16 @@ public class FarmTests
 		Assert.False(popUp.activeSelf);
 		Close();
 		NoExceptions();
+	}
+
+	// The notice of a flower kind's first harvest, once nothing else is in front: its name; closed by its button.
+	static void NewFlower(ItemList flower)
+	{
+		var notice = UIController.GetDialog<NewFlowerDialog>("DialogNewFlower");
+		Assert.True(Host.RunUntil(() => notice.GetState() == PanelState.OPENED, 150), flower + Front());
+		Assert.Equal(flower.ToString(), notice.transform.Find("FlowerName").GetComponent<TextMesh>().text);
+		Host.Press(notice.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !notice.gameObject.activeSelf && TouchController.m_TouchableFlag, 90), Front());
 	}
 
 	// A bakery bought, built and opened (a tap on the finished building); experience is what the player had before the opening.
@@ -601,6 +636,12 @@ public class FarmTests
 		Host.Press(cell.transform.Find("ItemIcon"));
 		var detail = UIController.GetDialog<FacilityEnhanceDetailDialog>("DialogFacilityEnhanceDetail");
 		Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
+		// Its hint opens over it and closes by its button.
+		Host.Press(detail.transform.Find("Hint"));
+		var hint = UIController.GetDialog<FacilityEnhanceHintDialog>("DialogFacilityEnhanceHint");
+		Assert.True(Host.RunUntil(() => hint.GetState() == PanelState.OPENED, 90), Front());
+		Host.Press(hint.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !hint.gameObject.activeSelf && Singleton<DialogManager>.I.ForefrontPanel == detail, 90), Front());
 		Host.Press(detail.transform.Find("SelectContents/COINUP"));
 		Host.Press(detail.transform.Find("PowerUpContents/PowerUpOKButton"));
 		Assert.Equal(level + 1, model.GetAbilityLevel(FacilityEnhanceUtil.ABILITY.COINUP));
