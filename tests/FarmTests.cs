@@ -576,7 +576,7 @@ public class FarmTests
 	}
 
 	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
-	// the bread's time a tap on the bakery collects it
+	// the bread's time a tap on the bakery collects it; short of inputs, its caution shows them
 	[Fact]
 	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
 	{
@@ -584,16 +584,27 @@ public class FarmTests
 		var bakery = OpenedBakery(out opened);
 		Assert.Equal(opened + GameController.GetItemParam(ItemList.BAKERY).ExperiencePoint * 10, PlayerController.GetExperience());
 
-		// Bread takes 2 wheat: with 1 the cook button cooks nothing and the caution shows the wheat short, with its count.
-		PlayerController.SetItemCount(ItemList.WHEAT, 1);
+		// A cookie takes wheat and an egg: with neither, the cook button cooks nothing and the caution shows both short.
+		PlayerController.SetItemCount(ItemList.WHEAT, 0);
+		PlayerController.SetItemCount(ItemList.EGG, 0);
 		int bread = PlayerController.GetItemCount(ItemList.BREAD);
 		Tap(bakery);
 		var panel = ProcessingFacilityUI.sInstance;
 		Assert.True(panel.gameObject.activeSelf, IslandFixture.Log);
+		Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.COOKIE)].transform);
+		Host.Press(panel.transform.Find("CookButton"));
+		var caution = UIController.GetDialog<CautionDialog>("DialogCaution");
+		Assert.True(Host.RunUntil(() => caution.GetState() == PanelState.OPENED, 90), Front());
+		Assert.True(caution.m_FacilityMaterialItems.Find("Item_1").gameObject.activeSelf && !caution.m_FacilityMaterialItems.Find("Item_2").gameObject.activeSelf);
+		Host.Press(caution.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90), Front());
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT) + PlayerController.GetItemCount(ItemList.EGG));
+
+		// Bread takes 2 wheat: with 1 the cook button cooks nothing and the caution shows the wheat short, with its count.
+		PlayerController.SetItemCount(ItemList.WHEAT, 1);
 		Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.BREAD)].transform);
 		Assert.Equal(ItemList.BREAD, panel.m_TargetItem);
 		Host.Press(panel.transform.Find("CookButton"));
-		var caution = UIController.GetDialog<CautionDialog>("DialogCaution");
 		Assert.True(Host.RunUntil(() => caution.GetState() == PanelState.OPENED, 90), Front());
 		Assert.Equal(1, PlayerController.GetItemCount(ItemList.WHEAT));
 		var short0 = caution.m_FacilityMaterialItems.Find("Item_0");
