@@ -421,7 +421,7 @@ public class EventsTests
 
 		Host.Press(GameController.sInstance.m_EventBoard.transform.Find("Collider"));
 		EventNewsDialog news = null;
-		Assert.True(Host.RunUntil(() => (news = Object.FindObjectOfType<EventNewsDialog>()) != null && news.m_WebViewObject != null, 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => (news = Object.FindObjectOfType<EventNewsDialog>()) != null && news.m_WebViewObject != null && saved.presentNum == presents + 1, 300), "front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(presents + 1, saved.presentNum);
 		// (the answer had the present box fetched anew: it holds the target's present, the server's corn)
 		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
