@@ -66,7 +66,7 @@ public class FarmTests
 	// buy button.
 	static void Buy(ItemList item, Action scroll = null)
 	{
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		Host.RunUntil(() => GameObject.Find("UI/DefaultUI/SHOP") != null && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150);
 		var shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP");
 		var merchant = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(shop, item).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
@@ -322,7 +322,7 @@ public class FarmTests
 	[Fact]
 	public void ATappedMoleDropsItsSeedAndGoes()
 	{
-		if (PlayerController.GetLevel() < 5) GameController.DeBugAddLevel(5 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 5) BuildTests.LevelUp(5 - PlayerController.GetLevel());
 		Close();
 		MoleAnimationManager mole = null;
 		Assert.True(Host.RunUntil(() => (mole = UnityEngine.Object.FindObjectsOfType<MoleAnimationManager>().FirstOrDefault(m => !m.m_IsBigAnimal && InSight(m))) != null, 30 * 120), "no mole" + Front());
@@ -418,7 +418,7 @@ public class FarmTests
 	{
 		// (a level-up to the flower beds' level, or past it, shows the event on the HUD)
 		int level = PlayerController.GetLevel();
-		GameController.DeBugAddLevel(Math.Max(1, FlowerBedSettings.FLOWERBED_UNLOCK_LV - level));
+		BuildTests.LevelUp(Math.Max(1, FlowerBedSettings.FLOWERBED_UNLOCK_LV - level));
 		// (the event's record, new at its first harvest)
 		var saved = FlowerPointEventController.I.m_SaveData;
 		bool held = saved.key == EventController.FLOWER_POINT_EVENT.key;
