@@ -369,8 +369,12 @@ public static partial class Host
 		{
 			var header = new GameObject(name);
 			header.transform.SetParent(shop.transform, false);
-			Set(Add<ShopDialogSignBoard>("SignBoard", header.transform), "m_dialog", shop);
+			var board = Add<ShopDialogSignBoard>("SignBoard", header.transform);
+			Set(board, "m_dialog", shop);
 			headers.Add(header);
+			// The main header's tab scrolls back to the first shelf; the detail header's back button returns to the main shelves.
+			if (name == "Header") Button(board.gameObject, board.gameObject).transform.localPosition = new Vector3(-300f, 420f, 0f);
+			else Button("BackButton", header.transform, new Vector3(-300f, 420f, -1f), shop.gameObject, "CloseDetailShelfs");
 		}
 		Set(shop, "m_shopHeader", headers);
 		Set(shop, "m_NyasuRightPrefab", EngineLoop.BuildAsset(() => new GameObject("NyasuRight")));

@@ -66,7 +66,9 @@ public class BuildTests
 		return placed;
 	}
 
-	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused
+	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused. A coin
+	// item pack's price leaves the coins and its items reach the box. A fruit tree placed brings another to hand, whose
+	// decide asks to buy it again
 	[Fact]
 	public void ABoughtDecorationCostsItsPriceAndStandsOnTheMap()
 	{
@@ -91,6 +93,46 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60));
 		Host.Press(Dialog("DialogSHOP").transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 120));
+
+		// The coin item pack: bought, the shop shows the box, whose back button returns to the shelves.
+		int pack = GameController.GetCoinPrice(ItemList.PACK_THIRD_ANNI), blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
+		PlayerController.SetMoney(pack + 50);
+		TapInShop(ItemList.PACK_THIRD_ANNI, "DialogShopItemPackCoin");
+		Host.Press(Dialog("DialogShopItemPackCoin").transform.Find("PurchaseButton"));
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOP"), 60), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.Equal(50, PlayerController.GetMoney());
+		Assert.Equal(blue + 2, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(red + 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
+		var shop = Dialog("DialogSHOP").GetComponent<ShopDialog>();
+		// (the box's shelves slid into view)
+		Assert.True(Host.RunUntil(() => shop.GetItemFromCurrentShelf("BLUEBENCH") != null && shop.transform.Find("DetailShelfController").localPosition.x == 0f, 60), "not in the box view");
+		Host.Press(shop.transform.Find("DetailHeader/BackButton"));
+		Assert.True(Host.RunUntil(() => shop.GetItemFromCurrentShelf("PACK_THIRD_ANNI") != null && shop.transform.Find("ShelfController").localPosition.x == 0f, 60), "not back on the shelves");
+		Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 150), "not idle");
+
+		// A fruit tree placed brings a second to hand beside it; its decide asks to buy it again, whose buy places it.
+		PlayerController.SetMoney(100000);
+		OverFreeGround();
+		TapInShop(ItemList.APPLETREE);
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		var first = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => Moving() && ObjectMoveAssistButtons.sInstance.TargetObject != first, 60), "no second in hand" + IslandFixture.Log);
+		var second = ObjectMoveAssistButtons.sInstance.TargetObject;
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSuccessionBuy"), 60), "not asked" + IslandFixture.Log);
+		Host.Press(Dialog("DialogSuccessionBuy").transform.Find("BuyButton"));
+		Assert.True(Host.RunUntil(() => MapController.sInstance.GetObject(second.m_Coord) == second, 60), "not placed" + IslandFixture.Log);
+		Assert.Same(first, MapController.sInstance.GetObject(first.m_Coord));
+		// The next one that comes to hand put back by the move assist's cancel; the shop's tab back to the first shelf.
+		if (Host.RunUntil(Moving, 30)) Host.Press(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"));
+		shop = OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP");
+		Host.Press(shop.transform.Find("Header/SignBoard"));
+		Assert.True(Host.RunUntil(() => shop.GetComponentsInChildren<ShopShelfController>().First().TopShelf.m_shopShelfData.m_index == 0 && !shop.GetComponentsInChildren<ShopShelfController>().Any(c => c.IsAutoScroll), 90), "not on the first shelf");
+		Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 150), "not idle");
 		NoExceptions();
 	}
 
