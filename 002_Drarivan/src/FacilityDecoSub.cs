@@ -5,6 +5,16 @@ using UnityEngine;
 /// </summary>
 public class FacilityDecoSub : MonoBehaviour
 {
+	private void Awake()
+	{
+		GameController.sInstance.FacilityDecoBox.Register(GetComponent<ObjectManager>());
+	}
+
+	private void OnDestroy()
+	{
+		GameController.sInstance.FacilityDecoBox.Unregister(GetComponent<ObjectManager>());
+	}
+
 	public void ReqEffect()
 	{
 		ObjectManager obj = GetComponent<ObjectManager>();
