@@ -68,6 +68,16 @@ public static partial class Host
 			Set(item, "m_iconOptions", new exSprite[0]);
 			return Wire(item, false).gameObject;
 		})), "PurchaseButton", "CancelButton");
+		// A facility deco's hint: the main deco, the products and the sub decos that raise its level.
+		Dialog<FacilityDecoHintDialog>("DialogFacilityDecoHint", d =>
+		{
+			Set(d, "m_MainIcon", ItemIcon("MainIcon", d.transform));
+			Set(d, "m_ProductIcon", ItemIcon("ProductIcon", d.transform));
+			Set(d, "m_SubIcons", Enumerable.Range(0, 3).Select(i => ItemIcon("SubIcon_" + i, d.transform)).ToList());
+		}, "CloseButton");
+		// A facility deco's level-up (the second from level 3): its name, the time it saves, one mark a level (0-3).
+		foreach (var name in new[] { "DialogFacilityDecoLevelUp1", "DialogFacilityDecoLevelUp2" })
+			Dialog<DialogFacilityDecoLevelUp>(name, d => d.m_LevelObj = Enumerable.Range(0, 4).Select(i => At(d.transform, "Level_" + i)).ToArray(), "CloseButton");
 	}
 
 	// ---- the star rocks' presents (Data/rockstar*.tsv: item, count, weight), which the server draws from or lists.
@@ -197,6 +207,15 @@ public static partial class Host
 			clip.eventInfos.Add(new exSpriteAnimClip.EventInfo { time = 6f / 12f, methodName = "AnimeEvent", intParam = 6 });
 		}
 
+		// The facility decos (Data/facilitydeco*.tsv): a main deco, its product, the sub decos that raise its level, and by
+		// level (0 to the number of subs) the production time (seconds) and how many it holds.
+		Set(gc, "m_FacilityDecoCsv", Table<FacilityDecoCsv>(DataRows("facilitydeco").Select(r => new FacilityDecoCsv.InnerClass
+		{
+			MainDeco = (ItemList)Enum.Parse(typeof(ItemList), r["MainDeco"]), ProductItem = (ItemList)Enum.Parse(typeof(ItemList), r["ProductItem"]),
+			SubDeco = r["SubDeco"].Split(',').Select(i => (ItemList)Enum.Parse(typeof(ItemList), i)).ToArray(),
+			Levels = r["ProductionTime"].Split(',').Zip(r["StackCount"].Split(','), (t, c) => new FacilityDecoCsv.LevelParam { ProductionTime = int.Parse(t), StackCount = int.Parse(c) }).ToArray()
+		}).ToArray()));
+
 		// The buildings repaired or built for coins: price, build time and kind from Data/buildings*.tsv, by object name.
 		foreach (var building in Object.FindObjectsOfType<ExtendBuildingObject>())
 			if (building.name != "TramBuilder") Building(building);
@@ -236,6 +255,14 @@ public static partial class Host
 			Set(item.AddComponent<CustomDecoPartsInfo>(), "m_Genres", genres);
 			item.AddComponent<CustomDecoPartsObject>();
 			Wire(item.AddComponent<CDPDecopartsManager>(), false);
+		}
+		// A facility deco: its kind, its look by level (0-3), the trace of its level-up.
+		var deco = item.GetComponent<FacilityDecoMain>();
+		if (deco != null)
+		{
+			deco.FacilityDecoID = row.ObjectName;
+			deco.LevelObject = Enumerable.Range(0, 4).Select(i => Add<exSprite>("Level_" + i, item.transform)).ToArray();
+			deco.TraceParticlePrefab.AddComponent<ParticleEmitter>();
 		}
 		// A star rock: its present, shown once it is broken, is the server's (a new one draws its own from the master's
 		// list); the item of it that the player taps, in front of the rock.
@@ -432,6 +459,14 @@ public static partial class Host
 		Set(akindo, "m_ExtendShopIconPrefab", EngineLoop.BuildAsset(() =>
 			Wire(new GameObject("ExtendShopIcon", typeof(BoxCollider), typeof(ButtonManager)).AddComponent<ExtendShopIconManager>())));
 		akindo.m_ExtendCruiseShipIcon = Wire(Add<ExtendCruiseShipIconManager>("ExtendCruiseShipIcon", akindo.transform));
+		// A facility deco's part: the main's product and time, the sub's saving, each with the help button (on its press).
+		var deco = Wire(Add<FacilityDecoBuyDialog>("FacilityDeco", akindo.transform), false);
+		Set(akindo, "m_FacilityDecoBuyDialog", deco);
+		foreach (var panel in new[] { "UIMain", "UISub" })
+			Button("HelpButton", deco.transform.Find(panel), new Vector3(300f, 100f, -1f), deco.gameObject, "").GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
+		foreach (var icon in new[] { "MainItemIcon", "SubItemIcon" }) deco.transform.Find(icon).gameObject.AddComponent<MeshRenderer>();
+		At(deco.transform, "MainSpecText/Text1");
+		At(deco.transform, "MainProductNameText/Text2");
 		WireSettings(akindo);
 	}
 

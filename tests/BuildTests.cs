@@ -339,6 +339,38 @@ public class BuildTests
 		NoExceptions();
 	}
 
+	// ---- facility deco: its sub bought (the merchant's help button shows the hint, closed by its press) and placed; the
+	// main placed from the box rises to level 1 with the sub on the island, and its level-up dialog closes by its press
+	[Fact]
+	public void AFacilityDecoPlacedWithItsSubRisesALevelAndShowsItsLevelUpDialog()
+	{
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.ROCKSTARDECOSILVER));
+		OverFreeGround();
+		TapInShop(ItemList.ROCKSTARDECOSILVER);
+		Host.Press(Dialog("DialogSHOPAkindo").transform.Find("FacilityDeco/UISub/HelpButton"));
+		Assert.True(Host.RunUntil(() => IsOpen("DialogFacilityDecoHint"), 60), "no hint" + IslandFixture.Log);
+		var hint = Dialog("DialogFacilityDecoHint").transform;
+		Assert.True(hint.Find("SubIcon_0").gameObject.activeSelf && !hint.Find("SubIcon_1").gameObject.activeSelf);
+		Host.Press(hint.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
+		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
+		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
+		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
+		Assert.Equal(0, PlayerController.GetMoney());
+
+		PlayerController.AddBoxItemList(ItemList.ROCKSTARDECOGOLD, 1);
+		var main = BuyAndPlace(ItemList.ROCKSTARDECOGOLD).GetComponent<FacilityDecoMain>();
+		Assert.True(Host.RunUntil(() => IsOpen("DialogFacilityDecoLevelUp1"), 300), "no level-up" + IslandFixture.Log);
+		var levelUp = Dialog("DialogFacilityDecoLevelUp1").transform;
+		Assert.Equal(1, main.m_FacilityLevel);
+		// (its mark of level 1 lit before the close)
+		Assert.True(Host.RunUntil(() => levelUp.Find("Level_1").gameObject.activeSelf, 60));
+		Host.Press(levelUp.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
+		NoExceptions();
+	}
+
 	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
