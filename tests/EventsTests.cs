@@ -327,21 +327,39 @@ public class EventsTests
 	// ---- 28 event currency: during the order reward event an island-1 order asking for a carrot gives the event's currency
 	// as its special reward (event 2's, held as an item); the shop's event item priced in it is refused with the caution
 	// while too little is held, and with enough it is bought and placed, which takes its price.
+	// (The order present event shows on the HUD's order line; the item get count event counts the currency got, and the
+	// server's present for its first target reaches the present box.)
 	[Fact]
 	public void TheEventsCurrencyIsEarnedByOrdersAndSpentOnTheShopsEventItem()
 	{
 		int exceptions = Host.Exceptions;
 		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
-		// (an order gives a special reward from shop level 1, the shop's first extension)
-		ShopLevelController.Open();
-		if (ShopLevelController.GetShopLevel() < 1) ShopLevelController.AddShopLevel();
+		// (an order gives a special reward from shop level 1: the player buys the shop's first extension on its shelf, for coins)
+		if (ShopLevelController.GetShopLevel() < 1)
+		{
+			Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			int level = ShopLevelController.GetShopLevel(), fee = GameController.GetCoinPrice(ItemList.EXTENDSHOP);
+			PlayerController.SetMoney(fee + 100);
+			Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+			Assert.True(Host.RunUntil(() => Object.FindObjectOfType<ShopDialog>() != null && Object.FindObjectOfType<ShopDialog>().GetState() == PanelState.OPENED, 150), "shop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			var extend = OrdersTests.PressFor<ShopAkindoDialog>(OrdersTests.Shelved(Object.FindObjectOfType<ShopDialog>(), ItemList.EXTENDSHOP).GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+			Host.Press(extend.m_BuyButton.transform);
+			Assert.True(Host.RunUntil(() => ShopLevelController.GetShopLevel() == level + 1 && Idle(), 400), "shop level " + ShopLevelController.GetShopLevel() + " front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+			Assert.True(fee > 0 && PlayerController.GetMoney() == 100);
+		}
 		PlayerController.AddItemCount(ItemList.WHEAT, 30);
 		PlayerController.AddItemCount(ItemList.CARROT, 30);
 		PlayerController.SetItemCount(ItemList.PEARFUNASSYI, 0);
+		Assert.Equal("order_btnBaseGold", GameObject.Find("UI/DefaultUI/OrderLine").GetComponent<exSprite>().textureName);
+		var box = UIController.GetDialog<PresentBoxDialog>("DialogPresentBox");
+		System.Func<int> presents = () => box.m_PresentList.list.Count(p => p.type == "product" && p.nm == ((int)ItemList.CORN).ToString());
+		Assert.True(Host.RunUntil(() => box.m_PresentList != null, 300));
+		int presented = presents();
 		int price = GameController.GetEventCurrencyPrice(ItemList.FUNASSYICHAIR);
 		for (int i = 0; i < 10 && PlayerController.GetItemCount(ItemList.PEARFUNASSYI) == 0; i++) ServeOrder();
 		int held = PlayerController.GetItemCount(ItemList.PEARFUNASSYI);
 		Assert.True(held > 0 && held < price, "held " + held + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => presents() > presented, 300), IslandFixture.Log);
 
 		// Too little: the merchant's buy shows the caution, and nothing comes into the player's hands.
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
@@ -363,6 +381,36 @@ public class EventsTests
 		var placed = PlaceFromShop(ItemList.FUNASSYICHAIR);
 		Assert.Equal(ItemList.FUNASSYICHAIR, placed.m_Item);
 		Assert.Equal(held - price, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
+	// ---- 28 the shop's events: the discount's price on the banana tree's shelf and in the merchant's dialog (the price
+	// before and after); the short building event's badge on the bakery, on its shelf and in the merchant's dialog.
+	[Fact]
+	public void TheShopShowsTheDiscountedPriceAndTheShortBuildingBadge()
+	{
+		int exceptions = Host.Exceptions;
+		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
+		ShopDialog shop = null;
+		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED, 150), IslandFixture.Log);
+		var tree = OrdersTests.Shelved(shop, ItemList.BANANATREE);
+		Assert.Equal("10", tree.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(tree.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Assert.Equal(GameController.GetItemParam(ItemList.BANANATREE).BuyMoney.ToString(), akindo.transform.Find("SalePrice.priceBefore").GetComponent<TextMeshHelper>().text);
+		Assert.Equal("10", akindo.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		Assert.False(akindo.transform.Find("OptionShortBuilding").gameObject.activeSelf);
+		Host.Press(akindo.m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == shop && shop.GetState() == PanelState.OPENED, 90));
+		var bakery = OrdersTests.Shelved(shop, ItemList.BAKERY);
+		Assert.True(bakery.transform.Find("BuildingOption.shortTime").gameObject.activeSelf);
+		akindo = OrdersTests.PressFor<ShopAkindoDialog>(bakery.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
+		Assert.True(akindo.transform.Find("OptionShortBuilding").gameObject.activeSelf);
+		Host.Press(akindo.m_NotBuyButton.transform);
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == shop && shop.GetState() == PanelState.OPENED, 90));
+		Host.Press(shop.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
