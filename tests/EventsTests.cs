@@ -414,6 +414,40 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
+	// ---- 28 the order present event: an island-2 order (no order reward event takes it) served brings its present, drawn
+	// by the event's rates (azuki beans 2): its tile on the order's dialog, the beans in the player's items.
+	[Fact]
+	public void AnIsland2OrderServedDuringTheOrderPresentEventGivesItsPresent()
+	{
+		int exceptions = Host.Exceptions, level = PlayerController.GetLevel();
+		BuildTests.RepairedTram();
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		try
+		{
+			PlayerController.AddItemCount(ItemList.WHEAT, 5);
+			PlayerController.AddItemCount(ItemList.CARROT, 5);
+			System.Func<Customer, bool> waiting = c => c.IsWaiting() && c.State == CharacterState.Customer_WaitLine && CustomerManager.sInstance.GetCustomerID(c.CustomerId) == c && !Singleton<WelComeManager>.I.CheckNewCustomer();
+			Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(waiting) && Idle(), 3000), "no customer" + IslandFixture.Log);
+			var list = OrdersTests.PressFor<OrderLineDialog>(GameObject.Find("UI/DefaultUI/OrderLine").transform, "DialogOrderLine");
+			var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
+			var card = list.m_Island2List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+			var shop = OrdersTests.PressFor<ShopOrderIsland2Dialog>(OrdersTests.OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
+			int beans = PlayerController.GetItemCount(ItemList.ADZUKI);
+			OrdersTests.HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
+			Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.ADZUKI) > beans, 300), "no present" + IslandFixture.Log);
+			Assert.Equal(beans + 2, PlayerController.GetItemCount(ItemList.ADZUKI));
+			Assert.Equal("2", shop.m_SpecialItems.Single().GetComponent<UISpecialItemManager>().m_ItemCountText.text);
+			Assert.True(Host.RunUntil(Idle, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+		}
+		finally
+		{
+			Host.RunUntil(Idle, 300);
+			if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
+			PlayerController.SetLevel(level);
+		}
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 28 the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the
 	// exchange's currency and gives its reward, once the server has counted it off the trade's limit.
 	[Fact]

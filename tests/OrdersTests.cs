@@ -381,7 +381,7 @@ public class OrdersTests
 	// The two slots of an open order (their counters: the items left to give), handed over by the finger: the first held
 	// still, which gives one item while it is held and one at the release; the second dragged up into the basket and let go
 	// at once, which gives all it asks (a release alone gives one).
-	static void HandOver(System.Collections.Generic.List<TextMeshHelper> counters)
+	internal static void HandOver(System.Collections.Generic.List<TextMeshHelper> counters)
 	{
 		var camera = UICamera.Get();
 		int before = int.Parse(counters[0].text);
