@@ -282,6 +282,17 @@ public static partial class Host
 		Set(orderLine, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 		orderLine.atlas.elements.AddRange(new[] { "order_btnBaseGreen", "order_btnBaseGold", "order_btnBasePink" }.Select(n => new exAtlas.Element { name = n, guid = n }));
 		Set(uic, "m_OrderLineButtonSprite", orderLine);
+		// ---- 28 the events' drops (bonus drops, the puzzle's pieces): each drop's icon, given after its short wait, flies
+		// from where it dropped to the shutter.
+		var drops = Add<BonusItemController>("BonusItemController");
+		Set(drops, "m_dropItemPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var drop = new GameObject("DropItem").AddComponent<DropItem>();
+			drop.m_animeManager = drop.gameObject.AddComponent<FlowerSeedAnimationManager>();
+			drop.m_animeManager.m_UICropObj = UICrop();
+			Set(drop, "m_itemSprite", new System.Collections.Generic.List<ItemIconSprite> { Add<exSprite>("Item", drop.transform).gameObject.AddComponent<ItemIconSprite>() });
+			return drop.gameObject;
+		}).GetComponent<DropItem>());
 	}
 
 	static partial void BuildItemEvents(GameObject item, ItemListParam.InnerClass row)

@@ -98,7 +98,7 @@ public class EventsTests
 	// The same from the shop's shelf, bought (the merchant's button buys it, the decide button pays its price).
 	static ObjectManager PlaceFromShop(ItemList item)
 	{
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		Assert.True(Host.RunUntil(Idle, 300));
 		Vector3 view = GameCamera.Get().transform.position;
 		var target = Free(1, null).Where(g => OnScreen(new Vector3(view.x, g.m_MapPoint.y, 0f))).OrderByDescending(g => Vector2.Distance(g.m_MapPoint, view)).First();
@@ -333,7 +333,7 @@ public class EventsTests
 	public void TheEventsCurrencyIsEarnedByOrdersAndSpentOnTheShopsEventItem()
 	{
 		int exceptions = Host.Exceptions;
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		// (an order gives a special reward from shop level 1: the player buys the shop's first extension on its shelf, for coins)
 		if (ShopLevelController.GetShopLevel() < 1)
 		{
@@ -390,7 +390,7 @@ public class EventsTests
 	public void TheShopShowsTheDiscountedPriceAndTheShortBuildingBadge()
 	{
 		int exceptions = Host.Exceptions;
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI/DefaultUI/SHOP").transform);
 		ShopDialog shop = null;
@@ -448,12 +448,29 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
+	// ---- 28 bonus drops: a ripe field's harvest drops the bonus drop event's item (azuki beans), which flies to the
+	// shutter and is put in the player's items.
+	[Fact]
+	public void AHarvestedFieldDropsTheBonusDropEventsItem()
+	{
+		int exceptions = Host.Exceptions;
+		var field = Object.FindObjectsOfType<FieldManager>().OrderBy(f => f.m_State == FieldManager.FieldState.FINISH ? 0 : f.m_State == FieldManager.FieldState.GROWING ? 1 : 2).ThenBy(f => f.transform.position.z).First();
+		if (field.m_State == FieldManager.FieldState.NONE) FarmTests.Plant(field);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(field.m_GrowItem).WaitTime * 30) + 60), IslandFixture.Log);
+		int beans = PlayerController.GetItemCount(ItemList.ADZUKI);
+		FarmTests.Tap(field);
+		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.ADZUKI) > beans, 90), "no drop" + IslandFixture.Log);
+		Assert.Equal(beans + 1, PlayerController.GetItemCount(ItemList.ADZUKI));
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 28 the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the
 	// exchange's currency and gives its reward, once the server has counted it off the trade's limit.
 	[Fact]
 	public void TheExchangeTradesItsCurrencyForTheShelfItemsReward()
 	{
-		if (PlayerController.GetLevel() < 10) GameController.DeBugAddLevel(10 - PlayerController.GetLevel());
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
 		PlayerController.SetItemCount(ItemList.PANDACOIN, 5);
 		// (the button shows once the HUD has taken the server's exchange)
 		var button = GameObject.Find("UI/DefaultUI/UIExchange");

@@ -151,7 +151,7 @@ public class FarmTests
 	}
 
 	// A tap where the player sees the object.
-	static void Tap(Component target)
+	internal static void Tap(Component target)
 	{
 		var point = Seen(target);
 		EngineLoop.FeedMouse(point, true, false);
@@ -257,7 +257,7 @@ public class FarmTests
 	}
 
 	// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
-	static void Plant(FieldManager field)
+	internal static void Plant(FieldManager field)
 	{
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
 		int wheat = PlayerController.GetItemCount(ItemList.WHEAT);
