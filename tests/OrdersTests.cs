@@ -406,7 +406,7 @@ public class OrdersTests
 
 	// ---- E21 island-2 orders, C15 a new customer's welcome
 	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
-	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 3rd
+	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 4th
 	// order unlocks PATTERN001: she comes in her welcome show, is served, and her 2nd order brings PATTERN002 the same way.
 	[Fact]
 	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
