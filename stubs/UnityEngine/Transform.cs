@@ -52,14 +52,15 @@ namespace UnityEngine
         }
         public Transform FindChild(string n) { return Find(n); }
 
-        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+        // A position not finite (NaN, infinity) is refused with an error, as the engine does: the object stays where it was.
+        public Vector3 localPosition { get { return m_LocalPosition; } set { if (Valid(value, "localPosition")) m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
         public Vector3 position
         {
             get { return m_Parent != null ? m_Parent.TransformPoint(m_LocalPosition) : m_LocalPosition; }
-            set { m_LocalPosition = m_Parent != null ? m_Parent.InverseTransformPoint(value) : value; }
+            set { if (Valid(value, "position")) m_LocalPosition = m_Parent != null ? m_Parent.InverseTransformPoint(value) : value; }
         }
         public Quaternion rotation
         {
@@ -69,6 +70,13 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, m_LocalScale) : m_LocalScale; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+        bool Valid(Vector3 v, string what)
+        {
+            if (!float.IsNaN(v.x * 0f + v.y * 0f + v.z * 0f)) return true;
+            Debug.LogError("transform." + what + " assign attempt for '" + name + "' is not valid. Input " + what + " is " + v);
+            return false;
+        }
 
         public Vector3 TransformPoint(Vector3 p)
         {
