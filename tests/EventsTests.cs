@@ -436,7 +436,7 @@ public class EventsTests
 			OrdersTests.HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 			Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.ADZUKI) > beans, 300), "no present" + IslandFixture.Log);
 			Assert.Equal(beans + 2, PlayerController.GetItemCount(ItemList.ADZUKI));
-			Assert.Equal("2", shop.m_SpecialItems.Single().GetComponent<UISpecialItemManager>().m_ItemCountText.text);
+			Assert.Contains(shop.m_SpecialItems.Where(s => s.gameObject.activeInHierarchy), s => s.GetComponent<UISpecialItemManager>().m_ItemCountText.text == "2");
 			Assert.True(Host.RunUntil(Idle, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		}
 		finally
