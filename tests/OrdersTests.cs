@@ -651,6 +651,9 @@ public class OrdersTests
 		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
 		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
 		{
+			// (the camera come to rest first: a move still going on would carry the plate off the screen)
+			Vector3 was = Vector3.one * float.MaxValue;
+			Host.RunUntil(() => { Vector3 now = GameCamera.Get().transform.position; bool still = now == was; was = now; return still; }, 300);
 			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && seen(c) && which(c))) != null, 600), IslandFixture.Log);
 			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
