@@ -495,6 +495,21 @@ public class EventsTests
 		Assert.True(Host.RunUntil(Idle, 300));
 	}
 
+	// ---- 28 the season deco parts campaign: the server's shop list and its campaign make the black bench, a decoration in
+	// the item table, a season part; the shop's season parts' purchase (no event currency held to it) sells it from its
+	// shelf for its coins, and it stands where the player sets it down.
+	[Fact]
+	public void TheSeasonCampaignsBenchIsSoldFromItsShelfForItsCoins()
+	{
+		int exceptions = Host.Exceptions;
+		Assert.Equal(ShopType.SEASON, GameController.GetItemParam(ItemList.BLACKBENCH).ShopType);
+		int price = GameController.GetCoinPrice(ItemList.BLACKBENCH);
+		PlayerController.SetMoney(price + 100);
+		Assert.Equal(ItemList.BLACKBENCH, PlaceFromShop(ItemList.BLACKBENCH).m_Item);
+		Assert.True(price > 0 && PlayerController.GetMoney() == 100, "money " + PlayerController.GetMoney());
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 28 the explorer point event (the server's, from level 35): a dig's ores count as its points, shown on the HUD;
 	// the first target reached shows its notice; the board's tap sends the points, and the server, holding them, answers
 	// the present their target gives.
