@@ -449,9 +449,10 @@ public class EventsTests
 	}
 
 	// ---- 28 bonus drops: a ripe field's harvest drops the bonus drop event's item (azuki beans), which flies to the
-	// shutter and is put in the player's items.
+	// shutter and is put in the player's items. The puzzle's drop names corn fields, which it takes over: a harvested
+	// corn field drops a puzzle piece in the beans' place.
 	[Fact]
-	public void AHarvestedFieldDropsTheBonusDropEventsItem()
+	public void AHarvestedFieldDropsTheBonusDropEventsItemAndACornFieldThePuzzlesPiece()
 	{
 		int exceptions = Host.Exceptions;
 		var field = Object.FindObjectsOfType<FieldManager>().OrderBy(f => f.m_State == FieldManager.FieldState.FINISH ? 0 : f.m_State == FieldManager.FieldState.GROWING ? 1 : 2).ThenBy(f => f.transform.position.z).First();
@@ -461,6 +462,17 @@ public class EventsTests
 		FarmTests.Tap(field);
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.ADZUKI) > beans, 90), "no drop" + IslandFixture.Log);
+		Assert.Equal(beans + 1, PlayerController.GetItemCount(ItemList.ADZUKI));
+
+		PlayerController.AddItemCount(ItemList.CORN, 1);
+		FarmTests.Tap(field);
+		Drag(UICamera.Get(), UIController.sInstance.m_HarvestPopUp.transform.Find("CORN").position, field.GetComponent<Collider>().bounds.center);
+		Assert.Equal(ItemList.CORN, field.m_GrowItem);
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(ItemList.CORN).WaitTime * 30) + 60), IslandFixture.Log);
+		int pieces = PlayerController.GetItemCount(ItemList.VALENTINE17EVENTITEM1);
+		FarmTests.Tap(field);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.VALENTINE17EVENTITEM1) > pieces, 90), "no piece" + IslandFixture.Log);
+		Assert.Equal(pieces + 1, PlayerController.GetItemCount(ItemList.VALENTINE17EVENTITEM1));
 		Assert.Equal(beans + 1, PlayerController.GetItemCount(ItemList.ADZUKI));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
