@@ -328,7 +328,8 @@ public class EventsTests
 	// as its special reward (event 2's, held as an item); the shop's event item priced in it is refused with the caution
 	// while too little is held, and with enough it is bought and placed, which takes its price.
 	// (The order present event shows on the HUD's order line; the item get count event counts the currency got, and the
-	// server's present for its first target reaches the present box.)
+	// server's present for its first target reaches the present box; the order count event counts the carrots asked, sent
+	// with the next news.)
 	[Fact]
 	public void TheEventsCurrencyIsEarnedByOrdersAndSpentOnTheShopsEventItem()
 	{
@@ -381,6 +382,21 @@ public class EventsTests
 		var placed = PlaceFromShop(ItemList.FUNASSYICHAIR);
 		Assert.Equal(ItemList.FUNASSYICHAIR, placed.m_Item);
 		Assert.Equal(held - price, PlayerController.GetItemCount(ItemList.PEARFUNASSYI));
+
+		// The order count event: the carrots the served orders asked for wait until the player opens newer news. The server's
+		// calendar comes to the day of the first news not read; back in the game the player closes the day's login bonus, and
+		// the news that follows sends the counts: the present of the first count point reaches the box.
+		Assert.NotEmpty(OrderCountEventController.I.getSendCountData().OrderCountEventList);
+		presented = presents();
+		Host.Server.clock = Host.Server.news.Where(n => n.id > PlayerController.GetLatestNewsId()).Min(n => n.date) - System.DateTime.Now.Date;
+		EngineLoop.Pause(true);
+		EngineLoop.Pause(false);
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogLoginBonus").activeSelf, 300), IslandFixture.Log);
+		StartTests.Close("DialogLoginBonus");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogNews").activeSelf && presents() > presented, 300), IslandFixture.Log);
+		Assert.Empty(OrderCountEventController.I.getSendCountData().OrderCountEventList);
+		StartTests.Close("DialogNews");
+		Assert.True(Host.RunUntil(Idle, 300), "in front " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
