@@ -248,8 +248,8 @@ public class StartTests
 	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
-		// The server's calendar comes to the day its latest news item is published.
-		Host.Server.clock = Host.Server.news.Max(n => n.date) - DateTime.Now.Date;
+		// The server's calendar comes to the day the first news item not read yet is published.
+		Host.Server.clock = Host.Server.news.Where(n => n.id > PlayerController.GetLatestNewsId()).Min(n => n.date) - DateTime.Now.Date;
 		Assert.True(Host.Server.latestNewsId > PlayerController.GetLatestNewsId());
 		long money = PlayerController.GetMoney();
 		int ruby = PlayerController.GetRuby();
