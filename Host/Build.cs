@@ -127,7 +127,13 @@ public static partial class Host
 		Set(tram, "m_tapAnim", tram.gameObject.AddComponent<Animation>());
 		tram.m_tram = At(tram.transform, "TramBody").transform;
 		if (!second) Set(tram, "m_builder", Building(Add<ExtendBuildingObject>("TramBuilder", tram.transform)));
-		Set(tram, "m_apronTramPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("ApronTram").AddComponent<TramCatController>()).gameObject));
+		// The apron cat that a finished island-2 build or a new customer summons: its cat and apron sprites play their clips.
+		Set(tram, "m_apronTramPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var apronCat = Wire(new GameObject("ApronTram").AddComponent<TramCatController>());
+			foreach (var sprite in apronCat.GetComponentsInChildren<exSprite>(true)) sprite.gameObject.AddComponent<exSpriteAnimation>();
+			return apronCat.gameObject;
+		}));
 		Object.FindObjectOfType<MapController>().m_tramObject = Wire(tram, false);
 
 		// Island 1's land to open: the broken bridge, staircase and beach and the bushes' signboards, each with its sign
