@@ -414,6 +414,55 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
+	// ---- 28 coin and experience up: an island-1 order asking for azuki beans (the flower bed order, which a new visitor draws
+	// at level 40 while none holds it) shows its coins and experience on its card in the events' colour; served, it pays both
+	// twice.
+	[Fact]
+	public void AnOrderForTheCoinAndExperienceUpsBeansPaysTwiceItsCoinsAndExperience()
+	{
+		int exceptions = Host.Exceptions;
+		if (PlayerController.GetLevel() < 10) BuildTests.LevelUp(10 - PlayerController.GetLevel());
+		int level = PlayerController.GetLevel();
+		PlayerController.AddItemCount(ItemList.WHEAT, 10);
+		PlayerController.AddItemCount(ItemList.CARROT, 10);
+		PlayerController.AddItemCount(ItemList.ADZUKI, 2);
+		System.Func<OrderIsland1CatManager, bool> beans = c => GameController.sInstance.m_OrderList.IsFlowerBedOrder(c.m_OrderId);
+		long money = 0;
+		int exp = 0;
+		OrderList.InnerClass order;
+		// (the level back once it is served, before the next customer comes)
+		PlayerController.SetLevel(40);
+		try
+		{
+			// (where none comes as the line settles, every customer at her place and none about to come, one served makes room)
+			var line = ShopLineManager.sInstance;
+			Host.RunUntil(() => line.m_VisitCats.Any(beans) || line.m_VisitCats.Count > 0 && line.m_VisitCats.All(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP) && line.m_CatWaitTimeList.All(t => GameController.GetDiffTime(t) < -60), 3000);
+			if (!line.m_VisitCats.Any(beans)) ServeOrder();
+			Assert.True(Host.RunUntil(() => Idle() && line.m_VisitCats.Any(c => beans(c) && c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
+			order = GameController.sInstance.m_OrderList.Param[line.m_VisitCats.First(beans).m_OrderId];
+			var list = OrdersTests.PressFor<OrderLineDialog>(GameObject.Find("UI/DefaultUI/OrderLine").transform, "DialogOrderLine");
+			var card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == order.OrderId);
+			Assert.Equal(order.Money.ToString(), card.m_UI.m_Money.text);
+			Assert.Equal(ColorTable.ORDERLINE.INCREASE_MONEY, card.m_UI.m_Money.Color);
+			Assert.Equal(order.ExperiencePoint.ToString(), card.m_UI.m_Exp.text);
+			Assert.Equal(ColorTable.ORDERLINE.INCREASE_EXP, card.m_UI.m_Exp.Color);
+			money = PlayerController.GetMoney();
+			exp = PlayerController.GetExperience();
+			var shop = OrdersTests.PressFor<ShopOrderDialog>(OrdersTests.OnCard(card, "ButtonOK"), "DialogShopOrder");
+			OrdersTests.HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
+			Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		}
+		finally
+		{
+			PlayerController.SetLevel(level);
+		}
+		// (the events' rate 1 adds the figure once more)
+		Assert.Equal(money + 2 * order.Money, PlayerController.GetMoney());
+		Assert.Equal(exp + 2 * order.ExperiencePoint, PlayerController.GetExperience());
+		Assert.True(Host.RunUntil(Idle, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
+	}
+
 	// ---- 28 the order present event: an island-2 order (no order reward event takes it) served brings its present, drawn
 	// by the event's rates (azuki beans 2): its tile on the order's dialog, the beans in the player's items.
 	[Fact]
