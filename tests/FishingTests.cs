@@ -155,8 +155,9 @@ public class FishingTests
 	{
 		PlayerController.AddItemCount(scoop, 1);
 		int scoops = PlayerController.GetItemCount(scoop);
-		// (the cave takes a scoop once the last dig's cat is home)
-		Assert.True(Host.RunUntil(() => !digger.IsWorkingCat, 900), "cat home");
+		// (the cave takes a scoop once the last dig's cat is home: its run to the cave's entry, the truck and back, at the
+		// cat's own speed and round what stands in its way, has taken up to 860 frames)
+		Assert.True(Host.RunUntil(() => !digger.IsWorkingCat, 2400), "cat home");
 		Host.Press(digger.transform);
 		var popup = UIController.sInstance.m_ExplorerPopUp;
 		Assert.True(popup.activeSelf, "pop-up " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
