@@ -52,16 +52,17 @@ public class OrdersTests
 		return Dialog<T>(dialog);
 	}
 
-	// What can drop a press on the button: the game's own gates and the collider that stands first at its point.
+	// What can drop a press on the button: the game's own gates and the colliders at its point, the first in front (the
+	// island's touch code looks at each).
 	static string Blockers(Transform button)
 	{
 		var camera = button.root.name == "UI" || button.GetComponentInParent<DialogBase>() != null ? UICamera.Get() : GameCamera.Get();
-		RaycastHit hit;
 		string at = "nothing";
-		if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(button.position)), out hit))
+		foreach (var hit in Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(button.position))))
 		{
-			at = hit.transform.name;
-			for (var t = hit.transform.parent; t != null; t = t.parent) at = t.name + "/" + at;
+			string path = hit.transform.name + " (" + hit.transform.tag + ")";
+			for (var t = hit.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+			at = at == "nothing" ? path : at + ", " + path;
 		}
 		return "touchable " + TouchController.m_TouchableFlag + ", moving mode " + TouchController.IsMovingMode() + ", dialogs locked " + UIController.sInstance.IsLockDialog
 			+ ", start blocked " + BootController.startGameBlocked + ", window " + UIWindowInGameSceneSwitcher.I.GetWindowType() + ", active " + button.gameObject.activeInHierarchy
@@ -407,7 +408,8 @@ public class OrdersTests
 	// ---- E21 island-2 orders, C15 a new customer's welcome
 	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
 	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 4th
-	// order unlocks PATTERN001: she comes in her welcome show, is served, and her 2nd order brings PATTERN002 the same way.
+	// order unlocks PATTERN001: left waiting, she summons the apron tram on island 1, which rides back to her welcome show;
+	// she is served, and her 2nd order brings PATTERN002, welcomed on the spot.
 	[Fact]
 	public void AnIsland2OrderFilledTakesItsItemsAndGivesCatCoinsAndExperience()
 	{
@@ -451,9 +453,8 @@ public class OrdersTests
 			for (int n = 0; n < 2; n++) serve();
 			// Mistake: the book's customer who never came (PATTERN002, not yet unlocked): her photo opens her detail.
 			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN002));
-			Host.RunUntil(() => TouchController.m_TouchableFlag, 300);
-			Host.Press(CustomerBookManager.sInstance.transform);
-			var book = Dialog<CustomerBookDialog>("DialogCustomerBook");
+			// (pressed again where a press is dropped, as the player taps again)
+			var book = PressFor<CustomerBookDialog>(CustomerBookManager.sInstance.transform, "DialogCustomerBook");
 			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN002);
 			var detail = PressFor<DialogBase>(photo.transform.Find("Photo"), "DialogCustomerBookDetail");
 			Close(detail);
@@ -464,7 +465,24 @@ public class OrdersTests
 			for (int n = 0; n < 40 && lot.GetOrderCount(Customer.CUSTOMER_ID.PATTERN002) == 0; n++)
 			{
 				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
-				if (Singleton<WelComeManager>.I.CheckNewCustomer()) welcomed.Add(Welcome(hud));
+				if (Singleton<WelComeManager>.I.CheckNewCustomer())
+				{
+					welcomed.Add(Singleton<WelComeManager>.I.GetCustomerList()[0]);
+					// The first is left waiting while the player goes back to island 1, where the apron tram is summoned for
+					// her; its press rides over (the tram slides away with it), and her welcome show starts by itself.
+					if (welcomed.Count == 1)
+					{
+						var tram = MapController.sInstance.GetTramObject();
+						BuildTests.Ride(tram);
+						tram = MapController.sInstance.GetTramObject();
+						Assert.True(Host.RunUntil(() => tram.GetComponentInChildren<TramCatController>() != null, 600), "no apron tram" + IslandFixture.Log);
+						BuildTests.Ride(tram);
+						Assert.True(PlayerController.sInstance.IsSecondMap());
+						hud = Hud("DefaultUI/OrderLine");
+						lot = CustomerLotController.sInstance;
+					}
+					Welcome(hud);
+				}
 				else serve();
 			}
 			Assert.True(welcomed.SequenceEqual(new[] { Customer.CUSTOMER_ID.PATTERN001, Customer.CUSTOMER_ID.PATTERN002 }), "welcomed " + string.Join(", ", welcomed));
@@ -481,12 +499,11 @@ public class OrdersTests
 	}
 
 	// A new customer's welcome show, called in by the HUD's order line (on island 2 it taps the cruise ship that brings
-	// her); her greeting's bubble pressed through (the first press ends its running letters, the next the bubble); the
-	// show over. The customer welcomed.
-	static Customer.CUSTOMER_ID Welcome(Transform hud)
+	// her) unless it has begun; her greeting's bubble pressed through (the first press ends its running letters, the next
+	// the bubble); the show over.
+	static void Welcome(Transform hud)
 	{
 		var welcome = Singleton<WelComeManager>.I;
-		var customer = welcome.GetCustomerList()[0];
 		for (int i = 0; i < 3 && welcome.IsReady(); i++)
 		{
 			Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300);
@@ -502,7 +519,6 @@ public class OrdersTests
 			Host.RunFrames(10);
 		}
 		Assert.True(Host.RunUntil(() => welcome.IsReady() && TouchController.m_TouchableFlag, 900), "the show goes on" + IslandFixture.Log);
-		return customer;
 	}
 
 	static int Asked(OrderListIsland2.InnerClass order, ItemList item)
