@@ -52,17 +52,16 @@ public class OrdersTests
 		return Dialog<T>(dialog);
 	}
 
-	// What can drop a press on the button: the game's own gates and the colliders at its point, the first in front (the
-	// island's touch code looks at each).
+	// What can drop a press on the button: the game's own gates and the collider that stands first at its point.
 	static string Blockers(Transform button)
 	{
 		var camera = button.root.name == "UI" || button.GetComponentInParent<DialogBase>() != null ? UICamera.Get() : GameCamera.Get();
+		RaycastHit hit;
 		string at = "nothing";
-		foreach (var hit in Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(button.position))))
+		if (Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(button.position)), out hit))
 		{
-			string path = hit.transform.name + " (" + hit.transform.tag + ")";
-			for (var t = hit.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-			at = at == "nothing" ? path : at + ", " + path;
+			at = hit.transform.name;
+			for (var t = hit.transform.parent; t != null; t = t.parent) at = t.name + "/" + at;
 		}
 		return "touchable " + TouchController.m_TouchableFlag + ", moving mode " + TouchController.IsMovingMode() + ", dialogs locked " + UIController.sInstance.IsLockDialog
 			+ ", start blocked " + BootController.startGameBlocked + ", window " + UIWindowInGameSceneSwitcher.I.GetWindowType() + ", active " + button.gameObject.activeInHierarchy
@@ -453,8 +452,15 @@ public class OrdersTests
 			for (int n = 0; n < 2; n++) serve();
 			// Mistake: the book's customer who never came (PATTERN002, not yet unlocked): her photo opens her detail.
 			Assert.False(CustomerManager.sInstance.HasVisited(Customer.CUSTOMER_ID.PATTERN002));
-			// (pressed again where a press is dropped, as the player taps again)
-			var book = PressFor<CustomerBookDialog>(CustomerBookManager.sInstance.transform, "DialogCustomerBook");
+			// (tapped where the screen shows it, not under the HUD, which takes the press, once the island takes touches; again
+			// where a press is dropped)
+			for (int i = 0; i < 3 && !InFront("DialogCustomerBook"); i++)
+			{
+				Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300);
+				FarmTests.Tap(CustomerBookManager.sInstance);
+				Host.RunUntil(() => InFront("DialogCustomerBook"), 30);
+			}
+			var book = Dialog<CustomerBookDialog>("DialogCustomerBook");
 			var photo = book.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN002);
 			var detail = PressFor<DialogBase>(photo.transform.Find("Photo"), "DialogCustomerBookDetail");
 			Close(detail);
