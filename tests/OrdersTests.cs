@@ -642,23 +642,27 @@ public class OrdersTests
 	}
 
 	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
-	// player scrolls to the cat first and holds still on it (a walking cat may step away).
+	// player scrolls to the cat first and holds still on it (a walking cat may step away). A plate whose cat has left the
+	// screen is shown again (the long press's touch closes it first).
 	static UINamePlate Plate(Func<Character, bool> which)
 	{
 		Character cat = null;
 		var plate = UIController.sInstance.NamePlate;
 		Func<Character, Vector3> point = c => GameCamera.Get().WorldToScreenPoint(c.transform.position + new Vector3(0f, 0.5f, 0f));
+		Func<Vector3, bool> onScreen = p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height;
 		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
-		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
+		Func<bool> shown = () => plate.gameObject.activeSelf && onScreen(UICamera.Get().WorldToScreenPoint(Button(plate, "ClosetButton").position));
+		for (int n = 0; n < 5 && !shown(); n++)
 		{
-			// (the camera come to rest first: a move still going on would carry the plate off the screen)
-			Vector3 was = Vector3.one * float.MaxValue;
-			Host.RunUntil(() => { Vector3 now = GameCamera.Get().transform.position; bool still = now == was; was = now; return still; }, 300);
+			// (the camera's own move ended first, such as the last ClosetButton's to the shop: it would undo the
+			// player's scroll and leave the cat off the screen)
+			Assert.True(Host.RunUntil(() => !GameCamera.IsMoved(), 900), "the camera keeps moving" + IslandFixture.Log);
 			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && seen(c) && which(c))) != null, 600), IslandFixture.Log);
 			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
 			var at = point(cat);
-			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			if (!onScreen(at)) continue;
+			for (int i = 0; i < 15 && (i == 0 || !plate.gameObject.activeSelf); i++)
 			{
 				EngineLoop.FeedMouse(at, true, false);
 				Host.RunFrames(1);
@@ -666,7 +670,7 @@ public class OrdersTests
 			EngineLoop.FeedMouse(at, false, false);
 			Host.RunFrames(2);
 		}
-		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
+		Assert.True(shown(), "no name plate" + IslandFixture.Log);
 		return plate;
 	}
 
