@@ -100,6 +100,8 @@ public class OrdersTests
 	// The dialog's close button, pressed while it is in front.
 	static void Close(Component dialog)
 	{
+		// (once the dialog above it has closed)
+		Host.RunUntil(() => InFront(dialog.name), 300);
 		Dialog<DialogBase>(dialog.name);
 		for (int i = 0; i < 3 && InFront(dialog.name); i++)
 		{
