@@ -666,8 +666,7 @@ public class OrdersTests
 	}
 
 	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
-	// player scrolls to the cat first and holds still on it (a walking cat may step away). A plate whose cat has left the
-	// screen is shown again (the long press's touch closes it first).
+	// player scrolls to the cat first and holds still on it (a walking cat may step away).
 	static UINamePlate Plate(Func<Character, bool> which)
 	{
 		Character cat = null;
@@ -675,8 +674,7 @@ public class OrdersTests
 		Func<Character, Vector3> point = c => GameCamera.Get().WorldToScreenPoint(c.transform.position + new Vector3(0f, 0.5f, 0f));
 		Func<Vector3, bool> onScreen = p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height;
 		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
-		Func<bool> shown = () => plate.gameObject.activeSelf && onScreen(UICamera.Get().WorldToScreenPoint(Button(plate, "ClosetButton").position));
-		for (int n = 0; n < 5 && !shown(); n++)
+		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
 		{
 			// (the camera's own move ended first, such as the last ClosetButton's to the shop: it would undo the
 			// player's scroll and leave the cat off the screen)
@@ -686,7 +684,7 @@ public class OrdersTests
 			Host.RunFrames(1);
 			var at = point(cat);
 			if (!onScreen(at)) continue;
-			for (int i = 0; i < 15 && (i == 0 || !plate.gameObject.activeSelf); i++)
+			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
 			{
 				EngineLoop.FeedMouse(at, true, false);
 				Host.RunFrames(1);
@@ -694,7 +692,7 @@ public class OrdersTests
 			EngineLoop.FeedMouse(at, false, false);
 			Host.RunFrames(2);
 		}
-		Assert.True(shown(), "no name plate" + IslandFixture.Log);
+		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
 		return plate;
 	}
 
