@@ -303,11 +303,11 @@ public class FarmTests
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
 		// (chosen where the camera rests, brought to the middle of the screen where it walks off it, and tapped at once: the cats
-		// walk; one on its way, not jumping, and not behind a building, as the player waits for one: the cats may sit long on
-		// the island's benches and chairs)
+		// walk; one on its way, not jumping, and not behind a building, as the player waits for one; the message names the cats'
+		// states where none comes)
 		Rest();
 		Character cat = null;
-		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 9000), "no cat" + Front());
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 1800), "no cat (" + string.Join(", ", CatController.GetAllCat().Select(c => c.State)) + ")" + Front());
 		var point = Points(cat).First();
 		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);
