@@ -196,6 +196,9 @@ public class FarmTests
 		return Points(target).Any();
 	}
 
+	// The cats' states, animations and places, for a message.
+	static string Cats() { return " (" + string.Join(", ", CatController.GetAllCat().Select(c => c.State + " " + c.GetComponent<CharacterAnimeManager>().CurrentAnime + " " + c.transform.position)) + ")"; }
+
 	static RaycastHit[] Hits(Vector3 point) { return Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point)); }
 
 	// The points of the object on the screen where no cat or HUD button covers it, then those where it stands in front.
@@ -306,8 +309,17 @@ public class FarmTests
 		// walk; one on its way, not jumping, and not behind a building, as the player waits for one; the message names the cats'
 		// states where none comes)
 		Rest();
+		// (a free cat off the screen stands still until the camera comes near: where none walks in sight, the player scrolls to
+		// another cat every five seconds)
 		Character cat = null;
-		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 1800), "no cat (" + string.Join(", ", CatController.GetAllCat().Select(c => c.State)) + ")" + Front());
+		int frame = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var cats = CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).ToList();
+			var next = ++frame % 150 == 0 && cats.Count > 0 ? cats[frame / 150 % cats.Count].transform.position : (Vector3?)null;
+			if (next != null) GameCamera.InstantMove(new Vector3(next.Value.x, next.Value.y, GameCamera.Get().transform.position.z));
+			return (cat = cats.FirstOrDefault(c => c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null;
+		}, 1800), "no cat" + Cats() + Front());
 		var point = Points(cat).First();
 		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);

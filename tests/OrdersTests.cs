@@ -628,8 +628,9 @@ public class OrdersTests
 	}
 
 	// ---- K35 accessories
-	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed)
-	// keeps its name, and is dressed in it with all the cats (the all-set button asks first, its yes dresses each cat).
+	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
+	// on the dress-up) keeps its name, and is dressed in it with all the cats (the all-set button asks first, its yes dresses
+	// each cat).
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -654,6 +655,7 @@ public class OrdersTests
 		var name = PressFor<UpdateNyankoNameDialog>(Button(shop, "ChangeNameButton"), "DialogUpdateNyankoName");
 		Type(name, "InputName", "Tama");
 		Assert.True(PressUntil(Button(name, "OKButton"), () => !InFront("DialogUpdateNyankoName")), "not renamed" + IslandFixture.Log);
+		Assert.Equal("Tama", shop.transform.Find("CharacterName").GetComponent<TextMeshHelper>().text);
 		TryOn(shop);
 		var all = PressFor<AccessoryAllSetDialog>(Button(shop, "AllSetButton"), "DialogAccessoryAllSet");
 		Host.Press(Button(all, "PurchaseButton"));
@@ -661,7 +663,6 @@ public class OrdersTests
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
 		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
 		Assert.Equal("Tama", cat.m_NName);
-		Assert.Equal("Tama", Plate(c => c == cat).m_NName.text);
 		NoExceptions();
 	}
 
