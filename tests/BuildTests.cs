@@ -340,7 +340,8 @@ public class BuildTests
 	}
 
 	// ---- facility deco: its sub bought (the merchant's help button shows the hint, closed by its press) and placed; the
-	// main placed from the box rises to level 1 with the sub on the island, and its level-up dialog closes by its press
+	// main placed from the box rises to level 1 with the sub on the island, and its level-up dialog closes by its press; each
+	// further sub raises it a level, up to 3 with the second level-up dialog
 	[Fact]
 	public void AFacilityDecoPlacedWithItsSubRisesALevelAndShowsItsLevelUpDialog()
 	{
@@ -368,6 +369,20 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => levelUp.Find("Level_1").gameObject.activeSelf, 60));
 		Host.Press(levelUp.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
+		// Two more subs: the second raises it to level 2 (the first dialog again), the third to level 3, which the second dialog shows
+		foreach (int level in new[] { 2, 3 })
+		{
+			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.ROCKSTARDECOSILVER));
+			BuyAndPlace(ItemList.ROCKSTARDECOSILVER);
+			string name = "DialogFacilityDecoLevelUp" + (level < 3 ? 1 : 2);
+			// (the camera first travels from the sub to the main)
+			Assert.True(Host.RunUntil(() => IsOpen(name), 1200), "no level-up " + level + IslandFixture.Log);
+			Assert.Equal(level, main.m_FacilityLevel);
+			levelUp = Dialog(name).transform;
+			Assert.True(Host.RunUntil(() => levelUp.Find("Level_" + level).gameObject.activeSelf, 60));
+			Host.Press(levelUp.Find("CloseButton"));
+			Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
+		}
 		NoExceptions();
 	}
 
@@ -396,6 +411,7 @@ public class BuildTests
 	}
 
 	// ---- B11 trees and rocks: a tapped tree shows the axe; dragged onto it, the axe is spent and a cat fells it, freeing its cell
+	// and raising the experience
 	[Fact]
 	public void AnAxeDraggedOntoATreeIsSpentAndTheTreeIsFelled()
 	{
@@ -427,9 +443,12 @@ public class BuildTests
 		Assert.True(GameController.GetRubyPrice(ItemList.AX) > 0);
 		Host.Press(Dialog("DialogCaution").transform.Find("CloseButton"));
 		PlayerController.AddItemCount(ItemList.AX, need);
+		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		dragged();
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.AX));
 		Assert.True(Host.RunUntil(() => tree == null && MapController.sInstance.GetObject(coord) == null, 900), IslandFixture.Log);
+		// (its stars bring the experience of a felled tree)
+		Assert.True(PlayerController.GetLevel() > level || PlayerController.GetExperience() > exp, "experience " + exp + " -> " + PlayerController.GetExperience());
 		NoExceptions();
 	}
 
