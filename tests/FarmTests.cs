@@ -677,7 +677,7 @@ public class FarmTests
 
 	// ---- D19 repair: island 2's dressmaker stands broken in area 13, its tap only cautions until the area is cleared (bushes
 	// 3, 7 and 13 in turn, each paid and its clearing skipped for rubies); then its tap opens its repair, whose button takes its
-	// price; a cat rebuilds it and it opens
+	// price (the short building event's badge shown); a cat rebuilds it in the event's shorter time and it opens
 	[Fact]
 	public void TheBrokenDressmakerIsRepairedForItsPriceOnceItsAreaIsCleared()
 	{
@@ -701,9 +701,12 @@ public class FarmTests
 			PlayerController.SetMoney(price + 10);
 			Tap(dressmaker);
 			Assert.True(Host.RunUntil(() => repair.GetState() == PanelState.OPENED, 90), Front());
+			// (the short building event shows its badge, and the rebuild takes half the building's time)
+			Assert.True(repair.transform.Find("OptionShortBuilding").gameObject.activeSelf);
 			Host.Press(repair.transform.Find("ConsumeButton"));
 			Assert.Equal(10, PlayerController.GetMoney());
 			Assert.False(dressmaker.m_HadBroken);
+			Assert.True(dressmaker.GetBuildingRemainingTime() <= GameController.GetItemParam(ItemList.DRESSMAKER).WaitTime / 2, "remaining " + dressmaker.GetBuildingRemainingTime());
 			Assert.True(Host.RunUntil(() => !dressmaker.IsBuilding && dressmaker.IsWrapping(), (int)(GameController.GetItemParam(ItemList.DRESSMAKER).WaitTime * 30) + 900), Front());
 			Tap(dressmaker);
 			Assert.False(dressmaker.IsWrapping());
