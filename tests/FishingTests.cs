@@ -382,6 +382,7 @@ public class FishingTests
 		bool first = FishingController.GetFishingEventModel().length == 0f;
 		float total = FishingController.GetFishingEventModel().length + fish.m_Size;
 		Assert.True(ui.Find("UIFishingResult/EventParticle").gameObject.activeSelf, "event" + IslandFixture.Log);
+		Assert.Contains(fish.m_Size.ToString(), ui.Find("UIFishingResult/RecordSizeBaseText/RecordSizeText").GetComponent<TextMeshHelper>().text);
 		Assert.True(Host.RunUntil(() => Math.Abs(total - FishingController.GetFishingEventModel().length) < 0.01f, 90), "event score");
 		Assert.True(!first || signboard.gameObject.activeInHierarchy, "signboard");
 		// (its star carries the fish's experience to the fishing gauge)
