@@ -394,13 +394,27 @@ public static partial class Host
 		return s_UICrop ?? (s_UICrop = EngineLoop.BuildAsset(() => Wire(new GameObject("UICrop", typeof(exSprite)).AddComponent<UICropAnimation>()).gameObject));
 	}
 
-	// An experience star: its clips ExpStar_0..3 and the UI star (a prefab) it sends to the meter.
+	// An experience star: its clips ExpStar_0..3, each ending in its fade (StartAlphaAnimation), after which it sends the UI
+	// star (a prefab) to the meter.
 	static GameObject s_UIExpStar;
 	static GameObject ExpStar(string name)
 	{
-		var star = new GameObject(name, typeof(Animation), typeof(exSprite)).AddComponent<ExperienceStar>();
+		var star = new GameObject(name, typeof(Animation), typeof(exSprite), typeof(EX2D_AlphaAnimation)).AddComponent<ExperienceStar>();
 		star.m_UIStarObj = s_UIExpStar ?? (s_UIExpStar = EngineLoop.BuildAsset(() => new GameObject("UIExpStar", typeof(Animation), typeof(exSprite), typeof(UIExpStarAnimation))));
+		ClipsEnd(star.gameObject, "StartAlphaAnimation", Enumerable.Range(0, 4).Select(i => "ExpStar_" + i).ToArray());
 		return star.gameObject;
+	}
+
+	// Clips of the object (a few frames long) that send the method at their end, as OnClipEnd's one clip does.
+	static void ClipsEnd(GameObject go, string method, params string[] clips)
+	{
+		foreach (var clip in clips)
+		{
+			(go.GetComponent<Animation>() ?? go.AddComponent<Animation>()).AddClip(new AnimationClip { name = clip, length = 0.1f }, clip);
+			var end = go.AddComponent<ClipEnd>();
+			end.m_Clip = clip;
+			end.m_Event = method;
+		}
 	}
 
 	// A pop-up's item the player drags: its sprite and collider ("UIObject"), its animation, its counter.

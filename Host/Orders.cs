@@ -349,6 +349,8 @@ public static partial class Host
 		foreach (var f in new[] { "m_Coins", "m_Billings", "m_BillingParticles", "m_OneShotParticles" }) Set(money, f, new GameObject[0]);
 		// Its clip of the order's clear credits the coins to the money shown (without it the HUD's count fell back by the pay).
 		OnClipEnd(money.gameObject, "NormalOrderAddMoney_clearAnimation", false, "AddMoneyCounter");
+		// (and its campaign clip, played instead while the coin up runs and for the Funassyi, Gachapin and Mukku visitors)
+		ClipsEnd(money.gameObject, "AddMoneyCounter", "NormalOrderAddMoney_clearCampaignAnimation");
 		d.m_NormalOrderAddMoney = Wire(money, false);
 	}
 

@@ -36,6 +36,7 @@ namespace UnityEngine
         public AnimationState this[string name] { get { foreach (var s in States) if (s.name == name) return s; return null; } }
 
         public AnimationClip GetClip(string name) { var s = this[name]; return s != null ? s.clip : null; }
+        public void AddClip(AnimationClip clip, string newName) { m_Clips.Add(clip); m_Names.Add(newName); m_States = null; }
         public int GetClipCount() { return States.Count; }
 
         public bool Play() { return clip != null && Play(clip.name); }
