@@ -443,7 +443,7 @@ public class EventsTests
 		PlayerController.AddItemCount(ItemList.CARROT, 10);
 		PlayerController.AddItemCount(ItemList.ADZUKI, 2);
 		System.Func<OrderIsland1CatManager, bool> beans = c => GameController.sInstance.m_OrderList.IsFlowerBedOrder(c.m_OrderId);
-		long money = 0;
+		long money = 0, shown = 0;
 		int exp = 0;
 		OrderList.InnerClass order;
 		// (the level back once it is served, before the next customer comes)
@@ -463,6 +463,7 @@ public class EventsTests
 			Assert.Equal(order.ExperiencePoint.ToString(), card.m_UI.m_Exp.text);
 			Assert.Equal(ColorTable.ORDERLINE.INCREASE_EXP, card.m_UI.m_Exp.Color);
 			money = PlayerController.GetMoney();
+			shown = PlayerController.GetDummyMoney();
 			exp = PlayerController.GetExperience();
 			var shop = OrdersTests.PressFor<ShopOrderDialog>(OrdersTests.OnCard(card, "ButtonOK"), "DialogShopOrder");
 			OrdersTests.HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
@@ -475,6 +476,8 @@ public class EventsTests
 		// (the events' rate 1 adds the figure once more)
 		Assert.Equal(money + 2 * order.Money, PlayerController.GetMoney());
 		Assert.Equal(exp + 2 * order.ExperiencePoint, PlayerController.GetExperience());
+		// The money shown (the HUD's count) takes the pay as well.
+		Assert.True(Host.RunUntil(() => PlayerController.GetDummyMoney() == shown + 2 * order.Money, 300), "shown " + shown + " -> " + PlayerController.GetDummyMoney());
 		Assert.True(Host.RunUntil(Idle, 600), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}

@@ -224,13 +224,24 @@ public class FarmTests
 		if (field.m_State == FieldManager.FieldState.NONE) Plant(field);
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(field.m_GrowItem).WaitTime * 30) + 60), Front());
 		var crop = field.m_GrowItem;
+		// The experience (and the meter's) one short of the next level: the harvest crosses it, and once its stars have reached
+		// the meter the level-up opens and the level shown rises.
+		int level = PlayerController.GetLevel(), next = PlayerController.GetNextLevelExperience();
+		PlayerController.SetExperience(next - 1);
+		PlayerController.SetDummyExperience(PlayerController.GetDummyNextLevelExperience() - 1);
 		int crops = PlayerController.GetItemCount(crop), exp = PlayerController.GetExperience();
 		Tap(field);
 		Assert.True(crops + 2 == PlayerController.GetItemCount(crop), Front());
 		// (a lucky harvest, past level 10, shows its fountain and gives five times the experience)
 		bool lucky = field.transform.Find("CropFountain").gameObject.activeSelf;
-		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint * (lucky ? 5 : 1), PlayerController.GetExperience());
+		Assert.Equal(level + 1, PlayerController.GetLevel());
+		Assert.Equal(exp + GameController.GetItemParam(crop).ExperiencePoint * (lucky ? 5 : 1) - next, PlayerController.GetExperience());
 		Assert.Equal(FieldManager.FieldState.NONE, field.m_State);
+		var levelUp = UIController.GetDialog<DialogBase>("DialogLevelUp");
+		Assert.True(Host.RunUntil(() => levelUp != null && levelUp.GetState() == PanelState.OPENED && levelUp.transform.Find("CloseButton").GetComponent<Collider>().enabled, 300), "no level-up" + Front());
+		Assert.Equal((level + 1).ToString(), UIController.sInstance.Level.text);
+		Host.Press(levelUp.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150), Front());
 		Plant(field);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
 		RunSeconds(grow / 2);
