@@ -23,13 +23,14 @@ public partial class GameServer
 	/// <summary>
 	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal, the items it
 	/// counts (empty: any; the client's item ids, here WHEAT 0) and its reward (an item id and count, put in the present box
-	/// on completion). Each default mission completed raises the board's title (the mission level).
+	/// on completion; an item above 0, as the client takes an item present's type, 1000 + its id, only above 1000). Each
+	/// default mission completed raises the board's title (the mission level).
 	/// </summary>
 	public List<Mission> missions = new List<Mission>
 	{
-		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100, reward = new[] { 0, 5 } },
-		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 0, 5 } },
-		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 0, 3 } },
+		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100, reward = new[] { 109, 5 } },
+		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 109, 5 } },
+		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 109, 3 } },
 	};
 	const int DEFAULT_PER_TITLE = 1;
 	const int MISSION_SECONDS = 24 * 3600;
@@ -59,9 +60,11 @@ public partial class GameServer
 	/// <summary>
 	/// The traveler book (/data/travel-nya-book): the items (the client's item ids) a traveler brings home, one a trip, in
 	/// this order. Its achievements: by id, how many book items reach it and the item id and count it rewards; its
-	/// collections the same, by how many book items the traveler has brought home in all (a repeat too).
+	/// collections the same, by how many book items the traveler has brought home in all. Once all are home, a trip brings
+	/// travelItem (MILK 49), put in the present box (the client adds only the treasures it brings).
 	/// </summary>
 	public List<int> travelerBook = new List<int> { 490, 491 };
+	public int travelItem = 49;
 	public Dictionary<int, int[]> bookAchievements = new Dictionary<int, int[]> { { 1, new[] { 1, 490, 1 } }, { 2, new[] { 2, 491, 1 } } };
 	public Dictionary<int, int[]> bookCollections = new Dictionary<int, int[]> { { 1, new[] { 2, 490, 1 } } };
 	long m_nextMailId = 1;
@@ -173,7 +176,8 @@ public partial class GameServer
 			if (host != null) host.travelers.Add(new Traveler { id = m_nextTravelerId++, userId = c.user.id, headId = c.user.travelHeadId, bodyId = c.user.travelBodyId, arrivedAt = DateTime.UtcNow });
 			return "{}";
 		};
-		// Home again (the client asks once its timer is done, skipped with ruby or not): the next book item as its present and a mail.
+		// Home again (the client asks once its timer is done, skipped with ruby or not): the next book item (once all are home,
+		// the plain item) as its present and a mail.
 		m_api["/user-travel-nya/back"] = c =>
 		{
 			if (c.me.departSeconds == 0) throw new Refusal(2003, "not away");
@@ -184,15 +188,15 @@ public partial class GameServer
 			return TravelNya(c.user, new[] { new { type = "ITEM", itemId = item, itemCount = 1 } });
 		};
 		// A nice for a traveler staying here, once: counted for its owner; the traveler thanks with an item (not of the book:
-		// WHEAT 0), put in the present box.
+		// EGG 47), put in the present box.
 		m_api["/user-travel-nya/nice"] = c =>
 		{
 			Traveler t = c.me.travelers.FirstOrDefault(x => x.id == c.I("userTravelNyaId"));
 			if (t == null || c.user.nicedTravelers.Contains(t.id)) throw new Refusal(2003, "no traveler to nice " + c.S("userTravelNyaId"));
 			c.user.nicedTravelers.Add(t.id);
 			Find(t.userId).travelNice++;
-			Give(c.user, "product", 0, 1, "TRAVELER");
-			return new[] { new { type = "ITEM", itemId = 0, itemCount = 1 } };
+			Give(c.user, "product", 47, 1, "TRAVELER");
+			return new[] { new { type = "ITEM", itemId = 47, itemCount = 1 } };
 		};
 		// A traveler that did its work here leaves and counts as cared for.
 		m_api["/user-travel-nya-port/receive"] = c =>
@@ -236,12 +240,12 @@ public partial class GameServer
 		};
 	}
 
-	// The book item the user has not yet (else the last), now held.
+	// The book item the user has not yet, now held; else the plain item, given into the present box.
 	int BookItem(User u)
 	{
 		int item = travelerBook.FirstOrDefault(i => !u.bookItems.Contains(i));
-		if (item == 0) item = travelerBook.Last();
-		u.bookItems.Add(item);
+		if (item == 0) Give(u, "product", item = travelItem, 1, "TRAVELER");
+		else u.bookItems.Add(item);
 		return item;
 	}
 
@@ -316,7 +320,7 @@ public partial class GameServer
 		int done = DefaultsDone(u);
 		return new
 		{
-			title = new { id = 1 + done / DEFAULT_PER_TITLE, name = "TITLE_" + (1 + done / DEFAULT_PER_TITLE), text = string.Empty, rewards = new object[0] },
+			title = new { id = 1 + done / DEFAULT_PER_TITLE, name = "TITLE_" + (1 + done / DEFAULT_PER_TITLE), text = "TITLE_TEXT_" + (1 + done / DEFAULT_PER_TITLE), rewards = new object[0] },
 			nextCount = DEFAULT_PER_TITLE - done % DEFAULT_PER_TITLE,
 			missions = missions.Where(m => !u.missionsDone.Contains(m.id)).Select(m => MissionModel(m, u)).ToList(),
 		};

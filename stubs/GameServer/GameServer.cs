@@ -539,7 +539,7 @@ public partial class GameServer
 				headId = t.headId,
 				bodyId = t.bodyId,
 				comment = string.Empty,
-				island = new { userId = t.userId, name = string.Empty, likeCount = 0 },
+				island = new { userId = t.userId, name = Find(t.userId).islandName ?? string.Empty, likeCount = Find(t.userId).likedBy.Count },
 			}).ToList(),
 			visitedCount = u.visitedCount,
 			messages = u.travelMails.Select(m => new { id = m.id, type = 0, isLock = m.isLock, subject = m.subject, body = m.body }).ToList(),
