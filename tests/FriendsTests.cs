@@ -275,31 +275,36 @@ public class FriendsTests
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
 	// skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the dictionary, whose tap lists
-	// the book) and a letter in the mailbox, which a press locks on the server
+	// the book) and a letter in the mailbox, which a press locks on the server; once the book's items are all home, a trip
+	// brings a plain item, whose notice opens, into the present box
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
 		var basePoint = RepairedBase();
 		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), State());
 
-		var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
-		Host.Press(dialog.Find("menu/Button0"));
-		Assert.True(Host.RunUntil(() => dialog.Find("setTime").gameObject.activeSelf, 60), State());
-		Host.RunFrames(10);
-		Host.Press(dialog.Find("setTime/Button0"));
-		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && basePoint.IsDeparture(), 300), "departed" + State());
-		var away = Refresh().self;
-		Assert.InRange(away.leaveTime, 3000, 3600);
-
-		// Back by the ruby on its travel timer's meter: it lands with its present, tapped for it.
-		Skip(basePoint.transform, () => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTravelerPresent, 1500);
+		// A trip: sent off, back by the ruby on its travel timer's meter, it lands with its present, tapped for it: the
+		// present's notice, closed.
+		Func<string> trip = () =>
+		{
+			var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
+			Host.Press(dialog.Find("menu/Button0"));
+			Assert.True(Host.RunUntil(() => dialog.Find("setTime").gameObject.activeSelf, 60), State());
+			Host.RunFrames(10);
+			Host.Press(dialog.Find("setTime/Button0"));
+			Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && basePoint.IsDeparture(), 300), "departed" + State());
+			Assert.InRange(Refresh().self.leaveTime, 3000, 3600);
+			Skip(basePoint.transform, () => basePoint.GetMyTraveler() != null && basePoint.GetMyTraveler().State == CharacterState.MyTravelerPresent, 1500);
+			Host.Press(basePoint.transform);
+			DialogBase notice = null;
+			Assert.True(Host.RunUntil(() => (notice = Singleton<DialogManager>.I.ForefrontPanel) != null && notice.name.StartsWith("DialogGet") && notice.GetState() == PanelState.OPENED, 300), "present" + State());
+			Host.Press(notice.transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
+			return notice.name;
+		};
 		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
 		int before = treasures();
-		Host.Press(basePoint.transform);
-		var treasure = UIController.GetDialog<DialogBase>("DialogGetTreasure");
-		Assert.True(Host.RunUntil(() => treasure.GetState() == PanelState.OPENED, 300), "present" + State());
-		Host.Press(treasure.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
+		Assert.Equal("DialogGetTreasure", trip());
 		Assert.Equal(before + 1, treasures());
 		var travel = Refresh();
 		Assert.Equal(0, travel.self.leaveTime);
@@ -345,12 +350,21 @@ public class FriendsTests
 		Host.RunFrames(15);
 		Host.Press(box.Find("MailView/LockButton"));
 		Assert.True(Host.RunUntil(() => Refresh().mails[0].isFavorite != travel.mails[0].isFavorite, 30), State());
+		ClosingOthers(() => Idle(null));
+
+		// The book's items all home, the next trip brings a plain item: its notice opens and the item is in the present box.
+		AddRuby(100);
+		string notice = "DialogGetTreasure";
+		for (int i = 0; notice == "DialogGetTreasure"; i++) { Assert.InRange(i, 0, 5); presents = Presents().Count; notice = trip(); }
+		Assert.Equal("DialogGetItem", notice);
+		Assert.Equal(presents + 1, Presents().Count);
 		NoExceptions();
 	}
 
 	// ---- I33 a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
 	// lands it at the repaired base; tapped, it speaks, and its dialog's nice reaches the server, counted for its owner
-	// once; the traveler thanks with an item, shown by the get-item dialog and put in the present box
+	// once; the traveler thanks with an item, shown by the get-item dialog and put in the present box; sent off again, its
+	// visit button takes the player to its owner's island, which shows its owner's name
 	[Fact]
 	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithAnItem()
 	{
@@ -358,18 +372,21 @@ public class FriendsTests
 		string cookie;
 		int friend = Friend("Tabineko", 100, out cookie);
 		Post("/ajax/friend/follow", ref cookie, "targetUserId", PlayerController.GetUserId().ToString());
-		Post("/user-travel-nya/depart", ref cookie, "timeId", "3600", "colorCode", "FFFFFF", "headId", "3090", "bodyId", "3091");
-		EngineLoop.Pause(true);
-		EngineLoop.Pause(false);
-		// It lands by parachute and walks about.
+		// Sent off: back in front, it lands by parachute and walks about; tapped, its speech pressed through, its dialog opens.
 		Character visitor = null;
-		ClosingOthers(() => (visitor = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsTraveler() && !c.IsMyTraveler())) != null
-			&& visitor.State != CharacterState.None && !visitor.IsWorking() && Idle(null));
-		Host.Press(visitor.transform);
-		Assert.True(Host.RunUntil(() => IslandFixture.TutorialButton() != null, 90), "speech " + visitor.State + State());
-		// Its speech pressed through: its dialog opens.
-		Speeches();
-		var dialog = InFront("DialogOtherTraveler");
+		Func<Transform> meet = () =>
+		{
+			Post("/user-travel-nya/depart", ref cookie, "timeId", "3600", "colorCode", "FFFFFF", "headId", "3090", "bodyId", "3091");
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+			ClosingOthers(() => (visitor = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsTraveler() && !c.IsMyTraveler())) != null
+				&& visitor.State != CharacterState.None && !visitor.IsWorking() && Idle(null));
+			Host.Press(visitor.transform);
+			Assert.True(Host.RunUntil(() => IslandFixture.TutorialButton() != null, 90), "speech " + visitor.State + State());
+			Speeches();
+			return InFront("DialogOtherTraveler");
+		};
+		var dialog = meet();
 		int presents = Presents().Count;
 		Host.Press(dialog.Find("LikeIcon"));
 		var thanks = UIController.GetDialog<DialogBase>("DialogGetItem");
@@ -387,10 +404,24 @@ public class FriendsTests
 		Assert.Equal(1, Refresh().others.Single(o => o.islandID == friend).goodCount);
 		Host.Press(InFront("DialogOtherTraveler").Find("CloseButton"));
 		// Its owner calls it home: back in front, the game lets it leave the island.
-		Post("/user-travel-nya/back", ref cookie);
-		EngineLoop.Pause(true);
-		EngineLoop.Pause(false);
+		Action back = () =>
+		{
+			Post("/user-travel-nya/back", ref cookie);
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+		};
+		back();
 		ClosingOthers(() => visitor == null && Idle(null));
+		// Sent off again, its visit button, answered yes, takes the player to its owner's island, which shows its owner's
+		// name; home again, its owner calls it home.
+		Host.Press(meet().Find("VisitButton"));
+		Host.Press(InFront("DialogYesNoText").Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
+		Assert.Equal(friend, FriendIslandController.GetFriendUserId());
+		Assert.Equal("Tabineko", UIController.sInstance.m_ExperienceGauge.transform.Find("FriendIslandBG/FriendName").GetComponent<TextMeshHelper>().text);
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		Home();
+		back();
 		NoExceptions();
 	}
 
@@ -513,13 +544,8 @@ public class FriendsTests
 		Assert.Equal(boxed + 1, presents.Count);
 		var seed = (ItemList)int.Parse(presents.Last().nm);
 		int seeds = PlayerController.GetItemCount(seed);
-		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/PresentBox"));
-		StartTests.Shown("DialogPresentBox", "AcceptMultiple");
-		StartTests.Press("DialogPresentBox", "AcceptMultiple");
-		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogPresentGet").activeSelf, 300), State());
+		AcceptAll();
 		Assert.Equal(seeds + 1, PlayerController.GetItemCount(seed));
-		StartTests.Close("DialogPresentGet");
-		StartTests.Close("DialogPresentBox");
 		Visit(friend);
 		Host.RunFrames(60);
 		Assert.Null(AnimalController.sInstance.m_ButterflyBox.GetComponentInChildren<ButterflyAnimationManager>());
@@ -527,6 +553,17 @@ public class FriendsTests
 		// The level the other tests found.
 		PlayerController.SetLevel(level);
 		NoExceptions();
+	}
+
+	// The presents taken all at once from the HUD's present box; their notice closed.
+	static void AcceptAll()
+	{
+		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/PresentBox"));
+		StartTests.Shown("DialogPresentBox", "AcceptMultiple");
+		StartTests.Press("DialogPresentBox", "AcceptMultiple");
+		Assert.True(Host.RunUntil(() => UIController._GetDialog("DialogPresentGet").activeSelf, 300), State());
+		StartTests.Close("DialogPresentGet");
+		StartTests.Close("DialogPresentBox");
 	}
 
 	// Home by the HUD's home button; the island map the game shows on the way closed.
@@ -597,7 +634,7 @@ public class FriendsTests
 		Assert.Null(ServerMission(3));
 		var reward = Presents();
 		Assert.Equal(presents + 1, reward.Count);
-		Assert.Contains(reward, p => p.nm == "0" && p.count == "3");
+		Assert.Contains(reward, p => p.nm == ((int)ItemList.CORN).ToString() && p.count == "3");
 		Host.Press(accept.Find("CloseButton"));
 
 		// The default tab shows the default missions; m1's complete button completes it, which raises the mission level:
@@ -610,6 +647,7 @@ public class FriendsTests
 		Host.Press(rows[0].transform.Find("CompleteButton"));
 		Host.Press(InFront("DialogMissionAccept").Find("CloseButton"));
 		var levelUp = InFront("DialogMissionLevelUp");
+		Assert.NotEmpty(levelUp.Find("TitleText").GetComponent<TextMeshHelper>().text);
 		Host.Press(levelUp.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !levelUp.gameObject.activeSelf, 60), "level-up closed" + State());
 		Assert.Equal(2, MissionController.I.GetLevel());
@@ -624,6 +662,10 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => dialog.GetComponentsInChildren<MissionObject>().Length == 1, 60), "list" + State());
 		Host.Press(boardShown.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf && Idle(null), 300), "board closed" + State());
+		// The rewards, accepted from the HUD's present box, reach the items.
+		int corn = PlayerController.GetItemCount(ItemList.CORN) + Presents().Where(p => p.nm == ((int)ItemList.CORN).ToString()).Sum(p => int.Parse(p.count));
+		AcceptAll();
+		Assert.Equal(corn, PlayerController.GetItemCount(ItemList.CORN));
 		NoExceptions();
 	}
 
