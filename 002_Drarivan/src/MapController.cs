@@ -199,7 +199,8 @@ public class MapController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The cells a position touches: its own and, near a border, the neighbour across it. outside is set when one is off the map.
+	/// The cells a position touches: the nearest cells on each side of it (at a cell corner all four, the cells
+	/// Position2NearCoord(pos) + CharacterStateBase.adjustGrids). outside is set when one is off the map.
 	/// </summary>
 	public void GetAdjustCoord(Vector3 pos, List<Vector2Int> coords, out bool outside)
 	{
@@ -207,10 +208,8 @@ public class MapController : MonoBehaviour
 		outside = false;
 		float sum = (pos.x - START_POS_X) / 2f;
 		float fx = (sum - pos.y) / 2f, fy = (sum + pos.y) / 2f;
-		int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy);
-		int x1 = Mathf.Abs(fx - Mathf.Round(fx)) < 0.01f ? x0 : Mathf.RoundToInt(fx);
-		int y1 = Mathf.Abs(fy - Mathf.Round(fy)) < 0.01f ? y0 : Mathf.RoundToInt(fy);
-		foreach (var c in new[] { new Vector2Int(Mathf.RoundToInt(fx), Mathf.RoundToInt(fy)), new Vector2Int(x0, y0), new Vector2Int(x1, y1) })
+		int x0 = Mathf.FloorToInt(fx), y0 = Mathf.FloorToInt(fy), x1 = Mathf.CeilToInt(fx), y1 = Mathf.CeilToInt(fy);
+		foreach (var c in new[] { new Vector2Int(x1, y1), new Vector2Int(x1, y0), new Vector2Int(x0, y0), new Vector2Int(x0, y1) })
 		{
 			if (coords.Contains(c)) continue;
 			if (!Inside(c)) { outside = true; continue; }
