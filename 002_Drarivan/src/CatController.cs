@@ -29,6 +29,7 @@ public class CatController : MonoBehaviour
     private GameObject m_speechPrefab;
 
     private Option[] m_Options;
+    private string[] m_Names = new string[] { };
 
     // 働き中の猫のリスト
     private Dictionary<object, Character> workingCharaList = new Dictionary<object, Character>();
@@ -1093,6 +1094,7 @@ public class CatController : MonoBehaviour
         newCharacter.transform.localPosition = pos;
         newCharacter.m_NId = (id != -1) ? id : _CreateNewCharacterID();
         newCharacter.m_NName = String.Empty;
+        if (newCharacter.m_NId < cc.m_Names.Length && cc.m_Names[newCharacter.m_NId] != null) newCharacter.m_NName = cc.m_Names[newCharacter.m_NId];
         newCharacter.charaType = _type;
         if ((_type == Character.CatType.NORMAL) &&
             (cc.m_Options.Length <= newCharacter.m_NId))
@@ -1159,6 +1161,7 @@ public class CatController : MonoBehaviour
     {
         NyankoModel model = new NyankoModel();
         model.options = _CreateOptionList();
+        model.nameList = _CreateNameList();
         model.workInfoTable = sInstance.m_WorkInfoTable;
         model.total = PlayerController.GetAllCatCount() - m_movingList.Count();
         model.movingList = m_movingList;
@@ -1562,6 +1565,8 @@ public class CatController : MonoBehaviour
 
         // 猫のオプション情報
         sInstance.m_Options = model.options;
+        // 猫の名前
+        sInstance.m_Names = model.nameList.names;
         // 引っ越し済み猫の数
         m_movedNum = model.movedNum;
         // 引っ越し中
@@ -1569,6 +1574,7 @@ public class CatController : MonoBehaviour
         if (tempMovingList.Count > 0)
         {
             List<Option> newList = new List<Option>();
+            List<string> newNames = new List<string>();
             int reIndex = 0;
             for (int i = 0; i < model.options.Length; i++)
             {
@@ -1591,10 +1597,12 @@ public class CatController : MonoBehaviour
                 else
                 {
                     newList.Add(model.options[i]);
+                    newNames.Add(i < sInstance.m_Names.Length ? sInstance.m_Names[i] : null);
                     reIndex++;
                 }
             }
             sInstance.m_Options = newList.ToArray();
+            sInstance.m_Names = newNames.ToArray();
         }
         // 猫のIDの重複を消滅し、詰めます
         FixOverlapNID(sInstance.m_WorkInfoTable, model.total);

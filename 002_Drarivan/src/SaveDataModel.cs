@@ -876,6 +876,7 @@ public class NyankoModel
     public Option[] options = new Option[] { };
     public Dictionary<string, int> workInfoTable = new Dictionary<string, int>();
     public List<int> movingList = new List<int>();
+    public NyankoNameModel nameList = new NyankoNameModel(); // 猫の名前(猫のIDの順)
 }
 
 [Serializable]
