@@ -301,25 +301,32 @@ public class FarmTests
 	}
 
 	// ---- C14 taps: a tap on a walking cat stops it for the reaction the player sees (glad, a tumble, angry or surprised; once
-	// the accessory shop stands, it turns to the player)
+	// the accessory shop stands, it turns to the player). The cats out of the house walk on: one stands on more than one cell
+	// within a minute, and no position is set invalid.
 	[Fact]
 	public void TappingACatPlaysTheReactionOfItsState()
 	{
+		int invalid = 0;
+		Application.LogCallback count = (c, s, t) => { if (c.Contains("is not valid")) invalid++; };
+		Application.logMessageReceived += count;
+		var cells = new System.Collections.Generic.Dictionary<Character, System.Collections.Generic.HashSet<Vector2Int>>();
+		int frames = 0;
+		bool walked = Host.RunUntil(() =>
+		{
+			foreach (var c in CatController.GetAllCat().Where(c => c.IsNormal() && CatController.IsFree(c)))
+				(cells.ContainsKey(c) ? cells[c] : cells[c] = new System.Collections.Generic.HashSet<Vector2Int>()).Add(MapController.sInstance.Position2NearCoord(c.transform.position));
+			// (ten seconds at least, for the positions' errors)
+			return ++frames > 300 && cells.Values.Any(v => v.Count > 1);
+		}, 1800);
+		Application.logMessageReceived -= count;
+		Assert.True(walked, "no cat walks" + Cats());
+		Assert.Equal(0, invalid);
 		// (chosen where the camera rests, brought to the middle of the screen where it walks off it, and tapped at once: the cats
 		// walk; one on its way, not jumping, and not behind a building, as the player waits for one; the message names the cats'
 		// states where none comes)
 		Rest();
-		// (a free cat off the screen stands still until the camera comes near: where none walks in sight, the player scrolls to
-		// another cat every five seconds)
 		Character cat = null;
-		int frame = 0;
-		Assert.True(Host.RunUntil(() =>
-		{
-			var cats = CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).ToList();
-			var next = ++frame % 150 == 0 && cats.Count > 0 ? cats[frame / 150 % cats.Count].transform.position : (Vector3?)null;
-			if (next != null) GameCamera.InstantMove(new Vector3(next.Value.x, next.Value.y, GameCamera.Get().transform.position.z));
-			return (cat = cats.FirstOrDefault(c => c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null;
-		}, 1800), "no cat" + Cats() + Front());
+		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 1800), "no cat" + Cats() + Front());
 		var point = Points(cat).First();
 		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);

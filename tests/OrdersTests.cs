@@ -629,8 +629,8 @@ public class OrdersTests
 
 	// ---- K35 accessories
 	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
-	// on the dress-up) keeps its name, and is dressed in it with all the cats (the all-set button asks first, its yes dresses
-	// each cat).
+	// on the dress-up) keeps its name, also after a restart, and is dressed in it with all the cats (the all-set button asks
+	// first, its yes dresses each cat).
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -664,6 +664,15 @@ public class OrdersTests
 		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
 		Assert.Equal("Tama", cat.m_NName);
 		NoExceptions();
+		// (the app sent to the background, which saves, then started again on the same data folder)
+		EngineLoop.Pause(true);
+		Host.RunFrames(30);
+		Host.Shutdown();
+		Host.Boot(System.IO.Path.GetDirectoryName(Application.persistentDataPath));
+		Assert.True(Host.RunUntil(() => Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 1500), "no restart" + IslandFixture.Log);
+		IslandFixture.Reset();
+		Assert.Contains(CatController.GetAllCat(), c => c.IsNormal() && c.m_NName == "Tama");
+		Assert.Equal(0, Host.Exceptions);
 	}
 
 	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
