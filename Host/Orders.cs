@@ -15,9 +15,11 @@ public static partial class Host
 			// Its open moves the ruby icon to the bounds of the description text.
 			d.m_DescriptionFont = Text(At(d.transform, "DescriptionFont"));
 			d.m_DescriptionFont.gameObject.AddComponent<MeshRenderer>();
-			// The buttons show the items the ruby is spent on: the one item, and every item of a skip of all the waits.
-			foreach (var path in new[] { "SkipTimeButtonList/ButtonOK/ItemSprite", "SkipTimeSingleButtonList/ButtonOK/ItemSprite" }.Concat(Enumerable.Range(0, 4).Select(i => "SkipTimeButtonList/ButtonOKAll/Items/Item" + i)))
+			// The buttons show the items the ruby is spent on: the one item, and every item of a skip of all the waits; the
+			// materials it makes up show one icon each.
+			foreach (var path in new[] { "SkipTimeButtonList/ButtonOK/ItemSprite", "SkipTimeSingleButtonList/ButtonOK/ItemSprite" }.Concat(Enumerable.Range(0, 4).Select(i => "SkipTimeButtonList/ButtonOKAll/Items/Item" + i)).Concat(Enumerable.Range(0, 4).Select(i => "ShortageItemSprites/Item" + i + "/ItemSprite")))
 				At(d.transform, path).AddComponent<exSprite>().gameObject.AddComponent<ItemIconSprite>();
+			d.m_ShortageItemSprites = d.transform.Find("ShortageItemSprites").gameObject;
 			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList" })
 				Set(d, "m_" + list, d.transform.Find(list).gameObject);
 		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "SkipTimeSingleButtonList/ButtonOK", "CloseButton");
@@ -33,9 +35,10 @@ public static partial class Host
 			// The materials short of a facility's or an event building's input: an icon each (Item_0..Item_3) with its count.
 			d.m_FacilityMaterialItems = At(d.transform, "FacilityMaterialItems").transform;
 			for (int i = 0; i < 4; i++) Text(At(ItemIcon("Item_" + i, d.m_FacilityMaterialItems).transform, "CounterBorder/CounterText"));
-			// The ruby shop button, labelled by its RubyText.
+			// The ruby shop button, labelled by its RubyText; the button that makes up what is short with rubies.
 			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
+			d.m_UseRubyButton = d.transform.Find("RubyButton").gameObject;
 		}, "AddRuby", "RubyButton", "CloseButton");
 		// An item pack sold for ruby: its items laid out, its price, and the confirmation (yes, no) of the purchase.
 		Dialog<ShopItemPackDialog>("DialogShopItemPack", d =>

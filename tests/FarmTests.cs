@@ -637,6 +637,42 @@ public class FarmTests
 		Tap(bakery);
 		Assert.Equal(bread + 1, PlayerController.GetItemCount(ItemList.BREAD));
 		Assert.Equal(exp + GameController.GetItemParam(ItemList.BREAD).ExperiencePoint, PlayerController.GetExperience());
+
+		// The cookie's caution makes up the wheat and the egg for their rubies (its ruby button, the ruby dialog's icons and
+		// OK): with one ruby too few the server refuses and, that caution and the ruby dialog closed, the island takes taps;
+		// with enough, the rubies leave the server and the cookie is made.
+		int price = GameController.GetRubyPrice(ItemList.WHEAT) + GameController.GetRubyPrice(ItemList.EGG), cookie = PlayerController.GetItemCount(ItemList.COOKIE);
+		Assert.True(price > 0);
+		var use = UIController.GetDialog<UseRubyDialog>("DialogUseRuby");
+		for (int given = price - 1; ; given++)
+		{
+			int held = -1;
+			new Drarivan.Models.Apis.AddGold { itemCount = given - Ruby() }.Request((e, r) => held = r);
+			Assert.True(Host.RunUntil(() => held >= 0, 300) && held == given, "rubies " + held);
+			Tap(bakery);
+			Assert.True(panel.gameObject.activeSelf, Front());
+			Host.Press(panel.m_MenuItemButton[bakery.m_ItemMenuList.IndexOf(ItemList.COOKIE)].transform);
+			Host.Press(panel.transform.Find("CookButton"));
+			Assert.True(Host.RunUntil(() => caution.GetState() == PanelState.OPENED, 90), Front());
+			Assert.Equal(price.ToString(), caution.m_RubyCountFont.GetComponent<TextMesh>().text);
+			Host.Press(caution.m_UseRubyButton.transform);
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == use && use.GetState() == PanelState.OPENED, 90), Front());
+			Assert.Equal(2, use.m_ShortageItemSprites.GetComponentsInChildren<ItemIconSprite>().Count(i => i.gameObject.activeSelf));
+			Host.Press(use.transform.Find("NormalButtonList/ButtonOK"));
+			if (given == price) break;
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == caution && caution.GetState() == PanelState.OPENED, 300), Front());
+			Assert.False(caution.m_UseRubyButton.activeSelf);
+			Host.Press(caution.transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == use && use.GetState() == PanelState.OPENED, 90), Front());
+			Host.Press(use.transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), Front());
+			Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT) + PlayerController.GetItemCount(ItemList.EGG));
+		}
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && bakery.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.COOKIE).WaitTime * 30) + 300), Front());
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT) + PlayerController.GetItemCount(ItemList.EGG));
+		Assert.Equal(0, Ruby());
+		Tap(bakery);
+		Assert.Equal(cookie + 1, PlayerController.GetItemCount(ItemList.COOKIE));
 		NoExceptions();
 	}
 
@@ -747,9 +783,10 @@ public class FarmTests
 		Close();
 	}
 
-	// ---- C15 customer book: on island 2 (the tram rides there), a customer's first served order clears her first rank; the
-	// book's tap opens it, her photo the detail, which takes the rank's gift from the server (the rubies come with it, its
-	// answer shown over the detail); opened again, nothing more comes; the tram rides back
+	// ---- C15 customer book: on island 2 (the tram rides there), a customer's served orders clear her first two ranks; the
+	// book's tap opens it, her photo the detail, which takes each rank's gift from the server (the rubies come with it, each
+	// answer shown in front of the detail, the second as the first closes); opened again, nothing more comes; the island
+	// takes taps and the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
@@ -761,31 +798,37 @@ public class FarmTests
 		{
 			var book = CustomerBookManager.sInstance;
 			var customer = Serve();
-			Assert.Equal(CustomerCatBookSetting.RANK.RANK1, book.GetNotReceiveAchievement(customer));
+			for (int i = 0; i < 4 && book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.RANK1; i++) Serve();
+			Assert.Equal(CustomerCatBookSetting.RANK.RANK2, book.GetNotReceiveAchievement(customer));
 			int ruby = Ruby();
 			Tap(book);
 			var dialog = UIController.GetDialog<CustomerBookDialog>("DialogCustomerBook");
 			Assert.True(Host.RunUntil(() => dialog.GetState() == PanelState.OPENED, 90), Front());
 			var photo = dialog.GetPhotoObject(customer);
 			Host.Press(photo.transform.Find("Photo"));
-			Assert.True(Host.RunUntil(() => book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.LOCK, 300), Front());
-			Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
-			// The server's answer shows over the detail (the rank taken), closed by its button.
+			// The server's answers show over the detail (a rank taken each), each closed by its button.
 			var detail = UIController.GetDialog<DialogBase>("DialogCustomerBookDetail");
 			var accept = UIController.GetDialog<DialogBase>("DialogCustomerBookAchieveAccept");
-			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == accept && accept.GetState() == PanelState.OPENED, 300), Front());
-			Assert.True(accept.transform.Find("AchieveAccept").gameObject.activeSelf);
-			Host.Press(accept.transform.Find("CloseButton"));
-			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == detail, 90), Front());
+			for (int i = 0; i < 2 && book.GetNotReceiveAchievement(customer) != CustomerCatBookSetting.RANK.LOCK; i++)
+			{
+				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == accept && accept.GetState() == PanelState.OPENED, 300), Front());
+				Assert.True(accept.transform.Find("AchieveAccept").gameObject.activeSelf);
+				Assert.True(accept.transform.position.z < detail.transform.position.z, accept.transform.position.z + " behind " + detail.transform.position.z);
+				Host.Press(accept.transform.Find("CloseButton"));
+				Assert.True(Host.RunUntil(() => accept.GetState() != PanelState.OPENED, 90), Front());
+			}
+			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == detail && detail.GetState() == PanelState.OPENED, 90), Front());
+			Assert.Equal(CustomerCatBookSetting.RANK.LOCK, book.GetNotReceiveAchievement(customer));
+			Assert.Equal(ruby + 2 * Host.Server.achievementGold, Ruby());
 
 			// The detail closed by its button, the photo pressed again.
 			Host.Press(detail.transform.Find("CloseButton"));
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
 			Host.Press(photo.transform.Find("Photo"));
 			Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
-			Assert.True(Host.RunUntil(() => Ruby() == ruby + Host.Server.achievementGold, 300), "rubies " + Ruby());
+			Assert.True(Host.RunUntil(() => Ruby() == ruby + 2 * Host.Server.achievementGold, 300), "rubies " + Ruby());
 			Close();
-			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null, Front());
+			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, Front());
 		}
 		finally
 		{
