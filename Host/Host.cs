@@ -331,7 +331,8 @@ public static partial class Host
 
 	/// <summary>
 	/// What a dialog prefab's close clip did at its end: the dialog, once its close has finished (DialogManager took it
-	/// from the front), goes inactive.
+	/// from the front), goes inactive; so does one closed behind the dialog it opened (a caution) that no stack brings back
+	/// to finish its close.
 	/// </summary>
 	public class CloseClip : MonoBehaviour
 	{
@@ -342,6 +343,7 @@ public static partial class Host
 			var dialog = GetComponent<DialogBase>();
 			bool front = Singleton<DialogManager>.I.IsForefront(dialog);
 			if (m_Front && !front && dialog.GetState() == PanelState.FINISH_CLOSE) gameObject.SetActive(false);
+			else if (!front && dialog.GetState() == PanelState.START_CLOSE && !Singleton<DialogManager>.I.HasOpenedDialog(dialog)) gameObject.SetActive(false);
 			m_Front = front;
 		}
 

@@ -668,7 +668,8 @@ public class FarmTests
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 90), Front());
 			Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT) + PlayerController.GetItemCount(ItemList.EGG));
 		}
-		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && bakery.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.COOKIE).WaitTime * 30) + 300), Front());
+		// (the caution, closed behind the ruby dialog it opened, is gone with it)
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && !caution.gameObject.activeSelf && bakery.GetCompletionItemCount() > 0, (int)(GameController.GetItemParam(ItemList.COOKIE).WaitTime * 30) + 300), Front());
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT) + PlayerController.GetItemCount(ItemList.EGG));
 		Assert.Equal(0, Ruby());
 		Tap(bakery);
