@@ -51,13 +51,15 @@ public static partial class Host
 		Add<TextureDownloader>("TextureDownloader");
 
 		var titleCamera = Add<Camera>("TitleCamera");
-		// In front of the dialogs, which the dialog manager brings forward to z -600 and nearer.
-		titleCamera.transform.position = new Vector3(0f, 0f, -1000f);
+		// In front of the dialogs, which the dialog manager brings forward to z -600 and nearer. The title and its dialogs stand
+		// where the island's UI will.
+		titleCamera.transform.position = UI_PLACE + new Vector3(0f, 0f, -1000f);
 		titleCamera.gameObject.AddComponent<TitleCamera>();
 		// The title and the dialogs over it count in the UI's pixels, as the island's UI camera does.
 		titleCamera.gameObject.AddComponent<CameraSizeSwitch>();
 
 		var title = Add<Title>("Title");
+		title.transform.position = UI_PLACE;
 		Set(title, "shootingStart", Add<ShootingStarManager>("ShootingStar", title.transform));
 		Wire(title);
 		Button("Start", title.transform, new Vector3(0f, -200f, 0f), title.gameObject);
@@ -76,6 +78,7 @@ public static partial class Host
 		Set(title, "fallObjectsWhenGameStart", new[] { new Title.FallObjectInfo { obj = bootUI, clip = new AnimationClip(), hideDisplay = true } });
 
 		var agreement = Add<AgreementDialog>("DialogAgreement");
+		agreement.transform.position = UI_PLACE;
 		agreement.AgreeButtonBoxCollider = Button("AgreeButton", agreement.transform, new Vector3(200f, 0f, 0f), agreement.gameObject);
 		agreement.AgreeButton = agreement.AgreeButtonBoxCollider.gameObject.AddComponent<exSpriteBorder>();
 		Button("CheckBox", agreement.transform, new Vector3(-200f, 0f, 0f), agreement.gameObject);

@@ -16,10 +16,11 @@ public static partial class Host
 		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
 		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
 		Dialog<BuyEventFacilityTicketDialog>("DialogBuyEventFacilityTicket", null, "ButtonOK", "CloseButton");
-		// ---- 28 a point event's news (its page loads once the server has the event's points) and the explorer event's notice
-		// of a target reached.
+		// ---- 28 a point event's news (its page loads once the server has the event's points) and the explorer and flower
+		// events' notice of a target reached (one notice class, closed by its button).
 		Dialog<EventNewsDialog>("DialogEventNews", d => d.m_WebViewViewportLandscape = new MarginSet(), "CloseButton");
 		Dialog<ExplorerPointEventDialog>("DialogExplorerPointEvent", null, "CloseButton");
+		Dialog<ExplorerPointEventDialog>("DialogFlowerPointEvent", null, "CloseButton");
 		// A bubble: its text, its background, its next mark and the box the player presses to go on.
 		foreach (var name in s_Speeches)
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>

@@ -13,17 +13,20 @@ using Object = UnityEngine.Object;
 
 public static partial class Host
 {
+	// Where the UI stands, the title's and the island's alike: a dialog kept from the title keeps its place on the island.
+	static readonly Vector3 UI_PLACE = new Vector3(100000f, 0f, 0f);
+
 	// ---- game_newIsland (SwitchFriendIsland reloads the same island scene)
 	static void BuildIsland()
 	{
 		// The UI stands apart from the island (Unity keeps them on their own layers): a ray of one camera meets only its own.
 		var ui = new GameObject("UI");
-		ui.transform.position = new Vector3(100000f, 0f, 0f);
+		ui.transform.position = UI_PLACE;
 		var uiCamera = Add<Camera>("UICamera");
 		uiCamera.gameObject.AddComponent<UICamera>();
 		// The UI counts in pixels: the scene's UI camera takes its size from the screen's aspect (500 on a wide screen).
 		uiCamera.gameObject.AddComponent<CameraSizeSwitch>();
-		uiCamera.transform.position = new Vector3(100000f, 0f, -1000f);
+		uiCamera.transform.position = UI_PLACE + new Vector3(0f, 0f, -1000f);
 		var gameCamera = Add<Camera>("GameCamera");
 		gameCamera.tag = "MainCamera";
 		gameCamera.gameObject.AddComponent<GameCamera>();
@@ -33,11 +36,15 @@ public static partial class Host
 		var game = new GameObject("Game");
 
 		// The parts of the UI prefab the code finds by path.
-		foreach (var path in new[] { "DefaultUI/Ruby", "DefaultUI/UIUpgradeEvent" })
+		foreach (var path in new[] { "DefaultUI/Ruby", "DefaultUI/EventCurrency", "DefaultUI/UIUpgradeEvent" })
 			At(ui.transform, path);
 		Wire(Text(At(ui.transform, "DefaultUI/Money")).gameObject.AddComponent<MoneyCounterManager>());
 		Wire(Text(At(ui.transform, "DefaultUI/CatCoin")).gameObject.AddComponent<CatCoinCounterManager>());
-		Wire(Text(At(ui.transform, "DefaultUI/EventCurrency")).gameObject.AddComponent<EventCurrencyCounterManager>());
+		// The event currency's frame (UIController.m_EventCurrency) with its counter and, below, its icon: the game shows, hides
+		// and fills it while an event runs and flies the flower points into it. It stands beside the HUD's buttons, whose
+		// settings show DefaultUI/EventCurrency for the PKids trade alone.
+		var eventCurrency = Text(At(ui.transform, "EventCurrencyFrame")).gameObject;
+		Wire(eventCurrency.AddComponent<EventCurrencyCounterManager>());
 		Wire(At(ui.transform, "UIFishingFight").AddComponent<FishingFightUI>());
 		Wire(At(ui.transform, "FishingPopUp").AddComponent<FishingPopup>());
 		At(ui.transform, "FishingCollider").AddComponent<ButtonManager>();
@@ -90,7 +97,9 @@ public static partial class Host
 		shutter.m_ItemInformation = Wire(Add<ShutterItemInfomation>("ItemInformation", shutter.transform), false);
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
+		uic.m_EventCurrency = eventCurrency.AddComponent<exSpriteBorder>();
 		Wire(uic);
+		uic.m_EventCurrencyIcon.transform.SetParent(eventCurrency.transform, false);
 		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.
 		var hud = At(ui.transform, "DefaultUI").transform;
 		string[] huds = { "SHOP", "PresentBox", "OrderLine", "MyIslandMenu", "Ruby/AddRuby", "Money/AddMoney" };

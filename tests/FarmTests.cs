@@ -424,8 +424,8 @@ public class FarmTests
 
 	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary;
 	// a kind's first harvest shows its notice. While the flower point event runs (from the flower beds' level) each harvest
-	// counts its flower's points, and the event board's tap sends them to the server, which gives the present of the target
-	// they reached.
+	// counts its flower's points (its notice at a target reached, its HUD counter), and the event board's tap sends them to the
+	// server, which gives the present of the target they reached.
 	[Fact]
 	public void ASeededBedBloomsIntoADrawnFlowerThatTheHarvestGives()
 	{
@@ -459,6 +459,11 @@ public class FarmTests
 		Assert.False(FlowerBedController.I.IsFirstGet(flower));
 		Assert.Equal(FlowerBedManager.GrowState.NONE, bed.m_GrowState);
 		NewFlower(flower);
+		// (its point reaches the first target, 1: the event's notice, closed by its button)
+		var notice = UIController.GetDialog<DialogBase>("DialogFlowerPointEvent");
+		Assert.True(Host.RunUntil(() => notice.GetState() == PanelState.OPENED, 300), "no notice at " + saved.point + Front());
+		Host.Press(notice.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !notice.gameObject.activeSelf && TouchController.m_TouchableFlag, 300), Front());
 		// The good seed blooms into the pink flower (the server's one weight for it).
 		const ItemList good = ItemList.FLORISTSEEDSPRINGGOOD;
 		PlayerController.AddItemCount(good, 1);
@@ -483,6 +488,11 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => box.m_PresentList.list.Count(p => p.nm == present) > boxed, 300), Front());
 		Host.Press(news.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !news.gameObject.activeSelf && TouchController.m_TouchableFlag, 300), Front());
+		// The HUD's event frame, refreshed by the next level-up, shows the points on its counter.
+		BuildTests.LevelUp(1);
+		var frame = UIController.sInstance.m_EventCurrency;
+		Assert.True(frame.gameObject.activeInHierarchy);
+		Assert.Equal(saved.point.ToString(), frame.GetComponentInChildren<EventCurrencyCounterManager>().GetComponent<TextMesh>().text);
 		PlayerController.SetLevel(level);
 
 		// The dictionary, bought and tapped, shows the flower; its photo opens the detail, which takes the first harvest's

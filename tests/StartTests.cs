@@ -397,7 +397,7 @@ public class StartTestsOnTheirOwnStarts
 
 	// ---- The title: the player reads the agreement's terms and agrees, then opens the settings and the energy saving from
 	// the title's buttons; the start's login bonus, asked as the title opens, finds the server down: the island shows the
-	// no-connection notice, whose OK lets the held tutorial go on
+	// no-connection notice, whose OK lets the held tutorial go on; on the island the same settings and web view take presses
 	[Fact]
 	public void TheTitlesSettingsAndEnergySavingOpenOverTheTitleAndKeepTheirSwitches()
 	{
@@ -447,6 +447,12 @@ public class StartTestsOnTheirOwnStarts
 		StartTests.Press("DialogNetworkNoConnection", "OKButton");
 		Assert.True(Host.RunUntil(() => !open("DialogNetworkNoConnection"), 300), IslandFixture.Log);
 		Assert.False(TutorialLine.StopTutorialByNews);
+		// The settings and the web view, made over the title, stand on the island's screen: its Config's Help and close buttons.
+		IslandFixture.PassTutorial();
+		StartTests.OpenConfig();
+		StartTests.Press("DialogConfig", "TopGroup/HelpButton");
+		StartTests.Close("DialogWebView");
+		StartTests.Close("DialogConfig");
 		Stop();
 	}
 
