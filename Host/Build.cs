@@ -269,6 +269,13 @@ public static partial class Host
 			deco.FacilityDecoID = row.ObjectName;
 			deco.LevelObject = Enumerable.Range(0, 4).Select(i => Add<exSprite>("Level_" + i, item.transform)).ToArray();
 			deco.TraceParticlePrefab.AddComponent<ParticleEmitter>();
+			// The products it holds (up to its highest level's stack), the icon a collected one sends to the shutter, its
+			// experience stars.
+			deco.CompleteItemSetting.prefab = EngineLoop.BuildAsset(() => new GameObject("CompletionItem", typeof(exSprite))).GetComponent<exSprite>();
+			deco.CompleteItemSetting.box = item.transform;
+			deco.CompleteItemSetting.positions = Enumerable.Range(0, 10).Select(i => new Vector3(i * 0.5f, 0f, -0.1f)).ToList();
+			deco.GetItemPrefab = GetItemIcon();
+			deco.ExpStarList = ExpStars(item.transform);
 		}
 		// A star rock: its present, shown once it is broken, is the server's (a new one draws its own from the master's
 		// list); the item of it that the player taps, in front of the rock.

@@ -405,6 +405,12 @@ public static partial class Host
 		return star.gameObject;
 	}
 
+	// The three experience stars of a building that shows one as it gives a product, each playing its first clip as it shows.
+	static GameObject[] ExpStars(Transform parent)
+	{
+		return Enumerable.Range(0, 3).Select(i => { var go = ExpStar("ExpStar" + i); go.GetComponent<ClipEnd>().m_OnEnable = true; go.transform.SetParent(parent, false); go.SetActive(false); return go; }).ToArray();
+	}
+
 	// Clips of the object (a few frames long) that send the method at their end, as OnClipEnd's one clip does.
 	static void ClipsEnd(GameObject go, string method, params string[] clips)
 	{
@@ -457,7 +463,7 @@ public static partial class Host
 			animal.gameObject.SetActive(false);
 		}
 		shed.m_CompletionItem = Enumerable.Range(0, shed.m_AnimalMax[kind]).Select(i => { var go = Add<exSprite>("CompletionItem" + i, item.transform).gameObject; go.SetActive(false); return go; }).ToArray();
-		shed.m_ExpStarList = Enumerable.Range(0, 3).Select(i => { var go = ExpStar("ExpStar" + i); go.transform.SetParent(item.transform, false); go.SetActive(false); return go; }).ToArray();
+		shed.m_ExpStarList = ExpStars(item.transform);
 		shed.m_GetItem = GetItemIcon();
 		Set(shed, "points", new[] { new Vector2(-1f, 1f), new Vector2(1f, 1f), new Vector2(0f, 2f), new Vector2(-1f, 2f), new Vector2(1f, 2f), new Vector2(0f, 3f) });
 	}

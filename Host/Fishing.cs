@@ -443,8 +443,11 @@ public static partial class Host
 	public class ClipEnd : MonoBehaviour
 	{
 		public string m_Clip, m_Event;
-		public bool m_Scale;
+		public bool m_Scale, m_OnEnable;
 		bool m_Playing;
+
+		// (a clip played by default as its object shows, as a shed's experience star's)
+		void OnEnable() { if (m_OnEnable) GetComponent<Animation>().Play(m_Clip); }
 
 		void LateUpdate()
 		{

@@ -336,8 +336,17 @@ public class FarmTests
 		// walk; one on its way, not jumping, and not behind a building, as the player waits for one; the message names the cats'
 		// states where none comes)
 		Rest();
+		// (a free cat off the screen stands still until the camera comes near: where none walks in sight, the player scrolls to
+		// another cat every five seconds)
 		Character cat = null;
-		Assert.True(Host.RunUntil(() => (cat = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsNormal() && c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null, 1800), "no cat" + Cats() + Front());
+		int frame = 0;
+		Assert.True(Host.RunUntil(() =>
+		{
+			var cats = CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).ToList();
+			var next = ++frame % 150 == 0 && cats.Count > 0 ? cats[frame / 150 % cats.Count].transform.position : (Vector3?)null;
+			if (next != null) GameCamera.InstantMove(new Vector3(next.Value.x, next.Value.y, GameCamera.Get().transform.position.z));
+			return (cat = cats.FirstOrDefault(c => c.State == CharacterState.Walk && c.GetComponent<CharacterAnimeManager>().CurrentAnime == CharaAnime.Walk && InSight(c))) != null;
+		}, 1800), "no cat" + Cats() + Front());
 		var point = Points(cat).First();
 		var anime = cat.GetComponent<CharacterAnimeManager>();
 		EngineLoop.FeedMouse(point, true, false);
@@ -437,6 +446,8 @@ public class FarmTests
 		Assert.Equal(eggs + 1, PlayerController.GetItemCount(ItemList.EGG));
 		Assert.Equal(exp + GameController.GetItemParam(ItemList.EGG).ExperiencePoint, PlayerController.GetExperience());
 		Assert.Equal(AnimalManager.AnimalState.NONE, hen.m_State);
+		// (the egg's experience star fades and frees its place for the next egg's)
+		Assert.True(Host.RunUntil(() => coop.m_ExpStarList.All(s => !s.activeSelf), 150), "the star stays");
 		NoExceptions();
 	}
 
