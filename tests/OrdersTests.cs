@@ -430,8 +430,10 @@ public class OrdersTests
 			{
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
 				PlayerController.AddItemCount(ItemList.CARROT, 5);
-				// A customer comes off the cruise ship and waits for the order.
-				Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
+				// A customer comes off the cruise ship and waits for the order (unless a new customer comes first, whom an
+				// island-2 job before this one may have brought near: she is welcomed below).
+				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
+				if (Singleton<WelComeManager>.I.CheckNewCustomer()) return;
 				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
