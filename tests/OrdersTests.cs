@@ -666,7 +666,9 @@ public class OrdersTests
 		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
 		Assert.Equal("Tama", cat.m_NName);
 		NoExceptions();
-		// (the app sent to the background, which saves, then started again on the same data folder)
+		// (the app sent to the background, which saves, then started again on the same data folder; once the renamed cat is
+		// back from any work in a building)
+		Host.RunUntil(() => CatController.IsFree(cat), 3600);
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		Host.Shutdown();
