@@ -324,10 +324,14 @@ public class FarmTests
 		int frames = 0;
 		bool walked = Host.RunUntil(() =>
 		{
-			foreach (var c in CatController.GetAllCat().Where(c => c.IsNormal() && CatController.IsFree(c)))
+			var free = CatController.GetAllCat().Where(c => c.IsNormal() && CatController.IsFree(c)).ToList();
+			// (a free cat off the screen stands still: the player scrolls to another cat every five seconds)
+			var next = ++frames % 150 == 0 && free.Count > 0 ? free[frames / 150 % free.Count].transform.position : (Vector3?)null;
+			if (next != null) GameCamera.InstantMove(new Vector3(next.Value.x, next.Value.y, GameCamera.Get().transform.position.z));
+			foreach (var c in free)
 				(cells.ContainsKey(c) ? cells[c] : cells[c] = new System.Collections.Generic.HashSet<Vector2Int>()).Add(MapController.sInstance.Position2NearCoord(c.transform.position));
 			// (ten seconds at least, for the positions' errors)
-			return ++frames > 300 && cells.Values.Any(v => v.Count > 1);
+			return frames > 300 && cells.Values.Any(v => v.Count > 1);
 		}, 1800);
 		Application.logMessageReceived -= count;
 		Assert.True(walked, "no cat walks" + Cats());
