@@ -195,7 +195,8 @@ public static partial class Host
 		var baitButtons = new ButtonManager[FISHING_BUTTONS];
 		for (int i = 0; i < baitButtons.Length; i++)
 		{
-			baitButtons[i] = Button("Bait_" + i, baits.transform, new Vector3(i * 150f - 200f, 0f, 0f), baits.gameObject).GetComponent<ButtonManager>();
+			// (no release method: the pop-up's Open wires their press)
+			baitButtons[i] = Button("Bait_" + i, baits.transform, new Vector3(i * 150f - 200f, 0f, 0f), baits.gameObject, "").GetComponent<ButtonManager>();
 			Icon(At(baitButtons[i].transform, "Item"));
 			Text(At(baitButtons[i].transform, "Count"));
 		}

@@ -297,12 +297,25 @@ public class FishingTests
 		var point = FishingController.sInstance.m_FishingPoint;
 		Assert.True(point.gameObject.activeInHierarchy);
 		Rod(ItemList.FISHINGROD1);
-		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
-		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
+		var ui = GameObject.Find("UI").transform;
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, -PlayerController.GetItemCount(ItemList.FISHBAIT14));
 
 		Host.Press(point.bucket.transform);
 		Assert.True(Shown("FishingPopUp"), "bait pop-up" + IslandFixture.Log);
-		Host.Press(GameObject.Find("UI").transform.Find("FishingPopUp/Bait_0"));
+		// With no bait, a bait pressed brings its caution; closed by its button, it stays closed and the island takes taps, also
+		// the second time (the caution made before); then the pop-up takes the bait given.
+		for (int i = 0; i < 2; i++)
+		{
+			Host.Press(ui.Find("FishingPopUp/Bait_0"));
+			Assert.True(Host.RunUntil(() => Shown("DialogCaution"), 60), "caution" + IslandFixture.Log);
+			Host.Press(ui.Find("DialogCaution/CloseButton"));
+			Assert.True(Host.RunUntil(() => !Shown("DialogCaution"), 90), "caution closed");
+			Host.RunFrames(10);
+			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, "in front " + Singleton<DialogManager>.I.ForefrontPanel);
+		}
+		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
+		Host.Press(ui.Find("FishingPopUp/Bait_0"));
 		Assert.False(Shown("FishingPopUp"));
 		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => point.transform.Find("FishManager").childCount > 0, 60), "fish" + IslandFixture.Log);
