@@ -270,16 +270,16 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
-	internal static void Plant(FieldManager field)
+	// The empty field's tap opens the pop-up; the seed of the crop (wheat, else the one given) dragged onto it is planted.
+	internal static void Plant(FieldManager field, ItemList crop = ItemList.WHEAT)
 	{
-		PlayerController.AddItemCount(ItemList.WHEAT, 1);
-		int wheat = PlayerController.GetItemCount(ItemList.WHEAT);
-		// The empty field's tap opens the pop-up; the wheat seed dragged onto it is planted.
+		PlayerController.AddItemCount(crop, 1);
+		int seeds = PlayerController.GetItemCount(crop);
+		// The empty field's tap opens the pop-up; the seed dragged onto it is planted.
 		Tap(field);
 		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "field " + field.m_State + Front());
-		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find("WHEAT"), field);
-		Assert.Equal(wheat - 1, PlayerController.GetItemCount(ItemList.WHEAT));
+		Drag(UIController.sInstance.m_HarvestPopUp.transform.Find(crop.ToString()), field);
+		Assert.Equal(seeds - 1, PlayerController.GetItemCount(crop));
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 	}
 

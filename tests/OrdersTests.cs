@@ -341,6 +341,12 @@ public class OrdersTests
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
 		// opened it at level 3, when the island fixture levelled up).
 		Level(5);
+		// The carrots every order asks for: none held; one planted on a field from the harvest pop-up (its seed given)
+		// grows meanwhile.
+		PlayerController.SetItemCount(ItemList.CARROT, 0);
+		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State != FieldManager.FieldState.GROWING).OrderBy(f => f.m_State).First();
+		if (field.m_State == FieldManager.FieldState.FINISH) FarmTests.Tap(field);
+		FarmTests.Plant(field, ItemList.CARROT);
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
 		var hud = Hud("DefaultUI/OrderLine");
 		Vector3 place = hud.position;
@@ -350,19 +356,28 @@ public class OrdersTests
 		var card = list.m_Island1List[ShopLineManager.sInstance.m_VisitCats.FindIndex(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)];
 		int orderId = card.m_OrderId;
 		var order = GameController.sInstance.m_OrderList.Param[orderId];
-		// Mistake: none of the first asked item held.
-		PlayerController.SetItemCount(order.Order_0, 0);
+		// Mistake: no carrot held. Its slot's hint opens the caution, whose ruby button and the ruby dialog's OK make the
+		// carrots up for their rubies, which leave the server.
+		int price = Asked(order, ItemList.CARROT) * GameController.GetRubyPrice(ItemList.CARROT), ruby = AddRuby(price);
+		Assert.True(price > 0);
 		long money = PlayerController.GetMoney();
 		var shop = PressFor<ShopOrderDialog>(OnCard(card, "ButtonOK"), "DialogShopOrder");
-		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount[0].m_HintButton.transform, "DialogCaution");
-		Close(caution);
+		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount.First(s => s.m_Item == ItemList.CARROT).m_HintButton.transform, "DialogCaution");
+		Assert.Equal(price.ToString(), caution.m_RubyCountFont.text);
+		var use = PressFor<UseRubyDialog>(caution.m_UseRubyButton.transform, "DialogUseRuby");
+		Host.Press(use.transform.Find("NormalButtonList/ButtonOK"));
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.CARROT) == Asked(order, ItemList.CARROT), 300), "carrots " + PlayerController.GetItemCount(ItemList.CARROT) + IslandFixture.Log);
+		Assert.Equal(ruby - price, Ruby());
 		Close(shop);
 		Assert.Equal(money, PlayerController.GetMoney());
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.Equal(place, hud.position);
 
+		// The carrot, ripe, is harvested by a tap: two more.
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(ItemList.CARROT).WaitTime * 30) + 60), "field " + field.m_State);
+		FarmTests.Tap(field);
+		Assert.Equal(Asked(order, ItemList.CARROT) + 2, PlayerController.GetItemCount(ItemList.CARROT));
 		PlayerController.AddItemCount(ItemList.WHEAT, 5);
-		PlayerController.AddItemCount(ItemList.CARROT, 5);
 		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT), shown = PlayerController.GetDummyMoney();
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
