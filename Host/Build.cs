@@ -246,7 +246,7 @@ public static partial class Host
 		popUp.gameObject.SetActive(false);
 	}
 
-	// A tree's, a rock's, a decoration's or the goddess statue's blank art: the touch code reads the touch texture under a
+	// A tree's, a rock's, a (facility) decoration's or the goddess statue's blank art: the touch code reads the touch texture under a
 	// tap; its middle fifth (the trunk, the stone, the figure) is touchable, the sides (where the neighbours' rects
 	// overlap) let taps through to what stands behind.
 	static Texture2D s_ObstacleTouchTexture;
@@ -305,7 +305,8 @@ public static partial class Host
 			if (touch != null) Set(goddess, "m_FieldCautionText", touch.m_FieldCautionText);
 		}
 		if (item.GetComponent<ObstacleTreeManager>() == null && item.GetComponent<RockManager>() == null && goddess == null
-			&& row.ShopType != ShopType.DECORATION && row.ShopType != ShopType.CDP_MAIN) return;
+			&& row.ShopType != ShopType.DECORATION && row.ShopType != ShopType.CDP_MAIN
+			&& row.ShopType != ShopType.PRODUCT_MAIN && row.ShopType != ShopType.PRODUCT_SUB) return;
 		if (s_ObstacleTouchTexture == null)
 		{
 			s_ObstacleTouchTexture = new Texture2D(5, 1, TextureFormat.ARGB32, false);

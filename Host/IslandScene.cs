@@ -79,6 +79,8 @@ public static partial class Host
 		var uic = Add<UIController>("UIController", ui.transform);
 		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
+		// A facility deco's part of it: an icon for each of its subs on the islands (three at most), shown by the meter.
+		uic.m_GrowMeter.m_FacilityDecoIcon = Enumerable.Range(1, 3).Select(i => Add<exSprite>("SubDeco" + i, uic.m_GrowMeter.m_FacilityDecoRoot.transform)).ToArray();
 		// Its ruby button skips the time of what the meter shows. The meter comes up 100 to the left of the tap and 20 below
 		// it (UI units): the button stands where the player tapped.
 		Button(uic.m_GrowMeter.m_ShortageButton, uic.m_GrowMeter.gameObject, "ButtonPressed").transform.localPosition = new Vector3(100f, 20f, 0f);

@@ -341,7 +341,8 @@ public class BuildTests
 
 	// ---- facility deco: its sub bought (the merchant's help button shows the hint, closed by its press) and placed; the
 	// main placed from the box rises to level 1 with the sub on the island, and its level-up dialog closes by its press; each
-	// further sub raises it a level, up to 3 with the second level-up dialog
+	// further sub raises it a level, up to 3 with the second level-up dialog; tapped, it shows its meter, whose ruby skip makes
+	// its product, collected by a tap
 	[Fact]
 	public void AFacilityDecoPlacedWithItsSubRisesALevelAndShowsItsLevelUpDialog()
 	{
@@ -383,6 +384,25 @@ public class BuildTests
 			Host.Press(levelUp.Find("CloseButton"));
 			Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
 		}
+		// Tapped, it shows its meter with an icon a sub; the meter's ruby button and the ruby dialog's OK make its product at
+		// once (for ruby the server takes), which a further tap collects, with its experience
+		var meter = UIController.sInstance.m_GrowMeter;
+		FarmTests.Tap(main);
+		Assert.True(meter.gameObject.activeSelf && meter.m_FacilityDecoMain == main, "no meter" + IslandFixture.Log);
+		Assert.Equal(3, meter.m_FacilityDecoIcon.Count(i => i.gameObject.activeSelf));
+		int ruby = AddGold(20);
+		Host.Press(meter.m_ShortageButton.transform);
+		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");
+		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), "no ruby dialog" + IslandFixture.Log);
+		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK" && b.gameObject.activeInHierarchy).transform);
+		Assert.True(Host.RunUntil(() => main.GetCompletionItemCount() == 1, 120), "not made" + IslandFixture.Log);
+		Assert.True(AddGold(0) < ruby);
+		Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
+		int cookies = PlayerController.GetItemCount(ItemList.COOKIE), exp = PlayerController.GetExperience();
+		FarmTests.Tap(main);
+		Assert.Equal(cookies + 1, PlayerController.GetItemCount(ItemList.COOKIE));
+		Assert.Equal(0, main.GetCompletionItemCount());
+		Assert.True(PlayerController.GetExperience() > exp);
 		NoExceptions();
 	}
 
