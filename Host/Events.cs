@@ -103,6 +103,7 @@ public static partial class Host
 		Set(view, "m_currencyIcon", ItemIcon("Currency", view.transform));
 		var mannequin = Add<ExchangeMannequin>("Mannequin", view.transform);
 		var cat = CharaPrefab();
+		cat.GetComponent<Character>().SetStartState(CharacterState.UIShopStop);
 		cat.transform.SetParent(mannequin.transform, false);
 		Set(mannequin, "m_NormalCharacter", cat.GetComponent<Character>());
 		Set(mannequin, "m_NormalCharacterAccessoryManager", cat.GetComponent<CharacterAccessoryManager>());

@@ -105,6 +105,7 @@ public static partial class Host
 		{
 			Set(d, "m_NameInput", Keys(d, "InputName"));
 			var cat = CharaPrefab();
+			cat.GetComponent<Character>().SetStartState(CharacterState.UIShopStop);
 			cat.transform.SetParent(d.transform, false);
 			Set(d, "m_UICharacterAccessory", cat.GetComponent<CharacterAccessoryManager>());
 		}, "InputName", "OKButton", "CloseButton");
@@ -121,21 +122,9 @@ public static partial class Host
 		}, "PurchaseButton", "CancelButton", "CloseButton");
 		// Each accessory on sale: its WearAccessoryInfo and the one Accessory it puts on, both named after the item.
 		foreach (var row in DataRows("items-orders").Where(r => r["ShopType"] == "ACCESSORIES_BUYABLE"))
-		{
-			string name = row["ObjectName"];
-			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
-			{
-				var wear = new GameObject(name).AddComponent<WearAccessoryInfo>();
-				var accessory = wear.gameObject.AddComponent<Accessory>();
-				accessory.part = name.StartsWith("CLHEAD") ? AccessoryPart.HEAD : AccessoryPart.BODYUP;
-				accessory.wearAccessoryInfo = wear;
-				accessory.drawObjectTable = new GameObject[0];
-				accessory.m_BaseTransformName = AccessoryBase;
-				wear.AccessoryList.Add(accessory);
-				Set(wear, "m_AccessoryParts", new List<AccessoryPart> { accessory.part });
-				return wear.gameObject;
-			}));
-		}
+			AccessoryResource(row["ObjectName"], row["ObjectName"]);
+		// The helmet a digging cat wears (ExplorerManager), no item; its accessory has the name the cave takes off again.
+		AccessoryResource("CLHEADEXPLORERHELMETDUMMY", "HEADEXPLORERHELMETDUMMY");
 		// What the server answered to a customer's rank reward in the customer book: taken, taken before, or no answer.
 		Dialog<CustomerBookAchieveAcceptDialog>("DialogCustomerBookAchieveAccept", d => AddChildren(d.transform, "MessageText:T AchieveAccept AchieveExist AchieveNetworkError"), "CloseButton");
 		// The present a customer adds to a filled order, shown over the order.
@@ -169,6 +158,29 @@ public static partial class Host
 	// The frames an accessory takes from the cat it is worn on: one placement for every frame of the cat.
 	const string AccessoryBase = "Nyanko";
 
+	// An accessory's resource: its WearAccessoryInfo with an Accessory (put on by name), and the Accessory it lists, an asset
+	// of its own that points back to it (so a worn clone's info is the resource's, not the clone itself).
+	static void AccessoryResource(string name, string accessoryName)
+	{
+		EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
+		{
+			var wear = new GameObject(name).AddComponent<WearAccessoryInfo>();
+			Func<GameObject, Accessory> accessory = go =>
+			{
+				var a = go.AddComponent<Accessory>();
+				a.part = name.StartsWith("CLHEAD") ? AccessoryPart.HEAD : AccessoryPart.BODYUP;
+				a.wearAccessoryInfo = wear;
+				a.drawObjectTable = new GameObject[0];
+				a.m_BaseTransformName = AccessoryBase;
+				return a;
+			};
+			accessory(wear.gameObject);
+			wear.AccessoryList.Add(accessory(new GameObject(accessoryName)));
+			Set(wear, "m_AccessoryParts", new List<AccessoryPart> { wear.AccessoryList[0].part });
+			return wear.gameObject;
+		}));
+	}
+
 	static void BuildAccessoryShop(AccessoryShopDialog d)
 	{
 		var scroll = At(d.transform, "ScrollObj");
@@ -189,7 +201,9 @@ public static partial class Host
 		Set(d, "m_Prefabs", new AccessoryDialogBase.Prefabs { AccessoryMannequin = Mannequin(d), CoordinateShelf = coordinate, RecommendShelf = shelf("RecommendShelf"), HeadShelf = shelf("HeadShelf"), FaceShelf = shelf("FaceShelf"), BodyShelf = shelf("BodyShelf") });
 		Set(d, "m_Badges", new AccessoryDialogBase.Badges { Coordinate = At(scroll.transform, "Coordinate"), Recommend = At(scroll.transform, "Recommend"), Head = At(scroll.transform, "Head"), Face = At(scroll.transform, "Face"), Body = At(scroll.transform, "Body") });
 		// The cat being dressed, shown in the fitting room.
+		// (it stands still in its shop pose: no work that would send it to the island's cats)
 		var cat = CharaPrefab();
+		cat.GetComponent<Character>().SetStartState(CharacterState.UIShopStop);
 		cat.transform.SetParent(d.transform, false);
 		Set(d, "m_UICharacter", cat.GetComponent<Character>());
 		Set(d, "m_UICharacterAccessory", cat.GetComponent<CharacterAccessoryManager>());
@@ -211,7 +225,10 @@ public static partial class Host
 		return EngineLoop.BuildAsset(() =>
 		{
 			var mannequin = new GameObject("Mannequin").AddComponent<AccessoryMannequin>();
+			// (in its shop pose, with no collider of its own over the mannequin's button)
 			var cat = CharaPrefab();
+			cat.GetComponent<Character>().SetStartState(CharacterState.UIShopStop);
+			cat.GetComponent<BoxCollider>().enabled = false;
 			cat.transform.SetParent(mannequin.transform, false);
 			Set(mannequin, "m_NormalCharacter", cat.GetComponent<Character>());
 			Set(mannequin, "m_NormalCharacterAccessoryManager", cat.GetComponent<CharacterAccessoryManager>());

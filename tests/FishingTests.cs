@@ -124,8 +124,14 @@ public class FishingTests
 		var camera = GameCamera.Get();
 		GameCamera.InstantMove(new Vector3(digger.transform.position.x, digger.transform.position.y + camera.orthographicSize / 2f, camera.transform.position.z));
 		var view = camera.transform.position;
+		// (the digging cat's helmet is found)
+		int missing = 0;
+		Application.LogCallback count = (c, s, t) => { if (c.Contains("prefab isn't found")) missing++; };
+		Application.logMessageReceived += count;
 		Dig(digger, ItemList.EXPLORERSCOOP);
 		Dig(digger, ItemList.EXPLORERSCOOPGOOD);
+		Application.logMessageReceived -= count;
+		Assert.Equal(0, missing);
 		Assert.Equal(view, camera.transform.position);
 	}
 

@@ -632,7 +632,8 @@ public class OrdersTests
 	// ---- K35 accessories
 	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
 	// on the dress-up) keeps its name, also after a restart, and is dressed in it with all the cats (the all-set button asks
-	// first, its yes dresses each cat).
+	// first, its yes dresses each cat). The dress-up's own cats stay in it (the island's cats are the player's), and the
+	// renamed cat dresses up again. The shop, once, and the cat in it are there after the restart.
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -665,16 +666,21 @@ public class OrdersTests
 		Assert.Equal(count + 1, PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1));
 		Assert.True(CatController.GetAllCat().Where(c => c.IsNormal() && c.gameObject.activeInHierarchy).All(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")), "not all dressed");
 		Assert.Equal("Tama", cat.m_NName);
+		shop = Closet(c => c == cat);
+		TryOn(shop);
+		Close(shop);
+		Assert.Equal(PlayerController.GetAllCatCount(), CatController.GetAllCat().Count);
 		NoExceptions();
-		// (the app sent to the background, which saves, then started again on the same data folder; once the renamed cat is
-		// back from any work in a building)
-		Host.RunUntil(() => CatController.IsFree(cat), 3600);
+		// (the app sent to the background, which saves, then started again on the same data folder, the renamed cat on its
+		// way out of the shop)
 		EngineLoop.Pause(true);
 		Host.RunFrames(30);
 		Host.Shutdown();
 		Host.Boot(System.IO.Path.GetDirectoryName(Application.persistentDataPath));
 		Assert.True(Host.RunUntil(() => Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 1500), "no restart" + IslandFixture.Log);
 		IslandFixture.Reset();
+		Assert.Single(GameController.GetAmuseTransforms(), t => t.name == "ACCESSORYSHOP");
+		Assert.True(AccessoryUtil.IsShopReady(), "the shop is not ready");
 		Assert.Contains(CatController.GetAllCat(), c => c.IsNormal() && c.m_NName == "Tama");
 		Assert.Equal(0, Host.Exceptions);
 	}

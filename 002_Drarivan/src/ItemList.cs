@@ -7,13 +7,14 @@ using UnityEngine;
 /// (33 RUBY, 39 EXTENDSHOP, 47..50 the products of the four animal sheds, 1135 FLOWERBED, 1141 the default flower bed seed,
 /// 1243 EXPLORERCAVE, 1917, 2228, 2371), as do the first map's objects that it places by id (13 FIELD, 14 CHICKENCOOP,
 /// 38 ROCK, 43 ROCKSTAR, 223 FLOWERPINK, 377 GODDESSSTATUES, 411 SLOPE); the other ids it names (16, 17, 31, 32, 34, 35,
-/// 135, 231, 232, 2381) are left free for the items of the tables.
+/// 135, 231, 232, 2381) are left free for the items of the tables. 1, 2 and 3 are the save's ground codes on the map grid
+/// (SaveDataManager m_MapIdEncodingTable): no placeable item holds them.
 /// </summary>
 public enum ItemList
 {
 	NONE = -1,
 	WHEAT = 0,
-	ACCESSORYSHOP = 1,
+	ACCESSORYSHOP = 546,
 	ADZUKI = 2,
 	ALMOND = 3,
 	ALMONDTREE = 4,
