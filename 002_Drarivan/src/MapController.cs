@@ -263,7 +263,8 @@ public class MapController : MonoBehaviour
 
 	/// <summary>
 	/// Sets the edge x edge square from coord (its lowest corner) to the object type, or the tile type for a tile;
-	/// -1 frees it. The object is remembered at each cell.
+	/// -1 frees it. The object is remembered at each cell. Its other cells hold the type negated: the save leaves them out,
+	/// so that a load makes the object once, at its corner.
 	/// </summary>
 	public void SetObjectType(Vector2Int coord, int edge, int objectType, ObjectManager obj, string objName = "", ItemList item = ItemList.NONE, bool isTile = false)
 	{
@@ -281,7 +282,7 @@ public class MapController : MonoBehaviour
 				}
 				else
 				{
-					grid.m_ObjectType = objectType;
+					grid.m_ObjectType = c == coord || objectType < 0 ? objectType : -objectType;
 					grid.m_ObjectId = objectType == MAP_ID.NONE ? ID_NONE : coord.x + coord.y * m_Rect.maxColumn;
 					if (objectType == MAP_ID.NONE || obj == null) m_Objects.Remove(c);
 					else m_Objects[c] = obj;
