@@ -364,7 +364,8 @@ public class FriendsTests
 	// ---- I33 a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
 	// lands it at the repaired base; tapped, it speaks, and its dialog's nice reaches the server, counted for its owner
 	// once; the traveler thanks with an item, shown by the get-item dialog and put in the present box; sent off again, its
-	// visit button takes the player to its owner's island, which shows its owner's name
+	// visit button takes the player to its owner's island, which shows its owner's name; home again, and after island 2, it
+	// stands there once (I33) and its nice still thanks
 	[Fact]
 	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithAnItem()
 	{
@@ -374,9 +375,9 @@ public class FriendsTests
 		Post("/ajax/friend/follow", ref cookie, "targetUserId", PlayerController.GetUserId().ToString());
 		// Sent off: back in front, it lands by parachute and walks about; tapped, its speech pressed through, its dialog opens.
 		Character visitor = null;
-		Func<Transform> meet = () =>
+		Func<bool, Transform> meet = depart =>
 		{
-			Post("/user-travel-nya/depart", ref cookie, "timeId", "3600", "colorCode", "FFFFFF", "headId", "3090", "bodyId", "3091");
+			if (depart) Post("/user-travel-nya/depart", ref cookie, "timeId", "3600", "colorCode", "FFFFFF", "headId", "3090", "bodyId", "3091");
 			EngineLoop.Pause(true);
 			EngineLoop.Pause(false);
 			ClosingOthers(() => (visitor = UnityEngine.Object.FindObjectsOfType<Character>().FirstOrDefault(c => c.IsTraveler() && !c.IsMyTraveler())) != null
@@ -386,15 +387,18 @@ public class FriendsTests
 			Speeches();
 			return InFront("DialogOtherTraveler");
 		};
-		var dialog = meet();
-		int presents = Presents().Count;
-		Host.Press(dialog.Find("LikeIcon"));
-		var thanks = UIController.GetDialog<DialogBase>("DialogGetItem");
-		Assert.True(Host.RunUntil(() => thanks != null && thanks.GetState() == PanelState.OPENED, 300), "thanks" + State());
-		Host.Press(thanks.transform.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => !thanks.gameObject.activeSelf, 60), "thanks closed" + State());
-		Assert.Equal(presents + 1, Presents().Count);
-		Speeches();
+		Action<Transform> nice = dialog =>
+		{
+			int presents = Presents().Count;
+			Host.Press(dialog.Find("LikeIcon"));
+			var thanks = UIController.GetDialog<DialogBase>("DialogGetItem");
+			Assert.True(Host.RunUntil(() => thanks != null && thanks.GetState() == PanelState.OPENED, 300), "thanks" + State());
+			Host.Press(thanks.transform.Find("CloseButton"));
+			Assert.True(Host.RunUntil(() => !thanks.gameObject.activeSelf, 60), "thanks closed" + State());
+			Assert.Equal(presents + 1, Presents().Count);
+			Speeches();
+		};
+		nice(meet(true));
 		var stay = Refresh().others.Single(o => o.islandID == friend);
 		Assert.False(stay.canNice);
 		Assert.Equal(1, stay.goodCount);
@@ -413,14 +417,28 @@ public class FriendsTests
 		back();
 		ClosingOthers(() => visitor == null && Idle(null));
 		// Sent off again, its visit button, answered yes, takes the player to its owner's island, which shows its owner's
-		// name; home again, its owner calls it home.
-		Host.Press(meet().Find("VisitButton"));
+		// name.
+		Host.Press(meet(true).Find("VisitButton"));
 		Host.Press(InFront("DialogYesNoText").Find("ButtonOK"));
 		Assert.True(Host.RunUntil(() => FriendIslandController.In() && Host.OnIsland && SaveDataManager.GetLoadFinishFlag(), 900), IslandFixture.Log);
 		Assert.Equal(friend, FriendIslandController.GetFriendUserId());
 		Assert.Equal("Tabineko", UIController.sInstance.m_ExperienceGauge.transform.Find("FriendIslandBG/FriendName").GetComponent<TextMeshHelper>().text);
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		Home();
+		// Home again, and back from island 2, each traveler staying here stands there once (60 frames after the load).
+		Action once = () =>
+		{
+			int staying = Refresh().others.Count;
+			Host.RunFrames(60);
+			Assert.Equal(staying, UnityEngine.Object.FindObjectsOfType<Character>().Count(c => c.IsTraveler()));
+		};
+		once();
+		BuildTests.RepairedTram();
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		BuildTests.Ride(MapController.sInstance.GetTramObject());
+		once();
+		nice(meet(false));
+		Host.Press(InFront("DialogOtherTraveler").Find("CloseButton"));
 		back();
 		NoExceptions();
 	}

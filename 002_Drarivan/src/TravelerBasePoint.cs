@@ -76,6 +76,8 @@ public class TravelerBasePoint : MonoBehaviour {
 	public bool MyTravelerWait { get; private set; }
 
 	void Awake() {
+		// Each island load (a friend's island, home, island 2) drops the old island's travelers.
+		EL_Singleton<TravelerController>.GetInstance().ResetValues();
 		EL_Singleton<TravelerController>.GetInstance().SetBasePoint(this);
 	}
 
