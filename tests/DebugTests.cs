@@ -70,7 +70,7 @@ public class DebugTests
 	{
 		int exceptions = Host.Exceptions;
 		long money = PlayerController.GetMoney(), time = GameController.sInstance.m_DeltaTime;
-		int carrots = PlayerController.GetItemCount(ItemList.CARROT);
+		int adzuki = PlayerController.GetItemCount(ItemList.ADZUKI);
 		Assert.True(Host.PressGUI("DebugMenu"));
 		Assert.True(Host.PressGUI("1K"));
 		Assert.Equal(money + 1000, PlayerController.GetMoney());
@@ -81,9 +81,9 @@ public class DebugTests
 		// The item picker: the list shown, an item chosen, ten added (the last "+10" of the menu is the items' one).
 		Assert.True(Host.PressGUI("DebugMenu"));
 		Assert.True(Host.PressGUI("Show ItemList"));
-		Assert.True(Host.PressGUI("CARROT"));
+		Assert.True(Host.PressGUI("ADZUKI"));
 		Assert.True(Host.PressGUI("+10", EngineLoop.GUIControls("+10").Length - 1));
-		Assert.Equal(carrots + 10, PlayerController.GetItemCount(ItemList.CARROT));
+		Assert.Equal(adzuki + 10, PlayerController.GetItemCount(ItemList.ADZUKI));
 		Assert.True(Host.PressGUI("Close"));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
