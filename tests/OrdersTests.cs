@@ -714,7 +714,12 @@ public class OrdersTests
 			// (the camera's own move ended first, such as the last ClosetButton's to the shop: it would undo the
 			// player's scroll and leave the cat off the screen)
 			Assert.True(Host.RunUntil(() => !GameCamera.IsMoved(), 900), "the camera keeps moving" + IslandFixture.Log);
-			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State) && seen(c) && which(c))) != null, 1800), "no cat for a plate" + IslandFixture.Log);
+			// (a cat off the screen stands still, maybe behind a rock or a tree: where none is in sight, the player scrolls to one
+			// and waits for it to step out)
+			Func<Character, bool> free = c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State);
+			if (!CatController.GetAllCat().Any(c => free(c) && seen(c) && which(c)) && (cat = CatController.GetAllCat().FirstOrDefault(c => free(c) && which(c))) != null)
+				GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => free(c) && seen(c) && which(c))) != null, 1800), "no cat for a plate" + IslandFixture.Log);
 			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
 			var at = point(cat);
