@@ -41,6 +41,11 @@ public static partial class Host
 		}, "CloseButton");
 		Dialog<CustomerBookDetailDialog>("DialogCustomerBookDetail", d =>
 		{
+			// The rank tabs, a rank reached (Free1..4) or not yet (Close1..4) at the rank's place: each a button that shows its comment.
+			Func<string, System.Collections.Generic.List<GameObject>> tabs = tab => Enumerable.Range(1, CustomerCatBookSetting.TITLE_COUNT)
+				.Select(i => Button(tab + i, d.transform, new Vector3(i * 150f - 375f, 200f, 0f), d.gameObject).gameObject).ToList();
+			d.m_UI.m_CommentFreeList = tabs("Free");
+			d.m_UI.m_CommentCloseList = tabs("Close");
 			GroupParts(d.m_UI, d.transform);
 			GroupParts(d.m_FriendlyBoarder, d.transform);
 			Set(d, "m_ParticleTargets", new System.Collections.Generic.List<Transform> { At(d.transform, "ParticleTarget").transform });

@@ -832,8 +832,8 @@ public class FarmTests
 
 	// ---- C15 customer book: on island 2 (the tram rides there), a customer's served orders clear her first two ranks; the
 	// book's tap opens it, her photo the detail, which takes each rank's gift from the server (the rubies come with it, each
-	// answer shown in front of the detail, the second as the first closes); opened again, nothing more comes; the island
-	// takes taps and the tram rides back
+	// answer shown in front of the detail, the second as the first closes); opened again, nothing more comes, and its rank
+	// tabs show each rank's comment; the island takes taps and the tram rides back
 	[Fact]
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
@@ -874,6 +874,15 @@ public class FarmTests
 			Host.Press(photo.transform.Find("Photo"));
 			Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
 			Assert.True(Host.RunUntil(() => Ruby() == ruby + 2 * Host.Server.achievementGold, 300), "rubies " + Ruby());
+			// Its rank tabs: a reached rank's (Free1) and a rank's not yet reached (Close3) each show that rank's comment.
+			var ui = ((CustomerBookDetailDialog)detail).m_UI;
+			Assert.Equal(customer + "_COMMENT_2", ui.m_Comment.text);
+			Host.Press(ui.m_CommentFreeList[0].transform);
+			Assert.Equal(customer + "_COMMENT_1", ui.m_Comment.text);
+			Assert.True(ui.m_CommentSelectList[0].activeSelf && ui.m_CommentFreeList[1].activeSelf && !ui.m_CommentSelectList[1].activeSelf);
+			Host.Press(ui.m_CommentCloseList[2].transform);
+			Assert.Equal(string.Format(GameString.GetString("CUSTOMER_HINT_12"), book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3)), ui.m_Comment.text);
+			Assert.True(ui.m_CommentSelectCloseList[2].activeSelf && !ui.m_CommentSelectList[0].activeSelf);
 			Close();
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, Front());
 		}
