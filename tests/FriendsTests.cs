@@ -166,7 +166,7 @@ public class FriendsTests
 	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
 	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
 	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens; the same invitation
-	// opened and taken again leaves the inviter following the player once
+	// opened and taken again leaves the inviter following the player once; a declined or refused link's menu stays closed
 	[Fact]
 	public void AnInvitationOpenedOnTheDeviceMakesTheInviterAFollowFromTheMatchingMenu()
 	{
@@ -188,12 +188,13 @@ public class FriendsTests
 		Host.Press(line.Find("CloseButton"));
 		Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 
+		Func<bool> menu = () => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
+			&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED;
 		for (int taken = 0; taken < 2; taken++)
 		{
 			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 			Host.OpenLink(LINEMatching.GetInvitationUrl(friend.ToString()));
-			ClosingOthers(() => Singleton<DialogManager>.I.ForefrontPanel != null && Singleton<DialogManager>.I.ForefrontPanel.name == "DialogLineMatchingMenu"
-				&& Singleton<DialogManager>.I.ForefrontPanel.GetState() == PanelState.OPENED);
+			ClosingOthers(menu);
 			Host.Press(InFront("DialogLineMatchingMenu").Find("OKButton"));
 			Host.Press(InFront("DialogMoveFriendIsland").Find("CloseButton"));
 		}
@@ -205,6 +206,18 @@ public class FriendsTests
 		WebRequest.sInstance.GetFriendFollowList(r => follows = r, null);
 		Assert.True(Host.RunUntil(() => follows != null, 300), IslandFixture.Log);
 		Assert.Contains(follows.friends, f => f.friendDetail.userId == friend);
+		// A link declined by the menu's close, and one whose sender the server refuses (its error closed): the menu
+		// does not come back, and the HUD's SHOP opens the shop.
+		foreach (string sender in new[] { friend.ToString(), "99999" })
+		{
+			Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+			Host.OpenLink(LINEMatching.GetInvitationUrl(sender));
+			ClosingOthers(menu);
+			Host.Press(InFront("DialogLineMatchingMenu").Find(sender == "99999" ? "OKButton" : "CloseButton"));
+			if (sender == "99999") Host.Press(InFront("DialogNetworkError").Find("OKButton"));
+			Assert.False(Host.RunUntil(menu, 120), "the menu came back" + State());
+			Host.Press(OrdersTests.PressFor<ShopDialog>(GameObject.Find("UI/DefaultUI/SHOP").transform, "DialogSHOP").transform.Find("CloseButton"));
+		}
 		Assert.False(LINEMatching.CheckLineMatchingToken());
 		NoExceptions();
 	}

@@ -21,6 +21,8 @@ public class LineMatchingMenuDialog : DialogBase
 	protected override void FinishClose()
 	{
 		MoveFriendIslandDialog.ResetCatPosition();
+		// 閉じた招待は残さない(残るとまた開く)
+		LINEMatching.ClearPartnerLineToken();
 		base.gameObject.SetActive(false);
 	}
 

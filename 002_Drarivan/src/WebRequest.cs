@@ -1151,7 +1151,10 @@ public class WebRequest : MonoBehaviour
 			}
 			else
 			{
-				UIController.OpenNetworkErrorDialog(result.error);
+				// A refused invitation is dropped, and the matching menu closes after the error, so it
+				// does not open again.
+				LINEMatching.ClearPartnerLineToken();
+				UIController.OpenNetworkErrorDialog(result.error, () => UIController.CloseDialog("DialogLineMatchingMenu", null));
 			}
 		}, delegate
 		{
