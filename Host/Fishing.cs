@@ -349,8 +349,11 @@ public static partial class Host
 		AddChildren(popup.transform, "Info:A Info/Name:T Info/AccountText:T Info/People/CounterFont:T Info/Time/CounterFont:T Info/Materials Menu:A",
 			"Info/Materials/Material_0/Item:I Info/Materials/Material_0/Count:T Info/Materials/Material_1/Item:I Info/Materials/Material_1/Count:T",
 			"Info/Materials/Material_2/Item:I Info/Materials/Material_2/Count:T Count/CounterFont:T Count/Item:I");
-		foreach (var path in new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" })
-			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform, Vector3.zero, popup.gameObject);
+		// Each button at its own place: the collapsed info (its repair button still shown after a repair) stands under none.
+		var popupButtons = new[] { "Info/StartButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "CloseButton" };
+		foreach (var path in popupButtons)
+			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform,
+				new Vector3(Array.IndexOf(popupButtons, path) * 150f - 400f, -300f, 0f), popup.gameObject);
 		MenuButtons<FacilityButtonExtend>(popup, "Menu/FrontPage", "Batsu Bg:B New Item:I");
 		// The route's info opens to its full size.
 		OnClipEnd(popup.transform.Find("Info").gameObject, "OpenDialog", true, null);
@@ -363,6 +366,9 @@ public static partial class Host
 		for (int i = 0; i < 6; i++)
 			AddChildren(result.transform, string.Join(" ", "AB Inner:B Inner/Item:I Inner/Mask:I Name:T Count:TA New Achieve:SA BackLight RareLight Stars:A".Split(' ')
 				.Select(part => "Menu/FrontPage/Result_" + i + (part == "AB" ? ":AB" : "/" + part))));
+		// A slot pressed shows its catch in UIFisheryResult.
+		for (int i = 0; i < 6; i++)
+			Button(result.transform.Find("Menu/FrontPage/Result_" + i).gameObject, result.gameObject).GetComponent<ButtonManager>().MethodToInvoke = "ButtonPressed";
 		for (int i = 0; i < 6; i++)
 			for (int star = 0; star < 7; star++)
 			{
@@ -376,6 +382,17 @@ public static partial class Host
 		Wire(result);
 		result.gameObject.SetActive(false);
 		uic.m_FisheryResultPopUp = result.gameObject;
+
+		// One catch of the result: its photo, name, tip, size, rarity stars and achievements, with its close button.
+		var one = Add<UIFisheryResult>("UIFisheryResult", ui);
+		one.gameObject.AddComponent<Animation>();
+		AddChildren(one.transform, "Bg:B DetailContents:A DetailContents/FishName:T DetailContents/Stars PhotoContents/Photo/Fish:S PhotoContents/Get PhotoContents/New RareLight RecordSizeBaseText/RecordSizeText:T");
+		for (int i = 1; i <= 3; i++)
+			AddChildren(one.transform, "Achieve_" + i + ":SA Achieve_" + i + "/AnimIcon AchieveDetail_" + i + ":A AchieveDetail_" + i + "/Light AchieveDetail_" + i + "/ClearText_us AchieveDetail_" + i + "/AchieveText:T");
+		one.transform.Find("RareLight").gameObject.AddComponent<ParticleEmitter>();
+		one.m_AccountText = Text(At(one.transform, "AccountText"));
+		Button("CloseButton", one.transform, new Vector3(400f, 300f, 0f), one.gameObject);
+		one.gameObject.SetActive(false);
 	}
 
 	// ---- F26 the explorer cave (broken until repaired) with the digger, and the scoops of its pop-up, dragged onto it

@@ -285,6 +285,15 @@ public class FishingTests
 		var gauge = GameObject.Find("UI").transform.Find("UIFishingFight/FishingExp/FishIcon");
 		Assert.True(Host.RunUntil(() => gauge.GetComponentsInChildren<UIExpFishingAnimation>(true).Length > 0, 300), "stars" + IslandFixture.Log);
 		Assert.True(Host.RunUntil(() => gauge.GetComponentsInChildren<UIExpFishingAnimation>(true).Length == 0, 300), "stars arrived" + IslandFixture.Log);
+		// A catch pressed is shown on its own, its fish and its size, until its close.
+		var one = GameObject.Find("UI").transform.Find("UIFisheryResult");
+		var first = catchOf.Keys.First();
+		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/FrontPage/Result_0"));
+		Assert.True(one.gameObject.activeSelf, "catch opened" + IslandFixture.Log);
+		Assert.Equal(GameString.GetString(first.ToString()), one.Find("DetailContents/FishName").GetComponent<TextMeshHelper>().text);
+		Assert.Contains(manager.m_DeliverableData[first].ToString(), one.Find("RecordSizeBaseText/RecordSizeText").GetComponent<TextMeshHelper>().text);
+		Host.Press(one.Find("CloseButton"));
+		Assert.False(one.gameObject.activeSelf, "catch closed");
 		Host.Press(GameObject.Find("UI").transform.Find("FisheryResultDialog/Menu/CloseButton"));
 		Assert.False(Shown("FisheryResultDialog"), IslandFixture.Log);
 		int gained = catchOf.Sum(f => FishingController.GetFishParam(f.Key).Exp * f.Value), last = FishingController.sInstance.fishingLevelParam.Params.Max(l => l.Level);
@@ -592,15 +601,35 @@ public class FishingTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution") && !popup.gameObject.activeSelf, 90), "caution closed");
-		PlayerController.AddItemCount(row.Material_1, row.MaterialCount_1);
-		int held = PlayerController.GetItemCount(row.Material_0);
+		// Its ruby button makes up the missing fish for their rubies (the server takes them), and the repair takes the materials.
+		int price = GameController.GetRubyPrice(row.Material_1) * row.MaterialCount_1, ruby = AddGold(price), held = PlayerController.GetItemCount(row.Material_0);
 		Host.Press(FisheryController.GetUsingBoatTransform());
 		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
 		Host.Press(popup.Find("Info/RepairButton"));
-		Assert.True(FisheryManager.IsUsingBoatRepairing(), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => Shown("DialogCaution"), 60), "caution" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/RubyButton"));
+		Assert.True(Host.RunUntil(() => UIController.GetDialog<DialogBase>("DialogUseRuby")?.GetState() == PanelState.OPENED, 90), "ruby dialog" + IslandFixture.Log);
+		Host.Press(UIController.GetDialog<DialogBase>("DialogUseRuby").GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK" && b.gameObject.activeInHierarchy).transform);
+		Assert.True(Host.RunUntil(FisheryManager.IsUsingBoatRepairing, 60), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(held - row.MaterialCount_0, PlayerController.GetItemCount(row.Material_0));
+		Assert.Equal(ruby - price, AddGold(0));
 		Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing(), 30 * ((int)boat.RepairTime + 5)), "repaired" + IslandFixture.Log);
 		Assert.Equal(boat.MaxUseCount, FisheryController.GetUsingBoatCount());
-		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf, 90), "pop-up closed");
+		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "pop-up closed");
+		// Tapped again, the whole boat's pop-up takes its close: no repair, no caution.
+		Host.Press(FisheryController.GetUsingBoatTransform());
+		Assert.True(popup.gameObject.activeSelf, "pop-up" + IslandFixture.Log);
+		Host.Press(popup.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf, 60), "pop-up closed");
+		Assert.False(Shown("DialogCaution"), "caution after the close" + IslandFixture.Log);
+	}
+
+	// The server's rubies after the debug API's add.
+	static int AddGold(int count)
+	{
+		int ruby = -1;
+		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
+		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
+		return ruby;
 	}
 }
