@@ -298,7 +298,7 @@ public class BuildTests
 	}
 
 	// The server's rubies after the debug API's add (a negative one takes them away).
-	static int AddGold(int count)
+	internal static int AddGold(int count)
 	{
 		int ruby = -1;
 		new AddGold { itemCount = count }.Request((e, r) => ruby = r);

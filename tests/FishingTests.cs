@@ -602,7 +602,7 @@ public class FishingTests
 		Host.Press(GameObject.Find("UI").transform.Find("DialogCaution/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogCaution") && !popup.gameObject.activeSelf, 90), "caution closed");
 		// Its ruby button makes up the missing fish for their rubies (the server takes them), and the repair takes the materials.
-		int price = GameController.GetRubyPrice(row.Material_1) * row.MaterialCount_1, ruby = AddGold(price), held = PlayerController.GetItemCount(row.Material_0);
+		int price = GameController.GetRubyPrice(row.Material_1) * row.MaterialCount_1, ruby = BuildTests.AddGold(price), held = PlayerController.GetItemCount(row.Material_0);
 		Host.Press(FisheryController.GetUsingBoatTransform());
 		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
 		Host.Press(popup.Find("Info/RepairButton"));
@@ -612,7 +612,7 @@ public class FishingTests
 		Host.Press(UIController.GetDialog<DialogBase>("DialogUseRuby").GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK" && b.gameObject.activeInHierarchy).transform);
 		Assert.True(Host.RunUntil(FisheryManager.IsUsingBoatRepairing, 60), "repairing " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 		Assert.Equal(held - row.MaterialCount_0, PlayerController.GetItemCount(row.Material_0));
-		Assert.Equal(ruby - price, AddGold(0));
+		Assert.Equal(ruby - price, BuildTests.AddGold(0));
 		Assert.True(Host.RunUntil(() => !FisheryManager.IsUsingBoatRepairing(), 30 * ((int)boat.RepairTime + 5)), "repaired" + IslandFixture.Log);
 		Assert.Equal(boat.MaxUseCount, FisheryController.GetUsingBoatCount());
 		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "pop-up closed");
@@ -622,14 +622,5 @@ public class FishingTests
 		Host.Press(popup.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !popup.gameObject.activeSelf, 60), "pop-up closed");
 		Assert.False(Shown("DialogCaution"), "caution after the close" + IslandFixture.Log);
-	}
-
-	// The server's rubies after the debug API's add.
-	static int AddGold(int count)
-	{
-		int ruby = -1;
-		new AddGold { itemCount = count }.Request((e, r) => ruby = r);
-		Assert.True(Host.RunUntil(() => ruby >= 0, 300));
-		return ruby;
 	}
 }
