@@ -79,8 +79,9 @@ public static partial class Host
 		var uic = Add<UIController>("UIController", ui.transform);
 		uic.m_UICamera = uiCamera;
 		uic.m_GrowMeter = Wire(Add<GrowMeter>("GrowMeter", ui.transform), false);
-		// A facility deco's part of it: an icon for each of its subs on the islands (three at most), shown by the meter.
-		uic.m_GrowMeter.m_FacilityDecoIcon = Enumerable.Range(1, 3).Select(i => Add<exSprite>("SubDeco" + i, uic.m_GrowMeter.m_FacilityDecoRoot.transform)).ToArray();
+		// A facility deco's part of it: an icon for each of its subs on the islands (three at most), shown by the meter; each a
+		// button to it (its press brings the camera to that sub), in a row above the ruby button.
+		uic.m_GrowMeter.m_FacilityDecoIcon = Enumerable.Range(1, 3).Select(i => Button("SubDeco" + i, uic.m_GrowMeter.m_FacilityDecoRoot.transform, new Vector3(i * 60f - 20f, 80f, 0f), uic.m_GrowMeter.gameObject, "ButtonPressed").gameObject.AddComponent<exSprite>()).ToArray();
 		// Its ruby button skips the time of what the meter shows. The meter comes up 100 to the left of the tap and 20 below
 		// it (UI units): the button stands where the player tapped.
 		Button(uic.m_GrowMeter.m_ShortageButton, uic.m_GrowMeter.gameObject, "ButtonPressed").transform.localPosition = new Vector3(100f, 20f, 0f);

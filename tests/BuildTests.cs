@@ -53,11 +53,13 @@ public class BuildTests
 		GameCamera.InstantMove(new Vector3(point.x, point.y, camera.position.z));
 	}
 
-	// Buys the item through the shop and the merchant; the move assist's decide button places it.
-	static ObjectManager BuyAndPlace(ItemList item)
+	// Buys the item through the shop and the merchant (what the player does there first, if given); the move assist's decide
+	// button places it.
+	static ObjectManager BuyAndPlace(ItemList item, Action atMerchant = null)
 	{
 		OverFreeGround();
 		TapInShop(item);
+		if (atMerchant != null) atMerchant();
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90), "not moving: " + TouchController.IsMovingMode() + " " + Singleton<DialogManager>.I.ForefrontPanel + " " + TouchController.m_TouchableFlag + " money " + PlayerController.GetMoney() + IslandFixture.Log);
 		var placed = ObjectMoveAssistButtons.sInstance.TargetObject;
@@ -339,57 +341,66 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- facility deco: its sub bought (the merchant's help button shows the hint, closed by its press) and placed; the
-	// main placed from the box rises to level 1 with the sub on the island, and its level-up dialog closes by its press; each
-	// further sub raises it a level, up to 3 with the second level-up dialog; tapped, it shows its meter, whose ruby skip makes
-	// its product, collected by a tap
+	// ---- facility deco: its main bought and placed alone stands at level 0; a seed dragged onto a field; its first sub bought
+	// (the merchant's help button shows the hint, closed by its press) and placed raises the main to level 1, whose level-up
+	// dialog closes by its press; each further sub raises it a level, up to 3 with the second level-up dialog; tapped, it shows
+	// its meter, whose sub icons bring the camera to their subs and whose ruby skip makes its product, collected by a tap
 	[Fact]
 	public void AFacilityDecoPlacedWithItsSubRisesALevelAndShowsItsLevelUpDialog()
 	{
-		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.ROCKSTARDECOSILVER));
-		OverFreeGround();
-		TapInShop(ItemList.ROCKSTARDECOSILVER);
-		Host.Press(Dialog("DialogSHOPAkindo").transform.Find("FacilityDeco/UISub/HelpButton"));
-		Assert.True(Host.RunUntil(() => IsOpen("DialogFacilityDecoHint"), 60), "no hint" + IslandFixture.Log);
-		var hint = Dialog("DialogFacilityDecoHint").transform;
-		Assert.True(hint.Find("SubIcon_0").gameObject.activeSelf && !hint.Find("SubIcon_1").gameObject.activeSelf);
-		Host.Press(hint.Find("CloseButton"));
-		Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
-		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
-		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
-		Host.Press(ObjectMoveAssistButtons.sInstance.GetDecideTransform());
-		Assert.True(Host.RunUntil(() => !TouchController.IsMovingMode(), 30));
-		Assert.Equal(0, PlayerController.GetMoney());
-
-		PlayerController.AddBoxItemList(ItemList.ROCKSTARDECOGOLD, 1);
+		PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.ROCKSTARDECOGOLD));
 		var main = BuyAndPlace(ItemList.ROCKSTARDECOGOLD).GetComponent<FacilityDecoMain>();
-		Assert.True(Host.RunUntil(() => IsOpen("DialogFacilityDecoLevelUp1"), 300), "no level-up" + IslandFixture.Log);
-		var levelUp = Dialog("DialogFacilityDecoLevelUp1").transform;
-		Assert.Equal(1, main.m_FacilityLevel);
-		// (its mark of level 1 lit before the close)
-		Assert.True(Host.RunUntil(() => levelUp.Find("Level_1").gameObject.activeSelf, 60));
-		Host.Press(levelUp.Find("CloseButton"));
-		Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
-		// Two more subs: the second raises it to level 2 (the first dialog again), the third to level 3, which the second dialog shows
-		foreach (int level in new[] { 2, 3 })
+		Assert.Equal(0, PlayerController.GetMoney());
+		Assert.Equal(0, main.m_FacilityLevel);
+		// A seed dragged from the harvest pop-up onto a field (an empty one, else a ripe one harvested first)
+		FieldManager field = null;
+		Assert.True(Host.RunUntil(() => (field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State != FieldManager.FieldState.GROWING).OrderBy(f => f.m_State).FirstOrDefault()) != null, 3000));
+		if (field.m_State == FieldManager.FieldState.FINISH) FarmTests.Tap(field);
+		FarmTests.Plant(field);
+		// Three subs: the first raises it to level 1 (the first dialog), the second to 2 (the first again), the third to 3, which
+		// the second dialog shows
+		var subs = new ObjectManager[3];
+		for (int level = 1; level <= 3; level++)
 		{
 			PlayerController.SetMoney(GameController.GetCoinPrice(ItemList.ROCKSTARDECOSILVER));
-			BuyAndPlace(ItemList.ROCKSTARDECOSILVER);
+			subs[level - 1] = BuyAndPlace(ItemList.ROCKSTARDECOSILVER, level > 1 ? (Action)null : () =>
+			{
+				Host.Press(Dialog("DialogSHOPAkindo").transform.Find("FacilityDeco/UISub/HelpButton"));
+				Assert.True(Host.RunUntil(() => IsOpen("DialogFacilityDecoHint"), 60), "no hint" + IslandFixture.Log);
+				var hint = Dialog("DialogFacilityDecoHint").transform;
+				Assert.True(hint.Find("SubIcon_0").gameObject.activeSelf && !hint.Find("SubIcon_1").gameObject.activeSelf);
+				Host.Press(hint.Find("CloseButton"));
+				Assert.True(Host.RunUntil(() => IsOpen("DialogSHOPAkindo"), 60));
+			});
+			Assert.Equal(0, PlayerController.GetMoney());
 			string name = "DialogFacilityDecoLevelUp" + (level < 3 ? 1 : 2);
 			// (the camera first travels from the sub to the main)
 			Assert.True(Host.RunUntil(() => IsOpen(name), 1200), "no level-up " + level + IslandFixture.Log);
 			Assert.Equal(level, main.m_FacilityLevel);
-			levelUp = Dialog(name).transform;
+			var levelUp = Dialog(name).transform;
 			Assert.True(Host.RunUntil(() => levelUp.Find("Level_" + level).gameObject.activeSelf, 60));
 			Host.Press(levelUp.Find("CloseButton"));
 			Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
 		}
-		// Tapped, it shows its meter with an icon a sub; the meter's ruby button and the ruby dialog's OK make its product at
-		// once (for ruby the server takes), which a further tap collects, with its experience
+		// Tapped, it shows its meter with an icon a sub; each icon's press brings the camera to its sub (the three in turn)
 		var meter = UIController.sInstance.m_GrowMeter;
+		var camera = GameCamera.Get().transform;
+		var seen = new System.Collections.Generic.HashSet<ObjectManager>();
+		for (int i = 0; i < 3; i++)
+		{
+			FarmTests.Tap(main);
+			Assert.True(meter.gameObject.activeSelf && meter.m_FacilityDecoMain == main, "no meter" + IslandFixture.Log);
+			Assert.Equal(3, meter.m_FacilityDecoIcon.Count(c => c.gameObject.activeSelf));
+			Host.Press(meter.m_FacilityDecoIcon[i].transform);
+			ObjectManager sub = null;
+			Assert.True(Host.RunUntil(() => (sub = subs.FirstOrDefault(s => Vector2.Distance(camera.position, s.transform.position + Vector3.up * 3f) < 0.5f)) != null, 1200), "camera at " + camera.position + " subs " + string.Join(",", subs.Select(s => s.transform.position)));
+			seen.Add(sub);
+		}
+		Assert.Equal(3, seen.Count);
+		// The meter's ruby button and the ruby dialog's OK make its product at once (for ruby the server takes), which a further
+		// tap collects, with its experience
 		FarmTests.Tap(main);
 		Assert.True(meter.gameObject.activeSelf && meter.m_FacilityDecoMain == main, "no meter" + IslandFixture.Log);
-		Assert.Equal(3, meter.m_FacilityDecoIcon.Count(i => i.gameObject.activeSelf));
 		int ruby = AddGold(20);
 		Host.Press(meter.m_ShortageButton.transform);
 		var skip = UIController.GetDialog<DialogBase>("DialogUseRuby");

@@ -1051,8 +1051,8 @@ public class FacilityDecoMain : MonoBehaviour
 		}
 		else
 		{
-			// With level zero there is nothing to show. Touch stays enabled and m_EffectFinish is
-			// never set, so the state remains EFFECT_WAIT.
+			// With level zero there is nothing to show. Touch stays enabled; the effect is done.
+			this.m_EffectFinish = true;
 			yield break;
 		}
 

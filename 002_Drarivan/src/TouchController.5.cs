@@ -28,6 +28,7 @@ public partial class TouchController : MonoBehaviour {
                         m_TouchMoveCount = 0;		//タッチ移動の回数リセット
                         m_Reverb_X = 0;         	//タッチの移動量をリセット
                         m_Reverb_Y = 0;         	//タッチの移動量をリセット
+                        m_IsMoved = false;
 
                         m_TouchingFlag = true;
                         CapsulePos1 = Vector3.zero;
@@ -144,7 +145,6 @@ public partial class TouchController : MonoBehaviour {
                                         m_OldHitUI = null;
                                 }
                         }
-                        // This flag is set on any Moved frame and is not cleared in this method.
                         m_IsMoved = true;
                 } else if (inputPhase == TouchPhase.Ended || m_MoveUIObjectBeganFlag) {
                         m_MoveUIObjectBeganFlag = false;//タッチ移動の開始中フラグを戻す
