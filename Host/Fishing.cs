@@ -232,7 +232,7 @@ public static partial class Host
 		sign.gameObject.AddComponent<Animation>();
 		AddChildren(sign.transform, "Board:S");
 		Wire(sign);
-		At(point.transform, "FISHBAITFACTORY");
+		Workshop(point.transform, ItemList.FISHBAITFACTORY, new Vector3(-3.5f, 0f, 0f));
 		var fishManager = Add<FishManager>("FishManager", point.transform);
 		// The fish swim round the sea in front of the point.
 		fishManager.gameObject.AddComponent<FishPath>().Points = new[] { new Vector3(-2f, -1f, 0f), new Vector3(2f, -1f, 0f), new Vector3(2f, -3f, 0f), new Vector3(-2f, -3f, 0f) };
@@ -393,6 +393,7 @@ public static partial class Host
 		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
 		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
 			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
+		Workshop(cave.transform, ItemList.SCOOPFACTORY, new Vector3(3.5f, 0f, 0f));
 		Set(explorer, "m_ExplorerLocater", locater.gameObject);
 		Set(explorer, "m_ExplorerCave", cave);
 		Set(explorer, "m_ExplorerManager", Wire(digger));
@@ -421,6 +422,16 @@ public static partial class Host
 	}
 
 	// ---- building helpers of the area
+	// A workshop fixed to its place (bait at the point, scoops at the cave): the item's object as the shop's facilities are
+	// built from their rows (ItemPrefab and Farm's Facility), under the name the code finds it by.
+	static void Workshop(Transform parent, ItemList item, Vector3 position)
+	{
+		var workshop = (GameObject)Object.Instantiate(Resources.Load(item.ToString()));
+		workshop.name = item.ToString();
+		workshop.transform.SetParent(parent, false);
+		workshop.transform.localPosition = position;
+	}
+
 	// A dictionary's page, scrolled up and down, and the photo its photos are copied from (it stands out of view; its copies
 	// take their places on the page).
 	static GameObject Photos(DialogBase d)

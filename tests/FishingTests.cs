@@ -120,13 +120,16 @@ public class FishingTests
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaulThenDigsAgain()
 	{
 		var digger = Cave();
+		// The scoops are made at the cave's workshop.
+		Make(ItemList.EXPLORERSCOOP);
+		Make(ItemList.EXPLORERSCOOPGOOD);
 		// The player scrolls the cave into the lower middle of the screen, where its taps and drags leave the camera.
 		var camera = GameCamera.Get();
 		GameCamera.InstantMove(new Vector3(digger.transform.position.x, digger.transform.position.y + camera.orthographicSize / 2f, camera.transform.position.z));
 		var view = camera.transform.position;
 		// (the digging cat's helmet is found)
 		int missing = 0;
-		Application.LogCallback count = (c, s, t) => { if (c.Contains("prefab isn't found")) missing++; };
+		Application.LogCallback count = (c, s, t) => { if (c.Contains("prefab isn't found") || c.Contains("Not Registry")) missing++; };
 		Application.logMessageReceived += count;
 		Dig(digger, ItemList.EXPLORERSCOOP);
 		Dig(digger, ItemList.EXPLORERSCOOPGOOD);
@@ -159,7 +162,7 @@ public class FishingTests
 	// rubies from the meter, and the haul collected with a tap and its dialog closed.
 	public static void Dig(ExplorerManager digger, ItemList scoop)
 	{
-		PlayerController.AddItemCount(scoop, 1);
+		if (PlayerController.GetItemCount(scoop) == 0) Make(scoop);
 		int scoops = PlayerController.GetItemCount(scoop);
 		// (the cave takes a scoop once the last dig's cat is home: its run to the cave's entry, the truck and back, at the
 		// cat's own speed and round what stands in its way, has taken up to 860 frames)
@@ -191,6 +194,26 @@ public class FishingTests
 		Assert.True(ExplorerController.GetRequestFinished(), "lottery");
 		Host.Press(ui.Find("DialogExplorerItem/CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("DialogExplorerItem"), 300), "closed");
+	}
+
+	// An item made as the player makes it at its workshop (found as the tutorials' arrows find it) from the crops the player
+	// holds: a tap on the workshop opens its panel, the item's menu button and the cook button take the crops; once its time
+	// is up, a tap collects it.
+	static void Make(ItemList item)
+	{
+		var row = GameController.GetItemParam(item);
+		var workshop = GameController.GetFacilityTransform(FacilityUtil.FacilityId2ItemList((FACILITY_ID)row.FacilityId).ToString()).GetComponent<ProcessingFacilityManager>();
+		PlayerController.AddItemCount(row.Material_0, row.MaterialCount_0);
+		int held = PlayerController.GetItemCount(item), crops = PlayerController.GetItemCount(row.Material_0);
+		FarmTests.Tap(workshop);
+		var panel = ProcessingFacilityUI.sInstance;
+		Assert.True(panel.gameObject.activeSelf, "workshop " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
+		Host.Press(panel.m_MenuItemButton[workshop.m_ItemMenuList.IndexOf(item)].transform);
+		Host.Press(panel.transform.Find("CookButton"));
+		Assert.Equal(crops - row.MaterialCount_0, PlayerController.GetItemCount(row.Material_0));
+		Assert.True(Host.RunUntil(() => workshop.GetCompletionItemCount() > 0 && !panel.gameObject.activeSelf, (int)(row.WaitTime * 30) + 600), item + " made" + IslandFixture.Log);
+		FarmTests.Tap(workshop);
+		Assert.Equal(held + 1, PlayerController.GetItemCount(item));
 	}
 
 	// Fishing experience up to the start of the level, through the game's own AddExp (its level-up dialog shows after the
@@ -319,8 +342,12 @@ public class FishingTests
 			Host.RunFrames(10);
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, "in front " + Singleton<DialogManager>.I.ForefrontPanel);
 		}
-		PlayerController.AddItemCount(ItemList.FISHBAIT14, 2);
+		// The bait is made at the point's workshop from the player's crops, and the bucket's pop-up takes it.
+		Host.Press(ui.Find("FishingPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingPopUp"), 60), "bait pop-up closed");
+		Make(ItemList.FISHBAIT14);
 		int baits = PlayerController.GetItemCount(ItemList.FISHBAIT14);
+		Host.Press(point.bucket.transform);
 		Host.Press(ui.Find("FishingPopUp/Bait_0"));
 		Assert.False(Shown("FishingPopUp"));
 		Assert.True(point.HasCatSummoned(), "cat" + IslandFixture.Log);
