@@ -430,6 +430,13 @@ public static partial class Host
 		workshop.name = item.ToString();
 		workshop.transform.SetParent(parent, false);
 		workshop.transform.localPosition = position;
+		// (the scene's own: its item's type, and it is not lifted to be moved)
+		var manager = workshop.GetComponent<ObjectManager>();
+		manager.m_ObjectType = (int)item;
+		manager.m_MoveObjectFlag = false;
+		// Its cat comes in from the island's cell nearest it, as to the rod box, once its sprites are loaded as the map's are.
+		workshop.GetComponent<ProcessingFacilityManager>().ExtendGoPath = new[] { Vector3.zero };
+		manager.SpriteLoad(MapController.AREA.NONE, null);
 	}
 
 	// A dictionary's page, scrolled up and down, and the photo its photos are copied from (it stands out of view; its copies

@@ -214,6 +214,8 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => workshop.GetCompletionItemCount() > 0 && !panel.gameObject.activeSelf, (int)(row.WaitTime * 30) + 600), item + " made" + IslandFixture.Log);
 		FarmTests.Tap(workshop);
 		Assert.Equal(held + 1, PlayerController.GetItemCount(item));
+		// (its cat goes back to the island, free for the next job)
+		Assert.True(Host.RunUntil(() => CatController.sInstance.GetFreeCat().Count > 0, 2400), "a free cat");
 	}
 
 	// Fishing experience up to the start of the level, through the game's own AddExp (its level-up dialog shows after the
