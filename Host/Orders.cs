@@ -504,6 +504,8 @@ public static partial class Host
 		amuse.m_AmuseBuildingID = AMUSE_BUILDING_ID.ACCESSORYSHOP;
 		Set(amuse, "m_AdBalloons", new List<AmuseAdBalloonManager>());
 		Wire(amuse, false);
+		// Its sprite once opened, touchable all over as well.
+		((exAtlas)Field(amuse, "m_CompletionSpriteAtlas").GetValue(amuse)).touchTexture = s_TouchTexture;
 		// The cover the building cats hammer on while it is built.
 		amuse.m_BuildingCoverAnimationManager = amuse.m_BuildingCover.AddComponent<BuildingCoverAnimationManager>();
 	}

@@ -339,14 +339,18 @@ public class OrdersTests
 	public void AnIsland1OrderFilledTakesItsItemsAndGivesCoinsAndExperience()
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
-		// opened it at level 3, when the island fixture levelled up).
-		Level(5);
-		// The carrots every order asks for: none held; one planted on a field from the harvest pop-up (its seed given)
-		// grows meanwhile.
+		// opened it at level 3, when the island fixture levelled up). The level-up to 5 hands out the seeds of the carrots
+		// every order asks for (none held before): where a job before this one went past level 5, the level is set back to
+		// 4 first, and as it was at the end.
+		int before = PlayerController.GetLevel();
 		PlayerController.SetItemCount(ItemList.CARROT, 0);
-		var field = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State != FieldManager.FieldState.GROWING).OrderBy(f => f.m_State).First();
-		if (field.m_State == FieldManager.FieldState.FINISH) FarmTests.Tap(field);
-		FarmTests.Plant(field, ItemList.CARROT);
+		if (before >= 5) PlayerController.SetLevel(4);
+		Level(5);
+		Assert.Equal(2, PlayerController.GetItemCount(ItemList.CARROT));
+		// Both planted on fields from the harvest pop-up grow meanwhile.
+		var fields = UnityEngine.Object.FindObjectsOfType<FieldManager>().Where(f => f.m_State != FieldManager.FieldState.GROWING).OrderBy(f => f.m_State).Take(2).ToList();
+		foreach (var field in fields) Sow(field);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.CARROT));
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
 		var hud = Hud("DefaultUI/OrderLine");
 		Vector3 place = hud.position;
@@ -373,10 +377,13 @@ public class OrdersTests
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.Equal(place, hud.position);
 
-		// The carrot, ripe, is harvested by a tap: two more.
-		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(ItemList.CARROT).WaitTime * 30) + 60), "field " + field.m_State);
-		FarmTests.Tap(field);
-		Assert.Equal(Asked(order, ItemList.CARROT) + 2, PlayerController.GetItemCount(ItemList.CARROT));
+		// The carrots, ripe, are harvested by a tap each: two more each.
+		foreach (var field in fields)
+		{
+			Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(ItemList.CARROT).WaitTime * 30) + 60), "field " + field.m_State);
+			FarmTests.Tap(field);
+		}
+		Assert.Equal(Asked(order, ItemList.CARROT) + 4, PlayerController.GetItemCount(ItemList.CARROT));
 		PlayerController.AddItemCount(ItemList.WHEAT, 5);
 		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT), shown = PlayerController.GetDummyMoney();
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
@@ -393,6 +400,25 @@ public class OrdersTests
 		Assert.True(PlayerController.GetLevel() > level || PlayerController.GetExperience() == exp + order.ExperiencePoint, "exp " + exp + " " + PlayerController.GetExperience());
 		Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300);
 		NoExceptions();
+		if (PlayerController.GetLevel() < before) PlayerController.SetLevel(before);
+	}
+
+	// A carrot seed planted as the player does: the empty field's tap opens the harvest pop-up (a ripe field is harvested
+	// first), whose carrot is dragged onto the field.
+	static void Sow(FieldManager field)
+	{
+		if (field.m_State == FieldManager.FieldState.FINISH) FarmTests.Tap(field);
+		FarmTests.Tap(field);
+		Assert.True(UIController.sInstance.m_HarvestPopUp.activeSelf, "no harvest pop-up: field " + field.m_State + IslandFixture.Log);
+		EngineLoop.FeedMouse(UICamera.Get().WorldToScreenPoint(UIController.sInstance.m_HarvestPopUp.transform.Find("CARROT").position), true, false);
+		Host.RunFrames(2);
+		Host.RunUntil(() => !GameCamera.IsMoved(), 300);
+		var point = GameCamera.Get().WorldToScreenPoint(field.GetComponent<Collider>().bounds.center);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(3);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(2);
+		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 	}
 
 	// The two slots of an open order (their counters: the items left to give), handed over by the finger: the first held
@@ -655,10 +681,38 @@ public class OrdersTests
 		// The dress-up opens from a cat's name plate once an accessory shop stands on the island (none on a fresh first
 		// island): it is bought in the shop, built, and opened by a tap.
 		if (GameController.GetAmuseTransform("ACCESSORYSHOP") == null) BuildAccessoryShop();
+		// The opened shop, scrolled to, is lifted by a long press and put down where it stood (the move assist's decide); a
+		// tap on it sends a cat near it in, whose dress-up opens.
+		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
+		var placed = amuse.GetComponent<ObjectManager>();
+		var coord = placed.m_Coord;
+		GameCamera.InstantMove(new Vector3(amuse.transform.position.x, amuse.transform.position.y, GameCamera.Get().transform.position.z));
+		var point = OnShop(amuse);
+		// (held until it is lifted, moved over the cell it stood on, released)
+		var home = GameCamera.Get().WorldToScreenPoint(MapController.sInstance.GetMapGrid(coord).m_MapPoint);
+		EngineLoop.FeedMouse(point, true, false);
+		bool lifted = Host.RunUntil(TouchController.IsMovingMode, 30);
+		EngineLoop.FeedMouse(home, true, false);
+		Host.RunFrames(2);
+		EngineLoop.FeedMouse(home, false, false);
+		Host.RunFrames(2);
+		Assert.True(lifted, "not lifted" + IslandFixture.Log);
+		Assert.Same(placed, ObjectMoveAssistButtons.sInstance.TargetObject);
+		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not put down at " + placed.m_Coord + IslandFixture.Log);
+		Assert.Equal(coord, placed.m_Coord);
+		for (int i = 0; i < 3 && !InFront("DialogAccessoryShop"); i++)
+		{
+			Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300);
+			point = OnShop(amuse);
+			EngineLoop.FeedMouse(point, true, false);
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(point, false, false);
+			Host.RunUntil(() => InFront("DialogAccessoryShop"), 30);
+		}
+		var shop = Dialog<AccessoryShopDialog>("DialogAccessoryShop");
 		PlayerController.AddMoney(1000);
 		long money = PlayerController.GetMoney();
 		int count = PlayerController.GetItemCount(ItemList.CLHEADFUNASSYI1), wearing = Wearing();
-		var shop = Closet(c => true);
 		TryOn(shop);
 		var speech = PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech");
 		Host.Press(Button(speech, "PurchaseButton"));
@@ -731,6 +785,8 @@ public class OrdersTests
 			}
 			EngineLoop.FeedMouse(at, false, false);
 			Host.RunFrames(2);
+			// (where the cat stepped off the point, the object behind it, such as the shop, was lifted: the player puts it back)
+			if (TouchController.IsMovingMode()) PressUntil(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"), () => !TouchController.IsMovingMode());
 		}
 		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
 		return plate;
@@ -782,17 +838,22 @@ public class OrdersTests
 		Assert.True(PressUntil(ObjectMoveAssistButtons.sInstance.GetDecideTransform(), () => !TouchController.IsMovingMode()), "not placed" + IslandFixture.Log);
 		var amuse = GameController.GetAmuseTransform("ACCESSORYSHOP").GetComponent<AmuseBuildingManager>();
 		Assert.True(Host.RunUntil(() => amuse.HasBuildingCompletion, 900), IslandFixture.Log);
-		// Where no cat stands in front of it, once the camera has come to rest.
-		var camera = GameCamera.Get();
-		Vector3 last = Vector3.zero;
-		Host.RunUntil(() => { bool still = camera.transform.position == last; last = camera.transform.position; return still; }, 600);
-		var bounds = amuse.GetComponent<Collider>().bounds;
-		var point = Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
-			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform);
+		var point = OnShop(amuse);
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		Assert.True(Host.RunUntil(() => AccessoryUtil.IsShopReady() && TouchController.m_TouchableFlag, 600), IslandFixture.Log);
+	}
+
+	// A point of the shop on the screen where no cat stands in front of it, once the camera has come to rest.
+	static Vector3 OnShop(AmuseBuildingManager amuse)
+	{
+		var camera = GameCamera.Get();
+		Vector3 last = Vector3.zero;
+		Host.RunUntil(() => { bool still = camera.transform.position == last; last = camera.transform.position; return still; }, 600);
+		var bounds = amuse.GetComponent<Collider>().bounds;
+		return Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
+			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform);
 	}
 
 	// The cats wearing the accessory (the dressed one is the cat of the name plate pressed).
