@@ -874,14 +874,15 @@ public class FarmTests
 			Host.Press(photo.transform.Find("Photo"));
 			Assert.True(Host.RunUntil(() => detail.GetState() == PanelState.OPENED, 90), Front());
 			Assert.True(Host.RunUntil(() => Ruby() == ruby + 2 * Host.Server.achievementGold, 300), "rubies " + Ruby());
-			// Its rank tabs: a reached rank's (Free1) and a rank's not yet reached (Close3) each show that rank's comment.
+			// Its rank tabs: a reached rank's (Free1) and a rank's not yet reached (Close3) each show that rank's comment (the
+			// not-yet rank's: the orders it needs).
 			var ui = ((CustomerBookDetailDialog)detail).m_UI;
 			Assert.Equal(customer + "_COMMENT_2", ui.m_Comment.text);
 			Host.Press(ui.m_CommentFreeList[0].transform);
 			Assert.Equal(customer + "_COMMENT_1", ui.m_Comment.text);
 			Assert.True(ui.m_CommentSelectList[0].activeSelf && ui.m_CommentFreeList[1].activeSelf && !ui.m_CommentSelectList[1].activeSelf);
 			Host.Press(ui.m_CommentCloseList[2].transform);
-			Assert.Equal(string.Format(GameString.GetString("CUSTOMER_HINT_12"), book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3)), ui.m_Comment.text);
+			Assert.Equal(book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3) + " ORDERS", ui.m_Comment.text);
 			Assert.True(ui.m_CommentSelectCloseList[2].activeSelf && !ui.m_CommentSelectList[0].activeSelf);
 			Close();
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, Front());
