@@ -566,7 +566,7 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
 	}
 
-	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe at half
+	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe before
 	// its grow time and hangs its fruits once it has grown for it; its taps cut them
 	[Fact]
 	public void AWateredFruitTreeRipensForItsGrowTimeAndItsTapsCutItsFruits()
@@ -577,12 +577,14 @@ public class FarmTests
 		Tap(tree);
 		var popUp = UIController.sInstance.m_TreePopUp;
 		Assert.True(popUp.activeSelf, tree.m_State + Front());
+		// Not ripe right after the watering; ripe only once its grow time has passed since before the watering, on the clock
+		// the tree counts (however slowly the frames run).
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		Drag(popUp.transform.Find("WateringCan"), tree);
 		Assert.Equal(TreeManager.TreeState.Step2, tree.m_State);
 		float grow = GameController.GetItemParam(ItemList.APPLE).WaitTime;
-		RunSeconds(grow / 2);
-		Assert.NotEqual(TreeManager.TreeState.FINISH, tree.m_State);
 		Assert.True(Host.RunUntil(() => tree.m_State == TreeManager.TreeState.FINISH, (int)(grow * 30) + 60), Front());
+		Assert.True(clock.Elapsed.TotalSeconds >= grow, "ripe after " + clock.Elapsed.TotalSeconds + " s");
 		int apples = PlayerController.GetItemCount(ItemList.APPLE), exp = PlayerController.GetExperience();
 		int fruits = tree.m_Fruits.Count(f => f.gameObject.activeSelf);
 		Assert.True(fruits > 0);
