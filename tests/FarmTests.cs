@@ -55,13 +55,6 @@ public class FarmTests
 			+ " panel " + (ProcessingFacilityUI.sInstance != null && ProcessingFacilityUI.sInstance.gameObject.activeInHierarchy) + IslandFixture.Log;
 	}
 
-	// Runs frames for that many seconds of the clock the growing things count (frames run slower than it under load).
-	static void RunSeconds(float seconds)
-	{
-		var clock = System.Diagnostics.Stopwatch.StartNew();
-		Host.RunUntil(() => clock.Elapsed.TotalSeconds >= seconds, int.MaxValue);
-	}
-
 	// The HUD's shop button (shown past the first levels), the item's shelf icon (the shelves scrolled to it), the merchant's
 	// buy button.
 	static void Buy(ItemList item, Action scroll = null)
@@ -242,11 +235,14 @@ public class FarmTests
 		Assert.Equal((level + 1).ToString(), UIController.sInstance.Level.text);
 		Host.Press(levelUp.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 150), Front());
+		// Growing right after the planting; ripe only once its grow time has passed since before the drag (however slowly the
+		// frames run).
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		Plant(field);
 		float grow = GameController.GetItemParam(ItemList.WHEAT).WaitTime;
-		RunSeconds(grow / 2);
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
-		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30)));
+		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(grow * 30) + 60), field.m_State + Front());
+		Assert.True(clock.Elapsed.TotalSeconds >= grow, "ripe after " + clock.Elapsed.TotalSeconds + " s");
 
 		// Planted again, its tap shows the grow meter; the meter's ruby button and the ruby dialog's OK ripen it at once, for
 		// ruby the server takes (given first through the debug command).
@@ -671,12 +667,13 @@ public class FarmTests
 		Host.Press(caution.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90), Front());
 		PlayerController.AddItemCount(ItemList.WHEAT, 1);
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		Host.Press(panel.transform.Find("CookButton"));
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.WHEAT));
 		float time = GameController.GetItemParam(ItemList.BREAD).WaitTime;
-		RunSeconds(time / 2);
-		Assert.True(bakery.GetCompletionItemCount() == 0, bakery.GetCompletionItemCount() + " done after " + time / 2 + " s" + Front());
+		Assert.True(bakery.GetCompletionItemCount() == 0, bakery.GetCompletionItemCount() + " done at once" + Front());
 		Assert.True(Host.RunUntil(() => bakery.GetCompletionItemCount() > 0, (int)(time * 30) + 60), Front());
+		Assert.True(clock.Elapsed.TotalSeconds >= time, "done after " + clock.Elapsed.TotalSeconds + " s");
 		Assert.False(panel.gameObject.activeSelf);
 		int exp = PlayerController.GetExperience();
 		Tap(bakery);
