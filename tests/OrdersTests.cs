@@ -208,7 +208,11 @@ public class OrdersTests
 		int ruby = AddRuby(30);
 		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
-		var pack = PressFor<ShopItemPackDialog>(Shelved(shop, ItemList.PACK_SECOND_ANI).GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
+		var shelved = Shelved(shop, ItemList.PACK_SECOND_ANI);
+		// Its price tag shows what its items are worth in ruby, then its own price.
+		int worth = GameController.GetItemParam(ItemList.BLUEBENCH).Ruby * 2 + GameController.GetItemParam(ItemList.REDBENCH).Ruby;
+		Assert.Matches("^\\D*" + worth + "\\D+20\\D*$", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
+		var pack = PressFor<ShopItemPackDialog>(shelved.GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
 		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
 		Host.Press(Button(pack, "ButtonYes"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 20, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
