@@ -286,10 +286,10 @@ public class FriendsTests
 	}
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
-	// the own traveler, tapped, is sent off for the shortest trip by its dialog: the server keeps it away; its timer
-	// skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the dictionary, whose tap lists
-	// the book) and a letter in the mailbox, which a press locks on the server; once the book's items are all home, a trip
-	// brings a plain item, whose notice opens, into the present box
+	// the own traveler, tapped, is sent off for the shortest trip by its dialog (its menu shows the nices it got): the server
+	// keeps it away; its timer skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the
+	// dictionary, whose tap lists the book) and a letter in the mailbox, which a press locks on the server; once the book's
+	// items are all home, a trip brings a plain item, whose notice opens, into the present box
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
@@ -301,6 +301,8 @@ public class FriendsTests
 		Func<string> trip = () =>
 		{
 			var dialog = PressFor(basePoint.transform, "DialogMyTraveler").transform;
+			// Its menu shows the nices the traveler got, as the server counts them.
+			Assert.Equal(Refresh().self.goodCount.ToString(), dialog.Find("menu/likeCountText").GetComponent<TextMeshHelper>().text);
 			Host.Press(dialog.Find("menu/Button0"));
 			Assert.True(Host.RunUntil(() => dialog.Find("setTime").gameObject.activeSelf, 60), State());
 			Host.RunFrames(10);
