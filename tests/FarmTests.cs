@@ -881,7 +881,7 @@ public class FarmTests
 			Assert.Equal(customer + "_COMMENT_1", ui.m_Comment.text);
 			Assert.True(ui.m_CommentSelectList[0].activeSelf && ui.m_CommentFreeList[1].activeSelf && !ui.m_CommentSelectList[1].activeSelf);
 			Host.Press(ui.m_CommentCloseList[2].transform);
-			Assert.Equal(book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3) + " ORDERS", ui.m_Comment.text);
+			Assert.Equal(book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3).ToString(), ui.m_Comment.text);
 			Assert.True(ui.m_CommentSelectCloseList[2].activeSelf && !ui.m_CommentSelectList[0].activeSelf);
 			Close();
 			Assert.True(Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, Front());

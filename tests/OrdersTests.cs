@@ -211,7 +211,7 @@ public class OrdersTests
 		var shelved = Shelved(shop, ItemList.PACK_SECOND_ANI);
 		// Its price tag shows what its items are worth in ruby, then its own price.
 		int worth = GameController.GetItemParam(ItemList.BLUEBENCH).Ruby * 2 + GameController.GetItemParam(ItemList.REDBENCH).Ruby;
-		Assert.Matches("^\\D*" + worth + "\\D+20\\D*$", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
+		Assert.Equal(worth + " 20", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
 		var pack = PressFor<ShopItemPackDialog>(shelved.GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
 		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
 		Host.Press(Button(pack, "ButtonYes"));
