@@ -408,8 +408,23 @@ public static partial class Host
 		digger.m_TruckParam = new ExplorerManager.TruckParam();
 		digger.m_SandbagParent = Add<Animation>("SandbagParent", digger.transform).gameObject;
 		digger.m_Deliverables = new[] { Add<exSprite>("Deliverable", digger.transform) };
-		foreach (var part in Wire(Add<ExplorerTruck>("TruckParent", digger.transform)).GetComponentsInChildren<exSprite>())
+		var truck = Wire(Add<ExplorerTruck>("TruckParent", digger.transform));
+		foreach (var part in truck.GetComponentsInChildren<exSprite>())
 			part.atlas.elements.AddRange(new[] { "truck_back1", "truck_front1", "truck_wheel1" }.Select(n => new exAtlas.Element { name = n }));
+		// The truck's parts each play their first clip (one blank frame, played once) going into the cave and their second
+		// coming out; the cave's clip and its "_Off", the sandbag's drop and the digger's sandbag's clips play as it goes round.
+		foreach (var part in truck.GetComponentsInChildren<exSpriteAnimation>())
+			foreach (var name in new[] { "TruckIn", "TruckOut" })
+			{
+				var clip = ScriptableObject.CreateInstance<exSpriteAnimClip>();
+				clip.name = name;
+				clip.frameInfos.Add(new exSpriteAnimClip.FrameInfo { length = 1f / 3f });
+				part.animations.Add(clip);
+			}
+		OnClipEnd(digger.gameObject, "Cave", false, null);
+		ClipsEnd(digger.gameObject, null, "Cave_Off");
+		ClipsEnd(truck.sandbag, null, "sandbag_animation");
+		ClipsEnd(digger.m_SandbagParent, null, "SandbagParent_Working", "SandbagParent_Finish");
 		Workshop(cave.transform, ItemList.SCOOPFACTORY, new Vector3(3.5f, 0f, 0f));
 		Set(explorer, "m_ExplorerLocater", locater.gameObject);
 		Set(explorer, "m_ExplorerCave", cave);

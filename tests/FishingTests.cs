@@ -131,10 +131,12 @@ public class FishingTests
 		int missing = 0;
 		Application.LogCallback count = (c, s, t) => { if (c.Contains("prefab isn't found") || c.Contains("Not Registry")) missing++; };
 		Application.logMessageReceived += count;
-		Dig(digger, ItemList.EXPLORERSCOOP);
+		int exceptions = Host.Exceptions;
+		Dig(digger, ItemList.EXPLORERSCOOP, true);
 		Dig(digger, ItemList.EXPLORERSCOOPGOOD);
 		Application.logMessageReceived -= count;
 		Assert.Equal(0, missing);
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 		Assert.Equal(view, camera.transform.position);
 	}
 
@@ -158,9 +160,9 @@ public class FishingTests
 		return digger;
 	}
 
-	// A dig as the player makes it: the cave pressed, a scoop dragged from its pop-up onto it, its time skipped with
-	// rubies from the meter, and the haul collected with a tap and its dialog closed.
-	public static void Dig(ExplorerManager digger, ItemList scoop)
+	// A dig as the player makes it: the cave pressed, a scoop dragged from its pop-up onto it (waited on for a round of its
+	// cat in the truck), its time skipped with rubies from the meter, and the haul collected with a tap and its dialog closed.
+	public static void Dig(ExplorerManager digger, ItemList scoop, bool round = false)
 	{
 		if (PlayerController.GetItemCount(scoop) == 0) Make(scoop);
 		int scoops = PlayerController.GetItemCount(scoop);
@@ -173,6 +175,8 @@ public class FishingTests
 		Drag(popup.transform.Find(scoop.ToString()), digger.transform);
 		Assert.Equal(ExplorerManager.ExplorerState.EXPLORING, digger.m_ExplorerState);
 		Assert.Equal(scoops - 1, PlayerController.GetItemCount(scoop));
+		// (a round: the cat takes the truck into the cave and out, and the truck's sandbag, thrown, is put away)
+		if (round) Assert.True(Host.RunUntil(() => !digger.GetComponentInChildren<ExplorerTruck>().sandbag.activeSelf, 2400), "sandbag thrown" + IslandFixture.Log);
 
 		// A tap on the digging cave shows its time meter; the meter's ruby button, confirmed, skips the rest of the dig.
 		int ruby = -1;
