@@ -376,8 +376,9 @@ public static partial class Host
 				Set(sprite, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 				sprite.atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n }));
 			}
-		foreach (var name in new[] { "CloseButton", "AddPage", "DegPage" })
-			Button(name, At(result.transform, "Menu").transform, new Vector3(name.Length * 100f - 400f, -400f, 0f), result.gameObject);
+		var resultButtons = new[] { "CloseButton", "AddPage", "DegPage" };
+		foreach (var name in resultButtons)
+			Button(name, At(result.transform, "Menu").transform, new Vector3(700f - Array.IndexOf(resultButtons, name) * 200f, -400f, 0f), result.gameObject);
 		Set(result, "m_UIExpFishPrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("UIExpFish", typeof(exSprite), typeof(Animation)).AddComponent<UIExpFishingAnimation>()).gameObject));
 		Wire(result);
 		result.gameObject.SetActive(false);
