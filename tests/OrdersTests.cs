@@ -206,18 +206,19 @@ public class OrdersTests
 		// Past the first levels the HUD shows the shop.
 		Level(10);
 		int ruby = AddRuby(30);
-		int blue = PlayerController.GetCountInBox(ItemList.BLUEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
+		int white = PlayerController.GetCountInBox(ItemList.WHITEBENCH), red = PlayerController.GetCountInBox(ItemList.REDBENCH);
 		var shop = PressFor<ShopDialog>(Hud("DefaultUI/SHOP"), "DialogSHOP");
 		var shelved = Shelved(shop, ItemList.PACK_SECOND_ANI);
 		// Its price tag shows what its items are worth in ruby, then its own price.
-		int worth = GameController.GetItemParam(ItemList.BLUEBENCH).Ruby * 2 + GameController.GetItemParam(ItemList.REDBENCH).Ruby;
-		Assert.Equal(worth + " 20", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
+		int worth = GameController.GetItemParam(ItemList.WHITEBENCH).Ruby * 2 + GameController.GetItemParam(ItemList.REDBENCH).Ruby;
+		Assert.True(worth > 20, "worth " + worth);
+		Assert.Equal(Util.Number2StringComma(worth) + " 20", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
 		var pack = PressFor<ShopItemPackDialog>(shelved.GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
 		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
 		Host.Press(Button(pack, "ButtonYes"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetRuby() == ruby - 20, 300), "ruby " + PlayerController.GetRuby() + IslandFixture.Log);
 		Assert.Equal(ruby - 20, AddRuby(0));
-		Assert.Equal(blue + 2, PlayerController.GetCountInBox(ItemList.BLUEBENCH));
+		Assert.Equal(white + 2, PlayerController.GetCountInBox(ItemList.WHITEBENCH));
 		Assert.Equal(red + 1, PlayerController.GetCountInBox(ItemList.REDBENCH));
 		// Its bonus comes with it.
 		Assert.True(PlayerController.InBox(ItemList.SECONDANNIVAKINDOSTATUE));
