@@ -35,10 +35,12 @@ public static partial class Host
 			// The materials short of a facility's or an event building's input: an icon each (Item_0..Item_3) with its count.
 			d.m_FacilityMaterialItems = At(d.transform, "FacilityMaterialItems").transform;
 			for (int i = 0; i < 4; i++) Text(At(ItemIcon("Item_" + i, d.m_FacilityMaterialItems).transform, "CounterBorder/CounterText"));
-			// The ruby shop button, labelled by its RubyText; the button that makes up what is short with rubies.
+			// The ruby shop button, labelled by its RubyText; the button that makes up what is short with rubies, its ruby count
+			// on it (hidden with it).
 			d.m_AddRubyButton = d.transform.Find("AddRuby").gameObject;
 			Text(At(d.m_AddRubyButton.transform, "RubyText"));
 			d.m_UseRubyButton = d.transform.Find("RubyButton").gameObject;
+			d.m_RubyCountFont = Text(At(d.m_UseRubyButton.transform, "RubyCountFont"));
 		}, "AddRuby", "RubyButton", "CloseButton");
 		// An item pack sold for ruby: its items laid out, its price, and the confirmation (yes, no) of the purchase.
 		Dialog<ShopItemPackDialog>("DialogShopItemPack", d =>

@@ -364,31 +364,40 @@ public class OrdersTests
 		var card = list.m_Island1List[ShopLineManager.sInstance.m_VisitCats.FindIndex(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP)];
 		int orderId = card.m_OrderId;
 		var order = GameController.sInstance.m_OrderList.Param[orderId];
-		// Mistake: no carrot held. Its slot's hint opens the caution, whose ruby button and the ruby dialog's OK make the
-		// carrots up for their rubies, which leave the server.
-		int price = Asked(order, ItemList.CARROT) * GameController.GetRubyPrice(ItemList.CARROT), ruby = AddRuby(price);
+		// Mistake: no wheat held. Its slot's hint opens the caution, whose ruby button opens the ruby dialog that names what
+		// it makes up, its rubies and the item; its OK makes the wheat up for their rubies, which leave the server.
+		PlayerController.SetItemCount(ItemList.WHEAT, 0);
+		int price = Asked(order, ItemList.WHEAT) * GameController.GetRubyPrice(ItemList.WHEAT), ruby = AddRuby(price);
 		Assert.True(price > 0);
 		long money = PlayerController.GetMoney();
 		var shop = PressFor<ShopOrderDialog>(OnCard(card, "ButtonOK"), "DialogShopOrder");
-		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount.First(s => s.m_Item == ItemList.CARROT).m_HintButton.transform, "DialogCaution");
+		var caution = PressFor<CautionDialog>(shop.m_ShopItemCount.First(s => s.m_Item == ItemList.WHEAT).m_HintButton.transform, "DialogCaution");
 		Assert.Equal(price.ToString(), caution.m_RubyCountFont.text);
 		var use = PressFor<UseRubyDialog>(caution.m_UseRubyButton.transform, "DialogUseRuby");
+		Assert.Equal(price + " WHEAT", use.m_DescriptionFont.text);
 		Host.Press(use.transform.Find("NormalButtonList/ButtonOK"));
-		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.CARROT) == Asked(order, ItemList.CARROT), 300), "carrots " + PlayerController.GetItemCount(ItemList.CARROT) + IslandFixture.Log);
+		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(ItemList.WHEAT) == Asked(order, ItemList.WHEAT), 300), "wheat " + PlayerController.GetItemCount(ItemList.WHEAT) + IslandFixture.Log);
 		Assert.Equal(ruby - price, Ruby());
 		Close(shop);
 		Assert.Equal(money, PlayerController.GetMoney());
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "in front: " + Singleton<DialogManager>.I.ForefrontPanel);
 		Assert.Equal(place, hud.position);
+		// The coin shop's dearest coins, dearer than the rubies held, meet the ruby shortage caution: it offers no make-up,
+		// and shows no ruby count (none left from the wheat's).
+		var coins = PressFor<AddMoneyDialog>(Hud("DefaultUI/Money/AddMoney"), "DialogAddMoney");
+		use = PressFor<UseRubyDialog>(Button(coins, "Button_money06"), "DialogUseRuby");
+		Host.Press(Button(use, "ButtonOK"));
+		Assert.True(Host.RunUntil(() => InFront("DialogCaution"), 300), IslandFixture.Log);
+		Assert.False(caution.m_RubyCountFont.gameObject.activeInHierarchy);
+		foreach (var dialog in new Component[] { caution, use, coins }) Close(dialog);
 
-		// The carrots, ripe, are harvested by a tap each: two more each.
+		// The carrots, ripe, are harvested by a tap each: two each, as many as the order asks or more.
 		foreach (var field in fields)
 		{
 			Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, (int)(GameController.GetItemParam(ItemList.CARROT).WaitTime * 30) + 60), "field " + field.m_State);
 			FarmTests.Tap(field);
 		}
-		Assert.Equal(Asked(order, ItemList.CARROT) + 4, PlayerController.GetItemCount(ItemList.CARROT));
-		PlayerController.AddItemCount(ItemList.WHEAT, 5);
+		Assert.Equal(4, PlayerController.GetItemCount(ItemList.CARROT));
 		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT), shown = PlayerController.GetDummyMoney();
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
