@@ -603,6 +603,12 @@ public class FishingTests
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
 		Assert.Contains("DialogFishingBroken", notices);
 		RepairRod(rod);
+		// The rod box tapped again after the repair opens and closes with no exception.
+		int exceptions = Host.Exceptions;
+		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
+		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
+		Host.Press(GameObject.Find("UI").transform.Find("FishingRodPopUp/CloseButton"));
+		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90) && exceptions == Host.Exceptions, "rod dialog closed" + IslandFixture.Log);
 
 		// The harbour's boat (repaired at its fishing level): its trips used up, it breaks.
 		FishingLevel(FisherySettings.FISHERY_UNLOCK_FISHING_LEVEL);
@@ -626,7 +632,7 @@ public class FishingTests
 		var row = GameController.GetItemParam(boat.Name);
 		PlayerController.AddItemCount(row.Material_0, row.MaterialCount_0);
 		PlayerController.AddItemCount(row.Material_1, -PlayerController.GetItemCount(row.Material_1));
-		int exceptions = Host.Exceptions;
+		exceptions = Host.Exceptions;
 		Host.Press(popup.Find("Menu/FrontPage/Button_0"));
 		Host.Press(popup.Find("Info/RepairButton"));
 		Assert.True(Host.RunUntil(() => Shown("DialogCaution"), 60), "caution" + IslandFixture.Log);
