@@ -45,11 +45,10 @@ public static partial class Host
 			// The chosen rod's info opens to its full size.
 			OnClipEnd(d.transform.Find("Info").gameObject, "OpenDialog", true, null);
 			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
-			// A rod button's icon shows the prefab's placeholder picture until its rod's is loaded, and each rod's broken picture.
+			// A rod button's icon shows the prefab's placeholder picture until its rod's is loaded.
 			foreach (var icon in d.transform.Find("Menu/FrontPage").GetComponentsInChildren<exSprite>(true))
 			{
 				icon.atlas.elements.Add(new exAtlas.Element { name = "Item0000" });
-				icon.atlas.elements.AddRange(Rows<FishingRodParam.Param>("FishingRodParam").Select(r => new exAtlas.Element { name = r.BreakImageKey, guid = r.BreakImageKey }));
 				Set(icon, "m_Index", 0);
 			}
 		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
