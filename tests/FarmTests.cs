@@ -883,7 +883,8 @@ public class FarmTests
 			Host.Press(ui.m_CommentCloseList[2].transform);
 			Assert.Equal(book.GetRemaining(customer, CustomerCatBookSetting.RANK.RANK3).ToString(), ui.m_Comment.text);
 			Assert.True(ui.m_CommentSelectCloseList[2].activeSelf && !ui.m_CommentSelectList[0].activeSelf);
-			// A customer not yet come (PATTERN001, who comes after 4 of her orders): her detail's hint names her and the count.
+			// A customer not yet come (PATTERN001, who comes after 4 orders of the customer served above): her detail's hint names
+			// that customer and the count.
 			Host.Press(detail.transform.Find("CloseButton"));
 			Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == dialog, 90), Front());
 			Host.Press(dialog.GetPhotoObject(Customer.CUSTOMER_ID.PATTERN001).transform.Find("Photo"));
