@@ -20,7 +20,10 @@ public static partial class Host
 			foreach (var path in new[] { "SkipTimeButtonList/ButtonOK/ItemSprite", "SkipTimeSingleButtonList/ButtonOK/ItemSprite" }.Concat(Enumerable.Range(0, 4).Select(i => "SkipTimeButtonList/ButtonOKAll/Items/Item" + i)).Concat(Enumerable.Range(0, 4).Select(i => "ShortageItemSprites/Item" + i + "/ItemSprite")))
 				At(d.transform, path).AddComponent<exSprite>().gameObject.AddComponent<ItemIconSprite>();
 			d.m_ShortageItemSprites = d.transform.Find("ShortageItemSprites").gameObject;
-			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList" })
+			// The counts and titles stand on their rows' buttons, the time left on the grow meter: each hides with its group.
+			foreach (var label in new[] { "NormalButtonList/ButtonOK/NormalCountFont", "SkipTimeButtonList/ButtonOK/SkipTimeTitleSingleFont", "SkipTimeButtonList/ButtonOK/SkipTimeCountSingleFont", "SkipTimeButtonList/ButtonOKAll/SkipTimeTitleAllFont", "SkipTimeButtonList/ButtonOKAll/SkipTimeCountAllFont", "SkipTimeSingleButtonList/ButtonOK/SkipTimeSingleTitleFont", "SkipTimeSingleButtonList/ButtonOK/SkipTimeSingleCountFont", "GrowMeter/Timer" })
+				Set(d, "m_" + label.Substring(label.LastIndexOf('/') + 1), Text(At(d.transform, label)));
+			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList", "GrowMeter" })
 				Set(d, "m_" + list, d.transform.Find(list).gameObject);
 		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "SkipTimeSingleButtonList/ButtonOK", "CloseButton");
 		Dialog<AddMoneyDialog>("DialogAddMoney", d =>

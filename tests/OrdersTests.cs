@@ -196,6 +196,12 @@ public class OrdersTests
 		Assert.Equal(ruby - price, AddRuby(0));
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Count == visits && !list.m_Island1List.Any(c => c.gameObject.activeInHierarchy && c.m_IsCountingTime), 300), "no visitor came" + IslandFixture.Log);
 		Close(list);
+		// The coin shop's ruby dialog after it shows none of the skip's labels nor its time.
+		var shop = PressFor<AddMoneyDialog>(Hud("DefaultUI/Money/AddMoney"), "DialogAddMoney");
+		use = PressFor<UseRubyDialog>(Button(shop, "Button_money01"), "DialogUseRuby");
+		Assert.DoesNotContain(new[] { use.m_SkipTimeTitleSingleFont, use.m_SkipTimeCountSingleFont, use.m_SkipTimeTitleAllFont, use.m_SkipTimeCountAllFont, use.m_SkipTimeSingleTitleFont, use.m_SkipTimeSingleCountFont, use.m_Timer }, l => l.gameObject.activeInHierarchy);
+		Close(use);
+		Close(shop);
 		NoExceptions();
 	}
 
