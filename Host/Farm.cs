@@ -353,13 +353,19 @@ public static partial class Host
 		Wire(seeds, false);
 		flowers.SetActive(false);
 		// The storage shutter a facility sorts: its shelf (three boxes, an item's icon and count each) that the shutter copies
-		// a row, and the frames round the materials the chosen good needs.
+		// a row, and the frames round the materials the chosen good needs. The boxes stand side by side a row's height (145)
+		// apart, each a collider of that size tagged "ShutterItem": held, it pops the item's information (its icon, count, name).
 		var shutter = ui.m_ShutterParent.GetComponent<ShutterParentManager>();
+		shutter.m_ItemInformation.gameObject.AddComponent<Animation>();
+		Set(shutter.m_ItemInformation, "m_itemIcon", ItemIcon("ItemIcon", shutter.m_ItemInformation.transform));
 		var normal = shutter.GetComponentInChildren<ShutterNormalManager>(true);
 		var shelf = normal.m_ShutterTanaBg.gameObject.AddComponent<ShutterShelf>();
 		Set(shelf, "m_Items", Enumerable.Range(0, 3).Select(i =>
 		{
 			var box = At(shelf.transform, "Box" + i);
+			box.transform.localPosition = new Vector3(i * 145f, 0f, 0f);
+			box.AddComponent<BoxCollider>().size = new Vector3(145f, 145f, 1f);
+			box.tag = "ShutterItem";
 			return new ShutterShelf.Item { box = box, icon = ItemIcon("Icon", box.transform), counter = Text(At(box.transform, "Count")) };
 		}).ToArray());
 		normal.m_ShutterTanaBg.gameObject.SetActive(false);

@@ -263,6 +263,24 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => field.m_State == FieldManager.FieldState.FINISH, 90), Front());
 		Assert.True(Ruby() < ruby, "ruby " + ruby);
 		Close();
+
+		// The shutter opened by the HUD grip: a press held on its top shelf's first box pops the item information, which names
+		// the box's item; the grip shuts it again.
+		var shutter = ShutterParentManager.sInstance;
+		if (shutter.transform.localPosition.x != 0f) Host.Press(shutter.transform.Find("Grip"));
+		ShutterShelf shelf = null;
+		Assert.True(Host.RunUntil(() => shutter.transform.localPosition.x == 0f && (shelf = UnityEngine.Object.FindObjectsOfType<ShutterShelf>().Where(s => s.gameObject.activeInHierarchy).OrderByDescending(s => s.transform.position.y).FirstOrDefault()) != null, 120), Front());
+		var box = shelf.transform.Find("Box0");
+		var point = UICamera.Get().WorldToScreenPoint(box.position);
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(20);
+		var info = shutter.m_ItemInformation;
+		string name = info.gameObject.activeSelf ? info.transform.Find("ItemName").GetComponent<TextMesh>().text : "(not shown)";
+		EngineLoop.FeedMouse(point, false, false);
+		Host.RunFrames(2);
+		Assert.Equal(shelf.GetItemInfo(box.gameObject).item.ToString(), name);
+		Host.Press(shutter.transform.Find("Grip"));
+		Assert.True(Host.RunUntil(() => shutter.transform.localPosition.x == -600f, 120), Front());
 		NoExceptions();
 	}
 
