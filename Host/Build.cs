@@ -581,7 +581,7 @@ public static partial class Host
 	// ---- helpers
 	/// <summary>
 	/// Wire, and the parts of the component's serializable settings (a price board's sprite and text ...): each empty
-	/// object, sprite or text of them gets a blank child.
+	/// object, sprite or text of them gets a blank child (under their part named parent, where they have one: hiding it hides them).
 	/// </summary>
 	static T WireSettings<T>(T c) where T : Component
 	{
@@ -590,14 +590,17 @@ public static partial class Host
 			{
 				var settings = f.GetValue(c);
 				if (settings == null || settings is Object || !f.FieldType.IsSerializable || f.FieldType.Assembly != t.Assembly || f.FieldType.IsValueType || f.FieldType.IsArray) continue;
+				Component under = c;
+				if (settings.GetType().GetField("parent") is FieldInfo p && p.FieldType == typeof(GameObject) && p.GetValue(settings) == null)
+					p.SetValue(settings, (under = Child(c, f.Name + ".parent").transform).gameObject);
 				foreach (var part in settings.GetType().GetFields(ALL))
 				{
 					if (part.GetValue(settings) != null) continue;
 					Type pt = part.FieldType;
-					if (pt == typeof(GameObject)) part.SetValue(settings, Child(c, f.Name + "." + part.Name));
+					if (pt == typeof(GameObject)) part.SetValue(settings, Child(under, f.Name + "." + part.Name));
 					else if (typeof(Component).IsAssignableFrom(pt) && !pt.IsAbstract && pt.Assembly != t.Assembly || pt == typeof(TextMeshHelper))
 					{
-						var go = Child(c, f.Name + "." + part.Name);
+						var go = Child(under, f.Name + "." + part.Name);
 						if (pt == typeof(TextMeshHelper)) go.AddComponent<TextMesh>();
 						var v = go.AddComponent(pt);
 						if (v is exSprite) Set(v, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());

@@ -148,6 +148,10 @@ public class BuildTests
 		Assert.True(price > PlayerController.GetRuby());
 		OverFreeGround();
 		TapInShop(ItemList.WHITEBENCH);
+		// On no sale the merchant shows its price, and no price before and after a sale.
+		var labels = Dialog("DialogSHOPAkindo").GetComponentsInChildren<TextMeshHelper>(true);
+		Assert.Equal(Util.Number2StringComma(price), labels.Single(l => l.gameObject.activeInHierarchy && l.name == "NormalPrice.price").text);
+		Assert.DoesNotContain(labels, l => l.gameObject.activeInHierarchy && l.name.StartsWith("SalePrice."));
 		Host.Press(Dialog("DialogSHOPAkindo").GetComponent<ShopAkindoDialog>().m_BuyButton.transform);
 		Assert.True(Host.RunUntil(Moving, 90), "not moving" + IslandFixture.Log);
 		var bench = ObjectMoveAssistButtons.sInstance.TargetObject;
