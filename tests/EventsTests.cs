@@ -414,8 +414,8 @@ public class EventsTests
 		var tree = OrdersTests.Shelved(shop, ItemList.BANANATREE);
 		Assert.Equal("10", tree.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
 		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(tree.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
-		Assert.Equal(GameController.GetItemParam(ItemList.BANANATREE).BuyMoney.ToString(), akindo.transform.Find("SalePrice.priceBefore").GetComponent<TextMeshHelper>().text);
-		Assert.Equal("10", akindo.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		Assert.Equal(GameController.GetItemParam(ItemList.BANANATREE).BuyMoney.ToString(), akindo.transform.Find("SalePrice.parent/SalePrice.priceBefore").GetComponent<TextMeshHelper>().text);
+		Assert.Equal("10", akindo.transform.Find("SalePrice.parent/SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
 		Assert.False(akindo.transform.Find("OptionShortBuilding").gameObject.activeSelf);
 		Host.Press(akindo.m_NotBuyButton.transform);
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == shop && shop.GetState() == PanelState.OPENED, 90));
