@@ -38,6 +38,22 @@ public static partial class Host
 			row.SetActive(false);
 			Set(d, "m_RowPrefab", Wire(row.AddComponent<MeowingFriendList>()));
 		}, "CloseButton");
+		// The screenshot share (the HUD's screenshot icon): the capture on a quad whose material shows it, in its frame; the
+		// frame pressed gives way to the enlarged one (hidden until then), pressed back. Beside them the places the cat and the
+		// UI keep on the screen, the tweet's button and the views of its results.
+		Dialog<ScreenShotDialog>("DialogScreenShot", d =>
+		{
+			var enlarged = d.transform.Find("EnlargedFrame").gameObject;
+			Set(d, "frame", d.transform.Find("Frame").gameObject);
+			Set(d, "enlargedFrame", enlarged);
+			enlarged.SetActive(false);
+			var shot = Add<MeshRenderer>("ScreenShot", d.transform.Find("Frame"));
+			shot.sharedMaterial = (Material)Activator.CreateInstance(typeof(Material), true);
+			Set(d, "m_ScreenShot", shot);
+			Set(d, "m_enlargedScreenShot", Add<MeshRenderer>("EnlargedScreenShot", enlarged.transform));
+			Set(d, "m_catCtrl", Add<ScreenPlacement>("CatCtrl", d.transform));
+			Set(d, "m_uiCtrl", Add<ScreenPlacement>("UICtrl", d.transform));
+		}, "ButtonBack", "CloseButton", "ButtonTweet", "Frame", "EnlargedFrame");
 		// The menu opens over the map: its buttons stand clear of the map's.
 		Dialog<FriendIslandMenuDialog>("DialogFriendIslandMenu", d =>
 		{

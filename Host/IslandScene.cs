@@ -55,7 +55,6 @@ public static partial class Host
 		At(fishery.transform, "Menu/FrontPage");
 		At(fishery.transform, "Count").AddComponent<FisheryBoatCountPopUp>();
 		Wire(fishery.AddComponent<FisheryBoatDialog>());
-		Wire(Add<ScreenShotAction>("ScreenShotIcon", ui.transform));
 		Wire(Add<SailorCatLoopAnimation>("SailorCat", game.transform));
 
 		var chara = CharaPrefab();
@@ -101,6 +100,11 @@ public static partial class Host
 		uic.m_ShutterParent = Wire(shutter).gameObject;
 		uic.m_ExperienceNum = Add<Animation>("ExperienceNum", uic.transform).gameObject;
 		uic.m_EventCurrency = eventCurrency.AddComponent<exSpriteBorder>();
+		// The screenshot icon, shown from level 10: a HUD button whose custom action (UIController.Open runs it) captures the
+		// screen by its TweetShare into the screenshot dialog.
+		var shot = Button("ScreenShotIcon", ui.transform, new Vector3(320f, 400f, 0f), uic.gameObject, "Open").gameObject.AddComponent<ScreenShotAction>();
+		Set(shot.GetComponent<ButtonManager>(), "m_customAction", shot);
+		Set(shot, "m_captureCtrl", shot.gameObject.AddComponent<TweetShare>());
 		Wire(uic);
 		uic.m_EventCurrencyIcon.transform.SetParent(eventCurrency.transform, false);
 		// The HUD: buttons that UIController.Open turns into "Dialog" + their name, and the shutter's Config button.

@@ -610,9 +610,9 @@ public class FriendsTests
 	}
 
 	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
-	// progress; a row short of its goal has no complete button; a firework bought counts the daily mission, and at its
-	// goal its row's complete button completes it on the server: the accept notice shows, the row leaves the board and
-	// the reward is in the present box
+	// description and progress; a row short of its goal has no complete button; a firework bought counts the daily
+	// mission, and at its goal its row's complete button completes it on the server: the accept notice shows, the row
+	// leaves the board and the reward is in the present box
 	[Fact]
 	public void AMissionCountedByAFireworkIsCompletedByItsRowsButtonAndRewarded()
 	{
@@ -639,6 +639,9 @@ public class FriendsTests
 		};
 		open();
 		Assert.Equal(3, row.mission.mid);
+		// Its text is the mission's description, as the server sends it.
+		Assert.NotEmpty(row.transform.Find("Description").GetComponent<TextMeshHelper>().text);
+		Assert.Equal(ServerMission(3).description, row.transform.Find("Description").GetComponent<TextMeshHelper>().text);
 		Assert.Equal("0/1", row.transform.Find("Progress").GetComponent<TextMeshHelper>().text);
 		// Short of its goal, the row has no complete button.
 		Assert.False(row.transform.Find("CompleteButton").gameObject.activeSelf);
@@ -699,6 +702,21 @@ public class FriendsTests
 		int corn = PlayerController.GetItemCount(ItemList.CORN) + Presents().Where(p => p.nm == ((int)ItemList.CORN).ToString()).Sum(p => int.Parse(p.count));
 		AcceptAll();
 		Assert.Equal(corn, PlayerController.GetItemCount(ItemList.CORN));
+
+		// I31: from level 10 the HUD's screenshot icon captures the screen into the screenshot dialog; its tweet, which a
+		// development build cannot send, shows the failure view; back to the capture, and closed.
+		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
+		var icon = GameObject.Find("UI/ScreenShotIcon");
+		Assert.True(icon != null, "no screenshot icon shown" + State());
+		Host.Press(icon.transform);
+		var shot = InFront("DialogScreenShot");
+		Assert.Equal(Screen.width, shot.Find("Frame/ScreenShot").GetComponent<MeshRenderer>().material.mainTexture.width);
+		Host.Press(shot.Find("ButtonTweet"));
+		Assert.True(shot.Find("tweetFailedView").gameObject.activeSelf && !shot.Find("captureView").gameObject.activeSelf);
+		Host.Press(shot.Find("ButtonBack"));
+		Assert.True(shot.Find("captureView").gameObject.activeSelf);
+		Host.Press(shot.Find("CloseButton"));
+		Assert.True(Host.RunUntil(() => !shot.gameObject.activeSelf && Idle(null), 60), "screenshot closed" + State());
 		NoExceptions();
 	}
 

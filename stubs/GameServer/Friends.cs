@@ -24,18 +24,18 @@ public partial class GameServer
 	/// The mission table: by id, its category (DEFAULT, DAILY, EVENT, SOCIAL), what it counts, its goal, the items it
 	/// counts (empty: any; the client's item ids, here WHEAT 0) and its reward (an item id and count, put in the present box
 	/// on completion; an item above 0, as the client takes an item present's type, 1000 + its id, only above 1000). Each
-	/// default mission completed raises the board's title (the mission level).
+	/// default mission completed raises the board's title (the mission level). Its description is its row's text.
 	/// </summary>
 	public List<Mission> missions = new List<Mission>
 	{
-		new Mission { id = 1, category = "DEFAULT", missionType = "COIN", targetCount = 100, reward = new[] { 109, 5 } },
-		new Mission { id = 2, category = "DEFAULT", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 109, 5 } },
-		new Mission { id = 3, category = "DAILY", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 109, 3 } },
+		new Mission { id = 1, category = "DEFAULT", description = "Earn 100 coins", missionType = "COIN", targetCount = 100, reward = new[] { 109, 5 } },
+		new Mission { id = 2, category = "DEFAULT", description = "Harvest 3 wheat", missionType = "HARVEST", targetCount = 3, targetList = new[] { 0 }, reward = new[] { 109, 5 } },
+		new Mission { id = 3, category = "DAILY", description = "Set off a firework", missionType = "FIREWORKS", targetCount = 1, reward = new[] { 109, 3 } },
 	};
 	const int DEFAULT_PER_TITLE = 1;
 	const int MISSION_SECONDS = 24 * 3600;
 
-	public class Mission { public int id, targetCount; public string category, missionType; public int[] targetList = new int[0], reward; }
+	public class Mission { public int id, targetCount; public string category, description, missionType; public int[] targetList = new int[0], reward; }
 
 	partial class User
 	{
@@ -135,6 +135,8 @@ public partial class GameServer
 			&& u.geoHash.StartsWith(c.S("hash").Substring(0, GEO_PREFIX), StringComparison.Ordinal)).Select(u => Island(u)).ToList() };
 		AddTravelerPaths();
 		functionNotes["MISSION"] = true;
+		// The screenshot share (its HUD icon from level 10 and the config's SNS button).
+		functionNotes["SNS_TWITTER"] = true;
 		m_api["/mission/index"] = c => Board(c.me);
 		// missions: [{"id","type","count"}], the counts the client has reached; a count never goes back.
 		m_api["/mission/update"] = c =>
@@ -335,7 +337,7 @@ public partial class GameServer
 	{
 		long count;
 		u.missionCounts.TryGetValue(m.id, out count);
-		return new { id = m.id, type = m.category, iconName = string.Empty, missionType = m.missionType, description = string.Empty, point = 0, count = count,
+		return new { id = m.id, type = m.category, iconName = string.Empty, missionType = m.missionType, description = m.description, point = 0, count = count,
 			othersTotalCount = 0, targetList = m.targetList, targetCount = m.targetCount, remainingTime = MISSION_SECONDS, remainingDisplayTime = MISSION_SECONDS, rewards = new[] { new { id = m.reward[0], c = m.reward[1] } }, force = false };
 	}
 }
