@@ -126,12 +126,13 @@ public static partial class Host
 			badge.gameObject.SetActive(false);
 			return new UIController.BadgeContainer { badge = badge, text = Text(At(badge.transform, "Text")) };
 		}).ToArray();
-		// The shutter's grip (tapped or pulled, it slides the shutter open or shut) on its right edge, and its Config button.
+		// The shutter's grip (tapped or pulled, it slides the shutter open or shut) on its right edge, and its Config button
+		// above the shelves (the top row's boxes reach up to 192.5), over no box.
 		var grip = Add<BoxCollider>("Grip", shutter.transform);
 		grip.tag = "UI";
 		grip.transform.localPosition = new Vector3(620f, 0f, 0f);
 		grip.size = new Vector3(40f, 200f, 1f);
-		Button("Config", shutter.transform, new Vector3(300f, -160f, 0f), shutter.gameObject).size = new Vector3(80f, 80f, 1f);
+		Button("Config", shutter.transform, new Vector3(300f, 260f, 0f), shutter.gameObject).size = new Vector3(80f, 80f, 1f);
 		// The explorer pop-up's count line for each scoop.
 		foreach (var tool in new[] { "EXPLORERSCOOP", "EXPLORERSCOOPGOOD", "EXPLORERSCOOPBEST", "EXPLORERSCOOPSTAR" })
 			Text(At(At(uic.m_ExplorerPopUp.transform, tool + "/Counter").AddComponent<exSpriteBorder>().transform, "Count"));

@@ -264,23 +264,30 @@ public class FarmTests
 		Assert.True(Ruby() < ruby, "ruby " + ruby);
 		Close();
 
-		// The shutter opened by the HUD grip: a press held on its top shelf's first box pops the item information, which names
-		// the box's item; the grip shuts it again.
+		// The shutter opened by the HUD grip, with eight stored items (three rows): a press held on the top shelf's first box, then
+		// on the third shelf's middle one, pops the item information, which names the box's item; the grip shuts it again.
+		var stored = new[] { ItemList.WHEAT, ItemList.CORN, ItemList.CARROT, ItemList.APPLE, ItemList.EGG, ItemList.HONEY, ItemList.MILK, ItemList.PORK };
+		var counts = stored.Select(PlayerController.GetItemCount).ToArray();
+		foreach (var item in stored) PlayerController.SetItemCount(item, PlayerController.GetItemCount(item) + 1);
 		var shutter = ShutterParentManager.sInstance;
 		if (shutter.transform.localPosition.x != 0f) Host.Press(shutter.transform.Find("Grip"));
-		ShutterShelf shelf = null;
-		Assert.True(Host.RunUntil(() => shutter.transform.localPosition.x == 0f && (shelf = UnityEngine.Object.FindObjectsOfType<ShutterShelf>().Where(s => s.gameObject.activeInHierarchy).OrderByDescending(s => s.transform.position.y).FirstOrDefault()) != null, 120), Front());
-		var box = shelf.transform.Find("Box0");
-		var point = UICamera.Get().WorldToScreenPoint(box.position);
-		EngineLoop.FeedMouse(point, true, false);
-		Host.RunFrames(20);
-		var info = shutter.m_ItemInformation;
-		string name = info.gameObject.activeSelf ? info.transform.Find("ItemName").GetComponent<TextMesh>().text : "(not shown)";
-		EngineLoop.FeedMouse(point, false, false);
-		Host.RunFrames(2);
-		Assert.Equal(shelf.GetItemInfo(box.gameObject).item.ToString(), name);
+		ShutterShelf[] shelves = null;
+		Func<ShutterShelf, bool> shown = s => s.gameObject.activeInHierarchy && UICamera.Get().WorldToScreenPoint(s.transform.position).x >= 0f;
+		Assert.True(Host.RunUntil(() => shutter.transform.localPosition.x == 0f && (shelves = UnityEngine.Object.FindObjectsOfType<ShutterShelf>().Where(shown).OrderByDescending(s => s.transform.position.y).ToArray()).Length >= 3, 120), Front());
+		foreach (var box in new[] { shelves[0].transform.Find("Box0"), shelves[2].transform.Find("Box1") })
+		{
+			var point = UICamera.Get().WorldToScreenPoint(box.position);
+			EngineLoop.FeedMouse(point, true, false);
+			Host.RunFrames(20);
+			var info = shutter.m_ItemInformation;
+			string name = info.gameObject.activeSelf ? info.transform.Find("ItemName").GetComponent<TextMesh>().text : "(not shown)";
+			EngineLoop.FeedMouse(point, false, false);
+			Host.RunFrames(2);
+			Assert.Equal(box.parent.GetComponent<ShutterShelf>().GetItemInfo(box.gameObject).item.ToString(), name);
+		}
 		Host.Press(shutter.transform.Find("Grip"));
 		Assert.True(Host.RunUntil(() => shutter.transform.localPosition.x == -600f, 120), Front());
+		for (int i = 0; i < stored.Length; i++) PlayerController.SetItemCount(stored[i], counts[i]);
 		NoExceptions();
 	}
 
