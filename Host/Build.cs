@@ -581,7 +581,7 @@ public static partial class Host
 	// ---- helpers
 	/// <summary>
 	/// Wire, and the parts of the component's serializable settings (a price board's sprite and text ...): each empty
-	/// object, sprite or text of them gets a blank child (under their part named parent, where they have one: hiding it hides them).
+	/// object, sprite or text of them gets a blank child (under their part named parent or board, where they have one: hiding it hides them).
 	/// </summary>
 	static T WireSettings<T>(T c) where T : Component
 	{
@@ -591,8 +591,11 @@ public static partial class Host
 				var settings = f.GetValue(c);
 				if (settings == null || settings is Object || !f.FieldType.IsSerializable || f.FieldType.Assembly != t.Assembly || f.FieldType.IsValueType || f.FieldType.IsArray) continue;
 				Component under = c;
-				if (settings.GetType().GetField("parent") is FieldInfo p && p.FieldType == typeof(GameObject) && p.GetValue(settings) == null)
-					p.SetValue(settings, (under = Child(c, f.Name + ".parent").transform).gameObject);
+				if ((settings.GetType().GetField("parent") ?? settings.GetType().GetField("board")) is FieldInfo p && p.GetValue(settings) == null)
+				{
+					under = Child(c, f.Name + "." + p.Name).transform;
+					p.SetValue(settings, p.FieldType == typeof(GameObject) ? (object)under.gameObject : under.gameObject.AddComponent(p.FieldType));
+				}
 				foreach (var part in settings.GetType().GetFields(ALL))
 				{
 					if (part.GetValue(settings) != null) continue;

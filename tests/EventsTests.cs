@@ -412,7 +412,11 @@ public class EventsTests
 		ShopDialog shop = null;
 		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED, 150), IslandFixture.Log);
 		var tree = OrdersTests.Shelved(shop, ItemList.BANANATREE);
-		Assert.Equal("10", tree.transform.Find("SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);
+		// On sale, its shelf shows the sale's price and not its normal price.
+		var after = tree.transform.Find("SalePrice.board/SalePrice.priceAfter");
+		Assert.Equal("10", after.GetComponent<TextMeshHelper>().text);
+		Assert.True(after.gameObject.activeInHierarchy);
+		Assert.False(tree.transform.Find("NormalPrice.board/NormalPrice.price").gameObject.activeInHierarchy);
 		var akindo = OrdersTests.PressFor<ShopAkindoDialog>(tree.GetComponentInChildren<ButtonManager>().transform, "DialogSHOPAkindo");
 		Assert.Equal(GameController.GetItemParam(ItemList.BANANATREE).BuyMoney.ToString(), akindo.transform.Find("SalePrice.parent/SalePrice.priceBefore").GetComponent<TextMeshHelper>().text);
 		Assert.Equal("10", akindo.transform.Find("SalePrice.parent/SalePrice.priceAfter").GetComponent<TextMeshHelper>().text);

@@ -218,7 +218,7 @@ public class OrdersTests
 		// Its price tag shows what its items are worth in ruby, then its own price.
 		int worth = GameController.GetItemParam(ItemList.WHITEBENCH).Ruby * 2 + GameController.GetItemParam(ItemList.REDBENCH).Ruby;
 		Assert.True(worth > 20, "worth " + worth);
-		Assert.Equal(Util.Number2StringComma(worth) + " 20", shelved.transform.Find("NormalPrice.price").GetComponent<TextMeshHelper>().text);
+		Assert.Equal(Util.Number2StringComma(worth) + " 20", shelved.transform.Find("NormalPrice.board/NormalPrice.price").GetComponent<TextMeshHelper>().text);
 		var pack = PressFor<ShopItemPackDialog>(shelved.GetComponentInChildren<ButtonManager>().transform, "DialogShopItemPack");
 		Assert.True(PressUntil(Button(pack, "PurchaseButton"), () => pack.transform.Find("Confirm").gameObject.activeSelf));
 		Host.Press(Button(pack, "ButtonYes"));
