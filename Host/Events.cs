@@ -11,7 +11,7 @@ public static partial class Host
 	static partial void RegisterEvents()
 	{
 		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
-		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton");
+		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton", "ExchangeButton", "EaselButton", "HintButton");
 		// ---- 27 the event facility's panel and its ticket dialogs (using a ticket held, buying one for ruby).
 		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
 		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
@@ -72,22 +72,8 @@ public static partial class Host
 		Set(scroll, "m_borderList", new exGUIBorder[0]);
 		Set(scroll, "m_shelfPrefab", EngineLoop.BuildAsset(() =>
 		{
-			var shelf = new GameObject("Shelf").AddComponent<CommonBadgeShelf>();
-			Set(shelf, "m_iconRoot", At(shelf.transform, "Icons").transform);
-			Set(shelf, "m_shelfSprite", Add<exSpriteBorder>("ShelfSprite", shelf.transform));
+			var shelf = Shelf<CommonBadgeShelf, CommonIcon>(icon => Set(Wire(icon.gameObject.AddComponent<CommonPrice>()), "m_priceItemIcon", ItemIcon("PriceItem", icon.transform)));
 			Set(shelf, "m_badgePrefab", EngineLoop.BuildAsset(() => Wire(new GameObject("Badge").AddComponent<CommonBadge>()).gameObject));
-			Set(shelf, "m_iconPrefab", EngineLoop.BuildAsset(() =>
-			{
-				var icon = new GameObject("Icon").AddComponent<CommonIcon>();
-				var unlocked = At(icon.transform, "Unlocked");
-				var button = Button("Button", unlocked.transform, Vector3.zero, icon.gameObject);
-				button.GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
-				Set(icon, "m_UnlockedParam", new CommonIcon.UnlockedParam { parent = unlocked, itemIcon = ItemIcon("Item", unlocked.transform), collider = button });
-				var locked = At(icon.transform, "Locked");
-				Set(icon, "m_LockedParam", new CommonIcon.LockedParam { parent = locked, itemIcon = ItemIcon("Item", locked.transform), level = Text(At(locked.transform, "Level")) });
-				Set(Wire(icon.gameObject.AddComponent<CommonPrice>()), "m_priceItemIcon", ItemIcon("PriceItem", icon.transform));
-				return icon.gameObject;
-			}));
 			return shelf.gameObject;
 		}));
 		Set(d, "m_scroll", scroll);
@@ -150,14 +136,51 @@ public static partial class Host
 		Set(d, "m_detail", Wire(detail, false));
 		Set(d, "m_detailView", view);
 		var easel = Add<EaselView>("EaselView", d.transform);
+		// (in front of the dictionary: its shelves of the frames held, each frame's icon with its check mark and help text; its
+		// select button, a close (ButtonNo 0) that applies the frame picked; the drag area behind the shelves)
+		easel.transform.localPosition = new Vector3(0f, 0f, -10f);
 		Set(easel, "m_parent", d);
+		Set(easel, "m_scrollTrans", At(easel.transform, "Shelves").transform);
+		Set(easel, "m_shelfPrefab", EngineLoop.BuildAsset(() => Shelf<CommonShelf, EaselIcon>(icon => Wire(icon, false)).gameObject));
+		Button("SelectButton", easel.transform, new Vector3(300f, -300f, -2f), d.gameObject);
+		var drag = Add<BoxCollider>("SubScrollCollision", easel.transform);
+		drag.center = new Vector3(0f, 50f, 1f);
+		drag.size = new Vector3(1000f, 600f, 1f);
+		Set(d, "m_subScrollCollision", drag.transform);
 		Set(d, "m_easelDialog", Wire(easel, false));
+		// The hint window, saved closed; and the exchange, easel and hint buttons' numbers (they stand first, as registered).
+		var hint = At(d.transform, "HintDialog");
+		hint.SetActive(false);
+		Set(d, "m_hintDialog", hint);
+		for (int i = 1; i < 4; i++) d.transform.GetChild(i).GetComponent<ButtonManager>().ButtonNo = i;
 		Set(d, "m_getCountIcon", ItemIcon("BonusPiece", d.transform));
 		var background = Add<ShopBackground>("ShopBackground", d.transform);
 		var quad = background.gameObject.AddComponent<MeshRenderer>();
 		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);
 		Set(background, "m_BackgroundRenderer", quad);
 		Set(d, "m_bg", background);
+	}
+
+	// A shelf of a scroll (the exchange's, the easel's): the root of its icons, its sprite and its icon, unlocked (its item and
+	// the button pressing OnPressed) or locked (its item and level), which build finishes.
+	static TShelf Shelf<TShelf, TIcon>(System.Action<TIcon> build) where TShelf : CommonShelf where TIcon : CommonIcon
+	{
+		var shelf = new GameObject("Shelf").AddComponent<TShelf>();
+		Set(shelf, "m_iconRoot", At(shelf.transform, "Icons").transform);
+		Set(shelf, "m_shelfSprite", Add<exSpriteBorder>("ShelfSprite", shelf.transform));
+		Set(shelf, "m_iconPrefab", EngineLoop.BuildAsset(() =>
+		{
+			var icon = new GameObject("Icon").AddComponent<TIcon>();
+			var unlocked = At(icon.transform, "Unlocked");
+			var button = Button("Button", unlocked.transform, Vector3.zero, icon.gameObject);
+			button.GetComponent<ButtonManager>().MethodToEnded = "OnPressed";
+			Set(icon, "m_UnlockedParam", new CommonIcon.UnlockedParam { parent = unlocked, itemIcon = ItemIcon("Item", unlocked.transform), collider = button });
+			var locked = At(icon.transform, "Locked");
+			Set(icon, "m_LockedParam", new CommonIcon.LockedParam { parent = locked, itemIcon = ItemIcon("Item", locked.transform), level = Text(At(locked.transform, "Level")) });
+			build(icon);
+			return icon.gameObject;
+		}));
+		return shelf;
 	}
 
 	// ---- 27 the event facility's panel: the menu (a button an item, with its points), the

@@ -274,6 +274,17 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => !detail.IsBlocking(), 300));
 		Host.Press(detail.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
+		// The easel button shows the frames held, the placed wood one checked; the select button applies the frame picked.
+		Host.Press(dictionary.transform.Find("EaselButton"));
+		var frame = dictionary.GetComponentInChildren<EaselIcon>();
+		Assert.True(frame != null && frame.ItemID == ItemList.EASEL_WOOD && frame.transform.Find("checkIcon").gameObject.activeSelf, IslandFixture.Log);
+		Host.Press(frame.transform.Find("Unlocked/Button"));
+		Host.Press(dictionary.transform.Find("EaselView/SelectButton"));
+		Assert.True(Host.RunUntil(() => !frame.gameObject.activeInHierarchy, 60) && SaveDataManager.GetSaveData().m_commonData.puzzleData.selectedEasel == (int)ItemList.EASEL_WOOD);
+		// (the hint button shows the hint window, the close button closes it)
+		Host.Press(dictionary.transform.Find("HintButton"));
+		Assert.True(dictionary.transform.Find("HintDialog").gameObject.activeSelf);
+		Host.Press(dictionary.transform.Find("CloseButton"));
 		Host.Press(dictionary.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);

@@ -92,6 +92,7 @@ public abstract class ScrollControllerBase : MonoBehaviour
 				obj = (GameObject)Instantiate(m_shelfPrefab);
 				obj.transform.parent = m_scrollTrans;
 				obj.transform.localScale = Vector3.one;
+				obj.GetComponent<CommonShelf>().SetParent(gameObject);
 			}
 			obj.SetActive(true);
 			obj.transform.localPosition = new Vector3(0f, -no * SHELF_HEIGHT, 0f);
