@@ -130,14 +130,47 @@ public static partial class Host
 			Set(icon, "m_icon", ItemIcon("Thumbnail", icon.transform));
 			Set(icon, "m_pieceIcon", ItemIcon("Piece", icon.transform));
 			Set(icon, "m_eventParticle", EngineLoop.BuildAsset(() => new GameObject("EventParticle", typeof(ParticleSystem))));
+			// (a tap anywhere on the icon opens its puzzle's detail)
+			Button("Button", icon.transform, Vector3.zero, icon.gameObject).size = new Vector3(340f, 280f, 1f);
 			return Wire(icon, false).gameObject;
 		}));
+		// The detail stands in front of the list, over a shade shown with it that takes the presses meant for the list.
+		var shade = At(d.transform, "DetailBG");
+		shade.transform.localPosition = new Vector3(0f, 0f, -5f);
+		shade.AddComponent<BoxCollider>().size = new Vector3(2000f, 1500f, 1f);
+		Set(d, "m_detailBG", shade);
 		var view = At(d.transform, "DetailView").transform;
+		view.localPosition = new Vector3(0f, 0f, -10f);
 		var detail = Add<PuzzleDictionaryDetail>("Detail", view);
-		Set(detail, "m_icon", ItemIcon("Picture", detail.transform));
+		// The detail's buttons (OnPressed by their number): the photo's collider zooms the finished picture in and out (1);
+		// while the picture is unfinished, the bonus pieces buy one piece or all the missing ones (10, 11), each button with
+		// its price and the bonus piece's icon; once finished, it is hung on the easel (21).
+		System.Func<string, GameObject, int, Vector3, BoxCollider> press = (name, parent, no, at) =>
+		{
+			var collider = Button(name, parent.transform, at, detail.gameObject, "OnPressed");
+			collider.GetComponent<ButtonManager>().ButtonNo = no;
+			return collider;
+		};
+		var photo = At(detail.transform, "PhotoRoot");
+		Set(detail, "m_photoRoot", photo.transform);
+		Set(detail, "m_icon", ItemIcon("Picture", photo.transform));
+		var zoom = press("PhotoCollider", photo, 1, Vector3.zero);
+		zoom.size = new Vector3(564f, 318f, 1f);
+		Set(detail, "m_photoCollider", zoom);
+		var incomplete = At(detail.transform, "IncompleteUI");
+		Set(detail, "m_incompleteUI", incomplete);
+		var useOne = press("UseBonusPieceButton", incomplete, 10, new Vector3(-150f, -300f, -1f)).transform;
+		var useAll = press("UseBonusPieceAllButton", incomplete, 11, new Vector3(150f, -300f, -1f)).transform;
+		Set(detail, "m_useBonusPieceText", Text(At(useOne, "Count")));
+		Set(detail, "m_useBonusPieceAllText", Text(At(useAll, "Count")));
+		Set(detail, "m_useBonusPieceIcons", new[] { ItemIcon("BonusPiece", useOne), ItemIcon("BonusPiece", useAll) });
+		var complete = At(detail.transform, "CompleteUI");
+		Set(detail, "m_completeUI", complete);
+		press("SetPictureButton", complete, 21, new Vector3(0f, -300f, -1f));
+		// (the mark that pops in once the picture is finished, with its animation)
+		Set(detail, "m_completeIcon", Add<Animation>("CompleteIcon", detail.transform).gameObject);
 		Set(detail, "m_pieceIconSprite", ItemIcon("Piece", detail.transform));
 		Set(detail, "m_bonusPieceIcon", ItemIcon("BonusPiece", detail.transform));
-		Set(detail, "m_useBonusPieceIcons", new[] { ItemIcon("UseBonusPiece", detail.transform) });
 		Set(detail, "m_piecePrefab", EngineLoop.BuildAsset(() =>
 		{
 			var piece = Add<exSprite>("Piece");

@@ -274,6 +274,35 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => !detail.IsBlocking(), 300));
 		Host.Press(detail.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
+		// A press on puzzle 2's icon opens its detail (its event not running, bonus pieces buy its pieces, 3 for 1): with 2 the
+		// use-one button opens the caution of their shortage; with 3 its yes/no, whose yes trades them for a piece, put in.
+		int put2 = PiecesPut(2);
+		Host.Press(dictionary.GetComponentsInChildren<PuzzleDictionaryIcon>().First(i => i.GetID() == 2).transform);
+		Assert.True(Host.RunUntil(() => detail.gameObject.activeInHierarchy, 120));
+		var useOne = detail.transform.Find("IncompleteUI/UseBonusPieceButton");
+		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 2);
+		var caution = Open<CautionDialog>(useOne, "DialogCaution");
+		// (the hint of the bonus piece: its key shown, each _ a line break)
+		Assert.Equal("SHORTAGE_EXCHANGE_PIECE_HINT", caution.m_HintText.text.Replace("\r\n", "_"));
+		Host.Press(caution.transform.Find("CloseButton"));
+		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 3);
+		Host.Press(Open<YesNoDialog>(useOne, "DialogYesNoText").transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => PiecesPut(2) == put2 + 1 && !detail.IsBlocking(), 300), IslandFixture.Log);
+		Assert.Equal(0, PlayerController.GetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE));
+		// The use-all button's yes buys every missing piece (3 bonus pieces each): the picture is finished; its photo zooms in
+		// and out, and the finished picture is hung on the easel.
+		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 3 * (23 - put2));
+		Host.Press(Open<YesNoDialog>(detail.transform.Find("IncompleteUI/UseBonusPieceAllButton"), "DialogYesNoText").transform.Find("ButtonOK"));
+		Assert.True(Host.RunUntil(() => PiecesPut(2) == 24 && !detail.IsBlocking(), 900), IslandFixture.Log);
+		var photo = detail.transform.Find("PhotoRoot");
+		Host.Press(photo.Find("PhotoCollider"));
+		Assert.Equal(2.4f, photo.localScale.x, 3);
+		Host.Press(photo.Find("PhotoCollider"));
+		Assert.Equal(0.8f, photo.localScale.x, 3);
+		Host.Press(detail.transform.Find("CompleteUI/SetPictureButton"));
+		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
+		Assert.True(easel.transform.Find("Picture").gameObject.activeSelf);
+		Assert.Equal((int)ItemList.VALENTINE17EVENTREWARD, SaveDataManager.GetSaveData().m_commonData.puzzleData.selectedPuzzle);
 		Host.Press(dictionary.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
