@@ -9,7 +9,8 @@ public static partial class Host
 {
 	// The item icons' atlas: one dynamic atlas with an element per item ("Item" + its id in four digits, as SpriteUtility
 	// asks for it) and one per fishing rod's broken picture (its BreakImageKey, which the rod box's icon shows by name), of a
-	// plain size; its textures load through DynamicAtlas (blank where no art is registered).
+	// plain size, trimmed to the whole of it (a sprite takes its size from the trim); its textures load through DynamicAtlas
+	// (blank where no art is registered).
 	const int ITEM_ICON_SIZE = 64;
 
 	static partial void BuildBootDebug()
@@ -25,8 +26,8 @@ public static partial class Host
 		var atlas = ScriptableObject.CreateInstance<exAtlas>();
 		atlas.name = "ItemAtlas";
 		atlas.dynamic = true;
-		atlas.elements.AddRange(gc.m_ItemList.Param.Select(row => new exAtlas.Element { name = "Item" + row.ObjectId.ToString("D4"), originalWidth = ITEM_ICON_SIZE, originalHeight = ITEM_ICON_SIZE }));
-		atlas.elements.AddRange(Rows<FishingRodParam.Param>("FishingRodParam").Select(rod => new exAtlas.Element { name = rod.BreakImageKey, guid = rod.BreakImageKey, originalWidth = ITEM_ICON_SIZE, originalHeight = ITEM_ICON_SIZE }));
+		atlas.elements.AddRange(gc.m_ItemList.Param.Select(row => new exAtlas.Element { name = "Item" + row.ObjectId.ToString("D4"), originalWidth = ITEM_ICON_SIZE, originalHeight = ITEM_ICON_SIZE, trimRect = new Rect(0, 0, ITEM_ICON_SIZE, ITEM_ICON_SIZE) }));
+		atlas.elements.AddRange(Rows<FishingRodParam.Param>("FishingRodParam").Select(rod => new exAtlas.Element { name = rod.BreakImageKey, guid = rod.BreakImageKey, originalWidth = ITEM_ICON_SIZE, originalHeight = ITEM_ICON_SIZE, trimRect = new Rect(0, 0, ITEM_ICON_SIZE, ITEM_ICON_SIZE) }));
 		gc.itemAtlasList = new[] { atlas };
 	}
 

@@ -560,7 +560,9 @@ public class EventsTests
 		CommonIcon icon = null;
 		Assert.True(Host.RunUntil(() => (exchange = Object.FindObjectOfType<ExchangeDialog>()) != null && exchange.GetState() == PanelState.OPENED && (icon = exchange.GetComponentsInChildren<CommonIcon>().FirstOrDefault()) != null, 120), IslandFixture.Log);
 		int held = PlayerController.GetItemCount(icon.ItemID);
-		Host.Press(icon.transform.Find("Unlocked/Button"));
+		// (the icon pressed off its middle, where a finger lands on what it sees)
+		Vector3 at = UICamera.Get().WorldToScreenPoint(icon.transform.Find("Unlocked/Button").position) + new Vector3(15f, 20f, 0f);
+		EngineLoop.FeedMouse(at, true, false); Host.RunFrames(1); EngineLoop.FeedMouse(at, false, false); Host.RunFrames(1);
 		var detail = exchange.transform.Find("Detail");
 		Assert.True(Host.RunUntil(() => detail.gameObject.activeSelf && detail.localScale == Vector3.one, 60), IslandFixture.Log);
 		Host.Press(detail.Find("ExchangeButton"));
