@@ -411,7 +411,8 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => skip.GetState() == PanelState.OPENED, 90), "no ruby dialog" + IslandFixture.Log);
 		Host.Press(skip.GetComponentsInChildren<ButtonManager>().First(b => b.name == "ButtonOK" && b.gameObject.activeInHierarchy).transform);
 		Assert.True(Host.RunUntil(() => main.GetCompletionItemCount() == 1, 120), "not made" + IslandFixture.Log);
-		Assert.True(AddGold(0) < ruby);
+		// (the game spends them on the server once the product is made: the server is asked until its spend has landed)
+		Assert.True(Enumerable.Range(0, 10).Any(i => AddGold(0) < ruby));
 		Assert.True(Host.RunUntil(Idle, 150), "not idle" + IslandFixture.Log);
 		int cookies = PlayerController.GetItemCount(ItemList.COOKIE), exp = PlayerController.GetExperience();
 		FarmTests.Tap(main);
