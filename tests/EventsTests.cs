@@ -40,10 +40,10 @@ public class EventsTests
 		});
 	}
 
-	// The player's tap on the island at a point (as Host.Press taps an object's middle).
-	static void Tap(Vector3 at)
+	// The player's tap on the island (or, seen by another camera, the UI) at a point (as Host.Press taps an object's middle).
+	static void Tap(Vector3 at, Camera camera = null)
 	{
-		Vector3 point = GameCamera.Get().WorldToScreenPoint(at);
+		Vector3 point = (camera ?? GameCamera.Get()).WorldToScreenPoint(at);
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
@@ -604,9 +604,8 @@ public class EventsTests
 		CommonIcon icon = null;
 		Assert.True(Host.RunUntil(() => (exchange = Object.FindObjectOfType<ExchangeDialog>()) != null && exchange.GetState() == PanelState.OPENED && (icon = exchange.GetComponentsInChildren<CommonIcon>().FirstOrDefault()) != null, 120), IslandFixture.Log);
 		int held = PlayerController.GetItemCount(icon.ItemID);
-		// (the icon pressed off its middle, where a finger lands on what it sees)
-		Vector3 at = UICamera.Get().WorldToScreenPoint(icon.transform.Find("Unlocked/Button").position) + new Vector3(15f, 20f, 0f);
-		EngineLoop.FeedMouse(at, true, false); Host.RunFrames(1); EngineLoop.FeedMouse(at, false, false); Host.RunFrames(1);
+		// (the icon tapped off its middle, where a finger lands on what it sees)
+		Tap(icon.transform.Find("Unlocked/Button").position + new Vector3(24f, 30f, 0f), UICamera.Get());
 		var detail = exchange.transform.Find("Detail");
 		Assert.True(Host.RunUntil(() => detail.gameObject.activeSelf && detail.localScale == Vector3.one, 60), IslandFixture.Log);
 		Host.Press(detail.Find("ExchangeButton"));
