@@ -135,6 +135,7 @@ public static partial class Host
 		// title and the crackers.
 		Dialog<MissionLevelUpDialog>("DialogMissionLevelUp", d => d.transform.Find("CloseButton").localPosition += new Vector3(0f, 600f, 0f), "CloseButton");
 		// The own traveler's dialog: its pages (menu, trip times, dressing), each page's numbered buttons pressed to the page.
+		// The dressing menu's button 0 (to the accessories) is greyed while no accessory is held.
 		Dialog<MyTravelerDialog>("DialogMyTraveler", d =>
 		{
 			foreach (var page in new[] { "m_menu", "m_setTime", "m_customMenu", "m_customAcc", "m_customCol" })
@@ -143,8 +144,21 @@ public static partial class Host
 				Set(part, "m_parent", d);
 				for (int i = 0; i < 3; i++) Button("Button" + i, part.transform, new Vector3(i * 150f - 150f, 0f, 0f), part.gameObject).GetComponent<ButtonManager>().ButtonNo = i;
 				foreach (var button in part.GetComponentsInChildren<ButtonManager>()) button.MethodToEnded = "OnPressed";
+				if (part is TravelerDialogCustomMenu) Set(part, "m_accessoryButton", part.transform.Find("Button0").gameObject.AddComponent<exSpriteBorder>().gameObject);
 				Set(d, page, Wire(part, false));
 			}
+			// The accessory page's shelves: each held accessory on a cat in its shop pose (no collider of its own over its
+			// button); the colour page's: each colour a swatch with its lock.
+			DressList<TravelerAccController, TravelerAccessoryShelf, TravelerAccessory>(d.transform.Find("customAcc"), "m_accController", m =>
+			{
+				var cat = CharaPrefab();
+				cat.GetComponent<Character>().SetStartState(CharacterState.UIShopStop);
+				cat.GetComponent<BoxCollider>().enabled = false;
+				cat.transform.SetParent(m.transform, false);
+				Set(m, "m_chara", cat.GetComponent<Character>());
+				Set(m, "m_accManager", cat.GetComponent<CharacterAccessoryManager>());
+			});
+			DressList<TravelerColorController, TravelerColorShelf, TravelerColorIcon>(d.transform.Find("customCol"), "m_colorController", m => Wire(m, false));
 		}, "CloseButton");
 		// A visiting traveler's dialog: its island's visit (button 0) and the nice icon (button 1).
 		Dialog<OtherTravelerDialog>("DialogOtherTraveler", d =>
@@ -236,7 +250,7 @@ public static partial class Host
 	static C HintList<C, S, R>(Component hint, string shelfField) where C : Component where S : Component where R : Component
 	{
 		var list = Add<C>(typeof(C).Name, hint.transform);
-		Set(list, "m_shelfList", Enumerable.Range(0, 2).Select(i => { var shelf = Add<S>("Shelf" + i, list.transform); Set(shelf, shelfField, list); return shelf.transform; }).ToList());
+		Set(list, "m_shelfList", Shelves<S>(list, shelfField, 2));
 		Set(list, "m_lineObj", EngineLoop.BuildAsset(() =>
 		{
 			var row = new GameObject(typeof(R).Name).AddComponent<R>();
@@ -244,6 +258,29 @@ public static partial class Host
 			return Wire(row, false).gameObject;
 		}));
 		return list;
+	}
+
+	// A list's shelves under it, each finding the list by its field.
+	static System.Collections.Generic.List<Transform> Shelves<S>(Component list, string shelfField, int count) where S : Component
+	{
+		return Enumerable.Range(0, count).Select(i => { var shelf = Add<S>("Shelf" + i, list.transform); Set(shelf, shelfField, list); return shelf.transform; }).ToList();
+	}
+
+	// A dressing page's list, above the page's buttons: its controller with three shelves (two in view, four mannequins
+	// each) and the mannequin it copies onto them, pressed to its OnButtonReleased; build finishes the mannequin.
+	static void DressList<C, S, M>(Transform page, string field, Action<M> build) where C : Component where S : Component where M : Component
+	{
+		var list = Add<C>(typeof(C).Name, page);
+		list.transform.localPosition = new Vector3(-225f, 300f, 0f);
+		Set(list, "m_shelfList", Shelves<S>(list, field, 3));
+		Set(list, "m_mannequin", EngineLoop.BuildAsset(() =>
+		{
+			var mannequin = new GameObject(typeof(M).Name).AddComponent<M>();
+			Button(mannequin.gameObject, mannequin.gameObject, "OnButtonReleased").size = new Vector3(140f, 180f, 1f);
+			build(mannequin);
+			return mannequin.gameObject;
+		}));
+		Set(page.GetComponent<TravelerDialogBase>(), field, list);
 	}
 
 	// An island on the map: pressed, it opens its menu.

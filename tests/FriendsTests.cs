@@ -286,10 +286,11 @@ public class FriendsTests
 	}
 
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
-	// the own traveler, tapped, is sent off for the shortest trip by its dialog (its menu shows the nices it got): the server
-	// keeps it away; its timer skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the
-	// dictionary, whose tap lists the book) and a letter in the mailbox, which a press locks on the server; once the book's
-	// items are all home, a trip brings a plain item, whose notice opens, into the present box
+	// the own traveler, tapped, is dressed by its dialog's pages (an accessory and a colour) and sent off for the shortest
+	// trip (its menu shows the nices it got): the server keeps it away, in what it was dressed in; its timer skipped, it
+	// comes home with a treasure of the book (the dictionary's tutorial then shows the dictionary, whose tap lists the book)
+	// and a letter in the mailbox, which a press locks on the server; once the book's items are all home, a trip brings a
+	// plain item, whose notice opens, into the present box
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
 	{
@@ -317,12 +318,34 @@ public class FriendsTests
 			Assert.True(Host.RunUntil(() => basePoint.GetMyTraveler().State == CharacterState.MyTraveler, 300), "home" + State());
 			return notice.name;
 		};
+		// Dressed by its dialog (an accessory held): on the dressing pages an accessory and a colour pressed, each page's
+		// button 0 saves them; the trip after leaves in them, as the server keeps it.
+		PlayerController.AddItemCount(ItemList.CLHEADFUNASSYI1, 1);
+		var dress = PressFor(basePoint.transform, "DialogMyTraveler").transform;
+		Func<string, Transform> page = name =>
+		{
+			Assert.True(Host.RunUntil(() => dress.Find(name).gameObject.activeSelf && dress.Find(name).localScale == Vector3.one, 60), name + State());
+			return dress.Find(name);
+		};
+		Host.Press(dress.Find("menu/Button1"));
+		Host.Press(page("customMenu").Find("Button0"));
+		Host.Press(page("customAcc").GetComponentsInChildren<TravelerAccessory>().First(a => a.GetHeadName() == "CLHEADFUNASSYI1").transform);
+		Host.Press(dress.Find("customAcc/Button0"));
+		Host.Press(page("customMenu").Find("Button1"));
+		Color colour = EL_Singleton<TravelerController>.GetInstance().GetColorList[1].color;
+		Host.Press(page("customCol").Find("TravelerColorController/Shelf0").GetComponentsInChildren<TravelerColorIcon>()[1].transform);
+		Host.Press(dress.Find("customCol/Button0"));
+		page("customMenu");
+		Host.Press(dress.Find("CloseButton"));
+
 		Func<int> treasures = () => PlayerController.GetItemCount(ItemList.TREASURE_001) + PlayerController.GetItemCount(ItemList.TREASURE_020);
 		int before = treasures();
 		Assert.Equal("DialogGetTreasure", trip());
 		Assert.Equal(before + 1, treasures());
 		var travel = Refresh();
 		Assert.Equal(0, travel.self.leaveTime);
+		Assert.Equal(ItemList.CLHEADFUNASSYI1, travel.self.head);
+		Assert.Equal((Color32)colour, (Color32)travel.self.bodyColor);
 
 		// The first book item home, the dictionary's tutorial speaks and shows the dictionary at the base; tapped, the
 		// dictionary opens on the server's book, and the book's reward for the items collected is given into the present box.

@@ -94,16 +94,16 @@ public class TravelerController : EL_Singleton<TravelerController>
 	}
 
 	/// <summary>
-	/// Returns a fresh copy of the defaults, with ids from the prefs CSV marked unlocked. The ids
-	/// are 1-based: "3,11" unlocks index 2 and index 10. An empty entry would make int.Parse throw,
-	/// and an id of 0 or lower gives a negative index.
+	/// Returns a fresh copy of the defaults, with ids from the prefs CSV marked unlocked (with no CSV,
+	/// or an empty one, the defaults). The ids are 1-based: "3,11" unlocks index 2 and index 10. An
+	/// empty entry within it would make int.Parse throw, and an id of 0 or lower gives a negative index.
 	/// </summary>
 	public	TravelerController.ColorData[]				GetColorList
 	{
 		get
 		{
 			string color_csv = PrefsAccessor.GetTravelerColors();
-			if ( color_csv == null )
+			if ( string.IsNullOrEmpty( color_csv ) )
 			{
 				return m_DefaultColor;
 			}
