@@ -260,7 +260,8 @@ public class EventsTests
 	public void ATapOnTheEaselsBookOpensThePuzzleDictionaryWhichPutsInThePiecesTheUserHolds()
 	{
 		int exceptions = Host.Exceptions;
-		var easel = PlaceFromBox(ItemList.EASEL_WOOD);
+		// (bought and placed, on a save whose frame is still its first)
+		var easel = PlaceFromShop(ItemList.EASEL_WOOD);
 		int put = PiecesPut(1);
 		PlayerController.SetItemCount(ItemList.VALENTINE17EVENTITEM1, put + 2);
 
@@ -303,7 +304,8 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
 		Assert.True(easel.transform.Find("Picture").gameObject.activeSelf);
 		Assert.Equal((int)ItemList.VALENTINE17EVENTREWARD, SaveDataManager.GetSaveData().m_commonData.puzzleData.selectedPuzzle);
-		// The easel button shows the frames held, the placed wood one checked; the select button applies the frame picked.
+		// The easel button shows the frames held, the placed wood one checked (the save's first frame); the select button applies
+		// the frame picked.
 		Host.Press(dictionary.transform.Find("EaselButton"));
 		var frame = dictionary.GetComponentInChildren<EaselIcon>();
 		Assert.True(frame != null && frame.ItemID == ItemList.EASEL_WOOD && frame.transform.Find("checkIcon").gameObject.activeSelf, IslandFixture.Log);

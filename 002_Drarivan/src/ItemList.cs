@@ -5,7 +5,7 @@ using UnityEngine;
 /// on the server (0..3899). NONE is -1 (saved as -1 for an empty field; GetItemParam gives null for it), and item 0 is
 /// the first crop. Values are explicit so that saved ids stay fixed. The ids that the code names as numbers keep them
 /// (33 RUBY, 39 EXTENDSHOP, 47..50 the products of the four animal sheds, 1135 FLOWERBED, 1141 the default flower bed seed,
-/// 1243 EXPLORERCAVE, 1917, 2228, 2371, 3248 PUZZLE_EXCHANGE_PIECE), as do the first map's objects that it places by id (13 FIELD, 14 CHICKENCOOP,
+/// 1243 EXPLORERCAVE, 1917, 2228, 2371, 3240 EASEL_WOOD, 3248 PUZZLE_EXCHANGE_PIECE), as do the first map's objects that it places by id (13 FIELD, 14 CHICKENCOOP,
 /// 38 ROCK, 43 ROCKSTAR, 223 FLOWERPINK, 377 GODDESSSTATUES, 411 SLOPE); the other ids it names (16, 17, 31, 32, 34, 35,
 /// 135, 231, 232, 2381) are left free for the items of the tables. 1, 2 and 3 are the save's ground codes on the map grid
 /// (SaveDataManager m_MapIdEncodingTable): no placeable item holds them.
@@ -139,7 +139,7 @@ public enum ItemList
 	DONUTRICEFLOUR = 129,
 	DONUTSHOP = 130,
 	DRESSMAKER = 131,
-	EASEL_WOOD = 132,
+	EASEL_WOOD = 3240,
 	EASTER17COIN = 133,
 	EASTEREGGARCH = 134,
 	EASTEREGGHOUSE = 136,
