@@ -154,6 +154,13 @@ public static partial class Host
 		var complete = At(detail.transform, "CompleteUI");
 		Set(detail, "m_completeUI", complete);
 		press("SetPictureButton", complete, 21, new Vector3(0f, -300f, -1f));
+		// (the finished picture's comment and the unfinished one's hint, each in the frame shown with it)
+		var comment = At(detail.transform, "completeComment");
+		Set(detail, "m_completeComment", comment);
+		Set(detail, "m_commentText", Text(At(comment.transform, "commentText")));
+		var hintText = At(detail.transform, "incompleteComment");
+		Set(detail, "m_incompleteComment", hintText);
+		Set(detail, "m_helpGetText", Text(At(hintText.transform, "helpGetText")));
 		// (the mark that pops in once the picture is finished, with its animation)
 		Set(detail, "m_completeIcon", Add<Animation>("CompleteIcon", detail.transform).gameObject);
 		Set(detail, "m_pieceIconSprite", ItemIcon("Piece", detail.transform));

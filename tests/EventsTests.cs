@@ -280,6 +280,9 @@ public class EventsTests
 		int put2 = PiecesPut(2);
 		Host.Press(dictionary.GetComponentsInChildren<PuzzleDictionaryIcon>().First(i => i.GetID() == 2).transform);
 		Assert.True(Host.RunUntil(() => detail.gameObject.activeInHierarchy, 120));
+		// (an unfinished picture shows its hint, not a comment; a finished one its comment alone)
+		System.Func<string, bool> shown = text => detail.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.name == text).gameObject.activeInHierarchy;
+		Assert.True(shown("helpGetText") && !shown("commentText"));
 		var useOne = detail.transform.Find("IncompleteUI/UseBonusPieceButton");
 		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 2);
 		var caution = Open<CautionDialog>(useOne, "DialogCaution");
@@ -295,6 +298,7 @@ public class EventsTests
 		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 3 * (23 - put2));
 		Host.Press(Open<YesNoDialog>(detail.transform.Find("IncompleteUI/UseBonusPieceAllButton"), "DialogYesNoText").transform.Find("ButtonOK"));
 		Assert.True(Host.RunUntil(() => PiecesPut(2) == 24 && !detail.IsBlocking(), 900), IslandFixture.Log);
+		Assert.True(shown("commentText") && !shown("helpGetText"));
 		var photo = detail.transform.Find("PhotoRoot");
 		Host.Press(photo.Find("PhotoCollider"));
 		Assert.Equal(2.4f, photo.localScale.x, 3);
