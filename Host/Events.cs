@@ -97,7 +97,13 @@ public static partial class Host
 		Set(view, "m_dstMannequin", Wire(mannequin, false));
 		Set(d, "m_detail", Wire(view));
 		Set(d, "m_detailView", view.transform);
-		Set(d, "m_moneyIcon", ItemIcon("Money", d.transform));
+		// (the money's icon stands at the top, its button jumps to the shop to get more: 255)
+		var money = ItemIcon("Money", d.transform);
+		money.transform.localPosition = new Vector3(400f, 300f, -1f);
+		Set(d, "m_moneyIcon", money);
+		var shop = Button("ShopButton", money.transform, Vector3.zero, d.gameObject);
+		shop.size = new Vector3(64f, 64f, 1f);
+		shop.GetComponent<ButtonManager>().ButtonNo = 255;
 		var background = Add<ShopBackground>("ShopBackground", d.transform);
 		var quad = background.gameObject.AddComponent<MeshRenderer>();
 		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);

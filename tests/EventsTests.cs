@@ -622,7 +622,11 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => notice.GetState() == PanelState.OPENED, 120), IslandFixture.Log);
 		Host.Press(notice.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !notice.gameObject.activeSelf, 120));
-		Host.Press(exchange.transform.Find("CloseButton"));
+		// (the money's icon jumps to the shop, closing the exchange)
+		Host.Press(exchange.transform.Find("Money/ShopButton"));
+		ShopDialog shop = null;
+		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED && !exchange.gameObject.activeSelf, 150), IslandFixture.Log);
+		Host.Press(shop.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 	}
 
