@@ -97,7 +97,13 @@ public static partial class Host
 		Set(view, "m_dstMannequin", Wire(mannequin, false));
 		Set(d, "m_detail", Wire(view));
 		Set(d, "m_detailView", view.transform);
-		Set(d, "m_moneyIcon", ItemIcon("Money", d.transform));
+		// (the money's icon stands at the top, its button jumps to the shop to get more: 255)
+		var money = ItemIcon("Money", d.transform);
+		money.transform.localPosition = new Vector3(400f, 300f, -1f);
+		Set(d, "m_moneyIcon", money);
+		var shop = Button("ShopButton", money.transform, Vector3.zero, d.gameObject);
+		shop.size = new Vector3(64f, 64f, 1f);
+		shop.GetComponent<ButtonManager>().ButtonNo = 255;
 		var background = Add<ShopBackground>("ShopBackground", d.transform);
 		var quad = background.gameObject.AddComponent<MeshRenderer>();
 		quad.sharedMaterial = (Material)System.Activator.CreateInstance(typeof(Material), true);
@@ -154,6 +160,13 @@ public static partial class Host
 		var complete = At(detail.transform, "CompleteUI");
 		Set(detail, "m_completeUI", complete);
 		press("SetPictureButton", complete, 21, new Vector3(0f, -300f, -1f));
+		// (the finished picture's comment and the unfinished one's hint, each in the frame shown with it)
+		var comment = At(detail.transform, "completeComment");
+		Set(detail, "m_completeComment", comment);
+		Set(detail, "m_commentText", Text(At(comment.transform, "commentText")));
+		var hintText = At(detail.transform, "incompleteComment");
+		Set(detail, "m_incompleteComment", hintText);
+		Set(detail, "m_helpGetText", Text(At(hintText.transform, "helpGetText")));
 		// (the mark that pops in once the picture is finished, with its animation)
 		Set(detail, "m_completeIcon", Add<Animation>("CompleteIcon", detail.transform).gameObject);
 		Set(detail, "m_pieceIconSprite", ItemIcon("Piece", detail.transform));

@@ -260,7 +260,8 @@ public class EventsTests
 	public void ATapOnTheEaselsBookOpensThePuzzleDictionaryWhichPutsInThePiecesTheUserHolds()
 	{
 		int exceptions = Host.Exceptions;
-		var easel = PlaceFromBox(ItemList.EASEL_WOOD);
+		// (bought and placed, on a save whose frame is still its first)
+		var easel = PlaceFromShop(ItemList.EASEL_WOOD);
 		int put = PiecesPut(1);
 		PlayerController.SetItemCount(ItemList.VALENTINE17EVENTITEM1, put + 2);
 
@@ -279,6 +280,9 @@ public class EventsTests
 		int put2 = PiecesPut(2);
 		Host.Press(dictionary.GetComponentsInChildren<PuzzleDictionaryIcon>().First(i => i.GetID() == 2).transform);
 		Assert.True(Host.RunUntil(() => detail.gameObject.activeInHierarchy, 120));
+		// (an unfinished picture shows its hint, not a comment; a finished one its comment alone)
+		System.Func<string, bool> shown = text => detail.GetComponentsInChildren<TextMeshHelper>(true).First(t => t.name == text).gameObject.activeInHierarchy;
+		Assert.True(shown("helpGetText") && !shown("commentText"));
 		var useOne = detail.transform.Find("IncompleteUI/UseBonusPieceButton");
 		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 2);
 		var caution = Open<CautionDialog>(useOne, "DialogCaution");
@@ -294,6 +298,7 @@ public class EventsTests
 		PlayerController.SetItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, 3 * (23 - put2));
 		Host.Press(Open<YesNoDialog>(detail.transform.Find("IncompleteUI/UseBonusPieceAllButton"), "DialogYesNoText").transform.Find("ButtonOK"));
 		Assert.True(Host.RunUntil(() => PiecesPut(2) == 24 && !detail.IsBlocking(), 900), IslandFixture.Log);
+		Assert.True(shown("commentText") && !shown("helpGetText"));
 		var photo = detail.transform.Find("PhotoRoot");
 		Host.Press(photo.Find("PhotoCollider"));
 		Assert.Equal(2.4f, photo.localScale.x, 3);
@@ -303,7 +308,8 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => !detail.gameObject.activeInHierarchy, 120));
 		Assert.True(easel.transform.Find("Picture").gameObject.activeSelf);
 		Assert.Equal((int)ItemList.VALENTINE17EVENTREWARD, SaveDataManager.GetSaveData().m_commonData.puzzleData.selectedPuzzle);
-		// The easel button shows the frames held, the placed wood one checked; the select button applies the frame picked.
+		// The easel button shows the frames held, the placed wood one checked (the save's first frame); the select button applies
+		// the frame picked.
 		Host.Press(dictionary.transform.Find("EaselButton"));
 		var frame = dictionary.GetComponentInChildren<EaselIcon>();
 		Assert.True(frame != null && frame.ItemID == ItemList.EASEL_WOOD && frame.transform.Find("checkIcon").gameObject.activeSelf, IslandFixture.Log);
@@ -616,7 +622,11 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => notice.GetState() == PanelState.OPENED, 120), IslandFixture.Log);
 		Host.Press(notice.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !notice.gameObject.activeSelf, 120));
-		Host.Press(exchange.transform.Find("CloseButton"));
+		// (the money's icon jumps to the shop, closing the exchange)
+		Host.Press(exchange.transform.Find("Money/ShopButton"));
+		ShopDialog shop = null;
+		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED && !exchange.gameObject.activeSelf, 150), IslandFixture.Log);
+		Host.Press(shop.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
 	}
 
