@@ -183,6 +183,12 @@ public static partial class Host
 				return Wire(mail).gameObject;
 			}));
 			Set(menu, "m_mailController", mails);
+			// The hint's button (1) shows the hint, hidden until then; the hint's back button (2) hides it.
+			Button("HintButton", menu.transform, new Vector3(400f, 300f, 0f), menu.gameObject, "OnPressed").GetComponent<ButtonManager>().ButtonNo = 1;
+			var mailHint = At(menu.transform, "hintDialog");
+			Button("BackButton", mailHint.transform, new Vector3(400f, -300f, -1f), menu.gameObject, "OnPressed").GetComponent<ButtonManager>().ButtonNo = 2;
+			mailHint.SetActive(false);
+			Set(menu, "m_hintDialog", mailHint);
 			Set(d, "m_mailMenu", Wire(menu, false));
 			var view = At(d.transform, "MailView").AddComponent<TravelerDialogMailView>();
 			Set(view, "m_parent", d);
@@ -204,12 +210,25 @@ public static partial class Host
 			{
 				var icon = new GameObject("TravelerDictionaryIcon").AddComponent<TravelerDictionaryIcon>();
 				Set(icon, "m_icon", Wire(At(icon.transform, "Icon").AddComponent<ItemIconSprite>(), false));
-				Button(icon.gameObject, icon.gameObject, "ButtonReleased");
+				// (its press taken over the whole drawn icon)
+				Button(icon.gameObject, icon.gameObject, "ButtonReleased").size = new Vector3(64f, 64f, 1f);
 				return Wire(icon).gameObject;
 			}));
+			// The detail view: the treasure's icon, its rarity stars (each a sprite of the stars' atlas), and in front of the
+			// list the button that closes it.
 			var detail = At(d.transform, "DetailView");
 			Set(d, "m_detailView", detail.transform);
-			Set(d, "m_detail", Wire(At(detail.transform, "Detail").AddComponent<TravelerDictionaryDetail>(), false));
+			var info = At(detail.transform, "Detail").AddComponent<TravelerDictionaryDetail>();
+			Set(info, "m_icon", ItemIcon("Icon", info.transform));
+			Set(info, "m_rareIconList", Enumerable.Range(0, 3).Select(i =>
+			{
+				var star = At(info.transform, "RareIcon" + i).AddComponent<exSprite>();
+				Set(star, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
+				star.atlas.elements.AddRange(Enumerable.Range(1, 3).Select(n => new exAtlas.Element { name = "rare_star_" + n, guid = "rare_star_" + n }));
+				return star.gameObject;
+			}).ToArray());
+			Set(d, "m_detail", Wire(info, false));
+			Button("DetailCloseButton", detail.transform, new Vector3(300f, -250f, -2f), d.gameObject, "OnPressedDetail");
 			// The reward button (button 1) opens the hint: the total list's and the collect list's tabs (buttons 10 and 11, each
 			// with its sign), its back button, and the two lists on their shelves.
 			Button("RewardButton", d.transform, new Vector3(400f, 350f, 0f), d.gameObject).GetComponent<ButtonManager>().ButtonNo = 1;

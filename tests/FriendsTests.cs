@@ -288,7 +288,8 @@ public class FriendsTests
 	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is sent off for the shortest trip by its dialog (its menu shows the nices it got): the server
 	// keeps it away; its timer skipped, it comes home with a treasure of the book (the dictionary's tutorial then shows the
-	// dictionary, whose tap lists the book) and a letter in the mailbox, which a press locks on the server; once the book's
+	// dictionary, whose tap lists the book, a held treasure's icon its detail) and a letter in the mailbox (its hint shown
+	// and hidden), which a press locks on the server; once the book's
 	// items are all home, a trip brings a plain item, whose notice opens, into the present box
 	[Fact]
 	public void TheOwnTravelerSentOffByItsDialogIsAwayOnTheServerAndComesHomeWithAPresent()
@@ -353,11 +354,33 @@ public class FriendsTests
 		Assert.Equal(rewards.collect.Select(c => c.accepted), hint.GetComponentsInChildren<TravelerRewardKindObj>().Select(r => r.transform.Find("acceptedObj").gameObject.activeSelf));
 		Host.Press(hint.Find("BackButton"));
 		Assert.True(Host.RunUntil(() => hint.localScale == Vector3.zero, 30), "hint closed" + State());
+		// A held treasure's icon pressed off its middle (still on the drawn icon): its reward's notice, closed, and its detail
+		// shows its icon and as many stars as its rarity; the detail's button closes it.
+		var held = book.GetComponentsInChildren<TravelerDictionaryIcon>().First(i => PlayerController.GetItemCount(i.GetID()) > 0);
+		var point = UICamera.Get().WorldToScreenPoint(held.transform.TransformPoint(new Vector3(20f, 15f, 0f)));
+		EngineLoop.FeedMouse(point, true, false);
+		Host.RunFrames(1);
+		EngineLoop.FeedMouse(point, false, false);
+		Host.Press(InFront("DialogFishingAchieveAccept").Find("CloseButton"));
+		var detail = book.Find("DetailView");
+		Assert.True(Host.RunUntil(() => detail.localScale == Vector3.one, 30), "detail" + State());
+		int rare = TravelerController.I.GetTreasureParam(held.GetID()).rare;
+		Assert.Equal("Item" + ((int)held.GetID()).ToString("D4"), detail.Find("Detail/Icon").GetComponent<exSprite>().textureName);
+		Assert.Equal(Enumerable.Repeat("rare_star_" + rare, rare), detail.GetComponentsInChildren<exSprite>().Where(s => s.name.StartsWith("RareIcon")).Select(s => s.textureName));
+		InFront("DialogTravelerDictionary");
+		Host.Press(detail.Find("DetailCloseButton"));
+		Assert.True(Host.RunUntil(() => !detail.gameObject.activeSelf, 30), "detail closed" + State());
 		Host.Press(book.Find("CloseButton"));
 
 		// The letter it sent lies in the mailbox, newest first; opened and its lock pressed, the server's mail is locked
 		// (or unlocked).
 		var box = PressFor(basePoint.transform.Find("MailBox"), "DialogTravelerMailBox").transform;
+		// Its hint button shows the hint, whose back button hides it.
+		var mailHint = box.Find("MailMenu/hintDialog").gameObject;
+		Host.Press(box.Find("MailMenu/HintButton"));
+		Assert.True(mailHint.activeSelf, "mail hint" + State());
+		Host.Press(mailHint.transform.Find("BackButton"));
+		Assert.False(mailHint.activeSelf, "mail hint hidden" + State());
 		var row = box.Find("MailMenu/MailController/Shelf0").GetComponentInChildren<TravelerMail>();
 		Assert.Equal(travel.mails[0].title, row.GetComponentInChildren<TextMeshHelper>().text);
 		Host.Press(row.transform);
