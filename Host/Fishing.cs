@@ -34,7 +34,8 @@ public static partial class Host
 			// The open clip's event lets the close button work.
 			OnClipEnd(d.gameObject, "OpenExplorerItemDialog", false, "FinishEffects");
 		}, "CloseButton");
-		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons.
+		// The rod box's dialog: the rods a page, the chosen rod's info with its equip and repair buttons and, while it is
+		// repaired, its time meter with the button that finishes the repair for rubies.
 		Dialog<FishingRodDialog>("FishingRodPopUp", d =>
 		{
 			AddChildren(d.transform, "Info:A Info/Name:T Info/Status Info/BrokenText Info/TimeMeter/MeterBtm/MeterMid:B Info/TimeMeter/MeterBtm/Count:T",
@@ -51,7 +52,7 @@ public static partial class Host
 				icon.atlas.elements.Add(new exAtlas.Element { name = "Item0000" });
 				Set(icon, "m_Index", 0);
 			}
-		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage");
+		}, "CloseButton", "Info/EquipButton", "Info/RepairButton", "Menu/AddPage", "Menu/DegPage", "Info/TimeMeter/ShortTimeBtn");
 		// The result of a catch, and the star that carries the fish's experience to the fishing gauge once it has opened (in the
 		// fishing event, another carries its size to the signboard).
 		Dialog<FishingResultUI>("UIFishingResult", d =>

@@ -462,8 +462,8 @@ public class FishingTests
 	}
 
 	// A broken rod mended as the player mends it: chosen in the rod box's dialog, its repair button sends a cat; once its
-	// repair time has passed, it has all its uses again.
-	static void RepairRod(ItemList rod)
+	// repair time has passed (or at once, for rubies), it has all its uses again.
+	static void RepairRod(ItemList rod, bool rubies = false)
 	{
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
 		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
@@ -471,6 +471,33 @@ public class FishingTests
 		Host.Press(dialog.Find("Menu/FrontPage").GetComponentsInChildren<FacilityButton>().First(b => b.GetItem() == rod).transform);
 		Host.Press(dialog.Find("Info/RepairButton"));
 		Assert.True(FishingController.IsRodRepairing(rod.ToString()), "repairing" + IslandFixture.Log);
+		if (rubies)
+		{
+			// The time meter's ruby button finishes the repair for the rubies it shows once the ruby dialog's OK is pressed (the
+			// server takes them); with one too few on the server, it refuses with the ruby caution and the repair runs on.
+			var skip = dialog.Find("Info/TimeMeter/ShortTimeBtn");
+			var use = UIController.GetDialog<UseRubyDialog>("DialogUseRuby");
+			int price = int.Parse(skip.Find("RubyBase/Number").GetComponent<TextMeshHelper>().text);
+			for (int given = price - 1; ; given++)
+			{
+				BuildTests.AddGold(given - BuildTests.AddGold(0));
+				Host.Press(skip);
+				Assert.True(Host.RunUntil(() => use.GetState() == PanelState.OPENED, 90), "ruby dialog" + IslandFixture.Log);
+				Host.Press(use.transform.Find("NormalButtonList/ButtonOK"));
+				if (given == price) break;
+				var caution = UIController.GetDialog<CautionDialog>("DialogCaution");
+				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == caution && caution.GetState() == PanelState.OPENED, 300), "caution" + IslandFixture.Log);
+				Assert.True(caution.m_AddRubyButton.activeInHierarchy);
+				Host.Press(caution.transform.Find("CloseButton"));
+				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == use && use.GetState() == PanelState.OPENED, 90), "ruby dialog" + IslandFixture.Log);
+				Host.Press(use.transform.Find("CloseButton"));
+				Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 90), "ruby dialog closed" + IslandFixture.Log);
+				Assert.True(FishingController.IsRodRepairing(rod.ToString()), "repair runs on");
+			}
+			Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()) && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "finished for rubies" + IslandFixture.Log);
+			// (the game asks the server to take them once the repair is done: asked until its spend has landed)
+			Assert.True(Enumerable.Range(0, 10).Any(i => BuildTests.AddGold(0) == 0), "rubies");
+		}
 		Host.Press(dialog.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !FishingController.IsRodRepairing(rod.ToString()), 30 * ((int)GameController.GetItemParam(rod).WaitTime + 2)), "repaired");
 		Assert.Equal(FishingController.GetRodParam(rod).MaxCount, FishingController.GetRodCount(rod.ToString()));
@@ -585,10 +612,10 @@ public class FishingTests
 		unlocks();
 	}
 
-	// ---- a rod wears out with its casts, shows its broken notice and is whole again once its repair time has passed; a
-	// boat breaks after its trips, shows its notice and is whole again once repaired
+	// ---- a rod wears out with its casts, shows its broken notice and is whole again once its repair is finished for rubies
+	// (refused with too few); a boat breaks after its trips, shows its notice and is whole again once repaired
 	[Fact]
-	public void ARodWearsOutWithItsCastsAndIsRepairedInItsTimeAndABoatBreaksAfterItsTrips()
+	public void ARodWearsOutWithItsCastsAndItsRepairIsFinishedForRubiesAndABoatBreaksAfterItsTrips()
 	{
 		Repair("FishingPointLocater/BrokenFishingPoint", "DialogBuildingExtend");
 		Rod(ItemList.FISHINGROD1);
@@ -602,7 +629,7 @@ public class FishingTests
 		}
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
 		Assert.Contains("DialogFishingBroken", notices);
-		RepairRod(rod);
+		RepairRod(rod, true);
 		// The rod box tapped again after the repair opens and closes with no exception.
 		int exceptions = Host.Exceptions;
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
