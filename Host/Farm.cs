@@ -344,12 +344,14 @@ public static partial class Host
 		helper.m_Bg = Add<exSprite>("Bg", harvest.transform);
 		Set(helper, "m_iconList", gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FUNCTION).Select(r => new HarvestPopUpHelper.IconInfo { m_itemID = r.ObjectName, m_icon = PopUpItem(harvest.transform, r.ObjectName.ToString()) }).ToList());
 		harvest.SetActive(false);
-		// The flower bed pop-up: one seed a FLOWERSEED row, dragged onto an empty bed; the button to the flower dictionary.
+		// The flower bed pop-up: one seed a FLOWERSEED row, dragged onto an empty bed; the button to the flower dictionary (shown
+		// from three seeds once the dictionary stands), which moves the camera to it.
 		var flowers = ui.m_FlowerBedPopUp;
 		flowers.AddComponent<Animation>();
 		var seeds = flowers.AddComponent<FlowerBedPopUpHelper>();
 		seeds.m_Bg = Add<exSprite>("Bg", flowers.transform);
 		seeds.m_Icons = gc.m_ItemList.Param.Where(r => r.ShopType == ShopType.FLOWERSEED).Select(r => PopUpItem(flowers.transform, r.ObjectName.ToString())).ToArray();
+		Set(seeds, "m_DictionaryButton", Button("DictionaryButton", flowers.transform, Vector3.zero, flowers).gameObject);
 		Wire(seeds, false);
 		flowers.SetActive(false);
 		// The storage shutter a facility sorts: its shelf (three boxes, an item's icon and count each) that the shutter copies

@@ -575,6 +575,13 @@ public class FarmTests
 		Assert.False(accept.gameObject.activeInHierarchy, Front());
 		Assert.Equal(ruby + Host.Server.achievementGold, Ruby());
 		Close();
+		// With the dictionary standing, the bed's pop-up shows its button to it, which closes the pop-up and moves the camera to it.
+		Tap(bed);
+		var toBook = popUp.transform.Find("DictionaryButton");
+		Assert.True(popUp.activeSelf && toBook.gameObject.activeSelf, Front());
+		Host.Press(toBook);
+		Assert.True(Host.RunUntil(() => !popUp.activeSelf && !GameCamera.IsMoved(), 150), Front());
+		Assert.True(Vector2.Distance(GameCamera.Get().transform.position, book.transform.position + Vector3.up * 2) < 0.01f, Front());
 		NoExceptions();
 	}
 
