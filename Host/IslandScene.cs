@@ -201,6 +201,17 @@ public static partial class Host
 		// It stands on the island as Game/CATHOUSE, where the shop's extension and its icon find it.
 		Object.FindObjectOfType<OrderShopPositionManager>().name = "CATHOUSE";
 		Object.FindObjectOfType<OrderShopPositionManager>().transform.SetParent(game.transform, false);
+		// Its collider (m_Collider, which its level turns on once the shop is open) stands on it over its counter and mat
+		// (blank art), and a tap on it goes to ShopOrderManager: the order of the cat waiting in front, or CAUTION4.
+		var house = Object.FindObjectOfType<OrderShopPositionManager>();
+		Object.DestroyImmediate(house.m_Collider.gameObject);
+		var shape = new Mesh();
+		shape.SetVertices(new List<Vector3> { new Vector3(-1f, 0f, 0f), new Vector3(5f, 6f, 0f) });
+		(house.m_Collider = house.gameObject.AddComponent<MeshCollider>()).sharedMesh = shape;
+		house.tag = "GameObject";
+		var tap = house.gameObject.AddComponent<ButtonManager>();
+		tap.CallBackClass = Object.FindObjectOfType<ShopOrderManager>().gameObject;
+		tap.MethodToEnded = "ButtonReleased";
 		// The ship rides on a parent that island 2 moves; the cruise ship comes from a prefab per level.
 		Object.FindObjectOfType<ShipController>().transform.SetParent(At(game.transform, "Ship").transform, false);
 		var cruise = Object.FindObjectOfType<CruiseShipManager>();

@@ -497,6 +497,16 @@ public static partial class Host
 	// The accessory shop: an amuse building, touchable all over (the farm's touch texture), with no advertising balloons.
 	static partial void BuildItemOrders(GameObject item, ItemListParam.InnerClass row)
 	{
+		// Island 2's cat shop, touchable all over: a tap on it goes to its ShopOrderIsland2Manager (the order of the customer
+		// in front, or CAUTION4).
+		if (ItemUtility.IsSecondIslandCatShop(row.ObjectName))
+		{
+			item.GetComponent<exSprite>().atlas.touchTexture = s_TouchTexture;
+			item.AddComponent<ShopOrderIsland2Manager>();
+			var tap = item.AddComponent<ButtonManager>();
+			tap.CallBackClass = item;
+			tap.MethodToEnded = "ButtonReleased";
+		}
 		if (row.ObjectName != ItemList.ACCESSORYSHOP) return;
 		var sprite = item.GetComponent<exSprite>();
 		sprite.atlas.touchTexture = s_TouchTexture;

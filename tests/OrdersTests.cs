@@ -363,6 +363,12 @@ public class OrdersTests
 		foreach (var field in fields) Sow(field);
 		Assert.Equal(0, PlayerController.GetItemCount(ItemList.CARROT));
 		Assert.True(Host.RunUntil(() => ShopLineManager.sInstance.m_VisitCats.Any(c => c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
+		// A tap on the shop opens the order of the cat waiting in front.
+		var front = ShopLineManager.sInstance.m_VisitCats[0];
+		Assert.True(Host.RunUntil(() => front.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP && TouchController.m_TouchableFlag, 3000), IslandFixture.Log);
+		FarmTests.Tap(GameObject.Find("Game/CATHOUSE").transform);
+		Close(Dialog<ShopOrderDialog>("DialogShopOrder"));
+		Assert.Same(front, ShopLineManager.sInstance.m_SelectCat);
 		var hud = Hud("DefaultUI/OrderLine");
 		Vector3 place = hud.position;
 		Assert.True(hud.gameObject.activeInHierarchy, "the order list button is hidden");
@@ -487,6 +493,7 @@ public class OrdersTests
 			// (the first in line, the one the game finds by her id; while a new customer waits to be welcomed, the HUD's
 			// button calls her in instead)
 			Func<Customer, bool> waiting = c => c.IsWaiting() && c.State == CharacterState.Customer_WaitLine && CustomerManager.sInstance.GetCustomerID(c.CustomerId) == c && !Singleton<WelComeManager>.I.CheckNewCustomer();
+			bool tapped = false;
 			Action serve = () =>
 			{
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
@@ -495,6 +502,17 @@ public class OrdersTests
 				// island-2 job before this one may have brought near: she is welcomed below).
 				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
 				if (Singleton<WelComeManager>.I.CheckNewCustomer()) return;
+				// The first time, a tap on the cat shop opens the order of the customer in front.
+				if (!tapped)
+				{
+					tapped = true;
+					var front = CustomerManager.sInstance.CurrentCustomerData();
+					Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomerID(front.CustomerId).IsWaiting() && TouchController.m_TouchableFlag, 3000), IslandFixture.Log);
+					FarmTests.Tap(UnityEngine.Object.FindObjectsOfType<ObjectManager>().First(o => o.m_Item == ItemList.CATSHOP2_RED));
+					var opened = Dialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2");
+					Assert.Same(front, opened.GetOrderCat());
+					Close(opened);
+				}
 				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
 				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
