@@ -102,7 +102,7 @@ public static partial class Host
 				Button(icon.Split('/')[1], At(plate.transform, icon.Split('/')[0]).transform, Vector3.zero, plate.gameObject).GetComponent<ButtonManager>().MethodToEnded = "ButtonPressed";
 			return Wire(plate).gameObject;
 		}));
-		Dialog<AccessoryShopDialog>("DialogAccessoryShop", BuildAccessoryShop, "CloseButton", "PositiveButton", "AllSetButton", "UndressButton", "Header/AnchorButton_Web", "ChangeNameButton");
+		Dialog<AccessoryShopDialog>("DialogAccessoryShop", BuildAccessoryShop, "CloseButton", "PositiveButton", "AllSetButton", "UndressButton", "Header/AnchorButton_Web", "ChangeNameButton", "CopyButton");
 		// Dressing all the cats asks first (yes, no).
 		Dialog<AccessoryAllSetDialog>("DialogAccessoryAllSet", null, "PurchaseButton", "CancelButton");
 		// Renaming the cat: its name typed, the cat shown in what it wears.
@@ -575,5 +575,10 @@ public static partial class Host
 			FieldValue<exSprite>(customer, "m_eyeSprite").transform.SetParent(cat, false);
 			return speech;
 		}));
+		// The outfit copy screen in the island's UI, which the accessory shop's CopyButton opens (it hides itself as it wakes):
+		// a tap on a cat of the island dresses it; its close and finish buttons return to the shop.
+		var copy = Add<AccessoryCopyUI>("AccessoryCopyUI", uic.transform.parent);
+		Button("CloseButton", copy.transform, new Vector3(800f, 400f, 0f), copy.gameObject);
+		Button("FinishButton", copy.transform, new Vector3(0f, -400f, 0f), copy.gameObject);
 	}
 }

@@ -694,7 +694,8 @@ public class OrdersTests
 	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
 	// on the dress-up) keeps its name, also after a restart, and is dressed in it with all the cats (the all-set button asks
 	// first, its yes dresses each cat). The dress-up's own cats stay in it (the island's cats are the player's), and the
-	// renamed cat dresses up again. The shop, once, and the cat in it are there after the restart.
+	// renamed cat dresses up again and, an apron bought to its hat, has that outfit copied onto another cat by a tap on it on
+	// the copy screen. The shop, once, and the cat in it are there after the restart.
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -757,6 +758,19 @@ public class OrdersTests
 		Assert.Equal("Tama", cat.m_NName);
 		shop = Closet(c => c == cat);
 		TryOn(shop);
+		// The outfit put together in the shop (an apron bought to the hat) is copied onto another cat by a tap on it on the
+		// copy screen, whose finish button returns to the shop.
+		TryOn(shop, "BODYPART_CLBODYAPRON1BLUE", "CLBODYAPRON1BLUE");
+		Host.Press(Button(PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech"), "PurchaseButton"));
+		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
+		shop = Closet(c => c == cat);
+		TryOn(shop);
+		TryOn(shop, "BODYPART_CLBODYAPRON1BLUE", "CLBODYAPRON1BLUE");
+		Assert.True(PressUntil(Button(shop, "CopyButton"), () => AccessoryCopyUI.sInstance.gameObject.activeSelf && !shop.gameObject.activeSelf), "no copy screen" + IslandFixture.Log);
+		var copied = OnCat(c => c != cat && !c.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), c => c.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), 1);
+		Assert.True(PressUntil(AccessoryCopyUI.sInstance.transform.Find("FinishButton"), () => shop.gameObject.activeSelf), "not back in the shop" + IslandFixture.Log);
+		Assert.False(AccessoryCopyUI.sInstance.gameObject.activeSelf);
+		Assert.True(copied.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1") && copied.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), "not dressed in the copied outfit");
 		Close(shop);
 		Assert.Equal(PlayerController.GetAllCatCount(), CatController.GetAllCat().Count);
 		NoExceptions();
@@ -774,16 +788,24 @@ public class OrdersTests
 		Assert.Equal(0, Host.Exceptions);
 	}
 
-	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate: the
-	// player scrolls to the cat first and holds still on it (a walking cat may step away).
+	// A long press on a walking cat (the first that which takes, none standing in front of it) shows its name plate.
 	static UINamePlate Plate(Func<Character, bool> which)
 	{
-		Character cat = null;
 		var plate = UIController.sInstance.NamePlate;
+		OnCat(which, c => plate.gameObject.activeSelf, 15);
+		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
+		return plate;
+	}
+
+	// A press held up to hold frames on a walking cat (the first that which takes, none standing in front of it) until done:
+	// the player scrolls to the cat first and holds still on it (a walking cat may step away).
+	static Character OnCat(Func<Character, bool> which, Func<Character, bool> done, int hold)
+	{
+		Character cat = null;
 		Func<Character, Vector3> point = c => GameCamera.Get().WorldToScreenPoint(c.transform.position + new Vector3(0f, 0.5f, 0f));
 		Func<Vector3, bool> onScreen = p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height;
 		Func<Character, bool> seen = c => Physics.RaycastAll(GameCamera.Get().ScreenPointToRay(point(c))).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == c.transform;
-		for (int n = 0; n < 5 && !plate.gameObject.activeSelf; n++)
+		for (int n = 0; n < 5 && (cat == null || !done(cat)); n++)
 		{
 			// (the camera's own move ended first, such as the last ClosetButton's to the shop: it would undo the
 			// player's scroll and leave the cat off the screen)
@@ -793,12 +815,12 @@ public class OrdersTests
 			Func<Character, bool> free = c => c.IsNormal() && c.gameObject.activeInHierarchy && AccessoryUtil.IsNamePlateEnableState(c.State);
 			if (!CatController.GetAllCat().Any(c => free(c) && seen(c) && which(c)) && (cat = CatController.GetAllCat().FirstOrDefault(c => free(c) && which(c))) != null)
 				GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
-			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => free(c) && seen(c) && which(c))) != null, 1800), "no cat for a plate" + IslandFixture.Log);
+			Assert.True(Host.RunUntil(() => (cat = CatController.GetAllCat().FirstOrDefault(c => free(c) && seen(c) && which(c))) != null, 1800), "no cat" + IslandFixture.Log);
 			GameCamera.InstantMove(new Vector3(cat.transform.position.x, cat.transform.position.y, GameCamera.Get().transform.position.z));
 			Host.RunFrames(1);
 			var at = point(cat);
 			if (!onScreen(at)) continue;
-			for (int i = 0; i < 15 && !plate.gameObject.activeSelf; i++)
+			for (int i = 0; i < hold && !done(cat); i++)
 			{
 				EngineLoop.FeedMouse(at, true, false);
 				Host.RunFrames(1);
@@ -808,8 +830,7 @@ public class OrdersTests
 			// (where the cat stepped off the point, the object behind it, such as the shop, was lifted: the player puts it back)
 			if (TouchController.IsMovingMode()) PressUntil(ObjectMoveAssistButtons.sInstance.transform.Find("CancelButton"), () => !TouchController.IsMovingMode());
 		}
-		Assert.True(plate.gameObject.activeSelf, "no name plate" + IslandFixture.Log);
-		return plate;
+		return cat;
 	}
 
 	// The dress-up of a cat: its name plate's ClosetButton sends the cat to the shop. The plate walks with its cat: where
@@ -826,16 +847,35 @@ public class OrdersTests
 		return Dialog<AccessoryShopDialog>("DialogAccessoryShop");
 	}
 
-	// The cat in the fitting room tries the accessory on (its mannequin pressed).
-	static void TryOn(AccessoryShopDialog shop)
+	// The cat in the fitting room tries the accessory on (its mannequin pressed). Where its shelf stands low, the player first
+	// drags the shelves up (on a shelf's board, off its mannequins) until the mannequin is laid out well in the screen.
+	static void TryOn(AccessoryShopDialog shop, string mannequinName = "HEADPART_CLHEADFUNASSYI1", string accessory = "CLHEADFUNASSYI1")
 	{
-		var mannequin = shop.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "HEADPART_CLHEADFUNASSYI1").transform;
-		for (int i = 0; i < 3 && !Tried(shop); i++)
+		var camera = UICamera.Get();
+		Func<Transform> mannequin = () => shop.GetComponentsInChildren<ButtonManager>(true).Where(b => b.name == mannequinName).Select(b => b.transform).FirstOrDefault();
+		Func<Vector3, float> height = p => camera.WorldToScreenPoint(p).y / Screen.height;
+		for (int drag = 0; drag < 5 && (mannequin() == null || height(mannequin().position) < 0.25f); drag++)
 		{
-			Host.Press(mannequin);
-			Host.RunUntil(() => Tried(shop), 30);
+			var board = shop.GetComponentsInChildren<AccessoryShopShelf>().Select(s => s.GetComponent<BoxCollider>())
+				.SelectMany(b => Enumerable.Range(0, 25).Select(i => b.transform.TransformPoint(b.center + Vector3.Scale(b.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f))))
+				.First(p => height(p) > 0.2f && height(p) < 0.5f && Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(p)), out RaycastHit hit) && hit.transform.GetComponent<AccessoryShopShelf>() != null);
+			for (int step = 0; step <= 6; step++)
+			{
+				EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, step * 40f, 0f)), true, false);
+				Host.RunFrames(1);
+			}
+			// (held still before it is let go, the shelves stop with the finger)
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(camera.WorldToScreenPoint(board + new Vector3(0f, 240f, 0f)), false, false);
+			Host.RunFrames(10);
 		}
-		Assert.True(Tried(shop), "not tried on" + IslandFixture.Log);
+		Assert.True(mannequin() != null, mannequinName + " not on the shelves" + IslandFixture.Log);
+		for (int i = 0; i < 3 && !Tried(shop, accessory); i++)
+		{
+			Host.Press(mannequin());
+			Host.RunUntil(() => Tried(shop, accessory), 30);
+		}
+		Assert.True(Tried(shop, accessory), "not tried on" + IslandFixture.Log);
 	}
 
 	// Buys the accessory shop through the HUD's shop and the merchant, places it, lets the cats build it and opens it by a tap.
@@ -879,6 +919,6 @@ public class OrdersTests
 	// The cats wearing the accessory (the dressed one is the cat of the name plate pressed).
 	static int Wearing() { return CatController.GetAllCat().Count(c => c.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1")); }
 
-	static bool Tried(AccessoryShopDialog shop) { return shop.GetAccessoriesList().Any(a => a.name == "CLHEADFUNASSYI1"); }
+	static bool Tried(AccessoryShopDialog shop, string accessory) { return shop.GetAccessoriesList().Any(a => a.name == accessory); }
 
 }
