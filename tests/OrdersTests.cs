@@ -694,8 +694,8 @@ public class OrdersTests
 	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
 	// on the dress-up) keeps its name, also after a restart, and is dressed in it with all the cats (the all-set button asks
 	// first, its yes dresses each cat). The dress-up's own cats stay in it (the island's cats are the player's), and the
-	// renamed cat dresses up again and, an apron bought to its hat, has that outfit copied onto another cat by a tap on it on
-	// the copy screen. The shop, once, and the cat in it are there after the restart.
+	// renamed cat dresses up again and, an apron bought to its hat, has that apron copied onto another cat by a tap on it on
+	// the copy screen (a hat only tried on is not). The shop, once, and the cat in it are there after the restart.
 	[Fact]
 	public void AnAccessoryBoughtForCoinsIsCountedAndWorn()
 	{
@@ -758,19 +758,19 @@ public class OrdersTests
 		Assert.Equal("Tama", cat.m_NName);
 		shop = Closet(c => c == cat);
 		TryOn(shop);
-		// The outfit put together in the shop (an apron bought to the hat) is copied onto another cat by a tap on it on the
-		// copy screen, whose finish button returns to the shop.
+		// The outfit put together in the shop (an apron bought, a ruby hat only tried on) is copied onto another cat by a tap
+		// on it on the copy screen, all but the unbought hat; its finish button returns to the shop.
 		TryOn(shop, "BODYPART_CLBODYAPRON1BLUE", "CLBODYAPRON1BLUE");
 		Host.Press(Button(PressFor<AccessorySpeechDialog>(Button(shop, "PositiveButton"), "DialogAccessorySpeech"), "PurchaseButton"));
 		Assert.True(Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null, 300), "left open: " + Singleton<DialogManager>.I.ForefrontPanel);
 		shop = Closet(c => c == cat);
-		TryOn(shop);
+		TryOn(shop, "HEADPART_CLHEADCINDERELLAPRINCE", "CLHEADCINDERELLAPRINCE");
 		TryOn(shop, "BODYPART_CLBODYAPRON1BLUE", "CLBODYAPRON1BLUE");
 		Assert.True(PressUntil(Button(shop, "CopyButton"), () => AccessoryCopyUI.sInstance.gameObject.activeSelf && !shop.gameObject.activeSelf), "no copy screen" + IslandFixture.Log);
 		var copied = OnCat(c => c != cat && !c.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), c => c.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), 1);
 		Assert.True(PressUntil(AccessoryCopyUI.sInstance.transform.Find("FinishButton"), () => shop.gameObject.activeSelf), "not back in the shop" + IslandFixture.Log);
 		Assert.False(AccessoryCopyUI.sInstance.gameObject.activeSelf);
-		Assert.True(copied.m_AccessoryManager.IsWearing("CLHEADFUNASSYI1") && copied.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), "not dressed in the copied outfit");
+		Assert.True(!copied.m_AccessoryManager.IsWearing("CLHEADCINDERELLAPRINCE") && copied.m_AccessoryManager.IsWearing("CLBODYAPRON1BLUE"), "not dressed in the copied outfit");
 		Close(shop);
 		Assert.Equal(PlayerController.GetAllCatCount(), CatController.GetAllCat().Count);
 		NoExceptions();

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// 着せ替えのコピー画面。ショップで組んだコーディネートを、マップでタップしたネコにそのまま着せる。
+/// 着せ替えのコピー画面。ショップで組んだコーディネートのうち持っているものを、マップでタップしたネコに着せる。
 /// 終了ボタンでショップへ戻る。
 /// </summary>
 public class AccessoryCopyUI : MonoBehaviour
@@ -21,7 +21,8 @@ public class AccessoryCopyUI : MonoBehaviour
 	public void OpenUI(AccessoryDialogBase dialog)
 	{
 		m_Dialog = dialog;
-		m_Accessories = new List<Accessory>(dialog.GetAccessoriesList());
+		// 持っていない（試着しただけの）アクセサリは着せない
+		m_Accessories = dialog.GetAccessoriesList().FindAll(a => 0 < PlayerController.GetItemCount(a.wearAccessoryInfo.ToItemList()));
 		gameObject.SetActive(true);
 	}
 
