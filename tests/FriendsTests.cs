@@ -320,7 +320,7 @@ public class FriendsTests
 		};
 		// Dressed by its dialog (an accessory held): on the dressing pages an accessory and a colour pressed, each page's
 		// button 0 saves them; the trip after leaves in them, as the server keeps it.
-		PlayerController.AddItemCount(ItemList.CLHEADFUNASSYI1, 1);
+		PlayerController.AddItemCount(ItemList.CLBODYCINDERELLAPRINCE, 1);
 		var dress = PressFor(basePoint.transform, "DialogMyTraveler").transform;
 		Func<string, Transform> page = name =>
 		{
@@ -329,7 +329,7 @@ public class FriendsTests
 		};
 		Host.Press(dress.Find("menu/Button1"));
 		Host.Press(page("customMenu").Find("Button0"));
-		Host.Press(page("customAcc").GetComponentsInChildren<TravelerAccessory>().First(a => a.GetHeadName() == "CLHEADFUNASSYI1").transform);
+		Host.Press(page("customAcc").GetComponentsInChildren<TravelerAccessory>().First(a => a.GetBodyName() == "CLBODYCINDERELLAPRINCE").transform);
 		Host.Press(dress.Find("customAcc/Button0"));
 		Host.Press(page("customMenu").Find("Button1"));
 		Color colour = EL_Singleton<TravelerController>.GetInstance().GetColorList[1].color;
@@ -344,7 +344,7 @@ public class FriendsTests
 		Assert.Equal(before + 1, treasures());
 		var travel = Refresh();
 		Assert.Equal(0, travel.self.leaveTime);
-		Assert.Equal(ItemList.CLHEADFUNASSYI1, travel.self.head);
+		Assert.Equal(ItemList.CLBODYCINDERELLAPRINCE, travel.self.body);
 		Assert.Equal((Color32)colour, (Color32)travel.self.bodyColor);
 
 		// The first book item home, the dictionary's tutorial speaks and shows the dictionary at the base; tapped, the
