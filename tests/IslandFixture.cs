@@ -67,7 +67,7 @@ public class IslandFixture : IDisposable
 	/// <summary>
 	/// Brings the island back to where the player starts a job, through the game's own paths: home from a friend's island,
 	/// an object in the hands put back (the move assist's cancel), the dialogs in front closed one by one (a close button
-	/// pressed, else the game's close), the pop-ups closed, the camera back at the start view; then waits for touch.
+	/// pressed, else the game's close), the pop-ups closed, the tram home from the second island, the camera back at the start view; then waits for touch.
 	/// </summary>
 	public static void Reset()
 	{
@@ -96,6 +96,8 @@ public class IslandFixture : IDisposable
 			if (!Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != front, 90)) break;
 		}
 		UIController.AllPopUpClose();
+		// (a test that stopped on the second island leaves the player there: the tram takes her home)
+		if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
 		if (GameCamera.Get().transform.position != s_View) GameCamera.InstantMove(s_View);
 		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
 		Host.RunFrames(2);
