@@ -507,7 +507,7 @@ public class EventsTests
 			Assert.True(Host.RunUntil(() => Idle() && line.m_VisitCats.Any(c => beans(c) && c.m_Character.CharaState == OrderIsland1Character.State.WAITSHOP), 3000), IslandFixture.Log);
 			order = GameController.sInstance.m_OrderList.Param[line.m_VisitCats.First(beans).m_OrderId];
 			var list = OrdersTests.PressFor<OrderLineDialog>(GameObject.Find("UI/DefaultUI/OrderLine").transform, "DialogOrderLine");
-			var card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == order.OrderId);
+			var card = list.m_Island1List.First(c => OrdersTests.Showing(c, order.OrderId));
 			Assert.Equal(order.Money.ToString(), card.m_UI.m_Money.text);
 			Assert.Equal(ColorTable.ORDERLINE.INCREASE_MONEY, card.m_UI.m_Money.Color);
 			Assert.Equal(order.ExperiencePoint.ToString(), card.m_UI.m_Exp.text);
@@ -548,7 +548,7 @@ public class EventsTests
 			Assert.True(Host.RunUntil(() => CustomerManager.sInstance.GetCustomer().Any(waiting) && Idle(), 3000), "no customer" + IslandFixture.Log);
 			var list = OrdersTests.PressFor<OrderLineDialog>(GameObject.Find("UI/DefaultUI/OrderLine").transform, "DialogOrderLine");
 			var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
-			var card = list.m_Island2List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+			var card = list.m_Island2List.First(c => OrdersTests.Showing(c, data.OrderId));
 			var shop = OrdersTests.PressFor<ShopOrderIsland2Dialog>(OrdersTests.OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
 			int beans = PlayerController.GetItemCount(ItemList.ADZUKI);
 			OrdersTests.HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());

@@ -947,10 +947,12 @@ public class FarmTests
 		Host.Press(GameObject.Find("UI").transform.Find("DefaultUI/OrderLine"));
 		var list = UIController.GetDialog<OrderLineDialog>("DialogOrderLine");
 		Assert.True(Host.RunUntil(() => list.GetState() == PanelState.OPENED, 90), Front());
-		var card = list.m_Island2List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+		var card = list.m_Island2List.First(c => OrdersTests.Showing(c, data.OrderId));
 		Host.Press(card.GetComponentsInChildren<ButtonManager>(true).First(b => b.name == "ButtonOK").transform);
 		var order = UIController.GetDialog<ShopOrderIsland2Dialog>("DialogShopOrderIsland2");
 		Assert.True(Host.RunUntil(() => order.GetState() == PanelState.OPENED, 90), Front());
+		// (the customer of the card pressed: another may have the same order)
+		data = order.GetOrderCat();
 		int coins = PlayerController.GetCatCoin();
 		for (int i = 0; i < 12 && PlayerController.GetCatCoin() == coins; i++)
 			foreach (var slot in order.m_ShopItemCount.Where(c => c.transform.parent.gameObject.activeSelf)) Host.Press(slot.transform);

@@ -96,8 +96,14 @@ public class IslandFixture : IDisposable
 			if (!Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel != front, 90)) break;
 		}
 		UIController.AllPopUpClose();
-		// (a test that stopped on the second island leaves the player there: the tram takes her home)
-		if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
+		// (a test that stopped on the second island leaves the player there: the tram takes her home, at the level it asks)
+		if (PlayerController.sInstance.IsSecondMap())
+		{
+			int level = PlayerController.GetLevel();
+			PlayerController.SetLevel(Mathf.Max(level, Island2Settings.TRAM_UNLOCK_LEVEL));
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			PlayerController.SetLevel(level);
+		}
 		if (GameCamera.Get().transform.position != s_View) GameCamera.InstantMove(s_View);
 		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);
 		Host.RunFrames(2);

@@ -265,6 +265,13 @@ public class OrdersTests
 
 	// A button of a card in the order list, in view: the player drags the row of cards sideways (on the board of the card
 	// nearest the screen's middle, off its buttons) until the button stands on the screen.
+	// An order line's card that shows the order (its OK button): a card of a customer still walking, or of the time until
+	// the next comes, hides it and keeps the order id it last showed.
+	internal static bool Showing(OrderLineDialogBase card, int orderId)
+	{
+		return card.gameObject.activeInHierarchy && card.m_OrderId == orderId && card.GetComponentsInChildren<ButtonManager>().Any(b => b.name == "ButtonOK");
+	}
+
 	internal static Transform OnCard(OrderLineDialogBase card, string name)
 	{
 		var camera = UICamera.Get();
@@ -414,7 +421,7 @@ public class OrdersTests
 		long wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT), shown = PlayerController.GetDummyMoney();
 		int level = PlayerController.GetLevel(), exp = PlayerController.GetExperience();
 		list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
-		card = list.m_Island1List.First(c => c.gameObject.activeInHierarchy && c.m_OrderId == orderId);
+		card = list.m_Island1List.First(c => Showing(c, orderId));
 		shop = PressFor<ShopOrderDialog>(OnCard(card, "ButtonOK"), "DialogShopOrder");
 		HandOver(shop.m_ShopItemCount.Where(s => s.transform.parent.gameObject.activeSelf).Select(s => s.m_Counter).ToList());
 		Assert.True(Host.RunUntil(() => PlayerController.GetMoney() > money, 300), "no coins for order " + orderId + " " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
@@ -515,7 +522,7 @@ public class OrdersTests
 				}
 				var list = PressFor<OrderLineDialog>(hud, "DialogOrderLine");
 				var data = CustomerManager.m_CustomerData.First(c => CustomerManager.sInstance.GetCustomerID(c.CustomerId) != null && waiting(CustomerManager.sInstance.GetCustomerID(c.CustomerId)));
-				var card = list.m_Island2List.FirstOrDefault(c => c.gameObject.activeInHierarchy && c.m_OrderId == data.OrderId);
+				var card = list.m_Island2List.FirstOrDefault(c => Showing(c, data.OrderId));
 				Assert.True(card != null, "no card of " + data.CustomerId + " in " + list.m_Island2List.Count + IslandFixture.Log);
 				int coins = PlayerController.GetCatCoin(), shown = PlayerController.GetDisplayCatCoin(), exp = PlayerController.GetExperience(), wheat = PlayerController.GetItemCount(ItemList.WHEAT), carrot = PlayerController.GetItemCount(ItemList.CARROT);
 				var shop = PressFor<ShopOrderIsland2Dialog>(OnCard(card, "ButtonOK"), "DialogShopOrderIsland2");
