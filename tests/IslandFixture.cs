@@ -67,7 +67,8 @@ public class IslandFixture : IDisposable
 	/// <summary>
 	/// Brings the island back to where the player starts a job, through the game's own paths: home from a friend's island,
 	/// an object in the hands put back (the move assist's cancel), the dialogs in front closed one by one (a close button
-	/// pressed, else the game's close), the pop-ups closed, the tram home from the second island, the camera back at the start view; then waits for touch.
+	/// pressed, else the game's close), the pop-ups closed, the tram home from the second island, the camera back at the
+	/// start view; then waits for touch.
 	/// </summary>
 	public static void Reset()
 	{

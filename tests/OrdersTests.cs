@@ -263,8 +263,6 @@ public class OrdersTests
 		return shelved();
 	}
 
-	// A button of a card in the order list, in view: the player drags the row of cards sideways (on the board of the card
-	// nearest the screen's middle, off its buttons) until the button stands on the screen.
 	// An order line's card that shows the order (its OK button): a card of a customer still walking, or of the time until
 	// the next comes, hides it and keeps the order id it last showed.
 	internal static bool Showing(OrderLineDialogBase card, int orderId)
@@ -272,6 +270,8 @@ public class OrdersTests
 		return card.gameObject.activeInHierarchy && card.m_OrderId == orderId && card.GetComponentsInChildren<ButtonManager>().Any(b => b.name == "ButtonOK");
 	}
 
+	// A button of a card in the order list, in view: the player drags the row of cards sideways (on the board of the card
+	// nearest the screen's middle, off its buttons) until the button stands on the screen.
 	internal static Transform OnCard(OrderLineDialogBase card, string name)
 	{
 		var camera = UICamera.Get();
