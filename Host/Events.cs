@@ -77,7 +77,15 @@ public static partial class Host
 			return shelf.gameObject;
 		}));
 		Set(d, "m_scroll", scroll);
+		// The detail stands in front of the shelves and the money's icon, over a dark backdrop shown with it, screen-wide,
+		// that takes the presses meant for them.
+		var shade = At(d.transform, "blackBG");
+		shade.transform.localPosition = new Vector3(0f, 0f, -2f);
+		shade.AddComponent<BoxCollider>().size = new Vector3(1775f, 1000f, 1f);
+		shade.SetActive(false);
+		Set(d, "m_blackBG", shade);
 		var view = Add<ExchangeView>("Detail", d.transform);
+		view.transform.localPosition = new Vector3(0f, 0f, -3f);
 		for (int i = 0; i < 2; i++)
 		{
 			var button = Button(i == 1 ? "ExchangeButton" : "BackButton", view.transform, new Vector3(i * 200f - 100f, -200f, 0f), view.gameObject).GetComponent<ButtonManager>();

@@ -614,6 +614,10 @@ public class EventsTests
 		Tap(icon.transform.Find("Unlocked/Button").position + new Vector3(24f, 30f, 0f), UICamera.Get());
 		var detail = exchange.transform.Find("Detail");
 		Assert.True(Host.RunUntil(() => detail.gameObject.activeSelf && detail.localScale == Vector3.one, 60), IslandFixture.Log);
+		// (the detail's backdrop covers the money's icon: a press there opens no shop)
+		Host.Press(exchange.transform.Find("Money/ShopButton"));
+		Host.RunFrames(30);
+		Assert.True(detail.gameObject.activeSelf && exchange.GetState() == PanelState.OPENED, "exchange " + exchange.GetState() + IslandFixture.Log);
 		Host.Press(detail.Find("ExchangeButton"));
 		Assert.True(Host.RunUntil(() => PlayerController.GetItemCount(icon.ItemID) == held + 3, 300), IslandFixture.Log);
 		Assert.Equal(3, PlayerController.GetItemCount(ItemList.PANDACOIN));
@@ -628,6 +632,11 @@ public class EventsTests
 		Assert.True(Host.RunUntil(() => (shop = Object.FindObjectOfType<ShopDialog>()) != null && shop.GetState() == PanelState.OPENED && !exchange.gameObject.activeSelf, 150), IslandFixture.Log);
 		Host.Press(shop.transform.Find("CloseButton"));
 		Assert.True(Host.RunUntil(Idle, 300));
+		// (the next exchange closes by its button)
+		Host.Press(button.transform);
+		Assert.True(Host.RunUntil(() => (exchange = Object.FindObjectOfType<ExchangeDialog>()) != null && exchange.GetState() == PanelState.OPENED, 120), IslandFixture.Log);
+		Host.Press(exchange.transform.Find("CloseButton"));
+		Assert.True(Host.RunUntil(Idle, 300), "exchange " + exchange.GetState());
 	}
 
 	// ---- 28 the season deco parts campaign: the server's shop list and its campaign make the black bench, a decoration in
