@@ -43,8 +43,9 @@ public static partial class Host
 			// The menu's open clip, which the dialog rewinds before it plays it.
 			d.transform.Find("Menu").GetComponent<Animation>().clip = new AnimationClip { name = "OpenPopUp" };
 			Wire(d.transform.Find("Info/Status").gameObject.AddComponent<RodStatus>());
-			// The chosen rod's info opens to its full size.
+			// The chosen rod's info opens to its full size and, once no rod is chosen, closes to nothing.
 			OnClipEnd(d.transform.Find("Info").gameObject, "OpenDialog", true, null);
+			OnClipEnd(d.transform.Find("Info").gameObject, "CloseDialog", true, null).m_EndScale = new Vector3(0f, 0f, 1f);
 			MenuButtons<FacilityButton>(d, "Menu/FrontPage", "Check:A Batsu Bg:B New Item:I");
 			// A rod button's icon shows the prefab's placeholder picture until its rod's is loaded.
 			foreach (var icon in d.transform.Find("Menu/FrontPage").GetComponentsInChildren<exSprite>(true))
@@ -497,6 +498,8 @@ public static partial class Host
 	{
 		public string m_Clip, m_Event;
 		public bool m_Scale, m_OnEnable;
+		// (full size, or (0,0,1) at a closing clip's end)
+		public Vector3 m_EndScale = Vector3.one;
 		bool m_Playing;
 
 		// (a clip played by default as its object shows, as a shed's experience star's)
@@ -507,22 +510,24 @@ public static partial class Host
 			bool playing = GetComponent<Animation>().IsPlaying(m_Clip);
 			if (m_Playing && !playing)
 			{
-				if (m_Scale) transform.localScale = Vector3.one;
+				if (m_Scale) transform.localScale = m_EndScale;
 				if (!string.IsNullOrEmpty(m_Event)) SendMessage(m_Event);
 			}
 			m_Playing = playing;
 		}
 	}
 
-	// The object's clip (a few frames long) and what it did at its end.
-	static void OnClipEnd(GameObject go, string clip, bool scale, string method)
+	// The object's clip (a few frames long; a second one stands beside its first) and what it did at its end.
+	static ClipEnd OnClipEnd(GameObject go, string clip, bool scale, string method)
 	{
 		var animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		animation.clip = new AnimationClip { name = clip, length = 0.1f };
+		var made = new AnimationClip { name = clip, length = 0.1f };
+		if (animation.clip == null) animation.clip = made; else animation.AddClip(made, clip);
 		var end = go.AddComponent<ClipEnd>();
 		end.m_Clip = clip;
 		end.m_Scale = scale;
 		end.m_Event = method;
+		return end;
 	}
 
 	// A table whose rows stand in its Params array, read from Data/<table class>.tsv and its area files, then enabled.

@@ -522,6 +522,14 @@ public class FishingTests
 		Host.Press(other.transform);
 		Host.Press(dialog.Find("Info/EquipButton"));
 		Assert.Equal(other.GetItem(), FishingController.sInstance.m_UsingRod);
+		// Once the rod's info has opened, a second press on the rod clears the choice and closes the info to (0,0,1), closed
+		// as the dialog reads it; a press again opens it.
+		var info = dialog.Find("Info");
+		Assert.True(Host.RunUntil(() => info.localScale == Vector3.one, 30), "info open");
+		Host.Press(other.transform);
+		Assert.True(Host.RunUntil(() => info.localScale == new Vector3(0f, 0f, 1f), 30), "info closed " + info.localScale);
+		Host.Press(other.transform);
+		Assert.True(Host.RunUntil(() => info.localScale == Vector3.one, 30), "info open again " + info.localScale);
 		Host.Press(dialog.Find("CloseButton"));
 		Assert.True(Host.RunUntil(() => !Shown("FishingRodPopUp"), 90), "rod dialog closed");
 		// Equipped with no cat at the point, the bait pop-up asks for bait; the player closes it.
