@@ -225,7 +225,7 @@ public static partial class Host
 				var icon = new GameObject("TravelerDictionaryIcon").AddComponent<TravelerDictionaryIcon>();
 				Set(icon, "m_icon", Wire(At(icon.transform, "Icon").AddComponent<ItemIconSprite>(), false));
 				// (its press taken over the whole drawn icon)
-				Button(icon.gameObject, icon.gameObject, "ButtonReleased").size = new Vector3(64f, 64f, 1f);
+				Button(icon.gameObject, icon.gameObject, "ButtonReleased").size = new Vector3(100f, 100f, 1f);
 				return Wire(icon).gameObject;
 			}));
 			// The detail view: the treasure's icon, its rarity stars (each a sprite of the stars' atlas), and in front of the

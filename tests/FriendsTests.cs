@@ -376,14 +376,18 @@ public class FriendsTests
 		Assert.Equal(rewards.collect.Select(c => c.accepted), hint.GetComponentsInChildren<TravelerRewardKindObj>().Select(r => r.transform.Find("acceptedObj").gameObject.activeSelf));
 		Host.Press(hint.Find("BackButton"));
 		Assert.True(Host.RunUntil(() => hint.localScale == Vector3.zero, 30), "hint closed" + State());
-		// A held treasure's icon pressed off its middle (still on the drawn icon): its reward's notice, closed, and its detail
-		// shows its icon and as many stars as its rarity; the detail's button closes it.
+		// A held treasure's icon pressed off its middle (still on the drawn icon, 100 units wide): its reward's notice, closed,
+		// and the reward in the present box; its detail shows its icon and as many stars as its rarity; the detail's button
+		// closes it.
 		var held = book.GetComponentsInChildren<TravelerDictionaryIcon>().First(i => PlayerController.GetItemCount(i.GetID()) > 0);
-		var point = UICamera.Get().WorldToScreenPoint(held.transform.TransformPoint(new Vector3(20f, 15f, 0f)));
+		var point = UICamera.Get().WorldToScreenPoint(held.transform.TransformPoint(new Vector3(40f, 30f, 0f)));
+		presents = Presents().Count;
 		EngineLoop.FeedMouse(point, true, false);
 		Host.RunFrames(1);
 		EngineLoop.FeedMouse(point, false, false);
 		Host.Press(InFront("DialogFishingAchieveAccept").Find("CloseButton"));
+		Assert.Equal(presents + 1, Presents().Count);
+		Assert.Equal(((int)held.GetID()).ToString(), Presents().Last().nm);
 		var detail = book.Find("DetailView");
 		Assert.True(Host.RunUntil(() => detail.localScale == Vector3.one, 30), "detail" + State());
 		int rare = TravelerController.I.GetTreasureParam(held.GetID()).rare;

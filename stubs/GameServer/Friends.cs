@@ -46,11 +46,12 @@ public partial class GameServer
 		public DateTime decoEnd;
 		public List<int> follows = new List<int>(), likedBy = new List<int>();
 		// The own traveler: away for departSeconds from departedAt (0: at home), in the colour and clothes it left in; the
-		// nices it got on the islands it visited, the book items it brought home, the achievements taken, its mails.
+		// nices it got on the islands it visited, the book items it brought home, the achievements and items' rewards taken,
+		// its mails.
 		public DateTime departedAt;
 		public int departSeconds, travelHeadId, travelBodyId, travelNice, assignedAction = -1;
 		public string travelColor = string.Empty;
-		public List<int> bookItems = new List<int>(), bookRewarded = new List<int>(), bookCollected = new List<int>(), nicedTravelers = new List<int>();
+		public List<int> bookItems = new List<int>(), bookRewarded = new List<int>(), bookCollected = new List<int>(), bookItemsRewarded = new List<int>(), nicedTravelers = new List<int>();
 		public List<TravelMail> travelMails = new List<TravelMail>();
 	}
 
@@ -234,10 +235,14 @@ public partial class GameServer
 			foreach (var a in reached.Concat(collected)) Give(c.user, "product", a.Value[1], a.Value[2], "TRAVELER BOOK");
 			return reached.Concat(collected).Select(a => new { type = "ITEM", itemId = a.Value[1], itemCount = a.Value[2] }).ToList();
 		};
-		// An item's achievement: the count the client holds of a book item, rewarded once it holds one.
+		// An item's achievement: the count the client holds of a book item; once it holds one, the item is rewarded once, put
+		// in the present box.
 		m_api["/user-travel-nya-book-item-achievement/reward"] = c =>
 		{
 			if (!c.me.bookItems.Contains(c.I("itemId")) || c.I("itemCount") < 1) throw new Refusal(2003, "item " + c.S("itemId") + " not collected");
+			if (c.user.bookItemsRewarded.Contains(c.I("itemId"))) throw new Refusal(2003, "item " + c.S("itemId") + " already rewarded");
+			c.user.bookItemsRewarded.Add(c.I("itemId"));
+			Give(c.user, "product", c.I("itemId"), 1, "TRAVELER BOOK");
 			return new { type = "ITEM", itemId = c.I("itemId"), itemCount = 1 };
 		};
 	}
