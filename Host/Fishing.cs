@@ -357,8 +357,9 @@ public static partial class Host
 			Button(path.Substring(path.LastIndexOf('/') + 1), path.Contains('/') ? At(popup.transform, path.Substring(0, path.LastIndexOf('/'))).transform : popup.transform,
 				new Vector3(Array.IndexOf(popupButtons, path) * 150f - 400f, -300f, 0f), popup.gameObject);
 		MenuButtons<FacilityButtonExtend>(popup, "Menu/FrontPage", "Batsu Bg:B New Item:I");
-		// The route's info opens to its full size.
+		// The route's info opens to its full size and, once no route is chosen, closes to nothing.
 		OnClipEnd(popup.transform.Find("Info").gameObject, "OpenDialog", true, null);
+		OnClipEnd(popup.transform.Find("Info").gameObject, "CloseDialog", true, null).m_EndScale = new Vector3(0f, 0f, 1f);
 		popup.gameObject.SetActive(false);
 		uic.m_FisheryPopUp = popup.gameObject;
 

@@ -219,7 +219,8 @@ public static partial class Host
 		// The star's camera is the scene's, which the prefab does not hold: none (a camera of its own would stand in the UI).
 		Object.DestroyImmediate(Wire(d.m_Star.AddComponent<Star>()).transform.Find("mainCamera").gameObject);
 		d.m_ItemDetailPopup = Add<Animation>("ItemDetailPopup", d.transform).gameObject;
-		// The item's pop-up opens to its full size and closes to nothing.
+		// The item's pop-up stands at nothing until it opens to its full size, and closes to nothing.
+		d.m_ItemDetailPopup.transform.localScale = new Vector3(0f, 0f, 1f);
 		OnClipEnd(d.m_ItemDetailPopup, "OpenDialog", true, null);
 		OnClipEnd(d.m_ItemDetailPopup, "CloseDialog", true, null).m_EndScale = new Vector3(0f, 0f, 1f);
 		var popup = Add<exSprite>("Item", d.m_ItemDetailPopup.transform);

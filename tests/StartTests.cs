@@ -271,6 +271,11 @@ public class StartTests
 		// Ruby is granted at once, the other rows come as a present.
 		if (bonus.addItem.id == (int)LoginBonusDialog.ItemType.RUBYID) Assert.Equal(ruby + bonus.addItem.count, PlayerController.GetRuby());
 		else Assert.Equal(presents + 1, Presents().list.Count);
+		// Today's item pops up at full size; a press on the star closes it.
+		var popup = UIController._GetDialog("DialogLoginBonus").GetComponent<LoginBonusDialog>().m_ItemDetailPopup.transform;
+		Assert.True(Host.RunUntil(() => popup.localScale == Vector3.one, 300), "popup " + popup.localScale);
+		Press("DialogLoginBonus", "Star");
+		Assert.True(Host.RunUntil(() => popup.localScale == new Vector3(0f, 0f, 1f), 30), "popup " + popup.localScale);
 		CloseLoginBonus();
 		Assert.False(Open("DialogLoginBonus"));
 		Assert.True(Host.RunUntil(() => Open("DialogNews"), 60));
