@@ -621,17 +621,29 @@ public class FishingTests
 		Rod(ItemList.FISHINGROD1);
 		var rod = FishingController.sInstance.m_UsingRod;
 		if (FishingController.IsRodBroken(rod.ToString())) RepairRod(rod);
+		// (the first catch takes the fishing level to the sushi shop's, its experience set one short of it)
+		FishingLevel(LvUpFishingDialog.m_SushiShopUnlockLevel - 1);
+		FishingController.sInstance.AddExp(FishingController.GetFishingLevelParam(FishingController.GetLevel()).Exp - FishingController.GetExp() - 1);
+		int exceptions = Host.Exceptions;
 		string[] notices = null;
+		string unlocked = null;
 		for (int casts = FishingController.GetRodCount(rod.ToString()); casts > 0; casts--)
 		{
 			Assert.False(FishingController.IsRodBroken(rod.ToString()));
 			Catch(out notices);
+			if (unlocked == null && notices.Contains("DialogFishingLevelUp"))
+				unlocked = UIController.GetDialog<LvUpFishingDialog>("DialogFishingLevelUp").m_UnlockItemList[0].Find("Name").GetComponent<TextMeshHelper>().text;
 		}
 		Assert.True(FishingController.IsRodBroken(rod.ToString()));
 		Assert.Contains("DialogFishingBroken", notices);
+		// Its level-up named the sushi shop first and put it on the shop line; closed by its button, it left the island to the
+		// next casts.
+		Assert.Equal(GameString.GetString("SUSHISHOP"), unlocked);
+		Assert.Contains(ItemList.SUSHISHOP, PlayerController.GetUnlockedShopLineItemList());
+		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 		RepairRod(rod, true);
 		// The rod box tapped again after the repair opens and closes with no exception.
-		int exceptions = Host.Exceptions;
+		exceptions = Host.Exceptions;
 		Host.Press(FishingController.sInstance.m_FishingPoint.rodBox.transform);
 		Assert.True(Shown("FishingRodPopUp"), "rod dialog" + IslandFixture.Log);
 		Host.Press(GameObject.Find("UI").transform.Find("FishingRodPopUp/CloseButton"));
