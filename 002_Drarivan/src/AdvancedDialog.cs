@@ -142,7 +142,7 @@ public class AdvancedDialog : DialogBase
                 break;
 
             case "ChangeSecretQuestionButton":
-                this.AdvancedCheck();
+                this.ChangeSecretQuestionUISet();
                 break;
 
             case "OldPassWordInputButton":
@@ -415,6 +415,10 @@ public class AdvancedDialog : DialogBase
         if (this.m_UserType == "3")
         {
             this.NyankoRegisteredUISet();
+        }
+        else
+        {
+            this.FirstUISet();
         }
     }
 
