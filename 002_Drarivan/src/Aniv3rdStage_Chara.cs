@@ -83,7 +83,8 @@ public partial class Aniv3rdStage_Chara : MonoBehaviour
             if (anim != null)
             {
                 // Plays the default clip without rewinding it, unlike the stage's
-                // PlayPoyoAnimation. A clip that Clear froze at speed 0 will not visibly move.
+                // PlayPoyoAnimation. The speed is restored first, since Clear sets it to 0.
+                anim[ "ANIV3RDSTAGE_Poyo" ].speed = 1.0f;
                 anim.Play();
             }
             yield return null;
@@ -104,6 +105,7 @@ public partial class Aniv3rdStage_Chara : MonoBehaviour
 
             if (anim != null)
             {
+                anim["ANIV3RDSTAGE_Swing"].speed = 1.0f;
                 anim.Play("ANIV3RDSTAGE_Swing");
             }
             yield return null;
@@ -124,6 +126,7 @@ public partial class Aniv3rdStage_Chara : MonoBehaviour
 
             if (anim != null)
             {
+                anim["ANIV3RDSTAGE_Dance"].speed = 1.0f;
                 anim.Play();
             }
             yield return null;
@@ -144,6 +147,7 @@ public partial class Aniv3rdStage_Chara : MonoBehaviour
 
             if (anim != null)
             {
+                anim["ANIV3RDSTAGE_Dance_Idle"].speed = 1.0f;
                 anim.Play();
             }
             yield return null;
