@@ -5,8 +5,8 @@ using System.Linq;
 using System.Collections.Generic;
 
 /// <summary>
-/// Bonfire prop shared by up to m_MaxEnteringCount characters; it counts entries instead of
-/// tracking per-slot bits.
+/// Bonfire prop shared by up to m_MaxEnteringCount characters; it counts entries and marks each
+/// taken place in a bit mask.
 /// </summary>
 public class AutamnBonfire : DecopartsManager
 {
@@ -92,6 +92,7 @@ public class AutamnBonfire : DecopartsManager
 	private Color fullColor  = new Color (1f, 1f, 1f, 1f);
 
 	private int m_EnteringCount;
+	private int m_UseFlag;
 	private int m_LockRequestCount;
 	private int m_OpenDoorRequestCount;
 	private float m_LastExitTime;
@@ -133,9 +134,10 @@ public class AutamnBonfire : DecopartsManager
 	public override bool IsBusyByEntryPoint(int i){ return IsAllBusy(); }
 	public override bool IsPlayingAnimation() { return IsAllBusy(); }
 
-	public void Finish(int pIndex)
+	public void Finish(int pUseFlag)
 	{
 		Playing = false;
+		m_UseFlag &= ~pUseFlag;
 		// The count is clamped at zero so an extra Finish after a reset cannot drive it negative.
 		m_EnteringCount--;
 		if (m_EnteringCount < 0)
@@ -159,6 +161,7 @@ public class AutamnBonfire : DecopartsManager
 		Fade (false);
 		StopSE ();
 		m_EnteringCount = 0;
+		m_UseFlag = 0;
 	}
 
 	protected override void Awake()
@@ -265,27 +268,32 @@ public class AutamnBonfire : DecopartsManager
 		Vector3 charaPos = chara.transform.localPosition - transform.localPosition;
 
 		// The loop only decides whether the character is near any entry point; the place given is
-		// always the next one by m_EnteringCount, not i.
+		// always the first free one in m_UseFlag, not i.
 		for (int i = 0; i < m_MaxEnteringCount; ++i)
 		{
 			Vector3 entryPoint = RevisionTurn(m_EntryPoint[i]);
 			if ((entryPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR) { continue; }
 
+			int place = 0;
+			while (place < m_MaxEnteringCount - 1 && (m_UseFlag & (1 << place)) != 0) { ++place; }
+			m_UseFlag |= 1 << place;
+
 			RoutineParam p = new RoutineParam ();
 			// All per-place arrays need at least m_MaxEnteringCount elements, since
-			// m_EnteringCount indexes them.
-			p.entryPoint = RevisionTurn(m_EntryPoint[m_EnteringCount]);
-			p.stayPoint = RevisionTurn(m_StayPoint[m_EnteringCount]);
-			p.middlePoint = RevisionTurn(m_MiddlePoint[m_EnteringCount]);
-			p.sitOffset = RevisionTurn(m_SitOffset[m_EnteringCount]);
-			p.type = m_Types [m_EnteringCount];
+			// the place index indexes them.
+			p.entryPoint = RevisionTurn(m_EntryPoint[place]);
+			p.stayPoint = RevisionTurn(m_StayPoint[place]);
+			p.middlePoint = RevisionTurn(m_MiddlePoint[place]);
+			p.sitOffset = RevisionTurn(m_SitOffset[place]);
+			p.type = m_Types [place];
 			p.stayAnimTime = m_StayAnimTime;
 			p.minTime = m_MinTime;
 			p.maxTime = m_MaxTime;
-			p.index = m_EnteringCount;
+			p.index = place;
+			p.useFlag = 1 << place;
 
-			p.thresholdPointReachTime = m_ThresholdPointReachTime[m_EnteringCount];
-			p.stayPointReachTime = m_StayPointReachTime [m_EnteringCount];
+			p.thresholdPointReachTime = m_ThresholdPointReachTime[place];
+			p.stayPointReachTime = m_StayPointReachTime [place];
 
 			// Counted up on entry and down in Finish, so each handed-out param needs exactly one
 			// Finish.
