@@ -231,6 +231,7 @@ public class AutamnMushroomPlayground : DecopartsManager
 			// applied once per clone.
 			_NormalizeRoutes(param.route);
 			
+			used |= flag;
 			m_EnteringCount++;
 			
 			return CreateParam(changeState, param);
