@@ -55,14 +55,14 @@ public class BGMClipPair
 		new BGMClipPair(BGMClips.BGM_CustomerDictionary, BGMClips.BGM_CustomerDictionary, true),
 		new BGMClipPair(BGMClips.BGM_CustomerDictionary_DL, BGMClips.BGM_CustomerDictionary, false),
 		new BGMClipPair(BGMClips.BGM_MissionBoard, BGMClips.BGM_MissionBoard, true),
-		new BGMClipPair(BGMClips.BGM_MissionBoard_DL, BGMClips.BGM_MissionBoard_DL, false),
+		new BGMClipPair(BGMClips.BGM_MissionBoard_DL, BGMClips.BGM_MissionBoard, false),
 		new BGMClipPair(BGMClips.BGM_FacilityEnhance, BGMClips.BGM_FacilityEnhance, true),
-		new BGMClipPair(BGMClips.BGM_FacilityEnhance_DL, BGMClips.BGM_FacilityEnhance_DL, false),
+		new BGMClipPair(BGMClips.BGM_FacilityEnhance_DL, BGMClips.BGM_FacilityEnhance, false),
 		new BGMClipPair(BGMClips.BGM_TravelerDictionary, BGMClips.BGM_TravelerDictionary, true),
-		new BGMClipPair(BGMClips.BGM_TravelerDictionary_DL, BGMClips.BGM_TravelerDictionary_DL, false),
+		new BGMClipPair(BGMClips.BGM_TravelerDictionary_DL, BGMClips.BGM_TravelerDictionary, false),
 		new BGMClipPair(BGMClips.BGM_Puzzle, BGMClips.BGM_Puzzle, true),
-		new BGMClipPair(BGMClips.BGM_Puzzle_DL, BGMClips.BGM_Puzzle_DL, false),
+		new BGMClipPair(BGMClips.BGM_Puzzle_DL, BGMClips.BGM_Puzzle, false),
 		new BGMClipPair(BGMClips.BGM_Exchange, BGMClips.BGM_Exchange, true),
-		new BGMClipPair(BGMClips.BGM_Exchange_DL, BGMClips.BGM_Exchange_DL, false)
+		new BGMClipPair(BGMClips.BGM_Exchange_DL, BGMClips.BGM_Exchange, false)
 	};
 }
