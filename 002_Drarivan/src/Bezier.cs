@@ -52,9 +52,8 @@ public class Bezier2 {
         float time = 1f / 32f;
         for (float i = time; i <= 1f; i += time) {
             end = (x + y * i) * i;
-            // This adds the square root of each chord length, not the chord length, so the total
-            // does not match the arc length.
-            length += Mathf.Sqrt((end - start).magnitude);
+            // This adds each chord length, so the total approximates the arc length.
+            length += (end - start).magnitude;
             start = end;
         }
         return length;
