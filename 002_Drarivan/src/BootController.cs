@@ -542,13 +542,12 @@ public class BootController : MonoBehaviour
 		bool isLoadSecond = false;
 		bool isMustLoad = false;
 		SaveDataModel_2.CommonSaveData cmmSaveData = null;
-		// The island2 key is set before the island data has loaded, so when that load fails here
-		// the next attempt skips the forced island2 load and reads the save instead.
+		// The island2 key is set only once the island data has loaded, so when that load fails
+		// the next attempt repeats the forced island2 load.
 		if (PlayerPrefs.GetInt(this.IS_FIRST_ISLAND2_LOADING, 0) == 0)
 		{
 			isLoadSecond = true;
 			isMustLoad = true;
-			PlayerPrefs.SetInt(this.IS_FIRST_ISLAND2_LOADING, 1);
 		}
 		if (!isLoadSecond)
 		{
