@@ -233,11 +233,11 @@ public class CDP3rdCake : CDPDecopartsManager
 
             // 距離が遠い
             float distance = new Vector2((entryPoint - charaPos).x, (entryPoint - charaPos).y).sqrMagnitude;
-            // Unlike the skip for a used slot, a far entry ends the whole search, so later entries
-            // are never tried even if they are close; squared 4.0 means 2 units on the floor
+            // Like a used slot, a far entry is skipped, so later entries are still tried if they
+            // are close; squared 4.0 means 2 units on the floor
             // plane.
             if(distance > 4.0f)
-                break;
+                continue;
 
             // The slot is claimed before returning so another character in the same frame cannot
             // take it.
