@@ -262,8 +262,8 @@ public class CafeHouse : DecopartsManager {
 
   CharaScriptData GetAdditionalCommand(int next, object _userData) {
     var no = ActionNo.TERRACE_RIGHT;
-    // Next of -1 picks a free action; otherwise the caller's action is used without marking its
-    // bit.
+    // Next of -1 picks a free action; otherwise the caller's action is used and its bit is
+    // marked below.
     if(next ==  - 1) {
       for (int i = 0; i < (int)ActionNo.MAX; ++i) {
         if ((m_asignBit & (1 << i)) == 0) {
@@ -280,6 +280,7 @@ public class CafeHouse : DecopartsManager {
 
     // セットされてた作業をやめる
     m_asignBit &= ~(1 << ((UserData)_userData).asignNo);
+    m_asignBit |= (1 << (int)no);
     // 次やる作業をセットする
     ((UserData)_userData).asignNo = (int)no;
 
