@@ -153,10 +153,10 @@ public class Cat17BigCat : DecopartsManager
 
             var distanceV2    = (Vector2)(entryLocalPos - charaLocalPos);
             var sqrDistanceV2 = distanceV2.sqrMagnitude;
-            // This is a break, not a continue, so a single far entry point ends the search and
-            // later entry points are never tried. The distance check is in the XY plane only,
+            // A far entry point is skipped and later entry points are still tried.
+            // The distance check is in the XY plane only,
             // within 2 units.
-            if (sqrDistanceV2 > 4.0f) break;
+            if (sqrDistanceV2 > 4.0f) continue;
 
             m_Used |= flag;
 
