@@ -247,12 +247,12 @@ public class Cat17Spintoy : DecopartsManager
 
 	public void UnregistRotateBar(CharacterState_Decoparts_Cat17Spintoy cat)
 	{
-		// Only the jump callback is removed; the completion callback stays, so it still fires at
-		// the end of later spins.
+		// Both the jump and the completion callbacks are removed.
 		if(m_OnJump.ContainsKey(cat))
 		{
 			m_OnJump.Remove(cat);
 		}
+		m_OnComplete.Remove(cat);
 	}
 
 	public int GetRegistedCount()
