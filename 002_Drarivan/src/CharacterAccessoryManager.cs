@@ -523,8 +523,8 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         foreach (var item in m_AccessoryTable)
         {
-            // Unlike SetAccessory, only children are changed here; each accessory's own root
-            // object keeps its old layer.
+            // As in SetAccessory, the accessory's own root object and all its children are changed.
+            item.Value.gameObject.layer = layer;
             _SetLayer(item.Value.transform, layer);
         }
     }
