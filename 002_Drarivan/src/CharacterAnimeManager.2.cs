@@ -1807,8 +1807,8 @@ public partial class CharacterAnimeManager : MonoBehaviour
         _RegisterAccessorySpecificSprite("farmCare_01", Accessory.SpecificPartType.RightHand, "HandFrontRight");
         _RegisterAccessorySpecificSprite("build_02", Accessory.SpecificPartType.RightHand, "HandFrontRight");
 
-        _RegisterAccessorySpecificSprite("foodBase", Accessory.SpecificPartType.RightHand, "FoodHand");
-        _RegisterAccessorySpecificSprite("foodBase", Accessory.SpecificPartType.LeftHand, "FoodHand");
+        _RegisterAccessorySpecificSprite("foodbase", Accessory.SpecificPartType.RightHand, "FoodHand");
+        _RegisterAccessorySpecificSprite("foodbase", Accessory.SpecificPartType.LeftHand, "FoodHand");
 
         _RegisterAccessorySpecificSprite("oden", Accessory.SpecificPartType.RightHand, "HandFrontRight");
         _RegisterAccessorySpecificSprite("ChoclateFondueBody", Accessory.SpecificPartType.RightHand, "HandFrontRight");
