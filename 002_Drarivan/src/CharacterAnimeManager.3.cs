@@ -697,6 +697,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
         // when the direction changes while stopped.
         prevAnime = nowAnime;
         nowAnime = CharaAnime.None;
+        animeState = null;
 
 		// キャッシュをクリア
 		_Clear();
