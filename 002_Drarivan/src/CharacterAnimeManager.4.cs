@@ -215,6 +215,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
             if (mabuta == null)
             {
                 go = this.AcquireChildObject("mabuta");
+                if (go == null) return;
                 mabuta = go.GetComponent<exSprite>();
             }
             else
@@ -257,6 +258,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
             if (nail == null)
             {
                 go = this.AcquireChildObject("nail");
+                if (go == null) return;
                 nail = go.GetComponent<exSprite>();
             }
             else
@@ -296,6 +298,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
             if (emitter == null)
             {
                 var go = AcquireChildObject("jidanda");
+                if (go == null) return;
                 jidandaParticle = emitter = go.GetComponent<ParticleEmitter>();
                 _SetTransformPositionLR(emitter.transform);
                 emitter.gameObject.SetActive(true);
@@ -706,6 +709,8 @@ public partial class CharacterAnimeManager : MonoBehaviour
         // Type must equal the direction found from the animation name, so a Both entry only
         // matches one-name animations.
         var asset = toolAnimDef.Where(def => def.ToolName == targetObjectName && def.Type == toolAnimeKey.Value).ToArray();
+
+        if (asset.Length == 0) return false;
 
         if (asset.Length > 1)
         {
