@@ -585,7 +585,7 @@ public class CharacterState_Decoparts_CircusTightRope
 				}
 
 				//おじさんの場合のみ転倒する
-				if (m_Param.Ctype == CircusTightRope.CharacterType.WAITVISITOR)
+				if (m_Param.Ctype == CircusTightRope.CharacterType.ACTOR)
 				{
 					//渡り終了, routes配列ループ中断
 
@@ -612,7 +612,7 @@ public class CharacterState_Decoparts_CircusTightRope
 						}
 					}
 
-					// A WAITVISITOR character leaves the route loop here whether or not it was
+					// An ACTOR character leaves the route loop here whether or not it was
 					// marked to end.
 					break;
 				}
