@@ -1792,9 +1792,6 @@ public class CharacterStateBase {
 					moveLinearParsent = parsent;
 					Vector3 current = Vector3.Lerp( fromPosition, target, parsent );
 					if( normalizePosition ) current = NormalizePosition( current );
-					if( offset != null ) {
-						current += offset.Value;
-					}
 					charaTransform.localPosition = current;
 					if(isRippleEnable) {
 						// Ripples are spawned every 0.5 s while walking and every 0.25 s while
