@@ -20,7 +20,7 @@ public class CharacterState_Decoparts_PastaShopDecoparts : CharacterState_Decopa
     {
         base.OnFinished();
 
-        m_Facility.HidePasta();
+        if (m_Facility != null) m_Facility.HidePasta();
 
         RestoreShadow();
 
