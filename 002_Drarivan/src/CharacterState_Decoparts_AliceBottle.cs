@@ -141,6 +141,9 @@ public class CharacterState_Decoparts_AliceBottle : CharacterState_DecopartsBase
 						actionTime = 0.0f;
 					}
 					yield return null;
+					nowTime += Time.deltaTime;
+					actionTime += Time.deltaTime;
+					rippleTime += Time.deltaTime;
 
 					// The ripple period is one animation length, the action interval divided by
 					// animeCount.
