@@ -136,6 +136,7 @@ public class CharacterState_Decoparts_AutamnBonFire : CharacterState_DecopartsBa
 				}
 
 				while(m_Decoparts.Playing) yield return null;
+				yield return null;
 			}
 		}
 		else if(m_Param.type == AutamnBonfire.ActionType.ACTION)
