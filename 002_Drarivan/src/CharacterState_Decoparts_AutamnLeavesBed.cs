@@ -222,7 +222,7 @@ public class CharacterState_Decoparts_AutamnLeavesBed : CharacterState_Decoparts
 			for (float t = 0; t < routineParam.thresholdPointReachTime; )
 			{
 				t += Time.deltaTime;
-				SetPosition(Vector3.Lerp(GetPosition(), actionPoint + routineParam.sitOffset, t / routineParam.thresholdPointReachTime));
+				SetPosition(Vector3.Lerp(GetPosition(), actionPoint - routineParam.sitOffset, t / routineParam.thresholdPointReachTime));
 				yield return null;
 			}
 
