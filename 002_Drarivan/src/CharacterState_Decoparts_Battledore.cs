@@ -215,9 +215,8 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 			this.playAnime = true;
 		}
 
-		// _GetEnemy() is read here without a null check, so a partner must still be assigned when
-		// PLAYING begins.
-		while( !RequestingAbort() && t < time && !_GetEnemy().end )
+		// The rally stops once the partner is no longer assigned or has ended.
+		while( !RequestingAbort() && t < time && _GetEnemy() != null && !_GetEnemy().end )
 		{
 			// Time goes up by timeScale each frame; with playingTime at 20 and timeScale at 2, the
 			// rally lasts about 10 seconds.
@@ -231,7 +230,7 @@ public class CharacterState_Decoparts_Battledore : CharacterState_DecopartsBase
 			{
 				new CharacterAnimeManager.CALLBACK_INFO( 0, ()=>
 				{
-					if( success )
+					if( success && _GetEnemy() != null )
 					{
 						var ball = this.m_Deco.GenerateSuccessBall();
 						if(ball != null)
