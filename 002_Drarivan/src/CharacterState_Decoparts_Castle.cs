@@ -332,11 +332,22 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 				}
 			}
 		}
-		// If every restricted pick failed, the unrestricted mask is used; an all-busy mask still
-		// gives -1 here and indexes routes with it.
+		// If every restricted pick failed, the unrestricted mask is used; an all-busy mask falls
+		// back to the first route in the mask, shared even though it is in use.
 		if (routeIndex == -1)
 		{
 			routeIndex = this._GetRandomRouteIndex(mask);
+		}
+		if (routeIndex == -1)
+		{
+			for (int k = 0; k < routes.Length && k < 32; k++)
+			{
+				if ((mask & (1 << k)) != 0)
+				{
+					routeIndex = k;
+					break;
+				}
+			}
 		}
 		UnityEngine.Debug.Log("Index:" + routeIndex);
 		if (!routes[routeIndex].disableHistory)
