@@ -60,10 +60,10 @@ public class CharacterState_Decoparts_ChocolateFountain : CharacterState_Decopar
 			yield return null;
 
 			// x and y are picked separately and combined as flags: a target right of the entry
-			// gives BackLeft, otherwise Left, and a target above the entry minus 0.3 adds Back,
+			// gives Right, otherwise Left, and a target above the entry minus 0.3 adds Back,
 			// otherwise Front.
 			Character.DIRECTION sitDirection =
-				( fromPosition.x < toPosition.x ? Character.DIRECTION.BackLeft : Character.DIRECTION.Left )
+				( fromPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left )
 			|	( fromPosition.y < toPosition.y + 0.3f ? Character.DIRECTION.Back : Character.DIRECTION.Front );
 			character.Direction = sitDirection;
 
@@ -108,7 +108,7 @@ public class CharacterState_Decoparts_ChocolateFountain : CharacterState_Decopar
 			HideShadow();
 
 			Character.DIRECTION sitDirection =
-				( fromPosition.x < toPosition.x ? Character.DIRECTION.BackLeft : Character.DIRECTION.Left )
+				( fromPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left )
 			|	( fromPosition.y < toPosition.y + 0.3f ? Character.DIRECTION.Back : Character.DIRECTION.Front );
 			character.Direction = sitDirection;
 
