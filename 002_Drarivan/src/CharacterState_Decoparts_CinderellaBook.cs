@@ -50,10 +50,10 @@ public class CharacterState_Decoparts_CinderellaBook : CharacterState_DecopartsB
 		}
 		// ShoesPrincesRoutine sets resetAccessory after it has already restored the default parts
 		// itself; skipping here keeps that restore from running twice.
-		if (!resetAccessory)
+		if (!resetAccessory && nyankoStatue != null)
 		{
-			// Assumes nyankoStatue was set by DecopartsRoutine; finishing before the routine ever
-			// ran would reach this with a null reference.
+			// nyankoStatue is set by DecopartsRoutine; finishing before the routine ever ran
+			// skips this restore.
 			nyankoStatue.ReleaseSpecialAccessory(character);
 			nyankoStatue.SetAccDefaultPart(character.m_AccessoryManager, accList, true);
 		}
