@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_CircusBalanceBall : CharacterState_Decopar
         base.OnFinished();
 
         // Finish reads m_Param, which is only set once the routine has started.
-        if (this.decoparts != null)
+        if (this.decoparts != null && this.m_Param != null)
         {
 			((CircusBalanceBall) this.decoparts).Finish(this.m_Param.useFlag);
         }
