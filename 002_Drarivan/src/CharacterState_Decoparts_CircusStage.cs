@@ -229,7 +229,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 
 			// The partner draws success when it enters the box. The performer copies it here so
 			// both cats react the same way in _Finish.
-			success = _GetPartner().success;
+			success = _GetPartner() != null && _GetPartner().success;
 
 			WaitForSecondWithRequestingAbort(2f);
 
@@ -574,7 +574,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 
 		// The non-performer takes the partner's action type, so both cats run the same act.
 		// _GetPartner can be null here after a timeout.
-		if (!m_RoutineParam.performer) {
+		if (!m_RoutineParam.performer && _GetPartner() != null) {
 		
 			m_RoutineParam.type = _GetPartnerActionType();
 			
@@ -797,6 +797,7 @@ public class CharacterState_Decoparts_CircusStage : CharacterState_DecopartsBase
 	/// </summary>
 	private void CharacterSpriteEnable(bool enable)
 	{
+		if (m_WearBodyList == null) return;
 		if (character.m_AccessoryManager.CanUnset() &&
 		    !string.IsNullOrEmpty (m_CharacterWearHead) &&
 		    character.transform.FindChild(m_CharacterWearHead) != null)
