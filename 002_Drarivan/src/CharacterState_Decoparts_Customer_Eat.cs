@@ -48,6 +48,7 @@ public class CharacterState_Decoparts_Customer_Eat : CharacterState_DecopartsBas
 			// the halfway point. Lerp clamps the fraction to 0..1.
 			Vector3 middlePosition = Vector3.Lerp(fromPosition, toPosition, this.routineParam.sitStartTiming);
 			base.KeepGotoNoNormalize(middlePosition);
+			yield return null;
 			this.SetLookDirection(fromPosition);
 			this.PlayAnimeAndMoveAsync(CharaAnime.Sitdown2, toPosition, this.routineParam.sitTime);
 			yield return null;
