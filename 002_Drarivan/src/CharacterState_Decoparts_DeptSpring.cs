@@ -53,7 +53,8 @@ public class CharacterState_Decoparts_DeptSpring : CharacterState_DecopartsBase
 		{
 			((DeptSpring)decoparts).StopSpriteAnimation();
 			((DeptSpring)decoparts).RequestStopBGM();
-			((DeptSpring)decoparts).Finish(routineParam.useMask);
+			if(routineParam != null)
+				((DeptSpring)decoparts).Finish(routineParam.useMask);
 		}
 
 		return base.OnDecopartsMoving();
