@@ -60,7 +60,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			int idx = 0;
 			// The nearest normal mole is searched only when there are two or more and no big mole
 			// is waiting; otherwise index 0 stands.
-			if (targets.Count >= 2 && (bigMoles == null || bigMoles.Count <= 0 || !bigMoles[0].IsWait()))
+			if (targets != null && targets.Count >= 2 && (bigMoles == null || bigMoles.Count <= 0 || !bigMoles[0].IsWait()))
 			{
 				float distance = 0f;
 				for (int i = 0; i < targets.Count; i++)
@@ -85,11 +85,11 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 				targetMole = targets[idx];
 			}
 			List<int> targetNodes = targetMole.GetNearNodeIndex();
-			// With no reachable node the loop continues without yielding, so it retries in the
-			// same frame.
+			// With no reachable node the loop waits one frame and then retries.
 			if (targetNodes == null || targetNodes.Count <= 0)
 			{
 				Debug.LogError(string.Empty);
+				yield return null;
 				continue;
 			}
 			SearchPathUtil.Result ret2 = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[0]);
