@@ -41,7 +41,7 @@ public class CharacterState_Decoparts_FesSleepingBag : CharacterState_DecopartsB
 			((FesSleepingBag)decoparts).ResetFesSleepingBag();
 			// The character's own sprite is re-enabled before the CanUnset check, so it comes back
 			// even when accessories cannot be unset.
-			m_CharacterSprite.enabled = true;
+			if (m_CharacterSprite != null) m_CharacterSprite.enabled = true;
 			if (character.m_AccessoryManager.CanUnset())
 			{
 				if (!string.IsNullOrEmpty(m_CharacterWearHead))
@@ -56,7 +56,7 @@ public class CharacterState_Decoparts_FesSleepingBag : CharacterState_DecopartsB
 				}
 				// The list is only built in DecopartsRoutine; it stays null if this runs before
 				// that routine has started.
-				if (m_WearBodyList.Count != 0)
+				if (m_WearBodyList != null && m_WearBodyList.Count != 0)
 				{
 					foreach (string body in m_WearBodyList)
 					{
