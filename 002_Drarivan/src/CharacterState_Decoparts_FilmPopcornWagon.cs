@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_FilmPopcornWagon : CharacterState_Decopart
 	{
 		if (m_Decoparts != null && m_Param != null)
 		{
-			m_Decoparts.Finish(m_Param.index);
+			m_Decoparts.Finish(m_Param.useMask);
 		}
 		RestoreShadow();
 		// This is not an iterator, so the release and shadow restore run at the call, before the
