@@ -153,9 +153,9 @@ public class CharacterState_Decoparts_Fountain2 : CharacterState_DecopartsBase
 		// 0.
 		List<int> ratios = movePoint.actionRatios;
 		int total = 0;
-		foreach (int r in ratios)
+		for (int i = 0; i < ratios.Count && i < fountain.actions.Length; i++)
 		{
-			total += r;
+			total += ratios[i];
 		}
 		// A total of 0 makes Random.Range return 0, no entry matches and null is returned.
 		int x = Random.Range(0, total);
