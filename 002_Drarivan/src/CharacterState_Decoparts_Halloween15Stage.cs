@@ -191,7 +191,7 @@ public class CharacterState_Decoparts_Halloween15Stage : CharacterState_Decopart
 		float[] t = {
 			0f,
 			0f,
-			6f,
+			-6f,
 		};
 
 		// The small margin keeps points that sit exactly on a segment end from being rejected by
