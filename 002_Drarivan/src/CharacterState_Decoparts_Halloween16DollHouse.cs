@@ -22,7 +22,10 @@ public class CharacterState_Decoparts_Halloween16DollHouse : CharacterState_Deco
 	{
 		base.OnFinished();
 		RestoreShadow();
-		ResetAnimation();
+		if(m_Decoparts != null)
+		{
+			ResetAnimation();
+		}
 		if(m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.Finish(m_Param.useMask);
@@ -36,9 +39,9 @@ public class CharacterState_Decoparts_Halloween16DollHouse : CharacterState_Deco
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		ResetAnimation();
 		if(m_Decoparts != null)
 		{
+			ResetAnimation();
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
