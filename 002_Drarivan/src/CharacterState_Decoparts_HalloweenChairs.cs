@@ -40,6 +40,7 @@ public class CharacterState_Decoparts_HalloweenChairs : CharacterState_Decoparts
 		if(m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.MoveDeco(true);
+			m_Decoparts.MoveCharacter(character, true);
             m_Decoparts.TweenKill();
 		}
 	}
