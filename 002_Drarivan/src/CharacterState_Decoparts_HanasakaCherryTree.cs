@@ -91,6 +91,7 @@ public class CharacterState_Decoparts_HanasakaCherryTree : CharacterState_Decopa
 		yield return null;
 
         GotoRunningOrWalkNoNormalizeIfAbort(m_Param.entryPoint);
+		yield return null;
 		// Finish is also called in OnFinished and OnDecopartsMoving.
 		m_Decoparts.Finish();
        
