@@ -80,8 +80,11 @@ public class CharacterState_Decoparts_HandFireWorks : CharacterState_DecopartsBa
 
     private void StopSway()
     {
-        // Unlike StartSway, this does not check for a missing animation.
-        m_swayAnim.Stop();
+        // Like StartSway, this checks for a missing animation.
+        if (null != m_swayAnim)
+        {
+            m_swayAnim.Stop();
+        }
     }
 
     /// <summary>
