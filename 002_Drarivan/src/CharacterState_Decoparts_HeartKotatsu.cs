@@ -28,6 +28,8 @@ public class CharacterState_Decoparts_HeartKotatsu : CharacterState_DecopartsBas
 		// taken.
 		if(kotatsu != null && param != null)
 			kotatsu.Finish(param);
+		if(m_WearBodyList != null)
+			_OnSpriteToggle(true);
 		base.OnFinished();
 	}
 
@@ -139,6 +141,7 @@ public class CharacterState_Decoparts_HeartKotatsu : CharacterState_DecopartsBas
 			if(m_CharacterSprite == null)
 				m_CharacterSprite = character.GetComponent<exSprite>();
 			_OnSpriteCheckCache();
+			_OnSpriteToggle(false);
 		}
 
 		KeepGotoNoNormalize(param.sitStartPoint);
@@ -175,6 +178,8 @@ public class CharacterState_Decoparts_HeartKotatsu : CharacterState_DecopartsBas
 		// Snaps to the entry point before walking off, so the stand-up move does not decide the
 		// start of the walk.
 		SetPosition(param.entryPoint);
+		if(m_WearBodyList != null)
+			_OnSpriteToggle(true);
 
 		GotoRunningOrWalkNoNormalizeIfAbort(param.entryPoint);
 
