@@ -17,7 +17,7 @@ CharacterState_Decoparts_MagicShop
     private MagicShop.RoutineParam m_param;
 	private Vector3		m_entryPos;	//開始位置
 	/// <summary>
-	/// Last action the character reached; None means no action was ever set, so cleanup skips
+	/// Last action the character reserved; None means no action was ever set, so cleanup skips
 	/// ResetAction.
 	/// </summary>
 	private MagicShop.ActionType	m_actType	= MagicShop.ActionType.None;
@@ -116,6 +116,7 @@ CharacterState_Decoparts_MagicShop
 			// The enum value is used directly as a node index in nodeList, so enum order must
 			// match the node layout.
 			var	result	= SearchPathUtil.SearchPath_AStar( m_param.nodeList, (int)m_actType, (int)no );
+			m_actType	= no;
 
 			foreach( var p in result.path ) {
 
@@ -123,7 +124,6 @@ CharacterState_Decoparts_MagicShop
 				yield return null;
 			}
 
-			m_actType	= no;
 			RunAsyncAndBlockedResume( OnAction( m_actType ), null, null );
 			yield return null;
 			// Frees the action once it finishes so another character can take it.
