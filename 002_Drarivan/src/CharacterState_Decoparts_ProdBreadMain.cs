@@ -51,10 +51,6 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
       limit -= deltaTime;
       if ((double) actionTimer < 0.0)
       {
-        if (decopartsProdBreadMain.decoparts.GetGotoDecopartsChara() == 0)
-          decopartsProdBreadMain.character.GotoFreeCatToDecoparts(decopartsProdBreadMain.objManager, false, new int?(1));
-        else
-          limit += actionTimer * 0.5f;
         if ((double) actionTimer < 0.0)
         {
           if (decopartsProdBreadMain.decoparts.GetGotoDecopartsChara() == 0)
