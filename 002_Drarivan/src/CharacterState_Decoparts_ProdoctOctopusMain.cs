@@ -191,13 +191,13 @@ public class CharacterState_Decoparts_ProdoctOctopusMain : CharacterState_Decopa
             float tickAngle = 0f;
             if (!decoparts.IsTurned())
             {
-                // For example with angles 10 then 30 the segment runs from 30 to 50, since the
-                // start term is angle[index], not angle[index - 1].
-                tickAngle = (routeParam.angle[index] - routeParam.angle[index - 1]) * (totalTime / total) + routeParam.angle[index];
+                // For example with angles 10 then 30 the segment runs from 10 to 30, since the
+                // start term is angle[index - 1].
+                tickAngle = (routeParam.angle[index] - routeParam.angle[index - 1]) * (totalTime / total) + routeParam.angle[index - 1];
             }
             else
             {
-                tickAngle = (-routeParam.angle[index] - -routeParam.angle[index - 1]) * (totalTime / total) + -routeParam.angle[index];
+                tickAngle = (-routeParam.angle[index] - -routeParam.angle[index - 1]) * (totalTime / total) + -routeParam.angle[index - 1];
             }
 
             // Path points are local to the decoration, so only the blended point is converted.
