@@ -10,6 +10,7 @@ public class CharacterState_Decoparts_ShrineUpland : CharacterState_DecopartsBas
 	private			ShrineUpland				m_Deco;
 	private			ShrineUpland.RoutineParam	m_Param;
 	private			ShrineUpland.MoveState		m_CurrentState;
+	private			bool						m_Released;
 
 	public CharacterState_Decoparts_ShrineUpland( Character chara, CharacterAnimeManager anime, object param, bool resume ) : base( chara, anime, CharacterState.Decoparts_ShrineUpland )
 	{
@@ -20,6 +21,13 @@ public class CharacterState_Decoparts_ShrineUpland : CharacterState_DecopartsBas
 		base.OnFinished();
 
 		playing		= false;
+
+		if( !m_Released && m_Deco != null && m_Param != null )
+		{
+			m_Released	= true;
+			m_Deco.Finish( m_Param.useMask );
+			m_Deco.StopBellAnimation();
+		}
 	}
 
 	// 降りるときに自動で呼ばれます
@@ -27,8 +35,9 @@ public class CharacterState_Decoparts_ShrineUpland : CharacterState_DecopartsBas
 	{
 		playing		= false;
 
-		if( m_Deco != null && m_Param != null )
+		if( !m_Released && m_Deco != null && m_Param != null )
 		{
+			m_Released	= true;
 			m_Deco.Finish( m_Param.useMask );
 			m_Deco.StopBellAnimation();
 		}
@@ -42,6 +51,7 @@ public class CharacterState_Decoparts_ShrineUpland : CharacterState_DecopartsBas
 		m_Deco			= decoparts.GetComponent<ShrineUpland>();
 		// The shrine hands out the parameter that holds the route for this character.
 		m_Param			= m_Deco.Assign( character );
+		m_Released		= false;
 
 		m_CurrentState = ShrineUpland.MoveState.WAIT;
 
@@ -190,6 +200,7 @@ public class CharacterState_Decoparts_ShrineUpland : CharacterState_DecopartsBas
 		yield return null;
 
 		// The shrine is released at endPoint, before the character walks to the exit.
+		m_Released			= true;
 		m_Deco.Finish( m_Param.useMask );
 
 		SetLookDirection( m_Param.exitPoint );
