@@ -69,8 +69,9 @@ public class CharacterState_Decoparts_StarFesPond : CharacterState_DecopartsBase
 
         if (param.jumpWaitTimes[0] > 0f)
         {
-            // No yield follows, so this wait is not waited on before the action starts.
+            // The yield below waits for this pause before the action starts.
             WaitForSecondWithRequestingAbort(param.jumpWaitTimes[0]);
+            yield return null;
         }
 
 
