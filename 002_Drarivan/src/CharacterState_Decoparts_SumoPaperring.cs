@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
 		// The IsState calls below have no null check, so nyankoStatue must be set by this point.
 		while (!nyankoStatue.IsState(SumoPaperring.STATE.PLAY))
 		{
-			// Only Player1 polls RequestingAbort; Player2's loops rely on the ring changing state.
+			// Both sides poll RequestingAbort while waiting for the ring to change state.
 			if (RequestingAbort())
 			{
 				yield break;
@@ -191,6 +191,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
 		}
 		while (!nyankoStatue.IsState(SumoPaperring.STATE.PLAY))
 		{
+			if (RequestingAbort())
+			{
+				yield break;
+			}
 			yield return null;
 		}
 		while (true)
@@ -198,6 +202,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
 			if (!nyankoStatue.CheckLock())
 			{
 				break;
+			}
+			if (RequestingAbort())
+			{
+				yield break;
 			}
 			yield return null;
 		}
@@ -207,6 +215,10 @@ public class CharacterState_Decoparts_SumoPaperring : CharacterState_DecopartsBa
 		{
 			if (nyankoStatue.IsState(SumoPaperring.STATE.PLAY))
 			{
+				if (RequestingAbort())
+				{
+					yield break;
+				}
 				yield return null;
 				continue;
 			}
