@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_SumoRing : CharacterState_DecopartsBase
         base.OnFinished();
         playing = false;
         RestoreShadow();
-        m_Decoparts.UnregisterWrestler(this);
+        if (m_Decoparts != null) m_Decoparts.UnregisterWrestler(this);
         character.animeManager.SetJitandaParticle(false);
         // Finish releases this participant's slot by its usemask; skipped when the routine never
         // started and m_Param was never set.
@@ -37,7 +37,7 @@ public class CharacterState_Decoparts_SumoRing : CharacterState_DecopartsBase
         RunAsyncAndBlockedResume(base.OnDecopartsMoving());
         playing = false;
         RestoreShadow();
-        m_Decoparts.UnregisterWrestler(this);
+        if (m_Decoparts != null) m_Decoparts.UnregisterWrestler(this);
         character.animeManager.SetJitandaParticle(false);
         if (decoparts != null && m_Param != null)
         {
