@@ -127,7 +127,7 @@ public class CharacterState_Decoparts_SwingTire : CharacterState_DecopartsBase
 					f *= cofficient;
 				}
 				//--
-				if( (Mathf.Abs(swingSpeed)<1.0f && Mathf.Abs(angle)<1.0f) || Mathf.Abs(swingSpeed)<1.0f )
+				if( Mathf.Abs(swingSpeed)<1.0f && Mathf.Abs(angle)<1.0f )
 				{
 					break;
 				}
