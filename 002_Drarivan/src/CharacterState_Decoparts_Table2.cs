@@ -67,7 +67,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 		float sitTime0 = Random.Range(table.minSitTime, table.maxSitTime);
 		while (sitTime0 > 0f)
 		{
-			sitTime0 -= Time.deltaTime;
+			float passStart = Time.time;
 			// Integer Random.Range excludes the upper bound, so rnd is 1, 2 or 3.
 			int rnd = Random.Range(1, 4);
 			PlayAnimeAsync(anime, rnd);
@@ -80,6 +80,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 				time -= Time.deltaTime;
 				yield return null;
 			}
+			sitTime0 -= Time.time - passStart;
 		}
 	}
 
