@@ -99,10 +99,9 @@ public class CharacterState_Decoparts_ThemeParkParadeTrain : CharacterState_Deco
             // ※改めてUpdateしたら、着座前提なので機体の方を向いている。
             if(car != null) {
                 character.Direction = car.GetNowDirection();
+                PlayLoop(car.GetCharaAnime());
             }
 
-            // car is not checked for null here, unlike the direction update just above.
-            PlayLoop(car.GetCharaAnime());            
             yield return null;
         }
         yield return null;
