@@ -177,10 +177,10 @@ public class CharacterState_Decoparts_ToyBalloonHouse : CharacterState_Decoparts
             animeManager.PlayLoop(CharaAnime.GladMute2);
 
             m_Decoparts.PlayDecoAnimation();
-            while (m_Decoparts.IsAnimating()) yield return null;
+            while (m_Decoparts.IsAnimating()) { nowTime += Time.deltaTime; yield return null; }
 
-            // Only the final frame of each pass is counted, so time spent waiting for the deco
-            // animation does not add to nowTime.
+            // Every frame of each pass is counted, including time spent waiting for the deco
+            // animation.
             nowTime += Time.deltaTime;
 
             yield return null;
