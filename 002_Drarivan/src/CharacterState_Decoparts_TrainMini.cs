@@ -35,7 +35,9 @@ public class CharacterState_Decoparts_TrainMini : CharacterState_DecopartsBase
 		if (param != null) {
 			if(trainmini != null) {
 				trainmini.Release(param);
-				trainmini.Dancing = false;
+				if (Dancing) {
+					trainmini.Dancing = false;
+				}
 			}
 			if (train != null) {
 				train.Leave(param);
