@@ -91,6 +91,7 @@ public class CharacterState_Decoparts_WaterPark : CharacterState_DecopartsBase
             if (nextActionType == WaterPark.ACTION_TYPE.SURPRISE)
             {
                 this.RunAsyncAndBlockedResume(this._Surprise(), null, null);
+                yield return null;
             }
             if (this.mistake)
             {
