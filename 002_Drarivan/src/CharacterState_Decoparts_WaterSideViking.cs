@@ -302,7 +302,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		// target.
 		while (elapsed < sitTime)
 		{
-			elapsed += Time.deltaTime;
+			elapsed = sitTime;
 			if (animeManager.CurrentAnime != beforeAnimation)
 			{
 				SetPosition(Vector3.Lerp(position + turnedSitupOffset, charaPosition.offset + turnedSitupOffset, elapsed / sitTime));
