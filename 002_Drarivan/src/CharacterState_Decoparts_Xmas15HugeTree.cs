@@ -232,7 +232,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 				if( type == Xmas15HugeTree.HugeTreeTipsType.BOOT && !igrore )
 				{
 					// Untilts from RotateZ at the same rate while sliding back out.
-					character.transform.rotation = Quaternion.Euler( 0f, 0f, !m_Decoparts.IsTurned() ? data.RotateZ - (t * rotTime) : data.RotateZ + (t * rotTime) );
+					character.transform.rotation = Quaternion.Euler( 0f, 0f, !m_Decoparts.IsTurned() ? data.RotateZ - (t * rotTime) : -data.RotateZ + (t * rotTime) );
 				}
 				yield return null;
 			}
