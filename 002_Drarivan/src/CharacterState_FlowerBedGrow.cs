@@ -97,6 +97,7 @@ public class CharacterState_FlowerBedGrow : CharacterStateBase
 				}
 				nonWateredField.Clear();
 				nonWateredField.AddRange(m_FieldSet);
+				yield return null;
 				continue;
 			}
 			ObjectManager objManager = m_CurrentTargetField.GetComponent<ObjectManager>();
