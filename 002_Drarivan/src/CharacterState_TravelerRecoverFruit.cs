@@ -23,7 +23,7 @@ public class CharacterState_TravelerRecoverFruit : CharacterStateBase
 
         ObjectManager target = m_param.target.GetComponent<ObjectManager>();
         // The tree's popup is locked and the regrow registered before the move. LockedPopUp is
-        // cleared only at the very end.
+        // cleared at the very end, or when the routine quits early.
         UIController.AXPopUpClose();
         m_param.target.LockedPopUp = true;
         m_param.target.RegistRegrow();
@@ -31,9 +31,11 @@ public class CharacterState_TravelerRecoverFruit : CharacterStateBase
         GotoRunning( MapController.I.Position2NearCoord( target.transform.position ), true);
         yield return null;
 
-        // If the tree state changed during the run, the routine quits and never clears
-        // LockedPopUp.
+        // If the tree state changed during the run, the routine clears LockedPopUp and quits.
         if( null == m_param.target || TreeManager.TreeState.SIGN_REGROW != m_param.target.m_State ) {
+            if( null != m_param.target ) {
+                m_param.target.LockedPopUp = false;
+            }
             yield break;
         }
 
