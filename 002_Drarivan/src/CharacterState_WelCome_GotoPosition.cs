@@ -32,11 +32,14 @@ public class CharacterState_WelCome_GotoPosition : CharacterStateBase
         GotoCustomerRunningLiner(CruiseShipManager.sInstance.GetPortInBack(), Customer.TapDisableFlag, true);
         yield return null;
 
-        // A null param sends the cat to the origin, but line 914 then requires it to be non-null.
+        // A null param sends the cat to the origin and keeps its current direction.
         GotoCustomerRunningLiner(pos, Customer.TapDisableFlag, true);
         yield return null;
 
-        character.Direction = routineParam.Direction;
+        if (routineParam != null)
+        {
+            character.Direction = routineParam.Direction;
+        }
         
         PlayLoop(CharaAnime.Wait);
         yield return null;
