@@ -154,7 +154,7 @@ public class Chest : DecopartsManager {
 			}
 			Vector3 diff = entryPoint - pos;
 			if (new Vector2( diff.x, diff.y ).sqrMagnitude > ENTRY_DISTANCE_LIMIT_2D_SQR) {
-				break;
+				continue;
 			}
 			//使用
 			m_Used |= useFlag;
