@@ -120,9 +120,9 @@ public class CinderellaFountain : DecopartsManager
 			float dist = dir.sqrMagnitude;
             
 
-			// Leaves the loop instead of skipping, so a character out of range of an earlier free
-			// point never gets to try later points.
-			if (dist > DISTANCE_SQR) break;
+			// Skips this point, so a character out of range of an earlier free
+			// point still gets to try later points.
+			if (dist > DISTANCE_SQR) continue;
 
 			m_Used |= useFlag;
 
