@@ -42,6 +42,7 @@ public class CircusHouseLoud : DecopartsManager {
 	List<ParticleEmitter> m_ConfettiParticles;
 	[SerializeField]
 	List<Vector3> m_ConfettiParticlePosition;
+	bool m_ConfettiInstantiated;
 	[SerializeField]
 	List<GameObject> m_CloseWindowObjects;
 	[SerializeField]
@@ -506,10 +507,12 @@ public class CircusHouseLoud : DecopartsManager {
 			// For each emitter this spawns one instance per listed position, so
 			// m_ConfettiParticlePosition needs at least as many entries as emitters.
 			for(int i = 0; i < m_ConfettiParticles.Count; i++) {
-				GameObject particle = (GameObject)GameObject.Instantiate(confetti.gameObject);
-				particle.SetParent(transform);
-				particle.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
-				particle.SetActive(true);
+				if (!m_ConfettiInstantiated) {
+					GameObject particle = (GameObject)GameObject.Instantiate(confetti.gameObject);
+					particle.SetParent(transform);
+					particle.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
+					particle.SetActive(true);
+				}
 				if (isEnable) {
 					confetti.emit = true;
 				} else if (isEnable == false && m_EnteringCount == 0) {
@@ -517,6 +520,7 @@ public class CircusHouseLoud : DecopartsManager {
 				}
 			}
 		});
+		m_ConfettiInstantiated = true;
 	}
 	void SetConfettiForce(bool isEnable) {
 		m_ConfettiParticles.ForEach(confetti => confetti.emit = isEnable);
