@@ -383,7 +383,10 @@ public class CircusHouseWindow : DecopartsManager
     public void CloseDoor()
     {
         // キャラがドアを出入りする度、ローカルのドア状態が変換される
-        this.m_OpenDoorRequestCount--;
+        if ( m_CloseDoorObject != null && m_OpenDoorObject.Length > 0 )
+        {
+            this.m_OpenDoorRequestCount--;
+        }
 
         if ( this.m_OpenDoorRequestCount == 0 && m_CloseDoorObject != null && m_OpenDoorObject.Length > 0 )
         {
@@ -400,7 +403,10 @@ public class CircusHouseWindow : DecopartsManager
     /// </summary>
     public void CloseWindow()
     {
-        this.m_OpenWindowRequestCount--;
+        if ( m_CloseWindowObject != null && m_OpenWindowObject.Length > 0 )
+        {
+            this.m_OpenWindowRequestCount--;
+        }
 
         if ( this.m_OpenWindowRequestCount == 0 && m_CloseWindowObject != null && m_OpenWindowObject.Length > 0 )
         {
