@@ -401,15 +401,15 @@ public class CircusStage : DecopartsManager
 
 
 			// _NormalizePositions on a single Vector3 assigns only its own parameter copy, so
-			// these calls leave landingPoint and the top points as they were.
+			// landingPoint and the top points are transformed and assigned directly here.
 			_NormalizePositions (param.goLandingPoints);
-			_NormalizePositions (param.landingPoint);
+			param.landingPoint = TransformPoint (param.landingPoint + baseOffset * m_UseCount);
 			_NormalizePositions (param.goTop3Points);
-			_NormalizePositions (param.top3Point);
+			param.top3Point = TransformPoint (param.top3Point + baseOffset * m_UseCount);
 			_NormalizePositions (param.goTop2Points);
-			_NormalizePositions (param.top2Point);
+			param.top2Point = TransformPoint (param.top2Point + baseOffset * m_UseCount);
 			_NormalizePositions (param.goTop1Points);
-			_NormalizePositions (param.top1Point);
+			param.top1Point = TransformPoint (param.top1Point + baseOffset * m_UseCount);
 			// ToArray copies the list, but the Route elements are shared references, so the
 			// transform on p still reaches the cloned routes in param.
 			_NormalizeRoutes (param.actionPoints1.ToArray());
