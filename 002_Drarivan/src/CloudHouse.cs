@@ -241,8 +241,8 @@ public class CloudHouse : DecopartsManager {
         Vector3 charaPoint = chara.transform.localPosition - this.transform.localPosition;
 
 		Vector3 entryPoint = RevisionTurn( m_EntryPoint );
-        // The distance test doesn't depend on i, so a far character leaves at once; i only selects
-        // the stay point, so m_StayPoints needs m_MaxEnteringCount entries.
+        // The distance test doesn't depend on i, so a far character leaves at once; an entrant's
+        // stay point is chosen by the entering count, so m_StayPoints needs m_MaxEnteringCount entries.
         for( int i=0; i<m_MaxEnteringCount; ++i ) {
             if( (entryPoint - charaPoint).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR ) {
                 return null;
@@ -264,7 +264,7 @@ public class CloudHouse : DecopartsManager {
             RoutineParam param = new RoutineParam();
 			param.entryPoint = entryPoint;
 			param.thresholdPoint = RevisionTurn( m_ThresholdPoint );
-			param.stayPoint = RevisionTurn( m_StayPoints[ i ] );
+			param.stayPoint = RevisionTurn( m_StayPoints[ type == ActionType.ENTER ? m_EnteringCount - 1 : i ] );
             param.stayAnimTime = m_StayAnimTime;
             param.jumpSpeed = m_JumpSpeed;
             param.jumpHeight = m_JumpHeight;
@@ -367,9 +367,9 @@ public class CloudHouse : DecopartsManager {
         float random = Random.Range(0, 100);
         //もし入室していない場合は入る
         ActionType type;
-        // An empty house always gets an entrant; otherwise m_enterProbability percent, but this
-        // branch can enter past m_MaxEnteringCount.
-        if (m_EnteringCount == 0 || random < m_enterProbability)
+        // An empty house always gets an entrant; otherwise m_enterProbability percent, while
+        // below m_MaxEnteringCount.
+        if (m_EnteringCount == 0 || (random < m_enterProbability && m_EnteringCount < m_MaxEnteringCount))
         {
             type = ActionType.ENTER;
         }else
