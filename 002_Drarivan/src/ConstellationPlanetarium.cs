@@ -114,6 +114,9 @@ public class ConstellationPlanetarium : DecopartsManager {
 		// check and the music stops.
 		if (m_used == 0 && m_ready == 0) {
 			// 이거 없으면 스턴시킨 상태로 태피스리 이동.
+			if (m_isScreening && m_isScreeningComplete) {
+				base.StopAllCoroutines ();
+			}
 			m_isScreening = false;
 			m_isScreeningComplete = true;
 			m_isNowShooting = false;
