@@ -143,10 +143,10 @@ public class Convenience : DecopartsManager {
 
 			// エントリーポイントと自分自身の座標を比較
 			float entryDist = (new Vector2(start.x, start.y) - new Vector2(charaPos.x, charaPos.y)).sqrMagnitude;
-			// A break here, not a continue: the first free entry point that is too far ends the
-			// search, so later points are never tried.
+			// A free entry point that is too far is skipped, and later points are still
+			// tried.
 			if (entryDist > 4.0f) {
-				break;
+				continue;
 			}
 
 			// ここまで来たら使用可能
