@@ -28,8 +28,8 @@ public class CookieManager : Singleton<CookieManager>
     public string MainToken = string.Empty;
 
     /// <summary>
-    /// Static and filled only while empty, so the values reflect the cookie as it was at the first
-    /// lookup.
+    /// Static and filled only while empty; cleared when a new cookie is set, so the values reflect
+    /// the current cookie.
     /// </summary>
     private static Dictionary<string, string> cookieDictionary = new Dictionary<string, string>();
 
@@ -154,6 +154,7 @@ public class CookieManager : Singleton<CookieManager>
     {
         // Writes to storage at once, so the cookie survives a crash before quit.
         Singleton<CookieManager>.I.Cookie = cookie;
+        cookieDictionary.Clear();
 
         // 保存する
         PlayerPrefs.SetString(CookieManager.COOKIE_STORE_KEY, cookie);
