@@ -281,14 +281,14 @@ public class CustomerBookDialog_PageMode : DialogBase
 	}
 
 	/// <summary>
-	/// With a single page the first branch wins and the right arrow stays active.
+	/// With a single page the first branch wins and the right arrow stays hidden.
 	/// </summary>
 	private void UpdateArrow()
 	{
 		if (m_NowPageIndex == 0)
 		{
 			m_UI.m_LeftArrow.SetActive(false);
-			m_UI.m_RightArrow.SetActive(true);
+			m_UI.m_RightArrow.SetActive(m_TotalPageIndex > 0);
 		}
 		else if (m_NowPageIndex == m_TotalPageIndex)
 		{
