@@ -819,7 +819,7 @@ public class CustomerManager : MonoBehaviour
 			{
 				continue;
 			}
-			if (customerID.Island2StackInfoIndex < num || num == -1)
+			if (customerID.Island2StackInfoIndex >= 0 && (customerID.Island2StackInfoIndex < num || num == -1))
 			{
 				num = customerID.Island2StackInfoIndex;
 				if (num != -1)
