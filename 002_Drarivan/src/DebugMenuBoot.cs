@@ -43,7 +43,7 @@ public class DebugMenuBoot : MonoBehaviour
             // only the Close button.
             if (this.m_Camera != null)
             {
-                var num2 = this.m_Camera.pixelWidth / this.m_Camera.pixelHeight;
+                var num2 = (float)this.m_Camera.pixelWidth / this.m_Camera.pixelHeight;
                 var num3 = 10;
                 // The panel keeps a 10-unit margin on each side of a 420-unit base width scaled by
                 // the camera aspect.
