@@ -35,7 +35,7 @@ public class DebugPutAway : MonoBehaviour
 
             // Reads Camera.main on every draw while open; it needs a camera tagged MainCamera in
             // the scene.
-            float num2 = Camera.main.pixelWidth / Camera.main.pixelHeight;
+            float num2 = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
             int num3 = 10;
             Rect rect = new Rect((float)num3, 30f, 420f * num2 - (float)num3 - (float)num3, 270f);
             Rect position = new Rect(rect.x - 10f, rect.y - 10f, rect.width + 20f, rect.height + 20f);
