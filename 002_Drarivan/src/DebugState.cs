@@ -47,7 +47,7 @@ public class DebugState : MonoBehaviour
 
         if (this.m_IsShow)
         {
-            float num2 = Camera.main.pixelWidth / Camera.main.pixelHeight;
+            float num2 = (float)Camera.main.pixelWidth / Camera.main.pixelHeight;
             float num3 = 10f;
             float width = 420f * num2 - num3 - num3;
             float height = 270f;
