@@ -104,10 +104,6 @@ public class CharacterState_Decoparts_DeckHouse : CharacterState_DecopartsBase
         }
         else if(sakuraPond.currentDecoType == DeckHouse.DecoType.FESLOGHOUSE)
         {
-            // For FESLOGHOUSE only, the exit offset goes through RevisionTurn. Other types use
-            // exitPoint as given.
-            exitPosition = (decoparts.transform.localPosition) + sakuraPond.RevisionTurn(routineParam.exitPoint);
-
             // Even entries go in the house and odd entries to the deck, e.g. 3 gives DECK and 4
             // gives IN_HOUSE.
             if (routineParam.entryIndex == 0 || routineParam.entryIndex % 2 == 0)

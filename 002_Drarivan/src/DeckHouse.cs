@@ -181,12 +181,11 @@ public class DeckHouse : DecopartsManager
             List<Vector3> ap = new List<Vector3>();
             for (int j = 0; j < actionPoints.Count; ++j)
             {
-                // Action points are turn-corrected, but the exit point below is passed through as
-                // configured without RevisionTurn.
+                // Action points are turn-corrected, and so is the exit point below.
                 ap.Add(RevisionTurn(actionPoints[j]));
             }
             param.actionPoint = ap;
-            param.exitPoint = exitPoint;
+            param.exitPoint = RevisionTurn(exitPoint);
 
             return CreateParam(changeState, param);
         }
