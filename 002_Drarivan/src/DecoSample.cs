@@ -118,8 +118,8 @@ public class DecoSample : DecopartsManager {
 		// キャラクター位置の解決.
 		Vector3 cp = chara.transform.localPosition - this.transform.localPosition;
 		
-		// Slots are tried in order; the first free slot that is too far stops the search, so later
-		// slots are never offered even if closer.
+		// Slots are tried in order; a free slot that is too far is skipped, so a later, closer
+		// slot can still be offered.
 		for( int ii = 0; ii < entryPoints.Length; ii++ )
         {
 		    int index = ii;
@@ -141,7 +141,7 @@ public class DecoSample : DecopartsManager {
 			
 			// 距離が遠すぎる
 			if( distance > (float)( 2 * 2) )
-				break;
+				continue;
 			
 			// The slot is claimed before the routine is built, so a second call in the same frame
 			// skips it.
