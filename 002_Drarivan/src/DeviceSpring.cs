@@ -280,7 +280,7 @@ public class DeviceSpring : DecopartsManager
 			float dist = new Vector2((pos - charaPos).x, (pos - charaPos).y).sqrMagnitude;
 
 			if (dist > 4f)
-				break;
+				continue;
 
 			m_Used |= flag;
 
