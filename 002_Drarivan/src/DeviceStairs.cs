@@ -160,10 +160,9 @@ public class DeviceStairs : DecopartsManager
 			v    = pos - marginPos;
 			v	 = new Vector2( v.x, ( pos - marginPos ).y );
 			diff = v.sqrMagnitude;
-			// Entry points are tried in shuffled order, so the first free point decides: if it
-			// lies more than 2 units away (squared distance 4), the loop stops without trying the
-			// remaining points.
-			if( diff > 4.0f ){ break; }
+			// Entry points are tried in shuffled order; a free point that lies more than 2 units
+			// away (squared distance 4) is skipped and the remaining points are tried.
+			if( diff > 4.0f ){ continue; }
 
 			m_Used |= flag;
 
