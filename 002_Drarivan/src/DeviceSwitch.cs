@@ -657,7 +657,7 @@ public class DeviceSwitch : DecopartsManager
                 float ratio = 1f - (dist + curDist - calcDist) / curDist;
                 // z is interpolated separately because Vector2.Lerp below drops z; this keeps the
                 // ball's depth following the path.
-                float z = (ballPath[i].z - ballPath[i + 1].z) * ratio + ballPath[i + 1].z;
+                float z = (ballPath[i + 1].z - ballPath[i].z) * ratio + ballPath[i].z;
                 Vector3 pos = Vector2.Lerp(RevisionTurn(ballPath[i]), RevisionTurn(ballPath[i + 1]), ratio);
                 
                 pos.z = z;
