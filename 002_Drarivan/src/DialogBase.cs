@@ -763,6 +763,7 @@ public abstract class DialogBase : MonoBehaviour
 	protected void SetPageIndex(int index)
 	{
 		if (m_Flick.m_IsFlickEnable) {
+			m_Flick.m_PageIndex = index;
 			// ページ数を超えないように
 			if (m_Flick.m_PageIndex < 0) {
 				m_Flick.m_PageIndex = 0;
@@ -830,7 +831,7 @@ public abstract class DialogBase : MonoBehaviour
 	{
 		if (m_ScrollObj == null || m_ScrollState == ScrollState.NONE) return;
 
-		m_IsAutoScrolling = true;
+		m_IsAutoScrolling = m_ScrollState == ScrollState.HEIGHT || m_ScrollState == ScrollState.WIDTH;
 
 		//自動スクロール
 		if (m_ScrollState == ScrollState.HEIGHT) {
@@ -846,7 +847,7 @@ public abstract class DialogBase : MonoBehaviour
 		}
 		else if (m_ScrollState == ScrollState.WIDTH) {
 			iTween.Stop(m_ScrollObj);
-			iTween.MoveTo(m_ScrollObj, iTween.Hash(
+			iTween.MoveBy(m_ScrollObj, iTween.Hash(
 				"x", -(targetPos.x - m_UICamera.transform.position.x - offset),
 				"time", 1f,
 				"easetype", "easeOutCubic",
@@ -860,6 +861,9 @@ public abstract class DialogBase : MonoBehaviour
 	public void OnCompleteAutoScroll(Action callback)
 	{
 		m_IsAutoScrolling = false;
+		if (callback != null) {
+			callback();
+		}
 	}
 
 	protected void _LoadTexture()
