@@ -38,6 +38,8 @@ public class DialogConfirm : DialogBase
 
 	private bool m_Blocking;
 
+	private bool m_YesSelected;
+
 	/// <summary>
 	/// ダイアログ開き時に必要なもの
 	/// </summary>
@@ -164,8 +166,12 @@ public class DialogConfirm : DialogBase
 			}
 			else
 			{
-				// In non-blocking mode yes only closes the dialog, and FinishClose then invokes
-				// the no action as well.
+				// In non-blocking mode yes runs the yes action and closes the dialog.
+				m_YesSelected = true;
+				if (m_YesAction != null)
+				{
+					m_YesAction();
+				}
 				UIController.CloseDialog(base.name);
 			}
 		}
@@ -205,12 +211,14 @@ public class DialogConfirm : DialogBase
 	}
 
 	/// <summary>
-	/// Runs on every close, whichever button caused it.
+	/// Runs on every close; the no action runs unless yes closed the dialog.
 	/// </summary>
 	protected override void FinishClose()
 	{
 		base.gameObject.SetActive(false);
-		if (m_NoAction != null)
+		bool yesSelected = m_YesSelected;
+		m_YesSelected = false;
+		if (!yesSelected && m_NoAction != null)
 		{
 			m_NoAction();
 		}
