@@ -197,7 +197,7 @@ public class DialogManager : Singleton<DialogManager>
 			{
 				// A dialog that is not stacked is never restored on close, so it is only pushed 40
 				// units forward in z to stay under the new front dialog.
-				m_ForefrontPanel.transform.localPosition += UnityEngine.Vector3.forward * DIALOG_WEIGHT_Z_ORDER;
+				m_ForefrontPanel.transform.localPosition -= UnityEngine.Vector3.forward * DIALOG_WEIGHT_Z_ORDER;
 			}
 		}
 		//最前面のダイアログを登録する
