@@ -105,13 +105,13 @@ public class DiveFuta : DecopartsManager
 		return IsAllBusy();
 	}
 	/// <summary>
-	/// Clear also sets sits to 0, so finishing one spot frees every spot, not only the bits in
-	/// useMask.
+	/// Clear also sets sits to 0, so the bits outside useMask are restored after it.
 	/// </summary>
 	public void Finish( int useMask )
 	{
-		sits &= ~useMask;
+		int remain = sits & ~useMask;
 		Clear();
+		sits = remain;
 	}
 
 	private void Clear()
