@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 
 namespace Drarivan
 {
@@ -177,7 +178,7 @@ namespace Drarivan
 
         static void DefaultSerialize(object obj, StringBuilder sb)
         {
-            sb.Append(obj.ToString());
+            sb.Append(Convert.ToString(obj, CultureInfo.InvariantCulture));
         }
 
         static void StringSerialize(object obj, StringBuilder sb)
@@ -221,9 +222,9 @@ namespace Drarivan
         {
             var v = (Vector2)obj;
             sb.Append('[');
-            sb.Append(v.x);
+            sb.Append(v.x.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.y);
+            sb.Append(v.y.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -242,11 +243,11 @@ namespace Drarivan
         {
             var v = (Vector3)obj;
             sb.Append('[');
-            sb.Append(v.x);
+            sb.Append(v.x.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.y);
+            sb.Append(v.y.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.z);
+            sb.Append(v.z.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -255,13 +256,13 @@ namespace Drarivan
         {
             var v = (Vector4)obj;
             sb.Append('[');
-            sb.Append(v.x);
+            sb.Append(v.x.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.y);
+            sb.Append(v.y.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.z);
+            sb.Append(v.z.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.w);
+            sb.Append(v.w.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -270,13 +271,13 @@ namespace Drarivan
         {
             var v = (Quaternion)obj;
             sb.Append('[');
-            sb.Append(v.x);
+            sb.Append(v.x.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.y);
+            sb.Append(v.y.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.z);
+            sb.Append(v.z.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.w);
+            sb.Append(v.w.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -285,13 +286,13 @@ namespace Drarivan
         {
             var v = (Color)obj;
             sb.Append('[');
-            sb.Append(v.r);
+            sb.Append(v.r.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.g);
+            sb.Append(v.g.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.b);
+            sb.Append(v.b.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.a);
+            sb.Append(v.a.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -300,13 +301,13 @@ namespace Drarivan
         {
             var v = (Rect)obj;
             sb.Append('[');
-            sb.Append(v.x);
+            sb.Append(v.x.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.y);
+            sb.Append(v.y.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.width);
+            sb.Append(v.width.ToString(CultureInfo.InvariantCulture));
             sb.Append(',');
-            sb.Append(v.height);
+            sb.Append(v.height.ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
         }
 
@@ -599,7 +600,8 @@ namespace Drarivan
 
                     sb.Append(fieldName);
                     sb.Append("\":");
-                    _Serialize(field.FieldType, field.GetValue(obj), sb);
+                    var value = field.GetValue(obj);
+                    _Serialize(value != null && s_superAndSubClassMapping.ContainsKey(field.FieldType) ? value.GetType() : field.FieldType, value, sb);
                 }
                 sb.Append('}');
             }
@@ -637,15 +639,15 @@ namespace Drarivan
         // json => float のデシリアライズ処理
         static object SingleDeserialize(Reader reader)
         {
-            // Parse uses the current culture, as does the Append/ToString that wrote the value.
+            // Parse uses the invariant culture, as does the serializer that wrote the value.
             // Text must therefore be read with the same number format it was written with.
-            return Single.Parse(reader.ReadValue());
+            return Single.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
         }
 
         // json => double のデシリアライズ処理
         static object DoubleDeserialize(Reader reader)
         {
-            return double.Parse(reader.ReadValue());
+            return double.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
         }
 
         // json => short のデシリアライズ処理
@@ -696,10 +698,10 @@ namespace Drarivan
             // Skips '['. SkipSpaceOrColon between components actually skips the ',' separators,
             // and the final Skip(1) consumes ']'.
             reader.Skip(1);
-            float x = float.Parse(reader.ReadValue());
+            float x = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float y = float.Parse(reader.ReadValue());
+            float y = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
@@ -727,13 +729,13 @@ namespace Drarivan
             reader.SkipSpace();
 
             reader.Skip(1);
-            float x = float.Parse(reader.ReadValue());
+            float x = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float y = float.Parse(reader.ReadValue());
+            float y = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float z = float.Parse(reader.ReadValue());
+            float z = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
@@ -746,16 +748,16 @@ namespace Drarivan
             reader.SkipSpace();
 
             reader.Skip(1);
-            float x = float.Parse(reader.ReadValue());
+            float x = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float y = float.Parse(reader.ReadValue());
+            float y = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float z = float.Parse(reader.ReadValue());
+            float z = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float w = float.Parse(reader.ReadValue());
+            float w = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
@@ -768,16 +770,16 @@ namespace Drarivan
             reader.SkipSpace();
 
             reader.Skip(1);
-            float x = float.Parse(reader.ReadValue());
+            float x = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float y = float.Parse(reader.ReadValue());
+            float y = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float z = float.Parse(reader.ReadValue());
+            float z = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float w = float.Parse(reader.ReadValue());
+            float w = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
@@ -790,16 +792,16 @@ namespace Drarivan
             reader.SkipSpace();
 
             reader.Skip(1);
-            float r = float.Parse(reader.ReadValue());
+            float r = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float g = float.Parse(reader.ReadValue());
+            float g = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float b = float.Parse(reader.ReadValue());
+            float b = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float a = float.Parse(reader.ReadValue());
+            float a = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
@@ -812,16 +814,16 @@ namespace Drarivan
             reader.SkipSpace();
 
             reader.Skip(1);
-            float x = float.Parse(reader.ReadValue());
+            float x = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float y = float.Parse(reader.ReadValue());
+            float y = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float w = float.Parse(reader.ReadValue());
+            float w = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpaceOrColon();
 
-            float h = float.Parse(reader.ReadValue());
+            float h = float.Parse(reader.ReadValue(), CultureInfo.InvariantCulture);
             reader.SkipSpace();
 
             reader.Skip(1);
