@@ -155,11 +155,7 @@ public class EaselView : ScrollControllerBase {
 		{
 			foreach (var icon in shelf.GetIconList())
 			{
-				SaveDataModel_2 saveData = SaveDataManager.GetSaveData();
-				if (saveData.m_commonData.puzzleData != null)
-				{
-					icon.GetComponent<EaselIcon>().SetCheck(icon.ItemID == item);
-				}
+				icon.GetComponent<EaselIcon>().SetCheck(icon.ItemID == item);
 			}
 
 		}
