@@ -125,9 +125,9 @@ public class EasterEggBox : DecopartsManager
 			float distance = ((Vector2)(entryPoint - charaPos)).sqrMagnitude;
 			if( distance > 4.0f )
 			{
-				// The search stops at the first free entry that is too far, so later free entries
-				// are never tried for this character.
-				break;
+				// An entry that is too far is skipped, and later free entries are still tried
+				// for this character.
+				continue;
 			}
 			
 			m_Used |= value;
