@@ -125,7 +125,7 @@ public class EventBoardOrder : MonoBehaviour
 			Debug.LogError("Error!");
 		}
 		
-		for(int i = 0 ; i < targetNo.Count ; i++)
+		for(int i = 0 ; i < targetNo.Count && i < result.Count ; i++)
 		{
 			int no = targetNo[i];
 			ItemList itemID = result[i].itemID;
