@@ -36,7 +36,7 @@ public class EventBoardOrderLottery
 			}
 		}
 		
-		for(int i = 0; i < _num; i++)
+		for(int i = 0; i < _num && tmpLotList.Count > 0; i++)
 		{
 			int lotNo = Random.Range(0, tmpLotList.Count);
 			Order order = new Order();
