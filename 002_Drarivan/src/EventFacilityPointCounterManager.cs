@@ -56,6 +56,9 @@ public class EventFacilityPointCounterManager : MonoBehaviour
         //画面を開く前はレベル10以上だったか、所持金が0以上だったときに表示されていない。
         //カウントアップアニメーションを再生する為、レベルが10上がるもしくは0より大きくなったときに表示する
         //嘘だ・・・。「一応？」表示しておくべきかも　今は所持金が0の時に、アニメーションを表示しているから
+        if (!m_targetItem.HasValue)
+            return false;
+
         if (PlayerController.sInstance.m_Level < 10 && PlayerController.GetItemCount(m_targetItem.Value) == 0)
             return false;
 
