@@ -782,7 +782,7 @@ public class EventFacilityUI : MonoBehaviour
                     }
                 }
 			}
-            else if (i == facilityReservableCount && facilityReservableCount < initReservableCount)
+            else if (i == facilityReservableCount && facilityReservableCount != initReservableCount)
             {
                 // オープンしている施設の数より枠の数が少ない場合
                 // 初期枠をに拡張ボタンをセットする
