@@ -34,10 +34,21 @@ public class ExchangeScroll : ScrollControllerBase
 		m_shelfTopNo.Clear();
 		for (int i = 0; i < m_data.groupList.Count; i++)
 		{
-			m_shelfTopNo.Add(m_totalShelfCount);
-			// Counts every line, including lines with empty objList, which GetLineData and
-			// GetGroupData skip; the two numberings only agree when no line is empty.
-			m_totalShelfCount += m_data.groupList[i].lineList.Count;
+			// Counts only lines with a non-empty objList, as GetLineData and GetGroupData do;
+			// a group with no such line gets -1 so it never matches a shelf.
+			int lineCount = 0;
+			if (m_data.groupList[i].lineList != null)
+			{
+				foreach (ExchangeLine line in m_data.groupList[i].lineList)
+				{
+					if (line.objList != null && line.objList.Count > 0)
+					{
+						lineCount++;
+					}
+				}
+			}
+			m_shelfTopNo.Add(lineCount > 0 ? m_totalShelfCount : -1);
+			m_totalShelfCount += lineCount;
 		}
 	}
 
