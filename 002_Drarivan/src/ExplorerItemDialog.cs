@@ -141,6 +141,7 @@ public class ExplorerItemDialog : DialogBase
 
 		// Each pass takes the first remaining item into slot k and removes it, so slots follow
 		// list order and m_KeyCount must not exceed the sprite lists.
+		List<ItemList> delivered = new List<ItemList>(m_Items);
 		for(int k=0; k<m_KeyCount; k++)
 		{
 			foreach(ItemList item in m_Items)
@@ -164,6 +165,8 @@ public class ExplorerItemDialog : DialogBase
 				break;
 			}
 		}
+
+		m_Items = delivered;
 
 		// The ruby count reuses m_ItemCount; this is the value the close button reads.
 		m_ItemCount = ExplorerController.GetLotteryRubyCount();
