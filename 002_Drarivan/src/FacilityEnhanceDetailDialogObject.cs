@@ -86,9 +86,9 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 	{
 		int allAbilitiesCount = FacilityEnhanceUtil.GetAllAbilitiesCount(this.m_FacilityItemList);
 		// Spacing between stars: with 4 abilities and width 150 the step is 50, giving x = -75,
-		// -25, 25, 75. With exactly one ability the divisor is zero.
-		float num = this.StarWidth / (float)(allAbilitiesCount - 1);
-		float num2 = this.StarWidth / 2f * -1f;
+		// -25, 25, 75. With exactly one ability the single star is centred.
+		float num = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
+		float num2 = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
 		// Slots beyond the ability count are hidden, so the prefab must hold at least as many
 		// stars as any facility has abilities.
 		for (int i = 0; i < this.m_UI.m_StarLock.Count; i++)
@@ -112,8 +112,8 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 	public void SetStar()
 	{
 		int allAbilitiesCount = FacilityEnhanceUtil.GetAllAbilitiesCount(this.m_FacilityItemList);
-		float num = this.StarWidth / (float)(allAbilitiesCount - 1);
-		float num2 = this.StarWidth / 2f * -1f;
+		float num = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
+		float num2 = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
 		int unlockedStarCount = FacilityEnhanceUtil.GetUnlockedStarCount(this.m_FacilityId);
 		for (int i = 0; i < this.m_UI.m_StarUnlock.Count; i++)
 		{
