@@ -37,10 +37,10 @@ public class FacilityEnhanceUtil
         if (firstFacilityId != FACILITY_ID.NONE)
         {
             FacilityCommonModel.FacilityEnhanceSaveDataModel firstModel = GetCurrentModel(firstFacilityId);
-            if (firstModel != null && firstModel.lv != null && firstModel.lv.ContainsKey(key))
+            if (firstModel != null && firstModel.lv != null && firstModel.lv.ContainsKey(key) && firstModel.lv[key] > 0)
             {
                 // Save data levels start at 1, so a level n reads LevelValues[n - 1]; a stored
-                // level of 0 would index -1.
+                // level of 0 gives no bonus.
                 firstMagnification = GetAbilitySettings()[ABILITY.COINUP].LevelValues[firstModel.lv[key] - 1] / 100f;
             }
             else
@@ -51,7 +51,7 @@ public class FacilityEnhanceUtil
         if (secondFacilityId != FACILITY_ID.NONE)
         {
             FacilityCommonModel.FacilityEnhanceSaveDataModel secondModel = GetCurrentModel(secondFacilityId);
-            if (secondModel != null && secondModel.lv != null && secondModel.lv.ContainsKey(key))
+            if (secondModel != null && secondModel.lv != null && secondModel.lv.ContainsKey(key) && secondModel.lv[key] > 0)
             {
                 secondMagnification = GetAbilitySettings()[ABILITY.COINUP].LevelValues[secondModel.lv[key] - 1] / 100f;
             }
@@ -77,7 +77,7 @@ public class FacilityEnhanceUtil
         if (firstFacilityId != FACILITY_ID.NONE)
         {
             FacilityCommonModel.FacilityEnhanceSaveDataModel firstModel = GetCurrentModel(firstFacilityId);
-            if (firstModel != null && firstModel.lv != null && firstModel.lv.ContainsKey(key))
+            if (firstModel != null && firstModel.lv != null && firstModel.lv.ContainsKey(key) && firstModel.lv[key] > 0)
             {
                 firstMagnification = GetAbilitySettings()[ABILITY.NYANCOINUP].LevelValues[firstModel.lv[key] - 1] / 100f;
             }
@@ -89,7 +89,7 @@ public class FacilityEnhanceUtil
         if (secondFacilityId != FACILITY_ID.NONE)
         {
             FacilityCommonModel.FacilityEnhanceSaveDataModel secondModel = GetCurrentModel(secondFacilityId);
-            if (secondModel != null && secondModel.lv != null && secondModel.lv.ContainsKey(key))
+            if (secondModel != null && secondModel.lv != null && secondModel.lv.ContainsKey(key) && secondModel.lv[key] > 0)
             {
                 secondMagnification = GetAbilitySettings()[ABILITY.NYANCOINUP].LevelValues[secondModel.lv[key] - 1] / 100f;
             }
