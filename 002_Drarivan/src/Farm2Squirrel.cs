@@ -152,9 +152,8 @@ public class Farm2Squirrel : DecopartsManager
 
 			var length = ((Vector2)(p - pos)).sqrMagnitude;
 			if (length > 2f * 2f) {
-				// Stops the scan at the first free slot that is too far, so later, nearer points
-				// are not tried; entry points are expected in order of reach.
-				break;
+				// Skips a free slot that is too far, so later, nearer points are still tried.
+				continue;
 			}
 
 			m_Used |= flag;
