@@ -186,7 +186,7 @@ public class FastFoodShop : DecopartsManager
 
 			var length = ((Vector2)(p - pos)).sqrMagnitude;
 			if (length > 2f * 2f) {
-				break;
+				continue;
 			}
 
 			m_Used |= flag;
@@ -261,9 +261,8 @@ public class FastFoodShop : DecopartsManager
 
 	public bool UpdateWaitBlank( Character chara, ref Vector3 pos ) {
 		int index = GetWaitBlankIndex (chara);
-		// A character found at index 0, or not found, never moves. Equals throws when cell 0 is
-		// empty and the character is absent.
-		if (m_WaitCharaArray [index].Equals(chara) && index != 0) {
+		// A character found at index 0, or not found, never moves.
+		if (index != 0 && m_WaitCharaArray [index].Equals(chara)) {
 			int newindex = index - 1;
 			// Moves forward only one cell per call and only into an empty cell, so the line closes
 			// gaps one step at a time.
