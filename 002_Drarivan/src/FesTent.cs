@@ -155,21 +155,21 @@ public class FesTent : DecopartsManager
 		
 			// ここまできたら、条件を満たしているのでテント内に誘導
 			RoutineParam routine_param = new RoutineParam();
-			// The path is chosen by how many have entered, not by the matched entry i, so arrivals
-			// fill the inner slots in order.
-			routine_param.entryPoint = RevisionTurn( m_EntryPoint[ m_EnteringCount ] );
-			routine_param.thresholdPoint = RevisionTurn( m_ThresholdPoint[ m_EnteringCount ] );
-			routine_param.stayPoint = RevisionTurn( m_StayPoint[ m_EnteringCount ] );
-			routine_param.middlePoint = RevisionTurn(m_MiddlePoint[m_EnteringCount]);
+			// The path is taken from the matched entry i, whose use bit stays set until Finish.
+			routine_param.entryPoint = RevisionTurn( m_EntryPoint[ i ] );
+			routine_param.thresholdPoint = RevisionTurn( m_ThresholdPoint[ i ] );
+			routine_param.stayPoint = RevisionTurn( m_StayPoint[ i ] );
+			routine_param.middlePoint = RevisionTurn(m_MiddlePoint[i]);
 
 			routine_param.stayAnimTime = m_StayAnimTime;
 			routine_param.minStayCount = m_MinStayCount;
 			routine_param.maxStayCount = m_MaxStayCount;
-			routine_param.index = m_EnteringCount;
+			routine_param.index = i;
 			routine_param.useFlag = use_flag;
+			used |= use_flag;
 
-			routine_param.thresholdPointReachTime = m_ThresholdPointReachTime[m_EnteringCount];
-			routine_param.stayPointReachTime = m_StayPointReachTime[m_EnteringCount];
+			routine_param.thresholdPointReachTime = m_ThresholdPointReachTime[i];
+			routine_param.stayPointReachTime = m_StayPointReachTime[i];
 
 			// Decremented again in Finish; ResetDoor sets it back to zero.
 			m_EnteringCount++;
