@@ -251,11 +251,10 @@ public class FireDepartment : DecopartsManager
 			Vector2 vec2 = new Vector2(vec1.x, vec1.y);
 			float length = vec2.sqrMagnitude;
 
-			// The scan stops at the first free entry that is out of range, so entries after it are
-			// not tried in this call.
+			// A free entry that is out of range is skipped, and the scan goes on to the next entry.
 			if(length > 4.0F)
 			{
-				break;
+				continue;
 			}
 
 			// 入口使用
