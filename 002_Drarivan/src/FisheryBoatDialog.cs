@@ -201,10 +201,11 @@ public class FisheryBoatDialog : MonoBehaviour
 
 		// Must be active before textures are retained, since CloseUI releases them only while
 		// active.
+		bool wasActive = gameObject.activeSelf;
 		gameObject.SetActive(true);
 
 		// Initialize counters.
-		_LoadTexture();
+		if (!wasActive) _LoadTexture();
 
 		Transform info		= sInstance.transform.FindChild("Info");
 		Transform boatCount	= sInstance.transform.FindChild("Count");
