@@ -413,7 +413,7 @@ public class FisheryManager : MonoBehaviour {
 			FishListParam.InnerClass param0 = FishingController.GetFishParam(item);
 			// The midpoint and half-range of the size span; MinSize 20 and MaxSize 40 give def 30
 			// and rnd 10.
-			float size_0 = GetFishSize((param0.MaxSize + param0.MinSize) / 2f, (param0.MaxSize - param0.MinSize) / 2f);
+			float size_0 = param0 == null ? 0f : GetFishSize((param0.MaxSize + param0.MinSize) / 2f, (param0.MaxSize - param0.MinSize) / 2f);
 
 			//すでに獲得済みならカウントをプラスで
 			if (DeliverableItems.ContainsKey (item)) {
@@ -464,7 +464,7 @@ public class FisheryManager : MonoBehaviour {
 
 				//獲得時のサイズ参照用
 				FishListParam.InnerClass param1 = FishingController.GetFishParam(item);
-				float size_1 = GetFishSize((param1.MaxSize + param1.MinSize) / 2f, (param1.MaxSize - param1.MinSize) / 2f);
+				float size_1 = param1 == null ? 0f : GetFishSize((param1.MaxSize + param1.MinSize) / 2f, (param1.MaxSize - param1.MinSize) / 2f);
 
 				//すでに獲得済みならカウントをプラスで
 				if (DeliverableItems.ContainsKey (item)) {
