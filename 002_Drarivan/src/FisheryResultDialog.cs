@@ -77,6 +77,7 @@ public class FisheryResultDialog : MonoBehaviour {
 	Dictionary<int,bool> m_IsAchieve= new Dictionary<int,bool>();
 	Dictionary<ItemList,FishingModel.FishRecord> m_FishAchieveList = new Dictionary<ItemList, FishingModel.FishRecord>();
 	Dictionary<ItemList,FishingModel.FishRecord> m_EventFishAchieveList = new Dictionary<ItemList, FishingModel.FishRecord>();
+	HashSet<ItemList> m_ExpGrantedItems = new HashSet<ItemList>();
 	
 	
 	//-------------------------------------------------------方法-------------------------------------------------------------
@@ -223,8 +224,8 @@ public class FisheryResultDialog : MonoBehaviour {
 	//ページを次ページへ
 	private void AddPage()
 	{
-		// Wraps to the first page once the current page is the last that holds rod entries.
-		if(FishingController.sInstance.m_RodList.Count < m_AllSpriteCount * (m_Page + 1))
+		// Wraps to the first page once the current page is the last that holds delivered items.
+		if(FisheryManager.sInstance.m_DeliverableItems.Count <= m_AllSpriteCount * (m_Page + 1))
 		{
 			m_Page = 0;
 		}
@@ -239,11 +240,10 @@ public class FisheryResultDialog : MonoBehaviour {
 	//ページを前のページへ
 	private void DegPage()
 	{
-		// Going back from the first page jumps to a page number taken from the remainder of the
-		// rod count; with a remainder of 0 this gives -1.
+		// Going back from the first page jumps to the last page that holds delivered items.
 		if(m_Page - 1 < 0)
 		{
-			m_Page = FishingController.sInstance.m_RodList.Count % m_AllSpriteCount - 1;
+			m_Page = (FisheryManager.sInstance.m_DeliverableItems.Count - 1) / m_AllSpriteCount;
 		}
 		else
 		{
@@ -263,9 +263,13 @@ public class FisheryResultDialog : MonoBehaviour {
 		GameCamera.StartTrackingWithDetail( FisheryController.sInstance.m_Bollard.transform, new Vector2(3f, 8f), 5f, 10f );
 		UIWindowInGameSceneSwitcher.I.SetWindowType(WindowType.FISHING);
 		
+		bool wasActive = gameObject.activeSelf;
+		if(!wasActive)
+			m_ExpGrantedItems.Clear();
 		gameObject.SetActive(true);
 		
-		_LoadTexture();
+		if(!wasActive)
+			_LoadTexture();
 		
 		Transform menu = sInstance.transform.FindChild("Menu");
 		
@@ -336,7 +340,7 @@ public class FisheryResultDialog : MonoBehaviour {
 
 
 				//レア判定実装
-				if(m_BgRareList != null && m_BgRareList.Contains(fishMasterData.Rare))
+				if(fishMasterData != null && m_BgRareList != null && m_BgRareList.Contains(fishMasterData.Rare))
 				{
 					icon.FindChild("BackLight").gameObject.SetActive(true);
 					icon.FindChild("RareLight").gameObject.SetActive(false);
@@ -352,7 +356,7 @@ public class FisheryResultDialog : MonoBehaviour {
 					//レア判定代入フラグ
 					m_IsRareFish.Add(count,true);
 				}
-				else if(m_BgSuperRareList != null && m_BgSuperRareList.Contains(fishMasterData.Rare))
+				else if(fishMasterData != null && m_BgSuperRareList != null && m_BgSuperRareList.Contains(fishMasterData.Rare))
 				{
 					//背後演出
 					icon.FindChild("BackLight").gameObject.SetActive(true);
@@ -386,7 +390,7 @@ public class FisheryResultDialog : MonoBehaviour {
 					m_IsRareFish.Add(count,false);
 				}
 				//レア度保存
-				m_RarerityFish.Add(count,fishMasterData.Rare);
+				m_RarerityFish.Add(count,fishMasterData != null ? fishMasterData.Rare : default(FishRare));
 				
 				
 				// The rich sound and light are set once per shown item, so the same clip is
@@ -432,9 +436,8 @@ public class FisheryResultDialog : MonoBehaviour {
 						NewFRecord.achieve1_state = NewFRecord.achieve1_state == 1 ? 2 : NewFRecord.achieve1_state;
 						NewFRecord.achieve2_state = NewFRecord.achieve2_state == 1 ? 2 : NewFRecord.achieve2_state;
 						NewFRecord.achieve3_state = NewFRecord.achieve3_state == 1 ? 2 : NewFRecord.achieve3_state;
-						// Adding the same item twice throws, so this relies on each item appearing
-						// once in m_DeliverableItems.
-						m_FishAchieveList.Add(item.Key,NewFRecord);
+						// Stored by item, so showing the same page again replaces the earlier copy.
+						m_FishAchieveList[item.Key] = NewFRecord;
 						
 					}
 				}
@@ -451,7 +454,7 @@ public class FisheryResultDialog : MonoBehaviour {
 						NewEFRecord.achieve1_state = NewEFRecord.achieve1_state == 1 ? 2 : NewEFRecord.achieve1_state;
 						NewEFRecord.achieve2_state = NewEFRecord.achieve2_state == 1 ? 2 : NewEFRecord.achieve2_state;
 						NewEFRecord.achieve3_state = NewEFRecord.achieve3_state == 1 ? 2 : NewEFRecord.achieve3_state;
-						m_EventFishAchieveList.Add(item.Key,NewEFRecord);
+						m_EventFishAchieveList[item.Key] = NewEFRecord;
 					}
 				}
 				
@@ -460,7 +463,7 @@ public class FisheryResultDialog : MonoBehaviour {
 				m_GetCount += item.Value;
 				
 				//もらうアイテムのリストにボタン名を追加
-				if(fishMasterData != null)
+				if(fishMasterData != null && m_ExpGrantedItems.Add(item.Key))
 				{
 					// Level experience is granted here as each slot is filled, apart from the
 					// floored total given by the exp animation.
@@ -527,7 +530,8 @@ public class FisheryResultDialog : MonoBehaviour {
 			getIcon.SetActive(false);
 			richGetIcon.SetActive(false);
 
-			m_HasExpAnimationStarted = false;
+			if(!wasActive)
+				m_HasExpAnimationStarted = false;
 		
 			//釣果表示を指定の数演出表示
 			StartCoroutine(DisplayItems(count));
@@ -697,8 +701,11 @@ public class FisheryResultDialog : MonoBehaviour {
 
 		// Set just before the exp animation starts so closing after this point skips the direct
 		// experience grant.
-		m_HasExpAnimationStarted = true;
-		FisheryManager.sInstance.StartAddExpAnimation( (int)Mathf.Floor( m_GetCount * FisherySettings.FISHERY_EXP_RATE ), m_UIExpFishPrefab );
+		if(m_HasExpAnimationStarted == false)
+		{
+			m_HasExpAnimationStarted = true;
+			FisheryManager.sInstance.StartAddExpAnimation( (int)Mathf.Floor( m_GetCount * FisherySettings.FISHERY_EXP_RATE ), m_UIExpFishPrefab );
+		}
 	}
 	
 	
