@@ -114,7 +114,10 @@ public class FishingPoint : MonoBehaviour
                 UIWindowInGameSceneSwitcher.I.SetWindowType(WindowType.DEFAULT);
             }
             _EndFishing(fishingCat);
-            _UnloadTexture();
+            if (CurrentFishingPoint == this)
+            {
+                _UnloadTexture();
+            }
 
             // CurrentFishingPoint is cleared before _Reset so IsActive is false as soon as
             // teardown ends.
