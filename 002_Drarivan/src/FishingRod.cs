@@ -78,8 +78,10 @@ public class FishingRod : MonoBehaviour{
 		
 		// Sync runs after the character's routine each frame. OnDestroy unsubscribes it and
 		// releases the borrowed child object.
-		if(chara != null)
+		if(chara != null){
+			beforePositionX					= transform.parent.TransformPoint(topPointOffset).x;
 			chara.OnAfterExecuteRoutine		+= Sync;
+		}
 	}
 	
 	public float GetBend(){
