@@ -117,8 +117,8 @@ public class FlowerBedSettingsModel
             ORDER_SEED_TYPE_RATE = _SetDropPerItemList(param.ORDER_SEED_TYPE_RATE);
             NORMAL_MOLE_SEED_RATE = param.NORMAL_MOLE_SEED_RATE;
             NORMAL_MOLE_PARAM = _SetDropPerItemList(param.NORMAL_MOLE_PARAM);
-            BIG_MOLE_SEED_RATIO = param.BIG_CRAB_SEED_RATIO;
-            BIG_MOLE_MAX_COUNT = param.BIG_CRAB_MAX_COUNT;
+            BIG_MOLE_SEED_RATIO = param.BIG_MOLE_SEED_RATIO;
+            BIG_MOLE_MAX_COUNT = param.BIG_MOLE_MAX_COUNT;
             BIG_MOLE_PARAM = _SetDropPerItemList(param.BIG_MOLE_PARAM);
 
             NORMAL_CRAB_SEED_RATE = param.NORMAL_CRAB_SEED_RATE;
