@@ -58,7 +58,7 @@ public class FlowerClock : DecopartsManager {
 	{
 		#region watch hour
         //hでスケールを与える
-        int h = hour * 60 + minute;
+        int h = (hour % 12) * 60 + minute;
         if (h == 0)
             clock.hourHand.scale = new Vector2(m_MinScale, m_MinScale);
         else if (h == 360)
@@ -71,8 +71,7 @@ public class FlowerClock : DecopartsManager {
         }
         else
         {
-            // Mathf.Lerp clamps t to 1, so from 12:00 until midnight the hour hand stays at the
-            // minimum scale.
+            // After 6:00 the scale falls back toward the minimum, which it reaches at 12:00.
             float t = (h - 360f) / 360f;
             float scale = Mathf.Lerp(m_MaxScale, m_MinScale, t);
             clock.hourHand.scale = new Vector2(scale, scale);
