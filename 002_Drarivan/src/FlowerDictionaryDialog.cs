@@ -131,8 +131,8 @@ public class FlowerDictionaryDialog : DialogBase
         float[] xList = { -420, -190, 40, 270, 500 };
         float yInterval = -320;
         //フラグ数をカウント
-        int count = Mathf.CeilToInt(m_SpringFlowerParams.Count/5) + Mathf.CeilToInt(m_SummerFlowerParams.Count/5) +
-            Mathf.CeilToInt(m_AutumnFlowerParams.Count / 5) + Mathf.CeilToInt(m_WinterFlowerParams.Count / 5) + 3;
+        int count = Mathf.CeilToInt(m_SpringFlowerParams.Count/5f) + Mathf.CeilToInt(m_SummerFlowerParams.Count/5f) +
+            Mathf.CeilToInt(m_AutumnFlowerParams.Count / 5f) + Mathf.CeilToInt(m_WinterFlowerParams.Count / 5f) + 3;
         int seq = 0;
         Vector3 baseLine = new Vector3(0, -30, 0);
         int all = m_FlowerParams.Params.Length;
@@ -174,20 +174,20 @@ public class FlowerDictionaryDialog : DialogBase
         m_SpringBadge.SetActive(m_SpringFlowerParams.Count > 0);
         foreach (KeyValuePair<int, FlowerDictionaryObject.Data> list in m_SpringFlowerParams)
         {
-            // Photos are reused by item name across opens. Only the first creation sets the
-            // position, so a later change in row layout does not move existing photos.
+            // Photos are reused by item name across opens. The position is set on every open,
+            // so existing photos follow the current row layout.
             GameObject photoObj = m_CachedPhotoList.FirstOrDefault(c => c.name == list.Value.item.ToString());
             if (photoObj == null)
             {
                 photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
-            // Five photos per row. The column is seq % 5 and the row is seq / 5, shifted by the
-            // rows used by earlier seasons.
-            photoObj.transform.localPosition = new Vector3(xList[count + (seq % 5)], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
                 photoObj.transform.localScale = Vector3.one;
                 m_CachedPhotoList.Add(photoObj);
             }
+            // Five photos per row. The column is seq % 5 and the row is seq / 5, shifted by the
+            // rows used by earlier seasons.
+            photoObj.transform.localPosition = new Vector3(xList[count + (seq % 5)], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
             var flowerDictionaryObject = photoObj.GetComponent<FlowerDictionaryObject>();
             flowerDictionaryObject.SetPhoto(list.Value, OnTappedFlowerButton);
             seq++;
@@ -206,9 +206,9 @@ public class FlowerDictionaryDialog : DialogBase
             }
         }
         seq = 0;
-        // Moves past this season's rows plus one row for the next season's header. With the
-        // integer division, 5 flowers reserve 2 rows.
-        count += Mathf.CeilToInt(m_SpringFlowerParams.Count / 5) + 1;
+        // Moves past this season's rows plus one row for the next season's header. For
+        // example, 5 flowers reserve 2 rows.
+        count += Mathf.CeilToInt(m_SpringFlowerParams.Count / 5f) + 1;
 
         //夏
         m_SummerBadge.transform.localPosition = new Vector3(-590, 100, -1) + new Vector3(0, (count + Mathf.CeilToInt(seq / 5)) * yInterval, 0) + baseLine;
@@ -221,10 +221,10 @@ public class FlowerDictionaryDialog : DialogBase
                 photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
-                photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
                 photoObj.transform.localScale = Vector3.one;
                 m_CachedPhotoList.Add(photoObj);
             }
+            photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
             var flowerDictionaryObject = photoObj.GetComponent<FlowerDictionaryObject>();
             flowerDictionaryObject.SetPhoto(list.Value, OnTappedFlowerButton);
             seq++;
@@ -239,7 +239,7 @@ public class FlowerDictionaryDialog : DialogBase
             }
         }
         seq = 0;
-        count += Mathf.CeilToInt(m_SummerFlowerParams.Count / 5) + 1;
+        count += Mathf.CeilToInt(m_SummerFlowerParams.Count / 5f) + 1;
 
         //秋
         m_AutumnBadge.transform.localPosition = new Vector3(-590, 100, -1) + new Vector3(0, (count + Mathf.CeilToInt(seq / 5)) * yInterval, 0) + baseLine;
@@ -252,10 +252,10 @@ public class FlowerDictionaryDialog : DialogBase
                 photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
-                photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
                 photoObj.transform.localScale = Vector3.one;
                 m_CachedPhotoList.Add(photoObj);
             }
+            photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
             var flowerDictionaryObject = photoObj.GetComponent<FlowerDictionaryObject>();
             flowerDictionaryObject.SetPhoto(list.Value, OnTappedFlowerButton);
             seq++;
@@ -270,7 +270,7 @@ public class FlowerDictionaryDialog : DialogBase
             }
         }
         seq = 0;
-        count += Mathf.CeilToInt(m_AutumnFlowerParams.Count / 5) + 1;
+        count += Mathf.CeilToInt(m_AutumnFlowerParams.Count / 5f) + 1;
 
         //冬
         m_WinterBadge.transform.localPosition = new Vector3(-590, 100, -1) + new Vector3(0, (count + Mathf.CeilToInt(seq / 5)) * yInterval, 0) + baseLine;
@@ -283,10 +283,10 @@ public class FlowerDictionaryDialog : DialogBase
                 photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
-                photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
                 photoObj.transform.localScale = Vector3.one;
                 m_CachedPhotoList.Add(photoObj);
             }
+            photoObj.transform.localPosition = new Vector3(xList[seq % 5], (count + Mathf.CeilToInt(seq / 5)) * yInterval, -1) + baseLine;
             var flowerDictionaryObject = photoObj.GetComponent<FlowerDictionaryObject>();
             flowerDictionaryObject.SetPhoto(list.Value, OnTappedFlowerButton);
             seq++;
