@@ -161,6 +161,7 @@ public class ForceDispositionManager : MonoBehaviour {
 		// ItemListParam変換
 		var divTable = new Dictionary<int, Disposition>();
 		foreach (var pair in sInstance.dispositionTable) {
+			pair.Value.count = 0;
 			ItemListParam.InnerClass itemParam;
 			if (GameController.TryGetItemByName(pair.Key, out itemParam)) {
 				// Keys are converted to object types so that map grids can be counted by type.
@@ -180,7 +181,7 @@ public class ForceDispositionManager : MonoBehaviour {
 				continue;
 			}
 			
-			// The counts build on the values left from earlier placements and are not reset first.
+			// The counts are rebuilt from the map grids, starting from zero.
 			++disp.count;
 		}
 		
