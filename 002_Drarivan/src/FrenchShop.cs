@@ -334,6 +334,7 @@ public class FrenchShop : DecopartsManager
 			// The bit is claimed before returning so a second character asking in the same frame
 			// cannot take the same point. Finish releases it.
 			this.m_UseMask |= routineParams.useMask;
+			this.m_EnteringCount++;
 			return CreateParam (CharacterState.Decoparts_FrenchShop, routineParams);
 		}
 
