@@ -216,6 +216,7 @@ public class FruitsDecoHouse15 : DecopartsManager
 			routineParam.maxStayCount = m_MaxStayCount;
 			routineParam.index = m_EnteringCount;
 			routineParam.useFlag = num;
+			used |= num;
 			routineParam.thresholdReversePoint = RevisionTurn(m_ThresholdReversePoint[m_EnteringCount]);
 			routineParam.thresholdPointReachTime = m_ThresholdPointReachTime;
 			routineParam.stayPointReachTime = m_StayPointReachTime;
