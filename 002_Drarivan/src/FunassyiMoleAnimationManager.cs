@@ -146,8 +146,11 @@ public class FunassyiMoleAnimationManager : TransientObjectManager {
                     StartCoroutine(_AnyPears(itemList));
                     FunassyiSettings.I.SetFunassyiMoleTermCount(FunassyiSettings.I.GetFunassyiMoleDayCount() + 1);
                     //ぴっちゃんを倉庫に追加
-                    PlayerController.AddItemCount(ItemList.PEARFUNASSYI, number);
-                    PlayerController.AddItemCount(ItemList.PEARFUNASSYITOTAL, number);
+                    foreach (Pair<ItemList, int> pear in itemList)
+                    {
+                        PlayerController.AddItemCount(pear.Key, pear.Value);
+                        PlayerController.AddItemCount(ItemList.PEARFUNASSYITOTAL, pear.Value);
+                    }
                 }
             } else if( m_IsTouched == true ) {
                 Pair<ItemList, int> resultMole = FunassyiSettings.I.LotFunassyiMoleDropPearFunassyi();
