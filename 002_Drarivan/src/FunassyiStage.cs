@@ -347,7 +347,7 @@ public class FunassyiStage : DecopartsManager
 	public GameObject SetActiveMicstand(Performer performer)
 	{
 		int index = performer.index;
-		if (micstands.Length <= index || nowPerformance.micstandEnable.Length <= index) return null;
+		if (micstands.Length <= index || (nowPerformance != null && nowPerformance.micstandEnable.Length <= index)) return null;
 		var micstand = micstands[index];
 
 		bool enable = nowPerformance != null && nowPerformance.micstandEnable[index];
