@@ -560,7 +560,7 @@ public class GameCamera : MonoBehaviour
                               "onupdatetarget", this.gameObject,
                               "onupdate", "_UpdateZoomOutShopExpEffect",
                               "oncompletetarget", this.gameObject,
-                              "oncomplete", "_OnCompleteZoomShopExpEffect"
+                              "oncomplete", "_OnCompleteZoomOutShopExpEffect"
                           ) );
     }
 
