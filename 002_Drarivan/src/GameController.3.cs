@@ -410,8 +410,8 @@ public partial class GameController : MonoBehaviour
 		{
 			gameObject.transform.parent = UpgradeEventBox.transform;
 		}
-		// decoPartTile is only assigned in the else-if below, so inside the first branch it is
-		// still null and the m_TileBox case there is never reached.
+		// decoPartTile is assigned where each branch checks it, so a connecting part that also
+		// tiles goes to m_TileBox unless it is a road object.
 		DecoPartConnect decoPartConnect = null;
 		DecoPartTile decoPartTile = null;
 		if ((decoPartConnect = gameObject.GetComponent<DecoPartConnect>()) != null)
@@ -421,7 +421,7 @@ public partial class GameController : MonoBehaviour
 			{
 				gameObject.transform.parent = m_UnderConnectDecoPart.transform;
 			}
-			else if (decoPartTile != null)
+			else if ((decoPartTile = gameObject.GetComponent<DecoPartTile>()) != null)
 			{
 				gameObject.transform.parent = m_TileBox.transform;
 			}
