@@ -95,7 +95,10 @@ public partial class GameController : MonoBehaviour
 		UIController.sInstance.HideClackerParticle();
 		ShopDialog.m_BuyExtendShop = false;
 		UnityEngine.Object.Destroy(effect);
-		customer.localPosition -= new Vector3(0f, 0f, 0f);
+		if (customer != null)
+		{
+			customer.localPosition -= new Vector3(0f, 0f, 0f);
+		}
 		this.m_EventCustomerEffectFlag = false;
 		yield break;
 	}
@@ -256,7 +259,7 @@ public partial class GameController : MonoBehaviour
 						{
 							mapGrid.m_TileType = -1100;
 						}
-						break;
+						continue;
 					}
 				}
 			}
