@@ -113,6 +113,7 @@ public partial class GameController : MonoBehaviour
             // Capped by the free slots under the server maximum; e.g. max 5 with 3 present allows
             // at most 2 even if 4 are due.
             createCount = max <= createCount ? max : createCount;
+            createCount = Math.Min(createCount, emptyCoords.Count);
             if (createCount <= 0)
             {
                 return;
