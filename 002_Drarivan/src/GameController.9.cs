@@ -579,6 +579,11 @@ public partial class GameController : MonoBehaviour
 			}
 		}
 
+		if ( targetObject == null )
+		{
+			return	null;
+		}
+
 		Destroy( _oldObj.gameObject );
 		TouchController.sInstance.CloseObjectMoveAssist();
 
