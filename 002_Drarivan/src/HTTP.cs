@@ -259,7 +259,7 @@ public class HTTP : Singleton<HTTP>
 		//アセット名を振り分けルールと照らし合わせます
 		foreach (string key in I.m_RoutingRules.Keys)
 		{
-			if(assetName.StartsWith(key))
+			if ((Regex.Match(assetName, key)).Success)
 			{
 				category = I.m_RoutingRules[key];
 				break;
