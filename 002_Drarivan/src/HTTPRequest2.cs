@@ -160,7 +160,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 	{	
 		// An image that fails to decode does not call the success callback. failedCallBack is not
 		// called in that case either.
-		if(www.texture != null) {
+		if(www.texture != null && successCallBack != null) {
 			successCallBack(www.texture, null);
 		}
 	}
@@ -203,6 +203,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 
 						Debug.Log("Retry Request");
 						StartCoroutine(Request<T>(reqType, url, form, successCallBack, failedCallBack, retryCount, errorMsg));
+						yield break;
 					}
 					else
 					{
@@ -239,6 +240,7 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 
 					Debug.Log("Retry Request + Left " + retryCount);
 					StartCoroutine(Request<T>(reqType, url, form, successCallBack, failedCallBack, retryCount, errorMsg));
+					yield break;
 				}
 				else
 				{
