@@ -283,6 +283,7 @@ public class Halloween15Castle1 : DecopartsManager
 			// The bit is set right at handout, so a second character cannot take the same slot
 			// before Finish releases it.
 			m_UseMask |= param.useMask;
+			++m_EnteringCount;
 			
 			return CreateParam(CharacterState.Decoparts_Halloween15Castle1, param);
 		}
