@@ -683,7 +683,7 @@ public class Halloween15Stage : DecopartsManager // *Custom: Halloween15Stage
 			if (performers.Count >= nextPerformance.startPoint.Length) {
 				return;
 			}
-			chara = visitorList.Select(visitor => visitor.chara).ToArray();
+			chara = visitorList.Select(visitor => visitor.chara).Take(nextPerformance.startPoint.Length - performers.Count).ToArray();
 			if (chara.Length <= 0) {
 				return;
 			}
