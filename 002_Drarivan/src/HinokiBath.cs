@@ -228,7 +228,7 @@ public class HinokiBath : DecopartsManager {
 	public void PlayLidCloseAnimation(bool forceToPlay = false)
 	{
 		// 強制再生の指示があったときには再生中でも一旦止めて再度再生する
-		if (this.m_LidAnimation.isPlaying == false && forceToPlay == false) {
+		if (this.m_LidAnimation.isPlaying == false) {
 			this.m_LidAnimation.Play (LID_CLOSE_ANIM);
 		}
 		if (this.m_LidAnimation.isPlaying) {
