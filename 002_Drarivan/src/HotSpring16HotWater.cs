@@ -123,6 +123,7 @@ public class HotSpring16HotWater : DecopartsManager
     public void Finish(int useFlag, Character chara, int index)
     {
         m_Used &= ~useFlag;
+        m_UsedReady &= ~useFlag;
 
         if (m_CharaList.Contains(chara) == true)
         {
