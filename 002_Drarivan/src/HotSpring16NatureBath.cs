@@ -191,11 +191,10 @@ public class HotSpring16NatureBath : DecopartsManager {
 			}
 			Vector3 diff = actionPoint - posOffset;
 			float distance = new Vector2(diff.x, (actionPoint - posOffset).y).sqrMagnitude;
-			// Squared distance in x and y only; 4 means a radius of 2 units. The loop uses break
-			// rather than continue, so the first free spot that is too far ends the search, even
-			// if a later spot is closer.
+			// Squared distance in x and y only; 4 means a radius of 2 units. A free spot that is
+			// too far is skipped, so a later spot that is closer can still be chosen.
 			if (distance > 4f) {
-				break;
+				continue;
 			}
             m_Used |= useFlag;
                 
