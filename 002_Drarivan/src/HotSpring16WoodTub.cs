@@ -134,11 +134,11 @@ public class HotSpring16WoodTub : DecopartsManager {
 				continue;
 			}
 			Vector3 diff = actionPoint - posOffset;
-			// Squared x/y distance with a radius of 2 units. The break means that spots after the
-			// first free but too-far one are never checked.
+			// Squared x/y distance with a radius of 2 units. Spots that are too far are skipped and
+			// the search goes on to the next one.
 			float distance = new Vector2(diff.x, (actionPoint - posOffset).y).sqrMagnitude;
 			if (distance > 4f) {
-				break;
+				continue;
 			}
 			m_Used |= useFlag;
 
