@@ -164,7 +164,7 @@ public class HouseWithRide : DecopartsManager
         m_UseMask &= ~useMask;
         // The count drops before the light and smoke calls, because those only switch off once it
         // reaches zero.
-        m_EnteringCount--;
+        if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0) m_EnteringCount--;
         SetLight(false);
         SetSmog(false);
     }
