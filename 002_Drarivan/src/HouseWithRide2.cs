@@ -232,9 +232,9 @@ public class HouseWithRide2 : DecopartsManager
         var charaPos = chara.transform.localPosition - this.transform.localPosition;
 
         //エントリーポイントの距離を確認し
-        for (int i_ = 0; i_ < MAX_ACTION_COUNT; i_++)
+        for (int i_ = 0; i_ < numArray.Length; i_++)
         {
-            // Only the first MAX_ACTION_COUNT shuffled positions are tried, and each names a real
+            // Every shuffled position is tried, and each names a real
             // entrance index.
             int i = numArray[i_];
             if (IsBusyByEntryPoint(i)) continue;
