@@ -17,15 +17,15 @@ public class JingleClipPair
 	}
 
 	/// <summary>
-	/// Indexed by JingleClips value; every row, the _DL rows included, falls back to itself.
+	/// Indexed by JingleClips value; built-in rows fall back to themselves, _DL rows to their built-in twin.
 	/// </summary>
 	public static JingleClipPair[] TABLE = new JingleClipPair[6]
 	{
 		new JingleClipPair(JingleClips.JIN000, JingleClips.JIN000, true),
 		new JingleClipPair(JingleClips.JIN001, JingleClips.JIN001, true),
 		new JingleClipPair(JingleClips.JIN002, JingleClips.JIN002, true),
-		new JingleClipPair(JingleClips.JIN000_DL, JingleClips.JIN000_DL, false),
-		new JingleClipPair(JingleClips.JIN001_DL, JingleClips.JIN001_DL, false),
-		new JingleClipPair(JingleClips.JIN002_DL, JingleClips.JIN002_DL, false)
+		new JingleClipPair(JingleClips.JIN000_DL, JingleClips.JIN000, false),
+		new JingleClipPair(JingleClips.JIN001_DL, JingleClips.JIN001, false),
+		new JingleClipPair(JingleClips.JIN002_DL, JingleClips.JIN002, false)
 	};
 }
