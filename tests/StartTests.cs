@@ -191,6 +191,14 @@ public class StartTests
 			if (current != "wrong123") Close("DialogOk");
 			Close("DialogAdvanced");
 		}
+		// The registered page's secret-question button opens the change page, and makes no new account.
+		Shown("DialogConfig", "TopGroup/AdvancedButton");
+		Press("DialogConfig", "TopGroup/AdvancedButton");
+		Shown("DialogAdvanced", "NyankoRegistered");
+		Press("DialogAdvanced", "NyankoRegistered/ChangeSecretQuestionButton");
+		Shown("DialogAdvanced", "ChangePassword");
+		Assert.Equal("kuroneko3", Status().account.password);
+		Close("DialogAdvanced");
 		Close("DialogConfig");
 		NoExceptions();
 	}
