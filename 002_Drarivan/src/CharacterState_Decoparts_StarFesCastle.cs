@@ -80,9 +80,9 @@ public class CharacterState_Decoparts_StarFesCastle : CharacterState_DecopartsBa
         // The character is snapped to the entry point rather than walking there, because both
         // actions begin from it.
         SetPosition(entryPoint);
-        // This wait is started without a following yield, so it is not waited on before the action
-        // starts.
+        // The yield below waits for this pause before the action starts.
         WaitForSecondWithRequestingAbort(0.5f);
+        yield return null;
 
 
         switch (param.type)
