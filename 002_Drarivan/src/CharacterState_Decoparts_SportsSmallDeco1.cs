@@ -165,6 +165,7 @@ public class CharacterState_Decoparts_SportsSmallDeco1 : CharacterState_Decopart
         animeManager.PlayLoop(CharaAnime.Paint);
         // A third of the action time is passed as the pause before the move, so 9 seconds gives 3.
         WaitForSecondWithRequestingAbort(totalTime / 3);
+        yield return null;
 
         RunAsyncAndBlockedResume(m_Decoparts.FlagMove(totalTime));
 
@@ -178,6 +179,7 @@ public class CharacterState_Decoparts_SportsSmallDeco1 : CharacterState_Decopart
         // 動く前のスキを生成
         animeManager.PlayLoop(CharaAnime.Paint);
         WaitForSecondWithRequestingAbort(totalTime / 3);
+        yield return null;
 
         RunAsyncAndBlockedResume(m_Decoparts.FlagMove(totalTime,
             () =>
