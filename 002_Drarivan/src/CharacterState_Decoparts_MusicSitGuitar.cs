@@ -78,6 +78,7 @@ public class CharacterState_Decoparts_MusicSitGuitar : CharacterState_DecopartsB
 		yield return null;
 
 		WaitForSecondWithRequestingAbort(0.5f);
+		yield return null;
 
 		float t = m_param.time;
 		float startTime = Time.fixedTime;
