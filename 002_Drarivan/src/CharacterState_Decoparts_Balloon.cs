@@ -64,21 +64,6 @@ public class CharacterState_Decoparts_Balloon : CharacterState_DecopartsBase
 			limit -= dt;
 			if( actionTimer < 0.0f )
 			{
-				// ネコ発生.
-				if(this.decoparts.GetGotoDecopartsChara() == 0)
-				{
-					// actionTimer starts at 0, so the first pass already draws; after that the
-					// draw repeats every waitActionInterval seconds.
-					character.GotoFreeCatToDecoparts( this.objManager, false, 1 );
-				}
-				else
-				{
-					// 抽選に外れたら待ち時間を減らす.
-					limit += actionTimer * 0.5f;
-				}
-
-				// actionTimer is not reset before this check, so within one tick the draw runs
-				// twice and the wait limit can shrink twice.
 				if( actionTimer < 0.0f )
 				{
 				    // ネコ発生.
