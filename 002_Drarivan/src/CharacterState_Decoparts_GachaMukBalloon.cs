@@ -49,16 +49,6 @@ public class CharacterState_Decoparts_GachaMukBalloon : CharacterState_Decoparts
 			limit -= dt;
 			if (actionTimer < 0f)
 			{
-				if (this.decoparts.GetGotoDecopartsChara() == 0)
-				{
-					this.character.GotoFreeCatToDecoparts(this.objManager, false, new int?(1));
-				}
-				else
-				{
-					// actionTimer is negative here, so when characters are already heading over,
-					// the remaining limit shrinks by half the overshoot.
-					limit += actionTimer * 0.5f;
-				}
 				if (actionTimer < 0f)
 				{
 					if (this.decoparts.GetGotoDecopartsChara() == 0)
@@ -67,6 +57,8 @@ public class CharacterState_Decoparts_GachaMukBalloon : CharacterState_Decoparts
 					}
 					else
 					{
+						// actionTimer is negative here, so when characters are already heading over,
+						// the remaining limit shrinks by half the overshoot.
 						limit += actionTimer * 0.5f;
 					}
 					Character.DIRECTION beforeDirection = this.character.Direction;
