@@ -49,17 +49,6 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 			limit -= dt;
 			if (actionTimer < 0f)
 			{
-				if (decoparts.GetGotoDecopartsChara() == 0)
-				{
-					character.GotoFreeCatToDecoparts(objManager, false, 1);
-				}
-				else
-				{
-					// While another cat is already heading to the decoration, the overshoot past
-					// zero shortens the wait by half. For example, a timer at -0.2 takes 0.1 s off
-					// the limit.
-					limit += actionTimer * 0.5f;
-				}
 				if (actionTimer < 0f)
 				{
 					if (decoparts.GetGotoDecopartsChara() == 0)
@@ -68,6 +57,9 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 					}
 					else
 					{
+						// While another cat is already heading to the decoration, the overshoot past
+						// zero shortens the wait by half. For example, a timer at -0.2 takes 0.1 s off
+						// the limit.
 						limit += actionTimer * 0.5f;
 					}
 					Character.DIRECTION beforeDirection = character.Direction;
