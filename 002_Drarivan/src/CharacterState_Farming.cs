@@ -92,6 +92,7 @@ public class CharacterState_Farming : CharacterStateBase
                 {
                     nonWateredField.Clear();
                     nonWateredField.AddRange(fieldSet);
+                    yield return null;
                 }
             }
             else
