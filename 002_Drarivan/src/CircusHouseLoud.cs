@@ -222,6 +222,7 @@ public class CircusHouseLoud : DecopartsManager {
 			// Reserved before the param is handed out; released through Finish with this same
 			// mask.
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(CharacterState.Decoparts_CircusHouseLoud, param);
 		}
