@@ -1662,8 +1662,8 @@ public class ProcessingFacilityUI : MonoBehaviour
 		int UnlockStars = FacilityEnhanceUtil.GetUnlockedStarCount((FACILITY_ID)m_FacilityManager.m_ProcessingFacilityId);
 		// Stars are spread evenly across m_StarWidth, centered on zero. With a width of 100 and 5
 		// stars they sit 25 apart, from -50 to 50.
-		float starSpace = m_EnhanceUI.m_StarWidth / (StarCount - 1);
-		float starPosX = m_EnhanceUI.m_StarWidth / 2 * -1;
+		float starSpace = (StarCount > 1) ? m_EnhanceUI.m_StarWidth / (StarCount - 1) : 0f;
+		float starPosX = (StarCount > 1) ? m_EnhanceUI.m_StarWidth / 2 * -1 : 0f;
 
 		//星列がない場合は生成
 		if (m_EnhanceUI.m_LockStars == null || m_EnhanceUI.m_LockStars.Count == 0)
