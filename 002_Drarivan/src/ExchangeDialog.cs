@@ -197,7 +197,11 @@ public class ExchangeDialog : DialogBase
         int groupLine = 0;
         foreach (var group in m_exchangeData.groupList)
         {
-            groupLine += group.lineList.Count;
+            if (group.lineList == null) continue;
+            foreach (var line in group.lineList)
+            {
+                if (line.objList != null && line.objList.Count > 0) groupLine++;
+            }
         }
 
         // The scroll limit is (total lines - 1) * 300, floored at 0; 4 lines give 900, and one
