@@ -166,7 +166,7 @@ public class FisheryResultDialog : MonoBehaviour {
 		{
 			ItemList item = (ItemList)m_ItemButtonList[iButton.name];
 			
-			if(FisheryManager.sInstance.m_DeliverableData.ContainsKey(item))
+			if(FisheryManager.sInstance.m_DeliverableData.ContainsKey(item) && FishingController.GetFishParam(item) != null)
 			{
 				UIFisheryResult.sInstance.gameObject.SetActive(true);
 				UIFisheryResult.sInstance.SetUp(item,FisheryManager.sInstance.m_DeliverableData[item]);
