@@ -321,6 +321,7 @@ public class RainShelterBus : DecopartsManager
 
 			// 使用状況を記録
 			m_UseMask |= param.useMask;
+			m_EnteringCount++;
 
 			// コントローラパラメータパッケージにして返す。
 			return this.CreateParam( CharacterState.Decoparts_RainShelterBus, param);
