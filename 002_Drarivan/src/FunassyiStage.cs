@@ -990,7 +990,7 @@ public class FunassyiStage : DecopartsManager
 			}
 
 			// 空いているパフォーマー待機場所ある時
-			chara = visitorList.Select(visitor => visitor.chara).ToArray();
+			chara = visitorList.Select(visitor => visitor.chara).Take(nextPerformance.startPoint.Length - performers.Count).ToArray();
 			if (chara.Length <= 0) return;
 		}
 
