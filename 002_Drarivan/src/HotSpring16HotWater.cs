@@ -162,7 +162,7 @@ public class HotSpring16HotWater : DecopartsManager
             //近くのEntryPointがないので飛ばす
             if (dist > 4.0f)
             {
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
