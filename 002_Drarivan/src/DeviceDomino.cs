@@ -176,10 +176,10 @@ public class DeviceDomino : DecopartsManager
 
 			float dist = new Vector2((pos - charaPos).x, (pos - charaPos).y).sqrMagnitude;
 
-			// Squared distance in x and y only, so 4 means within 2 units. The loop stops at the
-			// first free point that is too far, so later entry points are never tried.
+			// Squared distance in x and y only, so 4 means within 2 units. A free point that is too
+			// far is skipped and later entry points are still tried.
 			if (dist > 4f)
-				break;
+				continue;
 
 			m_Used |= flag;
 
