@@ -200,12 +200,12 @@ public class DeviceSeesaw : DecopartsManager
 			if ((flag & m_Used) != 0)
 				continue;
 
-			// Squared planar distance: 4 means a 2-unit radius. A free point beyond it ends the
-			// search without trying later points.
+			// Squared planar distance: 4 means a 2-unit radius. A free point beyond it is skipped
+			// and later points are still tried.
 			float dist = new Vector2((pos - charaPos).x, (pos - charaPos).y).sqrMagnitude;
 
 			if (dist > 4f)
-				break;
+				continue;
 
 			m_Used |= flag;
 
