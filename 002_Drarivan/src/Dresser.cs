@@ -125,10 +125,10 @@ public class Dresser : DecopartsManager
 			var dist = ( p - charaPosition );
 			var vec = new Vector2( dist.x , ( p - charaPosition ).y );
 			var distance = ( vec ).sqrMagnitude;
-			// This is a break, not a continue: the first free spot more than 2 units away (squared
-			// distance over 4) ends the search, even if a later spot in the shuffle is closer.
+			// A free spot more than 2 units away (squared distance over 4) is skipped, so a later
+			// spot in the shuffle that is closer can still be taken.
 			if( distance > 4.0f ){
-				break;
+				continue;
 			}
 
 			m_Used |= useFlag;
