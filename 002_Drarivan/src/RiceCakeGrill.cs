@@ -142,11 +142,10 @@ public class RiceCakeGrill : DecopartsManager
 			// Only x and y count; depth is ignored. A limit of 4 on the squared length means a
 			// reach of 2 units.
 			float distance = new Vector2(delta.x, delta.y).sqrMagnitude;
-			// This stops the scan instead of skipping the spot, so later entry points are never
-			// tried once a free one is out of reach.
+			// A free spot out of reach is skipped, so later entry points are still tried.
 			if (distance > 4f)
 			{
-				break;
+				continue;
 			}
 
 
