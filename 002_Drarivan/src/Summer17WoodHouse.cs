@@ -181,11 +181,10 @@ public class Summer17WoodHouse
 			// 距離が一定以上離れていたら使わない
 			float dist = ( new Vector2( entry.x - charaPos.x, ( entry - charaPos ).y ) ).sqrMagnitude;
 			// Squared distance over x and y only, so 4.0 means a radius of 2 units. Points are
-			// tried in array order and the first one out of range ends the search, so later points
-			// are never offered.
+			// tried in array order and one out of range is skipped.
 			if( dist > 4.0f )
 			{
-				break;
+				continue;
 			}
 
 			// Reserved before the routine starts; the bit stays set until Finish clears it, or
