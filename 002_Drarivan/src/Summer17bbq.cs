@@ -260,8 +260,7 @@ public class Summer17bbq
 		for( int i=0; i<entryPoints.Length; ++i )
 		{
 			// Each slot swaps with any slot, which is not a uniform shuffle, but every seat can
-			// still come first. Because of this shuffle, the break on distance below can stop the
-			// search before a nearby free seat is tried.
+			// still come first.
 			int r = UnityEngine.Random.Range( 0, entryPoints.Length );
 			int backup = seat[ i ];
 			seat[ i ] = seat[ r ];
@@ -288,7 +287,7 @@ public class Summer17bbq
 			float dist = ( new Vector2( entry.x - charaPos.x, ( entry - charaPos ).y ) ).sqrMagnitude;
 			if( dist > 4.0f )
 			{
-				break;
+				continue;
 			}
 
 			m_Used |= useFlag;
