@@ -263,11 +263,11 @@ public class ToyFactory : DecopartsManager
 			//アクション位置との距離チェック
 			Vector2 dist = new Vector2(_transPos.x - _charaPos.x,(_transPos - _charaPos).y);
 			float distance = dist.sqrMagnitude;
-			// Squared distance 4.0 means a reach of 2 units. The check uses break, not continue,
-			// so a far free point ends the search and later points are never tried.
+			// Squared distance 4.0 means a reach of 2 units. A far free point is skipped and later
+			// points are still tried.
 			if(distance > 4.0f)
 			{
-				break; //距離外　ﾙｰﾌﾟ抜ける
+				continue; //距離外
 			}
 
 			m_Used |= flag;
