@@ -170,15 +170,15 @@ public partial class Cat17Tower : DecopartsManager
 			// 使用希望の場所を探す
 			Vector3 epos = RevisionTurn(entryPoints[index]); // 進入場所
 
-			// 以下の条件なら使用していない場合でも探すのをやめる
+			// 以下の条件なら使用していない場合でも飛ばす
 			//・指定した場所が遠い
 			int bitFlag = 1 << index;
 			// Taken places are skipped, but the search still continues.
 			if( (bitFlag & m_Used) != 0 ) continue;
 			Vector3 diff = epos - pos;
-			// Unlike a taken place, a place more than 2 units away ends the whole search, so later
-			// places in the shuffled order are never tried.
-			if( new Vector2(diff.x, diff.y).sqrMagnitude > 4.0f) break;
+			// Like a taken place, a place more than 2 units away is skipped, so later places in
+			// the shuffled order are still tried.
+			if( new Vector2(diff.x, diff.y).sqrMagnitude > 4.0f) continue;
 
 			m_Used |= bitFlag;
 
