@@ -119,14 +119,13 @@ public partial class Cat17Tunnel : DecopartsManager
 			// 使用希望の場所を探す
 			Vector3 epos = RevisionTurn(entryPoints[index]); // 進入場所
 
-			// 以下の条件なら使用していない場合でも探すのをやめる
+			// 以下の条件なら使用していない場合でも飛ばす
 			//・指定した場所が遠い
 			int bitFlag = 1 << index;
 			if( (bitFlag & m_Used) != 0 ) continue;
 			Vector3 diff = epos - pos;
-			// A free place more than 2 units away stops the search, so which places get tried
-			// depends on the shuffle.
-			if( new Vector2(diff.x, diff.y).sqrMagnitude > 4.0f) break;
+			// A free place more than 2 units away is skipped and the search goes on.
+			if( new Vector2(diff.x, diff.y).sqrMagnitude > 4.0f) continue;
 
 			m_Used |= bitFlag;
 
