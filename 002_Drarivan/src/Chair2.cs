@@ -133,10 +133,9 @@ public class Chair2 : DecopartsManager
 
 			// Decopartsと猫のベクトルの長さ
 			Vector3 diff = epos - pos;
-			// Beyond 2 units the search ends, so a close later place is never reached if an
-			// earlier free one is far.
+			// A place beyond 2 units is skipped, so a close later place can still be taken.
 			if( new Vector2(diff.x, diff.y).sqrMagnitude > 4.0f) {
-				break;
+				continue;
 			}
 
 			m_Used |= bitFlag;
