@@ -195,7 +195,7 @@ public class HotSpring16MilkBath : DecopartsManager {
             //近くのEntryPointがないので飛ばす
             if (dist > 8.0f)
             {
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
