@@ -123,9 +123,9 @@ public class Newyear17Fukuwarai : DecopartsManager {
             }
             Vector3 offset = entryPoint - distance;
             // Only x and y are compared. A squared limit of 4 means within 2 units. Taken slots
-            // are skipped, but the first free slot that is out of range ends the search.
+            // and free slots that are out of range are skipped.
             if (new Vector2(offset.x, offset.y).sqrMagnitude > 4.0f) {
-                break;
+                continue;
             }
             m_Used |= useFlag;
             RoutineParam routineParam = new RoutineParam();
