@@ -116,9 +116,9 @@ public class Sofa2 : DecopartsManager
 			if( ( flag & m_Used ) != 0 ) continue;
 
 			Vector3 diff = entry - charaPos;
-			// Only x and y count, with a limit of 2 units (4 squared). Break ends the search at
-			// the first free seat out of reach, even if a later one is in range.
-			if( new Vector2( diff.x, diff.y ).sqrMagnitude > 4.0f ) break;
+			// Only x and y count, with a limit of 2 units (4 squared). A free seat out of reach
+			// is skipped, so a later one in range can still be taken.
+			if( new Vector2( diff.x, diff.y ).sqrMagnitude > 4.0f ) continue;
 
 			m_Used |= flag;
 
