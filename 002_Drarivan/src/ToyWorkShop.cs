@@ -207,11 +207,11 @@ public class ToyWorkShop : DecopartsManager
 			Vector3 localdelta = localPos - charaDelta;
 			dist2 = new Vector2( localdelta.x, (localPos - charaDelta).y );
 			dist = dist2.sqrMagnitude;
-			// A free slot that is out of reach ends the search, so later slots are not tried for
+			// A free slot that is out of reach is skipped, so later slots are still tried for
 			// this cat.
 			if(  dist > ( clampscale * clampscale ))
 			{ 
-				break;
+				continue;
 			}
 
 			// 挙動を返す
