@@ -147,11 +147,10 @@ public class Valentine17Wagon : DecopartsManager
                 // Only x and y count toward distance; z is ignored.
                 dist = new Vector2(v.x, (entryPoint - offset).y).sqrMagnitude;
             }
-            // Further than 2 units from this spot ends the whole search rather than trying the
-            // next one, so a far first pick returns null even if another spot is close.
+            // A spot further than 2 units away is skipped and the next one is tried.
             if (dist > 2.0f * 2.0f)
             {
-                break;
+                continue;
             }
 
             m_Used |= flag;
