@@ -208,10 +208,10 @@ public class Wedding2PartyTable : DecopartsManager
 			
             Vector3 distanseDiff = entryPoint - charaP;
             Vector2 distanseDiff2 = new Vector2(distanseDiff.x, (entryPoint - charaP).y);
-			// Range is 2 units here (squared 4), against 1 for the mini table. The first free
-			// entry point out of range stops the search.
+			// Range is 2 units here (squared 4), against 1 for the mini table. A free entry point
+			// out of range is skipped.
 			if (distanseDiff2.sqrMagnitude > 4.0f)
-				break;
+				continue;
 			
 			m_Used |= useFlag;
 			
