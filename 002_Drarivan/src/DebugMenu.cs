@@ -367,10 +367,8 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
         InputEnabled--;
       }
 
-      // pixelWidth and pixelHeight are ints, so this is integer division. A 1920×1080 view gives
-      // 1, and a 2436×1125 view gives 2. The panel width below therefore grows in whole steps of
-      // 420.
-      var ratio = (Camera.main.pixelWidth / Camera.main.pixelHeight);
+      // pixelWidth and pixelHeight are ints, so one is cast to keep the fractional aspect.
+      var ratio = ((float)Camera.main.pixelWidth / Camera.main.pixelHeight);
 
       var padding = 10f;
       
