@@ -267,7 +267,7 @@ public class DebugInfo : MonoBehaviour
             }
 
             //メニュー内スクロールエリア設定
-            var _ratio = Camera.main.pixelWidth / Camera.main.pixelHeight;
+            var _ratio = (float)Camera.main.pixelWidth / Camera.main.pixelHeight;
             var _rectBack = new Rect(10, 30, 420 * _ratio - 10 - 10, 270);
             var _rectScroll = new Rect(_rectBack.x - 10, _rectBack.y - 10, _rectBack.width + 20f, _rectBack.height + 20f);
             GUI.Box(_rectScroll, string.Empty);
