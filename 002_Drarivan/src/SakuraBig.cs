@@ -137,8 +137,7 @@ public class SakuraBig : DecopartsManager
 				tmp.Add (RevisionTurn (actionPoint[p]));
 			}
 			routineParam.actionPoint = tmp;
-			// Exit point is passed as authored, not turn-adjusted.
-			routineParam.exitPoint = exitPoint;
+			routineParam.exitPoint = RevisionTurn(exitPoint);
 
 			return CreateParam(changeState,routineParam);
 
