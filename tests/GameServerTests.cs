@@ -48,4 +48,17 @@ public class GameServerTests
 		Assert.False(CookieManager.IsValidCookie("nyankopt=t%3A1" + path + later));
 		Assert.False(CookieManager.IsValidCookie("nyankopt=t%3A1; domain=game-host.example" + path + earlier));
 	}
+
+	[Fact]
+	public void ThePtCookieValueIsTheOneOfTheCookieLastSet()
+	{
+		string cookie = CookieManager.GetCookie();
+		CookieManager.SetCookie("nyankopt=first%3A1; domain=game-host.example; path=/");
+		string first = CookieManager.I.GetPtCookieValue();
+		CookieManager.SetCookie("nyankopt=second%3A2; domain=game-host.example; path=/");
+		string second = CookieManager.I.GetPtCookieValue();
+		CookieManager.SetCookie(cookie);
+		Assert.Equal("first%3A1", first);
+		Assert.Equal("second%3A2", second);
+	}
 }
