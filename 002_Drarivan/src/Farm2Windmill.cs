@@ -162,9 +162,9 @@ public class Farm2Windmill : DecopartsManager
 			}
 
 			var length = ((Vector2)(p - pos)).sqrMagnitude;
-			// Same rule as the other parts: the first free slot too far away ends the search.
+			// A free slot too far away is skipped.
 			if (length > 2f * 2f) {
-				break;
+				continue;
 			}
 
 			m_Used |= flag;
