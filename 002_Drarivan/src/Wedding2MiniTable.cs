@@ -190,10 +190,9 @@ public class Wedding2MiniTable : DecopartsManager
             // Only x and y count toward the distance; depth is ignored.
             Vector2 distanseDiff2 = new Vector2(distanseDiff.x, (entryPoint - charaP).y);
             float mag = distanseDiff2.sqrMagnitude;
-			// Uses break, not continue: the first free entry point out of range ends the search,
-			// even if a later one is within range.
+			// A free entry point out of range is skipped.
 			if (mag > 1.0f)
-				break;
+				continue;
 
 			m_Used |= useFlag;
 
