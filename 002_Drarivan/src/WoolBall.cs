@@ -192,9 +192,8 @@ public class WoolBall : DecopartsManager
             var dist = ((Vector2)(entryPoint - relativePos)).sqrMagnitude;
             if (4.0f < dist)
             {
-                // The first free entry point out of reach ends the search. Later points are not
-                // checked.
-                break;
+                // A free entry point out of reach is skipped.
+                continue;
             }
 
 			{
