@@ -159,11 +159,10 @@ public class MuseumDollHouse : DecopartsManager
 			}
 			float sqlen = ( new Vector2( ( point - pos ).x , ( point - pos ).y ) ).sqrMagnitude;
 			// 30 is a squared length, which is a reach of about 5.48 units. Points are tried in
-			// array order, and the first free point out of reach ends the search, so later points
-			// are never tried.
+			// array order, and a free point out of reach is skipped.
 			if( sqlen > 30 )
 			{
-				break;
+				continue;
 			}
 			m_Used |= flag;
 			RoutineParam param = new RoutineParam();
