@@ -122,11 +122,10 @@ public class MuseumStatue : DecopartsManager
 				continue;
 			}
 			float sqlen = ( new Vector2( ( point - pos ).x , ( point - pos ).y ) ).sqrMagnitude;
-			// 30 is a squared XY distance, about 5.48 units. The first free point out of reach in
-			// the shuffled order ends the search.
+			// 30 is a squared XY distance, about 5.48 units. A free point out of reach is skipped.
 			if( sqlen > 30 )
 			{
-				break;
+				continue;
 			}
 			m_Used |= flag;
 			RoutineParam param = new RoutineParam();
