@@ -102,10 +102,9 @@ public class ProductTofuMain : DecopartsManager {
 			// units on x/y.
 			dis = ((Vector2)( entryPoint - localPos )).sqrMagnitude;
 
-			// The search runs in array order and stops at the first free point out of reach, not
-			// only at a used one.
+			// The search runs in array order and skips a free point out of reach.
 			if( dis > 4f ){
-				break;
+				continue;
 			}
 
 			// The reservation holds until Finish clears this same useFlag.
