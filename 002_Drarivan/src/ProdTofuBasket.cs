@@ -106,12 +106,9 @@ public class ProdTofuBasket : DecopartsManager
 			float sqr;
 			vec2Uesdist = new Vector2(dist.x, dist.y);
 			sqr = vec2Uesdist.sqrMagnitude;
-			// A free point that is too far ends the search, so later points are never tried. A
-			// squared limit of 4 is 2 units.
+			// A free point that is too far is skipped. A squared limit of 4 is 2 units.
 			if( sqr > 4f ) {
-				// Points already taken are skipped before this check, so they never end the
-				// search.
-				break ;
+				continue ;
 			}
 
 			// 使用中にする.
