@@ -116,9 +116,8 @@ public class ProductCreamPafe : DecopartsManager
 
 			// 遠すぎる.
 			if( sqr > 4f ) {
-				// A free point that is too far ends the search, so later points are never tried. A
-				// squared limit of 4 is 2 units.
-				break;
+				// A free point that is too far is skipped. A squared limit of 4 is 2 units.
+				continue;
 			}
 
 			// 使用中にする.
