@@ -101,10 +101,9 @@ public class ProductSnapperMain : DecopartsManager {
 			// giving a reach of 2 units.
 			dis = ((Vector2)( entryPoint - localPos )).sqrMagnitude;
 
-			// Points are tried in array order. The first free point out of reach stops the search,
-			// so later points are never tried.
+			// Points are tried in array order. A free point out of reach is skipped.
 			if( dis > 4f ){
-				break;
+				continue;
 			}
 
 			// The slot is reserved before the routine starts. Finish must clear it with this same
