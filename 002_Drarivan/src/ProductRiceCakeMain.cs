@@ -101,10 +101,9 @@ public class ProductRiceCakeMain : DecopartsManager {
 			// giving a reach of 2 units.
 			dis = ((Vector2)( entryPoint - localPos )).sqrMagnitude;
 
-			// Points are tried in array order. The first free point that is out of reach ends the
-			// search, so later points are never tried.
+			// Points are tried in array order. A free point that is out of reach is skipped.
 			if( dis > 4f ){
-				break;
+				continue;
 			}
 
 			// The slot is reserved before the routine starts. Finish must later clear it with this
