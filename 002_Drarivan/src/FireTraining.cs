@@ -167,11 +167,10 @@ public class FireTraining : DecopartsManager
 			Vector2 vec2 = new Vector2(vec1.x, vec1.y);	
 			float length = vec2.sqrMagnitude;
 
-			// The first free entry out of range ends the scan, so later entries are not tried in
-			// this call.
+			// A free entry out of range is skipped.
 			if(length > 4.0F)
 			{
-				break;
+				continue;
 			}
 
 			// 入口使用
