@@ -420,9 +420,8 @@ public class ApparelNyankoBook : DecopartsManager{
 
             // 2m以内で探索
             if (pos_len > 11.0f){
-				// 11 is a squared distance, about 3.3 units. Break rather than continue, so the
-				// first free slot out of range ends the search even if a later slot is nearer.
-				break;
+				// 11 is a squared distance, about 3.3 units. A free slot out of range is skipped.
+				continue;
 			}
 			
 			m_Used |= flag;
