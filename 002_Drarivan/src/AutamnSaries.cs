@@ -80,6 +80,7 @@ public class AutamnSaries : DecopartsManager
 
 	// SAURY
 	private int m_EnteringCount = 0;
+	private int used = 0;
 	[SerializeField]
 	private float fadeTime = 2.0f;
 	public Color transparent = new Color(1.0f, 1.0f, 1.0f, 0.0f);
@@ -111,8 +112,7 @@ public class AutamnSaries : DecopartsManager
 	}
 
 	/// <summary>
-	/// Occupancy here is a plain count. No per-entry bits are kept, so every entry point reports
-	/// the same busy state.
+	/// Busy state here follows the count, so every entry point reports the same busy state.
 	/// </summary>
 	public override bool IsBusy()
 	{
@@ -132,11 +132,13 @@ public class AutamnSaries : DecopartsManager
 	}
 
 	/// <summary>
-	/// pIndex is not read. Each call releases one occupant, and the count never drops below zero.
+	/// pIndex is the useFlag bit. Each call releases one occupant, and the count never drops below
+	/// zero.
 	/// </summary>
 	public void Finish( int pIndex )
 	{
 		Playing = false;
+		used &= ~pIndex;
 
 		if ( m_EnteringCount > 0 )
 		{
@@ -295,11 +297,16 @@ public class AutamnSaries : DecopartsManager
 			return null;
 		}
 
-		// The loop only tests whether the character is near some entry point within capacity. The
-		// data handed out comes from slot m_EnteringCount, the next free slot in order of entry.
+		// The data handed out comes from the matched free entry i, whose use bit stays set until
+		// Finish.
 		Vector3 charaPos = chara.transform.localPosition - this.transform.localPosition;
 		for (int i = 0; i < m_MaxEnteringCount; ++i)
 		{
+			int useFlag = 1 << i;
+			if ((useFlag & used) != 0)
+			{
+				continue;
+			}
 			Vector3 thresholdPoint = RevisionTurn(m_EntryPoint[i]);
 			if ((thresholdPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
@@ -307,19 +314,21 @@ public class AutamnSaries : DecopartsManager
 			}
 
 			RoutineParam param = new RoutineParam();
-			param.entryPoint = RevisionTurn(m_EntryPoint[m_EnteringCount]);
-			param.stayPoint = RevisionTurn(m_StayPoint[m_EnteringCount]);
-			param.middlePoint = RevisionTurn(m_MiddlePoint[m_EnteringCount]);
-			param.sitOffset = RevisionTurn(m_SitOffset[m_EnteringCount]);
-			param.type = m_Types[m_EnteringCount];
+			param.entryPoint = RevisionTurn(m_EntryPoint[i]);
+			param.stayPoint = RevisionTurn(m_StayPoint[i]);
+			param.middlePoint = RevisionTurn(m_MiddlePoint[i]);
+			param.sitOffset = RevisionTurn(m_SitOffset[i]);
+			param.type = m_Types[i];
 			param.stayAnimTime = m_StayAnimTime;
 			param.minTime = m_MinTime;
 			param.maxTime = m_MaxTime;
-			param.index = m_EnteringCount;
-			param.thresholdPointReachTime = m_ThresholdPointReachTime[m_EnteringCount];
-			param.stayPointReachTime = m_StayPointReachTime[m_EnteringCount];
+			param.index = i;
+			param.useFlag = useFlag;
+			used |= useFlag;
+			param.thresholdPointReachTime = m_ThresholdPointReachTime[i];
+			param.stayPointReachTime = m_StayPointReachTime[i];
 
-			// No useFlag is set for this piece. Release is done by count through Finish.
+			// Release is done through Finish, by the use bit and by count.
 			m_EnteringCount++;
 			
 			return CreateParam(changeState, param);
