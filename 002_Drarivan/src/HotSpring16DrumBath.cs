@@ -205,9 +205,7 @@ public class HotSpring16DrumBath : DecopartsManager
             //近くのEntryPointがないので飛ばす
             if (dist > 4.0f)
             {
-                // The search stops at the first free entry point that is out of range. Free points
-                // after it are never tried.
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
