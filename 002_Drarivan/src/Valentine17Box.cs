@@ -230,12 +230,10 @@ public class Valentine17Box : DecopartsManager
 			// ヒット範囲検索
 			float sqrLength = Vector2.SqrMagnitude( nearPoint - localPos );
 
-			// ２ｍ以上離れてたらnullにして返す
+			// ２ｍ以上離れてたら飛ばす
 			if( sqrLength > ( 2 * 2 ) )
 			{
-				// break, not continue: the first free entry farther than 2 units (squared 4) ends
-				// the search, and later entries are never checked.
-				break;
+				continue;
 			}
 
 			// 使用口を増やした場合は、入口との判定を併せて行う
