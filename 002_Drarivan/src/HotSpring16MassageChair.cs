@@ -134,9 +134,7 @@ public class HotSpring16MassageChair : DecopartsManager
 			//近くのEntryPointがないので飛ばす
 			if(dist > 1.0f)
 			{
-				// The loop ends at the first free entry point that is out of range, so free points
-				// after it are skipped.
-				break;
+				continue;
 			}
 						
 			m_Used |= useFlag;
