@@ -219,7 +219,7 @@ public class DecoHouse4 : DecopartsManager	{
 	protected override DecopartsManager.Param IsUsable(Character chara)
 	{
 		Vector3 chara2dist = chara.transform.localPosition - transform.localPosition;
-		// Takes the first free entry point in order. routeParam must have at least as many entries
+		// Takes the first free entry point in reach. routeParam must have at least as many entries
 		// as entryPoints.
 		for( int i = 0; i < entryPoints.Length; i++ )
 		{
@@ -234,10 +234,9 @@ public class DecoHouse4 : DecopartsManager	{
 
 			float sla_f;
 			sla_f = ((Vector2)(entryPoint - chara2dist)).sqrMagnitude;
-			// break rather than continue: the scan stops at the first free entry point that is
-			// more than 2 units away in XY, so later entry points are not tried even if closer.
+			// A free entry point more than 2 units away in XY is skipped.
 			if( sla_f > 2f * 2f ) {
-				break;
+				continue;
 			}
 
 			m_Used |= useFlag;
