@@ -161,8 +161,6 @@ public class Farm2Sheep : DecopartsManager
 		
 		// 開始場所を上から順に探す
 		int max = entryPoints.Length;
-		// The loop stops at the first free entry point that is out of range instead of going on to
-		// later ones, so the order of entryPoints decides which points can ever be reached.
 		for( int i=0; i<max; i++ ){
 			int index = i;
 			Vector3 ep = RevisionTurn(this.entryPoints[index]);
@@ -176,7 +174,7 @@ public class Farm2Sheep : DecopartsManager
 			Vector3 diff = ep - pos;
 			float dis = new Vector2( diff.x, diff.y ).sqrMagnitude;
 			if( dis > 4.0f ){
-				break;
+				continue;
 			}
 			
 			// イベント開始
