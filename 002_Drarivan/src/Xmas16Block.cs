@@ -123,7 +123,7 @@ public class Xmas16Block : DecopartsManager
             // before returning, so a later character skips this entry.
             if(range > 4.0f)
             {
-                break;
+                continue;
             }
 
             //! 初期設定
