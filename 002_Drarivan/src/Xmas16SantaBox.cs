@@ -195,7 +195,7 @@ public class Xmas16SantaBox : DecopartsManager
             // returning.
             if(range > 4.0f)
             {
-                break;
+                continue;
             }
 
             //! 初期設定
