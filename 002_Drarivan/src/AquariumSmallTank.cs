@@ -160,9 +160,7 @@ public class AquariumSmallTank : DecopartsManager
 		    //	遠すぎる
 		    if( distance > 2.0f * 2.0f )
 		    {
-		    	// The first free spot in shuffled order decides; a far one ends the search instead
-		    	// of trying another.
-		    	return	null;
+		    	continue;
 		    }
 
 			m_Used |= flag;
