@@ -174,8 +174,7 @@ public class StatueLook : DecopartsManager
 			}
 			else
 			{
-				// 距離順になってるので、ちかくなきゃ残りのチェックはしない
-				break;
+				continue;
 			}
 		}
 		
