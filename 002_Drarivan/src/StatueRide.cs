@@ -158,8 +158,7 @@ public class StatueRide : DecopartsManager
 			}
 			else
 			{
-				// 距離順になってるので、ちかくなきゃ残りのチェックはしない
-				break;
+				continue;
 			}
 		}
 		
