@@ -171,8 +171,7 @@ public class StatueSit : DecopartsManager
 			}
 			else
 			{
-				// 距離順になってるので、ちかくなきゃ残りのチェックはしない
-				break;
+				continue;
 			}
 		}
 		
