@@ -186,8 +186,7 @@ public class StatueTouch : DecopartsManager
 			}
 			else
 			{
-				// 距離順になってるので、ちかくなきゃ残りのチェックはしない
-				break;
+				continue;
 			}
 		}
 		
