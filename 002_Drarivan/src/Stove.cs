@@ -182,8 +182,7 @@ public class Stove : DecopartsManager
 			}
 			else
 			{
-				// 近くなければ残りのチェックはしない
-				break;
+				continue;
 			}
 		}
 		
