@@ -171,8 +171,6 @@ public class Farm2Marmot : DecopartsManager
 
 			// エリア内判定
 			float sqrMag = (new Vector2((entryPoint - baseLocalPosition).x, (entryPoint - baseLocalPosition).y)).sqrMagnitude;
-			// Only the first free entry point is tested. If the visitor is out of reach of it, the
-			// search stops without trying later ones.
 			if (sqrMag <= 4.0f) {
 				// The entry point is marked taken now, before the character's routine runs, so a
 				// second visitor can't claim it.
@@ -191,7 +189,7 @@ public class Farm2Marmot : DecopartsManager
 				}
 				return CreateParam(CharacterState.Decoparts_Farm2Marmot, rp);
 			} else {
-				break;
+				continue;
 			}
 		}
 		return null;
