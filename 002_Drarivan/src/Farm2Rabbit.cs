@@ -143,8 +143,6 @@ public class Farm2Rabbit : DecopartsManager
 
 			// エリア内判定
 			float sqrMag = (new Vector2((entryPoint - baseLocalPosition).x, (entryPoint - baseLocalPosition).y)).sqrMagnitude;
-			// Only the first free entry point is tested. If the visitor is out of reach of it, the
-			// search stops without trying later ones.
 			if (sqrMag <= 4.0f) {
 				// The entry point is marked taken before the character's routine runs, so a second
 				// visitor can't claim it.
@@ -163,7 +161,7 @@ public class Farm2Rabbit : DecopartsManager
 				}
 				return CreateParam(CharacterState.Decoparts_Farm2Rabbit, rp);
 			} else {
-				break;
+				continue;
 			}
 		}
 		return null;
