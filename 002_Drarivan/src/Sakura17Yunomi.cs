@@ -170,9 +170,7 @@ public class Sakura17Yunomi : DecopartsManager
 				float d = new Vector2(diff.x, diff.y).sqrMagnitude;
 				if(d > 4f)
 				{
-					// Leaves the loop instead of skipping, so a far first free point stops later
-					// points from being checked.
-					break;
+					continue;
 				}
 			}
 			// Claim the slot before building the route, so the next call sees it as used.
