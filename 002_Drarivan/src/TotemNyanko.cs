@@ -330,10 +330,6 @@ public class TotemNyanko : DecopartsManager
 
                 return CreateParam(CharacterState.Decoparts_TotemNyanko, routineParam);
             }
-
-            // Only the first free entry point is tested; if the character is not near it, the
-            // later ones are never checked.
-            break;
         }
 
         return null;
