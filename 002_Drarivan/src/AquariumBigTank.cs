@@ -247,9 +247,7 @@ public class AquariumBigTank : DecopartsManager
 			//	遠すぎる
 			if( distance > 2.0f * 2.0f )
 			{
-				// The first free spot in shuffled order decides: if it is too far, no other spot
-				// is tried.
-				return	null;
+				continue;
 			}
 			
 			m_Used |= flag;
