@@ -185,9 +185,9 @@ public class DecoHouse5 : DecopartsManager {
       Vector2  vecDiffXY = new Vector2(vecDiff.x, (entryPoint - charPos).y);
       float    sqrtDist = vecDiffXY.sqrMagnitude;
       // Squared XY distance; 4 means a radius of 2 units, e.g. an offset of (1.5, 1.5) gives 4.5
-      // and is rejected.
+      // and is skipped.
       if ( sqrtDist > 4f ) {
-        return null;
+        continue;
       }
 
       // The bit is set before the param is built, so a later query in the same frame picks the
