@@ -347,7 +347,7 @@ public class FunassyiStage : DecopartsManager
 	public GameObject SetActiveMicstand(Performer performer)
 	{
 		int index = performer.index;
-		if (micstands.Length <= index || nowPerformance.micstandEnable.Length <= index) return null;
+		if (micstands.Length <= index || (nowPerformance != null && nowPerformance.micstandEnable.Length <= index)) return null;
 		var micstand = micstands[index];
 
 		bool enable = nowPerformance != null && nowPerformance.micstandEnable[index];
@@ -990,7 +990,7 @@ public class FunassyiStage : DecopartsManager
 			}
 
 			// 空いているパフォーマー待機場所ある時
-			chara = visitorList.Select(visitor => visitor.chara).ToArray();
+			chara = visitorList.Select(visitor => visitor.chara).Take(nextPerformance.startPoint.Length - performers.Count).ToArray();
 			if (chara.Length <= 0) return;
 		}
 

@@ -123,6 +123,7 @@ public class HotSpring16HotWater : DecopartsManager
     public void Finish(int useFlag, Character chara, int index)
     {
         m_Used &= ~useFlag;
+        m_UsedReady &= ~useFlag;
 
         if (m_CharaList.Contains(chara) == true)
         {
@@ -161,7 +162,7 @@ public class HotSpring16HotWater : DecopartsManager
             //近くのEntryPointがないので飛ばす
             if (dist > 4.0f)
             {
-                break;
+                continue;
             }
 
             m_Used |= useFlag;
