@@ -278,6 +278,7 @@ public class HouseWithWindow : DecopartsManager
 			// The slot is reserved before returning, so a second character asking on the same
 			// frame gets the next free slot. Finish clears it with the same mask.
 			m_UseMask |= routine.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(CharacterState.Decoparts_HouseWithWindow, routine);
 		}
