@@ -250,6 +250,7 @@ public class HouseWithWindow2 : DecopartsManager {
 
 			// The bit is claimed before returning. Only Finish with the same mask frees it.
 			m_UseMask |= routineParams.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(CharacterState.Decoparts_HouseWithWindow2, routineParams);
 
