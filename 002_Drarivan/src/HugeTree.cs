@@ -180,8 +180,8 @@ public class HugeTree : DecopartsManager
 			}
 			routineParam.actionPoint = actionPointRevision;
 
-			// The exit point is passed as stored, without RevisionTurn.
-			routineParam.exitPoint = exitPoint;
+			// 出口ポイントを左右に応じて反転処理
+			routineParam.exitPoint = RevisionTurn(exitPoint);
 			enteringCount++;
 			
 			return	CreateParam(CharacterState.Decoparts_HugeTree, routineParam);
