@@ -60,6 +60,8 @@ public class HydrangeaTemple : DecopartsManager
 	/// </summary>
 	private int enteringCount; // 入るロジックがあるためAllBusyを計算するデコパーツ.
 
+	private float nextRainTime;
+
 	public override Vector3[] GetEntryPoints()
 	{
 		List<Vector3>	temp = new List<Vector3>();
@@ -137,7 +139,12 @@ public class HydrangeaTemple : DecopartsManager
 		{
 			return;
 		}
-		// One new coroutine starts on every busy frame. Each one spawns a single line and drop
+		if (Time.time < nextRainTime)
+		{
+			return;
+		}
+		nextRainTime = Time.time + m_RainDropInterval;
+		// One new coroutine starts every m_RainDropInterval while busy. Each one spawns a single line and drop
 		// after m_RainDropInterval.
 		StartCoroutine(CreateRainDrop());
 	}
