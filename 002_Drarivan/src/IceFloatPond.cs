@@ -111,10 +111,10 @@ public class IceFloatPond : DecopartsManager
 		// index & 31 keeps the shift inside the int's 32 bits. For indices 0 to 31 this clears
 		// exactly bit index.
 		m_used &= ~(1 << (index & 31));
-		if(m_used == 0)
+		if(m_used == 0 && index < m_floatIce.Length)
 		{
-			// The ice snaps back to rest only once no entry is in use. index must be valid for
-			// m_floatIce here, because this method has no range test.
+			// The ice snaps back to rest only once no entry is in use. Indices past the last
+			// floating ice are ignored, as in ReqFloatIce.
 			m_floatIce[index].localPosition = new Vector3(0, 0, m_floatIce[index].localPosition.z);
 		}
 	}
