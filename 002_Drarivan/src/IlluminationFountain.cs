@@ -322,6 +322,14 @@ public class IlluminationFountain : DecopartsManager
 			i.Reset();
 			i.gameObject.SetActive(false);
 		}
+		foreach(var i in m_Parts.curtainSubSprites)
+		{
+			i.color = Color.clear;
+		}
+		foreach(var i in m_Parts.curtainMainSprites)
+		{
+			i.color = Color.clear;
+		}
 		m_Parts.bigFountainCurtainAnime.Stop();
 
 		m_Parts.nyanko.Stop();
