@@ -251,13 +251,43 @@ public static class ItemGetCountEventUtil
 						}));
 					}
 				}
-				// Counts are cleared only after a successful response, so items collected while
-				// the request is in flight are zeroed too if their event appears in the response.
+				// Counts are cleared only after a successful response; items collected while
+				// the request is in flight are added back after the reset.
+				ItemGetCountEventSaveModel storedCountData = ItemGetCountEventUtil.GetSendCountData();
 				ItemGetCountEventUtil.ResetCount(result);
+				ItemGetCountEventUtil.AddUnsentCount(storedCountData, sendCountData, result);
 			}, delegate
 			{
 				UnityEngine.Debug.Log("Failed request of GetCountEventModel");
 			});
+		}
+	}
+	private static void AddUnsentCount(ItemGetCountEventSaveModel stored, ItemGetCountEventSaveModel sent, ItemGetCountEventRecvModel serverResult)
+	{
+		if (serverResult == null || serverResult.recevedList == null)
+		{
+			return;
+		}
+		foreach (ItemGetCountEventSaveModel.ItemGetCountEventSave now in stored.ItemGetCountEventList)
+		{
+			int eventId = now.eid;
+			if (!serverResult.recevedList.Exists((ItemGetCountEventRecvModel.RecvDetailModel r) => int.Parse(r.eventId) == eventId))
+			{
+				continue;
+			}
+			int sentCount = 0;
+			foreach (ItemGetCountEventSaveModel.ItemGetCountEventSave s in sent.ItemGetCountEventList)
+			{
+				if (s.eid == eventId)
+				{
+					sentCount = s.c;
+					break;
+				}
+			}
+			if (sentCount < now.c)
+			{
+				ItemGetCountEventUtil.AddEventCount(eventId, now.c - sentCount);
+			}
 		}
 	}
 	private static void ResetCount(ItemGetCountEventRecvModel serverResult)
