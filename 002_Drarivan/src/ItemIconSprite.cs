@@ -248,7 +248,7 @@ public class ItemIconSprite : MonoBehaviour {
         this.Type = type;
         if (this.Type != ItemList.NONE)
         {
-            this._SetSpriteImage(type);
+            this._SetSpriteImage2(type);
         }
         this._SetSpriteScale(iconScale);
         if (this.option != null)
