@@ -86,9 +86,11 @@ public class JapaneseCastle : DecopartsManager
 	public void Finish(int useMask)
 	{
 		m_UseMask &= ~useMask;
-		// Every release lowers the entering count, roof riders included, even though only entry
-		// points 0 and 1 raise it.
-		m_EnteringCount--;
+		// Only a release of entry points 0 or 1 lowers the entering count, since only they raise it.
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0)
+		{
+			m_EnteringCount--;
+		}
 		// The light and smoke go off only once the entering count reaches zero, so one leaver does
 		// not darken the room for another still inside.
 		SetLight(false);
@@ -338,12 +340,12 @@ public class JapaneseCastle : DecopartsManager
 			doorAnimationName += DOOR_TURN;
 		}
 
-		// The door opens only if it is not already moving, and only then is the open count raised.
+		// The door opens only if it is not already moving; the open count is raised for every request.
+		m_OpenDoorRequestCount++;
 		if (!m_OpenDoorAnimation.isPlaying)
 		{
 			// ドア開け
 			m_OpenDoorAnimation.Play(doorAnimationName);
-			m_OpenDoorRequestCount++;
 			yield return null;
 		}
 		while (m_OpenDoorAnimation.IsPlaying(doorAnimationName))
