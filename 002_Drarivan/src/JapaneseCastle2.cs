@@ -142,7 +142,9 @@ public class JapaneseCastle2 : DecopartsManager
 	public void Finish(int useMask)
 	{
 		m_UseMask &= ~useMask;
-		m_EnteringCount--;
+		if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0) {
+			m_EnteringCount--;
+		}
 
 		SetLight(false);
 
