@@ -38,7 +38,7 @@ public class JumpToSit : DecopartsManager
 
 	// ルートパラメータ
 	[System.Serializable]
-	public class RoutineParam
+	public class RoutineParam : System.ICloneable
 	{
 		// 到着場所
 		public	Vector3		entryPoint;
@@ -78,6 +78,11 @@ public class JumpToSit : DecopartsManager
 				clone[i] = (Route)routes[i].Clone();
 			}
 			return clone;
+		}
+
+		public object Clone()
+		{
+			return this.MemberwiseClone();
 		}
 	};
 
@@ -163,7 +168,7 @@ public class JumpToSit : DecopartsManager
 			used |= bit;
 
 			// ルートを渡す
-			RoutineParam retval_param = m_Param[0];
+			RoutineParam retval_param = (RoutineParam)m_Param[0].Clone();
 
 			retval_param.entryPoint		= RevisionTurn(retval_param.entryPoint);
 			retval_param.actionPoint	= RevisionTurn(retval_param.actionPoint);
