@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using Drarivan;
 
 //位置情報管理クラス
@@ -128,15 +129,21 @@ public class LocationManager : Singleton<LocationManager>
     /// </summary>
     /// <param name="jsonString"></param>
     public void LocationChanged(string jsonString) {
-        // double.Parse uses the current culture and throws on a malformed lat or lon. If it
-        // throws, the status stays ACQUIRING until the timeout.
+        // lat and lon are parsed with the invariant culture. If either is missing or malformed,
+        // the status is set to FAILED.
         if (jsonString == null) {
             return;
         }
         LocationDataModel model = JSONSerializer.Deserialize<LocationDataModel>(jsonString);
 
-        double lat = double.Parse(model.lat);
-        double lon = double.Parse(model.lon);
+        double lat;
+        double lon;
+        if (model == null
+            || !double.TryParse(model.lat, NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
+            || !double.TryParse(model.lon, NumberStyles.Float, CultureInfo.InvariantCulture, out lon)) {
+            Singleton<LocationManager>.I.CurrentStatus = STATUS.FAILED;
+            return;
+        }
 
         // This writes through the singleton because the native side may call back on a different
         // instance than the one running the coroutine.
