@@ -116,7 +116,7 @@ public class MerryGoroundHorse : MonoBehaviour
             // Caching the index skips reloading when the angle maps to the same sprite.
             // int.MinValue from Awake forces the first load, and names missing from the atlas
             // (index below 0) hide that part.
-            if (this.currentIndeies[i] == index)
+            if ((this.currentIndeies[i] == index) && (sprite.scale == scale))
             {
                 continue;
             }
