@@ -296,7 +296,7 @@ public class MissionController
 
   public List<MissionModel> GetMissionList(MissionModel.Category type)
   {
-    if (!ValidateData() && Load())
+    if (!ValidateData() && !Load())
       return (List<MissionModel>) null;
     if (m_missionList == null)
       return new List<MissionModel>();
@@ -324,21 +324,21 @@ public class MissionController
 
   public int GetLevel()
   {
-    if (!ValidateData() && Load())
+    if (!ValidateData() && !Load())
       return 1;
     return titleLevel;
   }
 
   public string GetTitle()
   {
-    if (!ValidateData() && Load())
+    if (!ValidateData() && !Load())
       return string.Empty;
     return title;
   }
 
   public long GetNextCount()
   {
-    if (!ValidateData() && Load())
+    if (!ValidateData() && !Load())
       return 0L;
     return nextCount;
   }
@@ -595,9 +595,9 @@ public class MissionController
   {
     if (!ValidateData() && !Load())
       return;
-    // Where is lazy, so updates is re-evaluated in the success callback; a mission marked updated
-    // between the request and the reply is also cleared there.
-    IEnumerable<MissionModel> updates = m_missionList.Where(x => x.updated);
+    // The updated missions are copied into a list, so only the missions sent are cleared in the
+    // success callback.
+    IEnumerable<MissionModel> updates = m_missionList.Where(x => x.updated).ToList();
     if (updates.Count() <= 0)
       return;
     Bits missionFlags = FacilityUtil.CountFacilityBits();
