@@ -34,6 +34,7 @@ public class MoleAnimationManager : TransientObjectManager {
     float               m_BigMoleLimit = 5f;
     public TextMeshHelper m_Counter = null;
     int                 m_TouchCount = 0;
+    int                 m_PendingSeeds = 0;
 
 	//-------------------------------------------
 	void Start()
@@ -317,7 +318,7 @@ public class MoleAnimationManager : TransientObjectManager {
             }
         }
         // Waits while ExpStar clones are still children so they are not destroyed with the mole;
-        // after 5 s the count stays 0 and the loop ends.
+        // after 5 s the count stays 0 and the loop ends once pending seed drops are done.
         while (true)
         {
             int childNum = 0;
@@ -337,7 +338,11 @@ public class MoleAnimationManager : TransientObjectManager {
             }
             if(childNum == 0)
             {
-                break;
+                if (m_PendingSeeds == 0)
+                {
+                    break;
+                }
+                yield return null;
             }
         }
 
@@ -349,15 +354,18 @@ public class MoleAnimationManager : TransientObjectManager {
     /// </summary>
     IEnumerator _DropItems(List<Pair<ItemList, int>> seeds)
     {
+        m_PendingSeeds++;
         foreach (var seed in seeds)
         {
             StartCoroutine(_AutoGetSeedAnimation(seed));
             yield return new WaitForSeconds(0.3f);
         }
+        m_PendingSeeds--;
     }
 
     IEnumerator _AutoGetSeedAnimation(Pair<ItemList, int> seed)
     {
+        m_PendingSeeds++;
         // Creates one seed object per unit, each set to quantity 1, 0.2 s apart.
         for (int i = 0; i < seed.Value; i++)
         {
@@ -375,5 +383,6 @@ public class MoleAnimationManager : TransientObjectManager {
             seedObj.StartToShutterAnimation(seed);
             yield return new WaitForSeconds(.2f);
         }
+        m_PendingSeeds--;
     }
 }
