@@ -144,7 +144,7 @@ public class Moon16Ornament : DecopartsManager
             param.useFlag = useFlag;
             param.entryPoint = TransformPoint(entryPoints[index]);
             // Every participant gets the same sit point.
-            param.sitPoint = TransformPoint(RevisionTurn(sitPoint));
+            param.sitPoint = TransformPoint(sitPoint);
 
             if (!m_CharaList.Contains(chara))
             {
