@@ -336,16 +336,14 @@ public class Moon16Rabbit : DecopartsManager
     {
         // うさぎアニメーションを再生しておく
         AnimeReset();
-        if (hide)
+        bool visible = !hide && this.m_NowState != this.LEVEL4;
+        if (m_RabbitDangoAnime != null)
         {
-            if (m_RabbitDangoAnime != null)
-            {
-                m_RabbitDangoAnime.gameObject.SetActive(false);
-            }
-            if (m_RabbitUsuAnime != null)
-            {
-                m_RabbitUsuAnime.gameObject.SetActive(false);
-            }
+            m_RabbitDangoAnime.gameObject.SetActive(visible);
+        }
+        if (m_RabbitUsuAnime != null)
+        {
+            m_RabbitUsuAnime.gameObject.SetActive(visible);
         }
 
     }
