@@ -272,13 +272,13 @@ public class MultipleSlide : DecopartsManager
 
 			// 他のキャラと衝突ないように、1キャラ1キャラ少しずつずらしてある
 			_NormalizePositions(param.goLandingPoints);
-			_NormalizePositions(param.landingPoint);
+			param.landingPoint = TransformPoint(param.landingPoint + baseOffset * m_UseCount);
 			_NormalizePositions(param.goTop3Points);
-			_NormalizePositions(param.top3Point);
+			param.top3Point = TransformPoint(param.top3Point + baseOffset * m_UseCount);
 			_NormalizePositions(param.goTop2Points);
-			_NormalizePositions(param.top2Point);
+			param.top2Point = TransformPoint(param.top2Point + baseOffset * m_UseCount);
 			_NormalizePositions(param.goTop1Points);
-			_NormalizePositions(param.top1Point);
+			param.top1Point = TransformPoint(param.top1Point + baseOffset * m_UseCount);
 
 			// ToArray copies only the references, so writing p through this array changes the
 			// Route objects held in param.slidingPoints.
@@ -314,7 +314,6 @@ public class MultipleSlide : DecopartsManager
 
     private void _NormalizePositions(Vector3 pos)
     {
-		// Vector3 is a struct. The assignment changes only this local copy.
 		pos = TransformPoint(
 		pos + baseOffset * m_UseCount // 他のキャラと衝突ないように、1キャラ1キャラ少しずつずらしてある
 		);
