@@ -597,9 +597,9 @@ public class MuseumDollHouse : DecopartsManager
 		else
 		{
 			System.Array.Resize( ref array , array.Length + stairPoints.Length );
-			// Copies from the front forward. This is correct only because the destination lies at
-			// or after the source, and it leaves stale copies that the stair loop then overwrites.
-			for( int i = 0 ; i < len ; i++ )
+			// Copies from the end backward so the shift does not overwrite elements that have not
+			// been moved yet, and it leaves stale copies that the stair loop then overwrites.
+			for( int i = len - 1 ; i >= 0 ; i-- )
 			{
 				array[array.Length - len + i] = array[i];
 			}
@@ -756,6 +756,7 @@ public class MuseumDollHouse : DecopartsManager
 			if( nowParam.floor == 1 )
 			{
 				revers2 = true;
+				revers = true;
 			}
 			if( nowParam.floor == 2 )
 			{
