@@ -87,6 +87,9 @@ public class ObjectAnimationManager : MonoBehaviour {
 			return;
 		}
 
+		if (beforeAnimeInfoList != infoList) {
+			_Reset();
+		}
 		int frameIndex = spriteAnimation.GetCurFrameIndex ();
 		foreach (AnimeInfo info in infoList) {
 			ObjectAnimationClip.Frame frame = info.clip.GetFrame (frameIndex);
