@@ -44,9 +44,9 @@ public class OrderAddMoneyBase : MonoBehaviour
                 break;
             }
 
-            // Yielding a float waits one frame only, so the 20 steps take 20 frames, not time
+            // Each step waits addTime seconds, so the 20 steps take time
             // seconds.
-            yield return addTime;
+            yield return new WaitForSeconds(addTime);
         }
         // The final value is written exactly, since the loop exits before reaching ratio 1.
         text.SetText(Util.Number2StringComma((long)endPoint));
