@@ -231,13 +231,11 @@ public class OrderLineDialogBase : MonoBehaviour
 				component.SetOffset(Vector2.zero);
 				transform.FindChild("Item_Coin").gameObject.SetActive(value: false);
 				int eventId = GameController.sInstance.m_ItemList.Param[(int)itemList].EventId;
-				// Event items get the event label colour. The label itself is then hidden, leaving
-				// only its "Item" child visible.
+				// Event items get the event label colour, with the "Item" child shown on the label.
 				if (0 < eventId)
 				{
 					transform.GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
 					component.SetScale(new Vector2(57f, 57f));
-					transform.gameObject.SetActive(value: false);
 					transform2.gameObject.SetActive(value: true);
 				}
 				else if (i == 0)
