@@ -18,6 +18,10 @@ public class OrderListCSVModel
 	/// </summary>
 	public void SetServerParameters(ServerParameterModel param = null, bool boot = false)
 	{
+		if (param == null)
+		{
+			return;
+		}
 		ORDER_LISTPARTS = param.ORDER_LISTPARTS;
 		if (ORDER_LISTPARTS != null)
 		{
