@@ -194,9 +194,9 @@ public class OrderShopPositionManager : MonoBehaviour {
 				m_Cat.gameObject.SetActive(true);
 			}
 
-            // Levels above MAX_LEVEL stop before any table lookup, leaving the layout partly set
+            // Levels at or above MAX_LEVEL stop before any table lookup, leaving the layout partly set
             // up.
-            if (MAX_LEVEL < m_ShopLevel) {
+            if (MAX_LEVEL <= m_ShopLevel) {
 				Debug.LogWarning("Invalid shop level. " + m_ShopLevel);
 				return;
 			}
