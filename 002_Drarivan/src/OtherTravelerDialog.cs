@@ -74,8 +74,10 @@ public class OtherTravelerDialog : DialogBase {
 					}
 					else {
 						// With no reward there is no delayed step, so the icon is re-enabled here.
-						// m_canClose is not reset on this path.
+						// m_canClose is also reset and the particle stopped on this path.
 						m_likeIconCollider.enabled = true;
+						m_canClose = true;
+						m_particle.gameObject.SetActive(false);
 					}
 
 					m_target.SetStateParam((object) CharacterState_GotoUI.ActionType.Good);
