@@ -213,6 +213,10 @@ public class PaintsSofa : DecopartsManager {
 				continue;
 			}
 
+			if(i >= sitPoints.Length) {
+				continue;
+			}
+
 			// 使用フラグ設定
 			used |= flag;
 
