@@ -814,12 +814,8 @@ public class PlayerController : MonoBehaviour
                 {
                     int overcount = Mathf.Max(0, maxcount - sInstance.m_ItemCount[(int)addItemKind]);
                     AddItemCount(ItemList.PUZZLE_EXCHANGE_PIECE, addItemCount - overcount);
-                    // When some room is left, addItemCount is not reduced to the room, so the full
-                    // amount is still added below. Only a full stock drops the addition to 0.
-                    if (overcount <= 0)
-                    {
-                        addItemCount = 0;
-                    }
+                    // Only the remaining room is added below; a full stock drops the addition to 0.
+                    addItemCount = overcount;
                 }
 
             }
