@@ -289,8 +289,8 @@ public class PoolBigBucket : DecopartsManager
 	//-------------------------------------------------
 	public CharacterState_Decoparts_PoolBigBucket.TargetState GetTargetState( int index )
 	{
-		// Always reads the first target and ignores index; throws when no target is registered.
-		return m_TargetCharacters[0].m_TargetState;
+		// Reads the target at index; throws when index is out of range.
+		return m_TargetCharacters[index].m_TargetState;
 	}
 
 	//-------------------------------------------------
