@@ -493,9 +493,9 @@ public class PresentBoxDialog : DialogBase
 			m_EmptyText.gameObject.SetActive((presentList.Count <= 0));
 			PlayerController.I.HasPresent = (presentList.Count > 0);
 			UIWindowInGameSceneSwitcher.I.UpdateWindowType(WindowType.DEFAULT);
-			// The divisor is the slot count plus one, e.g. 9 presents with 4 slots gives
-			// floor(9/5) = 1, so pages 0 and 1.
-			m_MaxPageNum = Mathf.FloorToInt((float)(presentList.Count) / (float)(m_ButtonList.Length + 1));
+			// The last page index is (count - 1) divided by the slot count, e.g. 9 presents with
+			// 4 slots gives 8/4 = 2, so pages 0 to 2.
+			m_MaxPageNum = (presentList.Count - 1) / m_ButtonList.Length;
 			
 			m_PageText.SetText(GameString.GetString("PAGE") + " " + (m_NowPageNum + 1));
 		}
