@@ -387,7 +387,7 @@ public class PutAwayModeController : MonoBehaviour {
             for (int i = 0; i < responeInOneFrame; i++) {
                 var info = m_Info.Pop();
                 // Keeps the last restored object to aim the camera; if the last Respone returns
-                // null, the camera move below fails.
+                // null, the camera move below is skipped.
                 objectManager = Respone(info);
             }
 
@@ -397,7 +397,9 @@ public class PutAwayModeController : MonoBehaviour {
         } while (isAll && 0 < m_Info.Count);
 
         // The 2-unit upward offset frames the restored object on screen.
-        GameCamera.MoveHighSpeed(objectManager.transform.localPosition + new Vector3(0f, 2f, 0f));
+        if (objectManager != null) {
+            GameCamera.MoveHighSpeed(objectManager.transform.localPosition + new Vector3(0f, 2f, 0f));
+        }
 
         // ライン演出の整理
         GameController.sInstance.m_ConnectDecoPart.AllDecoPartCheck();
