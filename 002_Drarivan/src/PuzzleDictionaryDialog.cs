@@ -350,9 +350,9 @@ public class PuzzleDictionaryDialog : DialogBase
 
 	IEnumerator CreateDictionary()
 	{
-		// Integer division: 7 puzzles give 2 columns. At least one column, so the scroll limit is
+		// Rounded up: 7 puzzles give 3 columns. At least one column, so the scroll limit is
 		// never negative.
-		int maxColumn = Mathf.Max(1, m_manager.GetUnlockedPuzzle().Count / ROW_COUNT);
+		int maxColumn = Mathf.Max(1, (m_manager.GetUnlockedPuzzle().Count + ROW_COUNT - 1) / ROW_COUNT);
 		// m_columnHeight is negative, so the limit is positive: 3 columns give 600.
 		float scroll = -( ( maxColumn - 1 ) * m_columnHeight );
 		SetLimit(scroll);
