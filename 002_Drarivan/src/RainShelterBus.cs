@@ -123,6 +123,7 @@ public class RainShelterBus : DecopartsManager
 	private int m_LockRequestCount;			// アニメーションのロック要求数(0〜)
 
 	private float m_LastExitTime;			// 最後に退出した時刻
+	private float m_NextRainDropTime;		// 次に雨粒演出を開始できる時刻
 
 	// 使用フラグ(入口ごとのビット)
 	private int m_UseMask;
@@ -225,7 +226,8 @@ public class RainShelterBus : DecopartsManager
 		base.Update();
 
 		// 住人が一人でもいる場合は雨粒演出を行う
-		if ( m_UseMask > 0 ) {
+		if ( m_UseMask > 0 && UnityEngine.Time.time >= m_NextRainDropTime ) {
+			m_NextRainDropTime = UnityEngine.Time.time + m_RainDropInterval;
 			// 雨粒演出作成コルーチン開始
 			StartCoroutine (this.CreateRainDrop ());
 		}
