@@ -114,6 +114,7 @@ public class RainShelterHouse : DecopartsManager
     private int m_EnteringCount;
     private int m_LockRequestCount;
     private float m_LastExitTime;
+    private float m_NextRainDropTime;
 
     private int m_UseMask;
 
@@ -184,10 +185,12 @@ public class RainShelterHouse : DecopartsManager
     {
         base.Update();
 
-        // While any entry point is reserved, a new CreateRainDrop coroutine starts every frame.
-        // Each one spawns its drop m_RainDropInterval seconds after it starts.
+        // While any entry point is reserved, a new CreateRainDrop coroutine starts once every
+        // m_RainDropInterval seconds. Each one spawns its drop m_RainDropInterval seconds after it starts.
         if (m_UseMask <= 0) return;
+        if (Time.time < m_NextRainDropTime) return;
 
+        m_NextRainDropTime = Time.time + m_RainDropInterval;
         StartCoroutine(CreateRainDrop());
     }
 
