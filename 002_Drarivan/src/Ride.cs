@@ -344,7 +344,7 @@ public class Ride : MonoBehaviour, IRideSeat<NyankoRide.RoutineParam>
 			: new Vector2 (1, 1);
 		for (int index = 0; index < poleSprites.Length; index++) {
 			exSprite poleSprite = poleSprites [index];
-			if (string.IsNullOrEmpty (instance.imageName [index])) {
+			if (string.IsNullOrEmpty (instance.poleImageName [index])) {
 				poleSprite.GetComponent<Renderer> ().enabled = false;
 				poleBeforeDef = null;
 				continue;
