@@ -69,6 +69,7 @@ public class RockStarItemDialog : DialogBase
 			// credit during the close animation.
 			if (m_CloseButton.enabled)
 			{
+				m_CloseButton.enabled = false;
 				switch (m_Item)
 				{
 				case ItemList.COIN:
