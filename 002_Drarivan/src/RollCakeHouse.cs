@@ -315,6 +315,8 @@ public class RollCakeHouse : DecopartsManager
                 if (!m_AnimationList[count].isPlaying) {
                     m_AnimationList[count].Play();
                     yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+                } else {
+                    yield return null;
                 }
             }
         }
