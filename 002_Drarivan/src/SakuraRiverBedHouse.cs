@@ -272,6 +272,7 @@ public class SakuraRiverBedHouse : DecopartsManager
 			}
 			// Claimed only after the parameters are built.
 			m_UseMask |= routineParam.useMask;
+			m_EnteringCount ++;
 			return CreateParam(CharacterState.Decoparts_SakuraRiverBedHouse, routineParam);
 		}
 		return null;
