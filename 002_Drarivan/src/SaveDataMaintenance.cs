@@ -189,7 +189,7 @@ public class SaveDataMaintenance
 			yield return new WaitForSeconds(m_PollingInterval);
 		}
 
-		TouchController.m_TouchableFlag = false;
+		TouchController.m_TouchableFlag = true;
 	}
 
 	public static void ResetValues()
