@@ -1923,11 +1923,11 @@ public class SaveDataManager
         m_saveData.m_commonData.functionNote = FunctionController.I.m_FunctionNoteSaveData;
 
         // オーダーレーン情報を生成
-        m_saveData.m_commonData.orderCommonData = new OrderCommonSaveModel();
-        m_saveData.m_commonData.orderCommonData.isCruiseShipUnlocked = CustomerManager.sInstance.IsCruiseShipUnlocked;
-        m_saveData.m_commonData.orderCommonData.isSecondOrderLineUnlocked = CustomerManager.sInstance.m_IsSecondOrderLineUnlocked;
         if (null != CustomerManager.sInstance)
         {
+            m_saveData.m_commonData.orderCommonData = new OrderCommonSaveModel();
+            m_saveData.m_commonData.orderCommonData.isCruiseShipUnlocked = CustomerManager.sInstance.IsCruiseShipUnlocked;
+            m_saveData.m_commonData.orderCommonData.isSecondOrderLineUnlocked = CustomerManager.sInstance.m_IsSecondOrderLineUnlocked;
             m_saveData.m_commonData.orderCommonData.welcomeList = CustomerManager.sInstance.GetWelcomeList();
         }
 
