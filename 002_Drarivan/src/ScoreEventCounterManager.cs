@@ -89,8 +89,8 @@ public class ScoreEventCounterManager : MonoBehaviour
         // アイコン画像の表示状態を更新
         if (m_IconSprite.IsLoadComplete() && IsDisplayEnable())
         {
-            m_IconSprite.scale = new Vector2( float.Parse(ScoreEventPrefsAccessor.GetIconImageHeight(m_EventIndex)),
-                                              float.Parse(ScoreEventPrefsAccessor.GetIconImageWidth(m_EventIndex)));
+            m_IconSprite.scale = new Vector2( float.Parse(ScoreEventPrefsAccessor.GetIconImageWidth(m_EventIndex)),
+                                              float.Parse(ScoreEventPrefsAccessor.GetIconImageHeight(m_EventIndex)));
 
             // すでに一度表示されてしまっている場合
             if (DynamicAtlas.DynamicSpriteManager.NotifyBlitComplete(m_IconSprite))
