@@ -109,17 +109,20 @@ public class SequencialAnime : MonoBehaviour
 
 	private void _Play(SequencialAnime.Data _data, bool isLoop, Action _onComplete)
 	{
-		this.m_state = SequencialAnime.State.RUN;
-		// A new sequence starts only when nothing is current. While a sequence is held, a call
-		// resumes it and keeps its loop flag and position, replacing only the completion callback.
-		// Call Reset first to switch sequences.
-		if (this.m_curData == null || this.m_current == null) {
+		// A new sequence starts when nothing is current or the previous one has ended. While a
+		// sequence is held, a call resumes it and keeps its loop flag and position, replacing only
+		// the completion callback. Call Reset first to switch sequences.
+		if (this.m_state == SequencialAnime.State.IDLE || this.m_curData == null || this.m_current == null) {
+			if (this.m_current != null) {
+				this.m_current.SetActive(false);
+			}
 			this.m_time = 0f;
 			this.m_isLoop = isLoop;
 			this.m_seq = 0;
 			this.m_curData = _data;
 			this.m_current = _data.sequence[0].target;
 		}
+		this.m_state = SequencialAnime.State.RUN;
 		this.m_onComplete = _onComplete;
 		this.m_current.SetActive(true);
 		this.SetFlip();
