@@ -1273,6 +1273,7 @@ public class ShopDialog : DialogBase
                 // Ruby-priced boats are not sold through this button; the tap does nothing.
                 if (itemData2.isRuby)
                 {
+                    m_BuyButtonTouchFlag = false;
                     break;
                 }
        
