@@ -630,6 +630,10 @@ public class ShopOrderDialog : DialogBase
 
                     // 吹き出し1
                     case "Item_0":
+                        if (i != 0)
+                        {
+                            break;
+                        }
                         // With a single present, Item_0 sits at x 60. With two or more, it moves
                         // to x -30 and Item_1 sits at x 140 beside it.
                         child.localPosition = (m_SpecialItemList.Count == 1) ? new Vector3(60f, 0f, -1f) : new Vector3(-30f, 0f, -1f);
@@ -640,16 +644,15 @@ public class ShopOrderDialog : DialogBase
 
                     // 吹き出し2
                     case "Item_1":
-                        // Item_1 is shown only when there are at least two presents. Otherwise it
-                        // is hidden.
-                        if (m_SpecialItemList.Count >= 2)
+                        // Item_1 is hidden on the first pass and shows the second present, if any.
+                        if (m_SpecialItemList.Count >= 2 && i == 1)
                         {
                             child.localPosition = new Vector3(140f, 0f, -1f);
                             child.gameObject.SetActive(true);
                             child.Find("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(itemType);
                             child.Find("ItemCount").GetComponent<TextMeshHelper>().SetText(Util.Number2StringComma(present.ItemCount));
                         }
-                        else
+                        else if (i == 0)
                         {
                             child.gameObject.SetActive(false);
                         }
