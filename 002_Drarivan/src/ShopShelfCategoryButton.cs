@@ -87,6 +87,7 @@ public class ShopShelfCategoryButton : MonoBehaviour {
 
 		//デフォルト貼る
 		SpriteUtility.SetSpriteFromName(m_CategoryIcon, DEFAULT_IMAGE_NAME + IMAGE_NAME, ItemMaterialType.Default);
+		SpriteUtility.SetSpriteFromName(m_CategoryIcon, fileName + IMAGE_NAME, ItemMaterialType.Default);
 
 		//以降update内で処理
 		m_State = STATE.INIT_WAIT;
