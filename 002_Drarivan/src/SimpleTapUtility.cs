@@ -105,7 +105,10 @@ public class SimpleTapUtility
 
 
                         // 目標を捉えた
-                        currentTouchingObject.Add(obj);
+                        if (!currentTouchingObject.Contains(obj))
+                        {
+                            currentTouchingObject.Add(obj);
+                        }
                     }
                 }
             }
