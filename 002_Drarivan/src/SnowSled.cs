@@ -123,7 +123,7 @@ public class SnowSled : MonoBehaviour
 			int spriteIndex = atlas.GetIndexByName( spriteName );
 			
 			// Skips reloading when the atlas index is unchanged.
-			if ( currentIndexes[ i ] == spriteIndex ) continue;
+			if ( currentIndexes[ i ] == spriteIndex ) { sledSprite.scale = scale; continue; }
 			currentIndexes[ i ] = spriteIndex;
 
 			// A name missing from the atlas hides this part instead of loading it.
