@@ -504,6 +504,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 
 	int m_MuteRequestCount = 0;
 	bool isBGMVolumeResume = false;
+	float jingleBaseBgmVolume = 1.0f;
 
 	System.Action callBackJingle = null;
 
@@ -566,9 +567,8 @@ public class SoundManager : EL_Singleton<SoundManager>
 			return;
 		if(currentJingle != null)
 		{
-			// When a jingle cuts off a running one, this flag tells the completion handler not to
-			// restore the volume. That keeps the second jingle from bringing the BGM back while
-			// the first still holds its own oldBgmVolume.
+			// When a jingle cuts off a running one, this flag makes the new jingle keep the volume
+			// saved by the first. Only the completion of the current jingle restores it.
 			isBGMVolumeResume = true;
 			Destroy(currentJingle);
 			currentJingle = null;
@@ -584,13 +584,20 @@ public class SoundManager : EL_Singleton<SoundManager>
 
 		var se = currentJingle.GetComponent<OneShotSE>();
 		se.SE = res;
-		// The saved volume is the current one, which is already lowered if a jingle was playing.
+		// The saved volume is the one from before any jingle lowered it.
 		// Example: with the BGM at 1.0 the jingle lowers it to 0.25, and the earlier value is put
 		// back when the jingle completes.
-		float oldBgmVolume = currentBGMVolume;
+		float oldBgmVolume = isBGMVolumeResume ? jingleBaseBgmVolume : currentBGMVolume;
+		jingleBaseBgmVolume = oldBgmVolume;
 		SetBGMVolume(oldBgmVolume * 0.25f);
+		GameObject jingleObj = currentJingle;
 		se.SetCompleteDelegate(
-			delegate() { OnCompleteJingle(oldBgmVolume); }
+			delegate() {
+				if (currentJingle != jingleObj)
+					return;
+				isBGMVolumeResume = false;
+				OnCompleteJingle(oldBgmVolume);
+			}
 		);
 
 		SE_Config_Controll(currentJingle);
@@ -1176,9 +1183,12 @@ public class SoundManager : EL_Singleton<SoundManager>
 
 	public void PrepareBGM( bool firstFlag, ref List<BGMClips> bgmClipIndex, ref List<SEClips> seClipIndex, ref List<JingleClips> jingleClipIndex, System.Action oncomplete = null)
 	{
-		// While sound saving is on, this returns without calling oncomplete.
+		// While sound saving is on, this loads nothing and only calls oncomplete.
 		if (PrefsAccessor.GetSavingSound())
 		{
+			if (oncomplete != null) {
+				oncomplete();
+			}
 			return;
 		}
 		List<LoadCommand> commands = new List<LoadCommand>();
