@@ -199,15 +199,14 @@ public class SpiralSlide : DecopartsManager
 		tmpParam.top1Point = AdjustPos( tmpParam.top1Point, index );
 
 		_NormalizePositions( tmpParam.goLandingPoints );
-		// Vector3 is passed by value and the result is discarded, so these single-point calls
-		// leave tmpParam unchanged; only the list overloads and routes are moved.
-		_NormalizePositions( tmpParam.landingPoint );
+		// Vector3 is passed by value, so the single points are transformed and assigned back here.
+		tmpParam.landingPoint = TransformPoint( tmpParam.landingPoint + baseOffset * m_UseCount );
 		_NormalizePositions( tmpParam.goTop3Points );
-		_NormalizePositions( tmpParam.top3Point );
+		tmpParam.top3Point = TransformPoint( tmpParam.top3Point + baseOffset * m_UseCount );
 		_NormalizePositions( tmpParam.goTop2Points );
-		_NormalizePositions( tmpParam.top2Point );
+		tmpParam.top2Point = TransformPoint( tmpParam.top2Point + baseOffset * m_UseCount );
 		_NormalizePositions( tmpParam.goTop1Points );
-		_NormalizePositions( tmpParam.top1Point );
+		tmpParam.top1Point = TransformPoint( tmpParam.top1Point + baseOffset * m_UseCount );
 
 		_NormalizeRoutes( tmpParam.slidingPoints.ToArray() );
 		tmpParam.exitPoint = TransformPoint( m_ExitPoint );
