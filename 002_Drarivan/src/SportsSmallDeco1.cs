@@ -346,9 +346,9 @@ public class SportsSmallDeco1 : DecopartsManager
 	protected override DecopartsManager.Param IsUsable(Character chara)
 	{
 		
-		// Entry is refused here only when the part is both full and Playing. Otherwise the per-bit
+		// Entry is refused here when the part is full. Otherwise the per-bit
 		// checks below decide.
-		if (IsAllBusy() && Playing) 
+		if (IsAllBusy()) 
 			return null;
 		
 		Vector3 pos = chara.transform.localPosition - transform.localPosition;
