@@ -314,13 +314,13 @@ public class SportsTrack : DecopartsManager
 			// count rises only afterwards. With a z of 0.012, the second runner is shifted by
 			// 0.012 in z.
 			_NormalizePositions(param.goLandingPoints);
-			_NormalizePositions(param.landingPoint);
+			param.landingPoint = TransformPoint(param.landingPoint + baseOffset * (float)m_UseCount);
 			_NormalizePositions(param.goTop3Points);
-			_NormalizePositions(param.top3Point);
+			param.top3Point = TransformPoint(param.top3Point + baseOffset * (float)m_UseCount);
 			_NormalizePositions(param.goTop2Points);
-			_NormalizePositions(param.top2Point);
+			param.top2Point = TransformPoint(param.top2Point + baseOffset * (float)m_UseCount);
 			_NormalizePositions(param.goTop1Points);
-			_NormalizePositions(param.top1Point);
+			param.top1Point = TransformPoint(param.top1Point + baseOffset * (float)m_UseCount);
 
 			_NormalizeRoutes(param.runningPoints.ToArray());
 			param.exitPoint = TransformPoint(m_ExitPoints[i]);
