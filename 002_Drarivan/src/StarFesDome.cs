@@ -43,6 +43,12 @@ public class StarFesDome : DecopartsManager {
     // 使用状態を管理するビットマスク
     private int sits;
 
+    // 座る位置の使用状態を管理するビットマスク
+    private int seatUse;
+
+    // 入場口ごとに割り当てた座る位置
+    private readonly Dictionary<int, int> seatByEntry = new Dictionary<int, int>();
+
     // 入場制御に入る際の位置
     public override Vector3[] GetEntryPoints() {
         return RevisionTurn(entryPoints);
@@ -90,6 +96,8 @@ public class StarFesDome : DecopartsManager {
 
         // 使用状態を初期化する(使用していない)
         sits = 0;
+        seatUse = 0;
+        seatByEntry.Clear();
     }
 
     /// <summary>
@@ -98,6 +106,13 @@ public class StarFesDome : DecopartsManager {
     public void Finish(int useMask) {
         // ギミックの使用状態を解除する
         sits &= ~(useMask);
+        for (int i = 0; i < entryPoints.Length; i++) {
+            int seat;
+            if ((useMask & (1 << i)) != 0 && seatByEntry.TryGetValue(i, out seat)) {
+                seatUse &= ~(1 << seat);
+                seatByEntry.Remove(i);
+            }
+        }
 
         // すべてのParticleを終了状態にする
         foreach (var ps in m_particles)
@@ -133,6 +148,12 @@ public class StarFesDome : DecopartsManager {
             } else {
                 type = 1;
             }
+            if ((seatUse & (1 << type)) != 0) {
+                type = 1 - type;
+                if ((seatUse & (1 << type)) != 0) {
+                    continue;
+                }
+            }
             // sitPoints needs at least two elements since seat index 1 can always be drawn.
             var param = new RoutineParam { entryPoint = entryPoint, sitPoint = RevisionTurn(sitPoints[type]), type = type, useMask = checkMask };
             param.minActionTime = minSitTime;
@@ -145,6 +166,8 @@ public class StarFesDome : DecopartsManager {
             }
             // 入場口で他のニャンズが使用しない様に使用中にする
             sits |= param.useMask;
+            seatUse |= (1 << type);
+            seatByEntry[i] = type;
 
  			return CreateParam(changeState, param);
         }
