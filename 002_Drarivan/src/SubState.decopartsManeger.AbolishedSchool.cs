@@ -258,9 +258,8 @@ public class AbolishedSchool : DecopartsManager {
             routine.outPoints = RevisionTurn( outPoints );
             routine.exitPoint = localExit;
 
-            // A null charaAnime array falls back to Wait; an empty, non-null array makes
-            // Random.Range return 0 and the indexing throws.
-            if( charaAnime != null )
+            // A null or empty charaAnime array falls back to Wait.
+            if( charaAnime != null && charaAnime.Length > 0 )
                 routine.anime = charaAnime[Random.Range( 0, charaAnime.Length )];
             else
                 routine.anime = CharaAnime.Wait;
@@ -353,7 +352,7 @@ public class AbolishedSchool : DecopartsManager {
 
     private
     void _UpdateClock() {
-        DateTimeOffset now = new DateTimeOffset( 2013, 4, 1, 15, 0, 30, TimeSpan.Zero );
+        DateTimeOffset now = DateTimeOffset.Now;
 
         int hour = now.Hour;
         int minute = now.Minute;
