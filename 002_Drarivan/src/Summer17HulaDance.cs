@@ -174,6 +174,8 @@ public class Summer17HulaDance : DecopartsManager
 		if (m_CharaList.Contains (chara) == true)
 			m_CharaList.Remove (chara);
 
+		m_WaitList.Remove (chara);
+
 		// When the last cat leaves, the whole show resets, including the state and the BGM.
 		if (m_Used == 0)
 			Clear ();
