@@ -83,9 +83,9 @@ public class Summer17WoodHouse
 		}
 
 		m_StairLock = new bool[ stairPosition.Length ];
-		// Sized from stairPosition, not stair2Position, so SetStair2Lock and CheckStair2Lock throw
-		// once an index reaches stairPosition.Length.
-		m_Stair2Lock = new bool[ stairPosition.Length ];
+		// Sized from stair2Position, so SetStair2Lock and CheckStair2Lock cover every second-stair
+		// index.
+		m_Stair2Lock = new bool[ stair2Position.Length ];
 		m_StackList.Clear();
 	}
 
