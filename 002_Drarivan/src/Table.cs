@@ -189,7 +189,7 @@ public class Table : DecopartsManager
 	public void PlayTeapotBeginAnimationL()
 	{
 		if (!m_TeapotAnimationL.IsPlaying("L_Teapot_Begin") || !m_TeapotAnimationL.IsPlaying("L_Teapot_Begin___turn")) {
-			if (!objManager.HasTurned) {
+			if (objManager.HasTurned) {
 				m_TeapotAnimationL.Play ("L_Teapot_Begin___turn");
 			} else {
 				m_TeapotAnimationL.Play ("L_Teapot_Begin");
