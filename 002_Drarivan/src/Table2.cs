@@ -82,7 +82,7 @@ public class Table2 : DecopartsManager
 
 		// Without both teapots, no animation references are cached, and every tea method below
 		// returns without doing anything.
-		if(teaPourFlag && (teapotL != null && teapotR != null)) {
+		if(teapotL != null && teapotR != null) {
 			m_teapotDefaultPositionL = teapotL.transform.localPosition;
 			m_teapotDefaultPositionR = teapotR.transform.localPosition;
 			m_TeapotAnimationL = teapotL.GetComponent<Animation> ();
@@ -178,7 +178,7 @@ public class Table2 : DecopartsManager
 		// were set in Awake.
 		if (teapotL != null && teapotR != null) {
 			if (!m_TeapotAnimationL.IsPlaying ("L_Teapot_Begin") || !m_TeapotAnimationL.IsPlaying ("L_Teapot_Begin___turn")) {
-				if (!objManager.HasTurned) {
+				if (objManager.HasTurned) {
 					m_TeapotAnimationL.Play ("L_Teapot_Begin___turn");
 				} else {
 					m_TeapotAnimationL.Play ("L_Teapot_Begin");
