@@ -148,7 +148,9 @@ public class TallHouse : DecopartsManager {
     public void Finish(int useMask) {
         m_UseMask &= ~useMask;
 
-        m_EnteringCount--;
+        if ((useMask & ((1 << MAX_ENTERING_COUNT) - 1)) != 0) {
+            m_EnteringCount--;
+        }
 
         SetLight(false);
         SetSmog(false);
