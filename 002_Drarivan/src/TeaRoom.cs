@@ -263,6 +263,7 @@ public class TeaRoom : DecopartsManager
 
             // The entry is reserved before returning, so the next character skips it.
             m_UseMask |= decoparts.useMask;
+            m_EnteringCount++;
 
             return CreateParam(CharacterState.Decoparts_TeaRoom, decoparts);
         }
@@ -307,12 +308,12 @@ public class TeaRoom : DecopartsManager
             doorAnimationName += DOOR_TURN;
         }
 
-        // The clip starts, and the request is counted, only when the door is idle. Either way the
+        // The request is always counted; the clip starts only when the door is idle. Either way the
         // coroutine then waits until this clip stops playing.
+        m_OpenDoorRequestCount++;
         if (!m_DoorAnimation.isPlaying)
         {
             m_DoorAnimation.Play(doorAnimationName);
-            m_OpenDoorRequestCount++;
             yield return null;
         }
 
