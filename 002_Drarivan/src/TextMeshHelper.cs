@@ -151,14 +151,14 @@ public class TextMeshHelper : MonoBehaviour
 			UpdateText();
 		}
 
-		// 一文字ずつ表示する機能が使われているかどうか
-		if (m_SpeechFlag) {
-			SpeechStart();
-		}
-
 		if (m_GameString.Length > 0)
 		{
 			SetText(GameString.GetString(m_GameString, true, true));
+		}
+
+		// 一文字ずつ表示する機能が使われているかどうか
+		if (m_SpeechFlag) {
+			SpeechStart();
 		}
 
 		if( GetComponent<Animation>() == null )
@@ -177,7 +177,10 @@ public class TextMeshHelper : MonoBehaviour
 			Animation animation = GetComponent<Animation>();
 			if( animation != null && animation.isPlaying )
 			{
+				bool lineFeed = isAutoLineFeed;
+				isAutoLineFeed = false;
 				_SetText( m_TextMesh.text );
+				isAutoLineFeed = lineFeed;
 			}
 		}
 		
@@ -608,6 +611,7 @@ public class TextMeshHelper : MonoBehaviour
 			if (m_TextIndex == m_Text.Length) {
 				// 終了フラグON
 				m_IsFinished = true;
+				m_SpeechingFlag = false;
 			}
 		} else {
 			// 終了フラグON
