@@ -176,7 +176,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 		// is complete.
 		if (!this.m_HasDownloadErrorOccured)
 		{
-			while (!this.IsDone())
+			while (!this.IsDone() && !this.m_HasDownloadErrorOccured)
 			{
 				yield return null;
 			}
@@ -520,12 +520,13 @@ public class TextureDownloader : Singleton<TextureDownloader>
 	public static void SetVersion(string key, int version)
 	{
 		string versionPath = TextureDownloader.GetVersionPath(key);
-		// Only the version folder is created. A key containing "/" needs its subfolder to exist
-		// before writing.
+		// The version folder and any subfolder of a key containing "/" are created before
+		// writing.
 		if (!Directory.Exists(TextureDownloader.localFolder))
 		{
 			Directory.CreateDirectory(TextureDownloader.localFolder);
 		}
+		Directory.CreateDirectory(Path.GetDirectoryName(versionPath));
 		if (File.Exists(versionPath))
 		{
 			File.WriteAllText(versionPath, version.ToString());
