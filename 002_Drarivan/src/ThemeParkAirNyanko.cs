@@ -243,6 +243,7 @@ public class ThemeParkAirNyanko : DecopartsManager
                 }
                 // The bit is set only once a parameter is handed out. Finish(useMask) clears it.
                 m_UseMask |= routineParam.useMask;
+                m_EnteringCount++;
                 return CreateParam(changeState, routineParam);
             }
         }
