@@ -576,6 +576,10 @@ public partial class TouchController : MonoBehaviour
                     // No null check on the component, so a pickaxe drop on a focused object
                     // assumes it has a RockManager.
                     CrushRock(rock);
+                    if (m_HitUI == null)
+                    {
+                        return;
+                    }
                 }
                 if (m_HitUI.transform.name == "AX" || m_HitUI.transform.name == "SignAxe")
                 {
@@ -585,6 +589,10 @@ public partial class TouchController : MonoBehaviour
                     {
                         ObstacleTreeManager obstacleTree = hit.transform.GetComponent<ObstacleTreeManager>();
                         CutDownTree(obstacleTree);
+                        if (m_HitUI == null)
+                        {
+                            return;
+                        }
                     }
                 }
                 // 看板が選択された状態で再生成木がタップされた時
@@ -642,6 +650,8 @@ public partial class TouchController : MonoBehaviour
                         {
                             Debug.Log("Free cat is not enough!!");
                         }
+
+                        return;
                     }
                 }
             }
