@@ -371,7 +371,7 @@ public class ToyBlockHouse : DecopartsManager
 	 **/
 	public void CloseDoor()
 	{
-		--m_OpenDoorRequestCount;
+		if( m_OpenDoorRequestCount > 0 ) --m_OpenDoorRequestCount;
 
 		if( m_OpenDoorRequestCount == 0 && m_CloseDoorObject != null && m_OpenDoorObject.Length > 0 )
 		{
