@@ -309,18 +309,17 @@ public class ToyFactory : DecopartsManager
 			{
 				// With no READY box, the timer is left at or above ProductionTime and creation is
 				// retried every frame.
-				if(CreatePresentBox() == false)
+				if(CreatePresentBox() == true)
 				{
-					return;
-				}
-				m_ProductionTime = 0.0f;
-				m_ProductionCount += 1;
-				// Production stops after ProductionCount boxes. With a value of 0 or below, it
-				// stops after the first box.
-				if(m_ProductionCount >= ProductionCount)
-				{
-					m_ProductionCount = 0;
-					m_LeverFlag = false;
+					m_ProductionTime = 0.0f;
+					m_ProductionCount += 1;
+					// Production stops after ProductionCount boxes. With a value of 0 or below, it
+					// stops after the first box.
+					if(m_ProductionCount >= ProductionCount)
+					{
+						m_ProductionCount = 0;
+						m_LeverFlag = false;
+					}
 				}
 			}
 		}
@@ -588,7 +587,7 @@ public class ToyFactory : DecopartsManager
 			{
 				float _f = 1.0f - ((fBeltLine + fDistance - _check)/fDistance);
 				// Depth is interpolated separately, because the Vector2 lerp drops z.
-				float _z = ((BeltLineData[ii].pos.z) - (BeltLineData[ii + 1].pos.z)) * _f + (BeltLineData[ii + 1].pos.z);
+				float _z = ((BeltLineData[ii + 1].pos.z) - (BeltLineData[ii].pos.z)) * _f + (BeltLineData[ii].pos.z);
 				Vector3 _v = Vector2.Lerp(RevisionTurn(BeltLineData[ii].pos),RevisionTurn(BeltLineData[ii + 1].pos),_f);
 				_v.z = _z;
 				
