@@ -200,7 +200,7 @@ public class ToyTrampolinBig : DecopartsManager
             Playing = false;
         }
         limitTime = 0;
-        used = 0;
+        used = simultaneousUse ? ( used & ~( 1 << pIndex ) ) : 0;
 	}
 
     public void KillPlay()
