@@ -262,13 +262,15 @@ public class ToyWorkShop : DecopartsManager
 			{
 				// With no free train, the timer is kept over the threshold, so the next frame
 				// tries again at once.
-				if( CreatePresentBox() == false ) return ;
-				m_ProductionTime = 0;
-				m_ProductionCount++;
-				if( m_ProductionCount >= ProductionCount )
+				if( CreatePresentBox() == true )
 				{
-					m_ProductionCount = 0;
-					m_LeverFlag = false;
+					m_ProductionTime = 0;
+					m_ProductionCount++;
+					if( m_ProductionCount >= ProductionCount )
+					{
+						m_ProductionCount = 0;
+						m_LeverFlag = false;
+					}
 				}
 			}
 		}
