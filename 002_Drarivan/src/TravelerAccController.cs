@@ -69,6 +69,7 @@ public class TravelerAccController : MonoBehaviour {
 		m_totalAccList.Clear();
 		m_accessoryList.Clear();
 		m_prevBaseNo		= -1;
+		m_maxScrollY		= 0f;
 	}
 
 	// アクセサリ装備しているトラベラーの情報
@@ -77,7 +78,7 @@ public class TravelerAccController : MonoBehaviour {
 		m_accessoryList.Add(_list);
 
 		// Rounds up to whole shelves; 9 accessories make (9+3)/4 = 3 shelves. Scrolling is needed
-		// only beyond two shelves, so m_maxScrollY stays at its previous value otherwise.
+		// only beyond two shelves; otherwise m_maxScrollY keeps the 0 set by ResetAccessoryList.
 		int shelfCount = Math.Max(0, (m_totalAccList.Count + (ACCESSORY_WIDTH - 1)) / ACCESSORY_WIDTH);
 		if(shelfCount > 2) {
 			// 表示可能な棚を超えたらスクロール箇所設定
@@ -120,8 +121,8 @@ public class TravelerAccController : MonoBehaviour {
 			int accCnt		= 0;						// アクセ番号
 
 			List<ItemList> total = m_totalAccList;
-			for(int loopNo = offsetNo; loopNo < total.Count
-					&& accCnt < ACCESSORY_WIDTH * m_shelfList.Count;
+			for(int loopNo = offsetNo;
+					accCnt < ACCESSORY_WIDTH * m_shelfList.Count;
 					loopNo += ACCESSORY_WIDTH) {
 				// トラベラー分けされているアクセリストを一塊にする
 				List<ItemList> list	= new List<ItemList>();
