@@ -11,7 +11,7 @@ public class TravelerColorShelf : MonoBehaviour {
 
 	//---------------------------------------------------------------------
 	public void SetMannequin(List<TravelerColorController.ManequinData> _list) {
-		// Extra icons from earlier, longer lists are neither hidden nor returned to the pool.
+		// Extra icons from earlier, longer lists are hidden but not returned to the pool.
 		for (int i = 0; i < _list.Count; ++i) {
 			TravelerColorIcon man = null;
 			if (i >= m_mannequin.Count) {
@@ -27,6 +27,9 @@ public class TravelerColorShelf : MonoBehaviour {
 			man.gameObject.SetActive(true);
 			man.SetColor(_list[i].color);
 			man.SetLock(_list[i].isLocked);
+		}
+		for (int i = _list.Count; i < m_mannequin.Count; ++i) {
+			m_mannequin[i].gameObject.SetActive(false);
 		}
 	}
 }
