@@ -120,7 +120,7 @@ public class TravelerHintController : MonoBehaviour {
     public void UpdateScrollPos(float y) {
         // Clamped to [0, count - (shelves - 1)] so that negative y or overscroll maps to a valid
         // starting reward.
-        int baseNo = Mathf.Min(m_rewardData.Count - (m_shelfList.Count - 1), Mathf.Max(0, (int)(y / SHELF_HEIGHT)));
+        int baseNo = Mathf.Max(0, Mathf.Min(m_rewardData.Count - (m_shelfList.Count - 1), (int)(y / SHELF_HEIGHT)));
         SetShelf(baseNo, y % SHELF_HEIGHT);
     }
 
