@@ -67,6 +67,7 @@ public class TravelerMailController : MonoBehaviour
     public void ResetMailList()
     {
         m_mailData.Clear();
+        m_maxScrollY = 0.0f;
     }
 
     public void AddMailList( TravelerMailModel mail )
