@@ -30,6 +30,7 @@ public class TravelerRewardKindObj : MonoBehaviour
         // 報酬個数-テキスト
         this.m_rewardCount.SetText( string.Format( GameString.GetString( "TRAVELER_REWARD_KIND" ), _cnt ) );
         this.m_acceptedObj.SetActive( _isAccept );
+        this.m_rewardIcon.gameObject.SetActive( true );
 
         if( _itemID != m_itemID )
         {
