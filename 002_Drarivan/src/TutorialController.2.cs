@@ -569,13 +569,13 @@ public class TutorialArrow
 
 	public GameObject Active(Vector3 pos, Quaternion rotate, Transform parent = null)
 	{
-		// Called before the null check, so a destroyed arrow still needs arrowObject to exist.
-		arrowObject.Reset();
-
 		if (arrow == null && m_prefab != null)
 		{
 			arrow = UnityEngine.Object.Instantiate(m_prefab);
+			arrowObject = arrow.GetComponentInChildren<TutorialArrowObject>();
 		}
+		// Called after any re-creation, so it acts on the live arrow.
+		arrowObject.Reset();
 		if (parent != null)
 		{
 			// With a parent, pos is local to that parent; otherwise it is a world position under
