@@ -108,6 +108,7 @@ public class TutorialSaveManager
 		{
 			return;
 		}
+		_LoadProgressFromPlayerPrefs(key);
 		
 		TutorialModel.Progress p;
 		if (!saveData.progress.TryGetValue(key, out p))
@@ -171,6 +172,7 @@ public class TutorialSaveManager
 		{
 			return;
 		}
+		_LoadProgressFromPlayerPrefs(key);
 		
 		TutorialModel.Progress p;
 		if (!saveData.progress.TryGetValue(key, out p))
