@@ -34,7 +34,7 @@ public class Tutorial_ExtendsOrder : TutorialBase2<Tutorial_ExtendsOrder>
 		base.Update();
 
 		// Only moves on from WAIT, so the message is shown once per tutorial run.
-		if ((m_Island1OrderCat != null) && (Progress == (int)StateList.WAIT))
+		if (((m_Island1OrderCat != null) || (m_Island2OrderCat != null)) && (Progress == (int)StateList.WAIT))
 		{
 			MoveTutorial((int)StateList.MSG);
 		}
