@@ -66,8 +66,8 @@ public class VehicleTrafficLight : DecopartsManager
 	/// <param name="entryPointIndex">Entry point index.</param>
 	public override bool IsBusyByEntryPoint( int entryPointIndex )
 	{
-		// This compares the user count with the index rather than checking a per-point flag.
-		return m_useCnt >= entryPointIndex;
+		// While anyone is crossing the whole light is occupied, so every entry point is busy.
+		return m_useCnt != 0;
 	}
 	/// <summary>
 	/// エントリーポイントを取得
