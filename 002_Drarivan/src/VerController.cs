@@ -41,8 +41,10 @@ public class VerController
 				
 			var req = new global::Drarivan.Models.Apis.GetVers();
 			req.SetWaitSignal(false);
-            // The flag raised above is not lowered here; both success and error leave it set.
+            // The flag raised above is lowered once the request completes, unless the news dialog
+            // opens; that dialog lowers it when it closes.
             req.Request((global::Drarivan.Error error, VerModel data) => {
+                TutorialLine.StopTutorialByNews = false;
                 if(!error.hasError)
 				{
 					// The first information version seen is only stored, so a fresh install never
@@ -51,6 +53,7 @@ public class VerController
 						PrefsAccessor.InformationVersion = data.information;
 					else if((PrefsAccessor.InformationVersion.Length > 0) && (PrefsAccessor.InformationVersion != data.information))
 					{
+						TutorialLine.StopTutorialByNews = true;
 						UIController.sInstance.OpenInformationDialog();
 						PrefsAccessor.InformationVersion = data.information;
 					}
