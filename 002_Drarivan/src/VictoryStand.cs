@@ -196,8 +196,8 @@ public class VictoryStand : DecopartsManager {
 	{
 		if(index >= EndPositions.Length)
 		{
-			// An out-of-range index falls back to the first end position, without TransformPoint.
-			return EndPositions[0];
+			// An out-of-range index falls back to the first end position.
+			return TransformPoint(EndPositions[0]);
 		}
 
 		return TransformPoint(EndPositions[index]);
