@@ -2167,10 +2167,12 @@ public class WebRequest : MonoBehaviour
 				alreadyDepositAct();
 				break;
 			default:
-				// Every unlisted error code goes to failedAct, which is called without a null
-				// check even though its default is null. Out-of-term is treated like an
-				// already-claimed deposit.
-				failedAct();
+				// Every unlisted error code goes to failedAct, when one is given. Out-of-term is
+				// treated like an already-claimed deposit.
+				if (failedAct != null)
+				{
+					failedAct();
+				}
 				break;
 			case ErrorCode.NON_ERROR:
 				successAct(result);
@@ -2178,7 +2180,10 @@ public class WebRequest : MonoBehaviour
 			}
 		}, delegate
 		{
-			failedAct();
+			if (failedAct != null)
+			{
+				failedAct();
+			}
 		});
 	}
 
