@@ -271,7 +271,10 @@ public class WelsatecShop : DecopartsManager
     {
         for (int i = 0; i < particles.Length; i++) 
 		{
-            particles[i].emit = play;
+            if (particles[i] != null)
+            {
+                particles[i].emit = play;
+            }
         }
     }
 
