@@ -198,6 +198,7 @@ public class WinterDollHouse : DecopartsManager
 			return null;
 
 		m_UseMask |= mask;
+		m_EnteringCount++;
 
 		param.entryPoint = TransformPoint(param.entryPoint);
 		param.thresholdPoint = TransformPoint(param.thresholdPoint);
@@ -332,6 +333,9 @@ public class WinterDollHouse : DecopartsManager
 			}
 			m_SnowSildeAnim.gameObject.SetActive( false );
 		}
+
+		m_State = STATE.READY;
+		m_WaitTime = 0f;
 
 		m_FireRefCount = 0;
 		FireAct( false );
