@@ -736,9 +736,9 @@ public class Xmas2015BigChurch : DecopartsManager
 
 			_NormalizePositions(param.goLandingPoints);
 			_NormalizePositions(param.goReverseLandingPoints);
-			_NormalizePositions(param.landingPoint);
-			_NormalizePositions(param.top1Point);
-			_NormalizePositions(param.top2Point);
+			param.landingPoint = TransformPoint(param.landingPoint + BaseOffset * (float)m_UseCount);
+			param.top1Point = TransformPoint(param.top1Point + BaseOffset * (float)m_UseCount);
+			param.top2Point = TransformPoint(param.top2Point + BaseOffset * (float)m_UseCount);
 			_NormalizePositions(param.goTop1Points);
 			_NormalizePositions(param.goTop2Points);
 
