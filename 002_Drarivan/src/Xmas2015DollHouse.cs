@@ -219,12 +219,13 @@ public class Xmas2015DollHouse : DecopartsManager
 			return null;
 		}
 
-		// The clone comes from the element at position index, which need not be the routine just
-		// drawn. Cloning stops TransformPoint from rewriting the serialized template.
-		RoutineParam param = (RoutineParam)paramList[index].Clone();
+		// The clone comes from the routine just drawn. Cloning stops TransformPoint from
+		// rewriting the serialized template.
+		RoutineParam param = (RoutineParam)randomParam.Clone();
 
 		// The bit stays set until Finish is called with param.useMask.
 		m_UseMask |= thisUseMask;
+		++m_EnteringCount;
 
 		param.entryPoint = TransformPoint(param.entryPoint);
 		param.thresholdPoint = TransformPoint(param.thresholdPoint);
