@@ -40,6 +40,7 @@ public class ZooElephantHouse : DecopartsManager {
 	private   float m_LastExitTime = 0.0f;
 	[SerializeField] private float  m_AnimeMinTime = 4f;
 	[SerializeField] private float  m_AnimeMaxTime = 20f;
+	private Coroutine m_RandomAnimRoutine;
 
 	public override Vector3[] GetEntryPoints()
 	{
@@ -168,7 +169,10 @@ public class ZooElephantHouse : DecopartsManager {
 
 	public void CloseDoor( bool enter )
 	{
-			StartCoroutine ( RandomAnimationPlay () );
+			if (m_RandomAnimRoutine != null) {
+				StopCoroutine (m_RandomAnimRoutine);
+			}
+			m_RandomAnimRoutine = StartCoroutine ( RandomAnimationPlay () );
 	}
 
 	public void ResetDoor()
@@ -184,6 +188,10 @@ public class ZooElephantHouse : DecopartsManager {
 						m_LightUpWindow [i].SetActive (false);
 					}
 				}
+		if (m_RandomAnimRoutine != null) {
+			StopCoroutine (m_RandomAnimRoutine);
+			m_RandomAnimRoutine = null;
+		}
 		StopAnimate ();
 	}
 
@@ -245,13 +253,13 @@ public class ZooElephantHouse : DecopartsManager {
 			float time = Random.Range ( m_AnimeMinTime,m_AnimeMaxTime );
 		float t = 0.0f;
 			while (t < time) {
-				// t only grows by one frame's delta per pass, not by the clip length waited. The
-				// loop can therefore run well past the intended time.
+				// t grows by one frame's delta per pass, plus the length of any clip waited for.
 				t += Time.deltaTime; 
 				int count = Random.Range (0, m_AnimationList.Length);
 				if (m_AnimationList [count].isPlaying == false) {
 					m_AnimationList [count].Play ();
 					yield return new WaitForSeconds ( m_AnimationList[count].clip.length );
+					t += m_AnimationList[count].clip.length;
 				}
 			}
 		}
