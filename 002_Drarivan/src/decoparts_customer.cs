@@ -460,7 +460,7 @@ public class CharacterState_Decoparts_Script : CharacterState_DecopartsBase
 
         // m_parameter is only assigned when the routine starts, so this runs onFinish only after
         // DecopartsRoutine has begun.
-        if (m_parameter.onFinish != null)
+        if (m_parameter != null && m_parameter.onFinish != null)
         {
             m_parameter.onFinish(m_parameter.userData);
         }
@@ -797,8 +797,8 @@ public class CharacterState_Decoparts_Script : CharacterState_DecopartsBase
     void CMD_LookPos(CharaScriptData.Data cmd)
     {
         int no = cmd.iParam[0];
-        // Unlike MOVE and JUMP, this position is not offset by the decoration's position.
-        Vector3 pos = m_parameter.posList[no];
+        // Like MOVE and JUMP, this position is offset by the decoration's position.
+        Vector3 pos = decoparts.transform.localPosition + m_parameter.posList[no];
         SetLookDirection(pos);
     }
 
