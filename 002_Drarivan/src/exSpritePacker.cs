@@ -159,6 +159,8 @@ public class exSpritePacker : MonoBehaviour
                 GameObject.Destroy(obj);
             }
         }
+
+        m_PackObjects.Clear();
     }
 
     /// <summary>
