@@ -39,6 +39,7 @@ public class BigUmbrella : DecopartsManager
     private int sleepPro = 50;
     [SerializeField]
     private float m_RainDropInterval = 1.5f;
+    private float m_NextRainDropTime;
 
     public class RoutineParam
     {
@@ -113,10 +114,11 @@ public class BigUmbrella : DecopartsManager
         base.Update();
 
         //座ってたらエフェクト追加
-        if (IsBusy())
+        if (IsBusy() && Time.time >= m_NextRainDropTime)
         {
-            // One CreateRainDrop coroutine starts per frame while anyone sits, so spawns follow
-            // the frame rate, each delayed by m_RainDropInterval.
+            // One CreateRainDrop coroutine starts every m_RainDropInterval while anyone sits,
+            // each delayed by m_RainDropInterval.
+            m_NextRainDropTime = Time.time + m_RainDropInterval;
             StartCoroutine(CreateRainDrop());
         }
     }
