@@ -265,6 +265,7 @@ public class HouseWithPhenom : DecopartsManager
 			// The slot is reserved as soon as a param is handed out, so a second character cannot
 			// claim it before the first arrives.
 			m_UseMask |= routineParam.useMask;
+			m_EnteringCount++;
 			// Only the first free slot in reach is given, so one call sets exactly one bit.
 			return CreateParam( CharacterState.Decoparts_HouseWithPhenom, routineParam );
 		}
