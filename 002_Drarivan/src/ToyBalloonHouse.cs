@@ -378,6 +378,7 @@ public class ToyBalloonHouse : DecopartsManager
 			// The slot is reserved as soon as a parameter is handed out. Only Finish with the same
 			// mask releases it.
 			m_UseMask |= routineParam.useMask;
+			m_EnteringCount++;
 
 			return CreateParam(changeState, routineParam);
 		}
