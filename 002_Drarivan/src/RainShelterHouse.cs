@@ -271,6 +271,7 @@ public class RainShelterHouse : DecopartsManager
             // Reserved before returning, so later calls skip this entry point until Finish clears
             // the bit.
             m_UseMask |= param.useMask;
+            m_EnteringCount++;
 
             return CreateParam(CharacterState.Decoparts_RainShelterHouse, param);
         }
