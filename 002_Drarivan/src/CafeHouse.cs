@@ -483,6 +483,10 @@ public class CafeHouse : DecopartsManager {
           m_AnimationList[count].Play();
           yield return new WaitForSeconds(m_AnimationList[count].clip.length);
         }
+        else
+        {
+          yield return null;
+        }
 
       }
     }
