@@ -383,6 +383,10 @@ public class DecoHouse3 : DecopartsManager {
                 m_AnimationList[count].Play();
                 yield return new WaitForSeconds(m_AnimationList[count].clip.length);
             }
+            else
+            {
+                yield return null;
+            }
         }
         yield return null;
     }
