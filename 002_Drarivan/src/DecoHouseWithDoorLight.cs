@@ -255,6 +255,8 @@ public class DecoHouseWithDoorLight : DecopartsManager {
           m_AnimationList[count].Play();
           //同じアニメーションを再生されないように遅らせる
           yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+        } else {
+          yield return null;
         }
       }
     }
