@@ -215,15 +215,18 @@ public class Halloween16PumpkinHouse : DecopartsManager
 			float t = 0.0f;
 			while(t < time)
 			{
-				// Time is added only once per loop pass, and the loop yields only when the chosen
-				// clip is idle, so t grows by a frame delta while the real time spent waiting on
-				// clips is longer.
+				// Time is added only once per loop pass, so t grows by a frame delta while the real
+				// time spent waiting on clips is longer.
 				t += Time.deltaTime;
 				int count = Random.Range(0,m_AnimationList.Length);
 				if(!m_AnimationList[count].isPlaying)
 				{
 					m_AnimationList[count].Play();
 					yield return new WaitForSeconds(m_AnimationList[count].clip.length);//アニメーション終了まで待機
+				}
+				else
+				{
+					yield return null;
 				}
 			}
 		}
