@@ -86,7 +86,7 @@ public class Table : DecopartsManager
 		// holds only for up to 31 sit points.
 		allBusy = (1 << sitPoints.Length) - 1;
 
-		if(teaPourFlag) {
+		if(teaPourFlag || Array.IndexOf(m_UsedTeaAnimationList, true) >= 0) {
 			m_teapotDefaultPositionL = teapotL.transform.localPosition;
 			m_teapotDefaultPositionR = teapotR.transform.localPosition;
 			m_TeapotAnimationL = teapotL.GetComponent<Animation> ();
