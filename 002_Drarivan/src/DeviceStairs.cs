@@ -121,6 +121,7 @@ public class DeviceStairs : DecopartsManager
 		if( m_CharaList.Contains( chara ) == true ){
 			m_CharaList.Remove( chara );
 		}
+		m_WaitList.Remove( chara );
 
 		//終了したら初期化
 		if( m_Used == 0 ){ Clear(); }
