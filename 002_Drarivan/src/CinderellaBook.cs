@@ -670,6 +670,7 @@ public class CinderellaBook : DecopartsManager {
         // as a change.
         m_Used &= ~useFlag;
         RemoveChara(chara);
+        m_WaitCharacter.Remove(chara);
     }
 
 
