@@ -102,8 +102,8 @@ public class TrampolineMulti : DecopartsManager {
 	}
 
 	/// <summary>
-	/// Clears every slot bit, not just pIndex's. The route and jumping state are dropped only once
-	/// every route entry is END.
+	/// Clears pIndex's slot bit. The route and jumping state are dropped only once every route
+	/// entry is END.
 	/// </summary>
 	public void Finish(int pIndex)
 	{
@@ -114,7 +114,7 @@ public class TrampolineMulti : DecopartsManager {
         }
 
         this.limitTime = 0f;
-        used = 0;
+        used = simultaneousUse ? ( used & ~( 1 << pIndex ) ) : 0;
     }
 
     public void KillPlay()
