@@ -231,8 +231,8 @@ public class School : DecopartsManager {
             r.outPoints = RevisionTurn(outPoints);
             r.exitPoint = exitPos;
 
-            // An empty charaAnime array would make Range(0, 0) return 0 and throw on indexing.
-            if(charaAnime != null) {
+            // A null or empty charaAnime array falls back to Wait.
+            if(charaAnime != null && charaAnime.Length > 0) {
                 r.anime = charaAnime[UnityEngine.Random.Range(0, charaAnime.Length)];
             } else {
                 r.anime = CharaAnime.Wait;
