@@ -183,7 +183,7 @@ public class WinterDollHouse : DecopartsManager
 		int index = _param.index;
 
 		// Bit n of m_UseMask marks routine n as in use; the routine's own index, not its list
-		// position, picks the bit, and paramList[index] assumes the two match.
+		// position, picks the bit.
 		int mask = 1 << index;
 		if ( (m_UseMask & mask) != 0 )
 			return null;
@@ -191,7 +191,7 @@ public class WinterDollHouse : DecopartsManager
 		// Reserves the slot only after the exit-point distance check passes; a rejected visitor
 		// leaves m_UseMask untouched. The clone keeps the shared template's routes from being
 		// rewritten to world space below.
-		RoutineParam param = paramList[index].Clone() as RoutineParam;
+		RoutineParam param = _param.Clone() as RoutineParam;
 		// Squared distance 0.5 means the character must stand within about 0.71 units of the
 		// turned exit point, measured relative to the house.
 		if ( ( RevisionTurn(param.exitPoint) - charaPos ).sqrMagnitude > 0.5f )
