@@ -223,8 +223,7 @@ public class ZooArea : DecopartsManager
 		}
 
 		RoutineParam param = ArrayUtility_.RandomElement(paramList);
-		// The chosen param's own index picks the bit and the template, so index must match its
-		// position in paramList.
+		// The chosen param's own index picks the bit; the template is the chosen param itself.
 		int index = param.index;
 		int flag = (1 << index);
 		// When the randomly picked route is in use the call returns null rather than trying
@@ -234,7 +233,7 @@ public class ZooArea : DecopartsManager
 			return null;
 		}
 
-		RoutineParam clone = (RoutineParam)paramList[index].Clone();
+		RoutineParam clone = (RoutineParam)param.Clone();
 		//キャラが離れすぎていれば使用しない
 		if(Vector2.Distance(chara.transform.localPosition, this.transform.localPosition) > 2f)
 		{
