@@ -66,6 +66,8 @@ public class DecoHouse3 : DecopartsManager {
     /// </summary>
     private int m_LockRequestCount;	//アニメを行うとポーズしかとれない例がたくさん出たので、ロックの仕組みつくった
     private float m_LastExitTime;
+    private Coroutine m_RandomAnimRoutine;
+    private Coroutine m_RandomSubRoutine;
 
     /// <summary>
     /// Registry separate from DecoHouse's list, so GetRandomDecoHouse only returns DecoHouse3
@@ -271,10 +273,16 @@ public class DecoHouse3 : DecopartsManager {
         }
 
         ToggleLightUp();
-        // Each close starts a new pair of coroutines, so several can run at once while the house
-        // stays busy.
-        StartCoroutine(RandomAnimationPlay());
-        StartCoroutine(RandomSubAnimation());
+        if (m_RandomAnimRoutine != null)
+        {
+            StopCoroutine(m_RandomAnimRoutine);
+        }
+        m_RandomAnimRoutine = StartCoroutine(RandomAnimationPlay());
+        if (m_RandomSubRoutine != null)
+        {
+            StopCoroutine(m_RandomSubRoutine);
+        }
+        m_RandomSubRoutine = StartCoroutine(RandomSubAnimation());
     }
 
     public void ResetDoor()
@@ -300,6 +308,11 @@ public class DecoHouse3 : DecopartsManager {
             light.SetActive(false);
         }
 
+        if (m_RandomAnimRoutine != null)
+        {
+            StopCoroutine(m_RandomAnimRoutine);
+            m_RandomAnimRoutine = null;
+        }
         StopAnimate();
     }
 
@@ -373,8 +386,7 @@ public class DecoHouse3 : DecopartsManager {
         var t = 0.0f;
         while (t < time)
         {
-            // Only frame time is added to t, not the waits for clips, so the loop runs longer than
-            // the chosen span in real time.
+            // t grows by one frame's delta per pass, plus the length of any clip waited for.
             t += Time.deltaTime;
             var count = UnityEngine.Random.Range(0, m_AnimationList.Length);
 
@@ -382,6 +394,7 @@ public class DecoHouse3 : DecopartsManager {
             {
                 m_AnimationList[count].Play();
                 yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+                t += m_AnimationList[count].clip.length;
             }
             else
             {
