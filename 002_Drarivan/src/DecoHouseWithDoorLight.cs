@@ -35,6 +35,8 @@ public class DecoHouseWithDoorLight : DecopartsManager {
   private int m_OpenDoorRequestCount = 0;
   private int m_LockRequestCount = 0;
   private float m_LastExitTime = 0;
+  private Coroutine m_RandomAnimRoutine;
+  private Coroutine m_RandomSubRoutine;
 
   public override Vector3[] GetEntryPoints() {
     return RevisionTurn(new Vector3[] { m_EntryPoint });
@@ -154,9 +156,10 @@ public class DecoHouseWithDoorLight : DecopartsManager {
       m_OpenDoorObject.SetActive(false);
     }
     ToggleLightUp();
-    // Each close starts new coroutines, so repeated closes can run several of them at once.
-    StartCoroutine(RandomAnimationPlay());
-    StartCoroutine(RandomSubAnimation());
+    if (m_RandomAnimRoutine != null) StopCoroutine(m_RandomAnimRoutine);
+    m_RandomAnimRoutine = StartCoroutine(RandomAnimationPlay());
+    if (m_RandomSubRoutine != null) StopCoroutine(m_RandomSubRoutine);
+    m_RandomSubRoutine = StartCoroutine(RandomSubAnimation());
   }
 
   /**
@@ -172,6 +175,10 @@ public class DecoHouseWithDoorLight : DecopartsManager {
       for (int i = 0; i < m_LightUpWindow.Length; i++) {
         m_LightUpWindow[i].SetActive(false);
       }
+    }
+    if (m_RandomAnimRoutine != null) {
+      StopCoroutine(m_RandomAnimRoutine);
+      m_RandomAnimRoutine = null;
     }
     StopAnimate();
   }
@@ -240,8 +247,8 @@ public class DecoHouseWithDoorLight : DecopartsManager {
   /// </summary>
   public virtual IEnumerator RandomAnimationPlay() {
     if (m_AnimationList.Length != 0) {
-      // Total duration is random between m_AnimeMinTime and m_AnimeMaxTime; t counts only frame
-      // time, not the waits.
+      // Total duration is random between m_AnimeMinTime and m_AnimeMaxTime; t counts frame time
+      // and the waits.
       float time = UnityEngine.Random.Range(m_AnimeMinTime, m_AnimeMaxTime);
       float t = 0;
 
@@ -255,6 +262,7 @@ public class DecoHouseWithDoorLight : DecopartsManager {
           m_AnimationList[count].Play();
           //同じアニメーションを再生されないように遅らせる
           yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+          t += m_AnimationList[count].clip.length;
         } else {
           yield return null;
         }
