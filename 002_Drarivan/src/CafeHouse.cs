@@ -355,6 +355,8 @@ public class CafeHouse : DecopartsManager {
   private int m_OpenDoorRequestCount;
   private int m_LockRequestCount;
   private float m_LastExitTime;
+  private Coroutine m_RandomAnimRoutine;
+  private Coroutine m_RandomSubRoutine;
 
 	public void RequestLockAnimation( bool isLock )
 	{
@@ -390,8 +392,14 @@ public class CafeHouse : DecopartsManager {
 		ToggleLightUp();
 
 		// アニメーション再生コルーチンスタート
-		StartCoroutine( RandomAnimationPlay() );
-    StartCoroutine(RandomSubAnimation());
+		if (m_RandomAnimRoutine != null) {
+			StopCoroutine( m_RandomAnimRoutine );
+		}
+		m_RandomAnimRoutine = StartCoroutine( RandomAnimationPlay() );
+    if (m_RandomSubRoutine != null) {
+      StopCoroutine(m_RandomSubRoutine);
+    }
+    m_RandomSubRoutine = StartCoroutine(RandomSubAnimation());
   }
 
   // カフェの扉を異常発見 店員が叩きすぎたり相手が何もしていないのに戻ってきた時などに呼ばれる   
@@ -410,6 +418,10 @@ public class CafeHouse : DecopartsManager {
     {
       obj.SetActive(false);
     }
+		if (m_RandomAnimRoutine != null) {
+			StopCoroutine( m_RandomAnimRoutine );
+			m_RandomAnimRoutine = null;
+		}
 		StopAnimate();
   }
 
@@ -468,8 +480,8 @@ public class CafeHouse : DecopartsManager {
   {
     if (m_AnimationList.Length != 0)
     {
-      // Float Range, so the run lasts between the min and max seconds; t only counts frames, not
-      // the waits.
+      // Float Range, so the run lasts between the min and max seconds; t counts frames and the
+      // waits.
       float time = UnityEngine.Random.Range(m_AnimeMinTime, m_AnimeMaxTime);
       float t = 0f;
 
@@ -482,6 +494,7 @@ public class CafeHouse : DecopartsManager {
         {
           m_AnimationList[count].Play();
           yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+          t += m_AnimationList[count].clip.length;
         }
         else
         {
