@@ -215,14 +215,14 @@ public class Halloween16PumpkinHouse : DecopartsManager
 			float t = 0.0f;
 			while(t < time)
 			{
-				// Time is added only once per loop pass, so t grows by a frame delta while the real
-				// time spent waiting on clips is longer.
+				// t grows by one frame's delta per pass, plus the length of any clip waited for.
 				t += Time.deltaTime;
 				int count = Random.Range(0,m_AnimationList.Length);
 				if(!m_AnimationList[count].isPlaying)
 				{
 					m_AnimationList[count].Play();
 					yield return new WaitForSeconds(m_AnimationList[count].clip.length);//アニメーション終了まで待機
+					t += m_AnimationList[count].clip.length;
 				}
 				else
 				{
