@@ -260,6 +260,8 @@ public class ZooElephantHouse : DecopartsManager {
 					m_AnimationList [count].Play ();
 					yield return new WaitForSeconds ( m_AnimationList[count].clip.length );
 					t += m_AnimationList[count].clip.length;
+				} else {
+					yield return null;
 				}
 			}
 		}
