@@ -56,6 +56,7 @@ public class RollCakeHouse : DecopartsManager
 	private List<GameObject> m_HeartEffectList = new List<GameObject>();
 
 	private float m_LastExitTime;
+	private Coroutine m_RandomAnimRoutine;
 
 	/// <summary>
 	/// 入り口情報を得る.
@@ -228,9 +229,10 @@ public class RollCakeHouse : DecopartsManager
         }
 
         ToggleLightUp ();
-        // Every CloseDoor starts another idle loop without stopping earlier ones, so several loops
-        // can run at the same time.
-        StartCoroutine (RandomAnimationPlay ());
+        if (m_RandomAnimRoutine != null) {
+            StopCoroutine (m_RandomAnimRoutine);
+        }
+        m_RandomAnimRoutine = StartCoroutine (RandomAnimationPlay ());
         return;
     }
 
@@ -245,6 +247,10 @@ public class RollCakeHouse : DecopartsManager
 		if ((m_LightDownWindow != null) && (m_LightUpWindow != null)) {
 			m_LightUpWindow.SetActive (false);
 			m_LightDownWindow.SetActive (true);
+		}
+		if (m_RandomAnimRoutine != null) {
+			StopCoroutine (m_RandomAnimRoutine);
+			m_RandomAnimRoutine = null;
 		}
         StopAnimate();
     }
@@ -308,13 +314,14 @@ public class RollCakeHouse : DecopartsManager
             float t = 0f;
 
             // The loop lasts a random 4 to 20 seconds by default; the time spent waiting on a clip
-            // does not add to t, so the real duration can run longer.
+            // adds to t too.
             while(t < Time){
                 t += UnityEngine.Time.deltaTime;
                 int count = Random.Range(0, m_AnimationList.Length);
                 if (!m_AnimationList[count].isPlaying) {
                     m_AnimationList[count].Play();
                     yield return new WaitForSeconds(m_AnimationList[count].clip.length);
+                    t += m_AnimationList[count].clip.length;
                 } else {
                     yield return null;
                 }
