@@ -629,6 +629,10 @@ public class ShopOrderIsland2Dialog : DialogBase
                             break;
 
                         case "Item_0":
+                            if (i != 0)
+                            {
+                                break;
+                            }
                             // With a single special present the Item_0 panel is moved to x = 60 so
                             // it sits alone; with two or more it moves to x = -30 and Item_1 sits
                             // at x = 140 beside it.
@@ -639,14 +643,14 @@ public class ShopOrderIsland2Dialog : DialogBase
                             break;
 
                         case "Item_1":
-                            if (m_SpecialItemList.Count >= 2)
+                            if (m_SpecialItemList.Count >= 2 && i == 1)
                             {
                                 child.localPosition = new Vector3(140, 0, -1);
                                 child.gameObject.SetActive(true);
                                 child.FindChild("ItemIcon").GetComponent<ItemIconSprite>().SetSprite(item);
                                 child.FindChild("ItemCount").GetComponent<TextMeshHelper>().SetText(sp.ItemCount.ToString());
                             }
-                            else
+                            else if (i == 0)
                             {
                                 child.gameObject.SetActive(false);
                             }
