@@ -17,7 +17,10 @@ public class ScoreEventMasterServerTempModel {
 	public void SetServerParameters(ServerParameterModel param = null, bool boot = false) {
 
 		// Replaces both lists with the ones held by param, so the empty lists from construction
-		// are discarded; param must not be null, and boot is not read.
+		// are discarded; a null param changes nothing, and boot is not read.
+		if (param == null) {
+			return;
+		}
 		EVENT_LISTPARTS = param.SCORE_EVENT_INFO_LIST;	// 最終結果の一時リスト
         POINT_LISTPARTS = param.SCORE_EVENT_INFO_POINT_LIST;	// 最終結果以外の一時リスト.
 		
