@@ -131,8 +131,8 @@ public static class ScoreEventUtil
 			string jsonStr = Drarivan.JSONSerializer.Serialize<ScoreEventSendServerModel>(model);
 			WebRequest.sInstance.ScoreEventSendPoint(i, jsonStr, (result) => 
 			{
-				// Counts are reset only for the item ids the server confirms, so unconfirmed
-				// counts stay and are sent again next time.
+				// Only the sent counts are taken off, for the item ids the server confirms, so
+				// unconfirmed counts and those gained while the request was pending are sent later.
 				if(result.itemIdList == null)
 				{
 					// nullで帰ってくるケースもあるので、その場合は空のリストを入れておく
@@ -142,7 +142,8 @@ public static class ScoreEventUtil
 				{
 					// The reply's own scoreEventId is used rather than the loop variable, because
 					// the lambda runs after the loop.
-					ScoreEventPrefsAccessor.ResetItemCount(int.Parse(result.scoreEventId), itemId);
+					var sent = model.datas.Find(d => d.itemId == itemId);
+					ScoreEventPrefsAccessor.AddItemCount(int.Parse(result.scoreEventId), itemId, sent != null ? -sent.count : 0);
 				}
 
 				//イベントポイント返信が送信時と違ったら同期
