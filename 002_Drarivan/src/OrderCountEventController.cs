@@ -57,19 +57,20 @@ public class OrderCountEventController
 	}
 
 	/// <summary>
-	/// The server has counted the sent entries: they are cleared.
+	/// The server has counted the sent entries: their sent counts are taken off (all of a count when sent is not given),
+	/// so the counts added while the request was pending are sent next time.
 	/// </summary>
-	public void ResetCount(OrderCountEventRecvModel result)
+	public void ResetCount(OrderCountEventRecvModel result, OrderCountEventModel sent = null)
 	{
 		var model = Load();
-		if (result != null && result.countedEventList != null && result.countedEventList.Count > 0)
+		bool all = result == null || result.countedEventList == null || result.countedEventList.Count == 0;
+		foreach (var save in model.OrderCountEventList)
 		{
-			model.OrderCountEventList.RemoveAll(x => result.countedEventList.Exists(r => r.eid == x.eid.ToString()));
+			if (!all && !result.countedEventList.Exists(r => r.eid == save.eid.ToString())) continue;
+			var s = sent == null ? save : sent.OrderCountEventList.Find(x => x.eid == save.eid);
+			if (s != null) save.c -= s.c;
 		}
-		else
-		{
-			model.OrderCountEventList.Clear();
-		}
+		model.OrderCountEventList.RemoveAll(x => x.c <= 0);
 		Save(model);
 	}
 }
