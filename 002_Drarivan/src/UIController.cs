@@ -1885,7 +1885,7 @@ public partial class UIController : MonoBehaviour
       System.Action<OrderCountEventRecvModel> onSuccess = new System.Action<OrderCountEventRecvModel>(result =>
       {
         Debug.Log((object) "Success Request");
-        OrderCountEventController.I.ResetCount(result);
+        OrderCountEventController.I.ResetCount(result, send);
       });
       System.Action onFailed = new System.Action(() => Debug.Log((object) "Failed Request"));
       sInstance.setOrderCountEventParameters(str, onSuccess, onFailed);
