@@ -67,6 +67,7 @@ public class ExplorerItemDialog : DialogBase
 		case "CloseButton":
 			if(m_CloseButton.enabled)
 			{
+				m_CloseButton.enabled	= false;
 				// Each COIN entry adds m_ItemCount, which SetItemInfo leaves as the lottery ruby
 				// count, not the coin count.
 				foreach(ItemList item in m_Items)
