@@ -240,9 +240,8 @@ public class TravelerDictionaryDialog : DialogBase {
     // ディクショナリの生成
     //--------------------------------
     IEnumerator CreateDictionary() {
-        // Integer division: 23 treasures with 5 per row gives 4, so a partly filled last row adds
-        // no column and is not counted in the scroll limit.
-        int maxColumn = TravelerController.I.GetEnableTreasureParams().Length / ROW_COUNT;
+        // Rounded up: 23 treasures with 5 per row gives 5, so a partly filled last row counts.
+        int maxColumn = (TravelerController.I.GetEnableTreasureParams().Length + ROW_COUNT - 1) / ROW_COUNT;
         Vector3 basePos = new Vector3(0.0f, -30.0f, 0.0f);
 
         Transform lines = transform.FindChild("BgBase/Scroller/Lines");
