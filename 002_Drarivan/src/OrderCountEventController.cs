@@ -57,17 +57,17 @@ public class OrderCountEventController
 	}
 
 	/// <summary>
-	/// The server has counted the sent entries: their sent counts are taken off (all of a count when sent is not given),
+	/// The server has counted the sent entries: their sent counts are taken off,
 	/// so the counts added while the request was pending are sent next time.
 	/// </summary>
-	public void ResetCount(OrderCountEventRecvModel result, OrderCountEventModel sent = null)
+	public void ResetCount(OrderCountEventRecvModel result, OrderCountEventModel sent)
 	{
 		var model = Load();
 		bool all = result == null || result.countedEventList == null || result.countedEventList.Count == 0;
 		foreach (var save in model.OrderCountEventList)
 		{
 			if (!all && !result.countedEventList.Exists(r => r.eid == save.eid.ToString())) continue;
-			var s = sent == null ? save : sent.OrderCountEventList.Find(x => x.eid == save.eid);
+			var s = sent.OrderCountEventList.Find(x => x.eid == save.eid);
 			if (s != null) save.c -= s.c;
 		}
 		model.OrderCountEventList.RemoveAll(x => x.c <= 0);
