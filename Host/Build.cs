@@ -1,4 +1,4 @@
-// The start, build jobs: the shop and its merchant, with the shop layout the server sends.
+// The start, build area: the shop and its merchant, with the shop layout the server sends.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,11 +12,11 @@ public static partial class Host
 	{
 		Dialog<ExchangeDialog>("DialogExchange", BuildExchange, "CloseButton");
 		Dialog<PuzzleDictionaryDialog>("DialogPuzzleDictionary", BuildPuzzleDictionary, "CloseButton", "ExchangeButton", "EaselButton", "HintButton");
-		// ---- 27 the event facility's panel and its ticket dialogs (using a ticket held, buying one for ruby).
+		// ---- the event facility's panel and its ticket dialogs (using a ticket held, buying one for ruby).
 		EngineLoop.RegisterResource("Dialog/EventFacilityPopUp", () => EngineLoop.BuildAsset(EventFacilityPanel));
 		Dialog<UseEventFacilityTicketDialog>("DialogUseEventFacilityTicket", null, "ButtonOK", "CloseButton");
 		Dialog<BuyEventFacilityTicketDialog>("DialogBuyEventFacilityTicket", null, "ButtonOK", "CloseButton");
-		// ---- 28 a point event's news (its page loads once the server has the event's points) and the explorer and flower
+		// ---- a point event's news (its page loads once the server has the event's points) and the explorer and flower
 		// events' notice of a target reached (one notice class, closed by its button).
 		Dialog<EventNewsDialog>("DialogEventNews", d => d.m_WebViewViewportLandscape = new MarginSet(), "CloseButton");
 		Dialog<ExplorerPointEventDialog>("DialogExplorerPointEvent", null, "CloseButton");
@@ -32,7 +32,7 @@ public static partial class Host
 				Button("ColliderBox", speech.transform, Vector3.zero, speech.gameObject);
 				return Wire(speech).gameObject;
 			}));
-		// ---- 28 the hide-and-seek objects the server's events name: the character the player taps (its sprite and shadow,
+		// ---- the hide-and-seek objects the server's events name: the character the player taps (its sprite and shadow,
 		// the particles it comes and goes with) and the reward it sends flying to the shutter.
 		foreach (var name in Server.events["hideSeeks"].Cast<LitJson.JsonData>().SelectMany(e => e["objects"].Cast<LitJson.JsonData>()).Select(o => (string)o["name"]))
 			EngineLoop.RegisterResource(name, () => EngineLoop.BuildAsset(() =>
@@ -63,7 +63,7 @@ public static partial class Host
 			}));
 	}
 
-	// ---- 28 the exchange: the dialog's shelves (each icon with its price; the badge of a group's first shelf), the trade's
+	// ---- the exchange: the dialog's shelves (each icon with its price; the badge of a group's first shelf), the trade's
 	// detail view (its trade and back buttons) and the money the trades are paid in.
 	static void BuildExchange(ExchangeDialog d)
 	{
@@ -119,7 +119,7 @@ public static partial class Host
 		Set(d, "m_bg", background);
 	}
 
-	// ---- 28 the puzzle dictionary: its puzzles' icons (each with the pieces held of its puzzle, pressed for its detail), the
+	// ---- the puzzle dictionary: its puzzles' icons (each with the pieces held of its puzzle, pressed for its detail), the
 	// puzzle's detail view (its picture, the pieces still missing, the counts, its buttons), the easel view, the hint window and
 	// the background.
 	static void BuildPuzzleDictionary(PuzzleDictionaryDialog d)
@@ -238,7 +238,7 @@ public static partial class Host
 		return shelf;
 	}
 
-	// ---- 27 the event facility's panel: the menu (a button an item, with its points), the
+	// ---- the event facility's panel: the menu (a button an item, with its points), the
 	// ticket button, the fever mark of each frame, the chosen item's cook button.
 	static GameObject EventFacilityPanel()
 	{
@@ -292,11 +292,11 @@ public static partial class Host
 	static partial void BuildIslandEvents()
 	{
 		BuildTutorials();
-		// ---- 28 the puzzles the dictionary knows (Data/puzzles*.tsv: PuzzleParam rows).
+		// ---- the puzzles the dictionary knows (Data/puzzles*.tsv: PuzzleParam rows).
 		var puzzles = ScriptableObject.CreateInstance<PuzzleParam>();
 		puzzles.Params = Rows<PuzzleParam.Param>("puzzles").ToList();
 		Set(Object.FindObjectOfType<GameController>(), "m_puzzleMasterData", puzzles);
-		// ---- 27 the event breed pop-up: its feed icons (each with its count) laid out in its box; the score counter the
+		// ---- the event breed pop-up: its feed icons (each with its count) laid out in its box; the score counter the
 		// reward flies to.
 		var uic = Object.FindObjectOfType<UIController>();
 		var breedPopUp = uic.m_EventBreedPopUp;
@@ -310,7 +310,7 @@ public static partial class Host
 		});
 		Set(breedPopUp, "m_Sizes", new[] { new EventBreedPopUp.PopUpParams { maxNum = 4, scale = Vector2.one, poses = Enumerable.Range(0, 4).Select(i => new Vector2(i * 150f - 200f, 0f)).ToArray() } });
 		Wire(At(uic.transform.parent, "DefaultUI/ScoreEventCounter").AddComponent<ScoreEventCounterManager>());
-		// ---- 27 the event facility's point counter on the HUD (the SPECIALPOINT button): its total and the icon the points
+		// ---- the event facility's point counter on the HUD (the SPECIALPOINT button): its total and the icon the points
 		// of a collected item fly to (Objects/UITarget/IconParent/Icon).
 		var counter = At(uic.transform.parent, "DefaultUI/EventFacilityPoint").AddComponent<EventFacilityPointCounterManager>();
 		var objects = At(counter.transform, "Objects");
@@ -324,7 +324,7 @@ public static partial class Host
 		Set(counter, "m_CountTransform", pointCount.transform);
 		Set(counter, "m_CountFont", pointCount);
 		Set(counter, "m_CountMesh", pointCount.GetComponent<TextMesh>());
-		// ---- 27 the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
+		// ---- the upgrade event's pop-up: a button a step (its frame, colour, item, lock and clear marks; the current
 		// step's press starts it), laid out in its box; the cost icon of the current step.
 		var upgrade = uic.m_UpgradeEventPopUpHelper;
 		upgrade.m_ItemPrefab = EngineLoop.BuildAsset(() =>
@@ -340,14 +340,14 @@ public static partial class Host
 			return step.gameObject;
 		});
 		upgrade.useItemSprite.gameObject.AddComponent<MeshRenderer>();
-		// ---- 28 the point events' board on the island (shown while the server's board and a point event are on): its tap
+		// ---- the point events' board on the island (shown while the server's board and a point event are on): its tap
 		// sends the event's points and opens its news.
 		var board = Add<EventBoard>("EventBoard", GameObject.Find("Game").transform);
 		board.transform.localPosition = new Vector3(8f, -1f, -20f);
 		board.gameObject.AddComponent<Animation>();
 		Set(board, "m_Collider", GameTap("Collider", board.transform, Vector3.zero, board.gameObject, "TapAction"));
 		Object.FindObjectOfType<GameController>().m_EventBoard = Wire(board);
-		// ---- 28 the HUD's exchange button (the server's "ui" list names its exchange).
+		// ---- the HUD's exchange button (the server's "ui" list names its exchange).
 		var exchange = Button("UIExchange", At(uic.transform.parent, "DefaultUI").transform, new Vector3(-400f, 200f, 0f), null);
 		exchange.GetComponent<ButtonManager>().MethodToEnded = "OnTap";
 		exchange.GetComponent<ButtonManager>().CallBackClass = exchange.gameObject;
@@ -357,12 +357,12 @@ public static partial class Host
 		Set(exchangeButton, "m_IconSprite", exchangeIcon);
 		Set(exchangeButton, "m_IconSpriteRenderer", exchangeIcon.gameObject.AddComponent<MeshRenderer>());
 		Set(exchangeButton, "m_BoxCollider", exchange);
-		// ---- 28 the HUD's order line button shows its sprite (the order present event's while it runs).
+		// ---- the HUD's order line button shows its sprite (the order present event's while it runs).
 		var orderLine = uic.m_OrderLineButton.GetComponent<exSprite>();
 		Set(orderLine, "m_Atlas", ScriptableObject.CreateInstance<exAtlas>());
 		orderLine.atlas.elements.AddRange(new[] { "order_btnBaseGreen", "order_btnBaseGold", "order_btnBasePink" }.Select(n => new exAtlas.Element { name = n, guid = n }));
 		Set(uic, "m_OrderLineButtonSprite", orderLine);
-		// ---- 28 the events' drops (bonus drops, the puzzle's pieces): each drop's icon, given after its short wait, flies
+		// ---- the events' drops (bonus drops, the puzzle's pieces): each drop's icon, given after its short wait, flies
 		// from where it dropped to the shutter.
 		var drops = Add<BonusItemController>("BonusItemController");
 		Set(drops, "m_dropItemPrefab", EngineLoop.BuildAsset(() =>
@@ -412,7 +412,7 @@ public static partial class Host
 		if (breed.m_EventType == EventBreedManager.EventType.RASCAL) Wire(item.AddComponent<RascalEventHouse>());
 	}
 
-	// ---- 28 an easel: its book (the tap on it opens the puzzle dictionary) and the picture the player chose to show; no
+	// ---- an easel: its book (the tap on it opens the puzzle dictionary) and the picture the player chose to show; no
 	// seat for the cats.
 	static void BuildEasel(GameObject item)
 	{
@@ -428,7 +428,7 @@ public static partial class Host
 		Set(easel, "m_movePoints", new Vector3[0]);
 	}
 
-	// ---- 29 tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
+	// ---- tutorials: the lines on the TutorialController object, each with its steps in play order (Data/tutorials*.tsv,
 	// column Line names the line), the arrows and the box they point with, the panel, its black background and close button.
 	static void BuildTutorials()
 	{

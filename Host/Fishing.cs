@@ -1,4 +1,4 @@
-// The start, area Fishing (jobs F24-F26): what the island scene held for the fishing point, the fishery harbour and the explorer cave, their dialogs and their tables.
+// The start, area Fishing: what the island scene held for the fishing point, the fishery harbour and the explorer cave, their dialogs and their tables.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -190,7 +190,7 @@ public static partial class Host
 		BuildExplorer(game, uic);
 	}
 
-	// ---- F24 the fishing point: bait bucket, rod box, dictionary book, signboard, the sea to cast into and the broken point
+	// ---- the fishing point: bait bucket, rod box, dictionary book, signboard, the sea to cast into and the broken point
 	static void BuildFishingPoint(Transform game, Transform ui)
 	{
 		var baits = ui.Find("FishingPopUp").GetComponent<FishingPopup>();
@@ -308,7 +308,7 @@ public static partial class Host
 		Wire(fishing);
 	}
 
-	// ---- F25 the fishery harbour: its boats (named by item), the route pop-up and the result dialog
+	// ---- the fishery harbour: its boats (named by item), the route pop-up and the result dialog
 	static void BuildFishery(Transform game, Transform ui, UIController uic)
 	{
 		var fisheries = Add<FisheryController>("FisheryController", game);
@@ -399,7 +399,7 @@ public static partial class Host
 		one.gameObject.SetActive(false);
 	}
 
-	// ---- F26 the explorer cave (broken until repaired) with the digger, and the scoops of its pop-up, dragged onto it
+	// ---- the explorer cave (broken until repaired) with the digger, and the scoops of its pop-up, dragged onto it
 	static void BuildExplorer(Transform game, UIController uic)
 	{
 		var explorer = Add<ExplorerController>("ExplorerController", game);

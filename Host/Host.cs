@@ -36,7 +36,7 @@ public static partial class Host
 	/// <summary>Whether the island runs: its GameController is up and the boot scene is gone.</summary>
 	public static bool OnIsland { get { return GameController.sInstance != null && BootController.sInstance == null; } }
 
-	// Each job area adds in its own file (Host/<Area>.cs) the resources it registers and its parts of the boot and island scenes.
+	// Each area adds in its own file (Host/<Area>.cs) the resources it registers and its parts of the boot and island scenes.
 	static partial void RegisterStart();
 	static partial void BuildBootStart();
 	static partial void BuildIslandStart();
@@ -61,7 +61,7 @@ public static partial class Host
 	static partial void RegisterDebug();
 	static partial void BuildBootDebug();
 	static partial void BuildIslandDebug();
-	// Each area adds to an item's prefab (built by the core's rule keyed on the item's type) the parts its jobs need.
+	// Each area adds to an item's prefab (built by the core's rule keyed on the item's type) the parts it needs.
 	static partial void BuildItemStart(GameObject item, ItemListParam.InnerClass row);
 	static partial void BuildItemBuild(GameObject item, ItemListParam.InnerClass row);
 	static partial void BuildItemFarm(GameObject item, ItemListParam.InnerClass row);
