@@ -286,7 +286,7 @@ public partial class GameServer
 		File.Delete(m_file + ".new");
 	}
 
-	// Each job area adds its paths to m_ajax and m_api in its own file (stubs/GameServer/<Area>.cs).
+	// Each area adds its paths to m_ajax and m_api in its own file (stubs/GameServer/<Area>.cs).
 	partial void AddStartPaths();
 	partial void AddBuildPaths();
 	partial void AddFarmPaths();
