@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Drarivan.Models.Apis;
 
-/// <summary>The build jobs of the booted island (B7-B12), each from the player's presses in the Host-built scene.</summary>
+/// <summary>The build tests of the booted island, each from the player's presses in the Host-built scene.</summary>
 [Collection("Island")]
 public class BuildTests
 {
@@ -40,7 +40,7 @@ public class BuildTests
 	static bool Moving() { return TouchController.IsMovingMode() && Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag; }
 
 	// The player scrolls the island to a place where a new object comes down (the cell the game picks under the view) amid
-	// free ground (a square of three free cells), the farthest from the start view (away from what the other jobs place).
+	// free ground (a square of three free cells), the farthest from the start view (away from what the other tests place).
 	static void OverFreeGround()
 	{
 		var map = MapController.sInstance;
@@ -68,7 +68,7 @@ public class BuildTests
 		return placed;
 	}
 
-	// ---- B7 buy and place: the price leaves the coins and the object stands on the map; short of coins, refused. A coin
+	// ---- buy and place: the price leaves the coins and the object stands on the map; short of coins, refused. A coin
 	// item pack's price leaves the coins and its items reach the box. A fruit tree placed brings another to hand, whose
 	// decide asks to buy it again
 	[Fact]
@@ -138,7 +138,7 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B7 a ruby-priced decoration: placed with too few rubies on the server, it is refused with the caution and stays
+	// ---- a ruby-priced decoration: placed with too few rubies on the server, it is refused with the caution and stays
 	// in hand; with enough, decided again, it stands and the server's rubies drop by its price
 	[Fact]
 	public void ARubyPricedDecorationStandsOnlyForItsRubyOnTheServer()
@@ -206,7 +206,7 @@ public class BuildTests
 		Assert.True(Host.RunUntil(() => !PlayerController.GetLvUpFlag() && Singleton<DialogManager>.I.ForefrontPanel == null, 90), "not closed" + IslandFixture.Log);
 	}
 
-	// ---- B8 move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned. In put-away
+	// ---- move, turn, put away: from the box through the shop, turned and placed; the save keeps it turned. In put-away
 	// mode (the HUD's button) a press puts it in the box; put back one restores it turned; put away again, the mode closed,
 	// it stays in the box and off the map
 	[Fact]
@@ -264,7 +264,7 @@ public class BuildTests
 		Host.RunFrames(1);
 	}
 
-	// ---- B8 move: a placed object held down is lifted, dragged onto free ground and decided there; it leaves its cell
+	// ---- move: a placed object held down is lifted, dragged onto free ground and decided there; it leaves its cell
 	[Fact]
 	public void ALongPressedObjectIsDraggedOntoFreeGroundAndStandsThere()
 	{
@@ -312,7 +312,7 @@ public class BuildTests
 		return ruby;
 	}
 
-	// ---- B9 custom deco parts: a part chosen in each genre; with no rubies on the server the decide is refused with the
+	// ---- custom deco parts: a part chosen in each genre; with no rubies on the server the decide is refused with the
 	// ruby caution and the house stays in hand, off the map; with enough, the missing parts' ruby is taken on the server
 	// and it stands with them
 	[Fact]
@@ -422,7 +422,7 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B10 expand land: the bridge's sign asks its price; once its time is done its field is open and saved
+	// ---- expand land: the bridge's sign asks its price; once its time is done its field is open and saved
 	[Fact]
 	public void ExpandingLandCostsItsPriceAndTheFieldIsKeptInTheSave()
 	{
@@ -446,7 +446,7 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B11 trees and rocks: a tapped tree shows the axe; dragged onto it, the axe is spent and a cat fells it, freeing its cell
+	// ---- trees and rocks: a tapped tree shows the axe; dragged onto it, the axe is spent and a cat fells it, freeing its cell
 	// and raising the experience
 	[Fact]
 	public void AnAxeDraggedOntoATreeIsSpentAndTheTreeIsFelled()
@@ -488,7 +488,7 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B11 star rocks: the star rock crushed with a pickaxe holds the server's present; its tap shows it, the close takes it in
+	// ---- star rocks: the star rock crushed with a pickaxe holds the server's present; its tap shows it, the close takes it in
 	[Fact]
 	public void AStarRocksPresentIsTheServersAndItsDialogShowsIt()
 	{
@@ -533,7 +533,7 @@ public class BuildTests
 		NoExceptions();
 	}
 
-	// ---- B12 switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
+	// ---- switch island: the tram is repaired for its price, rides to island 2 and back; the save keeps the map
 	[Fact]
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
@@ -551,7 +551,7 @@ public class BuildTests
 		PlayerController.SetLevel(level);
 	}
 
-	// ---- B10 expand land on island 2: a bush next to open ground asks its price; paid, its clearing starts, kept in the save
+	// ---- expand land on island 2: a bush next to open ground asks its price; paid, its clearing starts, kept in the save
 	[Fact]
 	public void ABushOnTheSecondIslandIsClearedForItsPrice()
 	{

@@ -12,7 +12,7 @@ public class EventsTests
 
 	public EventsTests(IslandFixture island) { m_Island = island; }
 
-	// ---- 27 event buildings
+	// ---- event buildings
 
 	// The island idle: no dialog in front, touches taken, nothing in the player's hands.
 	static bool Idle() { return Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag && !TouchController.IsMovingMode(); }
@@ -87,7 +87,7 @@ public class EventsTests
 	}
 
 	// An event house, an event's present waiting in the box, placed from the shop's event shelf: the player slides the island
-	// along to the open ground farthest from the view (away from the other jobs' taps), scrolls the shelves to it, the
+	// along to the open ground farthest from the view (away from the other tests' taps), scrolls the shelves to it, the
 	// merchant's button takes it out, the player drags it to the open cell there and sets it down, and stays there to tap it.
 	static ObjectManager PlaceFromBox(ItemList item)
 	{
@@ -201,7 +201,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 27 the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
+	// ---- the event facility: the server's event facility makes the item chosen on its panel from its corn; a ticket
 	// bought for ruby and used on the item in work makes it a fever item, which comes out twice; a tap collects an item's points.
 	[Fact]
 	public void AnEventFacilityMakesTheChosenItemAndATicketBoughtForItMakesItTwice()
@@ -249,7 +249,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 the puzzle: the easel's book opens the dictionary; the pieces held beyond those put go into the puzzle.
+	// ---- the puzzle: the easel's book opens the dictionary; the pieces held beyond those put go into the puzzle.
 	static int PiecesPut(int puzzle)
 	{
 		var put = SaveDataManager.GetSaveData().m_commonData.puzzleData.puzzleList.FirstOrDefault(p => p.id == puzzle);
@@ -325,7 +325,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 event currency and score events
+	// ---- event currency and score events
 
 	[Fact]
 	public void EventCurrencyIsSpentOnlyWhenHeldAndTheScoreEventCountsOnlyItsOwnItems()
@@ -370,7 +370,7 @@ public class EventsTests
 		Assert.True(Host.RunUntil(Idle, 600), "in front: " + Singleton<DialogManager>.I.ForefrontPanel + IslandFixture.Log);
 	}
 
-	// ---- 28 event currency: during the order reward event an island-1 order asking for a carrot gives the event's currency
+	// ---- event currency: during the order reward event an island-1 order asking for a carrot gives the event's currency
 	// as its special reward (event 2's, held as an item); the shop's event item priced in it is refused with the caution
 	// while too little is held, and with enough it is bought and placed, which takes its price.
 	// (The order present event shows on the HUD's order line; the item get count event counts the currency got, and the
@@ -446,7 +446,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 the shop's events: the discount's price on the banana tree's shelf and in the merchant's dialog (the price
+	// ---- the shop's events: the discount's price on the banana tree's shelf and in the merchant's dialog (the price
 	// before and after); the short building event's badge on the bakery, on its shelf and in the merchant's dialog.
 	[Fact]
 	public void TheShopShowsTheDiscountedPriceAndTheShortBuildingBadge()
@@ -480,7 +480,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 coin and experience up: an island-1 order asking for azuki beans (the flower bed order, which a new visitor draws
+	// ---- coin and experience up: an island-1 order asking for azuki beans (the flower bed order, which a new visitor draws
 	// at level 40 while none holds it) shows its coins and experience on its card in the events' colour; served, it pays both
 	// twice.
 	[Fact]
@@ -532,7 +532,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 the order present event: an island-2 order (no order reward event takes it) served brings its present, drawn
+	// ---- the order present event: an island-2 order (no order reward event takes it) served brings its present, drawn
 	// by the event's rates (azuki beans 2): its tile on the order's dialog, the beans in the player's items.
 	[Fact]
 	public void AnIsland2OrderServedDuringTheOrderPresentEventGivesItsPresent()
@@ -566,7 +566,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 bonus drops: a ripe field's harvest drops the bonus drop event's item (azuki beans), which flies to the
+	// ---- bonus drops: a ripe field's harvest drops the bonus drop event's item (azuki beans), which flies to the
 	// shutter and is put in the player's items. The puzzle's drop names corn fields, which it takes over: a harvested
 	// corn field drops a puzzle piece in the beans' place.
 	[Fact]
@@ -595,7 +595,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the
+	// ---- the exchange: the HUD's button opens the server's exchange; a shelf item's trade takes its price in the
 	// exchange's currency and gives its reward, once the server has counted it off the trade's limit.
 	[Fact]
 	public void TheExchangeTradesItsCurrencyForTheShelfItemsReward()
@@ -639,7 +639,7 @@ public class EventsTests
 		Assert.True(Host.RunUntil(Idle, 300), "exchange " + exchange.GetState());
 	}
 
-	// ---- 28 the season deco parts campaign: the server's shop list and its campaign make the black bench, a decoration in
+	// ---- the season deco parts campaign: the server's shop list and its campaign make the black bench, a decoration in
 	// the item table, a season part; the shop's season parts' purchase (no event currency held to it) sells it from its
 	// shelf for its coins, and it stands where the player sets it down.
 	[Fact]
@@ -654,7 +654,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 28 the explorer point event (the server's, from level 35): a dig's ores count as its points, shown on the HUD;
+	// ---- the explorer point event (the server's, from level 35): a dig's ores count as its points, shown on the HUD;
 	// the first target reached shows its notice; the board's tap sends the points, and the server, holding them, answers
 	// the present their target gives.
 	[Fact]
@@ -666,7 +666,7 @@ public class EventsTests
 		var held = ores.Select(PlayerController.GetItemCount).ToArray();
 		var saved = ExplorerPointEventController.I.m_SaveData;
 		int points = saved.point, presents = saved.presentNum;
-		// (a dig as the player makes it: the fishing job's test)
+		// (a dig as the player makes it: the fishing test's)
 		FishingTests.Dig(FishingTests.Cave(), ItemList.EXPLORERSCOOP);
 		int dug = new[] { 1, 2, 10 }.Select((p, i) => p * (PlayerController.GetItemCount(ores[i]) - held[i])).Sum();
 		Assert.True(dug > 0);
@@ -691,7 +691,7 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
-	// ---- 29 tutorials
+	// ---- tutorials
 
 	[Fact]
 	public void AFreshIslandRunsTheFirstTutorialThroughThePlayersPressesAndRecordsItsEnd()
@@ -707,7 +707,7 @@ public class EventsTests
 		Assert.Equal(0, m_Island.BootExceptions);
 	}
 
-	// ---- 28 point, score and collection events
+	// ---- point, score and collection events
 
 	[Fact]
 	public void AHideAndSeekCharacterComesOnTheIslandAndATapOnItSeeksItForTheEventsReward()

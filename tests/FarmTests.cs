@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The cat and farm jobs (C13-C15, D16-D19) on the one booted island, through the player's presses.</summary>
+/// <summary>The cat and farm tests on the one booted island, through the player's presses.</summary>
 [Collection("Island")]
 public class FarmTests
 {
@@ -79,7 +79,7 @@ public class FarmTests
 		Vector2Int near;
 		TouchController.sInstance.CheckNearPoint(GameCamera.POSITION_DEFAULT, out near);
 		// (the cell the touch code snaps the camera's point to is where it comes down: that one free; the ground round the
-		// start view is left to what the other jobs buy there)
+		// start view is left to what the other tests buy there)
 		Vector2Int free = near;
 		Vector3 point = Vector3.zero;
 		Func<Vector2Int, int> away = c => Mathf.Abs(c.x - near.x) + Mathf.Abs(c.y - near.y);
@@ -205,7 +205,7 @@ public class FarmTests
 			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
 	}
 
-	// ---- D16 crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time; the grow
+	// ---- crops: a ripe start field is harvested by a tap; a seed dragged from the pop-up grows for its grow time; the grow
 	// meter's ruby skip ripens it at once
 	[Fact]
 	public void ATappedRipeFieldGivesTwoCropsAndADraggedSeedGrowsForItsTime()
@@ -304,7 +304,7 @@ public class FarmTests
 		Assert.Equal(FieldManager.FieldState.GROWING, field.m_State);
 	}
 
-	// ---- C13 cats: the shop's accept takes the price (it counts the cats); the cat lands by balloon, is glad, then goes about its work
+	// ---- cats: the shop's accept takes the price (it counts the cats); the cat lands by balloon, is glad, then goes about its work
 	[Fact]
 	public void ABoughtCatCostsItsPriceArrivesByBalloonAndLeavesItsPurchaseState()
 	{
@@ -332,7 +332,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C14 taps: a tap on a walking cat stops it for the reaction the player sees (glad, a tumble, angry or surprised; once
+	// ---- taps: a tap on a walking cat stops it for the reaction the player sees (glad, a tumble, angry or surprised; once
 	// the accessory shop stands, it turns to the player). The cats out of the house walk on: one stands on more than one cell
 	// within a minute, and no position is set invalid.
 	[Fact]
@@ -382,7 +382,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C14 critters: a mole that pops up on open ground (past level 4), tapped, drops the seed the server's weights draw
+	// ---- critters: a mole that pops up on open ground (past level 4), tapped, drops the seed the server's weights draw
 	// and goes
 	[Fact]
 	public void ATappedMoleDropsItsSeedAndGoes()
@@ -399,7 +399,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- C14 cat food: on a friend's island the visitor finds a can the server has not given today; a tap opens it and its
+	// ---- cat food: on a friend's island the visitor finds a can the server has not given today; a tap opens it and its
 	// coins come to the player; the can is gone, and the next visit finds none
 	[Fact]
 	public void ACatFoodOnAFriendsIslandGivesItsCoinsOnce()
@@ -442,7 +442,7 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => TouchController.m_TouchableFlag && Singleton<DialogManager>.I.ForefrontPanel == null, 300), Front());
 	}
 
-	// ---- D17 animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
+	// ---- animals: the start coop's hungry hen opens the pop-up; its food dragged onto her grows an egg, collected by a tap
 	[Fact]
 	public void AHenFedFromThePopUpLaysAnEggThatATapCollects()
 	{
@@ -476,7 +476,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D18 flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary;
+	// ---- flowers: a bought bed, a seed dragged from its pop-up blooms into a flower the server's weights draw; a tap harvests it into the dictionary;
 	// a kind's first harvest shows its notice. While the flower point event runs (from the flower beds' level) each harvest
 	// counts its flower's points (its notice at a target reached, its HUD counter), and the event board's tap sends them to the
 	// server, which gives the present of the target they reached.
@@ -594,7 +594,7 @@ public class FarmTests
 		Assert.True(Host.RunUntil(() => PlayerController.GetFreeCatCount() > 0, 300), "no free cat" + Front());
 	}
 
-	// ---- D18 fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe before
+	// ---- fruit: a bought apple tree, the pop-up's watering can dragged onto it, is watered by a free cat, is not ripe before
 	// its grow time and hangs its fruits once it has grown for it; its taps cut them
 	[Fact]
 	public void AWateredFruitTreeRipensForItsGrowTimeAndItsTapsCutItsFruits()
@@ -661,7 +661,7 @@ public class FarmTests
 		return bakery;
 	}
 
-	// ---- D19 processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
+	// ---- processing: a bought bakery is built; its panel's menu chooses bread, the cook button takes the wheat, and after
 	// the bread's time a tap on the bakery collects it; short of inputs, its caution shows them
 	[Fact]
 	public void ABakeryTurnsWheatIntoBreadThatATapCollects()
@@ -751,7 +751,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D19 enhancing: a tap on the enhancer lists the bakery; its icon opens its detail; an ability chosen and taken by OK
+	// ---- enhancing: a tap on the enhancer lists the bakery; its icon opens its detail; an ability chosen and taken by OK
 	// raises its level and takes its coins
 	[Fact]
 	public void AFacilityEnhancedThroughItsDialogRaisesItsLevelAndTakesItsCost()
@@ -786,7 +786,7 @@ public class FarmTests
 		NoExceptions();
 	}
 
-	// ---- D19 repair: island 2's dressmaker stands broken in area 13, its tap only cautions until the area is cleared (bushes
+	// ---- repair: island 2's dressmaker stands broken in area 13, its tap only cautions until the area is cleared (bushes
 	// 3, 7 and 13 in turn, each paid and its clearing skipped for rubies); then its tap opens its repair, whose button takes its
 	// price (the short building event's badge shown); a cat rebuilds it in the event's shorter time and it opens
 	[Fact]
@@ -861,7 +861,7 @@ public class FarmTests
 		Close();
 	}
 
-	// ---- C15 customer book: on island 2 (the tram rides there), a customer's served orders clear her first two ranks; the
+	// ---- customer book: on island 2 (the tram rides there), a customer's served orders clear her first two ranks; the
 	// book's tap opens it, her photo the detail, which takes each rank's gift from the server (the rubies come with it, each
 	// answer shown in front of the detail, the second as the first closes); opened again, nothing more comes, and its rank
 	// tabs show each rank's comment; the island takes taps and the tram rides back

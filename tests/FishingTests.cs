@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Fishing, fishery boats and digging (jobs F24-F26) on the booted island (the "Island" collection's fixture), through the
+/// Fishing, fishery boats and digging on the booted island (the "Island" collection's fixture), through the
 /// user's presses on what the Host built and the game's own handlers.
 /// </summary>
 [Collection("Island")]
@@ -90,7 +90,7 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogSHOP"), 90), "shop closed" + IslandFixture.Log);
 	}
 
-	// ---- F25 the harbour's next boat, pressed on the shop's shelf, is offered by the merchant; bought, it takes its price in
+	// ---- the harbour's next boat, pressed on the shop's shelf, is offered by the merchant; bought, it takes its price in
 	// coins and is the boat at the harbour
 	[Fact]
 	public void TheShopsNextBoatBoughtForItsPriceIsTheBoatAtTheHarbour()
@@ -114,7 +114,7 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("DialogSHOPAkindoFisheryBoat") && !Shown("DialogSHOP"), 90), "shop closed " + Singleton<DialogManager>.I.ForefrontPanel);
 	}
 
-	// ---- F26 dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
+	// ---- dig: the cave waits for its repair; a scoop dragged onto it sends a cat; once its time is up, a tap
 	// collects the haul into the items and shows it in the collect dialog; once it is closed, the next scoop digs again
 	[Fact]
 	public void ARepairedCaveDigsWithAScoopAndATapCollectsTheHaulThenDigsAgain()
@@ -251,7 +251,7 @@ public class FishingTests
 		return seen.ToArray();
 	}
 
-	// ---- F25 fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
+	// ---- fishery boats: the repaired harbour gives its first boat; a route chosen in the boat's pop-up and
 	// started sends it out; back after the route's time, a tap brings its catch (the route's fish, a rarer one with its
 	// stars), its experience and its records
 	[Fact]
@@ -333,7 +333,7 @@ public class FishingTests
 		return catchOf;
 	}
 
-	// ---- F24 fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
+	// ---- fishing: the repaired point; bait from the bucket's pop-up sends a cat with its rod and summons fish
 	[Fact]
 	public void BaitFromTheBucketSendsACatToTheRepairedPointAndSummonsFish()
 	{
@@ -375,7 +375,7 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !point.HasCatSummoned() && !FishingPoint.IsActive, 900), "back" + IslandFixture.Log);
 	}
 
-	// ---- F24 the catch: with bait and a cat at the point, a tap on the sea casts (a bait and a use of the rod); a fish comes
+	// ---- the catch: with bait and a cat at the point, a tap on the sea casts (a bait and a use of the rod); a fish comes
 	// to the float and bites, the fight's taps land it: its result shows, its dictionary record is kept and fishing
 	// experience rises by the fish's, into a level-up and its dialog once the level's experience is reached
 	[Fact]
@@ -506,7 +506,7 @@ public class FishingTests
 		Assert.True(Host.RunUntil(() => !Shown("FishingPopUp") && !Shown("FishingRodPopUp"), 90), "pop-ups closed");
 	}
 
-	// ---- F24 rods: bought in the shop, the rod box's dialog lists them; the one chosen there and equipped is the rod in use
+	// ---- rods: bought in the shop, the rod box's dialog lists them; the one chosen there and equipped is the rod in use
 	[Fact]
 	public void ARodChosenInTheRodBoxDialogIsEquipped()
 	{
@@ -545,7 +545,7 @@ public class FishingTests
 		return record != null && new[] { record.achieve1_state, record.achieve2_state, record.achieve3_state }.Any(a => a == 1 || a == 2);
 	}
 
-	// ---- F24 the fish dictionary: the book shows each fish of the table, in colour once the player has its record; a
+	// ---- the fish dictionary: the book shows each fish of the table, in colour once the player has its record; a
 	// fish's page takes the rewards of its reached achievements from the server, once
 	[Fact]
 	public void TheBookShowsEachFishInColourOnceItsRecordIsKeptAndItsPageTakesTheAchievementsRewards()

@@ -88,7 +88,7 @@ public class FriendsTests
 		Host.RunFrames(30);
 	}
 
-	// ---- I30 visit, like, follow: the friend's island is picked on the island map and visited; a like and a follow
+	// ---- visit, like, follow: the friend's island is picked on the island map and visited; a like and a follow
 	// reach the server; home again, the own island is as it was
 	[Fact]
 	public void VisitingAFriendSwitchesTheIslandAndTheOwnIslandComesBackAsItWas()
@@ -163,7 +163,7 @@ public class FriendsTests
 		return InFront("DialogMyIslandMenu");
 	}
 
-	// ---- I31 invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
+	// ---- invite and match: the island map's add-friend button, past the parental gate, offers the LINE invitation
 	// (no LINE app here: its share does nothing); the invitation another player sent, opened on this device, brings up
 	// the matching menu: its OK makes the inviter a follow on the server, and the island map opens; the same invitation
 	// opened and taken again leaves the inviter following the player once; a declined or refused link's menu stays closed
@@ -244,7 +244,7 @@ public class FriendsTests
 		return Singleton<DialogManager>.I.ForefrontPanel.transform;
 	}
 
-	// ---- I32 island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
+	// ---- island fireworks and name: a firework bought in the decoration shop for coins is kept on the server and the
 	// coins drop by its price; the name typed in the island name dialog is the server's
 	[Fact]
 	public void AFireworkBoughtForCoinsIsKeptOnTheServerAndTheIslandNameChanges()
@@ -285,7 +285,7 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => !shop.gameObject.activeSelf, 900), "bought" + State());
 	}
 
-	// ---- I33 traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
+	// ---- traveler cats: the base, once its ground is open, is repaired (its time skipped with ruby on the grow meter);
 	// the own traveler, tapped, is dressed by its dialog's pages (an accessory and a colour) and sent off for the shortest
 	// trip (its menu shows the nices it got): the server keeps it away, in what it was dressed in; its timer skipped, it
 	// comes home with a treasure of the book (the dictionary's tutorial then shows the dictionary, whose tap lists the book,
@@ -425,11 +425,11 @@ public class FriendsTests
 		NoExceptions();
 	}
 
-	// ---- I33 a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
+	// ---- a visiting traveler: another player, who follows this island, sends its traveler off; back in front, the game
 	// lands it at the repaired base; tapped, it speaks, and its dialog's nice reaches the server, counted for its owner
 	// once; the traveler thanks with an item, shown by the get-item dialog and put in the present box; sent off again, its
 	// visit button takes the player to its owner's island, which shows its owner's name; home again, and after island 2, it
-	// stands there once (I33) and its nice still thanks
+	// stands there once and its nice still thanks
 	[Fact]
 	public void AVisitingTravelersNiceIsCountedForItsOwnerOnceAndThanksWithAnItem()
 	{
@@ -604,7 +604,7 @@ public class FriendsTests
 		Host.RunFrames(1);
 	}
 
-	// ---- C14 butterflies: a friend whose island has a flower bed (backed up with one) is visited by a player past the
+	// ---- butterflies: a friend whose island has a flower bed (backed up with one) is visited by a player past the
 	// flower bed's level: a butterfly flies there; its tap has the server give the day's seed, which the player takes from
 	// the present box at home; a second visit the same day finds no butterfly
 	[Fact]
@@ -658,7 +658,7 @@ public class FriendsTests
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 	}
 
-	// ---- J34 missions: the board placed on the island and tapped opens the mission board, each row with its mission's
+	// ---- missions: the board placed on the island and tapped opens the mission board, each row with its mission's
 	// description and progress; a row short of its goal has no complete button; a firework bought counts the daily
 	// mission, and at its goal its row's complete button completes it on the server: the accept notice shows, the row
 	// leaves the board and the reward is in the present box
@@ -752,7 +752,7 @@ public class FriendsTests
 		AcceptAll();
 		Assert.Equal(corn, PlayerController.GetItemCount(ItemList.CORN));
 
-		// I31: from level 10 the HUD's screenshot icon captures the screen into the screenshot dialog; its tweet, which a
+		// From level 10 the HUD's screenshot icon captures the screen into the screenshot dialog; its tweet, which a
 		// development build cannot send, shows the failure view; back to the capture, and closed.
 		Assert.True(Host.RunUntil(() => Idle(null), 300), State());
 		var icon = GameObject.Find("UI/ScreenShotIcon");

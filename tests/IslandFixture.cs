@@ -15,7 +15,7 @@ using Login = Drarivan.Models.Apis.Login;
 // The island collection boots the game once and runs on the fresh state of the process as a start of the app has it,
 // after the library's own tests (they read its pages empty).
 [assembly: TestCollectionOrderer("IslandLastOrderer", "Tests")]
-// Each island test starts on the island as the player leaves it between jobs (IslandFixture.Reset).
+// Each island test starts on the island as the player leaves it between tests (IslandFixture.Reset).
 [assembly: IslandReset]
 
 public class IslandLastOrderer : ITestCollectionOrderer
@@ -65,7 +65,7 @@ public class IslandFixture : IDisposable
 	static Vector3 s_View;
 
 	/// <summary>
-	/// Brings the island back to where the player starts a job, through the game's own paths: home from a friend's island,
+	/// Brings the island back to where the player starts a test, through the game's own paths: home from a friend's island,
 	/// an object in the hands put back (the move assist's cancel), the dialogs in front closed one by one (a close button
 	/// pressed, else the game's close), the pop-ups closed, the tram home from the second island, the camera back at the
 	/// start view; then waits for touch.

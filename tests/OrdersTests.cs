@@ -5,7 +5,7 @@ using Drarivan.Networking;
 using UnityEngine;
 using Xunit;
 
-// Orders, buying and spending ruby, accessories and settings (E20-E23, K35, L36) on the booted island.
+// Orders, buying and spending ruby, accessories and settings on the booted island.
 [Collection("Island")]
 public class OrdersTests
 {
@@ -135,7 +135,7 @@ public class OrdersTests
 		return PlayerController.GetRuby();
 	}
 
-	// ---- E23 spending ruby
+	// ---- spending ruby
 	[Fact]
 	public void CoinsBoughtWithRubyTakeTheRubyOnTheServer()
 	{
@@ -321,7 +321,7 @@ public class OrdersTests
 		return Dialog<AddRubyDialog>("DialogAddRuby");
 	}
 
-	// ---- E22 buying ruby
+	// ---- buying ruby
 	[Fact]
 	public void TheRubyShopOpensBehindItsQuizAndAgeGatesAndTheStoreGrantsNothing()
 	{
@@ -349,7 +349,7 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// ---- E20 island-1 orders
+	// ---- island-1 orders
 	// An order is handed over as the player does: the first slot held still (an item each 0.1 s while held, one more at the
 	// release), the second dragged up into the basket. An asked item the player lacks shows the hint that opens the shortage
 	// caution; the order closed and opened again from the HUD's button, back in its place, is then filled.
@@ -358,7 +358,7 @@ public class OrdersTests
 	{
 		// Orders come from level 5 on (the level-up shows the order list button), once the shop is open (its tutorial
 		// opened it at level 3, when the island fixture levelled up). The level-up to 5 hands out the seeds of the carrots
-		// every order asks for (none held before): where a job before this one went past level 5, the level is set back to
+		// every order asks for (none held before): where a test before this one went past level 5, the level is set back to
 		// 4 first, and as it was at the end.
 		int before = PlayerController.GetLevel();
 		PlayerController.SetItemCount(ItemList.CARROT, 0);
@@ -480,7 +480,7 @@ public class OrdersTests
 		Host.RunFrames(30);
 	}
 
-	// ---- E21 island-2 orders, C15 a new customer's welcome
+	// ---- island-2 orders, a new customer's welcome
 	// Two orders in a row (the HUD's button back in its place after the first), each handed over by a hold and a drag;
 	// then the customer book's photo of a customer who never came shows her unlock condition. Served on, PATTERN006's 4th
 	// order unlocks PATTERN001: left waiting, she summons the apron tram on island 1, which rides back to her welcome show;
@@ -506,7 +506,7 @@ public class OrdersTests
 				PlayerController.AddItemCount(ItemList.WHEAT, 5);
 				PlayerController.AddItemCount(ItemList.CARROT, 5);
 				// A customer comes off the cruise ship and waits for the order (unless a new customer comes first, whom an
-				// island-2 job before this one may have brought near: she is welcomed below).
+				// island-2 test before this one may have brought near: she is welcomed below).
 				Assert.True(Host.RunUntil(() => Singleton<WelComeManager>.I.CheckNewCustomer() || CustomerManager.sInstance.GetCustomer().Any(waiting), 3000), "no customer" + IslandFixture.Log);
 				if (Singleton<WelComeManager>.I.CheckNewCustomer()) return;
 				// The first time, a tap on the cat shop opens the order of the customer in front.
@@ -627,7 +627,7 @@ public class OrdersTests
 		return (order.Order_0 == item ? order.OrderCount_0 : 0) + (order.Order_1 == item ? order.OrderCount_1 : 0) + (order.Order_2 == item ? order.OrderCount_2 : 0);
 	}
 
-	// ---- L36 settings
+	// ---- settings
 	[Fact]
 	public void ConfigSwitchesKeepTheFlagsAndTheStopperOnTheUsersRecord()
 	{
@@ -676,7 +676,7 @@ public class OrdersTests
 		return setting.setting;
 	}
 
-	// ---- L36 family safety: a password set in the settings is asked before a ruby pack (a wrong one refused); given again
+	// ---- family safety: a password set in the settings is asked before a ruby pack (a wrong one refused); given again
 	// in the settings it turns safety off
 	[Fact]
 	public void AFamilySafetyPasswordSetInTheSettingsGuardsTheRubyPacksUntilItIsGivenToTurnItOff()
@@ -715,7 +715,7 @@ public class OrdersTests
 		NoExceptions();
 	}
 
-	// ---- K35 accessories
+	// ---- accessories
 	// One cat dressed in an accessory bought for coins; another renamed through its ChangeNameButton (the name typed, shown
 	// on the dress-up) keeps its name, also after a restart, and is dressed in it with all the cats (the all-set button asks
 	// first, its yes dresses each cat). The dress-up's own cats stay in it (the island's cats are the player's), and the

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using Login = Drarivan.Models.Apis.Login;
 
-/// <summary>The start area's jobs on the shared island: account, settings, save, login bonus, presents and serial codes.</summary>
+/// <summary>The start area's tests on the shared island: account, settings, save, login bonus, presents and serial codes.</summary>
 [Collection("Island")]
 public class StartTests
 {
@@ -113,7 +113,7 @@ public class StartTests
 		Assert.True(Host.RunUntil(() => !Open("DialogNetworkError"), 300));
 	}
 
-	// ---- A1 boot and start
+	// ---- boot and start
 	[Fact]
 	public void TheBootReachesTheIslandWithAnAccountOnTheServerAndTheServerParameters()
 	{
@@ -161,7 +161,7 @@ public class StartTests
 		Close("DialogAdvanced");
 	}
 
-	// ---- A4 account: settings → account → entry; the account's password changed
+	// ---- account: settings → account → entry; the account's password changed
 	[Fact]
 	public void AnAccountMadeInTheSettingsIsKeptByTheServerAndItsPasswordChanges()
 	{
@@ -203,7 +203,7 @@ public class StartTests
 		NoExceptions();
 	}
 
-	// ---- L36 settings: the push switch hands the device's token and choice to the server; Help shows its page in the web view
+	// ---- settings: the push switch hands the device's token and choice to the server; Help shows its page in the web view
 	[Fact]
 	public void ThePushSwitchReachesTheServerAndHelpOpensItsPageInTheWebView()
 	{
@@ -229,7 +229,7 @@ public class StartTests
 		NoExceptions();
 	}
 
-	// ---- A5 going to the background saves and backs up to the server (the reload from it: StartTestsOnTheirOwnStarts)
+	// ---- going to the background saves and backs up to the server (the reload from it: StartTestsOnTheirOwnStarts)
 	[Fact]
 	public void GoingToTheBackgroundBacksTheSaveUpToTheServer()
 	{
@@ -252,7 +252,7 @@ public class StartTests
 		if (Open("DialogLoginBonus")) Close("DialogLoginBonus");
 	}
 
-	// ---- A6 login bonus: the first login of a new day grants that day's row, once; then the news
+	// ---- login bonus: the first login of a new day grants that day's row, once; then the news
 	[Fact]
 	public void TheLoginBonusOfANewDayIsGrantedOnceAndThenTheNewsOpen()
 	{
@@ -314,7 +314,7 @@ public class StartTests
 		if (Open("DialogSerialInput")) Close("DialogSerialInput");
 	}
 
-	// ---- A6 serial code: settings → serial → code; a wrong code and a used one are refused
+	// ---- serial code: settings → serial → code; a wrong code and a used one are refused
 	[Fact]
 	public void ASerialCodeFromTheSettingsPutsItsPresentInTheBoxOnce()
 	{
@@ -329,7 +329,7 @@ public class StartTests
 		NoExceptions();
 	}
 
-	// ---- A6 presents: one taken from its slot, the rest with accept-all; coins, cat coins, ruby, items and a decoration
+	// ---- presents: one taken from its slot, the rest with accept-all; coins, cat coins, ruby, items and a decoration
 	[Fact]
 	public void PresentsAreAcceptedFromTheirSlotAndAllAtOnceAndEachKindIsCredited()
 	{
