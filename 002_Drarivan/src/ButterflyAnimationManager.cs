@@ -170,7 +170,7 @@ public class ButterflyAnimationManager : MonoBehaviour
 	private IEnumerator _AutoGetSeedAnimation(Pair<ItemList, int> seed)
 	{
 		for (int i = 0 ; i < seed.Value ; ++i) {
-			FlowerSeed auto_seed_object = Instantiate(m_FlowerSeedPrefab) as FlowerSeed;
+			FlowerSeed auto_seed_object = Instantiate(m_FlowerSeedPrefab);
 			auto_seed_object.transform.parent = GameController.sInstance.m_FlowerSeedBox.gameObject.transform;
 			auto_seed_object.transform.position = gameObject.transform.position;
 			auto_seed_object.transform.localScale = Vector3.one;
