@@ -118,7 +118,7 @@ public class CharacterState_Decoparts_HugePool : CharacterState_DecopartsBase
 	{
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.pool, -1);
 		if (routineParam.ripple == null) return;
-		GameObject obj = GameObject.Instantiate(routineParam.ripple) as GameObject;
+		GameObject obj = GameObject.Instantiate(routineParam.ripple);
 		obj.SetParent(decoparts.transform);
 		Vector3 position = GetPosition() + action.rippleOffset;
 		position.z += action.waterZOffset;
