@@ -156,7 +156,7 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 			return;
 		}
 		foreach (Vector3 point in effectPoints) {
-			GameObject obj = GameObject.Instantiate(effect) as GameObject;
+			GameObject obj = GameObject.Instantiate(effect);
 			obj.SetParent(decoparts.transform);
 			obj.transform.position = decoparts.TransformPoint(point);
 		}
