@@ -79,7 +79,7 @@ public class CharacterState_Decoparts_PondAndBridge : CharacterState_DecopartsBa
             {
                 if (m_Param.ripple != null && Random.Range(0, 2) == 0)
                 {
-                    GameObject ripple = GameObject.Instantiate(m_Param.ripple) as GameObject;
+                    GameObject ripple = GameObject.Instantiate(m_Param.ripple);
                     ripple.SetParent(decoparts.transform);
                     ripple.transform.position = Vector3.Lerp(m_Param.actionPoint, decoparts.transform.localPosition, 0.5f);
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1);
