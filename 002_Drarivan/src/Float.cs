@@ -65,7 +65,7 @@ public class Float : MonoBehaviour
 		m_IsFloating = true;
 		if (m_RipplePrefab != null)
 		{
-			GameObject ripple = (GameObject)Instantiate(m_RipplePrefab);
+			GameObject ripple = Instantiate(m_RipplePrefab);
 			ripple.transform.position = transform.position;
 			OneShot oneShot = ripple.GetComponent<OneShot>();
 			if (oneShot != null)
