@@ -73,7 +73,7 @@ public class FriendIslandIcon : MonoBehaviour
 		{
 			return;
 		}
-		m_Fireworks = (GameObject)Object.Instantiate(prefabs[fireworks.typeId]);
+		m_Fireworks = Object.Instantiate(prefabs[fireworks.typeId]);
 		m_Fireworks.transform.parent = m_FireworksParent;
 		m_Fireworks.transform.localPosition = Vector3.zero;
 		m_Fireworks.transform.localScale = Vector3.one;
