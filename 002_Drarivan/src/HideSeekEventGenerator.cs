@@ -107,7 +107,7 @@ public class HideSeekEventGenerator : MonoBehaviour
 			Debug.LogError(target.name + " prefab isn't found.");
 			return;
 		}
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		go.transform.parent = transform;
 		Vector2Int coord = freeSpace[Random.Range(0, freeSpace.Count)];
 		Vector3 pos = MapController.sInstance.GetPositionByCoord(coord);
