@@ -75,7 +75,7 @@ public class MatchmakingMachine : DecopartsManager
 		{
 			return;
 		}
-		GameObject effect = (GameObject)Instantiate(heartEffect);
+		GameObject effect = Instantiate(heartEffect);
 		effect.transform.parent = transform.parent;
 		effect.transform.localPosition = position;
 		effect.SetActive(true);
