@@ -89,7 +89,7 @@ public abstract class ScrollControllerBase : MonoBehaviour
 			}
 			else
 			{
-				obj = (GameObject)Instantiate(m_shelfPrefab);
+				obj = Instantiate(m_shelfPrefab);
 				obj.transform.parent = m_scrollTrans;
 				obj.transform.localScale = Vector3.one;
 				obj.GetComponent<CommonShelf>().SetParent(gameObject);
