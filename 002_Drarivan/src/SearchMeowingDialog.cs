@@ -59,7 +59,7 @@ public class SearchMeowingDialog : DialogBase
 				{
 					continue;
 				}
-				MeowingFriendList row = (MeowingFriendList)Object.Instantiate(m_RowPrefab);
+				MeowingFriendList row = Object.Instantiate(m_RowPrefab);
 				row.transform.parent = m_ListParent;
 				row.transform.localPosition = new Vector3(0f, -m_RowHeight * m_Rows.Count, 0f);
 				row.transform.localScale = Vector3.one;
