@@ -24,7 +24,7 @@ public class ShootingStarManager : MonoBehaviour
 			if (m_Timer >= m_Interval)
 			{
 				m_Timer = 0.0f;
-				GameObject star = Instantiate(m_StarPrefab) as GameObject;
+				GameObject star = Instantiate(m_StarPrefab);
 				star.transform.parent = transform;
 				star.transform.localPosition = new Vector3(Random.Range(-m_Area.x, m_Area.x), Random.Range(-m_Area.y, m_Area.y), 0.0f);
 				star.SetActive(true);
