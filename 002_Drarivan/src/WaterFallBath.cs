@@ -65,7 +65,7 @@ public class WaterFallBath : DecopartsManager
 	/// </summary>
 	public void CreateParticle(Vector3 position)
 	{
-		GameObject ripple = (GameObject)Instantiate(ripplePrefab);
+		GameObject ripple = Instantiate(ripplePrefab);
 		ripple.transform.parent = transform.parent;
 		ripple.transform.localPosition = position;
 		ripple.SetActive(true);
