@@ -40,7 +40,7 @@ namespace Drarivan.Models.Apis
 		private static int GetItemId(ItemList item)
 		{
 			var itemData = GameController.GetItemParam(item);
-			return itemData == null ? 0 : (int)itemData.ObjectId;
+			return itemData == null ? 0 : itemData.ObjectId;
 		}
 	}
 }
