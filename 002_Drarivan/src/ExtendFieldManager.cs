@@ -130,7 +130,7 @@ public class ExtendFieldManager : MonoBehaviour
 
 	public void SkipTime()
 	{
-		if (m_IsExtending) m_ExtendStartTime = GameController.GetNowTime() - (long)GetExtendTime() * TimeSpan.TicksPerSecond;
+		if (m_IsExtending) m_ExtendStartTime = GameController.GetNowTime() - GetExtendTime() * TimeSpan.TicksPerSecond;
 		UpdateExtend();
 	}
 
