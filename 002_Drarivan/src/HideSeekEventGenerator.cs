@@ -94,7 +94,7 @@ public class HideSeekEventGenerator : MonoBehaviour
 			targets = targets.Where(x => !m_Objects.Values.Contains(x.id)).ToList();
 		}
 		List<Vector2Int> freeSpace = MapController.sInstance.GetTransientPuttableCoords(true);
-		int total = targets.Sum(x => (int)x.weight);
+		int total = targets.Sum(x => x.weight);
 		if (total <= 0 || freeSpace.Count == 0)
 		{
 			return;
