@@ -337,7 +337,7 @@ public static partial class Host
 		manager.m_Item = row.ObjectName;
 		manager.m_SideDiamond = side;
 		foreach (var type in ItemManagers(row))
-			Wire((Component)go.AddComponent(type), false);
+			Wire(go.AddComponent(type), false);
 		// The children the managers find by path.
 		if (go.GetComponent<FieldManager>() != null || go.GetComponent<FlowerBedManager>() != null) At(go.transform, "Texture").AddComponent<Animation>();
 		if (go.GetComponent<FlowerBedManager>() != null) At(go.transform, "fountain");
