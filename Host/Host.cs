@@ -291,7 +291,7 @@ public static partial class Host
 			var parts = text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			var array = Array.CreateInstance(element, parts.Length);
 			for (int i = 0; i < parts.Length; i++) array.SetValue(Parse(element, parts[i].Trim()), i);
-			return type.IsArray ? (object)array : Activator.CreateInstance(type, array);
+			return type.IsArray ? array : Activator.CreateInstance(type, array);
 		}
 		if (type.IsEnum) return Enum.Parse(type, text);
 		if (type == typeof(string)) return text;
