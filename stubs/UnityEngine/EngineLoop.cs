@@ -290,7 +290,7 @@ namespace UnityEngine
         {
             c.m_Done = true;
             s_Coroutines.Remove(c);
-            foreach (var w in c.m_Waiters) if (!w.m_Done && w.m_Wait == (object)c) Step(w);
+            foreach (var w in c.m_Waiters) if (!w.m_Done && w.m_Wait == c) Step(w);
         }
         static void ResumeCoroutines(bool endOfFrame)
         {
