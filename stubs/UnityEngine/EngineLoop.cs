@@ -272,7 +272,7 @@ namespace UnityEngine
                 var y = c.m_Routine.Current;
                 c.m_Frame = Time.frameCount;
                 c.m_Wait = y;
-                if (y is IEnumerator e2 && c.m_Owner.gameObject.activeInHierarchy) y = c.m_Wait = StartCoroutine(c.m_Owner, e2, null);
+                if (y is IEnumerator nested && c.m_Owner.gameObject.activeInHierarchy) y = c.m_Wait = StartCoroutine(c.m_Owner, nested, null);
                 if (y is Coroutine child) { if (child.m_Done) continue; child.m_Waiters.Add(c); return; }
                 if (y is WaitForSeconds w) c.m_WakeTime = Time.time + w.m_Seconds;
                 return;
