@@ -17,10 +17,10 @@ public static class UpgradeEventLocalSaveManager
 			return false;
 		}
 
-		string tmp = JSONSerializer.Serialize(master);
-		if (string.IsNullOrEmpty(tmp) == false)
+		string json = JSONSerializer.Serialize(master);
+		if (string.IsNullOrEmpty(json) == false)
 		{
-			PlayerPrefs.SetString(UPGRADE_EVENT_MASTER_KEY, tmp);
+			PlayerPrefs.SetString(UPGRADE_EVENT_MASTER_KEY, json);
 			return true;
 		}
 		return false;
@@ -33,10 +33,10 @@ public static class UpgradeEventLocalSaveManager
 	{
 		if (PlayerPrefs.HasKey(UPGRADE_EVENT_MASTER_KEY))
 		{
-			var tmp = PlayerPrefs.GetString(UPGRADE_EVENT_MASTER_KEY);
-			if (string.IsNullOrEmpty(tmp) == false)
+			var json = PlayerPrefs.GetString(UPGRADE_EVENT_MASTER_KEY);
+			if (string.IsNullOrEmpty(json) == false)
 			{
-				return JSONSerializer.Deserialize<List<UpgradeEventResModel>>(tmp);
+				return JSONSerializer.Deserialize<List<UpgradeEventResModel>>(json);
 			}
 		}
 		return null;
