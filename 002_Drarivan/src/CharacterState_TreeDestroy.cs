@@ -25,14 +25,14 @@ public class CharacterState_TreeDestroy : CharacterStateBase {
 		if(tree == null){
 			return false;
 		}
-		bool ret =	true;
+		bool reserved =	true;
 		try {
 				tree.DestroyReserve();
 			}
 		catch(System.Exception){
-			ret = false;
+			reserved = false;
 			}
-		return ret;
+		return reserved;
 	}
 
 	public override IEnumerator Routine( object param, bool resumed ) {
