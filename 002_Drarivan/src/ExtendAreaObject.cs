@@ -120,7 +120,7 @@ public class ExtendAreaObject : GrowMeterObjBase
 	{
 		if (IsExtending())
 		{
-			m_StartTime = GameController.GetNowTime() - (m_ExtendTimeSec + 1) * 10000000L;
+			m_StartTime = GameController.GetNowTime() - (m_ExtendTimeSec + 1) * TimeSpan.TicksPerSecond;
 		}
 	}
 
