@@ -91,20 +91,20 @@ public class DynamicAtlasTests
     [Fact]
     public void TextureLeavesItsPageOnlyWhenTheLastSpriteCancels()
     {
-        var s1 = new GameObject("s2").transform;
-        var s2 = new GameObject("s3").transform;
-        DynamicSpriteManager.LoadDynamicSprite(s1, "da_shared", 16, 16, PRIORITY.LOW, null);
-        DynamicSpriteManager.LoadDynamicSprite(s2, "da_shared", 16, 16, PRIORITY.LOW, null);
+        var first = new GameObject("s2").transform;
+        var second = new GameObject("s3").transform;
+        DynamicSpriteManager.LoadDynamicSprite(first, "da_shared", 16, 16, PRIORITY.LOW, null);
+        DynamicSpriteManager.LoadDynamicSprite(second, "da_shared", 16, 16, PRIORITY.LOW, null);
         DynamicSpriteManager.Loader.Update();
         var pack = DynamicSpriteManager.Loader.Find("da_shared").pack;
-        DynamicSpriteManager.CancelLoad(s1);
+        DynamicSpriteManager.CancelLoad(first);
         Assert.True(pack.Contains("da_shared"));
-        Assert.True(DynamicSpriteManager.NotifyBlitComplete(s2));
-        DynamicSpriteManager.CancelLoad(s2);
+        Assert.True(DynamicSpriteManager.NotifyBlitComplete(second));
+        DynamicSpriteManager.CancelLoad(second);
         Assert.False(pack.Contains("da_shared"));
         Assert.Null(DynamicSpriteManager.Loader.Find("da_shared"));
         Assert.DoesNotContain(pack, DynamicAtlasManager.Packs);
-        Assert.False(DynamicSpriteManager.NotifyBlitComplete(s2));
+        Assert.False(DynamicSpriteManager.NotifyBlitComplete(second));
     }
 
     [Fact]
