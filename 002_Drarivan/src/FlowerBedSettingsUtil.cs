@@ -102,10 +102,10 @@ public class FlowerBedSettingsUtil
 	/// the whole count (any of the variety when none is). A slot with no variety gives NONE.
 	/// </summary>
 	public Dictionary<ItemList, int> LotFloristGoods(ItemList goods) {
-		Dictionary<ItemList, int> ret = new Dictionary<ItemList, int>();
+		Dictionary<ItemList, int> lot = new Dictionary<ItemList, int>();
 		List<FlowerBedSettingsBase.GoodsMaterial> materials;
 		if (!FlowerBedSettings.FLORIST_GOODS_MATERIAL.TryGetValue(goods, out materials)) {
-			return ret;
+			return lot;
 		}
 		foreach (FlowerBedSettingsBase.GoodsMaterial material in materials) {
 			ItemList flower = ItemList.NONE;
@@ -118,10 +118,10 @@ public class FlowerBedSettingsUtil
 				flower = stock[Random.Range(0, stock.Count)];
 			}
 			int count;
-			ret.TryGetValue(flower, out count);
-			ret[flower] = count + material.Count;
+			lot.TryGetValue(flower, out count);
+			lot[flower] = count + material.Count;
 		}
-		return ret;
+		return lot;
 	}
 
 	public void SaveLotFloristGoods(ItemList goods, Dictionary<ItemList, int> lot) {
@@ -138,12 +138,12 @@ public class FlowerBedSettingsUtil
 			SaveLotFloristGoods(goods, lot);
 			return lot;
 		}
-		Dictionary<ItemList, int> ret = new Dictionary<ItemList, int>();
+		Dictionary<ItemList, int> loaded = new Dictionary<ItemList, int>();
 		foreach (string entry in saved.Split(',')) {
 			string[] kv = entry.Split(':');
-			ret[(ItemList)int.Parse(kv[0])] = int.Parse(kv[1]);
+			loaded[(ItemList)int.Parse(kv[0])] = int.Parse(kv[1]);
 		}
-		return ret;
+		return loaded;
 	}
 
 	/// <summary>
