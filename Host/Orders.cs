@@ -23,8 +23,8 @@ public static partial class Host
 			// The counts and titles stand on their rows' buttons, the time left on the grow meter: each hides with its group.
 			foreach (var label in new[] { "NormalButtonList/ButtonOK/NormalCountFont", "SkipTimeButtonList/ButtonOK/SkipTimeTitleSingleFont", "SkipTimeButtonList/ButtonOK/SkipTimeCountSingleFont", "SkipTimeButtonList/ButtonOKAll/SkipTimeTitleAllFont", "SkipTimeButtonList/ButtonOKAll/SkipTimeCountAllFont", "SkipTimeSingleButtonList/ButtonOK/SkipTimeSingleTitleFont", "SkipTimeSingleButtonList/ButtonOK/SkipTimeSingleCountFont", "GrowMeter/Timer" })
 				Set(d, "m_" + label.Substring(label.LastIndexOf('/') + 1), Text(At(d.transform, label)));
-			foreach (var list in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList", "GrowMeter" })
-				Set(d, "m_" + list, d.transform.Find(list).gameObject);
+			foreach (var group in new[] { "NormalButtonList", "SkipTimeButtonList", "SkipTimeSingleButtonList", "GrowMeter" })
+				Set(d, "m_" + group, d.transform.Find(group).gameObject);
 		}, "NormalButtonList/ButtonOK", "SkipTimeButtonList/ButtonOK", "SkipTimeButtonList/ButtonOKAll", "SkipTimeSingleButtonList/ButtonOK", "CloseButton");
 		Dialog<AddMoneyDialog>("DialogAddMoney", d =>
 		{
