@@ -101,8 +101,8 @@ public static partial class Host
 			}));
 			d.m_ScrollObj = At(d.transform, "Scroller");
 			Set(d, "m_scroller", d.m_ScrollObj.transform);
-			foreach (var list in new[] { "m_dailySprites", "m_eventSprites", "m_normalSprites" })
-				Set(d, list, Array.CreateInstance(typeof(MissionDialog).GetField(list, ALL).FieldType.GetElementType(), 0));
+			foreach (var field in new[] { "m_dailySprites", "m_eventSprites", "m_normalSprites" })
+				Set(d, field, Array.CreateInstance(typeof(MissionDialog).GetField(field, ALL).FieldType.GetElementType(), 0));
 			// Its tabs along the top (buttons 0 daily, 1 event, 2 default), and at their right the completed list's button and
 			// the button back to the lists, one shown at a time.
 			var tabs = new[] { "m_dailyTabRoot", "m_eventTabRoot", "m_normalTabRoot" }.Select((tab, i) =>
