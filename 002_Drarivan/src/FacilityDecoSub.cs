@@ -17,13 +17,13 @@ public class FacilityDecoSub : MonoBehaviour
 
 	public void ReqEffect()
 	{
-		ObjectManager obj = GetComponent<ObjectManager>();
-		if (obj == null || transform.parent == null) {
+		ObjectManager objManager = GetComponent<ObjectManager>();
+		if (objManager == null || transform.parent == null) {
 			return;
 		}
 		foreach (FacilityDecoMain main in transform.parent.GetComponentsInChildren<FacilityDecoMain>()) {
 			var param = GameController.GetFacilityDecoParam(main.FacilityDecoID);
-			if (param != null && System.Array.IndexOf(param.GetSubDeco(), obj.m_Item) >= 0) {
+			if (param != null && System.Array.IndexOf(param.GetSubDeco(), objManager.m_Item) >= 0) {
 				main.ReqEffect();
 			}
 		}
