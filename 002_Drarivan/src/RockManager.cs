@@ -44,8 +44,8 @@ public class RockManager : MonoBehaviour
 	{
 		m_State = RockState.DESTROY_RESERVE;
 		if (m_RockType == RockType.STAR) return;
-		var obj = GetComponent<ObjectManager>();
-		if (obj != null) MapController.sInstance.SetObjectType(obj.m_Coord, obj.EdgeLength(), MAP_ID.NONE, obj);
+		var objManager = GetComponent<ObjectManager>();
+		if (objManager != null) MapController.sInstance.SetObjectType(objManager.m_Coord, objManager.EdgeLength(), MAP_ID.NONE, objManager);
 	}
 
 	public void CreateParticle()
@@ -146,8 +146,8 @@ public class RockManager : MonoBehaviour
 	{
 		// The first star rock gone, the clock of the next ones starts (GameController.CreateStarRock counts from it).
 		if (GameController.IsFirstStarRockExisting()) GameController.SetStarRockTime(GameController.GetNowTime());
-		var obj = GetComponent<ObjectManager>();
-		if (obj != null && MapController.sInstance != null) MapController.sInstance.SetObjectType(obj.m_Coord, obj.EdgeLength(), MAP_ID.NONE, obj);
+		var objManager = GetComponent<ObjectManager>();
+		if (objManager != null && MapController.sInstance != null) MapController.sInstance.SetObjectType(objManager.m_Coord, objManager.EdgeLength(), MAP_ID.NONE, objManager);
 		Destroy(gameObject);
 	}
 }
