@@ -407,15 +407,15 @@ public class FisheryController : MonoBehaviour
 	/// </summary>
 	public Dictionary<ItemList, float> GetResultItemListByUsingRoute()
 	{
-		Dictionary<ItemList, float> list = new Dictionary<ItemList, float>();
+		Dictionary<ItemList, float> rates = new Dictionary<ItemList, float>();
 		foreach (FisheryResultParam.Param param in FisherySettings.FISHERY_RESULT_PARAMS)
 		{
-			if (param.Name == m_UsingRoute && !list.ContainsKey(param.FishName))
+			if (param.Name == m_UsingRoute && !rates.ContainsKey(param.FishName))
 			{
-				list.Add(param.FishName, param.Rate);
+				rates.Add(param.FishName, param.Rate);
 			}
 		}
-		return list;
+		return rates;
 	}
 
 	/// <summary>
