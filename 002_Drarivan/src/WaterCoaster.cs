@@ -111,9 +111,9 @@ public class WaterCoaster : DecopartsManager
 	/// <summary>列の先頭の猫を乗せられるか. true を返したら次の CanRide まで受け付けない.</summary>
 	public override bool AcceptableFromQueue()
 	{
-		var flag = this.acceptable && this._FreeBoat() != null && this._FreeRoute() >= 0;
-		if (flag) this.acceptable = false;
-		return flag;
+		var canRide = this.acceptable && this._FreeBoat() != null && this._FreeRoute() >= 0;
+		if (canRide) this.acceptable = false;
+		return canRide;
 	}
 
 	public override bool IsPlayingAnimation()
