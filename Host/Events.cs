@@ -455,12 +455,12 @@ public static partial class Host
 		var box = EngineLoop.BuildAsset(() => Wire(new GameObject("UIBox", typeof(MeshRenderer)).AddComponent<TutorialUIBoxObject>()).gameObject);
 		foreach (var line in DataRows("tutorials").GroupBy(r => r["Line"]))
 		{
-			var component = tc.gameObject.AddComponent<TutorialLine>();
-			component.tutorialList = Table<TutorialList>(line.Select(r => Fill(new TutorialList.InnerClass(), r.Where(c => c.Key != "Line" && c.Key != "Panel").ToDictionary(c => c.Key, c => c.Value))).ToArray());
-			component.tutorialList.name = line.Key + ".param";
-			Set(component, "uiArrowPrefab", uiArrow);
-			Set(component, "gameArrowPrefab", gameArrow);
-			component.m_UIBoxPrefab = box.GetComponent<TutorialUIBoxObject>();
+			var tutorialLine = tc.gameObject.AddComponent<TutorialLine>();
+			tutorialLine.tutorialList = Table<TutorialList>(line.Select(r => Fill(new TutorialList.InnerClass(), r.Where(c => c.Key != "Line" && c.Key != "Panel").ToDictionary(c => c.Key, c => c.Value))).ToArray());
+			tutorialLine.tutorialList.name = line.Key + ".param";
+			Set(tutorialLine, "uiArrowPrefab", uiArrow);
+			Set(tutorialLine, "gameArrowPrefab", gameArrow);
+			tutorialLine.m_UIBoxPrefab = box.GetComponent<TutorialUIBoxObject>();
 			// The pictures the steps' panels show (column Panel).
 			foreach (var row in line.Where(r => r.ContainsKey("Panel") && r["Panel"].Length > 0))
 				At(paper, row["Panel"]);
