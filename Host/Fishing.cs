@@ -128,10 +128,10 @@ public static partial class Host
 				Set(sprite, "m_Joints", new[] { joint });
 				Set(sprite, "m_TopPoint", At(joint, "TopPoint").transform);
 				sprite.transform.Find("Joint/TopPoint").localPosition = new Vector3(-1f, 1.5f, 0f);
-				var component = go.AddComponent<FishingRod>();
-				component.MinLineLength = 1f;
-				component.MaxLineLength = 10f;
-				component.MaxBendSyncLineLength = 1f;
+				var fishingRod = go.AddComponent<FishingRod>();
+				fishingRod.MinLineLength = 1f;
+				fishingRod.MaxLineLength = 10f;
+				fishingRod.MaxBendSyncLineLength = 1f;
 				return go;
 			});
 		// The notice of a rod broken by its last catch (the fishing goes on once it is closed).
