@@ -8,14 +8,14 @@ public class AccessoryResetDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string text = iButton.name;
-		if (text == null)
+		string buttonName = iButton.name;
+		if (buttonName == null)
 		{
 			return;
 		}
-		if (!(text == "CloseButton"))
+		if (!(buttonName == "CloseButton"))
 		{
-			if (!(text == "AcceptButton"))
+			if (!(buttonName == "AcceptButton"))
 			{
 				return;
 			}
