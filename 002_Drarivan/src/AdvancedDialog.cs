@@ -424,32 +424,32 @@ public class AdvancedDialog : DialogBase
 
     public void CheckChangePassWord()
     {
-        string text = this.m_OldPassWordInputButton.GetText();
-        string text2 = this.m_NewPassWordInputButton.GetText();
-        string text3 = this.m_ChangePasswordRePassWordInputButton.GetText();
-        if (string.IsNullOrEmpty(text))
+        string oldPassword = this.m_OldPassWordInputButton.GetText();
+        string newPassword = this.m_NewPassWordInputButton.GetText();
+        string confirmPassword = this.m_ChangePasswordRePassWordInputButton.GetText();
+        if (string.IsNullOrEmpty(oldPassword))
         {
             base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD_0001", false, true), null, null, false, false));
         }
-        else if (text.Length < 6)
+        else if (oldPassword.Length < 6)
         {
             base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD", false, true), null, null, false, false));
         }
-        else if (string.IsNullOrEmpty(text2))
+        else if (string.IsNullOrEmpty(newPassword))
         {
             base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD_0001", false, true), null, null, false, false));
         }
-        else if (text2.Length < 6)
+        else if (newPassword.Length < 6)
         {
             base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD", false, true), null, null, false, false));
         }
-        else if (text2 != text3)
+        else if (newPassword != confirmPassword)
         {
             base.StartCoroutine(UIController.OpenOkDialog(string.Empty, GameString.GetString("ADVANCED_ERROR_PASSWORD_COMPARE", false, true), null, null, false, false));
         }
         else
         {
-            WebRequest.sInstance.ChangeAdvancedPassWord(text, text2, text3);
+            WebRequest.sInstance.ChangeAdvancedPassWord(oldPassword, newPassword, confirmPassword);
         }
     }
 
