@@ -227,7 +227,7 @@ public class AmuseBuildingManager : MonoBehaviour
 	{
 		if (name == ItemList.ACCESSORYSHOP.ToString())
 		{
-			bool flag = false;
+			bool showBalloons = false;
 			if (m_IsBuilding || m_HasBuildingCompletion)
 			{
 				// 建築中は非表示
@@ -240,12 +240,12 @@ public class AmuseBuildingManager : MonoBehaviour
 				}
 				if ( m_ObjManager.IsFixed() )
 				{
-					flag = PrefsAccessor.GetAccessoryVersion() < EventController.ACCESSORY_NEW_RELEASE_VERSION;
+					showBalloons = PrefsAccessor.GetAccessoryVersion() < EventController.ACCESSORY_NEW_RELEASE_VERSION;
 				}
 			}
 			foreach (var balloon in m_AdBalloons)
 			{
-				balloon.SetVisible(flag);
+				balloon.SetVisible(showBalloons);
 			}
 		}
 	}
