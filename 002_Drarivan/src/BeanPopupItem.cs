@@ -38,13 +38,13 @@ public class BeanPopupItem : MonoBehaviour
 
 	void SetCount(ItemList item)
 	{
-		string text = Util.FormatItemCount(PlayerController.GetItemCount(item));
+		string countText = Util.FormatItemCount(PlayerController.GetItemCount(item));
 
-		m_Count.SetText(text);
+		m_Count.SetText(countText);
 
 		// The formatted text length indexes the width table, so the text must be at most four
 		// characters long; a five-character string throws IndexOutOfRange.
-		m_CountBackground.width = BORDER_WIDTH_SIZE[text.Length];
+		m_CountBackground.width = BORDER_WIDTH_SIZE[countText.Length];
 	}
 
 
