@@ -269,13 +269,13 @@ public partial class BirdAreaEventReward : DecopartsManager
 				}
 			});
 		}
-		int num = 0;
+		int randomIndex = 0;
 		do
 		{
-			num = Random.Range(0, m_CachedActionPer.Count);
+			randomIndex = Random.Range(0, m_CachedActionPer.Count);
 		}
-		while (m_CachedActionPer[num] == prevActionType);
-		return m_CachedActionPer[num];
+		while (m_CachedActionPer[randomIndex] == prevActionType);
+		return m_CachedActionPer[randomIndex];
 	}
 
 	public void ObjectReset()
