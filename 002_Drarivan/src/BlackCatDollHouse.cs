@@ -93,8 +93,8 @@ public class BlackCatDollHouse : DecopartsManager
 	{
 		// Mask of all entry points, e.g. with 4 points (1<<4)-1 = 0b1111. The house is all busy
 		// only when every bit is set.
-		int num = (1 << m_EntryPoints.Count) - 1;
-		return (m_UseMask & num) == num;
+		int allEntriesMask = (1 << m_EntryPoints.Count) - 1;
+		return (m_UseMask & allEntriesMask) == allEntriesMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -168,7 +168,7 @@ public class BlackCatDollHouse : DecopartsManager
 		{
 			return null;
 		}
-		BlackCatDollHouse[] array = decoHouses.Where(delegate(BlackCatDollHouse house)
+		BlackCatDollHouse[] usableHouses = decoHouses.Where(delegate(BlackCatDollHouse house)
 		{
 			if (house == null || house.objManager == null)
 			{
@@ -176,11 +176,11 @@ public class BlackCatDollHouse : DecopartsManager
 			}
 			return house.objManager.IsFixed() && !house.IsAllBusy();
 		}).ToArray();
-		if (array.Length <= 0)
+		if (usableHouses.Length <= 0)
 		{
 			return null;
 		}
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return usableHouses[UnityEngine.Random.Range(0, usableHouses.Length)];
 	}
 
 	protected override DecopartsManager.Param IsUsable(Character chara)
@@ -197,29 +197,29 @@ public class BlackCatDollHouse : DecopartsManager
 		// The index is read from the chosen entry and then used to look up paramList by position
 		// again, so each entry's index must equal its position in the list. The bit is 1<<index.
 		int randomIndex = ArrayUtility_.RandomElement(paramList).index;
-		int num = 1 << randomIndex;
+		int entryBit = 1 << randomIndex;
 		// If the chosen slot is taken, this returns null and does not try another slot, so the
 		// animal has to call again.
-		if ((num & m_UseMask) != 0)
+		if ((entryBit & m_UseMask) != 0)
 		{
 			return null;
 		}
-		RoutineParam obj = (RoutineParam)paramList[randomIndex].Clone();
+		RoutineParam param = (RoutineParam)paramList[randomIndex].Clone();
 		// Only x and y count toward the 40 limit, because of the cast to Vector2. Depth is
 		// ignored.
-		if (((Vector2)(TransformPoint(obj.entryPoint) - localPosition)).sqrMagnitude > 40f)
+		if (((Vector2)(TransformPoint(param.entryPoint) - localPosition)).sqrMagnitude > 40f)
 		{
 			return null;
 		}
 		// The slot is marked only after the distance test passes, so a rejected animal leaves the
 		// mask unchanged. The caller gets useMask and must pass it back to Finish.
-		m_UseMask |= num;
-		obj.entryPoint = TransformPoint(obj.entryPoint);
+		m_UseMask |= entryBit;
+		param.entryPoint = TransformPoint(param.entryPoint);
 		// Turns the cloned route into this piece's space, which leaves the serialized route
 		// unchanged.
-		_NormalizePositions(obj.actionRoute);
-		obj.useMask = num;
-		return CreateParam(CharacterState.Decoparts_BlackCatDollHouse, obj);
+		_NormalizePositions(param.actionRoute);
+		param.useMask = entryBit;
+		return CreateParam(CharacterState.Decoparts_BlackCatDollHouse, param);
 	}
 
 	private void _NormalizePositions(Vector3 pos)
