@@ -129,7 +129,7 @@ public class AppleHouse : DecopartsManager
 	{
 		if( decoHouses.Count == 0 ) { return null; }
 
-		var	list = decoHouses.Where( house =>
+		var	usableHouses = decoHouses.Where( house =>
 		{
 			if( house == null || house.objManager == null ) { return false; }
 			if( house.objManager.IsFixed() )
@@ -139,9 +139,9 @@ public class AppleHouse : DecopartsManager
 			return false;
 		} ).ToArray();
 
-		if( list.Length > 0 )
+		if( usableHouses.Length > 0 )
 		{
-			return list[ Random.Range( 0, list.Length ) ];
+			return usableHouses[ Random.Range( 0, usableHouses.Length ) ];
 		}
 		return null;
 	}
