@@ -144,32 +144,32 @@ public class BlackCatHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < entryPoints.Length; i++)
 		{
-			Vector3 vector2 = RevisionTurn(entryPoints[i]);
-			int num = 1 << i;
+			Vector3 entryPoint = RevisionTurn(entryPoints[i]);
+			int entryBit = 1 << i;
 			// Takes the first free entry within ENTRY_DISTANCE_LIMIT_SQR in x and y. crawlTimes,
 			// sitStartTimings, sitTimes, sitPoints, middlePoints and exitPoints must each be at
 			// least as long as entryPoints.
-			if ((num & used) == 0 && !(Vector2.SqrMagnitude(vector2 - vector) > ENTRY_DISTANCE_LIMIT_SQR))
+			if ((entryBit & used) == 0 && !(Vector2.SqrMagnitude(entryPoint - charaOffset) > ENTRY_DISTANCE_LIMIT_SQR))
 			{
-				used |= num;
-				RoutineParam obj = new RoutineParam();
+				used |= entryBit;
+				RoutineParam param = new RoutineParam();
 				m_EnteringCount++;
-				obj.crawlTime = crawlTimes[i];
-				obj.actionStartTiming = sitStartTimings[i];
-				obj.actionTime = sitTimes[i];
+				param.crawlTime = crawlTimes[i];
+				param.actionStartTiming = sitStartTimings[i];
+				param.actionTime = sitTimes[i];
 				// situpTime is taken from sitTimes, the same value as actionTime.
-				obj.situpTime = sitTimes[i];
-				obj.actionPoint = RevisionTurn(sitPoints[i]);
-				obj.entryPoint = vector2;
-				obj.middlePoint = RevisionTurn(middlePoints[i]);
-				obj.exitPoint = RevisionTurn(exitPoints[i]);
-				obj.useFlag = num;
-				obj.minSitTime = minSitTime;
-				obj.maxSitTime = maxSitTime;
-				return CreateParam(changeState, obj);
+				param.situpTime = sitTimes[i];
+				param.actionPoint = RevisionTurn(sitPoints[i]);
+				param.entryPoint = entryPoint;
+				param.middlePoint = RevisionTurn(middlePoints[i]);
+				param.exitPoint = RevisionTurn(exitPoints[i]);
+				param.useFlag = entryBit;
+				param.minSitTime = minSitTime;
+				param.maxSitTime = maxSitTime;
+				return CreateParam(changeState, param);
 			}
 		}
 		return null;
