@@ -344,10 +344,10 @@ public class AccessoryMannequin : MonoBehaviour
 	/// </summary>
 	public void EnableSpecialPose()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_SpecialPoseIconPrefab);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = new Vector3(90f, 170f, -1f);
+		GameObject poseIcon = UnityEngine.Object.Instantiate<GameObject>(this.m_SpecialPoseIconPrefab);
+		poseIcon.transform.parent = base.transform;
+		poseIcon.transform.localScale = Vector3.one;
+		poseIcon.transform.localPosition = new Vector3(90f, 170f, -1f);
 	}
 
 	public void SyncAccessoryAnime()
