@@ -27,19 +27,19 @@ public class AccessoryResourceHolder
 
 	public GameObject GetAccessoryResource(string name)
 	{
-		GameObject gameObject = null;
+		GameObject prefab = null;
 		if (this.m_LoadedGameObject.ContainsKey(name)) {
-			gameObject = this.m_LoadedGameObject[name];
+			prefab = this.m_LoadedGameObject[name];
 		} else {
 			// A failed load is not cached, so each later call for the same name retries the load
 			// and logs again. The caller receives null.
-			gameObject = UnityEngine.Resources.Load<GameObject>(name);
-			if (gameObject == null) {
+			prefab = UnityEngine.Resources.Load<GameObject>(name);
+			if (prefab == null) {
 				Debug.LogError(name + " prefab isn't found.");
 			} else {
-				this.m_LoadedGameObject.Add(name, gameObject);
+				this.m_LoadedGameObject.Add(name, prefab);
 			}
 		}
-		return gameObject;
+		return prefab;
 	}
 }
