@@ -44,15 +44,15 @@ public static class AccessoryUtil
 
 	public static List<string> ToGearNames(WearAccessoryInfo accessoriesList)
 	{
-		List<string> list = new List<string>();
+		List<string> gearNames = new List<string>();
 		using (List<Accessory>.Enumerator enumerator = accessoriesList.AccessoryList.GetEnumerator()) {
 			while (enumerator.MoveNext()) {
 				Accessory current = enumerator.Current;
 				// Strips every "CL" occurrence from the name, not only a prefix.
-				list.Add(current.name.ToString().Replace("CL", string.Empty));
+				gearNames.Add(current.name.ToString().Replace("CL", string.Empty));
 			}
 		}
-		return list;
+		return gearNames;
 	}
 
 	public static bool IsShopReady()
@@ -60,10 +60,10 @@ public static class AccessoryUtil
 		// The shop building is looked up once and cached. If it is not found, the lookup repeats
 		// on the next call.
 		if (AccessoryUtil.m_TargetAmuse == null) {
-			Transform transform = GameController.sInstance.AmuseBox.transform.FindChild(ItemList.ACCESSORYSHOP.ToString());
-			if (transform != null) {
-				AccessoryUtil.m_TargetAmuse = transform.GetComponent<AmuseBuildingManager>();
-				AccessoryUtil.m_TargetAmuseObjectManager = transform.GetComponent<ObjectManager>();
+			Transform shopTransform = GameController.sInstance.AmuseBox.transform.FindChild(ItemList.ACCESSORYSHOP.ToString());
+			if (shopTransform != null) {
+				AccessoryUtil.m_TargetAmuse = shopTransform.GetComponent<AmuseBuildingManager>();
+				AccessoryUtil.m_TargetAmuseObjectManager = shopTransform.GetComponent<ObjectManager>();
 			}
 		}
 		// Ready means the building exists, its placement is fixed, it is not under construction
