@@ -11,15 +11,15 @@ public class AssistArrow : MonoBehaviour
 	/// </summary>
 	public void ColorChange(bool canput)
 	{
-		List<Transform> list = new List<Transform>();
-		List<Transform> list2 = new List<Transform>();
-		Transform transform = null;
+		List<Transform> children = new List<Transform>();
+		List<Transform> tintTargets = new List<Transform>();
+		Transform grid = null;
 		if (canput) {
 			IEnumerator enumerator = base.transform.GetEnumerator();
 			try {
 				while (enumerator.MoveNext()) {
-					Transform transform2 = (Transform)enumerator.Current;
-					list.Add(transform2);
+					Transform child = (Transform)enumerator.Current;
+					children.Add(child);
 				}
 			} finally {
 				IDisposable disposable;
@@ -29,18 +29,18 @@ public class AssistArrow : MonoBehaviour
 			}
 			// Later active children overwrite earlier ones, so the last active child with a Grid
 			// wins. An active child without a Grid resets the result to null.
-			for (int i = 0; i < list.Count; i++) {
-				if (list[i].gameObject.activeSelf) {
-					transform = list[i].FindChild("Grid");
+			for (int i = 0; i < children.Count; i++) {
+				if (children[i].gameObject.activeSelf) {
+					grid = children[i].FindChild("Grid");
 				}
 			}
-			if (transform != null) {
-				list2.Add(transform);
-				IEnumerator enumerator2 = transform.GetEnumerator();
+			if (grid != null) {
+				tintTargets.Add(grid);
+				IEnumerator enumerator2 = grid.GetEnumerator();
 				try {
 					while (enumerator2.MoveNext()) {
-						Transform transform3 = (Transform)enumerator2.Current;
-						list2.Add(transform3);
+						Transform gridChild = (Transform)enumerator2.Current;
+						tintTargets.Add(gridChild);
 					}
 				} finally {
 					IDisposable disposable2;
@@ -49,8 +49,8 @@ public class AssistArrow : MonoBehaviour
 					}
 				}
 			}
-			for (int j = 0; j < list2.Count; j++) {
-				exSprite exSprite = list2[j].GetComponent<exSprite>();
+			for (int j = 0; j < tintTargets.Count; j++) {
+				exSprite exSprite = tintTargets[j].GetComponent<exSprite>();
 				if (exSprite != null) {
 					exSprite.color = Color.white;
 				}
@@ -59,8 +59,8 @@ public class AssistArrow : MonoBehaviour
 			IEnumerator enumerator3 = base.transform.GetEnumerator();
 			try {
 				while (enumerator3.MoveNext()) {
-					Transform transform4 = (Transform)enumerator3.Current;
-					list.Add(transform4);
+					Transform child = (Transform)enumerator3.Current;
+					children.Add(child);
 				}
 			} finally {
 				IDisposable disposable3;
@@ -68,18 +68,18 @@ public class AssistArrow : MonoBehaviour
 					disposable3.Dispose();
 				}
 			}
-			for (int k = 0; k < list.Count; k++) {
-				if (list[k].gameObject.activeSelf) {
-					transform = list[k].FindChild("Grid");
+			for (int k = 0; k < children.Count; k++) {
+				if (children[k].gameObject.activeSelf) {
+					grid = children[k].FindChild("Grid");
 				}
 			}
-			if (transform != null) {
-				list2.Add(transform);
-				IEnumerator enumerator4 = transform.GetEnumerator();
+			if (grid != null) {
+				tintTargets.Add(grid);
+				IEnumerator enumerator4 = grid.GetEnumerator();
 				try {
 					while (enumerator4.MoveNext()) {
-						Transform transform5 = (Transform)enumerator4.Current;
-						list2.Add(transform5);
+						Transform gridChild = (Transform)enumerator4.Current;
+						tintTargets.Add(gridChild);
 					}
 				} finally {
 					IDisposable disposable4;
@@ -88,8 +88,8 @@ public class AssistArrow : MonoBehaviour
 					}
 				}
 			}
-			for (int l = 0; l < list2.Count; l++) {
-				exSprite exSprite2 = list2[l].GetComponent<exSprite>();
+			for (int l = 0; l < tintTargets.Count; l++) {
+				exSprite exSprite2 = tintTargets[l].GetComponent<exSprite>();
 				if (exSprite2 != null) {
 					exSprite2.color = Color.red;
 				}
