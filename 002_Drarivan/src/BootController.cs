@@ -684,9 +684,9 @@ public class BootController : MonoBehaviour
 		while (t < time)
 		{
 			t += Time.deltaTime;
-			float a = t / time;
-			gameCamera.transform.position = positionEaseFunction(beginPosition, endPosition, a);
-			gameCamera.GetComponent<Camera>().orthographicSize = sizeEaseFunction(beginCameraSize, endCameraSize, a);
+			float fraction = t / time;
+			gameCamera.transform.position = positionEaseFunction(beginPosition, endPosition, fraction);
+			gameCamera.GetComponent<Camera>().orthographicSize = sizeEaseFunction(beginCameraSize, endCameraSize, fraction);
 			yield return null;
 		}
 		gameCamera.transform.position = endPosition;
@@ -707,9 +707,9 @@ public class BootController : MonoBehaviour
 			// the loop.
 			while (t < this.uiFadeinTime)
 			{
-				float a = Mathf.Clamp01(t / this.uiFadeinTime);
+				float fraction = Mathf.Clamp01(t / this.uiFadeinTime);
 				t += Time.deltaTime;
-				uiCamera.GetComponent<Camera>().orthographicSize = Tween.easeOutElastic(uiCameraSizeBegin, uiCameraSizeEnd, a);
+				uiCamera.GetComponent<Camera>().orthographicSize = Tween.easeOutElastic(uiCameraSizeBegin, uiCameraSizeEnd, fraction);
 				yield return null;
 			}
 		}
@@ -735,7 +735,7 @@ public class BootController : MonoBehaviour
 	}
 	private void _InactiveDialog()
 	{
-		string[] array = new string[]
+		string[] dialogNames = new string[]
 		{
 			"DialogAgreement",
 			"DialogChargeProtection",
@@ -747,13 +747,13 @@ public class BootController : MonoBehaviour
 			"DialogSerialInput",
 			"DialogWebView"
 		};
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < dialogNames.Length; i++)
 		{
-			string name = array[i];
-			GameObject gameObject = GameObject.Find(name);
-			if (!(gameObject == null) && gameObject.activeSelf)
+			string name = dialogNames[i];
+			GameObject dialog = GameObject.Find(name);
+			if (!(dialog == null) && dialog.activeSelf)
 			{
-				gameObject.SetActive(false);
+				dialog.SetActive(false);
 			}
 		}
 		// Hides any dialogs still open from the title before the game scene takes over, then
@@ -800,7 +800,7 @@ public class BootController : MonoBehaviour
 		}
 		if (phase == TouchPhase.Began)
 		{
-			ButtonManager component = raycastHit.transform.GetComponent<ButtonManager>();
+			ButtonManager hitButton = raycastHit.transform.GetComponent<ButtonManager>();
 			// For touch input the previous position is only recorded on Began; mouse input records
 			// it when the button goes down.
 			if (0 < Input.touchCount)
@@ -814,21 +814,21 @@ public class BootController : MonoBehaviour
 				{
 				case "Button":
 				case "ScrollerButton":
-					if (component != null)
+					if (hitButton != null)
 					{
-						this.ButtonCheck(component, "Began", false);
+						this.ButtonCheck(hitButton, "Began", false);
 					}
 					break;
 				case "NonAnimButton":
-					if (component != null)
+					if (hitButton != null)
 					{
-						this.ButtonCheck(component, "Began", true);
+						this.ButtonCheck(hitButton, "Began", true);
 					}
 					break;
 				case "TransparentButton":
-					if (component != null)
+					if (hitButton != null)
 					{
-						component.OnTouchBeganCallBack();
+						hitButton.OnTouchBeganCallBack();
 					}
 					break;
 				case "UIObject":
@@ -838,33 +838,33 @@ public class BootController : MonoBehaviour
 		}
 		else if (phase == TouchPhase.Ended)
 		{
-			ButtonManager component2 = raycastHit.transform.GetComponent<ButtonManager>();
+			ButtonManager hitButton = raycastHit.transform.GetComponent<ButtonManager>();
 			string tag;
 			if ((tag = raycastHit.transform.tag) != null)
 			{
 				switch (tag)
 				{
 				case "Button":
-					if (component2 != null)
+					if (hitButton != null)
 					{
-						this.ButtonCheck(component2, "Ended", false);
+						this.ButtonCheck(hitButton, "Ended", false);
 					}
 					break;
 				case "NonAnimButton":
-					if (component2 != null)
+					if (hitButton != null)
 					{
-						this.ButtonCheck(component2, "Ended", true);
+						this.ButtonCheck(hitButton, "Ended", true);
 					}
 					break;
 				case "ScrollerButton":
 					// Unlike the other tags this passes a possibly null component; ButtonCheck
 					// ignores null.
-					this.ButtonCheck(component2, "Ended", false);
+					this.ButtonCheck(hitButton, "Ended", false);
 					break;
 				case "TransparentButton":
-					if (component2 != null)
+					if (hitButton != null)
 					{
-						component2.OnTouchEndCallBack();
+						hitButton.OnTouchEndCallBack();
 					}
 					break;
 				}
