@@ -210,8 +210,8 @@ public partial class BirdAreaEventReward : DecopartsManager
 		}
 		// The distance is checked in the parent's local space against the turned entry point, so a
 		// mirrored piece still matches.
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
-		if ((RevisionTurn(m_EntryPoint) - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		Vector3 charaOffset = chara.transform.localPosition - base.transform.localPosition;
+		if ((RevisionTurn(m_EntryPoint) - charaOffset).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
