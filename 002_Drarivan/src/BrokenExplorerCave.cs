@@ -16,21 +16,21 @@ public class BrokenExplorerCave : MonoBehaviour
 		}
 		else
 		{
-			ExtendBuildingObject component = base.transform.GetComponent<ExtendBuildingObject>();
-			if (component != null)
+			ExtendBuildingObject extendBuilding = base.transform.GetComponent<ExtendBuildingObject>();
+			if (extendBuilding != null)
 			{
-				if (component.IsExtending())
+				if (extendBuilding.IsExtending())
 				{
 					// Converts the cave's world position to UI space so the grow meter appears
 					// beside it, offset by (-100, -20).
 					Vector3 position = GameCamera.Get().WorldToScreenPoint(base.transform.position);
-					Vector3 vector = UICamera.Get().ScreenToWorldPoint(position);
-					Vector3 position2 = new Vector3(vector.x - 100f, vector.y - 20f, -50f);
-					UIController.GrowMeterActiveOn(component, position2);
+					Vector3 uiPosition = UICamera.Get().ScreenToWorldPoint(position);
+					Vector3 meterPosition = new Vector3(uiPosition.x - 100f, uiPosition.y - 20f, -50f);
+					UIController.GrowMeterActiveOn(extendBuilding, meterPosition);
 				}
 				else
 				{
-					UIController.OpenExplorerExtendDialog(component);
+					UIController.OpenExplorerExtendDialog(extendBuilding);
 				}
 			}
 		}
