@@ -555,13 +555,13 @@ public class CafeHouse : DecopartsManager {
     {
       return true;
     }
-    Animation component = GetComponent<Animation>();
-    if (component == null)
+    Animation anim = GetComponent<Animation>();
+    if (anim == null)
     {
       return true;
     }
 
-    return component.isPlaying;
+    return anim.isPlaying;
   }
 
   /// <summary>
