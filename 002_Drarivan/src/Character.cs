@@ -306,8 +306,8 @@ public class Character : MonoBehaviour
 			{
 				return Vector2Int.minValue;
 			}
-			Vector3 b = new Vector3(0f, 0.1f, 0f);
-			MapGridController grid = MapController.sInstance.GetGrid(base.transform.localPosition + b);
+			Vector3 gridOffset = new Vector3(0f, 0.1f, 0f);
+			MapGridController grid = MapController.sInstance.GetGrid(base.transform.localPosition + gridOffset);
 			if (grid != null)
 			{
 				return grid.m_Coord;
@@ -383,10 +383,10 @@ public class Character : MonoBehaviour
 			}
 			for (int i = 0; i < base.transform.childCount; i++)
 			{
-				GameObject gameObject = base.transform.GetChild(i).gameObject;
-				if (gameObject != null && gameObject.activeInHierarchy)
+				GameObject child = base.transform.GetChild(i).gameObject;
+				if (child != null && child.activeInHierarchy)
 				{
-					gameObject.SetActive(false);
+					child.SetActive(false);
 				}
 			}
 		}
@@ -401,9 +401,9 @@ public class Character : MonoBehaviour
 		// StartState.
 		if (!startResumed)
 		{
-			object obj = startParam;
+			object stateParam = startParam;
 			startParam = null;
-			ChangeState((CharacterState)StartState, obj);
+			ChangeState((CharacterState)StartState, stateParam);
 		}
 		// Restart(true) forces the Hide state again before the routine loop starts.
 		if ((CharacterState)StartState == CharacterState.Hide)
@@ -434,23 +434,23 @@ public class Character : MonoBehaviour
 	{
 		if (startResumed && startParam != null && startParam is GameObject)
 		{
-			ProcessingFacilityManager component = ((GameObject)startParam).GetComponent<ProcessingFacilityManager>();
-			if (component != null)
+			ProcessingFacilityManager processingFacility = ((GameObject)startParam).GetComponent<ProcessingFacilityManager>();
+			if (processingFacility != null)
 			{
-				ObjectManager component2 = component.GetComponent<ObjectManager>();
+				ObjectManager facilityObject = processingFacility.GetComponent<ObjectManager>();
 				loadComplete = false;
-				if (component2 != null && component2.IsReady())
+				if (facilityObject != null && facilityObject.IsReady())
 				{
 					loadComplete = true;
 				}
 				return true;
 			}
-			EventFacilityManager component3 = ((GameObject)startParam).GetComponent<EventFacilityManager>();
-			if (component3 != null)
+			EventFacilityManager eventFacility = ((GameObject)startParam).GetComponent<EventFacilityManager>();
+			if (eventFacility != null)
 			{
-				ObjectManager component4 = component3.GetComponent<ObjectManager>();
+				ObjectManager eventFacilityObject = eventFacility.GetComponent<ObjectManager>();
 				loadComplete = false;
-				if (component4 != null && component4.IsReady())
+				if (eventFacilityObject != null && eventFacilityObject.IsReady())
 				{
 					loadComplete = true;
 				}
@@ -886,15 +886,15 @@ public class Character : MonoBehaviour
 		}
 		if (effect && CharaAppearanceEffect != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(CharaAppearanceEffect);
-			if (gameObject != null)
+			GameObject appearanceEffect = UnityEngine.Object.Instantiate(CharaAppearanceEffect);
+			if (appearanceEffect != null)
 			{
 				Vector3 position = base.transform.position;
 				position.y += 1f;
 				// The effect is placed 1 unit above the character and 1 unit closer on z, so it
 				// draws in front.
 				position.z -= 1f;
-				gameObject.transform.position = position;
+				appearanceEffect.transform.position = position;
 			}
 		}
 	}
