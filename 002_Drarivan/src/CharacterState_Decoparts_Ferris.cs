@@ -114,23 +114,23 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 	private Ferris.ActionType _GetRandomActionOnGondola()
 	{
 		Ferris.Action[] actions = ferris.actions;
-		int num = 0;
+		int totalRatio = 0;
 		Ferris.Action[] array = actions;
 		foreach (Ferris.Action action in array)
 		{
-			num += action.ratio;
+			totalRatio += action.ratio;
 		}
 		// Weighted pick: with ratios 2, 3, 5 the total is 10, and a roll of 4 skips the first
 		// entry (4 to 2), then lands on the second because 3 > 2. With all ratios at zero,
 		// Random.Range(0, 0) returns 0, no entry matches and the result is Glad.
-		int num2 = UnityEngine.Random.Range(0, num);
+		int roll = UnityEngine.Random.Range(0, totalRatio);
 		Ferris.ActionType result = Ferris.ActionType.Glad;
 		for (int j = 0; j < actions.Length; j++)
 		{
 			int ratio = actions[j].ratio;
-			if (ratio <= num2)
+			if (ratio <= roll)
 			{
-				num2 -= ratio;
+				roll -= ratio;
 				continue;
 			}
 			result = actions[j].type;
