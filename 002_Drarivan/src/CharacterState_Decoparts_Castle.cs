@@ -122,11 +122,11 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 				UnityEngine.Vector3 dest = this._TransformPoint(action.point + this.castle.baseOffset * (float)this.routineParam.index);
 				if (action.randomPosition > 0f)
 				{
-					UnityEngine.Vector3 vector = UnityEngine.Random.insideUnitCircle * action.randomPosition;
+					UnityEngine.Vector3 jitter = UnityEngine.Random.insideUnitCircle * action.randomPosition;
 					// Random jitter gets a small z from its y (0.1 times), so a point moved up the
 					// screen also shifts slightly in depth.
-					vector.z = vector.y * 0.1f;
-					dest += vector;
+					jitter.z = jitter.y * 0.1f;
+					dest += jitter;
 				}
 				// Door flags are checked separately from movement, so the door opens before the
 				// move and closes after it.
@@ -166,23 +166,23 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 				// along its route.
 				if ((type & CharacterState_Decoparts_Castle.randomActionTargetMask) != 0 && !base.RequestingAbort())
 				{
-					System.Collections.Generic.List<Castle.ActionType> list = new System.Collections.Generic.List<Castle.ActionType>();
+					System.Collections.Generic.List<Castle.ActionType> matchedActions = new System.Collections.Generic.List<Castle.ActionType>();
 					Castle.ActionType[] randomActionTargets = CharacterState_Decoparts_Castle.RandomActionTargets;
 					for (int j = 0; j < randomActionTargets.Length; j++)
 					{
 						Castle.ActionType actionType = randomActionTargets[j];
 						if ((type & actionType) != 0)
 						{
-							list.Add(actionType);
+							matchedActions.Add(actionType);
 						}
 					}
 					// Duration drawn from [paramFloat1, paramFloat2); Wait uses half of it and
 					// Sleep twice of it.
-					float num = UnityEngine.Random.Range(action.paramFloat1, action.paramFloat2);
-					switch (list[UnityEngine.Random.Range(0, list.Count)])
+					float duration = UnityEngine.Random.Range(action.paramFloat1, action.paramFloat2);
+					switch (matchedActions[UnityEngine.Random.Range(0, matchedActions.Count)])
 					{
 					case Castle.ActionType.LookAround:
-						base.LookAround(num, true, 1f);
+						base.LookAround(duration, true, 1f);
 						yield return null;
 						break;
 					case Castle.ActionType.LookAt:
@@ -190,19 +190,19 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 						// Offset is added after the transform here, unlike dest, which transforms
 						// the point with the offset already added.
 						base.SetLookDirection(this._TransformPoint(action.paramPoint) + this.castle.baseOffset * (float)this.routineParam.index);
-						base.WaitForSecondWithRequestingAbort(num);
+						base.WaitForSecondWithRequestingAbort(duration);
 						yield return null;
 						break;
 					case Castle.ActionType.Wait:
 						this.animeManager.PlayLoop(CharaAnime.Wait, false);
-						base.WaitForSecondWithRequestingAbort(num * 0.5f);
+						base.WaitForSecondWithRequestingAbort(duration * 0.5f);
 						yield return null;
 						break;
 					case Castle.ActionType.Sleep:
 						{
 							this.PlayAnimeAsync(CharaAnime.SleepBegin, false);
 							yield return null;
-							this.PlaySleepingAnimeWithRequestingAbort(num * 2f, null);
+							this.PlaySleepingAnimeWithRequestingAbort(duration * 2f, null);
 							yield return null;
 							this.PlayAnimeAsync(CharaAnime.SleepEnd, false);
 							yield return null;
@@ -212,7 +212,7 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 						this.PlayAnimeAndWaitTime(CharaAnime.Sitdown2, false, null);
 						yield return null;
 						this.animeManager.PlayLoop(CharaAnime.Sit2, false);
-						base.WaitForSecondWithRequestingAbort(num);
+						base.WaitForSecondWithRequestingAbort(duration);
 						yield return null;
 						this.PlayAnimeAndWaitTime(CharaAnime.Situp2, false, null);
 						yield return null;
@@ -224,7 +224,7 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 						this.PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false, null);
 						yield return null;
 						this.animeManager.PlayLoop(CharaAnime.SigPose, false);
-						base.WaitForSecondWithRequestingAbort(num);
+						base.WaitForSecondWithRequestingAbort(duration);
 						yield return null;
 						this.PlayAnimeAndWaitTime(CharaAnime.SigPoseReserve, false, null);
 						yield return null;
@@ -374,15 +374,15 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 		if (route.relationalRoute > 0)
 		{
 			int i = 0;
-			int num = 1;
+			int routeBit = 1;
 			while (i < this.castle.routes.Length)
 			{
-				if ((num & route.relationalRoute) != 0)
+				if ((routeBit & route.relationalRoute) != 0)
 				{
 					this.castle.routes[i].isUsing = isUsing;
 				}
 				i++;
-				num += num;
+				routeBit += routeBit;
 			}
 		}
 	}
@@ -397,26 +397,26 @@ public class CharacterState_Decoparts_Castle : CharacterState_DecopartsBase
 		{
 			return -1;
 		}
-		int num = 0;
+		int candidateCount = 0;
 		int i = 0;
-		int num2 = 1;
+		int routeBit = 1;
 		while (i < this.castle.routes.Length)
 		{
-			if ((num2 & mask) != 0)
+			if ((routeBit & mask) != 0)
 			{
 				if (!this.castle.routes[i].usableSingle || !this.castle.routes[i].isUsing)
 				{
-					CharacterState_Decoparts_Castle.candidate[num++] = i;
+					CharacterState_Decoparts_Castle.candidate[candidateCount++] = i;
 				}
 			}
 			i++;
-			num2 += num2;
+			routeBit += routeBit;
 		}
-		if (num == 0)
+		if (candidateCount == 0)
 		{
 			return -1;
 		}
-		int num3 = UnityEngine.Random.Range(0, num);
-		return CharacterState_Decoparts_Castle.candidate[num3];
+		int randomIndex = UnityEngine.Random.Range(0, candidateCount);
+		return CharacterState_Decoparts_Castle.candidate[randomIndex];
 	}
 }
