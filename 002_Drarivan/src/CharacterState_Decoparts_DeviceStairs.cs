@@ -155,13 +155,13 @@ public class CharacterState_Decoparts_DeviceStairs : CharacterState_DecopartsBas
 
 		// The direction and the number of passes before the next check are read from the device
 		// once here and read again only after each pause.
-		bool flag = nyankoStatue.GetDirFlag();
-		int count2 = nyankoStatue.GetDirCount();
+		bool forward = nyankoStatue.GetDirFlag();
+		int devicePasses = nyankoStatue.GetDirCount();
 
 		// Exactly five passes are walked in total, whatever counts the device hands out.
 		while (count > 0)
 		{
-			if (flag)
+			if (forward)
 			{
 				if (!nyankoStatue.IsTurned())
 					character.Direction = Character.DIRECTION.Right;
@@ -170,18 +170,18 @@ public class CharacterState_Decoparts_DeviceStairs : CharacterState_DecopartsBas
 
 				for (int i = 1; i <= 4; i++)
 				{
-					int num = offset + i;
+					int pathIndex = offset + i;
 
 					// Forward steps past the end of the path wrap back into the loop, which starts
-					// at index 2. For example, with 6 points, num 6 gives 2 + 6 % 6 = 2. Indices 0
+					// at index 2. For example, with 6 points, pathIndex 6 gives 2 + 6 % 6 = 2. Indices 0
 					// and 1 are only the approach and climb points.
-					if (num >= param.param.path.Length)
+					if (pathIndex >= param.param.path.Length)
 					{
-						num = 2 + (num % param.param.path.Length);
+						pathIndex = 2 + (pathIndex % param.param.path.Length);
 					}
 
 
-					GotoRunningLinerNoNormalize(TransformPoint(param.param.path[num]), true, speed);
+					GotoRunningLinerNoNormalize(TransformPoint(param.param.path[pathIndex]), true, speed);
 					yield return null;
 				}
 			}
@@ -194,27 +194,27 @@ public class CharacterState_Decoparts_DeviceStairs : CharacterState_DecopartsBas
 
 				for (int i = 1; i <= 4; i++)
 				{
-					int num = offset - i;
+					int pathIndex = offset - i;
 					// Backward steps below 2 get 4 added. For example, offset 2 with i = 1 gives
-					// num 1, which becomes 5, so this branch assumes the loop has at least 6
+					// pathIndex 1, which becomes 5, so this branch assumes the loop has at least 6
 					// points.
-					if (num < 2)
+					if (pathIndex < 2)
 					{
-						num = 4 + num;
+						pathIndex = 4 + pathIndex;
 					}
 
 
-					GotoRunningLinerNoNormalize(TransformPoint(param.param.path[num]), true, speed);
+					GotoRunningLinerNoNormalize(TransformPoint(param.param.path[pathIndex]), true, speed);
 					yield return null;
 				}
 			}
 			yield return null;
 			count--;
-			count2--;
+			devicePasses--;
 
 			// Once the device's pass count runs out, the character keeps registering as waiting
 			// while the device is in RUN or RUN_WAIT, then picks up the new count and direction.
-			if (count2 <= 0)
+			if (devicePasses <= 0)
 			{
 				PlayLoop(CharaAnime.Wait);
 
@@ -230,14 +230,14 @@ public class CharacterState_Decoparts_DeviceStairs : CharacterState_DecopartsBas
 					yield return null;
 				}
 
-				count2 = nyankoStatue.GetDirCount();
+				devicePasses = nyankoStatue.GetDirCount();
 
-				bool temp = nyankoStatue.GetDirFlag();
+				bool newForward = nyankoStatue.GetDirFlag();
 				// When the direction flips or the five passes are used up, the character glances
 				// left and right in the device's timing before cheering.
-				if (temp != flag || count <= 0)
+				if (newForward != forward || count <= 0)
 				{
-					flag = temp;
+					forward = newForward;
 					if (!nyankoStatue.IsTurned())
 						character.Direction = Character.DIRECTION.Left;
 					else
