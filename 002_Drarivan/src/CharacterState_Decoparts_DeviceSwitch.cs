@@ -196,11 +196,11 @@ public class CharacterState_Decoparts_DeviceSwitch : CharacterState_DecopartsBas
         var base_height = 0.0f;
 
         float now = 0.0f;
-        float val = 0.0f;
+        float easedTime = 0.0f;
         float landing = 0.8f;
         Vector3 pos = Vector3.zero;
-        bool flag1 = false;
-        bool flag2 = false;
+        bool firstBouncePlayed = false;
+        bool secondBouncePlayed = false;
 
         PlayAnimeAsync(CharaAnime.Jump1, false);
         yield return null;
@@ -218,19 +218,19 @@ public class CharacterState_Decoparts_DeviceSwitch : CharacterState_DecopartsBas
             now = Mathf.Min(now + Time.deltaTime, jump_time);
             // Eased progress from 0 to jump_time; dividing by jump_time maps it back into the 0..1
             // curve parameter.
-            val = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
-            pos = bezier.GetPointAtTime(val / jump_time);
+            easedTime = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
+            pos = bezier.GetPointAtTime(easedTime / jump_time);
             SetPosition(pos);
             // The last 20% of each hop (now >= 0.8) counts as landing: the bounce sound plays once
-            // per trampoline, guarded by flag1 or flag2, while the device animation and Jump3 are
+            // per trampoline, guarded by firstBouncePlayed or secondBouncePlayed, while the device animation and Jump3 are
             // requested every frame of that span.
             if (now >= jump_time * landing)
             {
-                if (!flag1)
+                if (!firstBouncePlayed)
                 {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.PopUpTap, -1);
                 }
-                flag1 = true;
+                firstBouncePlayed = true;
                 nyankoStatue.PlayTrampoline2Anim();
                 animeManager.Play(CharaAnime.Jump3);
             }
@@ -247,16 +247,16 @@ public class CharacterState_Decoparts_DeviceSwitch : CharacterState_DecopartsBas
         while (now < jump_time)
         {
             now = Mathf.Min(now + Time.deltaTime, jump_time);
-            val = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
-            pos = bezier.GetPointAtTime(val / jump_time);
+            easedTime = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
+            pos = bezier.GetPointAtTime(easedTime / jump_time);
             SetPosition(TransformPoint(pos));
             if (now >= jump_time * landing)
             {
-                if (!flag2)
+                if (!secondBouncePlayed)
                 {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.PopUpTap, -1);
                 }
-                flag2 = true;
+                secondBouncePlayed = true;
                 nyankoStatue.PlayTrampoline1Anim();
                 animeManager.Play(CharaAnime.Jump3);
             }
@@ -286,8 +286,8 @@ public class CharacterState_Decoparts_DeviceSwitch : CharacterState_DecopartsBas
         while (now < jump_time)
         {
             now = Mathf.Min(now + Time.deltaTime, jump_time);
-            val = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
-            pos = bezier.GetPointAtTime(val / jump_time);
+            easedTime = Tween.easeInOutSine(0.0f, jump_time, now / jump_time);
+            pos = bezier.GetPointAtTime(easedTime / jump_time);
             SetPosition(TransformPoint(pos));
             if (now >= jump_time * landing)
             {
