@@ -1357,10 +1357,10 @@ public class CharacterStateBase {
 	private IEnumerator _GotoNoShortCut( Vector2Int baseGrid, float speed, int sideDiamond, Vector3 pos3, bool warpOnInvisible = false, Vector3? offset = null ) {
 		Vector3 pos = Vector3.zero;
 		Vector3 now = GetPosition();
-		Vector2Int[] temp = new Vector2Int[ 4 ];
+		Vector2Int[] cornerOffsets = new Vector2Int[ 4 ];
 		Vector2Int move2 = baseGrid;
 		float dis = Vector3.Distance( now, pos3 );
-		bool flag = false;
+		bool foundNearer = false;
 		int index = -1;
 		int offsetIndex = 0;
 
@@ -1386,16 +1386,16 @@ public class CharacterStateBase {
 		}
 
 		offsetIndex = -( sideDiamond - 1 );
-		temp[ 0 ] = new Vector2Int( offsetIndex, 0 );
-		temp[ 1 ] = new Vector2Int( offsetIndex + sideDiamond, 0 );
-		temp[ 2 ] = new Vector2Int( offsetIndex + sideDiamond, sideDiamond );
-		temp[ 3 ] = new Vector2Int( offsetIndex, sideDiamond );
+		cornerOffsets[ 0 ] = new Vector2Int( offsetIndex, 0 );
+		cornerOffsets[ 1 ] = new Vector2Int( offsetIndex + sideDiamond, 0 );
+		cornerOffsets[ 2 ] = new Vector2Int( offsetIndex + sideDiamond, sideDiamond );
+		cornerOffsets[ 3 ] = new Vector2Int( offsetIndex, sideDiamond );
 
 		Vector3[] temPos = new Vector3[ 8 ];
-		temPos[ 0 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + temp[ 0 ] );
-		temPos[ 2 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + temp[ 1 ] );
-		temPos[ 4 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + temp[ 2 ] );
-		temPos[ 6 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + temp[ 3 ] );
+		temPos[ 0 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + cornerOffsets[ 0 ] );
+		temPos[ 2 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + cornerOffsets[ 1 ] );
+		temPos[ 4 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + cornerOffsets[ 2 ] );
+		temPos[ 6 ] = MapController.sInstance.GetCharaWalkPositionByCoord( baseGrid + cornerOffsets[ 3 ] );
 		temPos[ 1 ] = NormalizePosition( Vector2.Lerp( temPos[ 0 ], temPos[ 2 ], 0.5f ) );
 		temPos[ 3 ] = NormalizePosition( Vector2.Lerp( temPos[ 2 ], temPos[ 4 ], 0.5f ) );
 		temPos[ 5 ] = NormalizePosition( Vector2.Lerp( temPos[ 4 ], temPos[ 6 ], 0.5f ) );
@@ -1409,11 +1409,11 @@ public class CharacterStateBase {
 			if( dis > tempDis ) {
 				index = i;
 				dis = tempDis;
-				flag = true;
+				foundNearer = true;
 			}
 		}
 
-		if( !flag || index == -1 ) {
+		if( !foundNearer || index == -1 ) {
 			yield break;
 		}
 
