@@ -129,15 +129,15 @@ public class CharacterState_Decoparts_DeviceSeesaw : CharacterState_DecopartsBas
 
         // The flag makes the landing effects run once per jump, even though the callback is called
         // every frame.
-        bool flag = true;
+        bool landingPending = true;
         RunAsyncAndBlockedResume(JumpRoutine(TransformPoint(param.param.path[1]), TransformPoint(param.param.path[2]), nyankoStatue.jumpStartSpeed, nyankoStatue.gravity, 1.0f,
             (nowSpeed, height) =>
             {
                 if (nowSpeed < 0 && height <= nyankoStatue.landing)
                 {
-                    if (flag)
+                    if (landingPending)
                     {
-                        flag = false;
+                        landingPending = false;
                         // Only the first landing marks the character as standing on the seesaw.
                         nyankoStatue.SetCharaStanding(true);
                         nyankoStatue.PlaySeesawAnimation("DEVICESEESAW_SpriteAnimation_Play1");
@@ -164,14 +164,14 @@ public class CharacterState_Decoparts_DeviceSeesaw : CharacterState_DecopartsBas
         // The first jump counts toward jumpCount, so a jumpCount of 1 skips the bounces.
         for (int i = 0; i < nyankoStatue.jumpCount - 1; ++i)
         {
-            flag = true;
+            landingPending = true;
             RunAsyncAndBlockedResume(JumpRoutine(TransformPoint(param.param.path[2]), TransformPoint(param.param.path[2]), nyankoStatue.jumpStartSpeed, nyankoStatue.gravity, 1.0f, (nowSpeed, height) =>
             {
                 if (nowSpeed < 0 && height <= nyankoStatue.landing)
                 {
-                    if (flag)
+                    if (landingPending)
                     {
-                        flag = false;
+                        landingPending = false;
                         nyankoStatue.PlaySeesawAnimation("DEVICESEESAW_SpriteAnimation_Play1");
                         animeManager.Play(CharaAnime.Jump3);
                     }
@@ -192,14 +192,14 @@ public class CharacterState_Decoparts_DeviceSeesaw : CharacterState_DecopartsBas
                 yield return null;
             }
         }
-        flag = true;
+        landingPending = true;
         // The return jump lasts 1.5 s. Its callback sets the facing on the first frame, with no
         // landing test.
         RunAsyncAndBlockedResume(JumpRoutine(TransformPoint(param.param.path[2]), TransformPoint(param.param.path[0]), nyankoStatue.jumpStartSpeed, nyankoStatue.gravity, 1.5f, (nowSpeed, height) =>
         {
-            if (flag)
+            if (landingPending)
             {
-                flag = false;
+                landingPending = false;
                 if (!nyankoStatue.IsTurned())
                 {
                     chara.Direction = Character.DIRECTION.BackRight;
