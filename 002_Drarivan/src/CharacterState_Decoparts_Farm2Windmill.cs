@@ -82,7 +82,7 @@ public class CharacterState_Decoparts_Farm2Windmill : CharacterState_DecopartsBa
 		this.nyankoStatue.RequestLockAnimation(false);
 		base.PlayLoop(CharaAnime.Wait);
 		yield return null;
-		bool flag = false;
+		bool usedWindow = false;
 		float time = 2f;
 		// Only one character uses the window at a time; it is taken with 41 percent odds (Range 0
 		// to 99, at or below 40).
@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_Farm2Windmill : CharacterState_DecopartsBa
 			if (UnityEngine.Random.Range(0, 100) <= 40)
 			{
 				this.nyankoStatue.SetWindowLock(true);
-				flag = true;
+				usedWindow = true;
 				time = 2f;
 				while (time > 0f)
 				{
@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_Farm2Windmill : CharacterState_DecopartsBa
 				}
 			}
 		}
-		if (!flag)
+		if (!usedWindow)
 		{
 			// Characters that did not use the window stay inside for 10 to 20 seconds instead.
 			time = UnityEngine.Random.Range(10f, 20f);
