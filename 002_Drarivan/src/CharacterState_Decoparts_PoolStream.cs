@@ -187,8 +187,7 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 			// Snaps onto the exact segment end, dropping the last frame's bob and any overshoot
 			// from the final deltaTime.
 			SetPosition(routeList[i + 1]);
-			int num = i + 1;
-			i = num;
+			i = i + 1;
 		}
 		RestoreShadow();
 		PlayJumpMotionAsync(endPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
@@ -263,8 +262,7 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 				yield return null;
 			}
 			SetPosition(routeList[i + 1]);
-			int num = i + 1;
-			i = num;
+			i = i + 1;
 		}
 		RestoreShadow();
 		PlayJumpMotionAsync(endPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
@@ -329,8 +327,7 @@ public class CharacterState_Decoparts_PoolStream : CharacterState_DecopartsBase
 				yield return null;
 			}
 			SetPosition(routeList[i + 1]);
-			int num = i + 1;
-			i = num;
+			i = i + 1;
 		}
 		RestoreShadow();
 		PlayJumpMotionAsync(endPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
