@@ -84,7 +84,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         this.animeManager.PlayLoop(CharaAnime.Sleeping, false);
         // Random.Range is called again on every frame, so the limit keeps moving; the sleep ends
         // at the first frame where the elapsed time passes that frame's draw.
-        for (float time = 0.0f; (double)time < (double)Random.Range(param.minActionTime, param.maxActionTime) && !this.RequestingAbort(); time += Time.deltaTime)
+        for (float time = 0.0f; time < Random.Range(param.minActionTime, param.maxActionTime) && !this.RequestingAbort(); time += Time.deltaTime)
             yield return (object)null;
         this.PlayAnimeAsync(CharaAnime.SleepEnd, false);
         yield return (object)null;
@@ -139,7 +139,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
                     }
                     // Only this cat's own flag is cleared, so the other cat can still see both set
                     // in the same frame.
-                    if (clear || (double)waitTime >= 5.0)
+                    if (clear || waitTime >= 5.0)
                     {
                         if (param.index == 0)
                             this.choco.Bridge1Flag = false;
@@ -161,7 +161,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         this.animeManager.PlayLoop(CharaAnime.Crouch, false);
         float time = 0.0f;
         // As with the sleep, the duration is drawn again each frame instead of once.
-        while (!this.RequestingAbort() && (double)time < (double)Random.Range(param.minActionTime, param.maxActionTime))
+        while (!this.RequestingAbort() && time < Random.Range(param.minActionTime, param.maxActionTime))
         {
             time += Time.deltaTime;
             yield return (object)null;
