@@ -76,7 +76,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
     // depend on frame rate.
     float remainTime = UnityEngine.Random.Range(5f, 10f);
     this.PlayLoop(CharaAnime.Sit);
-    while ((double) remainTime > 0.0)
+    while (remainTime > 0.0)
     {
       remainTime -= Time.deltaTime;
       yield return (object) null;
