@@ -52,12 +52,12 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
     decopartsPrizeExchangePlace.animeManager.PlayLoop(CharaAnime.Wait, false);
     float actionTimer = 0.0f;
     float limit = decopartsPrizeExchangePlace.m_Decoparts.maxWaitTime;
-    while (decopartsPrizeExchangePlace._GetPartner() == null && !decopartsPrizeExchangePlace.RequestingAbort() && (double) limit > 0.0)
+    while (decopartsPrizeExchangePlace._GetPartner() == null && !decopartsPrizeExchangePlace.RequestingAbort() && limit > 0.0)
     {
       float deltaTime = Time.deltaTime;
       actionTimer -= deltaTime;
       limit -= deltaTime;
-      if ((double) actionTimer < 0.0)
+      if (actionTimer < 0.0)
       {
         // If no cat is heading to the booth, one free cat is sent. Otherwise actionTimer is just
         // below zero, so the limit shrinks by half of that overshoot; for example an overshoot of
@@ -95,7 +95,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
   {
     Vector3 position = this.GetPosition();
     float num = this.decoparts.transform.localPosition.z - this.objManager.EdgeLength();
-    if ((double) position.z <= (double) num)
+    if (position.z <= num)
       return;
     position.z = num - 0.1f;
     this.SetPosition(position);
@@ -147,7 +147,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
       yield return (object) null;
       // A win needs Random.value above winningRate, so the chance to win is 1 minus winningRate; a
       // rate of 0.8 gives a 20% chance.
-      if ((double) UnityEngine.Random.value > (double) this.m_Decoparts.winningRate)
+      if (UnityEngine.Random.value > this.m_Decoparts.winningRate)
         this.win = true;
       else
         this.win = false;
@@ -169,7 +169,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
       float actionTimer = 0.0f;
       // Faces along x away from the entry side: Left when the entry point lies to the right of the
       // action point.
-      this.character.Direction = (double) this.m_Params.entryPoint.x > (double) this.m_Params.actionPoint.x ? Character.DIRECTION.Left : Character.DIRECTION.Right;
+      this.character.Direction = this.m_Params.entryPoint.x > this.m_Params.actionPoint.x ? Character.DIRECTION.Left : Character.DIRECTION.Right;
       partner = this._GetPartner();
       // The partner is fetched again every frame, so the loop ends when the customer quits or the
       // pairing goes away.
@@ -182,7 +182,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
         }
         float deltaTime = Time.deltaTime;
         actionTimer -= deltaTime;
-        if ((double) actionTimer < 0.0)
+        if (actionTimer < 0.0)
         {
           // The cheer repeats every waitActionInterval. The first one plays at once because the
           // timer starts at 0.
