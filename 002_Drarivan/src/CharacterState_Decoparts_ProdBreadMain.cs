@@ -44,14 +44,14 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
     decopartsProdBreadMain.animeManager.PlayLoop(CharaAnime.Wait, false);
     float actionTimer = 0.0f;
     float limit = decopartsProdBreadMain.bal.maxWaitTime;
-    while (decopartsProdBreadMain._GetPartner() == null && !decopartsProdBreadMain.RequestingAbort() && (double) limit > 0.0)
+    while (decopartsProdBreadMain._GetPartner() == null && !decopartsProdBreadMain.RequestingAbort() && limit > 0.0)
     {
       float deltaTime = Time.deltaTime;
       actionTimer -= deltaTime;
       limit -= deltaTime;
-      if ((double) actionTimer < 0.0)
+      if (actionTimer < 0.0)
       {
-        if ((double) actionTimer < 0.0)
+        if (actionTimer < 0.0)
         {
           if (decopartsProdBreadMain.decoparts.GetGotoDecopartsChara() == 0)
             decopartsProdBreadMain.character.GotoFreeCatToDecoparts(decopartsProdBreadMain.objManager, false, new int?(1));
@@ -126,7 +126,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
           float deltaTime = Time.deltaTime;
           actionTimer -= deltaTime;
           gladTimer -= deltaTime;
-          if ((double) actionTimer < 0.0)
+          if (actionTimer < 0.0)
           {
             Character.DIRECTION beforeDirection = decopartsProdBreadMain.character.Direction;
             decopartsProdBreadMain.character.SetLeftOrRight(UnityEngine.Random.Range(0, 2) == 0);
@@ -136,7 +136,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
             if (decopartsProdBreadMain.character.Direction != beforeDirection)
               decopartsProdBreadMain.animeManager.UpdateImage();
           }
-          if (gladFlag && (double) gladTimer < 0.0)
+          if (gladFlag && gladTimer < 0.0)
           {
             decopartsProdBreadMain.PlayAnimeAsync(CharaAnime.GladMute, 5, false);
             gladFlag = false;
