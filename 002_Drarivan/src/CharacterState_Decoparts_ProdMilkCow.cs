@@ -72,7 +72,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
     this.PlayJumpMotionAsync(middlePosition, CharacterStateBase.DEFAULT_JUMP_SPEED, CharacterStateBase.DEFAULT_JUMP_HEIGHT, (Action) null);
     yield return (object) null;
     // Faces along x from the entry toward the action point.
-    if ((double) entryPosition.x < (double) actionPosition.x)
+    if (entryPosition.x < actionPosition.x)
       this.character.Direction = Character.DIRECTION.Right;
     else
       this.character.Direction = Character.DIRECTION.Left;
