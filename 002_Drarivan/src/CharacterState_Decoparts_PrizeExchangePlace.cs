@@ -94,10 +94,10 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
   private void _RevisionZ()
   {
     Vector3 position = this.GetPosition();
-    float num = this.decoparts.transform.localPosition.z - this.objManager.EdgeLength();
-    if (position.z <= num)
+    float frontLimitZ = this.decoparts.transform.localPosition.z - this.objManager.EdgeLength();
+    if (position.z <= frontLimitZ)
       return;
-    position.z = num - 0.1f;
+    position.z = frontLimitZ - 0.1f;
     this.SetPosition(position);
   }
 
