@@ -264,16 +264,16 @@ public class CatController : MonoBehaviour
 
     public int GetNonWorker()
     {
-        int num = 0;
+        int nonWorkerCount = 0;
         if (m_FreeBox != null)
         {
-            num += m_FreeBox.transform.childCount;
+            nonWorkerCount += m_FreeBox.transform.childCount;
         }
         if (m_WaitBox != null)
         {
-            num += m_WaitBox.transform.childCount;
+            nonWorkerCount += m_WaitBox.transform.childCount;
         }
-        return num;
+        return nonWorkerCount;
     }
 
     private Character _HideResume(CharacterState state, Character chara, object param, bool isEnableSameParamWork)
@@ -938,17 +938,17 @@ public class CatController : MonoBehaviour
             useNyankoIdList.Add(chara.m_NId);
         }
 
-        int num = 0;
+        int nextFreeId = 0;
 
         for (int k = 0; k < nyankoIdList.Length; ++k)
         {
-            while (useNyankoIdList.Contains(num))
+            while (useNyankoIdList.Contains(nextFreeId))
             {
-                num++;
+                nextFreeId++;
             }
 
-            nyankoIdList[k] = num;
-            num++;
+            nyankoIdList[k] = nextFreeId;
+            nextFreeId++;
         }
 
         for (int k = 0; k < nyankoCount; ++k)
@@ -1030,19 +1030,19 @@ public class CatController : MonoBehaviour
 
     public static Character CreateTraveler(Vector3 pos, TravelerCharaModel _param, bool _isMine, int cnt)
     {
-        Character tmp = _CreateCat(pos, /*id*/ 1000, sInstance.m_travelerBox, Character.CatType.TRAVELER);
-        tmp.charaType = (_isMine) ? Character.CatType.MY_TRAVELER : Character.CatType.TRAVELER;
+        Character traveler = _CreateCat(pos, /*id*/ 1000, sInstance.m_travelerBox, Character.CatType.TRAVELER);
+        traveler.charaType = (_isMine) ? Character.CatType.MY_TRAVELER : Character.CatType.TRAVELER;
 
         // パラシュート基
         GameObject prefab = (GameObject)(UnityEngine.Object.Instantiate(sInstance.m_travelerParachutePrefab));
-        prefab.transform.parent = tmp.transform;
+        prefab.transform.parent = traveler.transform;
         prefab.transform.localPosition = Vector3.zero;
         prefab.SetActive(false);
 
         // パラメータ情報
-        tmp.SubParam = new TravelerParam();
-        tmp.SubParam.Initialize(tmp, _param);
-        (tmp.SubParam as TravelerParam).Parachute = prefab;
+        traveler.SubParam = new TravelerParam();
+        traveler.SubParam.Initialize(traveler, _param);
+        (traveler.SubParam as TravelerParam).Parachute = prefab;
 
         if (!_isMine)
         {
@@ -1062,13 +1062,13 @@ public class CatController : MonoBehaviour
             }
 
             workParam.waitTime = (float)((cnt + 1) * 5.0f);
-            tmp.SetStartState(CharacterState.TravelerGotoIsland, workParam);
+            traveler.SetStartState(CharacterState.TravelerGotoIsland, workParam);
         }
 
-        tmp.charaColor = _param.bodyColor;
-        tmp.UpdateColor(false);
+        traveler.charaColor = _param.bodyColor;
+        traveler.UpdateColor(false);
 
-        CharacterAccessoryManager accManager = tmp.GetComponent<CharacterAccessoryManager>();
+        CharacterAccessoryManager accManager = traveler.GetComponent<CharacterAccessoryManager>();
 
         if (accManager != null)
         {
@@ -1081,7 +1081,7 @@ public class CatController : MonoBehaviour
                 accManager.SetWearAccessory(ItemNameCache.ToStringCache((ItemList)(_param.headID)));
             }
         }
-        return tmp;
+        return traveler;
     }
 
     static private Character _CreateCat(Vector3 pos, int id = -1, Transform _parent = null, Character.CatType _type = Character.CatType.NORMAL)
