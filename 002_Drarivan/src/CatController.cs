@@ -1061,7 +1061,7 @@ public class CatController : MonoBehaviour
                 workParam.nearGrid = new Vector2Int(0, 9);
             }
 
-            workParam.waitTime = (float)((cnt + 1) * 5.0f);
+            workParam.waitTime = (cnt + 1) * 5.0f;
             traveler.SetStartState(CharacterState.TravelerGotoIsland, workParam);
         }
 
