@@ -1283,52 +1283,52 @@ public class CatController : MonoBehaviour
         catch (IndexOutOfRangeException e)
         {
             Debug.LogError(e);
-            List<Option> list = new List<Option>();
+            List<Option> options = new List<Option>();
             // 各オブジェクトでオプションを取得
             foreach (Character item in sInstance.m_FreeBox.GetComponentsInChildren<Character>(true))
             {
                 if (item != null)
                 {
-                    list.Add(new Option(item.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(item.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
             foreach (Character item2 in sInstance.m_WorkingBox.GetComponentsInChildren<Character>(true))
             {
                 if (item2 != null)
                 {
-                    list.Add(new Option(item2.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(item2.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
             foreach (Character item3 in sInstance.m_WaitBox.GetComponentsInChildren<Character>(true))
             {
                 if (item3 != null)
                 {
-                    list.Add(new Option(item3.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(item3.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
-            return list.ToArray();
+            return options.ToArray();
         }
     }
     static private NyankoNameModel _CreateNameList()
     {
-        NyankoNameModel list = new NyankoNameModel();
-        list.names = new string[
+        NyankoNameModel nameModel = new NyankoNameModel();
+        nameModel.names = new string[
             sInstance.m_FreeBox.childCount +
             sInstance.m_WorkingBox.childCount +
             sInstance.m_WaitBox.childCount];
         foreach (Character chara in sInstance.m_FreeBox.GetComponentsInChildren<Character>(true))
         {
-            list.names[chara.m_NId] = chara.m_NName;
+            nameModel.names[chara.m_NId] = chara.m_NName;
         }
         foreach (Character chara in sInstance.m_WorkingBox.GetComponentsInChildren<Character>(true))
         {
-            list.names[chara.m_NId] = chara.m_NName;
+            nameModel.names[chara.m_NId] = chara.m_NName;
         }
         foreach (Character chara in sInstance.m_WaitBox.GetComponentsInChildren<Character>(true))
         {
-            list.names[chara.m_NId] = chara.m_NName;
+            nameModel.names[chara.m_NId] = chara.m_NName;
         }
-        return list;
+        return nameModel;
     }
 
     private string _CreateWorkInfo(CharacterState state, object param)
@@ -1664,12 +1664,12 @@ public class CatController : MonoBehaviour
             return null;
         }
 
-        List<Character> list = new List<Character>();
+        List<Character> freeCats = new List<Character>();
         foreach (Character chara in m_FreeBox.gameObject.GetComponentsInChildren<Character>())
         {
-            list.Add(chara);
+            freeCats.Add(chara);
         }
-        return list;
+        return freeCats;
 
     }
 
