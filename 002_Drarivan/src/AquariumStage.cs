@@ -929,11 +929,11 @@ public class AquariumStage : DecopartsManager
         float time = 0f;
         float max = 5f;
 
-        bool flag1 = true;
-        bool flag2 = true;      // 着水
-        bool flag3 = true;      // 折り返し
+        bool takeOffSplashPending = true;
+        bool landingSplashPending = true;      // 着水
+        bool skipPending = true;      // 折り返し
        
-        bool flag5 = true;
+        bool soundPending = true;
 
         // Path fractions of points 8 and 9: once time passes point 8 it jumps to point 9, skipping
         // that part of the path once per cycle.
@@ -962,10 +962,10 @@ public class AquariumStage : DecopartsManager
 
             Vector3 pos = dolphinJumpPath.GetPath(time / max, ref m_DolphinIndex);
 
-            if (flag3 && (time / max) >= dis1)
+            if (skipPending && (time / max) >= dis1)
             {
                 time = max * dis2;
-                flag3 = false;
+                skipPending = false;
             }
 
             // 右――↖
@@ -1028,10 +1028,10 @@ public class AquariumStage : DecopartsManager
             // The sound plays once per cycle on segment 7, reset when the cycle wraps.
             if (m_DolphinIndex == 7)
             {
-                if (flag5)
+                if (soundPending)
                 {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.MeowConnectStart, -1);
-                    flag5 = false;
+                    soundPending = false;
                 }                
             }
             if (dolphinSprite.IsPlaying("AQUARIUMSTAGE_Dolphin_RingJumpFront"))
@@ -1076,21 +1076,21 @@ public class AquariumStage : DecopartsManager
                 // each once per cycle.
                 if (nowIndex == 0)
                 {
-                    if (flag1)
+                    if (takeOffSplashPending)
                     {
                         CreateRippleDece(dolphinPos + RevisionTurn(dolphinStartPosition), true);
                         
-                        flag1 = false;
+                        takeOffSplashPending = false;
                     }
                 }
 
                 if (nowIndex == 3)
                 {
-                    if (flag2)
+                    if (landingSplashPending)
                     {
                         CreateRippleDece(dolphinPos + RevisionTurn(dolphinEndPosition), false);
 
-                        flag2 = false;
+                        landingSplashPending = false;
                     }
                 }
             }                                 
@@ -1103,11 +1103,11 @@ public class AquariumStage : DecopartsManager
                 // 連続再生する場合
                 time = 0;
                 
-                flag1 = true;
-                flag2 = true;
-                flag3 = true;
+                takeOffSplashPending = true;
+                landingSplashPending = true;
+                skipPending = true;
                 
-                flag5 = true;
+                soundPending = true;
             }
 
             yield return null;
@@ -1120,12 +1120,12 @@ public class AquariumStage : DecopartsManager
         float time = 0f;
         float max = 5f;
 
-        bool flag1 = true;
-        bool flag2 = true;      // 着水
-        bool flag3 = true;      // 折り返し
-        bool flag4 = true;
+        bool takeOffSplashPending = true;
+        bool landingSplashPending = true;      // 着水
+        bool skipPending = true;      // 折り返し
+        bool ballPending = true;
         
-        bool flag5 = true;
+        bool soundPending = true;
 
         float dis1 = dolphinBallPath.GetPathDistance(8);
         float dis2 = dolphinBallPath.GetPathDistance(9);
@@ -1153,10 +1153,10 @@ public class AquariumStage : DecopartsManager
 
             Vector3 pos = dolphinBallPath.GetPath(time / max, ref m_DolphinIndex);
 
-            if (flag3 && (time / max) >= dis1)
+            if (skipPending && (time / max) >= dis1)
             {
                 time = max * dis2;
-                flag3 = false;
+                skipPending = false;
             }
 
             // 右――↖
@@ -1218,10 +1218,10 @@ public class AquariumStage : DecopartsManager
 
             if (m_DolphinIndex == 7)
             {
-                if (flag5)
+                if (soundPending)
                 {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.MeowConnectStart, -1);
-                    flag5 = false;
+                    soundPending = false;
                 }
             }
             if (dolphinSprite.IsPlaying("AQUARIUMSTAGE_Dolphin_BallJumpFront"))
@@ -1261,32 +1261,32 @@ public class AquariumStage : DecopartsManager
                 
                 if (nowIndex == 0)
                 {
-                    if (flag1)
+                    if (takeOffSplashPending)
                     {
                         CreateRippleDece(dolphinPos + RevisionTurn(dolphinBallStartPosition), true);
 
-                        flag1 = false;
+                        takeOffSplashPending = false;
                     }
                 }
 
                 // The ball is launched once per cycle, on the second jump frame.
                 if (nowIndex == 1)
                 {
-                    if (flag4)
+                    if (ballPending)
                     {
                         PlayDolphinBall();
 
-                        flag4 = false;
+                        ballPending = false;
                     }
                 }
 
                 if (nowIndex == 3)
                 {
-                    if (flag2)
+                    if (landingSplashPending)
                     {
                         CreateRippleDece(dolphinPos + RevisionTurn(dolphinBallEndPosition), false);
 
-                        flag2 = false;
+                        landingSplashPending = false;
                     }
                 }
             }                        
@@ -1299,12 +1299,12 @@ public class AquariumStage : DecopartsManager
                 // 連続再生する場合
                 time = 0;
                                                
-                flag1 = true;
-                flag2 = true;
-                flag3 = true;
-                flag4 = true;
+                takeOffSplashPending = true;
+                landingSplashPending = true;
+                skipPending = true;
+                ballPending = true;
                 
-                flag5 = true;
+                soundPending = true;
             }
 
             yield return null;
