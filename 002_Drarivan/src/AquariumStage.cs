@@ -230,11 +230,11 @@ public class AquariumStage : DecopartsManager
 
     public void PlaySeaLionAnim(int number, string anim)
     {
-        exSpriteAnimation obj = GetSeaLion(number);
+        exSpriteAnimation seaLion = GetSeaLion(number);
 
-        if (obj != null)
+        if (seaLion != null)
         {
-            obj.Play(anim);
+            seaLion.Play(anim);
         }
     }
 
@@ -1361,11 +1361,11 @@ public class AquariumStage : DecopartsManager
     {
         if (rippleDecePrefab != null)
         {
-            GameObject obj = Instantiate(rippleDecePrefab) as GameObject;
+            GameObject ripple = Instantiate(rippleDecePrefab) as GameObject;
 
-            if (obj != null)
+            if (ripple != null)
             {
-                obj.transform.position = pos;
+                ripple.transform.position = pos;
             }
 
             if (sound == true)
