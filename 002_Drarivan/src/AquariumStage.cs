@@ -376,7 +376,7 @@ public class AquariumStage : DecopartsManager
 
         for (int i = 0; i < entryPoints.Length; ++i)
         {
-            int index = (int)i;
+            int index = i;
 
             Vector3 entryPoint = this.RevisionTurn(entryPoints[index]);
 
@@ -1361,7 +1361,7 @@ public class AquariumStage : DecopartsManager
     {
         if (rippleDecePrefab != null)
         {
-            GameObject ripple = Instantiate(rippleDecePrefab) as GameObject;
+            GameObject ripple = Instantiate(rippleDecePrefab);
 
             if (ripple != null)
             {
