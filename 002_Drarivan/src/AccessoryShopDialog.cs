@@ -377,7 +377,7 @@ public class AccessoryShopDialog : AccessoryDialogBase
                 continue;
             }
 
-            GameObject prefabShelf = (GameObject)Instantiate(m_Prefabs.CoordinateShelf.gameObject);
+            GameObject prefabShelf = Instantiate(m_Prefabs.CoordinateShelf.gameObject);
             Transform tranShelf = prefabShelf.transform;
             tranShelf.parent = m_ScrollObj.transform;
             // Shelves stack at SHELF_POSITION_COEFFICIENT.y per index, so shelf 3 sits at 3 × y.
@@ -596,7 +596,7 @@ public class AccessoryShopDialog : AccessoryDialogBase
                 continue;
             }
 
-            GameObject prefabShelf = (GameObject)Instantiate(m_Prefabs.RecommendShelf);
+            GameObject prefabShelf = Instantiate(m_Prefabs.RecommendShelf);
             Transform tranShelf = prefabShelf.transform;
             tranShelf.parent = m_ScrollObj.transform;
 
