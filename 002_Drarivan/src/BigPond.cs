@@ -238,7 +238,7 @@ public class BigPond : DecopartsManager
         {
             // Each ripple is parented to this object and rotated like the other points. Nothing
             // here destroys it.
-            GameObject obj = (GameObject)Instantiate(ripple);
+            GameObject obj = Instantiate(ripple);
             obj.transform.parent = this.transform;
             obj.transform.localPosition = RevisionTurn(ripplePosition[i]);
         }
