@@ -170,14 +170,14 @@ public class BigUmbrella : DecopartsManager
         int randomId = Random.Range(0, m_RainDropPoints.Count);
 
         //簾を追加
-        GameObject rainline = (GameObject)Instantiate(m_RainLine);
+        GameObject rainline = Instantiate(m_RainLine);
         rainline.transform.parent = this.transform;
         // The point transform's localPosition is used as a position local to this object. That
         // matches only when the points are direct children of this object.
         rainline.transform.localPosition = m_RainLinePoints[randomId].transform.localPosition;
 
         //しずくを追加
-        GameObject raindrop = (GameObject)Instantiate(m_RainDrop);
+        GameObject raindrop = Instantiate(m_RainDrop);
         raindrop.transform.parent = this.transform;
         raindrop.transform.localPosition = m_RainDropPoints[randomId].transform.localPosition;
 
