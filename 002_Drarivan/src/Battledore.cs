@@ -175,7 +175,7 @@ public class Battledore : DecopartsManager
 
 	public GameObject GenerateSuccessBall()
 	{
-		GameObject obj = GameObject.Instantiate(_Ball) as GameObject;
+		GameObject obj = GameObject.Instantiate(_Ball);
 		obj.gameObject.layer = LAYER_ID;
 		// Strips the suffix Instantiate adds so the copies keep the prefab name.
 		obj.transform.name = obj.transform.name.Replace("(Clone)", string.Empty);
@@ -187,7 +187,7 @@ public class Battledore : DecopartsManager
 
 	public GameObject GenerateFailedBall()
 	{
-		GameObject obj = GameObject.Instantiate(_Ball) as GameObject;
+		GameObject obj = GameObject.Instantiate(_Ball);
 		obj.gameObject.layer = LAYER_ID;
 		obj.transform.name = obj.transform.name.Replace("(Clone)", string.Empty);
 		obj.transform.parent = _FailedBallPool.transform;
