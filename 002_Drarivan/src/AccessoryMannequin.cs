@@ -270,7 +270,7 @@ public class AccessoryMannequin : MonoBehaviour
 	public void SetPrice(int price, string spriteName)
 	{
 		int length = Util.Number2StringComma(price).Length;
-		this.m_PriceText.SetCharacterSize((float)this.GetPriceCharacterSize(length));
+		this.m_PriceText.SetCharacterSize(this.GetPriceCharacterSize(length));
 		this.m_PriceText.SetLineSpacing(this.GetPriceLineSpacing(length));
 		this.m_PriceText.SetText(Util.Number2StringComma(price));
 		this.m_InStockButton.width = (float)this.GetPriceTagWidth(length);
