@@ -287,7 +287,7 @@ public class CampFireDance : DecopartsManager
 			// endTime 3.0. The other params are assumed to have at least as many steps.
 			foreach (var stepTime in catSyncParams[0].charaAnimeTimes)
 			{
-				var time = (float)stepTime;
+				var time = stepTime;
 				endTime += time;
 			}
 			callbacks = new Dictionary<int, OnUpdate>();
@@ -440,10 +440,10 @@ public class CampFireDance : DecopartsManager
 			actionIndex = 0;
 			foreach (var stepTime in catSyncParams[0].charaAnimeTimes)
 			{
-				counter += (float)stepTime;
+				counter += stepTime;
 				if (nowTime < counter)
 				{
-					ratio = (nowTime - (counter - (float)stepTime)) / catSyncParams[0].charaAnimeTimes[actionIndex];
+					ratio = (nowTime - (counter - stepTime)) / catSyncParams[0].charaAnimeTimes[actionIndex];
 					break;
 				}
 				actionIndex++;
