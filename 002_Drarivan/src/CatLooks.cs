@@ -105,16 +105,16 @@ public class CatLooks
         }
 
         //性別を選択
-        int SexType = (int)UnityEngine.Random.Range(1, 3);
+        int SexType = UnityEngine.Random.Range(1, 3);
         if (isFishOrder)
         {
-            SexType = (int)1;
+            SexType = 1;
         }
 
         // Pikanyan is checked after the fish order, so if both flags are set the cat is female.
         if (isPikanyan)
         {
-            SexType = (int)2;
+            SexType = 2;
         }
 
         //頭を決める
