@@ -112,7 +112,7 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
         yield return null;
 
         //! 喜びのアクション
-        int animNum = UnityEngine.Random.Range( (int)0, (int)6);
+        int animNum = UnityEngine.Random.Range( 0, 6);
         RunAsyncAndBlockedResume( _GladAction());
         yield return null;
 
@@ -135,14 +135,14 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
         int term_count = 0;
         // Both bounds are 3, and the int overload of Random.Range excludes the upper bound, so it
         // always returns 3.
-        int term_playCount = Random.Range( (int)3, (int)3);
+        int term_playCount = Random.Range( 3, 3);
 
         while( ( term_count < term_playCount) &&
                !RequestingAbort())
         {
             int count = 0;
             int lastRippleCount = -1;
-            int playCount = Random.Range( (int)3, (int)3);
+            int playCount = Random.Range( 3, 3);
 
             while( (count < playCount) &&
                    !RequestingAbort())
