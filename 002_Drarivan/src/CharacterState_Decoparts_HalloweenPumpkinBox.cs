@@ -262,7 +262,7 @@ public class CharacterState_Decoparts_HalloweenPumpkinBox : CharacterState_Decop
 		animeManager.Play(CharaAnime.Jump2);
 		// The Jump2 clip length is the arc duration; t_a / time_a is clamped so a longer clip
 		// cannot overshoot exitPosition.
-		float time_a = (float)animeManager.GetAnimeLength(CharaAnime.Jump2);
+		float time_a = animeManager.GetAnimeLength(CharaAnime.Jump2);
 		float t_a = 0f;
 		while (animeManager.IsPlaying())
 		{
