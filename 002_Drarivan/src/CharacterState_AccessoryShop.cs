@@ -56,15 +56,15 @@ public class CharacterState_AccessoryShop : CharacterStateBase
 	public override IEnumerator Routine(object param, bool resumed)
 	{
 		// パラメータはGameObject型のアミューズ
-		GameObject obj = (GameObject)param;
+		GameObject amuse = (GameObject)param;
 		// param must be a GameObject with AmuseBuildingManager; anything else throws here.
-		m_Amuse = obj.GetComponent<AmuseBuildingManager>();
+		m_Amuse = amuse.GetComponent<AmuseBuildingManager>();
 
 		// シセツの中に入る
 		m_AmuseTransform = m_Amuse.transform;
 
 		// BuildingのObjectManagerを取得
-		m_ObjManager = obj.GetComponent<ObjectManager>();
+		m_ObjManager = amuse.GetComponent<ObjectManager>();
 
 		// 座標計算
 		Vector3 basePosition = m_Amuse.transform.localPosition;
