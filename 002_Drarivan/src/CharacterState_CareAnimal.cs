@@ -17,9 +17,9 @@ public class CharacterState_CareAnimal : CharacterStateBase
 
 	public override IEnumerator Routine(object param, bool resumed)
 	{
-		GameObject obj = param as GameObject;
-		domestic = obj.GetComponent<DomesticAnimalManager>();
-		objManager = obj.GetComponent<ObjectManager>();
+		GameObject animal = param as GameObject;
+		domestic = animal.GetComponent<DomesticAnimalManager>();
+		objManager = animal.GetComponent<ObjectManager>();
 		RegisterMoveTarget(objManager);
 		int size = objManager.EdgeLength();
 		while (true)
