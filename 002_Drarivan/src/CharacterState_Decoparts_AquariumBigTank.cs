@@ -29,11 +29,11 @@ public class CharacterState_Decoparts_AquariumBigTank : CharacterState_Decoparts
 		// that actually started.
 		if (decoparts != null && routineParam != null)
 		{
-			AquariumBigTank obj = (AquariumBigTank)decoparts;
+			AquariumBigTank bigTank = (AquariumBigTank)decoparts;
 			int useFlag = routineParam.useFlag;
 			int index = routineParam.index;
 			Character character = base.character;
-			obj.Finish(useFlag, character, index);
+			bigTank.Finish(useFlag, character, index);
 		}
 		base.OnFinished();
 	}
