@@ -484,10 +484,10 @@ public class CharacterState_Decoparts_AquariumStage : CharacterState_DecopartsBa
 		}
 		HideShadow();
 		Vector3 pos = GetPosition();
-		Vector3 vector = TransformPoint(param.param.path[param.param.path.Length - 1]);
+		Vector3 seatPoint = TransformPoint(param.param.path[param.param.path.Length - 1]);
 		// Snaps z to the seat's depth first so the sit move only slides in x and y and draws at
 		// the seat's depth.
-		pos.z = vector.z;
+		pos.z = seatPoint.z;
 		SetPosition(pos);
 		PlayLoop(CharaAnime.Sit2);
 		PlayAnimeAndMoveAsync(CharaAnime.Sit2, TransformPoint(param.param.path[param.param.path.Length - 1]), -1f);
@@ -559,9 +559,9 @@ public class CharacterState_Decoparts_AquariumStage : CharacterState_DecopartsBa
 		}
 		// Stands up toward the second-to-last point while keeping the seat's z, so depth sorting
 		// does not jump as it rises.
-		Vector3 temp = TransformPoint(param.param.path[param.param.path.Length - 2]);
-		temp.z = TransformPoint(param.param.path[param.param.path.Length - 1]).z;
-		PlayAnimeAndMoveAsync(CharaAnime.Sitdown2, temp, -1f);
+		Vector3 standPoint = TransformPoint(param.param.path[param.param.path.Length - 2]);
+		standPoint.z = TransformPoint(param.param.path[param.param.path.Length - 1]).z;
+		PlayAnimeAndMoveAsync(CharaAnime.Sitdown2, standPoint, -1f);
 		yield return null;
 		PlayLoop(CharaAnime.Wait);
 		for (int i = 0; i < 3; i++)
