@@ -586,9 +586,9 @@ public class CharacterState_Decoparts_AquariumStage : CharacterState_DecopartsBa
 		PlayLoop(CharaAnime.Wait);
 		// Walks out in reverse from path[Length - 3] down to 0; Length - 2 was reached by standing
 		// up, so it is skipped.
-		for (int num = param.param.path.Length - 3; num >= 0; num--)
+		for (int pathIndex = param.param.path.Length - 3; pathIndex >= 0; pathIndex--)
 		{
-			GotoRunningLinerNoNormalize(TransformPoint(param.param.path[num]), true, 1f, false);
+			GotoRunningLinerNoNormalize(TransformPoint(param.param.path[pathIndex]), true, 1f, false);
 			yield return null;
 		}
 		yield return null;
