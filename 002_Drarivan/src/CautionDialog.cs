@@ -1919,8 +1919,7 @@ public class CautionDialog : DialogBase
 		// イベント施設アイテム
 		else if (ItemUtility.IsEventFacilityItem(targetItem))
 		{
-			var message = string.Format(GameString.GetString("HINT_EVENT_FACILITY_ITEM"), GameString.GetString(ItemList.LAWSONSHOP.ToString()), GameString.GetString(targetItem.ToString()));
-			return message;
+			return string.Format(GameString.GetString("HINT_EVENT_FACILITY_ITEM"), GameString.GetString(ItemList.LAWSONSHOP.ToString()), GameString.GetString(targetItem.ToString()));
 		}
 		else
 		{
