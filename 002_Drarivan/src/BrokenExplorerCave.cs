@@ -6,9 +6,9 @@ public class BrokenExplorerCave : MonoBehaviour
 	{
 		Tutorial_LetsExplorer.OnTapBrokenExplorerCave();
 		// Item parameter 1243 holds the level the cave needs.
-		if (PlayerController.sInstance.m_Level < GameController.sInstance.m_ItemList.Param[1243].UnLockLevel)
+		if (PlayerController.sInstance.m_Level < GameController.sInstance.m_ItemList.Param[(int)ItemList.EXPLORERCAVE].UnLockLevel)
 		{
-			TouchController.sInstance.CreateFieldCaution(base.transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[1243].UnLockLevel), Color.black, -1);
+			TouchController.sInstance.CreateFieldCaution(base.transform, string.Format(GameString.GetString("FIELDCAUTION0"), GameController.sInstance.m_ItemList.Param[(int)ItemList.EXPLORERCAVE].UnLockLevel), Color.black, -1);
 		}
 		else if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP && !MapController.sInstance.GetFirstMapManager().GetBrokenBridge().HasOpenedBridge())
 		{
