@@ -456,7 +456,7 @@ public class CautionDialog : DialogBase
 		// may carry other text.
 		m_AddRubyButton.transform.FindChild("RubyText").GetComponent<TextMeshHelper>().SetTextByKeyString("RUBYSHOP");
 
-		ItemList targetItem = m_ItemParam[33].ObjectName;
+		ItemList targetItem = m_ItemParam[(int)ItemList.RUBY].ObjectName;
 		SetTargetItem(true, targetItem, rubyCount);
 		SetFormatText(m_CautionText, GameString.GetString("CAUTION6"), new string[] { rubyCount.ToString() });
 
@@ -824,7 +824,7 @@ public class CautionDialog : DialogBase
                     m_AddRubyButton.SetActive(true);
                     m_AddRubyButton.transform.FindChild("RubyText").GetComponent<TextMeshHelper>().SetTextByKeyString("RUBYSHOP");
 
-                    ItemList item = m_ItemParam[33].ObjectName;
+                    ItemList item = m_ItemParam[(int)ItemList.RUBY].ObjectName;
                     SetTargetItem(true, item, data["LostRuby"]);
                     SetFormatText(m_CautionText, GameString.GetString("CAUTION6"), new string[] { data["LostRuby"].ToString() });
 
