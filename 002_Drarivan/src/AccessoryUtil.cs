@@ -17,7 +17,7 @@ public static class AccessoryUtil
 	/// </summary>
 	public static void OpenAccessoryShopDialog(GameObject amuse)
 	{
-		Character[] nearFreeCat = CatController.GetNearFreeCat(amuse.transform.localPosition, 2147483647, null, false);
+		Character[] nearFreeCat = CatController.GetNearFreeCat(amuse.transform.localPosition, int.MaxValue, null, false);
 		Character character = null;
 		Character[] array = nearFreeCat;
 		for (int i = 0; i < array.Length; i++) {
