@@ -21,9 +21,9 @@ public static class AccessoryUtil
 		Character character = null;
 		Character[] array = nearFreeCat;
 		for (int i = 0; i < array.Length; i++) {
-			Character character2 = array[i];
-			if (AccessoryUtil.IsAccessoryShopEnableState(character2.State)) {
-				character = character2;
+			Character nearCat = array[i];
+			if (AccessoryUtil.IsAccessoryShopEnableState(nearCat.State)) {
+				character = nearCat;
 				break;
 			}
 		}
