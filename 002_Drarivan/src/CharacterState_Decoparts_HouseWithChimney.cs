@@ -62,8 +62,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 		while (now < limit)
 		{
 			now += Time.deltaTime;
-			Vector3 position = Vector3.Lerp(entryPosition, thresholdPosition, now / limit);
-			SetPosition(position);
+			SetPosition(Vector3.Lerp(entryPosition, thresholdPosition, now / limit));
 			yield return null;
 		}
 		yield return null;
@@ -73,8 +72,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 		while (now < limit)
 		{
 			now += Time.deltaTime;
-			Vector3 position2 = Vector3.Lerp(thresholdPosition, stayPosition, now / limit);
-			SetPosition(position2);
+			SetPosition(Vector3.Lerp(thresholdPosition, stayPosition, now / limit));
 			yield return null;
 		}
 		yield return null;
@@ -120,8 +118,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 		while (now < limit)
 		{
 			now += Time.deltaTime;
-			Vector3 position3 = Vector3.Lerp(stayPosition, thresholdPosition, now / limit);
-			SetPosition(position3);
+			SetPosition(Vector3.Lerp(stayPosition, thresholdPosition, now / limit));
 			yield return null;
 		}
 		yield return null;
@@ -132,8 +129,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 		while (now < limit)
 		{
 			now += Time.deltaTime;
-			Vector3 position4 = Vector3.Lerp(thresholdPosition, entryPosition, now / limit);
-			SetPosition(position4);
+			SetPosition(Vector3.Lerp(thresholdPosition, entryPosition, now / limit));
 			yield return null;
 		}
 		yield return null;
