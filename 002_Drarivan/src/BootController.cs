@@ -774,10 +774,8 @@ public class BootController : MonoBehaviour
 		}
 		if (0 < Input.touchCount)
 		{
-			Touch touch2 = Input.GetTouch(0);
-			phase = touch2.phase;
-			Touch touch3 = Input.GetTouch(0);
-			position = touch3.position;
+			phase = Input.GetTouch(0).phase;
+			position = Input.GetTouch(0).position;
 		}
 		else if (Input.GetMouseButtonDown(0))
 		{
