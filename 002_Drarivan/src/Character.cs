@@ -739,8 +739,7 @@ public class Character : MonoBehaviour
 
 	public void ForceChangeState(CharacterState state, object param = null, bool resumed = false)
 	{
-		CharacterStateBase state2 = _CreateState(state.ToString(), param, resumed);
-		_SetState(state2, param, resumed);
+		_SetState(_CreateState(state.ToString(), param, resumed), param, resumed);
 	}
 
 	private void _SetState(CharacterStateBase state, object param, bool resumed, bool beginWork = true)
