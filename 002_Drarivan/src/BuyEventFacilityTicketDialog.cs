@@ -104,9 +104,9 @@ public class BuyEventFacilityTicketDialog : DialogBase
             }
             if (this.descriptionText != null)
             {
-                string @string = GameString.GetString("EVENT_FACILITY_TICKET_BUY", false, true);
-                string text = string.Format(@string, string.Empty + itemParam.Ruby, GameString.GetString(item.ToString(), false, true));
-                this.descriptionText.SetText(text);
+                string descriptionFormat = GameString.GetString("EVENT_FACILITY_TICKET_BUY", false, true);
+                string description = string.Format(descriptionFormat, string.Empty + itemParam.Ruby, GameString.GetString(item.ToString(), false, true));
+                this.descriptionText.SetText(description);
             }
         }
     }
