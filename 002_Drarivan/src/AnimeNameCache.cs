@@ -19,13 +19,13 @@ internal static class AnimeNameCache
     /// </summary>
     public static string ToStringCache(this CharaAnime _anim)
     {
-        string val;
-        if (m_cache.TryGetValue(_anim, out val))
+        string animName;
+        if (m_cache.TryGetValue(_anim, out animName))
         {
-            return val;
+            return animName;
         }
-        val = _anim.ToString();
-        m_cache.Add(_anim, val);
-        return val;
+        animName = _anim.ToString();
+        m_cache.Add(_anim, animName);
+        return animName;
     }
 }
