@@ -1441,19 +1441,19 @@ public class Aniv3rdStage : DecopartsManager
 
             // Stepping past the last backdrop wraps to COVER without cueing the characters. The
             // show then ends in END instead of looping.
-            var tmp = ( SEASON )( m_Season + 1 );
+            var nextSeason = ( SEASON )( m_Season + 1 );
 
-            if( tmp >= SEASON.NUM )
+            if( nextSeason >= SEASON.NUM )
             {
                 is_reset = false;
-                tmp      = SEASON.COVER;
+                nextSeason = SEASON.COVER;
             }
 
-            ChangePage(tmp);
+            ChangePage(nextSeason);
 
-            if ( (is_reset == true) && (tmp != SEASON.COVER))
+            if ( (is_reset == true) && (nextSeason != SEASON.COVER))
             {
-                ChangePrivateState(ActionType.NUM, tmp);
+                ChangePrivateState(ActionType.NUM, nextSeason);
             }
 
             SetSeasonAlpha( m_OldSeasonList, 0.0f );
