@@ -42,9 +42,9 @@ public class AutamnMushroomPlayground : DecopartsManager
 		public object Clone()
 		{
 			// The memberwise copy shares the route array, so it is replaced right after.
-			RoutineParam c = (RoutineParam)base.MemberwiseClone();
-			c.route = RoutesClone(this.route);
-			return c;
+			RoutineParam clone = (RoutineParam)base.MemberwiseClone();
+			clone.route = RoutesClone(this.route);
+			return clone;
 		}
 	}
 
