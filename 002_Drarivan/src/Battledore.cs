@@ -81,13 +81,13 @@ public class Battledore : DecopartsManager
 
 		public object Clone()
 		{
-			var c = (RoutineParam)this.MemberwiseClone();
-			c.entryPoint = PosClone(entryPoint);
-			c.throwPoints = new List<Vector3>(throwPoints);
-			c.targetPoints = new List<Vector3>(targetPoints);
-			c.turnPoints = new List<Vector3>(turnPoints);
-			c.exitPoint = PosClone(exitPoint);
-			return c;
+			var clone = (RoutineParam)this.MemberwiseClone();
+			clone.entryPoint = PosClone(entryPoint);
+			clone.throwPoints = new List<Vector3>(throwPoints);
+			clone.targetPoints = new List<Vector3>(targetPoints);
+			clone.turnPoints = new List<Vector3>(turnPoints);
+			clone.exitPoint = PosClone(exitPoint);
+			return clone;
 		}
 	}
 
