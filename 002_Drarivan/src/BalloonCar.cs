@@ -38,10 +38,10 @@ public class BalloonCar : ParadeCarBase
     /// </summary>
     private void GetSprites(Transform _root , ref List<exSprite> _list)
     {
-        exSprite temp = _root.GetComponent<exSprite>();
-        if (temp != null)
+        exSprite sprite = _root.GetComponent<exSprite>();
+        if (sprite != null)
         {
-            _list.Add(temp);
+            _list.Add(sprite);
         }
 
         for (int i = 0; i < _root.childCount; ++i)
