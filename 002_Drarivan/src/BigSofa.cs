@@ -148,14 +148,14 @@ public class BigSofa : DecopartsManager
             }
 
 
-            float tmp;
+            float sqrDistance;
             // The distance check uses only x and y. A squared limit of 4.0 means within 2 units,
             // and a too-far entry is skipped so the next entry is tried.
             Vector3 diff = entryPoint - target;
             Vector2 diff2 = new Vector2(diff.x, (entryPoint - target).y);
-            tmp = diff2.sqrMagnitude;
+            sqrDistance = diff2.sqrMagnitude;
             //十分近い
-            if (tmp > 4.0f)continue;
+            if (sqrDistance > 4.0f)continue;
 
             m_Used |= entryPointFlag;
             //------------ ルート情報初期化
