@@ -54,8 +54,7 @@ public class CharacterState_Decoparts_Chair2 : CharacterState_DecopartsBase {
 	{
 		routineParam = (Chair2.RoutineParam)param_;
 		nyankoStatue = decoparts.GetComponent<Chair2>();
-		Chair2.ActionType a = routineParam.actionType;
-		if (a != 0) {
+		if (routineParam.actionType != 0) {
 			yield break;
 		}
 		RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
