@@ -46,8 +46,7 @@ public class CharacterState_Decoparts_Chest : CharacterState_DecopartsBase {
 	{
 		routineParam = (Chest.RoutineParam)param_;
 		nyankoDeco = decoparts.GetComponent<Chest>();
-		Chest.ActionType a = routineParam.actionType;
-		if (a != 0) {
+		if (routineParam.actionType != 0) {
 			yield break;
 		}
 		RunAsyncAndBlockedResume(SitRoutine(routineParam, resumed));
