@@ -51,9 +51,8 @@ public class CharacterState_Decoparts_Farm2Marmot : CharacterState_DecopartsBase
 		routineParam = (Farm2Marmot.RoutineParam)param_;
 		
 		nyankoStatue = decoparts.GetComponent<Farm2Marmot>();
-		Farm2Marmot.ActionType a = routineParam.actionType;
 		// Only the Appear action has a routine; other action types end right away.
-		if ( a == Farm2Marmot.ActionType.IN )
+		if ( routineParam.actionType == Farm2Marmot.ActionType.IN )
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;
