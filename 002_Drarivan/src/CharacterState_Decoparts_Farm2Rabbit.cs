@@ -52,9 +52,8 @@ public class CharacterState_Decoparts_Farm2Rabbit : CharacterState_DecopartsBase
 		routineParam = (Farm2Rabbit.RoutineParam)param_;
 		
 		nyankoStatue = decoparts.GetComponent<Farm2Rabbit>();
-		Farm2Rabbit.ActionType a = routineParam.actionType;
 		// Only the Appear action has a routine; other action types end right away.
-		if ( a == Farm2Rabbit.ActionType.IN )
+		if ( routineParam.actionType == Farm2Rabbit.ActionType.IN )
 		{
 			RunAsyncAndBlockedResume(InRoutine(routineParam, resumed));
 			yield return null;
