@@ -48,8 +48,7 @@ public class CharacterState_Decoparts_Farm2Squirrel : CharacterState_DecopartsBa
 		this.routineParam = (Farm2Squirrel.RoutineParam)param_;
 		this.nyankoStatue = this.decoparts.GetComponent<Farm2Squirrel>();
 
-		Farm2Squirrel.ActionType a = this.routineParam.actionType;
-		if (a == Farm2Squirrel.ActionType.IN)
+		if (this.routineParam.actionType == Farm2Squirrel.ActionType.IN)
 		{
 			base.RunAsyncAndBlockedResume(this.InRoutine(this.routineParam, resumed), null, null);
 			yield return null;
