@@ -48,8 +48,7 @@ public class CharacterState_Decoparts_Farm2Windmill : CharacterState_DecopartsBa
 	{
 		this.routineParam = (Farm2Windmill.RoutineParam)param_;
 		this.nyankoStatue = this.decoparts.GetComponent<Farm2Windmill>();
-		Farm2Windmill.ActionType a = this.routineParam.actionType;
-		if (a == Farm2Windmill.ActionType.IN)
+		if (this.routineParam.actionType == Farm2Windmill.ActionType.IN)
 		{
 			base.RunAsyncAndBlockedResume(this.InRoutine(this.routineParam, resumed), null, null);
 			yield return null;
