@@ -267,11 +267,11 @@ public class Cat17Spintoy : DecopartsManager
 		// Works on copies so reversing for a turned piece never alters the serialized list.
 		List<RotateBarParams> rotateBarParams = new List<RotateBarParams>();
 		foreach(RotateBarParams p in m_RotateBarParams) {
-			RotateBarParams a = new RotateBarParams();
-			a.point = p.point;
-			a.zOrder = p.zOrder;
-			a.butterfly = p.butterfly;
-			rotateBarParams.Add(a);
+			RotateBarParams copy = new RotateBarParams();
+			copy.point = p.point;
+			copy.zOrder = p.zOrder;
+			copy.butterfly = p.butterfly;
+			rotateBarParams.Add(copy);
 		}
 		// 反転している場合要素を逆順にする
 		if(IsTurned()) {
