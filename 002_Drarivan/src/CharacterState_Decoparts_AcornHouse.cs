@@ -333,15 +333,15 @@ public class CharacterState_Decoparts_AcornHouse : CharacterState_DecopartsBase
 
     private void SetSitPosition()
     {
-        var a = GetPosition();
-        a.y -= 0.3f;
-        SetPosition(a);
+        var position = GetPosition();
+        position.y -= 0.3f;
+        SetPosition(position);
     }
 
     private void SetStandPosition()
     {
-        var a = GetPosition();
-        a.y += 0.3f;
-        SetPosition(a);
+        var position = GetPosition();
+        position.y += 0.3f;
+        SetPosition(position);
     }
 }
