@@ -165,10 +165,10 @@ public class CharacterState_Decoparts_BearPool : CharacterState_DecopartsBase
 		float timer = UnityEngine.Random.Range(10f, 20f);
 		while( timer > 0f )
 		{
-			var val = UnityEngine.Random.Range( 0, 100 );
+			var roll = UnityEngine.Random.Range( 0, 100 );
 			// Takes 30% of rolls (0 to 29); the other passes wait 3.33 seconds, or less if abort
 			// is requested.
-			if(val < 30)
+			if(roll < 30)
 			{
 				PlayAnimeAsync( CharaAnime.GladMute2, 2, false );
 			}
