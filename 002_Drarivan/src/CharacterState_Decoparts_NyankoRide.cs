@@ -188,10 +188,10 @@ public class CharacterState_Decoparts_NyankoRide : CharacterState_DecopartsBase
     // chance per step; 10% of the time it walks normally.
     if(tumble && !Util.Percent(10)) {
       foreach(MovePath.Point point in path.points) {
-        Vector3 c = point.position;
+        Vector3 target = point.position;
         while(true) {
           Vector3 pos = GetPosition();
-          Vector3 dx = c - pos;
+          Vector3 dx = target - pos;
           float n = dx.magnitude;
           if(n < 0.01f) break;
           // Steps at most one unit: for a gap of 4, the factor is 0.25; for a gap under 1 it goes
