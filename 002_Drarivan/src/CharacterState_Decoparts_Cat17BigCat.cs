@@ -179,10 +179,10 @@ public class CharacterState_Decoparts_Cat17BigCat : CharacterState_DecopartsBase
 				if (UnityEngine.Random.Range(0, 100) <= 50)
 				{
 					this.animeManager.PlayLoop(CharaAnime.SleepingOpenEye, false);
-					float temp = 1f;
-					while (temp > 0f)
+					float remaining = 1f;
+					while (remaining > 0f)
 					{
-						temp -= UnityEngine.Time.deltaTime;
+						remaining -= UnityEngine.Time.deltaTime;
 						yield return null;
 					}
 				}
@@ -229,10 +229,10 @@ public class CharacterState_Decoparts_Cat17BigCat : CharacterState_DecopartsBase
 				timeWait = UnityEngine.Random.Range(2f, 3f);
 				// Waits half a second after the tail moves before the cat reacts.
 				this.nyankoStatue.TailAnim();
-				float temp = 0.5f;
-				while (temp > 0f)
+				float remaining = 0.5f;
+				while (remaining > 0f)
 				{
-					temp -= UnityEngine.Time.deltaTime;
+					remaining -= UnityEngine.Time.deltaTime;
 					yield return null;
 				}
 				if (UnityEngine.Random.Range(0, 100) <= 50)
