@@ -346,10 +346,10 @@ public class CharacterState_Decoparts_Cat17Tower : CharacterState_DecopartsBase
 				if (Random.Range(0, 100) <= 50)
 				{
 					animeManager.PlayLoop(CharaAnime.SleepingOpenEye, false);
-					float temp = 1f;
-					while (temp > 0f)
+					float remaining = 1f;
+					while (remaining > 0f)
 					{
-						temp -= Time.deltaTime;
+						remaining -= Time.deltaTime;
 						yield return null;
 					}
 				}
