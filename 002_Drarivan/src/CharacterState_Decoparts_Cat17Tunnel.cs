@@ -195,9 +195,9 @@ public class CharacterState_Decoparts_Cat17Tunnel : CharacterState_DecopartsBase
 		SetPosition(pos);
 		// With per at 0.1, the cat moves only a tenth of the way toward pipeLine[2], staying near
 		// the mouth. For example, at distance 2 it moves 0.2.
-		Vector3 temp = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
+		Vector3 crawlTarget = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
 		PlayLoop(CharaAnime.CrawlFront);
-		PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, temp, 1f);
+		PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, crawlTarget, 1f);
 		yield return null;
 		while (time > 0f)
 		{
@@ -226,9 +226,9 @@ public class CharacterState_Decoparts_Cat17Tunnel : CharacterState_DecopartsBase
 		Vector3 pos = GetPosition();
 		pos.z = TransformPoint(nyankoStatue.pipeLine[2]).z;
 		SetPosition(pos);
-		Vector3 temp = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
+		Vector3 crawlTarget = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
 		PlayLoop(CharaAnime.CrawlBack);
-		PlayAnimeAndMoveAsync(CharaAnime.CrawlBack, temp, 1f);
+		PlayAnimeAndMoveAsync(CharaAnime.CrawlBack, crawlTarget, 1f);
 		yield return null;
 		while (time > 0f)
 		{
@@ -256,9 +256,9 @@ public class CharacterState_Decoparts_Cat17Tunnel : CharacterState_DecopartsBase
 		Vector3 pos = GetPosition();
 		pos.z = TransformPoint(nyankoStatue.pipeLine[2]).z;
 		SetPosition(pos);
-		Vector3 temp = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
+		Vector3 crawlTarget = Vector3.Lerp(pos, TransformPoint(nyankoStatue.pipeLine[2]), per);
 		PlayLoop(CharaAnime.CrawlFront);
-		PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, temp, 1f);
+		PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, crawlTarget, 1f);
 		yield return null;
 		while (time > 0f)
 		{
