@@ -65,13 +65,13 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 				float distance = 0f;
 				for (int i = 0; i < targets.Count; i++)
 				{
-					float temp = Vector3.Distance(targets[i].transform.position, GetGlobalPos());
+					float moleDistance = Vector3.Distance(targets[i].transform.position, GetGlobalPos());
 					// The first mole seeds the running minimum, so distance starts from the first
 					// mole's value instead of zero.
-					if ((idx == 0 && i == 0) || temp < distance)
+					if ((idx == 0 && i == 0) || moleDistance < distance)
 					{
 						idx = i;
-						distance = temp;
+						distance = moleDistance;
 					}
 				}
 			}
@@ -99,10 +99,10 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 			// end node wins; on equal cost the earlier node is kept.
 			for (int i2 = 1; i2 < targetNodes.Count; i2++)
 			{
-				SearchPathUtil.Result temp2 = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[i2]);
-				if (temp2.cost < cost)
+				SearchPathUtil.Result candidate = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[i2]);
+				if (candidate.cost < cost)
 				{
-					cost = temp2.cost;
+					cost = candidate.cost;
 					endIdx = targetNodes[i2];
 				}
 			}
