@@ -87,9 +87,9 @@ public class CharacterState_Decoparts_Customer_EatDonutShop : CharacterState_Dec
 			Vector3 middlePosition = Vector3.Lerp(fromPosition, toPosition, this.routineParam.sitStartTiming);
 			// Only the seat's z is taken here. x and y stay put, so the sit-down move changes just
 			// those.
-			Vector3 temp = this.character.transform.localPosition;
-			temp.z = toPosition.z;
-			this.SetPosition(temp);
+			Vector3 position = this.character.transform.localPosition;
+			position.z = toPosition.z;
+			this.SetPosition(position);
 			Transform trans = this.character.transform.FindChild("FacilityFood1");
 			Vector3 pos = (trans != null) ? trans.localPosition : Vector3.zero;
 			// When turned, FacilityFood1 is mirrored in x and the customer faces left. Scaling by
