@@ -100,9 +100,9 @@ public class CharacterState_Decoparts_Customer_EatRamenShop : CharacterState_Dec
 			Vector3 middlePosition = Vector3.Lerp(fromPosition, toPosition, this.routineParam.sitStartTiming);
 			// Only the seat's z is taken here. x and y stay put, so the sit-down move changes just
 			// those.
-			Vector3 temp = this.character.transform.localPosition;
-			temp.z = toPosition.z;
-			this.SetPosition(temp);
+			Vector3 position = this.character.transform.localPosition;
+			position.z = toPosition.z;
+			this.SetPosition(position);
 			// Faces right when turned. This is the reverse of the crepe and donut shops.
 			if (this.decoparts.IsTurned())
 			{
