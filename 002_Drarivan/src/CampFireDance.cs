@@ -52,8 +52,8 @@ public class CampFireDance : DecopartsManager
 	{
 		// Mask with one bit per entry point, e.g. 4 entry points give (1 << 4) - 1 = 0b1111;
 		// assumes fewer than 31 entry points.
-		int flag = (1 << m_EntryPoints.Length) - 1;
-		return (m_PlayingBit & flag) == flag;
+		int allEntriesMask = (1 << m_EntryPoints.Length) - 1;
+		return (m_PlayingBit & allEntriesMask) == allEntriesMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -152,14 +152,14 @@ public class CampFireDance : DecopartsManager
 			m_CatSynchronizer = new CatSynchronizer(this, m_EntryPoints, m_DanceParams);
 		}
 
-		var list = new List<Vector3>();
+		var route = new List<Vector3>();
 		foreach (var p in m_CatSynchronizer.GetRoute(characterIndex))
 		{
 			// Synchronizer points are relative to the campfire, so the object's local position is
 			// added to place them in the room.
-			list.Add(transform.localPosition + p);
+			route.Add(transform.localPosition + p);
 		}
-		return list.ToArray();
+		return route.ToArray();
 	}
 
 	/// <summary>
@@ -371,7 +371,7 @@ public class CampFireDance : DecopartsManager
 				distance = Vector3.Distance(nowPoint, RIGHT);
 			}
 
-		var list = new List<Vector3>();
+		var route = new List<Vector3>();
 
 		// Both vectors are shifted down by 2 in y before the angle between them is compared.
 		var v1      = (Vector2)entryPoint + new Vector2( 0.0f, -2.0f );
@@ -382,27 +382,27 @@ public class CampFireDance : DecopartsManager
 		{
 			if ( nearestPoint == TOP ) 
 			{
-				list.Add( LEFT );
+				route.Add( LEFT );
 			}
 			else if ( nearestPoint == DOWN ) 
 			{
-				list.Add( RIGHT );
+				route.Add( RIGHT );
 			}
 			else if ( nearestPoint == LEFT ) 
 			{
-				list.Add( DOWN );
+				route.Add( DOWN );
 			}
 			else if ( nearestPoint == RIGHT ) 
 			{
-				list.Add( TOP );
+				route.Add( TOP );
 			}
 		}
 		else if ( dot == 0 || dot == 1.0f ) 
 		{
-			list.Add( nearestPoint );
+			route.Add( nearestPoint );
 		}
 
-		return list.ToArray();
+		return route.ToArray();
 	}
 
 	public Vector3 GetPositionFromRatio(int characterIndex)
