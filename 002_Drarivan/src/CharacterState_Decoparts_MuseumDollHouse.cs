@@ -259,10 +259,10 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 	--------------------------------------------------------------------------------*/
 	private IEnumerator WaitRoutine(MuseumDollHouse.RoutineParam param, bool side)
 	{
-		List<Character> list =  nyankoDeco.GetWaitCharaList();
+		List<Character> waitCharas =  nyankoDeco.GetWaitCharaList();
 		// The queue position picks the wait point, so waitPoints needs at least as many entries as
 		// the queue can hold (two).
-		int index = list.IndexOf(character);
+		int index = waitCharas.IndexOf(character);
 
 		GotoWalkLiner(TransformPoint(nyankoDeco.waitPoints[index]), null);
 
@@ -286,11 +286,11 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 		{
 			// When the position has changed since the last pass, the else branch walks to the new
 			// wait point first; only a character whose slot is stable reaches this check.
-			if (index == list.IndexOf(character))
+			if (index == waitCharas.IndexOf(character))
 			{
 				// Only the head of the queue may take a free exhibit, which keeps the order first
 				// come, first served.
-				if (list.Count > 0 && list[0].Equals(character) == false)
+				if (waitCharas.Count > 0 && waitCharas[0].Equals(character) == false)
 				{
 					yield return new WaitForSeconds(0.1f);
 					continue;
@@ -335,7 +335,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 				GotoWalkLiner(TransformPoint(nyankoDeco.waitPoints[index]), null);
 				// Index is refreshed after walking to the old slot, so a character moving up
 				// several slots takes one step per pass until the two values match.
-				index = list.IndexOf(character);
+				index = waitCharas.IndexOf(character);
 				yield return null;
 			}
 		}
@@ -350,7 +350,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 	--------------------------------------------------------------------------------*/
 	private IEnumerator BackRoutine(MuseumDollHouse.RoutineParam param, bool side)
 	{
-		MuseumDollHouse.ActionType temp = MuseumDollHouse.ActionType.NUM;
+		MuseumDollHouse.ActionType previousAction = MuseumDollHouse.ActionType.NUM;
 
 		PlayLoop(CharaAnime.Wait);
 		yield return null;
@@ -404,9 +404,9 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 
 			if (type != MuseumDollHouse.ActionType.NUM)
 			{
-				// temp keeps the exhibit just left so the path and its lock run from that exhibit
+				// previousAction keeps the exhibit just left so the path and its lock run from that exhibit
 				// to the new one.
-				temp = routineParam.actionType;
+				previousAction = routineParam.actionType;
 
 				// The old exhibit is freed before the new one is claimed, so it becomes available
 				// to other characters at once.
@@ -418,7 +418,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 
 				routineParam.param = nyankoDeco.GetActionParam(routineParam.actionType);
 
-				nyankoDeco.UpdateRootPathLock(temp, routineParam.actionType, true);
+				nyankoDeco.UpdateRootPathLock(previousAction, routineParam.actionType, true);
 
 				break;
 			}
@@ -428,7 +428,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 			}
 		}
 
-		Vector3[] pathArray =  nyankoDeco.GetRootPath(temp, routineParam.actionType);
+		Vector3[] pathArray =  nyankoDeco.GetRootPath(previousAction, routineParam.actionType);
 
 		if (pathArray != null)
 		{
@@ -436,7 +436,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 			yield return null;
 		}
 
-		nyankoDeco.UpdateRootPathLock(temp, routineParam.actionType, false);
+		nyankoDeco.UpdateRootPathLock(previousAction, routineParam.actionType, false);
 
 		yield break;
 	}
