@@ -1050,8 +1050,8 @@ public class CharacterState_Decoparts_Aniv3rdStage : CharacterState_DecopartsBas
 		}
 		// The guest walks back out along its GUEST route in reverse, so that route's first point
 		// is where it leaves the stage.
-		Aniv3rdStage.RouteParam temp = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.GUEST, param.index );
-		List<Vector3> revPath = new List<Vector3>( temp.path );
+		Aniv3rdStage.RouteParam entryRoute = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.GUEST, param.index );
+		List<Vector3> revPath = new List<Vector3>( entryRoute.path );
 		revPath.Reverse();
 		GotoRunningLinerNoNormalize( TransformPoint( revPath.ToArray() ), true );
 		yield return null;
@@ -1076,14 +1076,14 @@ public class CharacterState_Decoparts_Aniv3rdStage : CharacterState_DecopartsBas
 			yield return null;
 		}
 		// Assumes one of the WAIT or STAIRS_DANCE_WAIT routes exists for this slot; if both are
-		// null, temp.path throws.
-		Aniv3rdStage.RouteParam temp = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.WAIT, param.index );
-		if( temp == null ){
-			temp = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.STAIRS_DANCE_WAIT, param.index );
+		// null, entryRoute.path throws.
+		Aniv3rdStage.RouteParam entryRoute = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.WAIT, param.index );
+		if( entryRoute == null ){
+			entryRoute = nyankoStatue.GetRouteParam( Aniv3rdStage.ActionType.STAIRS_DANCE_WAIT, param.index );
 		}
 		// Reversing the entry route makes the exit retrace the exact walk in, ending at the
 		// route's first point.
-		List<Vector3> revPath = new List<Vector3>( temp.path );
+		List<Vector3> revPath = new List<Vector3>( entryRoute.path );
 		revPath.Reverse();
 		GotoRunningLinerNoNormalize( TransformPoint( revPath.ToArray() ), true );
 		yield return null;
