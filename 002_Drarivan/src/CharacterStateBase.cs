@@ -2305,12 +2305,12 @@ public class CharacterStateBase {
 			return next;
 		}
 		while( !PathEmpty() ) {
-			PATH temp = PathPeek();
-			if( temp.jump || temp.slope ) break;
-			Vector3 temp2 = GetPositionByCoord( temp.coord );
-			if( !IsLinearMovable( current, temp2 ) ) break;
-			nextPosition = temp2;
-			next = temp;
+			PATH peeked = PathPeek();
+			if( peeked.jump || peeked.slope ) break;
+			Vector3 peekedPosition = GetPositionByCoord( peeked.coord );
+			if( !IsLinearMovable( current, peekedPosition ) ) break;
+			nextPosition = peekedPosition;
+			next = peeked;
 			PathPop();
 		}
 		outPosition = nextPosition;
@@ -2349,8 +2349,8 @@ public class CharacterStateBase {
 			l -= 0.5f;
 			int sameCount = 0;
 			for( int i = 0; i < 2; ++i ) {
-				MapGridController temp = MapController.sInstance.GetGrid( currents[ i ] );
-				current[ i ] = temp;
+				MapGridController grid = MapController.sInstance.GetGrid( currents[ i ] );
+				current[ i ] = grid;
 				currents[ i ] += dir;
 
 				if( current[ i ] == last[ i ] ) ++sameCount;
@@ -2513,11 +2513,11 @@ public class CharacterStateBase {
 	/// distance: for (15,29) and (14,32) that is 1 + 9 = 10.
 	/// </summary>
 	static CharacterStateBase() {
-		Vector2Int[][] temp = new Vector2Int[][] {
+		Vector2Int[][] slopeGrids = new Vector2Int[][] {
 			new Vector2Int[] { new Vector2Int( 15, 29 ), new Vector2Int( 14, 32 ) },
 		};
 		List < SlopeDef > tempSlopes = new List < SlopeDef >();
-		foreach( Vector2Int[] grids in temp ) {
+		foreach( Vector2Int[] grids in slopeGrids ) {
 			SlopeDef slopeDef = new SlopeDef();
 			slopeDef.grids = grids;
 			Vector2Int gridOffset = grids[ 0 ] - grids[ 1 ];
@@ -2638,12 +2638,12 @@ public class CharacterStateBase {
 					// than the real cost over long gaps. For example, a cell 3 right and 4 up of
 					// the target adds 25.
 					int key = cost + CalculateHCost( nextCoord, target );
-					NODE temp;
-					if( nodes.TryGetValue( key, out temp ) ) {
+					NODE head;
+					if( nodes.TryGetValue( key, out head ) ) {
 						// On a key collision the new node is spliced in right after the chain
 						// head. This keeps the head that the dictionary holds.
-						nextNode.next = temp.next;
-						temp.next = nextNode;
+						nextNode.next = head.next;
+						head.next = nextNode;
 					} else {
 						nodes.Add( key, nextNode );
 					}
