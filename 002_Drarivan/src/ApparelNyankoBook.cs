@@ -325,19 +325,19 @@ public class ApparelNyankoBook : DecopartsManager{
 
 	private void GetSprite(List<exSprite> list,Transform trans)
 	{
-		Transform temp = null;
+		Transform child = null;
 		exSprite sprite = null;
 		for(int i=0;i<trans.childCount;i++){
-			temp = trans.GetChild(i);
-			if(temp != null){
-				sprite = temp.GetComponent<exSprite>();
+			child = trans.GetChild(i);
+			if(child != null){
+				sprite = child.GetComponent<exSprite>();
 			}
 			if(sprite != null){
 				list.Add(sprite);
 			}
 			
 			// Recurses into every child, so nested sprites fade with their page.
-			GetSprite(list,temp);
+			GetSprite(list,child);
 		}
 	}
 
