@@ -23,13 +23,13 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		RestoreShadow();
 		// Frees this cat's slot on the shelf using the use flag and index it was given; skipped if
 		// the routine never ran and no parameter was stored.
-		if ((bool)decoparts && routineParam != null)
+		if (decoparts && routineParam != null)
 		{
 			((Cat17Shelf)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
 		// Box crawling hides the head accessory, so it is turned back on here in case the state
 		// ends partway through the box.
-		if ((bool)character && (bool)character.m_AccessoryManager)
+		if (character && character.m_AccessoryManager)
 		{
 			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
@@ -41,12 +41,12 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		// When the decoration is being moved, shadow and head accessory are restored and the
 		// shelf's scale and rotation are reset before the base move runs.
 		RestoreShadow();
-		if ((bool)decoparts)
+		if (decoparts)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
-		if ((bool)character && (bool)character.m_AccessoryManager)
+		if (character && character.m_AccessoryManager)
 		{
 			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
@@ -219,7 +219,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		yield return null;
 		GotoWalkLinerNoNormalize(TransformPoint(routeParam.path[2]));
 		yield return null;
-		if ((bool)character && (bool)character.m_AccessoryManager)
+		if (character && character.m_AccessoryManager)
 		{
 			// The head accessory is hidden while inside the box and shown again before the cat
 			// walks out to point 9.
@@ -307,7 +307,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		yield return null;
 		PlayAnimeAndMoveAsync(CharaAnime.CrawlFront, TransformPoint(routeParam.path[8]), 0.01f);
 		yield return null;
-		if ((bool)character && (bool)character.m_AccessoryManager)
+		if (character && character.m_AccessoryManager)
 		{
 			character.m_AccessoryManager.SetActiveParts(true, AccessoryPart.HEAD);
 		}
