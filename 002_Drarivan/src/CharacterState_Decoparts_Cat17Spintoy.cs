@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 		RestoreShadow();
 		// Unregisters the bar callbacks before releasing the slot, so a finished state no longer
 		// receives bar events.
-		if ((bool)m_Decoparts && m_Param != null)
+		if (m_Decoparts && m_Param != null)
 		{
 			m_Decoparts.UnregistRotateBar(this);
 			m_Decoparts.Finish(m_Param.usemask);
@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		if ((bool)m_Decoparts)
+		if (m_Decoparts)
 		{
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
