@@ -589,8 +589,8 @@ public abstract class AccessoryDialogBase : DialogBase
 			mannequin.NormalCharacterButton.gameObject.name = mannequinTrans.name;
 
 			// アクセサリの装着情報をマネキンに反映.
-			accessoryInfo.AccessoryList.ForEach((Accessory obj) => {
-				mannequin.NormalCharacterAccessoryManager.SetAccessory(obj, false);
+			accessoryInfo.AccessoryList.ForEach((Accessory accessory) => {
+				mannequin.NormalCharacterAccessoryManager.SetAccessory(accessory, false);
 				mannequin.SyncAccessoryAnime();
 			});
 
@@ -774,8 +774,8 @@ public abstract class AccessoryDialogBase : DialogBase
 			mannequin.NormalCharacterButton.gameObject.name = mannequinTrans.name;
 
 			// アクセサリの装着情報をマネキンに反映.
-			accessoryInfo.AccessoryList.ForEach((Accessory obj) => {
-				mannequin.NormalCharacterAccessoryManager.SetAccessory(obj, false);
+			accessoryInfo.AccessoryList.ForEach((Accessory accessory) => {
+				mannequin.NormalCharacterAccessoryManager.SetAccessory(accessory, false);
 				mannequin.SyncAccessoryAnime();
 			});
 
