@@ -179,25 +179,25 @@ public class BlackCatHouse : DecopartsManager
 	{
 		if (isEnable)
 		{
-			lightOnObjects.ForEach(delegate(GameObject obj)
+			lightOnObjects.ForEach(delegate(GameObject lightObject)
 			{
-				obj.SetActive(value: true);
+				lightObject.SetActive(value: true);
 			});
 		}
 		else if (!isEnable && m_EnteringCount == 0)
 		{
-			lightOnObjects.ForEach(delegate(GameObject obj)
+			lightOnObjects.ForEach(delegate(GameObject lightObject)
 			{
-				obj.SetActive(value: false);
+				lightObject.SetActive(value: false);
 			});
 		}
 	}
 
 	public void SetLightForce(bool isEnable)
 	{
-		lightOnObjects.ForEach(delegate(GameObject obj)
+		lightOnObjects.ForEach(delegate(GameObject lightObject)
 		{
-			obj.SetActive(isEnable);
+			lightObject.SetActive(isEnable);
 		});
 	}
 }
