@@ -443,14 +443,14 @@ public class Accessory : MonoBehaviour
 		defaultOffset         = new Vector2[drawObjectTable.Length][];
 		for( int i = 0; i < drawObjectTable.Length; i++ )
 		{
-			GameObject obj = drawObjectTable[i];
-			if( obj == null )
+			GameObject drawObject = drawObjectTable[i];
+			if( drawObject == null )
 			{
 				continue;
 			}
 
 			// スプライトを取得して現在の情報を格納
-			exSprite[] sprites = obj.GetComponentsInChildren<exSprite>();
+			exSprite[] sprites = drawObject.GetComponentsInChildren<exSprite>();
 			spriteTable[i] = sprites;
 			defaultLocalPosition[i] = new Vector3 [sprites.Length];
 			defaultScale[i]         = new Vector2 [sprites.Length];
@@ -463,7 +463,7 @@ public class Accessory : MonoBehaviour
 			}
 
 			// 最初は表示しない
-			obj.SetActive( false );
+			drawObject.SetActive( false );
 		}
 	}
 
@@ -480,10 +480,10 @@ public class Accessory : MonoBehaviour
 		{
 			for( int i = 0; i < drawObjectTable.Length; i++ )
 			{
-				GameObject obj = drawObjectTable[i];
-				if( obj != null )
+				GameObject drawObject = drawObjectTable[i];
+				if( drawObject != null )
 				{
-					obj.SetActive( false );
+					drawObject.SetActive( false );
 				}
 			}
 		}
@@ -523,8 +523,8 @@ public class Accessory : MonoBehaviour
 		pos.z = CharacterLayer.TryGetAccessoryZValue(zIndex);
 		transform.localPosition = pos;
 
-		GameObject obj = drawObjectTable[index];
-		if( obj == null )
+		GameObject drawObject = drawObjectTable[index];
+		if( drawObject == null )
 		{
 			return;
 		}
@@ -541,7 +541,7 @@ public class Accessory : MonoBehaviour
 		// most one is active.
 		if( ! drawObjectTable[drawObjectIndex].activeInHierarchy )
 		{
-			obj.SetActive( true );
+			drawObject.SetActive( true );
 		}
 
 		exSprite[] sprites    = spriteTable[drawObjectIndex];
@@ -682,11 +682,11 @@ public class Accessory : MonoBehaviour
 	{
 		if (drawObjectTable == null) { return; }
 		// Colors only an exSprite sitting on the draw object itself, not on its children.
-		foreach (GameObject obj in drawObjectTable) {
+		foreach (GameObject drawObject in drawObjectTable) {
 			exSprite sprite = null;
-			if (obj != null)
+			if (drawObject != null)
 			{
-				sprite = obj.GetComponent<exSprite>();
+				sprite = drawObject.GetComponent<exSprite>();
 			}
 			if (sprite != null)
 			{
