@@ -390,7 +390,7 @@ public class AmuseBuildingManager : MonoBehaviour
 
         
         // エフェクト
-        GameObject effect = GameObject.Instantiate(GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+        GameObject effect = GameObject.Instantiate(GameController.sInstance.m_OpenEffectsPrefab);
         effect .transform.parent = transform ;
         effect.transform.position = transform.position + new Vector3(0f, 3f, 3f);
 
