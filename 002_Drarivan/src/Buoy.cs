@@ -141,14 +141,14 @@ public class Buoy : MonoBehaviour
         {
             // One ripple per configured position, parented so it follows the buoy; an empty array
             // spawns none.
-            GameObject particle = Instantiate(Ripple) as GameObject;
+            GameObject particle = Instantiate(Ripple);
             particle.transform.parent = transform;
             particle.transform.localPosition = RipplePosition[idx];
         }
 
         for (int idx = 0; idx < SubRipplePosition.Length; idx++)
         {
-            GameObject particle = Instantiate(SubRipple) as GameObject;
+            GameObject particle = Instantiate(SubRipple);
             particle.transform.parent = transform;
             particle.transform.localPosition = SubRipplePosition[idx];
         }
