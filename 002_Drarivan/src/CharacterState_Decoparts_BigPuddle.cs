@@ -161,8 +161,8 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
                         ( lastRippleCount != count))
                     {
                         // 波紋エフェクト再生
-                        GameObject ripple = GameObject.Instantiate( rippleEffect) as GameObject;
-                        GameObject ripple1 = GameObject.Instantiate( rippleEffect) as GameObject;
+                        GameObject ripple = GameObject.Instantiate( rippleEffect);
+                        GameObject ripple1 = GameObject.Instantiate( rippleEffect);
 
                         // 親を設定
                         ripple.SetParent( decoparts.transform);
@@ -228,8 +228,8 @@ public class CharacterState_Decoparts_BigPuddle : CharacterState_DecopartsBase
 
         // 波紋エフェクト再生
         {
-            GameObject ripple = GameObject.Instantiate( rippleEffect) as GameObject;
-            GameObject ripple1 = GameObject.Instantiate( rippleEffect) as GameObject;
+            GameObject ripple = GameObject.Instantiate( rippleEffect);
+            GameObject ripple1 = GameObject.Instantiate( rippleEffect);
 
             // 親を設定
             ripple.SetParent( decoparts.transform);
