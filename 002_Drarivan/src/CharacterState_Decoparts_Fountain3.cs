@@ -216,8 +216,8 @@ public class CharacterState_Decoparts_Fountain3 : CharacterState_DecopartsBase
 	/// </summary>
 	private void InstantiateRippleBesideNyanko(GameObject rippleeffect, Vector3 nyankoPosition)
 	{
-		GameObject firstRipple = Object.Instantiate(rippleeffect) as GameObject;
-		GameObject secondRipple = Object.Instantiate(rippleeffect) as GameObject;
+		GameObject firstRipple = Object.Instantiate(rippleeffect);
+		GameObject secondRipple = Object.Instantiate(rippleeffect);
 		firstRipple.SetParent(this.decoparts.transform);
 		secondRipple.SetParent(this.decoparts.transform);
 		firstRipple.transform.position = nyankoPosition + new Vector3(-0.5f, 0f, 0f);
