@@ -100,8 +100,8 @@ public class CharacterState_Decoparts_HeartBath : CharacterState_DecopartsBase
 
 		// The heart appears 2 above and 1 nearer the camera than the landing point.
 		pool.CreateHeartEffect(character.transform.localPosition + new Vector3(0, 2, -1));
-		GameObject ripple= Object.Instantiate(rippleeffect) as GameObject;
-		GameObject ripple1 = Object.Instantiate(rippleeffect) as GameObject;
+		GameObject ripple= Object.Instantiate(rippleeffect);
+		GameObject ripple1 = Object.Instantiate(rippleeffect);
 		// The ripples are parented to the bath, so they follow it and go away with it.
 		ripple.SetParent(decoparts.transform);
 		ripple1.SetParent(decoparts.transform);
