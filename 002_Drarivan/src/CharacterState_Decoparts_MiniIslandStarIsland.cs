@@ -146,8 +146,8 @@ public class CharacterState_Decoparts_MiniIslandStarIsland : CharacterState_Deco
           if (anime.GetCurFrameIndex() == 6 && lastRippleCount != count) {
 					
             // 波紋のインスタンス生成
-            GameObject ripple = GameObject.Instantiate(nyankoStatue.ripple) as GameObject;
-            GameObject ripple1 = GameObject.Instantiate(nyankoStatue.ripple) as GameObject;
+            GameObject ripple = GameObject.Instantiate(nyankoStatue.ripple);
+            GameObject ripple1 = GameObject.Instantiate(nyankoStatue.ripple);
 						
             // 親に找石を設定
             ripple.SetParent(decoparts.transform);
