@@ -436,7 +436,7 @@ public class CharacterState_Decoparts_Aniv3rdStage : CharacterState_DecopartsBas
 
 	protected override IEnumerator DecopartsRoutine( System.Object param_, bool resumed ) {
 		routineParam = (Aniv3rdStage.RoutineParam)param_;
-		nyankoStatue = (Aniv3rdStage)decoparts.GetComponent<Aniv3rdStage>();
+		nyankoStatue = decoparts.GetComponent<Aniv3rdStage>();
 		Aniv3rdStage.ActionType type = routineParam.actionType;
 
 		// NUM ends the loop without running anything, so a RoutineParam whose actionType is NUM
