@@ -629,11 +629,11 @@ public class CatController : MonoBehaviour
 
     private static int _CreateNewCharacterID()
     {
-        int childCount1 = sInstance.m_WorkingBox.transform.childCount;
-        int childCount2 = sInstance.m_FreeBox.transform.childCount;
-        int childCount3 = sInstance.m_WaitBox.transform.childCount;
+        int workingCount = sInstance.m_WorkingBox.transform.childCount;
+        int freeCount = sInstance.m_FreeBox.transform.childCount;
+        int waitCount = sInstance.m_WaitBox.transform.childCount;
 
-        return childCount1 + childCount2 + childCount3 - 1;
+        return workingCount + freeCount + waitCount - 1;
     }
 
     private static bool _IsAlreadyWorking(object item, out Character outChara)
