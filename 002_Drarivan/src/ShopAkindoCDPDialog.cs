@@ -140,9 +140,9 @@ public class ShopAkindoCDPDialog : DialogBase
 			// The side length of the item's footprint picks the preview placement: a DiamondSide
 			// of 4 gives root 2, so entry 1 of m_SelectItemResultParam is used. The list needs one
 			// entry per supported side length.
-			int num = Util.Sqrt(GameController.GetItemParam(m_SelectItem).DiamondSide) - 1;
-			m_SelectItemResult.localPosition = m_SelectItemResultParam[num].position;
-			m_SelectItemResult.localScale = new Vector3(m_SelectItemResultParam[num].scale, m_SelectItemResultParam[num].scale, 1f);
+			int resultParamIndex = Util.Sqrt(GameController.GetItemParam(m_SelectItem).DiamondSide) - 1;
+			m_SelectItemResult.localPosition = m_SelectItemResultParam[resultParamIndex].position;
+			m_SelectItemResult.localScale = new Vector3(m_SelectItemResultParam[resultParamIndex].scale, m_SelectItemResultParam[resultParamIndex].scale, 1f);
 			int shopItemCount = CustomDecoPartsUtil.GetShopItemCount(m_SelectItem);
 			// This covers a new decoration that is not sold in the shop here. It starts with no
 			// genre marked as selected, so confirming is refused until each tab has been tapped.
@@ -279,25 +279,25 @@ public class ShopAkindoCDPDialog : DialogBase
 					UIController.OpenCommonTextDialog(GameString.GetString("CDPCAUTION1", false), 10f);
 					return;
 				}
-				List<ItemList> list = new List<ItemList>();
-				List<ItemList> list2 = new List<ItemList>();
-				for (int num = 0; num < m_ObjectInfo.GetGenreList().Count; num++)
+				List<ItemList> subObjects = new List<ItemList>();
+				List<ItemList> notEnough = new List<ItemList>();
+				for (int i = 0; i < m_ObjectInfo.GetGenreList().Count; i++)
 				{
-					list.Add(m_SelectedParts[num]);
+					subObjects.Add(m_SelectedParts[i]);
 					// A count of zero or less means the part must be bought. If nothing is
 					// missing, placement starts right away without showing the price screen.
-					if (PlayerController.GetItemCount(m_SelectedParts[num]) <= 0)
+					if (PlayerController.GetItemCount(m_SelectedParts[i]) <= 0)
 					{
-						list2.Add(m_SelectedParts[num]);
+						notEnough.Add(m_SelectedParts[i]);
 					}
 				}
-				if (list2.Count == 0)
+				if (notEnough.Count == 0)
 				{
-					StartMoveMode(list, list2);
+					StartMoveMode(subObjects, notEnough);
 				}
 				else
 				{
-					SetUpResultMode(list2);
+					SetUpResultMode(notEnough);
 				}
 			}
 			else
@@ -307,12 +307,12 @@ public class ShopAkindoCDPDialog : DialogBase
 		}
 		else if ("YesButton" == button.name)
 		{
-			List<ItemList> list3 = new List<ItemList>();
-			List<ItemList> list4 = new List<ItemList>();
-			List<ItemList> list5 = new List<ItemList>();
+			List<ItemList> subObjects = new List<ItemList>();
+			List<ItemList> notEnough = new List<ItemList>();
+			List<ItemList> ownedParts = new List<ItemList>();
 			for (int i = 0; i < m_ObjectInfo.GetGenreList().Count; i++)
 			{
-				list3.Add(m_SelectedParts[i]);
+				subObjects.Add(m_SelectedParts[i]);
 				// Parts already attached to the edited decoration are neither bought nor counted
 				// as newly used.
 				if (m_SelectCDP.IsSubObjectsContain(m_SelectedParts[i]))
@@ -321,27 +321,27 @@ public class ShopAkindoCDPDialog : DialogBase
 				}
 				if (0 < PlayerController.GetItemCount(m_SelectedParts[i]))
 				{
-					list5.Add(m_SelectedParts[i]);
+					ownedParts.Add(m_SelectedParts[i]);
 				}
 				else
 				{
-					list4.Add(m_SelectedParts[i]);
+					notEnough.Add(m_SelectedParts[i]);
 				}
 			}
-			if (list4.Count == 0)
+			if (notEnough.Count == 0)
 			{
 				// The decoration is only rebuilt when at least one newly owned part replaces an
 				// attached one. If every part is already attached, nothing is rebuilt.
-				if (0 < list5.Count)
+				if (0 < ownedParts.Count)
 				{
-					GameController.sInstance.RegenerateCDPSub(m_SelectCDP, m_SelectItem, list3, false);
+					GameController.sInstance.RegenerateCDPSub(m_SelectCDP, m_SelectItem, subObjects, false);
 				}
 				TouchController.sInstance.OnPushDecideButton();
 				UIController.CloseShopAkindoCDPDialog();
 			}
 			else
 			{
-				SetUpResultMode(list4);
+				SetUpResultMode(notEnough);
 			}
 		}
 		else
@@ -362,17 +362,17 @@ public class ShopAkindoCDPDialog : DialogBase
 		{
 			if ("BuyButton" == button.name)
 			{
-				List<ItemList> list = new List<ItemList>();
-				List<ItemList> list2 = new List<ItemList>();
+				List<ItemList> subObjects = new List<ItemList>();
+				List<ItemList> notEnough = new List<ItemList>();
 				for (int i = 0; i < m_ObjectInfo.GetGenreList().Count; i++)
 				{
-					list.Add(m_SelectedParts[i]);
+					subObjects.Add(m_SelectedParts[i]);
 					if (PlayerController.GetItemCount(m_SelectedParts[i]) <= 0)
 					{
-						list2.Add(m_SelectedParts[i]);
+						notEnough.Add(m_SelectedParts[i]);
 					}
 				}
-				StartMoveMode(list, list2);
+				StartMoveMode(subObjects, notEnough);
 			}
 			else
 			{
@@ -521,21 +521,21 @@ public class ShopAkindoCDPDialog : DialogBase
 
 	private ItemButtonParts GenerateItemButtonParts(int i)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(m_ItemButtonPrefab);
-		gameObject.transform.parent = m_ItemButtonParent;
+		GameObject buttonObject = UnityEngine.Object.Instantiate(m_ItemButtonPrefab);
+		buttonObject.transform.parent = m_ItemButtonParent;
 		// The name is the part index within the genre. OnPartsButtonTapped parses it back.
-		gameObject.transform.name = string.Empty + i;
-		gameObject.transform.localPosition = Vector3.zero;
-		ButtonManager component = gameObject.GetComponent<ButtonManager>();
-		component.CallBackClass = base.gameObject;
+		buttonObject.transform.name = string.Empty + i;
+		buttonObject.transform.localPosition = Vector3.zero;
+		ButtonManager buttonManager = buttonObject.GetComponent<ButtonManager>();
+		buttonManager.CallBackClass = base.gameObject;
 		return new ItemButtonParts
 		{
-			parent = gameObject.transform,
-			item = gameObject.transform.FindChild("Sprite").GetComponent<exSprite>(),
-			frame = gameObject.transform.FindChild("Frame").GetComponent<exSpriteBorder>(),
-			countSprite = gameObject.transform.FindChild("CountSprite").GetComponent<exSprite>(),
-			countText = gameObject.transform.FindChild("CountSprite/CountText").GetComponent<TextMeshHelper>(),
-			now = gameObject.transform.FindChild("Now").GetComponent<exSprite>()
+			parent = buttonObject.transform,
+			item = buttonObject.transform.FindChild("Sprite").GetComponent<exSprite>(),
+			frame = buttonObject.transform.FindChild("Frame").GetComponent<exSpriteBorder>(),
+			countSprite = buttonObject.transform.FindChild("CountSprite").GetComponent<exSprite>(),
+			countText = buttonObject.transform.FindChild("CountSprite/CountText").GetComponent<TextMeshHelper>(),
+			now = buttonObject.transform.FindChild("Now").GetComponent<exSprite>()
 		};
 	}
 
@@ -557,7 +557,7 @@ public class ShopAkindoCDPDialog : DialogBase
 		{
 			m_ItemButtonList[l].parent.gameObject.SetActive(false);
 		}
-		int num = 0;
+		int enabledIndex = 0;
 		for (int m = 0; m < m_ObjectInfo.GetGenreList()[genreIndex].objects.Count; m++)
 		{
 			if (!m_EnableGenreItem[genreIndex].parts[m].isEnable)
@@ -570,8 +570,8 @@ public class ShopAkindoCDPDialog : DialogBase
 			// Positions are handed out in the order enabled parts appear and wrap every
 			// m_ItemButtonPosition.Count entries. Each page's slots therefore repeat, which
 			// assumes that count equals MAX_ITEM_IN_PAGE.
-			m_ItemButtonList[m].parent.localPosition = m_ItemButtonPosition[num % m_ItemButtonPosition.Count];
-			num++;
+			m_ItemButtonList[m].parent.localPosition = m_ItemButtonPosition[enabledIndex % m_ItemButtonPosition.Count];
+			enabledIndex++;
 			SpriteUtility.SpriteInfo spriteInfo = SpriteUtility.GetSpriteInfo(m_ItemButtonList[m].item, item);
 			if (spriteInfo != null)
 			{
@@ -608,14 +608,14 @@ public class ShopAkindoCDPDialog : DialogBase
 		}
 		// Paging counts only enabled parts. With MAX_ITEM_IN_PAGE 4, page 1 shows enabled entries
 		// 4 to 7, whatever their raw index in the genre.
-		int num2 = pageIndex * MAX_ITEM_IN_PAGE;
-		int num3 = num2 + (MAX_ITEM_IN_PAGE - 1);
-		int num4 = 0;
+		int firstIndexInPage = pageIndex * MAX_ITEM_IN_PAGE;
+		int lastIndexInPage = firstIndexInPage + (MAX_ITEM_IN_PAGE - 1);
+		int enabledCount = 0;
 		for (int n = 0; n < m_ObjectInfo.GetGenreList()[genreIndex].objects.Count; n++)
 		{
 			if (m_EnableGenreItem[genreIndex].parts[n].isEnable)
 			{
-				if (num2 <= num4 && num4 <= num3)
+				if (firstIndexInPage <= enabledCount && enabledCount <= lastIndexInPage)
 				{
 					m_ItemButtonList[n].parent.gameObject.SetActive(true);
 				}
@@ -623,24 +623,24 @@ public class ShopAkindoCDPDialog : DialogBase
 				{
 					m_ItemButtonList[n].parent.gameObject.SetActive(false);
 				}
-				num4++;
+				enabledCount++;
 			}
 		}
 		// This is the index of the last page. With 9 enabled parts it is (9-1)/4 = 2. With 0
 		// enabled parts it is also 0, because integer division rounds toward zero, so both arrows
 		// stay hidden.
-		int num5 = (num4 - 1) / MAX_ITEM_IN_PAGE;
-		if (pageIndex == 0 && num5 == 0)
+		int lastPage = (enabledCount - 1) / MAX_ITEM_IN_PAGE;
+		if (pageIndex == 0 && lastPage == 0)
 		{
 			m_SelectItemLeftArrow.gameObject.SetActive(false);
 			m_SelectItemRightArrow.gameObject.SetActive(false);
 		}
-		else if (pageIndex == 0 && pageIndex < num5)
+		else if (pageIndex == 0 && pageIndex < lastPage)
 		{
 			m_SelectItemLeftArrow.gameObject.SetActive(false);
 			m_SelectItemRightArrow.gameObject.SetActive(true);
 		}
-		else if (pageIndex != 0 && pageIndex == num5)
+		else if (pageIndex != 0 && pageIndex == lastPage)
 		{
 			m_SelectItemLeftArrow.gameObject.SetActive(true);
 			m_SelectItemRightArrow.gameObject.SetActive(false);
@@ -654,11 +654,11 @@ public class ShopAkindoCDPDialog : DialogBase
 
 	private List<EnableGenreItem> GetEnableGenreItem(CustomDecoPartsInfo target)
 	{
-		List<EnableGenreItem> list = new List<EnableGenreItem>();
+		List<EnableGenreItem> enableGenreItems = new List<EnableGenreItem>();
 		for (int i = 0; i < m_ObjectInfo.GetGenreList().Count; i++)
 		{
-			list.Add(new EnableGenreItem());
-			list[i].parts = new List<EnableGenreItem.EnablePartsItem>();
+			enableGenreItems.Add(new EnableGenreItem());
+			enableGenreItems[i].parts = new List<EnableGenreItem.EnablePartsItem>();
 			for (int j = 0; j < m_ObjectInfo.GetGenreList()[i].objects.Count; j++)
 			{
 				ItemList itemNameByName = GameController.GetItemNameByName(target.GetGenre(i).objects[j]);
@@ -666,15 +666,15 @@ public class ShopAkindoCDPDialog : DialogBase
 				// attached to the one being edited.
 				if (0 < PlayerController.GetItemCount(itemNameByName) || CustomDecoPartsUtil.IsSell(m_SelectItem, itemNameByName) || (IsEditMode() && m_SelectCDP.IsSubObjectsContain(itemNameByName)))
 				{
-					list[i].parts.Add(new EnableGenreItem.EnablePartsItem(itemNameByName, true));
+					enableGenreItems[i].parts.Add(new EnableGenreItem.EnablePartsItem(itemNameByName, true));
 				}
 				else
 				{
-					list[i].parts.Add(new EnableGenreItem.EnablePartsItem(itemNameByName, false));
+					enableGenreItems[i].parts.Add(new EnableGenreItem.EnablePartsItem(itemNameByName, false));
 				}
 			}
 		}
-		return list;
+		return enableGenreItems;
 	}
 
 	private bool IsEnableItemNothing(List<EnableGenreItem> enableGenreItem)
@@ -685,15 +685,15 @@ public class ShopAkindoCDPDialog : DialogBase
 			{
 				return true;
 			}
-			int num = 0;
+			int enableCount = 0;
 			for (int j = 0; j < enableGenreItem[i].parts.Count; j++)
 			{
 				if (enableGenreItem[i].parts[j].isEnable)
 				{
-					num++;
+					enableCount++;
 				}
 			}
-			if (num == 0)
+			if (enableCount == 0)
 			{
 				return true;
 			}
@@ -717,7 +717,7 @@ public class ShopAkindoCDPDialog : DialogBase
 	private void SetUpResultMode(List<ItemList> notEnough)
 	{
 		ModeChange(false, true, false);
-		int num = 0;
+		int totalPrice = 0;
 		for (int i = 0; i < m_ResultItemList.Count; i++)
 		{
 			// Rows beyond m_ResultItemList.Count are never shown. This assumes m_ResultPriceList
@@ -749,7 +749,7 @@ public class ShopAkindoCDPDialog : DialogBase
 				m_ResultPriceList[i].parent.gameObject.SetActive(true);
 				m_ResultPriceList[i].name.SetText(GameString.GetString(m_ObjectInfo.GetGenre(genreIndexFromParts).name, false));
 				m_ResultPriceList[i].price.SetText(rubyPriceAfterFixed.ToString());
-				num += rubyPriceAfterFixed;
+				totalPrice += rubyPriceAfterFixed;
 			}
 			else
 			{
@@ -757,8 +757,8 @@ public class ShopAkindoCDPDialog : DialogBase
 				m_ResultPriceList[i].parent.gameObject.SetActive(false);
 			}
 		}
-		m_ResultModeParts.totalPrice.SetText(num.ToString());
-		m_UseRubyModeParts.totalPrice.SetText(num.ToString());
+		m_ResultModeParts.totalPrice.SetText(totalPrice.ToString());
+		m_UseRubyModeParts.totalPrice.SetText(totalPrice.ToString());
 	}
 
 	private void SetResultObject(string name, bool isShow)
@@ -792,12 +792,12 @@ public class ShopAkindoCDPDialog : DialogBase
 
 	private GameObject GenerateResultObject(string name)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(GameController.sInstance.GetItemPrefab(name));
-		gameObject.transform.parent = m_ResultBox;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		ChangeAllLayer(gameObject.transform);
-		return gameObject;
+		GameObject resultObject = UnityEngine.Object.Instantiate(GameController.sInstance.GetItemPrefab(name));
+		resultObject.transform.parent = m_ResultBox;
+		resultObject.transform.localPosition = Vector3.zero;
+		resultObject.transform.localScale = Vector3.one;
+		ChangeAllLayer(resultObject.transform);
+		return resultObject;
 	}
 
 	private void UpdatePartsNameAndPrice(int genreIndex, ItemList partItem)
@@ -856,17 +856,17 @@ public class ShopAkindoCDPDialog : DialogBase
 			m_SelectModeParts.totalPrice.SetText("---");
 			return;
 		}
-		int num = 0;
+		int totalPrice = 0;
 		for (int i = 0; i < m_ObjectInfo.GetGenreList().Count; i++)
 		{
 			// Only parts that are neither attached nor owned add to the total. This matches the
 			// lists built when the player confirms.
 			if ((!IsEditMode() || !m_SelectCDP.IsSubObjectsContain(m_SelectedParts[i])) && 0 >= PlayerController.GetItemCount(m_SelectedParts[i]))
 			{
-				num += GameController.GetRubyPriceAfterFixed(m_SelectedParts[i]);
+				totalPrice += GameController.GetRubyPriceAfterFixed(m_SelectedParts[i]);
 			}
 		}
-		m_SelectModeParts.totalPrice.SetText(num.ToString());
+		m_SelectModeParts.totalPrice.SetText(totalPrice.ToString());
 	}
 
 	private void ChangeAllLayer(Transform target)
@@ -1086,15 +1086,15 @@ public class ShopAkindoCDPDialog : DialogBase
 
 		public int GetEnableCount()
 		{
-			int num = 0;
+			int enableCount = 0;
 			for (int i = 0; i < parts.Count; i++)
 			{
 				if (parts[i].isEnable)
 				{
-					num++;
+					enableCount++;
 				}
 			}
-			return num;
+			return enableCount;
 		}
 
 		public class EnablePartsItem
