@@ -938,8 +938,7 @@ public class ShopAkindoCDPDialog : DialogBase
 
 	private float GetResultPricePosition(int max, int index)
 	{
-		float num = (float)(max - 1) * 45f;
-		return num - (float)index * 90f;
+		return (float)(max - 1) * 45f - (float)index * 90f;
 	}
 
 	protected override void StartOpen()
