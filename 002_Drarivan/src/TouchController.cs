@@ -239,7 +239,7 @@ public partial class TouchController : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        bool flag = FriendIslandController.In();
+        bool isFriendIsland = FriendIslandController.In();
         bool isActive = FishingPoint.IsActive;
         bool isMode = PutAwayModeController.I.isMode;
         if (m_TouchableFlag)
@@ -251,7 +251,7 @@ public partial class TouchController : MonoBehaviour
                 {
                     this.CheckMoveGameObjInFishing();
                 }
-                else if (flag)
+                else if (isFriendIsland)
                 {
                     this.CheckMoveGameObjInFriendIsland();
                 }
@@ -277,7 +277,7 @@ public partial class TouchController : MonoBehaviour
                 this.UpdateReverb();
             }
             // CheckTouchObj runs only while a UI object is held, and never on a friend's island.
-            if (!flag && this.m_MoveUIFlag)
+            if (!isFriendIsland && this.m_MoveUIFlag)
             {
                 this.CheckTouchObj();
             }
@@ -347,56 +347,56 @@ public partial class TouchController : MonoBehaviour
         }
         this.m_PinchFlag = true;
         // Canceled means no phase was found. No case matches it, so the frame does nothing.
-        TouchPhase began = TouchPhase.Canceled;
-        Vector3 zero = Vector3.zero;
-        Vector3 vector2 = Vector3.zero;
+        TouchPhase phase = TouchPhase.Canceled;
+        Vector3 firstPos = Vector3.zero;
+        Vector3 secondPos = Vector3.zero;
         if (Input.touchCount > 0)
         {
             // When the two fingers are in different phases, Began wins over Ended, and Ended wins
             // over Moved.
             if ((Input.GetTouch(0).phase == TouchPhase.Began) || (Input.GetTouch(1).phase == TouchPhase.Began))
             {
-                began = TouchPhase.Began;
+                phase = TouchPhase.Began;
             }
             else if ((Input.GetTouch(0).phase == TouchPhase.Ended) || (Input.GetTouch(1).phase == TouchPhase.Ended))
             {
-                began = TouchPhase.Ended;
+                phase = TouchPhase.Ended;
             }
             else if ((Input.GetTouch(0).phase == TouchPhase.Moved) || (Input.GetTouch(1).phase == TouchPhase.Moved))
             {
-                began = TouchPhase.Moved;
+                phase = TouchPhase.Moved;
             }
-            zero = Input.GetTouch(0).position;
-            vector2 = Input.GetTouch(1).position;
+            firstPos = Input.GetTouch(0).position;
+            secondPos = Input.GetTouch(1).position;
         }
         else
         {
             if (Input.GetMouseButtonDown(0))
             {
-                began = TouchPhase.Began;
+                phase = TouchPhase.Began;
                 // m_PrevInputPosition is stored only on press. So any later cursor position that
                 // differs from the press point counts as Moved for as long as the button is held.
                 this.m_PrevInputPosition = Input.mousePosition;
             }
             else if ((this.m_PrevInputPosition != Input.mousePosition) && Input.GetMouseButton(0))
             {
-                began = TouchPhase.Moved;
+                phase = TouchPhase.Moved;
             }
             else if (Input.GetMouseButtonUp(0) || Input.GetButtonUp("Fire2"))
             {
-                began = TouchPhase.Ended;
+                phase = TouchPhase.Ended;
             }
-            zero = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f);
-            vector2 = Input.mousePosition;
+            firstPos = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f);
+            secondPos = Input.mousePosition;
         }
-        switch (began)
+        switch (phase)
         {
             case TouchPhase.Began:
             {
                 this.m_state = TouchState.Pinch;
                 // The distance is floored at 1 pixel so that fingers placed on top of each other
                 // still give a usable baseline.
-                this.backDist = Vector2.Distance(zero, vector2);
+                this.backDist = Vector2.Distance(firstPos, secondPos);
                 if (this.backDist < 1f)
                 {
                     this.backDist = 1f;
@@ -404,7 +404,7 @@ public partial class TouchController : MonoBehaviour
                 // The finger midpoint is stored in world space through the touch assist camera.
                 // This camera's position is not moved here, only its size, so later midpoints
                 // compare against the same frame of reference.
-                this.beganDistancePos = this.m_TouchAssistCamera.ScreenToWorldPoint(new Vector3((zero.x + vector2.x) / 2f, (zero.y + vector2.y) / 2f, 0f));
+                this.beganDistancePos = this.m_TouchAssistCamera.ScreenToWorldPoint(new Vector3((firstPos.x + secondPos.x) / 2f, (firstPos.y + secondPos.y) / 2f, 0f));
                 this.beganCameraPos = this.m_GameCamera.transform.position;
                 if (!this.m_UITouchFlag)
                 {
@@ -413,10 +413,10 @@ public partial class TouchController : MonoBehaviour
                     UIController.AllPopUpClose();
                     if ((this.m_HitObj != null) && !this.m_MovingModeFlag)
                     {
-                        Transform transform = this.m_HitObj.transform.FindChild("Focus");
-                        if (transform != null)
+                        Transform focus = this.m_HitObj.transform.FindChild("Focus");
+                        if (focus != null)
                         {
-                            transform.gameObject.SetActive(false);
+                            focus.gameObject.SetActive(false);
                             UIController.CloseShutter(true);
                         }
                     }
@@ -425,18 +425,18 @@ public partial class TouchController : MonoBehaviour
             }
             case TouchPhase.Moved:
             {
-                float num = Vector2.Distance(zero, vector2);
-                if (num < 1f)
+                float distance = Vector2.Distance(firstPos, secondPos);
+                if (distance < 1f)
                 {
-                    num = 1f;
+                    distance = 1f;
                 }
                 // The size change is the change in finger distance divided by m_PinchSmooth.
                 // Example: fingers going from 300 to 360 px give (300-360)/30 = -2, so the camera
                 // zooms in. The Lerp at 0.5 then applies only -1 of that this frame.
-                float num2 = (this.backDist - num) / this.m_PinchSmooth;
-                if (num2 != 0f)
+                float sizeDelta = (this.backDist - distance) / this.m_PinchSmooth;
+                if (sizeDelta != 0f)
                 {
-                    float f = this.m_GameCamera.orthographicSize + num2;
+                    float f = this.m_GameCamera.orthographicSize + sizeDelta;
                     this.m_GameCamera.orthographicSize = Mathf.Lerp(this.m_GameCamera.orthographicSize, f, 0.5f);
                     this.m_TouchAssistCamera.orthographicSize = Mathf.Lerp(this.m_TouchAssistCamera.orthographicSize, f, 0.5f);
                     // Zooming may overshoot by up to 5 past m_PinchMax (19 with defaults) and by 1
@@ -454,16 +454,16 @@ public partial class TouchController : MonoBehaviour
                     }
                     // backDist is updated only when the size changed. So with no change, the next
                     // frame still compares against the older distance.
-                    this.backDist = num;
-                    this.m_OldTransZ = num2;
+                    this.backDist = distance;
+                    this.m_OldTransZ = sizeDelta;
                 }
-                this.moveDistancePos = this.m_TouchAssistCamera.ScreenToWorldPoint(new Vector3((zero.x + vector2.x) / 2f, (zero.y + vector2.y) / 2f, 0f));
+                this.moveDistancePos = this.m_TouchAssistCamera.ScreenToWorldPoint(new Vector3((firstPos.x + secondPos.x) / 2f, (firstPos.y + secondPos.y) / 2f, 0f));
                 // The offset is measured from the start of the pinch, not the last frame. The
                 // camera is placed at start position plus offset, so the finger midpoint stays
                 // over the same map point.
-                Vector3 vector4 = new Vector3(this.beganDistancePos.x - this.moveDistancePos.x, this.beganDistancePos.y - this.moveDistancePos.y, this.beganDistancePos.z - this.moveDistancePos.z);
-                Vector3 vector5 = new Vector3(this.beganCameraPos.x + vector4.x, this.beganCameraPos.y + vector4.y, this.beganCameraPos.z);
-                this.CameraPinch(vector4, vector5);
+                Vector3 offset = new Vector3(this.beganDistancePos.x - this.moveDistancePos.x, this.beganDistancePos.y - this.moveDistancePos.y, this.beganDistancePos.z - this.moveDistancePos.z);
+                Vector3 cameraPos = new Vector3(this.beganCameraPos.x + offset.x, this.beganCameraPos.y + offset.y, this.beganCameraPos.z);
+                this.CameraPinch(offset, cameraPos);
                 if (this.m_MovingObjInfo != null)
                 {
                     UIController.MoveObjectMoveAssistButtons(this.m_MovingObjInfo.transform.position);
@@ -489,41 +489,41 @@ public partial class TouchController : MonoBehaviour
     {
         float x = newCameraPos.x;
         float y = newCameraPos.y;
-        float num3 = this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize);
-        float num4 = this.GetCameraLimitY() - (1.6f * this.m_GameCamera.orthographicSize);
+        float limitX = this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize);
+        float limitY = this.GetCameraLimitY() - (1.6f * this.m_GameCamera.orthographicSize);
         // On the second map, any positive x takes this branch whatever the sign of y. It is
         // clamped against a rectangle shifted by the map offsets.
         if ((x > 0f) && (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP))
         {
-            float num5 = x;
-            num4 = (((num4 / (num3 + this.GetCameraOffsetX())) + 0.4f) * x) - num4;
-            num3 = ((num3 + this.GetCameraOffsetX()) / num4) * (y + num4);
-            if (x > (num3 + this.m_CameraCenterPos))
+            float requestedX = x;
+            limitY = (((limitY / (limitX + this.GetCameraOffsetX())) + 0.4f) * x) - limitY;
+            limitX = ((limitX + this.GetCameraOffsetX()) / limitY) * (y + limitY);
+            if (x > (limitX + this.m_CameraCenterPos))
             {
-                x = num3 + this.m_CameraCenterPos;
+                x = limitX + this.m_CameraCenterPos;
             }
-            if (y < (num4 / 2f))
+            if (y < (limitY / 2f))
             {
-                y = num4 / 2f;
+                y = limitY / 2f;
             }
             if (y >= 0f)
             {
-                num3 = this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize);
-                num4 = this.GetCameraLimitY() - (1.6f * this.m_GameCamera.orthographicSize);
-                x = Mathf.Clamp(num5, (-num3 + this.GetCameraOffsetX()) + this.m_CameraCenterPos, (num3 + this.GetCameraOffsetX()) + this.m_CameraCenterPos);
+                limitX = this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize);
+                limitY = this.GetCameraLimitY() - (1.6f * this.m_GameCamera.orthographicSize);
+                x = Mathf.Clamp(requestedX, (-limitX + this.GetCameraOffsetX()) + this.m_CameraCenterPos, (limitX + this.GetCameraOffsetX()) + this.m_CameraCenterPos);
                 if (y > this.GetCameraOffsetY())
                 {
-                    y = Mathf.Clamp(y, (-num4 / 2f) + this.GetCameraOffsetY(), (num4 / 2f) + this.GetCameraOffsetY());
+                    y = Mathf.Clamp(y, (-limitY / 2f) + this.GetCameraOffsetY(), (limitY / 2f) + this.GetCameraOffsetY());
                 }
                 // Cuts the top-right corner along a diagonal of size m_camLimitRightUp. Its slope
                 // is -y/x, so y is capped lower the further x goes into the corner.
-                if ((x >= ((num3 + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x)) && (y >= ((num4 / 2f) + (this.GetCameraOffsetY() - this.m_camLimitRightUp.y))))
+                if ((x >= ((limitX + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x)) && (y >= ((limitY / 2f) + (this.GetCameraOffsetY() - this.m_camLimitRightUp.y))))
                 {
-                    float num6 = -this.m_camLimitRightUp.y / this.m_camLimitRightUp.x;
-                    float num7 = x - ((num3 + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x);
-                    float num8 = (num4 / 2f) + this.GetCameraOffsetY();
-                    y = Mathf.Clamp(y, (-num4 / 2f) + this.GetCameraOffsetY(), (num6 * num7) + num8);
-                    x = Mathf.Clamp(x, (-num3 + this.m_CameraCenterPos) + this.GetCameraOffsetX(), (num3 + this.m_CameraCenterPos) + this.GetCameraOffsetX());
+                    float slope = -this.m_camLimitRightUp.y / this.m_camLimitRightUp.x;
+                    float cornerX = x - ((limitX + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x);
+                    float edgeY = (limitY / 2f) + this.GetCameraOffsetY();
+                    y = Mathf.Clamp(y, (-limitY / 2f) + this.GetCameraOffsetY(), (slope * cornerX) + edgeY);
+                    x = Mathf.Clamp(x, (-limitX + this.m_CameraCenterPos) + this.GetCameraOffsetX(), (limitX + this.m_CameraCenterPos) + this.GetCameraOffsetX());
                 }
             }
             newCameraPos = new Vector3(x, y, newCameraPos.z);
@@ -531,15 +531,15 @@ public partial class TouchController : MonoBehaviour
         }
         else if ((x > 0f) && (y < 0f))
         {
-            num4 = ((num4 / (num3 + this.GetCameraOffsetX())) * x) - num4;
-            num3 = ((num3 + this.GetCameraOffsetX()) / num4) * (y + num4);
-            if (x > (num3 + this.m_CameraCenterPos))
+            limitY = ((limitY / (limitX + this.GetCameraOffsetX())) * x) - limitY;
+            limitX = ((limitX + this.GetCameraOffsetX()) / limitY) * (y + limitY);
+            if (x > (limitX + this.m_CameraCenterPos))
             {
-                x = num3 + this.m_CameraCenterPos;
+                x = limitX + this.m_CameraCenterPos;
             }
-            if (y < (num4 / 2f))
+            if (y < (limitY / 2f))
             {
-                y = num4 / 2f;
+                y = limitY / 2f;
             }
             if (y >= 0f)
             {
@@ -550,22 +550,22 @@ public partial class TouchController : MonoBehaviour
         }
         else if ((x < 0f) && (y > 0f))
         {
-            num4 = ((num4 + this.GetCameraOffsetY()) * x) / num3 + (num4 + this.GetCameraOffsetY());
-            if ((1f - ((y + this.GetCameraOffsetY()) / (num4 + this.GetCameraOffsetY()))) <= 0f)
+            limitY = ((limitY + this.GetCameraOffsetY()) * x) / limitX + (limitY + this.GetCameraOffsetY());
+            if ((1f - ((y + this.GetCameraOffsetY()) / (limitY + this.GetCameraOffsetY()))) <= 0f)
             {
-                num3 = -(this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize));
+                limitX = -(this.GetCameraLimitX() - (1.6f * this.m_GameCamera.orthographicSize));
             }
             else
             {
-                num3 = x / (1f - ((y + this.GetCameraOffsetY()) / (num4 + this.GetCameraOffsetY())));
+                limitX = x / (1f - ((y + this.GetCameraOffsetY()) / (limitY + this.GetCameraOffsetY())));
             }
-            if (x < (num3 + this.m_CameraCenterPos))
+            if (x < (limitX + this.m_CameraCenterPos))
             {
-                x = num3 + this.m_CameraCenterPos;
+                x = limitX + this.m_CameraCenterPos;
             }
-            if (y > ((num4 + this.GetCameraOffsetY()) / 2f))
+            if (y > ((limitY + this.GetCameraOffsetY()) / 2f))
             {
-                y = (num4 + this.GetCameraOffsetY()) / 2f;
+                y = (limitY + this.GetCameraOffsetY()) / 2f;
             }
             if (y <= 0f)
             {
@@ -576,51 +576,51 @@ public partial class TouchController : MonoBehaviour
         }
         else if ((x > 0f) && (y > 0f))
         {
-            x = Mathf.Clamp(x, (-num3 + this.GetCameraOffsetX()) + this.m_CameraCenterPos, (num3 + this.GetCameraOffsetX()) + this.m_CameraCenterPos);
+            x = Mathf.Clamp(x, (-limitX + this.GetCameraOffsetX()) + this.m_CameraCenterPos, (limitX + this.GetCameraOffsetX()) + this.m_CameraCenterPos);
             if (y > this.GetCameraOffsetY())
             {
-                y = Mathf.Clamp(y, (-num4 / 2f) + this.GetCameraOffsetY(), (num4 / 2f) + this.GetCameraOffsetY());
+                y = Mathf.Clamp(y, (-limitY / 2f) + this.GetCameraOffsetY(), (limitY / 2f) + this.GetCameraOffsetY());
             }
             PlayerController sInstance = PlayerController.sInstance;
-            if (((sInstance != null) && (sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)) && ((x >= ((num3 + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x)) && (y >= ((num4 / 2f) + (this.GetCameraOffsetY() - this.m_camLimitRightUp.y)))))
+            if (((sInstance != null) && (sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)) && ((x >= ((limitX + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x)) && (y >= ((limitY / 2f) + (this.GetCameraOffsetY() - this.m_camLimitRightUp.y)))))
             {
-                float num9 = -this.m_camLimitRightUp.y / this.m_camLimitRightUp.x;
-                float num10 = x - ((num3 + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x);
-                float num11 = (num4 / 2f) + this.GetCameraOffsetY();
-                y = Mathf.Clamp(y, (-num4 / 2f) + this.GetCameraOffsetY(), (num9 * num10) + num11);
-                x = Mathf.Clamp(x, (-num3 + this.m_CameraCenterPos) + this.GetCameraOffsetX(), (num3 + this.m_CameraCenterPos) + this.GetCameraOffsetX());
+                float slope = -this.m_camLimitRightUp.y / this.m_camLimitRightUp.x;
+                float cornerX = x - ((limitX + this.GetCameraOffsetX()) - this.m_camLimitRightUp.x);
+                float edgeY = (limitY / 2f) + this.GetCameraOffsetY();
+                y = Mathf.Clamp(y, (-limitY / 2f) + this.GetCameraOffsetY(), (slope * cornerX) + edgeY);
+                x = Mathf.Clamp(x, (-limitX + this.m_CameraCenterPos) + this.GetCameraOffsetX(), (limitX + this.m_CameraCenterPos) + this.GetCameraOffsetX());
             }
             newCameraPos = new Vector3(x, y, newCameraPos.z);
             this.m_GameCamera.transform.position = Vector3.Lerp(this.m_GameCamera.transform.position, newCameraPos, 0.5f);
         }
         else
         {
-            if (x > (num3 + this.m_CameraCenterPos))
+            if (x > (limitX + this.m_CameraCenterPos))
             {
-                x = num3 + this.m_CameraCenterPos;
+                x = limitX + this.m_CameraCenterPos;
             }
-            else if (x < (-num3 + this.m_CameraCenterPos))
+            else if (x < (-limitX + this.m_CameraCenterPos))
             {
-                x = -num3 + this.m_CameraCenterPos;
+                x = -limitX + this.m_CameraCenterPos;
             }
-            if (y > (num4 / 2f))
+            if (y > (limitY / 2f))
             {
-                y = num4 / 2f;
+                y = limitY / 2f;
             }
-            else if (y < (-num4 / 2f))
+            else if (y < (-limitY / 2f))
             {
-                y = -num4 / 2f;
+                y = -limitY / 2f;
             }
             PlayerController sInstance = PlayerController.sInstance;
             // On the second map, the bottom-left corner is cut along a diagonal sized by
             // m_camLimitLeftDown, raising the lowest y allowed near the left edge.
-            if (((sInstance != null) && (sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)) && ((x < (-num3 + this.m_camLimitLeftDown.x)) && (y < ((-num4 / 2f) + this.m_camLimitLeftDown.y))))
+            if (((sInstance != null) && (sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)) && ((x < (-limitX + this.m_camLimitLeftDown.x)) && (y < ((-limitY / 2f) + this.m_camLimitLeftDown.y))))
             {
-                float num12 = this.m_camLimitLeftDown.y / -this.m_camLimitLeftDown.x;
-                float num13 = x - (-num3 + this.m_camLimitLeftDown.x);
-                float num14 = -num4 / 2f;
-                y = Mathf.Clamp(y, (num12 * num13) + num14, num4 / 2f);
-                x = Mathf.Clamp(x, -num3 + this.m_CameraCenterPos, num3 + this.m_CameraCenterPos);
+                float slope = this.m_camLimitLeftDown.y / -this.m_camLimitLeftDown.x;
+                float cornerX = x - (-limitX + this.m_camLimitLeftDown.x);
+                float edgeY = -limitY / 2f;
+                y = Mathf.Clamp(y, (slope * cornerX) + edgeY, limitY / 2f);
+                x = Mathf.Clamp(x, -limitX + this.m_CameraCenterPos, limitX + this.m_CameraCenterPos);
             }
             newCameraPos = new Vector3(x, y, newCameraPos.z);
             this.m_GameCamera.transform.position = Vector3.Lerp(this.m_GameCamera.transform.position, newCameraPos, 0.5f);
