@@ -216,12 +216,12 @@ public class Sports16Stage : DecopartsManager
 	{
 		// Every entry point is reported at the stage origin; IsUsable also measures distance to
 		// the origin for every slot.
-		Vector3[] array = new Vector3[m_EntryPoints.Length];
-		for (int i = 0; i < array.Length; i++)
+		Vector3[] points = new Vector3[m_EntryPoints.Length];
+		for (int i = 0; i < points.Length; i++)
 		{
-			array[i] = Vector3.zero;
+			points[i] = Vector3.zero;
 		}
-		return array;
+		return points;
 	}
 
 	protected override void Awake()
@@ -267,23 +267,23 @@ public class Sports16Stage : DecopartsManager
 
 	public void SetReady(bool act, int index)
 	{
-		int num = 1 << index;
+		int bit = 1 << index;
 		if (act)
 		{
-			m_Ready |= num;
+			m_Ready |= bit;
 		}
 		else
 		{
 			// Clearing with false removes the used bit rather than the ready bit.
-			m_Used &= ~num;
+			m_Used &= ~bit;
 		}
 	}
 
 	public bool IsReady(int index)
 	{
-		int num = 1 << index;
+		int bit = 1 << index;
 		// This tests m_Used, so it means the slot is claimed, not that it is ready.
-		if ((num & m_Used) != 0)
+		if ((bit & m_Used) != 0)
 		{
 			return true;
 		}
@@ -315,18 +315,18 @@ public class Sports16Stage : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < m_EntryPoints.Length; i++)
 		{
-			int num = i;
-			Vector3 vector2 = RevisionTurn(Vector3.zero);
-			int num2 = 1 << num;
-			if ((num2 & m_Used) != 0)
+			int index = i;
+			Vector3 entryPoint = RevisionTurn(Vector3.zero);
+			int useFlag = 1 << index;
+			if ((useFlag & m_Used) != 0)
 			{
 				continue;
 			}
 			// Distance uses x and y only, so depth differences do not matter.
-			Vector2 v = new Vector2(vector2.x - vector.x, (vector2 - vector).y);
+			Vector2 v = new Vector2(entryPoint.x - charaPos.x, (entryPoint - charaPos).y);
 			float sqrMagnitude = v.sqrMagnitude;
 			if (sqrMagnitude > 1.3f)
 			{
@@ -339,13 +339,13 @@ public class Sports16Stage : DecopartsManager
 				SetLight(act: false);
 				ReqFireState(FIRE_STATE.STOP);
 			}
-			m_Used |= num2;
+			m_Used |= useFlag;
 			RoutineParam routineParam = new RoutineParam();
-			routineParam.index = num;
-			routineParam.useFlag = num2;
-			routineParam.entryPoint = TransformPoint(m_EntryPoints[num]);
-			routineParam.actionType = routeParam[num].type;
-			routineParam.routeParam = GetRouteParam(routeParam[num].type);
+			routineParam.index = index;
+			routineParam.useFlag = useFlag;
+			routineParam.entryPoint = TransformPoint(m_EntryPoints[index]);
+			routineParam.actionType = routeParam[index].type;
+			routineParam.routeParam = GetRouteParam(routeParam[index].type);
 			if (!m_CharaList.Contains(chara))
 			{
 				m_CharaList.Add(chara);
@@ -468,14 +468,14 @@ public class Sports16Stage : DecopartsManager
 
 	private void UpdateStairsAnime()
 	{
-		int num = UnityEngine.Random.Range(0, 100);
+		int roll = UnityEngine.Random.Range(0, 100);
 		// Range(0,100) yields 0..99: 0..33 gives Sing (34%), 34..66 HipDance (33%), 67..99
 		// FastTurn (33%).
-		if (num <= 33)
+		if (roll <= 33)
 		{
 			m_StairsAnime = CharaAnime.Sing;
 		}
-		else if (num <= 66)
+		else if (roll <= 66)
 		{
 			m_StairsAnime = CharaAnime.HipDance;
 		}
@@ -500,8 +500,8 @@ public class Sports16Stage : DecopartsManager
 
 	public void PlayFireworksRandome()
 	{
-		float num = UnityEngine.Random.Range(0, 100);
-		if (num < m_FireWorksDefine.RandomPercent)
+		float roll = UnityEngine.Random.Range(0, 100);
+		if (roll < m_FireWorksDefine.RandomPercent)
 		{
 			GenerateFireworks();
 		}
