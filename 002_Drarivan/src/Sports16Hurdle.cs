@@ -28,9 +28,9 @@ public class Sports16Hurdle : DecopartsManager
 
 	public override Vector3[] GetEntryPoints()
 	{
-		Vector3[] array = new Vector3[1];
-		array[0] = RevisionTurn(entryPoint[0]);
-		return array;
+		Vector3[] points = new Vector3[1];
+		points[0] = RevisionTurn(entryPoint[0]);
+		return points;
 	}
 
 	public override bool IsBusy()
@@ -70,17 +70,17 @@ public class Sports16Hurdle : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
+		Vector3 charaPos = RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
 		// Only entry point 0 is checked, but entryPoint must have at least two entries since index
 		// 1 is used as the end point.
 		for (int i = 0; i < 1; i++)
 		{
-			Vector3 vector2 = entryPoint[i];
+			Vector3 point = entryPoint[i];
 			// Squared distance limit 1.2, about 1.1 units of distance.
-			if (!((vector2 - vector).sqrMagnitude > 1.2f))
+			if (!((point - charaPos).sqrMagnitude > 1.2f))
 			{
 				RoutineParam routineParam = new RoutineParam();
-				routineParam.entryPoint = TransformPoint(vector2);
+				routineParam.entryPoint = TransformPoint(point);
 				routineParam.runningPath = null;
 				routineParam.jumpPoint = TransformPoint(entryPoint[0]);
 				routineParam.endPoint = TransformPoint(entryPoint[1]);
