@@ -115,8 +115,8 @@ public class Sports16HammerThrow : DecopartsManager
 	{
 		// Mask of all entry slots; with 3 entry points this is (1 << 3) - 1 = 7, so all busy means
 		// bits 0..2 are set.
-		int num = (1 << m_EntryPointList.Count) - 1;
-		return (m_UsedMask & num) == num;
+		int allMask = (1 << m_EntryPointList.Count) - 1;
+		return (m_UsedMask & allMask) == allMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -137,15 +137,15 @@ public class Sports16HammerThrow : DecopartsManager
 		}
 		// Offset of the character from the decoration, compared against turn-corrected entry
 		// points below.
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < m_EntryPointList.Count; i++)
 		{
 			if (IsBusyByEntryPoint(i))
 			{
 				continue;
 			}
-			Vector3 lhs = RevisionTurn(m_EntryPointList[i]);
-			if (!((lhs - a).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
+			Vector3 entryPoint = RevisionTurn(m_EntryPointList[i]);
+			if (!((entryPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR))
 			{
 				RoutineParam routineParam = new RoutineParam();
 				routineParam.index = i;
