@@ -100,14 +100,14 @@ public class ToyPiano : DecopartsManager
             return null;
         }
 
-        Vector3 vector = chara.transform.localPosition - this.transform.localPosition;
-        Vector3 vector2 = RevisionTurn(m_EntryPoint);
+        Vector3 charaPos = chara.transform.localPosition - this.transform.localPosition;
+        Vector3 entryPoint = RevisionTurn(m_EntryPoint);
 
         if (m_EnteringCount < m_MaxEnteringCount)
         {
             // Only a character standing within ENTRY_DISTANCE_LIMIT_SQR of the entry point is
             // accepted.
-            if ((vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+            if ((entryPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
             {
                 return null;
             }
@@ -115,7 +115,7 @@ public class ToyPiano : DecopartsManager
             ++m_EnteringCount;
 
             RoutineParam prm = new RoutineParam();
-            prm.entryPoint = vector2;
+            prm.entryPoint = entryPoint;
             prm.middlePoint = RevisionTurn(m_StandPlayPoint);
             prm.playPoint = RevisionTurn(m_SitPlayPoint);
             prm.exitPoint = RevisionTurn(m_ExitPoint);
