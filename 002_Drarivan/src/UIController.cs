@@ -122,8 +122,8 @@ public partial class UIController : MonoBehaviour
       if ((UnityEngine.Object) this.m_NamePlate == (UnityEngine.Object) null)
       {
         UnityEngine.Object original = Resources.Load("Prefabs/UINamePlate");
-        GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-        this.m_NamePlate = gameObject.GetComponent<UINamePlate>();
+        GameObject namePlateObject = UnityEngine.Object.Instantiate(original) as GameObject;
+        this.m_NamePlate = namePlateObject.GetComponent<UINamePlate>();
         this.m_NamePlate.transform.parent = GameController.sInstance.m_UI.transform;
         this.m_NamePlate.transform.localPosition = Vector3.zero;
         this.m_NamePlate.transform.localScale = Vector3.one;
@@ -227,7 +227,7 @@ public partial class UIController : MonoBehaviour
     UIController.sInstance = this;
     // This assumes an object named "UI" exists in the scene. If it does not, the parent comparison
     // below throws once the list is non-empty.
-    GameObject gameObject = GameObject.Find("UI");
+    GameObject uiRoot = GameObject.Find("UI");
     // This reparents every cached, surviving dialog under this scene's "UI" root. Dialogs nested
     // under "DialogInvite" stay where they are. The static list outlives scene loads, so dialogs
     // from an earlier scene are re-homed here.
@@ -238,8 +238,8 @@ public partial class UIController : MonoBehaviour
         GameObject current = enumerator.Current;
         if ((UnityEngine.Object) current.transform.parent != (UnityEngine.Object) null && current.transform.parent.name == "DialogInvite")
           continue;
-        if ((UnityEngine.Object) current.transform.parent != (UnityEngine.Object) gameObject.transform)
-          current.transform.parent = gameObject.transform;
+        if ((UnityEngine.Object) current.transform.parent != (UnityEngine.Object) uiRoot.transform)
+          current.transform.parent = uiRoot.transform;
       }
     }
   }
@@ -479,55 +479,55 @@ public partial class UIController : MonoBehaviour
   {
     if (farmItem)
     {
-      TextMeshHelper component1 = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
+      TextMeshHelper countText = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
       int itemCount = PlayerController.GetItemCount(itemKind);
-      component1.SetText(UIController.GetItemCountText(itemCount));
-      exSpriteBorder component2 = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
+      countText.SetText(UIController.GetItemCountText(itemCount));
+      exSpriteBorder counterFrame = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
       // Counts from 0 to 99 get a 70-wide counter, and larger counts get 90.
-      component2.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
+      counterFrame.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
     }
     else
     {
-      TextMeshHelper component1 = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter/Count").GetComponent<TextMeshHelper>();
+      TextMeshHelper countText = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter/Count").GetComponent<TextMeshHelper>();
       int itemCount = PlayerController.GetItemCount(itemKind);
-      component1.SetText(UIController.GetItemCountText(itemCount));
+      countText.SetText(UIController.GetItemCountText(itemCount));
     }
   }
 
   public static void SetHarvestItemCount(ItemList itemKind)
   {
-    TextMeshHelper component1 = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
+    TextMeshHelper countText = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
     int itemCount = PlayerController.GetItemCount(itemKind);
-    component1.SetText(UIController.GetItemCountText(itemCount));
-    exSpriteBorder component2 = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
-    component2.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
+    countText.SetText(UIController.GetItemCountText(itemCount));
+    exSpriteBorder counterFrame = UIController.sInstance.m_HarvestPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
+    counterFrame.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
   }
 
   public static void SetAnimalItemCount(ItemList itemKind)
   {
-    TextMeshHelper component1 = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter/Count").GetComponent<TextMeshHelper>();
+    TextMeshHelper countText = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter/Count").GetComponent<TextMeshHelper>();
     int itemCount = PlayerController.GetItemCount(itemKind);
-    component1.SetText(UIController.GetItemCountText(itemCount));
-    exSpriteBorder component2 = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter").GetComponent<exSpriteBorder>();
-    component2.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
+    countText.SetText(UIController.GetItemCountText(itemCount));
+    exSpriteBorder counterFrame = UIController.sInstance.m_AnimalPopUp.transform.FindChild("Dialog/Counter").GetComponent<exSpriteBorder>();
+    counterFrame.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
   }
 
   public static void SetFlowerBedItemCount(ItemList itemKind)
   {
-    TextMeshHelper component1 = UIController.sInstance.m_FlowerBedPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
+    TextMeshHelper countText = UIController.sInstance.m_FlowerBedPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
     int itemCount = PlayerController.GetItemCount(itemKind);
-    component1.SetText(UIController.GetItemCountText(itemCount));
-    exSpriteBorder component2 = UIController.sInstance.m_FlowerBedPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
-    component2.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
+    countText.SetText(UIController.GetItemCountText(itemCount));
+    exSpriteBorder counterFrame = UIController.sInstance.m_FlowerBedPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
+    counterFrame.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
   }
 
   public static void SetExplorerToolItemCount(ItemList itemKind)
   {
-    TextMeshHelper component1 = UIController.sInstance.m_ExplorerPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
+    TextMeshHelper countText = UIController.sInstance.m_ExplorerPopUp.transform.FindChild(itemKind.ToString() + "/Counter/Count").GetComponent<TextMeshHelper>();
     int itemCount = PlayerController.GetItemCount(itemKind);
-    component1.SetText(UIController.GetItemCountText(itemCount));
-    exSpriteBorder component2 = UIController.sInstance.m_ExplorerPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
-    component2.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
+    countText.SetText(UIController.GetItemCountText(itemCount));
+    exSpriteBorder counterFrame = UIController.sInstance.m_ExplorerPopUp.transform.FindChild(itemKind.ToString() + "/Counter").GetComponent<exSpriteBorder>();
+    counterFrame.width = (float) (itemCount <= 99 ? (itemCount <= 999 ? 70 : 100) : 90);
   }
 
   /// <summary>
@@ -641,13 +641,13 @@ public partial class UIController : MonoBehaviour
         {
           if (Singleton<DialogManager>.I.IsForefront((DialogBase) UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>()))
           {
-            ShopOrderDialog component2 = UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>();
-            component2.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
+            ShopOrderDialog shopOrderDialog = UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>();
+            shopOrderDialog.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
           }
           else if (Singleton<DialogManager>.I.IsForefront((DialogBase) UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>()))
           {
-            ShopOrderIsland2Dialog component2 = UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>();
-            component2.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
+            ShopOrderIsland2Dialog shopOrderIsland2Dialog = UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>();
+            shopOrderIsland2Dialog.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
           }
           else
             CruiseShipManager.sInstance.OnTap();
@@ -718,12 +718,12 @@ public partial class UIController : MonoBehaviour
       // This runs the open animation on the panel itself. The visibility of the dialog is left to
       // MoveFriendIslandDialog.OpenDialog. A null or non-bool param means no limit caution.
       case "DialogMoveFriendIsland":
-        MoveFriendIslandDialog component3 = panel.GetComponent<MoveFriendIslandDialog>();
+        MoveFriendIslandDialog moveFriendIslandDialog = panel.GetComponent<MoveFriendIslandDialog>();
         panel.PlayOpenAnimation("DummyOpenAnime", panel);
-        if ((UnityEngine.Object) component3 != (UnityEngine.Object) null)
+        if ((UnityEngine.Object) moveFriendIslandDialog != (UnityEngine.Object) null)
         {
           bool showLimitCaution = param != null && (bool) param;
-          component3.OpenDialog(UIController.sInstance, showLimitCaution);
+          moveFriendIslandDialog.OpenDialog(UIController.sInstance, showLimitCaution);
         }
         return;
       // These dialogs open even when another dialog is in front.
@@ -805,11 +805,11 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogShopOrder");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    ShopOrderDialog component = dialog.GetComponent<ShopOrderDialog>();
+    ShopOrderDialog shopOrderDialog = dialog.GetComponent<ShopOrderDialog>();
     // The selected cat is cleared before closing. The special item info is hidden afterwards.
-    component.m_SelectCatName = string.Empty;
+    shopOrderDialog.m_SelectCatName = string.Empty;
     UIController.CloseDialog("DialogShopOrder", (Action) null);
-    component.m_SpecialItemInfo.SetActive(false);
+    shopOrderDialog.m_SpecialItemInfo.SetActive(false);
   }
 
   public void CloseShopOrderIsland2DialogNonAnimation()
@@ -817,19 +817,19 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogShopOrderIsland2");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    ShopOrderIsland2Dialog component = dialog.GetComponent<ShopOrderIsland2Dialog>();
-    component.m_SelectCatName = string.Empty;
+    ShopOrderIsland2Dialog shopOrderIsland2Dialog = dialog.GetComponent<ShopOrderIsland2Dialog>();
+    shopOrderIsland2Dialog.m_SelectCatName = string.Empty;
     UIController.CloseDialog("DialogShopOrderIsland2", (Action) null);
-    component.m_SpecialItemInfo.SetActive(false);
+    shopOrderIsland2Dialog.m_SpecialItemInfo.SetActive(false);
   }
 
   public static bool IsDialogOpened(string name)
   {
     // A dialog that was never loaded counts as closed.
-    GameObject gameObject = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => ((UnityEngine.Object) obj).name == name));
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    GameObject dialogObject = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => ((UnityEngine.Object) obj).name == name));
+    if ((UnityEngine.Object) dialogObject == (UnityEngine.Object) null)
       return false;
-    return gameObject.activeSelf;
+    return dialogObject.activeSelf;
   }
 
   public static void OpenMissionLevelUpDialog(int level, string text)
@@ -837,10 +837,10 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogMissionLevelUp");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    MissionLevelUpDialog component = dialog.GetComponent<MissionLevelUpDialog>();
-    component.SetUI(level, text);
+    MissionLevelUpDialog levelUpDialog = dialog.GetComponent<MissionLevelUpDialog>();
+    levelUpDialog.SetUI(level, text);
     dialog.gameObject.SetActive(true);
-    component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
+    levelUpDialog.PlayOpenAnimation("OpenDialog", (DialogBase) levelUpDialog);
   }
 
   public static void OpenMissionAcceptDialog(MissionAcceptDialog.AcceptType type, MissionModel mission, Action afterFunc = null)
@@ -848,10 +848,10 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogMissionAccept");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    MissionAcceptDialog component = dialog.GetComponent<MissionAcceptDialog>();
-    component.SetUp(type, mission, afterFunc);
+    MissionAcceptDialog acceptDialog = dialog.GetComponent<MissionAcceptDialog>();
+    acceptDialog.SetUp(type, mission, afterFunc);
     dialog.gameObject.SetActive(true);
-    component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
+    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
   }
 
   public static void OpenFishingAchieveAcceptDialog(FishingAchieveAcceptDialog.AcceptType type, Action afterFunc = null)
@@ -859,10 +859,10 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogFishingAchieveAccept");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    FishingAchieveAcceptDialog component = dialog.GetComponent<FishingAchieveAcceptDialog>();
-    component.SetUp(type, afterFunc);
+    FishingAchieveAcceptDialog acceptDialog = dialog.GetComponent<FishingAchieveAcceptDialog>();
+    acceptDialog.SetUp(type, afterFunc);
     dialog.gameObject.SetActive(true);
-    component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
+    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
   }
 
   public static void OpenCustomerBookAchieveAcceptDialog(CustomerBookAchieveAcceptDialog.Type type, Action onFinish = null)
@@ -870,10 +870,10 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogCustomerBookAchieveAccept");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    CustomerBookAchieveAcceptDialog component = dialog.GetComponent<CustomerBookAchieveAcceptDialog>();
-    component.SetUp(type, onFinish);
+    CustomerBookAchieveAcceptDialog acceptDialog = dialog.GetComponent<CustomerBookAchieveAcceptDialog>();
+    acceptDialog.SetUp(type, onFinish);
     dialog.gameObject.SetActive(true);
-    component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
+    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
   }
 
   public static void OpenRockStarItemDialog(RockManager rockStar)
@@ -1043,9 +1043,9 @@ public partial class UIController : MonoBehaviour
       return;
     // Island-1 cats redraw their special present before the order opens. The selected cat is
     // recorded after the open call.
-    OrderIsland1CatManager component = cat.GetComponent<OrderIsland1CatManager>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.SetSpecialPresentItemReLot();
+    OrderIsland1CatManager catManager = cat.GetComponent<OrderIsland1CatManager>();
+    if ((UnityEngine.Object) catManager != (UnityEngine.Object) null)
+      catManager.SetSpecialPresentItemReLot();
     ShopLineManager.sInstance.SelectOrder(cat.m_OrderId);
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<ShopOrderDialog>().SetOrder(cat);
@@ -1202,8 +1202,8 @@ public partial class UIController : MonoBehaviour
   {
     // If more cats can be bought than the player owns, the caution points to the shop. Otherwise
     // it asks the player to wait.
-    int num2 = new ShopData().GetBuyableNyankoCount();
-    if (num2 > PlayerController.GetTotalCatCount())
+    int buyableCount = new ShopData().GetBuyableNyankoCount();
+    if (buyableCount > PlayerController.GetTotalCatCount())
       UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_CATS_BUY, (Dictionary<string, int>) null, (Action) null, (Func<GameObject>) null);
     else
       UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_CATS_WAIT, (Dictionary<string, int>) null, (Action) null, (Func<GameObject>) null);
@@ -1470,10 +1470,10 @@ public partial class UIController : MonoBehaviour
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
     dialog.gameObject.SetActive(true);
-    OkDialog component = dialog.GetComponent<OkDialog>();
-    component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
-    component.SetMessage(message, autoLineFeed);
-    component.SetAction(act, blocking);
+    OkDialog okDialog = dialog.GetComponent<OkDialog>();
+    okDialog.PlayOpenAnimation("OpenDialog", (DialogBase) okDialog);
+    okDialog.SetMessage(message, autoLineFeed);
+    okDialog.SetAction(act, blocking);
     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
   }
 
@@ -1512,26 +1512,26 @@ public partial class UIController : MonoBehaviour
 
   public static void OpenConfirmDialog(string message, Action success, Action fail, bool useYes = true, bool useNo = true, bool useClose = true, bool blocking = false)
   {
-    System.Action a = new System.Action(() =>
+    System.Action openConfirm = new System.Action(() =>
     {
       string name = "DialogConfirm";
       GameObject dialog = UIController._GetDialog(name);
       if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
         return;
       dialog.gameObject.SetActive(true);
-      DialogConfirm component = dialog.GetComponent(name) as DialogConfirm;
-      component.PlayOpenAnimation("OpenDialog", (DialogBase) component);
-      component.Initialize(useClose, useYes, useNo);
-      component.SetMessage(message);
-      component.SetAction(success, fail, blocking);
+      DialogConfirm confirmDialog = dialog.GetComponent(name) as DialogConfirm;
+      confirmDialog.PlayOpenAnimation("OpenDialog", (DialogBase) confirmDialog);
+      confirmDialog.Initialize(useClose, useYes, useNo);
+      confirmDialog.SetMessage(message);
+      confirmDialog.SetAction(success, fail, blocking);
       EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
     });
     // With a controller present, the open goes through a coroutine. Even so, the action runs on
     // the coroutine's first step, which happens inside StartCoroutine.
     if ((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null)
-      UIController.sInstance.StartCoroutine(UIController._OpenConfirmDialog(a));
+      UIController.sInstance.StartCoroutine(UIController._OpenConfirmDialog(openConfirm));
     else
-      a();
+      openConfirm();
   }
 
   private static IEnumerator _OpenConfirmDialog(System.Action act)
@@ -1601,11 +1601,11 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    YesNoDialog component = dialog.GetComponent<YesNoDialog>();
-    component.SetButtonText(yes, no);
+    YesNoDialog yesNoDialog = dialog.GetComponent<YesNoDialog>();
+    yesNoDialog.SetButtonText(yes, no);
     // Underscores in the message become line breaks.
-    component.SetMessage(message.Replace("_", Environment.NewLine));
-    component.SetAction(actYes, actNo);
+    yesNoDialog.SetMessage(message.Replace("_", Environment.NewLine));
+    yesNoDialog.SetAction(actYes, actNo);
     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
   }
 
@@ -1966,13 +1966,13 @@ public partial class UIController : MonoBehaviour
   {
     // Each call creates a new sailor dialog under the UI root. It is not taken from the cached
     // dialog list and is not added to it.
-    GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(UIController.sInstance.m_SailorSpeechYesNo);
-    gameObject.transform.parent = GameController.sInstance.m_UI.transform;
-    gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, 100f);
-    SailorYesNoDialog component = gameObject.GetComponent<SailorYesNoDialog>();
-    component.SetMessage(message, yes, no);
-    component.SetAction(actionYes, actionNo);
-    gameObject.GetComponent<DialogBase>().PlayOpenAnimation((string) null, component.GetComponent<DialogBase>());
+    GameObject sailorDialogObject = UnityEngine.Object.Instantiate<GameObject>(UIController.sInstance.m_SailorSpeechYesNo);
+    sailorDialogObject.transform.parent = GameController.sInstance.m_UI.transform;
+    sailorDialogObject.transform.localPosition = new Vector3(0.0f, 0.0f, 100f);
+    SailorYesNoDialog sailorDialog = sailorDialogObject.GetComponent<SailorYesNoDialog>();
+    sailorDialog.SetMessage(message, yes, no);
+    sailorDialog.SetAction(actionYes, actionNo);
+    sailorDialogObject.GetComponent<DialogBase>().PlayOpenAnimation((string) null, sailorDialog.GetComponent<DialogBase>());
   }
 
   public static void OpenScreenShotDialog(Texture2D texture)
@@ -2030,9 +2030,9 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogFacilityDecoHint");
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
-    FacilityDecoHintDialog component = dialog.GetComponent<FacilityDecoHintDialog>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.SetHelp(item);
+    FacilityDecoHintDialog hintDialog = dialog.GetComponent<FacilityDecoHintDialog>();
+    if ((UnityEngine.Object) hintDialog != (UnityEngine.Object) null)
+      hintDialog.SetHelp(item);
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
   }
@@ -2118,21 +2118,21 @@ public partial class UIController : MonoBehaviour
 
   public static void HarvestPopUpOpen(Vector3 position)
   {
-    GameObject gameObject = UIController.sInstance.m_HarvestPopUp;
-    gameObject.SetActive(true);
-    HarvestPopUpHelper component = gameObject.GetComponent<HarvestPopUpHelper>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.SetUI();
+    GameObject popUp = UIController.sInstance.m_HarvestPopUp;
+    popUp.SetActive(true);
+    HarvestPopUpHelper helper = popUp.GetComponent<HarvestPopUpHelper>();
+    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+      helper.SetUI();
     // Only children whose names resolve to items get their counters refreshed.
-    foreach (Transform transform in gameObject.transform)
+    foreach (Transform child in popUp.transform)
     {
       ItemListParam.InnerClass outItem;
-      if (GameController.TryGetItemByName(transform.name, out outItem))
+      if (GameController.TryGetItemByName(child.name, out outItem))
         UIController.SetHarvestItemCount(outItem.ObjectName);
     }
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
     TutorialController.OnPopUpOpen(Tutorial.PopupType.HARVEST, (string) null);
   }
 
@@ -2144,20 +2144,20 @@ public partial class UIController : MonoBehaviour
 
   public static void FlowerBedPopUpOpen(Vector3 position)
   {
-    GameObject gameObject = UIController.sInstance.m_FlowerBedPopUp;
-    gameObject.SetActive(true);
-    FlowerBedPopUpHelper component = gameObject.GetComponent<FlowerBedPopUpHelper>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.SetUI();
-    foreach (Transform transform in gameObject.transform)
+    GameObject popUp = UIController.sInstance.m_FlowerBedPopUp;
+    popUp.SetActive(true);
+    FlowerBedPopUpHelper helper = popUp.GetComponent<FlowerBedPopUpHelper>();
+    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+      helper.SetUI();
+    foreach (Transform child in popUp.transform)
     {
       ItemListParam.InnerClass outItem;
-      if (GameController.TryGetItemByName(transform.name, out outItem))
+      if (GameController.TryGetItemByName(child.name, out outItem))
         UIController.SetFlowerBedItemCount(outItem.ObjectName);
     }
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
   }
 
   public static void FlowerBedPopUpClose()
@@ -2167,20 +2167,20 @@ public partial class UIController : MonoBehaviour
 
   public static void ExplorerPopUpOpen(Vector3 position)
   {
-    GameObject gameObject = UIController.sInstance.m_ExplorerPopUp;
-    gameObject.SetActive(true);
-    ExplorerPopUpHelper component = gameObject.GetComponent<ExplorerPopUpHelper>();
-    if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-      component.SetUI();
-    foreach (Transform transform in gameObject.transform)
+    GameObject popUp = UIController.sInstance.m_ExplorerPopUp;
+    popUp.SetActive(true);
+    ExplorerPopUpHelper helper = popUp.GetComponent<ExplorerPopUpHelper>();
+    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+      helper.SetUI();
+    foreach (Transform child in popUp.transform)
     {
       ItemListParam.InnerClass outItem;
-      if (GameController.TryGetItemByName(transform.name, out outItem))
+      if (GameController.TryGetItemByName(child.name, out outItem))
         UIController.SetExplorerToolItemCount(outItem.ObjectName);
     }
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
   }
 
   public static void ExplorerPopUpClose()
@@ -2190,10 +2190,10 @@ public partial class UIController : MonoBehaviour
 
   public static void FisheryPopUpOpen()
   {
-    FisheryBoatDialog component = UIController.sInstance.m_FisheryPopUp.GetComponent<FisheryBoatDialog>();
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+    FisheryBoatDialog boatDialog = UIController.sInstance.m_FisheryPopUp.GetComponent<FisheryBoatDialog>();
+    if (!((UnityEngine.Object) boatDialog != (UnityEngine.Object) null))
       return;
-    component.SetDialog(true);
+    boatDialog.SetDialog(true);
   }
 
   public static void FisheryPopUpClose()
@@ -2203,10 +2203,10 @@ public partial class UIController : MonoBehaviour
 
   public static void FisheryResultDialogOpen()
   {
-    FisheryResultDialog component = UIController.sInstance.m_FisheryResultPopUp.GetComponent<FisheryResultDialog>();
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+    FisheryResultDialog resultDialog = UIController.sInstance.m_FisheryResultPopUp.GetComponent<FisheryResultDialog>();
+    if (!((UnityEngine.Object) resultDialog != (UnityEngine.Object) null))
       return;
-    component.SetDialog(true);
+    resultDialog.SetDialog(true);
   }
 
   public static void FisheryResultDialogClose()
@@ -2216,18 +2216,18 @@ public partial class UIController : MonoBehaviour
 
   public static void AnimalPopUpOpen(Vector3 position, bool harvest, int domesticId, GameObject hitObj)
   {
-    GameObject gameObject = UIController.sInstance.m_AnimalPopUp;
-    gameObject.SetActive(true);
-    foreach (Transform transform in gameObject.transform)
-      transform.gameObject.SetActive(true);
-    Transform transform1 = gameObject.transform.FindChild("Dialog");
-    Transform transform2 = gameObject.transform.FindChild("Dialog/Counter/Count");
-    if ((UnityEngine.Object) transform1 != (UnityEngine.Object) null && (UnityEngine.Object) transform2 != (UnityEngine.Object) null)
+    GameObject popUp = UIController.sInstance.m_AnimalPopUp;
+    popUp.SetActive(true);
+    foreach (Transform child in popUp.transform)
+      child.gameObject.SetActive(true);
+    Transform dialogTransform = popUp.transform.FindChild("Dialog");
+    Transform countTransform = popUp.transform.FindChild("Dialog/Counter/Count");
+    if ((UnityEngine.Object) dialogTransform != (UnityEngine.Object) null && (UnityEngine.Object) countTransform != (UnityEngine.Object) null)
     {
-      exSprite component1 = transform1.GetComponent<exSprite>();
-      TextMeshHelper component2 = transform2.GetComponent<TextMeshHelper>();
-      AnimalPopUp component3 = gameObject.GetComponent<AnimalPopUp>();
-      if ((UnityEngine.Object) component1 != (UnityEngine.Object) null && (UnityEngine.Object) component2 != (UnityEngine.Object) null)
+      exSprite dialogSprite = dialogTransform.GetComponent<exSprite>();
+      TextMeshHelper countText = countTransform.GetComponent<TextMeshHelper>();
+      AnimalPopUp animalPopUp = popUp.GetComponent<AnimalPopUp>();
+      if ((UnityEngine.Object) dialogSprite != (UnityEngine.Object) null && (UnityEngine.Object) countText != (UnityEngine.Object) null)
       {
         ItemList itemList = ItemList.NONE;
         string name = hitObj.name;
@@ -2239,53 +2239,53 @@ public partial class UIController : MonoBehaviour
           case "CHICKEN":
           case "CHICKENCOOP":
             if (hitObj.name == "CHICKEN")
-              component3.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
             else if (hitObj.name == "CHICKENCOOP")
-              component3.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
             itemList = ItemList.WHEAT;
             break;
           case "BEE":
           case "APIARY":
             if (hitObj.name == "BEE")
-              component3.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
             else if (hitObj.name == "APIARY")
-              component3.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
             itemList = ItemList.ASTRAGALUS;
             break;
           case "COW":
           case "COWPASTURE":
             if (hitObj.name == "COW")
-              component3.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
             else if (hitObj.name == "COWPASTURE")
-              component3.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
             itemList = ItemList.CORN;
             break;
           case "PIG":
           case "PIGPEN":
             if (hitObj.name == "PIG")
-              component3.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.parent.parent.GetComponent<DomesticAnimalManager>();
             else if (hitObj.name == "PIGPEN")
-              component3.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
+              animalPopUp.m_DomesticAnimalManager = hitObj.transform.GetComponent<DomesticAnimalManager>();
             itemList = ItemList.CARROT;
             break;
         }
         if (itemList != ItemList.NONE)
         {
-          component2.SetText(PlayerController.GetItemCount(itemList).ToString());
+          countText.SetText(PlayerController.GetItemCount(itemList).ToString());
           UIController.SetAnimalItemCount(itemList);
-          SpriteUtility.SetItemSprite(component1, itemList, ItemMaterialType.Default);
-          component1.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
+          SpriteUtility.SetItemSprite(dialogSprite, itemList, ItemMaterialType.Default);
+          dialogSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
         }
       }
     }
     // The animal popup's dialog part is reset to its home position and scale each time, because
     // earlier taps may have moved or scaled it. This assumes "Dialog" exists, since the null check
     // above does not guard these lines.
-    transform1.localPosition = new Vector3(-110f, 110f, -1f);
-    transform1.localScale = Vector3.one;
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    dialogTransform.localPosition = new Vector3(-110f, 110f, -1f);
+    dialogTransform.localScale = Vector3.one;
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
     // The harvest flag is read later by MoveCamera to decide whether the basket shows.
     UIController.sInstance.m_HarvestFlag = harvest;
     TutorialController.OnPopUpOpen(Tutorial.PopupType.ANIMAL, hitObj.name);
