@@ -639,12 +639,12 @@ public partial class UIController : MonoBehaviour
         // dialog is closed first, and the tap happens in its close callback.
         if (PlayerController.sInstance.IsSecondMap() && CustomerManager.sInstance.m_IsSecondOrderLineUnlocked && Singleton<WelComeManager>.I.CheckNewCustomer())
         {
-          if (Singleton<DialogManager>.I.IsForefront((DialogBase) UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>()))
+          if (Singleton<DialogManager>.I.IsForefront(UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>()))
           {
             ShopOrderDialog shopOrderDialog = UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>();
             shopOrderDialog.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
           }
-          else if (Singleton<DialogManager>.I.IsForefront((DialogBase) UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>()))
+          else if (Singleton<DialogManager>.I.IsForefront(UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>()))
           {
             ShopOrderIsland2Dialog shopOrderIsland2Dialog = UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>();
             shopOrderIsland2Dialog.CloseDialog((Action) (() => CruiseShipManager.sInstance.OnTap()));
@@ -840,7 +840,7 @@ public partial class UIController : MonoBehaviour
     MissionLevelUpDialog levelUpDialog = dialog.GetComponent<MissionLevelUpDialog>();
     levelUpDialog.SetUI(level, text);
     dialog.gameObject.SetActive(true);
-    levelUpDialog.PlayOpenAnimation("OpenDialog", (DialogBase) levelUpDialog);
+    levelUpDialog.PlayOpenAnimation("OpenDialog", levelUpDialog);
   }
 
   public static void OpenMissionAcceptDialog(MissionAcceptDialog.AcceptType type, MissionModel mission, Action afterFunc = null)
@@ -851,7 +851,7 @@ public partial class UIController : MonoBehaviour
     MissionAcceptDialog acceptDialog = dialog.GetComponent<MissionAcceptDialog>();
     acceptDialog.SetUp(type, mission, afterFunc);
     dialog.gameObject.SetActive(true);
-    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
+    acceptDialog.PlayOpenAnimation("OpenDialog", acceptDialog);
   }
 
   public static void OpenFishingAchieveAcceptDialog(FishingAchieveAcceptDialog.AcceptType type, Action afterFunc = null)
@@ -862,7 +862,7 @@ public partial class UIController : MonoBehaviour
     FishingAchieveAcceptDialog acceptDialog = dialog.GetComponent<FishingAchieveAcceptDialog>();
     acceptDialog.SetUp(type, afterFunc);
     dialog.gameObject.SetActive(true);
-    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
+    acceptDialog.PlayOpenAnimation("OpenDialog", acceptDialog);
   }
 
   public static void OpenCustomerBookAchieveAcceptDialog(CustomerBookAchieveAcceptDialog.Type type, Action onFinish = null)
@@ -873,7 +873,7 @@ public partial class UIController : MonoBehaviour
     CustomerBookAchieveAcceptDialog acceptDialog = dialog.GetComponent<CustomerBookAchieveAcceptDialog>();
     acceptDialog.SetUp(type, onFinish);
     dialog.gameObject.SetActive(true);
-    acceptDialog.PlayOpenAnimation("OpenDialog", (DialogBase) acceptDialog);
+    acceptDialog.PlayOpenAnimation("OpenDialog", acceptDialog);
   }
 
   public static void OpenRockStarItemDialog(RockManager rockStar)
@@ -1471,7 +1471,7 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     OkDialog okDialog = dialog.GetComponent<OkDialog>();
-    okDialog.PlayOpenAnimation("OpenDialog", (DialogBase) okDialog);
+    okDialog.PlayOpenAnimation("OpenDialog", okDialog);
     okDialog.SetMessage(message, autoLineFeed);
     okDialog.SetAction(act, blocking);
     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
@@ -1503,7 +1503,7 @@ public partial class UIController : MonoBehaviour
     {
       panel.gameObject.SetActive(true);
       OkDialog dialog = panel.GetComponent<OkDialog>();
-      dialog.PlayOpenAnimation("OpenDialog", (DialogBase) dialog);
+      dialog.PlayOpenAnimation("OpenDialog", dialog);
       dialog.SetMessage(message, autoLineFeed);
       dialog.SetAction(act, blocking);
       EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.NotEnough, -1);
@@ -1520,7 +1520,7 @@ public partial class UIController : MonoBehaviour
         return;
       dialog.gameObject.SetActive(true);
       DialogConfirm confirmDialog = dialog.GetComponent(name) as DialogConfirm;
-      confirmDialog.PlayOpenAnimation("OpenDialog", (DialogBase) confirmDialog);
+      confirmDialog.PlayOpenAnimation("OpenDialog", confirmDialog);
       confirmDialog.Initialize(useClose, useYes, useNo);
       confirmDialog.SetMessage(message);
       confirmDialog.SetAction(success, fail, blocking);
