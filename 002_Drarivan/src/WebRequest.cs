@@ -81,12 +81,12 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	public bool IsNetwork(string type)
 	{
-		bool flag = Application.internetReachability != NetworkReachability.NotReachable;
-		if (!flag)
+		bool reachable = Application.internetReachability != NetworkReachability.NotReachable;
+		if (!reachable)
 		{
 			StartCoroutine(SetErrorDialog(type));
 		}
-		return flag;
+		return reachable;
 	}
 
 	/// <summary>
@@ -1050,14 +1050,14 @@ public class WebRequest : MonoBehaviour
 			return;
 		}
 		m_VisibleConnectingPanel = true;
-		string text = string.Empty;
+		string acceptedIds = string.Empty;
 		foreach (long presentId in PlayerController.GetPresentIds())
 		{
-			text = text + presentId + ",";
+			acceptedIds = acceptedIds + presentId + ",";
 		}
 		// Removes only the trailing separator left by the loop.
-		text = text.TrimEnd(',');
-		Singleton<HTTPRequest2>.I.RequestAPI("/present/list", HTTP.MakePostParams2("acceptedIds", text), delegate(PresentListModel result)
+		acceptedIds = acceptedIds.TrimEnd(',');
+		Singleton<HTTPRequest2>.I.RequestAPI("/present/list", HTTP.MakePostParams2("acceptedIds", acceptedIds), delegate(PresentListModel result)
 		{
 			ErrorCode errorCode = result.GetErrorCode();
 			if (errorCode == ErrorCode.NON_ERROR)
@@ -1712,7 +1712,7 @@ public class WebRequest : MonoBehaviour
 	{
 		Singleton<HTTPRequest2>.I.RequestAPI("/friendisland/getisland", HTTP.MakePostParams2("id", userId), delegate(FriendIslandGetIslandModel result)
 		{
-			bool flag = false;
+			bool restored = false;
 			if (result.GetErrorCode() == ErrorCode.NON_ERROR)
 			{
 				try
@@ -1726,13 +1726,13 @@ public class WebRequest : MonoBehaviour
 					PlayerPrefs.SetString("savedata_backup", result.saveData);
 					PrefsAccessor.SetFirstActive(true);
 					PlayerPrefs.Save();
-					flag = true;
+					restored = true;
 				}
 				catch (Exception)
 				{
 				}
 			}
-			if (flag)
+			if (restored)
 			{
 				if (onSuccess != null)
 				{
@@ -1796,8 +1796,8 @@ public class WebRequest : MonoBehaviour
 	{
 		// The server expects ranks starting at 1, so the enum value is shifted up. For example,
 		// rank value 0 is sent as 1.
-		int num = (int)(rank + 1);
-		Singleton<HTTPRequest2>.I.RequestAPI("/customer/getachieve", HTTP.MakePostParams2("customerId", ((int)customerId).ToString(), "rank", num.ToString()), delegate(CustomerAchievementModel result)
+		int serverRank = (int)(rank + 1);
+		Singleton<HTTPRequest2>.I.RequestAPI("/customer/getachieve", HTTP.MakePostParams2("customerId", ((int)customerId).ToString(), "rank", serverRank.ToString()), delegate(CustomerAchievementModel result)
 		{
 			ErrorCode errorCode = result.GetErrorCode();
 			if (errorCode == ErrorCode.NON_ERROR)
@@ -2313,12 +2313,12 @@ public class WebRequest : MonoBehaviour
 	{
 		if (TutorialController.IsTutorialEnd("SearchSeed"))
 		{
-			List<Pair<ItemList, int>> list = new List<Pair<ItemList, int>>();
+			List<Pair<ItemList, int>> seedCounts = new List<Pair<ItemList, int>>();
 			foreach (ItemList flowerSeed in FlowerBedSettingsUtil.I.FlowerSeedList)
 			{
-				list.Add(new Pair<ItemList, int>(flowerSeed, PlayerController.GetItemCount(flowerSeed)));
+				seedCounts.Add(new Pair<ItemList, int>(flowerSeed, PlayerController.GetItemCount(flowerSeed)));
 			}
-			sInstance.SendSeedCountsActionLog(list);
+			sInstance.SendSeedCountsActionLog(seedCounts);
 		}
 	}
 
@@ -2657,20 +2657,20 @@ public class WebRequest : MonoBehaviour
 	{
 		// Keys are copied out so the dictionary can be read by index. Here pairs use the enum
 		// name, not the numeric id used by the other logs. Entries come in dictionary order.
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string getItemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count(); i++)
 		{
-			text = text + "(" + array[i] + "," + getItems[array[i]] + ")";
-			if (i != array.Count() - 1)
+			getItemsText = getItemsText + "(" + itemKeys[i] + "," + getItems[itemKeys[i]] + ")";
+			if (i != itemKeys.Count() - 1)
 			{
-				text += ",";
+				getItemsText += ",";
 			}
 		}
 		// This sets no connecting-panel state before sending. The callbacks still restore it to
 		// true.
-		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playexploring", HTTP.MakePostParams2("getItems", text, "useTool", useItem.ToString(), "toolAmount", amount.ToString(), "rubyCount", rubyCount.ToString()), delegate
+		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playexploring", HTTP.MakePostParams2("getItems", getItemsText, "useTool", useItem.ToString(), "toolAmount", amount.ToString(), "rubyCount", rubyCount.ToString()), delegate
 		{
 			m_VisibleConnectingPanel = true;
 		}, delegate
@@ -2681,18 +2681,18 @@ public class WebRequest : MonoBehaviour
 
 	public void sendExplorerPointEventActionLog(Dictionary<ItemList, int> getItems, int point)
 	{
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string getItemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count(); i++)
 		{
-			text = text + "(" + array[i] + "," + getItems[array[i]] + ")";
-			if (i != array.Count() - 1)
+			getItemsText = getItemsText + "(" + itemKeys[i] + "," + getItems[itemKeys[i]] + ")";
+			if (i != itemKeys.Count() - 1)
 			{
-				text += ",";
+				getItemsText += ",";
 			}
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/explorerpointevent", HTTP.MakePostParams2("point", point.ToString(), "getItems", text), delegate
+		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/explorerpointevent", HTTP.MakePostParams2("point", point.ToString(), "getItems", getItemsText), delegate
 		{
 			m_VisibleConnectingPanel = true;
 		}, delegate
@@ -2703,18 +2703,18 @@ public class WebRequest : MonoBehaviour
 
 	public void sendFisheryActionLog(int fishingLevel, ItemList useBoat, ItemList useRoute, Dictionary<ItemList, int> getItems)
 	{
-		ItemList[] array = new ItemList[getItems.Keys.Count];
-		getItems.Keys.CopyTo(array, 0);
-		string text = string.Empty;
-		for (int i = 0; i < array.Count(); i++)
+		ItemList[] itemKeys = new ItemList[getItems.Keys.Count];
+		getItems.Keys.CopyTo(itemKeys, 0);
+		string getItemsText = string.Empty;
+		for (int i = 0; i < itemKeys.Count(); i++)
 		{
-			text = text + "(" + array[i] + "," + getItems[array[i]] + ")";
-			if (i != array.Count() - 1)
+			getItemsText = getItemsText + "(" + itemKeys[i] + "," + getItems[itemKeys[i]] + ")";
+			if (i != itemKeys.Count() - 1)
 			{
-				text += ",";
+				getItemsText += ",";
 			}
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playfishery", HTTP.MakePostParams2("fishingLevel", fishingLevel.ToString(), "useBoat", useBoat.ToString(), "useRoute", useRoute.ToString(), "getItems", text), delegate
+		Singleton<HTTPRequest2>.I.RequestAPI<LogModel>("/actionlog/playfishery", HTTP.MakePostParams2("fishingLevel", fishingLevel.ToString(), "useBoat", useBoat.ToString(), "useRoute", useRoute.ToString(), "getItems", getItemsText), delegate
 		{
 			m_VisibleConnectingPanel = true;
 		}, delegate
