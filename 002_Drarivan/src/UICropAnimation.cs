@@ -107,28 +107,28 @@ public class UICropAnimation : MonoBehaviour
 		}
 		else
 		{
-			float num = 0f;
+			float side = 0f;
 			Vector3 position = base.transform.parent.position;
 			if (position.x < base.transform.position.x)
 			{
-				num = 1f;
+				side = 1f;
 			}
 			else
 			{
-				num = -1f;
+				side = -1f;
 			}
 			if (item == ItemList.PANDACOIN)
 			{
-				m_UICropGoalPos = new Vector3(num, UnityEngine.Random.Range(-0.1f, 0.1f), 0f);
+				m_UICropGoalPos = new Vector3(side, UnityEngine.Random.Range(-0.1f, 0.1f), 0f);
 			}
 			else if (ItemUtility.IsEventItem(item))
 			{
 				// Event items spread vertically over -1..1, ten times wider than coins and crops.
-				m_UICropGoalPos = new Vector3(num, UnityEngine.Random.Range(-1f, 1f), 0f);
+				m_UICropGoalPos = new Vector3(side, UnityEngine.Random.Range(-1f, 1f), 0f);
 			}
 			else
 			{
-				m_UICropGoalPos = new Vector3(num, UnityEngine.Random.Range(-0.1f, 0.1f), 0f);
+				m_UICropGoalPos = new Vector3(side, UnityEngine.Random.Range(-0.1f, 0.1f), 0f);
 			}
 		}
 		if (m_Spark1 != null)
@@ -189,15 +189,15 @@ public class UICropAnimation : MonoBehaviour
 
 	private void StartStrageIconShake(Transform t)
 	{
-		Animation component = t.GetComponent<Animation>();
-		if (component != null)
+		Animation iconAnimation = t.GetComponent<Animation>();
+		if (iconAnimation != null)
 		{
-			string text = "StrageIconShake";
-			AnimationState animationState = component[text];
+			string clipName = "StrageIconShake";
+			AnimationState animationState = iconAnimation[clipName];
 			// Objects without a "StrageIconShake" clip are skipped rather than played.
 			if (animationState != null)
 			{
-				component.Play(text);
+				iconAnimation.Play(clipName);
 			}
 		}
 	}
