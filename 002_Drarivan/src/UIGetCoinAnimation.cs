@@ -56,13 +56,13 @@ public class UIGetCoinAnimation : MonoBehaviour
 			m_DisableFlag = true;
 			GetComponent<exSprite>().color = Color.clear;
 			ItemListParam itemList = GameController.sInstance.m_ItemList;
-			Transform transform = UIController.sInstance.m_CoinIcon.transform;
+			Transform coinIcon = UIController.sInstance.m_CoinIcon.transform;
 			UIController.sInstance.m_CoinIcon.Play("CoinShake");
 			// The counter must be a sibling named "AddMoneyCounter" of the coin icon; it is
 			// activated before the shake starts so it can run.
-			GameObject gameObject = transform.parent.FindChild("AddMoneyCounter").gameObject;
-			gameObject.SetActive(true);
-			gameObject.GetComponent<ShakeFontAnimation>().StartShakeAnimation(m_AddMoneyCount);
+			GameObject addMoneyCounter = coinIcon.parent.FindChild("AddMoneyCounter").gameObject;
+			addMoneyCounter.SetActive(true);
+			addMoneyCounter.GetComponent<ShakeFontAnimation>().StartShakeAnimation(m_AddMoneyCount);
 		}
 		else if (m_DeltaTime > 2f)
 		{
