@@ -46,13 +46,13 @@ public class UIGetDropItemAnimation : MonoBehaviour
 		m_DefaultScale = thisSprite.scale;
 		m_StartPos = base.transform.localPosition;
 		m_AddTime = 0.001f;
-		Transform transform = EventFacilityPointCounterManager.sInstance.transform.FindChild("Objects/UITarget/IconParent/Icon");
-		if (transform != null)
+		Transform icon = EventFacilityPointCounterManager.sInstance.transform.FindChild("Objects/UITarget/IconParent/Icon");
+		if (icon != null)
 		{
 			// Converts the icon's world position into this object's local space by its world
 			// offset, so the Bezier runs in local coordinates; if the icon is absent the end stays
 			// zero.
-			m_EndPos = transform.position - base.transform.position + base.transform.localPosition;
+			m_EndPos = icon.position - base.transform.position + base.transform.localPosition;
 		}
 	}
 
