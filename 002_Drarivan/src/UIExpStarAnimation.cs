@@ -62,8 +62,8 @@ public class UIExpStarAnimation : MonoBehaviour
 			// value.
 			PlayerController.AddDummyExperience(m_AddExpPoint);
 			UIController.UpdateDisplayExp();
-			Transform transform = UIController.sInstance.m_ExperienceGauge.transform.FindChild("Experience");
-			transform.GetComponent<Animation>().Play("ExpStarShake");
+			Transform experience = UIController.sInstance.m_ExperienceGauge.transform.FindChild("Experience");
+			experience.GetComponent<Animation>().Play("ExpStarShake");
 		}
 		else if (m_DeltaTime > 2f)
 		{
