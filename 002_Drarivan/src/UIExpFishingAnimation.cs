@@ -77,8 +77,8 @@ public class UIExpFishingAnimation : MonoBehaviour
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.ExperienceEnter, -1);
 			// Looks the fishing experience icon up by path on every arrival, so it requires the
 			// "UI" object and that child path to exist.
-			Transform transform = GameObject.Find("UI").transform.FindChild("UIFishingFight/FishingExp/FishIcon");
-			transform.GetComponent<Animation>().Play("ExpStarShake");
+			Transform fishIcon = GameObject.Find("UI").transform.FindChild("UIFishingFight/FishingExp/FishIcon");
+			fishIcon.GetComponent<Animation>().Play("ExpStarShake");
 		}
 		else if (m_DeltaTime > 2f)
 		{
