@@ -147,19 +147,19 @@ public class Tutorial_BuyAccessoryShop : TutorialBase2<Tutorial_BuyAccessoryShop
 		base.Update();
 		if (this.m_ShopDialog == null)
 		{
-			GameObject gameObject = UIController._GetDialog("DialogAccessoryShop");
-			if (gameObject != null)
+			GameObject dialogObject = UIController._GetDialog("DialogAccessoryShop");
+			if (dialogObject != null)
 			{
-				this.m_ShopDialog = gameObject.GetComponent<AccessoryDialogBase>();
+				this.m_ShopDialog = dialogObject.GetComponent<AccessoryDialogBase>();
 			}
 		}
 		if (this.m_TargetAmuse == null)
 		{
-			Transform transform = GameController.sInstance.AmuseBox.transform.FindChild("ACCESSORYSHOP");
-			if (transform != null)
+			Transform accessoryShop = GameController.sInstance.AmuseBox.transform.FindChild("ACCESSORYSHOP");
+			if (accessoryShop != null)
 			{
-				this.m_TargetAmuse = transform.GetComponent<AmuseBuildingManager>();
-				this.m_TargetAmuseObjectManager = transform.GetComponent<ObjectManager>();
+				this.m_TargetAmuse = accessoryShop.GetComponent<AmuseBuildingManager>();
+				this.m_TargetAmuseObjectManager = accessoryShop.GetComponent<ObjectManager>();
 			}
 		}
 		switch (this.Progress)
