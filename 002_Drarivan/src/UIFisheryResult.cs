@@ -293,12 +293,12 @@ public class UIFisheryResult : MonoBehaviour
 		foreach(Transform star in stars)
 		{
 			// Star children must be named star_<n>; any other name makes int.Parse throw.
-			int num = int.Parse(star.name.Replace("star_", string.Empty));
+			int starIndex = int.Parse(star.name.Replace("star_", string.Empty));
 			exSprite starSprite = star.GetComponent<exSprite>();
 			starSprite.SetSprite(starSprite.atlas, starSprite.atlas.GetIndexByName(starSpriteName));
 			// Stars with n at or above starNum are dimmed, so star_0 up to star_(starNum-1) stay
 			// lit.
-			starSprite.color = (num >= starNum) ? new Color(0.35f,0.22f,0.05f) : Color.white;			
+			starSprite.color = (starIndex >= starNum) ? new Color(0.35f,0.22f,0.05f) : Color.white;			
 		}
 		
 		// Particles run only for mid and high rarity, matching the non-zero emission values set
