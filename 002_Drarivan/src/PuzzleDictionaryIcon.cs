@@ -97,11 +97,11 @@ public class PuzzleDictionaryIcon : MonoBehaviour
 				// after a Stop, a return to the event state does not restart it.
 				if ((UnityEngine.Object)m_particle == (UnityEngine.Object)null)
 				{
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_eventParticle);
-					gameObject.transform.parent = base.transform;
-					gameObject.transform.localPosition = new Vector3(0f, 0f, -10f);
-					gameObject.transform.localScale = Vector3.one;
-					m_particle = gameObject.GetComponent<ParticleSystem>();
+					GameObject particleObject = (GameObject)UnityEngine.Object.Instantiate(m_eventParticle);
+					particleObject.transform.parent = base.transform;
+					particleObject.transform.localPosition = new Vector3(0f, 0f, -10f);
+					particleObject.transform.localScale = Vector3.one;
+					m_particle = particleObject.GetComponent<ParticleSystem>();
 				}
 			}
 			else if ((UnityEngine.Object)m_particle != (UnityEngine.Object)null)
