@@ -275,14 +275,14 @@ public class RockStarGenerator : MonoBehaviour {
 
     private void CreateFieldCaution(Transform hitObj, string text, Color color, int iconCount, Vector3 textPos) {
         // Only one caution text is shown at a time; previous ones are destroyed first.
-        foreach (Transform transform in GameController.sInstance.m_GameTextBox.transform) {
-            Destroy(transform.gameObject);
+        foreach (Transform child in GameController.sInstance.m_GameTextBox.transform) {
+            Destroy(child.gameObject);
         }
 
-        GameObject gameObject = Instantiate(this.m_FieldCautionText);
-        gameObject.transform.parent = GameController.sInstance.m_GameTextBox.transform;
-        gameObject.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1f);
-        gameObject.GetComponent<FieldText>().SetParam(text, color, iconCount, gameObject.transform.position);
+        GameObject cautionText = Instantiate(this.m_FieldCautionText);
+        cautionText.transform.parent = GameController.sInstance.m_GameTextBox.transform;
+        cautionText.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1f);
+        cautionText.GetComponent<FieldText>().SetParam(text, color, iconCount, cautionText.transform.position);
     }
 
     private IEnumerator TapParticle() {
