@@ -351,14 +351,14 @@ public class RollCakeHouse : DecopartsManager
 			return true;
 		}
 
-        Animation component = this.GetComponent<Animation>();
+        Animation anim = this.GetComponent<Animation>();
 
-		if (component == null)
+		if (anim == null)
 		{
 			return true;
 		}
 
-        return component.isPlaying;
+        return anim.isPlaying;
 	}
 
 	private bool IsLockingAnimation()
