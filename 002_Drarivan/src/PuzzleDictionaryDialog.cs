@@ -280,13 +280,13 @@ public class PuzzleDictionaryDialog : DialogBase
 				{
 					if(w.id == q.id)
 					{
-						Bits b = new Bits(w.pieces);
-						for(int i=0;i<b.Length;i++)
+						Bits pieceBits = new Bits(w.pieces);
+						for(int i=0;i<pieceBits.Length;i++)
 						{
 							// Counts set bits, i.e. placed pieces. The check below also caps at
 							// divCnt, so surplus pieces beyond the puzzle size do not count as
 							// new.
-							getCount += b[i] == true ? 1 : 0;
+							getCount += pieceBits[i] == true ? 1 : 0;
 						}
 					}
 				}
@@ -375,25 +375,25 @@ public class PuzzleDictionaryDialog : DialogBase
 			if(tempData == null)
 				continue;
 
-			GameObject obj;
+			GameObject iconObject;
 			// Icons are reused by id, so calling this again after an exchange updates them without
 			// duplicates; positions are only set when an icon is created.
 			PuzzleDictionaryIcon icon = m_cacheIconList.FirstOrDefault(c => c.GetID() == tempData.id);
 			if(icon == null)
 			{
-				obj = (GameObject)GameObject.Instantiate(m_iconPrefab);
-				obj.transform.parent = m_ScrollObj.transform;
-				obj.transform.localPosition = new Vector3(
+				iconObject = (GameObject)GameObject.Instantiate(m_iconPrefab);
+				iconObject.transform.parent = m_ScrollObj.transform;
+				iconObject.transform.localPosition = new Vector3(
 					m_rowPosTable[columnIndex % ROW_COUNT],
 					rowIndex * m_columnHeight + 60F, // アイコンのサイズの誤差をごまかす
 					-1F
 				);
-				obj.transform.localScale = Vector3.one;
-				icon = obj.GetComponent<PuzzleDictionaryIcon>();
+				iconObject.transform.localScale = Vector3.one;
+				icon = iconObject.GetComponent<PuzzleDictionaryIcon>();
 				m_cacheIconList.Add(icon);
 			}
 			else
-				obj = icon.gameObject;
+				iconObject = icon.gameObject;
 
 			bool isRemainNull = false;
 			int getCount = 0;
@@ -404,12 +404,12 @@ public class PuzzleDictionaryDialog : DialogBase
 				{
 					if(w.id == tempData.id)
 					{
-						Bits b = new Bits(w.pieces);
-						for(int i=0;i<b.Length;i++)
+						Bits pieceBits = new Bits(w.pieces);
+						for(int i=0;i<pieceBits.Length;i++)
 						{
 							// Here clear bits are counted, so isRemainNull is true only when every
 							// piece is placed. A puzzle with no save entry stays false.
-							if(b[i] == false)
+							if(pieceBits[i] == false)
 								getCount++;
 						}
 						isRemainNull = getCount <= 0;
