@@ -433,8 +433,8 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 			{
 				// The slot is marked set and the entry removed right away. The GameObject is
 				// destroyed only when its own fade finishes.
-				GameObject obj = m_pieceList[place];
-				StartCoroutine(BlendPiece(obj.GetComponent<exSprite>(), delegate(GameObject o)
+				GameObject pieceObject = m_pieceList[place];
+				StartCoroutine(BlendPiece(pieceObject.GetComponent<exSprite>(), delegate(GameObject o)
 				{
 					UnityEngine.Object.Destroy(o);
 				}));
@@ -490,11 +490,11 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 
 	private void SetPieceCount()
 	{
-		int val = PlayerController.GetItemCount(m_param.pieceID);
+		int pieceCount = PlayerController.GetItemCount(m_param.pieceID);
 		// Clamped, so extra pieces beyond divCnt still show as, for example, 24/24.
-		val = Mathf.Min(val, m_param.divCnt);
+		pieceCount = Mathf.Min(pieceCount, m_param.divCnt);
 		m_pieceMaxCountText.SetText("/" + m_param.divCnt);
-		m_pieceCountText.SetText(val.ToString());
+		m_pieceCountText.SetText(pieceCount.ToString());
 		if (m_isNowEvent)
 		{
 			// These are the same event and normal colours used for the count on
