@@ -65,7 +65,7 @@ public class ShopData
 		{
 			return SetShelfIndex(new System.Collections.Generic.List<ShopShelf.Data>());
 		}
-		System.Collections.Generic.List<ShopShelf.Data> list = new System.Collections.Generic.List<ShopShelf.Data>();
+		System.Collections.Generic.List<ShopShelf.Data> shelfList = new System.Collections.Generic.List<ShopShelf.Data>();
 		foreach (ShopLayoutModel layout in GetShopLayoutData())
 		{
 			if (layout == null || layout.isBox)
@@ -243,10 +243,10 @@ public class ShopData
 			}
 			foreach (ShopShelf.Data shelf in shelves)
 			{
-				list.Add(shelf);
+				shelfList.Add(shelf);
 			}
 		}
-		return SetShelfIndex(list);
+		return SetShelfIndex(shelfList);
 	}
 
 	/// <summary>
@@ -256,7 +256,7 @@ public class ShopData
 	/// </summary>
 	public System.Collections.Generic.List<ShopShelf.Data> GetShopCategoryData(string category)
 	{
-		System.Collections.Generic.List<ShopShelf.Data> list = new System.Collections.Generic.List<ShopShelf.Data>();
+		System.Collections.Generic.List<ShopShelf.Data> shelfList = new System.Collections.Generic.List<ShopShelf.Data>();
 		if (ShopLayoutSettings.I.ShopLayoutData != null)
 		{
 			System.Collections.Generic.List<ShopLayoutModel> shopLayoutData = GetShopLayoutData();
@@ -431,7 +431,7 @@ public class ShopData
 					foreach (ShopShelf.Data shelf in shelves)
 					{
 						shelf.m_isDeploy = true;
-						list.Add(shelf);
+						shelfList.Add(shelf);
 					}
 					// Only one layout per category is used. Later layouts with the same Category
 					// are ignored.
@@ -439,7 +439,7 @@ public class ShopData
 				}
 			}
 		}
-		return SetShelfIndex(list);
+		return SetShelfIndex(shelfList);
 	}
 
 	/// <summary>
@@ -447,11 +447,11 @@ public class ShopData
 	/// </summary>
 	private System.Collections.Generic.List<ShopShelf.Data> SetShelfIndex(System.Collections.Generic.List<ShopShelf.Data> dataList)
 	{
-		int num = 0;
+		int index = 0;
 		foreach (ShopShelf.Data data in dataList)
 		{
-			data.m_index = num;
-			num++;
+			data.m_index = index;
+			index++;
 		}
 		return dataList;
 	}
@@ -739,18 +739,18 @@ public class ShopData
 				if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
 				{
 					System.Collections.Generic.Dictionary<Vector2Int, int> objectList = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
-					bool flag = false;
+					bool placedOnFirstMap = false;
 					if (objectList != null)
 					{
 						foreach (System.Collections.Generic.KeyValuePair<Vector2Int, int> placedObject in objectList)
 						{
 							if ((int)item == placedObject.Value)
 							{
-								flag = true;
+								placedOnFirstMap = true;
 							}
 						}
 					}
-					if (!flag)
+					if (!placedOnFirstMap)
 					{
 						return true;
 					}
