@@ -330,27 +330,27 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 	public bool IsDictionaryReceived( ItemList _id )
 	{
-		int c = GetDictionaryIndex( _id );
+		int index = GetDictionaryIndex( _id );
 
-		if ( c < 0 || c >= m_dictionaryRecvData.Length )
+		if ( index < 0 || index >= m_dictionaryRecvData.Length )
 		{
 			return false;
 		}
 
-		return m_dictionaryRecvData[ c ];
+		return m_dictionaryRecvData[ index ];
 	}
 
 	public void SetDictionaryReceived( ItemList _id )
 	{
-		int c = GetDictionaryIndex( _id );
-		if ( c < 0 )
+		int index = GetDictionaryIndex( _id );
+		if ( index < 0 )
 		{
 			return;
 		}
 
 		// Saved flags may be shorter than the current treasure list. Grow to the full list length
 		// and keep the existing bits.
-		if ( c >= m_dictionaryRecvData.Length )
+		if ( index >= m_dictionaryRecvData.Length )
 		{
 			Bits newFlags = new Bits( TreasureParam.Length );
 			for ( int i = 0; i < m_dictionaryRecvData.Length; ++i )
@@ -361,7 +361,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 			m_dictionaryRecvData = newFlags;
 		}
 
-		m_dictionaryRecvData[ c ] = true;
+		m_dictionaryRecvData[ index ] = true;
 	}
 
 	private int GetDictionaryIndex( ItemList _id )
@@ -756,7 +756,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 		List<Character> removeList = new List<Character>();
 		List<int> newIdList = new List<int>();
 
-		int num = 0;
+		int spawnIndex = 0;
 		foreach ( var visitor in m_travelerParam.comeList )
 		{
 			Character found = null;
@@ -768,9 +768,9 @@ public class TravelerController : EL_Singleton<TravelerController>
 					continue;
 				}
 
-				TravelerCharaModel c = ( TravelerCharaModel )chara.SubParam.GetParam();
+				TravelerCharaModel model = ( TravelerCharaModel )chara.SubParam.GetParam();
 
-				if ( visitor.id == c.id )
+				if ( visitor.id == model.id )
 				{
 					newIdList.Add( visitor.id );
 					found = chara;
@@ -780,11 +780,11 @@ public class TravelerController : EL_Singleton<TravelerController>
 
 			if ( found == null )
 			{
-				Character c = CatController.CreateTraveler( GetBasePosition(), visitor, false, num );
+				Character traveler = CatController.CreateTraveler( GetBasePosition(), visitor, false, spawnIndex );
 
-				m_travelerList.Add( c );
+				m_travelerList.Add( traveler );
 				newIdList.Add( visitor.id );
-				++num;
+				++spawnIndex;
 			}
 		}
 
@@ -794,11 +794,11 @@ public class TravelerController : EL_Singleton<TravelerController>
 			// Characters with a null SubParam were only logged above, but here they would throw on
 			// the cast.
 			Character f = chara;
-			TravelerCharaModel c = ( TravelerCharaModel )chara.SubParam.GetParam();
+			TravelerCharaModel model = ( TravelerCharaModel )chara.SubParam.GetParam();
 
 			foreach ( var newID in newIdList )
 			{
-				if ( c.id == newID )
+				if ( model.id == newID )
 				{
 					f = null;
 					break;
