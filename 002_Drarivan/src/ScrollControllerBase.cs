@@ -68,11 +68,11 @@ public abstract class ScrollControllerBase : MonoBehaviour
 		}
 		foreach (int no in removes)
 		{
-			GameObject obj = m_shelfs[no];
+			GameObject shelf = m_shelfs[no];
 			m_shelfs.Remove(no);
-			OnShelfDeactivate(obj);
-			obj.SetActive(false);
-			m_pool.Add(obj);
+			OnShelfDeactivate(shelf);
+			shelf.SetActive(false);
+			m_pool.Add(shelf);
 		}
 
 		for (int no = first; no <= last; no++)
@@ -81,23 +81,23 @@ public abstract class ScrollControllerBase : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject obj;
+			GameObject shelf;
 			if (m_pool.Count > 0)
 			{
-				obj = m_pool[m_pool.Count - 1];
+				shelf = m_pool[m_pool.Count - 1];
 				m_pool.RemoveAt(m_pool.Count - 1);
 			}
 			else
 			{
-				obj = Instantiate(m_shelfPrefab);
-				obj.transform.parent = m_scrollTrans;
-				obj.transform.localScale = Vector3.one;
-				obj.GetComponent<CommonShelf>().SetParent(gameObject);
+				shelf = Instantiate(m_shelfPrefab);
+				shelf.transform.parent = m_scrollTrans;
+				shelf.transform.localScale = Vector3.one;
+				shelf.GetComponent<CommonShelf>().SetParent(gameObject);
 			}
-			obj.SetActive(true);
-			obj.transform.localPosition = new Vector3(0f, -no * SHELF_HEIGHT, 0f);
-			m_shelfs.Add(no, obj);
-			OnShelfCreated(obj, no);
+			shelf.SetActive(true);
+			shelf.transform.localPosition = new Vector3(0f, -no * SHELF_HEIGHT, 0f);
+			m_shelfs.Add(no, shelf);
+			OnShelfCreated(shelf, no);
 		}
 	}
 
@@ -106,11 +106,11 @@ public abstract class ScrollControllerBase : MonoBehaviour
 	/// </summary>
 	protected List<CommonShelf> GetShelfList()
 	{
-		List<CommonShelf> list = new List<CommonShelf>();
-		foreach (GameObject obj in m_shelfs.Values)
+		List<CommonShelf> shelves = new List<CommonShelf>();
+		foreach (GameObject shelf in m_shelfs.Values)
 		{
-			list.Add(obj.GetComponent<CommonShelf>());
+			shelves.Add(shelf.GetComponent<CommonShelf>());
 		}
-		return list;
+		return shelves;
 	}
 }
