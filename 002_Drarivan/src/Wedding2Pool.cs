@@ -251,11 +251,11 @@ public class Wedding2Pool : DecopartsManager
         {
             return;
         }
-        float temp0;
-        float temp1;
+        float speedX;
+        float rndSpeedX;
 
-        temp0 = Mathf.Abs(particle.localVelocity.x);
-        temp1 = Mathf.Abs(particle.rndVelocity.x);
+        speedX = Mathf.Abs(particle.localVelocity.x);
+        rndSpeedX = Mathf.Abs(particle.rndVelocity.x);
 
         // Front and back petals drift in opposite x directions, and turning swaps them. Taking
         // absolute values first makes repeated calls give the same result.
@@ -263,26 +263,26 @@ public class Wedding2Pool : DecopartsManager
         {
             if (front)
             {
-                particle.localVelocity = SetVectorX(particle.localVelocity, temp0);
-                particle.rndVelocity = SetVectorX(particle.rndVelocity, temp1 * -1);
+                particle.localVelocity = SetVectorX(particle.localVelocity, speedX);
+                particle.rndVelocity = SetVectorX(particle.rndVelocity, rndSpeedX * -1);
             }
             else
             {
-                particle.localVelocity = SetVectorX(particle.localVelocity, temp0 * -1);
-                particle.rndVelocity = SetVectorX(particle.rndVelocity, temp1);
+                particle.localVelocity = SetVectorX(particle.localVelocity, speedX * -1);
+                particle.rndVelocity = SetVectorX(particle.rndVelocity, rndSpeedX);
             }
         }
         else
         {
             if (front)
             {
-                particle.localVelocity = SetVectorX(particle.localVelocity, temp0 * -1);
-                particle.rndVelocity = SetVectorX(particle.rndVelocity, temp1);
+                particle.localVelocity = SetVectorX(particle.localVelocity, speedX * -1);
+                particle.rndVelocity = SetVectorX(particle.rndVelocity, rndSpeedX);
             }
             else
             {
-                particle.localVelocity = SetVectorX(particle.localVelocity, temp0);
-                particle.rndVelocity = SetVectorX(particle.rndVelocity, temp1 * -1);
+                particle.localVelocity = SetVectorX(particle.localVelocity, speedX);
+                particle.rndVelocity = SetVectorX(particle.rndVelocity, rndSpeedX * -1);
             }
         }
 
