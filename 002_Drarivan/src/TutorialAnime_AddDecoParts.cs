@@ -40,12 +40,12 @@ public class TutorialAnime_AddDecoParts : TutorialAnimeBase
 
     public void CreateFieldCaution()
     {
-        var text = Instantiate(cautionTextPrefab) as GameObject;
-        text.layer = LayerMask.NameToLayer("Nyanko UI");
-        text.transform.parent = assistButtons;
-        text.transform.localPosition = new Vector3(0, 0, -1);
-        text.transform.localScale = new Vector3(45, 45, 1);
-        text.GetComponent<FieldText>().SetParam(GameString.GetString("FIELDCAUTION4"), Color.black, -1, text.transform.position);
+        var cautionText = Instantiate(cautionTextPrefab) as GameObject;
+        cautionText.layer = LayerMask.NameToLayer("Nyanko UI");
+        cautionText.transform.parent = assistButtons;
+        cautionText.transform.localPosition = new Vector3(0, 0, -1);
+        cautionText.transform.localScale = new Vector3(45, 45, 1);
+        cautionText.GetComponent<FieldText>().SetParam(GameString.GetString("FIELDCAUTION4"), Color.black, -1, cautionText.transform.position);
     }
 
     public void CreatePurchaseParticle()
