@@ -2389,9 +2389,9 @@ public class SaveDataManager
                 {
                     // id
                     var id = (ItemList)Enum.Parse(typeof(ItemList), pair.Key);
-                    int num = pair.Value;
+                    int count = pair.Value;
                     // 追加
-                    PlayerController.AddBoxItemList(id, num);
+                    PlayerController.AddBoxItemList(id, count);
                 }
                 catch(Exception)
                 {
@@ -4001,17 +4001,17 @@ public class SaveDataManager
         foreach (Transform trans2 in GameController.sInstance.m_StarRockBox.transform)
         {
             RockManager rock = trans2.GetComponent<RockManager>();
-            ObjectManager obj = trans2.GetComponent<ObjectManager>();
+            ObjectManager objManager = trans2.GetComponent<ObjectManager>();
 
-            if (rock == null || obj == null) { continue; }
+            if (rock == null || objManager == null) { continue; }
             if (rock.m_RockType != RockManager.RockType.STAR) { continue; }
 
             // 新しい座標のデータから復帰する
-            var coordInData = from c in _data.rock_star_list where c.coord == obj.m_Coord select c;
+            var coordInData = from c in _data.rock_star_list where c.coord == objManager.m_Coord select c;
             // 見つからない場合は従来の座標情報から復帰する
             if (coordInData.Count() <= 0)
             {
-                coordInData = from c in _data.rock_star_list where (GetCoordFromOldMapId(c.mapId) == obj.m_Coord) select c;
+                coordInData = from c in _data.rock_star_list where (GetCoordFromOldMapId(c.mapId) == objManager.m_Coord) select c;
             }
             foreach (RockStarModel.RockStarData data in coordInData)
             {
