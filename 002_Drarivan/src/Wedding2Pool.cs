@@ -755,36 +755,36 @@ public class Wedding2Pool : DecopartsManager
 
         if (index == (int)ActionType.BOUQUET_FRONT1)
         {
-            m_PetalFrontCoroutine[0] = StartCoroutine(PetalFrontRoutine((int)0, pos, time));
+            m_PetalFrontCoroutine[0] = StartCoroutine(PetalFrontRoutine(0, pos, time));
         }
         if (index == (int)ActionType.BOUQUET_FRONT2)
         {
-            m_PetalFrontCoroutine[1] = StartCoroutine(PetalFrontRoutine((int)1, pos, time));
+            m_PetalFrontCoroutine[1] = StartCoroutine(PetalFrontRoutine(1, pos, time));
         }
         if (index == (int)ActionType.GUEST_FRONT1)
         {
-            m_PetalFrontCoroutine[2] = StartCoroutine(PetalFrontRoutine((int)2, pos, time));
+            m_PetalFrontCoroutine[2] = StartCoroutine(PetalFrontRoutine(2, pos, time));
         }
         if (index == (int)ActionType.GUEST_FRONT2)
         {
-            m_PetalFrontCoroutine[3] = StartCoroutine(PetalFrontRoutine((int)3, pos, time));
+            m_PetalFrontCoroutine[3] = StartCoroutine(PetalFrontRoutine(3, pos, time));
         }
 
         if (index == (int)ActionType.BOUQUET_BACK1)
         {
-            m_PetalBackCoroutine[0] = StartCoroutine(PetalBackRoutine((int)0, pos, time));
+            m_PetalBackCoroutine[0] = StartCoroutine(PetalBackRoutine(0, pos, time));
         }
         if (index == (int)ActionType.BOUQUET_BACK2)
         {
-            m_PetalBackCoroutine[1] = StartCoroutine(PetalBackRoutine((int)1, pos, time));
+            m_PetalBackCoroutine[1] = StartCoroutine(PetalBackRoutine(1, pos, time));
         }
         if (index == (int)ActionType.GUEST_BACK1)
         {
-            m_PetalBackCoroutine[2] = StartCoroutine(PetalBackRoutine((int)2, pos, time));
+            m_PetalBackCoroutine[2] = StartCoroutine(PetalBackRoutine(2, pos, time));
         }
         if (index == (int)ActionType.GUEST_BACK2)
         {
-            m_PetalBackCoroutine[3] = StartCoroutine(PetalBackRoutine((int)3, pos, time));
+            m_PetalBackCoroutine[3] = StartCoroutine(PetalBackRoutine(3, pos, time));
         }
     }
 
