@@ -46,12 +46,12 @@ public class Xmas2015BigChurch : DecopartsManager
 		public bool		Finish = false;
 		public bool		ReverseLR = false;
 		public bool 	Action = false;
-		public float 	CharaRotate = (float)0f;
-		public float	Speed = (float)1.0f;
+		public float 	CharaRotate = 0f;
+		public float	Speed = 1.0f;
 
 		public CharaAnime Anime;
 
-		public float 	TumbleRate = (float)0.5f;
+		public float 	TumbleRate = 0.5f;
 
 		public object Clone()
 		{
@@ -288,7 +288,7 @@ public class Xmas2015BigChurch : DecopartsManager
 
 		// The rise to movePoint takes half of moveTime, and the second leg takes the full
 		// moveTime.
-		var time = (float)tips.moveTime / (float)2;
+		var time = tips.moveTime / (float)2;
 		var t = (float)0;
 
 		Vector3 jCurves = tips.bezierOffset;
@@ -308,7 +308,7 @@ public class Xmas2015BigChurch : DecopartsManager
 			tips.sprite.scale = new Vector2(Mathf.Clamp(-tips.sprite.scale.x, tips.sprite.scale.x + Mathf.Clamp01(t/m_NoteTipAliveTime)/5000, tips.maxScale.x), Mathf.Clamp(tips.sprite.scale.y, tips.sprite.scale.y + Mathf.Clamp01(t/m_NoteTipAliveTime)/5000, tips.maxScale.y));
 			tips.go.transform.localPosition = bezier.GetPointAtTime(ct);
 
-			tips.sprite.color = new Color(1, 1, 1, (float)1.5f - Mathf.Clamp01(t / m_NoteTipAliveTime));
+			tips.sprite.color = new Color(1, 1, 1, 1.5f - Mathf.Clamp01(t / m_NoteTipAliveTime));
 			t += Time.deltaTime;
 			yield return null;
 		}
@@ -341,7 +341,7 @@ public class Xmas2015BigChurch : DecopartsManager
 		var t = (float)0;
 		while(t < time)
 		{
-			var ct = Mathf.Clamp01((float)t / time);
+			var ct = Mathf.Clamp01(t / time);
 			tips.go.transform.localPosition = bezier.GetPointAtTime(ct);
 
 			tips.sprite.color = new Color(1, 1, 1, 1 - Mathf.Clamp01(t / m_NoteTipAliveTime));
