@@ -302,36 +302,36 @@ public partial class TouchController : MonoBehaviour
     {
         if ((PlayerController.sInstance != null) && (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP))
         {
-            return 95f;
+            return SECOND_CAMERA_X_LIMIT;
         }
-        return 80f;
+        return FIRST_CAMERA_X_LIMIT;
     }
 
     private float GetCameraLimitY()
     {
         if ((PlayerController.sInstance != null) && (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP))
         {
-            return 80f;
+            return SECOND_CAMERA_Y_LIMIT;
         }
-        return 68f;
+        return FIRST_CAMERA_Y_LIMIT;
     }
 
     private float GetCameraOffsetX()
     {
         if ((PlayerController.sInstance != null) && (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP))
         {
-            return 35f;
+            return SECOND_CAMERA_X_OFFSET;
         }
-        return 40f;
+        return FIRST_CAMERA_X_OFFSET;
     }
 
     private float GetCameraOffsetY()
     {
         if ((PlayerController.sInstance != null) && (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP))
         {
-            return 20f;
+            return SECOND_CAMERA_Y_OFFSET;
         }
-        return 30f;
+        return FIRST_CAMERA_Y_OFFSET;
     }
 
     /// <summary>
