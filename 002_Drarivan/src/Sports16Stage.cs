@@ -391,31 +391,31 @@ public class Sports16Stage : DecopartsManager
 		case FIRE_STATE.SMALL_START:
 			m_FireAnimTime += Time.deltaTime;
 			// Each fire phase clamps its timer so the fade or growth holds at its final value.
-			if (0.2f <= m_FireAnimTime)
+			if (FireStartTime <= m_FireAnimTime)
 			{
-				m_FireAnimTime = 0.2f;
+				m_FireAnimTime = FireStartTime;
 			}
 			fireSpriteAnim.scale = m_FireScale * 0.5f;
-			fireSpriteAnim.color = Color.Lerp(FireDefColor, FireColor, m_FireAnimTime / 0.2f);
+			fireSpriteAnim.color = Color.Lerp(FireDefColor, FireColor, m_FireAnimTime / FireStartTime);
 			break;
 		case FIRE_STATE.BIG_START:
 			m_FireAnimTime += Time.deltaTime;
-			if (0.25f <= m_FireAnimTime)
+			if (FireBigStartTime <= m_FireAnimTime)
 			{
-				m_FireAnimTime = 0.25f;
+				m_FireAnimTime = FireBigStartTime;
 			}
-			fireSpriteAnim.scale = Vector2.Lerp(m_FireScale * 0.5f, m_FireScale, m_FireAnimTime / 0.25f);
+			fireSpriteAnim.scale = Vector2.Lerp(m_FireScale * 0.5f, m_FireScale, m_FireAnimTime / FireBigStartTime);
 			// Extra fireworks may start every frame while in the big phase, with chance
 			// RandomPercent out of 100.
 			PlayFireworksRandome();
 			break;
 		case FIRE_STATE.STOP:
 			m_FireAnimTime += Time.deltaTime;
-			if (1f <= m_FireAnimTime)
+			if (FireStopTime <= m_FireAnimTime)
 			{
-				m_FireAnimTime = 1f;
+				m_FireAnimTime = FireStopTime;
 			}
-			fireSpriteAnim.color = Color.Lerp(FireColor, FireDefColor, m_FireAnimTime / 1f);
+			fireSpriteAnim.color = Color.Lerp(FireColor, FireDefColor, m_FireAnimTime / FireStopTime);
 			break;
 		}
 	}
