@@ -562,11 +562,11 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 	{
 		float pieceWidth = 94f;
 		float pieceHeight = 79.5f;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < PIECE_ROW; i++)
 		{
-			for (int j = 0; j < 6; j++)
+			for (int j = 0; j < PIECE_COL; j++)
 			{
-				int index = i * 6 + j;
+				int index = i * PIECE_COL + j;
 				if (!m_setPieces[index])
 				{
 					PieceType pieceType = s_puzzleData24[index];
