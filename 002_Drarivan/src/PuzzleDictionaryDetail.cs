@@ -576,9 +576,9 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 					gobj.transform.localPosition = new Vector3((float)j * pieceWidth, (float)i * (0f - pieceHeight), -1f);
 					gobj.transform.localScale = Vector3.one;
 					gobj.transform.localRotation = Quaternion.Euler(0f, 0f, pieceData.rot);
-					exSprite component = gobj.GetComponent<exSprite>();
-					component.scale = pieceData.scale;
-					component.SetSprite(component.atlas, component.atlas.GetIndexByName("puzzle_piece_" + pieceData.no));
+					exSprite pieceSprite = gobj.GetComponent<exSprite>();
+					pieceSprite.scale = pieceData.scale;
+					pieceSprite.SetSprite(pieceSprite.atlas, pieceSprite.atlas.GetIndexByName("puzzle_piece_" + pieceData.no));
 					m_pieceList.Add(index, gobj);
 				}
 			}
