@@ -158,8 +158,8 @@ public class ShutterNormalManager : MonoBehaviour {
         // Shelves hold three items, so a row index times three gives the first item index. With
         // boxHeight 145 and posY 300, floor(300 / -145) is -3, times 3 is -9, and the clamp lifts
         // it to 0.
-        int start = Mathf.Clamp(Mathf.FloorToInt(posY / -(float)boxHeight)*3, 0, itemCount-1);
-        int end = Mathf.Clamp(Mathf.CeilToInt(maxY / -(float)boxHeight)*3-1, 0, itemCount-1);
+        int start = Mathf.Clamp(Mathf.FloorToInt(posY / -(float)boxHeight)*itemCountPerShelf, 0, itemCount-1);
+        int end = Mathf.Clamp(Mathf.CeilToInt(maxY / -(float)boxHeight)*itemCountPerShelf-1, 0, itemCount-1);
 
         // 初期化
         var newShelfs = m_newShelf;
@@ -170,10 +170,10 @@ public class ShutterNormalManager : MonoBehaviour {
 
         // Indexes step by three, so each pass builds one whole shelf. When itemCount is 0, start
         // and end both clamp to -1 and the loop never runs.
-        for (int shelfIndex = start; shelfIndex >= 0 && shelfIndex <= end; shelfIndex+=3)
+        for (int shelfIndex = start; shelfIndex >= 0 && shelfIndex <= end; shelfIndex+=itemCountPerShelf)
         {
             ShelfInfo info = new ShelfInfo();
-            info.position = shelfIndex / 3 * -(float)boxHeight;
+            info.position = shelfIndex / itemCountPerShelf * -(float)boxHeight;
             info.item0 = (shelfIndex+0) >= itemCount ? emptyItem : items[shelfIndex + 0].ToShelfItem();
             info.item1 = (shelfIndex+1) >= itemCount ? emptyItem : items[shelfIndex + 1].ToShelfItem();
             info.item2 = (shelfIndex+2) >= itemCount ? emptyItem : items[shelfIndex + 2].ToShelfItem();
