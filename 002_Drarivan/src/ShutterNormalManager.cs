@@ -68,10 +68,10 @@ public class ShutterNormalManager : MonoBehaviour {
         Camera camera = UICamera.Get();
         if(camera != null) {
             float x = camera.orthographicSize * camera.aspect;
-            Vector3 c = camera.transform.position;
+            Vector3 cameraPos = camera.transform.position;
             // The screen counts as visible once the camera's right edge is past this object's x
             // minus 70. With no UI camera it is always treated as visible.
-            return (c.x - this.transform.position.x + 70) < x;
+            return (cameraPos.x - this.transform.position.x + 70) < x;
         }
         return true;
     }
