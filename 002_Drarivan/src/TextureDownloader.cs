@@ -105,7 +105,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 			}
 			// At most 6 requests are in flight. When the limit is reached, the coroutine waits a
 			// frame without advancing i, so the same task is retried.
-			if (donloadCounter >= 6)
+			if (donloadCounter >= MAX_DOWNLOAD_LINE)
 			{
 				yield return null;
 			}
@@ -160,7 +160,7 @@ public class TextureDownloader : Singleton<TextureDownloader>
 								base.StartCoroutine(this.CreateCacheFile(wwwList[0], command, onSuccess, onFailed));
 							}
 						}
-					}, 10f);
+					}, TIMEOUT_TIME);
 					yield return null;
 				}
 				i++;
