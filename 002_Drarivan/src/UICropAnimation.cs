@@ -149,7 +149,7 @@ public class UICropAnimation : MonoBehaviour
 		{
 			m_AddTime *= 1.3f;
 		}
-		m_AddTime = Mathf.Min(0.02f, m_AddTime);
+		m_AddTime = Mathf.Min(ADD_TIME_LIMIT, m_AddTime);
 		if (base.transform.parent == null)
 		{
 			// Recomputed every frame so an unparented crop follows the shutter icon if it moves.
