@@ -424,7 +424,7 @@ public class TextMeshHelper : MonoBehaviour
 					float textMeshX = -OutlineOffset;
 					float textMeshY = -OutlineOffset;
 					
-					for (int i = 0; i < 9; ++i) {
+					for (int i = 0; i < OUTLINE_COUNT; ++i) {
 						if ( i != OUTLINE_CENTER) {
 							m_OutlineTextMesh[i] = new GameObject("Outline_"+i).AddComponent<TextMesh>();
 							m_OutlineTextMesh[i].transform.parent = m_OutlineList.transform;
