@@ -2081,12 +2081,12 @@ public partial class UIController : MonoBehaviour
     // This runs only after the move ends. It maps the selected world object through the main
     // camera to screen space, then into UI-camera world space, so the popup appears over the
     // object. m_SelectedObj must be set by the time the flag clears.
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(GameController.sInstance.m_MainCamera.WorldToScreenPoint(UIController.m_SelectedObj.transform.position));
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(GameController.sInstance.m_MainCamera.WorldToScreenPoint(UIController.m_SelectedObj.transform.position));
     GameObject openPopup = UIController.m_OpenPopup;
     openPopup.SetActive(true);
     // The popup sits 150 units left of the object and at z = -500 so it draws in front of the rest
     // of the UI.
-    openPopup.transform.position = new Vector3(vector3.x - 150f, vector3.y, -500f);
+    openPopup.transform.position = new Vector3(popUpPos.x - 150f, popUpPos.y, -500f);
     openPopup.GetComponent<Animation>().Play("OpenPopUp");
     foreach (Transform transform in openPopup.transform)
     {
@@ -2308,11 +2308,11 @@ public partial class UIController : MonoBehaviour
 
   public static void EventBreedPopUpOpen(Vector3 position, GameObject hitObj)
   {
-    EventBreedManager component = hitObj.GetComponent<EventBreedManager>();
-    UIController.sInstance.m_EventBreedPopUp.SetUp(component.GetModel());
+    EventBreedManager breedManager = hitObj.GetComponent<EventBreedManager>();
+    UIController.sInstance.m_EventBreedPopUp.SetUp(breedManager.GetModel());
     UIController.sInstance.m_EventBreedPopUp.gameObject.SetActive(true);
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    UIController.sInstance.m_EventBreedPopUp.transform.position = new Vector3(vector3.x, vector3.y, UIController.sInstance.m_EventBreedPopUp.transform.position.z);
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    UIController.sInstance.m_EventBreedPopUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, UIController.sInstance.m_EventBreedPopUp.transform.position.z);
     UIController.sInstance.m_EventBreedPopUp.GetComponent<Animation>().Play("OpenPopUp");
   }
 
@@ -2362,69 +2362,69 @@ public partial class UIController : MonoBehaviour
 
   public static void TreePopUpOpen(Vector3 position)
   {
-    GameObject gameObject = UIController.sInstance.m_TreePopUp;
-    gameObject.SetActive(true);
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    GameObject popUp = UIController.sInstance.m_TreePopUp;
+    popUp.SetActive(true);
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
     TutorialController.OnPopUpOpen(Tutorial.PopupType.TREE, (string) null);
   }
 
   public static void TreePopUpClose()
   {
     UIController.sInstance.m_TreePopUp.SetActive(false);
-    Transform transform = UIController.sInstance.m_TreePopUp.transform.FindChild("WateringCan");
-    if ((UnityEngine.Object) transform != (UnityEngine.Object) null)
+    Transform wateringCan = UIController.sInstance.m_TreePopUp.transform.FindChild("WateringCan");
+    if ((UnityEngine.Object) wateringCan != (UnityEngine.Object) null)
     {
       // The watering can is put back to its default spot for the next open. The values must match
       // the prefab layout.
-      transform.localPosition = new Vector3(-150f, 140f, -1f);
-      transform.localScale = Vector3.one;
+      wateringCan.localPosition = new Vector3(-150f, 140f, -1f);
+      wateringCan.localScale = Vector3.one;
     }
     TutorialController.OnPopUpClose(Tutorial.PopupType.TREE);
   }
 
   public static void TreePopUpPartActiveNon(GameObject hitobj)
   {
-    foreach (Transform transform in UIController.sInstance.m_TreePopUp.transform)
+    foreach (Transform child in UIController.sInstance.m_TreePopUp.transform)
     {
-      if ((UnityEngine.Object) transform.gameObject != (UnityEngine.Object) hitobj)
-        transform.gameObject.SetActive(false);
+      if ((UnityEngine.Object) child.gameObject != (UnityEngine.Object) hitobj)
+        child.gameObject.SetActive(false);
     }
   }
 
   public static void SignPopUpOpen(Vector3 position, ToolPopUp.Type type)
   {
-    GameObject gameObject = UIController.sInstance.m_TreeSignPopup.gameObject;
-    gameObject.SetActive(true);
+    GameObject popUp = UIController.sInstance.m_TreeSignPopup.gameObject;
+    popUp.SetActive(true);
     // This adds a 5-pixel screen offset to the left before converting into UI space.
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position + new Vector3(-5f, 0.0f, 0.0f));
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position + new Vector3(-5f, 0.0f, 0.0f));
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
     UIController.sInstance.m_TreeSignPopup.SetCount(ItemList.AX);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
   }
 
   public static void SignPopUpClose()
   {
     UIController.sInstance.m_TreeSignPopup.gameObject.SetActive(false);
-    Transform transform1 = UIController.sInstance.m_TreeSignPopup.transform.FindChild("SignIcon");
-    if ((UnityEngine.Object) transform1 != (UnityEngine.Object) null)
+    Transform signIcon = UIController.sInstance.m_TreeSignPopup.transform.FindChild("SignIcon");
+    if ((UnityEngine.Object) signIcon != (UnityEngine.Object) null)
     {
       // The sign icon and axe are reset to their default layout positions on close.
-      transform1.localPosition = new Vector3(-92f, 210f, -1f);
-      transform1.localScale = Vector3.one;
+      signIcon.localPosition = new Vector3(-92f, 210f, -1f);
+      signIcon.localScale = Vector3.one;
     }
-    Transform transform2 = UIController.sInstance.m_TreeSignPopup.transform.FindChild("AXE");
-    if (!((UnityEngine.Object) transform2 != (UnityEngine.Object) null))
+    Transform axe = UIController.sInstance.m_TreeSignPopup.transform.FindChild("AXE");
+    if (!((UnityEngine.Object) axe != (UnityEngine.Object) null))
       return;
-    transform2.localPosition = new Vector3(-207f, 115f, -1f);
-    transform2.localScale = Vector3.one;
+    axe.localPosition = new Vector3(-207f, 115f, -1f);
+    axe.localScale = Vector3.one;
   }
 
   public static void AXPopUpOpen(Vector3 position, ToolPopUp.Type type)
   {
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    UIController.sInstance.m_AXPopUp.transform.position = new Vector3(vector3.x, vector3.y, UIController.sInstance.m_AXPopUp.transform.position.z);
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    UIController.sInstance.m_AXPopUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, UIController.sInstance.m_AXPopUp.transform.position.z);
     UIController.sInstance.m_AXPopUp.SetCount(ItemList.AX);
     UIController.sInstance.m_AXPopUp.Open(type);
     TutorialController.OnPopUpOpen(Tutorial.PopupType.AX, (string) null);
@@ -2438,8 +2438,8 @@ public partial class UIController : MonoBehaviour
 
   public static void PickaxPopUpOpen(Vector3 position, ToolPopUp.Type type)
   {
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    UIController.sInstance.m_PickaxPopUp.transform.position = new Vector3(vector3.x, vector3.y, UIController.sInstance.m_PickaxPopUp.transform.position.z);
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    UIController.sInstance.m_PickaxPopUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, UIController.sInstance.m_PickaxPopUp.transform.position.z);
     UIController.sInstance.m_PickaxPopUp.SetCount(ItemList.PICKAX);
     UIController.sInstance.m_PickaxPopUp.Open(type);
     TutorialController.OnPopUpOpen(Tutorial.PopupType.PICKAXE, (string) null);
@@ -2453,17 +2453,17 @@ public partial class UIController : MonoBehaviour
 
   public static void FishingBaitPopUpOpen(Vector3 position)
   {
-    GameObject gameObject = UIController._GetDialog("FishingBaitPopUp");
-    gameObject.SetActive(true);
-    foreach (Transform transform in gameObject.transform)
+    GameObject popUp = UIController._GetDialog("FishingBaitPopUp");
+    popUp.SetActive(true);
+    foreach (Transform child in popUp.transform)
     {
       // Only children tagged UIObject are reset to unit scale.
-      if (transform.tag == "UIObject")
-        transform.localScale = Vector3.one;
+      if (child.tag == "UIObject")
+        child.localScale = Vector3.one;
     }
-    Vector3 vector3 = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
-    gameObject.transform.position = new Vector3(vector3.x, vector3.y, gameObject.transform.position.z);
-    gameObject.GetComponent<Animation>().Play("OpenPopUp");
+    Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
+    popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
+    popUp.GetComponent<Animation>().Play("OpenPopUp");
   }
 
   public static void OpenConnectMethodMeowing()
@@ -2998,8 +2998,8 @@ public partial class UIController : MonoBehaviour
     // The world position goes to screen space through the main camera, then into UI world space.
     // The buttons keep their own depth.
     Vector2 screenPosition = (Vector2) GameController.sInstance.m_MainCamera.WorldToScreenPoint(position);
-    Vector2 vector2 = (Vector2) UIController.sInstance.m_UICamera.ScreenToWorldPoint((Vector3) screenPosition);
-    ObjectMoveAssistButtons.sInstance.transform.position = new Vector3(vector2.x, vector2.y, ObjectMoveAssistButtons.sInstance.transform.position.z);
+    Vector2 uiPosition = (Vector2) UIController.sInstance.m_UICamera.ScreenToWorldPoint((Vector3) screenPosition);
+    ObjectMoveAssistButtons.sInstance.transform.position = new Vector3(uiPosition.x, uiPosition.y, ObjectMoveAssistButtons.sInstance.transform.position.z);
   }
 
   public static void ShopBadgeOn(int val, UIController.BadgeType type = UIController.BadgeType.NORMAL)
@@ -3041,7 +3041,7 @@ public partial class UIController : MonoBehaviour
 
   public static void ShopBadgeOn(string text, UIController.BadgeType type = UIController.BadgeType.NORMAL)
   {
-    int num1 = 0;
+    int activeCount = 0;
     // This walks all six badge slots in BadgeType order and shows at most two badges. The first
     // active badge sits at the high position and the next at the low one. Once a second active
     // badge is found, every later slot is hidden.
@@ -3055,9 +3055,9 @@ public partial class UIController : MonoBehaviour
         if ((UnityEngine.Object) UIController.sInstance.m_ShopBadges[index].text != (UnityEngine.Object) null)
           UIController.sInstance.m_ShopBadges[index].text.SetText(text);
       }
-      // num1 counts the active badges seen so far. Zero means this slot takes the high position,
+      // activeCount counts the active badges seen so far. Zero means this slot takes the high position,
       // and anything more means the low position.
-      if (num1 > 0)
+      if (activeCount > 0)
         UIController.sInstance.m_ShopBadges[index].badge.transform.localPosition = UIController.sInstance.BADGE_POSITION_LOW;
       else
         UIController.sInstance.m_ShopBadges[index].badge.transform.localPosition = UIController.sInstance.BADGE_POSITION_HIGH;
@@ -3065,13 +3065,13 @@ public partial class UIController : MonoBehaviour
       {
         // This is the second active badge, so everything after it is hidden. For example, if
         // NORMAL and FISHING are both active, SNOOPY through NEW are turned off.
-        if (num1 >= 1)
+        if (activeCount >= 1)
         {
           for (int index1 = index + 1; index1 < 6; ++index1)
             UIController.sInstance.m_ShopBadges[index1].badge.gameObject.SetActive(false);
           break;
         }
-        ++num1;
+        ++activeCount;
       }
     }
   }
@@ -3285,38 +3285,38 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   public static GameObject _GetDialog(string dialogName)
   {
-    GameObject gameObject1 = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => ((UnityEngine.Object) obj).name == dialogName));
-    if ((UnityEngine.Object) gameObject1 != (UnityEngine.Object) null)
-      return gameObject1;
-    GameObject gameObject2 = GameObject.Find("UI");
-    if ((UnityEngine.Object) gameObject2 == (UnityEngine.Object) null)
+    GameObject cachedDialog = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => ((UnityEngine.Object) obj).name == dialogName));
+    if ((UnityEngine.Object) cachedDialog != (UnityEngine.Object) null)
+      return cachedDialog;
+    GameObject uiRoot = GameObject.Find("UI");
+    if ((UnityEngine.Object) uiRoot == (UnityEngine.Object) null)
       return (GameObject) null;
-    Transform transform = gameObject2.transform.Find(dialogName);
-    if ((UnityEngine.Object) transform == (UnityEngine.Object) null)
+    Transform dialogTransform = uiRoot.transform.Find(dialogName);
+    if ((UnityEngine.Object) dialogTransform == (UnityEngine.Object) null)
     {
       UnityEngine.Object original = Resources.Load("Dialog/" + dialogName);
       if ((UnityEngine.Object) original == (UnityEngine.Object) null)
         return (GameObject) null;
-      GameObject gameObject3 = UnityEngine.Object.Instantiate(original) as GameObject;
-      if ((UnityEngine.Object) gameObject3 == (UnityEngine.Object) null)
+      GameObject created = UnityEngine.Object.Instantiate(original) as GameObject;
+      if ((UnityEngine.Object) created == (UnityEngine.Object) null)
         return (GameObject) null;
       // The clone is renamed to the plain dialog name, without "(Clone)". Name-based lookups,
       // ForefrontPanel name checks and the Open/Close button mapping all depend on this.
-      gameObject3.name = dialogName;
+      created.name = dialogName;
       // The prefab's own localPosition is saved before reparenting, because setting parent keeps
       // the world position and would change the local offset. It is restored afterwards.
-      Vector3 localPosition = gameObject3.transform.localPosition;
-      gameObject3.transform.parent = gameObject2.transform;
-      transform = gameObject3.transform;
-      transform.localPosition = localPosition;
+      Vector3 localPosition = created.transform.localPosition;
+      created.transform.parent = uiRoot.transform;
+      dialogTransform = created.transform;
+      dialogTransform.localPosition = localPosition;
     }
     // Only objects with a DialogBase are returned and cached, so every caller can call
     // GetComponent<DialogBase>() on the result.
-    if ((UnityEngine.Object) transform.GetComponent<DialogBase>() == (UnityEngine.Object) null)
+    if ((UnityEngine.Object) dialogTransform.GetComponent<DialogBase>() == (UnityEngine.Object) null)
       return (GameObject) null;
-    GameObject gameObject4 = transform.gameObject;
-    UIController.m_DialogList.Add(gameObject4);
-    return gameObject4;
+    GameObject dialog = dialogTransform.gameObject;
+    UIController.m_DialogList.Add(dialog);
+    return dialog;
   }
 
   public static T GetDialog<T>(string dialogName) where T : DialogBase
