@@ -3045,7 +3045,7 @@ public partial class UIController : MonoBehaviour
     // This walks all six badge slots in BadgeType order and shows at most two badges. The first
     // active badge sits at the high position and the next at the low one. Once a second active
     // badge is found, every later slot is hidden.
-    for (int index = 0; index < 6; ++index)
+    for (int index = 0; index < (int) UIController.BadgeType.Max; ++index)
     {
       // Only the slot that matches the requested type is switched on here. Slots that were already
       // active stay on and take part in the two-badge limit.
@@ -3067,7 +3067,7 @@ public partial class UIController : MonoBehaviour
         // NORMAL and FISHING are both active, SNOOPY through NEW are turned off.
         if (activeCount >= 1)
         {
-          for (int index1 = index + 1; index1 < 6; ++index1)
+          for (int index1 = index + 1; index1 < (int) UIController.BadgeType.Max; ++index1)
             UIController.sInstance.m_ShopBadges[index1].badge.gameObject.SetActive(false);
           break;
         }
