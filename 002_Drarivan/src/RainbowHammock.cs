@@ -145,12 +145,12 @@ public class RainbowHammock : DecopartsManager
 	private void UpAndDown(bool notDown=false)
     {
         //現在ステートにより上下を変える
-        float num = m_updownstate == UpDownState.UP ? 0.005f : -0.005f;
+        float step = m_updownstate == UpDownState.UP ? 0.005f : -0.005f;
 
         float maxPos = notDown ? 0.3f : 1f;
 
         //0層超えるか移動後の位置が上限を超えるか。そのときは状態をタグル、それ以外は移動
-        if(m_Main.localPosition.y + num <= 0f || m_Main.localPosition.y + num >= maxPos)
+        if(m_Main.localPosition.y + step <= 0f || m_Main.localPosition.y + step >= maxPos)
         {
             toggleUpDownState();
         }
@@ -160,7 +160,7 @@ public class RainbowHammock : DecopartsManager
             // and holds there, and a height already above 0.3 is held while the direction flips
             // every frame.
             if(!notDown || (notDown && m_updownstate!=UpDownState.DOWN)){
-            m_Main.localPosition = new Vector3(m_Main.localPosition.x, m_Main.localPosition.y + num, m_Main.localPosition.z);
+            m_Main.localPosition = new Vector3(m_Main.localPosition.x, m_Main.localPosition.y + step, m_Main.localPosition.z);
             }
         }
 
@@ -170,17 +170,17 @@ public class RainbowHammock : DecopartsManager
     {
         // LEFT increases x, which stays between 0 and 0.1, about 55 frames per sweep. The shadows
         // shift by the same step so they track the hammock.
-        float num = m_swingstate == SwingState.LEFT ? 0.0018f : -0.0018f;
+        float step = m_swingstate == SwingState.LEFT ? 0.0018f : -0.0018f;
 
         //0層超えるか移動後の位置が0.1すぎるか。そのときは状態をタグル、それ以外は移動
-        if(m_Main.localPosition.x + num <= 0f || m_Main.localPosition.x + num >= 0.1f)
+        if(m_Main.localPosition.x + step <= 0f || m_Main.localPosition.x + step >= 0.1f)
         {
             toggleSwingState();
         }
         else
         {
-            m_Shadows.localPosition = new Vector3(m_Shadows.localPosition.x + num, m_Shadows.localPosition.y, m_Shadows.localPosition.z);
-            m_Main.localPosition = new Vector3(m_Main.localPosition.x + num, m_Main.localPosition.y, m_Main.localPosition.z);
+            m_Shadows.localPosition = new Vector3(m_Shadows.localPosition.x + step, m_Shadows.localPosition.y, m_Shadows.localPosition.z);
+            m_Main.localPosition = new Vector3(m_Main.localPosition.x + step, m_Main.localPosition.y, m_Main.localPosition.z);
         }
     }
 
@@ -230,7 +230,7 @@ public class RainbowHammock : DecopartsManager
 
         // Lowers 0.01 per frame and stops before reaching 0, so y ends above 0 and at most 0.01.
         // Starting from 0.3 this takes about 30 frames.
-        float num = -0.01f;
+        float step = -0.01f;
 
         //0層超えるか移動後の位置が0を超えた。そのときは準備終了
         if(m_Main.localPosition.y - 0.01f <= 0f)
@@ -239,7 +239,7 @@ public class RainbowHammock : DecopartsManager
         }
         else
         {
-            m_Main.localPosition = new Vector3(m_Main.localPosition.x, m_Main.localPosition.y + num, m_Main.localPosition.z);
+            m_Main.localPosition = new Vector3(m_Main.localPosition.x, m_Main.localPosition.y + step, m_Main.localPosition.z);
         }
     }
 
