@@ -631,23 +631,23 @@ public class TotemNyanko : DecopartsManager
 
     public bool IsTotemFall()
     {
-        bool flag = false;
+        bool anyFalling = false;
 
         // Scans the whole list, true if any figure is still dropping.
         for (int i = 0; i < m_TotemList.Count; ++i)
         {
             if (m_TotemList[i].IsFall())
             {
-                flag = true;
+                anyFalling = true;
             }
         }
 
-        return flag;
+        return anyFalling;
     }
 
     public bool IsTotemAction()
     {
-        bool flag = false;
+        bool anyAction = false;
 
         // The loop runs to the end without breaking, so every figure's one-shot action flag is
         // consumed in the same call.
@@ -655,11 +655,11 @@ public class TotemNyanko : DecopartsManager
         {
             if (m_TotemList[i].IsAction())
             {
-                flag = true;
+                anyAction = true;
             }
         }
 
-        return flag;
+        return anyAction;
     }
 
     public override bool IsBusy()
