@@ -1543,12 +1543,11 @@ public class SoundManager : EL_Singleton<SoundManager>
 	{
 		m_SoundPrepareUIBGM = false;
 		SoundManager instance = EL_Singleton<SoundManager>.GetInstance();
-		bool flag = firstFlag;
 		if(s_OnPrepareUIBGMComplete == null)
 		{
 			s_OnPrepareUIBGMComplete = delegate(){ m_SoundPrepareUIBGM = true; };
 		}
-		instance.PrepareUIBGM(flag, s_OnPrepareUIBGMComplete);
+		instance.PrepareUIBGM(firstFlag, s_OnPrepareUIBGMComplete);
 	}
 
 	public static void DownLoadSoundList()
