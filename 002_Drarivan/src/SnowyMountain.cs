@@ -272,11 +272,11 @@ public class SnowyMountain : DecopartsManager
 	{
 		// A true result consumes acceptable. Later calls fail until Finish, CanRide or Acceptable
 		// sets it back.
-		var flag = this.acceptable && !this._Full() && this._FreeSled();
+		var accepted = this.acceptable && !this._Full() && this._FreeSled();
 
-		if( flag ) this.acceptable = false;
+		if( accepted ) this.acceptable = false;
 
-		return flag;
+		return accepted;
 	}
 
 	/// <summary>デコパーツ使用中かどうか（状態遷移時の内部判定用）.</summary>
