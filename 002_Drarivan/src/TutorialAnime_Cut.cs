@@ -25,13 +25,13 @@ public class TutorialAnime_Cut : TutorialAnimeBase
 
         // Children must be named FIELD1 to FIELDn, and each must contain HarvestStar,
         // Harvest/Crop_0, Harvest/Crop_1 and Texture.
-        int num = fields.transform.childCount;
-        particles = new GameObject[num];
-        crops0 = new GameObject[num];
-        crops1 = new GameObject[num];
-        textures = new GameObject[num];
+        int fieldCount = fields.transform.childCount;
+        particles = new GameObject[fieldCount];
+        crops0 = new GameObject[fieldCount];
+        crops1 = new GameObject[fieldCount];
+        textures = new GameObject[fieldCount];
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < fieldCount; i++)
         {
             Transform run = fields.transform.FindChild("FIELD" + (i + 1));
             particles[i] = run.FindChild("HarvestStar").gameObject;
