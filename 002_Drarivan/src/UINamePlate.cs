@@ -129,11 +129,11 @@ public class UINamePlate : MonoBehaviour
                     var saveModel = SaveDataManager.GetSaveData();
                     // The limit is checked against the destination island's cat count and worker
                     // maximum.
-                    var num = (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP) ? saveModel.m_firstIslandData.nyanko.total : saveModel.m_secondIslandData.nyanko.total;
+                    var catCount = (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP) ? saveModel.m_firstIslandData.nyanko.total : saveModel.m_secondIslandData.nyanko.total;
                     var type = (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP) ? MAP_TYPE.FIRST_MAP : MAP_TYPE.SECOND_MAP;
 
                     // 上限に達している場合
-                    if (num >= PlayerController.I.GetMaxWorker(type))
+                    if (catCount >= PlayerController.I.GetMaxWorker(type))
                     {
                         CautionDialog.CautionType caution = CautionDialog.CautionType.CAT_MOVING_LIMIT;
                         UIController.OpenCautionDialog(caution);
