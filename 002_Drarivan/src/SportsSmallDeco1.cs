@@ -268,10 +268,10 @@ public class SportsSmallDeco1 : DecopartsManager
 		if(this.CanDecoFlag())
 		{
 			// Only the flag that matches FlagReverse is shown. All the others are hidden.
-			int num = this.FlagReverse ? 1 : 0;
+			int shownIndex = this.FlagReverse ? 1 : 0;
 			for(int i = 0; i < m_FlagPole.Length; i++)
 			{
-				if(num == i)
+				if(shownIndex == i)
 					m_FlagPole[i].flags.SetActive(true);
 				else
 					m_FlagPole[i].flags.SetActive(false);
