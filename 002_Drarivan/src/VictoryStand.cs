@@ -142,33 +142,33 @@ public class VictoryStand : DecopartsManager {
 	public int getCurrentAudienceNum(){
 		CharacterState_Decoparts_VictoryStand[] viewers = GetAudience();
 		
-		int num = 0;
+		int viewerCount = 0;
 		for( int i = 0; i < viewers.Length; i++ )
 		{
 			// This counts non-null entries in the charas slots that follow the podium, which are
 			// the same slots GetAudience copies.
-			if( charas[ MAX_PLAYER_NUMBER + i ] != null ) { num++; }
+			if( charas[ MAX_PLAYER_NUMBER + i ] != null ) { viewerCount++; }
 		}
 		
-		return num;
+		return viewerCount;
 	}
 	
 	public bool IsSufficientAudienceNum(){
 		int audienceCount = entryPoints.Length - MAX_PLAYER_NUMBER;
-		int num = getCurrentAudienceNum() ;
+		int viewerCount = getCurrentAudienceNum() ;
 		// More than half is required. For example, with 5 audience slots Ceil(2.5) is 3, so 4
 		// viewers are needed.
-		return ( num > Mathf.Ceil( audienceCount / 2f ) )? true : false;
+		return ( viewerCount > Mathf.Ceil( audienceCount / 2f ) )? true : false;
 	}
 	
 	public CharacterState_Decoparts_VictoryStand[] GetAudience()
 	{
-		CharacterState_Decoparts_VictoryStand[] list = new CharacterState_Decoparts_VictoryStand[ entryPoints.Length - MAX_PLAYER_NUMBER ];
-		for( int i = 0; i < list.Length; i++ ) {
-			list[ i ] = charas[ MAX_PLAYER_NUMBER + i ];
+		CharacterState_Decoparts_VictoryStand[] audience = new CharacterState_Decoparts_VictoryStand[ entryPoints.Length - MAX_PLAYER_NUMBER ];
+		for( int i = 0; i < audience.Length; i++ ) {
+			audience[ i ] = charas[ MAX_PLAYER_NUMBER + i ];
 		}
 		
-		return list;
+		return audience;
 	}
 	
 	// 見物人が押す宙返り台の位置を導出して返す
