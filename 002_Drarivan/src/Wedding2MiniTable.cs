@@ -171,10 +171,10 @@ public class Wedding2MiniTable : DecopartsManager
 		{
             // Swaps with any index, not only later ones, so some orders come up more often than
             // others.
-            int num = UnityEngine.Random.Range(0, entryPoints.Length);
+            int swapIndex = UnityEngine.Random.Range(0, entryPoints.Length);
 			int temp = indices[index];
-			indices[index] = indices[num];
-			indices[num] = temp;
+			indices[index] = indices[swapIndex];
+			indices[swapIndex] = temp;
 		}
 		
 		for( int index = 0 ; index < entryPoints.Length ; ++index )
