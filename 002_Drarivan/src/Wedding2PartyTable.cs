@@ -190,10 +190,10 @@ public class Wedding2PartyTable : DecopartsManager
 		
 		for( int index = 0 ; index < entryPoints.Length ; ++index )
 		{
-            int num = UnityEngine.Random.Range(0, entryPoints.Length);
+            int swapIndex = UnityEngine.Random.Range(0, entryPoints.Length);
 			int temp = indices[index];
-			indices[index] = indices[num];
-			indices[num] = temp;
+			indices[index] = indices[swapIndex];
+			indices[swapIndex] = temp;
 		}
 		
 		for( int index = 0 ; index < entryPoints.Length ; ++index )
