@@ -401,14 +401,14 @@ public class Xmas15HugeTree : DecopartsManager
     {
         if(tapParticleLists != null && tapParticleLists.Length > 0)
         {
-            int num = UnityEngine.Random.Range(0, tapParticleLists.Length);
-            ParticleEmitter tmp = tapParticleLists.ElementAt<ParticleEmitter>(num);
-            if (!tmp.emit)
+            int index = UnityEngine.Random.Range(0, tapParticleLists.Length);
+            ParticleEmitter emitter = tapParticleLists.ElementAt<ParticleEmitter>(index);
+            if (!emitter.emit)
             {
-                tmp.emit = true;
+                emitter.emit = true;
                 // The int form of Random.Range excludes its top value, so emission stops after 1,
                 // 2 or 3 seconds. An emitter that is already emitting is left alone.
-                StartCoroutine(ParticleWait(tmp,UnityEngine.Random.Range(1,4)));
+                StartCoroutine(ParticleWait(emitter,UnityEngine.Random.Range(1,4)));
             }
         }
     }
@@ -448,12 +448,12 @@ public class Xmas15HugeTree : DecopartsManager
     {
         if (effectLists != null && effectLists.Length > 0)
         {
-            int num = UnityEngine.Random.Range(0, effectLists.Length);
-            ParticleEmitter tmp = effectLists.ElementAt<ParticleEmitter>(num);
-            if (!tmp.emit)
+            int index = UnityEngine.Random.Range(0, effectLists.Length);
+            ParticleEmitter emitter = effectLists.ElementAt<ParticleEmitter>(index);
+            if (!emitter.emit)
             {
-                tmp.emit = true;
-                StartCoroutine(ParticleWait(tmp, UnityEngine.Random.Range(1, 4)));
+                emitter.emit = true;
+                StartCoroutine(ParticleWait(emitter, UnityEngine.Random.Range(1, 4)));
             }
         }
         DecoMove();
