@@ -613,7 +613,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 	private void SetUpItemMenuList()
 	{
 		m_ItemMenuList.Clear();
-		List<ItemList> tmp = new List<ItemList>();
+		List<ItemList> candidates = new List<ItemList>();
 		
 		foreach( ItemList item in System.Enum.GetValues( typeof( ItemList ) ) )
 		{
@@ -629,14 +629,14 @@ public class ProcessingFacilityManager : MonoBehaviour
 				}
 				
 				if (m_Param[(int)item].FacilityId == m_ProcessingFacilityId || m_Param[(int)item].NewFacilityId == m_ProcessingFacilityId) {
-					tmp.Add(item);
+					candidates.Add(item);
 				}
 			}
 		}
 		
 		HashSet<string> already = null;
 		
-		foreach (ItemList item in tmp) {
+		foreach (ItemList item in candidates) {
 			// An item that moved to another facility stays on this facility's menu only while that
 			// target facility does not yet exist anywhere.
 			if (m_Param[(int)item].NewFacilityId != -1 && m_Param[(int)item].NewFacilityId != m_ProcessingFacilityId) { // 実際にいけるものだけ取得したいので、何処かで必要となる From と To の換算をスキップしてすでに存在する To を解除するため判定を入れた。
@@ -1039,13 +1039,13 @@ public class ProcessingFacilityManager : MonoBehaviour
 
 	public GameObject CreateParticle(string _resName)
 	{
-		GameObject obj = (GameObject)Instantiate(ResUtils.LoadResource(_resName));
+		GameObject particle = (GameObject)Instantiate(ResUtils.LoadResource(_resName));
 		
-		obj.transform.parent = transform;
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localScale = Vector3.one;
-		m_particles.Add(obj);
-		return obj;
+		particle.transform.parent = transform;
+		particle.transform.localPosition = Vector3.zero;
+		particle.transform.localScale = Vector3.one;
+		m_particles.Add(particle);
+		return particle;
 	}
 
 	public void ReleaseAllParticle()
