@@ -689,15 +689,15 @@ public class ShopOrderIsland2Dialog : DialogBase
         m_MoneyTimer += Time.deltaTime;
         // The fade starts after 0.7 seconds and goes from alpha 1 at 0.7 s to 0 at 1.0 s; for
         // example, at 0.85 s the alpha is (1 - 0.85) / 0.3 = 0.5.
-        float a = (1.0f - m_MoneyTimer) / 0.3f;
+        float alpha = (1.0f - m_MoneyTimer) / 0.3f;
         if(m_MoneyTimer > 0.7f)
         {
             foreach(Transform child in m_BonusMoney.transform)
             {
                 TextMeshHelper t = child.GetComponent<TextMeshHelper>();
-                if(t != null) t.SetAlpha(a);
+                if(t != null) t.SetAlpha(alpha);
                 exSprite s = child.GetComponent<exSprite>();
-                if(s != null) s.color = new Color(1.0f,1.0f,1.0f,a);
+                if(s != null) s.color = new Color(1.0f,1.0f,1.0f,alpha);
             }
         }
     }
@@ -780,10 +780,10 @@ public class ShopOrderIsland2Dialog : DialogBase
     {
         if (parentanimation && parent.GetComponent<Animation>() != null)
         {
-            string tmp = parent.name + "_" + type + "Animation";
-            if (parent.GetComponent<Animation>()[tmp] != null && parent.gameObject.activeSelf)
+            string clipName = parent.name + "_" + type + "Animation";
+            if (parent.GetComponent<Animation>()[clipName] != null && parent.gameObject.activeSelf)
             {
-                parent.GetComponent<Animation>().Play(tmp);
+                parent.GetComponent<Animation>().Play(clipName);
             }
         }
 
@@ -791,10 +791,10 @@ public class ShopOrderIsland2Dialog : DialogBase
         {
             if (child.GetComponent<Animation>() != null)
             {
-                string tmp = child.name + "_" + type + "Animation";
-                if (child.GetComponent<Animation>()[tmp] != null && child.gameObject.activeSelf)
+                string clipName = child.name + "_" + type + "Animation";
+                if (child.GetComponent<Animation>()[clipName] != null && child.gameObject.activeSelf)
                 {
-                    child.GetComponent<Animation>().Play(tmp);
+                    child.GetComponent<Animation>().Play(clipName);
                 }
                 else if(type == "stop")
                 {
