@@ -144,18 +144,18 @@ public class ServerParamManager : EL_Singleton<ServerParamManager>
         {
             foreach (var other in _data.others)
             {
-                TravelerCharaModel tmp = new TravelerCharaModel();
-                tmp.id = other.id;
-                tmp.islandID = other.island.userId;
-                tmp.islandName = other.island.name;
-                tmp.talkText = other.comment;
-                tmp.headID = (int)other.head;
-                tmp.bodyID = (int)other.body;
-                tmp.bodyColor = other.bodyColor;
-                tmp.leaveTime = other.leaveTime;
-                tmp.canLike = other.canNice;
-                tmp.likeCount = other.goodCount;
-                m_traveler.comeList.Add(tmp);
+                TravelerCharaModel visitor = new TravelerCharaModel();
+                visitor.id = other.id;
+                visitor.islandID = other.island.userId;
+                visitor.islandName = other.island.name;
+                visitor.talkText = other.comment;
+                visitor.headID = (int)other.head;
+                visitor.bodyID = (int)other.body;
+                visitor.bodyColor = other.bodyColor;
+                visitor.leaveTime = other.leaveTime;
+                visitor.canLike = other.canNice;
+                visitor.likeCount = other.goodCount;
+                m_traveler.comeList.Add(visitor);
             }
 
         }
@@ -167,13 +167,13 @@ public class ServerParamManager : EL_Singleton<ServerParamManager>
         {
             foreach (var mail in _data.mails)
             {
-                TravelerMailModel tmp = new TravelerMailModel();
-                tmp.title = mail.title;
-                tmp.id = mail.id;
-                tmp.body = mail.body;
-                tmp.type = mail.type;
-                tmp.isFavorite = mail.isFavorite;
-                m_traveler.mailList.Add(tmp);
+                TravelerMailModel mailModel = new TravelerMailModel();
+                mailModel.title = mail.title;
+                mailModel.id = mail.id;
+                mailModel.body = mail.body;
+                mailModel.type = mail.type;
+                mailModel.isFavorite = mail.isFavorite;
+                m_traveler.mailList.Add(mailModel);
             }
         }
 
