@@ -462,15 +462,15 @@ public class PutAwayModeController : MonoBehaviour {
         List<int> actionItemList = new List<int>();
 
         while (0 < info.Count) {
-            var tmp = info.Pop();
-            var item = GameController.GetItemParam(tmp.item);
+            var stored = info.Pop();
+            var item = GameController.GetItemParam(stored.item);
 
             if (item != null) {
                 actionItemList.Add(item.ObjectId);
 
                 /* CDPの場合はその中身もアクションログとして取得しておく */
-                if (tmp.cdp.sub != null && 0 < tmp.cdp.sub.Count()) {
-                    foreach (var sub in tmp.cdp.sub) {
+                if (stored.cdp.sub != null && 0 < stored.cdp.sub.Count()) {
+                    foreach (var sub in stored.cdp.sub) {
                         var subItem = GameController.GetItemParam(sub);
 
                         if (subItem != null) {
