@@ -153,11 +153,11 @@ public class SakuraAndPond : DecopartsManager
 			RoutineParam routineParam = new RoutineParam ();
 			routineParam.entryIndex = i;
 			routineParam.entryPoint = entryPoint;
-			List<Vector3> tmp = new List<Vector3> ();
+			List<Vector3> turnedPoints = new List<Vector3> ();
 			for (int p = 0; p < actionPoint.Count; p++) {
-				tmp.Add (RevisionTurn (actionPoint[p]));
+				turnedPoints.Add (RevisionTurn (actionPoint[p]));
 			}
-			routineParam.actionPoint = tmp;
+			routineParam.actionPoint = turnedPoints;
 			// Exit point is turn-adjusted here.
 			routineParam.exitPoint = RevisionTurn (exitPoint);
 
