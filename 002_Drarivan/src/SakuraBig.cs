@@ -132,11 +132,11 @@ public class SakuraBig : DecopartsManager
 			RoutineParam routineParam = new RoutineParam ();
 			routineParam.entryIndex = i;
 			routineParam.entryPoint = entryPoint;
-			List<Vector3> tmp = new List<Vector3> ();
+			List<Vector3> turnedPoints = new List<Vector3> ();
 			for (int p = 0; p < actionPoint.Count; p++) {
-				tmp.Add (RevisionTurn (actionPoint[p]));
+				turnedPoints.Add (RevisionTurn (actionPoint[p]));
 			}
-			routineParam.actionPoint = tmp;
+			routineParam.actionPoint = turnedPoints;
 			routineParam.exitPoint = RevisionTurn(exitPoint);
 
 			return CreateParam(changeState,routineParam);
