@@ -58,12 +58,12 @@ public class TutorialSkipController : EL_Singleton<TutorialSkipController>{
             {
                 result.elements.ForEach(element =>
                 { 
-                    HashSet<int> tmp = new HashSet<int>();
+                    HashSet<int> userIdSet = new HashSet<int>();
                     element.userIds.ForEach(userId => 
                     {
-                        tmp.Add(userId);
+                        userIdSet.Add(userId);
                     });
-                    m_SkipLists.Add(element.tutorialName, tmp);
+                    m_SkipLists.Add(element.tutorialName, userIdSet);
                 });
 
                 m_HasServerParamLoaded = true;
