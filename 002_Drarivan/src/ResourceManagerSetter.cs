@@ -39,8 +39,7 @@ public class ResourceManagerSetter : MonoBehaviour {
 
 	// 指定したリソースの読み込みをキャンセルする.
 	public bool CancelLoad(string path) {
-		bool result = ResourceManager.GetInstance().CancelLoad(path);
-		return result;
+		return ResourceManager.GetInstance().CancelLoad(path);
 	}
 
 	// 指定したリソースの読み込みプライオリティーを設定する.
@@ -50,7 +49,6 @@ public class ResourceManagerSetter : MonoBehaviour {
 			Debug.LogError("Invalid priority. " + key);
 			return false;
 		}
-		bool result = ResourceManager.GetInstance().SetPriority(key, priority);
-		return result;
+		return ResourceManager.GetInstance().SetPriority(key, priority);
 	}
 }
