@@ -691,8 +691,7 @@ public class PuzzleDictionaryDetail : MonoBehaviour
 			};
 			UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, param, null, delegate
 			{
-				GameObject result = default(GameObject);
-				return result;
+				return default(GameObject);
 			});
 		}
 	}
