@@ -10,8 +10,7 @@ public class ShopLayoutSettings
 		{
 			// Created lazily on first access; there is no locking, so first use is expected from
 			// one thread.
-			var sSingleton = sInstance ?? (sInstance = new ShopLayoutSettings());
-			return sSingleton;
+			return sInstance ?? (sInstance = new ShopLayoutSettings());
 		}
 	}
 
