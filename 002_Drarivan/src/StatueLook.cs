@@ -169,8 +169,7 @@ public class StatueLook : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam(CharacterState.Decoparts_StatueLook, routine);
-				return param;
+				return CreateParam(CharacterState.Decoparts_StatueLook, routine);
 			}
 			else
 			{
