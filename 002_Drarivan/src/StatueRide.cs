@@ -153,8 +153,7 @@ public class StatueRide : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam(CharacterState.Decoparts_StatueRide, routine);
-				return param;
+				return CreateParam(CharacterState.Decoparts_StatueRide, routine);
 			}
 			else
 			{
