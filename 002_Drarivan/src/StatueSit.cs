@@ -166,8 +166,7 @@ public class StatueSit : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam(CharacterState.Decoparts_StatueSit, routine);
-				return param;
+				return CreateParam(CharacterState.Decoparts_StatueSit, routine);
 			}
 			else
 			{
