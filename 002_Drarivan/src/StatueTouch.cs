@@ -181,8 +181,7 @@ public class StatueTouch : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam(CharacterState.Decoparts_StatueTouch, routine);
-				return param;
+				return CreateParam(CharacterState.Decoparts_StatueTouch, routine);
 			}
 			else
 			{
