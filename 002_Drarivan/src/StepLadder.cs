@@ -111,8 +111,7 @@ public class StepLadder : DecopartsManager
 			// The ladder stays claimed until Finish is called.
 			m_IsUsing = true;
 
-			Param param = CreateParam(CharacterState.Decoparts_StepLadder, routine);
-			return param;
+			return CreateParam(CharacterState.Decoparts_StepLadder, routine);
 		}
 		
 		return null;
