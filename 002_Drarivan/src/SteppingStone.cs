@@ -84,8 +84,7 @@ public class SteppingStone : DecopartsManager
 			// The stones stay busy until Finish is called.
 			busy = true;
 			
-			Param param = CreateParam(CharacterState.Decoparts_SteppingStone, routine);
-			return param;
+			return CreateParam(CharacterState.Decoparts_SteppingStone, routine);
 		}
 		
 		return null;
