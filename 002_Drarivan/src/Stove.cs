@@ -177,8 +177,7 @@ public class Stove : DecopartsManager
 					m_CharaList.Add(chara);
 				}
 
-				Param param = CreateParam(CharacterState.Decoparts_Stove, routine);
-				return param;
+				return CreateParam(CharacterState.Decoparts_Stove, routine);
 			}
 			else
 			{
