@@ -1981,9 +1981,9 @@ public partial class UIController : MonoBehaviour
     if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
       return;
     dialog.GetComponent<ScreenShotDialog>().SetUp(texture);
-    DialogBase component = dialog.GetComponent<DialogBase>();
+    DialogBase panel = dialog.GetComponent<DialogBase>();
     // Here the animation starts before activation, which differs from the other opens.
-    component.PlayOpenAnimation((string) null, component);
+    panel.PlayOpenAnimation((string) null, panel);
     dialog.gameObject.SetActive(true);
   }
 
@@ -3120,13 +3120,13 @@ public partial class UIController : MonoBehaviour
 
   public static void InstantiateParticle(GameObject prefab, Transform parent, Vector3 pos, float lifeTime = 1.5f)
   {
-    GameObject gameObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
-    gameObject.transform.parent = parent.transform;
-    gameObject.transform.localPosition = pos;
-    OneShot component = gameObject.GetComponent<OneShot>();
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+    GameObject particle = UnityEngine.Object.Instantiate(prefab) as GameObject;
+    particle.transform.parent = parent.transform;
+    particle.transform.localPosition = pos;
+    OneShot oneShot = particle.GetComponent<OneShot>();
+    if (!((UnityEngine.Object) oneShot != (UnityEngine.Object) null))
       return;
-    component.SetOneShot(lifeTime);
+    oneShot.SetOneShot(lifeTime);
   }
 
   public void ShowClackerParticle(Transform obj = null)
@@ -3137,9 +3137,9 @@ public partial class UIController : MonoBehaviour
     this.m_Crackers.gameObject.SetActive(true);
     foreach (Transform child in this.m_Crackers)
     {
-      ParticleEmitter component = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-        component.emit = true;
+      ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
+      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+        emitter.emit = true;
     }
   }
 
@@ -3147,9 +3147,9 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform child in this.m_Crackers)
     {
-      ParticleEmitter component = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-        component.emit = false;
+      ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
+      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+        emitter.emit = false;
     }
     this.StartCoroutine(this.DelayHideClackerParticle());
   }
@@ -3187,9 +3187,9 @@ public partial class UIController : MonoBehaviour
     this.m_FisheryCrackers.gameObject.SetActive(true);
     foreach (Transform child in this.m_FisheryCrackers)
     {
-      ParticleEmitter component = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-        component.emit = true;
+      ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
+      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+        emitter.emit = true;
     }
   }
 
@@ -3197,9 +3197,9 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform child in this.m_FisheryCrackers)
     {
-      ParticleEmitter component = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-        component.emit = false;
+      ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
+      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+        emitter.emit = false;
     }
     this.StartCoroutine(this.DelayHideFisheryClackerParticle());
   }
@@ -3241,8 +3241,8 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   private static void _SetSpriteScale(exSprite sprite, float scaleRate)
   {
-    float num = scaleRate / Mathf.Max(sprite.width, sprite.height);
-    sprite.scale = new Vector2(num, num);
+    float scale = scaleRate / Mathf.Max(sprite.width, sprite.height);
+    sprite.scale = new Vector2(scale, scale);
   }
 
   public static void SetItemSpriteAutoScale(exSprite img, ItemList item, float scaleRate)
@@ -3363,9 +3363,9 @@ public partial class UIController : MonoBehaviour
       {
         this.ChangeLikeMark(true);
         this.SetFriendIslandLike();
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_LikeEffect);
-        gameObject.transform.parent = this.m_LikeButton.transform;
-        gameObject.transform.localPosition = new Vector3(0.0f, 0.0f, -10f);
+        GameObject likeEffect = UnityEngine.Object.Instantiate<GameObject>(this.m_LikeEffect);
+        likeEffect.transform.parent = this.m_LikeButton.transform;
+        likeEffect.transform.localPosition = new Vector3(0.0f, 0.0f, -10f);
         this.m_LikeButton.transform.Find("Bg").GetComponent<Animation>().Play("LikeCount");
         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Like, -1);
       }));
@@ -3406,10 +3406,10 @@ public partial class UIController : MonoBehaviour
     {
       string message = GameString.GetString("FRIEND_UNFOLLOW_TEXT", false, true);
       string yes = GameString.GetString("FRIEND_UNFOLLOW_YES", false, true);
-      string text = GameString.GetString("FRIEND_UNFOLLOW_NO", false, true);
+      string no = GameString.GetString("FRIEND_UNFOLLOW_NO", false, true);
       System.Action actYes = (System.Action) (() => WebRequest.sInstance.FriendUnfollow(id, (System.Action<FriendUnfollowModel>) (result => this.ChangeFriendMark(false)), (System.Action<FriendUnfollowModel>) null, (System.Action) null));
       System.Action actBack = (System.Action) (() => {});
-      UIController.OpenYesBackDialog(message, yes, text, actYes, actBack);
+      UIController.OpenYesBackDialog(message, yes, no, actYes, actBack);
     }
   }
 
@@ -3708,9 +3708,9 @@ public partial class UIController : MonoBehaviour
     // This matches the exact type, so subclasses of T do not count.
     if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
     {
-      DialogBase component = dialog.GetComponent<DialogBase>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-        return component.GetType() == typeof (T);
+      DialogBase panel = dialog.GetComponent<DialogBase>();
+      if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+        return panel.GetType() == typeof (T);
       Debug.Log((object) ("has not DialogBase : " + dialog.name));
     }
     return false;
