@@ -125,10 +125,10 @@ public class Spring16RideFlower : DecopartsManager
 		// callers keep waiting.
 		if( this == null ) return true;
 		
-		Animation a = GetComponent<Animation>();
-		if( a == null ) return true;
+		Animation anim = GetComponent<Animation>();
+		if( anim == null ) return true;
 		
-		return a.isPlaying;
+		return anim.isPlaying;
 	}
 
 }
