@@ -415,9 +415,9 @@ public class SakuraRiverBedHouse : DecopartsManager
 	{
 		if (! IsAnimating () && !IsLockingAnimation()) {
 			// The int Range excludes its upper bound, so with N clips the pick is 0 to N-2 and the
-			// name "DecoHouse" + num must exist.
-			int num = UnityEngine.Random.Range (0, GetComponent<Animation>().GetClipCount() - 1);
-			GetComponent<Animation> ().Play ("DecoHouse" + num);
+			// name "DecoHouse" + clipIndex must exist.
+			int clipIndex = UnityEngine.Random.Range (0, GetComponent<Animation>().GetClipCount() - 1);
+			GetComponent<Animation> ().Play ("DecoHouse" + clipIndex);
 		}
 	}
 	
