@@ -320,13 +320,13 @@ public class TextureDownloader : Singleton<TextureDownloader>
 			try
 			{
 				string savedList = PlayerPrefs.GetString(HTTP.Unity_Version + "/DownloadAssetList");
-				List<AssetBundleModel> list = new List<AssetBundleModel>();
+				List<AssetBundleModel> savedAssets = new List<AssetBundleModel>();
 				if (!string.IsNullOrEmpty(savedList))
 				{
-					list = Drarivan.JSONSerializer.Deserialize<List<AssetBundleModel>>(savedList);
-					for (int i = 0; i < list.Count; i++)
+					savedAssets = Drarivan.JSONSerializer.Deserialize<List<AssetBundleModel>>(savedList);
+					for (int i = 0; i < savedAssets.Count; i++)
 					{
-						this.m_DownloadList.Add(list[i].name, list[i].version);
+						this.m_DownloadList.Add(savedAssets[i].name, savedAssets[i].version);
 					}
 					restored = true;
 				}
@@ -370,13 +370,13 @@ public class TextureDownloader : Singleton<TextureDownloader>
 			try
 			{
 				string savedList = PlayerPrefs.GetString(HTTP.Unity_Version + "/DownloadAssetAccList");
-				List<AssetBundleModel> list = new List<AssetBundleModel>();
+				List<AssetBundleModel> savedAssets = new List<AssetBundleModel>();
 				if (!string.IsNullOrEmpty(savedList))
 				{
-					list = Drarivan.JSONSerializer.Deserialize<List<AssetBundleModel>>(savedList);
-					for (int i = 0; i < list.Count; i++)
+					savedAssets = Drarivan.JSONSerializer.Deserialize<List<AssetBundleModel>>(savedList);
+					for (int i = 0; i < savedAssets.Count; i++)
 					{
-						this.m_DownloadList.Add(list[i].name, list[i].version);
+						this.m_DownloadList.Add(savedAssets[i].name, savedAssets[i].version);
 					}
 					restored = true;
 				}
@@ -474,9 +474,9 @@ public class TextureDownloader : Singleton<TextureDownloader>
 				return TextureDownloader.m_VersionDictionary[key];
 			}
 			int version = 0;
-			string text = File.ReadAllText(versionPath);
+			string versionText = File.ReadAllText(versionPath);
 			// An empty or non-numeric file falls through and returns def without caching it.
-			if (!string.IsNullOrEmpty(text) && int.TryParse(text, out version))
+			if (!string.IsNullOrEmpty(versionText) && int.TryParse(versionText, out version))
 			{
 				TextureDownloader.CacheVersionDictionary(key, version);
 				return version;
