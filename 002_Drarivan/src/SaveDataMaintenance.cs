@@ -201,14 +201,14 @@ public class SaveDataMaintenance
 	private static ServerModel.UserBackupModel GetCurrentSaveData()
 	{
 		string commonDataJson = SaveDataManager.GetCommonDataJson();
-		List<ServerModel.UserBackupIslandModel> list = new List<ServerModel.UserBackupIslandModel>();
+		List<ServerModel.UserBackupIslandModel> islands = new List<ServerModel.UserBackupIslandModel>();
 		// Sends exactly two islands, numbered from 1 while MAP_TYPE is indexed from 0.
 		for (int i = 0; i < 2; i++)
 		{
 			ServerModel.UserBackupIslandModel item = new ServerModel.UserBackupIslandModel(i + 1, SaveDataManager.LoadMapJsonData((MAP_TYPE)i));
-			list.Add(item);
+			islands.Add(item);
 		}
-		return new ServerModel.UserBackupModel(commonDataJson, list);
+		return new ServerModel.UserBackupModel(commonDataJson, islands);
 	}
 
 	/// <summary>
