@@ -203,7 +203,7 @@ public class SaveDataMaintenance
 		string commonDataJson = SaveDataManager.GetCommonDataJson();
 		List<ServerModel.UserBackupIslandModel> islands = new List<ServerModel.UserBackupIslandModel>();
 		// Sends exactly two islands, numbered from 1 while MAP_TYPE is indexed from 0.
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < (int)MAP_TYPE.MAX; i++)
 		{
 			ServerModel.UserBackupIslandModel item = new ServerModel.UserBackupIslandModel(i + 1, SaveDataManager.LoadMapJsonData((MAP_TYPE)i));
 			islands.Add(item);
