@@ -907,12 +907,12 @@ public class ThemeParkParadeStage : DecopartsManager {
 	}
 
 	void SetLightWindow(bool act) {
-		GameObject obj = null;
+		GameObject lightObject = null;
 		for(int i = 0; i < spriteLightWindow.Length; i++) {
 			if(spriteLightWindow[i] != null) {
-				obj = spriteLightWindow[i].gameObject;
-				if(obj.activeInHierarchy != act) {
-					obj.SetActive(act);
+				lightObject = spriteLightWindow[i].gameObject;
+				if(lightObject.activeInHierarchy != act) {
+					lightObject.SetActive(act);
 				}
 			}
 		}
@@ -948,21 +948,21 @@ public class ThemeParkParadeStage : DecopartsManager {
 	}
 
 	void SetSpotLight(float per, int rnd) {
-		GameObject obj = null;
+		GameObject lightObject = null;
 		for(int i = 0; i < spriteSpotLight.Length; i++) {
 			// -1 means every spotlight. Clear uses it to switch them all off.
 			if(i != rnd && rnd != -1) {
 				continue;
 			}
 			if(spriteSpotLight[i] != null) {
-				obj = spriteSpotLight[i].gameObject;
+				lightObject = spriteSpotLight[i].gameObject;
 				if(per >= 0.65f) {
-					if(!obj.activeInHierarchy) {
-						obj.SetActive(true);
+					if(!lightObject.activeInHierarchy) {
+						lightObject.SetActive(true);
 					}
 				} else {
-					if(obj.activeInHierarchy) {
-						obj.SetActive(false);
+					if(lightObject.activeInHierarchy) {
+						lightObject.SetActive(false);
 					}
 				}
 			}
@@ -994,17 +994,17 @@ public class ThemeParkParadeStage : DecopartsManager {
 	}
 
 	void SetLightOther(float per) {
-		GameObject obj = null;
+		GameObject lightObject = null;
 		for(int i = 0; i < spriteLightOther.Length; i++) {
 			if(spriteLightOther[i] != null) {
-				obj = spriteLightOther[i].gameObject;
+				lightObject = spriteLightOther[i].gameObject;
 				if(per >= 0.5f) {
-					if(!obj.activeInHierarchy) {
-						obj.SetActive(true);
+					if(!lightObject.activeInHierarchy) {
+						lightObject.SetActive(true);
 					}
 				} else {
-					if(obj.activeInHierarchy) {
-						obj.SetActive(false);
+					if(lightObject.activeInHierarchy) {
+						lightObject.SetActive(false);
 					}
 				}
 			}
