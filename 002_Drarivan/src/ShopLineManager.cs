@@ -480,20 +480,20 @@ public class ShopLineManager : MonoBehaviour {
 		}
 	}
 
-	private void CreateExp(int num, Transform cat) {
-		GameObject obj = Instantiate(m_ExpObj) as GameObject;
-		obj.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
+	private void CreateExp(int expPoint, Transform cat) {
+		GameObject expStar = Instantiate(m_ExpObj) as GameObject;
+		expStar.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
 
 		// Maps the cat's world position to screen space and then into the UI camera, so the exp
 		// star appears over the cat; z is then fixed at -6 so it draws in front.
-		Vector3 style = GameController.sInstance.m_MainCamera.WorldToScreenPoint( cat.position );
-		obj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint( new Vector3( style.x, style.y, 0 ) ); 
-		obj.transform.localPosition = new Vector3( obj.transform.localPosition.x, obj.transform.localPosition.y, -6 );
+		Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint( cat.position );
+		expStar.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint( new Vector3( screenPos.x, screenPos.y, 0 ) ); 
+		expStar.transform.localPosition = new Vector3( expStar.transform.localPosition.x, expStar.transform.localPosition.y, -6 );
 
-		obj.GetComponent<UIExpStarAnimation>().m_AddExpPoint = num;
+		expStar.GetComponent<UIExpStarAnimation>().m_AddExpPoint = expPoint;
 
-		obj.GetComponent<UIExpStarAnimation>().m_OrderFlag = true;
-		obj.GetComponent<UIExpStarAnimation>().m_OrderId = m_ClearOrderId;
+		expStar.GetComponent<UIExpStarAnimation>().m_OrderFlag = true;
+		expStar.GetComponent<UIExpStarAnimation>().m_OrderId = m_ClearOrderId;
 	}
 
 	public void SelectOrder(int id) {
@@ -681,11 +681,11 @@ public class ShopLineManager : MonoBehaviour {
 
 			int count = spItem.ItemCount;
 
-			GameObject obj = (GameObject)Instantiate( Resources.Load( "UISpecialItem" ) );
-			obj.transform.parent = UIController.sInstance.GetShopOrderDialog().transform;
-			obj.transform.localPosition = Vector3.zero;
-			obj.GetComponent<UISpecialItemManager>().SetItem(dispItem, count, number);
-			UIController.sInstance.GetShopOrderDialog().m_SpecialItems.Add(obj);
+			GameObject specialItem = (GameObject)Instantiate( Resources.Load( "UISpecialItem" ) );
+			specialItem.transform.parent = UIController.sInstance.GetShopOrderDialog().transform;
+			specialItem.transform.localPosition = Vector3.zero;
+			specialItem.GetComponent<UISpecialItemManager>().SetItem(dispItem, count, number);
+			UIController.sInstance.GetShopOrderDialog().m_SpecialItems.Add(specialItem);
 
 			int eventId = GameController.GetEventId(getItem);
 			// Event ids 2 and 3 add to both the item and its running total and refresh the event
