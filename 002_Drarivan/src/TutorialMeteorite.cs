@@ -79,14 +79,14 @@ public class TutorialMeteorite : MonoBehaviour
 
 		for (int i = 0; i < m_RockCoords.Length; ++i)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(prefab);
+			GameObject rockObject = UnityEngine.Object.Instantiate(prefab);
 			// Removing the clone suffix keeps the name equal to the item key.
-			obj.transform.name = obj.transform.name.Replace("(Clone)", string.Empty);
+			rockObject.transform.name = rockObject.transform.name.Replace("(Clone)", string.Empty);
 			Vector2Int coord = m_RockCoords[i];
 			
-			obj.transform.parent = GameObject.Find("Game").transform.Find("RockBox");
+			rockObject.transform.parent = GameObject.Find("Game").transform.Find("RockBox");
 			
-			ObjectManager manager = obj.GetComponent<ObjectManager>();
+			ObjectManager manager = rockObject.GetComponent<ObjectManager>();
 			
 			if (manager != null)
 			{
@@ -101,7 +101,7 @@ public class TutorialMeteorite : MonoBehaviour
 				MapController.sInstance.SetTransientPuttableCoords();
 			}
 			
-			MeshCollider col = obj.GetComponent<MeshCollider>();
+			MeshCollider col = rockObject.GetComponent<MeshCollider>();
 			// Colliders are off, so the new rocks are not clickable.
 			col.enabled = false;
 		}
@@ -111,10 +111,10 @@ public class TutorialMeteorite : MonoBehaviour
 	{
 		for (int i = 0; i < m_SmokeCoords.Length; ++i)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(m_SmokeParticle);
-			obj.transform.position = MapController.sInstance.GetPositionByCoord(m_SmokeCoords[i]);
+			GameObject smoke = UnityEngine.Object.Instantiate(m_SmokeParticle);
+			smoke.transform.position = MapController.sInstance.GetPositionByCoord(m_SmokeCoords[i]);
 
-			OneShot oneShot = obj.GetComponent<OneShot>();
+			OneShot oneShot = smoke.GetComponent<OneShot>();
 			if (oneShot != null)
 			{
 				oneShot.SetOneShot(1.8f);		// Particle長い
