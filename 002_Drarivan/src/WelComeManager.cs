@@ -833,9 +833,9 @@ public class WelComeManager : Singleton<WelComeManager>
         // バックグランドエフェクトを消す.
         BackGroundAnimation.sInstance.SetBg( true, true ); // ターンエンド移動
 
-        var obj = Instantiate(m_SpeechDialogPrefab) as GameObject;
-		SpeechManager speech = obj.GetComponent<SpeechManager>();
-		CustomerUISprite customer = obj.GetComponent<CustomerUISprite>();
+        var speechDialog = Instantiate(m_SpeechDialogPrefab) as GameObject;
+		SpeechManager speech = speechDialog.GetComponent<SpeechManager>();
+		CustomerUISprite customer = speechDialog.GetComponent<CustomerUISprite>();
 
         // The sprite is set only after the dialog has finished loading.
         speech.SetLoadCompleteAction(() =>
