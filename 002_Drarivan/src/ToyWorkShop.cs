@@ -124,14 +124,14 @@ public class ToyWorkShop : DecopartsManager
 		for( int i = 0; i < 10; i++ )
 		{
 			ToyWorkShop_Train fTrainWood = null;
-			GameObject obj = UnityEngine.Object.Instantiate( this.ToyTrain ) as GameObject;
-			if( obj != null )
+			GameObject trainObject = UnityEngine.Object.Instantiate( this.ToyTrain ) as GameObject;
+			if( trainObject != null )
 			{
-				obj.transform.parent = BaseTrans;
-				obj.transform.localPosition = Vector3.zero;
-				obj.SetActive( true );
+				trainObject.transform.parent = BaseTrans;
+				trainObject.transform.localPosition = Vector3.zero;
+				trainObject.SetActive( true );
 
-				fTrainWood = obj.GetComponent<ToyWorkShop_Train>();
+				fTrainWood = trainObject.GetComponent<ToyWorkShop_Train>();
 			}
 
 			if( fTrainWood != null )
