@@ -77,8 +77,8 @@ public class TravelerHintController : MonoBehaviour {
             // runs empty.
             for(int i = 0; i < m_shelfList.Count * 2; ++i) {//棚２周分くらいの数を作る。
                 for(int j = 0; j < ACCESSORY_WIDTH; ++j) {
-                    var obj = CreateRewardObj();
-                    m_freeRewardList.Add(obj);
+                    var reward = CreateRewardObj();
+                    m_freeRewardList.Add(reward);
                 }
 
             }
@@ -86,11 +86,11 @@ public class TravelerHintController : MonoBehaviour {
     }
 
     TravelerHintObj CreateRewardObj() {
-        GameObject obj = Instantiate(m_lineObj) as GameObject;
-        obj.transform.parent = this.transform;
-        TravelerHintObj rewardObj = obj.GetComponent<TravelerHintObj>();
+        GameObject lineObject = Instantiate(m_lineObj) as GameObject;
+        lineObject.transform.parent = this.transform;
+        TravelerHintObj rewardObj = lineObject.GetComponent<TravelerHintObj>();
         rewardObj.Initialize(m_parent);
-        obj.SetActive(false);
+        lineObject.SetActive(false);
         m_rewardList.Add(rewardObj);
         return rewardObj;
     }
@@ -170,9 +170,9 @@ public class TravelerHintController : MonoBehaviour {
             return CreateRewardObj();
         }
         int index = m_freeRewardList.Count - 1;
-        TravelerHintObj obj = m_freeRewardList[index];
+        TravelerHintObj reward = m_freeRewardList[index];
         m_freeRewardList.RemoveAt(index);
-        return obj;
+        return reward;
     }
 
     /// <summary>
