@@ -351,12 +351,12 @@ public class Wedding2Pool : DecopartsManager
             if (petalFrontParticle != null)
             {
                 Wedding2Pool_PetalParticle particle = null;
-                GameObject obj = Instantiate(petalFrontParticle) as GameObject;
-                if (obj != null)
+                GameObject petalObject = Instantiate(petalFrontParticle) as GameObject;
+                if (petalObject != null)
                 {
-                    obj.transform.parent = transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    particle = obj.GetComponent<Wedding2Pool_PetalParticle>();
+                    petalObject.transform.parent = transform;
+                    petalObject.transform.localPosition = Vector3.zero;
+                    particle = petalObject.GetComponent<Wedding2Pool_PetalParticle>();
                 }
                 if (particle != null)
                 {
@@ -367,12 +367,12 @@ public class Wedding2Pool : DecopartsManager
             if (petalBackParticle != null)
             {
                 Wedding2Pool_PetalParticle particle = null;
-                GameObject obj = Instantiate(petalBackParticle) as GameObject;
-                if (obj != null)
+                GameObject petalObject = Instantiate(petalBackParticle) as GameObject;
+                if (petalObject != null)
                 {
-                    obj.transform.parent = transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    particle = obj.GetComponent<Wedding2Pool_PetalParticle>();
+                    petalObject.transform.parent = transform;
+                    petalObject.transform.localPosition = Vector3.zero;
+                    particle = petalObject.GetComponent<Wedding2Pool_PetalParticle>();
                 }
                 if (particle != null)
                 {
