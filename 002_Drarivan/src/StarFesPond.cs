@@ -145,11 +145,11 @@ public class StarFesPond : DecopartsManager {
             return;
         }
         foreach (var position in m_splashPosition) {
-            var obj = Instantiate(m_splashPrefab);
+            var splash = Instantiate(m_splashPrefab);
             // Parented to the decoration so RevisionTurn local positions stay correct when it is
             // turned.
-            obj.transform.parent = transform;
-            obj.transform.localPosition = RevisionTurn(position);
+            splash.transform.parent = transform;
+            splash.transform.localPosition = RevisionTurn(position);
         }
 
         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1);
