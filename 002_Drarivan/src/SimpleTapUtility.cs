@@ -96,18 +96,18 @@ public class SimpleTapUtility
                     {
                         // Collider に当たった GameObject を取得する
                         GameObject go = hit.collider.gameObject;
-                        SimpleTapObject obj = go.GetComponent<SimpleTapObject>();
+                        SimpleTapObject tapObject = go.GetComponent<SimpleTapObject>();
                         
-                        if (obj == null)
+                        if (tapObject == null)
                         {
                             continue;
                         }
 
 
                         // 目標を捉えた
-                        if (!currentTouchingObject.Contains(obj))
+                        if (!currentTouchingObject.Contains(tapObject))
                         {
-                            currentTouchingObject.Add(obj);
+                            currentTouchingObject.Add(tapObject);
                         }
                     }
                 }
@@ -121,20 +121,20 @@ public class SimpleTapUtility
             List<SimpleTapObject> removeIndex = new List<SimpleTapObject>();
 
             // 前回触れているオブジェクトのみを対象にして走査
-            foreach (SimpleTapObject obj in touchingObject)
+            foreach (SimpleTapObject tapObject in touchingObject)
             {
-                if (obj == null)
+                if (tapObject == null)
                 {
                     continue;
                 }
 
-                int index = currentTouchingObject.IndexOf(obj);
+                int index = currentTouchingObject.IndexOf(tapObject);
 
                 // オブジェクトがcurrent内に残っている
                 if (index != -1)
                 {
                     // 触り続けている
-                    obj.Touching();
+                    tapObject.Touching();
 
                     // 残っていた分currentからは削除しておく
                     currentTouchingObject.RemoveAt(index);
@@ -142,29 +142,29 @@ public class SimpleTapUtility
                 else
                 {
                     // 帰宅
-                    obj.TouchEnd();
-                    removeIndex.Add(obj);
+                    tapObject.TouchEnd();
+                    removeIndex.Add(tapObject);
                 }
             }
 
             // もう触っていないので、
             // 触りリストから削除(Nullは終端Nullなのでぶち込む)
             removeIndex.Add(null);
-            foreach (var obj in removeIndex)
+            foreach (var tapObject in removeIndex)
             {
-                touchingObject.Remove(obj);
+                touchingObject.Remove(tapObject);
             }
             
             // 残りは新規で触れたオブジェクト
-            foreach (var obj in currentTouchingObject)
+            foreach (var tapObject in currentTouchingObject)
             {
-                if (obj == null)
+                if (tapObject == null)
                 {
                     continue;
                 }
 
-                obj.TouchStart();
-                touchingObject.Add(obj);
+                tapObject.TouchStart();
+                touchingObject.Add(tapObject);
             }
         }
     }
