@@ -375,17 +375,17 @@ public class RollCakeHouse : DecopartsManager
 
 		// Effects are parented to the house's parent, so pos must be given in that shared local
 		// space.
-		GameObject obj = (GameObject)Instantiate (m_HeartEffectPrefab);
+		GameObject heartEffect = (GameObject)Instantiate (m_HeartEffectPrefab);
 
-		if (obj == null) 
+		if (heartEffect == null) 
 		{
 			return false;
 		}
 
-		obj.transform.parent = this.transform.parent;
-		obj.transform.localPosition = pos;
+		heartEffect.transform.parent = this.transform.parent;
+		heartEffect.transform.localPosition = pos;
 
-		m_HeartEffectList.Add (obj);
+		m_HeartEffectList.Add (heartEffect);
 
 		return true;
 	}
