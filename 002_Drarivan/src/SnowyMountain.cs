@@ -326,9 +326,9 @@ public class SnowyMountain : DecopartsManager
 	{
 		if( this.m_SnowParticle == null ) return;
 		// Each call adds a new emitter under this object, and nothing here removes it.
-		var obj = (GameObject)Instantiate( this.m_SnowParticle );
-		obj.transform.parent = this.transform;
-		obj.transform.localPosition = RevisionTurn( pos );
+		var snow = (GameObject)Instantiate( this.m_SnowParticle );
+		snow.transform.parent = this.transform;
+		snow.transform.localPosition = RevisionTurn( pos );
 	}
 
 	/// <summary>そり登場演出.</summary>
