@@ -15,26 +15,26 @@ public class TravelerHintShelf : MonoBehaviour {
         // Shelf objects beyond _list.Count are not hidden here, so they keep what they showed
         // before.
         for(int i = 0; i < _list.Count; ++i) {
-            TravelerHintObj obj = null;
+            TravelerHintObj reward = null;
             if(i >= m_rewardList.Count) {
-                obj = m_hintController.GetReward();
-                obj.transform.parent = this.transform;
-                m_rewardList.Add(obj);
+                reward = m_hintController.GetReward();
+                reward.transform.parent = this.transform;
+                m_rewardList.Add(reward);
             } else {
-                obj = m_rewardList[i];
+                reward = m_rewardList[i];
             }
             // Rewards on a shelf are laid out 150 units apart along x, with z = -1 to sit in
             // front.
-            obj.transform.localPosition = new Vector3(i * 150.0f, 0.0f, -1);
+            reward.transform.localPosition = new Vector3(i * 150.0f, 0.0f, -1);
 
-            obj.gameObject.SetActive(true);
+            reward.gameObject.SetActive(true);
             if(_list[i].type == TravelerHintController.RewardData.Type.COLOR) {//特設色
                 TravelerController.ColorData[] dataList = TravelerController.I.GetColorList;
                 // If no colour matches the id, data is the default ColorData.
                 var data = dataList.FirstOrDefault(c => c.id == _list[i].item);
-                obj.SetColorData(_list[i].cnt, data.color, _list[i].text, _list[i].isAccept);
+                reward.SetColorData(_list[i].cnt, data.color, _list[i].text, _list[i].isAccept);
             } else {//それ以外はアイテム
-                obj.SetItemData(_list[i].cnt, _list[i].item, _list[i].text, _list[i].isAccept);
+                reward.SetItemData(_list[i].cnt, _list[i].item, _list[i].text, _list[i].isAccept);
             }
         }
     }
