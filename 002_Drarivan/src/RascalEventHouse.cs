@@ -120,8 +120,8 @@ public class RascalEventHouse : DecopartsManager
 	/// </summary>
 	public RoutineParam GetParam(ACTION_TYPE type)
 	{
-		var list = m_ParamList.Where(p => p.actionType == type).ToList();
-		return list.Count == 0 ? null : list.RandomElement();
+		var candidates = m_ParamList.Where(p => p.actionType == type).ToList();
+		return candidates.Count == 0 ? null : candidates.RandomElement();
 	}
 
 	/// <summary>
@@ -129,12 +129,12 @@ public class RascalEventHouse : DecopartsManager
 	/// </summary>
 	public RoutineParam GetNextAction(ACTION_TYPE prevType)
 	{
-		var list = m_ParamList.Where(p => p.actionType != ACTION_TYPE.SIT && p.actionType != prevType).ToList();
-		if (list.Count == 0)
+		var candidates = m_ParamList.Where(p => p.actionType != ACTION_TYPE.SIT && p.actionType != prevType).ToList();
+		if (candidates.Count == 0)
 		{
-			list = m_ParamList.Where(p => p.actionType != ACTION_TYPE.SIT).ToList();
+			candidates = m_ParamList.Where(p => p.actionType != ACTION_TYPE.SIT).ToList();
 		}
-		return list.Count == 0 ? null : list.RandomElement();
+		return candidates.Count == 0 ? null : candidates.RandomElement();
 	}
 
 	public void SetRoutineParam(RoutineParam param)
