@@ -249,11 +249,11 @@ public class RainShelterBus : DecopartsManager
 
 		// Only buses that are placed, fixed and have at least one free entry are offered; null
 		// entries left by destroyed objects are skipped.
-		RainShelterBus[] array = decoHouses.Where(house => (house != null) && (house.objManager != null) && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
-		if (array.Length <= 0) return null;
+		RainShelterBus[] usable = decoHouses.Where(house => (house != null) && (house.objManager != null) && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
+		if (usable.Length <= 0) return null;
 
 		// Int Range excludes the upper bound, so every index 0 to Length-1 can be picked.
-		return array[UnityEngine.Random.Range(0, array.Length)];
+		return usable[UnityEngine.Random.Range(0, usable.Length)];
 	}
 
 	/// <summary>
