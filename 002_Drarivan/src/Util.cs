@@ -83,12 +83,12 @@ public static class Util
     /// </summary>
     public static int Lottery<T>(T[] ratioArray, System.Func<T, int> getter)
     {
-        var array = new int[ratioArray.Length];
+        var ratios = new int[ratioArray.Length];
         for (var i = 0; i < ratioArray.Length; ++i)
         {
-            array[i] = getter(ratioArray[i]);
+            ratios[i] = getter(ratioArray[i]);
         }
-        return Lottery(array);
+        return Lottery(ratios);
     }
 
     /// ------------------------------------------------
