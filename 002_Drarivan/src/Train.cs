@@ -142,11 +142,11 @@ public class Train : MonoBehaviour, IRideSeat<TrainMini.RoutineParam>
   /// saved positions keeps repeats from compounding.
   /// </summary>
   void _Slide(bool enable) {
-    Vector3 val = (enable)
+    Vector3 scale = (enable)
             ? new Vector3(1,1,0.2f)
             : Vector3.one;
     for (int i = 0; i < slideObjects.Length; i++) {
-      slideObjects[i].localPosition = Vector3.Scale(slideObjectPositions[i], val);
+      slideObjects[i].localPosition = Vector3.Scale(slideObjectPositions[i], scale);
     }
   }
 
