@@ -50,14 +50,14 @@ public class SchoolGate : DecopartsManager {
     
     public override Vector3[] GetEntryPoints()
     {
-        List<Vector3> list = new List<Vector3>();
+        List<Vector3> points = new List<Vector3>();
 
         foreach (ActionRoute ar in actionRoute)
         {
-            list.Add(ar.entryPoint);
+            points.Add(ar.entryPoint);
         }
 
-        return RevisionTurn(list.ToArray());
+        return RevisionTurn(points.ToArray());
     }
 
     public override bool IsBusy()
