@@ -333,7 +333,7 @@ public class ScoreEventPrefsAccessor
     {
         // Stored as a comma-joined id list, e.g. items 10, 20 and 30 become "10,20,30".
         string result = GetTargetItemListString(scoreEventId);
-        List<int> list = new List<int>();
+        List<int> itemIds = new List<int>();
         if (!string.IsNullOrEmpty(result))
         {
             string[] items = result.Split(',');
@@ -341,10 +341,10 @@ public class ScoreEventPrefsAccessor
             {
                 // int.Parse throws on any entry that is not a plain integer, including the empty
                 // piece left by a trailing comma.
-                list.Add(int.Parse(item));
+                itemIds.Add(int.Parse(item));
             }
         }
-        return list;
+        return itemIds;
     }
 
     /// <summary>
