@@ -230,7 +230,7 @@ public class ServerParameterModel : BaseModel<ServerParameterModel> {
 	{
 		get
 		{
-			List<EventFacilityResModel> list = new List<EventFacilityResModel>();
+			List<EventFacilityResModel> facilities = new List<EventFacilityResModel>();
 			// An empty eventFacilities gives an empty list, never null, so callers can iterate the
 			// result without a null check.
 			if(eventFacilities.Count > 0 )
@@ -240,10 +240,10 @@ public class ServerParameterModel : BaseModel<ServerParameterModel> {
 					// Copies five fields by position into the response record. If the
 					// EventFacilityResModel constructor's parameter order changes, this call must
 					// change with it or values will land in the wrong fields.
-					list.Add ( new EventFacilityResModel( model.id, model.remainingTime, model.pointId, model.buttonName, model.buttonScale ) );
+					facilities.Add ( new EventFacilityResModel( model.id, model.remainingTime, model.pointId, model.buttonName, model.buttonScale ) );
 				}
 			}
-			return list;
+			return facilities;
 		}
 	}
 
