@@ -294,12 +294,12 @@ public class ThemeParkAirNyanko : DecopartsManager
     // 調整した座標リストを持つ番目(m_EntryPointsに登録してある順に)を返す
     private List<Vector3> AdjustPosList(List<Vector3> posList, int index)
     {
-        List<Vector3> list = new List<Vector3>();
+        List<Vector3> positions = new List<Vector3>();
         foreach (var pos in posList)
         {
-            list.Add(AdjustPos(pos, index));
+            positions.Add(AdjustPos(pos, index));
         }
-        return list;
+        return positions;
     }
 
     // 調整した座標リストを持つ番目(m_EntryPointsに登録してある順に)を返す
