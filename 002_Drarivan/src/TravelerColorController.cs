@@ -105,15 +105,15 @@ public class TravelerColorController : MonoBehaviour {
 			// ベーススロット切り替えが行われた場合のみ、リストを組みなおす
 			int start = baseNo * ACCESSORY_WIDTH;
 			int count = 0;
-			List<ManequinData> list = m_colorList;
+			List<ManequinData> colors = m_colorList;
 			// Fills at most one row per physical shelf, four colors to a row, starting at the row
 			// for baseNo.
-			for (int k = start; (k < list.Count) && (count < (ACCESSORY_WIDTH * m_shelfList.Count)); k += ACCESSORY_WIDTH) {
+			for (int k = start; (k < colors.Count) && (count < (ACCESSORY_WIDTH * m_shelfList.Count)); k += ACCESSORY_WIDTH) {
 				List<ManequinData> mannequinList = new List<ManequinData>();
-				for (int is_k = k; (is_k < list.Count) && (is_k < (k + ACCESSORY_WIDTH)); ++is_k) {
+				for (int is_k = k; (is_k < colors.Count) && (is_k < (k + ACCESSORY_WIDTH)); ++is_k) {
 					ManequinData mane = new ManequinData();
-					mane.color = list[is_k].color;
-					mane.isLocked = list[is_k].isLocked;
+					mane.color = colors[is_k].color;
+					mane.isLocked = colors[is_k].isLocked;
 					mannequinList.Add(mane);
 				}
 				TravelerColorShelf shelf = shelfTr.GetComponent<TravelerColorShelf>();
