@@ -432,14 +432,14 @@ public class TravelerController : EL_Singleton<TravelerController>
 			return;
 		}
 
-		List<TravelerMailModel> list = m_travelerParam.mailList;
+		List<TravelerMailModel> mails = m_travelerParam.mailList;
 
 		// TOPIDが変わっていたら, フラグのずらしを行う
-		UpdateMailFlags( list );
+		UpdateMailFlags( mails );
 
 
 		// Any unread mail within the current list lights the new-letter marker.
-		for ( int i = 0; i < list.Count; ++i )
+		for ( int i = 0; i < mails.Count; ++i )
 		{
 			if ( !m_letterReadData[ i ] )
 			{
