@@ -499,11 +499,11 @@ public class WelComeManager : Singleton<WelComeManager>
     /// </summary>
     private void ExecVisibleWait()
     {
-		List<Customer> list = CustomerManager.sInstance.GetCustomer();
+		List<Customer> customers = CustomerManager.sInstance.GetCustomer();
 		// Cats start walking only after no customer is in the CruiseShipInJump state.
-		for( int i = 0; i < list.Count; i++ )
+		for( int i = 0; i < customers.Count; i++ )
 		{
-			if( list[i].State == CharacterState.Customer_CruiseShipInJump)
+			if( customers[i].State == CharacterState.Customer_CruiseShipInJump)
 			{
 				return;
 			}
