@@ -3468,11 +3468,11 @@ public class SaveDataManager
         if (null == EventController.sInstance.upgradeEvent || !EventController.sInstance.upgradeEvent.Any())
         {
             // 保存されているマスターを先に開く
-            var list = UpgradeEventLocalSaveManager.LoadMaster();
-            if (null != list)
+            var master = UpgradeEventLocalSaveManager.LoadMaster();
+            if (null != master)
             {
                 // 文字列データの変換
-                EventController.UpgradeEventUpdateMasterData(list);
+                EventController.UpgradeEventUpdateMasterData(master);
             }
         }
 
