@@ -181,8 +181,8 @@ public class StarFesPond : DecopartsManager {
 
             // ジャンプ先リストの登録
             var param = new RoutineParam { entryPoint = entryPoint, actionType = (ActionType)i, useMask = checkMask, jumpWaitTimes = (i == 0 ? m_boatJumpWaits : m_jumpEdgeWaits) };
-            var list = i == 0 ? m_boatJumpPoints : m_jumpEdgePoints;
-            foreach(var pos in list)
+            var points = i == 0 ? m_boatJumpPoints : m_jumpEdgePoints;
+            foreach(var pos in points)
             {
                 param.jumpPoints.Add(RevisionTurn(pos));
             }
