@@ -271,7 +271,7 @@ class RuntimeHierarchy : MonoBehaviour {
 
     private
     ValueData[] _GetValueData( Component component ) {
-        var list = new List<ValueData>();
+        var values = new List<ValueData>();
         var type = component.GetType();
 
         // Includes non-public instance members; a getter that throws is shown as "null" rather
@@ -286,7 +286,7 @@ class RuntimeHierarchy : MonoBehaviour {
                 value = null;
             }
 
-            list.Add( new ValueData( field.Name, _ValueToString( value ) ) );
+            values.Add( new ValueData( field.Name, _ValueToString( value ) ) );
         }
         foreach( var property in type.GetProperties( bindingFlag ) ) {
             object value;
@@ -297,16 +297,16 @@ class RuntimeHierarchy : MonoBehaviour {
                 value = null;
             }
 
-            list.Add( new ValueData( property.Name, _ValueToString( value ) ) );
+            values.Add( new ValueData( property.Name, _ValueToString( value ) ) );
         }
 
-        return list.ToArray();
+        return values.ToArray();
     }
 
 
     private
     ValueData[] _GetStaticValueData( System.Type type ) {
-        var list = new List<ValueData>();
+        var values = new List<ValueData>();
 
         // Static members are read with the Type object as the target argument, which reflection
         // ignores for static fields and properties.
@@ -320,7 +320,7 @@ class RuntimeHierarchy : MonoBehaviour {
                 value = null;
             }
 
-            list.Add( new ValueData( field.Name, _ValueToString( value ) ) );
+            values.Add( new ValueData( field.Name, _ValueToString( value ) ) );
         }
         foreach( var property in type.GetProperties( bindingFlag ) ) {
             object value;
@@ -331,10 +331,10 @@ class RuntimeHierarchy : MonoBehaviour {
                 value = null;
             }
 
-            list.Add( new ValueData( property.Name, _ValueToString( value ) ) );
+            values.Add( new ValueData( property.Name, _ValueToString( value ) ) );
         }
 
-        return list.ToArray();
+        return values.ToArray();
     }
 
 
