@@ -101,9 +101,9 @@ public class SequencialAnime : MonoBehaviour
 		if (!this.m_isAutoFlip) {
 			return;
 		}
-		exSprite component = this.m_current.GetComponent<exSprite>();
-		if (component != null && ((this.m_isFlip && !component.isHFlipped) || (!this.m_isFlip && component.isHFlipped))) {
-			component.HFlip();
+		exSprite sprite = this.m_current.GetComponent<exSprite>();
+		if (sprite != null && ((this.m_isFlip && !sprite.isHFlipped) || (!this.m_isFlip && sprite.isHFlipped))) {
+			sprite.HFlip();
 		}
 	}
 
