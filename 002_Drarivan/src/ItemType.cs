@@ -1,15 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Default is 0, so an unset field holds Default.
-/// </summary>
-public enum ItemMaterialType
-{
-	Default,
-	SimpleColor,
-}
-
-/// <summary>
 /// NONE is -1, so default(ItemType) is WHEAT (0), not NONE.
 /// </summary>
 public enum ItemType
