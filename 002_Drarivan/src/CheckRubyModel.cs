@@ -1,0 +1,13 @@
+using Drarivan;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Drarivan.Models.Apis.Responses;
+
+[Serializable]
+public class CheckRubyModel : BaseModel<CheckRubyModel>
+{
+    public MyModel my;
+    public int useRubyCount;
+}

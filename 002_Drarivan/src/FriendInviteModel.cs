@@ -1,0 +1,12 @@
+using Drarivan;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Drarivan.Models.Apis.Responses;
+
+[Serializable]
+public class FriendInviteModel : BaseModel<FriendInviteModel>
+{
+    public int FriendUserId;
+}

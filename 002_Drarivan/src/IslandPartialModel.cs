@@ -1,0 +1,15 @@
+using Drarivan;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Drarivan.Models.Apis.Responses;
+
+[Serializable]
+public class IslandPartialModel : BaseModel<IslandPartialModel>
+{
+
+    public string common;
+    public string island_1;
+    public string island_2;
+}
