@@ -3,13 +3,6 @@ using UnityEngine;
 
 namespace Drarivan.Networking
 {
-	public interface ICredentials
-	{
-		string apiHost { get; }
-		string assetHost { get; }
-		bool dontEncrypt { get;}
-	}
-
 	public interface IApiRequester
 	{
 		/// <summary>
