@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+
+namespace Drarivan
+{
+	public interface IHasValidatables
+	{
+		System.Collections.Generic.IEnumerable<IValidatable> validatables { get; }
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+
+namespace Drarivan
+{
+	public interface IInstanceLogger
+	{
+		Logger logger { get; }
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+
+namespace Drarivan
+{
+	public interface IValidatable
+	{
+		void Validate();
+	}
+}
