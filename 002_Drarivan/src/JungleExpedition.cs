@@ -223,45 +223,45 @@ public class JungleExpedition : DecopartsManager
     {
         // Spot indices are shuffled so that a character near several free spots does not always
         // take the lowest one.
-        int[] array = new int[this.m_EntryPoints.Length];
-        for (int i = 0; i < array.Length; i++)
+        int[] order = new int[this.m_EntryPoints.Length];
+        for (int i = 0; i < order.Length; i++)
         {
-            array[i] = i;
+            order[i] = i;
         }
-        for (int j = 0; j < array.Length; j++)
+        for (int j = 0; j < order.Length; j++)
         {
-            int num = UnityEngine.Random.Range(0, array.Length);
-            int num2 = array[j];
-            array[j] = array[num];
-            array[num] = num2;
+            int swapIndex = UnityEngine.Random.Range(0, order.Length);
+            int swapped = order[j];
+            order[j] = order[swapIndex];
+            order[swapIndex] = swapped;
         }
-        Vector3 a = chara.transform.localPosition - base.transform.localPosition;
+        Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
         for (int k = 0; k < this.m_EntryPoints.Length; k++)
         {
-            int num3 = array[k];
+            int index = order[k];
             // Range is measured from the piece's own origin rather than from each entry point, so
             // every spot shares one catchment area.
-            Vector3 a2 = this.RevisionTurn(Vector3.zero);
-            int num4 = 1 << num3;
-            if ((num4 & this.m_Used) == 0)
+            Vector3 center = this.RevisionTurn(Vector3.zero);
+            int useBit = 1 << index;
+            if ((useBit & this.m_Used) == 0)
             {
                 // Squared XY distance only, so z is ignored. The limit of 1.3 is a radius of about
                 // 1.14 units.
-                float num5 = new Vector2((a2 - a).x, (a2 - a).y).sqrMagnitude;
-                if (num5 <= 1.3f)
+                float sqrDistance = new Vector2((center - charaPos).x, (center - charaPos).y).sqrMagnitude;
+                if (sqrDistance <= 1.3f)
                 {
                     // Music starts only on the change from no users to one user.
                     if (this.m_Used == 0)
                     {
                         this.PlayBGM(true);
                     }
-                    this.m_Used |= num4;
+                    this.m_Used |= useBit;
                     JungleExpedition.RoutineParam routeParam = new JungleExpedition.RoutineParam();
-                    routeParam.index = num3;
-                    routeParam.useFlag = num4;
-                    routeParam.entryPoint = this.TransformPoint(this.m_EntryPoints[num3]);
-                    routeParam.actionType = this.routeParam[num3].type;
-                    routeParam.routeParam = this.GetRouteParam(this.routeParam[num3].type);
+                    routeParam.index = index;
+                    routeParam.useFlag = useBit;
+                    routeParam.entryPoint = this.TransformPoint(this.m_EntryPoints[index]);
+                    routeParam.actionType = this.routeParam[index].type;
+                    routeParam.routeParam = this.GetRouteParam(this.routeParam[index].type);
                     if (!this.m_CharaList.Contains(chara))
                     {
                         this.m_CharaList.Add(chara);
@@ -297,41 +297,41 @@ public class JungleExpedition : DecopartsManager
     /// </summary>
     public void SetRopeUse(JungleExpedition.ActionType type, bool use, ref Transform trans)
     {
-        int num = 0;
+        int ropeIndex = 0;
         if (type == JungleExpedition.ActionType.ROPE1)
         {
-            num = 0;
+            ropeIndex = 0;
         }
         if (type == JungleExpedition.ActionType.ROPE2)
         {
-            num = 1;
+            ropeIndex = 1;
         }
         if (type == JungleExpedition.ActionType.ROPE3)
         {
-            num = 2;
+            ropeIndex = 2;
         }
         if (type == JungleExpedition.ActionType.ROPE4)
         {
-            num = 3;
+            ropeIndex = 3;
         }
         if (type == JungleExpedition.ActionType.WOOD_WALK1)
         {
-            num = 4;
+            ropeIndex = 4;
         }
         if (type == JungleExpedition.ActionType.WOOD_WALK2)
         {
-            num = 5;
+            ropeIndex = 5;
         }
-        this.m_RopeUse[num] = use;
+        this.m_RopeUse[ropeIndex] = use;
         // Grabbing restarts the swing at default power and hands back the rope transform through
         // trans. Releasing leaves trans untouched, and the rope coasts and damps in UpdateSingle.
         if (use)
         {
-            this.m_RopePower[num] = this.m_RopeDefPower;
-            this.m_RopeForce[num] = this.m_RopePower[num];
-            this.m_RopeThrowLeft[num] = false;
-            this.m_RopeThrowRight[num] = false;
-            trans = this.ropeList[num].transform;
+            this.m_RopePower[ropeIndex] = this.m_RopeDefPower;
+            this.m_RopeForce[ropeIndex] = this.m_RopePower[ropeIndex];
+            this.m_RopeThrowLeft[ropeIndex] = false;
+            this.m_RopeThrowRight[ropeIndex] = false;
+            trans = this.ropeList[ropeIndex].transform;
         }
     }
 
@@ -366,14 +366,14 @@ public class JungleExpedition : DecopartsManager
             if (this.m_FlyBirdTime <= 0f)
             {
                 this.m_FlyBirdTime = UnityEngine.Random.Range(5f, 10f);
-                int num = UnityEngine.Random.Range(0, this.m_FlyBirdLimit.Length);
-                if (this.m_FlyBirdLimit[num] <= 0f)
+                int birdIndex = UnityEngine.Random.Range(0, this.m_FlyBirdLimit.Length);
+                if (this.m_FlyBirdLimit[birdIndex] <= 0f)
                 {
-                    this.m_FlyBirdLimit[num] = this.m_FlyBirdMaxTime;
+                    this.m_FlyBirdLimit[birdIndex] = this.m_FlyBirdMaxTime;
                 }
             }
         }
-        Vector3 vector = Vector3.zero;
+        Vector3 position = Vector3.zero;
         // The curves are rebuilt every frame through RevisionTurn, so flight paths mirror when the
         // piece is turned.
         Bezier2 bezier = new Bezier2(this.RevisionTurn(this.birdFlyPosList1[0]), this.RevisionTurn(this.birdFlyPosList1[1]), this.RevisionTurn(this.birdFlyPosList1[2]));
@@ -383,20 +383,20 @@ public class JungleExpedition : DecopartsManager
             if (this.m_FlyBirdLimit[i] > 0f)
             {
                 this.m_FlyBirdLimit[i] -= Time.deltaTime;
-                float num2 = 0f;
+                float dive = 0f;
                 // Progress runs 0..1 over the 1.5 s flight. With 0.6 s left, t = 1 - 0.6/1.5 =
                 // 0.6. Clear's 3–10 s limits exceed 1.5 s, so t stays clamped at 0 (bird parked at
                 // the curve start) until the last 1.5 s.
-                float num3 = 1f - this.m_FlyBirdLimit[i] / this.m_FlyBirdMaxTime;
-                if (num3 <= 0f)
+                float progress = 1f - this.m_FlyBirdLimit[i] / this.m_FlyBirdMaxTime;
+                if (progress <= 0f)
                 {
-                    num3 = 0f;
+                    progress = 0f;
                 }
-                if (num3 >= 1f)
+                if (progress >= 1f)
                 {
-                    num3 = 1f;
+                    progress = 1f;
                 }
-                float num4 = this.aaaa;
+                float tilt = this.aaaa;
                 float z = 90f;
                 if (i >= 0 && i <= 1)
                 {
@@ -404,35 +404,35 @@ public class JungleExpedition : DecopartsManager
                     // the base angle by up to aaaa degrees. With aaaa = 20, a straight-down dive
                     // adds 20 and a climb subtracts 20. On a turned piece, the base angle and the
                     // tilt are both negated.
-                    Vector2 a = bezier.GetPointAtTime(num3) - this.flyBirdList[i].transform.localPosition;
-                    a.Normalize();
-                    num2 = Vector3.Dot(Vector3.down, a.normalized);
+                    Vector2 heading = bezier.GetPointAtTime(progress) - this.flyBirdList[i].transform.localPosition;
+                    heading.Normalize();
+                    dive = Vector3.Dot(Vector3.down, heading.normalized);
                     z = this.birdAngle;
                     if (this.IsTurned())
                     {
-                        num4 = -this.aaaa;
+                        tilt = -this.aaaa;
                         z = -this.birdAngle;
                     }
-                    vector = bezier.GetPointAtTime(num3);
-                    vector.z = this.flyBirdList[i].transform.localPosition.z;
-                    this.flyBirdList[i].transform.localPosition = vector;
-                    this.flyBirdList[i].transform.localRotation = Quaternion.AngleAxis(z + num2 * num4, Vector3.forward);
+                    position = bezier.GetPointAtTime(progress);
+                    position.z = this.flyBirdList[i].transform.localPosition.z;
+                    this.flyBirdList[i].transform.localPosition = position;
+                    this.flyBirdList[i].transform.localRotation = Quaternion.AngleAxis(z + dive * tilt, Vector3.forward);
                 }
                 else
                 {
-                    Vector2 a2 = bezier2.GetPointAtTime(num3) - this.flyBirdList[i].transform.localPosition;
-                    a2.Normalize();
-                    num2 = Vector3.Dot(Vector3.down, a2.normalized);
+                    Vector2 heading = bezier2.GetPointAtTime(progress) - this.flyBirdList[i].transform.localPosition;
+                    heading.Normalize();
+                    dive = Vector3.Dot(Vector3.down, heading.normalized);
                     z = this.birdAngle2;
                     if (this.IsTurned())
                     {
-                        num4 = -this.aaaa;
+                        tilt = -this.aaaa;
                         z = -this.birdAngle2;
                     }
-                    vector = bezier2.GetPointAtTime(num3);
-                    vector.z = this.flyBirdList[i].transform.localPosition.z;
-                    this.flyBirdList[i].transform.localPosition = vector;
-                    this.flyBirdList[i].transform.localRotation = Quaternion.AngleAxis(z + num2 * num4, Vector3.forward);
+                    position = bezier2.GetPointAtTime(progress);
+                    position.z = this.flyBirdList[i].transform.localPosition.z;
+                    this.flyBirdList[i].transform.localPosition = position;
+                    this.flyBirdList[i].transform.localRotation = Quaternion.AngleAxis(z + dive * tilt, Vector3.forward);
                 }
             }
             else
@@ -459,25 +459,25 @@ public class JungleExpedition : DecopartsManager
     /// </summary>
     private void UpdateSingle(int i)
     {
-        Quaternion identity = Quaternion.identity;
-        Vector3 zero = Vector3.zero;
-        bool flag = false;
+        Quaternion rotation = Quaternion.identity;
+        Vector3 euler = Vector3.zero;
+        bool coasting = false;
         // Coasting: the rope was released but is still moving. It is damped instead of pumped.
         if (!this.m_RopeUse[i] && Mathf.Abs(this.m_RopeForce[i]) > 0f)
         {
-            flag = true;
+            coasting = true;
         }
-        if (this.m_RopeUse[i] || flag)
+        if (this.m_RopeUse[i] || coasting)
         {
-            identity = this.ropeList[i].transform.localRotation;
-            zero = identity.eulerAngles;
-            zero.z += this.m_RopeForce[i];
+            rotation = this.ropeList[i].transform.localRotation;
+            euler = rotation.eulerAngles;
+            euler.z += this.m_RopeForce[i];
             if (this.m_RopeFlag[i])
             {
-                if (zero.z > 270f)
+                if (euler.z > 270f)
                 {
                     this.m_RopeFlag[i] = false;
-                    if (!flag)
+                    if (!coasting)
                     {
                         // Each side change while held multiplies power by 1.5, capped at 2.
                         // Starting from 0.5 that gives 0.75, 1.125, 1.6875, then 2.
@@ -510,10 +510,10 @@ public class JungleExpedition : DecopartsManager
             }
             else
             {
-                if (zero.z <= 90f)
+                if (euler.z <= 90f)
                 {
                     this.m_RopeFlag[i] = true;
-                    if (!flag)
+                    if (!coasting)
                     {
                         this.m_RopePower[i] *= this.m_RopeDefForce;
                     }
@@ -543,11 +543,11 @@ public class JungleExpedition : DecopartsManager
             // 25–120 degrees, left is 240–335 degrees, and both need a speed of at least 0.7.
             this.m_RopeThrowLeft[i] = false;
             this.m_RopeThrowRight[i] = false;
-            if (zero.z >= 25f && zero.z <= 120f && Mathf.Abs(this.m_RopeForce[i]) >= 0.7f)
+            if (euler.z >= 25f && euler.z <= 120f && Mathf.Abs(this.m_RopeForce[i]) >= 0.7f)
             {
                 this.m_RopeThrowRight[i] = true;
             }
-            if (zero.z <= 335f && zero.z >= 240f && Mathf.Abs(this.m_RopeForce[i]) >= 0.7f)
+            if (euler.z <= 335f && euler.z >= 240f && Mathf.Abs(this.m_RopeForce[i]) >= 0.7f)
             {
                 this.m_RopeThrowLeft[i] = true;
             }
@@ -565,20 +565,20 @@ public class JungleExpedition : DecopartsManager
             }
             if (this.m_RopeFlag[i])
             {
-                if (zero.z >= 88f)
+                if (euler.z >= 88f)
                 {
-                    zero.z = 88f;
+                    euler.z = 88f;
                 }
             }
             else
             {
-                if (zero.z <= 272f)
+                if (euler.z <= 272f)
                 {
-                    zero.z = 272f;
+                    euler.z = 272f;
                 }
             }
             // Only z is kept; x and y rotation are zeroed.
-            this.ropeList[i].transform.localRotation = Quaternion.Euler(0f, 0f, zero.z);
+            this.ropeList[i].transform.localRotation = Quaternion.Euler(0f, 0f, euler.z);
         }
     }
 
