@@ -34,8 +34,8 @@ public class JungleGym : DecopartsManager
     public override bool IsAllBusy()
     {
         // Mask of all spots. For 8 entry points it is (1 << 8) - 1 = 255.
-        int num = (1 << this.m_entryPoints.Length) - 1;
-        return (this.m_playingBitFlag & num) == num;
+        int allMask = (1 << this.m_entryPoints.Length) - 1;
+        return (this.m_playingBitFlag & allMask) == allMask;
     }
 
     public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -76,28 +76,28 @@ public class JungleGym : DecopartsManager
     {
         // Full 3D distance, and spots are tried in index order, so the lowest free spot in range
         // wins.
-        Vector3 a = chara.transform.localPosition - base.transform.localPosition;
+        Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
         for (int i = 0; i < this.m_entryPoints.Length; i++)
         {
             if (!this.IsBusyByEntryPoint(i))
             {
-                Vector3 vector = RevisionTurn(this.m_entryPoints[i]);
-                if ((vector - a).sqrMagnitude <= DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
+                Vector3 entryPoint = RevisionTurn(this.m_entryPoints[i]);
+                if ((entryPoint - charaPos).sqrMagnitude <= DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
                 {
                     JungleGym.RoutineParam routineParam = new JungleGym.RoutineParam();
-                    routineParam.entryPoint = vector;
+                    routineParam.entryPoint = entryPoint;
                     switch (i)
                     {
                         case 0:
                             {
                                 // Walk paths go through RevisionTurn so they mirror with the
                                 // piece.
-                                Vector3[] array = new Vector3[this.m_Walks[i].pathes.Length];
+                                Vector3[] walkPathes = new Vector3[this.m_Walks[i].pathes.Length];
                                 for (int j = 0; j < this.m_Walks[i].pathes.Length; j++)
                                 {
-                                    array[j] = this.RevisionTurn(this.m_Walks[i].pathes[j]);
+                                    walkPathes[j] = this.RevisionTurn(this.m_Walks[i].pathes[j]);
                                 }
-                                routineParam.walkPathes = array;
+                                routineParam.walkPathes = walkPathes;
                                 routineParam.walkActionIndex = this.m_Walks[i].actionIndex;
                                 routineParam.minWalkActionTime = this.m_Walks[i].minTime;
                                 routineParam.maxWalkActionTime = this.m_Walks[i].maxTime;

@@ -112,49 +112,49 @@ public class JunglePondAndBridge : DecopartsManager
     {
         // Shuffled so that overlapping spots are not always resolved in favour of the lowest
         // index.
-        int[] array = new int[this.entryPoints.Length];
-        for (int i = 0; i < array.Length; i++)
+        int[] order = new int[this.entryPoints.Length];
+        for (int i = 0; i < order.Length; i++)
         {
-            array[i] = i;
+            order[i] = i;
         }
-        for (int j = 0; j < array.Length; j++)
+        for (int j = 0; j < order.Length; j++)
         {
-            int num = UnityEngine.Random.Range(0, array.Length);
-            int num2 = array[j];
-            array[j] = array[num];
-            array[num] = num2;
+            int swapIndex = UnityEngine.Random.Range(0, order.Length);
+            int swapped = order[j];
+            order[j] = order[swapIndex];
+            order[swapIndex] = swapped;
         }
-        Vector3 a = chara.transform.localPosition - base.transform.localPosition;
+        Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
         for (int k = 0; k < this.entryPoints.Length; k++)
         {
-            int num3 = array[k];
-            Vector3 a2 = this.RevisionTurn(this.entryPoints[num3]);
-            int num4 = 1 << num3;
-            if ((num4 & this.m_Used) == 0)
+            int index = order[k];
+            Vector3 entryPoint = this.RevisionTurn(this.entryPoints[index]);
+            int useBit = 1 << index;
+            if ((useBit & this.m_Used) == 0)
             {
                 // Squared XY distance to the entry point itself, with z ignored. A limit of 3.3 is
                 // a radius of about 1.82 units.
-                float num5 = new Vector2((a2 - a).x, (a2 - a).y).sqrMagnitude;
-                if (num5 <= 3.3f)
+                float sqrDistance = new Vector2((entryPoint - charaPos).x, (entryPoint - charaPos).y).sqrMagnitude;
+                if (sqrDistance <= 3.3f)
                 {
                     // Spots 0 and 1 exclude each other (bits 1 and 2), as do spots 2 and 3 (bits 4
                     // and 8). For example, while spot 1 is held, spot 0 is refused even if it is
                     // free.
-                    if (num3 != 0 || (this.m_Used & 2) == 0)
+                    if (index != 0 || (this.m_Used & 2) == 0)
                     {
-                        if (num3 != 1 || (this.m_Used & 1) == 0)
+                        if (index != 1 || (this.m_Used & 1) == 0)
                         {
-                            if (num3 != 2 || (this.m_Used & 8) == 0)
+                            if (index != 2 || (this.m_Used & 8) == 0)
                             {
-                                if (num3 != 3 || (this.m_Used & 4) == 0)
+                                if (index != 3 || (this.m_Used & 4) == 0)
                                 {
-                                    this.m_Used |= num4;
+                                    this.m_Used |= useBit;
                                     JunglePondAndBridge.RoutineParam routineParam = new JunglePondAndBridge.RoutineParam();
-                                    routineParam.index = num3;
-                                    routineParam.useFlag = num4;
-                                    routineParam.entryPoint = this.TransformPoint(this.entryPoints[num3]);
-                                    routineParam.actionType = this.routeParam[num3].type;
-                                    routineParam.routeParam = this.GetRouteParam(this.routeParam[num3].type);
+                                    routineParam.index = index;
+                                    routineParam.useFlag = useBit;
+                                    routineParam.entryPoint = this.TransformPoint(this.entryPoints[index]);
+                                    routineParam.actionType = this.routeParam[index].type;
+                                    routineParam.routeParam = this.GetRouteParam(this.routeParam[index].type);
                                     if (!this.m_CharaList.Contains(chara))
                                     {
                                         this.m_CharaList.Add(chara);
