@@ -85,19 +85,19 @@ public class KashiwaMochiBed : DecopartsManager
     {
         // The character offset is brought through RevisionTurn so it can be compared against the
         // raw entryPoints.
-        Vector3 vector = this.RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
+        Vector3 charaPos = this.RevisionTurn(chara.transform.localPosition - base.transform.localPosition);
         for (int i = 0; i < this.entryPoints.Length; i++)
         {
-            Vector3 vector2 = this.entryPoints[i];
+            Vector3 entryPoint = this.entryPoints[i];
             // The first entry point in range decides. If the bed is busy the search ends with
             // null.
-            if ((vector2 - vector).sqrMagnitude <= DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
+            if ((entryPoint - charaPos).sqrMagnitude <= DecopartsManager.ENTRY_DISTANCE_LIMIT_SQR)
             {
                 if (!this.busy)
                 {
                     this.busy = true;
                     KashiwaMochiBed.RoutineParam routineParam = new KashiwaMochiBed.RoutineParam();
-                    routineParam.entryPoint = this.TransformPoint(vector2);
+                    routineParam.entryPoint = this.TransformPoint(entryPoint);
                     // layStartPoints, layPoints and layEndPoints are indexed by the same i, so
                     // they need at least as many entries as entryPoints.
                     routineParam.layStartPoint = this.TransformPoint(this.layStartPoints[i]);
