@@ -103,7 +103,7 @@ public class KashiwaMochiBed : DecopartsManager
                     routineParam.layStartPoint = this.TransformPoint(this.layStartPoints[i]);
                     routineParam.layPoint = this.TransformPoint(this.layPoints[i]);
                     routineParam.layEndPoint = this.TransformPoint(this.layEndPoints[i]);
-                    return base.CreateParam(CharacterState.Decoparts_KashiwaMochiBed, routineParam) as DecopartsManager.Param;
+                    return base.CreateParam(CharacterState.Decoparts_KashiwaMochiBed, routineParam);
                 }
                 return null;
             }
