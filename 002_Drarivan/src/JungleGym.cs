@@ -131,7 +131,7 @@ public class JungleGym : DecopartsManager
                     routineParam.useMask = 1 << i;
                     // The bit is claimed before returning and stays set until Finish clears it.
                     this.m_playingBitFlag |= routineParam.useMask;
-                    return base.CreateParam(CharacterState.Decoparts_JungleGym, routineParam) as DecopartsManager.Param;
+                    return base.CreateParam(CharacterState.Decoparts_JungleGym, routineParam);
                 }
             }
         }
