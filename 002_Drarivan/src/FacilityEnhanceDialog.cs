@@ -144,30 +144,30 @@ public class FacilityEnhanceDialog : DialogBase
 			if (!dictionary.ContainsKey(key2))
 			{
 				ItemList item = FacilityUtil.FacilityId2ItemList((FACILITY_ID)int.Parse(current2.Key));
-				bool flag = false;
+				bool owned = false;
 				if (0 < PlayerController.GetCountInBox(item))
 				{
-					flag = true;
+					owned = true;
 				}
 				else if (PlayerController.I.IsFirstMap() && SaveDataManager.GetSaveData().m_secondIslandData != null && SaveDataManager.GetSaveData().m_secondIslandData.facility != null)
 				{
 					foreach (string current3 in SaveDataManager.GetSaveData().m_secondIslandData.facility.time)
 					{
-						string text = current3;
+						string entry = current3;
 						// Each time entry is comma separated: facility id, a number and a bool; a
 						// malformed entry throws here.
-						if (key2 == text.Split(new char[]
+						if (key2 == entry.Split(new char[]
 						{
 							','
-						})[0] && int.Parse(text.Split(new char[]
+						})[0] && int.Parse(entry.Split(new char[]
 						{
 							','
-						})[1]) == 0 && !bool.Parse(text.Split(new char[]
+						})[1]) == 0 && !bool.Parse(entry.Split(new char[]
 						{
 							','
 						})[2]))
 						{
-							flag = true;
+							owned = true;
 							break;
 						}
 					}
@@ -176,24 +176,24 @@ public class FacilityEnhanceDialog : DialogBase
 				{
 					foreach (string current4 in SaveDataManager.GetSaveData().m_firstIslandData.facility.time)
 					{
-						string text = current4;
-						if (key2 == text.Split(new char[]
+						string entry = current4;
+						if (key2 == entry.Split(new char[]
 						{
 							','
-						})[0] && int.Parse(text.Split(new char[]
+						})[0] && int.Parse(entry.Split(new char[]
 						{
 							','
-						})[1]) == 0 && !bool.Parse(text.Split(new char[]
+						})[1]) == 0 && !bool.Parse(entry.Split(new char[]
 						{
 							','
 						})[2]))
 						{
-							flag = true;
+							owned = true;
 							break;
 						}
 					}
 				}
-				if (!flag)
+				if (!owned)
 				{
 					continue;
 				}
@@ -214,10 +214,10 @@ public class FacilityEnhanceDialog : DialogBase
 						StoreBuildingCategoryItemModel current6 = enumerator5.Current;
 						if (current6.param != null && current6.param.ShopType == ShopType.BUILDING)
 						{
-							int num = (int)FacilityUtil.ItemList2FacilityId(current6.param.ObjectName);
-							if (num != 0 && dictionary.ContainsKey(num.ToString()) && !this.m_LatestInfos.ContainsKey(num.ToString()))
+							int facilityId = (int)FacilityUtil.ItemList2FacilityId(current6.param.ObjectName);
+							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
-								this.m_LatestInfos.Add(num.ToString(), dictionary[num.ToString()]);
+								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
 							}
 						}
 					}
@@ -226,10 +226,10 @@ public class FacilityEnhanceDialog : DialogBase
 		}
 		// Id 33 is inserted between the first and second layout lists, so it lands in that
 		// position in the display order.
-		int num2 = 33;
-		if (dictionary.ContainsKey(num2.ToString()) && !this.m_LatestInfos.ContainsKey(num2.ToString()))
+		int dressMakerId = 33;
+		if (dictionary.ContainsKey(dressMakerId.ToString()) && !this.m_LatestInfos.ContainsKey(dressMakerId.ToString()))
 		{
-			this.m_LatestInfos.Add(num2.ToString(), dictionary[num2.ToString()]);
+			this.m_LatestInfos.Add(dressMakerId.ToString(), dictionary[dressMakerId.ToString()]);
 		}
 		using (List<ShopLayoutModel>.Enumerator enumerator7 = ShopLayoutSettings.I.ShopLayoutData.secondLayout.GetEnumerator())
 		{
@@ -243,10 +243,10 @@ public class FacilityEnhanceDialog : DialogBase
 						StoreBuildingCategoryItemModel current8 = enumerator8.Current;
 						if (current8.param != null && current8.param.ShopType == ShopType.BUILDING)
 						{
-							int num3 = (int)FacilityUtil.ItemList2FacilityId(current8.param.ObjectName);
-							if (num3 != 0 && dictionary.ContainsKey(num3.ToString()) && !this.m_LatestInfos.ContainsKey(num3.ToString()))
+							int facilityId = (int)FacilityUtil.ItemList2FacilityId(current8.param.ObjectName);
+							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
-								this.m_LatestInfos.Add(num3.ToString(), dictionary[num3.ToString()]);
+								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
 							}
 						}
 					}
@@ -278,12 +278,12 @@ public class FacilityEnhanceDialog : DialogBase
 		base.CheckTouch();
 		// Background moves at two thirds of the scroll delta, times m_ScrollerOffset, giving a
 		// parallax effect.
-		Vector2 a = new Vector2(0f, (this.m_BeforeScrollerPos.y - base.m_ScrollObj.transform.localPosition.y) * 2f / 3f);
+		Vector2 scrollDelta = new Vector2(0f, (this.m_BeforeScrollerPos.y - base.m_ScrollObj.transform.localPosition.y) * 2f / 3f);
 		// Baseline is updated every call so each delta covers one frame only.
 		this.m_BeforeScrollerPos = base.m_ScrollObj.transform.localPosition;
-		if (a.y != 0f)
+		if (scrollDelta.y != 0f)
 		{
-			this.m_ShopBackground.AddTextureOffset(a * this.m_ScrollerOffset);
+			this.m_ShopBackground.AddTextureOffset(scrollDelta * this.m_ScrollerOffset);
 		}
 	}
 
@@ -336,10 +336,10 @@ public class FacilityEnhanceDialog : DialogBase
 					}
 				};
 			}
-			int num;
-			if (FacilityEnhanceDialog.s_ButtonNameMap.TryGetValue(name, out num))
+			int buttonIndex;
+			if (FacilityEnhanceDialog.s_ButtonNameMap.TryGetValue(name, out buttonIndex))
 			{
-				switch (num)
+				switch (buttonIndex)
 				{
 				case 0:
 					UIController.CloseDialog(base.name, null);
@@ -382,41 +382,41 @@ public class FacilityEnhanceDialog : DialogBase
 		// Scroll limit is the height of all shelves minus the start offset, as a positive value;
 		// e.g. 3 shelves of weight 200 with start 100 gives 500.
 		int n = (this.m_LatestInfos.Count - 1) / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF + 1;
-		float num = this.m_ShelfSetting.posYWehgit * (float)n - this.m_ShelfSetting.posYStart;
-		if (num < 0f)
+		float scrollLimit = this.m_ShelfSetting.posYWehgit * (float)n - this.m_ShelfSetting.posYStart;
+		if (scrollLimit < 0f)
 		{
-			num *= -1f;
+			scrollLimit *= -1f;
 		}
-		this.SetLimit(num);
+		this.SetLimit(scrollLimit);
 		yield return null;
 	}
 
 	private void CreateShelfs()
 	{
-		int num = (this.m_LatestInfos.Count - 1) / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF + 1;
-		for (int i = 0; i < num; i++)
+		int shelfCount = (this.m_LatestInfos.Count - 1) / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF + 1;
+		for (int i = 0; i < shelfCount; i++)
 		{
 			// Shelves are cached by index and only added, so shelves from a longer earlier list
 			// remain after the list shrinks.
 			if (!this.m_CachedShelfs.ContainsKey(i))
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.m_ShelfPrefab) as GameObject;
-				gameObject.transform.parent = this.m_ScrollerTrans;
-				gameObject.transform.localPosition = new Vector3(this.m_ShelfSetting.posX, this.m_ShelfSetting.posYStart + this.m_ShelfSetting.posYWehgit * (float)i * -1f, -1f);
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.SetActive(true);
-				this.m_CachedShelfs.Add(i, gameObject);
+				GameObject shelf = UnityEngine.Object.Instantiate(this.m_ShelfPrefab) as GameObject;
+				shelf.transform.parent = this.m_ScrollerTrans;
+				shelf.transform.localPosition = new Vector3(this.m_ShelfSetting.posX, this.m_ShelfSetting.posYStart + this.m_ShelfSetting.posYWehgit * (float)i * -1f, -1f);
+				shelf.transform.localScale = Vector3.one;
+				shelf.SetActive(true);
+				this.m_CachedShelfs.Add(i, shelf);
 			}
 		}
 	}
 
 	private void CreateObjects()
 	{
-		int num = 0;
+		int cellIndex = 0;
 		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> current in this.m_LatestInfos)
 		{
-			int num2 = int.Parse(current.Key);
-			ItemList itemList = FacilityUtil.FacilityId2ItemList((FACILITY_ID)num2);
+			int facilityId = int.Parse(current.Key);
+			ItemList itemList = FacilityUtil.FacilityId2ItemList((FACILITY_ID)facilityId);
 			FacilityEnhanceDetailDialogObject facilityEnhanceDetailDialogObject = (!this.m_CachedObjects.ContainsKey(current.Key)) ? null : this.m_CachedObjects[current.Key];
 			if (facilityEnhanceDetailDialogObject == null)
 			{
@@ -428,16 +428,16 @@ public class FacilityEnhanceDialog : DialogBase
 				this.m_CachedObjects.Add(current.Key, facilityEnhanceDetailDialogObject);
 			}
 			// Cell index 6 goes to shelf 1, slot 2; posXList needs at least four entries.
-			facilityEnhanceDetailDialogObject.transform.parent = this.m_CachedShelfs[num / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF].transform;
-			facilityEnhanceDetailDialogObject.transform.localPosition = new Vector3(this.m_ObjectSetting.posXList[num % FacilityEnhanceDialog.MAX_COUNT_IN_SHELF], this.m_ObjectSetting.posY, -1f);
+			facilityEnhanceDetailDialogObject.transform.parent = this.m_CachedShelfs[cellIndex / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF].transform;
+			facilityEnhanceDetailDialogObject.transform.localPosition = new Vector3(this.m_ObjectSetting.posXList[cellIndex % FacilityEnhanceDialog.MAX_COUNT_IN_SHELF], this.m_ObjectSetting.posY, -1f);
 			facilityEnhanceDetailDialogObject.transform.localScale = Vector3.one;
 			// SetFacilityID must precede the star and shadow calls, which read the facility id and
 			// item list it sets.
-			facilityEnhanceDetailDialogObject.SetFacilityID((FACILITY_ID)num2);
+			facilityEnhanceDetailDialogObject.SetFacilityID((FACILITY_ID)facilityId);
 			facilityEnhanceDetailDialogObject.SetStarCase();
 			facilityEnhanceDetailDialogObject.SetStar();
 			facilityEnhanceDetailDialogObject.SetIconShadow();
-			num++;
+			cellIndex++;
 		}
 	}
 }
