@@ -226,7 +226,7 @@ public class FacilityEnhanceDialog : DialogBase
 		}
 		// Id 33 is inserted between the first and second layout lists, so it lands in that
 		// position in the display order.
-		int dressMakerId = 33;
+		int dressMakerId = (int)FACILITY_ID.DRESSMAKER;
 		if (dictionary.ContainsKey(dressMakerId.ToString()) && !this.m_LatestInfos.ContainsKey(dressMakerId.ToString()))
 		{
 			this.m_LatestInfos.Add(dressMakerId.ToString(), dictionary[dressMakerId.ToString()]);
