@@ -400,7 +400,7 @@ public class FacilityEnhanceDialog : DialogBase
 			// remain after the list shrinks.
 			if (!this.m_CachedShelfs.ContainsKey(i))
 			{
-				GameObject shelf = UnityEngine.Object.Instantiate(this.m_ShelfPrefab) as GameObject;
+				GameObject shelf = UnityEngine.Object.Instantiate(this.m_ShelfPrefab);
 				shelf.transform.parent = this.m_ScrollerTrans;
 				shelf.transform.localPosition = new Vector3(this.m_ShelfSetting.posX, this.m_ShelfSetting.posYStart + this.m_ShelfSetting.posYWehgit * (float)i * -1f, -1f);
 				shelf.transform.localScale = Vector3.one;
