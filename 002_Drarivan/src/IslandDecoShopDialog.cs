@@ -135,10 +135,10 @@ public class IslandDecoShopDialog : DialogBase
 	{
 		// Converts the in-use decoration ID to a slot on this page; -1 or an ID on another page
 		// falls outside 0 to 5 and is skipped.
-		int num = GetMyDecoratingId() - m_PageIndex * 6;
-		if (0 <= num && num < m_SoldOutRemainTimeTexts.Length)
+		int slot = GetMyDecoratingId() - m_PageIndex * 6;
+		if (0 <= slot && slot < m_SoldOutRemainTimeTexts.Length)
 		{
-			m_SoldOutRemainTimeTexts[num].SetText(GameController.sInstance.ConvertTimer(GetMyDecoratingRemainTime()));
+			m_SoldOutRemainTimeTexts[slot].SetText(GameController.sInstance.ConvertTimer(GetMyDecoratingRemainTime()));
 		}
 	}
 
@@ -181,11 +181,11 @@ public class IslandDecoShopDialog : DialogBase
 		}
 		// Button names such as "Button3" hold the slot number; adding the page offset gives the
 		// decoration index.
-		int num = int.Parse(iButton.name.Replace("Button", string.Empty)) + m_PageIndex * 6;
+		int decoIndex = int.Parse(iButton.name.Replace("Button", string.Empty)) + m_PageIndex * 6;
 		// The decoration already in use opens no preview.
-		if (GetMyDecoratingId() != num)
+		if (GetMyDecoratingId() != decoIndex)
 		{
-			UIController.OpenPreviewIslandDecoDialog(num, m_IslandDecoShopList.Param[num], OnSuccessPurchaseDeco, OnFailedPurchaseDeco);
+			UIController.OpenPreviewIslandDecoDialog(decoIndex, m_IslandDecoShopList.Param[decoIndex], OnSuccessPurchaseDeco, OnFailedPurchaseDeco);
 		}
 	}
 
@@ -213,47 +213,47 @@ public class IslandDecoShopDialog : DialogBase
 			m_ButtonCollider[i] = m_ButtonObjects[i].transform.GetComponent<BoxCollider>();
 			// Each button must have these child paths, or the lookups fail when the page is first
 			// opened.
-			Transform transform = m_ButtonObjects[i].transform.FindChild("Name");
-			m_NameTexts[i] = transform.GetComponent<TextMeshHelper>();
-			Transform transform2 = m_ButtonObjects[i].transform.FindChild("MoneySpace");
-			m_PriceLabel[i] = transform2.gameObject;
-			m_PriceLabelSprite[i] = transform2.gameObject.GetComponent<exSpriteBorder>();
-			Transform transform3 = m_ButtonObjects[i].transform.FindChild("MoneySpace/Price");
-			m_PriceTexts[i] = transform3.GetComponent<TextMeshHelper>();
-			Transform transform4 = m_ButtonObjects[i].transform.FindChild("SoldOutSpace");
-			m_SoldOutLabel[i] = transform4.gameObject;
-			Transform transform5 = m_ButtonObjects[i].transform.FindChild("SoldOutSpace/SoldOut");
-			m_SoldOutTexts[i] = transform5.GetComponent<TextMeshHelper>();
-			Transform transform6 = m_ButtonObjects[i].transform.FindChild("SoldOutSpace/Remain");
-			m_SoldOutRemainTimeTexts[i] = transform6.GetComponent<TextMeshHelper>();
-			Transform transform7 = m_ButtonObjects[i].transform.FindChild("Decoparts/Icon");
-			m_Icon[i] = transform7.GetComponent<exSprite>();
-			Transform transform8 = m_ButtonObjects[i].transform.FindChild("MoneySpace/CoinIcon");
-			m_CoinIcon[i] = transform8.gameObject;
+			Transform nameTrans = m_ButtonObjects[i].transform.FindChild("Name");
+			m_NameTexts[i] = nameTrans.GetComponent<TextMeshHelper>();
+			Transform moneySpaceTrans = m_ButtonObjects[i].transform.FindChild("MoneySpace");
+			m_PriceLabel[i] = moneySpaceTrans.gameObject;
+			m_PriceLabelSprite[i] = moneySpaceTrans.gameObject.GetComponent<exSpriteBorder>();
+			Transform priceTrans = m_ButtonObjects[i].transform.FindChild("MoneySpace/Price");
+			m_PriceTexts[i] = priceTrans.GetComponent<TextMeshHelper>();
+			Transform soldOutSpaceTrans = m_ButtonObjects[i].transform.FindChild("SoldOutSpace");
+			m_SoldOutLabel[i] = soldOutSpaceTrans.gameObject;
+			Transform soldOutTrans = m_ButtonObjects[i].transform.FindChild("SoldOutSpace/SoldOut");
+			m_SoldOutTexts[i] = soldOutTrans.GetComponent<TextMeshHelper>();
+			Transform remainTrans = m_ButtonObjects[i].transform.FindChild("SoldOutSpace/Remain");
+			m_SoldOutRemainTimeTexts[i] = remainTrans.GetComponent<TextMeshHelper>();
+			Transform iconTrans = m_ButtonObjects[i].transform.FindChild("Decoparts/Icon");
+			m_Icon[i] = iconTrans.GetComponent<exSprite>();
+			Transform coinIconTrans = m_ButtonObjects[i].transform.FindChild("MoneySpace/CoinIcon");
+			m_CoinIcon[i] = coinIconTrans.gameObject;
 		}
 	}
 
 	private void AllButtonDisable()
 	{
 		GameObject[] buttonObjects = m_ButtonObjects;
-		foreach (GameObject gameObject in buttonObjects)
+		foreach (GameObject button in buttonObjects)
 		{
-			gameObject.SetActive(false);
+			button.SetActive(false);
 		}
 	}
 
 	private void SetUpItems(int pageIndex)
 	{
 		GameObject[] buttonObjects = m_ButtonObjects;
-		foreach (GameObject gameObject in buttonObjects)
+		foreach (GameObject button in buttonObjects)
 		{
-			gameObject.SetActive(false);
+			button.SetActive(false);
 		}
-		int num = pageIndex * 6;
+		int firstIndex = pageIndex * 6;
 		// Clamped to at least one, so a page past the end still fills slot 0; the last page shows
 		// only the entries left.
-		int num2 = Mathf.Clamp(m_IslandDecoShopList.Param.Length - num, 1, 6);
-		for (int j = 0; j < num2; j++)
+		int shownCount = Mathf.Clamp(m_IslandDecoShopList.Param.Length - firstIndex, 1, 6);
+		for (int j = 0; j < shownCount; j++)
 		{
 			// Names are shown only for language index 0 and hidden for every other language.
 			if (Property.LanguageIndex != 0)
@@ -262,12 +262,12 @@ public class IslandDecoShopDialog : DialogBase
 			}
 			else
 			{
-				m_NameTexts[j].SetText(GameString.GetString(m_IslandDecoShopList.Param[j + num].NameKey));
+				m_NameTexts[j].SetText(GameString.GetString(m_IslandDecoShopList.Param[j + firstIndex].NameKey));
 			}
-			m_Icon[j].SetSprite(m_Icon[j].atlas, m_Icon[j].atlas.GetIndexByName(m_IslandDecoShopList.Param[j + num].DecoSpriteName), false);
-			m_PriceTexts[j].SetText(Util.Number2StringComma(m_IslandDecoShopList.Param[j + num].Price));
+			m_Icon[j].SetSprite(m_Icon[j].atlas, m_Icon[j].atlas.GetIndexByName(m_IslandDecoShopList.Param[j + firstIndex].DecoSpriteName), false);
+			m_PriceTexts[j].SetText(Util.Number2StringComma(m_IslandDecoShopList.Param[j + firstIndex].Price));
 			AdjustPriceLabelSize(j);
-			if (GetMyDecoratingId() == j + num)
+			if (GetMyDecoratingId() == j + firstIndex)
 			{
 				m_PriceLabel[j].SetActive(false);
 				m_SoldOutLabel[j].SetActive(true);
