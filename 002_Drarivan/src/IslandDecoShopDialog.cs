@@ -235,8 +235,7 @@ public class IslandDecoShopDialog : DialogBase
 
 	private void AllButtonDisable()
 	{
-		GameObject[] buttonObjects = m_ButtonObjects;
-		foreach (GameObject button in buttonObjects)
+		foreach (GameObject button in m_ButtonObjects)
 		{
 			button.SetActive(false);
 		}
@@ -244,8 +243,7 @@ public class IslandDecoShopDialog : DialogBase
 
 	private void SetUpItems(int pageIndex)
 	{
-		GameObject[] buttonObjects = m_ButtonObjects;
-		foreach (GameObject button in buttonObjects)
+		foreach (GameObject button in m_ButtonObjects)
 		{
 			button.SetActive(false);
 		}
