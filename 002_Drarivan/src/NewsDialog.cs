@@ -125,19 +125,18 @@ public class NewsDialog : DialogBase
 	private void OnEvent(string msg)
 	{
 		Debug.Log("*** NewsDialog WebView OnEvent : " + msg);
-		string[] array = msg.Split(new string[1] { "::" }, StringSplitOptions.None);
-		if (array.Length != 0)
+		string[] parts = msg.Split(new string[1] { "::" }, StringSplitOptions.None);
+		if (parts.Length != 0)
 		{
-			string text = array[0];
-			string text2 = text;
-			if (text2 != null)
+			string command = parts[0];
+			if (command != null)
 			{
-				switch (text2)
+				switch (command)
 				{
 				case "OpenURLWithParentalGates":
 					UIController.CloseDialog(base.name, delegate
 					{
-						Application.OpenURL(array[1]);
+						Application.OpenURL(parts[1]);
 					});
 					break;
 				case "OpenMissionBoard":
@@ -150,21 +149,21 @@ public class NewsDialog : DialogBase
 					});
 					break;
 				case "OpenURL":
-					Debug.Log("OpenURL:" + array[1]);
-					Application.OpenURL(array[1]);
+					Debug.Log("OpenURL:" + parts[1]);
+					Application.OpenURL(parts[1]);
 					break;
 				case "OpenUnityDialog":
 					if (UIController.sInstance != null && GameController.sInstance != null)
 					{
-						if (array[1] == DialogName.AccessoryShopDialog.ToString())
+						if (parts[1] == DialogName.AccessoryShopDialog.ToString())
 						{
 							UIController.sInstance.OpenAccessoryShopDialogAfterClose(base.name);
 						}
-						else if (array[1] == DialogName.ShopDialog.ToString())
+						else if (parts[1] == DialogName.ShopDialog.ToString())
 						{
-							if (array.Length > 2 && !string.IsNullOrEmpty(array[2]))
+							if (parts.Length > 2 && !string.IsNullOrEmpty(parts[2]))
 							{
-								UIController.sInstance.OpenShopDialogAfterClose(base.name, true, array[2]);
+								UIController.sInstance.OpenShopDialogAfterClose(base.name, true, parts[2]);
 							}
 							else
 							{
@@ -173,15 +172,15 @@ public class NewsDialog : DialogBase
 						}
 						else
 						{
-							Debug.LogError("@@@ WebViewDialog wasn't supported method of " + array[1]);
+							Debug.LogError("@@@ WebViewDialog wasn't supported method of " + parts[1]);
 						}
 					}
 					break;
 				case "MoveOfficialIsland":
-					if (array.Length >= 2)
+					if (parts.Length >= 2)
 					{
 						UIController.CloseDialog("DialogNews", null);
-						WebRequest.sInstance.GetFriendIslandData(int.Parse(array[1]), delegate(FriendIslandFromUserIdModel result)
+						WebRequest.sInstance.GetFriendIslandData(int.Parse(parts[1]), delegate(FriendIslandFromUserIdModel result)
 						{
 							FriendListDetailModel friendDetail = new FriendListDetailModel();
 							friendDetail.userId = result.friendIsland.friendDetail.userId;
@@ -287,9 +286,8 @@ public class NewsDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string text = iButton.name;
-		string text2 = text;
-		if (text2 != null && text2 == "CloseButton")
+		string buttonName = iButton.name;
+		if (buttonName != null && buttonName == "CloseButton")
 		{
 			UIController.CloseDialog(base.name, null);
 		}
