@@ -22,9 +22,8 @@ public class OkDialog : DialogBase
 
 	public override void ButtonReleased(ButtonManager iButton)
 	{
-		string text = iButton.name;
-		string text2 = text;
-		if (text2 != null && text2 == "CloseButton" && !blocking)
+		string buttonName = iButton.name;
+		if (buttonName != null && buttonName == "CloseButton" && !blocking)
 		{
 			UIController.CloseDialog(base.name, null);
 		}
@@ -62,20 +61,20 @@ public class OkDialog : DialogBase
 
 	private string AutoLineFeed(string text)
 	{
-		int num = 12;
-		int num2 = 1;
-		string text2 = "\n";
+		int lineLength = 12;
+		int lineCount = 1;
+		string lineFeed = "\n";
 		if (Property.LanguageIndex != 0)
 		{
-			num *= 2;
+			lineLength *= 2;
 		}
 		while (true)
 		{
-			int num3 = num * num2 + (num2 - 1) * text2.Length;
-			if (text.Length >= num3)
+			int insertAt = lineLength * lineCount + (lineCount - 1) * lineFeed.Length;
+			if (text.Length >= insertAt)
 			{
-				text = text.Insert(num3, text2);
-				num2++;
+				text = text.Insert(insertAt, lineFeed);
+				lineCount++;
 				continue;
 			}
 			break;
