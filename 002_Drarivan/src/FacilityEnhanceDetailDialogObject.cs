@@ -87,8 +87,8 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 		int allAbilitiesCount = FacilityEnhanceUtil.GetAllAbilitiesCount(this.m_FacilityItemList);
 		// Spacing between stars: with 4 abilities and width 150 the step is 50, giving x = -75,
 		// -25, 25, 75. With exactly one ability the single star is centred.
-		float num = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
-		float num2 = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
+		float starStep = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
+		float firstStarX = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
 		// Slots beyond the ability count are hidden, so the prefab must hold at least as many
 		// stars as any facility has abilities.
 		for (int i = 0; i < this.m_UI.m_StarLock.Count; i++)
@@ -96,7 +96,7 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 			if (i < allAbilitiesCount)
 			{
 				this.m_UI.m_StarLock[i].gameObject.SetActive(true);
-				this.m_UI.m_StarLock[i].transform.localPosition = new Vector3(num2 + num * (float)i, 0f, -1f);
+				this.m_UI.m_StarLock[i].transform.localPosition = new Vector3(firstStarX + starStep * (float)i, 0f, -1f);
 			}
 			else
 			{
@@ -112,14 +112,14 @@ public class FacilityEnhanceDetailDialogObject : MonoBehaviour
 	public void SetStar()
 	{
 		int allAbilitiesCount = FacilityEnhanceUtil.GetAllAbilitiesCount(this.m_FacilityItemList);
-		float num = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
-		float num2 = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
+		float starStep = (allAbilitiesCount > 1) ? this.StarWidth / (float)(allAbilitiesCount - 1) : 0f;
+		float firstStarX = (allAbilitiesCount > 1) ? this.StarWidth / 2f * -1f : 0f;
 		int unlockedStarCount = FacilityEnhanceUtil.GetUnlockedStarCount(this.m_FacilityId);
 		for (int i = 0; i < this.m_UI.m_StarUnlock.Count; i++)
 		{
 			if (i < allAbilitiesCount)
 			{
-				this.m_UI.m_StarUnlock[i].transform.localPosition = new Vector3(num2 + num * (float)i, 0f, -1f);
+				this.m_UI.m_StarUnlock[i].transform.localPosition = new Vector3(firstStarX + starStep * (float)i, 0f, -1f);
 				if (i < unlockedStarCount)
 				{
 					this.m_UI.m_StarUnlock[i].gameObject.SetActive(true);
