@@ -220,19 +220,19 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 			{
 				break;
 			}
-			float num = 0f;
-			float num2 = 0f;
+			float totalWeight = 0f;
+			float runningSum = 0f;
 			foreach (SpecialPresentRateParam.InnerClass current2 in list)
 			{
-				num += this.GetItemRateByShopLevel(current2, shopLevel);
+				totalWeight += this.GetItemRateByShopLevel(current2, shopLevel);
 			}
 			// With a total of 0 the roll is 0, and the first entry matches.
-			float num3 = UnityEngine.Random.Range(0f, num);
+			float roll = UnityEngine.Random.Range(0f, totalWeight);
 			ItemList hitItem = ItemList.NONE;
 			foreach (SpecialPresentRateParam.InnerClass current3 in list)
 			{
-				num2 += this.GetItemRateByShopLevel(current3, shopLevel);
-				if (num3 <= num2)
+				runningSum += this.GetItemRateByShopLevel(current3, shopLevel);
+				if (roll <= runningSum)
 				{
 					hitItem = current3.ItemName;
 					if (hitItem != ItemList.NONE)
@@ -265,19 +265,19 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 	/// </summary>
 	private OrderRewardItemModel LotOrderEventReward(List<OrderRewardItemModel> reward)
 	{
-		float num = 0f;
+		float totalWeight = 0f;
 		foreach (OrderRewardItemModel current in reward)
 		{
-			num += current.weight;
+			totalWeight += current.weight;
 		}
-		float num2 = UnityEngine.Random.Range(0f, num);
+		float roll = UnityEngine.Random.Range(0f, totalWeight);
 		for (int i = 0; i < reward.Count; i++)
 		{
-			if (num2 <= reward[i].weight || i == reward.Count - 1)
+			if (roll <= reward[i].weight || i == reward.Count - 1)
 			{
 				return reward[i];
 			}
-			num2 -= reward[i].weight;
+			roll -= reward[i].weight;
 		}
 		return null;
 	}
@@ -399,8 +399,8 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 	{
 		if (MapController.sInstance != null && OrderShopPositionManager.sInstance != null && this.m_Character != null)
 		{
-			Vector3 a = new Vector3(0f, 0.7f, 0f) + OrderShopPositionManager.sInstance.transform.localPosition;
-			MapGridController grid = MapController.sInstance.GetGrid(this.m_Character.transform.localPosition + a);
+			Vector3 offset = new Vector3(0f, 0.7f, 0f) + OrderShopPositionManager.sInstance.transform.localPosition;
+			MapGridController grid = MapController.sInstance.GetGrid(this.m_Character.transform.localPosition + offset);
 			if (grid != null)
 			{
 				return grid.m_Coord;
