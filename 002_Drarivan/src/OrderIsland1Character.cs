@@ -107,10 +107,10 @@ public class OrderIsland1Character : MonoBehaviour
 		if (state == State.BYEBYEMOTION)
 		{
 			m_ByeByeFlag = true;
-			Transform transform = m_OptionList.FindChild("MABUTA");
-			if (transform != null)
+			Transform mabuta = m_OptionList.FindChild("MABUTA");
+			if (mabuta != null)
 			{
-				transform.GetComponent<CatOptionManager>().m_ViewSpecialFlag = true;
+				mabuta.GetComponent<CatOptionManager>().m_ViewSpecialFlag = true;
 			}
 		}
 		else
@@ -128,10 +128,10 @@ public class OrderIsland1Character : MonoBehaviour
 		m_CharaState = state;
 		if (m_CharaState == State.WAITSHOP)
 		{
-			GameObject gameObject = UIController._GetDialog("DialogOrderLine");
-			if (gameObject != null)
+			GameObject dialog = UIController._GetDialog("DialogOrderLine");
+			if (dialog != null)
 			{
-				OrderLineDialog component = gameObject.GetComponent<OrderLineDialog>();
+				OrderLineDialog component = dialog.GetComponent<OrderLineDialog>();
 				if (Singleton<DialogManager>.I.IsForefront(component) || Singleton<DialogManager>.I.HasOpenedDialog(component))
 				{
 					UIController.UpdateOrderLineList();
@@ -231,36 +231,36 @@ public class OrderIsland1Character : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool isFirstWaiting = false;
 		List<OrderIsland1CatManager> visitCats = ShopLineManager.sInstance.m_VisitCats;
 		if (0 < visitCats.Count)
 		{
-			flag = (visitCats[0] == base.gameObject && m_CharaState == State.WAITSHOP);
+			isFirstWaiting = (visitCats[0] == base.gameObject && m_CharaState == State.WAITSHOP);
 		}
-		bool flag2 = pos1.x < pos2.x && !flag;
+		bool isRight = pos1.x < pos2.x && !isFirstWaiting;
 		// The sign of the x scale mirrors the sprite. The magnitude must match the option sprites
 		// set below.
-		m_Sprite.scale = ((!flag2) ? new Vector2(-0.01062f, 0.01062f) : new Vector2(0.01062f, 0.01062f));
+		m_Sprite.scale = ((!isRight) ? new Vector2(-0.01062f, 0.01062f) : new Vector2(0.01062f, 0.01062f));
 		// Moving down the screen counts as moving toward the front.
-		bool flag3 = pos1.y > pos2.y;
-		string text = string.Empty;
+		bool isFront = pos1.y > pos2.y;
+		string animationName = string.Empty;
 		switch (type)
 		{
 		case AnimationType.WALK:
-			text = ((!flag3) ? "backwalk" : "walk");
+			animationName = ((!isFront) ? "backwalk" : "walk");
 			break;
 		case AnimationType.RUN:
-			text = ((!flag3) ? "runBack" : "runFlont");
+			animationName = ((!isFront) ? "runBack" : "runFlont");
 			break;
 		case AnimationType.GLAD:
-			text = "glad";
+			animationName = "glad";
 			break;
 		default:
-			text = ((!flag3) ? "waitback" : "waitflont");
+			animationName = ((!isFront) ? "waitback" : "waitflont");
 			break;
 		}
-		m_SpriteAnimation.Play(text);
-		SetOptionVector(flag3, flag2, text);
+		m_SpriteAnimation.Play(animationName);
+		SetOptionVector(isFront, isRight, animationName);
 	}
 
 	protected void SetOptionVector(bool isFront, bool isRight, string animationName)
