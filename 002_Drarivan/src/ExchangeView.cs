@@ -112,7 +112,7 @@ public class ExchangeView : MonoBehaviour
 
 	private void OnPressed(ButtonManager _btn)
 	{
-		bool flag = true;
+		bool closeView = true;
 		if (_btn.ButtonNo == 1)
 		{
 			ExchangeObject exchangeData = m_parent.GetExchangeData(m_exchangeID);
@@ -120,30 +120,30 @@ public class ExchangeView : MonoBehaviour
 			{
 				List<ExchangeItem.ItemData> sourceItems = exchangeData.itemList.sourceItems;
 				List<ExchangeItem.ItemData> destinationItem = exchangeData.itemList.destinationItem;
-				bool flag2 = true;
+				bool canAfford = true;
 				// Every source item must be affordable; one shortfall stops the trade.
 				foreach (ExchangeItem.ItemData item in sourceItems)
 				{
 					if (PlayerController.GetItemCount(item.itemID) < item.count)
 					{
-						flag2 = false;
+						canAfford = false;
 						break;
 					}
 				}
-				if (!flag2)
+				if (!canAfford)
 				{
 					Dictionary<string, int> dictionary = new Dictionary<string, int>();
 					foreach (ExchangeItem.ItemData item2 in sourceItems)
 					{
 						// Negative result is the missing amount. Example: 3 owned and 5 needed
 						// gives -2.
-						int num = PlayerController.GetItemCount(item2.itemID) - item2.count;
-						if (num < 0)
+						int shortfall = PlayerController.GetItemCount(item2.itemID) - item2.count;
+						if (shortfall < 0)
 						{
 							// Dictionary.Add throws on a repeated key, so this only works when a
 							// single source item is short.
 							dictionary.Add("ItemId", (int)item2.itemID);
-							dictionary.Add("NeedCount", num);
+							dictionary.Add("NeedCount", shortfall);
 						}
 					}
 					UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, dictionary, null, () => null);
@@ -178,7 +178,7 @@ public class ExchangeView : MonoBehaviour
 				}
 			}
 		}
-		if (flag)
+		if (closeView)
 		{
 			if (m_onClose != null)
 			{
@@ -291,9 +291,9 @@ public class ExchangeView : MonoBehaviour
 		}
 		WearAccessoryInfo accessoryInfo = request.asset as WearAccessoryInfo;
 		ExchangeMannequin targetMannequin = m_dstMannequin;
-		Transform transform = targetMannequin.transform;
-		transform.name = accessoryInfo.name;
-		transform.localScale = Vector3.one;
+		Transform mannequinTrans = targetMannequin.transform;
+		mannequinTrans.name = accessoryInfo.name;
+		mannequinTrans.localScale = Vector3.one;
 		accessoryInfo.AccessoryList.ForEach(delegate(Accessory obj)
 		{
 			targetMannequin.NormalCharacterAccessoryManager.SetAccessory(obj, false);
