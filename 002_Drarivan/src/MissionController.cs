@@ -101,8 +101,8 @@ public class MissionController
     {
       if (mission.missionType == MissionType.TOTAL_ITEM && mission.targetList != null && mission.targetList.Count == 1)
       {
-        int num = GameController.GetEnumCountByObjectId(mission.targetList[0]);
-        int itemCount = PlayerController.GetItemCount((ItemList) num);
+        int itemId = GameController.GetEnumCountByObjectId(mission.targetList[0]);
+        int itemCount = PlayerController.GetItemCount((ItemList) itemId);
         // Counts only rise from item totals, so spending items never lowers progress.
         if ((long) mission.count < (long) itemCount && mission.count < mission.targetCount)
         {
@@ -135,7 +135,7 @@ public class MissionController
     if (GameController.sInstance.MissionBoardBox.transform.childCount <= 0)
     {
       Dictionary<Vector2Int, int> dictionary = (Dictionary<Vector2Int, int>) null;
-      bool flag = false;
+      bool otherMapHasBoard = false;
       if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
         dictionary = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
@@ -145,8 +145,8 @@ public class MissionController
         dictionary = SaveDataManager.GetObjectList(MAP_TYPE.SECOND_MAP);
       }
       if (dictionary != null && dictionary.ContainsValue(2747))
-        flag = true;
-      if (!flag)
+        otherMapHasBoard = true;
+      if (!otherMapHasBoard)
         return;
     }
     if (!ValidateData() && !Load())
@@ -220,9 +220,9 @@ public class MissionController
   {
     if (!FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION))
       return;
-    bool flag = ValidateData();
-    if (!flag)
-      flag = Load();
+    bool hasLocalData = ValidateData();
+    if (!hasLocalData)
+      hasLocalData = Load();
     titleLevel = param.title.id;
     title = param.title.name;
     nextCount = param.nextCount;
@@ -230,9 +230,9 @@ public class MissionController
     foreach (Drarivan.Models.MissionModel mission in param.missions)
     {
       MissionModel missionModel = new MissionModel(mission);
-      if (flag)
+      if (hasLocalData)
       {
-        bool flag2 = true;
+        bool isNew = true;
         foreach (MissionModel mission2 in m_missionList)
         {
           if (missionModel.key == mission2.key)
@@ -247,11 +247,11 @@ public class MissionController
             }
             // A mission already known locally keeps its old isNew flag, so reopening the board
             // does not mark it new again; a key with no local match stays new.
-            flag2 = mission2.isNew;
+            isNew = mission2.isNew;
             break;
           }
         }
-        missionModel.isNew = flag2;
+        missionModel.isNew = isNew;
       }
       else
         missionModel.isNew = true;
@@ -412,29 +412,29 @@ public class MissionController
       {
         // An animal counts as placed when its box on the current map has children; otherwise the
         // other map's saved objects must hold every target.
-        bool flag = true;
+        bool isPlaced = true;
         for (int index = 0; index < mission.targetList.Count; ++index)
         {
           ItemList objectsItem = GameController.sInstance.objectsItemList[mission.targetList[index]];
           if (GameController.sInstance.GetAnimalBoxTransform(objectsItem).childCount <= 0)
           {
-            flag = false;
+            isPlaced = false;
             break;
           }
         }
-        if (!flag)
+        if (!isPlaced)
         {
           Dictionary<Vector2Int, int> objectList = SaveDataManager.GetObjectList(!PlayerController.I.IsFirstMap() ? MAP_TYPE.FIRST_MAP : MAP_TYPE.SECOND_MAP);
           if (objectList != null)
           {
-            flag = true;
+            isPlaced = true;
             int index = 0;
             while (index < mission.targetList.Count)
             {
               ItemList objectsItem = GameController.sInstance.objectsItemList[mission.targetList[index]];
               if (!objectList.ContainsValue((int) objectsItem))
               {
-                flag = false;
+                isPlaced = false;
                 break;
               }
               else
@@ -442,7 +442,7 @@ public class MissionController
             }
           }
         }
-        if (flag)
+        if (isPlaced)
         {
           mission.updated = true;
           SetCount(mission, mission.targetCount);
@@ -455,7 +455,7 @@ public class MissionController
           processingFacilityManagers = GameController.GetFacilityTransforms();
         if (processingFacilityManagers != null)
         {
-          bool flag = false;
+          bool isPlaced = false;
           // Any single facility target present on the current map is enough, but the saved-object
           // fallback for the other map needs all targets.
           for (int index = 0; index < mission.targetList.Count; ++index)
@@ -465,29 +465,29 @@ public class MissionController
             {
               if (facilityManager.m_ProcessingFacilityItemList == objectsItem)
               {
-                flag = true;
+                isPlaced = true;
                 break;
               }
             }
           }
-          if (!flag)
+          if (!isPlaced)
           {
             Dictionary<Vector2Int, int> objectList = SaveDataManager.GetObjectList(!PlayerController.I.IsFirstMap() ? MAP_TYPE.FIRST_MAP : MAP_TYPE.SECOND_MAP);
             if (objectList != null)
             {
-              flag = true;
+              isPlaced = true;
               for (int index = 0; index < mission.targetList.Count; ++index)
               {
                 ItemList objectsItem = GameController.sInstance.objectsItemList[mission.targetList[index]];
                 if (!objectList.ContainsValue((int) objectsItem))
                 {
-                  flag = false;
+                  isPlaced = false;
                   break;
                 }
               }
             }
           }
-          if (flag)
+          if (isPlaced)
           {
             mission.updated = true;
             SetCount(mission, mission.targetCount);
@@ -640,10 +640,10 @@ public class MissionController
   /// </summary>
   private int GetFirstIslandExtendedCount()
   {
-    int num = 0;
+    int extendedCount = 0;
     if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
     {
-      num = ExtendFieldManager.m_ExtendedFieldIds.Count;
+      extendedCount = ExtendFieldManager.m_ExtendedFieldIds.Count;
       cFirstExtendedCount = -1;
     }
     else
@@ -654,19 +654,19 @@ public class MissionController
         SaveDataModel_2.FirstIslandData firstIslandData = SaveDataManager.GetSaveData().m_firstIslandData;
         cFirstExtendedCount = firstIslandData.map.extend_area.Count;
       }
-      num = cFirstExtendedCount;
+      extendedCount = cFirstExtendedCount;
     }
-    return num;
+    return extendedCount;
   }
 
   private int GetSecondIslandExtendedCount()
   {
-    int num = 0;
+    int extendedCount = 0;
     if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
     {
       // On the second map the live count is used and both caches are dropped so a later read from
       // the first map reloads saved data.
-      num = EL_Singleton<ExtendAreaManager>.GetInstance().ExtendedCount();
+      extendedCount = EL_Singleton<ExtendAreaManager>.GetInstance().ExtendedCount();
       cSecondExtendedCount = -1;
       cSecondData = (SaveDataModel_2.SecondIslandData) null;
     }
@@ -690,11 +690,11 @@ public class MissionController
             ++cSecondExtendedCount;
         }
       }
-      num = cSecondExtendedCount;
+      extendedCount = cSecondExtendedCount;
       // The count is kept only for this call; the cached save data is what avoids reloading next
       // time.
       cSecondExtendedCount = -1;
     }
-    return num;
+    return extendedCount;
   }
 }
