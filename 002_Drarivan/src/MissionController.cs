@@ -134,7 +134,7 @@ public class MissionController
     // object id; MissionBoardBox is only checked for children, never read.
     if (GameController.sInstance.MissionBoardBox.transform.childCount <= 0)
     {
-      Dictionary<Vector2Int, int> dictionary = (Dictionary<Vector2Int, int>) null;
+      Dictionary<Vector2Int, int> dictionary = null;
       bool otherMapHasBoard = false;
       if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
@@ -172,7 +172,7 @@ public class MissionController
 
   public void AddCount(MissionType type, int count, string objectName)
   {
-    ItemListParam.InnerClass param = (ItemListParam.InnerClass) null;
+    ItemListParam.InnerClass param = null;
     if (!GameController.TryGetItemByName(objectName, out param))
       return;
     if (param != null)
@@ -448,7 +448,7 @@ public class MissionController
           SetCount(mission, mission.targetCount);
         }
       }
-      IEnumerable<ProcessingFacilityManager> processingFacilityManagers = (IEnumerable<ProcessingFacilityManager>) null;
+      IEnumerable<ProcessingFacilityManager> processingFacilityManagers = null;
       if (mission.missionType == MissionType.SET_FACILITY)
       {
         if (processingFacilityManagers == null)
@@ -668,7 +668,7 @@ public class MissionController
       // the first map reloads saved data.
       extendedCount = EL_Singleton<ExtendAreaManager>.GetInstance().ExtendedCount();
       cSecondExtendedCount = -1;
-      cSecondData = (SaveDataModel_2.SecondIslandData) null;
+      cSecondData = null;
     }
     else
     {
