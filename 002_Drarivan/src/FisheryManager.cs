@@ -134,7 +134,7 @@ public class FisheryManager : MonoBehaviour {
 	public List<string> fishDataDebug = new List<string>();
 
 	//シングルトン
-	private static FisheryManager	_sInstance  = (FisheryManager)null;
+	private static FisheryManager	_sInstance  = null;
 	public static FisheryManager	sInstance
 	{
 		get
