@@ -530,7 +530,7 @@ public class EventBreedManager : MonoBehaviour {
 
 		while (index < rewardCount)
 		{
-			GameObject rewardItemObj = GameObject.Instantiate(m_UIGetItemPrefab) as GameObject;
+			GameObject rewardItemObj = GameObject.Instantiate(m_UIGetItemPrefab);
 			rewardItemObj.transform.parent = ScoreEventCounterManager.sInstance.gameObject.transform;
 			// 表示座標調整
 			Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(startPosition);
