@@ -590,7 +590,7 @@ public class EventFacilityManager : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            GameObject item = Instantiate(getItem) as GameObject;		//UIを作る
+            GameObject item = Instantiate(getItem);		//UIを作る
             item.transform.parent = UIController.sInstance.m_ShutterIcon;
 
             Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(completionItemSprites[0].transform.position);
