@@ -1082,7 +1082,7 @@ public class EventFacilityUI : MonoBehaviour
                             itemList.Add(m_EventFacilityManager.GetWaitItemList()[i].item);
                         }
 
-                        GameObject effect = GameObject.Instantiate(m_ReserveEffect) as GameObject;
+                        GameObject effect = GameObject.Instantiate(m_ReserveEffect);
                         // The new job is the last entry in the wait list, so the effect and
                         // animation go on frame Count - 1; the first job uses the main crop
                         // animation, later ones the child one.
@@ -1528,7 +1528,7 @@ public class EventFacilityUI : MonoBehaviour
         sEfect.transform.localPosition = (i == 0) ?  new Vector3(0, 60f, -20f) : new Vector3(0, 30f, -20f);
         sEfect.transform.localScale = (i == 0) ? new Vector3(1f, 1f, 1f) : new Vector3(0.5f, 0.5f, 0.5f);
 
-        GameObject effect = GameObject.Instantiate(m_ReserveEffect) as GameObject;
+        GameObject effect = GameObject.Instantiate(m_ReserveEffect);
         effect.transform.parent = parent;
         effect.transform.localPosition = new Vector3(0f, 35f, -5f);
     }
