@@ -46,7 +46,7 @@ public class ExperienceStar : MonoBehaviour
     {
         GameObject obj;
         UIExpStarAnimation island;
-        obj = (GameObject)Object.Instantiate(m_UIStarObj);
+        obj = Object.Instantiate(m_UIStarObj);
         obj.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
         Vector3 pos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(transform.position);
         // Projected to screen by the main camera, then back through the UI camera; z is then fixed
