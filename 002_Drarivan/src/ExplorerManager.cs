@@ -354,7 +354,7 @@ public class ExplorerManager : MonoBehaviour
 	{
 		for(int i = 0; i < count; i++)
 		{
-			GameObject item = Instantiate(m_GetItem) as GameObject;
+			GameObject item = Instantiate(m_GetItem);
 
 			item.transform.parent = UIController.sInstance.m_ShutterIcon;
 
