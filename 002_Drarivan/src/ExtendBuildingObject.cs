@@ -233,7 +233,7 @@ public class ExtendBuildingObject : MonoBehaviour
             param.charaAnime = CharaAnime.Hammer;
             param.isNormalize = m_isNormalize;
 
-            GameObject obj = (GameObject)Instantiate(m_GateNyan_Prefab);
+            GameObject obj = Instantiate(m_GateNyan_Prefab);
             Character character = obj.GetComponent<Character>();
 
             if (character != null)
@@ -404,7 +404,7 @@ public class ExtendBuildingObject : MonoBehaviour
 
         for (int i = 0; i < coords.Length; i++)
         {
-            GameObject particle = (GameObject)Instantiate(m_ExtendParticle_Prefab);
+            GameObject particle = Instantiate(m_ExtendParticle_Prefab);
 
             particle.transform.position = MapController.sInstance.GetPositionByCoord(coords[i]) + offset;
 
@@ -437,7 +437,7 @@ public class ExtendBuildingObject : MonoBehaviour
 
         for (int i = 0; i < coords.Length; i++)
         {
-            GameObject particle = (GameObject)Instantiate(m_ExtendParticle_Prefab);
+            GameObject particle = Instantiate(m_ExtendParticle_Prefab);
 
             particle.transform.position = MapController.sInstance.GetPositionByCoord(coords[i]) + offset;
 
@@ -470,7 +470,7 @@ public class ExtendBuildingObject : MonoBehaviour
 
         for (int i = 0; i < coords.Length; i++)
         {
-            GameObject particle = (GameObject)Instantiate(m_ExtendParticle_Prefab);
+            GameObject particle = Instantiate(m_ExtendParticle_Prefab);
 
             particle.transform.position = MapController.sInstance.GetPositionByCoord(coords[i]) + offset;
 
@@ -495,7 +495,7 @@ public class ExtendBuildingObject : MonoBehaviour
         };
         for (int i = 0; i < offset.Count; i++)
         {
-            GameObject particle = (GameObject)Instantiate(m_ExtendParticle_Prefab);
+            GameObject particle = Instantiate(m_ExtendParticle_Prefab);
 
             particle.transform.position = transform.position + offset[i];
 
