@@ -485,7 +485,7 @@ public class FacilityDecoMain : MonoBehaviour
 		yield return new WaitForSeconds(delay);
 		for (int i = 0; i < count; i++)
 		{
-			var item = Object.Instantiate(this.GetItemPrefab) as GameObject;
+			var item = Object.Instantiate(this.GetItemPrefab);
 
 			item.transform.parent = UIController.sInstance.m_ShutterIcon;
 			// Each spawned icon starts at the first completion sprite's screen position, mapped
@@ -849,7 +849,7 @@ public class FacilityDecoMain : MonoBehaviour
 					{
 
 
-						var smoke = Object.Instantiate(this.SmokeParticle) as GameObject;					//	エフェクト
+						var smoke = Object.Instantiate(this.SmokeParticle);					//	エフェクト
 						if (smoke != null)
 						{
 							smoke.transform.parent = LevelObject[i].transform;
@@ -857,7 +857,7 @@ public class FacilityDecoMain : MonoBehaviour
 						}
 						if (this.VisibleParticlePrefab != null)
 						{
-							smoke = Object.Instantiate(this.VisibleParticlePrefab) as GameObject;				//	エフェクト
+							smoke = Object.Instantiate(this.VisibleParticlePrefab);				//	エフェクト
 							if (smoke != null)
 							{
 								smoke.transform.parent = LevelObject[i].transform;
@@ -1070,7 +1070,7 @@ public class FacilityDecoMain : MonoBehaviour
 		Vector3 start = Vector3.zero;
 		Vector3 end = Vector3.zero;
 
-		obj = Object.Instantiate(this.TraceParticlePrefab) as GameObject;
+		obj = Object.Instantiate(this.TraceParticlePrefab);
 		if (obj != null)
 		{
 			particle = obj.GetComponent<ParticleEmitter>();
