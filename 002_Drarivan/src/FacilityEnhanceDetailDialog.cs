@@ -26,7 +26,7 @@ public class FacilityEnhanceDetailDialog : DialogBase
 		m_PowerUpContentsUI.m_Base.SetActive(false);
 		if (m_Gatenyan == null)
 		{
-			m_Gatenyan = UnityEngine.Object.Instantiate(m_GatenyanPrefab) as GameObject;
+			m_Gatenyan = UnityEngine.Object.Instantiate(m_GatenyanPrefab);
 			m_Gatenyan.transform.parent = this.transform;
 			m_Gatenyan.transform.localPosition = Vector3.zero;
 			m_Gatenyan.transform.localScale = Vector3.one;
