@@ -95,7 +95,7 @@ public class FacilityEnhanceDialog : DialogBase
 		// The character is created once and kept across opens.
 		if (this.m_Gatenyan == null)
 		{
-			this.m_Gatenyan = (UnityEngine.Object.Instantiate(this.m_GatenyanPrefab) as GameObject);
+			this.m_Gatenyan = UnityEngine.Object.Instantiate(this.m_GatenyanPrefab);
 			this.m_Gatenyan.transform.parent = base.transform;
 			this.m_Gatenyan.transform.localPosition = new Vector3(0f, 0f, -51f);
 			this.m_Gatenyan.transform.localScale = Vector3.one;
