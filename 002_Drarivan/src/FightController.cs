@@ -376,7 +376,7 @@ public class FightController : MonoBehaviour {
 			ParticleSystem particle =  transform.Find("FishingCircle/Particle").GetComponent<ParticleSystem>();
 			particle.Play();
 			obj = transform.FindChild("HitEffectObjects/StarBig").gameObject;
-			objList.Add(Instantiate(obj) as GameObject);
+			objList.Add(Instantiate(obj));
 			endPosList.Add(headPos + new Vector3(0,3,0));
 			break;
 		case 3:
@@ -386,7 +386,7 @@ public class FightController : MonoBehaviour {
 				new Vector3(-1,1,0),	new Vector3(0,1.2f,0), new Vector3(1,1,0)
 			};
 			for(int i=0;i<poses.Length;i++){
-				objList.Add(Instantiate(obj) as GameObject);
+				objList.Add(Instantiate(obj));
 				endPosList.Add(headPos + poses[i]);
 			}
 			break;
@@ -397,7 +397,7 @@ public class FightController : MonoBehaviour {
 				new Vector3(-0.7f,1,0),	 new Vector3(0.7f,1,0)
 			};
 			for(int i=0;i<poses.Length;i++){
-				objList.Add(Instantiate(obj) as GameObject);
+				objList.Add(Instantiate(obj));
 				endPosList.Add(headPos + poses[i]);
 			}
 			
@@ -405,14 +405,14 @@ public class FightController : MonoBehaviour {
 		case 1:
 			headPos += new Vector3(0,1,0);
 			obj = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
-			objList.Add(Instantiate(obj) as GameObject);
+			objList.Add(Instantiate(obj));
 			endPosList.Add(headPos + new Vector3(0,1,0));
 			break;
 		default:
 			deg = 360;
 			headPos += new Vector3(0,1,0);
 			obj = transform.FindChild("HitEffectObjects/Batsu").gameObject;
-			objList.Add(Instantiate(obj) as GameObject);
+			objList.Add(Instantiate(obj));
 			endPosList.Add(headPos + new Vector3(0,1,0));
 			break;
 		}
