@@ -137,7 +137,7 @@ public class FishManager : MonoBehaviour {
 			return;
 		}
 
-		GameObject fishObject 	= (GameObject)Instantiate( fishPrefab );
+		GameObject fishObject 	= Instantiate( fishPrefab );
 		Fish fish 				= fishObject.GetComponent<Fish>();
 		FishPath fishPath		= this.GetComponent<FishPath>();
 		// The fish is set up with this transform, which lets later loops over children reach it.
