@@ -431,7 +431,7 @@ public class FishingResultUI : MonoBehaviour
 		m_AccountText.gameObject.SetActive(true);
 
         //Instantiate
-		GameObject UIFish = GameObject.Instantiate(m_UIFishPrefab) as GameObject;
+		GameObject UIFish = GameObject.Instantiate(m_UIFishPrefab);
 		
 		// Converts the fish's position through screen space from the game camera into the UI
 		// camera, so the flying icon starts where the fish is seen on screen.
@@ -497,7 +497,7 @@ public class FishingResultUI : MonoBehaviour
             }
 
             //ゲージ側へ移動するphysiオブジェを作る
-            GameObject GameEventFish = GameObject.Instantiate(m_GameEventFishPrefab) as GameObject;
+            GameObject GameEventFish = GameObject.Instantiate(m_GameEventFishPrefab);
 			
 			//親にセット
 			Transform posTransform = transform.FindChild("RecordSizeBaseText/RecordSizeText");
@@ -592,7 +592,7 @@ public class FishingResultUI : MonoBehaviour
         if (m_targetFish != null)
         {
 			GameObject uiGetItem = m_targetFish.transform.Find("UIGetItem").gameObject;
-			GameObject UIFish = GameObject.Instantiate(uiGetItem) as GameObject;
+			GameObject UIFish = GameObject.Instantiate(uiGetItem);
 			UIFish.SetActive(true);
 			
 			UIFish.transform.parent = GameObject.Find("UI").transform.Find("ShutterEntryPoint");
