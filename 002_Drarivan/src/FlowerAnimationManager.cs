@@ -19,7 +19,7 @@ public class FlowerAnimationManager : MonoBehaviour {
 	public void SetUIFlower( ItemList item ){
         if( m_IsSetCrops == false )
                 return;
-        GameObject objPrefab = Instantiate( m_UICropObj ) as GameObject;
+        GameObject objPrefab = Instantiate( m_UICropObj );
         objPrefab.transform.parent = UIController.sInstance.m_ShutterIcon;
         // The flower's screen position under the main camera is mapped into the UI camera, so the
         // flying crop starts where the flower appears on screen.
