@@ -152,7 +152,7 @@ public class FlowerDictionaryDialog : DialogBase
             {
                 for (int i = 1; i <= 6; i++)
                 {
-                    GameObject obj = GameObject.Instantiate(line) as GameObject;
+                    GameObject obj = GameObject.Instantiate(line);
                     obj.SetParent(lines);
                     obj.SetlocalPosition(baseLinePos + new Vector3(0, (-80 * (num * 6 + i)), 0));
                     obj.SetlocalOneScale();
@@ -179,7 +179,7 @@ public class FlowerDictionaryDialog : DialogBase
             GameObject photoObj = m_CachedPhotoList.FirstOrDefault(c => c.name == list.Value.item.ToString());
             if (photoObj == null)
             {
-                photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
+                photoObj = GameObject.Instantiate(m_PhotoObject);
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
                 photoObj.transform.localScale = Vector3.one;
@@ -218,7 +218,7 @@ public class FlowerDictionaryDialog : DialogBase
             GameObject photoObj = m_CachedPhotoList.FirstOrDefault(c => c.name == list.Value.item.ToString());
             if (photoObj == null)
             {
-                photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
+                photoObj = GameObject.Instantiate(m_PhotoObject);
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
                 photoObj.transform.localScale = Vector3.one;
@@ -249,7 +249,7 @@ public class FlowerDictionaryDialog : DialogBase
             GameObject photoObj = m_CachedPhotoList.FirstOrDefault(c => c.name == list.Value.item.ToString());
             if (photoObj == null)
             {
-                photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
+                photoObj = GameObject.Instantiate(m_PhotoObject);
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
                 photoObj.transform.localScale = Vector3.one;
@@ -280,7 +280,7 @@ public class FlowerDictionaryDialog : DialogBase
             GameObject photoObj = m_CachedPhotoList.FirstOrDefault(c => c.name == list.Value.item.ToString());
             if (photoObj == null)
             {
-                photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
+                photoObj = GameObject.Instantiate(m_PhotoObject);
                 photoObj.name = list.Value.item.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
                 photoObj.transform.localScale = Vector3.one;
