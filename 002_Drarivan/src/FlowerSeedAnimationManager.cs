@@ -16,7 +16,7 @@ public class FlowerSeedAnimationManager : MonoBehaviour {
         if( m_IsSetCrops == false )
                 return;
         Vector3 ScreenPosition = GameController.sInstance.m_MainCamera.WorldToScreenPoint( this.transform.position );
-	    GameObject objPrefab = Instantiate( m_UICropObj ) as GameObject;
+	    GameObject objPrefab = Instantiate( m_UICropObj );
         if( toParent != null )
             objPrefab.transform.parent = toParent;    //UICamera内なら、 UIController.sInstance.m_ShutterIcon
         // The screen point is taken before the object is created, but both come from the same
