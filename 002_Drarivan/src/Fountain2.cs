@@ -66,7 +66,7 @@ public class Fountain2 : DecopartsManager
 
 	public void CreateFrolicRipple(Character chara)
 	{
-		GameObject ripple = Instantiate(frolicRipple) as GameObject;
+		GameObject ripple = Instantiate(frolicRipple);
 		ripple.transform.parent = transform;
 		ripple.transform.position = chara.transform.position + frolicRippleOffset;
 		SoundManager sound = SoundManager.GetInstance();
@@ -75,7 +75,7 @@ public class Fountain2 : DecopartsManager
 
 	public void CreateTouchRipple(Character chara)
 	{
-		GameObject ripple = Instantiate(touchRipple) as GameObject;
+		GameObject ripple = Instantiate(touchRipple);
 		ripple.transform.parent = transform;
 		Vector3 pos = chara.transform.position;
 	    Vector3 charaPos = chara.transform.localPosition;
