@@ -30,7 +30,7 @@ public class FruitManager : MonoBehaviour
 			ItemListParam itemParam = GameController.sInstance.m_ItemList;
 	
 			GameObject getItemAnimation
-				= (GameObject)Instantiate(m_GetItem);
+				= Instantiate(m_GetItem);
 	
 			getItemAnimation.transform.parent = UIController.sInstance.m_ShutterIcon;
 			
