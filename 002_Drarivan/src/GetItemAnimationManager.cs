@@ -7,7 +7,7 @@ public class GetItemAnimationManager : MonoBehaviour {
 	private Animation m_Animation;
 
     public void SetUIItems( ItemList item ){
-        GameObject objPrefab = Instantiate( m_UICropObj ) as GameObject;
+        GameObject objPrefab = Instantiate( m_UICropObj );
         objPrefab.transform.parent = UIController.sInstance.m_ShutterIcon;
         Vector3 ScreenPosition = GameController.sInstance.m_MainCamera.WorldToScreenPoint( this.transform.position );
         objPrefab.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint( new Vector3( ScreenPosition.x, ScreenPosition.y, 0.0f ) );
