@@ -307,7 +307,7 @@ public class GoemonBath : DecopartsManager
         // 画面に映っている時だけ波紋を描画する.
         if( !render.isVisible ) return;
 
-        GameObject go = Instantiate(particle) as GameObject;
+        GameObject go = Instantiate(particle);
         GameObjectExtension.SetParent(go, transform);
         go.transform.position = pos;
         Vector3 position = go.transform.localPosition;
