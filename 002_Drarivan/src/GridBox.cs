@@ -62,7 +62,7 @@ public class GridBox : MonoBehaviour
             Vector2 vector = new Vector2((float)(this.DEFAULT_START_POS_X + i * this.m_WidthWeight), (float)(this.DEFAULT_START_POS_Y + i * this.m_HeightWeight * -1));
             for (int j = this.m_Left; j < this.m_Right; j++)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(this.mapGridParts) as GameObject;
+                GameObject gameObject = UnityEngine.Object.Instantiate(this.mapGridParts);
                 gameObject.transform.parent = base.transform;
                 float x = vector.x + (float)(this.m_WidthWeight * j);
                 // Within a row, each column moves 2 right and 1 down. Column 30 of row 3 sits at
