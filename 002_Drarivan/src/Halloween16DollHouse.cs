@@ -138,7 +138,7 @@ public class Halloween16DollHouse : DecopartsManager
 		// Staggered start so the three ghosts do not appear in step.
 		yield return new WaitForSeconds(Random.Range(0.0f,2.0f));
 		
-		GameObject game = (GameObject)Instantiate(m_GhostPrefab);
+		GameObject game = Instantiate(m_GhostPrefab);
 		exSprite sprite = game.transform.FindChild("Sprite").GetComponent<exSprite>();
 		exSpriteAnimation spriteAnimation = game.transform.FindChild("Sprite").GetComponent<exSpriteAnimation>();
 		Animation animation = game.transform.FindChild("Sprite").GetComponent<Animation>();
