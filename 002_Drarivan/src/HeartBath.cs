@@ -219,7 +219,7 @@ public class HeartBath : DecopartsManager
 		if (m_HeartEffectPrefab == null)
 			return false;
 
-		var i = Instantiate(m_HeartEffectPrefab) as GameObject;
+		var i = Instantiate(m_HeartEffectPrefab);
 		if (i == null)
 			return false;
 		// Parented beside the bath, not under it. The list keeps the effect so Clear can remove
