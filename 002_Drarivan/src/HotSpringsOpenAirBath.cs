@@ -270,7 +270,7 @@ public class HotSpringsOpenAirBath : DecopartsManager {
             return;
         }
         
-        GameObject go = Instantiate(particle) as GameObject;
+        GameObject go = Instantiate(particle);
         go.SetParent(transform);
 
         go.transform.position = pos;
