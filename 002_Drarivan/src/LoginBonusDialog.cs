@@ -227,7 +227,7 @@ public class LoginBonusDialog : DialogBase
 			// stamps zigzag. Each stamp is 280 wide, so day 5 sits at x 1400.
 			bool isChangeBase = i % 2 != 0;
 			GameObject sheetBase = (!isChangeBase) ? sheetBase2 : sheetBase1 ;
-			GameObject mark = Instantiate(sheetBase) as GameObject;
+			GameObject mark = Instantiate(sheetBase);
 			mark.SetActive(true);
 			mark.name = "Bonus_" + i;
 			mark.transform.parent = m_SheetObject.transform;
@@ -523,7 +523,7 @@ public class LoginBonusDialog : DialogBase
 	/// <param name="parent"></param>
 	private void CreateCat(Vector3 pos, Transform parent)
 	{
-		GameObject cat = Instantiate(m_CatObject) as GameObject;
+		GameObject cat = Instantiate(m_CatObject);
 		cat.transform.parent = parent;
 		cat.transform.localPosition = pos;
 	}
