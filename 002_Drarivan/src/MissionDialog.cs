@@ -371,7 +371,7 @@ public class MissionDialog : DialogBase
 				}
 				else
 				{
-					GameObject item = Instantiate(m_ObjectPrefab) as GameObject;
+					GameObject item = Instantiate(m_ObjectPrefab);
 					MissionObject mis = item.GetComponent<MissionObject>();
 					mis.cTransform.parent = m_scroller;
 					mis.cTransform.localPosition = new Vector3(0, -1 * (DISTANCE_OBJECT * count) + yOffset, 0);
@@ -594,7 +594,7 @@ public class MissionDialog : DialogBase
 			foreach (MissionModel models_ in m_models)
 			{
 				MissionObject mis;
-				GameObject item = Instantiate(m_ObjectPrefab) as GameObject;
+				GameObject item = Instantiate(m_ObjectPrefab);
 				mis = item.GetComponent<MissionObject>();
 				mis.cTransform.parent = m_completedScroller;
 				// z = -1 puts achieved rows in front of the normal rows.
