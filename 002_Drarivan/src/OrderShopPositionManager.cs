@@ -138,7 +138,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 	}
 
 	private void _SetWaitShopCat() {
-		GameObject wait = Instantiate(m_waitCharaPrefab) as GameObject;
+		GameObject wait = Instantiate(m_waitCharaPrefab);
 		m_waitChara = wait.GetComponent<Character>();
 		m_waitChara.SetStartState(CharacterState.ShopCat, null);
 		m_waitChara.transform.parent = m_dummyMap;
