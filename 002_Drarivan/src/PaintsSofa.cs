@@ -291,7 +291,7 @@ public class PaintsSofa : DecopartsManager {
 
 	// ペイントのパーティクル表示を再生する
 	public void PlayPaintsParticle() {
-		GameObject effect = GameObject.Instantiate(paintsParticle) as GameObject;
+		GameObject effect = GameObject.Instantiate(paintsParticle);
 
 		// ソファ方向変えに合わせて
 		if(objManager.HasTurned == true) {
