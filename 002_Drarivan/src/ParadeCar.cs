@@ -19,7 +19,7 @@ public class ParadeCar : ParadeCarBase
 
 		// A particle is spawned only when the car starts a route and carries a cat, and it follows
 		// the car as a child.
-		GameObject obj = GameObject.Instantiate( particlePrefab ) as GameObject;// 生成
+		GameObject obj = GameObject.Instantiate( particlePrefab );// 生成
 		if( obj == null )				{ return; }								// 失敗
 
 		obj.SetParent( transform );												// 親設定
