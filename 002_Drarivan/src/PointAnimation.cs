@@ -16,7 +16,7 @@ public class PointAnimation : MonoBehaviour
     /// </summary>
     public void Init(Transform parent, Vector3 pos, int count, Action callback = null)
     {
-        GameObject pointAnimation = Instantiate(this.gameObject) as GameObject;
+        GameObject pointAnimation = Instantiate(this.gameObject);
         pointAnimation.SetParent(parent);
         // Placed one unit nearer than the parent so it draws in front.
         pointAnimation.transform.position = new Vector3(pos.x, pos.y, parent.position.z - 1);
