@@ -24,8 +24,8 @@ public class MoneyCounterManager : MonoBehaviour
 	/// 開始
 	void Start() {
 		m_Transform = base.transform;
-		m_MoneyFont = base.GetComponent<TextMeshHelper>() as TextMeshHelper;
-		m_MoneyMesh = base.GetComponent<TextMesh>() as TextMesh;
+		m_MoneyFont = base.GetComponent<TextMeshHelper>();
+		m_MoneyMesh = base.GetComponent<TextMesh>();
 
 		// Start shows the real money, while SetMoney uses the dummy value.
 		m_LastMoneyCount = PlayerController.GetMoney();
