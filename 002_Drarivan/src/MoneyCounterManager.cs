@@ -85,23 +85,23 @@ public class MoneyCounterManager : MonoBehaviour
 	/// お金のテキストを設定
 	private void SetMoneyText(long _money)
 	{
-		string num = _money.ToString();
+		string digits = _money.ToString();
 
 		// The digit count picks the size and Y position. Above 10 digits the size shrinks by 0.5
 		// per extra digit, so 12 digits gives 5.0. A minus sign counts as a digit.
-		if (num.Length > 10) {	// 10,000,000,000円以上の場合
-			m_MoneyMesh.characterSize = 6.0f - (num.Length - 10) * 0.5f;
+		if (digits.Length > 10) {	// 10,000,000,000円以上の場合
+			m_MoneyMesh.characterSize = 6.0f - (digits.Length - 10) * 0.5f;
 			m_Transform.localPosition = new Vector3(m_Transform.localPosition.x, -9.0f, m_Transform.localPosition.z);
 		}
-		else if (num.Length > 9) {	// 1,000,000,000円以上の場合
+		else if (digits.Length > 9) {	// 1,000,000,000円以上の場合
 			m_MoneyMesh.characterSize = 6.0f;
 			m_Transform.localPosition = new Vector3(m_Transform.localPosition.x, -10.0f, m_Transform.localPosition.z);
 		}
-		else if (num.Length > 8) {	// 100,000,000円以上の場合
+		else if (digits.Length > 8) {	// 100,000,000円以上の場合
 			m_MoneyMesh.characterSize = 6.5f;
 			m_Transform.localPosition = new Vector3(m_Transform.localPosition.x, -11.0f, m_Transform.localPosition.z);
 		}
-		else if (num.Length > 6) {	// 1,000,000円以上の場合
+		else if (digits.Length > 6) {	// 1,000,000円以上の場合
 			m_MoneyMesh.characterSize = 7.5f;
 			m_Transform.localPosition = new Vector3(m_Transform.localPosition.x, -13.0f, m_Transform.localPosition.z);
 		}
