@@ -109,7 +109,6 @@ public class MoneyCounterManager : MonoBehaviour
 			m_MoneyMesh.characterSize = 10.0f;
 			m_Transform.localPosition = new Vector3(m_Transform.localPosition.x, -15.0f, m_Transform.localPosition.z);
 		}
-		string num2 = Util.Number2StringComma(_money);
-		m_MoneyFont.SetText(num2);
+		m_MoneyFont.SetText(Util.Number2StringComma(_money));
 	}
 }
