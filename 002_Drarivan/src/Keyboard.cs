@@ -138,8 +138,7 @@ public class Keyboard : MonoBehaviour
 	public bool CheckAlpabet()
 	{
 		Regex regex = new Regex( "^[a-zA-Z0-9_]*$" );
-		bool ret = regex.IsMatch( this.m_cachedTextMesh.text );
-		return ret;
+		return regex.IsMatch( this.m_cachedTextMesh.text );
 	}
 	
 	public string GetText()
