@@ -124,8 +124,7 @@ public static class Native
         AndroidJavaClass obj = new AndroidJavaClass(Property.BundleIdentifier + ".AppHelper");
         if (obj != null)
         {
-            int r = obj.CallStatic<int>("getSoundResume");
-            return r;
+            return obj.CallStatic<int>("getSoundResume");
         }
         return 0;
     }
@@ -689,16 +688,14 @@ public static class Native
         {
             // Only the file name is passed, so directories are dropped; "sub/a.png" is checked as
             // "a.png".
-            bool flg = obj.CallStatic<bool>("AssetsFileExists", System.IO.Path.GetFileName(path));
-            return flg;
+            return obj.CallStatic<bool>("AssetsFileExists", System.IO.Path.GetFileName(path));
         }
         return false;
     }
 
     public static bool CheckTwitterEnable()
     {
-        bool ret = true;
-        return ret;
+        return true;
     }
 
     public enum ErrorCode
