@@ -27,8 +27,7 @@ public class ObjectCacheManager<T> where T:new()
             return default(T) != null ? default(T) : new T();
         }
         free--;
-        T item = list[free];
-        return item;
+        return list[free];
     }
 
     /// <summary>
