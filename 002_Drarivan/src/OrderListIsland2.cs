@@ -128,14 +128,12 @@ public class OrderListIsland2 : DataClassBase
 		/// </summary>
 		public int GetTargetCustomerCount()
 		{
-			int result = 1;
-			return result;
+			return 1;
 		}
 
 		public Customer.CUSTOMER_ID GetTargetCustomer(int index)
 		{
-			int num = index;
-			if (num == 0)
+			if (index == 0)
 			{
 				return (Customer.CUSTOMER_ID)m_TargetCustomer0;
 			}
@@ -144,8 +142,7 @@ public class OrderListIsland2 : DataClassBase
 
 		public void SetTargetCustomer(int index, Customer.CUSTOMER_ID customer)
 		{
-			int num = index;
-			if (num == 0)
+			if (index == 0)
 			{
 				m_TargetCustomer0 = (short)customer;
 			}
