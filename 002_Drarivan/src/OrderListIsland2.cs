@@ -310,12 +310,12 @@ public class OrderListIsland2 : DataClassBase
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int num = 0;
+			int hash = 0;
 			for (int i = 0; i < points.Length; i++)
 			{
-				num = num * 137 + points[i];
+				hash = hash * 137 + points[i];
 			}
-			return num;
+			return hash;
 		}
 
 		/// <summary>
