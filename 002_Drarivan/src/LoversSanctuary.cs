@@ -176,8 +176,8 @@ public class LoversSanctuary : DecopartsManager
 	{
 		// Fullness is measured against m_SitPoints.Length, so m_SitPoints and m_EntryPoints should
 		// be the same length.
-		int num = (1 << m_SitPoints.Length) - 1;
-		return (m_UsingBits & num) == num;
+		int allMask = (1 << m_SitPoints.Length) - 1;
+		return (m_UsingBits & allMask) == allMask;
 	}
 
 	public override bool IsBusyByEntryPoint(int entryPointIndex)
@@ -202,19 +202,19 @@ public class LoversSanctuary : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		for (int i = 0; i < m_EntryPoints.Length; i++)
 		{
-			int num = 1 << i;
-			if ((m_UsingBits & num) == 0)
+			int useBit = 1 << i;
+			if ((m_UsingBits & useBit) == 0)
 			{
 				// The range check uses a fixed squared distance of 2, about 1.41 units, not
 				// ENTRY_DISTANCE_LIMIT_SQR.
-				if (!((RevisionTurn(m_EntryPoints[i]) - a).sqrMagnitude > 2f))
+				if (!((RevisionTurn(m_EntryPoints[i]) - charaPos).sqrMagnitude > 2f))
 				{
 					RoutineParam routineParam = new RoutineParam();
 					routineParam.index = i;
-					routineParam.useMask = num;
+					routineParam.useMask = useBit;
 					routineParam.entryPoint = RevisionTurn(m_EntryPoints[i]);
 					routineParam.sitStartPoint = RevisionTurn(m_SitStartPoints[i]);
 					routineParam.sitPoint = RevisionTurn(m_SitPoints[i]);
@@ -222,7 +222,7 @@ public class LoversSanctuary : DecopartsManager
 					routineParam.minSittingTime = m_MinSitTime;
 					routineParam.maxSittingTime = m_MaxSitTime;
 					routineParam.continuancePercent = m_ContinuancePercent;
-					m_UsingBits |= num;
+					m_UsingBits |= useBit;
 					return CreateParam(CharacterState.Decoparts_LoversSanctuary, routineParam);
 				}
 			}
@@ -236,16 +236,16 @@ public class LoversSanctuary : DecopartsManager
 	/// </summary>
 	private int GetTotalCount()
 	{
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < 2; i++)
 		{
-			int num2 = 1 << i;
-			if ((m_SitChair & num2) != 0)
+			int seatBit = 1 << i;
+			if ((m_SitChair & seatBit) != 0)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -339,16 +339,16 @@ public class LoversSanctuary : DecopartsManager
 		{
 			return false;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(m_HeartEffectPrefab);
-		if (gameObject == null)
+		GameObject heart = UnityEngine.Object.Instantiate(m_HeartEffectPrefab);
+		if (heart == null)
 		{
 			return false;
 		}
 		// Hearts are parented beside the arch, not under it, so they are tracked in
 		// m_HeartEffectList to be destroyed by Clear.
-		gameObject.transform.parent = base.transform.parent;
-		gameObject.transform.localPosition = pos;
-		m_HeartEffectList.Add(gameObject);
+		heart.transform.parent = base.transform.parent;
+		heart.transform.localPosition = pos;
+		m_HeartEffectList.Add(heart);
 		return true;
 	}
 
@@ -407,12 +407,12 @@ public class LoversSanctuary : DecopartsManager
 	{
 		if (m_StarEffectPrefab != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(m_StarEffectPrefab);
-			if (gameObject != null)
+			GameObject star = UnityEngine.Object.Instantiate(m_StarEffectPrefab);
+			if (star != null)
 			{
 				// Stars are children of the arch and are not tracked, so Clear leaves them alone.
-				gameObject.transform.parent = base.transform;
-				gameObject.transform.localPosition = pos;
+				star.transform.parent = base.transform;
+				star.transform.localPosition = pos;
 			}
 		}
 	}
