@@ -191,14 +191,14 @@ public class FruitsDecoHouse15 : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 vector = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
 		// Every entry array must hold at least m_MaxEnteringCount elements, because both i and
 		// m_EnteringCount index into them.
 		for (int i = 0; i < m_MaxEnteringCount; i++)
 		{
-			Vector3 vector2 = RevisionTurn(m_EntryPoint[i]);
-			int num = 1 << i;
-			if ((num & used) != 0 || (vector2 - vector).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+			Vector3 entryPoint = RevisionTurn(m_EntryPoint[i]);
+			int useBit = 1 << i;
+			if ((useBit & used) != 0 || (entryPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				continue;
 			}
@@ -215,8 +215,8 @@ public class FruitsDecoHouse15 : DecopartsManager
 			routineParam.minStayCount = m_MinStayCount;
 			routineParam.maxStayCount = m_MaxStayCount;
 			routineParam.index = m_EnteringCount;
-			routineParam.useFlag = num;
-			used |= num;
+			routineParam.useFlag = useBit;
+			used |= useBit;
 			routineParam.thresholdReversePoint = RevisionTurn(m_ThresholdReversePoint[m_EnteringCount]);
 			routineParam.thresholdPointReachTime = m_ThresholdPointReachTime;
 			routineParam.stayPointReachTime = m_StayPointReachTime;
@@ -315,8 +315,8 @@ public class FruitsDecoHouse15 : DecopartsManager
 		{
 			// The integer Range excludes its upper bound, so with four clips this picks DecoHouse0
 			// to DecoHouse2.
-			int num = UnityEngine.Random.Range(0, GetComponent<Animation>().GetClipCount() - 1);
-			GetComponent<Animation>().Play("DecoHouse" + num);
+			int clipIndex = UnityEngine.Random.Range(0, GetComponent<Animation>().GetClipCount() - 1);
+			GetComponent<Animation>().Play("DecoHouse" + clipIndex);
 		}
 	}
 
