@@ -213,9 +213,9 @@ public class FrogSlide : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 b = RevisionTurn(entryPoint);
-		if ((b - a).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPos = RevisionTurn(entryPoint);
+		if ((entryPos - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 		{
 			return null;
 		}
@@ -231,23 +231,23 @@ public class FrogSlide : DecopartsManager
 		useCount++;
 		// Reuses the lowest freed slot first and grows the list only when every slot is taken, so
 		// with slots 0 and 2 in use a new rider gets 1.
-		int num = -1;
+		int slot = -1;
 		int i = 0;
 		for (int count = isUsingIndex.Count; i < count; i++)
 		{
 			if (!isUsingIndex[i])
 			{
 				isUsingIndex[i] = true;
-				num = i;
+				slot = i;
 				break;
 			}
 		}
-		if (num < 0)
+		if (slot < 0)
 		{
 			isUsingIndex.Add(true);
-			num = isUsingIndex.Count - 1;
+			slot = isUsingIndex.Count - 1;
 		}
-		routineParam.index = num;
+		routineParam.index = slot;
 		return CreateParam(CharacterState.Decoparts_FrogSlide, routineParam);
 	}
 
