@@ -193,8 +193,8 @@ public class FruitsTreeHouse : DecopartsManager
 		}
 		// The upper bound is exclusive, so between zero and all tips fall; tips already in flight
 		// are skipped and do not count extra.
-		int num = UnityEngine.Random.Range(0, tips.Length + 1);
-		for (int i = 0; i < num; i++)
+		int tipCount = UnityEngine.Random.Range(0, tips.Length + 1);
+		for (int i = 0; i < tipCount; i++)
 		{
 			if (!tips[i].jumped)
 			{
@@ -306,13 +306,13 @@ public class FruitsTreeHouse : DecopartsManager
 		{
 			return null;
 		}
-		Vector3 a = chara.transform.localPosition - base.transform.localPosition;
-		Vector3 vector = RevisionTurn(m_EntryPoint);
+		Vector3 charaPos = chara.transform.localPosition - base.transform.localPosition;
+		Vector3 entryPoint = RevisionTurn(m_EntryPoint);
 		// A zero maximum means IsAllBusy is already true, so IsUsable returns null before reaching
 		// this check.
 		if (0 < m_MaxEnteringCount)
 		{
-			if ((vector - a).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
+			if ((entryPoint - charaPos).sqrMagnitude > ENTRY_DISTANCE_LIMIT_SQR)
 			{
 				return null;
 			}
@@ -320,7 +320,7 @@ public class FruitsTreeHouse : DecopartsManager
 			// param.
 			m_EnteringCount++;
 			RoutineParam routineParam = new RoutineParam();
-			routineParam.entryPoint = vector;
+			routineParam.entryPoint = entryPoint;
 			routineParam.thresholdPoint = RevisionTurn(m_ThresholdPoint);
 			routineParam.stayPoint = RevisionTurn(m_StayPoint);
 			routineParam.stayAnimTime = m_StayAnimTime;
