@@ -97,10 +97,10 @@ public class OrderLineDialogBase : MonoBehaviour
 			long diffTime = GetDiffTime();
 			// Fraction of the wait already elapsed. For example, with a max of 300 and 60 seconds
 			// left the meter is at 0.8.
-			float num = (float)(m_RevisitMaxTime - diffTime) / (float)m_RevisitMaxTime;
+			float elapsedRate = (float)(m_RevisitMaxTime - diffTime) / (float)m_RevisitMaxTime;
 			// Clamped to at most 1 so a remaining time above the max cannot overfill the meter.
 			// Negative values are not clamped, but the countdown ends on the same frame.
-			m_TimerMeter.scale = new Vector2((!(num < 1f)) ? 1 : num, 1f);
+			m_TimerMeter.scale = new Vector2((!(elapsedRate < 1f)) ? 1 : elapsedRate, 1f);
 			m_TimerTextMesh.SetText(GameController.sInstance.ConvertTimer((int)diffTime));
 			// Once time runs out the card switches to the moving state. It does that once, since
 			// m_IsCountingTime is cleared and this block stops running.
@@ -175,36 +175,36 @@ public class OrderLineDialogBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Fills the gift slots from datas in order. num walks datas and i walks the slots, so skipped
+	/// Fills the gift slots from datas in order. giftIndex walks datas and i walks the slots, so skipped
 	/// gifts do not use up a slot.
 	/// </summary>
 	protected void SetOrderLineMenuSpecialItem(List<OrderSpecialPresentModel> datas)
 	{
 		m_UIParts.SpecialBase.gameObject.SetActive(true);
 		ItemListParam.InnerClass[] param = GameController.sInstance.m_ItemList.Param;
-		int num = 0;
+		int giftIndex = 0;
 		for (int i = 0; i < m_UIParts.SpecialItems.Count;)
 		{
-			Transform transform = m_UIParts.SpecialItems[i];
-			// Gifts from the Xmas 2015 event are dropped while that event is off. Only num
+			Transform slot = m_UIParts.SpecialItems[i];
+			// Gifts from the Xmas 2015 event are dropped while that event is off. Only giftIndex
 			// advances here, so the same slot takes the next gift.
-			if (num < datas.Count && ItemGetCountEventUtil.IsXmas2015Item(datas[num].m_ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
+			if (giftIndex < datas.Count && ItemGetCountEventUtil.IsXmas2015Item(datas[giftIndex].m_ItemId) && !ItemGetCountEventUtil.IsXmas2015EventEnable())
 			{
-				num++;
+				giftIndex++;
 				continue;
 			}
 			// Slots with no gift left, or with item id -1, are hidden.
-			if (datas.Count <= num || datas[num].m_ItemId == -1)
+			if (datas.Count <= giftIndex || datas[giftIndex].m_ItemId == -1)
 			{
-				transform.gameObject.SetActive(false);
+				slot.gameObject.SetActive(false);
 			}
 			else
 			{
-				transform.gameObject.SetActive(true);
-				OrderSpecialPresentModel orderSpecialPresentModel = datas[num];
+				slot.gameObject.SetActive(true);
+				OrderSpecialPresentModel orderSpecialPresentModel = datas[giftIndex];
 				ItemList itemList = param[orderSpecialPresentModel.m_ItemId].ObjectName;
-				Transform transform2 = transform.FindChild("Item");
-				ItemIconSprite component = transform2.GetComponent<ItemIconSprite>();
+				Transform itemTrans = slot.FindChild("Item");
+				ItemIconSprite component = itemTrans.GetComponent<ItemIconSprite>();
 				if (!orderSpecialPresentModel.m_IsHideIcon)
 				{
 					ItemListParam.InnerClass itemParam = GameController.GetItemParam(itemList);
@@ -229,25 +229,25 @@ public class OrderLineDialogBase : MonoBehaviour
 					component.SetImage("PresentBoxRed", new Vector2(50f, 50f));
 				}
 				component.SetOffset(Vector2.zero);
-				transform.FindChild("Item_Coin").gameObject.SetActive(value: false);
+				slot.FindChild("Item_Coin").gameObject.SetActive(value: false);
 				int eventId = GameController.sInstance.m_ItemList.Param[(int)itemList].EventId;
 				// Event items get the event label colour, with the "Item" child shown on the label.
 				if (0 < eventId)
 				{
-					transform.GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
+					slot.GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
 					component.SetScale(new Vector2(57f, 57f));
-					transform2.gameObject.SetActive(value: true);
+					itemTrans.gameObject.SetActive(value: true);
 				}
 				else if (i == 0)
 				{
-					transform.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_BLUE;
+					slot.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_BLUE;
 				}
 				else
 				{
-					transform.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_RED;
+					slot.GetComponent<exSprite>().color = DEFAULT_SHOP_LABEL_COLOR_RED;
 				}
 			}
-			num++;
+			giftIndex++;
 			i++;
 		}
 	}
