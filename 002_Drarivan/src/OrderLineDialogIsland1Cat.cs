@@ -31,12 +31,12 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	/// </summary>
 	private int GetCharacterSize(string moneyText, string expText)
 	{
-		int num = Mathf.Max(moneyText.Length, expText.Length);
-		if (num <= 5)
+		int longestLength = Mathf.Max(moneyText.Length, expText.Length);
+		if (longestLength <= 5)
 		{
 			return 9;
 		}
-		if (num <= 7)
+		if (longestLength <= 7)
 		{
 			return 8;
 		}
@@ -48,12 +48,12 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 	/// </summary>
 	private int GetBonusCharacterSize(string bonusText)
 	{
-		int num = bonusText.Length;
-		if (num <= 5)
+		int bonusLength = bonusText.Length;
+		if (bonusLength <= 5)
 		{
 			return 8;
 		}
-		if (num <= 7)
+		if (bonusLength <= 7)
 		{
 			return 7;
 		}
@@ -81,10 +81,10 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		// keeps the blink showing, since a card with no bonus keeps its plain text.
 		if (m_OrderId != 0 && ShopLineManager.sInstance.GetOrderMoneyEnhanceOnly(m_OrderId) != 0)
 		{
-			string text = Util.Number2StringComma(ShopLineManager.sInstance.GetOrderMoney(m_OrderId));
+			string moneyText = Util.Number2StringComma(ShopLineManager.sInstance.GetOrderMoney(m_OrderId));
 			string bonusText = Util.Number2StringComma(ShopLineManager.sInstance.GetOrderMoneyEnhanceOnly(m_OrderId));
 			string expText = Util.Number2StringComma(m_Param[m_OrderId].ExperiencePoint);
-			SetUpMoney(text, bonusText, expText);
+			SetUpMoney(moneyText, bonusText, expText);
 		}
 	}
 
@@ -177,10 +177,10 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		int useCatCount = 0;
 		if (isSkipAll)
 		{
-			Transform transform = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
-			if (transform != null)
+			Transform scrollObj = UIController.GetDialog<OrderLineDialog>("DialogOrderLine").transform.FindChild("StartPoint/ScrollObj");
+			if (scrollObj != null)
 			{
-				foreach (Transform item in transform)
+				foreach (Transform item in scrollObj)
 				{
 					OrderLineDialogBase component = item.GetComponent<OrderLineDialogBase>();
 					// Counts only the cards still waiting with a positive max time, which is the
@@ -233,10 +233,10 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		SetUpBackgroundColor(isFishOrder);
 		foreach (Transform item in base.transform)
 		{
-			string text = item.name;
-			if (text != null)
+			string childName = item.name;
+			if (childName != null)
 			{
-				switch (text)
+				switch (childName)
 				{
 				case "ButtonByeBye":
 				case "ButtonOK":
@@ -308,8 +308,8 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 				{
 					item.gameObject.SetActive(value: true);
 					m_CatAnimation.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
-					Transform transform = m_CatAnimation.transform.FindChild("Option");
-					foreach (Transform item2 in transform)
+					Transform options = m_CatAnimation.transform.FindChild("Option");
+					foreach (Transform item2 in options)
 					{
 						// Only the cat's listed options are shown. The eyelid and the flower base
 						// are recoloured to match the cat.
@@ -361,13 +361,13 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 
 	private void SetUpMoney(string moneyText, string bonusText, string expText)
 	{
-		bool flag = OrderCoinExpController.I.IsCoinEventEnable(m_OrderId, 1);
+		bool isCoinEvent = OrderCoinExpController.I.IsCoinEventEnable(m_OrderId, 1);
 		m_UI.m_Money.OutlineColor = NORMAL_OUTLINE_COLOR;
 		// Compared to the formatted text, so a zero bonus is recognised as "0" after comma
 		// formatting.
 		if (bonusText == "0")
 		{
-			m_UI.m_Money.SetColor((!flag) ? ColorTable.ORDERLINE.NORMAL_MONEY : ColorTable.ORDERLINE.INCREASE_MONEY);
+			m_UI.m_Money.SetColor((!isCoinEvent) ? ColorTable.ORDERLINE.NORMAL_MONEY : ColorTable.ORDERLINE.INCREASE_MONEY);
 			m_UI.m_Money.SetCharacterSize(GetCharacterSize(moneyText, expText));
 			m_UI.m_Money.SetText(moneyText);
 			m_UI.m_MoneyUpArrow.SetActive(value: false);
@@ -377,7 +377,7 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 			// With a bonus, the money text alternates between the total and "(+bonus)", and the up
 			// arrow is shown.
 			List<TextMeshHelper.BlinkParam> list = new List<TextMeshHelper.BlinkParam>();
-			list.Add(new TextMeshHelper.BlinkParam(moneyText, (!flag) ? ColorTable.ORDERLINE.BONUS_MONEY : ColorTable.ORDERLINE.INCREASE_MONEY, GetCharacterSize(moneyText, expText)));
+			list.Add(new TextMeshHelper.BlinkParam(moneyText, (!isCoinEvent) ? ColorTable.ORDERLINE.BONUS_MONEY : ColorTable.ORDERLINE.INCREASE_MONEY, GetCharacterSize(moneyText, expText)));
 			list.Add(new TextMeshHelper.BlinkParam("(＋" + bonusText + ")", ColorTable.ORDERLINE.BONUS_MONEY, GetBonusCharacterSize(bonusText)));
 			m_UI.m_Money.StartBlink(list);
 			m_UI.m_MoneyUpArrow.SetActive(value: true);
@@ -433,10 +433,10 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 		SetUpBackgroundColor(isFishOrder: false);
 		foreach (Transform item in base.transform)
 		{
-			string text = item.name;
+			string childName = item.name;
 			// Only the lines, memo title and timer stay visible; every other child, including the
 			// order details and buttons, is hidden.
-			if (text != null && (text == "Lines" || text == "MemoTitle" || text == "Timer"))
+			if (childName != null && (childName == "Lines" || childName == "MemoTitle" || childName == "Timer"))
 			{
 				item.gameObject.SetActive(value: true);
 			}
