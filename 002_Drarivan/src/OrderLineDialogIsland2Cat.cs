@@ -175,19 +175,19 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase {
 			// Each child is matched by its object name; a child with any other name is left
 			// untouched, so renaming a child in the prefab silently stops it from updating.
 			foreach (Transform ts in m_NormalObjects) {
-				string text = ts.name;
-				if (!(text == "ButtonByeBye")) {
-					if (!(text == "ButtonOK")) {
-						if (!(text == "Exp")) {
-							if (!(text == "NyanCoin")) {
-								if (!(text == "Item_0")) {
-									if (!(text == "Item_1")) {
-										if (!(text == "Timer")) {
-											if (!(text == "Title")) {
-												if (!(text == "MainLight")) {
-													if (!(text == "CatParent")) {
-														if (!(text == "New")) {
-															if (!(text == "SpecialItems")) {
+				string childName = ts.name;
+				if (!(childName == "ButtonByeBye")) {
+					if (!(childName == "ButtonOK")) {
+						if (!(childName == "Exp")) {
+							if (!(childName == "NyanCoin")) {
+								if (!(childName == "Item_0")) {
+									if (!(childName == "Item_1")) {
+										if (!(childName == "Timer")) {
+											if (!(childName == "Title")) {
+												if (!(childName == "MainLight")) {
+													if (!(childName == "CatParent")) {
+														if (!(childName == "New")) {
+															if (!(childName == "SpecialItems")) {
 																continue;
 															}
 															List<OrderSpecialPresentModel> specials = new List<OrderSpecialPresentModel>();
@@ -402,10 +402,10 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase {
 		m_HideObjects.gameObject.SetActive(false);
 		m_NormalObjects.gameObject.SetActive(true);
 		foreach (Transform ts in m_NormalObjects) {
-			string text = ts.name;
-			if (!(text == "Lines")) {
-				if (!(text == "MemoTitle")) {
-					if (!(text == "Timer")) {
+			string childName = ts.name;
+			if (!(childName == "Lines")) {
+				if (!(childName == "MemoTitle")) {
+					if (!(childName == "Timer")) {
 						ts.gameObject.SetActive(false);
 						continue;
 					}
