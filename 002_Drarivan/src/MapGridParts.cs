@@ -94,16 +94,15 @@ public class MapGridParts : MonoBehaviour
         }
         else
         {
-            string text = string.Concat(this.xPos, ",", this.yPos);
+            string cellKey = string.Concat(this.xPos, ",", this.yPos);
             // The cell table is rebuilt only when this marker's key is missing, and the loop adds
             // every grid cell at once.
-            if (MapController.sInstance != null && !MapGridParts.gridCache.ContainsKey(text))
+            if (MapController.sInstance != null && !MapGridParts.gridCache.ContainsKey(cellKey))
             {
                 MapGridController[] allGrids = new List<MapGridController>(MapController.sInstance.GetAllGrids()).ToArray();
-                MapGridController[] array = allGrids;
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < allGrids.Length; i++)
                 {
-                    MapGridController mapGridController = array[i];
+                    MapGridController mapGridController = allGrids[i];
                     string key = string.Concat(mapGridController.m_Coord.x, ",", mapGridController.m_Coord.y);
                     if (!MapGridParts.gridCache.ContainsKey(key))
                     {
@@ -112,20 +111,20 @@ public class MapGridParts : MonoBehaviour
                 }
             }
 
-            int num;
+            int tileType;
 
 
             {
-                num = 0;
-                MapGridController mapGridController2;
+                tileType = 0;
+                MapGridController grid;
                 // Text changes only when both caches know the cell and the type differs, so the
                 // mesh is not rewritten every frame.
-                if (MapGridParts.tileCache.TryGetValue(text, out num) && MapGridParts.gridCache.TryGetValue(text, out mapGridController2))
+                if (MapGridParts.tileCache.TryGetValue(cellKey, out tileType) && MapGridParts.gridCache.TryGetValue(cellKey, out grid))
                 {
-                    if (mapGridController2.m_TileType != MapGridParts.tileCache[text])
+                    if (grid.m_TileType != MapGridParts.tileCache[cellKey])
                     {
-                        MapGridParts.tileCache[text] = mapGridController2.m_TileType;
-                        this.SetTileText(string.Empty + MapGridParts.tileCache[text]);
+                        MapGridParts.tileCache[cellKey] = grid.m_TileType;
+                        this.SetTileText(string.Empty + MapGridParts.tileCache[cellKey]);
                     }
                 }
             }
