@@ -59,20 +59,20 @@ public class GridBox : MonoBehaviour
         {
             // Each row starts 2 units right and 1 unit up from the previous one. Row 3 starts at
             // (-54, 3).
-            Vector2 vector = new Vector2((float)(this.DEFAULT_START_POS_X + i * this.m_WidthWeight), (float)(this.DEFAULT_START_POS_Y + i * this.m_HeightWeight * -1));
+            Vector2 rowStart = new Vector2((float)(this.DEFAULT_START_POS_X + i * this.m_WidthWeight), (float)(this.DEFAULT_START_POS_Y + i * this.m_HeightWeight * -1));
             for (int j = this.m_Left; j < this.m_Right; j++)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate(this.mapGridParts);
-                gameObject.transform.parent = base.transform;
-                float x = vector.x + (float)(this.m_WidthWeight * j);
+                GameObject gridParts = UnityEngine.Object.Instantiate(this.mapGridParts);
+                gridParts.transform.parent = base.transform;
+                float x = rowStart.x + (float)(this.m_WidthWeight * j);
                 // Within a row, each column moves 2 right and 1 down. Column 30 of row 3 sits at
                 // (6, -27).
-                float y = vector.y + (float)(this.m_HeightWeight * j);
-                gameObject.transform.localPosition = new Vector3(x, y, -1f);
+                float y = rowStart.y + (float)(this.m_HeightWeight * j);
+                gridParts.transform.localPosition = new Vector3(x, y, -1f);
                 // The clone name gets "(column:row)" so individual tiles can be found in the
                 // hierarchy.
-                gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", "(" + j + ":" + i + ")");
-                MapGridParts component = gameObject.GetComponent<MapGridParts>();
+                gridParts.transform.name = gridParts.transform.name.Replace("(Clone)", "(" + j + ":" + i + ")");
+                MapGridParts component = gridParts.GetComponent<MapGridParts>();
                 component.xPos = j;
                 component.yPos = i;
                 // Init registers the tile in the shared lookup, so it must run after xPos and yPos
