@@ -86,11 +86,11 @@ public class FieldText : MonoBehaviour
 		{
 			// Alpha falls from 1 at 0.7 to 0 at 0.9 (about 2.1 to 2.7 seconds), then goes negative
 			// until the destroy at 1.0.
-			float num = 1f - (this.m_DeltaTime - 0.7f) / 0.2f;
-			this.m_Text.SetAlpha(num);
-			this.m_LockIcon.color = new Color(1f, 1f, 1f, num);
-			this.m_CoinIcon.color = new Color(1f, 1f, 1f, num);
-			this.m_RubyIcon.color = new Color(1f, 1f, 1f, num);
+			float alpha = 1f - (this.m_DeltaTime - 0.7f) / 0.2f;
+			this.m_Text.SetAlpha(alpha);
+			this.m_LockIcon.color = new Color(1f, 1f, 1f, alpha);
+			this.m_CoinIcon.color = new Color(1f, 1f, 1f, alpha);
+			this.m_RubyIcon.color = new Color(1f, 1f, 1f, alpha);
 		}
 		if (this.m_DeltaTime > 1f)
 		{
