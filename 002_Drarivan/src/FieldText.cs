@@ -62,9 +62,9 @@ public class FieldText : MonoBehaviour
 	{
 		this.m_Text.Color = color;
 		this.m_Text.SetText(text);
-		this.m_LockIcon.gameObject.SetActive(iconType == 1);
-		this.m_CoinIcon.gameObject.SetActive(iconType == 2);
-		this.m_RubyIcon.gameObject.SetActive(iconType == 3);
+		this.m_LockIcon.gameObject.SetActive(iconType == (int)FieldText.IconType.LOCK);
+		this.m_CoinIcon.gameObject.SetActive(iconType == (int)FieldText.IconType.COIN);
+		this.m_RubyIcon.gameObject.SetActive(iconType == (int)FieldText.IconType.RUBY);
 		this.m_IconType = (FieldText.IconType)iconType;
 		this.m_FirstPos = pos + new Vector3(0f, 0f, -100f);
 		// Rise height scales with the object's x scale: 3 units at scale 1.
