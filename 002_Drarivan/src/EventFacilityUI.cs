@@ -317,7 +317,7 @@ public class EventFacilityUI : MonoBehaviour
         // Paging is only considered when there are at least as many recipes as menu buttons.
         if (m_EventFacilityManager.itemMenuList.Count >= m_MenuItemButton.Length)
         {
-            int num = 0;
+            int unlockedCount = 0;
             GetEventFacilityInfoInEventFacilityId factory = new GetEventFacilityInfoInEventFacilityId(m_EventFacilityManager.eventFacilityId);
 
             // ページングするかチェック
@@ -333,7 +333,7 @@ public class EventFacilityUI : MonoBehaviour
                     || (factory.GetItemList() == ItemList.FISHBAITFACTORY && FishingController.IsUnlockBait(iItem))
                 )
                 {
-                    num++;
+                    unlockedCount++;
                 }
             }
 
@@ -342,7 +342,7 @@ public class EventFacilityUI : MonoBehaviour
             // when the unlocked count fills pages exactly but locked recipes remain; e.g. with 8
             // buttons, 8 unlocked of 10 listed still shows it, because SetUIData shows one locked
             // entry after the unlocked ones.
-            if (num > max || (num % max == 0 && m_EventFacilityManager.itemMenuList.Count != num))
+            if (unlockedCount > max || (unlockedCount % max == 0 && m_EventFacilityManager.itemMenuList.Count != unlockedCount))
             {
                 m_AddPageButton.SetActive(true);
             }
@@ -392,7 +392,7 @@ public class EventFacilityUI : MonoBehaviour
         m_BgTile.scale = new Vector2(9f, 6f);
 
         bool isLockItem = false;
-        int num = 0;
+        int shownCount = 0;
         m_UpdateSprites.Clear();
 
         for (int i = 0; i < m_MenuItemButton.Length; i++)
@@ -473,7 +473,7 @@ public class EventFacilityUI : MonoBehaviour
                     // 鍵マークは非表示
                     beforeHideMenu.FindChild("Key").gameObject.SetActive(false);
                     
-                    num++;
+                    shownCount++;
                 }
                 else if (!isLockItem)
                 {
@@ -543,7 +543,7 @@ public class EventFacilityUI : MonoBehaviour
                         }
                     }
 
-                    num++;
+                    shownCount++;
                 }
                 else
                 {
@@ -567,10 +567,10 @@ public class EventFacilityUI : MonoBehaviour
                 }
             }
         }
-        // num counts the shown buttons, unlocked plus at most one locked entry, and chooses the
+        // shownCount counts the shown buttons, unlocked plus at most one locked entry, and chooses the
         // layout; when isLockItem is set the locked one is last, since the loop puts it after all
         // unlocked entries.
-        SetUpMenuItemButton(num, param, isLockItem);
+        SetUpMenuItemButton(shownCount, param, isLockItem);
     }
 
     private void SetUpMenuItemButton(int menuCount, ItemListParam param, bool isLockItem)
@@ -1335,9 +1335,9 @@ public class EventFacilityUI : MonoBehaviour
 	private string GetMinutesType(int m)
 	{
 		// 最後の数字を取得
-		int num = m - ((m / 10) * 10);
+		int lastDigit = m - ((m / 10) * 10);
 
-		switch(num)
+		switch(lastDigit)
 		{
 			case 2:
 			case 5:
