@@ -190,7 +190,7 @@ public class ExchangeScroll : ScrollControllerBase
 
 	private ExchangeLine GetLineData(int no)
 	{
-		int num = 0;
+		int lineIndex = 0;
 		foreach (ExchangeGroup lineListGroup in m_data.groupList)
 		{
 			if (lineListGroup.lineList == null || lineListGroup.lineList.Count <= 0)
@@ -203,11 +203,11 @@ public class ExchangeScroll : ScrollControllerBase
 				{
 					continue;
 				}
-				if (num == no)
+				if (lineIndex == no)
 				{
 					return lineData;
 				}
-				num++;
+				lineIndex++;
 			}
 		}
 		return null;
@@ -215,7 +215,7 @@ public class ExchangeScroll : ScrollControllerBase
 
 	private ExchangeGroup GetGroupData(int no)
 	{
-		int num = 0;
+		int lineIndex = 0;
 		foreach (ExchangeGroup lineListGroup in m_data.groupList)
 		{
 			if (lineListGroup.lineList == null || lineListGroup.lineList.Count <= 0)
@@ -226,11 +226,11 @@ public class ExchangeScroll : ScrollControllerBase
 			{
 				if (lineData.objList != null && lineData.objList.Count > 0)
 				{
-					if (num == no)
+					if (lineIndex == no)
 					{
 						return lineListGroup;
 					}
-					num++;
+					lineIndex++;
 				}
 			}
 		}
