@@ -89,8 +89,8 @@ public class EventBreedPopUp : MonoBehaviour
     // ひとつずつ作る
     private void GenerateItem(ItemList item, Vector2 pos) {
 
-        var obj = Instantiate(m_ItemPrefab);
-        Transform tran = obj.transform;
+        var itemObj = Instantiate(m_ItemPrefab);
+        Transform tran = itemObj.transform;
         tran.name = item.ToString();
         tran.parent = m_ItemBox;
         tran.localPosition = new Vector3(pos.x, pos.y, -1f);
@@ -109,13 +109,13 @@ public class EventBreedPopUp : MonoBehaviour
         sprite.LoadDynamicSprite ((DynamicAtlas.ResourceLoader.PRIORITY)3);
         sprite.GetComponent<Renderer>().enabled = false;
         // 所持数を表示
-        int num = PlayerController.GetItemCount(item);
+        int itemCount = PlayerController.GetItemCount(item);
         var borderCtrl = (tran.FindChild("Counter") as Transform).GetComponent<exSpriteBorder>();
         // Counts up to 99 get width 70 and anything above gets 90; the inner 100 branch is never
         // taken.
-        borderCtrl.width = (num <= 99) ? ((num <= 999) ? 70 : 100) : 90;
+        borderCtrl.width = (itemCount <= 99) ? ((itemCount <= 999) ? 70 : 100) : 90;
         var textCtrl = (tran.FindChild("Counter/Count") as Transform).GetComponent<TextMeshHelper>();
-        textCtrl.SetText(Util.FormatItemCount(num));
+        textCtrl.SetText(Util.FormatItemCount(itemCount));
     }
 
     private PopUpParams GetParams(int itemCount)
