@@ -106,7 +106,7 @@ public class EventBreedPopUp : MonoBehaviour
         sprite.CancelLoad();
         SpriteUtility.SetItemSprite(sprite, item, ItemMaterialType.Default);
         
-        sprite.LoadDynamicSprite ((DynamicAtlas.ResourceLoader.PRIORITY)3);
+        sprite.LoadDynamicSprite (DynamicAtlas.ResourceLoader.PRIORITY.LOW);
         sprite.GetComponent<Renderer>().enabled = false;
         // 所持数を表示
         int itemCount = PlayerController.GetItemCount(item);
