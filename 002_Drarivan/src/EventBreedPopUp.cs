@@ -110,11 +110,11 @@ public class EventBreedPopUp : MonoBehaviour
         sprite.GetComponent<Renderer>().enabled = false;
         // 所持数を表示
         int itemCount = PlayerController.GetItemCount(item);
-        var borderCtrl = (tran.FindChild("Counter") as Transform).GetComponent<exSpriteBorder>();
+        var borderCtrl = tran.FindChild("Counter").GetComponent<exSpriteBorder>();
         // Counts up to 99 get width 70 and anything above gets 90; the inner 100 branch is never
         // taken.
         borderCtrl.width = (itemCount <= 99) ? ((itemCount <= 999) ? 70 : 100) : 90;
-        var textCtrl = (tran.FindChild("Counter/Count") as Transform).GetComponent<TextMeshHelper>();
+        var textCtrl = tran.FindChild("Counter/Count").GetComponent<TextMeshHelper>();
         textCtrl.SetText(Util.FormatItemCount(itemCount));
     }
 
