@@ -136,33 +136,33 @@ public class LvUpFishingDialog : DialogBase {
                 m_UnlockItemList[i].gameObject.SetActive(false);
                 continue;
             }
-            foreach (Transform obj in m_UnlockItemList[i]) {
-                switch (obj.name) {
+            foreach (Transform child in m_UnlockItemList[i]) {
+                switch (child.name) {
                 case "Item":
                         if (present.ContainsKey(unLockItems[i])) {
-                            obj.gameObject.SetActive(false);
+                            child.gameObject.SetActive(false);
                         }
                         else {
-                            obj.GetComponent<exSprite>().color = Color.white;
-                            obj.GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
-                            obj.gameObject.SetActive(true);
+                            child.GetComponent<exSprite>().color = Color.white;
+                            child.GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
+                            child.gameObject.SetActive(true);
                         }
                         break;
                     case "Present":
                         if (present.ContainsKey(unLockItems[i])) {
-							((Transform)obj.FindChild("Item")).GetComponent<exSprite>().color = Color.white;
-							((Transform)obj.FindChild("Item")).GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
-                            obj.gameObject.SetActive(true);
+							((Transform)child.FindChild("Item")).GetComponent<exSprite>().color = Color.white;
+							((Transform)child.FindChild("Item")).GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
+                            child.gameObject.SetActive(true);
                         }
                         else {
-                            obj.gameObject.SetActive(false);
+                            child.gameObject.SetActive(false);
                         }
                         break;
                     case "New":
-						obj.gameObject.SetActive (!present.ContainsKey (unLockItems [i]));
+						child.gameObject.SetActive (!present.ContainsKey (unLockItems [i]));
 						break;
 				case "BackLight":
-						obj.gameObject.SetActive(!present.ContainsKey(unLockItems[i]));
+						child.gameObject.SetActive(!present.ContainsKey(unLockItems[i]));
 						break;
                     case "Name_r":
                         {
@@ -181,12 +181,12 @@ public class LvUpFishingDialog : DialogBase {
                                 else {
                                     itemNameLeng = itemName.Length;
                                 }
-                                obj.GetComponent<TextMesh>().characterSize = 6.0f;
+                                child.GetComponent<TextMesh>().characterSize = 6.0f;
                             }
                             else {
                                 itemName = string.Empty;
                             }
-                            obj.GetComponent<TextMeshHelper>().SetText(itemName);
+                            child.GetComponent<TextMeshHelper>().SetText(itemName);
                             break;
                         }
                     case "Name":
@@ -194,24 +194,24 @@ public class LvUpFishingDialog : DialogBase {
                             string itemName = GameString.GetString(unLockItems[i].ToString(), false, true);
                             // The size is chosen from the name alone, before the reward line is
                             // appended, so the extra line does not shrink the font.
-                            obj.GetComponent<TextMesh>().characterSize = (float)GetCharacterSize(itemName.Length, Property.LanguageIndex);
+                            child.GetComponent<TextMesh>().characterSize = (float)GetCharacterSize(itemName.Length, Property.LanguageIndex);
                             if (present.ContainsKey(unLockItems[i])) {
                                 itemName = itemName + "\n" + GameString.GetString("FISHING_LEVELUP_PRESENT", false, true);
                             }
-                            obj.GetComponent<TextMeshHelper>().SetText(itemName);
+                            child.GetComponent<TextMeshHelper>().SetText(itemName);
                             break;
                         }
                     case "ItemCount":
                         if (present.ContainsKey(unLockItems[i])) {
-                            obj.gameObject.SetActive(true);
+                            child.gameObject.SetActive(true);
                             // The initial 1 is always overwritten, because ContainsKey was just
                             // true.
                             int count = 1;
                             present.TryGetValue(unLockItems[i], out count);
-                            obj.GetComponent<TextMeshHelper>().SetText(string.Format(GameString.GetString("SHOP_HOLD_TEXT", false, true), count.ToString()));
+                            child.GetComponent<TextMeshHelper>().SetText(string.Format(GameString.GetString("SHOP_HOLD_TEXT", false, true), count.ToString()));
                         }
                         else {
-                            obj.gameObject.SetActive(false);
+                            child.gameObject.SetActive(false);
                         }
                         break;
                 }
@@ -496,16 +496,16 @@ public class LvUpFishingDialog : DialogBase {
     /// axes.
     /// </summary>
     private Vector2 GetSpriteAutoScale(exSprite sprite, float rate = 150f) {
-        float a = 0f;
-        float b = 0f;
+        float longerSide = 0f;
+        float scale = 0f;
         if ((sprite.width - sprite.height) < 0) {
-            a = sprite.height;
+            longerSide = sprite.height;
         }
         else {
-            a = sprite.width;
+            longerSide = sprite.width;
         }
-        b = (rate / a);
-        return new Vector2(b, b);
+        scale = (rate / longerSide);
+        return new Vector2(scale, scale);
     }
 
     public override bool IsMoneyEnable() {
