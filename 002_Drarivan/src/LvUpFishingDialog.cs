@@ -150,8 +150,8 @@ public class LvUpFishingDialog : DialogBase {
                         break;
                     case "Present":
                         if (present.ContainsKey(unLockItems[i])) {
-							((Transform)child.FindChild("Item")).GetComponent<exSprite>().color = Color.white;
-							((Transform)child.FindChild("Item")).GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
+							child.FindChild("Item").GetComponent<exSprite>().color = Color.white;
+							child.FindChild("Item").GetComponent<ItemIconSprite>().SetSprite(unLockItems[i], null);
                             child.gameObject.SetActive(true);
                         }
                         else {
