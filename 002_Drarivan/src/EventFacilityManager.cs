@@ -295,31 +295,31 @@ public class EventFacilityManager : MonoBehaviour
     {
         // Materials are deducted one slot at a time, and the chain stops at the first failure. Any
         // slots deducted before that failure are not refunded here.
-        bool flag = true;
+        bool deducted = true;
         var materialList = new Dictionary<ItemList, int>(ItemListComparer.Default);
 
         if (m_Param[itemIndex].AnyThingShopType == ShopType.NONE)
         {
             if (m_Param[itemIndex].Material_0 != ItemList.NONE)
             {
-                flag = PlayerController.AddItemCount(m_Param[itemIndex].Material_0, -m_Param[itemIndex].MaterialCount_0);
+                deducted = PlayerController.AddItemCount(m_Param[itemIndex].Material_0, -m_Param[itemIndex].MaterialCount_0);
                 // Dictionary.Add throws if two material slots name the same item, so the item
                 // table must not repeat a material within one recipe.
                 materialList.Add(m_Param[itemIndex].Material_0, m_Param[itemIndex].MaterialCount_0);
             }
-            if (flag && m_Param[itemIndex].Material_1 != ItemList.NONE)
+            if (deducted && m_Param[itemIndex].Material_1 != ItemList.NONE)
             {
-                flag = PlayerController.AddItemCount(m_Param[itemIndex].Material_1, -m_Param[itemIndex].MaterialCount_1);
+                deducted = PlayerController.AddItemCount(m_Param[itemIndex].Material_1, -m_Param[itemIndex].MaterialCount_1);
                 materialList.Add(m_Param[itemIndex].Material_1, m_Param[itemIndex].MaterialCount_1);
             }
-            if (flag && m_Param[itemIndex].Material_2 != ItemList.NONE)
+            if (deducted && m_Param[itemIndex].Material_2 != ItemList.NONE)
             {
-                flag = PlayerController.AddItemCount(m_Param[itemIndex].Material_2, -m_Param[itemIndex].MaterialCount_2);
+                deducted = PlayerController.AddItemCount(m_Param[itemIndex].Material_2, -m_Param[itemIndex].MaterialCount_2);
                 materialList.Add(m_Param[itemIndex].Material_2, m_Param[itemIndex].MaterialCount_2);
             }
-            if (flag && m_Param[itemIndex].Material_3 != ItemList.NONE)
+            if (deducted && m_Param[itemIndex].Material_3 != ItemList.NONE)
             {
-                flag = PlayerController.AddItemCount(m_Param[itemIndex].Material_3, -m_Param[itemIndex].MaterialCount_3);
+                deducted = PlayerController.AddItemCount(m_Param[itemIndex].Material_3, -m_Param[itemIndex].MaterialCount_3);
                 materialList.Add(m_Param[itemIndex].Material_3, m_Param[itemIndex].MaterialCount_3);
             }
         }
@@ -331,7 +331,7 @@ public class EventFacilityManager : MonoBehaviour
             return false;
         }
 
-        if (flag == false)
+        if (deducted == false)
         {
             Debug.Log("EventFacility couldn't create specified item " + (ItemList)itemIndex);
             return false;
