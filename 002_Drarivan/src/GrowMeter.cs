@@ -481,50 +481,50 @@ public class GrowMeter : MonoBehaviour
     {
         // The sentinel survives only when no target is set, and in that case the meter and text
         // are left untouched.
-        float num = float.MaxValue;
+        float progress = float.MaxValue;
         Color textBlack = ColorTable.TEXT_BLACK;
         if (Farm != null)
         {
             m_TimeLimit = (int)(Farm.m_GrowTime - Farm.m_FixedTime);
-            num = Farm.m_FixedTime / Farm.m_GrowTime;
+            progress = Farm.m_FixedTime / Farm.m_GrowTime;
         }
         else if (m_FlowerBed != null)
         {
             m_TimeLimit = (int)(m_FlowerBed.m_GrowTime - m_FlowerBed.m_ElapsedTime);
-            num = m_FlowerBed.m_ElapsedTime / m_FlowerBed.m_GrowTime;
+            progress = m_FlowerBed.m_ElapsedTime / m_FlowerBed.m_GrowTime;
         }
         else if (m_Explorer != null)
         {
             m_TimeLimit = (int)(m_Explorer.m_ExplorerTime - m_Explorer.m_ElapsedTime);
-            num = m_Explorer.m_ElapsedTime / m_Explorer.m_ExplorerTime;
+            progress = m_Explorer.m_ElapsedTime / m_Explorer.m_ExplorerTime;
         }
         else if (m_Fishery != null)
         {
             if (!FisheryManager.IsUsingBoatRepairing())
             {
                 m_TimeLimit = (int)(m_Fishery.m_FisheryTime - m_Fishery.m_ElapsedTime);
-                num = m_Fishery.m_ElapsedTime / m_Fishery.m_FisheryTime;
+                progress = m_Fishery.m_ElapsedTime / m_Fishery.m_FisheryTime;
             }
             else
             {
                 m_TimeLimit = (int)(m_Fishery.m_RepairTime - m_Fishery.m_ElapsedRepairTime);
-                num = m_Fishery.m_ElapsedRepairTime / m_Fishery.m_RepairTime;
+                progress = m_Fishery.m_ElapsedRepairTime / m_Fishery.m_RepairTime;
             }
         }
         else if (Animal != null)
         {
             m_TimeLimit = (int)(Animal.GrowTime - Animal.m_FixedTime);
-            num = Animal.m_FixedTime / Animal.GrowTime;
+            progress = Animal.m_FixedTime / Animal.GrowTime;
         }
         else if (Tree != null)
         {
             m_TimeLimit = (int)(Tree.GetGrowTime() - Tree.m_FixedTime);
-            num = Tree.m_FixedTime / Tree.GetGrowTime();
+            progress = Tree.m_FixedTime / Tree.GetGrowTime();
         }
         else if (Facility != null)
         {
             m_TimeLimit = Facility.GetBuildingRemainingTime();
-            num = Facility.GetBuildingMeterScale();
+            progress = Facility.GetBuildingMeterScale();
             if (Facility.IsBuildingShortageEnable())
             {
                 // Red text marks a build whose shortage skip is currently enabled.
@@ -534,30 +534,30 @@ public class GrowMeter : MonoBehaviour
         else if (m_Amuse != null)
         {
             m_TimeLimit = (int)(m_Amuse.m_BuildingTime - m_Amuse.m_BuildingFixedTime);
-            num = m_Amuse.m_BuildingFixedTime / m_Amuse.m_BuildingTime;
+            progress = m_Amuse.m_BuildingFixedTime / m_Amuse.m_BuildingTime;
         }
         else if (Extend != null)
         {
             m_TimeLimit = Extend.GetExtendLimit();
             // Progress is derived from the remaining time. A total of 1000 with 250 left gives
             // 0.75.
-            num = (float)(Extend.GetExtendTime() - m_TimeLimit) / (float)Extend.GetExtendTime();
+            progress = (float)(Extend.GetExtendTime() - m_TimeLimit) / (float)Extend.GetExtendTime();
         }
         else if (ExtendBuilding != null)
         {
             m_TimeLimit = ExtendBuilding.GetExtendLimit();
-            num = (float)(ExtendBuilding.GetExtendTime() - m_TimeLimit) / (float)ExtendBuilding.GetExtendTime();
+            progress = (float)(ExtendBuilding.GetExtendTime() - m_TimeLimit) / (float)ExtendBuilding.GetExtendTime();
         }
         else if (m_growObject != null)
         {
             m_TimeLimit = (int)m_growObject.GetRestTime();
-            num = (float)(m_growObject.GetGrowTime() - m_TimeLimit) / (float)m_growObject.GetGrowTime();
+            progress = (float)(m_growObject.GetGrowTime() - m_TimeLimit) / (float)m_growObject.GetGrowTime();
         }
         else if (m_EventBreedManager != null)
         {
             m_TimeLimit = (int)(m_EventBreedManager.GetGrowTime() - m_EventBreedManager.GetBreedFixedTime());
             float x = m_EventBreedManager.GetBreedFixedTime() / m_EventBreedManager.GetGrowTime();
-            num = Mathf.Min(1f, x);
+            progress = Mathf.Min(1f, x);
         }
         else if (m_UpgradeManager != null)
         {
@@ -565,19 +565,19 @@ public class GrowMeter : MonoBehaviour
             // 600,000,000 ticks is therefore 60 seconds.
             m_TimeLimit = (int)TimeSpan.FromTicks(m_UpgradeManager.GetUpgradeRemainigTime()).TotalSeconds;
             float x = (float)m_UpgradeManager.GetUpgradeElapsedTime() / (float)m_UpgradeManager.GetUpgradeTotalTime();
-            num = Mathf.Min(1f, x);
+            progress = Mathf.Min(1f, x);
         }
         else if (m_FacilityDecoMain != null)
         {
             m_TimeLimit = (int)(m_FacilityDecoMain.GetWaitTime() - m_FacilityDecoMain.GetDeltaTime());
             float x = (float)m_FacilityDecoMain.GetDeltaTime() / (float)m_FacilityDecoMain.GetWaitTime();
-            num = Mathf.Min(1f, x);
+            progress = Mathf.Min(1f, x);
         }
-        if (num != float.MaxValue)
+        if (progress != float.MaxValue)
         {
             // The fraction is clamped so that overrun or negative elapsed times cannot stretch the
             // bar outside its frame.
-            m_Meter.scale = new Vector2(Mathf.Clamp01(num), 1f);
+            m_Meter.scale = new Vector2(Mathf.Clamp01(progress), 1f);
             m_Timer.SetText(GameController.sInstance.ConvertTimer(m_TimeLimit));
             m_Timer.SetColor(textBlack);
         }
