@@ -38,17 +38,17 @@ public class FishingRodDialog : MonoBehaviour
 				// Setting transform.parent keeps the world position, so the prefab's own local
 				// position is saved and restored. If UI or the prefab is missing, null is returned
 				// and the next access tries again.
-				GameObject gameObject = Instantiate(original) as GameObject;
-				if(gameObject == null)
+				GameObject popUp = Instantiate(original) as GameObject;
+				if(popUp == null)
 				{
 					return null;
 				}
 
-				Vector3 localPosition = gameObject.transform.localPosition;
-				gameObject.transform.parent = uI.transform;
-				gameObject.transform.localPosition = localPosition;
-				gameObject.name = "FishingRodPopUp";
-				_sInstance = gameObject.GetComponent<FishingRodDialog>();
+				Vector3 localPosition = popUp.transform.localPosition;
+				popUp.transform.parent = uI.transform;
+				popUp.transform.localPosition = localPosition;
+				popUp.name = "FishingRodPopUp";
+				_sInstance = popUp.GetComponent<FishingRodDialog>();
 			}
 			return _sInstance;
 		}
@@ -315,11 +315,11 @@ public class FishingRodDialog : MonoBehaviour
 					button.FindChild("Check").gameObject.SetActive(item2 == FishingController.sInstance.m_UsingRod);
 
 					// 故障しているかどうかの判定
-					bool flag = item.Value.count <= 0;
+					bool isBroken = item.Value.count <= 0;
 					// 釣竿ボタンのデフォルトの色
 					Color defaultColor = button.GetComponent<FacilityButton>().DefaultColor;
-					button.FindChild("Batsu").gameObject.SetActive(flag);
-					button.FindChild("Bg").GetComponent<exSpriteBorder>().color = !flag ? defaultColor : Color.gray;
+					button.FindChild("Batsu").gameObject.SetActive(isBroken);
+					button.FindChild("Bg").GetComponent<exSpriteBorder>().color = !isBroken ? defaultColor : Color.gray;
 
 					// 釣竿リストと装備された釣竿が空ではないか判定を合わせて行うと
 					// 下では必ず釣竿リストの先頭のアイテムにボタンの状態が変わる
@@ -348,7 +348,7 @@ public class FishingRodDialog : MonoBehaviour
 					var item2Object = GameController.GetItemParam(item2);
 
 					// 故障しているかどうか
-					if(flag)
+					if(isBroken)
 					{
 						// 釣竿ボタンアイコンの色の設定
 						itemSprite.SetColor(new Color32(255, 255, 255, 155));
@@ -614,12 +614,12 @@ public class FishingRodDialog : MonoBehaviour
 	{
 		// 釣竿の所持数
 		var counter = base.transform.FindChild("Info/Count/CounterFont").GetComponent<TextMeshHelper>();
-		var num = FishingController.GetRodCount(selectingRod).ToString();
+		var countText = FishingController.GetRodCount(selectingRod).ToString();
 
 		var wordFormat = GameString.GetString("FISHINGROD_DIALOG_COUNTER");
 		// The count is wrapped in a red color tag before it is inserted into the localized format
 		// string.
-		var restCountWord = string.Format(wordFormat, "<color='#ff0000'>" + num + "</color>");
+		var restCountWord = string.Format(wordFormat, "<color='#ff0000'>" + countText + "</color>");
 		counter.SetText(restCountWord);
 	}
 
