@@ -148,14 +148,14 @@ public class FlowerDictionaryDialog : DialogBase
         {
             // Guide lines are created only on the first open. They are six per row, 80 units
             // apart.
-            for (int num = 0; num < count; num++)
+            for (int row = 0; row < count; row++)
             {
                 for (int i = 1; i <= 6; i++)
                 {
-                    GameObject obj = GameObject.Instantiate(line);
-                    obj.SetParent(lines);
-                    obj.SetlocalPosition(baseLinePos + new Vector3(0, (-80 * (num * 6 + i)), 0));
-                    obj.SetlocalOneScale();
+                    GameObject guideLine = GameObject.Instantiate(line);
+                    guideLine.SetParent(lines);
+                    guideLine.SetlocalPosition(baseLinePos + new Vector3(0, (-80 * (row * 6 + i)), 0));
+                    guideLine.SetlocalOneScale();
                 }
             }
         }
