@@ -376,16 +376,16 @@ public class PictureBook : DecopartsManager
 	}
 
 	//指定季節のスプライトを透過状態にする
-	private void SetSeasonAlpha( List<exSprite> list, float val )
+	private void SetSeasonAlpha( List<exSprite> sprites, float alpha )
 	{
-		if( list == null )				return;
+		if( sprites == null )				return;
 
 		Color col	= Color.white;
-		for( int i = 0; i < list.Count; i++ )
+		for( int i = 0; i < sprites.Count; i++ )
 		{
-			col			= list[i].color;
-			col.a		= val;
-			list[i].color	= col;
+			col			= sprites[i].color;
+			col.a		= alpha;
+			sprites[i].color	= col;
 		}
 	}
 
@@ -472,11 +472,11 @@ public class PictureBook : DecopartsManager
 		//シャッフル
 		for( int i = 0; i < check.Length; i++ )
 		{
-			int tmp1	= Random.Range( 0, check.Length );
-			int tmp2	= check[i];
+			int swapIndex	= Random.Range( 0, check.Length );
+			int swapped	= check[i];
 
-			check[i]	= check[tmp1];
-			check[tmp1]	= tmp2;
+			check[i]	= check[swapIndex];
+			check[swapIndex]	= swapped;
 		}
 
 
