@@ -66,11 +66,11 @@ public class Drop : MonoBehaviour
 
 
 
-    void _Update(float dt, float a)
+    void _Update(float dt, float progress)
     {
-        Color color = Color.Lerp(manager.beginColor, manager.endColor, a);
+        Color color = Color.Lerp(manager.beginColor, manager.endColor, progress);
 
-        sprite.scale = baseScale * Mathf.Lerp(beginScale, lastScale, a);
+        sprite.scale = baseScale * Mathf.Lerp(beginScale, lastScale, progress);
         sprite.color = color;
         speed += manager.gravity * dt;
         position += speed * dt;
@@ -95,7 +95,7 @@ public class Drop : MonoBehaviour
             return;
         }
 
-        // a runs from 0 to 1 over the lifetime and drives both the colour and the scale lerps.
+        // progress runs from 0 to 1 over the lifetime and drives both the colour and the scale lerps.
         _Update(dt, t / lifeTime);
     }
 }
