@@ -126,12 +126,12 @@ public class FightController : MonoBehaviour {
 	/// selectPaths.
 	/// </summary>
 	IEnumerator _Routine(){
-		float a = 1;
+		float alpha = 1;
 		fishingCat.StartFight();
 		_SetPath();
 		_SetCamera();
 		_StartFishBehave();
-		_SetCircleTransparent(transform.Find("FishingCircle"),a);
+		_SetCircleTransparent(transform.Find("FishingCircle"),alpha);
 		_SetCircleEffect(true);
 		foreach(Transform hit in transform.FindChild("HitEffectBox")){
 			Destroy(hit.gameObject);
@@ -153,20 +153,20 @@ public class FightController : MonoBehaviour {
 		yield return new WaitForSeconds(1); 
 		_SetCircleEffect(false);
 		// Fades alpha by 0.05 per frame, about 20 frames from 1 to 0.
-		while(a>0){
-			_SetCircleTransparent(transform.Find("FishingCircle"),a);
-			a-=0.05f;
+		while(alpha>0){
+			_SetCircleTransparent(transform.Find("FishingCircle"),alpha);
+			alpha-=0.05f;
 			yield return null;
 		}
 		transform.Find("FishingCircle").gameObject.SetActive(false);
 	}
-	void _SetCircleTransparent(Transform parent,float a){
-		foreach(Transform obj in parent){
-			exSprite sp = obj.GetComponent<exSprite>();
+	void _SetCircleTransparent(Transform parent,float alpha){
+		foreach(Transform child in parent){
+			exSprite sp = child.GetComponent<exSprite>();
 			if(sp!=null){
-				sp.color = new Color(sp.color.r,sp.color.g,sp.color.b,a);
+				sp.color = new Color(sp.color.r,sp.color.g,sp.color.b,alpha);
 			}
-			_SetCircleTransparent(obj,a);
+			_SetCircleTransparent(child,alpha);
 		}
 	}
 
@@ -175,10 +175,10 @@ public class FightController : MonoBehaviour {
 		foreach(Transform effect in effectBox){
 			// Child names must be "effect_N" with N a valid index into circleEffectScales, or
 			// Parse or the lookup throws.
-			int num = int.Parse(effect.name.Replace("effect_",string.Empty));
-			effect.transform.localScale = isStart?Vector3.zero:circleEffectScales[num];
+			int effectIndex = int.Parse(effect.name.Replace("effect_",string.Empty));
+			effect.transform.localScale = isStart?Vector3.zero:circleEffectScales[effectIndex];
 			iTween.ScaleTo(effect.gameObject,iTween.Hash(
-				"scale",isStart?circleEffectScales[num]:Vector3.zero,
+				"scale",isStart?circleEffectScales[effectIndex]:Vector3.zero,
 				"time",0.5f,
 				"easetype","easeOutBack"
 				));
@@ -265,9 +265,9 @@ public class FightController : MonoBehaviour {
 		if(addCounter <= 0){
 			playerRate = 0;
 		}else{
-			float temp =  Mathf.Max(0,addCounter - deltaTime);
-			rate = (addCounter - temp) / addCountTimer;
-			addCounter = temp;
+			float remaining =  Mathf.Max(0,addCounter - deltaTime);
+			rate = (addCounter - remaining) / addCountTimer;
+			addCounter = remaining;
 		}
 		// Once the gauge reaches zero it is clamped and stops moving; LOSE_RATE normally ends the
 		// fight first.
@@ -332,8 +332,8 @@ public class FightController : MonoBehaviour {
 		fishingCollider.gameObject.SetActive(false);
 	}
 	void _ResetCircleBox(){
-		foreach(Transform obj in CircleBox){
-			Destroy(obj.gameObject);
+		foreach(Transform circle in CircleBox){
+			Destroy(circle.gameObject);
 		}
 	}
 
@@ -363,7 +363,7 @@ public class FightController : MonoBehaviour {
 	}
 
 	void _CreateHitEffect(int hitCount){
-		GameObject obj = null;
+		GameObject template = null;
 		List<GameObject> objList = new List<GameObject>();
 		List<Vector3> endPosList = new List<Vector3>();
 		Vector3 headPos = targetFish.GetHeadTransform().position + new Vector3(0,0,-1);
@@ -375,44 +375,44 @@ public class FightController : MonoBehaviour {
 		case 4:
 			ParticleSystem particle =  transform.Find("FishingCircle/Particle").GetComponent<ParticleSystem>();
 			particle.Play();
-			obj = transform.FindChild("HitEffectObjects/StarBig").gameObject;
-			objList.Add(Instantiate(obj));
+			template = transform.FindChild("HitEffectObjects/StarBig").gameObject;
+			objList.Add(Instantiate(template));
 			endPosList.Add(headPos + new Vector3(0,3,0));
 			break;
 		case 3:
 			headPos += new Vector3(0,1,0);
-			obj = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
+			template = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
 			poses = new Vector3[3]{
 				new Vector3(-1,1,0),	new Vector3(0,1.2f,0), new Vector3(1,1,0)
 			};
 			for(int i=0;i<poses.Length;i++){
-				objList.Add(Instantiate(obj));
+				objList.Add(Instantiate(template));
 				endPosList.Add(headPos + poses[i]);
 			}
 			break;
 		case 2:
 			headPos += new Vector3(0,1,0);
-			obj = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
+			template = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
 			poses = new Vector3[2]{
 				new Vector3(-0.7f,1,0),	 new Vector3(0.7f,1,0)
 			};
 			for(int i=0;i<poses.Length;i++){
-				objList.Add(Instantiate(obj));
+				objList.Add(Instantiate(template));
 				endPosList.Add(headPos + poses[i]);
 			}
 			
 			break;
 		case 1:
 			headPos += new Vector3(0,1,0);
-			obj = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
-			objList.Add(Instantiate(obj));
+			template = transform.FindChild("HitEffectObjects/StarSmall").gameObject;
+			objList.Add(Instantiate(template));
 			endPosList.Add(headPos + new Vector3(0,1,0));
 			break;
 		default:
 			deg = 360;
 			headPos += new Vector3(0,1,0);
-			obj = transform.FindChild("HitEffectObjects/Batsu").gameObject;
-			objList.Add(Instantiate(obj));
+			template = transform.FindChild("HitEffectObjects/Batsu").gameObject;
+			objList.Add(Instantiate(template));
 			endPosList.Add(headPos + new Vector3(0,1,0));
 			break;
 		}
