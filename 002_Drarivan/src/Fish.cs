@@ -258,9 +258,9 @@ public class Fish : MonoBehaviour
 
 
 
-    void _SetImageAlpha(float a)
+    void _SetImageAlpha(float alpha)
     {
-        shadow.color = new Color(1, 1, 1, a);
+        shadow.color = new Color(1, 1, 1, alpha);
     }
 
 
