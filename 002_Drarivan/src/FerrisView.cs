@@ -76,11 +76,11 @@ public class FerrisView : MonoBehaviour
 		{
 			ferrisGondola[i].Angle = angle + gondolaPositionAngle[i];
 			
-			float a = gondolaPositionAngle[i] * Mathf.Deg2Rad;
+			float radians = gondolaPositionAngle[i] * Mathf.Deg2Rad;
 			// Mirrors X when turned. With radius 5 and a cabin at 90 degrees, this gives x ≈ 0 and
 			// y = 5 either way.
-			float x = Mathf.Cos( a ) * ( is_turn ?  -ringRadius : ringRadius );
-			float y = Mathf.Sin( a ) * ringRadius;
+			float x = Mathf.Cos( radians ) * ( is_turn ?  -ringRadius : ringRadius );
+			float y = Mathf.Sin( radians ) * ringRadius;
 			
 			Vector3 local_position = rot * new Vector3( x, y, 0 ) + base_posiiton;
 			// Depth is forced to gondolaZ after rotation, so the ring's tilt never changes cabin
