@@ -62,9 +62,9 @@ public class ObjectManager : MonoBehaviour
 		// Lifted objects blink between white and their fault colour (red where they cannot be put).
 		if (!m_IsBlink) return;
 		m_BlinkTime += Time.deltaTime;
-		float a = 0.6f + 0.4f * Mathf.Abs(Mathf.Sin(m_BlinkTime * Mathf.PI));
-		Color c = m_BlinkColorFlag ? COLOR_RED : Color.white;
-		SetSpriteColor(new Color(c.r * a, c.g * a, c.b * a, 1f));
+		float brightness = 0.6f + 0.4f * Mathf.Abs(Mathf.Sin(m_BlinkTime * Mathf.PI));
+		Color baseColor = m_BlinkColorFlag ? COLOR_RED : Color.white;
+		SetSpriteColor(new Color(baseColor.r * brightness, baseColor.g * brightness, baseColor.b * brightness, 1f));
 	}
 
 	/// <summary>
