@@ -45,11 +45,11 @@ public static class EventFacilityLocalSaveManager
 	    }
 	    
 		// genarage json string
-		string tmp = JSONSerializer.Serialize(master);
+		string json = JSONSerializer.Serialize(master);
 		// An empty serialization result is not stored, so an earlier saved list stays in place.
-		if( string.IsNullOrEmpty(tmp) == false )
+		if( string.IsNullOrEmpty(json) == false )
 		{
-			PlayerPrefs.SetString(EVENT_FACILITY_MASTER_KEY, tmp);
+			PlayerPrefs.SetString(EVENT_FACILITY_MASTER_KEY, json);
 			return true;
 		}
 		return false;
@@ -64,10 +64,10 @@ public static class EventFacilityLocalSaveManager
 		var key_exists = PlayerPrefs.HasKey(EVENT_FACILITY_MASTER_KEY);
 		if(key_exists)
 		{
-			var tmp = PlayerPrefs.GetString(EVENT_FACILITY_MASTER_KEY);
-			if(string.IsNullOrEmpty(tmp) == false)
+			var json = PlayerPrefs.GetString(EVENT_FACILITY_MASTER_KEY);
+			if(string.IsNullOrEmpty(json) == false)
 			{
-				return JSONSerializer.Deserialize<List<EventFacilityResModel>>(tmp);
+				return JSONSerializer.Deserialize<List<EventFacilityResModel>>(json);
 			}
 		}
 
