@@ -45,10 +45,10 @@ public class EventFishDictionarySettings
         if (eventModel == null)
             return null;
 
-        var tmp = new EventFishDictionaryModel();
+        var model = new EventFishDictionaryModel();
         // Marked as transmitted because this model comes from server data.
-        tmp.IsTransmitted = true;
-        tmp.EventName = eventModel.EventName;
+        model.IsTransmitted = true;
+        model.EventName = eventModel.EventName;
         if (eventModel.record != null && eventModel.record.Count > 0)
         {
             var record = new Dictionary<string, FishingModel.FishRecord>();
@@ -66,15 +66,15 @@ public class EventFishDictionarySettings
                 r.isNew = fish.n;
                 record.Add(name, r);
             }
-            tmp.record = record;
+            model.record = record;
         }
         else
         {
             // An absent or empty server record gives an empty dictionary, so callers never get a
             // null record.
-            tmp.record = new Dictionary<string, FishingModel.FishRecord>();
+            model.record = new Dictionary<string, FishingModel.FishRecord>();
         }
-        return tmp;
+        return model;
     }
 
     /// <summary>
