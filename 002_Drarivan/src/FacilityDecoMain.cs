@@ -1065,21 +1065,21 @@ public class FacilityDecoMain : MonoBehaviour
 		float time = 0;
 		ParticleEmitter particle = null;
 
-		GameObject obj = null;
-		Vector3 temp = Vector3.zero;
+		GameObject traceObj = null;
+		Vector3 basePos = Vector3.zero;
 		Vector3 start = Vector3.zero;
 		Vector3 end = Vector3.zero;
 
-		obj = Object.Instantiate(this.TraceParticlePrefab);
-		if (obj != null)
+		traceObj = Object.Instantiate(this.TraceParticlePrefab);
+		if (traceObj != null)
 		{
-			particle = obj.GetComponent<ParticleEmitter>();
+			particle = traceObj.GetComponent<ParticleEmitter>();
 		}
-		temp = this.transform.position;
-		temp.z = temp.z - 1;
+		basePos = this.transform.position;
+		basePos.z = basePos.z - 1;
 		// The trace particle drops from 20 to 7 units above the building over timeMax seconds.
-		start = temp + Vector3.up * 20;
-		end = temp + Vector3.up * 7.0f;
+		start = basePos + Vector3.up * 20;
+		end = basePos + Vector3.up * 7.0f;
 		particle.emit = true;
 		particle.minSize = 8.75f;
 		particle.maxSize = 10;
