@@ -141,10 +141,10 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 		}
 
 		// アップデートを呼び出す
-		foreach (var obj in m_objList)
+		foreach (var pair in m_objList)
 		{
-			if (obj.Value!=null) {
-				obj.Value.OnUpdate();
+			if (pair.Value!=null) {
+				pair.Value.OnUpdate();
 			}
 		}
 	}
@@ -154,14 +154,14 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 	/// </summary>
 	public Dictionary<int, long> GetExtendStartTimes() {
 		Dictionary<int, long> ret = new Dictionary<int, long>();
-		foreach (var obj in m_objList)
+		foreach (var pair in m_objList)
 		{
 			//消えるオブジェクトはスキップする
 			bool isOutList_removeList = false;
 			// Areas finished this frame are left out until Update nulls them; after that they
 			// report -100.
 			foreach (int id in m_removeList) {
-				if(id == obj.Key) {
+				if(id == pair.Key) {
 					isOutList_removeList = true;
 					break;
 				}
@@ -169,10 +169,10 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 			if(isOutList_removeList) {
 				continue;
 			}
-			if(obj.Value != null) {
-				ret.Add(obj.Key, obj.Value.GetExtendStartTime());
+			if(pair.Value != null) {
+				ret.Add(pair.Key, pair.Value.GetExtendStartTime());
 			}else {
-				ret.Add(obj.Key, -100); //拡張完了している場合
+				ret.Add(pair.Key, -100); //拡張完了している場合
 			}
 		}
 		return ret;
@@ -221,13 +221,13 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 			}
 			// A bushType with no prefab leaves no entry in m_objList for that id.
 			if (table.bushType < m_bushPrefabList.Count) {
-				GameObject obj = GameObject.Instantiate(m_bushPrefabList[table.bushType]) as GameObject;
-				ExtendAreaObject areaObj = obj.GetComponent<ExtendAreaObject>();
-				obj.transform.parent = this.transform;
+				GameObject bush = GameObject.Instantiate(m_bushPrefabList[table.bushType]) as GameObject;
+				ExtendAreaObject areaObj = bush.GetComponent<ExtendAreaObject>();
+				bush.transform.parent = this.transform;
 				Vector3 pos = MapController.I.GetPositionByCoord(table.pos);	//根本座標を算出
 				// The z offset grows with y, so bushes lower on screen are drawn in front of the
 				// ones above.
-				obj.transform.localPosition = pos + Vector3.forward * (pos.y + 0.05f); 
+				bush.transform.localPosition = pos + Vector3.forward * (pos.y + 0.05f); 
 				// Every table id must exist in m_areaData, or this lookup throws.
 				areaObj.Initialize(table.id, table.pos, (m_areaData[table.id] as AreaData).startTime, table.extendTimeSec, table.canExtendArea);
 				areaObj.RegisterOnExtend(OnExtendComplete);
@@ -294,9 +294,9 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 	/// 拡張可能か判定したものを反映させる
 	/// </summary>
 	public void UpdateCanExtend() {
-		foreach(var obj in m_objList) {
-			if(obj.Value != null) {
-				obj.Value.UpdateCanExtend();
+		foreach(var pair in m_objList) {
+			if(pair.Value != null) {
+				pair.Value.UpdateCanExtend();
 			}
 		}
 	}
@@ -385,9 +385,9 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 		Pos.x -= (Size.x-1);
 		MapController.I.ExtendMap(Pos, Size);
 		// 残りのブッシュが拡張可能かどうかのフラグをチェック
-		foreach (var obj in m_objList) {
-			if(obj.Value!=null) {
-				obj.Value.UpdateCanExtend();
+		foreach (var pair in m_objList) {
+			if(pair.Value!=null) {
+				pair.Value.UpdateCanExtend();
 			}
 		}
 		(m_areaData[_id] as AreaData).startTime = -100;
@@ -451,8 +451,8 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 			baseGrid.x = Math.Max(0,Math.Min(baseGrid.x+2, 29));
 
 
-			GameObject obj = GameObject.Instantiate(m_extendCatPrefab) as GameObject;
-			Character  chara = obj.GetComponent<Character>();
+			GameObject cat = GameObject.Instantiate(m_extendCatPrefab) as GameObject;
+			Character  chara = cat.GetComponent<Character>();
 
 			if (chara!=null) {
 				chara.transform.parent = GameController.sInstance.m_Game.transform;
