@@ -215,7 +215,7 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 		foreach (var table in m_bushTable[m_mapIndex]) 
 		{
 			//既に拡張終了の領域なら表示しない
-			if(IsExtended(table.id) && (m_areaData[table.id] as AreaData).startTime == -100) {
+			if(IsExtended(table.id) && m_areaData[table.id].startTime == -100) {
 				m_objList.Add(table.id, null);
 				continue;
 			}
@@ -229,11 +229,11 @@ public class ExtendAreaManager : EL_Singleton<ExtendAreaManager>
 				// ones above.
 				bush.transform.localPosition = pos + Vector3.forward * (pos.y + 0.05f); 
 				// Every table id must exist in m_areaData, or this lookup throws.
-				areaObj.Initialize(table.id, table.pos, (m_areaData[table.id] as AreaData).startTime, table.extendTimeSec, table.canExtendArea);
+				areaObj.Initialize(table.id, table.pos, m_areaData[table.id].startTime, table.extendTimeSec, table.canExtendArea);
 				areaObj.RegisterOnExtend(OnExtendComplete);
 				m_objList.Add(table.id, areaObj);
 				//拡張中の場合は、それに応じた演出を出す
-				if((m_areaData[table.id] as AreaData).startTime!=-1 && (m_areaData[table.id] as AreaData).startTime != -100) {
+				if(m_areaData[table.id].startTime!=-1 && m_areaData[table.id].startTime != -100) {
 					//拡張猫の帰宅時の演出を起動
 					StartCoroutine(RequestExtendCat(table.id, true));
 				}
