@@ -124,8 +124,8 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 				}
 				OrderIsland1CharaManager.LotItemList = list;
 			}
-			OrderIsland1CatManager.LOT_1_WHEIGHT = (float)presentInfo.LotRate_1;
-			OrderIsland1CatManager.LOT_2_WHEIGHT = (float)presentInfo.LotRate_2;
+			OrderIsland1CatManager.LOT_1_WHEIGHT = presentInfo.LotRate_1;
+			OrderIsland1CatManager.LOT_2_WHEIGHT = presentInfo.LotRate_2;
 		}
 	}
 
