@@ -72,7 +72,7 @@ public class HTTP : Singleton<HTTP>
 		{
 			if(list[i] != null)progress += list[i].getProgerssValue();
 		}
-		return (float)progress;
+		return progress;
 	}
 
 	//リクエストが完了したかどうか監視します
