@@ -721,11 +721,11 @@ public class FisheryResultDialog : MonoBehaviour {
 		foreach(Transform star in stars)
 		{
 			// Each star child must be named star_<number>, or int.Parse throws.
-			int num = int.Parse(star.name.Replace("star_",string.Empty));
+			int starNo = int.Parse(star.name.Replace("star_",string.Empty));
 			
 			exSprite image = star.GetComponent<exSprite>();
 			image.SetSprite(image.atlas,image.atlas.GetIndexByName(spriteName),false);
-			image.color = num >= defaultColorIndex ? new Color(0.35f,0.22f,0.05f,1f) : Color.white;
+			image.color = starNo >= defaultColorIndex ? new Color(0.35f,0.22f,0.05f,1f) : Color.white;
 		}
 		
 		//レア度にあわせて色を変える
@@ -746,11 +746,11 @@ public class FisheryResultDialog : MonoBehaviour {
 		stars.GetComponent<Animation>().Play();
 		foreach(Transform star in stars)
 		{
-			int num = int.Parse(star.name.Replace("star_",string.Empty));
+			int starNo = int.Parse(star.name.Replace("star_",string.Empty));
 			
 			exSprite image = star.GetComponent<exSprite>();
 			image.SetSprite(image.atlas,image.atlas.GetIndexByName(spriteName),false);
-			image.color = num >= defaultColorIndex ? new Color(0.35f,0.22f,0.05f,1f) : Color.white;
+			image.color = starNo >= defaultColorIndex ? new Color(0.35f,0.22f,0.05f,1f) : Color.white;
 		}
 	}
 	
