@@ -401,13 +401,13 @@ public class FishingResultUI : MonoBehaviour
 		
 		foreach (Transform child in rareStarRoot)
 		{
-			int num = int.Parse(child.name.Replace("star_", string.Empty));
+			int starNo = int.Parse(child.name.Replace("star_", string.Empty));
 			exSprite currentSprite = child.GetComponent<exSprite>();
 			currentSprite.SetSprite(currentSprite.atlas, currentSprite.atlas.GetIndexByName(sRareSpriteName));
 			// Stars numbered at or above rareNum are darkened, and the ones below stay white. This
 			// depends on each child being named "star_<number>", because int.Parse throws on any
 			// other name.
-			currentSprite.color = (num >= rareNum) ? new Color(0.35f, 0.22f, 0.05f, 1.0f) : Color.white;
+			currentSprite.color = (starNo >= rareNum) ? new Color(0.35f, 0.22f, 0.05f, 1.0f) : Color.white;
 		}
 		
 		//3以上ならエフェクト
