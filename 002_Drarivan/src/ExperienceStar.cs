@@ -44,25 +44,25 @@ public class ExperienceStar : MonoBehaviour
     }
     public void SetUIStar()
     {
-        GameObject obj;
-        UIExpStarAnimation island;
-        obj = Object.Instantiate(m_UIStarObj);
-        obj.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
+        GameObject uiStar;
+        UIExpStarAnimation starAnimation;
+        uiStar = Object.Instantiate(m_UIStarObj);
+        uiStar.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
         Vector3 pos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(transform.position);
         // Projected to screen by the main camera, then back through the UI camera; z is then fixed
         // at -6.
-        obj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0));
-        obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, -6);
-        island = obj.GetComponent<UIExpStarAnimation>();
-        island.m_AddExpItem = GameController.sInstance.m_ItemList.Param[(int)m_GrowItem].ObjectName;
+        uiStar.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0));
+        uiStar.transform.localPosition = new Vector3(uiStar.transform.localPosition.x, uiStar.transform.localPosition.y, -6);
+        starAnimation = uiStar.GetComponent<UIExpStarAnimation>();
+        starAnimation.m_AddExpItem = GameController.sInstance.m_ItemList.Param[(int)m_GrowItem].ObjectName;
         // -1 means the item table's experience is used; 0 or more overrides it.
         if (m_anotherExp < 0)
         {
-            island.m_AddExpPoint = GameController.sInstance.m_ItemList.Param[(int)m_GrowItem].ExperiencePoint;
+            starAnimation.m_AddExpPoint = GameController.sInstance.m_ItemList.Param[(int)m_GrowItem].ExperiencePoint;
         }
         else
         {
-            island.m_AddExpPoint = m_anotherExp;
+            starAnimation.m_AddExpPoint = m_anotherExp;
         }
         // These parent names override both sources: mole 1, crab 2, fish 3.
         if (transform.parent != null)
@@ -72,15 +72,15 @@ public class ExperienceStar : MonoBehaviour
             {
                 case "Mole(Clone)":
                 case "BigMole(Clone)":
-                    island.m_AddExpPoint = 1;
+                    starAnimation.m_AddExpPoint = 1;
                     break;
                 case "Crab(Clone)":
                 case "BigCrab(Clone)":
-                    island.m_AddExpPoint = 2;
+                    starAnimation.m_AddExpPoint = 2;
                     break;
                 case "Fish(Clone)":
                 case "BigFish(Clone)":
-                    island.m_AddExpPoint = 3;
+                    starAnimation.m_AddExpPoint = 3;
                     break;
             }
         }
