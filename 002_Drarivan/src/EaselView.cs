@@ -70,8 +70,8 @@ public class EaselView : ScrollControllerBase {
 				PlayerController.RemoveBoxItemList(m_selectedEaselID);
 				
 
-				GameObject obj = GameController.sInstance.SwapObject(m_selectedEaselID, trans);
-				m_parent.ChangeEaselObject(obj);
+				GameObject easel = GameController.sInstance.SwapObject(m_selectedEaselID, trans);
+				m_parent.ChangeEaselObject(easel);
 				break;
 			}
 		}
