@@ -233,8 +233,8 @@ public class ExtendBuildingObject : MonoBehaviour
             param.charaAnime = CharaAnime.Hammer;
             param.isNormalize = m_isNormalize;
 
-            GameObject obj = Instantiate(m_GateNyan_Prefab);
-            Character character = obj.GetComponent<Character>();
+            GameObject gateNyan = Instantiate(m_GateNyan_Prefab);
+            Character character = gateNyan.GetComponent<Character>();
 
             if (character != null)
             {
