@@ -246,7 +246,7 @@ public class ExtendBuildingObject : MonoBehaviour
                 character.transform.localPosition = m_GateNyanCreatePoint;
 
                 // Every worker gets the same shared color.
-                character.charaColor = (Color)ExtendFieldManager.GatenyanColor;
+                character.charaColor = ExtendFieldManager.GatenyanColor;
 
 
                 if (resume == false)
