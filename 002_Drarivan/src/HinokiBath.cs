@@ -245,13 +245,13 @@ public class HinokiBath : DecopartsManager {
 		if (!m_HinokiBath.GetComponent<Renderer>().isVisible) {
 			return;
 		}
-		GameObject obj = Instantiate( particle );
-		obj.SetParent( transform );
-		obj.transform.position = pos;
-		Vector3 v = obj.transform.localPosition;
+		GameObject ripple = Instantiate( particle );
+		ripple.SetParent( transform );
+		ripple.transform.position = pos;
+		Vector3 v = ripple.transform.localPosition;
 		// Local z is pinned to -0.01, whatever z pos had, so every ripple sits at the same depth.
-		obj.transform.localPosition = new Vector3( v.x, v.y, -0.01f );
-		obj.SetActive( true );
+		ripple.transform.localPosition = new Vector3( v.x, v.y, -0.01f );
+		ripple.SetActive( true );
         SoundManager.GetInstance().Play(SoundManager.SE.Ripple);
 	}
 
