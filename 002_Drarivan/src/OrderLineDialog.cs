@@ -539,8 +539,8 @@ public class OrderLineDialog : DialogBase {
 	//==============================================================================
 	private OrderLineDialogIsland1Cat GenerateIsland1Cat() {
 
-		GameObject obj = Instantiate(m_OrderLineDialogCat1Prefab.gameObject);
-		Transform trans = obj.transform;
+		GameObject cat = Instantiate(m_OrderLineDialogCat1Prefab.gameObject);
+		Transform trans = cat.transform;
 		trans.parent = m_Island1ListPanel.transform;
 		trans.localPosition = Vector3.zero;
 		trans.localScale = Vector3.one;
@@ -559,8 +559,8 @@ public class OrderLineDialog : DialogBase {
 	//==============================================================================
 	private OrderLineDialogIsland2Cat GenerateIsland2Cat() {
 		
-		GameObject obj = Instantiate(m_OrderLineDialogCat2Prefab.gameObject);
-		Transform trans = obj.transform;
+		GameObject cat = Instantiate(m_OrderLineDialogCat2Prefab.gameObject);
+		Transform trans = cat.transform;
 		trans.parent = m_Island2ListPanel.transform;
 		trans.localPosition = Vector3.zero;
 		trans.localScale = Vector3.one;
