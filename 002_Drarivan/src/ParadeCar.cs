@@ -19,11 +19,11 @@ public class ParadeCar : ParadeCarBase
 
 		// A particle is spawned only when the car starts a route and carries a cat, and it follows
 		// the car as a child.
-		GameObject obj = GameObject.Instantiate( particlePrefab );// 生成
-		if( obj == null )				{ return; }								// 失敗
+		GameObject particle = GameObject.Instantiate( particlePrefab );// 生成
+		if( particle == null )				{ return; }								// 失敗
 
-		obj.SetParent( transform );												// 親設定
-		obj.transform.localPosition = particlePosition;							// 位置同期
+		particle.SetParent( transform );												// 親設定
+		particle.transform.localPosition = particlePosition;							// 位置同期
 	}
 
 	/// <summary>	スプライト色クリア	</summary>
