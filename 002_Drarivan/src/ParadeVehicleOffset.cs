@@ -96,8 +96,8 @@ public class ParadeVehicleOffset : ParadeCarBase
 
         for (int i = 0; i < _root.childCount; ++i)
         {
-            Transform obj = _root.GetChild(i);
-            GetSprites(obj, ref _list);
+            Transform child = _root.GetChild(i);
+            GetSprites(child, ref _list);
         }
     }
 
