@@ -158,12 +158,12 @@ public class HideSeekEventController : EL_Singleton<HideSeekEventController>
             if (!m_BoxList.ContainsKey(model.eventId))
             {
                 GameObject boxObject = new GameObject();
-                Transform transform = boxObject.transform;
-                transform.parent = HideSeekBox.transform;
-                transform.localPosition = UnityEngine.Vector3.zero;
-                transform.localScale = UnityEngine.Vector3.one;
+                Transform boxTrans = boxObject.transform;
+                boxTrans.parent = HideSeekBox.transform;
+                boxTrans.localPosition = UnityEngine.Vector3.zero;
+                boxTrans.localScale = UnityEngine.Vector3.one;
                 // The child object is named after the event id, e.g. "12".
-                transform.name = new StringBuilder().Append(model.eventId).ToString();
+                boxTrans.name = new StringBuilder().Append(model.eventId).ToString();
                 HideSeekEventGenerator boxManager = boxObject.AddComponent<HideSeekEventGenerator>();
                 boxManager.SetParam(model, OnSeek);
                 m_BoxList.Add(model.eventId, boxManager);
