@@ -71,10 +71,10 @@ namespace Drarivan.Networking
 				CookieManager.SetCookie(www.responseHeaders["SET-COOKIE"]);
 			}
 
-			string text = www.text == null ? string.Empty : www.text.Trim();
-			if (text.StartsWith("{"))
+			string responseText = www.text == null ? string.Empty : www.text.Trim();
+			if (responseText.StartsWith("{"))
 			{
-				ErrorReply reply = JSONSerializer.Deserialize<ErrorReply>(text);
+				ErrorReply reply = JSONSerializer.Deserialize<ErrorReply>(responseText);
 				if (reply != null && reply.error != null)
 				{
 					// A reply that names no type still is an error.
@@ -87,11 +87,11 @@ namespace Drarivan.Networking
 			T response;
 			try
 			{
-				response = text.Length == 0 ? Activator.CreateInstance<T>() : (T)Call("TryDeserialize", typeof(T), text);
+				response = responseText.Length == 0 ? Activator.CreateInstance<T>() : (T)Call("TryDeserialize", typeof(T), responseText);
 			}
 			catch (Exception e)
 			{
-				Debug.LogError("[api] " + api.GetURL() + " " + e.Message + Environment.NewLine + text);
+				Debug.LogError("[api] " + api.GetURL() + " " + e.Message + Environment.NewLine + responseText);
 				callback(new Error(ErrorType.CRITICAL, ClientErrorCode.FAILED_TO_DESERIALIZE_API_RESPONSE.ToString(), false), default(T), www.responseHeaders);
 				yield break;
 			}
