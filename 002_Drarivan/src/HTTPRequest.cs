@@ -211,14 +211,14 @@ public class HTTPRequest
 					wwwResponce(www, www.bytes);
 				}else if(wwwJsonResponce != null){
 					
-					string text = System.Text.RegularExpressions.Regex.Unescape(www.text);
+					string json = System.Text.RegularExpressions.Regex.Unescape(www.text);
 					
 					// An empty JSON array stands for no data. It becomes a default T and is never
 					// deserialized.
-					if(text == "[]"){
+					if(json == "[]"){
 						wwwJsonResponce(www, (new T()));
 					}else{
-						T data = JSONSerializer.Deserialize<T>(text);
+						T data = JSONSerializer.Deserialize<T>(json);
 						wwwJsonResponce(www, data);
 					}
 				}
