@@ -111,11 +111,11 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 	private void ReqesutAPISuccess<T>(WWW www, APISuccess<T> successCallBack) where T:BaseModel<T>,new()
 	{
 		System.Type typeOfT = typeof(T);
-		string text = www.text;
+		string responseText = www.text;
 		T model = null;
 
 		//レスポンスが0バイト
-		if (text == "[]" || string.IsNullOrEmpty(text)){
+		if (responseText == "[]" || string.IsNullOrEmpty(responseText)){
 			model = new T();
 		}else if(typeOfT != typeof(FriendIslandGetIslandModel) &&
 			typeOfT != typeof(IslandPartialModel) && 
@@ -124,16 +124,16 @@ public class HTTPRequest2 : Singleton<HTTPRequest2>
 			typeOfT != typeof(UserMaintenance) &&
 			typeOfT != typeof(ServerParameterModel)
 		){
-			string txtData = Regex.Unescape(text);
+			string txtData = Regex.Unescape(responseText);
 			model = JSONSerializer.Deserialize<T>(txtData);
 
 		}else if(typeOfT != typeof(Login) && typeOfT != typeof(UserMaintenance)){
 			//JsonReader を使わないほう 
-			string txtData = Regex.Unescape(text);
+			string txtData = Regex.Unescape(responseText);
 			model = Drarivan.JSONSerializer.Deserialize<T>(txtData);
 
 		}else{
-			model = Drarivan.JSONSerializer.Deserialize<T>(text);
+			model = Drarivan.JSONSerializer.Deserialize<T>(responseText);
 		}
 		
 		// Any reply whose m flag is set turns on the global maintenance state before the caller
