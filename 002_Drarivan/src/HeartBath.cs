@@ -206,12 +206,12 @@ public class HeartBath : DecopartsManager
 		if (this == null)
 			return true;
 
-		var a = GetComponent<Animation>();
+		var anim = GetComponent<Animation>();
 
-		if (a == null)
+		if (anim == null)
 			return true;
 
-		return a.isPlaying;
+		return anim.isPlaying;
 	}
 
 	public bool CreateHeartEffect(Vector3 pos)
