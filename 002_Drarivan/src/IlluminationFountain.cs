@@ -380,9 +380,9 @@ public class IlluminationFountain : DecopartsManager
 		while(count < Random.Range(m_FountainAllParam.minAction, m_FountainAllParam.maxAction))
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Departure1, -1);
-			foreach(var a in m_Parts.fountainAnimes)
+			foreach(var anim in m_Parts.fountainAnimes)
 			{
-				a.Play(a.defaultAnimation.name);
+				anim.Play(anim.defaultAnimation.name);
 			}
 			
 			foreach(var s in m_Parts.waterSurface)
