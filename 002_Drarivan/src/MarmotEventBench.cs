@@ -207,17 +207,17 @@ public class MarmotEventBench : DecopartsManager
         // after the reset.
         StopAllCoroutines();
 
-        m_MarmotAnimeList.ForEach(a =>
+        m_MarmotAnimeList.ForEach(anim =>
         {
-            var clipName = MARMOT_ANIME + "_MOVE_RESET_" + a.name;
+            var clipName = MARMOT_ANIME + "_MOVE_RESET_" + anim.name;
             // Turned objects use mirrored clips named with TURN_SUFFIX. The same rule is applied
             // in every clip builder below.
             if (objManager.HasTurned)
             {
                 clipName += TURN_SUFFIX;
             }
-            a.Stop();
-            a.Play(clipName);
+            anim.Stop();
+            anim.Play(clipName);
         });
     }
 
@@ -272,15 +272,15 @@ public class MarmotEventBench : DecopartsManager
 
     private IEnumerator _MarmotBenchGlad()
     {
-        foreach (var a in m_MarmotAnimeList)
+        foreach (var anim in m_MarmotAnimeList)
         {
-            var clipName = MARMOT_ANIME + "_MOVE_SIT_GLAD_" + a.name;
+            var clipName = MARMOT_ANIME + "_MOVE_SIT_GLAD_" + anim.name;
             if (objManager.HasTurned)
             {
                 clipName += TURN_SUFFIX;
             }
-            a.Stop();
-            a.Play(clipName);
+            anim.Stop();
+            anim.Play(clipName);
         }
         yield return null;
     }
@@ -292,15 +292,15 @@ public class MarmotEventBench : DecopartsManager
 
     private IEnumerator _MarmotBenchSit()
     {
-        foreach (var a in m_MarmotAnimeList)
+        foreach (var anim in m_MarmotAnimeList)
         {
-            var clipName = MARMOT_ANIME + "_MOVE_SIT_MOVE_" + a.name;
+            var clipName = MARMOT_ANIME + "_MOVE_SIT_MOVE_" + anim.name;
             if (objManager.HasTurned)
             {
                 clipName += TURN_SUFFIX;
             }
-            a.Stop();
-            a.Play(clipName);
+            anim.Stop();
+            anim.Play(clipName);
         }
         yield return null;
     }
@@ -316,9 +316,9 @@ public class MarmotEventBench : DecopartsManager
 
     private IEnumerator _MarmotStroke()
     {
-        foreach (var a in m_MarmotAnimeList)
+        foreach (var anim in m_MarmotAnimeList)
         {
-            var clipName = MARMOT_ANIME + "_WORK_STROKE_" + a.name;
+            var clipName = MARMOT_ANIME + "_WORK_STROKE_" + anim.name;
             if (objManager.HasTurned)
             {
                 clipName += TURN_SUFFIX;
@@ -326,11 +326,11 @@ public class MarmotEventBench : DecopartsManager
 
             // Only some figures have a stroke clip, so the others are skipped without being
             // stopped. Time and speed are reset so the clip restarts from its first frame.
-            if (a.GetClip(clipName) != null)
+            if (anim.GetClip(clipName) != null)
             {
-                a[clipName].time = 0;
-                a[clipName].speed = 1;
-                a.Play(clipName);
+                anim[clipName].time = 0;
+                anim[clipName].speed = 1;
+                anim.Play(clipName);
                 // Starts one figure per frame, so with more than one figure the later ones begin a
                 // frame behind.
                 yield return null;
