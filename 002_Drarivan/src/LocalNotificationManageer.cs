@@ -71,9 +71,9 @@ public class LocalNotificationManageer : MonoBehaviour {
         int min_time = 0;
         for (int i = 0; i < animalTransform.Length; ++i)
         {
-            foreach (Transform a in animalTransform[i])
+            foreach (Transform animal in animalTransform[i])
             {
-                DomesticAnimalManager d = a.GetComponent<DomesticAnimalManager>();
+                DomesticAnimalManager d = animal.GetComponent<DomesticAnimalManager>();
                 if (d != null)
                 {
                     if (d.GetRemainingTime() > 0)
