@@ -180,11 +180,11 @@ public class ParadeTukTuk : ParadeCarBase
         var anims = m_activeAnimationWhenMoving;
         for (int i = 0, cnt = anims.Count; i < cnt; i++)
         {
-            var a = anims[i];
+            var anim = anims[i];
             // Writes only on a change so that a component already in that state is not touched
             // each frame.
-            if (enabled != a.enabled)
-                a.enabled = enabled;
+            if (enabled != anim.enabled)
+                anim.enabled = enabled;
         }
     }
 
