@@ -64,16 +64,16 @@ public static class ImageCache
         Uri uri = new Uri(memoryPath);
 
         // create file directory
-        string c = string.Empty;
+        string dirPath = string.Empty;
         // The last segment is the file name, so only its parent folders are created, one level at
         // a time.
         for (int i = 0; i < uri.Segments.Length - 1; i++)
         {
-            c += uri.Segments[i];
-            if(!Directory.Exists(c))
+            dirPath += uri.Segments[i];
+            if(!Directory.Exists(dirPath))
             {
-                Directory.CreateDirectory(c);
-                Debug.LogWarning("Create Directory:" + c);
+                Directory.CreateDirectory(dirPath);
+                Debug.LogWarning("Create Directory:" + dirPath);
             }
         }
 
