@@ -918,14 +918,14 @@ public class FunassyiStage : DecopartsManager
 	/// </summary>
 	private void _ResizeVisitor()
 	{
-		int c = visitorList.Count;
+		int visitorCount = visitorList.Count;
 		var oldVisitorDefineIndex = visitorDefineIndex;
 		// A performance in progress blocks shrinking, so the audience layout never drops to a
 		// smaller define mid-show; growing is allowed at any time.
 		if (nowPerformance == null) {
-			while(visitorDefineIndex > 0 && c <= visitorDefines[visitorDefineIndex - 1].waitPoints.Length) visitorDefineIndex--;
+			while(visitorDefineIndex > 0 && visitorCount <= visitorDefines[visitorDefineIndex - 1].waitPoints.Length) visitorDefineIndex--;
 		}
-		while (visitorDefines[visitorDefineIndex].waitPoints.Length <= c && c < maxVisitor) visitorDefineIndex++;
+		while (visitorDefines[visitorDefineIndex].waitPoints.Length <= visitorCount && visitorCount < maxVisitor) visitorDefineIndex++;
 		if (oldVisitorDefineIndex == visitorDefineIndex) return;
 		_ResetVisitorIndex();
 	}
