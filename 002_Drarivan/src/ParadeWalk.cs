@@ -149,8 +149,8 @@ public class ParadeWalk : ParadeCarBase
 
 		for( int i=0; i<_root.childCount; i++ )
 		{
-			var c = _root.GetChild(i);
-			GetSprites( c, ref _list );
+			var child = _root.GetChild(i);
+			GetSprites( child, ref _list );
 		}
 	}
 
