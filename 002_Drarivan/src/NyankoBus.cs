@@ -126,9 +126,7 @@ public class NyankoBus : DecopartsManager
 	public override bool AcceptableFromQueue()
 	{
 		// The queue may send a character only while acceptable is set and _Full is false.
-		bool b = acceptable && !_Full();
-
-		return b;
+		return acceptable && !_Full();
 	}
 
 	/// <summary>
