@@ -190,13 +190,13 @@ public class NyankoDebugCommands
                 throw new Exception("not found free box.");
             }
             Character[] componentsInChildren = freeBox.gameObject.GetComponentsInChildren<Character>();
-            int num = 0;
+            int removed = 0;
             foreach (Character character2 in componentsInChildren)
             {
                 UnityEngine.Object.Destroy(character2.gameObject);
                 PlayerController.AddAllCatCount(-1);
-                num--;
-                if (value >= num)
+                removed--;
+                if (value >= removed)
                 {
                     break;
                 }
