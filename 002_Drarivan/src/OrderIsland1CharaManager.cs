@@ -42,14 +42,14 @@ public class OrderIsland1CharaManager : MonoBehaviour
 	private List<SpecialPresentRateParam.InnerClass> ListShuffle(List<SpecialPresentRateParam.InnerClass> presentList)
 	{
 		System.Random random = new System.Random();
-		int num = presentList.Count;
-		while (num > 1)
+		int remaining = presentList.Count;
+		while (remaining > 1)
 		{
-			num--;
-			int index = random.Next(num + 1);
+			remaining--;
+			int index = random.Next(remaining + 1);
 			SpecialPresentRateParam.InnerClass value = presentList[index];
-			presentList[index] = presentList[num];
-			presentList[num] = value;
+			presentList[index] = presentList[remaining];
+			presentList[remaining] = value;
 		}
 		return presentList;
 	}
