@@ -165,7 +165,7 @@ public static class ItemGetCountEventUtil
 	{
 		// Stays true when no stored entry has this event id, which triggers appending a fresh
 		// entry below.
-		bool flag = true;
+		bool isNewEntry = true;
 		ItemGetCountEventSaveModel itemGetCountEventSaveModel = new ItemGetCountEventSaveModel();
 		string itemGetCountEventNote = PrefsAccessor.GetItemGetCountEventNote();
 		if (!string.IsNullOrEmpty(itemGetCountEventNote))
@@ -179,13 +179,13 @@ public static class ItemGetCountEventUtil
 					if (current.eid == eventId)
 					{
 						current.c += count;
-						flag = false;
+						isNewEntry = false;
 						break;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (isNewEntry)
 		{
 			ItemGetCountEventSaveModel.ItemGetCountEventSave item = new ItemGetCountEventSaveModel.ItemGetCountEventSave
 			{
