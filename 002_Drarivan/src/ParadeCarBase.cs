@@ -209,8 +209,8 @@ public class ParadeCarBase : MonoBehaviour {
 		bool isTurned = parade.IsTurned ();
 		// An entrance reversal flips the turned flag. Either way, the starting facing comes from
 		// UpdateDirection's mapping of (1,0) or (0,-1).
-		bool flag = isReverse ? !isTurned : isTurned;
-		if (flag)
+		bool turned = isReverse ? !isTurned : isTurned;
+		if (turned)
 		{
 			UpdateDirection(Vector2Int.zero, new Vector2Int(1, 0));
 		}
