@@ -118,12 +118,12 @@ public class Farm2SheepAction : MonoBehaviour
 	/// second: a 3-unit segment takes 3 seconds.
 	/// </summary>
 	void ExecMove(){
-		bool flag=false;
+		bool reachedEnd=false;
 		float dis = Vector3.Distance(m_PathArray[m_PathIndex], m_PathArray[(m_PathIndex+1)]);
 
 		m_Time += Time.deltaTime;
 		if( m_Time >= dis ){
-			flag=true;
+			reachedEnd=true;
 			m_Time = dis;
 		}
 		// A zero-length segment skips movement and facing and ends on the same frame.
@@ -150,7 +150,7 @@ public class Farm2SheepAction : MonoBehaviour
 			
 		}
 
-		if( flag ){
+		if( reachedEnd ){
 			m_PathIndex++;
 			m_Time = 0.0f;
 			// A path of n points has n-1 segments; the walk ends after the last one.
