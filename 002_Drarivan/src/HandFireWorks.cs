@@ -254,8 +254,8 @@ public class HandFireWorks : DecopartsManager
 		};
 
 		// Ordering by a new Guid shuffles the free slots, so they are tried in random order.
-		var list = dict.Keys.OrderBy((ActionType key) => System.Guid.NewGuid()).ToList();
-		foreach (var _bitType in list)
+		var shuffledTypes = dict.Keys.OrderBy((ActionType key) => System.Guid.NewGuid()).ToList();
+		foreach (var _bitType in shuffledTypes)
 		{
 			if (IsFreeAction(_bitType))
 			{
