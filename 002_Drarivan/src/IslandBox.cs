@@ -183,15 +183,15 @@ public class IslandBox : MonoBehaviour {
 	/// <param name="info">Information.</param>
 	/// <param name="delay">If set to <c>true</c> delay.</param>
 		public int SetNewFriendIsland(FriendListInfoModel info, bool delay){
-		var list = new List<int> ();
+		var emptySlots = new List<int> ();
 		for (int i = 0; i < islandArray.Length; i++) {
 			if (this.islandArray[i] == null) {
-				list.Add (i);
+				emptySlots.Add (i);
 			}
 		}
 		// This throws if every slot is already filled, because Random.Range(0,0) returns 0 and
 		// indexing an empty list fails.
-		var index = list [UnityEngine.Random.Range (0, list.Count)];
+		var index = emptySlots [UnityEngine.Random.Range (0, emptySlots.Count)];
 		this._SetIsland (info, index, false, delay);	
 		return index;
 	}
