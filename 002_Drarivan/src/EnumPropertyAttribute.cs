@@ -19,15 +19,15 @@ public class EnumPropertyAttribute : PropertyAttribute
 	{
 		this.enumType = System.Type.GetType(enumTypeName);
 		this.name2index = new Dictionary<string, int>();
-		var list = new List<string>();
+		var names = new List<string>();
 
 		foreach (object value in System.Enum.GetValues(this.enumType))
 		{
 			var stringValue = value.ToString();
-			this.name2index.Add(stringValue, list.Count);
-			list.Add(stringValue);
+			this.name2index.Add(stringValue, names.Count);
+			names.Add(stringValue);
 		}
 
-		this.index2name = list.ToArray();
+		this.index2name = names.ToArray();
 	}
 }
