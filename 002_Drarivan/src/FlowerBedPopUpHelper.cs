@@ -186,18 +186,18 @@ public class FlowerBedPopUpHelper : MonoBehaviour {
         }
 
         var itemParam = GameController.sInstance.m_ItemList;
-		var list = new System.Collections.Generic.List<int>();
+		var unlockLevels = new System.Collections.Generic.List<int>();
 		int count = 0;
 		// Counts flower seeds whose function is unlocked and whose unlock level is at or below the
 		// player's level.
 		for(int i=0;i<itemParam.Param.Length;i++) {
 			if(itemParam.Param[i].ShopType == ShopType.FLOWERSEED && FunctionController.I.IsFunctionUnlocked( itemParam.Param[i].FunctionType)) {
-				list.Add(itemParam.Param[i].UnLockLevel);
+				unlockLevels.Add(itemParam.Param[i].UnLockLevel);
 			}
 		}
 
-		for(int i=0;i<list.Count;i++) {
-			if(list[i] <= PlayerController.GetLevel()) {
+		for(int i=0;i<unlockLevels.Count;i++) {
+			if(unlockLevels[i] <= PlayerController.GetLevel()) {
 				count++;
 			}
 		}
