@@ -138,12 +138,12 @@ public class FacilityEnhanceDialog : DialogBase
 		}
 		// Facilities not placed on the map still count if held in the box, or if the other
 		// island's save lists them with a zero in the second field and false in the third.
-		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> current2 in SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance)
+		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> savedEnhance in SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance)
 		{
-			string key2 = current2.Key;
-			if (!dictionary.ContainsKey(key2))
+			string facilityKey = savedEnhance.Key;
+			if (!dictionary.ContainsKey(facilityKey))
 			{
-				ItemList item = FacilityUtil.FacilityId2ItemList((FACILITY_ID)int.Parse(current2.Key));
+				ItemList item = FacilityUtil.FacilityId2ItemList((FACILITY_ID)int.Parse(savedEnhance.Key));
 				bool owned = false;
 				if (0 < PlayerController.GetCountInBox(item))
 				{
@@ -151,12 +151,11 @@ public class FacilityEnhanceDialog : DialogBase
 				}
 				else if (PlayerController.I.IsFirstMap() && SaveDataManager.GetSaveData().m_secondIslandData != null && SaveDataManager.GetSaveData().m_secondIslandData.facility != null)
 				{
-					foreach (string current3 in SaveDataManager.GetSaveData().m_secondIslandData.facility.time)
+					foreach (string entry in SaveDataManager.GetSaveData().m_secondIslandData.facility.time)
 					{
-						string entry = current3;
 						// Each time entry is comma separated: facility id, a number and a bool; a
 						// malformed entry throws here.
-						if (key2 == entry.Split(new char[]
+						if (facilityKey == entry.Split(new char[]
 						{
 							','
 						})[0] && int.Parse(entry.Split(new char[]
@@ -174,10 +173,9 @@ public class FacilityEnhanceDialog : DialogBase
 				}
 				else if (PlayerController.I.IsSecondMap() && SaveDataManager.GetSaveData().m_firstIslandData != null && SaveDataManager.GetSaveData().m_firstIslandData.facility != null)
 				{
-					foreach (string current4 in SaveDataManager.GetSaveData().m_firstIslandData.facility.time)
+					foreach (string entry in SaveDataManager.GetSaveData().m_firstIslandData.facility.time)
 					{
-						string entry = current4;
-						if (key2 == entry.Split(new char[]
+						if (facilityKey == entry.Split(new char[]
 						{
 							','
 						})[0] && int.Parse(entry.Split(new char[]
@@ -197,7 +195,7 @@ public class FacilityEnhanceDialog : DialogBase
 				{
 					continue;
 				}
-				dictionary.Add(current2.Key, current2.Value);
+				dictionary.Add(savedEnhance.Key, savedEnhance.Value);
 			}
 		}
 		// Display order follows the shop layout; ids already added are skipped so each facility
@@ -206,15 +204,15 @@ public class FacilityEnhanceDialog : DialogBase
 		{
 			while (enumerator4.MoveNext())
 			{
-				ShopLayoutModel current5 = enumerator4.Current;
-				using (List<StoreBuildingCategoryItemModel>.Enumerator enumerator5 = current5.items.GetEnumerator())
+				ShopLayoutModel layout = enumerator4.Current;
+				using (List<StoreBuildingCategoryItemModel>.Enumerator enumerator5 = layout.items.GetEnumerator())
 				{
 					while (enumerator5.MoveNext())
 					{
-						StoreBuildingCategoryItemModel current6 = enumerator5.Current;
-						if (current6.param != null && current6.param.ShopType == ShopType.BUILDING)
+						StoreBuildingCategoryItemModel layoutItem = enumerator5.Current;
+						if (layoutItem.param != null && layoutItem.param.ShopType == ShopType.BUILDING)
 						{
-							int facilityId = (int)FacilityUtil.ItemList2FacilityId(current6.param.ObjectName);
+							int facilityId = (int)FacilityUtil.ItemList2FacilityId(layoutItem.param.ObjectName);
 							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
 								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
@@ -235,15 +233,15 @@ public class FacilityEnhanceDialog : DialogBase
 		{
 			while (enumerator7.MoveNext())
 			{
-				ShopLayoutModel current7 = enumerator7.Current;
-				using (List<StoreBuildingCategoryItemModel>.Enumerator enumerator8 = current7.items.GetEnumerator())
+				ShopLayoutModel layout = enumerator7.Current;
+				using (List<StoreBuildingCategoryItemModel>.Enumerator enumerator8 = layout.items.GetEnumerator())
 				{
 					while (enumerator8.MoveNext())
 					{
-						StoreBuildingCategoryItemModel current8 = enumerator8.Current;
-						if (current8.param != null && current8.param.ShopType == ShopType.BUILDING)
+						StoreBuildingCategoryItemModel layoutItem = enumerator8.Current;
+						if (layoutItem.param != null && layoutItem.param.ShopType == ShopType.BUILDING)
 						{
-							int facilityId = (int)FacilityUtil.ItemList2FacilityId(current8.param.ObjectName);
+							int facilityId = (int)FacilityUtil.ItemList2FacilityId(layoutItem.param.ObjectName);
 							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
 								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
