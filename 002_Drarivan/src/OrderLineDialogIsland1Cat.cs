@@ -282,16 +282,16 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 				case "Title":
 				{
 					item.gameObject.SetActive(value: true);
-					TextMeshHelper component5 = item.GetComponent<TextMeshHelper>();
+					TextMeshHelper memoTitle = item.GetComponent<TextMeshHelper>();
 					if (isFishOrder)
 					{
-						component5.Color = FISH_TITLE_COLOR;
+						memoTitle.Color = FISH_TITLE_COLOR;
 					}
 					else
 					{
-						component5.Color = NORMAL_TITLE_COLOR;
+						memoTitle.Color = NORMAL_TITLE_COLOR;
 					}
-					component5.SetTextByKeyString("NORMAL_MEMO_TITLE");
+					memoTitle.SetTextByKeyString("NORMAL_MEMO_TITLE");
 					break;
 				}
 				case "SpecialItems":
@@ -309,25 +309,25 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 					item.gameObject.SetActive(value: true);
 					m_CatAnimation.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
 					Transform options = m_CatAnimation.transform.FindChild("Option");
-					foreach (Transform item2 in options)
+					foreach (Transform option in options)
 					{
 						// Only the cat's listed options are shown. The eyelid and the flower base
 						// are recoloured to match the cat.
-						if (order.m_CatLooks.m_OptionList.Contains(item2.name))
+						if (order.m_CatLooks.m_OptionList.Contains(option.name))
 						{
-							item2.gameObject.SetActive(value: true);
-							if (item2.name == "MABUTA")
+							option.gameObject.SetActive(value: true);
+							if (option.name == "MABUTA")
 							{
-								item2.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
+								option.GetComponent<exSprite>().color = order.m_CatLooks.m_Color;
 							}
-							else if (item2.name == "FLOWER_BASE")
+							else if (option.name == "FLOWER_BASE")
 							{
-								item2.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
+								option.GetComponent<exSprite>().color = order.m_CatLooks.m_FlowerColor;
 							}
 						}
 						else
 						{
-							item2.gameObject.SetActive(value: false);
+							option.gameObject.SetActive(value: false);
 						}
 					}
 					break;
