@@ -207,32 +207,32 @@ public class NyankoDebugCommands
     [DebugCommand("extend-area", "全てのエリアを開放します", "ea")]
     public static void ExtendAllArea()
     {
-        ExtendFieldManager component = GameObject.Find("BackGround").transform.Find("BrokenBridgeBase").GetComponent<ExtendFieldManager>();
-        if (component.gameObject.activeInHierarchy)
+        ExtendFieldManager bridge = GameObject.Find("BackGround").transform.Find("BrokenBridgeBase").GetComponent<ExtendFieldManager>();
+        if (bridge.gameObject.activeInHierarchy)
         {
-            component.RequestStartExtend();
-            component.SkipTime();
+            bridge.RequestStartExtend();
+            bridge.SkipTime();
         }
-        ExtendFieldManager component2 = GameObject.Find("BackGround").transform.Find("BrokenStaircaseBase").GetComponent<ExtendFieldManager>();
-        if (component2.gameObject.activeInHierarchy)
+        ExtendFieldManager staircase = GameObject.Find("BackGround").transform.Find("BrokenStaircaseBase").GetComponent<ExtendFieldManager>();
+        if (staircase.gameObject.activeInHierarchy)
         {
-            component2.RequestStartExtend();
-            component2.SkipTime();
+            staircase.RequestStartExtend();
+            staircase.SkipTime();
         }
         for (int i = 0; i < 6; i++)
         {
             string name = "Kanban_" + i;
-            ExtendFieldManager component3 = GameObject.Find("Game").transform.Find("BushBox(Clone)/" + name).GetComponent<ExtendFieldManager>();
-            while (component3.gameObject.activeInHierarchy)
+            ExtendFieldManager kanban = GameObject.Find("Game").transform.Find("BushBox(Clone)/" + name).GetComponent<ExtendFieldManager>();
+            while (kanban.gameObject.activeInHierarchy)
             {
-                component3.RequestStartExtend();
-                component3.SkipTime();
+                kanban.RequestStartExtend();
+                kanban.SkipTime();
             }
         }
-        BrokenFishingObject component4 = GameObject.Find("Game").transform.Find("FishingPointLocater/BrokenFishingPoint").GetComponent<BrokenFishingObject>();
-        ExtendBuildingObject component5 = component4.GetComponent<ExtendBuildingObject>();
-        component5.StartExtend();
-        component5.SkipTime();
+        BrokenFishingObject brokenFishingPoint = GameObject.Find("Game").transform.Find("FishingPointLocater/BrokenFishingPoint").GetComponent<BrokenFishingObject>();
+        ExtendBuildingObject fishingPointBuilding = brokenFishingPoint.GetComponent<ExtendBuildingObject>();
+        fishingPointBuilding.StartExtend();
+        fishingPointBuilding.SkipTime();
     }
 
     [DebugCommand("erase-tree-rock", "全ての木と岩を削除します", "etr")]
