@@ -184,33 +184,33 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 				}
 			}
 		}
-		List<SpecialPresentRateParam.InnerClass> list = new List<SpecialPresentRateParam.InnerClass>();
-		List<SpecialPresentRateParam.InnerClass> list2 = new List<SpecialPresentRateParam.InnerClass>();
+		List<SpecialPresentRateParam.InnerClass> candidates = new List<SpecialPresentRateParam.InnerClass>();
+		List<SpecialPresentRateParam.InnerClass> rateParams = new List<SpecialPresentRateParam.InnerClass>();
 		if (OrderUtilIsland1.sInstance.IsRareItemOrderId(orderId))
 		{
-			list2 = OrderUtilIsland1.sInstance.GetRareItemPresents(orderId);
+			rateParams = OrderUtilIsland1.sInstance.GetRareItemPresents(orderId);
 		}
 		else
 		{
-			list2 = OrderPresentSettings.I.SPECIAL_PRESENT_RATE_PARAMS;
+			rateParams = OrderPresentSettings.I.SPECIAL_PRESENT_RATE_PARAMS;
 		}
-		foreach (SpecialPresentRateParam.InnerClass current in list2)
+		foreach (SpecialPresentRateParam.InnerClass current in rateParams)
 		{
-			SpecialPresentRateParam.InnerClass innerClass = new SpecialPresentRateParam.InnerClass();
+			SpecialPresentRateParam.InnerClass candidate = new SpecialPresentRateParam.InnerClass();
 			ItemListParam.InnerClass itemParam = GameController.GetItemParam(current.ItemName);
 			// A locked item becomes NONE but keeps its weight, so that weight turns into a chance
 			// of getting no present.
 			if (current.ItemName != ItemList.NONE && FunctionController.I.IsFunctionUnlocked(itemParam.FunctionType) && itemParam.UnLockLevel <= PlayerController.GetLevel())
 			{
-				innerClass.ItemName = current.ItemName;
+				candidate.ItemName = current.ItemName;
 			}
 			else
 			{
-				innerClass.ItemName = ItemList.NONE;
+				candidate.ItemName = ItemList.NONE;
 			}
-			innerClass.Count = current.Count;
-			innerClass.Rate = current.Rate;
-			list.Add(innerClass);
+			candidate.Count = current.Count;
+			candidate.Rate = current.Rate;
+			candidates.Add(candidate);
 		}
 		// Up to two draws. Example: weights 3, 1 and 6 give a total of 10, and a roll of 3.5
 		// passes 3 and hits the second entry at a running sum of 4.
@@ -222,25 +222,25 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 			}
 			float totalWeight = 0f;
 			float runningSum = 0f;
-			foreach (SpecialPresentRateParam.InnerClass current2 in list)
+			foreach (SpecialPresentRateParam.InnerClass entry in candidates)
 			{
-				totalWeight += this.GetItemRateByShopLevel(current2, shopLevel);
+				totalWeight += this.GetItemRateByShopLevel(entry, shopLevel);
 			}
 			// With a total of 0 the roll is 0, and the first entry matches.
 			float roll = UnityEngine.Random.Range(0f, totalWeight);
 			ItemList hitItem = ItemList.NONE;
-			foreach (SpecialPresentRateParam.InnerClass current3 in list)
+			foreach (SpecialPresentRateParam.InnerClass entry in candidates)
 			{
-				runningSum += this.GetItemRateByShopLevel(current3, shopLevel);
+				runningSum += this.GetItemRateByShopLevel(entry, shopLevel);
 				if (roll <= runningSum)
 				{
-					hitItem = current3.ItemName;
+					hitItem = entry.ItemName;
 					if (hitItem != ItemList.NONE)
 					{
 						this.m_SpecialItemList.Add(new OrderShopModel.SpecialPresent
 						{
-							ItemId = (int)current3.ItemName,
-							ItemCount = current3.Count
+							ItemId = (int)entry.ItemName,
+							ItemCount = entry.Count
 						});
 					}
 					break;
@@ -250,7 +250,7 @@ public class OrderIsland1CatManager : OrderIsland1CharaManager
 			// and can win again.
 			if (hitItem != ItemList.NONE)
 			{
-				list.RemoveAll((SpecialPresentRateParam.InnerClass item) => item.ItemName == hitItem);
+				candidates.RemoveAll((SpecialPresentRateParam.InnerClass item) => item.ItemName == hitItem);
 			}
 		}
 		if (EventController.IsOrderPresentEvent())
