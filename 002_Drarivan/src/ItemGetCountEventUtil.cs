@@ -307,15 +307,15 @@ public static class ItemGetCountEventUtil
 				{
 					while (enumerator2.MoveNext())
 					{
-						ItemGetCountEventSaveModel.ItemGetCountEventSave current2 = enumerator2.Current;
+						ItemGetCountEventSaveModel.ItemGetCountEventSave saved = enumerator2.Current;
 						// The server returns eventId as a string while the local note stores an
 						// int, so it is parsed here; a non-numeric id throws out of this callback.
-						if (current2.eid == int.Parse(current.eventId))
+						if (saved.eid == int.Parse(current.eventId))
 						{
 							// Matching entries are zeroed rather than removed, so counts reported
 							// to the server are not sent again; zeroed entries are skipped by
 							// GetSendCountData.
-							current2.c = 0;
+							saved.c = 0;
 							break;
 						}
 					}
@@ -347,8 +347,8 @@ public static class ItemGetCountEventUtil
 				{
 					while (enumerator2.MoveNext())
 					{
-						ItemGetCountEventMasterServerModel current2 = enumerator2.Current;
-						if (current.eid == current2.eventId)
+						ItemGetCountEventMasterServerModel master = enumerator2.Current;
+						if (current.eid == master.eventId)
 						{
 							itemGetCountEventSaveModel.ItemGetCountEventList.Add(current);
 							break;
