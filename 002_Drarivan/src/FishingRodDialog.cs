@@ -306,13 +306,13 @@ public class FishingRodDialog : MonoBehaviour
 					}
 
 					// アイテムのenum値の取得
-					ItemList item2 = GameController.GetItemNameByName(item.Key);
+					ItemList rod = GameController.GetItemNameByName(item.Key);
 
 					// ボタンを取得
 					Transform button = responsiveDialog.FindChild("FrontPage/Button_" + buttonCount);
 
 					// 装備・修理マークのアクティブ判定
-					button.FindChild("Check").gameObject.SetActive(item2 == FishingController.sInstance.m_UsingRod);
+					button.FindChild("Check").gameObject.SetActive(rod == FishingController.sInstance.m_UsingRod);
 
 					// 故障しているかどうかの判定
 					bool isBroken = item.Value.count <= 0;
@@ -335,7 +335,7 @@ public class FishingRodDialog : MonoBehaviour
 						button.FindChild("New").gameObject.SetActive(false);
 						FishingController.sInstance.m_RodList[FishingController.sInstance.m_UsingRod.ToString()].hasTapped = true;
 					}
-					else if (item2 == FishingController.sInstance.m_UsingRod) {
+					else if (rod == FishingController.sInstance.m_UsingRod) {
 						button.FindChild("New").gameObject.SetActive(false);
 						FishingController.sInstance.m_RodList[FishingController.sInstance.m_UsingRod.ToString()].hasTapped = true;
 					}
@@ -344,8 +344,8 @@ public class FishingRodDialog : MonoBehaviour
 					}
 					ItemIconSprite itemSprite = button.FindChild("Item").GetComponent<ItemIconSprite>();
 					exSprite sprite = itemSprite.GetComponent<exSprite>();
-					FishingRodParam.Param param = FishingController.GetRodParam(item2);
-					var item2Object = GameController.GetItemParam(item2);
+					FishingRodParam.Param param = FishingController.GetRodParam(rod);
+					var rodItemParam = GameController.GetItemParam(rod);
 
 					// 故障しているかどうか
 					if(isBroken)
@@ -374,10 +374,10 @@ public class FishingRodDialog : MonoBehaviour
 						itemSprite.SetupSprite();
 						// The icon is reloaded only when the texture differs from "Item" plus the
 						// 4-digit ObjectId. For example, ObjectId 12 gives "Item0012".
-						if(sprite != null && !sprite.textureName.Equals("Item" + string.Format("{0:D4}", item2Object.ObjectId)))
+						if(sprite != null && !sprite.textureName.Equals("Item" + string.Format("{0:D4}", rodItemParam.ObjectId)))
 						{
 							sprite.CancelLoad();
-							SpriteUtility.SetItemSprite3(sprite, item2, ItemMaterialType.Default);
+							SpriteUtility.SetItemSprite3(sprite, rod, ItemMaterialType.Default);
 							sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 							// The renderer stays hidden until Update sees the load complete.
 							sprite.GetComponent<Renderer>().enabled = false;
@@ -390,7 +390,7 @@ public class FishingRodDialog : MonoBehaviour
 
 					// 初回限定挙動確認用
 					if (resetUIStyle)
-						button.GetComponent<FacilityButton>().SetItem(item2);
+						button.GetComponent<FacilityButton>().SetItem(rod);
 
 					buttonCount++;
 				}
