@@ -133,16 +133,16 @@ public class ExchangeView : MonoBehaviour
 				if (!canAfford)
 				{
 					Dictionary<string, int> dictionary = new Dictionary<string, int>();
-					foreach (ExchangeItem.ItemData item2 in sourceItems)
+					foreach (ExchangeItem.ItemData sourceItem in sourceItems)
 					{
 						// Negative result is the missing amount. Example: 3 owned and 5 needed
 						// gives -2.
-						int shortfall = PlayerController.GetItemCount(item2.itemID) - item2.count;
+						int shortfall = PlayerController.GetItemCount(sourceItem.itemID) - sourceItem.count;
 						if (shortfall < 0)
 						{
 							// Dictionary.Add throws on a repeated key, so this only works when a
 							// single source item is short.
-							dictionary.Add("ItemId", (int)item2.itemID);
+							dictionary.Add("ItemId", (int)sourceItem.itemID);
 							dictionary.Add("NeedCount", shortfall);
 						}
 					}
@@ -155,13 +155,13 @@ public class ExchangeView : MonoBehaviour
 					// nothing is deducted or granted.
 					WebRequest.sInstance.ReqExchange(exchangeData.id, sourceItems, delegate(ExchangeRewardModel _result)
 					{
-						foreach (ExchangeItem.ItemData item3 in sourceItems)
+						foreach (ExchangeItem.ItemData sourceItem in sourceItems)
 						{
-							AddItem(item3.itemID, -item3.count);
+							AddItem(sourceItem.itemID, -sourceItem.count);
 						}
-						foreach (ExchangeItem.ItemData item4 in destinationItem)
+						foreach (ExchangeItem.ItemData destItem in destinationItem)
 						{
-							AddItem(item4.itemID, item4.count);
+							AddItem(destItem.itemID, destItem.count);
 						}
 						// Stock comes from the server reply, not a local decrement.
 						exchangeData.limitCount = _result.limitCount;
