@@ -93,26 +93,26 @@ public class HarvestPopUpHelper : MonoBehaviour
 	public void SetUI()
 	{
 		ItemListParam itemList = GameController.sInstance.m_ItemList;
-		List<ItemListParam.InnerClass> list = new List<ItemListParam.InnerClass>();
-		List<ItemList> list2 = new List<ItemList>();
+		List<ItemListParam.InnerClass> harvestItems = new List<ItemListParam.InnerClass>();
+		List<ItemList> shownItems = new List<ItemList>();
 		for (int i = 0; i < itemList.Param.Length; i++)
 		{
 			if (itemList.Param[i].ShopType == ShopType.FUNCTION)
 			{
 				if (FunctionController.I.IsFunctionUnlocked(itemList.Param[i].FunctionType) && HarvestUtil.IsHarvestEnable(itemList.Param[i].ObjectName))
 				{
-					list.Add(itemList.Param[i]);
+					harvestItems.Add(itemList.Param[i]);
 				}
 			}
 		}
 		// Sorted by unlock level, so the icons fill layout slots from the lowest level upward.
-		list.Sort((ItemListParam.InnerClass a, ItemListParam.InnerClass b) => a.UnLockLevel - b.UnLockLevel);
-		for (int j = 0; j < list.Count; j++)
+		harvestItems.Sort((ItemListParam.InnerClass a, ItemListParam.InnerClass b) => a.UnLockLevel - b.UnLockLevel);
+		for (int j = 0; j < harvestItems.Count; j++)
 		{
 			// Items above the player's level are left out even when their function is unlocked.
-			if (list[j].UnLockLevel <= PlayerController.GetLevel())
+			if (harvestItems[j].UnLockLevel <= PlayerController.GetLevel())
 			{
-				list2.Add(list[j].ObjectName);
+				shownItems.Add(harvestItems[j].ObjectName);
 			}
 		}
 		for (int k = 0; k < m_iconList.Count; k++)
@@ -120,30 +120,30 @@ public class HarvestPopUpHelper : MonoBehaviour
 			m_iconList[k].m_icon.gameObject.SetActive(false);
 		}
 		m_Bg.gameObject.SetActive(true);
-		Vector3[] array = null;
+		Vector3[] iconPositions = null;
 		// More than 5 items use the largest layout, 3 to 5 the middle one, and 0 to 2 the
 		// smallest.
-		if (ICON_POSITION_SIZE_2_COUNT < list2.Count)
+		if (ICON_POSITION_SIZE_2_COUNT < shownItems.Count)
 		{
 			m_Bg.scale = m_BgScaleList[2];
-			array = m_IconPositionList3;
+			iconPositions = m_IconPositionList3;
 		}
-		else if (ICON_POSITION_SIZE_1_COUNT < list2.Count)
+		else if (ICON_POSITION_SIZE_1_COUNT < shownItems.Count)
 		{
 			m_Bg.scale = m_BgScaleList[1];
-			array = m_IconPositionList2;
+			iconPositions = m_IconPositionList2;
 		}
 		else
 		{
 			m_Bg.scale = m_BgScaleList[0];
-			array = m_IconPositionList1;
+			iconPositions = m_IconPositionList1;
 		}
 		// Slot l is the item's position in the sorted list; more than 15 items would index past
 		// the largest layout.
-		for (int l = 0; l < list2.Count; l++)
+		for (int l = 0; l < shownItems.Count; l++)
 		{
 			IEnumerable<IconInfo> enumerable = from o in m_iconList
-				where o.m_itemID == list2[l]
+				where o.m_itemID == shownItems[l]
 				select o;
 			// Every icon entry whose item ID matches is placed, so duplicate entries sit on the
 			// same slot.
@@ -152,7 +152,7 @@ public class HarvestPopUpHelper : MonoBehaviour
 				item.m_icon.gameObject.SetActive(true);
 				item.m_icon.transform.localScale = Vector3.one;
 				item.m_icon.scale = GetIconScale(item.m_itemID);
-				item.m_icon.transform.localPosition = array[l];
+				item.m_icon.transform.localPosition = iconPositions[l];
 			}
 		}
 	}
