@@ -379,17 +379,17 @@ public class FunassyiStage : DecopartsManager
 
     public void SetActiveLightObject()
     {
-        foreach (var gameObject in lightObjects)
+        foreach (var lightObject in lightObjects)
         {
-            gameObject.SetActive(true);
+            lightObject.SetActive(true);
         }
     }
 
     public void SetInactiveLightObject()
     {
-        foreach (var gameObject in lightObjects)
+        foreach (var lightObject in lightObjects)
         {
-            gameObject.SetActive(false);
+            lightObject.SetActive(false);
         }
     }
 
