@@ -142,12 +142,12 @@ public class NyankoCar : DecopartsManager
 			// Only options matching the current facing spawn. Each call instantiates new objects
 			// under the car.
 			if( this.m_ConfettiOptions[i].isTurn == this.IsTurned() ) {
-				GameObject gameObject = GameObject.Instantiate<GameObject>( this.m_ConfettiOptions[i].Prefab );
-				gameObject.SetParent( this.transform );
+				GameObject confetti = GameObject.Instantiate<GameObject>( this.m_ConfettiOptions[i].Prefab );
+				confetti.SetParent( this.transform );
 
-				gameObject.transform.localPosition = RevisionTurn( this.m_ConfettiOptions[i].Position );
+				confetti.transform.localPosition = RevisionTurn( this.m_ConfettiOptions[i].Position );
 
-				gameObject.SetActive( true );
+				confetti.SetActive( true );
 			}
 		}
 	}
