@@ -1520,7 +1520,7 @@ public class EventFacilityUI : MonoBehaviour
     //フィーバーエフェクト
     private void PlayFeverEffect(Transform parent,int i)
     {
-        var sEfect = GameObject.Instantiate(m_EnhanceParticle) as OneShot;
+        var sEfect = GameObject.Instantiate(m_EnhanceParticle);
         sEfect.transform.parent = parent;
         sEfect.transform.name = "StarParticle";
         // Slot 0 is the large main frame, so its effect sits higher and at full size, while queued
