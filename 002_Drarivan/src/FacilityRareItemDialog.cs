@@ -114,7 +114,7 @@ public class FacilityRareItemDialog : DialogBase
 	}
 	private void ShowStarParticle()
 	{
-		m_StarParticle = Instantiate(m_StarParticlePrefab) as ParticleEmitter;
+		m_StarParticle = Instantiate(m_StarParticlePrefab);
 		m_StarParticle.transform.parent = this.transform;
 		m_StarParticle.transform.localPosition = Vector3.zero;
 	}
