@@ -175,7 +175,7 @@ public class FriendIslandMenuDialog : DialogBase
 	private void SetUpMyIslandIcon()
 	{
 		// A fresh icon is created on each open and destroyed in FinishClose.
-		m_FriendIslandIcon = GameObject.Instantiate(m_FriendIslandIcon_Prefab) as FriendIslandIcon;
+		m_FriendIslandIcon = GameObject.Instantiate(m_FriendIslandIcon_Prefab);
 		m_FriendIslandIcon.transform.parent = m_IslandIconLocater;
 		m_FriendIslandIcon.transform.localPosition = Vector3.zero;
 		m_FriendIslandIcon.transform.localScale = Vector3.one;
