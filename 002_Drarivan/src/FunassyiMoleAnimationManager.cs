@@ -262,7 +262,7 @@ public class FunassyiMoleAnimationManager : TransientObjectManager {
     private IEnumerator _AutoGetPearAnimation( Pair<ItemList, int> pear ) {
         //１アイテム取得
         for( int j = 0; j < pear.Value; ++ j ) {
-            PearFunassyi _newPearItem = ( Instantiate( m_PearFunassyiPrefab ) as PearFunassyi );
+            PearFunassyi _newPearItem = Instantiate( m_PearFunassyiPrefab );
             _newPearItem.transform.parent = GameController.sInstance.m_DropEventItemBox.transform;
             _newPearItem.transform.position = this.transform.position;
             _newPearItem.transform.localScale = Vector3.one;
