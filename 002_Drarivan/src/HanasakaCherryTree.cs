@@ -213,7 +213,7 @@ public class HanasakaCherryTree : DecopartsManager
 		OneShot particle = null;
 		if (objManager.HasTurned)
 		{
-			particle = Instantiate(m_OneShotEffetctTurn) as OneShot;
+			particle = Instantiate(m_OneShotEffetctTurn);
 			particle.transform.parent = this.transform;
 			particle.transform.localScale = Vector3.one;
 			// The turned layout uses its own prefab and mirrors the x of the offset.
@@ -221,7 +221,7 @@ public class HanasakaCherryTree : DecopartsManager
 		}
 		else
 		{
-			particle = Instantiate(m_OneShotEffetct) as OneShot;
+			particle = Instantiate(m_OneShotEffetct);
 			particle.transform.parent = this.transform;
 			particle.transform.localScale = Vector3.one;
 			particle.transform.localPosition = new Vector3(m_OneShotPos.x, m_OneShotPos.y, m_OneShotPos.z);
