@@ -198,7 +198,7 @@ public class HotSpring16MonkeyEvent : DecopartsManager {
 
     private void RippleEffect(Vector3 pos) {
         if (RipplePrefab != null) {
-            ParticleEmitter obj = Instantiate(RipplePrefab) as ParticleEmitter;
+            ParticleEmitter obj = Instantiate(RipplePrefab);
             if (obj != null) {
                 obj.transform.localPosition = Vector3.zero;
                 obj.transform.position = pos;
