@@ -72,7 +72,7 @@ public class HotSpring16NatureBath : DecopartsManager {
         public bool Update() {
             time -= Time.deltaTime;
             if (time <= 0f) {
-                ParticleEmitter obj = Instantiate(particle) as ParticleEmitter;
+                ParticleEmitter obj = Instantiate(particle);
                 if (obj != null) {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
                     obj.transform.localPosition = Vector3.zero;
