@@ -370,7 +370,7 @@ public class MoleAnimationManager : TransientObjectManager {
         for (int i = 0; i < seed.Value; i++)
         {
             FlowerSeed seedObj 
-                = Instantiate(m_FlowerSeedPrefab) as FlowerSeed;
+                = Instantiate(m_FlowerSeedPrefab);
 
             // The seed is parented to the seed box, not the mole, so it lives on after the mole is
             // destroyed.
