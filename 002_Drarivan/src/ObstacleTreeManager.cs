@@ -213,7 +213,7 @@ public class ObstacleTreeManager : MonoBehaviour
     #region 木こり
     private IEnumerator _AutoGetTimberAnimation(Pair<ItemList, int> timber)
     {
-        var item = Instantiate(m_ExplorerTimberPrefab) as ExplorerTimber;
+        var item = Instantiate(m_ExplorerTimberPrefab);
         item.transform.position = transform.position;
         item.transform.localScale = Vector3.one;
         item.gameObject.SetActive(true);
