@@ -19,7 +19,7 @@ public class OrderItemAddAnimation : MonoBehaviour {
     //-------------------------------------------
     public static OrderItemAddAnimation Instantiate(OrderItemAddAnimation prefab, ItemList item)
     {
-        OrderItemAddAnimation obj = GameObject.Instantiate(prefab) as OrderItemAddAnimation;
+        OrderItemAddAnimation obj = GameObject.Instantiate(prefab);
 
         var sprite = obj.GetComponent<ItemIconSprite>();
         sprite.SetSprite(item);
