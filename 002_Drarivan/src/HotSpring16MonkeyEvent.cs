@@ -198,10 +198,10 @@ public class HotSpring16MonkeyEvent : DecopartsManager {
 
     private void RippleEffect(Vector3 pos) {
         if (RipplePrefab != null) {
-            ParticleEmitter obj = Instantiate(RipplePrefab);
-            if (obj != null) {
-                obj.transform.localPosition = Vector3.zero;
-                obj.transform.position = pos;
+            ParticleEmitter ripple = Instantiate(RipplePrefab);
+            if (ripple != null) {
+                ripple.transform.localPosition = Vector3.zero;
+                ripple.transform.position = pos;
             }
         }
     }
@@ -508,17 +508,17 @@ public class HotSpring16MonkeyEvent : DecopartsManager {
     /// so a child with no exSprite adds the previous sprite again.
     /// </summary>
     private void GetSprite(List<exSprite> list, Transform trans) {
-        Transform obj = null;
+        Transform child = null;
         exSprite sprite = null;
         for (int i = 0; i < trans.childCount; ++ i) {
-            obj = trans.GetChild(i);
-            if (obj != null) {
-                sprite = obj.GetComponent<exSprite>();
+            child = trans.GetChild(i);
+            if (child != null) {
+                sprite = child.GetComponent<exSprite>();
             }
             if (sprite != null) {
                 list.Add(sprite);
             }
-            GetSprite(list, obj);
+            GetSprite(list, child);
         }
     }
 
