@@ -72,11 +72,11 @@ public class HotSpring16NatureBath : DecopartsManager {
         public bool Update() {
             time -= Time.deltaTime;
             if (time <= 0f) {
-                ParticleEmitter obj = Instantiate(particle);
-                if (obj != null) {
+                ParticleEmitter ripple = Instantiate(particle);
+                if (ripple != null) {
                     EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
-                    obj.transform.localPosition = Vector3.zero;
-                    obj.transform.position = pos + new Vector3(0f, 0f, -0.02f);
+                    ripple.transform.localPosition = Vector3.zero;
+                    ripple.transform.position = pos + new Vector3(0f, 0f, -0.02f);
                     return true;
                 }
             }
