@@ -19,12 +19,12 @@ public class OrderItemAddAnimation : MonoBehaviour {
     //-------------------------------------------
     public static OrderItemAddAnimation Instantiate(OrderItemAddAnimation prefab, ItemList item)
     {
-        OrderItemAddAnimation obj = GameObject.Instantiate(prefab);
+        OrderItemAddAnimation instance = GameObject.Instantiate(prefab);
 
-        var sprite = obj.GetComponent<ItemIconSprite>();
+        var sprite = instance.GetComponent<ItemIconSprite>();
         sprite.SetSprite(item);
 
-        return obj;
+        return instance;
     }
     //-------------------------------------------
     void Start()
