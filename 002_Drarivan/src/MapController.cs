@@ -425,14 +425,14 @@ public class MapController : MonoBehaviour
 	public bool IsMovable(Vector2Int from, Vector2Int to, out bool jump, out bool flooring)
 	{
 		jump = false;
-		var a = GetMapGrid(from);
-		var b = GetMapGrid(to);
-		flooring = a != null && b != null && a.m_TileType != MAP_ID.NONE_TILE && b.m_TileType != MAP_ID.NONE_TILE;
-		if (b == null || !b.m_IsExtended) return false;
-		if (IsThroughObject(b)) return true;
-		if (IsFence(b) && !IsHighFenceObject(b))
+		var fromGrid = GetMapGrid(from);
+		var toGrid = GetMapGrid(to);
+		flooring = fromGrid != null && toGrid != null && fromGrid.m_TileType != MAP_ID.NONE_TILE && toGrid.m_TileType != MAP_ID.NONE_TILE;
+		if (toGrid == null || !toGrid.m_IsExtended) return false;
+		if (IsThroughObject(toGrid)) return true;
+		if (IsFence(toGrid) && !IsHighFenceObject(toGrid))
 		{
-			var param = GameController.GetItemParam((ItemList)b.m_ObjectType);
+			var param = GameController.GetItemParam((ItemList)toGrid.m_ObjectType);
 			jump = param != null && !param.FenceNotJumpFlag;
 			return jump;
 		}
