@@ -664,8 +664,8 @@ public class Halloween15Stage : DecopartsManager // *Custom: Halloween15Stage
 		// Up to 15 nearby free cats, skipping cats that are already visitors or performers.
 		var chara = CatController.GetNearFreeWalkCat(transform.localPosition, 15,
 			visitorList.Select(visitor => visitor.chara).Union(performers.Select(performer => performer.chara)).ToArray());
-		foreach(var c in chara) {
-			c.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));
+		foreach(var cat in chara) {
+			cat.ChangeState(CharacterState.GotoDecoparts, new CharacterState_GotoDecoparts.Param(objManager));
 		}
 	}
 
