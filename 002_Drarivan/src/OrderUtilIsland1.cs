@@ -283,35 +283,35 @@ public class OrderUtilIsland1
         List<OrderList.InnerClass> orders = ExtractionFlowerBedOrder();
         List<OrderList.InnerClass> enabledOrder = new List<OrderList.InnerClass>();
 
-        foreach (var c in orders)
+        foreach (var order in orders)
         {
             //オーダーに含まれるアイテム数
             int totalitem = 0;
             //オーダーに含まれるアイテムから手持ち数を満たすアイテム数
             int satisfyitem = 0;
 
-            if (c.Order_0 != ItemList.NONE)
+            if (order.Order_0 != ItemList.NONE)
             {
                 totalitem++;
-                if (c.OrderCount_0 <= PlayerController.GetItemCount(c.Order_0))
+                if (order.OrderCount_0 <= PlayerController.GetItemCount(order.Order_0))
                 {
                     satisfyitem++;
                 }
             }
 
-            if (c.Order_1 != ItemList.NONE)
+            if (order.Order_1 != ItemList.NONE)
             {
                 totalitem++;
-                if (c.OrderCount_1 <= PlayerController.GetItemCount(c.Order_1))
+                if (order.OrderCount_1 <= PlayerController.GetItemCount(order.Order_1))
                 {
                     satisfyitem++;
                 }
             }
 
-            if (c.Order_2 != ItemList.NONE)
+            if (order.Order_2 != ItemList.NONE)
             {
                 totalitem++;
-                if (c.OrderCount_2 <= PlayerController.GetItemCount(c.Order_2))
+                if (order.OrderCount_2 <= PlayerController.GetItemCount(order.Order_2))
                 {
                     satisfyitem++;
                 }
@@ -320,7 +320,7 @@ public class OrderUtilIsland1
             //オーダーのアイテム数半数以上を達成していれば出現候補とする
             if (0.5f <= (float)(satisfyitem) / (float)(totalitem))
             {
-                enabledOrder.Add(c);
+                enabledOrder.Add(order);
             }
         }
 
