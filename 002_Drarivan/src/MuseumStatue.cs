@@ -98,23 +98,23 @@ public class MuseumStatue : DecopartsManager
 	{
 		Vector3 pos = chara.transform.localPosition - this.transform.localPosition;
 
-		int[] array = new int[entryPoints.Length];
+		int[] order = new int[entryPoints.Length];
 		for(int i = 0 ; i < entryPoints.Length ; i++ )
 		{
-			array[i] = i;
+			order[i] = i;
 		}
 		// Shuffles the trial order so that characters do not always take the same point first.
 		for(int i = 0 ; i < entryPoints.Length ; i++ )
 		{
 			int rnd = UnityEngine.Random.Range(0,entryPoints.Length);
-			int temp = array[i];
-			array[i] = array[rnd];
-			array[rnd] = temp;
+			int temp = order[i];
+			order[i] = order[rnd];
+			order[rnd] = temp;
 		}
 
 		for( int j = 0 ; j < entryPoints.Length ; j++ )
 		{
-			int i = array[j];
+			int i = order[j];
 			Vector3 point = RevisionTurn( entryPoints[i] );
 			int flag = ( 1 << i );
 			if( ( flag & m_Used ) != 0 )
