@@ -267,8 +267,8 @@ public class Hinadan2 : DecopartsManager {
 	private int GetUseTotal() {
 		int cnt = 0;
 		for ( int i = 0 ; i < 31 ; i++ ) {
-			int num = 1 << i;
-			if ( ( num & used ) != 0 ) {
+			int bit = 1 << i;
+			if ( ( bit & used ) != 0 ) {
 				cnt++;
 			}
 		}
@@ -278,8 +278,8 @@ public class Hinadan2 : DecopartsManager {
 	private int GetSitTotal() {
 		int cnt = 0;
 		for ( int i = 0 ; i < 31 ; i++ ) {
-			int num = 1 << i;
-			if ( ( num & sitChair ) != 0 ) {
+			int bit = 1 << i;
+			if ( ( bit & sitChair ) != 0 ) {
 				cnt++;
 			}
 		}
