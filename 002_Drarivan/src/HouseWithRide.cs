@@ -201,11 +201,11 @@ public class HouseWithRide : DecopartsManager
 
         // A destroyed Unity object compares equal to null, so such entries are skipped; a house is
         // offered only once its objManager reports it fixed and it has a free entrance.
-        var list = decoHouses.Where((house) => {return house != null && house.objManager != null ? house.objManager.IsFixed() && !house.IsAllBusy() : false;}).ToArray();
+        var freeHouses = decoHouses.Where((house) => {return house != null && house.objManager != null ? house.objManager.IsFixed() && !house.IsAllBusy() : false;}).ToArray();
 
         // Random.Range with int arguments excludes the upper bound, so the index stays within 0 to
         // Length - 1.
-        return (list.Length > 0) ? list[UnityEngine.Random.Range(0, list.Length)] : null;
+        return (freeHouses.Length > 0) ? freeHouses[UnityEngine.Random.Range(0, freeHouses.Length)] : null;
     }
 
     //入場アクションの最大数
