@@ -190,9 +190,9 @@ public class HouseWithRide2 : DecopartsManager
 
         // A destroyed Unity object compares equal to null, so such entries are skipped; a house is
         // offered only once its objManager reports it fixed and it has a free entrance.
-        var list = decoHouses.Where((house) => {return house != null && house.objManager != null ? house.objManager.IsFixed() && !house.IsAllBusy() : false;}).ToArray();
+        var freeHouses = decoHouses.Where((house) => {return house != null && house.objManager != null ? house.objManager.IsFixed() && !house.IsAllBusy() : false;}).ToArray();
 
-        return (list.Length > 0) ? list[UnityEngine.Random.Range(0, list.Length)] : null;
+        return (freeHouses.Length > 0) ? freeHouses[UnityEngine.Random.Range(0, freeHouses.Length)] : null;
     }
 
     //入場アクションの最大数
