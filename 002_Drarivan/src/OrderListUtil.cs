@@ -26,11 +26,11 @@ public static class OrderListUtil
                 // entry is silently ignored.
                 if (updateInfo.orderId < model.Param.Count())
                 {
-                    var list = model.Param[updateInfo.orderId];
+                    var order = model.Param[updateInfo.orderId];
 
-                    if (list.Difficulty != updateInfo.difficulty)
+                    if (order.Difficulty != updateInfo.difficulty)
                     {
-                        list.Difficulty = updateInfo.difficulty;
+                        order.Difficulty = updateInfo.difficulty;
                         isDirty = true;
                     }
                 }
