@@ -585,14 +585,14 @@ public class MapController : MonoBehaviour
 	/// </summary>
 	public List<Vector2Int> GetTransientPuttableCoords(bool exceptCharacter)
 	{
-		var list = new List<Vector2Int>();
+		var coords = new List<Vector2Int>();
 		foreach (var c in m_TransientPuttableCoords)
 		{
 			if (m_TransientObjects.ContainsKey(c) || !IsFreeFor(false, c)) continue;
 			if (exceptCharacter && CheckDynamicNyanko(c.x, c.y)) continue;
-			list.Add(c);
+			coords.Add(c);
 		}
-		return list;
+		return coords;
 	}
 	#endregion
 
