@@ -634,14 +634,14 @@ public class ParadeCarBase : MonoBehaviour {
 
 	private void UpdateDepth()
 	{
-		var list = parade.GetIgnoreList();
+		var ignoreList = parade.GetIgnoreList();
 
 		// Depth sorting applies unless the cell just left is in the ignore list. Ignored cells use
 		// the fixed depthVal instead.
 		depthFlag = true;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < ignoreList.Count; i++)
 		{
-			if (list [i] == oldGrid)
+			if (ignoreList [i] == oldGrid)
 			{
 				depthFlag = false;
 			}
