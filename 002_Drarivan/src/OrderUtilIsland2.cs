@@ -261,7 +261,7 @@ public class OrderUtilIsland2
     /// <returns></returns>
     private List<OrderListIsland2.InnerClass> GetEnablePreferenceOrders(Customer.CUSTOMER_ID customerId, List<OrderListIsland2.InnerClass> orders)
     {
-        var list = new List<OrderListIsland2.InnerClass>();
+        var enabledOrders = new List<OrderListIsland2.InnerClass>();
         var orderListIsland2 = GameController.sInstance.OrderListIsland2;
         foreach (OrderListIsland2.InnerClass order in orders)
         {
@@ -275,9 +275,9 @@ public class OrderUtilIsland2
             {
                 continue;
             }
-            list.Add(order);
+            enabledOrders.Add(order);
         }
-        return list;
+        return enabledOrders;
     }
 
     /// <summary>
