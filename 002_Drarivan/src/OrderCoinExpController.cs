@@ -123,16 +123,16 @@ public class OrderCoinExpController
 		{
 			// The orderId indexes the island's order table directly, so it must be a valid index
 			// for that table.
-			OrderList.InnerClass innerClass = GameController.sInstance.m_OrderList.Param[orderId];
-			if (m_CoinUp[0].itemIdList.Contains(innerClass.Order_0) || m_CoinUp[0].itemIdList.Contains(innerClass.Order_1) || m_CoinUp[0].itemIdList.Contains(innerClass.Order_2))
+			OrderList.InnerClass order = GameController.sInstance.m_OrderList.Param[orderId];
+			if (m_CoinUp[0].itemIdList.Contains(order.Order_0) || m_CoinUp[0].itemIdList.Contains(order.Order_1) || m_CoinUp[0].itemIdList.Contains(order.Order_2))
 			{
 				return true;
 			}
 		}
 		else if (islandId == 2)
 		{
-			OrderListIsland2.InnerClass innerClass2 = GameController.sInstance.OrderListIsland2.Param[orderId];
-			if (m_CoinUp[0].itemIdList.Contains(innerClass2.OrderItem0) || m_CoinUp[0].itemIdList.Contains(innerClass2.OrderItem1))
+			OrderListIsland2.InnerClass order = GameController.sInstance.OrderListIsland2.Param[orderId];
+			if (m_CoinUp[0].itemIdList.Contains(order.OrderItem0) || m_CoinUp[0].itemIdList.Contains(order.OrderItem1))
 			{
 				return true;
 			}
