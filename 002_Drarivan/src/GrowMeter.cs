@@ -768,7 +768,7 @@ public class GrowMeter : MonoBehaviour
     /// </summary>
     private int GetAnotherIslandDecoCount(ItemList item, int count, int max)
     {
-        Dictionary<Vector2Int, int> dictionary = null;
+        Dictionary<Vector2Int, int> objectList = null;
         if (count >= max)
         {
             return count; 
@@ -778,25 +778,25 @@ public class GrowMeter : MonoBehaviour
         {
             if (PlayerController.sInstance.IsFirstMap())
             {
-                dictionary = SaveDataManager.GetObjectList(MAP_TYPE.SECOND_MAP);
+                objectList = SaveDataManager.GetObjectList(MAP_TYPE.SECOND_MAP);
             }
             // isSecondMap
             else if(PlayerController.sInstance.IsSecondMap())
             {
-                dictionary = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
+                objectList = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
             }
         }
 
-        if(dictionary == null)
+        if(objectList == null)
         {
             return count;
         }
 
         // Scanning the values of a position-keyed map is linear. The ContainsValue check skips the
         // loop when the item is absent.
-        if (dictionary.ContainsValue((int)item))
+        if (objectList.ContainsValue((int)item))
         {
-            foreach (KeyValuePair<Vector2Int, int> pair in dictionary)
+            foreach (KeyValuePair<Vector2Int, int> pair in objectList)
             {
                 if (pair.Value == (int)item)
                 {
