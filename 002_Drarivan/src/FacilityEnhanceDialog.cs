@@ -127,13 +127,13 @@ public class FacilityEnhanceDialog : DialogBase
 				continue;
 			}
 		}
-		Dictionary<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> dictionary = new Dictionary<string, FacilityCommonModel.FacilityEnhanceSaveDataModel>();
+		Dictionary<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> enhanceById = new Dictionary<string, FacilityCommonModel.FacilityEnhanceSaveDataModel>();
 		// Placed facilities count only if open and not broken; the first instance of each id wins.
-		foreach (ProcessingFacilityManager current in GameController.GetAllProcessingFacility())
+		foreach (ProcessingFacilityManager facility in GameController.GetAllProcessingFacility())
 		{
-			if (!dictionary.ContainsKey(current.m_ProcessingFacilityId.ToString()) && current.IsOpening && !current.m_HadBroken)
+			if (!enhanceById.ContainsKey(facility.m_ProcessingFacilityId.ToString()) && facility.IsOpening && !facility.m_HadBroken)
 			{
-				dictionary.Add(current.m_ProcessingFacilityId.ToString(), current.GetEnhanceSaveData());
+				enhanceById.Add(facility.m_ProcessingFacilityId.ToString(), facility.GetEnhanceSaveData());
 			}
 		}
 		// Facilities not placed on the map still count if held in the box, or if the other
@@ -141,7 +141,7 @@ public class FacilityEnhanceDialog : DialogBase
 		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> savedEnhance in SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance)
 		{
 			string facilityKey = savedEnhance.Key;
-			if (!dictionary.ContainsKey(facilityKey))
+			if (!enhanceById.ContainsKey(facilityKey))
 			{
 				ItemList item = FacilityUtil.FacilityId2ItemList((FACILITY_ID)int.Parse(savedEnhance.Key));
 				bool owned = false;
@@ -195,7 +195,7 @@ public class FacilityEnhanceDialog : DialogBase
 				{
 					continue;
 				}
-				dictionary.Add(savedEnhance.Key, savedEnhance.Value);
+				enhanceById.Add(savedEnhance.Key, savedEnhance.Value);
 			}
 		}
 		// Display order follows the shop layout; ids already added are skipped so each facility
@@ -213,9 +213,9 @@ public class FacilityEnhanceDialog : DialogBase
 						if (layoutItem.param != null && layoutItem.param.ShopType == ShopType.BUILDING)
 						{
 							int facilityId = (int)FacilityUtil.ItemList2FacilityId(layoutItem.param.ObjectName);
-							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
+							if (facilityId != 0 && enhanceById.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
-								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
+								this.m_LatestInfos.Add(facilityId.ToString(), enhanceById[facilityId.ToString()]);
 							}
 						}
 					}
@@ -225,9 +225,9 @@ public class FacilityEnhanceDialog : DialogBase
 		// Id 33 is inserted between the first and second layout lists, so it lands in that
 		// position in the display order.
 		int dressMakerId = (int)FACILITY_ID.DRESSMAKER;
-		if (dictionary.ContainsKey(dressMakerId.ToString()) && !this.m_LatestInfos.ContainsKey(dressMakerId.ToString()))
+		if (enhanceById.ContainsKey(dressMakerId.ToString()) && !this.m_LatestInfos.ContainsKey(dressMakerId.ToString()))
 		{
-			this.m_LatestInfos.Add(dressMakerId.ToString(), dictionary[dressMakerId.ToString()]);
+			this.m_LatestInfos.Add(dressMakerId.ToString(), enhanceById[dressMakerId.ToString()]);
 		}
 		using (List<ShopLayoutModel>.Enumerator enumerator7 = ShopLayoutSettings.I.ShopLayoutData.secondLayout.GetEnumerator())
 		{
@@ -242,9 +242,9 @@ public class FacilityEnhanceDialog : DialogBase
 						if (layoutItem.param != null && layoutItem.param.ShopType == ShopType.BUILDING)
 						{
 							int facilityId = (int)FacilityUtil.ItemList2FacilityId(layoutItem.param.ObjectName);
-							if (facilityId != 0 && dictionary.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
+							if (facilityId != 0 && enhanceById.ContainsKey(facilityId.ToString()) && !this.m_LatestInfos.ContainsKey(facilityId.ToString()))
 							{
-								this.m_LatestInfos.Add(facilityId.ToString(), dictionary[facilityId.ToString()]);
+								this.m_LatestInfos.Add(facilityId.ToString(), enhanceById[facilityId.ToString()]);
 							}
 						}
 					}
@@ -411,19 +411,19 @@ public class FacilityEnhanceDialog : DialogBase
 	private void CreateObjects()
 	{
 		int cellIndex = 0;
-		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> current in this.m_LatestInfos)
+		foreach (KeyValuePair<string, FacilityCommonModel.FacilityEnhanceSaveDataModel> info in this.m_LatestInfos)
 		{
-			int facilityId = int.Parse(current.Key);
+			int facilityId = int.Parse(info.Key);
 			ItemList itemList = FacilityUtil.FacilityId2ItemList((FACILITY_ID)facilityId);
-			FacilityEnhanceDetailDialogObject facilityEnhanceDetailDialogObject = (!this.m_CachedObjects.ContainsKey(current.Key)) ? null : this.m_CachedObjects[current.Key];
+			FacilityEnhanceDetailDialogObject facilityEnhanceDetailDialogObject = (!this.m_CachedObjects.ContainsKey(info.Key)) ? null : this.m_CachedObjects[info.Key];
 			if (facilityEnhanceDetailDialogObject == null)
 			{
 				facilityEnhanceDetailDialogObject = (UnityEngine.Object.Instantiate<FacilityEnhanceDetailDialogObject>(this.m_ObjectPrefab));
-				facilityEnhanceDetailDialogObject.name = current.Key;
+				facilityEnhanceDetailDialogObject.name = info.Key;
 				facilityEnhanceDetailDialogObject.transform.localScale = Vector3.one;
 				facilityEnhanceDetailDialogObject.SetIcon(itemList);
 				facilityEnhanceDetailDialogObject.m_UI.m_ButtonManager.CallBackClass = base.gameObject;
-				this.m_CachedObjects.Add(current.Key, facilityEnhanceDetailDialogObject);
+				this.m_CachedObjects.Add(info.Key, facilityEnhanceDetailDialogObject);
 			}
 			// Cell index 6 goes to shelf 1, slot 2; posXList needs at least four entries.
 			facilityEnhanceDetailDialogObject.transform.parent = this.m_CachedShelfs[cellIndex / FacilityEnhanceDialog.MAX_COUNT_IN_SHELF].transform;
