@@ -30,8 +30,8 @@ public class FunassyiGetItemModel : BaseModel<FunassyiGetItemModel>
 		default:
 		{
 			// Finds the first master entry whose ObjectId equals itemId.
-			ItemListParam.InnerClass innerClass = GameController.sInstance.m_ItemList.Param.FirstOrDefault((ItemListParam.InnerClass c) => c.ObjectId == itemId);
-			return innerClass.ObjectName;
+			ItemListParam.InnerClass itemParam = GameController.sInstance.m_ItemList.Param.FirstOrDefault((ItemListParam.InnerClass c) => c.ObjectId == itemId);
+			return itemParam.ObjectName;
 		}
 		}
 	}
