@@ -189,11 +189,11 @@ public class NyankoDebugCommands
             {
                 throw new Exception("not found free box.");
             }
-            Character[] componentsInChildren = freeBox.gameObject.GetComponentsInChildren<Character>();
+            Character[] cats = freeBox.gameObject.GetComponentsInChildren<Character>();
             int removed = 0;
-            foreach (Character character2 in componentsInChildren)
+            foreach (Character cat in cats)
             {
-                UnityEngine.Object.Destroy(character2.gameObject);
+                UnityEngine.Object.Destroy(cat.gameObject);
                 PlayerController.AddAllCatCount(-1);
                 removed--;
                 if (value >= removed)
