@@ -132,7 +132,7 @@ public class ExchangeView : MonoBehaviour
 				}
 				if (!canAfford)
 				{
-					Dictionary<string, int> dictionary = new Dictionary<string, int>();
+					Dictionary<string, int> cautionParams = new Dictionary<string, int>();
 					foreach (ExchangeItem.ItemData sourceItem in sourceItems)
 					{
 						// Negative result is the missing amount. Example: 3 owned and 5 needed
@@ -142,11 +142,11 @@ public class ExchangeView : MonoBehaviour
 						{
 							// Dictionary.Add throws on a repeated key, so this only works when a
 							// single source item is short.
-							dictionary.Add("ItemId", (int)sourceItem.itemID);
-							dictionary.Add("NeedCount", shortfall);
+							cautionParams.Add("ItemId", (int)sourceItem.itemID);
+							cautionParams.Add("NeedCount", shortfall);
 						}
 					}
-					UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, dictionary, null, () => null);
+					UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_ITEM, cautionParams, null, () => null);
 					return;
 				}
 				else
