@@ -134,17 +134,17 @@ public class MissionController
     // object id; MissionBoardBox is only checked for children, never read.
     if (GameController.sInstance.MissionBoardBox.transform.childCount <= 0)
     {
-      Dictionary<Vector2Int, int> dictionary = null;
+      Dictionary<Vector2Int, int> objectList = null;
       bool otherMapHasBoard = false;
       if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
-        dictionary = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
+        objectList = SaveDataManager.GetObjectList(MAP_TYPE.FIRST_MAP);
       }
       else
       {
-        dictionary = SaveDataManager.GetObjectList(MAP_TYPE.SECOND_MAP);
+        objectList = SaveDataManager.GetObjectList(MAP_TYPE.SECOND_MAP);
       }
-      if (dictionary != null && dictionary.ContainsValue(2747))
+      if (objectList != null && objectList.ContainsValue(2747))
         otherMapHasBoard = true;
       if (!otherMapHasBoard)
         return;
