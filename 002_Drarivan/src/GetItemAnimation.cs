@@ -30,11 +30,11 @@ public class GetItemAnimation : MonoBehaviour
 		List<exSprite>.Enumerator enumerator = this.m_Sprites.GetEnumerator();
 		try {
 			while (enumerator.MoveNext()) {
-				exSprite current = enumerator.Current;
+				exSprite sprite = enumerator.Current;
 				// A sprite stays hidden until its dynamic load and atlas blit both finish, so no
 				// stale or blank frame is shown.
-				if (current.IsLoadComplete() && DynamicSpriteManager.NotifyBlitComplete(current)) {
-					current.enabled = true;
+				if (sprite.IsLoadComplete() && DynamicSpriteManager.NotifyBlitComplete(sprite)) {
+					sprite.enabled = true;
 				}
 			}
 		} finally {
@@ -53,12 +53,12 @@ public class GetItemAnimation : MonoBehaviour
 		List<exSprite>.Enumerator enumerator = this.m_Sprites.GetEnumerator();
 		try {
 			while (enumerator.MoveNext()) {
-				exSprite current = enumerator.Current;
-				current.CancelLoad();
-				SpriteUtility.SetItemSprite3(current, item, ItemMaterialType.Default);
-				current.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
-				current.scale = scale;
-				current.enabled = false;
+				exSprite sprite = enumerator.Current;
+				sprite.CancelLoad();
+				SpriteUtility.SetItemSprite3(sprite, item, ItemMaterialType.Default);
+				sprite.LoadDynamicSprite(ResourceLoader.PRIORITY.IMMEDIATE);
+				sprite.scale = scale;
+				sprite.enabled = false;
 			}
 		} finally {
 			((IDisposable)enumerator).Dispose();
