@@ -20,10 +20,10 @@ public static class ItemGetCountEventUtil
 			{
 				while (enumerator.MoveNext())
 				{
-					ItemGetCountEventMasterServerModel current = enumerator.Current;
-					if (current.eventId == 1)
+					ItemGetCountEventMasterServerModel master = enumerator.Current;
+					if (master.eventId == 1)
 					{
-						if (0f < current.remaining)
+						if (0f < master.remaining)
 						{
 							return true;
 						}
@@ -46,8 +46,8 @@ public static class ItemGetCountEventUtil
 			{
 				while (enumerator.MoveNext())
 				{
-					ItemGetCountEventMasterServerModel current = enumerator.Current;
-					if (current.eventId == 1)
+					ItemGetCountEventMasterServerModel master = enumerator.Current;
+					if (master.eventId == 1)
 					{
 						return true;
 					}
@@ -80,10 +80,10 @@ public static class ItemGetCountEventUtil
 			{
 				while (enumerator.MoveNext())
 				{
-					ItemGetCountEventMasterServerModel current = enumerator.Current;
-					if (current.eventId == 2)
+					ItemGetCountEventMasterServerModel master = enumerator.Current;
+					if (master.eventId == 2)
 					{
-						if (0f < current.remaining)
+						if (0f < master.remaining)
 						{
 							return true;
 						}
@@ -106,8 +106,8 @@ public static class ItemGetCountEventUtil
 			{
 				while (enumerator.MoveNext())
 				{
-					ItemGetCountEventMasterServerModel current = enumerator.Current;
-					if (current.eventId == 2)
+					ItemGetCountEventMasterServerModel master = enumerator.Current;
+					if (master.eventId == 2)
 					{
 						return true;
 					}
@@ -175,10 +175,10 @@ public static class ItemGetCountEventUtil
 			{
 				while (enumerator.MoveNext())
 				{
-					ItemGetCountEventSaveModel.ItemGetCountEventSave current = enumerator.Current;
-					if (current.eid == eventId)
+					ItemGetCountEventSaveModel.ItemGetCountEventSave saved = enumerator.Current;
+					if (saved.eid == eventId)
 					{
-						current.c += count;
+						saved.c += count;
 						isNewEntry = false;
 						break;
 					}
@@ -214,10 +214,10 @@ public static class ItemGetCountEventUtil
 		{
 			while (enumerator.MoveNext())
 			{
-				ItemGetCountEventSaveModel.ItemGetCountEventSave current = enumerator.Current;
-				if (0 < current.c)
+				ItemGetCountEventSaveModel.ItemGetCountEventSave saved = enumerator.Current;
+				if (0 < saved.c)
 				{
-					itemGetCountEventSaveModel.ItemGetCountEventList.Add(current);
+					itemGetCountEventSaveModel.ItemGetCountEventList.Add(saved);
 				}
 			}
 		}
@@ -239,15 +239,15 @@ public static class ItemGetCountEventUtil
 				{
 					while (enumerator.MoveNext())
 					{
-						ItemGetCountEventRecvModel.RecvDetailModel current = enumerator.Current;
+						ItemGetCountEventRecvModel.RecvDetailModel received = enumerator.Current;
 						UnityEngine.Debug.Log(string.Concat(new object[]
 						{
 							"@@@ RecvDetailModel ",
-							current.eventId,
+							received.eventId,
 							" PresentCount:",
-							current.newPresentCount,
+							received.newPresentCount,
 							" IsAchieved: ",
-							current.hasAchieved
+							received.hasAchieved
 						}));
 					}
 				}
@@ -302,7 +302,7 @@ public static class ItemGetCountEventUtil
 		{
 			while (enumerator.MoveNext())
 			{
-				ItemGetCountEventRecvModel.RecvDetailModel current = enumerator.Current;
+				ItemGetCountEventRecvModel.RecvDetailModel received = enumerator.Current;
 				using (System.Collections.Generic.List<ItemGetCountEventSaveModel.ItemGetCountEventSave>.Enumerator enumerator2 = localResult.ItemGetCountEventList.GetEnumerator())
 				{
 					while (enumerator2.MoveNext())
@@ -310,7 +310,7 @@ public static class ItemGetCountEventUtil
 						ItemGetCountEventSaveModel.ItemGetCountEventSave saved = enumerator2.Current;
 						// The server returns eventId as a string while the local note stores an
 						// int, so it is parsed here; a non-numeric id throws out of this callback.
-						if (saved.eid == int.Parse(current.eventId))
+						if (saved.eid == int.Parse(received.eventId))
 						{
 							// Matching entries are zeroed rather than removed, so counts reported
 							// to the server are not sent again; zeroed entries are skipped by
@@ -342,15 +342,15 @@ public static class ItemGetCountEventUtil
 		{
 			while (enumerator.MoveNext())
 			{
-				ItemGetCountEventSaveModel.ItemGetCountEventSave current = enumerator.Current;
+				ItemGetCountEventSaveModel.ItemGetCountEventSave saved = enumerator.Current;
 				using (System.Collections.Generic.Dictionary<int, ItemGetCountEventMasterServerModel>.ValueCollection.Enumerator enumerator2 = EventController.ITEM_GET_COUNT_EVENT_LIST.Values.GetEnumerator())
 				{
 					while (enumerator2.MoveNext())
 					{
 						ItemGetCountEventMasterServerModel master = enumerator2.Current;
-						if (current.eid == master.eventId)
+						if (saved.eid == master.eventId)
 						{
-							itemGetCountEventSaveModel.ItemGetCountEventList.Add(current);
+							itemGetCountEventSaveModel.ItemGetCountEventList.Add(saved);
 							break;
 						}
 					}
