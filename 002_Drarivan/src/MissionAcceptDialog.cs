@@ -232,7 +232,7 @@ public class MissionAcceptDialog : DialogBase
 								checkWidth = 1;
 							}
 							
-							newScale = 145f / (float)checkWidth;
+							newScale = 145f / checkWidth;
 							
 							sprite.scale = new Vector2(newScale,newScale);
 						}
