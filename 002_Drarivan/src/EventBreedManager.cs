@@ -539,7 +539,7 @@ public class EventBreedManager : MonoBehaviour {
 			// アイテム画像セット
 			rewardItemObj.GetComponent<UIGetItemAnimation>().SetItemSprite(rewardItem,UIGetItemAnimation.TARGET_TYPE.NONE);
 			exSprite rewardItemSprite = rewardItemObj.GetComponent<exSprite>();
-			SpriteUtility.SetItemSprite(rewardItemSprite, (ItemList)rewardItem, ItemMaterialType.Default);
+			SpriteUtility.SetItemSprite(rewardItemSprite, rewardItem, ItemMaterialType.Default);
 			rewardItemSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 
 			yield return new WaitForSeconds(m_UIGetItemRepopSpeed);
