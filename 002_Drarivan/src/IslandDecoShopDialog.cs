@@ -254,7 +254,7 @@ public class IslandDecoShopDialog : DialogBase
 		for (int j = 0; j < shownCount; j++)
 		{
 			// Names are shown only for language index 0 and hidden for every other language.
-			if (Property.LanguageIndex != 0)
+			if (Property.LanguageIndex != Property.LANGUAGES.JP)
 			{
 				m_NameTexts[j].gameObject.SetActive(false);
 			}
