@@ -135,7 +135,7 @@ public class LikeEffect : MonoBehaviour {
 	}
 	void Start () {
 
-		if (Property.LanguageIndex != 0)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			if (null != FriendAtlas)
 			{
