@@ -64,7 +64,7 @@ public class OkDialog : DialogBase
 		int lineLength = 12;
 		int lineCount = 1;
 		string lineFeed = "\n";
-		if (Property.LanguageIndex != 0)
+		if (Property.LanguageIndex != Property.LANGUAGES.JP)
 		{
 			lineLength *= 2;
 		}
