@@ -109,8 +109,8 @@ public class ExtendShopIconManager : MonoBehaviour {
 	private void SetHide() {
 		// Hides every option part built so far; SetIcon then shows only the part for the current
 		// level.
-		foreach (GameObject obj in m_OptionParts.Values){
-			obj.gameObject.SetActive(false);
+		foreach (GameObject part in m_OptionParts.Values){
+			part.gameObject.SetActive(false);
 		}
 	}
 	
