@@ -169,8 +169,8 @@ public class OrderShopPositionManager : MonoBehaviour {
 			m_Cat.gameObject.SetActive(false);
 			// Option parts from every level are hidden first; only the current level's set is
 			// turned back on.
-			foreach (GameObject obj in m_OptionParts.Values) {
-				obj.gameObject.SetActive(false);
+			foreach (GameObject part in m_OptionParts.Values) {
+				part.gameObject.SetActive(false);
 			}
 			m_Mat.gameObject.SetActive(false);
 			if (m_waitChara == null) {
@@ -182,8 +182,8 @@ public class OrderShopPositionManager : MonoBehaviour {
 			m_Collider.enabled = true;
 			m_Bg.gameObject.SetActive(true);
 			m_Mat.gameObject.SetActive(true);
-			foreach (GameObject obj in m_OptionParts.Values) {
-				obj.gameObject.SetActive(false);
+			foreach (GameObject part in m_OptionParts.Values) {
+				part.gameObject.SetActive(false);
 			}
 			// When the waiting cat exists, it walks to the counter and the static cat stays hidden
 			// until ActiveCat is called.
