@@ -47,8 +47,8 @@ public class FishingRod : MonoBehaviour{
 	private float param1 = 1.0f;
 	
 	public void Start(){
-		ItemList list = GameController.GetItemNameByName(name);
-		param = FishingController.GetRodParam(list);
+		ItemList rodItem = GameController.GetItemNameByName(name);
+		param = FishingController.GetRodParam(rodItem);
 	}
 	
 	public Transform GetTopPointTransform(){
