@@ -27,8 +27,7 @@ public class LINEMatching {
 	/// <returns>The lobby token.</returns>
 	public static string GetPartnerLineToken()
 	{
-		string value = PlayerPrefs.GetString (PLAYER_PREFS_KEY_FOR_LOBBY_TOKEN);		
-		return value;
+		return PlayerPrefs.GetString (PLAYER_PREFS_KEY_FOR_LOBBY_TOKEN);		
 	}
 
 	/// <summary>
