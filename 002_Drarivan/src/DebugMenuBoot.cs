@@ -17,8 +17,8 @@ public class DebugMenuBoot : MonoBehaviour
     {
         // Scales the GUI so a 320-unit-tall layout fills the screen; on a 640-pixel-tall screen
         // every rect is drawn at twice its size.
-        var num = Screen.height / 320f;
-        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(num, num, 1f));
+        var scale = Screen.height / 320f;
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
         if (m_IsOpeningDebugInfo)
         {
             if (GUI.Button(this.menuButtonRect, "Close"))
@@ -43,11 +43,11 @@ public class DebugMenuBoot : MonoBehaviour
             // only the Close button.
             if (this.m_Camera != null)
             {
-                var num2 = (float)this.m_Camera.pixelWidth / this.m_Camera.pixelHeight;
-                var num3 = 10;
+                var aspect = (float)this.m_Camera.pixelWidth / this.m_Camera.pixelHeight;
+                var margin = 10;
                 // The panel keeps a 10-unit margin on each side of a 420-unit base width scaled by
                 // the camera aspect.
-                var rect = new Rect((float)num3, 30f, 420f * num2 - (float)num3 - (float)num3, 270f);
+                var rect = new Rect((float)margin, 30f, 420f * aspect - (float)margin - (float)margin, 270f);
                 // The background box extends 10 units beyond the content area on every side.
                 var position = new Rect(rect.x - 10f, rect.y - 10f, rect.width + 20f, rect.height + 20f);
                 GUI.Box(position, string.Empty);
@@ -80,17 +80,17 @@ public class DebugMenuBoot : MonoBehaviour
     /// </summary>
     private bool ButtonAndCloseMenu(string label, GUILayoutOption width, GUILayoutOption height)
     {
-        var flag = GUILayout.Button(label, new GUILayoutOption[]
+        var pressed = GUILayout.Button(label, new GUILayoutOption[]
         {
             width,
             height
         });
-        if (flag)
+        if (pressed)
         {
             this.m_IsOpeningDebugInfo = false;
         }
 
-        return flag;
+        return pressed;
     }
 
     private void SkipFirstDownload()
