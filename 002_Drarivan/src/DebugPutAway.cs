@@ -24,8 +24,8 @@ public class DebugPutAway : MonoBehaviour
     {
         // Same 320-unit reference height as the other debug overlays, so their button rects line
         // up.
-        float num = Screen.height / 320f;
-        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(num, num, 1f));
+        float scale = Screen.height / 320f;
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
         if (m_IsOpeningDebugInfo)
         {
             if (GUI.Button(this.menuButtonRect, "Close"))
@@ -35,9 +35,9 @@ public class DebugPutAway : MonoBehaviour
 
             // Reads Camera.main on every draw while open; it needs a camera tagged MainCamera in
             // the scene.
-            float num2 = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
-            int num3 = 10;
-            Rect rect = new Rect((float)num3, 30f, 420f * num2 - (float)num3 - (float)num3, 270f);
+            float aspect = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
+            int margin = 10;
+            Rect rect = new Rect((float)margin, 30f, 420f * aspect - (float)margin - (float)margin, 270f);
             Rect position = new Rect(rect.x - 10f, rect.y - 10f, rect.width + 20f, rect.height + 20f);
             GUI.Box(position, string.Empty);
             GUI.Box(position, string.Empty);
