@@ -68,9 +68,9 @@ public class DialogConfirm : DialogBase
 			}
 			// Two buttons are placed symmetrically, each its own width plus 180 units away from
 			// the centre.
-			int num = 180;
-			m_NoButton.SetlocalPosition(new Vector3(0f - m_NoButtonRendererCache.bounds.size.x - (float)num, m_YesButton.GetlocalPosition().y, m_YesButton.GetlocalPosition().z));
-			m_YesButton.SetlocalPosition(new Vector3(m_YesButtonRendererCache.bounds.size.x + (float)num, m_NoButton.GetlocalPosition().y, m_NoButton.GetlocalPosition().z));
+			int gap = 180;
+			m_NoButton.SetlocalPosition(new Vector3(0f - m_NoButtonRendererCache.bounds.size.x - (float)gap, m_YesButton.GetlocalPosition().y, m_YesButton.GetlocalPosition().z));
+			m_YesButton.SetlocalPosition(new Vector3(m_YesButtonRendererCache.bounds.size.x + (float)gap, m_NoButton.GetlocalPosition().y, m_NoButton.GetlocalPosition().z));
 		}
 		else
 		{
