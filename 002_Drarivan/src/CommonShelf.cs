@@ -102,23 +102,23 @@ public class CommonShelf : MonoBehaviour
 	{
 		m_id = id;
 		m_onPressed = _onPressed;
-		float num = 0f;
+		float startX = 0f;
 		// Slot width; with the defaults 900 / 4 = 225.
-		float num2 = SHELF_WIDTH / (float)ICON_COUNT;
+		float slotWidth = SHELF_WIDTH / (float)ICON_COUNT;
 		switch (_layout)
 		{
 		case Layout.LEFT:
 			// LEFT puts the first icon at the centre of the leftmost slot, -337.5 with the
 			// defaults.
-			num = 0f - (SHELF_WIDTH / 2f - SHELF_WIDTH / (float)ICON_COUNT / 2f);
+			startX = 0f - (SHELF_WIDTH / 2f - SHELF_WIDTH / (float)ICON_COUNT / 2f);
 			break;
 		case Layout.CENTER:
 			// CENTER centres the row; 3 items start at -225, so they sit at -225, 0 and 225.
-			num = ((_items.Count > 1) ? (0f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT / 2f)) : 0f);
+			startX = ((_items.Count > 1) ? (0f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT / 2f)) : 0f);
 			break;
 		case Layout.RIGHT:
 			// RIGHT puts the last icon at the centre of the rightmost slot, 337.5.
-			num = SHELF_WIDTH / 2f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT) - SHELF_WIDTH / (float)ICON_COUNT / 2f;
+			startX = SHELF_WIDTH / 2f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT) - SHELF_WIDTH / (float)ICON_COUNT / 2f;
 			break;
 		}
 		for (int i = 0; i < _items.Count; i++)
@@ -132,24 +132,24 @@ public class CommonShelf : MonoBehaviour
 			}
 			else
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_iconPrefab);
-				commonIcon = gameObject.GetComponent<CommonIcon>();
+				GameObject iconObject = (GameObject)UnityEngine.Object.Instantiate(m_iconPrefab);
+				commonIcon = iconObject.GetComponent<CommonIcon>();
 				m_iconList.Add(commonIcon);
 			}
 			if (commonIcon != null)
 			{
 				commonIcon.CacheTrans.parent = m_iconRoot;
-				commonIcon.CacheTrans.localPosition = new Vector3(num + num2 * (float)i, 0f, -1f);
+				commonIcon.CacheTrans.localPosition = new Vector3(startX + slotWidth * (float)i, 0f, -1f);
 				commonIcon.CacheTrans.localScale = Vector3.one;
 				commonIcon.Initialize(this, _items[i].id, _items[i].itemIcon, _items[i].iconScale, OnPressedIcon);
 				commonIcon.EnableCollider(!_items[i].isSoldOut);
 				// The price is shown only when there is both a price icon and a nonzero price.
 				if (_items[i].priceIcon != ItemList.NONE && _items[i].price != 0)
 				{
-					CommonPrice component = commonIcon.GetComponent<CommonPrice>();
-					if (component != null)
+					CommonPrice commonPrice = commonIcon.GetComponent<CommonPrice>();
+					if (commonPrice != null)
 					{
-						component.SetPrice(_items[i].priceIcon, _items[i].price, GameString.GetString("SHOP_SOLDOUT"), _items[i].isSoldOut);
+						commonPrice.SetPrice(_items[i].priceIcon, _items[i].price, GameString.GetString("SHOP_SOLDOUT"), _items[i].isSoldOut);
 					}
 				}
 			}
@@ -173,14 +173,14 @@ public class CommonShelf : MonoBehaviour
 	/// </summary>
 	public List<CommonIcon> GetIconList()
 	{
-		List<CommonIcon> list = new List<CommonIcon>();
+		List<CommonIcon> usedIcons = new List<CommonIcon>();
 		foreach (CommonIcon icon in m_iconList)
 		{
 			if (!m_freeIconList.Contains(icon))
 			{
-				list.Add(icon);
+				usedIcons.Add(icon);
 			}
 		}
-		return list;
+		return usedIcons;
 	}
 }
