@@ -142,12 +142,12 @@ public class CustomerManager : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool isAccessoryShop = false;
 		if (state == CharacterState.AccessoryShop)
 		{
-			flag = true;
+			isAccessoryShop = true;
 		}
-		if (flag)
+		if (isAccessoryShop)
 		{
 			m_WorkingCharaList.Add(chara, chara);
 		}
@@ -364,37 +364,37 @@ public class CustomerManager : MonoBehaviour
 			Debug.LogError("CreateGame Error");
 			return null;
 		}
-		GameObject gameObject = Object.Instantiate(characterPrefab);
-		if (gameObject == null)
+		GameObject customerObject = Object.Instantiate(characterPrefab);
+		if (customerObject == null)
 		{
 			Debug.LogError("CreateGame Error");
 			return null;
 		}
-		gameObject.transform.name = customerId.ToString();
-		Customer component = gameObject.GetComponent<Customer>();
-		if (component == null)
+		customerObject.transform.name = customerId.ToString();
+		Customer customer = customerObject.GetComponent<Customer>();
+		if (customer == null)
 		{
 			Debug.LogError("CreateGame Error");
-			Object.Destroy(gameObject);
+			Object.Destroy(customerObject);
 			return null;
 		}
 		CustomerCatSetting.InnerClass customerSetting = GetCustomerSetting(customerId);
 		if (customerSetting == null)
 		{
 			Debug.LogError("CreateGame Error " + customerId);
-			Object.Destroy(gameObject);
+			Object.Destroy(customerObject);
 			return null;
 		}
-		component.transform.parent = m_WaitBox;
-		if (!component.Setup(customerSetting, initializeType, orderId))
+		customer.transform.parent = m_WaitBox;
+		if (!customer.Setup(customerSetting, initializeType, orderId))
 		{
 			Debug.LogError("CreateGame Error");
-			Object.Destroy(gameObject);
+			Object.Destroy(customerObject);
 			return null;
 		}
-		component.CurrentVisible(false, false);
-		m_CustomerList.Add(component);
-		return component;
+		customer.CurrentVisible(false, false);
+		m_CustomerList.Add(customer);
+		return customer;
 	}
 
 	private bool IsSameCustomer(Customer.CUSTOMER_ID customerId)
@@ -437,22 +437,22 @@ public class CustomerManager : MonoBehaviour
 
 	public List<int> GetWelcomeList()
 	{
-		List<int> list = new List<int>();
+		List<int> welcomeList = new List<int>();
 		foreach (Customer.CUSTOMER_ID firstCustomer in m_FirstCustomerList)
 		{
-			list.Add((int)firstCustomer);
+			welcomeList.Add((int)firstCustomer);
 		}
 		if (Singleton<WelComeManager>.I != null)
 		{
 			foreach (Customer.CUSTOMER_ID customer in Singleton<WelComeManager>.I.GetCustomerList())
 			{
-				if (!list.Contains((int)customer))
+				if (!welcomeList.Contains((int)customer))
 				{
-					list.Add((int)customer);
+					welcomeList.Add((int)customer);
 				}
 			}
 		}
-		return list;
+		return welcomeList;
 	}
 
 	public bool HasNewCustomer()
@@ -535,28 +535,28 @@ public class CustomerManager : MonoBehaviour
 		{
 			if (m_CustomerData.Count < GetCustomerMaxCount())
 			{
-				int num = GetCustomerMaxCount() - m_CustomerData.Count;
-				if (num == m_CustomerWaitTimeList.Count)
+				int freeSlots = GetCustomerMaxCount() - m_CustomerData.Count;
+				if (freeSlots == m_CustomerWaitTimeList.Count)
 				{
 					ForceUpdateVisitor();
 					return;
 				}
-				if (num > m_CustomerWaitTimeList.Count)
+				if (freeSlots > m_CustomerWaitTimeList.Count)
 				{
-					for (int i = m_CustomerWaitTimeList.Count; i < num; i++)
+					for (int i = m_CustomerWaitTimeList.Count; i < freeSlots; i++)
 					{
 						m_CustomerWaitTimeList.Add(GameController.GetAfterTime(3 * i));
 					}
 					return;
 				}
 				// There are more pending times than free slots, so the latest ones are dropped
-				// from the end. num2 limits how many passes this loop can make.
-				int num2 = 0;
-				while (num < m_CustomerWaitTimeList.Count)
+				// from the end. removedCount limits how many passes this loop can make.
+				int removedCount = 0;
+				while (freeSlots < m_CustomerWaitTimeList.Count)
 				{
 					m_CustomerWaitTimeList.RemoveAt(m_CustomerWaitTimeList.Count - 1);
-					num2++;
-					if (num2 > m_CustomerData.Count)
+					removedCount++;
+					if (removedCount > m_CustomerData.Count)
 					{
 						break;
 					}
@@ -589,8 +589,8 @@ public class CustomerManager : MonoBehaviour
 		// AddWelcomeOrderCount returns this customer's running count. A result of 1 means a first
 		// visit, which goes to the welcome flow rather than being spawned, except PATTERN006,
 		// which always spawns directly.
-		int num = CustomerBookManager.sInstance.AddWelcomeOrderCount(customerData.CustomerId);
-		if (num == 1 && customerData.CustomerId != Customer.CUSTOMER_ID.PATTERN006)
+		int welcomeOrderCount = CustomerBookManager.sInstance.AddWelcomeOrderCount(customerData.CustomerId);
+		if (welcomeOrderCount == 1 && customerData.CustomerId != Customer.CUSTOMER_ID.PATTERN006)
 		{
 			m_FirstCustomerList.Add(customerData.CustomerId);
 		}
@@ -598,7 +598,7 @@ public class CustomerManager : MonoBehaviour
 		// SaveDataLoad builds them when the map loads.
 		if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
 		{
-			if (num != 1)
+			if (welcomeOrderCount != 1)
 			{
 				m_CreateGameList.Add(customerData);
 			}
@@ -802,7 +802,7 @@ public class CustomerManager : MonoBehaviour
 	/// </summary>
 	public OrderShopModel.CustomerData CurrentCustomerData()
 	{
-		int num = -1;
+		int lowestIndex = -1;
 		OrderShopModel.CustomerData result = null;
 		if (m_CustomerData == null)
 		{
@@ -819,10 +819,10 @@ public class CustomerManager : MonoBehaviour
 			{
 				continue;
 			}
-			if (customerID.Island2StackInfoIndex >= 0 && (customerID.Island2StackInfoIndex < num || num == -1))
+			if (customerID.Island2StackInfoIndex >= 0 && (customerID.Island2StackInfoIndex < lowestIndex || lowestIndex == -1))
 			{
-				num = customerID.Island2StackInfoIndex;
-				if (num != -1)
+				lowestIndex = customerID.Island2StackInfoIndex;
+				if (lowestIndex != -1)
 				{
 					result = customerDatum;
 				}
@@ -833,12 +833,12 @@ public class CustomerManager : MonoBehaviour
 
 	public bool Release(Customer customer)
 	{
-		bool flag = false;
+		bool isListed = false;
 		if (m_CustomerList.Contains(customer))
 		{
-			flag = true;
+			isListed = true;
 		}
-		if (!flag)
+		if (!isListed)
 		{
 			return false;
 		}
@@ -878,9 +878,9 @@ public class CustomerManager : MonoBehaviour
 	/// </summary>
 	private float AddPresent(OrderShopModel.CustomerData cat)
 	{
-		int num = 0;
+		int presentIndex = 0;
 		float orderCleanWaitTime = 4f;
-		List<Pair<ItemList, int>> list = new List<Pair<ItemList, int>>();
+		List<Pair<ItemList, int>> grantedItems = new List<Pair<ItemList, int>>();
 		foreach (OrderShopModel.SpecialPresent specialItem in cat.SpecialItems)
 		{
 			if (specialItem == null || specialItem.ItemId == -1)
@@ -906,21 +906,21 @@ public class CustomerManager : MonoBehaviour
 				}
 			}
 			int itemCount = specialItem.ItemCount;
-			GameObject gameObject = (GameObject)Object.Instantiate(Resources.Load("UISpecialItem"));
-			gameObject.transform.parent = UIController.sInstance.GetShopOrderIsland2Dialog().transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.GetComponent<UISpecialItemManager>().SetItem(item, itemCount, num);
-			UIController.sInstance.GetShopOrderIsland2Dialog().m_SpecialItems.Add(gameObject);
+			GameObject specialItemObject = (GameObject)Object.Instantiate(Resources.Load("UISpecialItem"));
+			specialItemObject.transform.parent = UIController.sInstance.GetShopOrderIsland2Dialog().transform;
+			specialItemObject.transform.localPosition = Vector3.zero;
+			specialItemObject.GetComponent<UISpecialItemManager>().SetItem(item, itemCount, presentIndex);
+			UIController.sInstance.GetShopOrderIsland2Dialog().m_SpecialItems.Add(specialItemObject);
 			ItemUtility.AddItem(objectName, itemCount);
-			list.Add(new Pair<ItemList, int>(objectName, itemCount));
+			grantedItems.Add(new Pair<ItemList, int>(objectName, itemCount));
 			orderCleanWaitTime = 8f;
-			num++;
+			presentIndex++;
 		}
-		if (0 < list.Count)
+		if (0 < grantedItems.Count)
 		{
 			// The action log is sent once per order with every granted item, and only if at least
 			// one was granted.
-			WebRequest.sInstance.sendGetItemByOrderActionLog(list);
+			WebRequest.sInstance.sendGetItemByOrderActionLog(grantedItems);
 		}
 		return orderCleanWaitTime;
 	}
@@ -969,31 +969,31 @@ public class CustomerManager : MonoBehaviour
 			MissionController.I.AddCount(MissionType.ORDER, 1);
 			// The event exp check and the normal exp formula must match ClearOrderFieldAction,
 			// which shows this same value as the star effect.
-			int num2 = (!OrderCoinExpController.I.IsExpEventEnable(orderId, 2)) ? CustomerUtil.GetOrderExp(innerClass) : CustomerUtil.GetOrderExpEvent(innerClass);
-			PlayerController.AddExperience(num2);
+			int exp = (!OrderCoinExpController.I.IsExpEventEnable(orderId, 2)) ? CustomerUtil.GetOrderExp(innerClass) : CustomerUtil.GetOrderExpEvent(innerClass);
+			PlayerController.AddExperience(exp);
 			// Away from the second map, the same exp is also added as dummy exp and the shown
 			// gauge is refreshed, because no effect on this map shows it.
 			if (!PlayerController.sInstance.IsSecondMap())
 			{
-				PlayerController.AddDummyExperience(num2);
+				PlayerController.AddDummyExperience(exp);
 				UIController.UpdateDisplayExp();
 			}
-			int num3 = (!OrderCoinExpController.I.IsCoinEventEnable(orderId, 2)) ? CustomerUtil.GetNyanCoinCount(orderId, orderCat) : CustomerUtil.GetNyanCoinCountEvent(orderId, orderCat);
+			int nyanCoinCount = (!OrderCoinExpController.I.IsCoinEventEnable(orderId, 2)) ? CustomerUtil.GetNyanCoinCount(orderId, orderCat) : CustomerUtil.GetNyanCoinCountEvent(orderId, orderCat);
 			string keyname = ((!PlayerController.sInstance.IsFirstMap()) ? "order22" : "order12");
-			PlayerController.AddCatCoin(num3, keyname);
+			PlayerController.AddCatCoin(nyanCoinCount, keyname);
 			CustomerBookManager.sInstance.AddClearOrderCount(orderCat.CustomerId);
 			// ByeBye removes orderCat from m_CustomerData and queues a new arrival 3 seconds later
 			// while the line is below its cap.
 			ByeBye(orderCat);
 			if (Tutorial_Island2_Opening6.sInstance != null)
 			{
-				List<ItemList> list = new List<ItemList>();
+				List<ItemList> orderItems = new List<ItemList>();
 				int num4 = 0;
 				for (int itemCount2 = innerClass.GetItemCount(); num4 < itemCount2; num4++)
 				{
-					list.Add(innerClass.GetOrderItem(num4));
+					orderItems.Add(innerClass.GetOrderItem(num4));
 				}
-				Tutorial_Island2_Opening6.sInstance.OnCompleteOrder(list);
+				Tutorial_Island2_Opening6.sInstance.OnCompleteOrder(orderItems);
 			}
 			// Dictionary.Add throws if one item appears in two rows of the order, and that would
 			// happen after the rewards are already paid.
@@ -1141,14 +1141,14 @@ public class CustomerManager : MonoBehaviour
 
 	private void CreateExpEffect(int orderId, int exp, Vector3 position)
 	{
-		GameObject gameObject = Object.Instantiate(m_UIExpPrefab);
-		gameObject.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
-		Vector3 vector = GameController.sInstance.m_MainCamera.WorldToScreenPoint(position);
-		gameObject.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(vector.x, vector.y, 0f));
-		gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, -6f);
-		gameObject.GetComponent<UIExpStarAnimation>().m_AddExpPoint = exp;
-		gameObject.GetComponent<UIExpStarAnimation>().m_OrderFlag = true;
-		gameObject.GetComponent<UIExpStarAnimation>().m_OrderId = orderId;
+		GameObject expEffect = Object.Instantiate(m_UIExpPrefab);
+		expEffect.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
+		Vector3 screenPosition = GameController.sInstance.m_MainCamera.WorldToScreenPoint(position);
+		expEffect.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, 0f));
+		expEffect.transform.localPosition = new Vector3(expEffect.transform.localPosition.x, expEffect.transform.localPosition.y, -6f);
+		expEffect.GetComponent<UIExpStarAnimation>().m_AddExpPoint = exp;
+		expEffect.GetComponent<UIExpStarAnimation>().m_OrderFlag = true;
+		expEffect.GetComponent<UIExpStarAnimation>().m_OrderId = orderId;
 	}
 
 	public bool CheckCruiseShipInJump()
@@ -1168,14 +1168,14 @@ public class CustomerManager : MonoBehaviour
 	/// </summary>
 	public void ApplyCruiseShipInWait()
 	{
-		int num = 0;
+		int waitIndex = 0;
 		for (int i = 0; i < m_CustomerList.Count; i++)
 		{
 			if (m_CustomerList[i].State == CharacterState.Customer_CruiseShipIn)
 			{
-				m_CustomerList[i].CruiseShipWaitIndex = num;
+				m_CustomerList[i].CruiseShipWaitIndex = waitIndex;
 				m_CustomerList[i].ChangeState(CharacterState.Customer_CruiseShipInWait);
-				num++;
+				waitIndex++;
 			}
 		}
 	}
