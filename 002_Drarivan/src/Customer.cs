@@ -341,30 +341,30 @@ public class Customer : Character
 		}
 
 		// プレファブの生成
-		GameObject gameObject = (GameObject)Instantiate(CustomerManager.sInstance.characterPrefab);
+		GameObject customerObject = (GameObject)Instantiate(CustomerManager.sInstance.characterPrefab);
 
 		// 生成失敗でエラー
-		if (gameObject == null)
+		if (customerObject == null)
 		{
 			Debug.LogError("CreateUI Error");
 			return null;
 		}
 
 		// 本スクリプトを取得
-		Customer customer = gameObject.GetComponent<Customer>();
+		Customer customer = customerObject.GetComponent<Customer>();
 		// The prefab object is destroyed on every later failure so that no half-built customer
 		// stays in the scene.
 		if (customer == null)
 		{
 			Debug.LogError("CreateUI Error");
-			Destroy(gameObject);
+			Destroy(customerObject);
 			return null;
 		}
 
 		//--------------
 		//	本体ではコライダーを使用しない
 		//--------------
-		BoxCollider collider = gameObject.GetComponent<BoxCollider>();
+		BoxCollider collider = customerObject.GetComponent<BoxCollider>();
 		if (collider != null)
 			collider.enabled = false;
 
@@ -374,7 +374,7 @@ public class Customer : Character
 		if (param == null)
 		{
 			Debug.LogError("CreateUI Error");
-			Destroy(gameObject);
+			Destroy(customerObject);
 			return null;
 		}
 
@@ -382,7 +382,7 @@ public class Customer : Character
 		if (!customer.Setup(param, INITAILIZE_TYPE.UI, -1, silhouette))
 		{
 			Debug.LogError("CreateUI Error");
-			Destroy(gameObject);
+			Destroy(customerObject);
 			return null;
 		}
 
