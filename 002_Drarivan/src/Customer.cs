@@ -599,8 +599,8 @@ public class Customer : Character
 			return false;
 
 		// 目蓋の色設定
-		if (data.EnableParts[(int)0])
-			animeManager.SetCustomerMabuta(data.PartsColor[(int)0]);
+		if (data.EnableParts[(int)COLOR_PARTS.BASE])
+			animeManager.SetCustomerMabuta(data.PartsColor[(int)COLOR_PARTS.BASE]);
 
 		return true;
 	}
