@@ -41,7 +41,7 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 		animeManager.PlayLoop(CharaAnime.Wait);
 		float actionTimer = 0f;
 		float limit = rickhaw.maxWaitTime;
-		Debug.Log((object)("rickhaw.m_IsRiderAssign:" + rickhaw.m_IsRiderAssign));
+		Debug.Log("rickhaw.m_IsRiderAssign:" + rickhaw.m_IsRiderAssign);
 		while (!RequestingAbort() && limit > 0f && _GetPartnerCount() != 3)
 		{
 			float dt = Time.deltaTime;
@@ -158,7 +158,7 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 				PlayJumpMotionAsync(param.jumpPoint, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
 				yield return null;
 			}
-			Debug.Log((object)("characharacharacharacharacharacharacharacharachara:" + param.characterIndex));
+			Debug.Log("characharacharacharacharacharacharacharacharachara:" + param.characterIndex);
 			// The slot is released before walking back to the entry point.
 			rickhaw.Release(this, param);
 			playing = false;
