@@ -210,7 +210,7 @@ public class CharacterState_Decoparts_StagePerfomer : CharacterState_DecopartsBa
 					while( time < 5.0f && RequestingAbort() == false ){
 						time += Time.deltaTime;
 						
-						SetLookDirection( ((Component)leaveChara).transform.localPosition );
+						SetLookDirection( leaveChara.transform.localPosition );
 						yield return null;
 					}
 				}
