@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		SetRotate(0f);
 		if (decoparts != null && m_Param != null)
 		{
-			((WaterSideViking)(object)decoparts).Finish(m_Param.useFlag, m_Param.characterIndex);
+			((WaterSideViking)decoparts).Finish(m_Param.useFlag, m_Param.characterIndex);
 		}
 	}
 
@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (WaterSideViking)(object)decoparts;
+		m_Decoparts = (WaterSideViking)decoparts;
 		m_Param = (WaterSideViking.RoutineParam)param_;
 		m_ShadowTransform = character.transform.FindChild("Shadow");
 		m_DefaultShadowOffset = m_ShadowTransform.localPosition;
