@@ -54,7 +54,7 @@ public class CharacterState_Decoparts_WaterSlideSpiral : CharacterState_Decopart
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (SpiralSlide)(object)decoparts;
+		m_Decoparts = (SpiralSlide)decoparts;
 		m_RoutineParam = (SpiralSlide.RoutineParam)param_;
 		m_NowState = SpiralSlide.MoveState.GO_LANDING_POINT;
 		// The slot index spaces riders apart on the route and at the finish.
