@@ -42,8 +42,8 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		RestoreShadow();
 		if (decoparts != null)
 		{
-			((Component)decoparts).transform.localScale = Vector3.one;
-			((Component)decoparts).transform.localRotation = Quaternion.Euler(Vector3.zero);
+			decoparts.transform.localScale = Vector3.one;
+			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null, null);
 		yield return null;
@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		// The parameter must be a Wedding2Pool.RoutineParam, or this cast throws; OnFinished
 		// relies on routineParam being set here.
 		routineParam = (Wedding2Pool.RoutineParam)param_;
-		nyankoStatue = ((Component)decoparts).GetComponent<Wedding2Pool>();
+		nyankoStatue = decoparts.GetComponent<Wedding2Pool>();
 		switch (routineParam.actionType)
 		{
 		case Wedding2Pool.ActionType.PRIEST:
