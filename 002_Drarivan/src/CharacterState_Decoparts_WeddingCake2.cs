@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_WeddingCake2 : CharacterState_DecopartsBas
 		base.OnFinished();
 		if (decoparts != null && param != null)
 		{
-			((WeddingCake2)(object)decoparts).Finish(param.useMask);
+			((WeddingCake2)decoparts).Finish(param.useMask);
 		}
 	}
 
@@ -41,12 +41,12 @@ public class CharacterState_Decoparts_WeddingCake2 : CharacterState_DecopartsBas
 		animeManager.PlayLoop(CharaAnime.Wait);
 		yield return null;
 		yield return new WaitForSeconds(0.5f);
-		((WeddingCake2)(object)decoparts).RequestHeartAnimation(param.index);
+		((WeddingCake2)decoparts).RequestHeartAnimation(param.index);
 		PlayAnimeAsync(CharaAnime.Glad, 4);
 		yield return null;
 		animeManager.PlayLoop(CharaAnime.Wait);
 		yield return new WaitForSeconds(1f);
-		((WeddingCake2)(object)decoparts).RequestHeartAnimation(param.index);
+		((WeddingCake2)decoparts).RequestHeartAnimation(param.index);
 		PlayAnimeAsync(CharaAnime.Glad, 4);
 		yield return null;
 		GotoWalkLiner(entryPoint);
