@@ -19,7 +19,7 @@ public class CharacterState_Decoparts_WeddingGazebo : CharacterState_DecopartsBa
 		base.OnFinished();
 		if (decoparts != null && routineParam != null)
 		{
-			((WeddingGazebo)(object)decoparts).Finish(routineParam.useFlag);
+			((WeddingGazebo)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -27,7 +27,7 @@ public class CharacterState_Decoparts_WeddingGazebo : CharacterState_DecopartsBa
 	{
 		routineParam = (WeddingGazebo.RoutineParam)param_;
 		Vector3 localPosition = decoparts.transform.localPosition;
-		WeddingGazebo bench = ((Component)decoparts).GetComponent<WeddingGazebo>();
+		WeddingGazebo bench = decoparts.GetComponent<WeddingGazebo>();
 		Vector3 fromPosition = localPosition + routineParam.entryPoint;
 		Vector3 toPosition = localPosition + routineParam.actionPoint;
 		// actionStartTiming is a 0..1 fraction along entry to action point; for example 0.6 stops
