@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_WeddingPiano : CharacterState_DecopartsBas
 		base.OnFinished();
 		if (decoparts != null)
 		{
-			((WeddingPiano)(object)decoparts).Finish();
+			((WeddingPiano)decoparts).Finish();
 		}
 	}
 
@@ -32,7 +32,7 @@ public class CharacterState_Decoparts_WeddingPiano : CharacterState_DecopartsBas
 		playing = false;
 		if (decoparts != null)
 		{
-			((WeddingPiano)(object)decoparts).Finish();
+			((WeddingPiano)decoparts).Finish();
 		}
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		yield return null;
@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_WeddingPiano : CharacterState_DecopartsBas
 	{
 		WeddingPiano.RoutineParam param = (WeddingPiano.RoutineParam)param_;
 		Vector3 localPosition = decoparts.transform.localPosition;
-		WeddingPiano piano = (WeddingPiano)(object)decoparts;
+		WeddingPiano piano = (WeddingPiano)decoparts;
 		Vector3 fromPosition = localPosition + param.entryPoint;
 		Vector3 toPosition = localPosition + param.playPoint;
 		playing = true;
