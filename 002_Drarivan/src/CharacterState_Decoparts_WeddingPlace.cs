@@ -100,7 +100,7 @@ public class CharacterState_Decoparts_WeddingPlace : CharacterState_DecopartsBas
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		m_Decoparts = (WeddingPlace)(object)decoparts;
+		m_Decoparts = (WeddingPlace)decoparts;
 		m_Param = (WeddingPlace.RoutineParam)param_;
 		isCanceled = false;
 		// The role routine runs to completion before the state ends and resume is blocked while it
