@@ -142,7 +142,7 @@ public class DecoRocket : DecopartsManager
         Vector3 characterPos = chara.transform.localPosition - transform.localPosition;
         if( IsAllBusy()                 ) { return null; }
         // Boarding is allowed only while idle; once launched, nobody else joins until ResetAll.
-        if( (int)m_state != 0           ) { return null; }   // 使用中はダメ
+        if( m_state != State.IDLE      ) { return null; }   // 使用中はダメ
 			
 		    // 入口距離取得
 		    for( int i=0; i < m_entryPoints.Length; ++i ) {
