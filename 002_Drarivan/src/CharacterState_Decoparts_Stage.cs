@@ -232,7 +232,7 @@ public class CharacterState_Decoparts_Stage : CharacterState_DecopartsBase
 			nearExitPoint = p;
 			distance = newDistance;
 		}
-		var exitPoint = (Vector3)stage.RevisionTurn(nearExitPoint);
+		var exitPoint = stage.RevisionTurn(nearExitPoint);
 		exitPoint += decoBasePosition;
 		// Depth follows height so the exit point sorts correctly against other decorations.
 		exitPoint.z = exitPoint.y - 0.2f;
