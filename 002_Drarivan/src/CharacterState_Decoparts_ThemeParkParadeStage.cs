@@ -231,7 +231,7 @@ public class CharacterState_Decoparts_ThemeParkParadeStage : CharacterState_Deco
             distance = newDistance;
         }
 
-        Vector3 exitPoint = (Vector3)stage.RevisionTurn(nearExitPoint);
+        Vector3 exitPoint = stage.RevisionTurn(nearExitPoint);
         exitPoint += decoBasePosition;
         // Depth is derived from height, sitting 0.2 below y, so the exit is layered by height.
         exitPoint.z = exitPoint.y - 0.2f;
