@@ -1798,7 +1798,7 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
           {
             // For decoration and season types, the box list gets 1 regardless of how many were
             // added.
-            PlayerController.AddBoxItemList(itemAddName10, (int)1);
+            PlayerController.AddBoxItemList(itemAddName10, 1);
           }
         }
 
