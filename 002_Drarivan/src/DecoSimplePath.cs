@@ -69,7 +69,7 @@ public class DecoSimplePath : MonoBehaviour {
 		
 		// Fraction of the closed loop covered before point index, e.g. 3 equal segments give 1/3
 		// for index 1.
-		return (float)distance / m_Distance;
+		return distance / m_Distance;
 	}
 
 	// 番号でサーチ.
