@@ -27,7 +27,7 @@ namespace Drarivan.Models.Apis
             // An item with no parameter entry sends id 0 instead of throwing, so the request still
             // goes out with a zero item id.
             var itemData = GameController.GetItemParam(item);
-            m_itemId = itemData == null ? 0 : (int)itemData.ObjectId;
+            m_itemId = itemData == null ? 0 : itemData.ObjectId;
             m_itemCount = itemCount;
         }
     }
