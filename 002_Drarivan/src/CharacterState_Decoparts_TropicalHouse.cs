@@ -410,8 +410,6 @@ public class CharacterState_Decoparts_TropicalHouse : CharacterState_DecopartsBa
         // than 0.3 lower. For example, (0,0) to (1,1) gives 3.
         float y = (from.y < (to.y + 0.3f)) ? 1f : 0f;
         float x = from.x < to.x ? 1f : 0f;
-        Character.DIRECTION ret = (Character.DIRECTION)((int)x | ((int)y != 0 ? 2 : 0));
-
-        return ret;
+        return (Character.DIRECTION)((int)x | ((int)y != 0 ? 2 : 0));
     }
 }
