@@ -305,14 +305,12 @@ public class CharacterState_Decoparts_WaterSlideStraight : CharacterState_Decopa
     {
 
         // The 0.3 margin makes level or slightly downward moves still count as Back.
-        Character.DIRECTION direction = (from.x < to.x ? Character.DIRECTION.Right : 0) | (from.y < to.y+ 0.3f ? Character.DIRECTION.Back : 0);
-        return direction;
+        return (from.x < to.x ? Character.DIRECTION.Right : 0) | (from.y < to.y+ 0.3f ? Character.DIRECTION.Back : 0);
     }
     private Character.DIRECTION _GetJumpDirection(Vector3 from, Vector3 to)
     {
         // Jumps invert the vertical test: facing Back only when the target is at least 0.3 below.
-        Character.DIRECTION direction = (from.x < to.x ? Character.DIRECTION.Right : 0) | (from.y < to.y + 0.3f ? 0 : Character.DIRECTION.Back);
-        return direction;
+        return (from.x < to.x ? Character.DIRECTION.Right : 0) | (from.y < to.y + 0.3f ? 0 : Character.DIRECTION.Back);
     }
 
     // 波紋作る
