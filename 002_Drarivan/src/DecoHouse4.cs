@@ -181,8 +181,7 @@ public class DecoHouse4 : DecopartsManager	{
 	
 	public override UnityEngine.Vector3[] GetEntryPoints()
 	{
-		Vector3[] _entryPoints = RevisionTurn(entryPoints);
-		return _entryPoints;
+		return RevisionTurn(entryPoints);
 	}
 
 
