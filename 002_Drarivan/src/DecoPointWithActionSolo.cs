@@ -53,8 +53,7 @@ public class DecoPointWithActionSolo : DecopartsManager {
    */
   public Vector3 ToActionPoint {
     get {
-      Vector3 vec = m_Decoparts.TransformPoint(m_ToActionPoint);
-      return vec;
+      return m_Decoparts.TransformPoint(m_ToActionPoint);
     }
   }
   /**
