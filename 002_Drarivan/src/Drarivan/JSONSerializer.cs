@@ -1484,8 +1484,7 @@ namespace Drarivan
             GenerateSuperClassMappingCache();
 
             var reader = new Reader(json);
-            T output = (T)_TryDeserialize(typeof(T), reader);
-            return output;
+            return (T)_TryDeserialize(typeof(T), reader);
         }
 
         // json構文を読むためのユーティリティ
