@@ -37,10 +37,10 @@ public class CharacterState_TravelerReturnIsland : CharacterStateBase
 		}
 		Vector3 offset = Vector3.zero;
 		// Queue slot 0 stands at returnPos; slot 2, for example, stands at +3, -1, -0.4 from it.
-		int temp_idx = basePoint.GetQueueIndex(m_param.no);
-		if (temp_idx > 0)
+		int queueIndex = basePoint.GetQueueIndex(m_param.no);
+		if (queueIndex > 0)
 		{
-			offset += new Vector3(0.5f * (float)temp_idx + 2f, -0.5f * (float)temp_idx, -0.2f * (float)temp_idx);
+			offset += new Vector3(0.5f * (float)queueIndex + 2f, -0.5f * (float)queueIndex, -0.2f * (float)queueIndex);
 		}
 		GotoRunningLiner(m_param.returnPos + offset);
 		yield return null;
@@ -48,14 +48,14 @@ public class CharacterState_TravelerReturnIsland : CharacterStateBase
 		character.SetLeft();
 		PlayLoop(CharaAnime.Wait);
 		yield return null;
-		int temp = basePoint.GetQueueIndex(m_param.no);
+		int lastQueueIndex = basePoint.GetQueueIndex(m_param.no);
 		// Polls every frame and moves the character only when its queue index has changed.
 		while (m_param.no != basePoint.GetCurQueueLine())
 		{
-			if (temp != basePoint.GetQueueIndex(m_param.no))
+			if (lastQueueIndex != basePoint.GetQueueIndex(m_param.no))
 			{
-				temp = basePoint.GetQueueIndex(m_param.no);
-				float no = temp;
+				lastQueueIndex = basePoint.GetQueueIndex(m_param.no);
+				float no = lastQueueIndex;
 				offset = new Vector3(0.5f * no + 2f, -0.5f * no, -0.2f * no);
 				GotoRunningLiner(m_param.returnPos + offset);
 				yield return null;
