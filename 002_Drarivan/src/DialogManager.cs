@@ -293,14 +293,14 @@ public class DialogManager : Singleton<DialogManager>
 			{
 				// Peek leaves the dialog on the stack. FinishCloseDialog pops it later and makes
 				// it the front dialog.
-				DialogBase tmp = m_StackPanelManager.Peek();
+				DialogBase previousDialog = m_StackPanelManager.Peek();
 
 				// The background follows the dialog being returned to only if the closing dialog
 				// had shown it.
 				if (m_isShowBack == true)
 				{
 					// スタックで状態管理
-					BackGroundAnimation.sInstance.Reposition(tmp);
+					BackGroundAnimation.sInstance.Reposition(previousDialog);
 				}
 
 				// 共通UIが出す場合
