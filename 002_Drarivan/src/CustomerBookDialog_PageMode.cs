@@ -81,10 +81,10 @@ public class CustomerBookDialog_PageMode : DialogBase
 		// on return.
 		if (iButton.name == "Photo")
 		{
-			CustomerBookDialogPhotoObject component = iButton.transform.parent.GetComponent<CustomerBookDialogPhotoObject>();
-			CustomerBookManager.sInstance.UpdateOpened(component.GetCustomerId());
-			UIController.OpenCustomerBookDetailDialog(component.GetCustomerId(), component);
-			component.SetNewMark(component.GetCustomerId());
+			CustomerBookDialogPhotoObject photo = iButton.transform.parent.GetComponent<CustomerBookDialogPhotoObject>();
+			CustomerBookManager.sInstance.UpdateOpened(photo.GetCustomerId());
+			UIController.OpenCustomerBookDetailDialog(photo.GetCustomerId(), photo);
+			photo.SetNewMark(photo.GetCustomerId());
 		}
 		else if (iButton.name == "RightArrow")
 		{
@@ -255,9 +255,9 @@ public class CustomerBookDialog_PageMode : DialogBase
 	/// </summary>
 	private void HidePageNoAnimation(int pageIndex)
 	{
-		int num = MAX_COUNT_IN_PAGE * pageIndex;
-		int num2 = (pageIndex == m_TotalPageIndex && 0 < m_AllCount % MAX_COUNT_IN_PAGE) ? (num + m_AllCount % MAX_COUNT_IN_PAGE) : (num + MAX_COUNT_IN_PAGE);
-		for (int i = num; i < num2; i++)
+		int minIndex = MAX_COUNT_IN_PAGE * pageIndex;
+		int maxIndex = (pageIndex == m_TotalPageIndex && 0 < m_AllCount % MAX_COUNT_IN_PAGE) ? (minIndex + m_AllCount % MAX_COUNT_IN_PAGE) : (minIndex + MAX_COUNT_IN_PAGE);
+		for (int i = minIndex; i < maxIndex; i++)
 		{
 			CustomerBookDialogPhotoObject customerBookDialogPhotoObject = m_CachedPhotos[(int)m_CachedPhotoIndexes[i]];
 			customerBookDialogPhotoObject.transform.localScale = Vector3.zero;
