@@ -36,9 +36,9 @@ public class CharacterState_RockBigDestroy : CharacterStateBase {
 	}
 
 	public override IEnumerator Routine( object param, bool resumed ) {
-		GameObject obj = (GameObject)param;
-		RockManager rock = obj.GetComponent<RockManager>();
-		ObjectManager objManager = obj.GetComponent<ObjectManager>();
+		GameObject rockObject = (GameObject)param;
+		RockManager rock = rockObject.GetComponent<RockManager>();
+		ObjectManager objManager = rockObject.GetComponent<ObjectManager>();
 
 		if( !_RockDestroyReserve( rock ) ){
 			//	予約失敗
@@ -52,7 +52,7 @@ public class CharacterState_RockBigDestroy : CharacterStateBase {
 		Vector3 pos = POS_OFFSET;
 		Vector3 cpos = GetPosition();
 		// Mirrors the standing offset so the worker stays on the side it approached from.
-		if( cpos.x <= obj.transform.localPosition.x ){
+		if( cpos.x <= rockObject.transform.localPosition.x ){
 			pos = new Vector3( pos.x * -1.0f, pos.y, pos.z );
 		}
 		pos = NormalizePosition( pos );
