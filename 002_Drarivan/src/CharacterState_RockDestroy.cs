@@ -28,9 +28,9 @@ public class CharacterState_RockDestroy : CharacterStateBase {
 	}
 
 	public override IEnumerator Routine( object param, bool resumed ) {
-		GameObject obj		= (GameObject)param;
-		RockManager rock	= obj.GetComponent<RockManager>();
-		ObjectManager objManager = obj.GetComponent<ObjectManager>();
+		GameObject rockObject		= (GameObject)param;
+		RockManager rock	= rockObject.GetComponent<RockManager>();
+		ObjectManager objManager = rockObject.GetComponent<ObjectManager>();
 		if( !_RockDestroyReserve( rock ) ){
 			yield break;
 		}
@@ -39,7 +39,7 @@ public class CharacterState_RockDestroy : CharacterStateBase {
 
 		Vector3 resumePosition = GetPosition();
 
-		Vector3 opos	=	obj.transform.localPosition;
+		Vector3 opos	=	rockObject.transform.localPosition;
 		// Stands 1.2 to the side facing the rock, opposite the side where the worker is.
 		Vector3 pos = new Vector3( ( ( opos.x >= GetPosition().x )? -1.2f: 1.2f ), 1.0f, 1.0f );
 		pos	=	NormalizePosition( pos );
