@@ -36,9 +36,9 @@ public class CharacterState_TreeDestroy : CharacterStateBase {
 	}
 
 	public override IEnumerator Routine( object param, bool resumed ) {
-		GameObject obj		= (GameObject)param;
-		ObstacleTreeManager tree	= obj.GetComponent<ObstacleTreeManager>();
-		ObjectManager objManager = obj.GetComponent<ObjectManager>();
+		GameObject treeObject		= (GameObject)param;
+		ObstacleTreeManager tree	= treeObject.GetComponent<ObstacleTreeManager>();
+		ObjectManager objManager = treeObject.GetComponent<ObjectManager>();
 		if( !_TreeDestroyReserve( tree ) ){
 			//	予約失敗
 			yield break;
@@ -48,7 +48,7 @@ public class CharacterState_TreeDestroy : CharacterStateBase {
 
 		Vector3 resumePosition = GetPosition();
 
-		Vector3 opos	=	obj.transform.localPosition;
+		Vector3 opos	=	treeObject.transform.localPosition;
 		// Stands to the side of the tree where the worker came from.
 		Vector3 pos = new Vector3( ( ( opos.x >= GetPosition().x )? -m_PosOffset.x: m_PosOffset.x ), m_PosOffset.y, m_PosOffset.z );
 		GotoRunningLiner( opos + NormalizePosition( pos ), false, true );
