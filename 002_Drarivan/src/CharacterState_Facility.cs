@@ -74,16 +74,16 @@ public class CharacterState_Facility : CharacterStateBase
 
     public override IEnumerator Routine(object param, bool resumed)
     {
-        GameObject obj = (GameObject)param;
-        m_Facility = obj.GetComponent<ProcessingFacilityManager>();
+        GameObject facilityObject = (GameObject)param;
+        m_Facility = facilityObject.GetComponent<ProcessingFacilityManager>();
         facilityTransform = m_Facility.transform;
-        objManager = obj.GetComponent<ObjectManager>();
+        objManager = facilityObject.GetComponent<ObjectManager>();
 
-        if (obj.name == "FISHBAITFACTORY" || obj.name == "SCOOPFACTORY")
+        if (facilityObject.name == "FISHBAITFACTORY" || facilityObject.name == "SCOOPFACTORY")
         {
             // These two facilities sit two levels below their placement object, so that object's
             // local position is added to every facility-relative point.
-            facilityOffset = obj.transform.parent.parent.localPosition;
+            facilityOffset = facilityObject.transform.parent.parent.localPosition;
             if (resumed)
                 SetPosition(_GetWorkPosition());
         }
