@@ -87,9 +87,9 @@ public class CharacterState_Fishing2 : CharacterStateBase
             {
                 // The callback field is cleared before it is invoked, so it runs only once even if
                 // the callback sets a new handler.
-                var tmp = onFinishThrowBait;
+                var handler = onFinishThrowBait;
                 onFinishThrowBait = null;
-                tmp();
+                handler();
             }
             while (true)
             {
@@ -269,11 +269,11 @@ public class CharacterState_Fishing2 : CharacterStateBase
         PlayAnimeAsync(CharaAnime.FishingCatch, false);
         yield return null;
 
-        var tmp = onFinishCancel;
+        var handler = onFinishCancel;
         onFinishCancel = null;
-        if (tmp != null)
+        if (handler != null)
         {
-            tmp();
+            handler();
         }
     }
 
@@ -354,11 +354,11 @@ public class CharacterState_Fishing2 : CharacterStateBase
 
     private void _ThrowFloat()
     {
-        var tmp = throwFloat;
-        if (tmp != null)
+        var handler = throwFloat;
+        if (handler != null)
         {
             throwFloat = null;
-            tmp();
+            handler();
         }
     }
 
