@@ -246,16 +246,16 @@ public class ChocolatePond : DecopartsManager {
         if (m_HeartEffectPrefab == null) {
             return false;
         }
-        GameObject obj = (GameObject)GameObject.Instantiate(m_HeartEffectPrefab);
-        if (obj == null) {
+        GameObject heart = (GameObject)GameObject.Instantiate(m_HeartEffectPrefab);
+        if (heart == null) {
             return false;
         }
         // Parented to this object's parent, so pos is in the same space as the decoration's
         // localPosition and the heart does not follow the decoration. Clear removes them on a
         // move.
-        obj.transform.parent = transform.parent;
-        obj.transform.localPosition = pos;
-        m_HeartEffectList.Add(obj);
+        heart.transform.parent = transform.parent;
+        heart.transform.localPosition = pos;
+        m_HeartEffectList.Add(heart);
         return true;
     }
 
