@@ -672,19 +672,19 @@ public class DecopartsManager : MonoBehaviour
 	/// NormalizePositionOnMap の複数バージョン
 	/// </summary>
 	protected System.Collections.Generic.List<UnityEngine.Vector3> NormalizePositionOnMap(System.Collections.Generic.List<UnityEngine.Vector3> ps) {
-		var a = new System.Collections.Generic.List<UnityEngine.Vector3> ();
+		var normalized = new System.Collections.Generic.List<UnityEngine.Vector3> ();
 		for (int i = 0, m = ps.Count; i < m; i++) {
-			a.Add(NormalizePositionOnMap(ps [i]));
+			normalized.Add(NormalizePositionOnMap(ps [i]));
 		}
-		return a;
+		return normalized;
 	}
 
 	protected UnityEngine.Vector3[] NormalizePositionOnMap(UnityEngine.Vector3[] ps) {
-		var a = new UnityEngine.Vector3[ps.Length];
+		var normalized = new UnityEngine.Vector3[ps.Length];
 		for (int i = 0, m = ps.Length; i < m; i++) {
-			a [i] = NormalizePositionOnMap(ps [i]);
+			normalized [i] = NormalizePositionOnMap(ps [i]);
 		}
-		return a;
+		return normalized;
 	}
 
 	/// <summary>
