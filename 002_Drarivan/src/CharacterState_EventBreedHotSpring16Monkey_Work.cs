@@ -216,17 +216,17 @@ public class CharacterState_EventBreedHotSpring16Monkey_Work : CharacterStateBas
 	}
 	void CatVoice()
 	{
-		int a = UnityEngine.Random.Range(0, 80);
+		int randomValue = UnityEngine.Random.Range(0, 80);
 		
-		if( a <= 20 )
+		if( randomValue <= 20 )
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1);
 		}
-		else if( a <= 40)
+		else if( randomValue <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2);
 		}
-		else if( a <= 60)
+		else if( randomValue <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3);
 		}
