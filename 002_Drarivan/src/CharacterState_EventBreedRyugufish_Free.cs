@@ -208,17 +208,17 @@ public class CharacterState_EventBreedRyugufish_Free : CharacterState_DecopartsB
 
 	private void CatVoice()
 	{
-		// num is 0..79, giving voice 1 21 values, voices 2 and 3 20 each, and voice 4 19.
-		int num = UnityEngine.Random.Range(0, 80);
-		if (num <= 20)
+		// randomValue is 0..79, giving voice 1 21 values, voices 2 and 3 20 each, and voice 4 19.
+		int randomValue = UnityEngine.Random.Range(0, 80);
+		if (randomValue <= 20)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1, -1);
 		}
-		else if (num <= 40)
+		else if (randomValue <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2, -1);
 		}
-		else if (num <= 60)
+		else if (randomValue <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3, -1);
 		}
