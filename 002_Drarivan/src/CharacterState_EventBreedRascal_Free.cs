@@ -181,16 +181,16 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 			PlayAnimeAsync(CharaAnime.Wait);
 			yield return null;
 			time -= Time.deltaTime;
-			// num is 0..99. With no cooldown, 0..8 (9%) sleeps, 9..16 (8%) dances, and anything
+			// randomValue is 0..99. With no cooldown, 0..8 (9%) sleeps, 9..16 (8%) dances, and anything
 			// else keeps waiting; it is rolled again every frame.
-			int num = UnityEngine.Random.Range(0, 100);
-			bool flag2 = false;
+			int randomValue = UnityEngine.Random.Range(0, 100);
+			bool didAction = false;
 			if (time <= 0f)
 			{
 				time = 0f;
-				if (num <= 8)
+				if (randomValue <= 8)
 				{
-					flag2 = true;
+					didAction = true;
 					PlayAnimeAsync(CharaAnime.SleepBegin);
 					yield return null;
 					animeManager.PlayLoop(CharaAnime.Sleeping);
@@ -199,9 +199,9 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 					PlayAnimeAsync(CharaAnime.SleepEnd);
 					yield return null;
 				}
-				else if (num <= 16)
+				else if (randomValue <= 16)
 				{
-					flag2 = true;
+					didAction = true;
 					PlayAnimeAsync(CharaAnime.Dance);
 					yield return null;
 					PlayAnimeAsync(CharaAnime.FastDance);
@@ -212,7 +212,7 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 			}
 			// After a sleep or dance, a 10 second cooldown starts and requests raised meanwhile
 			// are dropped.
-			if (flag2)
+			if (didAction)
 			{
 				time = 10f;
 				m_Decoparts.HouseFlag = false;
@@ -231,8 +231,8 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 			yield break;
 		}
 		// The stand spot is the last route point, so the route must not be empty.
-		Vector3 vector = m_Param.actionRoute[m_Param.actionRoute.Count - 1];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		Vector3 routePoint = m_Param.actionRoute[m_Param.actionRoute.Count - 1];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -280,15 +280,15 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 			m_ActionType = RascalEventHouse.ACTION_TYPE.WAIT;
 			yield break;
 		}
-		Vector3 vector = m_Param.actionRoute[0];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		Vector3 routePoint = m_Param.actionRoute[0];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		m_Decoparts.Door(isOpen: true);
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.GladMute2);
 		yield return null;
-		vector = m_Param.actionRoute[1];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		routePoint = m_Param.actionRoute[1];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		m_Decoparts.Door(isOpen: false);
 		yield return null;
@@ -305,8 +305,8 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 			yield return null;
 		}
 		m_Decoparts.Door(isOpen: true);
-		vector = m_Param.actionRoute[0];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		routePoint = m_Param.actionRoute[0];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.Glad);
@@ -317,21 +317,21 @@ public class CharacterState_EventBreedRascal_Free : CharacterState_DecopartsBase
 	}
 
 	/// <summary>
-	/// Range excludes 80, so num is 0..79. Voice 1 gets 21 values, voices 2 and 3 get 20 each, and
+	/// Range excludes 80, so randomValue is 0..79. Voice 1 gets 21 values, voices 2 and 3 get 20 each, and
 	/// voice 4 gets 19.
 	/// </summary>
 	private void CatVoice()
 	{
-		int num = UnityEngine.Random.Range(0, 80);
-		if (num <= 20)
+		int randomValue = UnityEngine.Random.Range(0, 80);
+		if (randomValue <= 20)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1, -1);
 		}
-		else if (num <= 40)
+		else if (randomValue <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2, -1);
 		}
-		else if (num <= 60)
+		else if (randomValue <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3, -1);
 		}
