@@ -227,14 +227,14 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 			PlayAnimeAsync(CharaAnime.Wait);
 			yield return null;
 			waitTime -= Time.deltaTime;
-			// num is 0..99. With no cooldown, 0..8 sleeps, 9..16 dances, and anything else keeps
+			// randomValue is 0..99. With no cooldown, 0..8 sleeps, 9..16 dances, and anything else keeps
 			// waiting.
-			int num = UnityEngine.Random.Range(0, 100);
+			int randomValue = UnityEngine.Random.Range(0, 100);
 			bool special = false;
 			if (waitTime <= 0f)
 			{
 				waitTime = 0f;
-				if (num <= 8)
+				if (randomValue <= 8)
 				{
 					special = true;
 					PlayAnimeAsync(CharaAnime.SleepBegin);
@@ -245,7 +245,7 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 					PlayAnimeAsync(CharaAnime.SleepEnd);
 					yield return null;
 				}
-				else if (num <= 16)
+				else if (randomValue <= 16)
 				{
 					special = true;
 					PlayAnimeAsync(CharaAnime.Dance);
@@ -276,8 +276,8 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 			yield break;
 		}
 		// Uses the last route point, so the route must not be empty.
-		Vector3 vector = m_Param.actionRoute[m_Param.actionRoute.Count - 1];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		Vector3 routePoint = m_Param.actionRoute[m_Param.actionRoute.Count - 1];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		if (m_Decoparts.IsTurned())
 		{
@@ -325,15 +325,15 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 			m_ActionType = RascalEventHouse.ACTION_TYPE.WAIT;
 			yield break;
 		}
-		Vector3 vector = m_Param.actionRoute[0];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		Vector3 routePoint = m_Param.actionRoute[0];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		m_Decoparts.Door(isOpen: true);
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.GladMute2);
 		yield return null;
-		vector = m_Param.actionRoute[1];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		routePoint = m_Param.actionRoute[1];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		m_Decoparts.Door(isOpen: false);
 		yield return null;
@@ -350,8 +350,8 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 			yield return null;
 		}
 		m_Decoparts.Door(isOpen: true);
-		vector = m_Param.actionRoute[0];
-		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(vector), false, 0.6f, false);
+		routePoint = m_Param.actionRoute[0];
+		GotoRunningLinerNoNormalize(m_Decoparts.TransformPoint(routePoint), false, 0.6f, false);
 		yield return null;
 		CatVoice();
 		PlayAnimeAsync(CharaAnime.Glad);
@@ -397,20 +397,20 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 	}
 
 	/// <summary>
-	/// num is 0..79, giving voice 1 21 values, voices 2 and 3 20 each, and voice 4 19.
+	/// randomValue is 0..79, giving voice 1 21 values, voices 2 and 3 20 each, and voice 4 19.
 	/// </summary>
 	private void CatVoice()
 	{
-		int num = UnityEngine.Random.Range(0, 80);
-		if (num <= 20)
+		int randomValue = UnityEngine.Random.Range(0, 80);
+		if (randomValue <= 20)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice1, -1);
 		}
-		else if (num <= 40)
+		else if (randomValue <= 40)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice2, -1);
 		}
-		else if (num <= 60)
+		else if (randomValue <= 60)
 		{
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CatVoice3, -1);
 		}
