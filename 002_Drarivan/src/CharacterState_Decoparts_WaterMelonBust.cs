@@ -224,8 +224,8 @@ public class CharacterState_Decoparts_WaterMelonBust : CharacterState_DecopartsB
         if (!this.RequestingAbort() && partner != null && !partner.abort)
         {
             // Success reaction: values 0–59 (60%) give GladMute, and 60–99 give FarmCare.
-            int num = UnityEngine.Random.Range(0, 100);
-            if (num < 60)
+            int randomValue = UnityEngine.Random.Range(0, 100);
+            if (randomValue < 60)
             {
                 this.PlayAnimeAsync(CharaAnime.GladMute, 3, false);
                 yield return null;
