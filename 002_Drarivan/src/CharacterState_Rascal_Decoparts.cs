@@ -229,9 +229,9 @@ public class CharacterState_Rascal_Decoparts : CharacterStateBase
 		for(;;){
 			// Picks a random route point. A repeat of the last index costs one wait animation and
 			// a retry, so the pet never targets the same point twice in a row.
-			int	temp	=	UnityEngine.Random.Range( 0, toActionPoints.Count );
-			if( index != temp ){
-				index	=	temp;
+			int	pickedIndex	=	UnityEngine.Random.Range( 0, toActionPoints.Count );
+			if( index != pickedIndex ){
+				index	=	pickedIndex;
 			}
 			else{
 				PlayAnimeAsync( CharaAnime.Rascal_Wait, false );
