@@ -436,10 +436,10 @@ public class CharacterState_EventFacility_WelsatecShop_Free : CharacterState_Dec
 	/// <param name="defDirection"></param>
 	private void SetDirection(Character.DIRECTION defDirection)
 	{
-		bool temp = false;
+		bool lowPose = false;
 		if (UnityEngine.Random.Range(0, 100) <= 50)
 		{
-			temp = true;
+			lowPose = true;
 		}
 
 		if (defDirection == Character.DIRECTION.Back)
@@ -453,7 +453,7 @@ public class CharacterState_EventFacility_WelsatecShop_Free : CharacterState_Dec
 
 		int rand = UnityEngine.Random.Range(0, 100);
 
-		if (temp == true)
+		if (lowPose == true)
 		{
 			// 後ろ
 			if (character.IsBack() == true)
