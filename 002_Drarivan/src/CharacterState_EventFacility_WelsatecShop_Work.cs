@@ -30,24 +30,24 @@ public class CharacterState_EventFacility_WelsatecShop_Work : CharacterStateBase
 	public override IEnumerator Routine(object param, bool resumed)
 	{
 		// 仮変数
-		GameObject obj = null;
+		GameObject shopObject = null;
 		WelsatecShop.RouteParam routineParam = null;
 
 		// 初期化
 		while (true)
 		{
-			obj = (param as GameObject);
-			if (obj == null) { yield return null; continue; }
+			shopObject = (param as GameObject);
+			if (shopObject == null) { yield return null; continue; }
 
 
 			// 飾りものの本体のイベント施設管理取得
-			eventFacility = obj.GetComponent<EventFacilityManager>();
+			eventFacility = shopObject.GetComponent<EventFacilityManager>();
 			if (eventFacility == null) { yield return null; continue; }
 
 			// 飾りもの取得
-			deco = obj.GetComponent<WelsatecShop>();
+			deco = shopObject.GetComponent<WelsatecShop>();
 			if (deco == null) { yield return null; continue; }
-			objManager = obj.GetComponent<ObjectManager>();
+			objManager = shopObject.GetComponent<ObjectManager>();
 			if (objManager == null) { yield return null; continue; }
 
 			break;
@@ -393,10 +393,10 @@ public class CharacterState_EventFacility_WelsatecShop_Work : CharacterStateBase
 	/// <param name="defDirection"></param>
 	private void SetDirection(Character.DIRECTION defDirection)
 	{
-		bool temp = false;
+		bool lowPose = false;
 		if (UnityEngine.Random.Range(0, 100) <= 50)
 		{
-			temp = true;
+			lowPose = true;
 		}
 
 		if (defDirection == Character.DIRECTION.Back)
@@ -410,7 +410,7 @@ public class CharacterState_EventFacility_WelsatecShop_Work : CharacterStateBase
 
 		int rand = UnityEngine.Random.Range(0, 100);
 
-		if (temp == true)
+		if (lowPose == true)
 		{
 			// 後ろ
 			if (character.IsBack() == true)
