@@ -37,17 +37,17 @@ public class CharacterState_Decoparts_WeddingGazebo : CharacterState_DecopartsBa
 		yield return null;
 		if (routineParam.actionType == WeddingGazebo.ActionType.Sit)
 		{
-			int num;
+			int leftRightBit;
 			if (fromPosition.x < toPosition.x)
 			{
-				num = 0;
+				leftRightBit = 0;
 			}
 			else
 			{
-				num = 1;
+				leftRightBit = 1;
 			}
 			// Facing is 0 when moving right and 1 when moving left.
-			Character.DIRECTION direction = (Character.DIRECTION)(num | 0);
+			Character.DIRECTION direction = (Character.DIRECTION)(leftRightBit | 0);
 			character.Direction = direction;
 			animeManager.Play(CharaAnime.Sitdown);
 			float t = 0f;
@@ -76,15 +76,15 @@ public class CharacterState_Decoparts_WeddingGazebo : CharacterState_DecopartsBa
 			while (t < time)
 			{
 				t += Time.deltaTime;
-				float num2 = Mathf.Clamp01(t / time);
+				float progress = Mathf.Clamp01(t / time);
 				// Switches from the jump pose to the dive pose once, when progress passes
 				// action2StartTiming.
-				if (!switchAnime && num2 > routineParam.action2StartTiming)
+				if (!switchAnime && progress > routineParam.action2StartTiming)
 				{
 					animeManager.Play(CharaAnime.Dive);
 					switchAnime = true;
 				}
-				SetPosition(bezier.GetPointAtTime(num2));
+				SetPosition(bezier.GetPointAtTime(progress));
 				yield return null;
 			}
 			if (bench != null)
