@@ -52,16 +52,16 @@ public class CharacterState_Decoparts_WeddingPiano : CharacterState_DecopartsBas
 		KeepGotoNoNormalize(middle);
 		yield return null;
 		UpdateCharacterDivision(true);
-		int num;
+		int leftRightBit;
 		if (fromPosition.x < toPosition.x)
 		{
-			num = 0;
+			leftRightBit = 0;
 		}
 		else
 		{
-			num = 1;
+			leftRightBit = 1;
 		}
-		Character.DIRECTION dir = (Character.DIRECTION)(num | 0);
+		Character.DIRECTION dir = (Character.DIRECTION)(leftRightBit | 0);
 		character.Direction = dir;
 		animeManager.Play(CharaAnime.Sitdown);
 		animeManager.SetActiveShadow(false);
