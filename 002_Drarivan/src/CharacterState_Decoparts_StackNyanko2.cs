@@ -57,8 +57,8 @@ public class CharacterState_Decoparts_StackNyanko2 : CharacterState_DecopartsBas
 
 	IEnumerator InRoutine( StackNyanko2.RoutineParam param, bool resumed )
 	{
-		Vector3 temp2 = param.param.path[0];
-		GotoRunningLinerNoNormalize(TransformPoint(temp2), true ); yield return null;
+		Vector3 queuePoint = param.param.path[0];
+		GotoRunningLinerNoNormalize(TransformPoint(queuePoint), true ); yield return null;
 
 		// うろうろ待機
 		PlayLoop( CharaAnime.Wait ); yield return null;
@@ -70,11 +70,11 @@ public class CharacterState_Decoparts_StackNyanko2 : CharacterState_DecopartsBas
 		}
 		nyankoStatue.SetLock(true, character);
 
-		Vector3 temp3 = nyankoStatue.jumpBasePosition;
+		Vector3 jumpBase = nyankoStatue.jumpBasePosition;
 		// Keeps the queue point's depth so draw order does not jump while running to the jump
 		// base.
-		temp3.z = temp2.z;
-		GotoRunningLinerNoNormalize(TransformPoint(temp3), true ); yield return null;
+		jumpBase.z = queuePoint.z;
+		GotoRunningLinerNoNormalize(TransformPoint(jumpBase), true ); yield return null;
 
 		if( !nyankoStatue.IsTurned() ){
 			character.Direction = Character.DIRECTION.Left;
