@@ -130,13 +130,13 @@ public class CharacterState_Decoparts_Summer17Pool : CharacterState_DecopartsBas
         {
             time = Mathf.Min(time+ Time.deltaTime,length);
             time2 = Mathf.Max(time2 - Time.deltaTime, 0);
-            Vector3 temp = Vector3.Lerp(param.param.path[1], param.param.path[2], time / length);
-            SetPosition(TransformPoint(temp)-Vector3.up*0.3f);
-            Vector3 temp2 = GetPosition();
+            Vector3 swimPoint = Vector3.Lerp(param.param.path[1], param.param.path[2], time / length);
+            SetPosition(TransformPoint(swimPoint)-Vector3.up*0.3f);
+            Vector3 position = GetPosition();
             if (time2 <=0.0f)
             {
                 time2 = 0.4f;
-                nyankoStatue.CreateRippleDece(temp2 + nyankoStatue.RevisionTurn(ripplePoint));
+                nyankoStatue.CreateRippleDece(position + nyankoStatue.RevisionTurn(ripplePoint));
             }
             yield return null;
         }
