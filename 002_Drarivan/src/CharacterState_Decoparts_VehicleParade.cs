@@ -77,8 +77,8 @@ public class CharacterState_Decoparts_VehicleParade : CharacterState_DecopartsBa
 		yield return null;
 
 		// Second leg from the end of the path to the character's slot next to the vehicle.
-		Vector3 temp = m_deco.UpdatePosition(character.gameObject, m_param.index);
-		GotoRunningLinerNoNormalize(temp, true);
+		Vector3 slotPosition = m_deco.UpdatePosition(character.gameObject, m_param.index);
+		GotoRunningLinerNoNormalize(slotPosition, true);
 
 		yield return null;
 
@@ -146,10 +146,10 @@ public class CharacterState_Decoparts_VehicleParade : CharacterState_DecopartsBa
 		}
 
 
-		Vector3 temp = m_deco.UpdatePosition(character.gameObject, m_param.index);
+		Vector3 slotPosition = m_deco.UpdatePosition(character.gameObject, m_param.index);
 
 		// The jump height comes from the route param, not from DEFAULT_JUMP_HEIGHT.
-		PlayJumpMotionAsync(temp, DEFAULT_JUMP_SPEED, m_param.jumpHeight);
+		PlayJumpMotionAsync(slotPosition, DEFAULT_JUMP_SPEED, m_param.jumpHeight);
 		yield return null;
 
 		//キャラクターの向きを調整
