@@ -114,10 +114,10 @@ public class CommonIcon : MonoBehaviour
 	/// </summary>
 	private void SetMannequinColor(Transform t, Color c)
 	{
-		exSprite component = t.GetComponent<exSprite>();
-		if (component != null)
+		exSprite sprite = t.GetComponent<exSprite>();
+		if (sprite != null)
 		{
-			component.color = c;
+			sprite.color = c;
 		}
 		foreach (Transform item in t)
 		{
@@ -185,8 +185,8 @@ public class CommonIcon : MonoBehaviour
 	private void InitializeAccessory(ItemListParam.InnerClass param, ItemList _item, Vector2 _scale)
 	{
 		// Accessories share one unlock level of 15, whatever the item's own UnLockLevel is.
-		int num = 15;
-		if (num <= PlayerController.GetLevel())
+		int unlockLevel = 15;
+		if (unlockLevel <= PlayerController.GetLevel())
 		{
 			m_LockedParam.parent.SetActive(value: false);
 			m_UnlockedParam.parent.SetActive(value: true);
@@ -207,7 +207,7 @@ public class CommonIcon : MonoBehaviour
 			}
 			m_UnlockedParam.parent.SetActive(value: false);
 			m_LockedParam.parent.SetActive(value: true);
-			m_LockedParam.level.SetText(num.ToString());
+			m_LockedParam.level.SetText(unlockLevel.ToString());
 			m_LockedParam.itemIcon.SetAbsoluteScale(new Vector2(param.IconScaleX, param.IconScaleY));
 			m_LockedParam.itemIcon.SetSprite(_item, _scale);
 			if (m_LockedParam.mannequin != null)
