@@ -74,10 +74,10 @@ public class CommonPrice : MonoBehaviour
 		int length = price.ToString().Length;
 		if (length >= 4)
 		{
-			float num = (float)(length - 3) * -16f;
-			m_priceItemIcon.transform.localPosition = new Vector3(-41f + num, 0f, -1f);
-			m_priceIcon.transform.localPosition = new Vector3(-41f + num, 0f, -1f);
-			m_priceText.transform.localPosition = new Vector3(-20f + num, 15f, -2f);
+			float offsetX = (float)(length - 3) * -16f;
+			m_priceItemIcon.transform.localPosition = new Vector3(-41f + offsetX, 0f, -1f);
+			m_priceIcon.transform.localPosition = new Vector3(-41f + offsetX, 0f, -1f);
+			m_priceText.transform.localPosition = new Vector3(-20f + offsetX, 15f, -2f);
 		}
 	}
 }
