@@ -398,8 +398,7 @@ public class CharacterState_Decoparts_WaterPark : CharacterState_DecopartsBase
     }
     private CharaAnime GetRandomAnime()
     {
-        CharaAnime[] array = this.randomAnimes;
-        return ArrayUtility_.RandomElement<CharaAnime>(array);
+        return ArrayUtility_.RandomElement<CharaAnime>(this.randomAnimes);
     }
     /// <summary>
     /// Faces the fountain that GetNearyFountain returns and cheers 10 to 14 times. With no park or
