@@ -21,12 +21,12 @@ public class CommonBadgeShelf : CommonShelf
 		// The badge is created on first use and reused afterwards; Reset only hides it.
 		if (m_badge == null)
 		{
-			GameObject gameObject = Object.Instantiate(m_badgePrefab);
-			m_badge = gameObject.GetComponent<CommonBadge>();
-			gameObject.transform.parent = base.CacheTrans;
-			gameObject.transform.localPosition = m_badgePosition;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localRotation = Quaternion.Euler(m_badgeRotation);
+			GameObject badgeObject = Object.Instantiate(m_badgePrefab);
+			m_badge = badgeObject.GetComponent<CommonBadge>();
+			badgeObject.transform.parent = base.CacheTrans;
+			badgeObject.transform.localPosition = m_badgePosition;
+			badgeObject.transform.localScale = Vector3.one;
+			badgeObject.transform.localRotation = Quaternion.Euler(m_badgeRotation);
 		}
 		m_badge.gameObject.SetActive(true);
 		m_badge.Initialize(_badgeData);
