@@ -14,9 +14,9 @@ public class CropsAnimationManager : MonoBehaviour
 
 	private void StartAlphaAnimation()
 	{
-		exSprite component = GetComponent<exSprite>();
+		exSprite sprite = GetComponent<exSprite>();
 		m_AlphaScript = GetComponent<EX2D_AlphaAnimation>();
-		m_AlphaScript.SetAnimation(component, EX2D_AlphaAnimation.AnimationType.FADE_OUT, 0.2f);
+		m_AlphaScript.SetAnimation(sprite, EX2D_AlphaAnimation.AnimationType.FADE_OUT, 0.2f);
 	}
 
 	public void SetUICrops(ItemList item)
@@ -24,16 +24,16 @@ public class CropsAnimationManager : MonoBehaviour
 		// When m_IsSetCrops is false nothing is spawned and the item is ignored.
 		if (m_IsSetCrops)
 		{
-			GameObject obj = Object.Instantiate(m_UICropObj) as GameObject;
-			obj.transform.parent = UIController.sInstance.m_ShutterIcon;
+			GameObject cropIcon = Object.Instantiate(m_UICropObj) as GameObject;
+			cropIcon.transform.parent = UIController.sInstance.m_ShutterIcon;
 			// Converts the crop's world position to screen space, then into the UI camera's world,
 			// so the icon appears over the crop.
-			Vector3 vector = GameController.sInstance.m_MainCamera.WorldToScreenPoint(base.transform.position);
-			obj.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(vector.x, vector.y, 0f));
+			Vector3 screenPosition = GameController.sInstance.m_MainCamera.WorldToScreenPoint(base.transform.position);
+			cropIcon.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, 0f));
 			// Local z is forced to 1 after reparenting so the icon sits at a fixed depth under the
 			// shutter icon.
-			obj.transform.localPosition = new Vector3(obj.transform.localPosition.x, obj.transform.localPosition.y, 1f);
-			obj.GetComponent<UICropAnimation>().SetCropItemSprite(item, Vector2.zero, true);
+			cropIcon.transform.localPosition = new Vector3(cropIcon.transform.localPosition.x, cropIcon.transform.localPosition.y, 1f);
+			cropIcon.GetComponent<UICropAnimation>().SetCropItemSprite(item, Vector2.zero, true);
 		}
 	}
 }
