@@ -55,8 +55,8 @@ public class CharacterState_TravelerRestaurant : CharacterStateBase
 						// recomputed right after so the facility shows the shorter time.
 						createList[0].timeCoefficient = 2f;
 						m_factory.UpdateWaitTimeList();
-						GameObject gameObject = m_factory.CreateParticle("FlashParticle");
-						gameObject.transform.localPosition = new Vector3(-1.1f, 2.69f, -5f);
+						GameObject flash = m_factory.CreateParticle("FlashParticle");
+						flash.transform.localPosition = new Vector3(-1.1f, 2.69f, -5f);
 						character.SetRight();
 						character.SetFront();
 						// The state routine pauses here until the cheer loop has ended.
@@ -91,8 +91,8 @@ public class CharacterState_TravelerRestaurant : CharacterStateBase
 		int i = 0;
 		while (i < 20)
 		{
-			List<FacilityWaitItem> list = m_factory.GetWaitItemList();
-			if (list != null && list.Count > 0)
+			List<FacilityWaitItem> waitList = m_factory.GetWaitItemList();
+			if (waitList != null && waitList.Count > 0)
 			{
 				// Random.Range with int arguments excludes the upper bound, so act is 0 to 3, one
 				// per case.
