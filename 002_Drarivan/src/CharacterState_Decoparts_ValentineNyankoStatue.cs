@@ -206,13 +206,13 @@ public class CharacterState_Decoparts_ValentineNyankoStatue : CharacterState_Dec
 	/// </summary>
 	private void InstantiateRippleBesideNyanko(GameObject rippleeffect,Vector3 nyankoPosition)
 	{
-		GameObject obj1 = GameObject.Instantiate(rippleeffect);
-		GameObject obj2 = GameObject.Instantiate(rippleeffect);
+		GameObject rippleL = GameObject.Instantiate(rippleeffect);
+		GameObject rippleR = GameObject.Instantiate(rippleeffect);
 
-		obj1.SetParent(decoparts.transform);
-		obj2.SetParent(decoparts.transform);
-		obj1.transform.position = nyankoPosition + new Vector3(-0.5f, 0, 0);
-		obj2.transform.position = nyankoPosition + new Vector3(0.5f, 0, 0);
+		rippleL.SetParent(decoparts.transform);
+		rippleR.SetParent(decoparts.transform);
+		rippleL.transform.position = nyankoPosition + new Vector3(-0.5f, 0, 0);
+		rippleR.transform.position = nyankoPosition + new Vector3(0.5f, 0, 0);
 
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple);
 	}
