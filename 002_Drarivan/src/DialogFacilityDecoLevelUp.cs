@@ -241,17 +241,17 @@ public class DialogFacilityDecoLevelUp : DialogBase
 		if(m_Time >= 0.2f)
 		{
 			m_Time = 0.0f;
-			GameObject obj = GameObject.Instantiate(SmokeParticlePrefab) as GameObject;
+			GameObject smoke = GameObject.Instantiate(SmokeParticlePrefab) as GameObject;
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.GoddessTap);
 			// Assumes nowLevel is below the marker count; a higher level indexes past the array.
 			m_LevelObj[m_PrevLevel + m_Count].SetActive(true);
-			if(obj != null)
+			if(smoke != null)
 			{
-				m_ParticleList.Add(obj);
+				m_ParticleList.Add(smoke);
 				Vector3 pos = m_LevelObj[m_PrevLevel + m_Count].transform.position;
 				pos.z -= 1.0f;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.position = pos;
+				smoke.transform.localPosition = Vector3.zero;
+				smoke.transform.position = pos;
 			}
 
 			if(m_PrevLevel + m_Count >= m_NowLevel)
