@@ -277,10 +277,10 @@ public class CinderellaBook : DecopartsManager {
 
             // Assumes the pumpkin has a child named "Light" with an exSprite and an Animation
             // component.
-            Transform obj = housePumpkinSprite.transform.FindChild("Light");
-            obj.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0f);
-            obj.GetComponent<Animation>().Stop("CINDERELLABOOK_PumpkinParticle");
-            obj.GetComponent<Animation>().Play("CINDERELLABOOK_PumpkinParticleDefault");
+            Transform pumpkinLight = housePumpkinSprite.transform.FindChild("Light");
+            pumpkinLight.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0f);
+            pumpkinLight.GetComponent<Animation>().Stop("CINDERELLABOOK_PumpkinParticle");
+            pumpkinLight.GetComponent<Animation>().Play("CINDERELLABOOK_PumpkinParticleDefault");
         }
 
         SetGlassShoesObj(false);
@@ -523,12 +523,12 @@ public class CinderellaBook : DecopartsManager {
         // sized by that count.
         for( int i=0; i<seasonObjs.Length; i++ ) {
             m_SeasonSpriteList[i] = new List<exSprite>();
-            List<exSprite> list = new List<exSprite>();
-            GetSprite(list, seasonObjs[i].transform);
+            List<exSprite> sprites = new List<exSprite>();
+            GetSprite(sprites, seasonObjs[i].transform);
 
-            if( list != null ) {
-                for( int j=0; j<list.Count; j++ ) {
-                    m_SeasonSpriteList[i].Add(list[j]);
+            if( sprites != null ) {
+                for( int j=0; j<sprites.Count; j++ ) {
+                    m_SeasonSpriteList[i].Add(sprites[j]);
                 }
             }
 
@@ -560,14 +560,14 @@ public class CinderellaBook : DecopartsManager {
     }
 
     private void GetSprite(List<exSprite> list, Transform trans) {
-        Transform obj = null;
+        Transform child = null;
         exSprite sprite = null;
 
         for( int i=0; i<trans.childCount; i++ ) {
-            obj = trans.GetChild(i);
+            child = trans.GetChild(i);
 
-            if( obj != null ) {
-                sprite = obj.GetComponent<exSprite>();
+            if( child != null ) {
+                sprite = child.GetComponent<exSprite>();
             }
 
             if( sprite != null ) {
@@ -576,7 +576,7 @@ public class CinderellaBook : DecopartsManager {
 
             // Recursion collects sprites at every depth below the page, so page fades reach nested
             // art too.
-            GetSprite(list, obj);
+            GetSprite(list, child);
         }
     }
 
@@ -746,19 +746,19 @@ public class CinderellaBook : DecopartsManager {
     protected override Param IsUsable( Character chara ) {
         if (IsState(STATE.WAIT1) == false) return null;
 
-        int[] list = new int[entryPoints.Length];
+        int[] entryOrder = new int[entryPoints.Length];
         int num;
-        for (num = 0; num < list.Length; num++) {
-            list[num] = num;
+        for (num = 0; num < entryOrder.Length; num++) {
+            entryOrder[num] = num;
         }
 
         int ran;
         int tmp;
-        for (num = 2; num < list.Length; num++) {
-            ran = UnityEngine.Random.Range(2, list.Length);
-            tmp = list[num];
-            list[num] = list[ran];
-            list[ran] = tmp;
+        for (num = 2; num < entryOrder.Length; num++) {
+            ran = UnityEngine.Random.Range(2, entryOrder.Length);
+            tmp = entryOrder[num];
+            entryOrder[num] = entryOrder[ran];
+            entryOrder[ran] = tmp;
         }
 
         // Entry indexes 0 and 1 stay first in the order and only indexes 2 and up are shuffled, so
@@ -767,7 +767,7 @@ public class CinderellaBook : DecopartsManager {
         Vector3 pos = chara.transform.localPosition - transform.localPosition;
         Vector2 pos2;
         for (int i = 0; i < entryPoints.Length; i++) {
-            int index = list[i];
+            int index = entryOrder[i];
             Vector3 entryPoint = RevisionTurn(entryPoints[index]);
 
             // m_Used holds one bit per entry index, for example index 3 gives 1 << 3 = 8. IsUsed,
@@ -1402,10 +1402,10 @@ public class CinderellaBook : DecopartsManager {
 
     public void PlayPumpkinAnim() {
         if( housePumpkinSprite != null ) {
-            Transform obj = housePumpkinSprite.transform.FindChild("Light");
-            obj.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0f);
-            obj.GetComponent<Animation>().Stop("CINDERELLABOOK_PumpkinParticleDefault");
-            obj.GetComponent<Animation>().Play("CINDERELLABOOK_PumpkinParticle");
+            Transform pumpkinLight = housePumpkinSprite.transform.FindChild("Light");
+            pumpkinLight.GetComponent<exSprite>().color = new Color(1f, 1f, 1f, 0f);
+            pumpkinLight.GetComponent<Animation>().Stop("CINDERELLABOOK_PumpkinParticleDefault");
+            pumpkinLight.GetComponent<Animation>().Play("CINDERELLABOOK_PumpkinParticle");
 
             // The handle is kept so Clear can stop the animation halfway through.
             m_PumpkinCoroutine = StartCoroutine(_PlayPumpkinAnim());
