@@ -177,9 +177,9 @@ public class DecoHouse5 : DecopartsManager {
     for ( int idx = 0; idx < entryPoints.Length; idx++ ) {
       int i = idx;
       Vector3 entryPoint = RevisionTurn(entryPoints[i]);
-      int flag = 1 << i;
+      int useFlag = 1 << i;
       // A claimed entry point is skipped, so one point never serves two characters at once.
-      if ( (flag & m_Used) != 0 ) continue;
+      if ( (useFlag & m_Used) != 0 ) continue;
 
       Vector3  vecDiff = entryPoint - charPos;
       Vector2  vecDiffXY = new Vector2(vecDiff.x, (entryPoint - charPos).y);
@@ -192,13 +192,13 @@ public class DecoHouse5 : DecopartsManager {
 
       // The bit is set before the param is built, so a later query in the same frame picks the
       // next point.
-      m_Used |= flag;
+      m_Used |= useFlag;
       RoutineParam routineParam = new RoutineParam();
       // routeParam is read with the entry point index, so it needs at least as many elements as
       // entryPoints.
       routineParam.actionType = routeParam[i].type;
       routineParam.index = i;
-      routineParam.useFlag = flag;
+      routineParam.useFlag = useFlag;
       routineParam.entryPoint = TransformPoint(entryPoints[i]);
       routineParam.param = routeParam[i];
 
