@@ -167,11 +167,11 @@ public class DeviceDomino : DecopartsManager
 		{
 			int index = i;
 			Vector3 pos = RevisionTurn(entryPoints[index]);
-			int flag = 1 << index;
+			int useFlag = 1 << index;
 
 			// Entry points already taken are skipped, so one character cannot block others from
 			// free points.
-			if ((flag & m_Used) != 0)
+			if ((useFlag & m_Used) != 0)
 				continue;
 
 			float dist = new Vector2((pos - charaPos).x, (pos - charaPos).y).sqrMagnitude;
@@ -181,12 +181,12 @@ public class DeviceDomino : DecopartsManager
 			if (dist > 4f)
 				continue;
 
-			m_Used |= flag;
+			m_Used |= useFlag;
 
 			RoutineParam param = new RoutineParam();
 			param.actionType = routeParam[index].type;
 			param.index = index;
-			param.useFlag = flag;
+			param.useFlag = useFlag;
 			// The stored entry point is in the device's transformed space, while the distance test
 			// above uses the turn-adjusted local offset.
 			param.entryPoint = TransformPoint(entryPoints[index]);
