@@ -195,9 +195,9 @@ public class DeviceSeesaw : DecopartsManager
 		{
 			int index = i;
 			Vector3 pos = RevisionTurn(entryPoints[index]);
-			int flag = 1 << index;
+			int useFlag = 1 << index;
 
-			if ((flag & m_Used) != 0)
+			if ((useFlag & m_Used) != 0)
 				continue;
 
 			// Squared planar distance: 4 means a 2-unit radius. A free point beyond it is skipped
@@ -207,12 +207,12 @@ public class DeviceSeesaw : DecopartsManager
 			if (dist > 4f)
 				continue;
 
-			m_Used |= flag;
+			m_Used |= useFlag;
 
 			RoutineParam param = new RoutineParam();
 			param.actionType = routeParam[index].type;
 			param.index = index;
-			param.useFlag = flag;
+			param.useFlag = useFlag;
 			param.entryPoint = TransformPoint(entryPoints[index]);
 			param.param = routeParam[index];
 
