@@ -272,9 +272,9 @@ public class DeviceSpring : DecopartsManager
 		{
 			int index = i;
 			Vector3 pos = RevisionTurn(entryPoints[index]);
-			int flag = 1 << index;
+			int useFlag = 1 << index;
 
-			if ((flag & m_Used) != 0)
+			if ((useFlag & m_Used) != 0)
 				continue;
 
 			float dist = new Vector2((pos - charaPos).x, (pos - charaPos).y).sqrMagnitude;
@@ -282,12 +282,12 @@ public class DeviceSpring : DecopartsManager
 			if (dist > 4f)
 				continue;
 
-			m_Used |= flag;
+			m_Used |= useFlag;
 
 			RoutineParam param = new RoutineParam();
 			param.actionType = routeParam[index].type;
 			param.index = index;
-			param.useFlag = flag;
+			param.useFlag = useFlag;
 			param.entryPoint = TransformPoint(entryPoints[index]);
 			param.param = routeParam[index];
 
