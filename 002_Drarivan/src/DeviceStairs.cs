@@ -133,28 +133,28 @@ public class DeviceStairs : DecopartsManager
 		if( m_LockFlag == true ){ return null; }
 
 		//--- 処理の開始処理 ---
-		int[] list = new int[entryPoints.Length];
+		int[] entryOrder = new int[entryPoints.Length];
 		for( int i = 0; i < entryPoints.Length; ++i ){
-			list[i] = i;
+			entryOrder[i] = i;
 		}
 
 		// Swaps each slot with a random one so a character does not always get the lowest free
 		// index.
 		for( int i = 0; i < entryPoints.Length; ++i ){
 			int r   = Random.Range( 0, entryPoints.Length );
-			int tmp = list[i];
-			list[i] = list[r];
-			list[r] = tmp;
+			int tmp = entryOrder[i];
+			entryOrder[i] = entryOrder[r];
+			entryOrder[r] = tmp;
 		}
 
 		Vector3 marginPos = chara.transform.localPosition - this.transform.localPosition;
 
 		//--- 処理判定 ---
 		for( int i = 0; i < entryPoints.Length; ++i ){
-			int no          = list[i];
+			int no          = entryOrder[i];
 			Vector3 pos     = RevisionTurn( entryPoints[no] );
-			int flag        = ( 1 << no );
-			if( ( flag & m_Used ) != 0 ){ continue; }
+			int useFlag     = ( 1 << no );
+			if( ( useFlag & m_Used ) != 0 ){ continue; }
 
 			float	diff;
 			Vector2 v;
@@ -165,12 +165,12 @@ public class DeviceStairs : DecopartsManager
 			// away (squared distance 4) is skipped and the remaining points are tried.
 			if( diff > 4.0f ){ continue; }
 
-			m_Used |= flag;
+			m_Used |= useFlag;
 
 			RoutineParam param	= new RoutineParam();
 			param.actionType	= routeParam[no].type;
 			param.index			= no;
-			param.useFlag		= flag;
+			param.useFlag		= useFlag;
 			param.entryPoint	= TransformPoint( entryPoints[no] );
 			param.param			= routeParam[no];
 
