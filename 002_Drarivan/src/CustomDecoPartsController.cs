@@ -161,14 +161,14 @@ public class CustomDecoPartsController : MonoBehaviour
 
         for (int i = 0; i < sameCoord.i.Count; i++)
         {
-            int num = sameCoord.i[i];
+            int itemId = sameCoord.i[i];
 
-            if (num <= -1 || 3900 <= num)
+            if (itemId <= -1 || 3900 <= itemId)
             {
                 return null;
             }
 
-            subObjects.Add((ItemList)num);
+            subObjects.Add((ItemList)itemId);
         }
 
         return subObjects;
