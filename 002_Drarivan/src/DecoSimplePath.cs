@@ -34,13 +34,13 @@ public class DecoSimplePath : MonoBehaviour {
 		{
 			// Numbering must be contiguous from 1; the first missing number ends the list, so gaps
 			// hide later children.
-			Transform obj = transform.FindChild(string.Empty + ii );
+			Transform point = transform.FindChild(string.Empty + ii );
 			
-			if( obj == null )
+			if( point == null )
 				break;
 			
-			if( obj != null )
-				m_Object.Add(obj);
+			if( point != null )
+				m_Object.Add(point);
 		}
 
         for (int ii = 0; ii < m_Object.Count; ii++)
