@@ -441,8 +441,8 @@ public abstract class DialogBase : MonoBehaviour
 									// scrolled left. With m_PageSize 500 and x = -800, the
 									// remainder is 300, which is over 250, so the page index
 									// becomes 1 + 1 = 2 before clamping.
-									float temp = Mathf.Abs(x) % Mathf.Abs(m_Flick.m_PageSize);
-									if (temp > Mathf.Abs(m_Flick.m_PageSize) / 2f) {
+									float remainder = Mathf.Abs(x) % Mathf.Abs(m_Flick.m_PageSize);
+									if (remainder > Mathf.Abs(m_Flick.m_PageSize) / 2f) {
 										m_Flick.m_PageIndex = Mathf.FloorToInt(Mathf.Abs(x) / Mathf.Abs(m_Flick.m_PageSize));
 										m_Flick.m_PageIndex += 1;
 									} else {
@@ -816,14 +816,14 @@ public abstract class DialogBase : MonoBehaviour
 
 	protected void Clipping (exClipping clipObj, Transform clipping)
 	{
-		foreach (Transform obj in clipping) {
-			exPlane plane = obj.GetComponent<exPlane>();
+		foreach (Transform child in clipping) {
+			exPlane plane = child.GetComponent<exPlane>();
 			// Planes whose names start with "Tutorial" are left unclipped. Every child is searched
 			// at every depth.
 			if (plane != null && plane.name.IndexOf("Tutorial") != 0) {
 				clipObj.AddPlane(plane);
 			}
-			Clipping(clipObj, obj);
+			Clipping(clipObj, child);
 		}
 	}
 
