@@ -131,15 +131,15 @@ public class DeptFerrisGondola : MonoBehaviour
 
     void Update()
     {
-        bool b = deptFerris.EnabledGetOff(this);
+        bool inGetOffWindow = deptFerris.EnabledGetOff(this);
         // A lap counts only on the rising edge into the get-off window, not for each frame spent
         // inside it.
-        if (b && !beforeGetOff)
+        if (inGetOffWindow && !beforeGetOff)
         {
             laps++;
         }
-        beforeGetOff = b;
-        enableGetOff = b && (laps >= getOffLaps);
+        beforeGetOff = inGetOffWindow;
+        enableGetOff = inGetOffWindow && (laps >= getOffLaps);
         
         bool gladcharaPresence = false;
         foreach (CharacterState_Decoparts_DeptFerris chara in charas)
