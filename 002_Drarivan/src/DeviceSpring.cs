@@ -445,7 +445,7 @@ public class DeviceSpring : DecopartsManager
 		float jumpTime = weightJumpTime;
 		float jumpTime2 = weightJumpTime2;
 
-		float val = 0f;
+		float weightScale = 0f;
 
 		Vector3 pos = Vector3.zero;
 		Vector3 offset = Vector3.zero;
@@ -468,9 +468,9 @@ public class DeviceSpring : DecopartsManager
 				time = Mathf.Min(time + Time.deltaTime, jumpTime);
 
 				// Elastic ease from 0 to -0.3, offset by 1, so the scale settles at 0.7.
-				val = Tween.easeOutElastic(0f, m_Compress, time / jumpTime) + 1f;
+				weightScale = Tween.easeOutElastic(0f, m_Compress, time / jumpTime) + 1f;
 
-				SetWeightScale(val);
+				SetWeightScale(weightScale);
 
 				offset = pos;
 				offset.y += GetSpringHeight();
@@ -507,9 +507,9 @@ public class DeviceSpring : DecopartsManager
 				time = Mathf.Min(time + Time.deltaTime, jumpTime2);
 
 				// Release eases from 0.7 back to full scale 1.
-				val = Tween.easeOutElastic(m_Compress, 0f, time / jumpTime2) + 1f;
+				weightScale = Tween.easeOutElastic(m_Compress, 0f, time / jumpTime2) + 1f;
 
-				SetWeightScale(val);
+				SetWeightScale(weightScale);
 
 				if (time < jumpTime2 * jumpCancel)
 					yield return null;
