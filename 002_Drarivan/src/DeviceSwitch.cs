@@ -579,8 +579,8 @@ public class DeviceSwitch : DecopartsManager
         while (time < max)
         {
             time = Mathf.Min(time + Time.deltaTime, max);
-            float val = Tween.easeInOutSine(0, 1, time / max);
-            Vector3 pos = GetBallPathPos(val);
+            float progress = Tween.easeInOutSine(0, 1, time / max);
+            Vector3 pos = GetBallPathPos(progress);
             ballObject.transform.localPosition = pos;
 
             // The ball turns 300 degrees per second, reversed when the device is flipped.
@@ -599,7 +599,7 @@ public class DeviceSwitch : DecopartsManager
             // Checked every frame once the eased progress reaches 0.94; m_RodCoroutine and
             // m_ElevatorFailed stop the roll from repeating, so the outcome is decided at most
             // once per run.
-            if (val >= 0.94f && param != null && m_RodCoroutine == null && m_ElevatorFailed == -1)
+            if (progress >= 0.94f && param != null && m_RodCoroutine == null && m_ElevatorFailed == -1)
             {
                 SoundManager.GetInstance().Play(SoundManager.SE.TREAD);
 
