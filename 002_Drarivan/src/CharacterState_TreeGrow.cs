@@ -23,17 +23,17 @@ public class CharacterState_TreeGrow : CharacterStateBase
     /// </summary>
     List<TreeManager> _GetGrowingTrees()
     {
-        var list = new List<TreeManager>();
+        var trees = new List<TreeManager>();
         foreach (Transform t in GameController.sInstance.m_ValuableTreeBox.transform)
         {
             var tree = t.GetComponent<TreeManager>();
             if (tree != null && (ItemList)tree.m_GrowItem == targetItem &&
                 (tree.m_State == TreeManager.TreeState.Step2 || tree.m_State == TreeManager.TreeState.Step3))
             {
-                list.Add(tree);
+                trees.Add(tree);
             }
         }
-        return list;
+        return trees;
     }
 
     public override IEnumerator Routine(object param, bool resumed)
