@@ -639,11 +639,11 @@ public class CircusStage : DecopartsManager
 	}
 
 	private List<Vector3> AdjustPosList(List<Vector3> posList, int index) {
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> adjusted = new List<Vector3>();
 		foreach (Vector3 pos in posList) {
-			list.Add(AdjustPos(pos, index));
+			adjusted.Add(AdjustPos(pos, index));
 		}
-		return list;
+		return adjusted;
 	}
 		
 	public Vector3 baseOffset = new Vector3(0, 0, 0.012f);
