@@ -426,11 +426,11 @@ public class CircusHouseLoud : DecopartsManager {
 		return pos;
 	}
 	List<Vector3> AdjustPosList(List<Vector3> posList, int index) {
-		var list = new List<Vector3>();
+		var adjusted = new List<Vector3>();
 		foreach (var pos in posList) {
-			list.Add(AdjustPos(pos, index));
+			adjusted.Add(AdjustPos(pos, index));
 		}
-		return list;
+		return adjusted;
 	}
 	Vector3[] AdjustPosArray(Vector3[] array, int index) {
 		var newArray = new Vector3[array.Length];
