@@ -79,12 +79,12 @@ public class DeckHouse : DecopartsManager
 
     public override Vector3[] GetEntryPoints()
     {
-        List<Vector3> list = new List<Vector3>();
+        List<Vector3> points = new List<Vector3>();
         foreach (ActionRoute action in actionRoute)
         {
-            list.Add(action.entryPoint);
+            points.Add(action.entryPoint);
         }
-        return RevisionTurn(list.ToArray());
+        return RevisionTurn(points.ToArray());
     }
 
     /// <summary>
