@@ -151,10 +151,10 @@ public class CinderellaBook_Page : MonoBehaviour {
     {
         if (princeObj != null)
         {
-            Animation a = princeObj.GetComponent<Animation>();
-            if (a != null)
+            Animation anim = princeObj.GetComponent<Animation>();
+            if (anim != null)
             {
-                a.Play(anime);
+                anim.Play(anime);
             }
         }
     }
@@ -345,31 +345,31 @@ public class CinderellaBook_Page : MonoBehaviour {
 
         if (guest[index] != null)
         {
-            Animation a = guest[index].GetComponent<Animation>();
-            if (a != null)
+            Animation anim = guest[index].GetComponent<Animation>();
+            if (anim != null)
             {
                 // 中断してでも必ず張り直し
-                if (a.isPlaying)
+                if (anim.isPlaying)
                 {
                     // Stopping first lets the same clip restart from the start even when it is
                     // already playing.
-                    a.Stop();
+                    anim.Stop();
                 }
 
                 // A play value other than 0, 1 or 2 only stops the guest.
                 if (play == 0)
                 {
-                    a.Play("CINDERELLABOOK_Party_Wait");
+                    anim.Play("CINDERELLABOOK_Party_Wait");
                 }
                 if (play == 1)
                 {
                     // Poyo clips are numbered from 1, so guest index 0 plays
                     // "CINDERELLABOOK_Party_Poyo1".
-                    a.Play("CINDERELLABOOK_Party_Poyo" + (index + 1));
+                    anim.Play("CINDERELLABOOK_Party_Poyo" + (index + 1));
                 }
                 if (play == 2)
                 {
-                    a.Play("CINDERELLABOOK_Party_Jump");
+                    anim.Play("CINDERELLABOOK_Party_Jump");
                 }
             }
         }
