@@ -239,10 +239,10 @@ public class DecoHouse5 : DecopartsManager {
    * @brief アニメーション再生
    */
   public void PlayHouseAnimation() {
-    Animation a = GetComponent<Animation>();
-    if (a != null) {
-      if (!a.isPlaying) {
-        a.Play("DecopartsTap2");
+    Animation anim = GetComponent<Animation>();
+    if (anim != null) {
+      if (!anim.isPlaying) {
+        anim.Play("DecopartsTap2");
       }
     }
   }
