@@ -572,9 +572,9 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		{
 			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
-			Vector3 a = param.param.path[0];
-			a.z = 0f;
-			SetPosition(TransformPoint(a));
+			Vector3 pathStart = param.param.path[0];
+			pathStart.z = 0f;
+			SetPosition(TransformPoint(pathStart));
 			GotoRunningLinerNoNormalize(TransformPoint(param.param.path[1]));
 			yield return null;
 		}
@@ -823,9 +823,9 @@ public class CharacterState_Decoparts_Wedding2Pool : CharacterState_DecopartsBas
 		{
 			GotoRunningLiner(TransformPoint(param.param.path[0]), normalizePosition: true);
 			yield return null;
-			Vector3 a = param.param.path[0];
-			a.z = 0f;
-			SetPosition(TransformPoint(a));
+			Vector3 pathStart = param.param.path[0];
+			pathStart.z = 0f;
+			SetPosition(TransformPoint(pathStart));
 			GotoRunningLinerNoNormalize(TransformPoint(param.param.path[1]));
 			yield return null;
 		}
