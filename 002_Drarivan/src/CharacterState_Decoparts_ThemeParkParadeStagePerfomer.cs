@@ -366,10 +366,10 @@ public class CharacterState_Decoparts_ThemeParkParadeStagePerfomer : CharacterSt
     /// performers it leaves the facing unchanged.
     /// </summary>
     void _LookAtherPerformer() {
-        var list = stage.GetPerformers();
-        if (list.Count <= 1) return;
+        var performers = stage.GetPerformers();
+        if (performers.Count <= 1) return;
         for (int i = 0; i < 5; i++) {
-            var p = list[Random.Range(0, list.Count)];
+            var p = performers[Random.Range(0, performers.Count)];
             // Reference comparison, so an overloaded equality operator on Performer is not used.
             if ((object)p == (object)performer) continue;
             if (p != null && p.chara != null) {
