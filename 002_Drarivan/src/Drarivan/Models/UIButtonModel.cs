@@ -26,9 +26,7 @@ namespace Drarivan.Models {
 		public static List<UIButtonModel> GetAllUIButtonModels()
 		{
 			// Always returns an empty list.
-			List<UIButtonModel> list = new List<UIButtonModel>();
-
-			return list;
+			return new List<UIButtonModel>();
 		}
 
 		public abstract string GetPrefabName();
