@@ -1732,17 +1732,17 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
           }
           else
           {
-            string[] array = m_ItemTexts.Where(s => s.IndexOf(countString) >= 0).ToArray();
-            if (array.Length > 0)
+            string[] filteredTexts = m_ItemTexts.Where(s => s.IndexOf(countString) >= 0).ToArray();
+            if (filteredTexts.Length > 0)
             {
               // 選択中のアイテムで絞り込んだ一覧に存在しない場合は 0 にする
-              int index = System.Array.IndexOf(array, m_ItemTexts[m_ItemSelected]);
+              int index = System.Array.IndexOf(filteredTexts, m_ItemTexts[m_ItemSelected]);
               if (index < 0) index = 0;
               // 絞り込んだ一覧で選択させる
-              index = GUILayout.SelectionGrid(index, array, 1);
+              index = GUILayout.SelectionGrid(index, filteredTexts, 1);
               // 選択中アイテム更新
               if (index < 0) index = 0;
-              m_ItemSelected = m_ItemTexts.IndexOf(array[index]);
+              m_ItemSelected = m_ItemTexts.IndexOf(filteredTexts[index]);
             }
           }
           GUILayout.EndScrollView();
@@ -2110,8 +2110,8 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
         {
           // Each press allocates 1 GiB (1024³ bytes). The array is kept in memoryReference so it
           // is never collected.
-          byte[] b = new byte[ 1024 * 1024 * 1024 ];
-          memoryReference.Add( b );
+          byte[] block = new byte[ 1024 * 1024 * 1024 ];
+          memoryReference.Add( block );
         }
         if(GUILayout.Button( "UnityQuit" ))
         {
@@ -2507,38 +2507,38 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
 
   private void SetAccessoryList()
   {
-    var list = new List<string>();
+    var allList = new List<string>();
     var headList = new List<string>();
     var bodyList = new List<string>();
     foreach (var item in EL_Singleton<AccessoryManager>.GetInstance().m_SalesList.Head)
     {
-      list.Add(item);
+      allList.Add(item);
       headList.Add(item);
     }
     foreach (var item in EL_Singleton<AccessoryManager>.GetInstance().m_SalesList.Eye)
     {
-      list.Add(item);
+      allList.Add(item);
       headList.Add(item);
     }
     foreach (var item in EL_Singleton<AccessoryManager>.GetInstance().m_SalesList.Mouth)
     {
-      list.Add(item);
+      allList.Add(item);
       headList.Add(item);
     }
     foreach (var item in EL_Singleton<AccessoryManager>.GetInstance().m_SalesList.BodyUp)
     {
-      list.Add(item);
+      allList.Add(item);
       bodyList.Add(item);
     }
     foreach (var item in EL_Singleton<AccessoryManager>.GetInstance().m_SalesList.BodyDown)
     {
-      list.Add(item);
+      allList.Add(item);
       bodyList.Add(item);
     }
 
     // Only the combined list is sorted. The head and body arrays keep the sales-list order used by
     // "Random".
-    m_AllAccessoryTexts = list.ToArray();
+    m_AllAccessoryTexts = allList.ToArray();
     m_HeadAccessoryTexts = headList.ToArray();
     m_BodyAccessoryTexts = bodyList.ToArray();
 
@@ -2548,11 +2548,11 @@ private readonly int NEW_ACCESSORY_COUNT = 16; // 新着アクセサリに表示
     List<string> recentListHead = new List<string>(headList);
     List<string> recentListBody = new List<string>(bodyList);
 
-    string[] array = Enum.GetNames(typeof(ItemList));
+    string[] itemNames = Enum.GetNames(typeof(ItemList));
     // Each recent list starts as a copy of the sales list, then gets the matching enum names
     // (non-customer only) appended in enum order.
-    recentListHead.AddRange(array.Where(n => n.StartsWith("CLHEAD") && !n.StartsWith("CLHEADCUSTOMER_") && headList.Contains(n)));
-    recentListBody.AddRange(array.Where(n => n.StartsWith("CLBODY") && !n.StartsWith("CLBODYCUSTOMER_") && bodyList.Contains(n)));
+    recentListHead.AddRange(itemNames.Where(n => n.StartsWith("CLHEAD") && !n.StartsWith("CLHEADCUSTOMER_") && headList.Contains(n)));
+    recentListBody.AddRange(itemNames.Where(n => n.StartsWith("CLBODY") && !n.StartsWith("CLBODYCUSTOMER_") && bodyList.Contains(n)));
 
     //直近NEW_ACCESSORY_COUNT件に収める
     if(recentListHead.Count > NEW_ACCESSORY_COUNT) recentListHead.RemoveRange(0, (recentListHead.Count - NEW_ACCESSORY_COUNT));
