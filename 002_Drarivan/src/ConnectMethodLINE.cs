@@ -125,8 +125,8 @@ public class ConnectMethodLINE : DialogBase
 			Debug.Log("copy");
 			// Builds the same text as PostLine, so both template arguments must stay in step with
 			// it.
-			string text = string.Format(GameString.GetString("FRIEND_ISLAND_LINE_INVITE_TEXT", false, true), LINEMatching.GetInvitationUrl(this.m_UserId.ToString()), "http://s.invite.example/r/h/");
-			Native.CopyText(text);
+			string inviteText = string.Format(GameString.GetString("FRIEND_ISLAND_LINE_INVITE_TEXT", false, true), LINEMatching.GetInvitationUrl(this.m_UserId.ToString()), "http://s.invite.example/r/h/");
+			Native.CopyText(inviteText);
 			UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("FRIEND_INVITE_COPY_TEXT", false, true), null, null, false, false);
 			break;
 		}
