@@ -129,8 +129,8 @@ public static class DebugCommand {
 				break;
 			}
 
-			object obj = System.Convert.ChangeType(args[argi], param.ParameterType);
-			converted.Add(obj);
+			object argValue = System.Convert.ChangeType(args[argi], param.ParameterType);
+			converted.Add(argValue);
 			argi += 1;
 		}
 		return method.Invoke(null, converted.ToArray());
