@@ -242,8 +242,8 @@ public class CinderellaBook : DecopartsManager {
         // シーズンの中のパーティクル管理
         for( int i=0; i<m_SeasonParticleList.Length; i++ ) {
             if( m_SeasonParticleList[i] != null ) {
-                foreach( ParticleEmitter obj in m_SeasonParticleList[i] ) {
-                    obj.emit = false;
+                foreach( ParticleEmitter emitter in m_SeasonParticleList[i] ) {
+                    emitter.emit = false;
                 }
             }
         }
@@ -451,10 +451,10 @@ public class CinderellaBook : DecopartsManager {
     {
         if (m_SeasonParticleList[(int)season] != null)
         {
-            foreach (ParticleEmitter obj in m_SeasonParticleList[(int)season])
+            foreach (ParticleEmitter emitter in m_SeasonParticleList[(int)season])
             {
 
-                ParticleAnimator pa = obj.GetComponent<ParticleAnimator>();
+                ParticleAnimator pa = emitter.GetComponent<ParticleAnimator>();
                 if( pa != null ) {
                     // When the book is turned, the rotation Z axis and the X forces are mirrored,
                     // so the particles drift the same way on screen either way round.
@@ -485,7 +485,7 @@ public class CinderellaBook : DecopartsManager {
                     }
                     pa.force = force;
                 }
-                obj.emit = act;
+                emitter.emit = act;
             }
         }
     }
