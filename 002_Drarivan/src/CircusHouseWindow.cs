@@ -277,10 +277,10 @@ public class CircusHouseWindow : DecopartsManager
             Vector3 v = this.RevisionTurn( m_EntryPoint[ i ] );
 
             //	フラグを割り出し.
-            int flag = 1 << i;
+            int useFlag = 1 << i;
 
             //	既に使われている.
-            if ( (flag & used) != 0 )
+            if ( (useFlag & used) != 0 )
             {
                 // The first entry that is both free and within ENTRY_DISTANCE_LIMIT_SQR of the
                 // character is taken; later entries are not tried.
@@ -294,7 +294,7 @@ public class CircusHouseWindow : DecopartsManager
             }
 
             //	使用済みにする.
-            used = used | flag;
+            used = used | useFlag;
 
             //	再生用のパラメータ生成.
             RoutineParam param = new RoutineParam();
@@ -308,7 +308,7 @@ public class CircusHouseWindow : DecopartsManager
             param.sleepPoint  = this.RevisionTurn( m_SleepPoint[ i ] );
             param.actionType  = m_ActionType[ i ];
             param.index = i;
-            param.useFlag = flag;
+            param.useFlag = useFlag;
 
             param.thresholdPointReachTime = this.m_ThresholdPointReachTime[ i ];
             param.stayPointReachTime = this.m_StayPointReachTime[ i ];
