@@ -21,22 +21,22 @@ namespace DecopartsUtil
 	
 	//コピーを子供に持たせる.
 	public static GameObject CloneAsChildren(GameObject prefab, Transform parent, CloneMode mode = CloneMode.FollowParent)	{
-		GameObject obj	= Clone(prefab, parent, mode);
+		GameObject clone	= Clone(prefab, parent, mode);
 		
 		// The parent is set after creation, and Unity keeps the world position and rotation that
 		// Clone gave.
-		obj.transform.parent = parent ;
-		return obj;
+		clone.transform.parent = parent ;
+		return clone;
 	}
 
 	//コピーを兄弟にする.
 	public static GameObject CloneAsSibling(GameObject prefab, Transform sibling, CloneMode mode = CloneMode.FollowParent)	{
-		GameObject obj	= Clone(prefab, sibling, mode);
+		GameObject clone	= Clone(prefab, sibling, mode);
 		
 		// The copy shares the sibling's parent, so it is placed beside the sibling rather than
 		// under it.
-		obj.transform.parent = sibling.parent ;
-		return obj;
+		clone.transform.parent = sibling.parent ;
+		return clone;
 	}
 	}
 
