@@ -61,8 +61,8 @@ public class DeptSpring : DecopartsManager
     public override bool IsAllBusy()
     {
         // Mask of all seats, e.g. 3 action points give 0b111.
-        int flag = (1 << m_ActionPoint.Count) - 1;
-        return (sits & flag) == flag;
+        int allSeatsMask = (1 << m_ActionPoint.Count) - 1;
+        return (sits & allSeatsMask) == allSeatsMask;
     }
 
     public override bool IsBusyByEntryPoint(int entryPointIndex)
