@@ -146,11 +146,11 @@ namespace Drarivan.Models
 				{
 					// NONE weight equals sum/appearRate*(100-appearRate); sum 30 at rate 60 gives
 					// 20, so rewards get 30 of 50, i.e. 60 percent.
-					float num = (float)m_rewards.Sum((OrderRewardItemModel x) => x.weight) / (float)appearRate * (float)(100 - appearRate);
+					float noneWeight = (float)m_rewards.Sum((OrderRewardItemModel x) => x.weight) / (float)appearRate * (float)(100 - appearRate);
 					// At appearRate 100 the NONE weight is 0 and no entry is added.
-					if (num > 0f)
+					if (noneWeight > 0f)
 					{
-						list.Add(new OrderRewardItemModel(ItemList.NONE, 0, 0, num));
+						list.Add(new OrderRewardItemModel(ItemList.NONE, 0, 0, noneWeight));
 					}
 				}
 				// Cached, so the padding is applied only once per instance.
