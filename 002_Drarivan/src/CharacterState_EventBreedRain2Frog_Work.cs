@@ -17,10 +17,10 @@ public class CharacterState_EventBreedRain2Frog_Work : CharacterStateBase
 /// <summary>
 /// コンストラクタ.
 /// </summary>
-public CharacterState_EventBreedRain2Frog_Work(Character chara, CharacterAnimeManager anime, System.Object obj, bool resume)
+public CharacterState_EventBreedRain2Frog_Work(Character chara, CharacterAnimeManager anime, System.Object param, bool resume)
     : base(chara, anime, CharacterState.EventBreedRain2Frog_Work, CharacterStateType.Work) 
 {
-	m_deco					= ((GameObject)obj).GetComponent<Rain2FrogEventReward>();
+	m_deco					= ((GameObject)param).GetComponent<Rain2FrogEventReward>();
 	// Unlike the penguin state, param is used without null checks, so a GameObject without
 	// Rain2FrogEventReward throws here.
 	m_objManager			= m_deco.GetComponent<ObjectManager>();
