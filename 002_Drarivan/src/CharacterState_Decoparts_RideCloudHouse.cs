@@ -103,18 +103,18 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		if (m_Deco.IsTurned())
 		{
 			Character obj = character;
-			int num;
+			int leftRightBit;
 			if (!(m_EntryPos.x > m_ActionPos.x))
 			{
-				num = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num = 0;
+				leftRightBit = 0;
 			}
 			// Both direction bits come from the x order of entry and action points. A turned
 			// decoration gets the mirrored pair.
-			obj.Direction = (Character.DIRECTION)(num | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
+			obj.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
 		}
 		else
 		{
@@ -125,16 +125,16 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		if (m_Deco.IsTurned())
 		{
 			Character obj2 = character;
-			int num2;
+			int leftRightBit;
 			if (!(m_EntryPos.x > m_ActionPos.x))
 			{
-				num2 = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num2 = 0;
+				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(num2 | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
+			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
 		}
 		else
 		{
@@ -170,16 +170,16 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		else
 		{
 			Character obj = character;
-			int num;
+			int leftRightBit;
 			if (!(m_EntryPos.x < m_ActionPos.x))
 			{
-				num = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num = 0;
+				leftRightBit = 0;
 			}
-			obj.Direction = (Character.DIRECTION)(num | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
+			obj.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
 		}
 		animeManager.Play(CharaAnime.Jump1, null);
 		yield return null;
@@ -193,16 +193,16 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		else
 		{
 			Character obj2 = character;
-			int num2;
+			int leftRightBit;
 			if (!(m_EntryPos.x < m_ActionPos.x))
 			{
-				num2 = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num2 = 0;
+				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(num2 | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
+			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
 		}
 		animeManager.Play(CharaAnime.Jump2, null);
 		limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
