@@ -69,30 +69,30 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		if (rockingReindeer.IsTurned())
 		{
 			Character obj = character;
-			int num;
+			int leftRightBit;
 			if (!(fromPosition.x > jumpPosition.x))
 			{
-				num = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num = 0;
+				leftRightBit = 0;
 			}
-			obj.Direction = (Character.DIRECTION)(num | (((fromPosition.x > jumpPosition.x) ? 1 : 0) << 1));
+			obj.Direction = (Character.DIRECTION)(leftRightBit | (((fromPosition.x > jumpPosition.x) ? 1 : 0) << 1));
 		}
 		else
 		{
 			Character obj2 = character;
-			int num2;
+			int leftRightBit;
 			if (!(fromPosition.x > jumpPosition.x))
 			{
-				num2 = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num2 = 0;
+				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(num2 | (((!(fromPosition.x > jumpPosition.x)) ? 1 : 0) << 1));
+			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((!(fromPosition.x > jumpPosition.x)) ? 1 : 0) << 1));
 		}
 		animeManager.SetActiveShadow(false);
 		PlayJumpMotionAsync(jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
@@ -100,17 +100,17 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		// Only Sit rides. Other action types jump on and go straight to the jump off.
 		if (routineParam.actionType == RockingReindeer.ActionType.Sit)
 		{
-			int num3;
+			int leftRightBit;
 			if (!(fromPosition.x < toPosition.x))
 			{
-				num3 = 1;
+				leftRightBit = 1;
 			}
 			else
 			{
-				num3 = 0;
+				leftRightBit = 0;
 			}
 			// sitDirection can only be 0 or 1.
-			Character.DIRECTION sitDirection = (Character.DIRECTION)num3;
+			Character.DIRECTION sitDirection = (Character.DIRECTION)leftRightBit;
 			character.Direction = sitDirection;
 			animeManager.Play(CharaAnime.Ride, null);
 			yield return null;
