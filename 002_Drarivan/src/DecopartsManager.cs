@@ -334,7 +334,7 @@ public class DecopartsManager : MonoBehaviour
 		if (s_Coords.Count == 0) {
 			return null; // 見つからない
 		}
-		List<DecopartsManager> list = ListPool<DecopartsManager>.Get();
+		List<DecopartsManager> nearby = ListPool<DecopartsManager>.Get();
 		for(int i = 0, max = s_Coords.Count; i < max; i++) {
 			var p = s_Coords [i];
 			LinkedList<EntryGrid> linked_list;
@@ -345,31 +345,31 @@ public class DecopartsManager : MonoBehaviour
 				var grid = node.Value;
 				// One object can cover several nearby tiles, so it is added only once. IndexOf
 				// makes this quadratic in the number of objects found.
-				if (list.IndexOf(grid.manager) == -1) {
-					list.Add(grid.manager);
+				if (nearby.IndexOf(grid.manager) == -1) {
+					nearby.Add(grid.manager);
 				}
 			}
 		}
-		if (list.Count == 0) {
-			ListPool<DecopartsManager>.Release(list);
+		if (nearby.Count == 0) {
+			ListPool<DecopartsManager>.Release(nearby);
 			return null;
 		}
 
 		// Shuffling makes a cat pick among nearby usable objects at random instead of always
 		// taking the first one registered.
-		ArrayUtility_.Shuffle(list);
-		for (int i = 0, max = list.Count; i < max; i ++) {
-			var decoparts = list[i];
+		ArrayUtility_.Shuffle(nearby);
+		for (int i = 0, max = nearby.Count; i < max; i ++) {
+			var decoparts = nearby[i];
 			var param = IsUsableDecoparts(chara, decoparts);
 			if (param != null) {
 				// LastUseDecoparts is set only on success. The pooled list is released on every
 				// return path.
 				chara.LastUseDecoparts = decoparts;
-				ListPool<DecopartsManager>.Release (list);
+				ListPool<DecopartsManager>.Release (nearby);
 				return param;
 			}
 		}
-		ListPool<DecopartsManager>.Release (list);
+		ListPool<DecopartsManager>.Release (nearby);
 		return null;
 	}
 
