@@ -49,17 +49,17 @@ namespace Drarivan.Models
 			get
 			{
 				// A new list is built on every read; it is empty when no GameController exists.
-				List<ItemList> list = new List<ItemList>();
+				List<ItemList> items = new List<ItemList>();
 				if (GameController.sInstance != null)
 				{
 					for (int i = 0; i < m_itemIdList.Count; i++)
 					{
 						// Requires m_itemIdList to be non-null and each id to be present in
 						// objectsItemList.
-						list.Add(GameController.sInstance.objectsItemList[m_itemIdList[i]]);
+						items.Add(GameController.sInstance.objectsItemList[m_itemIdList[i]]);
 					}
 				}
-				return list;
+				return items;
 			}
 		}
 	}
