@@ -52,7 +52,7 @@ namespace Drarivan.Models
 			get
 			{
 				// A new list is built on every read.
-				List<ItemList> list = new List<ItemList>();
+				List<ItemList> items = new List<ItemList>();
 				// Without a GameController the result is empty rather than NONE-filled.
 				if (GameController.sInstance != null)
 				{
@@ -60,10 +60,10 @@ namespace Drarivan.Models
 					{
 						// Requires m_itemIdList to be non-null and each id to be present in
 						// objectsItemList.
-						list.Add(GameController.sInstance.objectsItemList[m_itemIdList[i]]);
+						items.Add(GameController.sInstance.objectsItemList[m_itemIdList[i]]);
 					}
 				}
-				return list;
+				return items;
 			}
 		}
 	}
