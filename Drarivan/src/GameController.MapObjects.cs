@@ -14,10 +14,10 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private void SetFirstMapObjects()
 	{
-		Vector2Int zero = Vector2Int.zero;
+		Vector2Int coord = Vector2Int.zero;
 		// Item id handed to SetOnMap. Each branch sets it before use, so no value carries over
 		// between prefab kinds.
-		int num = 0;
+		int itemId = 0;
 		// The return values are discarded. Only names that appear in GetItemPrefabList are handled
 		// by the loop below.
 		GetItemPrefab("FIELD");
@@ -33,80 +33,80 @@ public partial class GameController : MonoBehaviour
 		List<KeyValuePair<string, GameObject>> itemPrefabList = GetItemPrefabList();
 		foreach (KeyValuePair<string, GameObject> item in itemPrefabList)
 		{
-			GameObject value = item.Value;
+			GameObject prefab = item.Value;
 			// Re-fetch the prefab by its own name. A null result skips this entry entirely, so
 			// none of the branches below runs for it.
-			value = GetItemPrefab(value.transform.name);
-			if (!(value == null))
+			prefab = GetItemPrefab(prefab.transform.name);
+			if (!(prefab == null))
 			{
-				if (value.transform.name == "FIELD")
+				if (prefab.transform.name == "FIELD")
 				{
-					num = 13;
+					itemId = 13;
 					// Four clones form a 2x2 block at x 12–13, y 2–3. Field ids 0–3 follow the
 					// case order, e.g. id 2 sits at (12, 3).
 					for (int i = 0; i < 4; i++)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(value) as GameObject;
+						GameObject fieldObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
 						switch (i)
 						{
 						case 0:
-							zero = new Vector2Int(12, 2);
+							coord = new Vector2Int(12, 2);
 							break;
 						case 1:
-							zero = new Vector2Int(13, 2);
+							coord = new Vector2Int(13, 2);
 							break;
 						case 2:
-							zero = new Vector2Int(12, 3);
+							coord = new Vector2Int(12, 3);
 							break;
 						case 3:
-							zero = new Vector2Int(13, 3);
+							coord = new Vector2Int(13, 3);
 							break;
 						}
-						gameObject.transform.parent = FieldBox.transform;
+						fieldObj.transform.parent = FieldBox.transform;
 						// Strip "(Clone)" so the instance name matches its prefab name. Name
 						// comparisons such as "FIELD" depend on this.
-						gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-						ObjectManager component = gameObject.GetComponent<ObjectManager>();
-						if (component != null)
+						fieldObj.transform.name = fieldObj.transform.name.Replace("(Clone)", string.Empty);
+						ObjectManager objManager = fieldObj.GetComponent<ObjectManager>();
+						if (objManager != null)
 						{
-							component.SpriteLoad(MapController.AREA.NONE, null);
-							component.SetOnMap(zero, num);
-							AddFieldList(component);
+							objManager.SpriteLoad(MapController.AREA.NONE, null);
+							objManager.SetOnMap(coord, itemId);
+							AddFieldList(objManager);
 						}
-						FieldManager component2 = gameObject.GetComponent<FieldManager>();
-						if (component2 != null)
+						FieldManager fieldManager = fieldObj.GetComponent<FieldManager>();
+						if (fieldManager != null)
 						{
-							component2.m_FieldId = i;
-							component2.StartSet();
+							fieldManager.m_FieldId = i;
+							fieldManager.StartSet();
 						}
 					}
 				}
-				if (value.transform.name == "CHICKENCOOP")
+				if (prefab.transform.name == "CHICKENCOOP")
 				{
-					num = 14;
-					zero = new Vector2Int(12, 8);
-					GameObject gameObject2 = UnityEngine.Object.Instantiate(value) as GameObject;
-					gameObject2.transform.parent = m_ChickenCoopBox.transform;
-					gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-					ObjectManager component3 = gameObject2.GetComponent<ObjectManager>();
-					if (component3 != null)
+					itemId = 14;
+					coord = new Vector2Int(12, 8);
+					GameObject coopObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+					coopObj.transform.parent = m_ChickenCoopBox.transform;
+					coopObj.transform.name = coopObj.transform.name.Replace("(Clone)", string.Empty);
+					ObjectManager objManager = coopObj.GetComponent<ObjectManager>();
+					if (objManager != null)
 					{
-						component3.SpriteLoad(MapController.AREA.NONE, null);
-						component3.SetOnMap(zero, num);
-						AddFieldList(component3);
+						objManager.SpriteLoad(MapController.AREA.NONE, null);
+						objManager.SetOnMap(coord, itemId);
+						AddFieldList(objManager);
 					}
-					DomesticAnimalManager component4 = gameObject2.GetComponent<DomesticAnimalManager>();
+					DomesticAnimalManager animalManager = coopObj.GetComponent<DomesticAnimalManager>();
 					// Unity's bool conversion treats a destroyed component as false, as well as a
 					// null one.
-					if ((bool)component4)
+					if ((bool)animalManager)
 					{
-						component4.FirstStartSet();
+						animalManager.FirstStartSet();
 					}
 				}
-				if (value.transform.name == "ROCK")
+				if (prefab.transform.name == "ROCK")
 				{
-					num = 38;
-					Vector2Int[] array = new Vector2Int[]
+					itemId = 38;
+					Vector2Int[] rockCoords = new Vector2Int[]
 					{
 						new Vector2Int(26, 0),
 						new Vector2Int(28, 0),
@@ -237,34 +237,34 @@ public partial class GameController : MonoBehaviour
 					// That coordinate is also the last entry of the array, so its rock is created
 					// in the same loop as the others.
 					MapController.sInstance.GetMapGrid(Tutorial_Ax.RockCoord).m_IsExtended = true;
-					for (int j = 0; j < array.Length; j++)
+					for (int j = 0; j < rockCoords.Length; j++)
 					{
-						GameObject gameObject3 = UnityEngine.Object.Instantiate(value) as GameObject;
-						gameObject3.transform.parent = m_RockBox.transform;
-						gameObject3.transform.name = gameObject3.transform.name.Replace("(Clone)", string.Empty);
+						GameObject rockObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+						rockObj.transform.parent = m_RockBox.transform;
+						rockObj.transform.name = rockObj.transform.name.Replace("(Clone)", string.Empty);
 						// The collider is enabled only if the cell's object type is -1. This is
 						// read before SetOnMap runs for this rock, so it reflects the cell as it
 						// was before placement. Reordering these lines would change which rocks
 						// can be tapped.
-						gameObject3.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(array[j]).m_ObjectType == -1);
-						ObjectManager component5 = gameObject3.GetComponent<ObjectManager>();
-						if (component5 != null)
+						rockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(rockCoords[j]).m_ObjectType == -1);
+						ObjectManager objManager = rockObj.GetComponent<ObjectManager>();
+						if (objManager != null)
 						{
-							component5.SpriteLoad(MapController.AREA.NONE, null);
-							component5.SetOnMap(array[j], num);
-							AddFieldList(component5);
+							objManager.SpriteLoad(MapController.AREA.NONE, null);
+							objManager.SetOnMap(rockCoords[j], itemId);
+							AddFieldList(objManager);
 						}
 					}
 				}
-				if (value.transform.name == "TREE1" || value.transform.name == "TREE2" || value.transform.name == "TREE3")
+				if (prefab.transform.name == "TREE1" || prefab.transform.name == "TREE2" || prefab.transform.name == "TREE3")
 				{
 					// The id comes from the prefab name. Enum.Parse throws if "TREE1", "TREE2" or
 					// "TREE3" is not an ItemList member.
-					num = Convert.ToInt32(Enum.Parse(typeof(ItemList), value.transform.name));
-					List<Vector2Int> list = new List<Vector2Int>();
-					if (value.transform.name == "TREE1")
+					itemId = Convert.ToInt32(Enum.Parse(typeof(ItemList), prefab.transform.name));
+					List<Vector2Int> treeCoords = new List<Vector2Int>();
+					if (prefab.transform.name == "TREE1")
 					{
-						list.AddRange(new Vector2Int[]
+						treeCoords.AddRange(new Vector2Int[]
 						{
 							new Vector2Int(2, 0),
 							new Vector2Int(7, 1),
@@ -322,9 +322,9 @@ public partial class GameController : MonoBehaviour
 							new Vector2Int(26, 55)
 						});
 					}
-					else if (value.transform.name == "TREE2")
+					else if (prefab.transform.name == "TREE2")
 					{
-						list.AddRange(new Vector2Int[]
+						treeCoords.AddRange(new Vector2Int[]
 						{
 							new Vector2Int(5, 0),
 							new Vector2Int(25, 2),
@@ -378,9 +378,9 @@ public partial class GameController : MonoBehaviour
 							new Vector2Int(2, 55)
 						});
 					}
-					else if (value.transform.name == "TREE3")
+					else if (prefab.transform.name == "TREE3")
 					{
-						list.AddRange(new Vector2Int[]
+						treeCoords.AddRange(new Vector2Int[]
 						{
 							new Vector2Int(27, 0),
 							new Vector2Int(23, 1),
@@ -432,97 +432,97 @@ public partial class GameController : MonoBehaviour
 							new Vector2Int(7, 55)
 						});
 					}
-					for (int k = 0; k < list.Count; k++)
+					for (int k = 0; k < treeCoords.Count; k++)
 					{
-						GameObject gameObject4 = UnityEngine.Object.Instantiate(value) as GameObject;
-						gameObject4.transform.parent = m_TreeBox.transform;
-						gameObject4.transform.name = gameObject4.transform.name.Replace("(Clone)", string.Empty);
+						GameObject treeObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+						treeObj.transform.parent = m_TreeBox.transform;
+						treeObj.transform.name = treeObj.transform.name.Replace("(Clone)", string.Empty);
 						// Same rule as rocks: the collider is enabled only when the cell was empty
 						// (-1) before this tree is placed.
-						gameObject4.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(list[k]).m_ObjectType == -1);
-						ObjectManager component6 = gameObject4.GetComponent<ObjectManager>();
-						if (component6 != null)
+						treeObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(treeCoords[k]).m_ObjectType == -1);
+						ObjectManager objManager = treeObj.GetComponent<ObjectManager>();
+						if (objManager != null)
 						{
-							component6.SpriteLoad(MapController.AREA.NONE, null);
-							component6.SetOnMap(list[k], num);
-							AddFieldList(component6);
+							objManager.SpriteLoad(MapController.AREA.NONE, null);
+							objManager.SetOnMap(treeCoords[k], itemId);
+							AddFieldList(objManager);
 						}
 					}
 				}
-				if (value.transform.name == "GODDESSSTATUES")
+				if (prefab.transform.name == "GODDESSSTATUES")
 				{
-					num = 377;
-					zero = GODDESSSTATUES_MAP_COORD;
-					GameObject gameObject5 = UnityEngine.Object.Instantiate(value) as GameObject;
-					gameObject5.transform.parent = m_Game.transform;
-					gameObject5.transform.name = gameObject5.name.Replace("(Clone)", string.Empty);
+					itemId = 377;
+					coord = GODDESSSTATUES_MAP_COORD;
+					GameObject statueObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+					statueObj.transform.parent = m_Game.transform;
+					statueObj.transform.name = statueObj.name.Replace("(Clone)", string.Empty);
 					// There are no null checks here. The prefab must carry RockStarGenerator,
 					// MeshCollider and ObjectManager, or a NullReferenceException is thrown. Both
 					// components are enabled only when the cell is empty.
-					gameObject5.GetComponent<RockStarGenerator>().enabled = (MapController.sInstance.GetMapGrid(zero).m_ObjectType == -1);
-					gameObject5.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(zero).m_ObjectType == -1);
-					ObjectManager component7 = gameObject5.GetComponent<ObjectManager>();
-					component7.SpriteLoad(MapController.AREA.NONE, null);
-					component7.SetOnMap(zero, num);
+					statueObj.GetComponent<RockStarGenerator>().enabled = (MapController.sInstance.GetMapGrid(coord).m_ObjectType == -1);
+					statueObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(coord).m_ObjectType == -1);
+					ObjectManager objManager = statueObj.GetComponent<ObjectManager>();
+					objManager.SpriteLoad(MapController.AREA.NONE, null);
+					objManager.SetOnMap(coord, itemId);
 					// Turned after placement, like shops placed with _isTurn.
-					component7.ObjectTurn();
-					AddFieldList(component7);
+					objManager.ObjectTurn();
+					AddFieldList(objManager);
 				}
-				if (value.transform.name == "FLOWERPINK")
+				if (prefab.transform.name == "FLOWERPINK")
 				{
-					num = 223;
-					Vector2Int[] array2 = new Vector2Int[4]
+					itemId = 223;
+					Vector2Int[] flowerCoords = new Vector2Int[4]
 					{
 						new Vector2Int(14, 33),
 						new Vector2Int(13, 34),
 						new Vector2Int(15, 34),
 						new Vector2Int(14, 35)
 					};
-					for (int l = 0; l < array2.Length; l++)
+					for (int l = 0; l < flowerCoords.Length; l++)
 					{
-						GameObject gameObject6 = (UnityEngine.Object.Instantiate(value) as GameObject);
-						gameObject6.transform.parent = m_Game.transform;
-						gameObject6.transform.name = gameObject6.transform.name.Replace("(Clone)", string.Empty);
-						gameObject6.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(array2[l]).m_ObjectType == -1);
+						GameObject flowerObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+						flowerObj.transform.parent = m_Game.transform;
+						flowerObj.transform.name = flowerObj.transform.name.Replace("(Clone)", string.Empty);
+						flowerObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(flowerCoords[l]).m_ObjectType == -1);
 						// No null check on ObjectManager, unlike the rock and tree branches.
-						gameObject6.GetComponent<ObjectManager>().SpriteLoad(MapController.AREA.NONE, null);
-						gameObject6.GetComponent<ObjectManager>().SetOnMap(array2[l], num);
-						AddFieldList(gameObject6.GetComponent<ObjectManager>());
+						flowerObj.GetComponent<ObjectManager>().SpriteLoad(MapController.AREA.NONE, null);
+						flowerObj.GetComponent<ObjectManager>().SetOnMap(flowerCoords[l], itemId);
+						AddFieldList(flowerObj.GetComponent<ObjectManager>());
 					}
 				}
-				if (value.transform.name == "SLOPE")
+				if (prefab.transform.name == "SLOPE")
 				{
-					num = 411;
-					zero = new Vector2Int(15, 30);
-					GameObject gameObject7 = (UnityEngine.Object.Instantiate(value) as GameObject);
-					gameObject7.transform.parent = m_Game.transform;
-					gameObject7.transform.name = gameObject7.name.Replace("(Clone)", string.Empty);
+					itemId = 411;
+					coord = new Vector2Int(15, 30);
+					GameObject slopeObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+					slopeObj.transform.parent = m_Game.transform;
+					slopeObj.transform.name = slopeObj.name.Replace("(Clone)", string.Empty);
 					// The slope gets no SpriteLoad and is not added to the field list. Its Slope
 					// behaviour starts disabled.
-					gameObject7.GetComponent<Slope>().enabled = false;
-					gameObject7.GetComponent<ObjectManager>().SetOnMap(zero, num);
+					slopeObj.GetComponent<Slope>().enabled = false;
+					slopeObj.GetComponent<ObjectManager>().SetOnMap(coord, itemId);
 				}
-				if (value.transform.name == "ROCKSTAR")
+				if (prefab.transform.name == "ROCKSTAR")
 				{
-					num = 43;
-					zero = new Vector2Int(14, 25);
-					GameObject gameObject8 = (UnityEngine.Object.Instantiate(value) as GameObject);
-					gameObject8.transform.parent = m_StarRockBox.transform;
-					gameObject8.transform.name = gameObject8.transform.name.Replace("(Clone)", string.Empty);
-					gameObject8.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(zero).m_ObjectType == -1);
-					ObjectManager component8 = gameObject8.GetComponent<ObjectManager>();
-					if (component8 != null)
+					itemId = 43;
+					coord = new Vector2Int(14, 25);
+					GameObject starRockObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+					starRockObj.transform.parent = m_StarRockBox.transform;
+					starRockObj.transform.name = starRockObj.transform.name.Replace("(Clone)", string.Empty);
+					starRockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(coord).m_ObjectType == -1);
+					ObjectManager objManager = starRockObj.GetComponent<ObjectManager>();
+					if (objManager != null)
 					{
-						component8.SpriteLoad(MapController.AREA.NONE, null);
-						component8.SetOnMap(zero, num);
-						AddFieldList(component8);
+						objManager.SpriteLoad(MapController.AREA.NONE, null);
+						objManager.SetOnMap(coord, itemId);
+						AddFieldList(objManager);
 					}
-					RockManager component9 = gameObject8.GetComponent<RockManager>();
-					if (component9 != null)
+					RockManager rockManager = starRockObj.GetComponent<RockManager>();
+					if (rockManager != null)
 					{
 						// The id is assigned only if a RockManager exists, but the counter below
 						// advances either way. Ids stay unique but may skip values.
-						component9.m_RockStarId = m_RockStarUniqueId;
+						rockManager.m_RockStarId = m_RockStarUniqueId;
 					}
 					m_RockStarUniqueId++;
 				}
