@@ -41,7 +41,7 @@ public partial class GameController : MonoBehaviour
 			{
 				if (prefab.transform.name == "FIELD")
 				{
-					itemId = 13;
+					itemId = (int)ItemList.FIELD;
 					// Four clones form a 2x2 block at x 12–13, y 2–3. Field ids 0–3 follow the
 					// case order, e.g. id 2 sits at (12, 3).
 					for (int i = 0; i < 4; i++)
@@ -83,7 +83,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "CHICKENCOOP")
 				{
-					itemId = 14;
+					itemId = (int)ItemList.CHICKENCOOP;
 					coord = new Vector2Int(12, 8);
 					GameObject coopObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
 					coopObj.transform.parent = m_ChickenCoopBox.transform;
@@ -105,7 +105,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "ROCK")
 				{
-					itemId = 38;
+					itemId = (int)ItemList.ROCK;
 					Vector2Int[] rockCoords = new Vector2Int[]
 					{
 						new Vector2Int(26, 0),
@@ -451,7 +451,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "GODDESSSTATUES")
 				{
-					itemId = 377;
+					itemId = (int)ItemList.GODDESSSTATUES;
 					coord = GODDESSSTATUES_MAP_COORD;
 					GameObject statueObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
 					statueObj.transform.parent = m_Game.transform;
@@ -470,7 +470,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "FLOWERPINK")
 				{
-					itemId = 223;
+					itemId = (int)ItemList.FLOWERPINK;
 					Vector2Int[] flowerCoords = new Vector2Int[4]
 					{
 						new Vector2Int(14, 33),
@@ -492,7 +492,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "SLOPE")
 				{
-					itemId = 411;
+					itemId = (int)ItemList.SLOPE;
 					coord = new Vector2Int(15, 30);
 					GameObject slopeObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
 					slopeObj.transform.parent = m_Game.transform;
@@ -504,7 +504,7 @@ public partial class GameController : MonoBehaviour
 				}
 				if (prefab.transform.name == "ROCKSTAR")
 				{
-					itemId = 43;
+					itemId = (int)ItemList.ROCKSTAR;
 					coord = new Vector2Int(14, 25);
 					GameObject starRockObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
 					starRockObj.transform.parent = m_StarRockBox.transform;
