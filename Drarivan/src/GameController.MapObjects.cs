@@ -550,35 +550,35 @@ public partial class GameController : MonoBehaviour
 			{
 			case ItemList.TREE1:
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(GetItemPrefab("TREE1")) as GameObject;
-				gameObject.transform.parent = m_TreeBox.transform;
-				gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-				gameObject.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
-				ObjectManager objManager2 = gameObject.GetComponent<ObjectManager>();
-				if (objManager2 != null)
+				GameObject treeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREE1")) as GameObject;
+				treeObj.transform.parent = m_TreeBox.transform;
+				treeObj.transform.name = treeObj.transform.name.Replace("(Clone)", string.Empty);
+				treeObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
+				ObjectManager objManager = treeObj.GetComponent<ObjectManager>();
+				if (objManager != null)
 				{
 					// The folder and grid type are set inside the SpriteLoad callback, so they
 					// apply only once loading reaches that point. The delegate captures this
 					// iteration's isFirstArea and manager.
-					objManager2.SpriteLoad(MapController.AREA.NONE, delegate
+					objManager.SpriteLoad(MapController.AREA.NONE, delegate
 					{
-						ObjectManager objectManager3 = objManager2;
+						ObjectManager objectManager3 = objManager;
 						MapController.CoordInfo gridType = (!isFirstArea) ? MapController.CoordInfo.AREA2 : MapController.CoordInfo.AREA1;
 						objectManager3.SetGridType((int)gridType);
-						objManager2.SetFolder(isFirstArea ? "TREEGREEN/" : "TREEORANGE/");
+						objManager.SetFolder(isFirstArea ? "TREEGREEN/" : "TREEORANGE/");
 					});
-					objManager2.SetOnMap(allGridCoord, (int)obstacle);
-					AddFieldList(objManager2);
+					objManager.SetOnMap(allGridCoord, (int)obstacle);
+					AddFieldList(objManager);
 				}
 				break;
 			}
 			case ItemList.ROCK:
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(GetItemPrefab("ROCK")) as GameObject;
-				gameObject2.transform.parent = m_RockBox.transform;
-				gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-				gameObject2.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
-				ObjectManager objManager = gameObject2.GetComponent<ObjectManager>();
+				GameObject rockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCK")) as GameObject;
+				rockObj.transform.parent = m_RockBox.transform;
+				rockObj.transform.name = rockObj.transform.name.Replace("(Clone)", string.Empty);
+				rockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
+				ObjectManager objManager = rockObj.GetComponent<ObjectManager>();
 				if (objManager != null)
 				{
 					objManager.SpriteLoad(MapController.AREA.NONE, delegate
@@ -592,37 +592,37 @@ public partial class GameController : MonoBehaviour
 			}
 			case ItemList.TREEBIG5:
 			{
-				GameObject gameObject5 = UnityEngine.Object.Instantiate(GetItemPrefab("TREEBIG5")) as GameObject;
-				gameObject5.transform.parent = m_TreeBox.transform;
-				gameObject5.transform.name = gameObject5.transform.name.Replace("(Clone)", string.Empty);
-				gameObject5.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
-				ObjectManager objManager4 = gameObject5.GetComponent<ObjectManager>();
-				if (objManager4 != null)
+				GameObject bigTreeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREEBIG5")) as GameObject;
+				bigTreeObj.transform.parent = m_TreeBox.transform;
+				bigTreeObj.transform.name = bigTreeObj.transform.name.Replace("(Clone)", string.Empty);
+				bigTreeObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
+				ObjectManager objManager = bigTreeObj.GetComponent<ObjectManager>();
+				if (objManager != null)
 				{
-					objManager4.SpriteLoad(MapController.AREA.NONE, delegate
+					objManager.SpriteLoad(MapController.AREA.NONE, delegate
 					{
-						objManager4.SetFolder(isFirstArea ? "TREEBIG_GREEN/" : "TREEBIG_ORANGE/");
+						objManager.SetFolder(isFirstArea ? "TREEBIG_GREEN/" : "TREEBIG_ORANGE/");
 					});
-					objManager4.SetOnMap(allGridCoord, (int)obstacle);
-					AddFieldList(objManager4);
+					objManager.SetOnMap(allGridCoord, (int)obstacle);
+					AddFieldList(objManager);
 				}
 				break;
 			}
 			case ItemList.ROCKBIG5:
 			{
-				GameObject gameObject6 = UnityEngine.Object.Instantiate(GetItemPrefab("ROCKBIG5")) as GameObject;
-				gameObject6.transform.parent = m_RockBox.transform;
-				gameObject6.transform.name = gameObject6.transform.name.Replace("(Clone)", string.Empty);
-				gameObject6.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
-				ObjectManager objManager3 = gameObject6.GetComponent<ObjectManager>();
-				if (objManager3 != null)
+				GameObject bigRockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCKBIG5")) as GameObject;
+				bigRockObj.transform.parent = m_RockBox.transform;
+				bigRockObj.transform.name = bigRockObj.transform.name.Replace("(Clone)", string.Empty);
+				bigRockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
+				ObjectManager objManager = bigRockObj.GetComponent<ObjectManager>();
+				if (objManager != null)
 				{
-					objManager3.SpriteLoad(MapController.AREA.NONE, delegate
+					objManager.SpriteLoad(MapController.AREA.NONE, delegate
 					{
-						objManager3.SetFolder(isFirstArea ? "ROCKBIG_GREEN/" : "ROCKBIG_ORANGE/");
+						objManager.SetFolder(isFirstArea ? "ROCKBIG_GREEN/" : "ROCKBIG_ORANGE/");
 					});
-					objManager3.SetOnMap(allGridCoord, (int)obstacle);
-					AddFieldList(objManager3);
+					objManager.SetOnMap(allGridCoord, (int)obstacle);
+					AddFieldList(objManager);
 				}
 				break;
 			}
@@ -646,14 +646,14 @@ public partial class GameController : MonoBehaviour
 			gameObject.transform.parent = _parent;
 		}
 		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-		ObjectManager component = gameObject.GetComponent<ObjectManager>();
-		if (component != null)
+		ObjectManager objManager = gameObject.GetComponent<ObjectManager>();
+		if (objManager != null)
 		{
-			component.SpriteLoad(MapController.AREA.NONE, null);
-			component.SetOnMap(_coord, (int)_itemID);
+			objManager.SpriteLoad(MapController.AREA.NONE, null);
+			objManager.SetOnMap(_coord, (int)_itemID);
 			if (_isTurn)
 			{
-				component.ObjectTurn();
+				objManager.ObjectTurn();
 			}
 		}
 	}
