@@ -562,9 +562,8 @@ public partial class GameController : MonoBehaviour
 					// iteration's isFirstArea and manager.
 					objManager.SpriteLoad(MapController.AREA.NONE, delegate
 					{
-						ObjectManager objectManager3 = objManager;
 						MapController.CoordInfo gridType = (!isFirstArea) ? MapController.CoordInfo.AREA2 : MapController.CoordInfo.AREA1;
-						objectManager3.SetGridType((int)gridType);
+						objManager.SetGridType((int)gridType);
 						objManager.SetFolder(isFirstArea ? "TREEGREEN/" : "TREEORANGE/");
 					});
 					objManager.SetOnMap(allGridCoord, (int)obstacle);
