@@ -772,15 +772,15 @@ public partial class GameController : MonoBehaviour
 		// The backup runs after SaveAll, so it copies the data just written.
 		SaveDataManager.Backup(SaveDataManager.GetAllSaveData(), null, true);
 		MissionController.I.OnAppPause();
-		long num = GetDiffTime(m_ResumeTime);
-		WebRequest.sInstance.sendGoBackgroundActionLog((int)num);
+		long sessionTime = GetDiffTime(m_ResumeTime);
+		WebRequest.sInstance.sendGoBackgroundActionLog((int)sessionTime);
 	}
 
 	private void NativeOnDestroy()
 	{
 		SaveAll();
-		long num = GetDiffTime(m_ResumeTime);
-		WebRequest.sInstance.sendGoBackgroundActionLog((int)num);
+		long sessionTime = GetDiffTime(m_ResumeTime);
+		WebRequest.sInstance.sendGoBackgroundActionLog((int)sessionTime);
 	}
 
 	/// <summary>
