@@ -669,9 +669,9 @@ public partial class GameController : MonoBehaviour
 
 	public static void AllLocalNotificationSend()
 	{
-		// The casts to UnityEngine.Object use Unity's equality, so a destroyed controller or
-		// notifier also counts as null.
-		if ((UnityEngine.Object)sInstance != (UnityEngine.Object)null && (UnityEngine.Object)sInstance.m_LocalNotification != (UnityEngine.Object)null)
+		// These comparisons use Unity's equality, so a destroyed controller or notifier also
+		// counts as null.
+		if (sInstance != null && sInstance.m_LocalNotification != null)
 		{
 			sInstance.m_LocalNotification.AllLocalNotificationSend();
 		}
