@@ -124,38 +124,38 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	public void ActivateAnimal(ItemList itemList)
 	{
-		Transform transform = null;
+		Transform animalBox = null;
 		switch (itemList)
 		{
 		case ItemList.CHICKEN:
-			transform = this.m_ChickenCoopBox.transform;
+			animalBox = this.m_ChickenCoopBox.transform;
 			break;
 		case ItemList.BEE:
-			transform = this.m_ApiaryBox.transform;
+			animalBox = this.m_ApiaryBox.transform;
 			break;
 		case ItemList.COW:
-			transform = this.m_CowPastureBox.transform;
+			animalBox = this.m_CowPastureBox.transform;
 			break;
 		case ItemList.PIG:
-			transform = this.m_PigPenBox.transform;
+			animalBox = this.m_PigPenBox.transform;
 			break;
 		}
-		Debug.Log("animalBox:" + transform);
-		foreach (object obj in transform)
+		Debug.Log("animalBox:" + animalBox);
+		foreach (object obj in animalBox)
 		{
-			Transform transform2 = (Transform)obj;
-			DomesticAnimalManager component = transform2.GetComponent<DomesticAnimalManager>();
-			if (component != null)
+			Transform child = (Transform)obj;
+			DomesticAnimalManager animalManager = child.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
 				// The inner loop only tests whether the proper id falls in the range 0 to
 				// childCount-1. Either way it stops at the matching index.
-				for (int i = 0; i < transform.childCount; i++)
+				for (int i = 0; i < animalBox.childCount; i++)
 				{
-					if (component.m_DomesticAnimalProperId == i)
+					if (animalManager.m_DomesticAnimalProperId == i)
 					{
-						if (!component.IsActiveAnimalFull())
+						if (!animalManager.IsActiveAnimalFull())
 						{
-							this.m_TargetAnimal = component.transform;
+							this.m_TargetAnimal = animalManager.transform;
 							Debug.Log("properId:" + i);
 							break;
 						}
