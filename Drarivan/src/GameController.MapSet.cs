@@ -206,36 +206,36 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Rebuilds the map in two passes. The first pass normalises tile types and places or queues
-	/// objects. The second queues the tiles collected in `dictionary`. Deferred work goes into
+	/// objects. The second queues the tiles collected in `tileTypes`. Deferred work goes into
 	/// m_lateAction, and its coords into m_lateCoords.
 	/// </summary>
 	public void MapSet()
 	{
 		// Maps each coord to the tile id to build there. Tile-type shop items found on the object
 		// layer later overwrite the saved tile type for that coord.
-		Dictionary<Vector2Int, int> dictionary = new Dictionary<Vector2Int, int>();
+		Dictionary<Vector2Int, int> tileTypes = new Dictionary<Vector2Int, int>();
 		// Object types, by absolute value, whose cell may keep tile type -1100. For other objects
 		// a -1100 tile is reset to -1 below.
-		List<int> list = new List<int>();
-		list.Add(13);
-		list.Add(14);
-		list.Add(15);
-		list.Add(16);
-		list.Add(17);
-		list.Add(38);
-		list.Add(2419);
-		list.Add(40);
-		list.Add(41);
-		list.Add(42);
-		list.Add(2420);
-		list.Add(411);
-		foreach (Vector2Int vector2Int in MapController.sInstance.GetAllGridCoords())
+		List<int> tileKeepingObjectTypes = new List<int>();
+		tileKeepingObjectTypes.Add(13);
+		tileKeepingObjectTypes.Add(14);
+		tileKeepingObjectTypes.Add(15);
+		tileKeepingObjectTypes.Add(16);
+		tileKeepingObjectTypes.Add(17);
+		tileKeepingObjectTypes.Add(38);
+		tileKeepingObjectTypes.Add(2419);
+		tileKeepingObjectTypes.Add(40);
+		tileKeepingObjectTypes.Add(41);
+		tileKeepingObjectTypes.Add(42);
+		tileKeepingObjectTypes.Add(2420);
+		tileKeepingObjectTypes.Add(411);
+		foreach (Vector2Int gridCoord in MapController.sInstance.GetAllGridCoords())
 		{
-			MapGridController mapGrid = MapController.sInstance.GetMapGrid(vector2Int);
+			MapGridController mapGrid = MapController.sInstance.GetMapGrid(gridCoord);
 			if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
 			{
 				// On the first map, an empty tile at (14,25) is always marked -1100.
-				if (vector2Int.x == 14 && vector2Int.y == 25 && mapGrid.m_TileType == -1)
+				if (gridCoord.x == 14 && gridCoord.y == 25 && mapGrid.m_TileType == -1)
 				{
 					mapGrid.m_TileType = -1100;
 				}
@@ -245,7 +245,7 @@ public partial class GameController : MonoBehaviour
 					// has been opened, and closed (-1 to -1100) while it has not.
 					if (MapController.I.GetFirstMapManager().GetBrokenStaircase().HasOpenedStaircase())
 					{
-						if ((vector2Int.x == 14 && vector2Int.y == 33) || (vector2Int.x == 13 && vector2Int.y == 34) || (vector2Int.x == 15 && vector2Int.y == 34) || (vector2Int.x == 14 && vector2Int.y == 35) || (vector2Int.x == 14 && vector2Int.y == 34))
+						if ((gridCoord.x == 14 && gridCoord.y == 33) || (gridCoord.x == 13 && gridCoord.y == 34) || (gridCoord.x == 15 && gridCoord.y == 34) || (gridCoord.x == 14 && gridCoord.y == 35) || (gridCoord.x == 14 && gridCoord.y == 34))
 						{
 							if (mapGrid.m_TileType == -1100)
 							{
@@ -253,7 +253,7 @@ public partial class GameController : MonoBehaviour
 							}
 						}
 					}
-					else if ((vector2Int.x == 14 && vector2Int.y == 33) || (vector2Int.x == 13 && vector2Int.y == 34) || (vector2Int.x == 15 && vector2Int.y == 34) || (vector2Int.x == 14 && vector2Int.y == 35) || (vector2Int.x == 14 && vector2Int.y == 34))
+					else if ((gridCoord.x == 14 && gridCoord.y == 33) || (gridCoord.x == 13 && gridCoord.y == 34) || (gridCoord.x == 15 && gridCoord.y == 34) || (gridCoord.x == 14 && gridCoord.y == 35) || (gridCoord.x == 14 && gridCoord.y == 34))
 					{
 						if (mapGrid.m_TileType == -1)
 						{
@@ -264,28 +264,28 @@ public partial class GameController : MonoBehaviour
 				}
 			}
 			// An empty tile under one of these special objects becomes -1100 and is left out of
-			// `dictionary`, so no tile is built beneath it.
+			// `tileTypes`, so no tile is built beneath it.
 			if (mapGrid.m_TileType == -1 && (mapGrid.m_ObjectType == -1000 || mapGrid.m_ObjectType == -1001 || mapGrid.m_ObjectType == -1002 || mapGrid.m_ObjectType == -1006 || mapGrid.m_ObjectType == -1003 || mapGrid.m_ObjectType == -1004 || mapGrid.m_ObjectType == -1005 || mapGrid.m_ObjectType == 411))
 			{
 				mapGrid.m_TileType = -1100;
 			}
 			else
 			{
-                dictionary[mapGrid.m_Coord] = mapGrid.m_TileType;
+                tileTypes[mapGrid.m_Coord] = mapGrid.m_TileType;
 			}
-			if (!list.Contains(Math.Abs(mapGrid.m_ObjectType)) && mapGrid.m_TileType == -1100 && mapGrid.m_ObjectType != -1000 && mapGrid.m_ObjectType != -1001 && mapGrid.m_ObjectType != -1002 && mapGrid.m_ObjectType != -1006 && mapGrid.m_ObjectType != -1003 && mapGrid.m_ObjectType != -1004 && mapGrid.m_ObjectType != -1005)
+			if (!tileKeepingObjectTypes.Contains(Math.Abs(mapGrid.m_ObjectType)) && mapGrid.m_TileType == -1100 && mapGrid.m_ObjectType != -1000 && mapGrid.m_ObjectType != -1001 && mapGrid.m_ObjectType != -1002 && mapGrid.m_ObjectType != -1006 && mapGrid.m_ObjectType != -1003 && mapGrid.m_ObjectType != -1004 && mapGrid.m_ObjectType != -1005)
 			{
 				mapGrid.m_TileType = -1;
 			}
-			else if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP && vector2Int.x == 14 && vector2Int.y == 25 && vector2Int.x == 14 && vector2Int.y == 33 && vector2Int.x == 13 && vector2Int.y == 34 && vector2Int.x == 15 && vector2Int.y == 34 && vector2Int.x == 14 && vector2Int.y == 35 && vector2Int.x == 14 && vector2Int.y == 34)
+			else if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP && gridCoord.x == 14 && gridCoord.y == 25 && gridCoord.x == 14 && gridCoord.y == 33 && gridCoord.x == 13 && gridCoord.y == 34 && gridCoord.x == 15 && gridCoord.y == 34 && gridCoord.x == 14 && gridCoord.y == 35 && gridCoord.x == 14 && gridCoord.y == 34)
 			{
 				mapGrid.m_TileType = -1;
 			}
 		}
 		// Facility items may appear only once. A second cell holding the same facility has its
 		// object cleared.
-		HashSet<ItemList> hashSet = new HashSet<ItemList>();
-		int num = 0;
+		HashSet<ItemList> placedFacilities = new HashSet<ItemList>();
+		int catShopCount = 0;
         foreach (MapGridController mapGridController in MapController.sInstance.GetAllGrids())
 		{
 			int objectType = mapGridController.m_ObjectType;
@@ -295,12 +295,12 @@ public partial class GameController : MonoBehaviour
 				{
 					if (FacilityUtil.IsFacilityItem((ItemList)objectType))
 					{
-						if (hashSet.Contains((ItemList)objectType))
+						if (placedFacilities.Contains((ItemList)objectType))
 						{
 							mapGridController.m_ObjectType = -1;
 							continue;
 						}
-						hashSet.Add((ItemList)objectType);
+						placedFacilities.Add((ItemList)objectType);
 					}
 					// Object type 2029 is always cleared and never instantiated.
 					if (objectType == 2029)
@@ -313,23 +313,23 @@ public partial class GameController : MonoBehaviour
 						// cleared.
 						if (ItemUtility.IsSecondIslandCatShop((ItemList)objectType))
 						{
-							if (num > 0)
+							if (catShopCount > 0)
 							{
 								mapGridController.m_ObjectType = -1;
 								continue;
 							}
-							num++;
+							catShopCount++;
 						}
 						string itemName = this.m_ItemList.Param[objectType].ObjectName.ToString();
 						bool isTile = (this.m_ItemList.Param[objectType].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
 						GameObject itemPrefab = this.GetItemPrefab(itemName);
 						Vector2Int coord = mapGridController.m_Coord;
-						// Tile-type items move from the object layer into `dictionary`, so the
+						// Tile-type items move from the object layer into `tileTypes`, so the
 						// second pass builds them as tiles.
 						if (isTile && itemPrefab != null)
 						{
 							mapGridController.m_ObjectType = -1;
-							dictionary[coord] = objectType;
+							tileTypes[coord] = objectType;
 						}
 						if (!isTile && itemPrefab != null)
 						{
@@ -342,8 +342,8 @@ public partial class GameController : MonoBehaviour
 									argv = coord,
 									func = delegate(object o)
 									{
-										Vector2Int coord2 = (Vector2Int)o;
-										this.CreateItemObject(itemPrefab, objectType, coord2, itemName);
+										Vector2Int lateCoord = (Vector2Int)o;
+										this.CreateItemObject(itemPrefab, objectType, lateCoord, itemName);
 									}
 								});
 								this.SetTempMapData(objectType, coord, itemName, false);
@@ -382,35 +382,35 @@ public partial class GameController : MonoBehaviour
         // Runs only after every CDP main from the save has been placed.
         CDPBox.OnLoadSaveDataFinish();
         // Enumerate through each KeyValuePair
-        Dictionary<Vector2Int, int>.Enumerator enumerator = dictionary.GetEnumerator();
+        Dictionary<Vector2Int, int>.Enumerator enumerator = tileTypes.GetEnumerator();
 		{
 			while (enumerator.MoveNext())
 			{
 				KeyValuePair<Vector2Int, int> keyValuePair = enumerator.Current;
-				int value = keyValuePair.Value;
+				int tileType = keyValuePair.Value;
 				// Negative values are tile codes such as -1 and -1100, not item ids, so they are
 				// skipped.
-				if (0 <= value)
+				if (0 <= tileType)
 				{
-					if (value < this.m_ItemList.Param.Length && value != -1002 && value != -1006)
+					if (tileType < this.m_ItemList.Param.Length && tileType != -1002 && tileType != -1006)
 					{
-						string objName = this.m_ItemList.Param[value].ObjectName.ToString();
-						GameObject itemPrefab2 = this.GetItemPrefab(objName);
-						bool isTile2 = (this.m_ItemList.Param[value].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
-						Vector2Int key = keyValuePair.Key;
-						if (isTile2 && itemPrefab2 != null)
+						string objName = this.m_ItemList.Param[tileType].ObjectName.ToString();
+						GameObject tilePrefab = this.GetItemPrefab(objName);
+						bool isTile = (this.m_ItemList.Param[tileType].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
+						Vector2Int tileCoord = keyValuePair.Key;
+						if (isTile && tilePrefab != null)
 						{
 							this.m_lateAction.Add(new GameController.LateAction
 							{
-								argv = key,
+								argv = tileCoord,
 								func = delegate(object o)
 								{
-									Vector2Int coord3 = (Vector2Int)o;
-									this.CreateTileObject(itemPrefab2, value, coord3);
+									Vector2Int lateCoord = (Vector2Int)o;
+									this.CreateTileObject(tilePrefab, tileType, lateCoord);
 								}
 							});
-							this.SetTempMapData(value, key, objName, true);
-							this.m_lateCoords.Add(key);
+							this.SetTempMapData(tileType, tileCoord, objName, true);
+							this.m_lateCoords.Add(tileCoord);
 						}
 					}
 				}
