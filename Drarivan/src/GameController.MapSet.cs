@@ -444,30 +444,30 @@ public partial class GameController : MonoBehaviour
 		ShopType shopType = this.m_ItemList.Param[itemId].ShopType;
 		if (itemList == ItemList.FIELD)
 		{
-			FieldManager component = gameObject.GetComponent<FieldManager>();
-			if (component != null)
+			FieldManager fieldManager = gameObject.GetComponent<FieldManager>();
+			if (fieldManager != null)
 			{
 				// The field id is the child count before reparenting, so fields are numbered 0, 1,
 				// 2… in creation order.
-				component.m_FieldId = this.FieldBox.transform.childCount;
-				component.transform.parent = this.FieldBox.transform;
+				fieldManager.m_FieldId = this.FieldBox.transform.childCount;
+				fieldManager.transform.parent = this.FieldBox.transform;
 			}
 		}
 		else if (itemList == ItemList.FLOWERBED)
 		{
-			FlowerBedManager component2 = gameObject.GetComponent<FlowerBedManager>();
-			if (component2 != null)
+			FlowerBedManager flowerBedManager = gameObject.GetComponent<FlowerBedManager>();
+			if (flowerBedManager != null)
 			{
-				component2.m_FieldId = this.m_FlowerBedBox.transform.childCount;
-				component2.transform.parent = this.m_FlowerBedBox.transform;
+				flowerBedManager.m_FieldId = this.m_FlowerBedBox.transform.childCount;
+				flowerBedManager.transform.parent = this.m_FlowerBedBox.transform;
 			}
 		}
 		else if (itemList == ItemList.FLORISTFLOWERBOOK)
 		{
-			FlowerDictionary component3 = gameObject.GetComponent<FlowerDictionary>();
-			if (component3 != null)
+			FlowerDictionary flowerDictionary = gameObject.GetComponent<FlowerDictionary>();
+			if (flowerDictionary != null)
 			{
-				component3.transform.parent = this.FlowerDictionaryBox.transform;
+				flowerDictionary.transform.parent = this.FlowerDictionaryBox.transform;
                 // These early returns skip the facility, easel, cat shop and connect-part
                 // reparenting further down.
                 this.SetObjectManager(gameObject, itemId, coord);
@@ -476,42 +476,42 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (itemList == ItemList.CHICKENCOOP)
 		{
-			DomesticAnimalManager component4 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component4 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component4.transform.parent = this.m_ChickenCoopBox.transform;
+				animalManager.transform.parent = this.m_ChickenCoopBox.transform;
 			}
 		}
 		else if (itemList == ItemList.APIARY)
 		{
-			DomesticAnimalManager component5 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component5 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component5.transform.parent = this.m_ApiaryBox.transform;
+				animalManager.transform.parent = this.m_ApiaryBox.transform;
 			}
 		}
 		else if (itemList == ItemList.COWPASTURE)
 		{
-			DomesticAnimalManager component6 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component6 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component6.transform.parent = this.m_CowPastureBox.transform;
+				animalManager.transform.parent = this.m_CowPastureBox.transform;
 			}
 		}
 		else if (itemList == ItemList.PIGPEN)
 		{
-			DomesticAnimalManager component7 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component7 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component7.transform.parent = this.m_PigPenBox.transform;
+				animalManager.transform.parent = this.m_PigPenBox.transform;
 			}
 		}
 		else if (ItemUtility.IsTreeItem(itemList))
 		{
-			TreeManager component8 = gameObject.GetComponent<TreeManager>();
-			if (component8 != null)
+			TreeManager treeManager = gameObject.GetComponent<TreeManager>();
+			if (treeManager != null)
 			{
-				component8.transform.parent = this.m_ValuableTreeBox.transform;
+				treeManager.transform.parent = this.m_ValuableTreeBox.transform;
 			}
 		}
 		else if (itemList == ItemList.ROCKSTAR)
@@ -557,30 +557,30 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (itemList == ItemList.ACCESSORYSHOP)
 		{
-			AmuseBuildingManager component9 = gameObject.GetComponent<AmuseBuildingManager>();
-			if (component9 != null)
+			AmuseBuildingManager amuseBuildingManager = gameObject.GetComponent<AmuseBuildingManager>();
+			if (amuseBuildingManager != null)
 			{
-				component9.transform.parent = this.AmuseBox.transform;
+				amuseBuildingManager.transform.parent = this.AmuseBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
 			}
         }
         else if (itemList == ItemList.MISSIONBOARD)
         {
-            MissionBoard component9 = gameObject.GetComponent<MissionBoard>();
-            if (component9 != null)
+            MissionBoard missionBoard = gameObject.GetComponent<MissionBoard>();
+            if (missionBoard != null)
             {
-                component9.transform.parent = this.MissionBoardBox.transform;
+                missionBoard.transform.parent = this.MissionBoardBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
             }
         }
 		else if (itemList == ItemList.FACILITYENHANCER)
 		{
-			FacilityEnhancer component10 = gameObject.GetComponent<FacilityEnhancer>();
-			if (component10 != null)
+			FacilityEnhancer facilityEnhancer = gameObject.GetComponent<FacilityEnhancer>();
+			if (facilityEnhancer != null)
 			{
-				component10.transform.parent = this.FacilityEnhancerBox.transform;
+				facilityEnhancer.transform.parent = this.FacilityEnhancerBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
 			}
@@ -595,12 +595,12 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (shopType == ShopType.CDP_MAIN)
 		{
-			CustomDecoPartsObject component11 = gameObject.GetComponent<CustomDecoPartsObject>();
-			if (component11 != null)
+			CustomDecoPartsObject cdpMain = gameObject.GetComponent<CustomDecoPartsObject>();
+			if (cdpMain != null)
 			{
-				component11.transform.parent = this.CDPBox.transform;
-                component11.SetPosition(coord);
-                GenerateCDPSub(component11, itemList, this.CDPBox.GetSubObjects(coord));
+				cdpMain.transform.parent = this.CDPBox.transform;
+                cdpMain.SetPosition(coord);
+                GenerateCDPSub(cdpMain, itemList, this.CDPBox.GetSubObjects(coord));
 			}
 		}
 		else
@@ -611,31 +611,31 @@ public partial class GameController : MonoBehaviour
         // matching check decides the final parent.
         if (TouchController.IsFacility(itemName))
         {
-            ProcessingFacilityManager component10 = gameObject.GetComponent<ProcessingFacilityManager>();
-            if (component10 != null)
+            ProcessingFacilityManager processingFacility = gameObject.GetComponent<ProcessingFacilityManager>();
+            if (processingFacility != null)
             {
-                component10.transform.parent = this.FacilityBox.transform;
+                processingFacility.transform.parent = this.FacilityBox.transform;
             }
         }
         if (TouchController.IsEventFacility(itemName))
         {
-            EventFacilityManager component10 = gameObject.GetComponent<EventFacilityManager>();
-            if (component10 != null)
+            EventFacilityManager eventFacility = gameObject.GetComponent<EventFacilityManager>();
+            if (eventFacility != null)
             {
-                component10.transform.parent = this.EventFacilityBox.transform;
+                eventFacility.transform.parent = this.EventFacilityBox.transform;
             }
         }
         if (TouchController.IsFacilityDeco(itemName))
         {
-            FacilityDecoMain component10 = gameObject.GetComponent<FacilityDecoMain>();
-            if (component10 != null)
+            FacilityDecoMain decoMain = gameObject.GetComponent<FacilityDecoMain>();
+            if (decoMain != null)
             {
-                component10.transform.parent = this.FacilityDecoBox.transform;
+                decoMain.transform.parent = this.FacilityDecoBox.transform;
             }
-            FacilityDecoSub component11 = gameObject.GetComponent<FacilityDecoSub>();
-            if (component11 != null)
+            FacilityDecoSub decoSub = gameObject.GetComponent<FacilityDecoSub>();
+            if (decoSub != null)
             {
-                component11.transform.parent = this.FacilityDecoBox.transform;
+                decoSub.transform.parent = this.FacilityDecoBox.transform;
             }
         }
 		if (TouchController.IsEasel(itemList))
@@ -646,8 +646,8 @@ public partial class GameController : MonoBehaviour
         {
             gameObject.transform.parent = m_CatShopBox.transform;
         }
-		DecoPartConnect component12 = gameObject.GetComponent<DecoPartConnect>();
-		if (component12 != null)
+		DecoPartConnect connectPart = gameObject.GetComponent<DecoPartConnect>();
+		if (connectPart != null)
 		{
 			gameObject.transform.parent = this.m_ConnectDecoPart.transform;
 			// Road objects go under m_UnderConnectDecoPart instead, so they draw below other
