@@ -663,43 +663,43 @@ public partial class GameController : MonoBehaviour
 
 	private void SetObjectManager(GameObject obj, int itemId, Vector2Int coord)
 	{
-		ObjectManager component = obj.GetComponent<ObjectManager>();
-		if (component != null)
+		ObjectManager objManager = obj.GetComponent<ObjectManager>();
+		if (objManager != null)
 		{
-			component.SetItemFromName();
-			component.SpriteLoad(MapController.AREA.NONE, null);
+			objManager.SetItemFromName();
+			objManager.SpriteLoad(MapController.AREA.NONE, null);
 			// Vector2Int.minValue marks that the object has no previous coord before SetOnMap
 			// places it.
-			component.m_OldCoord = Vector2Int.minValue;
-			component.SetOnMap(coord, new int?(itemId));
+			objManager.m_OldCoord = Vector2Int.minValue;
+			objManager.SetOnMap(coord, new int?(itemId));
 			// Objects saved as turned are flipped again after placement.
-			if (PlayerController.GetTurnObjectMapId().Contains(component.m_Coord))
+			if (PlayerController.GetTurnObjectMapId().Contains(objManager.m_Coord))
 			{
-				component.ObjectTurn();
+				objManager.ObjectTurn();
 			}
-			this.AddFieldList(component);
+			this.AddFieldList(objManager);
 		}
 	}
 
 	private void CreateTileObject(GameObject itemPrefab, int itemId, Vector2Int coord)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(itemPrefab);
-		DecoPartTile component = gameObject.GetComponent<DecoPartTile>();
-		if (component != null)
+		DecoPartTile decoPartTile = gameObject.GetComponent<DecoPartTile>();
+		if (decoPartTile != null)
 		{
 			gameObject.name = gameObject.name.Replace("(Clone)", string.Empty);
 			gameObject.transform.parent = this.m_TileBox.transform;
-			ObjectManager component2 = gameObject.GetComponent<ObjectManager>();
-			if (component2 != null)
+			ObjectManager objManager = gameObject.GetComponent<ObjectManager>();
+			if (objManager != null)
 			{
-				component2.SpriteLoad(MapController.AREA.NONE, null);
-				component2.m_OldCoord = Vector2Int.minValue;
-				component2.SetOnMap(coord, new int?(itemId));
-				if (PlayerController.GetTurnTileCoord().Contains(component2.m_Coord))
+				objManager.SpriteLoad(MapController.AREA.NONE, null);
+				objManager.m_OldCoord = Vector2Int.minValue;
+				objManager.SetOnMap(coord, new int?(itemId));
+				if (PlayerController.GetTurnTileCoord().Contains(objManager.m_Coord))
 				{
-					component2.ObjectTurn();
+					objManager.ObjectTurn();
 				}
-				this.AddFieldList(component2);
+				this.AddFieldList(objManager);
 			}
 		}
 	}
@@ -709,8 +709,8 @@ public partial class GameController : MonoBehaviour
 		ItemList itemList = (ItemList)objType;
 		// The footprint edge comes from the diamond side count, so SetObjectType reserves the full
 		// square.
-		int diamondSize = this.EdgeLength(GameController.GetDiamondSide(itemList));
-		MapController.sInstance.SetObjectType(coord, diamondSize, objType, null, objName, itemList, isTile);
+		int edge = this.EdgeLength(GameController.GetDiamondSide(itemList));
+		MapController.sInstance.SetObjectType(coord, edge, objType, null, objName, itemList, isTile);
 	}
 
 	/// <summary>
@@ -719,20 +719,19 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private int EdgeLength(int diamondSize)
 	{
-		int num = diamondSize;
-		int num2;
-		for (num2 = 1; num2 * num2 < num; num2++)
+		int edge;
+		for (edge = 1; edge * edge < diamondSize; edge++)
 		{
 		}
-		return num2;
+		return edge;
 	}
 
 	private void CreateFreeCat()
 	{
 		CatController.ReductionCharaId();
 		// Free cats are all cats minus workers, counted after ReductionCharaId has run.
-		int num = PlayerController.GetAllCatCount() - CatController.sInstance.GetNonWorker();
-		CatController.CreateFreeCats(num);
+		int freeCatCount = PlayerController.GetAllCatCount() - CatController.sInstance.GetNonWorker();
+		CatController.CreateFreeCats(freeCatCount);
 	}
 
 	private void CreateCustomer()
