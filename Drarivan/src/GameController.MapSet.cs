@@ -671,7 +671,7 @@ public partial class GameController : MonoBehaviour
 			// Vector2Int.minValue marks that the object has no previous coord before SetOnMap
 			// places it.
 			objManager.m_OldCoord = Vector2Int.minValue;
-			objManager.SetOnMap(coord, new int?(itemId));
+			objManager.SetOnMap(coord, itemId);
 			// Objects saved as turned are flipped again after placement.
 			if (PlayerController.GetTurnObjectMapId().Contains(objManager.m_Coord))
 			{
@@ -694,7 +694,7 @@ public partial class GameController : MonoBehaviour
 			{
 				objManager.SpriteLoad(MapController.AREA.NONE, null);
 				objManager.m_OldCoord = Vector2Int.minValue;
-				objManager.SetOnMap(coord, new int?(itemId));
+				objManager.SetOnMap(coord, itemId);
 				if (PlayerController.GetTurnTileCoord().Contains(objManager.m_Coord))
 				{
 					objManager.ObjectTurn();
