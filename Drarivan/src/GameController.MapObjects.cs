@@ -46,7 +46,7 @@ public partial class GameController : MonoBehaviour
 					// case order, e.g. id 2 sits at (12, 3).
 					for (int i = 0; i < 4; i++)
 					{
-						GameObject fieldObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+						GameObject fieldObj = UnityEngine.Object.Instantiate(prefab);
 						switch (i)
 						{
 						case 0:
@@ -85,7 +85,7 @@ public partial class GameController : MonoBehaviour
 				{
 					itemId = (int)ItemList.CHICKENCOOP;
 					coord = new Vector2Int(12, 8);
-					GameObject coopObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+					GameObject coopObj = UnityEngine.Object.Instantiate(prefab);
 					coopObj.transform.parent = m_ChickenCoopBox.transform;
 					coopObj.transform.name = coopObj.transform.name.Replace("(Clone)", string.Empty);
 					ObjectManager objManager = coopObj.GetComponent<ObjectManager>();
@@ -239,7 +239,7 @@ public partial class GameController : MonoBehaviour
 					MapController.sInstance.GetMapGrid(Tutorial_Ax.RockCoord).m_IsExtended = true;
 					for (int j = 0; j < rockCoords.Length; j++)
 					{
-						GameObject rockObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+						GameObject rockObj = UnityEngine.Object.Instantiate(prefab);
 						rockObj.transform.parent = m_RockBox.transform;
 						rockObj.transform.name = rockObj.transform.name.Replace("(Clone)", string.Empty);
 						// The collider is enabled only if the cell's object type is -1. This is
@@ -434,7 +434,7 @@ public partial class GameController : MonoBehaviour
 					}
 					for (int k = 0; k < treeCoords.Count; k++)
 					{
-						GameObject treeObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+						GameObject treeObj = UnityEngine.Object.Instantiate(prefab);
 						treeObj.transform.parent = m_TreeBox.transform;
 						treeObj.transform.name = treeObj.transform.name.Replace("(Clone)", string.Empty);
 						// Same rule as rocks: the collider is enabled only when the cell was empty
@@ -453,7 +453,7 @@ public partial class GameController : MonoBehaviour
 				{
 					itemId = (int)ItemList.GODDESSSTATUES;
 					coord = GODDESSSTATUES_MAP_COORD;
-					GameObject statueObj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+					GameObject statueObj = UnityEngine.Object.Instantiate(prefab);
 					statueObj.transform.parent = m_Game.transform;
 					statueObj.transform.name = statueObj.name.Replace("(Clone)", string.Empty);
 					// There are no null checks here. The prefab must carry RockStarGenerator,
@@ -480,7 +480,7 @@ public partial class GameController : MonoBehaviour
 					};
 					for (int l = 0; l < flowerCoords.Length; l++)
 					{
-						GameObject flowerObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+						GameObject flowerObj = UnityEngine.Object.Instantiate(prefab);
 						flowerObj.transform.parent = m_Game.transform;
 						flowerObj.transform.name = flowerObj.transform.name.Replace("(Clone)", string.Empty);
 						flowerObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(flowerCoords[l]).m_ObjectType == -1);
@@ -494,7 +494,7 @@ public partial class GameController : MonoBehaviour
 				{
 					itemId = (int)ItemList.SLOPE;
 					coord = new Vector2Int(15, 30);
-					GameObject slopeObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+					GameObject slopeObj = UnityEngine.Object.Instantiate(prefab);
 					slopeObj.transform.parent = m_Game.transform;
 					slopeObj.transform.name = slopeObj.name.Replace("(Clone)", string.Empty);
 					// The slope gets no SpriteLoad and is not added to the field list. Its Slope
@@ -506,7 +506,7 @@ public partial class GameController : MonoBehaviour
 				{
 					itemId = (int)ItemList.ROCKSTAR;
 					coord = new Vector2Int(14, 25);
-					GameObject starRockObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+					GameObject starRockObj = UnityEngine.Object.Instantiate(prefab);
 					starRockObj.transform.parent = m_StarRockBox.transform;
 					starRockObj.transform.name = starRockObj.transform.name.Replace("(Clone)", string.Empty);
 					starRockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(coord).m_ObjectType == -1);
@@ -550,7 +550,7 @@ public partial class GameController : MonoBehaviour
 			{
 			case ItemList.TREE1:
 			{
-				GameObject treeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREE1")) as GameObject;
+				GameObject treeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREE1"));
 				treeObj.transform.parent = m_TreeBox.transform;
 				treeObj.transform.name = treeObj.transform.name.Replace("(Clone)", string.Empty);
 				treeObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
@@ -573,7 +573,7 @@ public partial class GameController : MonoBehaviour
 			}
 			case ItemList.ROCK:
 			{
-				GameObject rockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCK")) as GameObject;
+				GameObject rockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCK"));
 				rockObj.transform.parent = m_RockBox.transform;
 				rockObj.transform.name = rockObj.transform.name.Replace("(Clone)", string.Empty);
 				rockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
@@ -591,7 +591,7 @@ public partial class GameController : MonoBehaviour
 			}
 			case ItemList.TREEBIG5:
 			{
-				GameObject bigTreeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREEBIG5")) as GameObject;
+				GameObject bigTreeObj = UnityEngine.Object.Instantiate(GetItemPrefab("TREEBIG5"));
 				bigTreeObj.transform.parent = m_TreeBox.transform;
 				bigTreeObj.transform.name = bigTreeObj.transform.name.Replace("(Clone)", string.Empty);
 				bigTreeObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
@@ -609,7 +609,7 @@ public partial class GameController : MonoBehaviour
 			}
 			case ItemList.ROCKBIG5:
 			{
-				GameObject bigRockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCKBIG5")) as GameObject;
+				GameObject bigRockObj = UnityEngine.Object.Instantiate(GetItemPrefab("ROCKBIG5"));
 				bigRockObj.transform.parent = m_RockBox.transform;
 				bigRockObj.transform.name = bigRockObj.transform.name.Replace("(Clone)", string.Empty);
 				bigRockObj.GetComponent<MeshCollider>().enabled = (MapController.sInstance.GetMapGrid(allGridCoord).m_ObjectType == -1);
@@ -639,7 +639,7 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private void SetObject(ItemList _itemID, Vector2Int _coord, Transform _parent, bool _isTurn = false)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(GetItemPrefab(ItemNameCache.ToStringCache(_itemID))) as GameObject;
+		GameObject gameObject = UnityEngine.Object.Instantiate(GetItemPrefab(ItemNameCache.ToStringCache(_itemID)));
 		if (_parent != null)
 		{
 			gameObject.transform.parent = _parent;
