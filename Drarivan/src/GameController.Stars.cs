@@ -244,7 +244,7 @@ public partial class GameController : MonoBehaviour
         c.m_GrowItem = (ItemListProperty)growItem;
         c.m_DestroySelfFlag = false;
         c.m_Recycle = true;
-        bool obj = false;
+        bool fixedExp = false;
         int addExp = 0;
 
         string name;
@@ -257,17 +257,17 @@ public partial class GameController : MonoBehaviour
                 case "Mole(Clone)":
                 case "BigMole(Clone)":
                 case "Butterfly(Clone)":
-                    obj = true;
+                    fixedExp = true;
                     addExp = 1;
                     break;
                 case "Crab(Clone)":
                 case "BigCrab(Clone)":
-                    obj = true;
+                    fixedExp = true;
                     addExp = 2;
                     break;
                 case "Fish(Clone)":
                 case "BigFish(Clone)":
-                    obj = true;
+                    fixedExp = true;
                     addExp = 3;
                     break;
             }
@@ -275,7 +275,7 @@ public partial class GameController : MonoBehaviour
 
         if (addTrueExp)
         {
-            if (obj)
+            if (fixedExp)
             {
                 PlayerController.AddExperience(addExp);
             }
