@@ -67,11 +67,11 @@ public partial class GameController : MonoBehaviour
     // later scene loads reuse it.
     if ((UnityEngine.Object) this.m_OrderList != (UnityEngine.Object) null && GameController.OrderHashList.Count <= 0)
     {
-      ulong num = 0;
+      ulong orderHash = 0;
       for (int index = 0; index < this.m_OrderList.Param.Length; ++index)
       {
-        num = OrderUtilIsland1.GenerateOrderHash(this.m_OrderList.Param[index]);
-        GameController.OrderHashList.Add(this.m_OrderList.Param[index].OrderId, num);
+        orderHash = OrderUtilIsland1.GenerateOrderHash(this.m_OrderList.Param[index]);
+        GameController.OrderHashList.Add(this.m_OrderList.Param[index].OrderId, orderHash);
       }
     }
     try
@@ -576,13 +576,13 @@ public partial class GameController : MonoBehaviour
 
   private void Update()
   {
-    bool flag = true;
+    bool noPanelOpen = true;
     if ((UnityEngine.Object) ShopDialog.sInstance != (UnityEngine.Object) null && ShopDialog.sInstance.GetState() == PanelState.OPENED)
-      flag = false;
+      noPanelOpen = false;
     if ((UnityEngine.Object) DialogBase.sInstance != (UnityEngine.Object) null && DialogBase.sInstance.GetState() == PanelState.OPENED)
-      flag = false;
+      noPanelOpen = false;
     // Queued late actions are paused while the shop or any dialog is open.
-    if (this.m_lateAction.Count > 0 && flag)
+    if (this.m_lateAction.Count > 0 && noPanelOpen)
     {
       // Counts frames, not seconds: a batch runs once every LATE_ACT_FRAME frames.
       --this.m_lateActionTime;
@@ -600,14 +600,14 @@ public partial class GameController : MonoBehaviour
         // Window of queue sizes (count - LATE_ACT_CNT, count] covered by this batch; for example,
         // with 25 queued and a batch of 10, the window is 15 to 24, and any release count in it
         // triggers one collect and unload.
-        int num = this.m_lateAction.Count - GameController.LATE_ACT_CNT;
+        int windowStart = this.m_lateAction.Count - GameController.LATE_ACT_CNT;
         int count = this.m_lateAction.Count;
         using (List<int>.Enumerator enumerator = this.m_releaseCntList.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
             int current = enumerator.Current;
-            if (current >= num && current < count)
+            if (current >= windowStart && current < count)
             {
               GC.Collect();
               Resources.UnloadUnusedAssets();
@@ -695,12 +695,12 @@ public partial class GameController : MonoBehaviour
         // when build time has run out or a new customer exists.
         if (this.m_checkTimer >= GameController.OTHER_MAP_CHECK_TIMER)
         {
-          bool flag1 = false;
+          bool summonTram = false;
           if (this.m_isCheckSecondBuild && GameController.GetDiffTime(this.m_startTime) >= this.m_otherMapBuildTimer)
-            flag1 = true;
+            summonTram = true;
           if (this.m_isCheckSecondCustomer && CustomerManager.sInstance.HasNewCustomer())
-            flag1 = true;
-          if (flag1)
+            summonTram = true;
+          if (summonTram)
           {
             TramController tramObject = MapController.I.GetTramObject();
             if ((UnityEngine.Object) tramObject != (UnityEngine.Object) null)
@@ -782,13 +782,13 @@ public partial class GameController : MonoBehaviour
   /// </summary>
   public bool checkRod1(ItemList rod)
   {
-    ItemListParam.InnerClass[] innerClassArray = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> list = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass innerClass = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
-    for (int index = 0; index < list.Count; ++index)
+    ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
+    List<ItemListParam.InnerClass> rodItems = ((IEnumerable<ItemListParam.InnerClass>) itemParams).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = ((IEnumerable<ItemListParam.InnerClass>) itemParams).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
+    for (int index = 0; index < rodItems.Count; ++index)
     {
-      FishingRodParam.Param rodParam = FishingController.GetRodParam(list[index].ObjectName);
-      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != list[index].ObjectName && (double) innerClass.WaitTime < (double) list[index].WaitTime))
+      FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
+      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != rodItems[index].ObjectName && (double) givenRod.WaitTime < (double) rodItems[index].WaitTime))
         return true;
     }
     return false;
@@ -800,15 +800,15 @@ public partial class GameController : MonoBehaviour
   /// </summary>
   public bool checkRod2(ItemList rod)
   {
-    ItemListParam.InnerClass[] innerClassArray = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> list = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass innerClass = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
-    for (int index = 0; index < list.Count; ++index)
+    ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
+    List<ItemListParam.InnerClass> rodItems = ((IEnumerable<ItemListParam.InnerClass>) itemParams).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = ((IEnumerable<ItemListParam.InnerClass>) itemParams).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
+    for (int index = 0; index < rodItems.Count; ++index)
     {
-      if (FishingController.GetRodBuyStatus(list[index].ObjectName.ToString()) && rod != list[index].ObjectName)
+      if (FishingController.GetRodBuyStatus(rodItems[index].ObjectName.ToString()) && rod != rodItems[index].ObjectName)
       {
-        FishingRodParam.Param rodParam = FishingController.GetRodParam(list[index].ObjectName);
-        if (rodParam != null && (double) innerClass.WaitTime < (double) list[index].WaitTime)
+        FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
+        if (rodParam != null && (double) givenRod.WaitTime < (double) rodItems[index].WaitTime)
           return true;
       }
     }
