@@ -702,8 +702,8 @@ public partial class GameController : MonoBehaviour
 		// 指定したアイテムの数
 		int itemCount = 0;
 
-		ItemListParam.InnerClass testClass = itemListParam.Param.ElementAtOrDefault ((int)item);
-		if (null == testClass) 
+		ItemListParam.InnerClass itemParam = itemListParam.Param.ElementAtOrDefault ((int)item);
+		if (null == itemParam) 
 		{
 			Debug.LogError (  item + " int:" + (int)item + " length:" + itemListParam.Param.Length  );
 		}
@@ -721,9 +721,9 @@ public partial class GameController : MonoBehaviour
 
 		// 実のなる木を検索
 		if(item == ItemList.BANANA || item == ItemList.APPLE || item == ItemList.CACAO || item == ItemList.COCONUT || item == ItemList.PEAR) {
-			Transform component = sInstance.m_Game.transform.FindChild("ValuableTreeBox");
-			if(component != null) {
-				foreach(Transform trans in component) {
+			Transform treeBox = sInstance.m_Game.transform.FindChild("ValuableTreeBox");
+			if(treeBox != null) {
+				foreach(Transform trans in treeBox) {
 					TreeManager manager = trans.GetComponent<TreeManager>();
 					if(manager != null) {
 						// Trees in DIE or NONE are not counted, and neither is anything outside
