@@ -708,8 +708,8 @@ public partial class GameController : MonoBehaviour
 			Debug.LogError (  item + " int:" + (int)item + " length:" + itemListParam.Param.Length  );
 		}
 
-		// Fields are searched only for items whose ShopType is 0. Fields in NONE are not counted.
-		if ((int)itemListParam.Param[(int)item].ShopType == 0) {
+		// Fields are searched only for items whose ShopType is CROP. Fields in NONE are not counted.
+		if (itemListParam.Param[(int)item].ShopType == ShopType.CROP) {
 
 			// 田畑を検索
 			foreach (FieldManager  field in sInstance.FieldBox) {
