@@ -649,17 +649,17 @@ public partial class GameController : MonoBehaviour
 		// Event state carries over only when the passed manager's event is active and an upgrade
 		// event exists for this deco id. Otherwise the new object starts with none. The manager
 		// must not be null when the component is present.
-		var conponent = newObj.GetComponent<UpgradeEventManager>();
-		if(conponent != null)
+		var newEventManager = newObj.GetComponent<UpgradeEventManager>();
+		if(newEventManager != null)
 		{
-			var model = UpgradeEventModelExtentions.GetTargetEvent(EventController.sInstance.upgradeEvent, conponent.decoId);
+			var model = UpgradeEventModelExtentions.GetTargetEvent(EventController.sInstance.upgradeEvent, newEventManager.decoId);
 			if(manager.IsActiveEvent() && model != null)
 			{
-				conponent.Initialize(manager.model);
+				newEventManager.Initialize(manager.model);
 			}
 			else
 			{
-				conponent.Initialize(null);
+				newEventManager.Initialize(null);
 			}
 		}
 	}
