@@ -62,14 +62,14 @@ public partial class GameController : MonoBehaviour
 		{
 			return m_ItemPrefabs[prefabName];
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Resources.Load(prefabName) as UnityEngine.GameObject;
+		UnityEngine.GameObject prefab = UnityEngine.Resources.Load(prefabName) as UnityEngine.GameObject;
 		// A failed load is not cached, so a missing prefab is looked up again on every call and
 		// the caller receives null each time.
-		if (gameObject != null)
+		if (prefab != null)
 		{
-			m_ItemPrefabs.Add(prefabName, gameObject);
+			m_ItemPrefabs.Add(prefabName, prefab);
 		}
-		return gameObject;
+		return prefab;
 	}
 
 	/// <summary>
@@ -78,16 +78,16 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	public List<KeyValuePair<string, UnityEngine.GameObject>> GetItemPrefabList()
 	{
-		List<KeyValuePair<string, UnityEngine.GameObject>> list = new List<KeyValuePair<string, UnityEngine.GameObject>>();
+		List<KeyValuePair<string, UnityEngine.GameObject>> entries = new List<KeyValuePair<string, UnityEngine.GameObject>>();
 		using (Dictionary<string, UnityEngine.GameObject>.Enumerator enumerator = m_ItemPrefabs.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				KeyValuePair<string, UnityEngine.GameObject> current = enumerator.Current;
-				list.Add(current);
+				entries.Add(current);
 			}
 		}
-		return list;
+		return entries;
 	}
 
 	public ObjectManager ItemPurchase(ItemList item, bool isRubyPrice = false)
