@@ -358,80 +358,80 @@ public partial class GameController : MonoBehaviour
 			UnityEngine.Debug.LogWarning("Invalid item name specified. " + ItemNameCache.ToStringCache(item));
 			return null;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
+		UnityEngine.GameObject itemObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		itemObject.transform.name = itemObject.transform.name.Replace("(Clone)", string.Empty);
 		// m_Game is the default parent. The checks below overwrite it, and the deco-part checks
 		// after them can override once more.
-		gameObject.transform.parent = m_Game.transform;
+		itemObject.transform.parent = m_Game.transform;
 		ShopType shopType = m_ItemList.Param[(int)item].ShopType;
 		if (item == ItemList.FIELD)
 		{
-			gameObject.transform.parent = FieldBox.transform;
+			itemObject.transform.parent = FieldBox.transform;
 		}
 		else if (item == ItemList.FLOWERBED)
 		{
-			gameObject.transform.parent = m_FlowerBedBox.transform;
+			itemObject.transform.parent = m_FlowerBedBox.transform;
 		}
 		else if (item == ItemList.FLORISTFLOWERBOOK)
 		{
-			gameObject.transform.parent = m_FlowerDictionaryBox.transform;
+			itemObject.transform.parent = m_FlowerDictionaryBox.transform;
 		}
 		else if (item == ItemList.FACILITYENHANCER)
 		{
-			gameObject.transform.parent = m_FacilityEnhancerBox.transform;
+			itemObject.transform.parent = m_FacilityEnhancerBox.transform;
 		}
 		else if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = FacilityBox.transform;
+			itemObject.transform.parent = FacilityBox.transform;
 		}
 		else if (TouchController.IsFacilityDeco(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = FacilityDecoBox.transform;
+			itemObject.transform.parent = FacilityDecoBox.transform;
 		}
 		else if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = EventFacilityBox.transform;
+			itemObject.transform.parent = EventFacilityBox.transform;
 		}
 		else if (TouchController.IsEasel(item))
 		{
-			gameObject.transform.parent = m_easelTrans;
+			itemObject.transform.parent = m_easelTrans;
 			// Restoring an easel also records its id in save data.
 			SaveDataManager.UpdateEaselID(item);
 		}
 		else if (ItemUtility.IsSecondIslandCatShop(item))
 		{
-			gameObject.transform.parent = m_CatShopBox.transform;
+			itemObject.transform.parent = m_CatShopBox.transform;
 		}
 		else if (shopType == ShopType.EVENTBREED)
 		{
-			gameObject.transform.parent = EventBreedBox.transform;
+			itemObject.transform.parent = EventBreedBox.transform;
 		}
 		else if (shopType == ShopType.UPGRADEEVENT)
 		{
-			gameObject.transform.parent = UpgradeEventBox.transform;
+			itemObject.transform.parent = UpgradeEventBox.transform;
 		}
 		// decoPartTile is assigned where each branch checks it, so a connecting part that also
 		// tiles goes to m_TileBox unless it is a road object.
 		DecoPartConnect decoPartConnect = null;
 		DecoPartTile decoPartTile = null;
-		if ((decoPartConnect = gameObject.GetComponent<DecoPartConnect>()) != null)
+		if ((decoPartConnect = itemObject.GetComponent<DecoPartConnect>()) != null)
 		{
-			gameObject.transform.parent = m_ConnectDecoPart.transform;
+			itemObject.transform.parent = m_ConnectDecoPart.transform;
 			if (MapController.sInstance.IsRoadObject(item))
 			{
-				gameObject.transform.parent = m_UnderConnectDecoPart.transform;
+				itemObject.transform.parent = m_UnderConnectDecoPart.transform;
 			}
-			else if ((decoPartTile = gameObject.GetComponent<DecoPartTile>()) != null)
+			else if ((decoPartTile = itemObject.GetComponent<DecoPartTile>()) != null)
 			{
-				gameObject.transform.parent = m_TileBox.transform;
+				itemObject.transform.parent = m_TileBox.transform;
 			}
 		}
-		else if ((decoPartTile = gameObject.GetComponent<DecoPartTile>()) != null)
+		else if ((decoPartTile = itemObject.GetComponent<DecoPartTile>()) != null)
 		{
-			gameObject.transform.parent = m_TileBox.transform;
+			itemObject.transform.parent = m_TileBox.transform;
 		}
 		ProcessingFacilityManager processingFacilityManager = null;
-		if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)) && (processingFacilityManager = gameObject.GetComponent<ProcessingFacilityManager>()) != null)
+		if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)) && (processingFacilityManager = itemObject.GetComponent<ProcessingFacilityManager>()) != null)
 		{
 			// Restored facilities begin unbroken and run StartSet, whereas a new purchase runs
 			// PurchaseSet.
@@ -439,16 +439,16 @@ public partial class GameController : MonoBehaviour
 			processingFacilityManager.StartSet();
 		}
 		EventFacilityManager eventFacilityManager = null;
-		if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)) && (eventFacilityManager = gameObject.GetComponent<EventFacilityManager>()) != null)
+		if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)) && (eventFacilityManager = itemObject.GetComponent<EventFacilityManager>()) != null)
 		{
 			eventFacilityManager.StartSet();
 		}
 		FacilityDecoMain facilityDecoMain = null;
-		if (shopType == ShopType.PRODUCT_MAIN && (facilityDecoMain = gameObject.GetComponent<FacilityDecoMain>()) != null)
+		if (shopType == ShopType.PRODUCT_MAIN && (facilityDecoMain = itemObject.GetComponent<FacilityDecoMain>()) != null)
 		{
 			facilityDecoMain.DisableFirstApply();
 		}
-		ObjectManager objectManager = gameObject.GetComponent<ObjectManager>();
+		ObjectManager objectManager = itemObject.GetComponent<ObjectManager>();
 		if (objectManager != null)
 		{
 			objectManager.SetBuySelectFlag();
@@ -457,7 +457,7 @@ public partial class GameController : MonoBehaviour
 		// When touch is false the object is placed without going through the disposition flow.
 		if (touch)
 		{
-			TouchController.sInstance.ItemDisposition(gameObject, false, false);
+			TouchController.sInstance.ItemDisposition(itemObject, false, false);
 		}
 		return objectManager;
 	}
@@ -466,17 +466,17 @@ public partial class GameController : MonoBehaviour
 	{
 		// Vector2Int.minValue is the sentinel for no coordinate. In that case the grid point
 		// nearest the camera is used.
-		Vector2Int minValue = Vector2Int.minValue;
+		Vector2Int coord = Vector2Int.minValue;
 		if (initCoord != Vector2Int.minValue)
 		{
-			minValue = initCoord;
+			coord = initCoord;
 		}
 		else
 		{
-			m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out minValue);
+			m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out coord);
 		}
 		objManager.SpriteLoad(MapController.AREA.NONE, null);
-		objManager.m_Coord = minValue;
+		objManager.m_Coord = coord;
 		objManager.m_Item = item;
 		objManager.m_ObjectType = (int)item;
 		// m_OldCoord is set to the same minValue sentinel, meaning no previous position.
