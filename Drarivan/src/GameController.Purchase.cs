@@ -527,13 +527,13 @@ public partial class GameController : MonoBehaviour
 		{
 			return null;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-		gameObject.transform.parent = CDPBox.transform;
-		CustomDecoPartsObject component = gameObject.GetComponent<CustomDecoPartsObject>();
-		GenerateCDPSub(component, item, subObjects);
-		gameObject.GetComponent<CDPDecopartsManager>().OnReadySubObjects();
-		return gameObject;
+		UnityEngine.GameObject cdpObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		cdpObject.transform.name = cdpObject.transform.name.Replace("(Clone)", string.Empty);
+		cdpObject.transform.parent = CDPBox.transform;
+		CustomDecoPartsObject cdp = cdpObject.GetComponent<CustomDecoPartsObject>();
+		GenerateCDPSub(cdp, item, subObjects);
+		cdpObject.GetComponent<CDPDecopartsManager>().OnReadySubObjects();
+		return cdpObject;
 	}
 
 	private void GenerateCDPSub(CustomDecoPartsObject cdp, ItemList item, List<ItemList> subObjects)
@@ -551,32 +551,32 @@ public partial class GameController : MonoBehaviour
 			Debug.LogError("Invalid Custom Base Prefab.");
 			return;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		DisableMeshRendererCDP(gameObject.transform);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-		gameObject.transform.parent = cdp.transform;
-		gameObject.transform.localPosition = UnityEngine.Vector3.zero;
+		UnityEngine.GameObject baseObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		DisableMeshRendererCDP(baseObject.transform);
+		baseObject.transform.name = baseObject.transform.name.Replace("(Clone)", string.Empty);
+		baseObject.transform.parent = cdp.transform;
+		baseObject.transform.localPosition = UnityEngine.Vector3.zero;
 		for (int i = 0; i < subObjects.Count; i++)
 		{
-			UnityEngine.GameObject itemPrefab2 = GetItemPrefab(ItemNameCache.ToStringCache(subObjects[i]));
-			if (!itemPrefab2)
+			UnityEngine.GameObject subPartPrefab = GetItemPrefab(ItemNameCache.ToStringCache(subObjects[i]));
+			if (!subPartPrefab)
 			{
 				Debug.LogError("Invalid Custom Prefab.");
 				// A missing sub prefab stops the loop, leaving the parts already added and
 				// skipping OnReadySubObjects for the remaining ones.
 				return;
 			}
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab2);
-			DisableMeshRendererCDP(gameObject2.transform);
-			gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-			gameObject2.transform.parent = cdp.transform;
-			gameObject2.transform.localPosition = UnityEngine.Vector3.zero;
-			cdp.AddSubObjects(i, new KeyValuePair<ItemList, UnityEngine.GameObject>(subObjects[i], gameObject2));
+			UnityEngine.GameObject subPartObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(subPartPrefab);
+			DisableMeshRendererCDP(subPartObject.transform);
+			subPartObject.transform.name = subPartObject.transform.name.Replace("(Clone)", string.Empty);
+			subPartObject.transform.parent = cdp.transform;
+			subPartObject.transform.localPosition = UnityEngine.Vector3.zero;
+			cdp.AddSubObjects(i, new KeyValuePair<ItemList, UnityEngine.GameObject>(subObjects[i], subPartObject));
 		}
-		CDPDecopartsManager component = cdp.GetComponent<CDPDecopartsManager>();
-		if (component != null)
+		CDPDecopartsManager cdpManager = cdp.GetComponent<CDPDecopartsManager>();
+		if (cdpManager != null)
 		{
-			component.OnReadySubObjects();
+			cdpManager.OnReadySubObjects();
 		}
 	}
 
@@ -585,14 +585,14 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private void DisableMeshRendererCDP(UnityEngine.Transform t)
 	{
-		foreach (UnityEngine.Transform t2 in t)
+		foreach (UnityEngine.Transform child in t)
 		{
-			UnityEngine.MeshRenderer component = t2.GetComponent<UnityEngine.MeshRenderer>();
-			if (component != null)
+			UnityEngine.MeshRenderer meshRenderer = child.GetComponent<UnityEngine.MeshRenderer>();
+			if (meshRenderer != null)
 			{
-				component.enabled = false;
+				meshRenderer.enabled = false;
 			}
-			DisableMeshRendererCDP(t2);
+			DisableMeshRendererCDP(child);
 		}
 	}
 
@@ -600,34 +600,34 @@ public partial class GameController : MonoBehaviour
 	{
 		// The old parts go back to the inventory before rebuilding, and the new parts are deducted
 		// afterwards, so the net change in item counts equals the difference between the two sets.
-		List<ItemList> subObjectsItem = cdp.GetSubObjectsItem();
-		for (int i = 0; i < subObjectsItem.Count; i++)
+		List<ItemList> oldSubItems = cdp.GetSubObjectsItem();
+		for (int i = 0; i < oldSubItems.Count; i++)
 		{
-			PlayerController.AddItemCount(subObjectsItem[i], 1);
+			PlayerController.AddItemCount(oldSubItems[i], 1);
 		}
 		cdp.RemoveAllSubObjects();
-		UnityEngine.GameObject gameObject = cdp.gameObject;
-		for (int j = 0; j < gameObject.transform.childCount; j++)
+		UnityEngine.GameObject cdpObject = cdp.gameObject;
+		for (int j = 0; j < cdpObject.transform.childCount; j++)
 		{
-			UnityEngine.Transform child = gameObject.transform.GetChild(j);
+			UnityEngine.Transform child = cdpObject.transform.GetChild(j);
 			// Destroy is deferred to the end of the frame, so the child count stays fixed while
 			// this loop runs over the old children.
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		GenerateCDPSub(cdp, item, subObjects);
-		List<ItemList> subObjectsItem2 = cdp.GetSubObjectsItem();
-		for (int k = 0; k < subObjectsItem2.Count; k++)
+		List<ItemList> newSubItems = cdp.GetSubObjectsItem();
+		for (int k = 0; k < newSubItems.Count; k++)
 		{
-			PlayerController.AddItemCount(subObjectsItem2[k], -1);
+			PlayerController.AddItemCount(newSubItems[k], -1);
 		}
-		ObjectManager component = cdp.GetComponent<ObjectManager>();
-		if (component != null)
+		ObjectManager objectManager = cdp.GetComponent<ObjectManager>();
+		if (objectManager != null)
 		{
-			component.UpdateSpriteInfos();
+			objectManager.UpdateSpriteInfos();
 			// New children start unturned, so a turned object must turn them again to match.
-			if (component.HasTurned)
+			if (objectManager.HasTurned)
 			{
-				component.TurnChilds();
+				objectManager.TurnChilds();
 			}
 		}
 	}
@@ -638,18 +638,18 @@ public partial class GameController : MonoBehaviour
 
 	public ObjectManager RepositCDPDirectPos(ItemList item, List<ItemList> subObjects, Vector2Int coord, bool hasTurned)
 	{
-		UnityEngine.GameObject gameObject = GenerateCDPMain(item, subObjects);
-		if (gameObject == null)
+		UnityEngine.GameObject cdpObject = GenerateCDPMain(item, subObjects);
+		if (cdpObject == null)
 		{
 			return null;
 		}
-		ObjectManager component = gameObject.GetComponent<ObjectManager>();
-		if (component == null)
+		ObjectManager objectManager = cdpObject.GetComponent<ObjectManager>();
+		if (objectManager == null)
 		{
 			return null;
 		}
-		SetUpObjectManager(component, item, coord, hasTurned);
-		return component;
+		SetUpObjectManager(objectManager, item, coord, hasTurned);
+		return objectManager;
 	}
 
 	public void AccessoryReposit(ItemList item, System.Nullable<Vector3> setPos = null)
