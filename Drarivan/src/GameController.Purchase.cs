@@ -657,29 +657,29 @@ public partial class GameController : MonoBehaviour
 		string itemName = item.ToString();
 		// Searches only prefabs already in the cache, matching by asset name. If the accessory was
 		// never loaded, nothing is placed.
-		UnityEngine.GameObject gameObject = (from c in m_ItemPrefabs
+		UnityEngine.GameObject accessoryPrefab = (from c in m_ItemPrefabs
 		where c.Value.name == itemName
 		select c).FirstOrDefault<KeyValuePair<string, UnityEngine.GameObject>>().Value;
-		if (gameObject != null)
+		if (accessoryPrefab != null)
 		{
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(gameObject);
-			gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-			Vector2Int vector = Vector2Int.minValue;
-			Vector3 vector2 = m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out vector);
-			gameObject2.transform.parent = m_Game.transform;
-			Vector2Int vector3;
+			UnityEngine.GameObject accessoryObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(accessoryPrefab);
+			accessoryObject.transform.name = accessoryObject.transform.name.Replace("(Clone)", string.Empty);
+			Vector2Int cameraCoord = Vector2Int.minValue;
+			Vector3 cameraPoint = m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out cameraCoord);
+			accessoryObject.transform.parent = m_Game.transform;
+			Vector2Int placeCoord;
 			// When setPos is given it is snapped to the nearest point. Otherwise the default is
 			// the camera's near point with y lowered by 1 and z set to y minus 5. m_Coord still
 			// comes from the camera point.
-			Vector3 vector4 = m_TouchController.CheckNearPoint(setPos ?? new Vector3(vector2.x, vector2.y - 1f, vector2.y - 5f), out vector3);
-			gameObject2.transform.localPosition = vector4;
-			ObjectManager component = gameObject2.GetComponent<ObjectManager>();
-			if (component != null)
+			Vector3 placePosition = m_TouchController.CheckNearPoint(setPos ?? new Vector3(cameraPoint.x, cameraPoint.y - 1f, cameraPoint.y - 5f), out placeCoord);
+			accessoryObject.transform.localPosition = placePosition;
+			ObjectManager objectManager = accessoryObject.GetComponent<ObjectManager>();
+			if (objectManager != null)
 			{
-				component.m_Coord = vector;
-				component.m_Item = item;
-				component.m_ObjectType = (int)item;
-				component.m_OldCoord = Vector2Int.minValue;
+				objectManager.m_Coord = cameraCoord;
+				objectManager.m_Item = item;
+				objectManager.m_ObjectType = (int)item;
+				objectManager.m_OldCoord = Vector2Int.minValue;
 			}
 		}
 	}
