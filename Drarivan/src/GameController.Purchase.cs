@@ -693,19 +693,19 @@ public partial class GameController : MonoBehaviour
 
 	public void NyankoPurchase()
 	{
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(m_BalloonCat);
-		gameObject.transform.parent = m_Game.transform;
-		CatBalloonAnimationManager component = gameObject.GetComponent<CatBalloonAnimationManager>();
-		if (component != null)
+		UnityEngine.GameObject balloonCat = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(m_BalloonCat);
+		balloonCat.transform.parent = m_Game.transform;
+		CatBalloonAnimationManager balloonAnimation = balloonCat.GetComponent<CatBalloonAnimationManager>();
+		if (balloonAnimation != null)
 		{
 			if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
 			{
 				// The balloon cat's start tile depends on the map.
-				component.Initialize(new Vector2Int(12, 12));
+				balloonAnimation.Initialize(new Vector2Int(12, 12));
 			}
 			else
 			{
-				component.Initialize(new Vector2Int(13, 5));
+				balloonAnimation.Initialize(new Vector2Int(13, 5));
 			}
 		}
 	}
@@ -714,10 +714,10 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP)
 		{
-			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("Game/CATHOUSE");
-			if (gameObject != null)
+			UnityEngine.GameObject catHouse = UnityEngine.GameObject.Find("Game/CATHOUSE");
+			if (catHouse != null)
 			{
-				StartCoroutine(ExtendShopAnimation(gameObject.transform));
+				StartCoroutine(ExtendShopAnimation(catHouse.transform));
 			}
 		}
 	}
@@ -726,25 +726,25 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
 		{
-			ObjectManager component = null;
+			ObjectManager catShop = null;
 			foreach (UnityEngine.Transform t in GetCatShopTransforms())
 			{
 				if (t == null)
 				{
 					continue;
 				}
-				component = t.GetComponent<ObjectManager>();
-				if (component != null)
+				catShop = t.GetComponent<ObjectManager>();
+				if (catShop != null)
 				{
 					break;
 				}
 			}
-			if (component != null)
+			if (catShop != null)
 			{
 				// The replacement is prepared before the animation, and SwapCatShop runs after 2
 				// seconds, once the smoke is showing.
 				ObjectManager deco = ReadySwapCatShop(item);
-				StartCoroutine(Island2CatShopColorChangeAnimation(component.transform.localPosition, item, deco));
+				StartCoroutine(Island2CatShopColorChangeAnimation(catShop.transform.localPosition, item, deco));
 			}
 		}
 	}
@@ -753,14 +753,14 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CruiseShipManager.sInstance.CurrentCruiseShip() != null)
 		{
-			UnityEngine.GameObject gameObject = CruiseShipManager.sInstance.CurrentCruiseShip().gameObject;
-			if (gameObject != null)
+			UnityEngine.GameObject cruiseShip = CruiseShipManager.sInstance.CurrentCruiseShip().gameObject;
+			if (cruiseShip != null)
 			{
 				// This flag stays true after the animation, since nothing shown here clears it.
 				m_ExtendCruiseShipFlag = true;
 				CustomerManager.sInstance.ApplyCruiseShipInWait();
 				CustomerManager.sInstance.SetLock(true);
-				StartCoroutine(ExtendCruiseShipAnimation(gameObject.transform));
+				StartCoroutine(ExtendCruiseShipAnimation(cruiseShip.transform));
 			}
 		}
 	}
@@ -798,10 +798,10 @@ public partial class GameController : MonoBehaviour
 		yield return new WaitForSeconds(1.5f);
 		if (SmokeParticlePrefab != null)
 		{
-			UnityEngine.GameObject obj = UnityEngine.Object.Instantiate(SmokeParticlePrefab);
-			if (obj != null)
+			UnityEngine.GameObject smoke = UnityEngine.Object.Instantiate(SmokeParticlePrefab);
+			if (smoke != null)
 			{
-				obj.transform.position = shop + new Vector3(0f, 6f, 0f);
+				smoke.transform.position = shop + new Vector3(0f, 6f, 0f);
 			}
 		}
 		yield return new WaitForSeconds(0.5f);
