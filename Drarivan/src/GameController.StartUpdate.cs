@@ -463,7 +463,7 @@ public partial class GameController : MonoBehaviour
   {
     // The backup waits 1 second of frame time normally, or 0.2 seconds during an advanced backup.
     float delay = !GameController.InAdvancedBackup ? 1f : 0.2f;
-    while ((double) delay > 0.0)
+    while (delay > 0.0)
     {
       delay -= Time.deltaTime;
       yield return (object) null;
@@ -517,7 +517,7 @@ public partial class GameController : MonoBehaviour
     // Waits at most 30 seconds of frame time for the error log request; the process is killed
     // whether or not the request finished.
     float timeout = 30f;
-    while (!finished && (double) timeout > 0.0)
+    while (!finished && timeout > 0.0)
     {
       timeout -= Time.deltaTime;
       yield return (object) null;
@@ -641,27 +641,27 @@ public partial class GameController : MonoBehaviour
     if (this.m_CameraMoveFlag)
     {
       this.m_CameraMoveDeltaTime += Time.deltaTime;
-      if ((double) this.m_CameraMoveDeltaTime >= 1.0)
+      if (this.m_CameraMoveDeltaTime >= 1.0)
       {
         this.m_CameraMoveDeltaTime = 1f;
         this.m_CameraMoveFlag = false;
       }
       this.CameraMove();
       // Reset to 0 after the final step at exactly 1, so the next move starts fresh.
-      if ((double) this.m_CameraMoveDeltaTime == 1.0)
+      if (this.m_CameraMoveDeltaTime == 1.0)
         this.m_CameraMoveDeltaTime = 0.0f;
     }
     if (this.m_CameraSizeFlag)
     {
       this.m_CameraSizeDeltaTime += Time.deltaTime;
-      if ((double) this.m_CameraSizeDeltaTime >= 1.0)
+      if (this.m_CameraSizeDeltaTime >= 1.0)
       {
         this.m_CameraSizeDeltaTime = 1f;
         this.m_CameraSizeFlag = false;
       }
       this.CameraSize();
       // A finished zoom resets its timer and starts a camera move at full rate.
-      if ((double) this.m_CameraSizeDeltaTime == 1.0)
+      if (this.m_CameraSizeDeltaTime == 1.0)
       {
         this.m_CameraSizeDeltaTime = 0.0f;
         this.m_CameraMoveRate = 1f;
@@ -737,7 +737,7 @@ public partial class GameController : MonoBehaviour
     while (true)
     {
       now += Time.deltaTime;
-      if ((double) max < (double) now)
+      if (max < now)
       {
         now = 0.0f;
         Resources.UnloadUnusedAssets();
@@ -788,7 +788,7 @@ public partial class GameController : MonoBehaviour
     for (int index = 0; index < rodItems.Count; ++index)
     {
       FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
-      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != rodItems[index].ObjectName && (double) givenRod.WaitTime < (double) rodItems[index].WaitTime))
+      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != rodItems[index].ObjectName && givenRod.WaitTime < rodItems[index].WaitTime))
         return true;
     }
     return false;
@@ -808,7 +808,7 @@ public partial class GameController : MonoBehaviour
       if (FishingController.GetRodBuyStatus(rodItems[index].ObjectName.ToString()) && rod != rodItems[index].ObjectName)
       {
         FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
-        if (rodParam != null && (double) givenRod.WaitTime < (double) rodItems[index].WaitTime)
+        if (rodParam != null && givenRod.WaitTime < rodItems[index].WaitTime)
           return true;
       }
     }
