@@ -65,7 +65,7 @@ public partial class GameController : MonoBehaviour
     AccessoryResourceHolder.I.GetAccessoryResource("CLCOLOR_TORA_TAIL_1");
     // Order hashes are built once per process: the static list is filled only while empty, so
     // later scene loads reuse it.
-    if ((UnityEngine.Object) this.m_OrderList != (UnityEngine.Object) null && GameController.OrderHashList.Count <= 0)
+    if (this.m_OrderList != null && GameController.OrderHashList.Count <= 0)
     {
       ulong orderHash = 0;
       for (int index = 0; index < this.m_OrderList.Param.Length; ++index)
@@ -89,11 +89,11 @@ public partial class GameController : MonoBehaviour
           SaveDataManager.StartUniteFlowerDictionarySaveData();
         // A first-map save that already holds second island data but lacks the created flag gets
         // the flag set without placing objects.
-        if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.IsFirstMap() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null)
+        if (PlayerController.sInstance != null && PlayerController.sInstance.IsFirstMap() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null)
           SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap = true;
         // Only when the player is on the second map are the initial objects placed before the flag
         // is set, so they are placed at most once per save.
-        if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && (!SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null))
+        if (PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && (!SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null))
         {
           this.FirstObjectSet();
           SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap = true;
@@ -275,10 +275,10 @@ public partial class GameController : MonoBehaviour
       {
         Debug.LogError((object) ex);
       }
-      if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
+      if (PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
         Camera camera = GameCamera.Get();
-        if ((UnityEngine.Object) camera != (UnityEngine.Object) null)
+        if (camera != null)
         {
           camera.transform.position = GameCamera.POSITION_DEFAULT_ISLAND2;
           camera.GetComponent<Camera>().orthographicSize = 12.125f;
@@ -536,7 +536,7 @@ public partial class GameController : MonoBehaviour
   {
     if (FriendIslandController.In())
       return;
-    if ((UnityEngine.Object) EventController.sInstance != (UnityEngine.Object) null)
+    if (EventController.sInstance != null)
       EventController.sInstance.ResetCampaignParameter();
     ServerStatusController.sInstance.SetServerStatus();
   }
@@ -577,9 +577,9 @@ public partial class GameController : MonoBehaviour
   private void Update()
   {
     bool noPanelOpen = true;
-    if ((UnityEngine.Object) ShopDialog.sInstance != (UnityEngine.Object) null && ShopDialog.sInstance.GetState() == PanelState.OPENED)
+    if (ShopDialog.sInstance != null && ShopDialog.sInstance.GetState() == PanelState.OPENED)
       noPanelOpen = false;
-    if ((UnityEngine.Object) DialogBase.sInstance != (UnityEngine.Object) null && DialogBase.sInstance.GetState() == PanelState.OPENED)
+    if (DialogBase.sInstance != null && DialogBase.sInstance.GetState() == PanelState.OPENED)
       noPanelOpen = false;
     // Queued late actions are paused while the shop or any dialog is open.
     if (this.m_lateAction.Count > 0 && noPanelOpen)
@@ -670,7 +670,7 @@ public partial class GameController : MonoBehaviour
     }
     // Escape quits only when no panel is in front and no processing facility UI is open; a pending
     // purchase in moving mode is cancelled first.
-    if (GameController.m_Quit && Input.GetKeyDown(KeyCode.Escape) && ((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel == (UnityEngine.Object) null && !UIController.IsOpenProcessingFacilityUI()))
+    if (GameController.m_Quit && Input.GetKeyDown(KeyCode.Escape) && (Singleton<DialogManager>.I.ForefrontPanel == null && !UIController.IsOpenProcessingFacilityUI()))
     {
       if (TouchController.IsMovingMode() && TouchController.sInstance.GetPurchaseFlag())
       {
@@ -703,7 +703,7 @@ public partial class GameController : MonoBehaviour
           if (summonTram)
           {
             TramController tramObject = MapController.I.GetTramObject();
-            if ((UnityEngine.Object) tramObject != (UnityEngine.Object) null)
+            if (tramObject != null)
             {
               // Both checks are turned off only when a tram exists, so without a tram they keep
               // being polled.
