@@ -155,7 +155,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ("errorSaveData!!   " + (object) ex));
+      Debug.LogError("errorSaveData!!   " + ex);
       if (FriendIslandController.In())
       {
         // On a friend island a load failure returns the player home instead of killing the
@@ -186,7 +186,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     this.CreateSceneObjects();
     try
@@ -196,7 +196,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -204,7 +204,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -212,7 +212,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -220,7 +220,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -228,7 +228,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -236,7 +236,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     // Escape-to-quit handling in Update is enabled only from here on, once the scene objects
     // exist.
@@ -249,7 +249,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -257,7 +257,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -265,7 +265,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -273,7 +273,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       if (PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
@@ -306,7 +306,7 @@ public partial class GameController : MonoBehaviour
     if (GameController.BackToHome)
     {
       if (!GameController.DontOpenMoveFriendIslandDialog)
-        UIController.OpenDialog("DialogMoveFriendIsland", (object) true);
+        UIController.OpenDialog("DialogMoveFriendIsland", true);
       TutorialLine.StopTutorial = false;
       TutorialLine.StopTutorialByNews = false;
       GameController.BackToHome = false;
@@ -347,7 +347,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     UIWindowInGameSceneSwitcher.I.SetWindowType(WindowType.DEFAULT);
   }
@@ -393,7 +393,7 @@ public partial class GameController : MonoBehaviour
         onSuccessed();
     }), (Action) (() =>
     {
-      Debug.LogError((object) "SaveBackup. Request Error");
+      Debug.LogError("SaveBackup. Request Error");
     }), (string) null, true);
   }
 
@@ -466,7 +466,7 @@ public partial class GameController : MonoBehaviour
     while (delay > 0.0)
     {
       delay -= Time.deltaTime;
-      yield return (object) null;
+      yield return null;
     }
     if (!GameController.InAdvancedBackup)
     {
@@ -520,7 +520,7 @@ public partial class GameController : MonoBehaviour
     while (!finished && timeout > 0.0)
     {
       timeout -= Time.deltaTime;
-      yield return (object) null;
+      yield return null;
     }
     Native.ProcessKillCommit();
   }
@@ -683,7 +683,7 @@ public partial class GameController : MonoBehaviour
     // unload start for that frame.
     if (PlayerController.GetLvUpFlag() && this.IsTouchFree())
     {
-      UIController.OpenDialog("DialogLevelUp", (object) null);
+      UIController.OpenDialog("DialogLevelUp", null);
       EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.LevelUp);
     }
     else
@@ -716,8 +716,8 @@ public partial class GameController : MonoBehaviour
         }
       }
       MissionController.I.Update();
-      SaveDataMaintenance.UpdateInternal((MonoBehaviour) this);
-      ApvController.UpdateInternal((MonoBehaviour) this);
+      SaveDataMaintenance.UpdateInternal(this);
+      ApvController.UpdateInternal(this);
       // Starts one unload loop per controller; the stored handle stops a second loop from
       // starting.
       if (this.m_AssetUnload != null)
@@ -742,7 +742,7 @@ public partial class GameController : MonoBehaviour
         now = 0.0f;
         Resources.UnloadUnusedAssets();
       }
-      yield return (object) null;
+      yield return null;
     }
   }
 
@@ -756,7 +756,7 @@ public partial class GameController : MonoBehaviour
       while (enumerator.MoveNext())
       {
         float time = enumerator.Current;
-        yield return (object) new WaitForSeconds(time);
+        yield return new WaitForSeconds(time);
         GC.Collect();
         Resources.UnloadUnusedAssets();
       }
@@ -765,13 +765,13 @@ public partial class GameController : MonoBehaviour
 
   public void GetMyIslandSuccess()
   {
-    UIController.OpenDialog("DialogLineMatchingMenu", (object) null);
+    UIController.OpenDialog("DialogLineMatchingMenu", null);
     this.isGetMyIslandAccess = false;
   }
 
   public void GetMyIslandfailed()
   {
-    Debug.Log((object) "GetMyIslandfailedError");
+    Debug.Log("GetMyIslandfailedError");
     UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("INVITE_MYISLAND_ERROR_TEXT1", false, true), (System.Action) null, (DialogBase) null, false, false);
     this.isGetMyIslandAccess = false;
   }
@@ -783,8 +783,8 @@ public partial class GameController : MonoBehaviour
   public bool checkRod1(ItemList rod)
   {
     ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> rodItems = ((IEnumerable<ItemListParam.InnerClass>) itemParams).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass givenRod = ((IEnumerable<ItemListParam.InnerClass>) itemParams).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
+    List<ItemListParam.InnerClass> rodItems = itemParams.Where<ItemListParam.InnerClass>(c => c.ShopType == ShopType.FISHINGROD).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = itemParams.FirstOrDefault<ItemListParam.InnerClass>(c => c.ObjectName == rod);
     for (int index = 0; index < rodItems.Count; ++index)
     {
       FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
@@ -801,8 +801,8 @@ public partial class GameController : MonoBehaviour
   public bool checkRod2(ItemList rod)
   {
     ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> rodItems = ((IEnumerable<ItemListParam.InnerClass>) itemParams).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass givenRod = ((IEnumerable<ItemListParam.InnerClass>) itemParams).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
+    List<ItemListParam.InnerClass> rodItems = itemParams.Where<ItemListParam.InnerClass>(c => c.ShopType == ShopType.FISHINGROD).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = itemParams.FirstOrDefault<ItemListParam.InnerClass>(c => c.ObjectName == rod);
     for (int index = 0; index < rodItems.Count; ++index)
     {
       if (FishingController.GetRodBuyStatus(rodItems[index].ObjectName.ToString()) && rod != rodItems[index].ObjectName)
