@@ -556,7 +556,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_0, levelController.Param[i].LevelUnLockItemCount_0);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_0);
@@ -579,7 +579,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_1, levelController.Param[i].LevelUnLockItemCount_1);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_1);
@@ -601,7 +601,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_2, levelController.Param[i].LevelUnLockItemCount_2);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_2);
@@ -624,7 +624,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_3, levelController.Param[i].LevelUnLockItemCount_3);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_3);
@@ -646,7 +646,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_4, levelController.Param[i].LevelUnLockItemCount_4);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_4);
@@ -669,7 +669,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_5, levelController.Param[i].LevelUnLockItemCount_5);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_5);
