@@ -588,16 +588,16 @@ public partial class TouchController : MonoBehaviour
 				{
 					// Bit 0x01 enables the name plate and bit 0x02 enables the accessory shop on
 					// the second map.
-					int flag = 0;
+					int flags = 0;
 					if (AccessoryUtil.IsNamePlateEnableState(chara.State))
 					{
-						flag |= 0x01;
+						flags |= 0x01;
 					}
 					if (PlayerController.I.IsSecondMapOpened())
 					{
-						flag |= 0x2;
+						flags |= 0x2;
 					}
-					UIController.sInstance.NamePlateActiveOn(chara, position, flag);
+					UIController.sInstance.NamePlateActiveOn(chara, position, flags);
 				}
 			}
 		}
@@ -609,14 +609,14 @@ public partial class TouchController : MonoBehaviour
 		m_HitObj = raycastHit.transform.gameObject;
 	}
 
-	void ShowCharacterNamePlate(Character chara, GameObject hitObject, Camera gameCamera, Camera uiCamera, int flag)
+	void ShowCharacterNamePlate(Character chara, GameObject hitObject, Camera gameCamera, Camera uiCamera, int flags)
 	{
-		Vector3 pos = gameCamera.WorldToScreenPoint(hitObject.transform.position);
-		Vector3 pos2 = uiCamera.ScreenToWorldPoint(pos);
+		Vector3 screenPos = gameCamera.WorldToScreenPoint(hitObject.transform.position);
+		Vector3 uiPos = uiCamera.ScreenToWorldPoint(screenPos);
 		Vector3 namePlatePos = new Vector3(
-			pos2.x, pos2.y + -50.0f * (10.0f / gameCamera.orthographicSize),
+			uiPos.x, uiPos.y + -50.0f * (10.0f / gameCamera.orthographicSize),
 			-50.0f);
-		UIController.sInstance.NamePlateActiveOn(chara, namePlatePos, flag);
+		UIController.sInstance.NamePlateActiveOn(chara, namePlatePos, flags);
 	}
 
 	private bool SpeechTraveler(Character chara)
