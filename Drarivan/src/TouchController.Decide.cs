@@ -626,14 +626,14 @@ public partial class TouchController : MonoBehaviour
 		if (!chara.IsWorking() && chara.IsTraveler())
 		{
 			TravelerParam param = (TravelerParam)chara.SubParam;
-			List<string> text = param.GetSpeechText();
+			List<string> speechTexts = param.GetSpeechText();
 			SpeechManager speech = CatController.sInstance.SpeechNoLabel(chara, (o) =>
 				{
 					UIController.OpenOtherTravelerDialog(chara, () =>
 						{
 							param.EndSpeech();
 						});
-				}, 0f, text[0]);
+				}, 0f, speechTexts[0]);
 			Transform anchor = speech.transform.FindChild("CatAnchor");
 			if (anchor != null)
 			{
