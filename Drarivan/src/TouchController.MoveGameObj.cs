@@ -238,16 +238,16 @@ public partial class TouchController : MonoBehaviour
                 // The list is reversed, and each accepted entry overwrites m_HitObj. As a result,
                 // the final target is the earliest raycast hit that passes the filters.
                 Cmplist.Reverse();
-                foreach (var list in Cmplist)
+                foreach (var candidate in Cmplist)
                 {
-                    if (list == null) continue;
+                    if (candidate == null) continue;
 
                     // With more than one candidate, the presence of "CATHOUSE" anywhere in the
                     // list turns heightTexTouch on. That lets decoration tiles be selected over
                     // the cat house.
-                    foreach (var cHeck in Cmplist)
+                    foreach (var entry in Cmplist)
                     {
-                        if (Cmplist.Count > 1 && cHeck.name == "CATHOUSE")
+                        if (Cmplist.Count > 1 && entry.name == "CATHOUSE")
                         {
                             heightTexTouch = true;
                         }
@@ -255,9 +255,9 @@ public partial class TouchController : MonoBehaviour
 
                     // With more than one candidate, the cat house itself is never chosen, so
                     // objects overlapping it take priority.
-                    if (Cmplist.Count > 1 && list.name == "CATHOUSE") continue;
+                    if (Cmplist.Count > 1 && candidate.name == "CATHOUSE") continue;
 
-                    var deco = list.GetComponent<DecoPartTile>();
+                    var deco = candidate.GetComponent<DecoPartTile>();
                     // With more than one candidate and no cat house present, DecoPartTile objects
                     // are skipped. They win only when they are alone or overlap the cat house.
                     if (deco != null && !heightTexTouch && Cmplist.Count > 1) continue;
@@ -266,9 +266,9 @@ public partial class TouchController : MonoBehaviour
                     throuthFlag = true;
                     // 前回タッチしていたObjを保管
                     if (m_OldHitObj != m_HitObj) m_OldHitObj = m_HitObj;
-                    if (m_HitObj != list.transform.gameObject)
+                    if (m_HitObj != candidate.transform.gameObject)
                     {
-                        m_HitObj = list.transform.gameObject;
+                        m_HitObj = candidate.transform.gameObject;
                     }
                     if (m_OldHitObj != null)
                     {
