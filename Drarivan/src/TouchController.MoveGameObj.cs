@@ -825,16 +825,16 @@ public partial class TouchController : MonoBehaviour
                     {
                         // Only one Focus outline is visible at a time: this object's outline is
                         // shown and the previous target's is hidden.
-                        Transform m_FocusTr = m_HitObj.transform.FindChild("Focus");
-                        if (m_FocusTr != null)
+                        Transform _FocusTr = m_HitObj.transform.FindChild("Focus");
+                        if (_FocusTr != null)
                         {
-                            m_FocusTr.gameObject.SetActive(true);
+                            _FocusTr.gameObject.SetActive(true);
                             if (m_OldHitObj != null && m_HitObj != m_OldHitObj)
                             {
-                                Transform m_OldFocusTr = m_OldHitObj.transform.FindChild("Focus");
-                                if (m_OldFocusTr != null)
+                                Transform _OldFocusTr = m_OldHitObj.transform.FindChild("Focus");
+                                if (_OldFocusTr != null)
                                 {
-                                    m_OldFocusTr.gameObject.SetActive(false);
+                                    _OldFocusTr.gameObject.SetActive(false);
                                 }
                             }
                         }
