@@ -809,9 +809,9 @@ public partial class TouchController : MonoBehaviour
                         {
                             // The pop-up sits one unit above the object, shifted by the camera
                             // offset recorded above.
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
 
-                            UIController.HarvestPopUpOpen(_obj_pos2);
+                            UIController.HarvestPopUpOpen(_popup_pos);
                         }
                         else
                         {
@@ -846,8 +846,8 @@ public partial class TouchController : MonoBehaviour
                     {
                         if (_FlowerBed.m_GrowState == FlowerBedManager.GrowState.NONE)
                         {
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
-                            UIController.FlowerBedPopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            UIController.FlowerBedPopUpOpen(_popup_pos);
                         }
                         else
                         {
@@ -863,9 +863,9 @@ public partial class TouchController : MonoBehaviour
                         // エクスプローラーポップアップオープン
                         if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE && !_Explorer.IsWorkingCat)
                         {
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
 
-                            UIController.ExplorerPopUpOpen(_obj_pos2);
+                            UIController.ExplorerPopUpOpen(_popup_pos);
                         }
                         // エクスプローラー回収
                         else if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH)
@@ -1055,20 +1055,20 @@ public partial class TouchController : MonoBehaviour
                     {
                         // The pop-up height depends on the animal type: 6 for chicken and bee, 8
                         // for cow and pig. Any other type leaves the local origin at zero.
-                        Vector3 _obj_pos2 = Vector3.zero;
+                        Vector3 _popup_pos = Vector3.zero;
                         switch (_domesticAnimalManager.m_AnimalType)
                         {
                             case DomesticAnimalManager.AnimalType.CHICKEN:
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.BEE: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.COW: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.PIG: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
                                 break;
                             default: break;
                         }
@@ -1102,8 +1102,8 @@ public partial class TouchController : MonoBehaviour
 							// grow meter.
 							if( escapecount > 0 )
 							{
-	                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-	                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
+	                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+	                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: iD, hitObj: m_HitObj);
 								_domesticAnimalManager.PopUpOpen();
 							}
 							else
@@ -1132,20 +1132,20 @@ public partial class TouchController : MonoBehaviour
                         DomesticAnimalManager _parent_domestic = _animalHouseAnimalManager.m_Parent.GetComponent<DomesticAnimalManager>();
                         if (_parent_domestic != null)
                         {
-                            Vector3 _obj_pos2 = Vector3.zero;
+                            Vector3 _popup_pos = Vector3.zero;
                             switch (_parent_domestic.m_AnimalType)
                             {
                                 case DomesticAnimalManager.AnimalType.CHICKEN:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.BEE:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.COW:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.PIG:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
                                     break;
                                 default: break;
                             }
@@ -1159,8 +1159,8 @@ public partial class TouchController : MonoBehaviour
 								// state shows that animal's meter.
 								if( _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.NONE || _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.FINISH  )
 								{
-		                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-		                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
+		                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+		                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: iD, hitObj: m_HitObj);
 									_parent_domestic.PopUpOpen();
 								}
 								else
@@ -1195,34 +1195,34 @@ public partial class TouchController : MonoBehaviour
                         if (_tree.m_State == TreeManager.TreeState.NONE)
                         {
                             //育成開始
-                            Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 2, 0);
-                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                            UIController.TreePopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 2, 0);
+                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                            UIController.TreePopUpOpen(_popup_pos);
                         }
                         else if (_tree.m_State == TreeManager.TreeState.WAIT)
                         {
-                            Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 3, 0);
-                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                            UIController.TreePopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 3, 0);
+                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                            UIController.TreePopUpOpen(_popup_pos);
                         }
                         else if (_tree.m_State == TreeManager.TreeState.DIE || _tree.m_State == TreeManager.TreeState.ASPHYXIA || _tree.m_State == TreeManager.TreeState.SIGN_REGROW)
                         {
                             // LockedPopUp stops the dead-tree pop-up from opening.
                             if (!_tree.LockedPopUp)
                             {
-                                Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 3, 0);
-                                _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
+                                Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 3, 0);
+                                _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
 
                                 // 枯れてるかもしれない看板ポップアップ
                                 if (_tree.m_State == TreeManager.TreeState.ASPHYXIA && FunctionController.I.IsFunctionUnlocked(FunctionType.TRAVELER) && TutorialController.IsTutorialEnd("Traveler"))
                                 {
                                     // 旅人発見バージョン
-                                    UIController.SignPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                    UIController.SignPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                 }
                                 else
                                 {
                                     // 通常バージョン
-                                    UIController.AXPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                    UIController.AXPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                 }
                             }
                         }
@@ -1256,9 +1256,9 @@ public partial class TouchController : MonoBehaviour
                             if (_fruitTree.m_State == TreeManager.TreeState.WAIT)
                             {
                                 //育成開始
-                                Vector3 _obj_pos2 = _fruitTree.transform.position + new Vector3(0, 5, 0);
-                                _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                                UIController.TreePopUpOpen(_obj_pos2);
+                                Vector3 _popup_pos = _fruitTree.transform.position + new Vector3(0, 5, 0);
+                                _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                                UIController.TreePopUpOpen(_popup_pos);
                                 //マウスオーバー演出キャンセル
                                 if (_fruitSprite != null)
                                 {
@@ -1269,19 +1269,19 @@ public partial class TouchController : MonoBehaviour
                             {
                                 if (!_fruitTree.LockedPopUp)
                                 {
-                                    Vector3 _obj_pos2 = _fruitTree.transform.position + new Vector3(0, 5, 0);
-                                    _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
+                                    Vector3 _popup_pos = _fruitTree.transform.position + new Vector3(0, 5, 0);
+                                    _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
 
                                     // 枯れてるかもしれない看板ポップアップ
                                     if (_fruitTree.m_State == TreeManager.TreeState.ASPHYXIA &&FunctionController.I.IsFunctionUnlocked(FunctionType.TRAVELER) && TutorialController.IsTutorialEnd("Traveler"))
                                     {
                                         // 旅人発見バージョン
-                                        UIController.SignPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                        UIController.SignPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                     }
                                     else
                                     {
                                         // 通常バージョン
-                                        UIController.AXPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                        UIController.AXPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                     }
 
                                     //マウスオーバー演出キャンセル
