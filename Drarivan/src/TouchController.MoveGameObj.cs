@@ -387,15 +387,15 @@ public partial class TouchController : MonoBehaviour
 
                 // A fruit may be hit directly without a tree's ObjectManager. It is harvested
                 // through its parent TreeManager, so a fruit must be a direct child of its tree.
-                FruitManager _fruit2 = null;
+                FruitManager _hitFruit = null;
                 BalloonAnimationManager _balloon = null;
-                if ((_fruit2 = m_HitObj.GetComponent<FruitManager>()) != null)
+                if ((_hitFruit = m_HitObj.GetComponent<FruitManager>()) != null)
                 {
-                    TreeManager _tree = _fruit2.transform.parent.GetComponent<TreeManager>();
+                    TreeManager _tree = _hitFruit.transform.parent.GetComponent<TreeManager>();
                     if (_tree != null && _tree.m_State == TreeManager.TreeState.FINISH)
                     {
                         m_StartHarvest = true;
-                        _fruit2.FruitCut();
+                        _hitFruit.FruitCut();
                         _tree.CheckFruit();
                     }
                 }
@@ -1073,14 +1073,14 @@ public partial class TouchController : MonoBehaviour
                             default: break;
                         }
 
-                        int iD = _domesticAnimalManager.m_DomesticAnimalId;
+                        int domesticId = _domesticAnimalManager.m_DomesticAnimalId;
 
 						// 家畜の完了アイテムの個数が０のとき
 						if( _domesticAnimalManager.GetCompletionItemCount() == 0)
 						{
 							// 逃げた家畜の数を数える
 							int escapecount = 0;
-							AnimalManager _animalManager2 = null;
+							AnimalManager _growingAnimal = null;
 							// Only active animals count. Animals in NONE count as escaped, and the
 							// last one found in GROW supplies the meter.
 							foreach (Transform child in _domesticAnimalManager.m_AnimalsObject.transform)
@@ -1094,7 +1094,7 @@ public partial class TouchController : MonoBehaviour
 									}
 									else if( _animalManager.m_State == AnimalManager.AnimalState.GROW )
 									{
-										_animalManager2 = _animalManager;
+										_growingAnimal = _animalManager;
 									}
 								}
 							}
@@ -1103,14 +1103,14 @@ public partial class TouchController : MonoBehaviour
 							if( escapecount > 0 )
 							{
 	                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
-	                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: iD, hitObj: m_HitObj);
+	                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: domesticId, hitObj: m_HitObj);
 								_domesticAnimalManager.PopUpOpen();
 							}
 							else
 							{
-								if( _animalManager2 != null )
+								if( _growingAnimal != null )
 								{
-                                    UIController.GrowMeterActiveOn(_animalManager2, _popup_hight_pos, _animalManager2.m_State.ToString());
+                                    UIController.GrowMeterActiveOn(_growingAnimal, _popup_hight_pos, _growingAnimal.m_State.ToString());
 								}
 							}
 						}
@@ -1150,7 +1150,7 @@ public partial class TouchController : MonoBehaviour
                                 default: break;
                             }
 
-                            int iD = _parent_domestic.m_DomesticAnimalId;
+                            int domesticId = _parent_domestic.m_DomesticAnimalId;
 
 							// 家畜の完了アイテムの個数が０のとき
 							if( _parent_domestic.GetCompletionItemCount() == 0)
@@ -1160,7 +1160,7 @@ public partial class TouchController : MonoBehaviour
 								if( _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.NONE || _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.FINISH  )
 								{
 		                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
-		                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: iD, hitObj: m_HitObj);
+		                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: domesticId, hitObj: m_HitObj);
 									_parent_domestic.PopUpOpen();
 								}
 								else
@@ -1251,7 +1251,7 @@ public partial class TouchController : MonoBehaviour
                             Vector3 _tree_uipos = m_UICamera.ScreenToWorldPoint(_tree_pos);
                             // The fruit meter uses a fixed UI offset, 100 to the left and
                             // SECOND_CAMERA_Y_OFFSET down, not one scaled by zoom.
-                            Vector3 _popup_bar_pos3 = new Vector3(_tree_uipos.x - 100, _tree_uipos.y - SECOND_CAMERA_Y_OFFSET, -50.0f);
+                            Vector3 _fruit_bar_pos = new Vector3(_tree_uipos.x - 100, _tree_uipos.y - SECOND_CAMERA_Y_OFFSET, -50.0f);
 
                             if (_fruitTree.m_State == TreeManager.TreeState.WAIT)
                             {
@@ -1294,7 +1294,7 @@ public partial class TouchController : MonoBehaviour
                             else if (_fruitTree.m_State != TreeManager.TreeState.FINISH && _fruitTree.m_State != TreeManager.TreeState.NONE)
                             {
                                 // 育成・採掘メーターを開く
-                                UIController.GrowMeterActiveOn(_fruitTree, _popup_bar_pos3);
+                                UIController.GrowMeterActiveOn(_fruitTree, _fruit_bar_pos);
                             }
                         }
                         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Seeding);
