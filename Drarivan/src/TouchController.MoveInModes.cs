@@ -17,18 +17,18 @@ public partial class TouchController : MonoBehaviour
 	private void CheckMoveGameObjInPutAway()
     {
         Vector3		inputPosition	= Vector3.zero;
-        TouchPhase	inputPphase		= TouchPhase.Canceled;
+        TouchPhase	inputPhase		= TouchPhase.Canceled;
         
         // 前回チェック時から経過した時間
         m_PutAwayBeforeStationaryElapsedTime	+= Time.deltaTime;
 
         // 入力情報を判定
-        GetInput(out inputPosition, out inputPphase);
+        GetInput(out inputPosition, out inputPhase);
 
-        if (inputPphase == TouchPhase.Began) {
+        if (inputPhase == TouchPhase.Began) {
 
             // ビギンしたとき
-            if (inputPphase == TouchPhase.Began)
+            if (inputPhase == TouchPhase.Began)
             {
                 if (0 < Input.touchCount)
                 {
@@ -72,7 +72,7 @@ public partial class TouchController : MonoBehaviour
 				
 			}
         }
-        else if ( inputPphase == TouchPhase.Stationary )
+        else if ( inputPhase == TouchPhase.Stationary )
         {
 			// 押し続けている間、一定間隔毎に入力位置のオブジェクトを収納
 			if ( m_ObjTouchFlag && PUTAWAY_STATIONARY_INTERVAL_TIME < m_PutAwayBeforeStationaryElapsedTime)
@@ -83,7 +83,7 @@ public partial class TouchController : MonoBehaviour
 				m_PutAwayBeforeStationaryElapsedTime	= 0.0f;
 			}
 		}
-        else if (inputPphase == TouchPhase.Moved)
+        else if (inputPhase == TouchPhase.Moved)
         {
 			// 移動している時
 			if ( m_ObjTouchFlag )
@@ -93,7 +93,7 @@ public partial class TouchController : MonoBehaviour
 	        	PutAwayWhenHitObject(out hitObject, out hitObjectManager, inputPosition);
 			}
 		}
-        else if (inputPphase == TouchPhase.Ended ||
+        else if (inputPhase == TouchPhase.Ended ||
                  m_MoveGameObjectBeganFlag == true)
         {
 			// ObjectTouch終了
