@@ -118,25 +118,25 @@ public partial class TouchController : MonoBehaviour
 		foreach (RaycastHit info in hitInfos)
 		{
 			// タグ取得
-			Transform				transform	= info.transform;
-			string					tag			= (transform).tag;		
-			ObjectManager			om			= transform.GetComponent<ObjectManager>();
+			Transform				hitTransform	= info.transform;
+			string					hitTag			= hitTransform.tag;		
+			ObjectManager			om			= hitTransform.GetComponent<ObjectManager>();
 
 			// A hit is skipped unless it carries one of the two object tags, passes the
 			// texture-based touch test and has an ObjectManager.
-			if (tag != "GameObject" && tag != "NonColorChangGameObject") {continue;}
+			if (hitTag != "GameObject" && hitTag != "NonColorChangGameObject") {continue;}
 			if (IsTextureTouchable(info) == false) {continue;}
 			if (om == null) {continue;}
-			if (transform.gameObject == null) {continue;}
+			if (hitTransform.gameObject == null) {continue;}
 
-			ShopType shopType1 = GameController.GetItemParam(om.m_Item).ShopType;
+			ShopType shopType = GameController.GetItemParam(om.m_Item).ShopType;
             // Objects that the put-away controller refuses for their shop type are skipped, so the
             // ray can fall through to the next hit.
-            if ( PutAwayModeController.I.IsPutAway(om, shopType1) == false ) {
+            if ( PutAwayModeController.I.IsPutAway(om, shopType) == false ) {
             	continue;
             }
 			
-			hitGameObject			= transform.gameObject;
+			hitGameObject			= hitTransform.gameObject;
 
 			hitObjectManager	= om;
 
