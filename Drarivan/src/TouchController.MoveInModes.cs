@@ -237,7 +237,7 @@ public partial class TouchController : MonoBehaviour
 
             // ものをタッチしたら入力対象とする	
 	        bool upperFlag				= false;		// 2枚目以下にヒットしたらfalse
-            List<GameObject> HItObjectList = new List<GameObject>();
+            List<GameObject> hitObjectList = new List<GameObject>();
 	        // レイと接触しているオブジェクトをすべて取得
 	        Ray			ray			= m_GameCamera.ScreenPointToRay(m_PrevInputPosition);
             if (m_MovingModeFlag == false)
@@ -257,7 +257,7 @@ public partial class TouchController : MonoBehaviour
                         {
                             if (IsUnImportantBoxCollider(info, hitInfos) == true)
                             {
-                                HItObjectList.Add(info.transform.gameObject);
+                                hitObjectList.Add(info.transform.gameObject);
                             }
                         }
                     }
@@ -280,24 +280,24 @@ public partial class TouchController : MonoBehaviour
                 // Hits are handled in reverse array order. Every hit that survives the filters
                 // overwrites m_HitObj, so the last survivor in the reversed list is the object
                 // that gets tapped.
-                HItObjectList.Reverse();
-                foreach (GameObject o in HItObjectList)
+                hitObjectList.Reverse();
+                foreach (GameObject candidate in hitObjectList)
                 {
-                    if (o == null) continue;
-                    DecoPartTile dpt = o.GetComponent<DecoPartTile>();
-                    foreach (GameObject obj in HItObjectList)
+                    if (candidate == null) continue;
+                    DecoPartTile dpt = candidate.GetComponent<DecoPartTile>();
+                    foreach (GameObject entry in hitObjectList)
                     {
                         // With more than one hit, the CATHOUSE object itself is never chosen. Its
                         // presence does let DecoPartTile hits through. For example, with hits
                         // [tile, CATHOUSE] the tile is chosen, and with hits [tile, fence] the
                         // tile is skipped and the fence is chosen.
-                        if (HItObjectList.Count > 1 && obj.name == "CATHOUSE")
+                        if (hitObjectList.Count > 1 && entry.name == "CATHOUSE")
                         {
                             isFoodHouseExist = true;
                         }
                     }
-                    if (HItObjectList.Count > 1 && o.name == "CATHOUSE") continue;
-                    if (dpt != null && isFoodHouseExist == false && HItObjectList.Count > 1)
+                    if (hitObjectList.Count > 1 && candidate.name == "CATHOUSE") continue;
+                    if (dpt != null && isFoodHouseExist == false && hitObjectList.Count > 1)
                     {
                         continue;
                     }
@@ -310,9 +310,9 @@ public partial class TouchController : MonoBehaviour
                     }
 
                     // 現在のオブジェクト情報を格納
-                    if (m_HitObj != o.transform.gameObject)
+                    if (m_HitObj != candidate.transform.gameObject)
                     {
-                        m_HitObj    = o.transform.gameObject;
+                        m_HitObj    = candidate.transform.gameObject;
                     }
 
                     m_ObjTouchFlag  = true;
