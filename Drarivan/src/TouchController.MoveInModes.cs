@@ -451,7 +451,7 @@ public partial class TouchController : MonoBehaviour
 					// 建物と装飾
                     if ((info.transform.tag == "GameObject" || info.transform.tag == "OrderChara" || info.transform.tag == "NonColorChangGameObject") && ((IsTextureTouchable(info) == true && upperFlag == false) || om == null))
                     {
-						Transform tObj;			
+						Transform focusTransform;			
                         if (IsUnImportantBoxCollider(info, hitInfos) == true)
                         {
                             upperFlag = true;
@@ -473,12 +473,12 @@ public partial class TouchController : MonoBehaviour
                             {
                                 // The focus image on the previously touched object is hidden when
                                 // a new object is taken.
-                                tObj = m_OldHitObj.transform.FindChild("Focus");
-                                if (tObj != null)
+                                focusTransform = m_OldHitObj.transform.FindChild("Focus");
+                                if (focusTransform != null)
                                 {
                                     if (m_MovingModeFlag == false)
                                     {
-                                        tObj.gameObject.SetActive(false);
+                                        focusTransform.gameObject.SetActive(false);
                                     }
                                 }
                             }
@@ -606,10 +606,10 @@ public partial class TouchController : MonoBehaviour
                                         om.LiftReady();
                                         om.m_IsBlink = true;
                                         
-                                        Transform tObj = m_HitObj.transform.FindChild("Focus");
-                                        if (tObj != null)
+                                        Transform focusTransform = m_HitObj.transform.FindChild("Focus");
+                                        if (focusTransform != null)
                                         {
-                                            tObj.gameObject.SetActive(false);
+                                            focusTransform.gameObject.SetActive(false);
                                         }
 
                                         // 一時的にデータを削除
@@ -672,7 +672,7 @@ public partial class TouchController : MonoBehaviour
                  m_MoveGameObjectBeganFlag == true) {
         
             m_MoveGameObjectBeganFlag = false;
-			bool addFacilityEatText = true;
+			bool colorFlag = true;
 
             // 手を離したとき	ブロック＆タップ解除
             if (m_ObjTouchFlag == true && !m_MovingModeFlag && m_HitObj != null)
@@ -691,7 +691,7 @@ public partial class TouchController : MonoBehaviour
 							character.State == CharacterState.ExtendCat ||
 							character.State == CharacterState.ExtendCat2)
 						{
-							addFacilityEatText = false;
+							colorFlag = false;
 						}
 					}
 				}
@@ -727,7 +727,7 @@ public partial class TouchController : MonoBehaviour
 				// 装飾品系の扱い
 				ObjectManager objManager = m_HitObj.GetComponent<ObjectManager>();
                 // 建造物系の扱い
-                exSprite uiSprite   = m_HitObj.transform.GetComponent<exSprite>();
+                exSprite hitSprite   = m_HitObj.transform.GetComponent<exSprite>();
                 if (objManager != null && m_ObjTouchFlag)
                 {
                     // 動かない装飾品の時は音鳴らす
@@ -746,11 +746,11 @@ public partial class TouchController : MonoBehaviour
                         objManager.SetDefaultPosition();
                     _TapDecoparts(objManager);
                 }
-                else if ( uiSprite != null) {
+                else if ( hitSprite != null) {
 					// 特定のキャラの時は色を戻さない
-					if (addFacilityEatText) {
+					if (colorFlag) {
                     	// タッチ終了状態に戻す
-                    	uiSprite.color  = Color.white;
+                    	hitSprite.color  = Color.white;
                     }
                 }
 
