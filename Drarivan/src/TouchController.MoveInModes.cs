@@ -731,7 +731,7 @@ public partial class TouchController : MonoBehaviour
                 if (objManager != null && m_ObjTouchFlag)
                 {
                     // 動かない装飾品の時は音鳴らす
-                    if (objManager.m_StartLifting == false && GameController.sInstance.m_ItemList.Param[(int)objManager.m_ObjectType].ShopType == ShopType.DECORATION)
+                    if (objManager.m_StartLifting == false && GameController.sInstance.m_ItemList.Param[objManager.m_ObjectType].ShopType == ShopType.DECORATION)
                     {
                         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CommonTap, -1);
                     }
