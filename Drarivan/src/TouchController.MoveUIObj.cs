@@ -665,7 +665,7 @@ public partial class TouchController : MonoBehaviour {
                 touchPoint = new Vector3(touchPoint.x, touchPoint.y, 0.0f);
 
                 Vector3 nearGrid = Vector3.zero;
-                float near = float.MaxValue;
+                float nearestSqrDistance = float.MaxValue;
                 // If no grid qualifies, the result is Vector3.zero with outCoord at
                 // Vector2Int.minValue; callers must check outCoord.
                 outCoord = Vector2Int.minValue;
@@ -694,11 +694,11 @@ public partial class TouchController : MonoBehaviour {
 
 			Vector3 worldPoint = MapController.sInstance.GetMapGrid(grid).m_MapPoint;
 			// Squared distance keeps the same order as real distance without a square root.
-			float near2 = (touchPoint - worldPoint).sqrMagnitude;
+			float sqrDistance = (touchPoint - worldPoint).sqrMagnitude;
 
 			// The strict comparison keeps the first grid found when two are equally near.
-			if (near > near2) {
-				near = near2;
+			if (nearestSqrDistance > sqrDistance) {
+				nearestSqrDistance = sqrDistance;
 				nearGrid = worldPoint;
 				outCoord = grid;
 			}
