@@ -87,15 +87,15 @@ public partial class TouchController : MonoBehaviour {
 		// The background wave and bush colliders lose only when more than one object was hit and
 		// one of them has a MeshCollider; every other case returns true.
 		if ( hitObj.transform.name == "Bg_Wavegradetion" || hitObj.transform.name == "BushCollider" ) {
-			bool bIg = false;
-			foreach( var _hitObj in hitObjects ) {
-				if ( _hitObj.transform.GetComponent<MeshCollider>() != null ) {
-					bIg = true;
+			bool hasMeshCollider = false;
+			foreach( var otherHit in hitObjects ) {
+				if ( otherHit.transform.GetComponent<MeshCollider>() != null ) {
+					hasMeshCollider = true;
 					break;
 				}
 			}
 			if ( hitObjects.Length > 1 ) {
-				if ( bIg )
+				if ( hasMeshCollider )
 					return false;
 			}
 			return true;
