@@ -171,8 +171,8 @@ public partial class TouchController : MonoBehaviour {
 	{
 		if ( !Enum.IsDefined(typeof(ItemList), name) )
 			return false;
-		ItemList iname = (ItemList)Enum.Parse( typeof(ItemList), name );
-		var param = GameController.GetItemParam( iname );
+		ItemList item = (ItemList)Enum.Parse( typeof(ItemList), name );
+		var param = GameController.GetItemParam( item );
 		if ( param == null )
 			return false;
 
