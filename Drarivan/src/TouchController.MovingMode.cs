@@ -212,9 +212,9 @@ public partial class TouchController : MonoBehaviour {
 		} else if ( IsEventFacility(type) ) {
 			// Among event facilities only this one sends a cat; the others return without the
 			// tutorial notification at the end.
-			var facilty = m_HitObj.GetComponent<EventFacilityManager>();
-			if ( facilty != null && facilty.eventFacilityId == EVENT_FACILITY_ID.LAWSONSHOP ) {
-				CatController.EventFacility_Welsatec( facilty );
+			var facility = m_HitObj.GetComponent<EventFacilityManager>();
+			if ( facility != null && facility.eventFacilityId == EVENT_FACILITY_ID.LAWSONSHOP ) {
+				CatController.EventFacility_Welsatec( facility );
 			}
 			return;
 		} else {
@@ -262,32 +262,32 @@ public partial class TouchController : MonoBehaviour {
 					CatController.CareAnimal( m_HitObj );
 					break;
 				default: {
-					EventBreedManager emanage = m_HitObj.GetComponent< EventBreedManager > ();
-					if ( emanage != null ) {
-						if ( emanage.m_EventType == EventBreedManager.EventType.RASCAL ) {
-							CatController.EventBreedRascal( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.MARMOT ){
-						    CatController.EventBreedMarmot( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.BIRDAREA ){
-							CatController.EventBreedBirdArea( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.GIRAFFE ){
-							CatController.EventBreedGiraffe( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.RYUGUFISH ){
-							CatController.EventBreedRyuguFish( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.MOON16RABBIT ){
-							CatController.EventBreedMoon16Rabbit( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.HALLOWEEN16TABLE ){
-							CatController.EventBreedHalloween16Table( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.NAMEKO ){
-							CatController.EventBreedNameko( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.HOTSPRING16MONKEY ){
-							CatController.EventBreedHotSpring16Event( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.PENGUIN ){
-							CatController.EventBreedPenguin( emanage );
+					EventBreedManager eventBreed = m_HitObj.GetComponent< EventBreedManager > ();
+					if ( eventBreed != null ) {
+						if ( eventBreed.m_EventType == EventBreedManager.EventType.RASCAL ) {
+							CatController.EventBreedRascal( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.MARMOT ){
+						    CatController.EventBreedMarmot( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.BIRDAREA ){
+							CatController.EventBreedBirdArea( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.GIRAFFE ){
+							CatController.EventBreedGiraffe( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.RYUGUFISH ){
+							CatController.EventBreedRyuguFish( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.MOON16RABBIT ){
+							CatController.EventBreedMoon16Rabbit( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.HALLOWEEN16TABLE ){
+							CatController.EventBreedHalloween16Table( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.NAMEKO ){
+							CatController.EventBreedNameko( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.HOTSPRING16MONKEY ){
+							CatController.EventBreedHotSpring16Event( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.PENGUIN ){
+							CatController.EventBreedPenguin( eventBreed );
 						}else {
 						    // Event types without a dedicated handler use the work state from
 						    // their settings entry.
-						    CatController.EventBreed( emanage, EventBreedSettings.m_Settings[ emanage.m_EventType ].m_WorkState );
+						    CatController.EventBreed( eventBreed, EventBreedSettings.m_Settings[ eventBreed.m_EventType ].m_WorkState );
 						}
 					}
 				}
