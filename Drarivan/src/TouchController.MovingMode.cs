@@ -338,11 +338,11 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject obj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// The -100 z offset puts the text in front of the tapped object.
-			obj.transform.position = hitObj.position + new Vector3( 0.0f, 0.0f, -100.0f );
-			obj.GetComponent< FieldText >().SetParam( text, color , iconCount , obj.transform.position );
+			cautionObj.transform.position = hitObj.position + new Vector3( 0.0f, 0.0f, -100.0f );
+			cautionObj.GetComponent< FieldText >().SetParam( text, color , iconCount , cautionObj.transform.position );
 		}
 	}
 
@@ -357,12 +357,12 @@ public partial class TouchController : MonoBehaviour {
 		}
 			
 		{
-			GameObject obj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// This version places the text at the given x and y, with z one unit behind the
 			// object.
-			obj.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1.0f);
-			obj.GetComponent< FieldText >().SetParam( text, color , iconCount , obj.transform.position );
+			cautionObj.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1.0f);
+			cautionObj.GetComponent< FieldText >().SetParam( text, color , iconCount , cautionObj.transform.position );
 		}
 	}
 
@@ -377,11 +377,11 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject obj = GameObject.Instantiate (  m_UICautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_UICautionTextBox.transform;
-			obj.transform.position = parentObj.position + new Vector3(0.0f, 0.0f, -50.0f) + startPos;
-			var cautionText = obj.GetComponent< UICautionText > () ;
-			cautionText.SetParam( text, color, obj.transform.position );
+			GameObject cautionObj = GameObject.Instantiate (  m_UICautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_UICautionTextBox.transform;
+			cautionObj.transform.position = parentObj.position + new Vector3(0.0f, 0.0f, -50.0f) + startPos;
+			var cautionText = cautionObj.GetComponent< UICautionText > () ;
+			cautionText.SetParam( text, color, cautionObj.transform.position );
 		}
 	}
 	
@@ -394,12 +394,12 @@ public partial class TouchController : MonoBehaviour {
 			EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.SE.Ripple );
 		}
 		
-		GameObject obj = GameObject.Instantiate(  m_Ripple ) as GameObject;
-		obj.transform.parent = hitObj;
+		GameObject ripple = GameObject.Instantiate(  m_Ripple ) as GameObject;
+		ripple.transform.parent = hitObj;
 		// The ripple sits one unit in front of its parent, or of the given point when there is no
 		// parent.
 		float z = ( hitObj == null ? pos.z : hitObj.position.z ) - 1.0f;
-		obj.transform.position = new Vector3( pos.x, pos.y, z );
+		ripple.transform.position = new Vector3( pos.x, pos.y, z );
 	}
 	
 	public static void CreateRipple(Vector3 pos, bool sound = true)
