@@ -63,10 +63,9 @@ public partial class TouchController : MonoBehaviour
                             if (m_HitUI != null)
                             {
                                 // 必要となる作物に同じ種を持ってるかを調べる
-                                string name = m_HitUI.transform.name;
                                 // The UI object's name must match an ItemList member exactly;
                                 // Enum.Parse throws on any other name.
-                                ItemList item = (ItemList)Enum.Parse(typeof(ItemList), name);
+                                ItemList item = (ItemList)Enum.Parse(typeof(ItemList), m_HitUI.transform.name);
                                 // A cat already farming this item can take the new plot, so having
                                 // no free cat is not a refusal in that case.
                                 m_AlreadyFarmingFlag = CatController.IsAlreadyWorking(item);
