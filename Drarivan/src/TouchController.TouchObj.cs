@@ -392,7 +392,7 @@ public partial class TouchController : MonoBehaviour
                                     if(PlayerController.GetItemCount(item) < 1)
                                     {
                                         // 植物に必要なもの
-                                        if ((int)GameController.sInstance.m_ItemList.Param[(int)item].ShopType == 0)
+                                        if (GameController.sInstance.m_ItemList.Param[(int)item].ShopType == ShopType.CROP)
                                         {
                                             UIController.OpenCautionDialogOfEmptyCrops(item);
                                         }
