@@ -584,15 +584,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
     public CharaAnime[] DebugGetCharaAnimeFromSpriteAnime(string spriteAnimeName)
     {
         // A HashSet drops duplicate animations. The result is then sorted by enum value.
-        var tmp = new HashSet<CharaAnime>();
+        var matchedAnimes = new HashSet<CharaAnime>();
         foreach (var item in anime2names)
         {
             if(System.Array.IndexOf(item.Value, spriteAnimeName) == -1) continue;
 
-            tmp.Add(item.Key);
+            matchedAnimes.Add(item.Key);
         }
 
-        var result = tmp.ToArray();
+        var result = matchedAnimes.ToArray();
         System.Array.Sort(result);
         return result;
     }
@@ -762,10 +762,10 @@ public partial class CharacterAnimeManager : MonoBehaviour
     public static KeyValuePair<CharaAnime, ToolAnimeType> GetCharaAnimeFromSpriteAnimeName(string spriteAnimeName)
     {
         // Returns the first match in dictionary order. An unknown name gives None with Both.
-        foreach (var anim2naemPair in anime2names)
+        foreach (var anime2namePair in anime2names)
         {
-            var anim = anim2naemPair.Key;
-            var animeList = anim2naemPair.Value;
+            var anim = anime2namePair.Key;
+            var animeList = anime2namePair.Value;
             if (animeList.Length == 1)
             {
                 if (animeList[0] == spriteAnimeName)
