@@ -857,13 +857,13 @@ public partial class CharacterAnimeManager : MonoBehaviour
         }
 
 
-        var sprite = obj.GetComponent<exSprite>();
-        if (sprite)
+        var childSprite = obj.GetComponent<exSprite>();
+        if (childSprite)
         {
 
-            if (sprite.enabled != cache.spriteEnabled)
+            if (childSprite.enabled != cache.spriteEnabled)
             {
-                sprite.enabled = cache.spriteEnabled;
+                childSprite.enabled = cache.spriteEnabled;
             }
             Color32 color;
             // Color priority: a fixed color for this name, then the hand colors, then the
@@ -883,10 +883,10 @@ public partial class CharacterAnimeManager : MonoBehaviour
                     color = (Color32)chara.charaColor;
                 }
             }
-            if (sprite.color != color)
+            if (childSprite.color != color)
             {
-                sprite.color = color;
-                sprite.Commit();
+                childSprite.color = color;
+                childSprite.Commit();
             }
         }
 
@@ -894,7 +894,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
 
         // Keyed by object name, which equals the requested name because the clone suffix is
         // stripped. A second acquire of the same name replaces the first entry.
-        m_ActiveChildObject[obj.name] = new ChildObject { gameObject = obj, sprite = sprite};
+        m_ActiveChildObject[obj.name] = new ChildObject { gameObject = obj, sprite = childSprite};
 
         return obj;
     }
