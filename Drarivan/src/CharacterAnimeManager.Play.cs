@@ -894,15 +894,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
             animeTable.Add(anime, obj2anime.Value);
 
             // object単位でアニメーションを逆引きする為のテーブルに登録しておく
-            List<CharaAnime> animeTable2;
+            List<CharaAnime> optionAnimes;
 
-            if(!obj2optionAnime.TryGetValue(anime, out animeTable2))
+            if(!obj2optionAnime.TryGetValue(anime, out optionAnimes))
             {
-                animeTable2	= new List<CharaAnime>();
-                obj2optionAnime.Add(anime, animeTable2);
+                optionAnimes	= new List<CharaAnime>();
+                obj2optionAnime.Add(anime, optionAnimes);
             }
 
-            animeTable2.Add(obj2anime.Key);
+            optionAnimes.Add(obj2anime.Key);
         }
     }
 
@@ -923,14 +923,14 @@ public partial class CharacterAnimeManager : MonoBehaviour
 
         exSpriteAnimation anime	= obj.GetComponent<exSpriteAnimation>();
 
-        List<CharaAnime> animeTable2;
+        List<CharaAnime> optionAnimes;
 
-        if(!obj2optionAnime.TryGetValue(anime, out animeTable2))
+        if(!obj2optionAnime.TryGetValue(anime, out optionAnimes))
         {
             return;
         }
 
-        foreach (var animeKey in animeTable2)
+        foreach (var animeKey in optionAnimes)
         {
             Dictionary<exSpriteAnimation, string[]> animeTable;
 
