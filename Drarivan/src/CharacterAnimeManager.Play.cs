@@ -1256,15 +1256,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
             var def         = defAndObj.Key;
             var trans       = defAndObj.Value;
             var obj         = trans.gameObject;
-            var anime2      = obj.GetComponent<exSpriteAnimation>();
+            var toolAnime   = obj.GetComponent<exSpriteAnimation>();
 
             // Activation is unconditional here, unlike _PlayToolAnime.
             obj.SetActive(true);
 
-            _SetSpriteLR(anime2.GetComponent<exSprite>());
-            anime2.SetFrame(def.AnimeName, frame);
+            _SetSpriteLR(toolAnime.GetComponent<exSprite>());
+            toolAnime.SetFrame(def.AnimeName, frame);
             // Tools set to a frame are also recorded, so the next Play or Stop releases them.
-            playingToolAnime.Add(anime2);
+            playingToolAnime.Add(toolAnime);
         }
 
         ListPool<KeyValuePair<TOOL_ANIME_DEF, Transform>>.Release(defAndObjList);
@@ -1273,9 +1273,9 @@ public partial class CharacterAnimeManager : MonoBehaviour
     {
 
         // 指定されたぱーつが存在しているかチェック
-        exSpriteAnimation[] temp = playingToolAnime.Where((anime) => anime.name == name).ToArray();
+        exSpriteAnimation[] matchingTools = playingToolAnime.Where((anime) => anime.name == name).ToArray();
 
-        return ((temp.Length == 0) ? null : temp[0]);
+        return ((matchingTools.Length == 0) ? null : matchingTools[0]);
     }
 
     void _StopToolAnime()
