@@ -41,10 +41,10 @@ public partial class Aniv3rdStage_Chara : MonoBehaviour
 		}
 	}
 
-	private void PlaySwingSpriteAnimation(exSpriteAnimation sprite,string animName,bool jump)
+	private void PlaySwingSpriteAnimation(exSpriteAnimation sprite,string animName,bool withSwingSuffix)
 	{
 		if(sprite != null){
-			if(jump == false){
+			if(withSwingSuffix == false){
 				sprite.Play(animName);
 			}else{
 				sprite.Play(animName+"_Swing");
