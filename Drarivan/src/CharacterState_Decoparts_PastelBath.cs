@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_PastelBath : CharacterState_DecopartsBase
         Vector3 sitPosition = m_Param.sitPoint;
         Vector3 exitPosition = m_Param.exitPoint;
 
-        GameObject rippleeffect = m_Param.ripple;
+        GameObject rippleEffect = m_Param.ripple;
 
         HideShadow();
 
@@ -66,8 +66,8 @@ public class CharacterState_Decoparts_PastelBath : CharacterState_DecopartsBase
         // This callback spawns two ripple effects under the attraction, at m_RipplePoint[0] and
         // [1], so that array needs at least two entries. It also plays the ripple sound. It is
         // passed to the landing jump only, and the exit jump has no callback.
-        System.Action ac = delegate() { for (var i = 0; i < 2; i++) { var obj = GameObject.Instantiate(rippleeffect) as GameObject; obj.SetParent(decoparts.transform); obj.transform.position = m_Decoparts.TransformPoint(m_Decoparts.m_RipplePoint[i]); } EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1); };
-        GotoJumpLinerNoNormalize(landingPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, ac);
+        System.Action spawnRipples = delegate() { for (var i = 0; i < 2; i++) { var ripple = GameObject.Instantiate(rippleEffect) as GameObject; ripple.SetParent(decoparts.transform); ripple.transform.position = m_Decoparts.TransformPoint(m_Decoparts.m_RipplePoint[i]); } EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1); };
+        GotoJumpLinerNoNormalize(landingPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, spawnRipples);
 
         yield return null;
 
