@@ -65,8 +65,7 @@ public class CharacterState_Decoparts_PastelBubble : CharacterState_DecopartsBas
         m_deco = decoparts.GetComponent<PastelBubble>();
         m_param = (PastelBubble.RoutineParam)param_;
 
-        PastelBubble.ActionType type = m_param.type;
-        switch (type)
+        switch (m_param.type)
         {
             case PastelBubble.ActionType.CUSTOMER_00:
                 RunAsyncAndBlockedResume(TurnAction());
