@@ -62,8 +62,7 @@ public class CharacterState_Decoparts_PastelHouse : CharacterState_DecopartsBase
         m_Deco = decoparts.GetComponent<PastelHouse>();
         m_Param = (PastelHouse.RoutineParam)param_;
 
-        PastelHouse.ActionType type = m_Param.type;
-        switch (type)
+        switch (m_Param.type)
         {
             case PastelHouse.ActionType.CUSTOMER_00:
                 RunAsyncAndBlockedResume(GreenAction());
