@@ -206,15 +206,15 @@ public class TutorialLine : MonoBehaviour
 	{
 		if(type == Tutorial.PopupType.FACILITY)
 		{
-			Transform button1 = TutorialUtility.GetFacilityItem(itemName);
-			ActiveUIArrow(Vector3.up * 110, button1);
-			return button1;
+			Transform facilityItem = TutorialUtility.GetFacilityItem(itemName);
+			ActiveUIArrow(Vector3.up * 110, facilityItem);
+			return facilityItem;
 		}
 		else if(type == Tutorial.PopupType.EVENT_FACILITY)
 		{
-			Transform button2 = TutorialUtility.GetEventFacilityItem(itemName);
-			ActiveUIArrow(Vector3.up * 110, button2);
-			return button2;
+			Transform eventFacilityItem = TutorialUtility.GetEventFacilityItem(itemName);
+			ActiveUIArrow(Vector3.up * 110, eventFacilityItem);
+			return eventFacilityItem;
 		}
 		
 		// Facility and event-facility types have their own lookup; every other type goes through a
