@@ -277,31 +277,31 @@ public class TutorialLine : MonoBehaviour
 		//指定されたタイトルのチュートリアルを読む
 
 
-		string name_tmp = string.Empty;
+		string tutorialName = string.Empty;
 		
 		//引数から遊ぶチュートリアルを決める
 		if(string.IsNullOrEmpty(_sub))
 		{
 			//呼び出されたところから来なかったとき
 			//セーブデータからチュートリアル名を受け取る
-			name_tmp = TutorialSaveManager.GetCurrentTutorialName(GetLineName());
+			tutorialName = TutorialSaveManager.GetCurrentTutorialName(GetLineName());
 		}
 		else
 		{
 			//チュートリアル終了時に、次のチュートリアルを遊びたい時
 			//終了時に渡して来た次のチュートリアル名を使う
-			name_tmp = _sub;
+			tutorialName = _sub;
 		}
 		
 		// A saved quit marker ends the line at once and still reports true to the caller.
-		if(name_tmp == QUIT_TUTORIAL)
+		if(tutorialName == QUIT_TUTORIAL)
 		{
 			m_CurrentTutorialIndex = tutorials.Length;
 			_Quit();
 			return true;
 		}
 		
-		if(string.IsNullOrEmpty(name_tmp))
+		if(string.IsNullOrEmpty(tutorialName))
 		{
 			//セーブデータが帰ってこんかったらはじめのチュートリアルから
 
@@ -321,7 +321,7 @@ public class TutorialLine : MonoBehaviour
 			// Accumulates over entries up to and including the match, or all of them if none
 			// matches; AkindoShopOpen of 0 or more counts.
 			ResultKingdomFlag |= (t.AkindoShopOpen >= 0);
-			if(t.Name != name_tmp)
+			if(t.Name != tutorialName)
 			{
 				continue;
 			}
