@@ -257,15 +257,13 @@ public class TutorialLine : MonoBehaviour
 	
 	public TutorialArrow InstantiateUIArrow(Transform defaultParent)
 	{
-		TutorialArrow arrow = TutorialArrow.Create(defaultParent, uiArrowPrefab);
-		return arrow;
+		return TutorialArrow.Create(defaultParent, uiArrowPrefab);
 	}
 
 	private static System.Type _GetTutorialType(string name)
 	{
 		//チュートリアルの親フォルダの名前は「Tutorial_」になっているはず
-		System.Type tutorialType = Util.GetType("Tutorial_" + name);
-		return tutorialType;
+		return Util.GetType("Tutorial_" + name);
 	}
 	public const string QUIT_TUTORIAL = "[Quit]";
 
