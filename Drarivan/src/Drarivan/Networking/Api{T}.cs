@@ -127,8 +127,8 @@ namespace Drarivan.Networking
 
 		public YieldInstruction Request (Action<Error, T, Dictionary<string, string>> callback)
 		{
-			return ApiRequester.Instance.Request<T> (this, (Error error, T response, Dictionary<string, string> www) => {
-				callback.SafeInvoke (error, response, www);
+			return ApiRequester.Instance.Request<T> (this, (Error error, T response, Dictionary<string, string> headers) => {
+				callback.SafeInvoke (error, response, headers);
 			});
 		}
 
