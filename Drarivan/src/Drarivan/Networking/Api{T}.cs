@@ -153,8 +153,8 @@ namespace Drarivan.Networking
 			builder.Append ("{");
 
 			Hashtable table = GetPostParams ();
-			foreach (var t in table.Keys) {
-				builder.AppendFormat ("{0} = {1}, ", t, JSONSerializer.Serialize (table [t]));
+			foreach (var key in table.Keys) {
+				builder.AppendFormat ("{0} = {1}, ", key, JSONSerializer.Serialize (table [key]));
 			}
 
 			builder.Append ("}");
