@@ -584,15 +584,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
     public CharaAnime[] DebugGetCharaAnimeFromSpriteAnime(string spriteAnimeName)
     {
         // A HashSet drops duplicate animations. The result is then sorted by enum value.
-        var tmp = new HashSet<CharaAnime>();
+        var matchedAnimes = new HashSet<CharaAnime>();
         foreach (var item in anime2names)
         {
             if(System.Array.IndexOf(item.Value, spriteAnimeName) == -1) continue;
 
-            tmp.Add(item.Key);
+            matchedAnimes.Add(item.Key);
         }
 
-        var result = tmp.ToArray();
+        var result = matchedAnimes.ToArray();
         System.Array.Sort(result);
         return result;
     }
@@ -762,10 +762,10 @@ public partial class CharacterAnimeManager : MonoBehaviour
     public static KeyValuePair<CharaAnime, ToolAnimeType> GetCharaAnimeFromSpriteAnimeName(string spriteAnimeName)
     {
         // Returns the first match in dictionary order. An unknown name gives None with Both.
-        foreach (var anim2naemPair in anime2names)
+        foreach (var anime2namePair in anime2names)
         {
-            var anim = anim2naemPair.Key;
-            var animeList = anim2naemPair.Value;
+            var anim = anime2namePair.Key;
+            var animeList = anime2namePair.Value;
             if (animeList.Length == 1)
             {
                 if (animeList[0] == spriteAnimeName)
@@ -857,13 +857,13 @@ public partial class CharacterAnimeManager : MonoBehaviour
         }
 
 
-        var sprite = obj.GetComponent<exSprite>();
-        if (sprite)
+        var childSprite = obj.GetComponent<exSprite>();
+        if (childSprite)
         {
 
-            if (sprite.enabled != cache.spriteEnabled)
+            if (childSprite.enabled != cache.spriteEnabled)
             {
-                sprite.enabled = cache.spriteEnabled;
+                childSprite.enabled = cache.spriteEnabled;
             }
             Color32 color;
             // Color priority: a fixed color for this name, then the hand colors, then the
@@ -883,10 +883,10 @@ public partial class CharacterAnimeManager : MonoBehaviour
                     color = (Color32)chara.charaColor;
                 }
             }
-            if (sprite.color != color)
+            if (childSprite.color != color)
             {
-                sprite.color = color;
-                sprite.Commit();
+                childSprite.color = color;
+                childSprite.Commit();
             }
         }
 
@@ -894,7 +894,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
 
         // Keyed by object name, which equals the requested name because the clone suffix is
         // stripped. A second acquire of the same name replaces the first entry.
-        m_ActiveChildObject[obj.name] = new ChildObject { gameObject = obj, sprite = sprite};
+        m_ActiveChildObject[obj.name] = new ChildObject { gameObject = obj, sprite = childSprite};
 
         return obj;
     }

@@ -894,15 +894,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
             animeTable.Add(anime, obj2anime.Value);
 
             // object単位でアニメーションを逆引きする為のテーブルに登録しておく
-            List<CharaAnime> animeTable2;
+            List<CharaAnime> optionAnimes;
 
-            if(!obj2optionAnime.TryGetValue(anime, out animeTable2))
+            if(!obj2optionAnime.TryGetValue(anime, out optionAnimes))
             {
-                animeTable2	= new List<CharaAnime>();
-                obj2optionAnime.Add(anime, animeTable2);
+                optionAnimes	= new List<CharaAnime>();
+                obj2optionAnime.Add(anime, optionAnimes);
             }
 
-            animeTable2.Add(obj2anime.Key);
+            optionAnimes.Add(obj2anime.Key);
         }
     }
 
@@ -923,14 +923,14 @@ public partial class CharacterAnimeManager : MonoBehaviour
 
         exSpriteAnimation anime	= obj.GetComponent<exSpriteAnimation>();
 
-        List<CharaAnime> animeTable2;
+        List<CharaAnime> optionAnimes;
 
-        if(!obj2optionAnime.TryGetValue(anime, out animeTable2))
+        if(!obj2optionAnime.TryGetValue(anime, out optionAnimes))
         {
             return;
         }
 
-        foreach (var animeKey in animeTable2)
+        foreach (var animeKey in optionAnimes)
         {
             Dictionary<exSpriteAnimation, string[]> animeTable;
 
@@ -1256,15 +1256,15 @@ public partial class CharacterAnimeManager : MonoBehaviour
             var def         = defAndObj.Key;
             var trans       = defAndObj.Value;
             var obj         = trans.gameObject;
-            var anime2      = obj.GetComponent<exSpriteAnimation>();
+            var toolAnime   = obj.GetComponent<exSpriteAnimation>();
 
             // Activation is unconditional here, unlike _PlayToolAnime.
             obj.SetActive(true);
 
-            _SetSpriteLR(anime2.GetComponent<exSprite>());
-            anime2.SetFrame(def.AnimeName, frame);
+            _SetSpriteLR(toolAnime.GetComponent<exSprite>());
+            toolAnime.SetFrame(def.AnimeName, frame);
             // Tools set to a frame are also recorded, so the next Play or Stop releases them.
-            playingToolAnime.Add(anime2);
+            playingToolAnime.Add(toolAnime);
         }
 
         ListPool<KeyValuePair<TOOL_ANIME_DEF, Transform>>.Release(defAndObjList);
@@ -1273,9 +1273,9 @@ public partial class CharacterAnimeManager : MonoBehaviour
     {
 
         // 指定されたぱーつが存在しているかチェック
-        exSpriteAnimation[] temp = playingToolAnime.Where((anime) => anime.name == name).ToArray();
+        exSpriteAnimation[] matchingTools = playingToolAnime.Where((anime) => anime.name == name).ToArray();
 
-        return ((temp.Length == 0) ? null : temp[0]);
+        return ((matchingTools.Length == 0) ? null : matchingTools[0]);
     }
 
     void _StopToolAnime()

@@ -556,7 +556,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_0, levelController.Param[i].LevelUnLockItemCount_0);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_0].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_0);
@@ -579,7 +579,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_1, levelController.Param[i].LevelUnLockItemCount_1);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_1].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_1);
@@ -601,7 +601,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_2, levelController.Param[i].LevelUnLockItemCount_2);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_2].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_2);
@@ -624,7 +624,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_3, levelController.Param[i].LevelUnLockItemCount_3);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_3].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_3);
@@ -646,7 +646,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_4, levelController.Param[i].LevelUnLockItemCount_4);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_4].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_4);
@@ -669,7 +669,7 @@ public partial class GameController : MonoBehaviour
 					PlayerController.AddItemCount(levelController.Param[i].LevelUnLockItem_5, levelController.Param[i].LevelUnLockItemCount_5);	
 				}
 				if (	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != ShopType.NONE && 
-				    	(int)itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != 0 ) {
+				    	itemListParam.Param[(int)levelController.Param[i].LevelUnLockItem_5].ShopType != ShopType.CROP ) {
 					addShopItemCount ++;
 		// NEWオーダーに防具追加
 					PlayerController.AddNewShopItemList(levelController.Param[i].LevelUnLockItem_5);
@@ -702,14 +702,14 @@ public partial class GameController : MonoBehaviour
 		// 指定したアイテムの数
 		int itemCount = 0;
 
-		ItemListParam.InnerClass testClass = itemListParam.Param.ElementAtOrDefault ((int)item);
-		if (null == testClass) 
+		ItemListParam.InnerClass itemParam = itemListParam.Param.ElementAtOrDefault ((int)item);
+		if (null == itemParam) 
 		{
 			Debug.LogError (  item + " int:" + (int)item + " length:" + itemListParam.Param.Length  );
 		}
 
-		// Fields are searched only for items whose ShopType is 0. Fields in NONE are not counted.
-		if ((int)itemListParam.Param[(int)item].ShopType == 0) {
+		// Fields are searched only for items whose ShopType is CROP. Fields in NONE are not counted.
+		if (itemListParam.Param[(int)item].ShopType == ShopType.CROP) {
 
 			// 田畑を検索
 			foreach (FieldManager  field in sInstance.FieldBox) {
@@ -721,9 +721,9 @@ public partial class GameController : MonoBehaviour
 
 		// 実のなる木を検索
 		if(item == ItemList.BANANA || item == ItemList.APPLE || item == ItemList.CACAO || item == ItemList.COCONUT || item == ItemList.PEAR) {
-			Transform component = sInstance.m_Game.transform.FindChild("ValuableTreeBox");
-			if(component != null) {
-				foreach(Transform trans in component) {
+			Transform treeBox = sInstance.m_Game.transform.FindChild("ValuableTreeBox");
+			if(treeBox != null) {
+				foreach(Transform trans in treeBox) {
 					TreeManager manager = trans.GetComponent<TreeManager>();
 					if(manager != null) {
 						// Trees in DIE or NONE are not counted, and neither is anything outside

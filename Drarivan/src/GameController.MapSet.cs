@@ -124,38 +124,38 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	public void ActivateAnimal(ItemList itemList)
 	{
-		Transform transform = null;
+		Transform animalBox = null;
 		switch (itemList)
 		{
 		case ItemList.CHICKEN:
-			transform = this.m_ChickenCoopBox.transform;
+			animalBox = this.m_ChickenCoopBox.transform;
 			break;
 		case ItemList.BEE:
-			transform = this.m_ApiaryBox.transform;
+			animalBox = this.m_ApiaryBox.transform;
 			break;
 		case ItemList.COW:
-			transform = this.m_CowPastureBox.transform;
+			animalBox = this.m_CowPastureBox.transform;
 			break;
 		case ItemList.PIG:
-			transform = this.m_PigPenBox.transform;
+			animalBox = this.m_PigPenBox.transform;
 			break;
 		}
-		Debug.Log("animalBox:" + transform);
-		foreach (object obj in transform)
+		Debug.Log("animalBox:" + animalBox);
+		foreach (object obj in animalBox)
 		{
-			Transform transform2 = (Transform)obj;
-			DomesticAnimalManager component = transform2.GetComponent<DomesticAnimalManager>();
-			if (component != null)
+			Transform child = (Transform)obj;
+			DomesticAnimalManager animalManager = child.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
 				// The inner loop only tests whether the proper id falls in the range 0 to
 				// childCount-1. Either way it stops at the matching index.
-				for (int i = 0; i < transform.childCount; i++)
+				for (int i = 0; i < animalBox.childCount; i++)
 				{
-					if (component.m_DomesticAnimalProperId == i)
+					if (animalManager.m_DomesticAnimalProperId == i)
 					{
-						if (!component.IsActiveAnimalFull())
+						if (!animalManager.IsActiveAnimalFull())
 						{
-							this.m_TargetAnimal = component.transform;
+							this.m_TargetAnimal = animalManager.transform;
 							Debug.Log("properId:" + i);
 							break;
 						}
@@ -206,36 +206,36 @@ public partial class GameController : MonoBehaviour
 
 	/// <summary>
 	/// Rebuilds the map in two passes. The first pass normalises tile types and places or queues
-	/// objects. The second queues the tiles collected in `dictionary`. Deferred work goes into
+	/// objects. The second queues the tiles collected in `tileTypes`. Deferred work goes into
 	/// m_lateAction, and its coords into m_lateCoords.
 	/// </summary>
 	public void MapSet()
 	{
 		// Maps each coord to the tile id to build there. Tile-type shop items found on the object
 		// layer later overwrite the saved tile type for that coord.
-		Dictionary<Vector2Int, int> dictionary = new Dictionary<Vector2Int, int>();
+		Dictionary<Vector2Int, int> tileTypes = new Dictionary<Vector2Int, int>();
 		// Object types, by absolute value, whose cell may keep tile type -1100. For other objects
 		// a -1100 tile is reset to -1 below.
-		List<int> list = new List<int>();
-		list.Add(13);
-		list.Add(14);
-		list.Add(15);
-		list.Add(16);
-		list.Add(17);
-		list.Add(38);
-		list.Add(2419);
-		list.Add(40);
-		list.Add(41);
-		list.Add(42);
-		list.Add(2420);
-		list.Add(411);
-		foreach (Vector2Int vector2Int in MapController.sInstance.GetAllGridCoords())
+		List<int> tileKeepingObjectTypes = new List<int>();
+		tileKeepingObjectTypes.Add(13);
+		tileKeepingObjectTypes.Add(14);
+		tileKeepingObjectTypes.Add(15);
+		tileKeepingObjectTypes.Add(16);
+		tileKeepingObjectTypes.Add(17);
+		tileKeepingObjectTypes.Add(38);
+		tileKeepingObjectTypes.Add(2419);
+		tileKeepingObjectTypes.Add(40);
+		tileKeepingObjectTypes.Add(41);
+		tileKeepingObjectTypes.Add(42);
+		tileKeepingObjectTypes.Add(2420);
+		tileKeepingObjectTypes.Add(411);
+		foreach (Vector2Int gridCoord in MapController.sInstance.GetAllGridCoords())
 		{
-			MapGridController mapGrid = MapController.sInstance.GetMapGrid(vector2Int);
+			MapGridController mapGrid = MapController.sInstance.GetMapGrid(gridCoord);
 			if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP)
 			{
 				// On the first map, an empty tile at (14,25) is always marked -1100.
-				if (vector2Int.x == 14 && vector2Int.y == 25 && mapGrid.m_TileType == -1)
+				if (gridCoord.x == 14 && gridCoord.y == 25 && mapGrid.m_TileType == -1)
 				{
 					mapGrid.m_TileType = -1100;
 				}
@@ -245,7 +245,7 @@ public partial class GameController : MonoBehaviour
 					// has been opened, and closed (-1 to -1100) while it has not.
 					if (MapController.I.GetFirstMapManager().GetBrokenStaircase().HasOpenedStaircase())
 					{
-						if ((vector2Int.x == 14 && vector2Int.y == 33) || (vector2Int.x == 13 && vector2Int.y == 34) || (vector2Int.x == 15 && vector2Int.y == 34) || (vector2Int.x == 14 && vector2Int.y == 35) || (vector2Int.x == 14 && vector2Int.y == 34))
+						if ((gridCoord.x == 14 && gridCoord.y == 33) || (gridCoord.x == 13 && gridCoord.y == 34) || (gridCoord.x == 15 && gridCoord.y == 34) || (gridCoord.x == 14 && gridCoord.y == 35) || (gridCoord.x == 14 && gridCoord.y == 34))
 						{
 							if (mapGrid.m_TileType == -1100)
 							{
@@ -253,7 +253,7 @@ public partial class GameController : MonoBehaviour
 							}
 						}
 					}
-					else if ((vector2Int.x == 14 && vector2Int.y == 33) || (vector2Int.x == 13 && vector2Int.y == 34) || (vector2Int.x == 15 && vector2Int.y == 34) || (vector2Int.x == 14 && vector2Int.y == 35) || (vector2Int.x == 14 && vector2Int.y == 34))
+					else if ((gridCoord.x == 14 && gridCoord.y == 33) || (gridCoord.x == 13 && gridCoord.y == 34) || (gridCoord.x == 15 && gridCoord.y == 34) || (gridCoord.x == 14 && gridCoord.y == 35) || (gridCoord.x == 14 && gridCoord.y == 34))
 					{
 						if (mapGrid.m_TileType == -1)
 						{
@@ -264,28 +264,28 @@ public partial class GameController : MonoBehaviour
 				}
 			}
 			// An empty tile under one of these special objects becomes -1100 and is left out of
-			// `dictionary`, so no tile is built beneath it.
+			// `tileTypes`, so no tile is built beneath it.
 			if (mapGrid.m_TileType == -1 && (mapGrid.m_ObjectType == -1000 || mapGrid.m_ObjectType == -1001 || mapGrid.m_ObjectType == -1002 || mapGrid.m_ObjectType == -1006 || mapGrid.m_ObjectType == -1003 || mapGrid.m_ObjectType == -1004 || mapGrid.m_ObjectType == -1005 || mapGrid.m_ObjectType == 411))
 			{
 				mapGrid.m_TileType = -1100;
 			}
 			else
 			{
-                dictionary[mapGrid.m_Coord] = mapGrid.m_TileType;
+                tileTypes[mapGrid.m_Coord] = mapGrid.m_TileType;
 			}
-			if (!list.Contains(Math.Abs(mapGrid.m_ObjectType)) && mapGrid.m_TileType == -1100 && mapGrid.m_ObjectType != -1000 && mapGrid.m_ObjectType != -1001 && mapGrid.m_ObjectType != -1002 && mapGrid.m_ObjectType != -1006 && mapGrid.m_ObjectType != -1003 && mapGrid.m_ObjectType != -1004 && mapGrid.m_ObjectType != -1005)
+			if (!tileKeepingObjectTypes.Contains(Math.Abs(mapGrid.m_ObjectType)) && mapGrid.m_TileType == -1100 && mapGrid.m_ObjectType != -1000 && mapGrid.m_ObjectType != -1001 && mapGrid.m_ObjectType != -1002 && mapGrid.m_ObjectType != -1006 && mapGrid.m_ObjectType != -1003 && mapGrid.m_ObjectType != -1004 && mapGrid.m_ObjectType != -1005)
 			{
 				mapGrid.m_TileType = -1;
 			}
-			else if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP && vector2Int.x == 14 && vector2Int.y == 25 && vector2Int.x == 14 && vector2Int.y == 33 && vector2Int.x == 13 && vector2Int.y == 34 && vector2Int.x == 15 && vector2Int.y == 34 && vector2Int.x == 14 && vector2Int.y == 35 && vector2Int.x == 14 && vector2Int.y == 34)
+			else if (PlayerController.I.GetMapType() == MAP_TYPE.FIRST_MAP && gridCoord.x == 14 && gridCoord.y == 25 && gridCoord.x == 14 && gridCoord.y == 33 && gridCoord.x == 13 && gridCoord.y == 34 && gridCoord.x == 15 && gridCoord.y == 34 && gridCoord.x == 14 && gridCoord.y == 35 && gridCoord.x == 14 && gridCoord.y == 34)
 			{
 				mapGrid.m_TileType = -1;
 			}
 		}
 		// Facility items may appear only once. A second cell holding the same facility has its
 		// object cleared.
-		HashSet<ItemList> hashSet = new HashSet<ItemList>();
-		int num = 0;
+		HashSet<ItemList> placedFacilities = new HashSet<ItemList>();
+		int catShopCount = 0;
         foreach (MapGridController mapGridController in MapController.sInstance.GetAllGrids())
 		{
 			int objectType = mapGridController.m_ObjectType;
@@ -295,12 +295,12 @@ public partial class GameController : MonoBehaviour
 				{
 					if (FacilityUtil.IsFacilityItem((ItemList)objectType))
 					{
-						if (hashSet.Contains((ItemList)objectType))
+						if (placedFacilities.Contains((ItemList)objectType))
 						{
 							mapGridController.m_ObjectType = -1;
 							continue;
 						}
-						hashSet.Add((ItemList)objectType);
+						placedFacilities.Add((ItemList)objectType);
 					}
 					// Object type 2029 is always cleared and never instantiated.
 					if (objectType == 2029)
@@ -313,23 +313,23 @@ public partial class GameController : MonoBehaviour
 						// cleared.
 						if (ItemUtility.IsSecondIslandCatShop((ItemList)objectType))
 						{
-							if (num > 0)
+							if (catShopCount > 0)
 							{
 								mapGridController.m_ObjectType = -1;
 								continue;
 							}
-							num++;
+							catShopCount++;
 						}
 						string itemName = this.m_ItemList.Param[objectType].ObjectName.ToString();
 						bool isTile = (this.m_ItemList.Param[objectType].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
 						GameObject itemPrefab = this.GetItemPrefab(itemName);
 						Vector2Int coord = mapGridController.m_Coord;
-						// Tile-type items move from the object layer into `dictionary`, so the
+						// Tile-type items move from the object layer into `tileTypes`, so the
 						// second pass builds them as tiles.
 						if (isTile && itemPrefab != null)
 						{
 							mapGridController.m_ObjectType = -1;
-							dictionary[coord] = objectType;
+							tileTypes[coord] = objectType;
 						}
 						if (!isTile && itemPrefab != null)
 						{
@@ -342,8 +342,8 @@ public partial class GameController : MonoBehaviour
 									argv = coord,
 									func = delegate(object o)
 									{
-										Vector2Int coord2 = (Vector2Int)o;
-										this.CreateItemObject(itemPrefab, objectType, coord2, itemName);
+										Vector2Int lateCoord = (Vector2Int)o;
+										this.CreateItemObject(itemPrefab, objectType, lateCoord, itemName);
 									}
 								});
 								this.SetTempMapData(objectType, coord, itemName, false);
@@ -382,35 +382,35 @@ public partial class GameController : MonoBehaviour
         // Runs only after every CDP main from the save has been placed.
         CDPBox.OnLoadSaveDataFinish();
         // Enumerate through each KeyValuePair
-        Dictionary<Vector2Int, int>.Enumerator enumerator = dictionary.GetEnumerator();
+        Dictionary<Vector2Int, int>.Enumerator enumerator = tileTypes.GetEnumerator();
 		{
 			while (enumerator.MoveNext())
 			{
 				KeyValuePair<Vector2Int, int> keyValuePair = enumerator.Current;
-				int value = keyValuePair.Value;
+				int tileType = keyValuePair.Value;
 				// Negative values are tile codes such as -1 and -1100, not item ids, so they are
 				// skipped.
-				if (0 <= value)
+				if (0 <= tileType)
 				{
-					if (value < this.m_ItemList.Param.Length && value != -1002 && value != -1006)
+					if (tileType < this.m_ItemList.Param.Length && tileType != -1002 && tileType != -1006)
 					{
-						string objName = this.m_ItemList.Param[value].ObjectName.ToString();
-						GameObject itemPrefab2 = this.GetItemPrefab(objName);
-						bool isTile2 = (this.m_ItemList.Param[value].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
-						Vector2Int key = keyValuePair.Key;
-						if (isTile2 && itemPrefab2 != null)
+						string objName = this.m_ItemList.Param[tileType].ObjectName.ToString();
+						GameObject tilePrefab = this.GetItemPrefab(objName);
+						bool isTile = (this.m_ItemList.Param[tileType].OptionIconType & ShopOptionIconType.TILE) != ShopOptionIconType.NONE;
+						Vector2Int tileCoord = keyValuePair.Key;
+						if (isTile && tilePrefab != null)
 						{
 							this.m_lateAction.Add(new GameController.LateAction
 							{
-								argv = key,
+								argv = tileCoord,
 								func = delegate(object o)
 								{
-									Vector2Int coord3 = (Vector2Int)o;
-									this.CreateTileObject(itemPrefab2, value, coord3);
+									Vector2Int lateCoord = (Vector2Int)o;
+									this.CreateTileObject(tilePrefab, tileType, lateCoord);
 								}
 							});
-							this.SetTempMapData(value, key, objName, true);
-							this.m_lateCoords.Add(key);
+							this.SetTempMapData(tileType, tileCoord, objName, true);
+							this.m_lateCoords.Add(tileCoord);
 						}
 					}
 				}
@@ -444,30 +444,30 @@ public partial class GameController : MonoBehaviour
 		ShopType shopType = this.m_ItemList.Param[itemId].ShopType;
 		if (itemList == ItemList.FIELD)
 		{
-			FieldManager component = gameObject.GetComponent<FieldManager>();
-			if (component != null)
+			FieldManager fieldManager = gameObject.GetComponent<FieldManager>();
+			if (fieldManager != null)
 			{
 				// The field id is the child count before reparenting, so fields are numbered 0, 1,
 				// 2… in creation order.
-				component.m_FieldId = this.FieldBox.transform.childCount;
-				component.transform.parent = this.FieldBox.transform;
+				fieldManager.m_FieldId = this.FieldBox.transform.childCount;
+				fieldManager.transform.parent = this.FieldBox.transform;
 			}
 		}
 		else if (itemList == ItemList.FLOWERBED)
 		{
-			FlowerBedManager component2 = gameObject.GetComponent<FlowerBedManager>();
-			if (component2 != null)
+			FlowerBedManager flowerBedManager = gameObject.GetComponent<FlowerBedManager>();
+			if (flowerBedManager != null)
 			{
-				component2.m_FieldId = this.m_FlowerBedBox.transform.childCount;
-				component2.transform.parent = this.m_FlowerBedBox.transform;
+				flowerBedManager.m_FieldId = this.m_FlowerBedBox.transform.childCount;
+				flowerBedManager.transform.parent = this.m_FlowerBedBox.transform;
 			}
 		}
 		else if (itemList == ItemList.FLORISTFLOWERBOOK)
 		{
-			FlowerDictionary component3 = gameObject.GetComponent<FlowerDictionary>();
-			if (component3 != null)
+			FlowerDictionary flowerDictionary = gameObject.GetComponent<FlowerDictionary>();
+			if (flowerDictionary != null)
 			{
-				component3.transform.parent = this.FlowerDictionaryBox.transform;
+				flowerDictionary.transform.parent = this.FlowerDictionaryBox.transform;
                 // These early returns skip the facility, easel, cat shop and connect-part
                 // reparenting further down.
                 this.SetObjectManager(gameObject, itemId, coord);
@@ -476,42 +476,42 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (itemList == ItemList.CHICKENCOOP)
 		{
-			DomesticAnimalManager component4 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component4 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component4.transform.parent = this.m_ChickenCoopBox.transform;
+				animalManager.transform.parent = this.m_ChickenCoopBox.transform;
 			}
 		}
 		else if (itemList == ItemList.APIARY)
 		{
-			DomesticAnimalManager component5 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component5 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component5.transform.parent = this.m_ApiaryBox.transform;
+				animalManager.transform.parent = this.m_ApiaryBox.transform;
 			}
 		}
 		else if (itemList == ItemList.COWPASTURE)
 		{
-			DomesticAnimalManager component6 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component6 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component6.transform.parent = this.m_CowPastureBox.transform;
+				animalManager.transform.parent = this.m_CowPastureBox.transform;
 			}
 		}
 		else if (itemList == ItemList.PIGPEN)
 		{
-			DomesticAnimalManager component7 = gameObject.GetComponent<DomesticAnimalManager>();
-			if (component7 != null)
+			DomesticAnimalManager animalManager = gameObject.GetComponent<DomesticAnimalManager>();
+			if (animalManager != null)
 			{
-				component7.transform.parent = this.m_PigPenBox.transform;
+				animalManager.transform.parent = this.m_PigPenBox.transform;
 			}
 		}
 		else if (ItemUtility.IsTreeItem(itemList))
 		{
-			TreeManager component8 = gameObject.GetComponent<TreeManager>();
-			if (component8 != null)
+			TreeManager treeManager = gameObject.GetComponent<TreeManager>();
+			if (treeManager != null)
 			{
-				component8.transform.parent = this.m_ValuableTreeBox.transform;
+				treeManager.transform.parent = this.m_ValuableTreeBox.transform;
 			}
 		}
 		else if (itemList == ItemList.ROCKSTAR)
@@ -557,30 +557,30 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (itemList == ItemList.ACCESSORYSHOP)
 		{
-			AmuseBuildingManager component9 = gameObject.GetComponent<AmuseBuildingManager>();
-			if (component9 != null)
+			AmuseBuildingManager amuseBuildingManager = gameObject.GetComponent<AmuseBuildingManager>();
+			if (amuseBuildingManager != null)
 			{
-				component9.transform.parent = this.AmuseBox.transform;
+				amuseBuildingManager.transform.parent = this.AmuseBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
 			}
         }
         else if (itemList == ItemList.MISSIONBOARD)
         {
-            MissionBoard component9 = gameObject.GetComponent<MissionBoard>();
-            if (component9 != null)
+            MissionBoard missionBoard = gameObject.GetComponent<MissionBoard>();
+            if (missionBoard != null)
             {
-                component9.transform.parent = this.MissionBoardBox.transform;
+                missionBoard.transform.parent = this.MissionBoardBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
             }
         }
 		else if (itemList == ItemList.FACILITYENHANCER)
 		{
-			FacilityEnhancer component10 = gameObject.GetComponent<FacilityEnhancer>();
-			if (component10 != null)
+			FacilityEnhancer facilityEnhancer = gameObject.GetComponent<FacilityEnhancer>();
+			if (facilityEnhancer != null)
 			{
-				component10.transform.parent = this.FacilityEnhancerBox.transform;
+				facilityEnhancer.transform.parent = this.FacilityEnhancerBox.transform;
                 this.SetObjectManager(gameObject, itemId, coord);
                 return gameObject.GetComponent<ObjectManager>();
 			}
@@ -595,12 +595,12 @@ public partial class GameController : MonoBehaviour
 		}
 		else if (shopType == ShopType.CDP_MAIN)
 		{
-			CustomDecoPartsObject component11 = gameObject.GetComponent<CustomDecoPartsObject>();
-			if (component11 != null)
+			CustomDecoPartsObject cdpMain = gameObject.GetComponent<CustomDecoPartsObject>();
+			if (cdpMain != null)
 			{
-				component11.transform.parent = this.CDPBox.transform;
-                component11.SetPosition(coord);
-                GenerateCDPSub(component11, itemList, this.CDPBox.GetSubObjects(coord));
+				cdpMain.transform.parent = this.CDPBox.transform;
+                cdpMain.SetPosition(coord);
+                GenerateCDPSub(cdpMain, itemList, this.CDPBox.GetSubObjects(coord));
 			}
 		}
 		else
@@ -611,31 +611,31 @@ public partial class GameController : MonoBehaviour
         // matching check decides the final parent.
         if (TouchController.IsFacility(itemName))
         {
-            ProcessingFacilityManager component10 = gameObject.GetComponent<ProcessingFacilityManager>();
-            if (component10 != null)
+            ProcessingFacilityManager processingFacility = gameObject.GetComponent<ProcessingFacilityManager>();
+            if (processingFacility != null)
             {
-                component10.transform.parent = this.FacilityBox.transform;
+                processingFacility.transform.parent = this.FacilityBox.transform;
             }
         }
         if (TouchController.IsEventFacility(itemName))
         {
-            EventFacilityManager component10 = gameObject.GetComponent<EventFacilityManager>();
-            if (component10 != null)
+            EventFacilityManager eventFacility = gameObject.GetComponent<EventFacilityManager>();
+            if (eventFacility != null)
             {
-                component10.transform.parent = this.EventFacilityBox.transform;
+                eventFacility.transform.parent = this.EventFacilityBox.transform;
             }
         }
         if (TouchController.IsFacilityDeco(itemName))
         {
-            FacilityDecoMain component10 = gameObject.GetComponent<FacilityDecoMain>();
-            if (component10 != null)
+            FacilityDecoMain decoMain = gameObject.GetComponent<FacilityDecoMain>();
+            if (decoMain != null)
             {
-                component10.transform.parent = this.FacilityDecoBox.transform;
+                decoMain.transform.parent = this.FacilityDecoBox.transform;
             }
-            FacilityDecoSub component11 = gameObject.GetComponent<FacilityDecoSub>();
-            if (component11 != null)
+            FacilityDecoSub decoSub = gameObject.GetComponent<FacilityDecoSub>();
+            if (decoSub != null)
             {
-                component11.transform.parent = this.FacilityDecoBox.transform;
+                decoSub.transform.parent = this.FacilityDecoBox.transform;
             }
         }
 		if (TouchController.IsEasel(itemList))
@@ -646,8 +646,8 @@ public partial class GameController : MonoBehaviour
         {
             gameObject.transform.parent = m_CatShopBox.transform;
         }
-		DecoPartConnect component12 = gameObject.GetComponent<DecoPartConnect>();
-		if (component12 != null)
+		DecoPartConnect connectPart = gameObject.GetComponent<DecoPartConnect>();
+		if (connectPart != null)
 		{
 			gameObject.transform.parent = this.m_ConnectDecoPart.transform;
 			// Road objects go under m_UnderConnectDecoPart instead, so they draw below other
@@ -663,43 +663,43 @@ public partial class GameController : MonoBehaviour
 
 	private void SetObjectManager(GameObject obj, int itemId, Vector2Int coord)
 	{
-		ObjectManager component = obj.GetComponent<ObjectManager>();
-		if (component != null)
+		ObjectManager objManager = obj.GetComponent<ObjectManager>();
+		if (objManager != null)
 		{
-			component.SetItemFromName();
-			component.SpriteLoad(MapController.AREA.NONE, null);
+			objManager.SetItemFromName();
+			objManager.SpriteLoad(MapController.AREA.NONE, null);
 			// Vector2Int.minValue marks that the object has no previous coord before SetOnMap
 			// places it.
-			component.m_OldCoord = Vector2Int.minValue;
-			component.SetOnMap(coord, new int?(itemId));
+			objManager.m_OldCoord = Vector2Int.minValue;
+			objManager.SetOnMap(coord, itemId);
 			// Objects saved as turned are flipped again after placement.
-			if (PlayerController.GetTurnObjectMapId().Contains(component.m_Coord))
+			if (PlayerController.GetTurnObjectMapId().Contains(objManager.m_Coord))
 			{
-				component.ObjectTurn();
+				objManager.ObjectTurn();
 			}
-			this.AddFieldList(component);
+			this.AddFieldList(objManager);
 		}
 	}
 
 	private void CreateTileObject(GameObject itemPrefab, int itemId, Vector2Int coord)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(itemPrefab);
-		DecoPartTile component = gameObject.GetComponent<DecoPartTile>();
-		if (component != null)
+		DecoPartTile decoPartTile = gameObject.GetComponent<DecoPartTile>();
+		if (decoPartTile != null)
 		{
 			gameObject.name = gameObject.name.Replace("(Clone)", string.Empty);
 			gameObject.transform.parent = this.m_TileBox.transform;
-			ObjectManager component2 = gameObject.GetComponent<ObjectManager>();
-			if (component2 != null)
+			ObjectManager objManager = gameObject.GetComponent<ObjectManager>();
+			if (objManager != null)
 			{
-				component2.SpriteLoad(MapController.AREA.NONE, null);
-				component2.m_OldCoord = Vector2Int.minValue;
-				component2.SetOnMap(coord, new int?(itemId));
-				if (PlayerController.GetTurnTileCoord().Contains(component2.m_Coord))
+				objManager.SpriteLoad(MapController.AREA.NONE, null);
+				objManager.m_OldCoord = Vector2Int.minValue;
+				objManager.SetOnMap(coord, itemId);
+				if (PlayerController.GetTurnTileCoord().Contains(objManager.m_Coord))
 				{
-					component2.ObjectTurn();
+					objManager.ObjectTurn();
 				}
-				this.AddFieldList(component2);
+				this.AddFieldList(objManager);
 			}
 		}
 	}
@@ -709,8 +709,8 @@ public partial class GameController : MonoBehaviour
 		ItemList itemList = (ItemList)objType;
 		// The footprint edge comes from the diamond side count, so SetObjectType reserves the full
 		// square.
-		int diamondSize = this.EdgeLength(GameController.GetDiamondSide(itemList));
-		MapController.sInstance.SetObjectType(coord, diamondSize, objType, null, objName, itemList, isTile);
+		int edge = this.EdgeLength(GameController.GetDiamondSide(itemList));
+		MapController.sInstance.SetObjectType(coord, edge, objType, null, objName, itemList, isTile);
 	}
 
 	/// <summary>
@@ -719,20 +719,19 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private int EdgeLength(int diamondSize)
 	{
-		int num = diamondSize;
-		int num2;
-		for (num2 = 1; num2 * num2 < num; num2++)
+		int edge;
+		for (edge = 1; edge * edge < diamondSize; edge++)
 		{
 		}
-		return num2;
+		return edge;
 	}
 
 	private void CreateFreeCat()
 	{
 		CatController.ReductionCharaId();
 		// Free cats are all cats minus workers, counted after ReductionCharaId has run.
-		int num = PlayerController.GetAllCatCount() - CatController.sInstance.GetNonWorker();
-		CatController.CreateFreeCats(num);
+		int freeCatCount = PlayerController.GetAllCatCount() - CatController.sInstance.GetNonWorker();
+		CatController.CreateFreeCats(freeCatCount);
 	}
 
 	private void CreateCustomer()

@@ -62,14 +62,14 @@ public partial class GameController : MonoBehaviour
 		{
 			return m_ItemPrefabs[prefabName];
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Resources.Load(prefabName) as UnityEngine.GameObject;
+		UnityEngine.GameObject prefab = UnityEngine.Resources.Load(prefabName) as UnityEngine.GameObject;
 		// A failed load is not cached, so a missing prefab is looked up again on every call and
 		// the caller receives null each time.
-		if (gameObject != null)
+		if (prefab != null)
 		{
-			m_ItemPrefabs.Add(prefabName, gameObject);
+			m_ItemPrefabs.Add(prefabName, prefab);
 		}
-		return gameObject;
+		return prefab;
 	}
 
 	/// <summary>
@@ -78,16 +78,16 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	public List<KeyValuePair<string, UnityEngine.GameObject>> GetItemPrefabList()
 	{
-		List<KeyValuePair<string, UnityEngine.GameObject>> list = new List<KeyValuePair<string, UnityEngine.GameObject>>();
+		List<KeyValuePair<string, UnityEngine.GameObject>> entries = new List<KeyValuePair<string, UnityEngine.GameObject>>();
 		using (Dictionary<string, UnityEngine.GameObject>.Enumerator enumerator = m_ItemPrefabs.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				KeyValuePair<string, UnityEngine.GameObject> current = enumerator.Current;
-				list.Add(current);
+				entries.Add(current);
 			}
 		}
-		return list;
+		return entries;
 	}
 
 	public ObjectManager ItemPurchase(ItemList item, bool isRubyPrice = false)
@@ -358,80 +358,80 @@ public partial class GameController : MonoBehaviour
 			UnityEngine.Debug.LogWarning("Invalid item name specified. " + ItemNameCache.ToStringCache(item));
 			return null;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
+		UnityEngine.GameObject itemObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		itemObject.transform.name = itemObject.transform.name.Replace("(Clone)", string.Empty);
 		// m_Game is the default parent. The checks below overwrite it, and the deco-part checks
 		// after them can override once more.
-		gameObject.transform.parent = m_Game.transform;
+		itemObject.transform.parent = m_Game.transform;
 		ShopType shopType = m_ItemList.Param[(int)item].ShopType;
 		if (item == ItemList.FIELD)
 		{
-			gameObject.transform.parent = FieldBox.transform;
+			itemObject.transform.parent = FieldBox.transform;
 		}
 		else if (item == ItemList.FLOWERBED)
 		{
-			gameObject.transform.parent = m_FlowerBedBox.transform;
+			itemObject.transform.parent = m_FlowerBedBox.transform;
 		}
 		else if (item == ItemList.FLORISTFLOWERBOOK)
 		{
-			gameObject.transform.parent = m_FlowerDictionaryBox.transform;
+			itemObject.transform.parent = m_FlowerDictionaryBox.transform;
 		}
 		else if (item == ItemList.FACILITYENHANCER)
 		{
-			gameObject.transform.parent = m_FacilityEnhancerBox.transform;
+			itemObject.transform.parent = m_FacilityEnhancerBox.transform;
 		}
 		else if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = FacilityBox.transform;
+			itemObject.transform.parent = FacilityBox.transform;
 		}
 		else if (TouchController.IsFacilityDeco(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = FacilityDecoBox.transform;
+			itemObject.transform.parent = FacilityDecoBox.transform;
 		}
 		else if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)))
 		{
-			gameObject.transform.parent = EventFacilityBox.transform;
+			itemObject.transform.parent = EventFacilityBox.transform;
 		}
 		else if (TouchController.IsEasel(item))
 		{
-			gameObject.transform.parent = m_easelTrans;
+			itemObject.transform.parent = m_easelTrans;
 			// Restoring an easel also records its id in save data.
 			SaveDataManager.UpdateEaselID(item);
 		}
 		else if (ItemUtility.IsSecondIslandCatShop(item))
 		{
-			gameObject.transform.parent = m_CatShopBox.transform;
+			itemObject.transform.parent = m_CatShopBox.transform;
 		}
 		else if (shopType == ShopType.EVENTBREED)
 		{
-			gameObject.transform.parent = EventBreedBox.transform;
+			itemObject.transform.parent = EventBreedBox.transform;
 		}
 		else if (shopType == ShopType.UPGRADEEVENT)
 		{
-			gameObject.transform.parent = UpgradeEventBox.transform;
+			itemObject.transform.parent = UpgradeEventBox.transform;
 		}
 		// decoPartTile is assigned where each branch checks it, so a connecting part that also
 		// tiles goes to m_TileBox unless it is a road object.
 		DecoPartConnect decoPartConnect = null;
 		DecoPartTile decoPartTile = null;
-		if ((decoPartConnect = gameObject.GetComponent<DecoPartConnect>()) != null)
+		if ((decoPartConnect = itemObject.GetComponent<DecoPartConnect>()) != null)
 		{
-			gameObject.transform.parent = m_ConnectDecoPart.transform;
+			itemObject.transform.parent = m_ConnectDecoPart.transform;
 			if (MapController.sInstance.IsRoadObject(item))
 			{
-				gameObject.transform.parent = m_UnderConnectDecoPart.transform;
+				itemObject.transform.parent = m_UnderConnectDecoPart.transform;
 			}
-			else if ((decoPartTile = gameObject.GetComponent<DecoPartTile>()) != null)
+			else if ((decoPartTile = itemObject.GetComponent<DecoPartTile>()) != null)
 			{
-				gameObject.transform.parent = m_TileBox.transform;
+				itemObject.transform.parent = m_TileBox.transform;
 			}
 		}
-		else if ((decoPartTile = gameObject.GetComponent<DecoPartTile>()) != null)
+		else if ((decoPartTile = itemObject.GetComponent<DecoPartTile>()) != null)
 		{
-			gameObject.transform.parent = m_TileBox.transform;
+			itemObject.transform.parent = m_TileBox.transform;
 		}
 		ProcessingFacilityManager processingFacilityManager = null;
-		if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)) && (processingFacilityManager = gameObject.GetComponent<ProcessingFacilityManager>()) != null)
+		if (TouchController.IsFacility(ItemNameCache.ToStringCache(item)) && (processingFacilityManager = itemObject.GetComponent<ProcessingFacilityManager>()) != null)
 		{
 			// Restored facilities begin unbroken and run StartSet, whereas a new purchase runs
 			// PurchaseSet.
@@ -439,16 +439,16 @@ public partial class GameController : MonoBehaviour
 			processingFacilityManager.StartSet();
 		}
 		EventFacilityManager eventFacilityManager = null;
-		if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)) && (eventFacilityManager = gameObject.GetComponent<EventFacilityManager>()) != null)
+		if (TouchController.IsEventFacility(ItemNameCache.ToStringCache(item)) && (eventFacilityManager = itemObject.GetComponent<EventFacilityManager>()) != null)
 		{
 			eventFacilityManager.StartSet();
 		}
 		FacilityDecoMain facilityDecoMain = null;
-		if (shopType == ShopType.PRODUCT_MAIN && (facilityDecoMain = gameObject.GetComponent<FacilityDecoMain>()) != null)
+		if (shopType == ShopType.PRODUCT_MAIN && (facilityDecoMain = itemObject.GetComponent<FacilityDecoMain>()) != null)
 		{
 			facilityDecoMain.DisableFirstApply();
 		}
-		ObjectManager objectManager = gameObject.GetComponent<ObjectManager>();
+		ObjectManager objectManager = itemObject.GetComponent<ObjectManager>();
 		if (objectManager != null)
 		{
 			objectManager.SetBuySelectFlag();
@@ -457,7 +457,7 @@ public partial class GameController : MonoBehaviour
 		// When touch is false the object is placed without going through the disposition flow.
 		if (touch)
 		{
-			TouchController.sInstance.ItemDisposition(gameObject, false, false);
+			TouchController.sInstance.ItemDisposition(itemObject, false, false);
 		}
 		return objectManager;
 	}
@@ -466,17 +466,17 @@ public partial class GameController : MonoBehaviour
 	{
 		// Vector2Int.minValue is the sentinel for no coordinate. In that case the grid point
 		// nearest the camera is used.
-		Vector2Int minValue = Vector2Int.minValue;
+		Vector2Int coord = Vector2Int.minValue;
 		if (initCoord != Vector2Int.minValue)
 		{
-			minValue = initCoord;
+			coord = initCoord;
 		}
 		else
 		{
-			m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out minValue);
+			m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out coord);
 		}
 		objManager.SpriteLoad(MapController.AREA.NONE, null);
-		objManager.m_Coord = minValue;
+		objManager.m_Coord = coord;
 		objManager.m_Item = item;
 		objManager.m_ObjectType = (int)item;
 		// m_OldCoord is set to the same minValue sentinel, meaning no previous position.
@@ -527,13 +527,13 @@ public partial class GameController : MonoBehaviour
 		{
 			return null;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-		gameObject.transform.parent = CDPBox.transform;
-		CustomDecoPartsObject component = gameObject.GetComponent<CustomDecoPartsObject>();
-		GenerateCDPSub(component, item, subObjects);
-		gameObject.GetComponent<CDPDecopartsManager>().OnReadySubObjects();
-		return gameObject;
+		UnityEngine.GameObject cdpObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		cdpObject.transform.name = cdpObject.transform.name.Replace("(Clone)", string.Empty);
+		cdpObject.transform.parent = CDPBox.transform;
+		CustomDecoPartsObject cdp = cdpObject.GetComponent<CustomDecoPartsObject>();
+		GenerateCDPSub(cdp, item, subObjects);
+		cdpObject.GetComponent<CDPDecopartsManager>().OnReadySubObjects();
+		return cdpObject;
 	}
 
 	private void GenerateCDPSub(CustomDecoPartsObject cdp, ItemList item, List<ItemList> subObjects)
@@ -551,32 +551,32 @@ public partial class GameController : MonoBehaviour
 			Debug.LogError("Invalid Custom Base Prefab.");
 			return;
 		}
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
-		DisableMeshRendererCDP(gameObject.transform);
-		gameObject.transform.name = gameObject.transform.name.Replace("(Clone)", string.Empty);
-		gameObject.transform.parent = cdp.transform;
-		gameObject.transform.localPosition = UnityEngine.Vector3.zero;
+		UnityEngine.GameObject baseObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab);
+		DisableMeshRendererCDP(baseObject.transform);
+		baseObject.transform.name = baseObject.transform.name.Replace("(Clone)", string.Empty);
+		baseObject.transform.parent = cdp.transform;
+		baseObject.transform.localPosition = UnityEngine.Vector3.zero;
 		for (int i = 0; i < subObjects.Count; i++)
 		{
-			UnityEngine.GameObject itemPrefab2 = GetItemPrefab(ItemNameCache.ToStringCache(subObjects[i]));
-			if (!itemPrefab2)
+			UnityEngine.GameObject subPartPrefab = GetItemPrefab(ItemNameCache.ToStringCache(subObjects[i]));
+			if (!subPartPrefab)
 			{
 				Debug.LogError("Invalid Custom Prefab.");
 				// A missing sub prefab stops the loop, leaving the parts already added and
 				// skipping OnReadySubObjects for the remaining ones.
 				return;
 			}
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(itemPrefab2);
-			DisableMeshRendererCDP(gameObject2.transform);
-			gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-			gameObject2.transform.parent = cdp.transform;
-			gameObject2.transform.localPosition = UnityEngine.Vector3.zero;
-			cdp.AddSubObjects(i, new KeyValuePair<ItemList, UnityEngine.GameObject>(subObjects[i], gameObject2));
+			UnityEngine.GameObject subPartObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(subPartPrefab);
+			DisableMeshRendererCDP(subPartObject.transform);
+			subPartObject.transform.name = subPartObject.transform.name.Replace("(Clone)", string.Empty);
+			subPartObject.transform.parent = cdp.transform;
+			subPartObject.transform.localPosition = UnityEngine.Vector3.zero;
+			cdp.AddSubObjects(i, new KeyValuePair<ItemList, UnityEngine.GameObject>(subObjects[i], subPartObject));
 		}
-		CDPDecopartsManager component = cdp.GetComponent<CDPDecopartsManager>();
-		if (component != null)
+		CDPDecopartsManager cdpManager = cdp.GetComponent<CDPDecopartsManager>();
+		if (cdpManager != null)
 		{
-			component.OnReadySubObjects();
+			cdpManager.OnReadySubObjects();
 		}
 	}
 
@@ -585,14 +585,14 @@ public partial class GameController : MonoBehaviour
 	/// </summary>
 	private void DisableMeshRendererCDP(UnityEngine.Transform t)
 	{
-		foreach (UnityEngine.Transform t2 in t)
+		foreach (UnityEngine.Transform child in t)
 		{
-			UnityEngine.MeshRenderer component = t2.GetComponent<UnityEngine.MeshRenderer>();
-			if (component != null)
+			UnityEngine.MeshRenderer meshRenderer = child.GetComponent<UnityEngine.MeshRenderer>();
+			if (meshRenderer != null)
 			{
-				component.enabled = false;
+				meshRenderer.enabled = false;
 			}
-			DisableMeshRendererCDP(t2);
+			DisableMeshRendererCDP(child);
 		}
 	}
 
@@ -600,34 +600,34 @@ public partial class GameController : MonoBehaviour
 	{
 		// The old parts go back to the inventory before rebuilding, and the new parts are deducted
 		// afterwards, so the net change in item counts equals the difference between the two sets.
-		List<ItemList> subObjectsItem = cdp.GetSubObjectsItem();
-		for (int i = 0; i < subObjectsItem.Count; i++)
+		List<ItemList> oldSubItems = cdp.GetSubObjectsItem();
+		for (int i = 0; i < oldSubItems.Count; i++)
 		{
-			PlayerController.AddItemCount(subObjectsItem[i], 1);
+			PlayerController.AddItemCount(oldSubItems[i], 1);
 		}
 		cdp.RemoveAllSubObjects();
-		UnityEngine.GameObject gameObject = cdp.gameObject;
-		for (int j = 0; j < gameObject.transform.childCount; j++)
+		UnityEngine.GameObject cdpObject = cdp.gameObject;
+		for (int j = 0; j < cdpObject.transform.childCount; j++)
 		{
-			UnityEngine.Transform child = gameObject.transform.GetChild(j);
+			UnityEngine.Transform child = cdpObject.transform.GetChild(j);
 			// Destroy is deferred to the end of the frame, so the child count stays fixed while
 			// this loop runs over the old children.
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		GenerateCDPSub(cdp, item, subObjects);
-		List<ItemList> subObjectsItem2 = cdp.GetSubObjectsItem();
-		for (int k = 0; k < subObjectsItem2.Count; k++)
+		List<ItemList> newSubItems = cdp.GetSubObjectsItem();
+		for (int k = 0; k < newSubItems.Count; k++)
 		{
-			PlayerController.AddItemCount(subObjectsItem2[k], -1);
+			PlayerController.AddItemCount(newSubItems[k], -1);
 		}
-		ObjectManager component = cdp.GetComponent<ObjectManager>();
-		if (component != null)
+		ObjectManager objectManager = cdp.GetComponent<ObjectManager>();
+		if (objectManager != null)
 		{
-			component.UpdateSpriteInfos();
+			objectManager.UpdateSpriteInfos();
 			// New children start unturned, so a turned object must turn them again to match.
-			if (component.HasTurned)
+			if (objectManager.HasTurned)
 			{
-				component.TurnChilds();
+				objectManager.TurnChilds();
 			}
 		}
 	}
@@ -638,18 +638,18 @@ public partial class GameController : MonoBehaviour
 
 	public ObjectManager RepositCDPDirectPos(ItemList item, List<ItemList> subObjects, Vector2Int coord, bool hasTurned)
 	{
-		UnityEngine.GameObject gameObject = GenerateCDPMain(item, subObjects);
-		if (gameObject == null)
+		UnityEngine.GameObject cdpObject = GenerateCDPMain(item, subObjects);
+		if (cdpObject == null)
 		{
 			return null;
 		}
-		ObjectManager component = gameObject.GetComponent<ObjectManager>();
-		if (component == null)
+		ObjectManager objectManager = cdpObject.GetComponent<ObjectManager>();
+		if (objectManager == null)
 		{
 			return null;
 		}
-		SetUpObjectManager(component, item, coord, hasTurned);
-		return component;
+		SetUpObjectManager(objectManager, item, coord, hasTurned);
+		return objectManager;
 	}
 
 	public void AccessoryReposit(ItemList item, System.Nullable<Vector3> setPos = null)
@@ -657,29 +657,29 @@ public partial class GameController : MonoBehaviour
 		string itemName = item.ToString();
 		// Searches only prefabs already in the cache, matching by asset name. If the accessory was
 		// never loaded, nothing is placed.
-		UnityEngine.GameObject gameObject = (from c in m_ItemPrefabs
+		UnityEngine.GameObject accessoryPrefab = (from c in m_ItemPrefabs
 		where c.Value.name == itemName
 		select c).FirstOrDefault<KeyValuePair<string, UnityEngine.GameObject>>().Value;
-		if (gameObject != null)
+		if (accessoryPrefab != null)
 		{
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(gameObject);
-			gameObject2.transform.name = gameObject2.transform.name.Replace("(Clone)", string.Empty);
-			Vector2Int vector = Vector2Int.minValue;
-			Vector3 vector2 = m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out vector);
-			gameObject2.transform.parent = m_Game.transform;
-			Vector2Int vector3;
+			UnityEngine.GameObject accessoryObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(accessoryPrefab);
+			accessoryObject.transform.name = accessoryObject.transform.name.Replace("(Clone)", string.Empty);
+			Vector2Int cameraCoord = Vector2Int.minValue;
+			Vector3 cameraPoint = m_TouchController.CheckNearPoint(m_MainCamera.transform.position, out cameraCoord);
+			accessoryObject.transform.parent = m_Game.transform;
+			Vector2Int placeCoord;
 			// When setPos is given it is snapped to the nearest point. Otherwise the default is
 			// the camera's near point with y lowered by 1 and z set to y minus 5. m_Coord still
 			// comes from the camera point.
-			Vector3 vector4 = m_TouchController.CheckNearPoint(setPos ?? new Vector3(vector2.x, vector2.y - 1f, vector2.y - 5f), out vector3);
-			gameObject2.transform.localPosition = vector4;
-			ObjectManager component = gameObject2.GetComponent<ObjectManager>();
-			if (component != null)
+			Vector3 placePosition = m_TouchController.CheckNearPoint(setPos ?? new Vector3(cameraPoint.x, cameraPoint.y - 1f, cameraPoint.y - 5f), out placeCoord);
+			accessoryObject.transform.localPosition = placePosition;
+			ObjectManager objectManager = accessoryObject.GetComponent<ObjectManager>();
+			if (objectManager != null)
 			{
-				component.m_Coord = vector;
-				component.m_Item = item;
-				component.m_ObjectType = (int)item;
-				component.m_OldCoord = Vector2Int.minValue;
+				objectManager.m_Coord = cameraCoord;
+				objectManager.m_Item = item;
+				objectManager.m_ObjectType = (int)item;
+				objectManager.m_OldCoord = Vector2Int.minValue;
 			}
 		}
 	}
@@ -693,19 +693,19 @@ public partial class GameController : MonoBehaviour
 
 	public void NyankoPurchase()
 	{
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(m_BalloonCat);
-		gameObject.transform.parent = m_Game.transform;
-		CatBalloonAnimationManager component = gameObject.GetComponent<CatBalloonAnimationManager>();
-		if (component != null)
+		UnityEngine.GameObject balloonCat = UnityEngine.Object.Instantiate<UnityEngine.GameObject>(m_BalloonCat);
+		balloonCat.transform.parent = m_Game.transform;
+		CatBalloonAnimationManager balloonAnimation = balloonCat.GetComponent<CatBalloonAnimationManager>();
+		if (balloonAnimation != null)
 		{
 			if (PlayerController.I.GetMapType() == MAP_TYPE.SECOND_MAP)
 			{
 				// The balloon cat's start tile depends on the map.
-				component.Initialize(new Vector2Int(12, 12));
+				balloonAnimation.Initialize(new Vector2Int(12, 12));
 			}
 			else
 			{
-				component.Initialize(new Vector2Int(13, 5));
+				balloonAnimation.Initialize(new Vector2Int(13, 5));
 			}
 		}
 	}
@@ -714,10 +714,10 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.FIRST_MAP)
 		{
-			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("Game/CATHOUSE");
-			if (gameObject != null)
+			UnityEngine.GameObject catHouse = UnityEngine.GameObject.Find("Game/CATHOUSE");
+			if (catHouse != null)
 			{
-				StartCoroutine(ExtendShopAnimation(gameObject.transform));
+				StartCoroutine(ExtendShopAnimation(catHouse.transform));
 			}
 		}
 	}
@@ -726,25 +726,25 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
 		{
-			ObjectManager component = null;
+			ObjectManager catShop = null;
 			foreach (UnityEngine.Transform t in GetCatShopTransforms())
 			{
 				if (t == null)
 				{
 					continue;
 				}
-				component = t.GetComponent<ObjectManager>();
-				if (component != null)
+				catShop = t.GetComponent<ObjectManager>();
+				if (catShop != null)
 				{
 					break;
 				}
 			}
-			if (component != null)
+			if (catShop != null)
 			{
 				// The replacement is prepared before the animation, and SwapCatShop runs after 2
 				// seconds, once the smoke is showing.
 				ObjectManager deco = ReadySwapCatShop(item);
-				StartCoroutine(Island2CatShopColorChangeAnimation(component.transform.localPosition, item, deco));
+				StartCoroutine(Island2CatShopColorChangeAnimation(catShop.transform.localPosition, item, deco));
 			}
 		}
 	}
@@ -753,14 +753,14 @@ public partial class GameController : MonoBehaviour
 	{
 		if (PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && CruiseShipManager.sInstance.CurrentCruiseShip() != null)
 		{
-			UnityEngine.GameObject gameObject = CruiseShipManager.sInstance.CurrentCruiseShip().gameObject;
-			if (gameObject != null)
+			UnityEngine.GameObject cruiseShip = CruiseShipManager.sInstance.CurrentCruiseShip().gameObject;
+			if (cruiseShip != null)
 			{
 				// This flag stays true after the animation, since nothing shown here clears it.
 				m_ExtendCruiseShipFlag = true;
 				CustomerManager.sInstance.ApplyCruiseShipInWait();
 				CustomerManager.sInstance.SetLock(true);
-				StartCoroutine(ExtendCruiseShipAnimation(gameObject.transform));
+				StartCoroutine(ExtendCruiseShipAnimation(cruiseShip.transform));
 			}
 		}
 	}
@@ -798,10 +798,10 @@ public partial class GameController : MonoBehaviour
 		yield return new WaitForSeconds(1.5f);
 		if (SmokeParticlePrefab != null)
 		{
-			UnityEngine.GameObject obj = UnityEngine.Object.Instantiate(SmokeParticlePrefab);
-			if (obj != null)
+			UnityEngine.GameObject smoke = UnityEngine.Object.Instantiate(SmokeParticlePrefab);
+			if (smoke != null)
 			{
-				obj.transform.position = shop + new Vector3(0f, 6f, 0f);
+				smoke.transform.position = shop + new Vector3(0f, 6f, 0f);
 			}
 		}
 		yield return new WaitForSeconds(0.5f);

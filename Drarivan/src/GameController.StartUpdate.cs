@@ -65,13 +65,13 @@ public partial class GameController : MonoBehaviour
     AccessoryResourceHolder.I.GetAccessoryResource("CLCOLOR_TORA_TAIL_1");
     // Order hashes are built once per process: the static list is filled only while empty, so
     // later scene loads reuse it.
-    if ((UnityEngine.Object) this.m_OrderList != (UnityEngine.Object) null && GameController.OrderHashList.Count <= 0)
+    if (this.m_OrderList != null && GameController.OrderHashList.Count <= 0)
     {
-      ulong num = 0;
+      ulong orderHash = 0;
       for (int index = 0; index < this.m_OrderList.Param.Length; ++index)
       {
-        num = OrderUtilIsland1.GenerateOrderHash(this.m_OrderList.Param[index]);
-        GameController.OrderHashList.Add(this.m_OrderList.Param[index].OrderId, num);
+        orderHash = OrderUtilIsland1.GenerateOrderHash(this.m_OrderList.Param[index]);
+        GameController.OrderHashList.Add(this.m_OrderList.Param[index].OrderId, orderHash);
       }
     }
     try
@@ -89,11 +89,11 @@ public partial class GameController : MonoBehaviour
           SaveDataManager.StartUniteFlowerDictionarySaveData();
         // A first-map save that already holds second island data but lacks the created flag gets
         // the flag set without placing objects.
-        if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.IsFirstMap() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null)
+        if (PlayerController.sInstance != null && PlayerController.sInstance.IsFirstMap() && !SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null)
           SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap = true;
         // Only when the player is on the second map are the initial objects placed before the flag
         // is set, so they are placed at most once per save.
-        if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && (!SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null))
+        if (PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP && (!SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap && SaveDataManager.GetSaveData().m_secondIslandData != null))
         {
           this.FirstObjectSet();
           SaveDataManager.GetSaveData().m_commonData.systemData.isCreateSecondMap = true;
@@ -155,7 +155,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ("errorSaveData!!   " + (object) ex));
+      Debug.LogError("errorSaveData!!   " + ex);
       if (FriendIslandController.In())
       {
         // On a friend island a load failure returns the player home instead of killing the
@@ -186,7 +186,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     this.CreateSceneObjects();
     try
@@ -196,7 +196,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -204,7 +204,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -212,7 +212,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -220,7 +220,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -228,7 +228,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     try
     {
@@ -236,7 +236,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     // Escape-to-quit handling in Update is enabled only from here on, once the scene objects
     // exist.
@@ -249,7 +249,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -257,7 +257,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -265,7 +265,7 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
       try
       {
@@ -273,12 +273,12 @@ public partial class GameController : MonoBehaviour
       }
       catch (Exception ex)
       {
-        Debug.LogError((object) ex);
+        Debug.LogError(ex);
       }
-      if ((UnityEngine.Object) PlayerController.sInstance != (UnityEngine.Object) null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
+      if (PlayerController.sInstance != null && PlayerController.sInstance.GetMapType() == MAP_TYPE.SECOND_MAP)
       {
         Camera camera = GameCamera.Get();
-        if ((UnityEngine.Object) camera != (UnityEngine.Object) null)
+        if (camera != null)
         {
           camera.transform.position = GameCamera.POSITION_DEFAULT_ISLAND2;
           camera.GetComponent<Camera>().orthographicSize = 12.125f;
@@ -306,7 +306,7 @@ public partial class GameController : MonoBehaviour
     if (GameController.BackToHome)
     {
       if (!GameController.DontOpenMoveFriendIslandDialog)
-        UIController.OpenDialog("DialogMoveFriendIsland", (object) true);
+        UIController.OpenDialog("DialogMoveFriendIsland", true);
       TutorialLine.StopTutorial = false;
       TutorialLine.StopTutorialByNews = false;
       GameController.BackToHome = false;
@@ -347,7 +347,7 @@ public partial class GameController : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.LogError((object) ex);
+      Debug.LogError(ex);
     }
     UIWindowInGameSceneSwitcher.I.SetWindowType(WindowType.DEFAULT);
   }
@@ -393,7 +393,7 @@ public partial class GameController : MonoBehaviour
         onSuccessed();
     }), (Action) (() =>
     {
-      Debug.LogError((object) "SaveBackup. Request Error");
+      Debug.LogError("SaveBackup. Request Error");
     }), (string) null, true);
   }
 
@@ -463,10 +463,10 @@ public partial class GameController : MonoBehaviour
   {
     // The backup waits 1 second of frame time normally, or 0.2 seconds during an advanced backup.
     float delay = !GameController.InAdvancedBackup ? 1f : 0.2f;
-    while ((double) delay > 0.0)
+    while (delay > 0.0)
     {
       delay -= Time.deltaTime;
-      yield return (object) null;
+      yield return null;
     }
     if (!GameController.InAdvancedBackup)
     {
@@ -517,10 +517,10 @@ public partial class GameController : MonoBehaviour
     // Waits at most 30 seconds of frame time for the error log request; the process is killed
     // whether or not the request finished.
     float timeout = 30f;
-    while (!finished && (double) timeout > 0.0)
+    while (!finished && timeout > 0.0)
     {
       timeout -= Time.deltaTime;
-      yield return (object) null;
+      yield return null;
     }
     Native.ProcessKillCommit();
   }
@@ -536,7 +536,7 @@ public partial class GameController : MonoBehaviour
   {
     if (FriendIslandController.In())
       return;
-    if ((UnityEngine.Object) EventController.sInstance != (UnityEngine.Object) null)
+    if (EventController.sInstance != null)
       EventController.sInstance.ResetCampaignParameter();
     ServerStatusController.sInstance.SetServerStatus();
   }
@@ -576,13 +576,13 @@ public partial class GameController : MonoBehaviour
 
   private void Update()
   {
-    bool flag = true;
-    if ((UnityEngine.Object) ShopDialog.sInstance != (UnityEngine.Object) null && ShopDialog.sInstance.GetState() == PanelState.OPENED)
-      flag = false;
-    if ((UnityEngine.Object) DialogBase.sInstance != (UnityEngine.Object) null && DialogBase.sInstance.GetState() == PanelState.OPENED)
-      flag = false;
+    bool noPanelOpen = true;
+    if (ShopDialog.sInstance != null && ShopDialog.sInstance.GetState() == PanelState.OPENED)
+      noPanelOpen = false;
+    if (DialogBase.sInstance != null && DialogBase.sInstance.GetState() == PanelState.OPENED)
+      noPanelOpen = false;
     // Queued late actions are paused while the shop or any dialog is open.
-    if (this.m_lateAction.Count > 0 && flag)
+    if (this.m_lateAction.Count > 0 && noPanelOpen)
     {
       // Counts frames, not seconds: a batch runs once every LATE_ACT_FRAME frames.
       --this.m_lateActionTime;
@@ -600,14 +600,14 @@ public partial class GameController : MonoBehaviour
         // Window of queue sizes (count - LATE_ACT_CNT, count] covered by this batch; for example,
         // with 25 queued and a batch of 10, the window is 15 to 24, and any release count in it
         // triggers one collect and unload.
-        int num = this.m_lateAction.Count - GameController.LATE_ACT_CNT;
+        int windowStart = this.m_lateAction.Count - GameController.LATE_ACT_CNT;
         int count = this.m_lateAction.Count;
         using (List<int>.Enumerator enumerator = this.m_releaseCntList.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
             int current = enumerator.Current;
-            if (current >= num && current < count)
+            if (current >= windowStart && current < count)
             {
               GC.Collect();
               Resources.UnloadUnusedAssets();
@@ -641,27 +641,27 @@ public partial class GameController : MonoBehaviour
     if (this.m_CameraMoveFlag)
     {
       this.m_CameraMoveDeltaTime += Time.deltaTime;
-      if ((double) this.m_CameraMoveDeltaTime >= 1.0)
+      if (this.m_CameraMoveDeltaTime >= 1.0)
       {
         this.m_CameraMoveDeltaTime = 1f;
         this.m_CameraMoveFlag = false;
       }
       this.CameraMove();
       // Reset to 0 after the final step at exactly 1, so the next move starts fresh.
-      if ((double) this.m_CameraMoveDeltaTime == 1.0)
+      if (this.m_CameraMoveDeltaTime == 1.0)
         this.m_CameraMoveDeltaTime = 0.0f;
     }
     if (this.m_CameraSizeFlag)
     {
       this.m_CameraSizeDeltaTime += Time.deltaTime;
-      if ((double) this.m_CameraSizeDeltaTime >= 1.0)
+      if (this.m_CameraSizeDeltaTime >= 1.0)
       {
         this.m_CameraSizeDeltaTime = 1f;
         this.m_CameraSizeFlag = false;
       }
       this.CameraSize();
       // A finished zoom resets its timer and starts a camera move at full rate.
-      if ((double) this.m_CameraSizeDeltaTime == 1.0)
+      if (this.m_CameraSizeDeltaTime == 1.0)
       {
         this.m_CameraSizeDeltaTime = 0.0f;
         this.m_CameraMoveRate = 1f;
@@ -670,7 +670,7 @@ public partial class GameController : MonoBehaviour
     }
     // Escape quits only when no panel is in front and no processing facility UI is open; a pending
     // purchase in moving mode is cancelled first.
-    if (GameController.m_Quit && Input.GetKeyDown(KeyCode.Escape) && ((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel == (UnityEngine.Object) null && !UIController.IsOpenProcessingFacilityUI()))
+    if (GameController.m_Quit && Input.GetKeyDown(KeyCode.Escape) && (Singleton<DialogManager>.I.ForefrontPanel == null && !UIController.IsOpenProcessingFacilityUI()))
     {
       if (TouchController.IsMovingMode() && TouchController.sInstance.GetPurchaseFlag())
       {
@@ -683,7 +683,7 @@ public partial class GameController : MonoBehaviour
     // unload start for that frame.
     if (PlayerController.GetLvUpFlag() && this.IsTouchFree())
     {
-      UIController.OpenDialog("DialogLevelUp", (object) null);
+      UIController.OpenDialog("DialogLevelUp", null);
       EL_Singleton<SoundManager>.GetInstance().PlayJingle(SoundManager.JINGLE.LevelUp);
     }
     else
@@ -695,15 +695,15 @@ public partial class GameController : MonoBehaviour
         // when build time has run out or a new customer exists.
         if (this.m_checkTimer >= GameController.OTHER_MAP_CHECK_TIMER)
         {
-          bool flag1 = false;
+          bool summonTram = false;
           if (this.m_isCheckSecondBuild && GameController.GetDiffTime(this.m_startTime) >= this.m_otherMapBuildTimer)
-            flag1 = true;
+            summonTram = true;
           if (this.m_isCheckSecondCustomer && CustomerManager.sInstance.HasNewCustomer())
-            flag1 = true;
-          if (flag1)
+            summonTram = true;
+          if (summonTram)
           {
             TramController tramObject = MapController.I.GetTramObject();
-            if ((UnityEngine.Object) tramObject != (UnityEngine.Object) null)
+            if (tramObject != null)
             {
               // Both checks are turned off only when a tram exists, so without a tram they keep
               // being polled.
@@ -716,8 +716,8 @@ public partial class GameController : MonoBehaviour
         }
       }
       MissionController.I.Update();
-      SaveDataMaintenance.UpdateInternal((MonoBehaviour) this);
-      ApvController.UpdateInternal((MonoBehaviour) this);
+      SaveDataMaintenance.UpdateInternal(this);
+      ApvController.UpdateInternal(this);
       // Starts one unload loop per controller; the stored handle stops a second loop from
       // starting.
       if (this.m_AssetUnload != null)
@@ -737,12 +737,12 @@ public partial class GameController : MonoBehaviour
     while (true)
     {
       now += Time.deltaTime;
-      if ((double) max < (double) now)
+      if (max < now)
       {
         now = 0.0f;
         Resources.UnloadUnusedAssets();
       }
-      yield return (object) null;
+      yield return null;
     }
   }
 
@@ -756,7 +756,7 @@ public partial class GameController : MonoBehaviour
       while (enumerator.MoveNext())
       {
         float time = enumerator.Current;
-        yield return (object) new WaitForSeconds(time);
+        yield return new WaitForSeconds(time);
         GC.Collect();
         Resources.UnloadUnusedAssets();
       }
@@ -765,13 +765,13 @@ public partial class GameController : MonoBehaviour
 
   public void GetMyIslandSuccess()
   {
-    UIController.OpenDialog("DialogLineMatchingMenu", (object) null);
+    UIController.OpenDialog("DialogLineMatchingMenu", null);
     this.isGetMyIslandAccess = false;
   }
 
   public void GetMyIslandfailed()
   {
-    Debug.Log((object) "GetMyIslandfailedError");
+    Debug.Log("GetMyIslandfailedError");
     UIController.OpenOkDialogStartCoroutine(string.Empty, GameString.GetString("INVITE_MYISLAND_ERROR_TEXT1", false, true), (System.Action) null, (DialogBase) null, false, false);
     this.isGetMyIslandAccess = false;
   }
@@ -782,13 +782,13 @@ public partial class GameController : MonoBehaviour
   /// </summary>
   public bool checkRod1(ItemList rod)
   {
-    ItemListParam.InnerClass[] innerClassArray = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> list = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass innerClass = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
-    for (int index = 0; index < list.Count; ++index)
+    ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
+    List<ItemListParam.InnerClass> rodItems = itemParams.Where<ItemListParam.InnerClass>(c => c.ShopType == ShopType.FISHINGROD).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = itemParams.FirstOrDefault<ItemListParam.InnerClass>(c => c.ObjectName == rod);
+    for (int index = 0; index < rodItems.Count; ++index)
     {
-      FishingRodParam.Param rodParam = FishingController.GetRodParam(list[index].ObjectName);
-      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != list[index].ObjectName && (double) innerClass.WaitTime < (double) list[index].WaitTime))
+      FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
+      if (rodParam != null && rodParam.UnlockFishingLevel <= FishingController.GetLevel() && (rod != rodItems[index].ObjectName && givenRod.WaitTime < rodItems[index].WaitTime))
         return true;
     }
     return false;
@@ -800,15 +800,15 @@ public partial class GameController : MonoBehaviour
   /// </summary>
   public bool checkRod2(ItemList rod)
   {
-    ItemListParam.InnerClass[] innerClassArray = GameController.sInstance.m_ItemList.Param;
-    List<ItemListParam.InnerClass> list = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).Where<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ShopType == ShopType.FISHINGROD)).ToList<ItemListParam.InnerClass>();
-    ItemListParam.InnerClass innerClass = ((IEnumerable<ItemListParam.InnerClass>) innerClassArray).FirstOrDefault<ItemListParam.InnerClass>((Func<ItemListParam.InnerClass, bool>) (c => c.ObjectName == rod));
-    for (int index = 0; index < list.Count; ++index)
+    ItemListParam.InnerClass[] itemParams = GameController.sInstance.m_ItemList.Param;
+    List<ItemListParam.InnerClass> rodItems = itemParams.Where<ItemListParam.InnerClass>(c => c.ShopType == ShopType.FISHINGROD).ToList<ItemListParam.InnerClass>();
+    ItemListParam.InnerClass givenRod = itemParams.FirstOrDefault<ItemListParam.InnerClass>(c => c.ObjectName == rod);
+    for (int index = 0; index < rodItems.Count; ++index)
     {
-      if (FishingController.GetRodBuyStatus(list[index].ObjectName.ToString()) && rod != list[index].ObjectName)
+      if (FishingController.GetRodBuyStatus(rodItems[index].ObjectName.ToString()) && rod != rodItems[index].ObjectName)
       {
-        FishingRodParam.Param rodParam = FishingController.GetRodParam(list[index].ObjectName);
-        if (rodParam != null && (double) innerClass.WaitTime < (double) list[index].WaitTime)
+        FishingRodParam.Param rodParam = FishingController.GetRodParam(rodItems[index].ObjectName);
+        if (rodParam != null && givenRod.WaitTime < rodItems[index].WaitTime)
           return true;
       }
     }

@@ -238,16 +238,16 @@ public partial class TouchController : MonoBehaviour
                 // The list is reversed, and each accepted entry overwrites m_HitObj. As a result,
                 // the final target is the earliest raycast hit that passes the filters.
                 Cmplist.Reverse();
-                foreach (var list in Cmplist)
+                foreach (var candidate in Cmplist)
                 {
-                    if (list == null) continue;
+                    if (candidate == null) continue;
 
                     // With more than one candidate, the presence of "CATHOUSE" anywhere in the
                     // list turns heightTexTouch on. That lets decoration tiles be selected over
                     // the cat house.
-                    foreach (var cHeck in Cmplist)
+                    foreach (var entry in Cmplist)
                     {
-                        if (Cmplist.Count > 1 && cHeck.name == "CATHOUSE")
+                        if (Cmplist.Count > 1 && entry.name == "CATHOUSE")
                         {
                             heightTexTouch = true;
                         }
@@ -255,9 +255,9 @@ public partial class TouchController : MonoBehaviour
 
                     // With more than one candidate, the cat house itself is never chosen, so
                     // objects overlapping it take priority.
-                    if (Cmplist.Count > 1 && list.name == "CATHOUSE") continue;
+                    if (Cmplist.Count > 1 && candidate.name == "CATHOUSE") continue;
 
-                    var deco = list.GetComponent<DecoPartTile>();
+                    var deco = candidate.GetComponent<DecoPartTile>();
                     // With more than one candidate and no cat house present, DecoPartTile objects
                     // are skipped. They win only when they are alone or overlap the cat house.
                     if (deco != null && !heightTexTouch && Cmplist.Count > 1) continue;
@@ -266,9 +266,9 @@ public partial class TouchController : MonoBehaviour
                     throuthFlag = true;
                     // 前回タッチしていたObjを保管
                     if (m_OldHitObj != m_HitObj) m_OldHitObj = m_HitObj;
-                    if (m_HitObj != list.transform.gameObject)
+                    if (m_HitObj != candidate.transform.gameObject)
                     {
-                        m_HitObj = list.transform.gameObject;
+                        m_HitObj = candidate.transform.gameObject;
                     }
                     if (m_OldHitObj != null)
                     {
@@ -387,15 +387,15 @@ public partial class TouchController : MonoBehaviour
 
                 // A fruit may be hit directly without a tree's ObjectManager. It is harvested
                 // through its parent TreeManager, so a fruit must be a direct child of its tree.
-                FruitManager _fruit2 = null;
+                FruitManager _hitFruit = null;
                 BalloonAnimationManager _balloon = null;
-                if ((_fruit2 = m_HitObj.GetComponent<FruitManager>()) != null)
+                if ((_hitFruit = m_HitObj.GetComponent<FruitManager>()) != null)
                 {
-                    TreeManager _tree = _fruit2.transform.parent.GetComponent<TreeManager>();
+                    TreeManager _tree = _hitFruit.transform.parent.GetComponent<TreeManager>();
                     if (_tree != null && _tree.m_State == TreeManager.TreeState.FINISH)
                     {
                         m_StartHarvest = true;
-                        _fruit2.FruitCut();
+                        _hitFruit.FruitCut();
                         _tree.CheckFruit();
                     }
                 }
@@ -809,9 +809,9 @@ public partial class TouchController : MonoBehaviour
                         {
                             // The pop-up sits one unit above the object, shifted by the camera
                             // offset recorded above.
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
 
-                            UIController.HarvestPopUpOpen(_obj_pos2);
+                            UIController.HarvestPopUpOpen(_popup_pos);
                         }
                         else
                         {
@@ -825,16 +825,16 @@ public partial class TouchController : MonoBehaviour
                     {
                         // Only one Focus outline is visible at a time: this object's outline is
                         // shown and the previous target's is hidden.
-                        Transform m_FocusTr = m_HitObj.transform.FindChild("Focus");
-                        if (m_FocusTr != null)
+                        Transform _FocusTr = m_HitObj.transform.FindChild("Focus");
+                        if (_FocusTr != null)
                         {
-                            m_FocusTr.gameObject.SetActive(true);
+                            _FocusTr.gameObject.SetActive(true);
                             if (m_OldHitObj != null && m_HitObj != m_OldHitObj)
                             {
-                                Transform m_OldFocusTr = m_OldHitObj.transform.FindChild("Focus");
-                                if (m_OldFocusTr != null)
+                                Transform _OldFocusTr = m_OldHitObj.transform.FindChild("Focus");
+                                if (_OldFocusTr != null)
                                 {
-                                    m_OldFocusTr.gameObject.SetActive(false);
+                                    _OldFocusTr.gameObject.SetActive(false);
                                 }
                             }
                         }
@@ -846,8 +846,8 @@ public partial class TouchController : MonoBehaviour
                     {
                         if (_FlowerBed.m_GrowState == FlowerBedManager.GrowState.NONE)
                         {
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
-                            UIController.FlowerBedPopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            UIController.FlowerBedPopUpOpen(_popup_pos);
                         }
                         else
                         {
@@ -863,9 +863,9 @@ public partial class TouchController : MonoBehaviour
                         // エクスプローラーポップアップオープン
                         if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.NONE && !_Explorer.IsWorkingCat)
                         {
-                            Vector3 _obj_pos2 = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
+                            Vector3 _popup_pos = m_GameCamera.WorldToScreenPoint(m_HitObj.transform.position + new Vector3(0, 1, 0) + GameController.m_DiffCameraPosition);
 
-                            UIController.ExplorerPopUpOpen(_obj_pos2);
+                            UIController.ExplorerPopUpOpen(_popup_pos);
                         }
                         // エクスプローラー回収
                         else if (_Explorer.m_ExplorerState == ExplorerManager.ExplorerState.FINISH)
@@ -1055,32 +1055,32 @@ public partial class TouchController : MonoBehaviour
                     {
                         // The pop-up height depends on the animal type: 6 for chicken and bee, 8
                         // for cow and pig. Any other type leaves the local origin at zero.
-                        Vector3 _obj_pos2 = Vector3.zero;
+                        Vector3 _popup_pos = Vector3.zero;
                         switch (_domesticAnimalManager.m_AnimalType)
                         {
                             case DomesticAnimalManager.AnimalType.CHICKEN:
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.BEE: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 6, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.COW: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
                                 break;
                             case DomesticAnimalManager.AnimalType.PIG: 
-                                _obj_pos2 = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
+                                _popup_pos = _domesticAnimalManager.transform.localPosition + new Vector3(0, 8, 0);
                                 break;
                             default: break;
                         }
 
-                        int iD = _domesticAnimalManager.m_DomesticAnimalId;
+                        int domesticId = _domesticAnimalManager.m_DomesticAnimalId;
 
 						// 家畜の完了アイテムの個数が０のとき
 						if( _domesticAnimalManager.GetCompletionItemCount() == 0)
 						{
 							// 逃げた家畜の数を数える
 							int escapecount = 0;
-							AnimalManager _animalManager2 = null;
+							AnimalManager _growingAnimal = null;
 							// Only active animals count. Animals in NONE count as escaped, and the
 							// last one found in GROW supplies the meter.
 							foreach (Transform child in _domesticAnimalManager.m_AnimalsObject.transform)
@@ -1094,7 +1094,7 @@ public partial class TouchController : MonoBehaviour
 									}
 									else if( _animalManager.m_State == AnimalManager.AnimalState.GROW )
 									{
-										_animalManager2 = _animalManager;
+										_growingAnimal = _animalManager;
 									}
 								}
 							}
@@ -1102,15 +1102,15 @@ public partial class TouchController : MonoBehaviour
 							// grow meter.
 							if( escapecount > 0 )
 							{
-	                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-	                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
+	                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+	                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: domesticId, hitObj: m_HitObj);
 								_domesticAnimalManager.PopUpOpen();
 							}
 							else
 							{
-								if( _animalManager2 != null )
+								if( _growingAnimal != null )
 								{
-                                    UIController.GrowMeterActiveOn(_animalManager2, _popup_hight_pos, _animalManager2.m_State.ToString());
+                                    UIController.GrowMeterActiveOn(_growingAnimal, _popup_hight_pos, _growingAnimal.m_State.ToString());
 								}
 							}
 						}
@@ -1132,25 +1132,25 @@ public partial class TouchController : MonoBehaviour
                         DomesticAnimalManager _parent_domestic = _animalHouseAnimalManager.m_Parent.GetComponent<DomesticAnimalManager>();
                         if (_parent_domestic != null)
                         {
-                            Vector3 _obj_pos2 = Vector3.zero;
+                            Vector3 _popup_pos = Vector3.zero;
                             switch (_parent_domestic.m_AnimalType)
                             {
                                 case DomesticAnimalManager.AnimalType.CHICKEN:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.BEE:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 6, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.COW:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
                                     break;
                                 case DomesticAnimalManager.AnimalType.PIG:
-                                    _obj_pos2 = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
+                                    _popup_pos = _parent_domestic.transform.localPosition + new Vector3(0, 8, 0);
                                     break;
                                 default: break;
                             }
 
-                            int iD = _parent_domestic.m_DomesticAnimalId;
+                            int domesticId = _parent_domestic.m_DomesticAnimalId;
 
 							// 家畜の完了アイテムの個数が０のとき
 							if( _parent_domestic.GetCompletionItemCount() == 0)
@@ -1159,8 +1159,8 @@ public partial class TouchController : MonoBehaviour
 								// state shows that animal's meter.
 								if( _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.NONE || _animalHouseAnimalManager.m_State == AnimalManager.AnimalState.FINISH  )
 								{
-		                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-		                            UIController.AnimalPopUpOpen(_obj_pos2, harvest: true, domesticId: iD, hitObj: m_HitObj);
+		                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+		                            UIController.AnimalPopUpOpen(_popup_pos, harvest: true, domesticId: domesticId, hitObj: m_HitObj);
 									_parent_domestic.PopUpOpen();
 								}
 								else
@@ -1195,34 +1195,34 @@ public partial class TouchController : MonoBehaviour
                         if (_tree.m_State == TreeManager.TreeState.NONE)
                         {
                             //育成開始
-                            Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 2, 0);
-                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                            UIController.TreePopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 2, 0);
+                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                            UIController.TreePopUpOpen(_popup_pos);
                         }
                         else if (_tree.m_State == TreeManager.TreeState.WAIT)
                         {
-                            Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 3, 0);
-                            _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                            UIController.TreePopUpOpen(_obj_pos2);
+                            Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 3, 0);
+                            _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                            UIController.TreePopUpOpen(_popup_pos);
                         }
                         else if (_tree.m_State == TreeManager.TreeState.DIE || _tree.m_State == TreeManager.TreeState.ASPHYXIA || _tree.m_State == TreeManager.TreeState.SIGN_REGROW)
                         {
                             // LockedPopUp stops the dead-tree pop-up from opening.
                             if (!_tree.LockedPopUp)
                             {
-                                Vector3 _obj_pos2 = _tree.transform.localPosition + new Vector3(0, 3, 0);
-                                _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
+                                Vector3 _popup_pos = _tree.transform.localPosition + new Vector3(0, 3, 0);
+                                _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
 
                                 // 枯れてるかもしれない看板ポップアップ
                                 if (_tree.m_State == TreeManager.TreeState.ASPHYXIA && FunctionController.I.IsFunctionUnlocked(FunctionType.TRAVELER) && TutorialController.IsTutorialEnd("Traveler"))
                                 {
                                     // 旅人発見バージョン
-                                    UIController.SignPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                    UIController.SignPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                 }
                                 else
                                 {
                                     // 通常バージョン
-                                    UIController.AXPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                    UIController.AXPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                 }
                             }
                         }
@@ -1251,14 +1251,14 @@ public partial class TouchController : MonoBehaviour
                             Vector3 _tree_uipos = m_UICamera.ScreenToWorldPoint(_tree_pos);
                             // The fruit meter uses a fixed UI offset, 100 to the left and
                             // SECOND_CAMERA_Y_OFFSET down, not one scaled by zoom.
-                            Vector3 _popup_bar_pos3 = new Vector3(_tree_uipos.x - 100, _tree_uipos.y - SECOND_CAMERA_Y_OFFSET, -50.0f);
+                            Vector3 _fruit_bar_pos = new Vector3(_tree_uipos.x - 100, _tree_uipos.y - SECOND_CAMERA_Y_OFFSET, -50.0f);
 
                             if (_fruitTree.m_State == TreeManager.TreeState.WAIT)
                             {
                                 //育成開始
-                                Vector3 _obj_pos2 = _fruitTree.transform.position + new Vector3(0, 5, 0);
-                                _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
-                                UIController.TreePopUpOpen(_obj_pos2);
+                                Vector3 _popup_pos = _fruitTree.transform.position + new Vector3(0, 5, 0);
+                                _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
+                                UIController.TreePopUpOpen(_popup_pos);
                                 //マウスオーバー演出キャンセル
                                 if (_fruitSprite != null)
                                 {
@@ -1269,19 +1269,19 @@ public partial class TouchController : MonoBehaviour
                             {
                                 if (!_fruitTree.LockedPopUp)
                                 {
-                                    Vector3 _obj_pos2 = _fruitTree.transform.position + new Vector3(0, 5, 0);
-                                    _obj_pos2 = m_GameCamera.WorldToScreenPoint(_obj_pos2 + GameController.m_DiffCameraPosition);
+                                    Vector3 _popup_pos = _fruitTree.transform.position + new Vector3(0, 5, 0);
+                                    _popup_pos = m_GameCamera.WorldToScreenPoint(_popup_pos + GameController.m_DiffCameraPosition);
 
                                     // 枯れてるかもしれない看板ポップアップ
                                     if (_fruitTree.m_State == TreeManager.TreeState.ASPHYXIA &&FunctionController.I.IsFunctionUnlocked(FunctionType.TRAVELER) && TutorialController.IsTutorialEnd("Traveler"))
                                     {
                                         // 旅人発見バージョン
-                                        UIController.SignPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                        UIController.SignPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                     }
                                     else
                                     {
                                         // 通常バージョン
-                                        UIController.AXPopUpOpen(_obj_pos2, ToolPopUp.Type.SINGLE);
+                                        UIController.AXPopUpOpen(_popup_pos, ToolPopUp.Type.SINGLE);
                                     }
 
                                     //マウスオーバー演出キャンセル
@@ -1294,7 +1294,7 @@ public partial class TouchController : MonoBehaviour
                             else if (_fruitTree.m_State != TreeManager.TreeState.FINISH && _fruitTree.m_State != TreeManager.TreeState.NONE)
                             {
                                 // 育成・採掘メーターを開く
-                                UIController.GrowMeterActiveOn(_fruitTree, _popup_bar_pos3);
+                                UIController.GrowMeterActiveOn(_fruitTree, _fruit_bar_pos);
                             }
                         }
                         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Seeding);

@@ -17,18 +17,18 @@ public partial class TouchController : MonoBehaviour
 	private void CheckMoveGameObjInPutAway()
     {
         Vector3		inputPosition	= Vector3.zero;
-        TouchPhase	inputPphase		= TouchPhase.Canceled;
+        TouchPhase	inputPhase		= TouchPhase.Canceled;
         
         // 前回チェック時から経過した時間
         m_PutAwayBeforeStationaryElapsedTime	+= Time.deltaTime;
 
         // 入力情報を判定
-        GetInput(out inputPosition, out inputPphase);
+        GetInput(out inputPosition, out inputPhase);
 
-        if (inputPphase == TouchPhase.Began) {
+        if (inputPhase == TouchPhase.Began) {
 
             // ビギンしたとき
-            if (inputPphase == TouchPhase.Began)
+            if (inputPhase == TouchPhase.Began)
             {
                 if (0 < Input.touchCount)
                 {
@@ -72,7 +72,7 @@ public partial class TouchController : MonoBehaviour
 				
 			}
         }
-        else if ( inputPphase == TouchPhase.Stationary )
+        else if ( inputPhase == TouchPhase.Stationary )
         {
 			// 押し続けている間、一定間隔毎に入力位置のオブジェクトを収納
 			if ( m_ObjTouchFlag && PUTAWAY_STATIONARY_INTERVAL_TIME < m_PutAwayBeforeStationaryElapsedTime)
@@ -83,7 +83,7 @@ public partial class TouchController : MonoBehaviour
 				m_PutAwayBeforeStationaryElapsedTime	= 0.0f;
 			}
 		}
-        else if (inputPphase == TouchPhase.Moved)
+        else if (inputPhase == TouchPhase.Moved)
         {
 			// 移動している時
 			if ( m_ObjTouchFlag )
@@ -93,7 +93,7 @@ public partial class TouchController : MonoBehaviour
 	        	PutAwayWhenHitObject(out hitObject, out hitObjectManager, inputPosition);
 			}
 		}
-        else if (inputPphase == TouchPhase.Ended ||
+        else if (inputPhase == TouchPhase.Ended ||
                  m_MoveGameObjectBeganFlag == true)
         {
 			// ObjectTouch終了
@@ -118,25 +118,25 @@ public partial class TouchController : MonoBehaviour
 		foreach (RaycastHit info in hitInfos)
 		{
 			// タグ取得
-			Transform				transform	= info.transform;
-			string					tag			= (transform).tag;		
-			ObjectManager			om			= transform.GetComponent<ObjectManager>();
+			Transform				hitTransform	= info.transform;
+			string					hitTag			= hitTransform.tag;		
+			ObjectManager			om			= hitTransform.GetComponent<ObjectManager>();
 
 			// A hit is skipped unless it carries one of the two object tags, passes the
 			// texture-based touch test and has an ObjectManager.
-			if (tag != "GameObject" && tag != "NonColorChangGameObject") {continue;}
+			if (hitTag != "GameObject" && hitTag != "NonColorChangGameObject") {continue;}
 			if (IsTextureTouchable(info) == false) {continue;}
 			if (om == null) {continue;}
-			if (transform.gameObject == null) {continue;}
+			if (hitTransform.gameObject == null) {continue;}
 
-			ShopType shopType1 = GameController.GetItemParam(om.m_Item).ShopType;
+			ShopType shopType = GameController.GetItemParam(om.m_Item).ShopType;
             // Objects that the put-away controller refuses for their shop type are skipped, so the
             // ray can fall through to the next hit.
-            if ( PutAwayModeController.I.IsPutAway(om, shopType1) == false ) {
+            if ( PutAwayModeController.I.IsPutAway(om, shopType) == false ) {
             	continue;
             }
 			
-			hitGameObject			= transform.gameObject;
+			hitGameObject			= hitTransform.gameObject;
 
 			hitObjectManager	= om;
 
@@ -237,7 +237,7 @@ public partial class TouchController : MonoBehaviour
 
             // ものをタッチしたら入力対象とする	
 	        bool upperFlag				= false;		// 2枚目以下にヒットしたらfalse
-            List<GameObject> HItObjectList = new List<GameObject>();
+            List<GameObject> hitObjectList = new List<GameObject>();
 	        // レイと接触しているオブジェクトをすべて取得
 	        Ray			ray			= m_GameCamera.ScreenPointToRay(m_PrevInputPosition);
             if (m_MovingModeFlag == false)
@@ -257,7 +257,7 @@ public partial class TouchController : MonoBehaviour
                         {
                             if (IsUnImportantBoxCollider(info, hitInfos) == true)
                             {
-                                HItObjectList.Add(info.transform.gameObject);
+                                hitObjectList.Add(info.transform.gameObject);
                             }
                         }
                     }
@@ -280,24 +280,24 @@ public partial class TouchController : MonoBehaviour
                 // Hits are handled in reverse array order. Every hit that survives the filters
                 // overwrites m_HitObj, so the last survivor in the reversed list is the object
                 // that gets tapped.
-                HItObjectList.Reverse();
-                foreach (GameObject o in HItObjectList)
+                hitObjectList.Reverse();
+                foreach (GameObject candidate in hitObjectList)
                 {
-                    if (o == null) continue;
-                    DecoPartTile dpt = o.GetComponent<DecoPartTile>();
-                    foreach (GameObject obj in HItObjectList)
+                    if (candidate == null) continue;
+                    DecoPartTile dpt = candidate.GetComponent<DecoPartTile>();
+                    foreach (GameObject entry in hitObjectList)
                     {
                         // With more than one hit, the CATHOUSE object itself is never chosen. Its
                         // presence does let DecoPartTile hits through. For example, with hits
                         // [tile, CATHOUSE] the tile is chosen, and with hits [tile, fence] the
                         // tile is skipped and the fence is chosen.
-                        if (HItObjectList.Count > 1 && obj.name == "CATHOUSE")
+                        if (hitObjectList.Count > 1 && entry.name == "CATHOUSE")
                         {
                             isFoodHouseExist = true;
                         }
                     }
-                    if (HItObjectList.Count > 1 && o.name == "CATHOUSE") continue;
-                    if (dpt != null && isFoodHouseExist == false && HItObjectList.Count > 1)
+                    if (hitObjectList.Count > 1 && candidate.name == "CATHOUSE") continue;
+                    if (dpt != null && isFoodHouseExist == false && hitObjectList.Count > 1)
                     {
                         continue;
                     }
@@ -310,9 +310,9 @@ public partial class TouchController : MonoBehaviour
                     }
 
                     // 現在のオブジェクト情報を格納
-                    if (m_HitObj != o.transform.gameObject)
+                    if (m_HitObj != candidate.transform.gameObject)
                     {
-                        m_HitObj    = o.transform.gameObject;
+                        m_HitObj    = candidate.transform.gameObject;
                     }
 
                     m_ObjTouchFlag  = true;
@@ -451,7 +451,7 @@ public partial class TouchController : MonoBehaviour
 					// 建物と装飾
                     if ((info.transform.tag == "GameObject" || info.transform.tag == "OrderChara" || info.transform.tag == "NonColorChangGameObject") && ((IsTextureTouchable(info) == true && upperFlag == false) || om == null))
                     {
-						Transform tObj;			
+						Transform focusTransform;			
                         if (IsUnImportantBoxCollider(info, hitInfos) == true)
                         {
                             upperFlag = true;
@@ -473,12 +473,12 @@ public partial class TouchController : MonoBehaviour
                             {
                                 // The focus image on the previously touched object is hidden when
                                 // a new object is taken.
-                                tObj = m_OldHitObj.transform.FindChild("Focus");
-                                if (tObj != null)
+                                focusTransform = m_OldHitObj.transform.FindChild("Focus");
+                                if (focusTransform != null)
                                 {
                                     if (m_MovingModeFlag == false)
                                     {
-                                        tObj.gameObject.SetActive(false);
+                                        focusTransform.gameObject.SetActive(false);
                                     }
                                 }
                             }
@@ -606,10 +606,10 @@ public partial class TouchController : MonoBehaviour
                                         om.LiftReady();
                                         om.m_IsBlink = true;
                                         
-                                        Transform tObj = m_HitObj.transform.FindChild("Focus");
-                                        if (tObj != null)
+                                        Transform focusTransform = m_HitObj.transform.FindChild("Focus");
+                                        if (focusTransform != null)
                                         {
-                                            tObj.gameObject.SetActive(false);
+                                            focusTransform.gameObject.SetActive(false);
                                         }
 
                                         // 一時的にデータを削除
@@ -672,7 +672,7 @@ public partial class TouchController : MonoBehaviour
                  m_MoveGameObjectBeganFlag == true) {
         
             m_MoveGameObjectBeganFlag = false;
-			bool addFacilityEatText = true;
+			bool colorFlag = true;
 
             // 手を離したとき	ブロック＆タップ解除
             if (m_ObjTouchFlag == true && !m_MovingModeFlag && m_HitObj != null)
@@ -691,7 +691,7 @@ public partial class TouchController : MonoBehaviour
 							character.State == CharacterState.ExtendCat ||
 							character.State == CharacterState.ExtendCat2)
 						{
-							addFacilityEatText = false;
+							colorFlag = false;
 						}
 					}
 				}
@@ -727,11 +727,11 @@ public partial class TouchController : MonoBehaviour
 				// 装飾品系の扱い
 				ObjectManager objManager = m_HitObj.GetComponent<ObjectManager>();
                 // 建造物系の扱い
-                exSprite uiSprite   = m_HitObj.transform.GetComponent<exSprite>();
+                exSprite hitSprite   = m_HitObj.transform.GetComponent<exSprite>();
                 if (objManager != null && m_ObjTouchFlag)
                 {
                     // 動かない装飾品の時は音鳴らす
-                    if (objManager.m_StartLifting == false && GameController.sInstance.m_ItemList.Param[(int)objManager.m_ObjectType].ShopType == ShopType.DECORATION)
+                    if (objManager.m_StartLifting == false && GameController.sInstance.m_ItemList.Param[objManager.m_ObjectType].ShopType == ShopType.DECORATION)
                     {
                         EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.CommonTap, -1);
                     }
@@ -746,11 +746,11 @@ public partial class TouchController : MonoBehaviour
                         objManager.SetDefaultPosition();
                     _TapDecoparts(objManager);
                 }
-                else if ( uiSprite != null) {
+                else if ( hitSprite != null) {
 					// 特定のキャラの時は色を戻さない
-					if (addFacilityEatText) {
+					if (colorFlag) {
                     	// タッチ終了状態に戻す
-                    	uiSprite.color  = Color.white;
+                    	hitSprite.color  = Color.white;
                     }
                 }
 

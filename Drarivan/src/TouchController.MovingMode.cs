@@ -87,15 +87,15 @@ public partial class TouchController : MonoBehaviour {
 		// The background wave and bush colliders lose only when more than one object was hit and
 		// one of them has a MeshCollider; every other case returns true.
 		if ( hitObj.transform.name == "Bg_Wavegradetion" || hitObj.transform.name == "BushCollider" ) {
-			bool bIg = false;
-			foreach( var _hitObj in hitObjects ) {
-				if ( _hitObj.transform.GetComponent<MeshCollider>() != null ) {
-					bIg = true;
+			bool hasMeshCollider = false;
+			foreach( var otherHit in hitObjects ) {
+				if ( otherHit.transform.GetComponent<MeshCollider>() != null ) {
+					hasMeshCollider = true;
 					break;
 				}
 			}
 			if ( hitObjects.Length > 1 ) {
-				if ( bIg )
+				if ( hasMeshCollider )
 					return false;
 			}
 			return true;
@@ -171,8 +171,8 @@ public partial class TouchController : MonoBehaviour {
 	{
 		if ( !Enum.IsDefined(typeof(ItemList), name) )
 			return false;
-		ItemList iname = (ItemList)Enum.Parse( typeof(ItemList), name );
-		var param = GameController.GetItemParam( iname );
+		ItemList item = (ItemList)Enum.Parse( typeof(ItemList), name );
+		var param = GameController.GetItemParam( item );
 		if ( param == null )
 			return false;
 
@@ -212,9 +212,9 @@ public partial class TouchController : MonoBehaviour {
 		} else if ( IsEventFacility(type) ) {
 			// Among event facilities only this one sends a cat; the others return without the
 			// tutorial notification at the end.
-			var facilty = m_HitObj.GetComponent<EventFacilityManager>();
-			if ( facilty != null && facilty.eventFacilityId == EVENT_FACILITY_ID.LAWSONSHOP ) {
-				CatController.EventFacility_Welsatec( facilty );
+			var facility = m_HitObj.GetComponent<EventFacilityManager>();
+			if ( facility != null && facility.eventFacilityId == EVENT_FACILITY_ID.LAWSONSHOP ) {
+				CatController.EventFacility_Welsatec( facility );
 			}
 			return;
 		} else {
@@ -262,32 +262,32 @@ public partial class TouchController : MonoBehaviour {
 					CatController.CareAnimal( m_HitObj );
 					break;
 				default: {
-					EventBreedManager emanage = m_HitObj.GetComponent< EventBreedManager > ();
-					if ( emanage != null ) {
-						if ( emanage.m_EventType == EventBreedManager.EventType.RASCAL ) {
-							CatController.EventBreedRascal( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.MARMOT ){
-						    CatController.EventBreedMarmot( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.BIRDAREA ){
-							CatController.EventBreedBirdArea( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.GIRAFFE ){
-							CatController.EventBreedGiraffe( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.RYUGUFISH ){
-							CatController.EventBreedRyuguFish( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.MOON16RABBIT ){
-							CatController.EventBreedMoon16Rabbit( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.HALLOWEEN16TABLE ){
-							CatController.EventBreedHalloween16Table( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.NAMEKO ){
-							CatController.EventBreedNameko( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.HOTSPRING16MONKEY ){
-							CatController.EventBreedHotSpring16Event( emanage );
-						}else if( emanage.m_EventType == EventBreedManager.EventType.PENGUIN ){
-							CatController.EventBreedPenguin( emanage );
+					EventBreedManager eventBreed = m_HitObj.GetComponent< EventBreedManager > ();
+					if ( eventBreed != null ) {
+						if ( eventBreed.m_EventType == EventBreedManager.EventType.RASCAL ) {
+							CatController.EventBreedRascal( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.MARMOT ){
+						    CatController.EventBreedMarmot( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.BIRDAREA ){
+							CatController.EventBreedBirdArea( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.GIRAFFE ){
+							CatController.EventBreedGiraffe( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.RYUGUFISH ){
+							CatController.EventBreedRyuguFish( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.MOON16RABBIT ){
+							CatController.EventBreedMoon16Rabbit( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.HALLOWEEN16TABLE ){
+							CatController.EventBreedHalloween16Table( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.NAMEKO ){
+							CatController.EventBreedNameko( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.HOTSPRING16MONKEY ){
+							CatController.EventBreedHotSpring16Event( eventBreed );
+						}else if( eventBreed.m_EventType == EventBreedManager.EventType.PENGUIN ){
+							CatController.EventBreedPenguin( eventBreed );
 						}else {
 						    // Event types without a dedicated handler use the work state from
 						    // their settings entry.
-						    CatController.EventBreed( emanage, EventBreedSettings.m_Settings[ emanage.m_EventType ].m_WorkState );
+						    CatController.EventBreed( eventBreed, EventBreedSettings.m_Settings[ eventBreed.m_EventType ].m_WorkState );
 						}
 					}
 				}
@@ -338,11 +338,11 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject obj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// The -100 z offset puts the text in front of the tapped object.
-			obj.transform.position = hitObj.position + new Vector3( 0.0f, 0.0f, -100.0f );
-			obj.GetComponent< FieldText >().SetParam( text, color , iconCount , obj.transform.position );
+			cautionObj.transform.position = hitObj.position + new Vector3( 0.0f, 0.0f, -100.0f );
+			cautionObj.GetComponent< FieldText >().SetParam( text, color , iconCount , cautionObj.transform.position );
 		}
 	}
 
@@ -357,12 +357,12 @@ public partial class TouchController : MonoBehaviour {
 		}
 			
 		{
-			GameObject obj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// This version places the text at the given x and y, with z one unit behind the
 			// object.
-			obj.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1.0f);
-			obj.GetComponent< FieldText >().SetParam( text, color , iconCount , obj.transform.position );
+			cautionObj.transform.position = new Vector3(textPos.x, textPos.y, hitObj.position.z + 1.0f);
+			cautionObj.GetComponent< FieldText >().SetParam( text, color , iconCount , cautionObj.transform.position );
 		}
 	}
 
@@ -377,11 +377,11 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject obj = GameObject.Instantiate (  m_UICautionText ) as GameObject;
-			obj.transform.parent   = GameController.sInstance.m_UICautionTextBox.transform;
-			obj.transform.position = parentObj.position + new Vector3(0.0f, 0.0f, -50.0f) + startPos;
-			var cautionText = obj.GetComponent< UICautionText > () ;
-			cautionText.SetParam( text, color, obj.transform.position );
+			GameObject cautionObj = GameObject.Instantiate (  m_UICautionText ) as GameObject;
+			cautionObj.transform.parent   = GameController.sInstance.m_UICautionTextBox.transform;
+			cautionObj.transform.position = parentObj.position + new Vector3(0.0f, 0.0f, -50.0f) + startPos;
+			var cautionText = cautionObj.GetComponent< UICautionText > () ;
+			cautionText.SetParam( text, color, cautionObj.transform.position );
 		}
 	}
 	
@@ -394,12 +394,12 @@ public partial class TouchController : MonoBehaviour {
 			EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.SE.Ripple );
 		}
 		
-		GameObject obj = GameObject.Instantiate(  m_Ripple ) as GameObject;
-		obj.transform.parent = hitObj;
+		GameObject ripple = GameObject.Instantiate(  m_Ripple ) as GameObject;
+		ripple.transform.parent = hitObj;
 		// The ripple sits one unit in front of its parent, or of the given point when there is no
 		// parent.
 		float z = ( hitObj == null ? pos.z : hitObj.position.z ) - 1.0f;
-		obj.transform.position = new Vector3( pos.x, pos.y, z );
+		ripple.transform.position = new Vector3( pos.x, pos.y, z );
 	}
 	
 	public static void CreateRipple(Vector3 pos, bool sound = true)

@@ -206,15 +206,15 @@ public class TutorialLine : MonoBehaviour
 	{
 		if(type == Tutorial.PopupType.FACILITY)
 		{
-			Transform button1 = TutorialUtility.GetFacilityItem(itemName);
-			ActiveUIArrow(Vector3.up * 110, button1);
-			return button1;
+			Transform facilityItem = TutorialUtility.GetFacilityItem(itemName);
+			ActiveUIArrow(Vector3.up * 110, facilityItem);
+			return facilityItem;
 		}
 		else if(type == Tutorial.PopupType.EVENT_FACILITY)
 		{
-			Transform button2 = TutorialUtility.GetEventFacilityItem(itemName);
-			ActiveUIArrow(Vector3.up * 110, button2);
-			return button2;
+			Transform eventFacilityItem = TutorialUtility.GetEventFacilityItem(itemName);
+			ActiveUIArrow(Vector3.up * 110, eventFacilityItem);
+			return eventFacilityItem;
 		}
 		
 		// Facility and event-facility types have their own lookup; every other type goes through a
@@ -257,15 +257,13 @@ public class TutorialLine : MonoBehaviour
 	
 	public TutorialArrow InstantiateUIArrow(Transform defaultParent)
 	{
-		TutorialArrow arrow = TutorialArrow.Create(defaultParent, uiArrowPrefab);
-		return arrow;
+		return TutorialArrow.Create(defaultParent, uiArrowPrefab);
 	}
 
 	private static System.Type _GetTutorialType(string name)
 	{
 		//チュートリアルの親フォルダの名前は「Tutorial_」になっているはず
-		System.Type tutorialType = Util.GetType("Tutorial_" + name);
-		return tutorialType;
+		return Util.GetType("Tutorial_" + name);
 	}
 	public const string QUIT_TUTORIAL = "[Quit]";
 
@@ -277,31 +275,31 @@ public class TutorialLine : MonoBehaviour
 		//指定されたタイトルのチュートリアルを読む
 
 
-		string name_tmp = string.Empty;
+		string tutorialName = string.Empty;
 		
 		//引数から遊ぶチュートリアルを決める
 		if(string.IsNullOrEmpty(_sub))
 		{
 			//呼び出されたところから来なかったとき
 			//セーブデータからチュートリアル名を受け取る
-			name_tmp = TutorialSaveManager.GetCurrentTutorialName(GetLineName());
+			tutorialName = TutorialSaveManager.GetCurrentTutorialName(GetLineName());
 		}
 		else
 		{
 			//チュートリアル終了時に、次のチュートリアルを遊びたい時
 			//終了時に渡して来た次のチュートリアル名を使う
-			name_tmp = _sub;
+			tutorialName = _sub;
 		}
 		
 		// A saved quit marker ends the line at once and still reports true to the caller.
-		if(name_tmp == QUIT_TUTORIAL)
+		if(tutorialName == QUIT_TUTORIAL)
 		{
 			m_CurrentTutorialIndex = tutorials.Length;
 			_Quit();
 			return true;
 		}
 		
-		if(string.IsNullOrEmpty(name_tmp))
+		if(string.IsNullOrEmpty(tutorialName))
 		{
 			//セーブデータが帰ってこんかったらはじめのチュートリアルから
 
@@ -321,7 +319,7 @@ public class TutorialLine : MonoBehaviour
 			// Accumulates over entries up to and including the match, or all of them if none
 			// matches; AkindoShopOpen of 0 or more counts.
 			ResultKingdomFlag |= (t.AkindoShopOpen >= 0);
-			if(t.Name != name_tmp)
+			if(t.Name != tutorialName)
 			{
 				continue;
 			}

@@ -127,8 +127,8 @@ namespace Drarivan.Networking
 
 		public YieldInstruction Request (Action<Error, T, Dictionary<string, string>> callback)
 		{
-			return ApiRequester.Instance.Request<T> (this, (Error error, T response, Dictionary<string, string> www) => {
-				callback.SafeInvoke (error, response, www);
+			return ApiRequester.Instance.Request<T> (this, (Error error, T response, Dictionary<string, string> headers) => {
+				callback.SafeInvoke (error, response, headers);
 			});
 		}
 
@@ -153,8 +153,8 @@ namespace Drarivan.Networking
 			builder.Append ("{");
 
 			Hashtable table = GetPostParams ();
-			foreach (var t in table.Keys) {
-				builder.AppendFormat ("{0} = {1}, ", t, JSONSerializer.Serialize (table [t]));
+			foreach (var key in table.Keys) {
+				builder.AppendFormat ("{0} = {1}, ", key, JSONSerializer.Serialize (table [key]));
 			}
 
 			builder.Append ("}");
