@@ -68,7 +68,7 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		// the second bit.
 		if (rockingReindeer.IsTurned())
 		{
-			Character obj = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(fromPosition.x > jumpPosition.x))
 			{
@@ -78,11 +78,11 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 			{
 				leftRightBit = 0;
 			}
-			obj.Direction = (Character.DIRECTION)(leftRightBit | (((fromPosition.x > jumpPosition.x) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((fromPosition.x > jumpPosition.x) ? 1 : 0) << 1));
 		}
 		else
 		{
-			Character obj2 = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(fromPosition.x > jumpPosition.x))
 			{
@@ -92,7 +92,7 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 			{
 				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((!(fromPosition.x > jumpPosition.x)) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((!(fromPosition.x > jumpPosition.x)) ? 1 : 0) << 1));
 		}
 		animeManager.SetActiveShadow(false);
 		PlayJumpMotionAsync(jumpPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT);
