@@ -102,7 +102,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		Bezier2 bezier = new Bezier2(m_EntryPos, (m_EntryPos + m_ActionPos) * 0.5f + Character.JumpVector * 2f, m_ActionPos);
 		if (m_Deco.IsTurned())
 		{
-			Character obj = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(m_EntryPos.x > m_ActionPos.x))
 			{
@@ -114,7 +114,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 			}
 			// Both direction bits come from the x order of entry and action points. A turned
 			// decoration gets the mirrored pair.
-			obj.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
 		}
 		else
 		{
@@ -124,7 +124,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		yield return null;
 		if (m_Deco.IsTurned())
 		{
-			Character obj2 = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(m_EntryPos.x > m_ActionPos.x))
 			{
@@ -134,7 +134,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 			{
 				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((m_EntryPos.x > m_ActionPos.x) ? 1 : 0) << 1));
 		}
 		else
 		{
@@ -169,7 +169,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		}
 		else
 		{
-			Character obj = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(m_EntryPos.x < m_ActionPos.x))
 			{
@@ -179,7 +179,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 			{
 				leftRightBit = 0;
 			}
-			obj.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
 		}
 		animeManager.Play(CharaAnime.Jump1, null);
 		yield return null;
@@ -192,7 +192,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		}
 		else
 		{
-			Character obj2 = character;
+			Character chara = character;
 			int leftRightBit;
 			if (!(m_EntryPos.x < m_ActionPos.x))
 			{
@@ -202,7 +202,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 			{
 				leftRightBit = 0;
 			}
-			obj2.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
+			chara.Direction = (Character.DIRECTION)(leftRightBit | (((!(m_EntryPos.x < m_ActionPos.x)) ? 1 : 0) << 1));
 		}
 		animeManager.Play(CharaAnime.Jump2, null);
 		limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
