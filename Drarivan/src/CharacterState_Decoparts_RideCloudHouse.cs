@@ -232,27 +232,27 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 	{
 		bool quit1 = false;
 		bool quit2 = false;
-		float param = m_Deco.Param1;
-		float param2 = m_Deco.Param4;
-		float param3 = m_Deco.Param5;
-		float param4 = m_Deco.Param6;
+		float gravity = m_Deco.Param1;
+		float squashDivisor = m_Deco.Param4;
+		float squashLimit = m_Deco.Param5;
+		float squashWidthRatio = m_Deco.Param6;
 		// Each bounce scales the up and down strengths by a random 50–70%.
-		float param5 = upParam * Random.Range(0.5f, 0.7f);
-		float param6 = downParam * Random.Range(0.5f, 0.7f);
+		float upStrength = upParam * Random.Range(0.5f, 0.7f);
+		float downStrength = downParam * Random.Range(0.5f, 0.7f);
 		// The frame time is read once per bounce and split into 16 substeps. At 1/60 s, each
 		// substep is about 0.00104 s.
 		float halfPartitionDeltaTime = Time.deltaTime;
 		while (true)
 		{
 			int partition = 16;
-			float dt = halfPartitionDeltaTime / (float)partition;
+			float dt = halfPartitionDeltaTime / partition;
 			for (int i = 0; i < partition; i++)
 			{
 				// The coroutine ends at the first substep above zero that follows a rise from
 				// below after an earlier airborne phase.
 				if (positionY > 0f)
 				{
-					velocity += param * dt;
+					velocity += gravity * dt;
 					quit1 = true;
 					if (quit2)
 					{
@@ -261,11 +261,11 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 				}
 				else if (velocity <= 0f)
 				{
-					velocity += (param + positionY * param5) * dt;
+					velocity += (gravity + positionY * upStrength) * dt;
 				}
 				else
 				{
-					velocity += param6 * dt;
+					velocity += downStrength * dt;
 					if (quit1)
 					{
 						quit2 = true;
@@ -280,11 +280,11 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 			}
 			else
 			{
-				// Below zero the cushion squashes: num = min(positionY/Param4, Param5). With num
+				// Below zero the cushion squashes: squash = min(positionY/Param4, Param5). With squash
 				// 0.2 and Param6 0.5, the scale is (0.9, 0.8, 1). z is dropped so depth is
 				// unchanged.
-				float num = Mathf.Min(positionY / param2, param3);
-				decoparts.transform.localScale = new Vector3(1f - num * param4, 1f - num, 1f);
+				float squash = Mathf.Min(positionY / squashDivisor, squashLimit);
+				decoparts.transform.localScale = new Vector3(1f - squash * squashWidthRatio, 1f - squash, 1f);
 				jump.z = 0f;
 			}
 			Vector3 pos = jump * positionY;
