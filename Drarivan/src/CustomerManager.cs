@@ -945,14 +945,14 @@ public class CustomerManager : MonoBehaviour
 		// then the lot controller record.
 		if (IsCompleate(innerClass))
 		{
-			int num = 0;
-			int itemCount;
-			for (itemCount = innerClass.GetItemCount(); num < itemCount; num++)
+			int row = 0;
+			int rowCount;
+			for (rowCount = innerClass.GetItemCount(); row < rowCount; row++)
 			{
-				ItemList orderItem = innerClass.GetOrderItem(num);
+				ItemList orderItem = innerClass.GetOrderItem(row);
 				if (orderItem != ItemList.NONE)
 				{
-					int orderItemCount = innerClass.GetOrderItemCount(num);
+					int orderItemCount = innerClass.GetOrderItemCount(row);
 					// The counts deducted here are the required ones from the order table, not
 					// m_SetItemCount, so any overfill in a row is not taken from the player.
 					PlayerController.AddItemCount(orderItem, -orderItemCount);
@@ -988,23 +988,23 @@ public class CustomerManager : MonoBehaviour
 			if (Tutorial_Island2_Opening6.sInstance != null)
 			{
 				List<ItemList> orderItems = new List<ItemList>();
-				int num4 = 0;
-				for (int itemCount2 = innerClass.GetItemCount(); num4 < itemCount2; num4++)
+				int tutorialRow = 0;
+				for (int tutorialRowCount = innerClass.GetItemCount(); tutorialRow < tutorialRowCount; tutorialRow++)
 				{
-					orderItems.Add(innerClass.GetOrderItem(num4));
+					orderItems.Add(innerClass.GetOrderItem(tutorialRow));
 				}
 				Tutorial_Island2_Opening6.sInstance.OnCompleteOrder(orderItems);
 			}
 			// Dictionary.Add throws if one item appears in two rows of the order, and that would
 			// happen after the rewards are already paid.
-			Dictionary<ItemList, int> dictionary = new Dictionary<ItemList, int>();
-			int num5 = 0;
-			int itemCount3;
-			for (itemCount3 = innerClass.GetItemCount(); num5 < itemCount3; num5++)
+			Dictionary<ItemList, int> itemCounts = new Dictionary<ItemList, int>();
+			int lotRow = 0;
+			int lotRowCount;
+			for (lotRowCount = innerClass.GetItemCount(); lotRow < lotRowCount; lotRow++)
 			{
-				dictionary.Add(innerClass.GetOrderItem(num5), innerClass.GetOrderItemCount(num5));
+				itemCounts.Add(innerClass.GetOrderItem(lotRow), innerClass.GetOrderItemCount(lotRow));
 			}
-			m_lotController.AddOrder(orderCat.CustomerId, dictionary);
+			m_lotController.AddOrder(orderCat.CustomerId, itemCounts);
 		}
 		return true;
 	}
