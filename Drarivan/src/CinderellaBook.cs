@@ -747,17 +747,17 @@ public class CinderellaBook : DecopartsManager {
         if (IsState(STATE.WAIT1) == false) return null;
 
         int[] entryOrder = new int[entryPoints.Length];
-        int num;
-        for (num = 0; num < entryOrder.Length; num++) {
-            entryOrder[num] = num;
+        int slot;
+        for (slot = 0; slot < entryOrder.Length; slot++) {
+            entryOrder[slot] = slot;
         }
 
         int ran;
         int tmp;
-        for (num = 2; num < entryOrder.Length; num++) {
+        for (slot = 2; slot < entryOrder.Length; slot++) {
             ran = UnityEngine.Random.Range(2, entryOrder.Length);
-            tmp = entryOrder[num];
-            entryOrder[num] = entryOrder[ran];
+            tmp = entryOrder[slot];
+            entryOrder[slot] = entryOrder[ran];
             entryOrder[ran] = tmp;
         }
 
