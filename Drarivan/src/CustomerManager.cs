@@ -1014,9 +1014,9 @@ public class CustomerManager : MonoBehaviour
 		// Records 20 one-wheat orders for MONO001; the count 20 is fixed here.
 		for (int i = 0; i < 20; i++)
 		{
-			Dictionary<ItemList, int> dictionary = new Dictionary<ItemList, int>();
-			dictionary.Add(ItemList.WHEAT, 1);
-			m_lotController.AddOrder(Customer.CUSTOMER_ID.MONO001, dictionary);
+			Dictionary<ItemList, int> itemCounts = new Dictionary<ItemList, int>();
+			itemCounts.Add(ItemList.WHEAT, 1);
+			m_lotController.AddOrder(Customer.CUSTOMER_ID.MONO001, itemCounts);
 		}
 	}
 
