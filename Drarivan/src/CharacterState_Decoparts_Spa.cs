@@ -332,8 +332,8 @@ public class CharacterState_Decoparts_Spa : CharacterState_DecopartsBase
 	/// </summary>
 	private void InstantiateRippleBesideNyanko(Spa spa, GameObject rippleeffect, Vector3 nyankoPosition)
 	{
-		GameObject rippleL = (GameObject)Object.Instantiate(rippleeffect);
-		GameObject rippleR = (GameObject)Object.Instantiate(rippleeffect);
+		GameObject rippleL = Object.Instantiate(rippleeffect);
+		GameObject rippleR = Object.Instantiate(rippleeffect);
 		
 		rippleL.SetParent(decoparts.transform);
 		rippleR.SetParent(decoparts.transform);
