@@ -246,7 +246,7 @@ public class ChocolatePond : DecopartsManager {
         if (m_HeartEffectPrefab == null) {
             return false;
         }
-        GameObject heart = (GameObject)GameObject.Instantiate(m_HeartEffectPrefab);
+        GameObject heart = GameObject.Instantiate(m_HeartEffectPrefab);
         if (heart == null) {
             return false;
         }
