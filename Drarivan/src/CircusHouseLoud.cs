@@ -509,7 +509,7 @@ public class CircusHouseLoud : DecopartsManager {
 			// m_ConfettiParticlePosition needs at least as many entries as emitters.
 			for(int i = 0; i < m_ConfettiParticles.Count; i++) {
 				if (!m_ConfettiInstantiated) {
-					GameObject particle = (GameObject)GameObject.Instantiate(confetti.gameObject);
+					GameObject particle = GameObject.Instantiate(confetti.gameObject);
 					particle.SetParent(transform);
 					particle.transform.localPosition = RevisionTurn(m_ConfettiParticlePosition[i]);
 					particle.SetActive(true);
