@@ -693,7 +693,7 @@ public class CircusHouseWindow : DecopartsManager
         // when the house can be turned.
         int idx = IsTurned() ? 1 : 0;
 
-        GameObject o = (GameObject)Instantiate( m_ConfettiParticles[ idx ].gameObject );
+        GameObject o = Instantiate( m_ConfettiParticles[ idx ].gameObject );
         o.SetParent( transform );
         o.transform.localPosition = RevisionTurn( m_ConfettiParticlePosition[ idx ] );
         o.SetActive( true );
@@ -719,8 +719,8 @@ public class CircusHouseWindow : DecopartsManager
         
         switch ( rnd )
         {
-            case 0: o = (GameObject)Instantiate( m_HeartList[ idx ].gameObject ); break;
-            case 1: o = (GameObject)Instantiate( m_CardList[ idx ].gameObject ); break;
+            case 0: o = Instantiate( m_HeartList[ idx ].gameObject ); break;
+            case 1: o = Instantiate( m_CardList[ idx ].gameObject ); break;
             default: break;
         }
 
