@@ -24,7 +24,7 @@ public class CropsAnimationManager : MonoBehaviour
 		// When m_IsSetCrops is false nothing is spawned and the item is ignored.
 		if (m_IsSetCrops)
 		{
-			GameObject cropIcon = Object.Instantiate(m_UICropObj) as GameObject;
+			GameObject cropIcon = Object.Instantiate(m_UICropObj);
 			cropIcon.transform.parent = UIController.sInstance.m_ShutterIcon;
 			// Converts the crop's world position to screen space, then into the UI camera's world,
 			// so the icon appears over the crop.
