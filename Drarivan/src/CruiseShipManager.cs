@@ -196,7 +196,7 @@ public class CruiseShipManager : MonoBehaviour {
         {
             // The prefab path is picked by level; Instantiate is given whatever Resources.Load
             // returns, so a missing path fails here.
-            var ObjLoad = (GameObject)Instantiate(Resources.Load<GameObject>(cruiseShipPrefab[(int)cInfo.cruiseShipLevel]));
+            var ObjLoad = Instantiate(Resources.Load<GameObject>(cruiseShipPrefab[(int)cInfo.cruiseShipLevel]));
             if (ObjLoad != null)
             {
                 m_cruiseShip = ObjLoad.GetComponent<CruiseShip>();
@@ -320,7 +320,7 @@ public class CruiseShipManager : MonoBehaviour {
 
         if (m_cruiseShip == null) return false;
 
-        m_NewCustomerEffect = (GameObject)Instantiate(effectPrefab);
+        m_NewCustomerEffect = Instantiate(effectPrefab);
         if (m_NewCustomerEffect == null) { return false; }
 
         // Parented to the ship so the effect moves with it and is destroyed along with it.
