@@ -341,7 +341,7 @@ public class Customer : Character
 		}
 
 		// プレファブの生成
-		GameObject customerObject = (GameObject)Instantiate(CustomerManager.sInstance.characterPrefab);
+		GameObject customerObject = Instantiate(CustomerManager.sInstance.characterPrefab);
 
 		// 生成失敗でエラー
 		if (customerObject == null)
