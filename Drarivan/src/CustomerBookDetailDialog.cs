@@ -439,7 +439,7 @@ public class CustomerBookDetailDialog : DialogBase
     {
         foreach (var item in m_ParticleTargets)
         {
-            var g = Instantiate(m_SmokeAndColorfulStarParticlePrefab) as GameObject;
+            var g = Instantiate(m_SmokeAndColorfulStarParticlePrefab);
             g.transform.parent = item;
             g.transform.localScale = Vector3.one;
             g.transform.localPosition = new Vector3(0.0f, 0.0f, -10.0f);
