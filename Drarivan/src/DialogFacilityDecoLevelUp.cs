@@ -241,7 +241,7 @@ public class DialogFacilityDecoLevelUp : DialogBase
 		if(m_Time >= 0.2f)
 		{
 			m_Time = 0.0f;
-			GameObject smoke = GameObject.Instantiate(SmokeParticlePrefab) as GameObject;
+			GameObject smoke = GameObject.Instantiate(SmokeParticlePrefab);
 			EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.GoddessTap);
 			// Assumes nowLevel is below the marker count; a higher level indexes past the array.
 			m_LevelObj[m_PrevLevel + m_Count].SetActive(true);
