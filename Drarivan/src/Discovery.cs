@@ -23,7 +23,7 @@ public class Discovery : MonoBehaviour {
 		gameObject.SetActive(false);
 		
 		// 島アイコンの非表示設定を使って島類を発見演出で使っている。.
-		GameObject go	= GameObject.Instantiate( islandIconPrefab ) as GameObject;
+		GameObject go	= GameObject.Instantiate( islandIconPrefab );
 		Transform t		= go.transform;
 		t.parent		= discoveryIslandParent;
 		t.localPosition	= Vector3.zero;
