@@ -385,7 +385,7 @@ public class DomesticAnimalManager : MonoBehaviour
 
 			for (var i = 0; i < itemCount; i++)
 			{
-				GameObject item = Instantiate(m_GetItem) as GameObject;
+				GameObject item = Instantiate(m_GetItem);
 				item.transform.parent = UIController.sInstance.m_ShutterIcon;
 				Vector3 screenPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(m_CompletionItem[0].transform.position);
 				item.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0.0f));
