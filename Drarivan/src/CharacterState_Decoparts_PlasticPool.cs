@@ -156,9 +156,9 @@ public class CharacterState_Decoparts_PlasticPool : CharacterState_DecopartsBase
 			return;
 		}
 		foreach (Vector3 point in effectPoints) {
-			GameObject obj = GameObject.Instantiate(effect);
-			obj.SetParent(decoparts.transform);
-			obj.transform.position = decoparts.TransformPoint(point);
+			GameObject effectObject = GameObject.Instantiate(effect);
+			effectObject.SetParent(decoparts.transform);
+			effectObject.transform.position = decoparts.TransformPoint(point);
 		}
 	}
 }
