@@ -229,7 +229,7 @@ public class CryObjet : DecopartsManager {
     {
         // Each burst is parented under "Fireworks" so the cleanup after the chime can find and
         // destroy it.
-        var pb = Object.Instantiate(m_TimeSignal.ParticlePrefab) as ParticleSystem;
+        var pb = Object.Instantiate(m_TimeSignal.ParticlePrefab);
         pb.transform.parent = this.transform.FindChild("Fireworks");
         pb.transform.localPosition = Vector3.zero;
         pb.gameObject.SetActive(true);
