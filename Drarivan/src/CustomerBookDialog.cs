@@ -112,7 +112,7 @@ public class CustomerBookDialog : DialogBase
             var photo = m_CachedPhotos.ContainsKey((int)customer.CustomerId) == true ? m_CachedPhotos[(int)customer.CustomerId] : null;
             if(photo == null)
             {
-                photo = Instantiate(m_PhotoObjectPrefab) as CustomerBookDialogPhotoObject;
+                photo = Instantiate(m_PhotoObjectPrefab);
                 photo.name = customer.CustomerId.ToString();
                 photo.transform.parent = m_ScrollerTrans;
                 photo.transform.localPosition = new Vector3(m_RowPosList[row], m_ColStartPos + m_ColWeight * col, -1.0f);
