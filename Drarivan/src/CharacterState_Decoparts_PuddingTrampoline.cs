@@ -143,7 +143,7 @@ public class CharacterState_Decoparts_PuddingTrampoline : CharacterState_Decopar
 			// Sixteen substeps per frame keep the spring step small; a 0.016 s frame gives 0.001 s
 			// per substep.
 			int partition = 16;
-			float dt2 = dt / (float)partition;
+			float dt2 = dt / partition;
 			for(int i = 0 ; i < partition ; i++){
 				
 				if(positionY>0)
