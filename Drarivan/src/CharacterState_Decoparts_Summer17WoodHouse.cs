@@ -79,7 +79,7 @@ public class CharacterState_Decoparts_Summer17WoodHouse : CharacterState_Decopar
 				// Each queue slot is a quarter of the way from basePos toward path[0]; index 0
 				// lands on path[0], index 2 at the halfway point, and index 4 or more lands on
 				// basePos or beyond it.
-				Vector3 tempPos = Vector3.Lerp(basePos, param.param.path[0], 1f - (float)tempIndex2 * 0.25f);
+				Vector3 tempPos = Vector3.Lerp(basePos, param.param.path[0], 1f - tempIndex2 * 0.25f);
 				// The first move into the queue runs; later shuffles forward walk.
 				if (tempIndex == -1)
 				{
