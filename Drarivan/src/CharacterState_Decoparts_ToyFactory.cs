@@ -245,7 +245,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
         
         // Exits are staggered by index at 0.5 seconds each; for example, index 3 waits 1.5
         // seconds, so characters leave one after another.
-        float time = (float)param.index * 0.5f;
+        float time = param.index * 0.5f;
         while (true)
         {
             time -= UnityEngine.Time.deltaTime;
