@@ -145,7 +145,7 @@ public class CharacterState_Decoparts_WaterSideViking : CharacterState_Decoparts
 		float swingTime = m_Decoparts.GetPlaytime();
 		// Time scale per sub-step: each frame's dt is split across `partition` integration steps,
 		// so the summed advance per frame equals deltaTime times m_Decoparts.timeScale.
-		float timeScale = m_Decoparts.timeScale / (float)partition;
+		float timeScale = m_Decoparts.timeScale / partition;
 		// Action animations are held for a quarter of the swing time before a new random one is
 		// picked, e.g. 20 s of swing gives 5 s per animation.
 		float playtime = swingTime / 4f;
