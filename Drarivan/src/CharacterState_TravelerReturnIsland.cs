@@ -40,7 +40,7 @@ public class CharacterState_TravelerReturnIsland : CharacterStateBase
 		int queueIndex = basePoint.GetQueueIndex(m_param.no);
 		if (queueIndex > 0)
 		{
-			offset += new Vector3(0.5f * (float)queueIndex + 2f, -0.5f * (float)queueIndex, -0.2f * (float)queueIndex);
+			offset += new Vector3(0.5f * queueIndex + 2f, -0.5f * queueIndex, -0.2f * queueIndex);
 		}
 		GotoRunningLiner(m_param.returnPos + offset);
 		yield return null;
