@@ -82,8 +82,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			float t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
@@ -125,8 +125,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
@@ -159,8 +159,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			float t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
@@ -187,8 +187,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
@@ -215,8 +215,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
@@ -243,8 +243,8 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 			t = 0f;
 			while (animeManager.IsPlaying())
 			{
-				float param3 = Mathf.Clamp01(t / time);
-				SetPosition(bezier.GetPointAtTime(param3));
+				float progress = Mathf.Clamp01(t / time);
+				SetPosition(bezier.GetPointAtTime(progress));
 				t += Time.deltaTime;
 				yield return null;
 			}
