@@ -73,13 +73,13 @@ public class CharacterState_Decoparts_Summer17WoodHouse : CharacterState_Decopar
 		// 0.
 		while (tempIndex != 0)
 		{
-			int tempIndex2 = nyankoStatue.GetStackIndex(character.GetInstanceID());
-			if (tempIndex2 != tempIndex)
+			int stackIndex = nyankoStatue.GetStackIndex(character.GetInstanceID());
+			if (stackIndex != tempIndex)
 			{
 				// Each queue slot is a quarter of the way from basePos toward path[0]; index 0
 				// lands on path[0], index 2 at the halfway point, and index 4 or more lands on
 				// basePos or beyond it.
-				Vector3 tempPos = Vector3.Lerp(basePos, param.param.path[0], 1f - tempIndex2 * 0.25f);
+				Vector3 tempPos = Vector3.Lerp(basePos, param.param.path[0], 1f - stackIndex * 0.25f);
 				// The first move into the queue runs; later shuffles forward walk.
 				if (tempIndex == -1)
 				{
@@ -91,7 +91,7 @@ public class CharacterState_Decoparts_Summer17WoodHouse : CharacterState_Decopar
 				}
 				yield return null;
 				PlayLoop(CharaAnime.Wait);
-				tempIndex = tempIndex2;
+				tempIndex = stackIndex;
 			}
 			yield return null;
 		}
