@@ -221,8 +221,8 @@ public class CharacterState_EventBreedRascal_Work : CharacterStateBase
 			if (rascalChara != null)
 			{
 				Vector3 localPosition = rascalChara.transform.localPosition;
-				Vector3 localPosition2 = m_Decoparts.TransformPoint(localPosition);
-				character.SetDirectionByVector(localPosition2 - m_Decoparts.GetWaitPosition());
+				Vector3 rascalPosition = m_Decoparts.TransformPoint(localPosition);
+				character.SetDirectionByVector(rascalPosition - m_Decoparts.GetWaitPosition());
 			}
 			PlayAnimeAsync(CharaAnime.Wait);
 			yield return null;
