@@ -192,10 +192,10 @@ public class CharacterState_Decoparts_ProductRiceCakeMain : CharacterState_Decop
         }
 
         // A reversed copy, so the stored path keeps its order for later visits.
-        List<Vector3> list = new List<Vector3>(param.param.path);
-        list.Reverse();
+        List<Vector3> reversedPath = new List<Vector3>(param.param.path);
+        reversedPath.Reverse();
 
-        GotoRunningLinerNoNormalize(TransformPoint(list.ToArray()), true);
+        GotoRunningLinerNoNormalize(TransformPoint(reversedPath.ToArray()), true);
         yield return null;
     }
 }
