@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_ToyFactory : CharacterState_DecopartsBase
         this.routineParam = (ToyFactory.RoutineParam)param_;
         // GetComponent returns null if there is no ToyFactory, and the routines would then fail on
         // first use.
-        nyankoStatue = (ToyFactory)(decoparts.GetComponent<ToyFactory>());
+        nyankoStatue = decoparts.GetComponent<ToyFactory>();
         // The character is brought to the entry point both before and after the action, so every
         // action type starts and ends there.
         GotoRunningLiner(this.routineParam.entryPoint, true, true); yield return null;
