@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 	public void ResetTable()
 	{
 		// Covers cup slots 0 through 3, including cups nobody at the table has started.
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < SEATCOUNT; i++)
 		{
 			table.PlayTeaAnimationDefault(i);
 		}
