@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
   public override void OnFinished()
   {
     this.RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null && this.routineParam != null)
+    if (this.decoparts != null && this.routineParam != null)
       ((PotJump) this.decoparts).Finish(this.routineParam.useFlag, this.character, this.routineParam.index);
     base.OnFinished();
   }
@@ -33,7 +33,7 @@ public class CharacterState_Decoparts_PotJump : CharacterState_DecopartsBase
   protected override IEnumerator OnDecopartsMoving()
   {
     this.RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       // The decoration is reset to unit scale and zero rotation before the base move handling
       // runs.
