@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_PrizeExchangePlace : CharacterState_Decopa
   public override void OnFinished()
   {
     base.OnFinished();
-    if (!((UnityEngine.Object) this.m_Decoparts != (UnityEngine.Object) null) || this.m_Params == null)
+    if (!(this.m_Decoparts != null) || this.m_Params == null)
       return;
     this.m_Decoparts.ResetBallParam();
     this.m_Decoparts.Release((CharacterState_Decoparts_PrizeExchangePlace) this, this.m_Params);
