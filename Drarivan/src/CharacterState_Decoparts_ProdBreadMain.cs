@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
   public override void OnFinished()
   {
     base.OnFinished();
-    if (!((UnityEngine.Object) this.bal != (UnityEngine.Object) null) || this.param == null)
+    if (!(this.bal != null) || this.param == null)
       return;
     this.bal.Release((CharacterState_Decoparts_ProdBreadMain) this, this.param);
     this.bal.Finish(this.param);
@@ -120,7 +120,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
           // the balloon y plus 3. For example, start y 2, balloon y 4 and offset 0.5 give 4.5. A
           // lower balloon leaves the cat at y 2.
           Vector3 v = new Vector3(charadefaultPosition.x, Mathf.Clamp(balloonObjects.position.y + decopartsProdBreadMain.param.charaOffset, charadefaultPosition.y, balloonObjects.position.y + 3f), charadefaultPosition.z);
-          if ((UnityEngine.Object) balSprite != (UnityEngine.Object) null)
+          if (balSprite != null)
             balSprite.offset = new Vector2(0.0f, balloonObjects.localPosition.y + 1f);
           decopartsProdBreadMain.SetPosition(v);
           float deltaTime = Time.deltaTime;
@@ -155,7 +155,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
       // This runs after a ride and after an aborted wait alike: playing is cleared and the lid
       // reset before walking out.
       decopartsProdBreadMain.playing = false;
-      if ((UnityEngine.Object) decopartsProdBreadMain.bal != (UnityEngine.Object) null)
+      if (decopartsProdBreadMain.bal != null)
         decopartsProdBreadMain.bal.LidSetDefault();
       decopartsProdBreadMain.GotoWalkLinerNoNormalize(decopartsProdBreadMain.param.entryPoint, (TapReactionContext) null, 1f);
       yield return (object) null;
@@ -178,7 +178,7 @@ public class CharacterState_Decoparts_ProdBreadMain : CharacterState_DecopartsBa
   {
     this.RunAsyncAndBlockedResume(base.OnDecopartsMoving(), (TapReactionContext) null, (Action) null);
     this.playing = false;
-    if ((UnityEngine.Object) this.bal != (UnityEngine.Object) null)
+    if (this.bal != null)
     {
       this.bal.Release((CharacterState_Decoparts_ProdBreadMain) this, this.param);
       this.bal.Finish(this.param);
