@@ -24,7 +24,7 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
   {
     this.RunAsyncAndBlockedResume(base.OnDecopartsMoving(), (TapReactionContext) null, (Action) null);
     this.playing = false;
-    if ((UnityEngine.Object) this.m_deco != (UnityEngine.Object) null)
+    if (this.m_deco != null)
       this.m_deco.Finish(this.m_param.index);
     yield return (object) null;
   }
@@ -32,7 +32,7 @@ public class CharacterState_Decoparts_ProdCookieTower : CharacterState_Decoparts
   public override void OnFinished()
   {
     base.OnFinished();
-    if (!((UnityEngine.Object) this.m_deco != (UnityEngine.Object) null))
+    if (!(this.m_deco != null))
       return;
     this.m_deco.Finish(this.m_param.index);
   }
