@@ -24,7 +24,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
   {
     this.animeManager.SetActiveShadow(true);
     this.RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       ((ProdMilkCow) this.decoparts).StopSpriteAnimation();
       if (this.routineParam != null)
@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_ProdMilkCow : CharacterState_DecopartsBase
     this.playing = false;
     this.animeManager.SetActiveShadow(true);
     this.RestoreShadow();
-    if ((UnityEngine.Object) this.decoparts != (UnityEngine.Object) null)
+    if (this.decoparts != null)
     {
       ((ProdMilkCow) this.decoparts).StopSpriteAnimation();
       ((ProdMilkCow) this.decoparts).Finish(this.routineParam.useMask);
