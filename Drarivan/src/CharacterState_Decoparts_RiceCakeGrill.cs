@@ -20,7 +20,7 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
 		RestoreShadow();
 		// The grill is told to finish only if DecopartsRoutine has stored a routine param, and it
 		// gets back the same useFlag and index.
-		if ((Object)decoparts != (Object)null && routineParam != null)
+		if (decoparts != null && routineParam != null)
 		{
 			((RiceCakeGrill)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
@@ -30,7 +30,7 @@ public class CharacterState_Decoparts_RiceCakeGrill : CharacterState_DecopartsBa
 	protected override System.Collections.IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
