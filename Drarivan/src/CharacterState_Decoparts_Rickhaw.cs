@@ -16,7 +16,7 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 		// Release and Finish only run once DecopartsRoutine has set both the rickshaw and the
 		// param.
 		base.OnFinished();
-		if ((Object)rickhaw != (Object)null && param != null)
+		if (rickhaw != null && param != null)
 		{
 			rickhaw.Release(this, param);
 			rickhaw.Finish(param);
@@ -178,7 +178,7 @@ public class CharacterState_Decoparts_Rickhaw : CharacterState_DecopartsBase
 	{
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving(), null);
 		playing = false;
-		if ((Object)rickhaw != (Object)null && param != null)
+		if (rickhaw != null && param != null)
 		{
 			rickhaw.Release(this, param);
 			rickhaw.Finish(param);
