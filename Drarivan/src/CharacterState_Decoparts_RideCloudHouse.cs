@@ -45,7 +45,7 @@ public class CharacterState_Decoparts_RideCloudHouse : CharacterState_DecopartsB
 		base.OnFinished();
 		animeManager.SetActiveShadow(true);
 		RestoreShadow();
-		if ((Object)m_Deco != (Object)null)
+		if (m_Deco != null)
 		{
 			m_Deco.FinishRiding();
 		}
