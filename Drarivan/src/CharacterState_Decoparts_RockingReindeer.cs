@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_RockingReindeer : CharacterState_Decoparts
 		SetRotate(0f);
 		Landing = false;
 		Exit = false;
-		if ((Object)decoparts != (Object)null && (Object)rockingReindeer != (Object)null && routineParam != null)
+		if (decoparts != null && rockingReindeer != null && routineParam != null)
 		{
 			rockingReindeer.GetOff(routineParam);
 			rockingReindeer.Finish(routineParam);
