@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 		// table and param are only assigned when DecopartsRoutine runs, because the constructor
 		// ignores its param. Finish is therefore skipped if the state ends before the routine
 		// starts.
-		if ((Object)table != (Object)null && param != null)
+		if (table != null && param != null)
 		{
 			table.Finish(param);
 		}
@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 		}
 		animeManager.SetActiveShadow(true);
 		RestoreShadow();
-		if ((Object)table != (Object)null && param != null)
+		if (table != null && param != null)
 		{
 			table.Finish(param);
 		}
