@@ -17,7 +17,7 @@ public class CharacterState_Decoparts_TableChairSolo : CharacterState_DecopartsB
 
 	public override void OnFinished()
 	{
-		if ((Object)m_Decoparts != (Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.Finish(m_Param);
 		}
@@ -27,7 +27,7 @@ public class CharacterState_Decoparts_TableChairSolo : CharacterState_DecopartsB
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		if ((Object)m_Decoparts != (Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.Finish(m_Param);
 		}
