@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_TableFourNonAction : CharacterState_Decopa
 	{
 		// Fields stay null until DecopartsRoutine assigns them, so Finish runs only after the
 		// routine has started.
-		if ((Object)m_Table != (Object)null && m_Param != null)
+		if (m_Table != null && m_Param != null)
 		{
 			m_Table.Finish(m_Param);
 		}
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_TableFourNonAction : CharacterState_Decopa
 
 	protected override IEnumerator OnDecopartsMoving()
 	{
-		if ((Object)m_Table != (Object)null && m_Param != null)
+		if (m_Table != null && m_Param != null)
 		{
 			m_Table.Finish(m_Param);
 		}
