@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_TallHouse : CharacterState_DecopartsBase
 	{
 		base.OnFinished();
 		RestoreShadow();
-		if ((Object)m_Decoparts != (Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.Finish(m_Param.useMask);
 		}
@@ -38,7 +38,7 @@ public class CharacterState_Decoparts_TallHouse : CharacterState_DecopartsBase
 		// The character may be inside or on top, so it is snapped to the saved entry point before
 		// the move.
 		SetPosition(m_EntryPos);
-		if ((Object)m_Decoparts != (Object)null)
+		if (m_Decoparts != null)
 		{
 			// Returns the house to unit scale, zero rotation and reset door before the move
 			// continues.
