@@ -19,7 +19,7 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		if ((Object)decoparts != (Object)null && routineParam != null)
+		if (decoparts != null && routineParam != null)
 		{
 			((TangledPond)decoparts).Finish(routineParam.useFlag);
 		}
@@ -29,7 +29,7 @@ public class CharacterState_Decoparts_TangledPond : CharacterState_DecopartsBase
 	{
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 		playing = false;
-		if ((Object)decoparts != (Object)null && routineParam != null)
+		if (decoparts != null && routineParam != null)
 		{
 			((TangledPond)decoparts).Finish(routineParam.useFlag);
 		}
