@@ -104,21 +104,21 @@ public class CommonShelf : MonoBehaviour
 		m_onPressed = _onPressed;
 		float startX = 0f;
 		// Slot width; with the defaults 900 / 4 = 225.
-		float slotWidth = SHELF_WIDTH / (float)ICON_COUNT;
+		float slotWidth = SHELF_WIDTH / ICON_COUNT;
 		switch (_layout)
 		{
 		case Layout.LEFT:
 			// LEFT puts the first icon at the centre of the leftmost slot, -337.5 with the
 			// defaults.
-			startX = 0f - (SHELF_WIDTH / 2f - SHELF_WIDTH / (float)ICON_COUNT / 2f);
+			startX = 0f - (SHELF_WIDTH / 2f - SHELF_WIDTH / ICON_COUNT / 2f);
 			break;
 		case Layout.CENTER:
 			// CENTER centres the row; 3 items start at -225, so they sit at -225, 0 and 225.
-			startX = ((_items.Count > 1) ? (0f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT / 2f)) : 0f);
+			startX = ((_items.Count > 1) ? (0f - (_items.Count - 1) * (SHELF_WIDTH / ICON_COUNT / 2f)) : 0f);
 			break;
 		case Layout.RIGHT:
 			// RIGHT puts the last icon at the centre of the rightmost slot, 337.5.
-			startX = SHELF_WIDTH / 2f - (float)(_items.Count - 1) * (SHELF_WIDTH / (float)ICON_COUNT) - SHELF_WIDTH / (float)ICON_COUNT / 2f;
+			startX = SHELF_WIDTH / 2f - (_items.Count - 1) * (SHELF_WIDTH / ICON_COUNT) - SHELF_WIDTH / ICON_COUNT / 2f;
 			break;
 		}
 		for (int i = 0; i < _items.Count; i++)
@@ -139,7 +139,7 @@ public class CommonShelf : MonoBehaviour
 			if (commonIcon != null)
 			{
 				commonIcon.CacheTrans.parent = m_iconRoot;
-				commonIcon.CacheTrans.localPosition = new Vector3(startX + slotWidth * (float)i, 0f, -1f);
+				commonIcon.CacheTrans.localPosition = new Vector3(startX + slotWidth * i, 0f, -1f);
 				commonIcon.CacheTrans.localScale = Vector3.one;
 				commonIcon.Initialize(this, _items[i].id, _items[i].itemIcon, _items[i].iconScale, OnPressedIcon);
 				commonIcon.EnableCollider(!_items[i].isSoldOut);
