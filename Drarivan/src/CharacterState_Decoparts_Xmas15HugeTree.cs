@@ -124,7 +124,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 
 		float rotTime = m_Decoparts.RotateTime;
 
-		var igrore = data.IgnoreRotate;
+		var ignoreRotate = data.IgnoreRotate;
 
 		m_Decoparts.HugeTreePlayBGM();
 		data.TargetRotateClear();
@@ -150,7 +150,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 				t += Time.deltaTime;
 
 				SetPosition( Vector3.Lerp( middlePoint, actionPoint, t / time ) );
-				if( type == Xmas15HugeTree.HugeTreeTipsType.BOOT && !igrore )
+				if( type == Xmas15HugeTree.HugeTreeTipsType.BOOT && !ignoreRotate )
 				{
 					// While sliding in, BOOT tips rotate by rotTime degrees per second, negated
 					// when the tree is turned; IgnoreRotate skips this tilt.
@@ -229,7 +229,7 @@ public class CharacterState_Decoparts_Xmas15HugeTree : CharacterState_DecopartsB
 				t += Time.deltaTime;
 
 				SetPosition( Vector3.Lerp( actionPoint, middlePoint, t / time ) );
-				if( type == Xmas15HugeTree.HugeTreeTipsType.BOOT && !igrore )
+				if( type == Xmas15HugeTree.HugeTreeTipsType.BOOT && !ignoreRotate )
 				{
 					// Untilts from RotateZ at the same rate while sliding back out.
 					character.transform.rotation = Quaternion.Euler( 0f, 0f, !m_Decoparts.IsTurned() ? data.RotateZ - (t * rotTime) : -data.RotateZ + (t * rotTime) );
