@@ -229,7 +229,7 @@ public class CommonIcon : MonoBehaviour
 	/// Waits for the accessory resource, dresses the mannequin, then reapplies the enabled tint,
 	/// which may have been set before loading ended.
 	/// </summary>
-	private IEnumerator _ShowAccessory(ExchangeMannequin o, ItemList itemList)
+	private IEnumerator _ShowAccessory(ExchangeMannequin mannequin, ItemList itemList)
 	{
 		ResourceRequest request = AccessoryManager.GetInstance().GetWearAccessoryInfo(itemList);
 		while (!request.isDone)
@@ -237,22 +237,22 @@ public class CommonIcon : MonoBehaviour
 			yield return null;
 		}
 		WearAccessoryInfo info = request.asset as WearAccessoryInfo;
-		Transform t = o.transform;
+		Transform t = mannequin.transform;
 		t.name = info.name;
 		t.localScale = Vector3.one;
-		info.AccessoryList.ForEach(delegate(Accessory obj)
+		info.AccessoryList.ForEach(delegate(Accessory accessory)
 		{
-			o.NormalCharacterAccessoryManager.SetAccessory(obj);
-			o.SyncAccessoryAnime();
+			mannequin.NormalCharacterAccessoryManager.SetAccessory(accessory);
+			mannequin.SyncAccessoryAnime();
 		});
-		o.NormalCharacter.SetLeft();
-		if (o.NormalCharacterButton != null)
+		mannequin.NormalCharacter.SetLeft();
+		if (mannequin.NormalCharacterButton != null)
 		{
-			o.NormalCharacterButton.CallBackClass = base.gameObject;
-			o.NormalCharacterButton.SetDefaultScale(new Vector3(1f, 1f, 1f));
+			mannequin.NormalCharacterButton.CallBackClass = base.gameObject;
+			mannequin.NormalCharacterButton.SetDefaultScale(new Vector3(1f, 1f, 1f));
 		}
-		o.NormalCharacterAnimeManager.SyncAccessoryAnime(force: true);
-		o.NormalCharacterAccessoryManager.Reset();
+		mannequin.NormalCharacterAnimeManager.SyncAccessoryAnime(force: true);
+		mannequin.NormalCharacterAccessoryManager.Reset();
 		SetMannequinColor(m_UnlockedParam.mannequin.transform, m_isEnable ? Color.white : Color.gray);
 	}
 }
