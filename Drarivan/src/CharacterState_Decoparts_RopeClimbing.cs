@@ -105,13 +105,13 @@ public class CharacterState_Decoparts_RopeClimbing : CharacterState_DecopartsBas
 		{
 			this.character.Direction = Character.DIRECTION.BackRight;
 		}
-		Action<Vector3> climbSuccess = delegate(Vector3 x)
+		Action<Vector3> climbSuccess = delegate(Vector3 target)
 		{
-			GotoLinerAssignedCharaAnime(x, CharaAnime.RopeClimbing);
+			GotoLinerAssignedCharaAnime(target, CharaAnime.RopeClimbing);
 		};
-		Action<Vector3> climbFailed = delegate(Vector3 x)
+		Action<Vector3> climbFailed = delegate(Vector3 target)
 		{
-			GotoLinerAssignedCharaAnime(x, CharaAnime.FunassyiWaitBack);
+			GotoLinerAssignedCharaAnime(target, CharaAnime.FunassyiWaitBack);
 		};
 		// The first point is always reached by running. The climb starts at index 1.
 		GotoRunningLiner(this.m_ToActionPositions[index]);
