@@ -744,7 +744,7 @@ public class EventFacilityManager : MonoBehaviour
 
         transform.localPosition += new Vector3(0, 0, -300);
 
-        GameObject effect = Instantiate(GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+        GameObject effect = Instantiate(GameController.sInstance.m_OpenEffectsPrefab);
         effect.transform.parent = this.transform;
         effect.transform.position = this.transform.position + new Vector3(0, 3, 3);
 
