@@ -188,7 +188,7 @@ public class ExtendShopIconManager : MonoBehaviour {
 			
 			// The prefab list must hold an entry for every level in range, or this indexing
 			// throws.
-			rtnObj = (GameObject)Instantiate(m_OptionPartsPrefab[shopLevel]);
+			rtnObj = Instantiate(m_OptionPartsPrefab[shopLevel]);
 			rtnObj.layer = LayerMask.NameToLayer("Nyanko UI");
 			
 			rtnObj.transform.parent = this.transform;
