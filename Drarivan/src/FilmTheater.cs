@@ -367,7 +367,7 @@ public class FilmTheater : DecopartsManager
 		//ランダムにとろう
 		ArrayUtility_.Shuffle(targets);
 		// Assumes at least one option matches the current turn; with none, targets[0] throws.
-		var particle = GameObject.Instantiate(targets[0].Prefab) as GameObject;
+		var particle = GameObject.Instantiate(targets[0].Prefab);
 		particle.SetParent(m_ConfettiParent);
 		particle.transform.localPosition = RevisionTurn(targets[0].Position);
 		particle.transform.localRotation = Quaternion.Euler(targets[0].Rotation);
