@@ -144,7 +144,7 @@ public class FishDictionaryDetailDialog : DialogBase {
 		foreach (Transform child in m_BubbleParent) children.Add(child.gameObject);
 		foreach (var bubble in children)
 		{
-			GameObject copyobj = GameObject.Instantiate(bubble) as GameObject;
+			GameObject copyobj = GameObject.Instantiate(bubble);
 			copyobj.SetParent(m_BubbleParent);
 			copyobj.SetlocalPosition(bubble.transform.localPosition);
 			copyobj.SetlocalOneScale();
