@@ -20,7 +20,7 @@ public partial class FishDictionaryDialog {
 			var fish = fishList[seq];
 			GameObject photoObj = m_ChachedPhotoList.FirstOrDefault(c => c.name == fish.Name.ToString());
 			if (photoObj == null) {
-				photoObj = GameObject.Instantiate(m_PhotoObject) as GameObject;
+				photoObj = GameObject.Instantiate(m_PhotoObject);
 				photoObj.name = fish.Name.ToString();
 				photoObj.transform.parent = m_ScrollObj.transform;
 				photoObj.transform.localPosition = new Vector3(xList[seq % 5], (seq / 5) * yInterval, -1) + baseLine;
