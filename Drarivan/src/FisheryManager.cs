@@ -958,7 +958,7 @@ public class FisheryManager : MonoBehaviour {
 		//個数分魚アイコンを生成する
 		for (int i = 0; i < getCount; i++) {
 			//UIを表示するプレハブを作る
-			GameObject UIFish = (GameObject)Instantiate (UIExpFishPrefab);
+			GameObject UIFish = Instantiate (UIExpFishPrefab);
 
 			//スクリーン座標をUIカメラのワールド座標に変換し、奥行きを調整する
 			UIFish.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0));
