@@ -7,7 +7,7 @@ using UnityEngine;
 public class FishingHitEffect : MonoBehaviour {
 
 	void _SetUIStar(){
-		GameObject uiStar = UnityEngine.Object.Instantiate(transform.FindChild("UIStar").gameObject) as GameObject;
+		GameObject uiStar = UnityEngine.Object.Instantiate(transform.FindChild("UIStar").gameObject);
 		uiStar.SetParent(GameObject.Find("UI").transform.FindChild("UIFishingFight/FishGauge/CatIcon"));
 		uiStar.SetActive(true);
 
