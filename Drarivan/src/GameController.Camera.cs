@@ -1057,7 +1057,7 @@ public partial class GameController : MonoBehaviour
 		// The int Range excludes its upper bound, so the index stays valid.
 		Vector2Int coord = coordlist[UnityEngine.Random.Range(0, coordlist.Count)];
 
-		GameObject catFood = GameObject.Instantiate(m_CatFood) as GameObject;
+		GameObject catFood = GameObject.Instantiate(m_CatFood);
 		catFood.transform.parent = m_StarRockBox.transform; //shagai no basho
 		// Strips "(Clone)" so the object's name matches the plain names that lookups compare
 		// against.
