@@ -147,7 +147,7 @@ public partial class GameController : MonoBehaviour
             // The cell is cleared of any transient object before the rock is placed on it.
             MapController.sInstance.RemoveTransientObject(rockCoord);
 
-            GameObject go = (GameObject)Instantiate(m_RockStar);
+            GameObject go = Instantiate(m_RockStar);
             go.transform.parent = m_StarRockBox.transform;
             go.transform.name = go.transform.name.Replace("(Clone)", string.Empty);
 
