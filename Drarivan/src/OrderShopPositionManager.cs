@@ -228,7 +228,7 @@ public class OrderShopPositionManager : MonoBehaviour {
 	private GameObject GenerateOptionParts(int shopLevel) {
 		GameObject baseObject = null;
 		if (!m_OptionParts.TryGetValue(shopLevel, out baseObject)) {
-			baseObject = Instantiate(m_OptionPartsPrefab[shopLevel]) as GameObject;
+			baseObject = Instantiate(m_OptionPartsPrefab[shopLevel]);
 			baseObject.transform.parent = this.transform;
 			baseObject.transform.localScale = Vector3.one;
 			baseObject.transform.localPosition = Vector3.zero;
