@@ -64,7 +64,7 @@ public class EventBreedBoard : MonoBehaviour
   {
     this.m_SignBoard.gameObject.SetActive(true);
     // The shadow is optional; a board without one is still shown.
-    if ((Object) this.m_SignBoardShadow != (Object) null)
+    if (this.m_SignBoardShadow != null)
       this.m_SignBoardShadow.gameObject.SetActive(true);
     if (isBoostEnable)
     {
@@ -85,7 +85,7 @@ public class EventBreedBoard : MonoBehaviour
     this.m_Collider.SetActive(false);
     this.m_BoostParticle.SetActive(false);
     // Shadow is optional, so it is only hidden when assigned.
-    if (!((Object) this.m_SignBoardShadow != (Object) null))
+    if (!(this.m_SignBoardShadow != null))
       return;
     this.m_SignBoardShadow.gameObject.SetActive(false);
   }
