@@ -31,7 +31,7 @@ public class EventObjectsController
   public void EnableBoardAction()
   {
     // Does nothing when there is no game controller or it has no event board.
-    if (!((Object) GameController.sInstance != (Object) null) || !((Object) GameController.sInstance.m_EventBoard != (Object) null))
+    if (!(GameController.sInstance != null) || !(GameController.sInstance.m_EventBoard != null))
       return;
     GameController.sInstance.m_EventBoard.EnableAchieveAction();
   }
@@ -39,7 +39,7 @@ public class EventObjectsController
   public void DisableBoardAction()
   {
     // Does nothing when there is no game controller or it has no event board.
-    if (!((Object) GameController.sInstance != (Object) null) || !((Object) GameController.sInstance.m_EventBoard != (Object) null))
+    if (!(GameController.sInstance != null) || !(GameController.sInstance.m_EventBoard != null))
       return;
     GameController.sInstance.m_EventBoard.DisableAchieveAction();
   }
