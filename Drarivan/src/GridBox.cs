@@ -38,7 +38,7 @@ public class GridBox : MonoBehaviour
     public void GenerateGrid()
     {
         MapController.MapRect mapRect = null;
-        if ((UnityEngine.Object)MapController.sInstance == (UnityEngine.Object)null)
+        if (MapController.sInstance == null)
         {
             // Fallback bounds used when no MapController exists, so the grid can still be
             // generated in a standalone scene.
