@@ -514,9 +514,9 @@ public class MissionController
         }
       }
       FirstMapManager firstMapManager = MapController.sInstance.GetFirstMapManager();
-      if (!((UnityEngine.Object) firstMapManager != (UnityEngine.Object) null))
+      if (!(firstMapManager != null))
         continue;
-      if (mission.missionType == MissionType.EXTENDBRIDGE && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDBRIDGE && MapController.sInstance != null)
       {
         // Map expansion missions are binary: count is 1 when the area is open and 0 otherwise, and
         // updated is set only when the count moves to 1.
@@ -531,7 +531,7 @@ public class MissionController
         if (mission.count > mission.targetCount)
           SetCount(mission, mission.targetCount);
       }
-      if (mission.missionType == MissionType.EXTENDSLOPE && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDSLOPE && MapController.sInstance != null)
       {
         if (MapController.sInstance.GetFirstMapManager().GetBrokenStaircase().HasOpenedStaircase())
         {
@@ -542,7 +542,7 @@ public class MissionController
         else
           SetCount(mission, 0);
       }
-      if (mission.missionType == MissionType.EXTENDBEACH && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDBEACH && MapController.sInstance != null)
       {
         if (MapController.sInstance.GetFirstMapManager().GetBrokenSandyBeach().HasOpenedBeach())
         {
@@ -553,10 +553,10 @@ public class MissionController
         else
           SetCount(mission, 0);
       }
-      if (mission.missionType == MissionType.EXTENDTRAM && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDTRAM && MapController.sInstance != null)
       {
         TramController tramObject = MapController.sInstance.m_tramObject;
-        if ((UnityEngine.Object) tramObject != (UnityEngine.Object) null)
+        if (tramObject != null)
         {
           if (tramObject.HasExtended())
           {
@@ -570,9 +570,9 @@ public class MissionController
         if (mission.count > mission.targetCount)
           SetCount(mission, mission.targetCount);
       }
-      if (mission.missionType == MissionType.EXTEND_TRAVELER && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTEND_TRAVELER && MapController.sInstance != null)
       {
-        if ((UnityEngine.Object) EL_Singleton<TravelerController>.GetInstance() != (UnityEngine.Object) null)
+        if (EL_Singleton<TravelerController>.GetInstance() != null)
         {
           if (EL_Singleton<TravelerController>.GetInstance().IsRepair())
           {
