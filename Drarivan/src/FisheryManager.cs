@@ -882,7 +882,7 @@ public class FisheryManager : MonoBehaviour {
 			//表示するエフェクトの数の分だけ回す
 			for(int i = 0 ; i < offset_coord.Length; ++i){
 				//ワンショットエフェクトを生成
-				var particle = (GameObject)UnityEngine.Object.Instantiate(sInstance.m_RepairBoatParticle);
+				var particle = UnityEngine.Object.Instantiate(sInstance.m_RepairBoatParticle);
 				//発生座標を取得しエフェクトの発生座標に設定
 				particle.transform.position = MapController.sInstance.GetPositionByCoord(offset_coord[i]) + offset;
 				//パーティクルの寿命を制御するコンポーネント
