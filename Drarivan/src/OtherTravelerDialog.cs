@@ -80,7 +80,7 @@ public class OtherTravelerDialog : DialogBase {
 						m_particle.gameObject.SetActive(false);
 					}
 
-					m_target.SetStateParam((object) CharacterState_GotoUI.ActionType.Good);
+					m_target.SetStateParam(CharacterState_GotoUI.ActionType.Good);
 				}), new Action<Error>((error) => {
 					UIController.OpenNetworkErrorDialog(null, null);
 					m_particle.gameObject.SetActive(false);
