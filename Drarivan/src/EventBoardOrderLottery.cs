@@ -73,11 +73,11 @@ public class EventBoardOrderLottery
 			
 			if(totalLotWeight > 0)
 			{
-				int result2 = Random.Range(1, totalLotWeight + 1);
+				int remainingWeight = Random.Range(1, totalLotWeight + 1);
 				foreach(var i in m_bonusParams.groupList)
 				{
-					result2 -= i.Value.weight;
-					if(result2 <= 0)
+					remainingWeight -= i.Value.weight;
+					if(remainingWeight <= 0)
 					{
 						//取得
 						selectedGroupNo = i.Key;
@@ -99,11 +99,11 @@ public class EventBoardOrderLottery
 				
 				if(totalBonusWeight > 0)
 				{
-					int result2 = Random.Range(1, totalBonusWeight + 1);
+					int remainingWeight = Random.Range(1, totalBonusWeight + 1);
 					foreach(var i in group.bonusList)
 					{
-						result2 -= i.weight;
-						if(result2 <= 0)
+						remainingWeight -= i.weight;
+						if(remainingWeight <= 0)
 						{
 							//取得してやる
 							return i.itemList;
