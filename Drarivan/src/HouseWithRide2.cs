@@ -223,10 +223,10 @@ public class HouseWithRide2 : DecopartsManager
         {
             // Each position swaps with any position, including itself; this does not give every
             // order the same probability, but the result is always a permutation.
-            int i2 = UnityEngine.Random.Range(0, numArray.Length);
+            int swapIndex = UnityEngine.Random.Range(0, numArray.Length);
             int k = numArray[i];
-            numArray[i] = numArray[i2];
-            numArray[i2] = k;
+            numArray[i] = numArray[swapIndex];
+            numArray[swapIndex] = k;
         }
 
         var charaPos = chara.transform.localPosition - this.transform.localPosition;
