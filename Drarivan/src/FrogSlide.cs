@@ -61,12 +61,12 @@ public class FrogSlide : DecopartsManager
 
 		private static Route[] RoutesClone(Route[] routes)
 		{
-			Route[] array = new Route[routes.Length];
-			for (int i = 0; i < array.Length; i++)
+			Route[] clones = new Route[routes.Length];
+			for (int i = 0; i < clones.Length; i++)
 			{
-				array[i] = (Route)routes[i].Clone();
+				clones[i] = (Route)routes[i].Clone();
 			}
-			return array;
+			return clones;
 		}
 
 		/// <summary>
@@ -75,14 +75,14 @@ public class FrogSlide : DecopartsManager
 		/// </summary>
 		public object Clone()
 		{
-			RoutineParam obj = (RoutineParam)MemberwiseClone();
-			obj.routes = RoutesClone(routes);
-			obj.slide = RoutesClone(slide);
-			obj.jumpPath1 = RoutesClone(jumpPath1);
-			obj.jumpPath2 = RoutesClone(jumpPath2);
-			obj.reverse = RoutesClone(reverse);
-			obj.reverse2 = RoutesClone(reverse2);
-			return obj;
+			RoutineParam clone = (RoutineParam)MemberwiseClone();
+			clone.routes = RoutesClone(routes);
+			clone.slide = RoutesClone(slide);
+			clone.jumpPath1 = RoutesClone(jumpPath1);
+			clone.jumpPath2 = RoutesClone(jumpPath2);
+			clone.reverse = RoutesClone(reverse);
+			clone.reverse2 = RoutesClone(reverse2);
+			return clone;
 		}
 	}
 
