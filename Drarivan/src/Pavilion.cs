@@ -159,23 +159,23 @@ public class Pavilion : DecopartsManager
 
         static Route[] RoutesClone(Route[] routes)
         {
-            Route[] obj = new Route[routes.Length];
+            Route[] clones = new Route[routes.Length];
 
-            for (int i = 0; i < obj.Length; i++)
+            for (int i = 0; i < clones.Length; i++)
             {
-                obj[i] = (Route)routes[i].Clone();
+                clones[i] = (Route)routes[i].Clone();
             }
 
-            return obj;
+            return clones;
         }
 
         public object Clone()
         {
-            RoutineParam obj = (RoutineParam)MemberwiseClone();
+            RoutineParam clone = (RoutineParam)MemberwiseClone();
 
-            obj.aroundRoute = RoutesClone(aroundRoute);
+            clone.aroundRoute = RoutesClone(aroundRoute);
 
-            return obj;
+            return clone;
         }
     }
 
