@@ -107,16 +107,16 @@ public class PenguinEventReward : DecopartsManager
 
         public object Clone()
         {
-            ActionParam obj = (ActionParam)MemberwiseClone();
+            ActionParam clone = (ActionParam)MemberwiseClone();
             // A new list is created so that callers can rewrite the points in their copy without
             // touching the serialized list.
-            obj.actionPointList = new List<Vector3>();
+            clone.actionPointList = new List<Vector3>();
             foreach (Vector3 pos in actionPointList)
             {
-                obj.actionPointList.Add(PosClone(pos));
+                clone.actionPointList.Add(PosClone(pos));
             }
 
-            return obj;
+            return clone;
         }
     }
 
