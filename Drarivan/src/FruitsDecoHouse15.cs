@@ -177,10 +177,10 @@ public class FruitsDecoHouse15 : DecopartsManager
 		}
 		// Houses destroyed without OnDestroy running still compare equal to null under Unity, so
 		// they are filtered out here as well as unfixed or full ones.
-		FruitsDecoHouse15[] array = decoHouses.Where((FruitsDecoHouse15 house) => house != null && house.objManager != null && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
-		if (array.Length > 0)
+		FruitsDecoHouse15[] availableHouses = decoHouses.Where((FruitsDecoHouse15 house) => house != null && house.objManager != null && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
+		if (availableHouses.Length > 0)
 		{
-			return array[UnityEngine.Random.Range(0, array.Length)];
+			return availableHouses[UnityEngine.Random.Range(0, availableHouses.Length)];
 		}
 		return null;
 	}
