@@ -292,10 +292,10 @@ public class FruitsTreeHouse : DecopartsManager
 		{
 			return null;
 		}
-		FruitsTreeHouse[] array = decoHouses.Where((FruitsTreeHouse house) => house != null && house.objManager != null && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
-		if (array.Length > 0)
+		FruitsTreeHouse[] availableHouses = decoHouses.Where((FruitsTreeHouse house) => house != null && house.objManager != null && house.objManager.IsFixed() && !house.IsAllBusy()).ToArray();
+		if (availableHouses.Length > 0)
 		{
-			return array[UnityEngine.Random.Range(0, array.Length)];
+			return availableHouses[UnityEngine.Random.Range(0, availableHouses.Length)];
 		}
 		return null;
 	}
