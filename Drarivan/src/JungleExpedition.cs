@@ -169,12 +169,12 @@ public class JungleExpedition : DecopartsManager
     /// </summary>
     public override Vector3[] GetEntryPoints()
     {
-        Vector3[] array = new Vector3[this.m_EntryPoints.Length];
-        for (int i = 0; i < array.Length; i++)
+        Vector3[] points = new Vector3[this.m_EntryPoints.Length];
+        for (int i = 0; i < points.Length; i++)
         {
-            array[i] = default(Vector3);
+            points[i] = default(Vector3);
         }
-        return array;
+        return points;
     }
 
     protected override void Awake()
