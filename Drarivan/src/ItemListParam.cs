@@ -1000,8 +1000,7 @@ public class ItemListParam : DataClassBase
 
 	private void OnFunctionLoadedItems()
 	{
-		FunctionType[] array = m_unlockItemList;
-		foreach (FunctionType functionType in array)
+		foreach (FunctionType functionType in m_unlockItemList)
 		{
 			if (!FunctionController.I.IsFunctionUnlocked(functionType) && FunctionController.I.HasPrefsAccessorFunction(functionType))
 			{
