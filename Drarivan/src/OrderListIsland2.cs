@@ -384,13 +384,13 @@ public class OrderListIsland2 : DataClassBase
 	/// </summary>
 	public int GetPreferencePoint(Customer.CUSTOMER_ID customer, InnerClass param)
 	{
-		int[] array = m_PreferencePointTable[param.PreferencePointListIndex].points;
-		int value;
-		if (!m_CustomerToIndex.TryGetValue(customer, out value))
+		int[] points = m_PreferencePointTable[param.PreferencePointListIndex].points;
+		int column;
+		if (!m_CustomerToIndex.TryGetValue(customer, out column))
 		{
-			value = m_CustomerToIndex[Customer.CUSTOMER_ID.PATTERN001];
+			column = m_CustomerToIndex[Customer.CUSTOMER_ID.PATTERN001];
 		}
-		return array[value];
+		return points[column];
 	}
 
 	/// <summary>
@@ -416,8 +416,7 @@ public class OrderListIsland2 : DataClassBase
 		if (m_CachedOrderId == null)
 		{
 			m_CachedOrderId = new Dictionary<int, InnerClass>();
-			InnerClass[] array = m_Param;
-			foreach (InnerClass innerClass in array)
+			foreach (InnerClass innerClass in m_Param)
 			{
 				m_CachedOrderId.Add(innerClass.Id, innerClass);
 			}
