@@ -967,29 +967,29 @@ public class EventFacilityUI : MonoBehaviour
             // 素材を判定する
             for (int i = 0; i < MAX_MATERIAL_NUMBER; i++)
             {
-                ItemList itemIndex = i == 0 ? param.Param[(int)m_TargetItem].Material_0 :
+                ItemList material = i == 0 ? param.Param[(int)m_TargetItem].Material_0 :
                     (i == 1 ? param.Param[(int)m_TargetItem].Material_1 :
                     (i == 2 ? param.Param[(int)m_TargetItem].Material_2 : param.Param[(int)m_TargetItem].Material_3));
-                int itemCount2 = i == 0 ? param.Param[(int)m_TargetItem].MaterialCount_0 :
+                int materialCount = i == 0 ? param.Param[(int)m_TargetItem].MaterialCount_0 :
                     (i == 1 ? param.Param[(int)m_TargetItem].MaterialCount_1 :
                     (i == 2 ? param.Param[(int)m_TargetItem].MaterialCount_2 : param.Param[(int)m_TargetItem].MaterialCount_3));
 
                 // 存在しているなら
-                if (itemIndex != ItemList.NONE)
+                if (material != ItemList.NONE)
                 {
                     foreach (Transform trans in m_Info.m_Material[i].transform)
                     {
                         switch (trans.name)
                         {
                             case "Number":
-                                trans.GetComponent<TextMeshHelper>().SetText(itemCount2.ToString());
+                                trans.GetComponent<TextMeshHelper>().SetText(materialCount.ToString());
                                 break;
                         }
                     }
                     // Dictionary.Add throws if one recipe lists the same material in two slots.
-                    itemDict.Add(itemIndex, itemCount2);
-                    m_NeedItemCount[i] = itemCount2;
-                    m_Info.m_Material[i].SetSprite(itemIndex);
+                    itemDict.Add(material, materialCount);
+                    m_NeedItemCount[i] = materialCount;
+                    m_Info.m_Material[i].SetSprite(material);
                     m_Info.m_Material[i].gameObject.SetActive(true);
                     m_Info.m_Material[i].GetComponent<Renderer>().enabled = false;
                 }
@@ -1040,18 +1040,18 @@ public class EventFacilityUI : MonoBehaviour
         Dictionary<ItemList, int> errorDict = new Dictionary<ItemList, int>();
         for (int i = 0; i < MAX_MATERIAL_NUMBER; i++)
         {
-            ItemList itemIndex = i == 0 ? param.Param[(int)m_TargetItem].Material_0 :
+            ItemList material = i == 0 ? param.Param[(int)m_TargetItem].Material_0 :
                 (i == 1 ? param.Param[(int)m_TargetItem].Material_1 :
                 (i == 2 ? param.Param[(int)m_TargetItem].Material_2 : param.Param[(int)m_TargetItem].Material_3));
-            int itemCount2 = i == 0 ? param.Param[(int)m_TargetItem].MaterialCount_0 :
+            int materialCount = i == 0 ? param.Param[(int)m_TargetItem].MaterialCount_0 :
                 (i == 1 ? param.Param[(int)m_TargetItem].MaterialCount_1 :
                 (i == 2 ? param.Param[(int)m_TargetItem].MaterialCount_2 : param.Param[(int)m_TargetItem].MaterialCount_3));
             // 存在しているなら
-            if (itemIndex != ItemList.NONE && (PlayerController.GetItemCount(itemIndex) < itemCount2))
+            if (material != ItemList.NONE && (PlayerController.GetItemCount(material) < materialCount))
             {
                 // Records how many of each material are missing, e.g. needing 5 while holding 2
                 // records 3.
-                errorDict.Add(itemIndex, itemCount2 - PlayerController.GetItemCount(itemIndex));
+                errorDict.Add(material, materialCount - PlayerController.GetItemCount(material));
             }
         }
 
@@ -1113,13 +1113,13 @@ public class EventFacilityUI : MonoBehaviour
                 {
                     int i = 0;
                     Dictionary<string, int> notEnoughItemNum = new Dictionary<string, int>();
-                    foreach (ItemList itemIndex in errorDict.Keys)
+                    foreach (ItemList material in errorDict.Keys)
                     {
                         // The shortage dialog reads paired keys per missing material, Item_n for
                         // the item id and ShortageCountItem_n for the amount short, numbered from
                         // 0.
-                        notEnoughItemNum.Add("Item_" + i, (int)itemIndex);
-                        notEnoughItemNum.Add("ShortageCountItem_" + i, errorDict[itemIndex]);
+                        notEnoughItemNum.Add("Item_" + i, (int)material);
+                        notEnoughItemNum.Add("ShortageCountItem_" + i, errorDict[material]);
                         i++;
                     }
                     UIController.OpenCautionDialog(CautionDialog.CautionType.SHORTAGE_EVENT_FACILITY_ITEM, notEnoughItemNum);
