@@ -171,10 +171,10 @@ public class HotSpring16NatureBath : DecopartsManager {
 		}
 		// Shuffles the spot order so characters do not always take the lowest-numbered free spot.
 		for (int i = 0; i < indexList.Length; ++ i) {
-			int random0 = Random.Range(0, indexList.Length);
+			int swapIndex = Random.Range(0, indexList.Length);
 			int tmp = indexList[i];
-			indexList[i] = indexList[random0];
-			indexList[random0] = tmp;
+			indexList[i] = indexList[swapIndex];
+			indexList[swapIndex] = tmp;
 		}
 		for (int n = 0; n < entryPoints.Length; ++ n) {
 			
