@@ -78,10 +78,10 @@ public class MapGridParts : MonoBehaviour
 
         this.xPos = ax;
         this.yPos = ay;
-        string key2 = string.Concat(this.xPos, ",", this.yPos);
-        if (!MapGridParts.tileCache.ContainsKey(key2))
+        string tileKey = string.Concat(this.xPos, ",", this.yPos);
+        if (!MapGridParts.tileCache.ContainsKey(tileKey))
         {
-            MapGridParts.tileCache.Add(key2, 0);
+            MapGridParts.tileCache.Add(tileKey, 0);
         }
     }
 
