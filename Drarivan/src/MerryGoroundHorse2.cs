@@ -189,8 +189,8 @@ public class MerryGoroundHorse2 : MonoBehaviour
         for (int i = 0; i < this.horseSprites.Count; i++)
         {
             var sp = this.horseSprites[i];
-            var name2 = name + sp.name;
-            var index = atlas.GetIndexByName(name2);
+            var spriteName = name + sp.name;
+            var index = atlas.GetIndexByName(spriteName);
             if (valentine2017 && sp.name.Equals("shadow"))
             {
                 var offset = def.horseShadowOffset;
@@ -222,9 +222,9 @@ public class MerryGoroundHorse2 : MonoBehaviour
             // Any load still in progress is cancelled first so an older request cannot overwrite
             // the new name.
             sp.CancelLoad();
-            SpriteUtility.SetSpriteFromName(sp, name2, ItemMaterialType.Default);
+            SpriteUtility.SetSpriteFromName(sp, spriteName, ItemMaterialType.Default);
             sp.LoadDynamicSprite(ResourceLoader.PRIORITY.HIGH);
-            if (sp.IsLoadComplete() && DynamicSpriteManager.NotifyBlitComplete(sp, name2))
+            if (sp.IsLoadComplete() && DynamicSpriteManager.NotifyBlitComplete(sp, spriteName))
             {
                 sp.GetComponent<Renderer>().enabled = true;
             }
