@@ -523,13 +523,13 @@ public class PenguinEventReward : DecopartsManager
                 sb.Append("___turn");
             }
 
-            string go = sb.ToString();
+            string clipName = sb.ToString();
 
-            AnimationClip clip = m_PenguinPushable[i].GetClip(go);
+            AnimationClip clip = m_PenguinPushable[i].GetClip(clipName);
 
             if (clip != null)
             {
-                m_PenguinPushable[i].Play(go);
+                m_PenguinPushable[i].Play(clipName);
             }
         }
     }
