@@ -356,10 +356,10 @@ public class MissionController
       return false;
     // Nothing is written if the model fails validation or serialises to an empty string, so a bad
     // state never overwrites a good saved one.
-    string str = JSONSerializer.Serialize(missionSaveModel);
-    if (string.IsNullOrEmpty(str))
+    string json = JSONSerializer.Serialize(missionSaveModel);
+    if (string.IsNullOrEmpty(json))
       return false;
-    PlayerPrefs.SetString(MISSION_DATA_KEY, str);
+    PlayerPrefs.SetString(MISSION_DATA_KEY, json);
     return true;
   }
 
