@@ -146,14 +146,14 @@ public class FacilityEnhanceUtil
     /// </summary>
     public static float GetTimeCoefficient(FacilityCommonModel.FacilityEnhanceSaveDataModel model)
     {
-        string str = ((int)ABILITY.SHORTENTIME).ToString();
+        string key = ((int)ABILITY.SHORTENTIME).ToString();
 
-        if (!model.lv.ContainsKey(str) || model.lv[str] == 0 || UnityEngine.Random.Range(0, 100) >= GetAbilitySettings()[ABILITY.SHORTENTIME].LevelValues[model.lv[str] - 1])
+        if (!model.lv.ContainsKey(key) || model.lv[key] == 0 || UnityEngine.Random.Range(0, 100) >= GetAbilitySettings()[ABILITY.SHORTENTIME].LevelValues[model.lv[key] - 1])
         {
             return 1f;
         }
 
-        return GetAbilitySettings()[ABILITY.SHORTENTIME].OptionValues[model.lv[str] - 1] / 100f;
+        return GetAbilitySettings()[ABILITY.SHORTENTIME].OptionValues[model.lv[key] - 1] / 100f;
     }
 
     public static FACILITY_ID GetFirstFacilityId(ItemList item)
@@ -259,14 +259,14 @@ public class FacilityEnhanceUtil
     /// </summary>
     public static FacilityCommonModel.FacilityEnhanceSaveDataModel GetCurrentModel(FACILITY_ID facilityId)
     {
-        string str = ((int)facilityId).ToString();
+        string key = ((int)facilityId).ToString();
 
         ProcessingFacilityManager manager = GetProcessingFacilityManager(facilityId);
         if (manager == null)
         {
-            if (SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance.ContainsKey(str))
+            if (SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance.ContainsKey(key))
             {
-                return SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance[str];
+                return SaveDataManager.GetSaveData().m_commonData.facilityCommonData.enhance[key];
             }
 
             return null;
