@@ -1089,8 +1089,8 @@ public class EventFacilityUI : MonoBehaviour
                         effect.transform.parent = m_ReserveFrameList[itemList.Count - 1].transform;
                         effect.transform.localPosition = new Vector3(0f, 35f, -5f);
 
-                        string str = itemList.Count == 1 ? "ReserveCropAnimation" : "ReserveCropChildAnimation" ;
-                        m_ReserveItemList[itemList.Count - 1].GetComponent<Animation>().Play(str);
+                        string animationName = itemList.Count == 1 ? "ReserveCropAnimation" : "ReserveCropChildAnimation" ;
+                        m_ReserveItemList[itemList.Count - 1].GetComponent<Animation>().Play(animationName);
 
                         Transform feverTrans = m_ReserveFrameList[itemList.Count - 1].transform.FindChild("Fever");
                         if (feverTrans != null)
