@@ -40,7 +40,7 @@ public class EventBoard : MonoBehaviour
     // board is shown again.
     this.m_IsParticleEnable = true;
     this.m_Particle.SetActive(true);
-    this.GetComponent<Animation>().Play("EventBoardLoop");
+    this.GetComponent<Animation>().Play(ANIMATION_NAME);
   }
 
   public void TapAction()
@@ -64,7 +64,7 @@ public class EventBoard : MonoBehaviour
   {
     this.m_IsParticleEnable = false;
     this.m_Particle.SetActive(false);
-    this.GetComponent<Animation>().Stop("EventBoardLoop");
+    this.GetComponent<Animation>().Stop(ANIMATION_NAME);
     // Puts the sprites back to the zero position and unit scale, undoing any offset the stopped
     // animation left behind.
     this.m_EventBoardSprites.transform.localPosition = this.m_DefaultPosition;
