@@ -36,7 +36,7 @@ public class EventBreedBoard : MonoBehaviour
 
   public void EnableAchieveAction()
   {
-    this.GetComponent<Animation>().Play("EventBoardLoopPlay");
+    this.GetComponent<Animation>().Play(ANIMATION_NAME_PLAY);
   }
 
   public void TapAction()
@@ -56,8 +56,8 @@ public class EventBreedBoard : MonoBehaviour
   /// </summary>
   public void DisableAchieveAction()
   {
-    this.GetComponent<Animation>().Stop("EventBoardLoopPlay");
-    this.GetComponent<Animation>().Play("EventBoardLoopReset");
+    this.GetComponent<Animation>().Stop(ANIMATION_NAME_PLAY);
+    this.GetComponent<Animation>().Play(ANIMATION_NAME_RESET);
   }
 
   private void EnabledAll(bool isBoostEnable)
