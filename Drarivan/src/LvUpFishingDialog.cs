@@ -114,7 +114,7 @@ public class LvUpFishingDialog : DialogBase {
         }
 
         // レベル７だったら寿司ショップを表示
-        if (level == 7 && !unLockItems.Contains(ItemList.SUSHISHOP)) {
+        if (level == m_SushiShopUnlockLevel && !unLockItems.Contains(ItemList.SUSHISHOP)) {
             unLockItems.Insert(0, ItemList.SUSHISHOP);
             PlayerController.AddNewShopItemList(ItemList.SUSHISHOP);
             PlayerController.AddShopLineItemList(ItemList.SUSHISHOP);
