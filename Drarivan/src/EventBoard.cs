@@ -45,7 +45,7 @@ public class EventBoard : MonoBehaviour
 
   public void TapAction()
   {
-    GameCamera.Move((Vector2) this.transform.position, -1f, (System.Action) null);
+    GameCamera.Move((Vector2) this.transform.position, -1f, null);
     // A tap clears the saved hand and balloon flags, so neither comes back until they are set
     // again.
     EventObjectsController.I.DisableBoardHand();
