@@ -42,7 +42,7 @@ public class EventBreedBoard : MonoBehaviour
   public void TapAction()
   {
     // Moves the camera to the board before the news page opens.
-    GameCamera.Move((Vector2) this.transform.position, -1f, (System.Action) null);
+    GameCamera.Move((Vector2) this.transform.position, -1f, null);
     this.DisableAchieveAction();
     string url = ScoreEventPrefsAccessor.GetURL((int) this.m_EventBreedManager.m_EventType);
     // With no stored URL the tap only stops the animation and moves the camera.
