@@ -17,15 +17,15 @@ public static class MarmotEventUtil
     // LEVEL2 is final; once the bench has grown, no further server check is made.
     if (EvolutionItemController.GetItemLevel(ItemList.MARMOTEVENTBENCH) == EvolutionItemController.Level.LEVEL2)
       return;
-    int totalPoint = ScoreEventPrefsAccessor.GetTotalPoint(2);
+    int totalPoint = ScoreEventPrefsAccessor.GetTotalPoint((int) EventBreedManager.EventType.MARMOT);
     // The server is asked only when the local total differs from the last checked total.
-    if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(2, totalPoint))
+    if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame((int) EventBreedManager.EventType.MARMOT, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(2, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved((int) EventBreedManager.EventType.MARMOT, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
     {
       EvolutionItemController.SetItemLevel(ItemList.MARMOTEVENTBENCH, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The server's point, not the local total, is stored as the check point.
-      ScoreEventPrefsAccessor.SetUpdateCheckPoint(2, recvModel.point);
+      ScoreEventPrefsAccessor.SetUpdateCheckPoint((int) EventBreedManager.EventType.MARMOT, recvModel.point);
     }), (Action) null);
   }
 
