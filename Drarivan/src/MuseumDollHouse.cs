@@ -360,11 +360,11 @@ public class MuseumDollHouse : DecopartsManager
 	/// </summary>
 	public Vector3[] GetSphynxPosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor2CenterPosition() ,
 				floor2Points[5] ,
@@ -372,7 +372,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor2Points[0] ,
 				floor2Points[1] ,
@@ -383,15 +383,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 	public Vector3[] GetPyramidPosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor2CenterPosition() ,
 				floor2Points[4] ,
@@ -399,7 +399,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor2Points[0] ,
 				floor2Points[1] ,
@@ -409,15 +409,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 	public Vector3[] GetDoguPosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor2CenterPosition() ,
 				floor2Points[3] ,
@@ -425,7 +425,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor2Points[0] ,
 				floor2Points[1] ,
@@ -434,15 +434,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 	public Vector3[] GetGensiPosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor2CenterPosition() ,
 				floor2Points[2] ,
@@ -450,7 +450,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor2Points[0] ,
 				floor2Points[1] ,
@@ -458,15 +458,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 	public Vector3[] GetPausePosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor2CenterPosition() ,
 				floor2Points[1] ,
@@ -474,22 +474,22 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-		    array = new Vector3[]
+		    points = new Vector3[]
 			{
 				floor2Points[0] ,
 				floor2Points[1] ,
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 	public Vector3[] GetPanel2and3Position( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor1CenterPosition() ,
 				floor1Points[3] ,
@@ -497,7 +497,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor1Points[0] ,
 				floor1Points[1] ,
@@ -506,15 +506,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , true );
+		return GetRootPosition( points , stair , revers , true );
 	}
 	public Vector3[] GetPanel1Position( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor1CenterPosition() ,
 				floor1Points[2] ,
@@ -522,7 +522,7 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor1Points[0] ,
 				floor1Points[1] ,
@@ -530,15 +530,15 @@ public class MuseumDollHouse : DecopartsManager
 			};
 		}
 
-		return GetRootPosition( array , stair , revers , true );
+		return GetRootPosition( points , stair , revers , true );
 	}
 	public Vector3[] GetDinoPosition( bool stair , bool revers , bool sameFloor )
 	{
-		Vector3[] array = null;
+		Vector3[] points = null;
 
 		if( sameFloor )
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				GetFloor1CenterPosition() ,
 				floor1Points[1] ,
@@ -546,13 +546,13 @@ public class MuseumDollHouse : DecopartsManager
 		}
 		else
 		{
-			array = new Vector3[]
+			points = new Vector3[]
 			{
 				floor1Points[0] ,
 				floor1Points[1] ,
 			};
 		}
-		return GetRootPosition( array , stair , revers , true );
+		return GetRootPosition( points , stair , revers , true );
 	}
 
 	/// <summary>
@@ -875,23 +875,23 @@ public class MuseumDollHouse : DecopartsManager
 	/// </summary>
 	public Vector3[] GetExitFloor1Position( bool stair , bool revers )
 	{
-		Vector3[] array = null;
-		array = new Vector3[]
+		Vector3[] points = null;
+		points = new Vector3[]
 		{
 			floor1Points[0] ,
 			GetFloor1CenterPosition() ,
 		};
-		return GetRootPosition( array , stair , revers , true );
+		return GetRootPosition( points , stair , revers , true );
 	}
 	public Vector3[] GetExitFloor2Position( bool stair , bool revers )
 	{
-		Vector3[] array = null;
-		array = new Vector3[]
+		Vector3[] points = null;
+		points = new Vector3[]
 		{
 			floor2Points[0] ,
 			GetFloor2CenterPosition() ,
 		};
-		return GetRootPosition( array , stair , revers , false );
+		return GetRootPosition( points , stair , revers , false );
 	}
 
 	/// <summary>
