@@ -235,7 +235,7 @@ public class MuseumDollHouse : DecopartsManager
 	/// </summary>
 	public ActionType GetRandomNextAction( int floor )
 	{
-		ActionType[] array = new ActionType[]
+		ActionType[] actions = new ActionType[]
 		{
 			ActionType.FLOOR1_PANEL1 ,
 			ActionType.FLOOR1_PANEL2 ,
@@ -252,14 +252,14 @@ public class MuseumDollHouse : DecopartsManager
 
 		ActionType[] nold = null;
 
-		for( int i = 0 ; i < array.Length ; i++ )
+		for( int i = 0 ; i < actions.Length ; i++ )
 		{
-			if( CheckActionUse( array[i] ) )
+			if( CheckActionUse( actions[i] ) )
 			{
 				continue;
 			}
 			// Actions without a RouteParam skip the lock checks and can still be picked.
-			RouteParam param = GetActionParam( array[i] );
+			RouteParam param = GetActionParam( actions[i] );
 			if( param != null )
 			{
 				if( param.floor == 1 && m_Floor1Lock )
@@ -297,7 +297,7 @@ public class MuseumDollHouse : DecopartsManager
 			{
 				Array.Resize( ref nold , nold.Length + 1 );
 			}
-			nold[nold.Length -1] = array[i];
+			nold[nold.Length -1] = actions[i];
 		}
 
 
