@@ -67,10 +67,10 @@ public class ExchangeScroll : ScrollControllerBase
 				{
 					// A sold-out entry loses its collider so it can no longer be tapped.
 					icon.EnableCollider(!exchangeData.isLimit);
-					CommonPrice component = icon.GetComponent<CommonPrice>();
-					if (component != null)
+					CommonPrice price = icon.GetComponent<CommonPrice>();
+					if (price != null)
 					{
-						component.SetSoldout(exchangeData.isLimit);
+						price.SetSoldout(exchangeData.isLimit);
 					}
 				}
 			}
@@ -108,8 +108,8 @@ public class ExchangeScroll : ScrollControllerBase
 
 	protected override void OnShelfDeactivate(GameObject obj)
 	{
-		CommonBadgeShelf component = obj.GetComponent<CommonBadgeShelf>();
-		component.Reset();
+		CommonBadgeShelf shelf = obj.GetComponent<CommonBadgeShelf>();
+		shelf.Reset();
 	}
 
 	protected override void OnShelfCreated(GameObject obj, int no)
@@ -151,9 +151,9 @@ public class ExchangeScroll : ScrollControllerBase
 		CommonShelf.Layout layout = (CommonShelf.Layout)lineData.layout.layoutType;
 		// The shelf is pushed to x = -100 while keeping the y and z set by the scroll.
 		obj.transform.localPosition = new Vector3(-100f, obj.transform.localPosition.y, obj.transform.localPosition.z);
-		CommonBadgeShelf component = obj.GetComponent<CommonBadgeShelf>();
-		component.Initialize(no, list, layout, m_onTapped);
-		exSpriteBorder shelfBorder = component.GetShelfBorder();
+		CommonBadgeShelf shelf = obj.GetComponent<CommonBadgeShelf>();
+		shelf.Initialize(no, list, layout, m_onTapped);
+		exSpriteBorder shelfBorder = shelf.GetShelfBorder();
 		if (shelfBorder != null)
 		{
 			exGUIBorder border = GetBorder(groupData.layout.shelfName);
@@ -182,7 +182,7 @@ public class ExchangeScroll : ScrollControllerBase
 				initData.textColor = layout2.badgeTextColor;
 				initData.labelText = layout2.labelText;
 				initData.labelTextColor = layout2.labelTextColor;
-				component.SetBadge(initData);
+				shelf.SetBadge(initData);
 				break;
 			}
 		}
