@@ -346,11 +346,11 @@ public class FacilityEnhanceDialog : DialogBase
 				{
 					// The icon button's parent holds the cell; buttons not under a cell do
 					// nothing.
-					FacilityEnhanceDetailDialogObject component = iButton.transform.parent.GetComponent<FacilityEnhanceDetailDialogObject>();
-					if (component != null)
+					FacilityEnhanceDetailDialogObject detailObject = iButton.transform.parent.GetComponent<FacilityEnhanceDetailDialogObject>();
+					if (detailObject != null)
 					{
-						FacilityEnhanceDataModel obj = new FacilityEnhanceDataModel(component.m_FacilityId);
-						UIController.OpenFacilityEnhanceDetailDialog(obj, new Action<FacilityEnhanceDataModel>(this.OnPowerUp));
+						FacilityEnhanceDataModel model = new FacilityEnhanceDataModel(detailObject.m_FacilityId);
+						UIController.OpenFacilityEnhanceDetailDialog(model, new Action<FacilityEnhanceDataModel>(this.OnPowerUp));
 					}
 					break;
 				}
