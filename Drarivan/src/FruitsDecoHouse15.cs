@@ -332,12 +332,12 @@ public class FruitsDecoHouse15 : DecopartsManager
 		{
 			return true;
 		}
-		Animation component = GetComponent<Animation>();
-		if (component == null)
+		Animation anim = GetComponent<Animation>();
+		if (anim == null)
 		{
 			return true;
 		}
-		return component.isPlaying;
+		return anim.isPlaying;
 	}
 
 	private bool IsLockingAnimation()
