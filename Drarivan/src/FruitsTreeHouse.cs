@@ -176,8 +176,8 @@ public class FruitsTreeHouse : DecopartsManager
 			// Stops every coroutine on the house, not only fruit ones, which also cancels delayed
 			// fade steps so their transforms are reset cleanly.
 			StopAllCoroutines();
-			exSprite component = tips[i].tips.GetComponent<exSprite>();
-			component.color = new Color(1f, 1f, 1f, 1f);
+			exSprite tipSprite = tips[i].tips.GetComponent<exSprite>();
+			tipSprite.color = new Color(1f, 1f, 1f, 1f);
 			tips[i].tips.transform.rotation = Quaternion.Euler(0f, 0f, 0f);
 			tips[i].tips.transform.localScale = (IsTurned() ? new Vector3(-1f, 1f, 1f) : Vector3.one);
 			tips[i].tips.transform.localPosition = (IsTurned() ? tips[i].flippedPosition : tips[i].defaultPosition);
@@ -410,12 +410,12 @@ public class FruitsTreeHouse : DecopartsManager
 		{
 			return true;
 		}
-		Animation component = GetComponent<Animation>();
-		if (component == null)
+		Animation anim = GetComponent<Animation>();
+		if (anim == null)
 		{
 			return true;
 		}
-		return component.isPlaying;
+		return anim.isPlaying;
 	}
 
 	private bool IsLockingAnimation()
