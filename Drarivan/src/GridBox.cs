@@ -72,13 +72,13 @@ public class GridBox : MonoBehaviour
                 // The clone name gets "(column:row)" so individual tiles can be found in the
                 // hierarchy.
                 gridParts.transform.name = gridParts.transform.name.Replace("(Clone)", "(" + j + ":" + i + ")");
-                MapGridParts component = gridParts.GetComponent<MapGridParts>();
-                component.xPos = j;
-                component.yPos = i;
+                MapGridParts tile = gridParts.GetComponent<MapGridParts>();
+                tile.xPos = j;
+                tile.yPos = i;
                 // Init registers the tile in the shared lookup, so it must run after xPos and yPos
                 // are assigned.
-                component.Init(j, i);
-                component.SetText(string.Concat(j, ",", i));
+                tile.Init(j, i);
+                tile.SetText(string.Concat(j, ",", i));
             }
         }
     }
