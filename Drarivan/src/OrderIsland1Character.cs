@@ -131,8 +131,8 @@ public class OrderIsland1Character : MonoBehaviour
 			GameObject dialog = UIController._GetDialog("DialogOrderLine");
 			if (dialog != null)
 			{
-				OrderLineDialog component = dialog.GetComponent<OrderLineDialog>();
-				if (Singleton<DialogManager>.I.IsForefront(component) || Singleton<DialogManager>.I.HasOpenedDialog(component))
+				OrderLineDialog orderLineDialog = dialog.GetComponent<OrderLineDialog>();
+				if (Singleton<DialogManager>.I.IsForefront(orderLineDialog) || Singleton<DialogManager>.I.HasOpenedDialog(orderLineDialog))
 				{
 					UIController.UpdateOrderLineList();
 				}
