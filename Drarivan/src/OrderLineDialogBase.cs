@@ -204,7 +204,7 @@ public class OrderLineDialogBase : MonoBehaviour
 				OrderSpecialPresentModel orderSpecialPresentModel = datas[giftIndex];
 				ItemList itemList = param[orderSpecialPresentModel.m_ItemId].ObjectName;
 				Transform itemTrans = slot.FindChild("Item");
-				ItemIconSprite component = itemTrans.GetComponent<ItemIconSprite>();
+				ItemIconSprite icon = itemTrans.GetComponent<ItemIconSprite>();
 				if (!orderSpecialPresentModel.m_IsHideIcon)
 				{
 					ItemListParam.InnerClass itemParam = GameController.GetItemParam(itemList);
@@ -222,20 +222,20 @@ public class OrderLineDialogBase : MonoBehaviour
 							}
 						}
 					}
-					component.SetSprite(itemList, new Vector2(60f, 60f));
+					icon.SetSprite(itemList, new Vector2(60f, 60f));
 				}
 				else
 				{
-					component.SetImage("PresentBoxRed", new Vector2(50f, 50f));
+					icon.SetImage("PresentBoxRed", new Vector2(50f, 50f));
 				}
-				component.SetOffset(Vector2.zero);
+				icon.SetOffset(Vector2.zero);
 				slot.FindChild("Item_Coin").gameObject.SetActive(value: false);
 				int eventId = GameController.sInstance.m_ItemList.Param[(int)itemList].EventId;
 				// Event items get the event label colour, with the "Item" child shown on the label.
 				if (0 < eventId)
 				{
 					slot.GetComponent<exSprite>().color = EVENT_SHOP_LABEL_COLOR;
-					component.SetScale(new Vector2(57f, 57f));
+					icon.SetScale(new Vector2(57f, 57f));
 					itemTrans.gameObject.SetActive(value: true);
 				}
 				else if (i == 0)
