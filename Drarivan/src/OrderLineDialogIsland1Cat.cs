@@ -339,14 +339,14 @@ public class OrderLineDialogIsland1Cat : OrderLineDialogBase
 
 	private void SetUpBackgroundColor(bool isFishOrder)
 	{
-		exSpriteBorder component = base.transform.GetComponent<exSpriteBorder>();
+		exSpriteBorder background = base.transform.GetComponent<exSpriteBorder>();
 		if (isFishOrder)
 		{
-			component.color = FISH_PAPER_COLOR;
+			background.color = FISH_PAPER_COLOR;
 		}
 		else
 		{
-			component.color = NORMAL_PAPER_COLOR;
+			background.color = NORMAL_PAPER_COLOR;
 		}
 	}
 
