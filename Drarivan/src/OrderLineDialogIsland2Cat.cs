@@ -351,16 +351,16 @@ public class OrderLineDialogIsland2Cat : OrderLineDialogBase {
 	}
 
 	private void SetUpBackgroundColor() {
-		exSpriteBorder component = transform.GetComponent<exSpriteBorder>();
+		exSpriteBorder background = transform.GetComponent<exSpriteBorder>();
 		switch (m_Rarity) {
 		case Customer.RARITY.RARE:
-			component.color = new Color32(255, 251, 227, 255);
+			background.color = new Color32(255, 251, 227, 255);
 			break;
 		case Customer.RARITY.CELEB:
-			component.color = new Color32(255, 226, 31, 255);
+			background.color = new Color32(255, 226, 31, 255);
 			break;
 		default:
-			component.color = new Color32(255, 251, 227, 255);
+			background.color = new Color32(255, 251, 227, 255);
 			break;
 		}
 	}
