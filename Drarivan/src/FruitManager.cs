@@ -87,7 +87,7 @@ public class FruitManager : MonoBehaviour
 		{
 			// One falling pear is spawned per pear, 0.2 s apart, and each one plays one of two
 			// voice lines.
-			PearFunassyi obj = (PearFunassyi)Instantiate(m_PearFunassyiPrefab);
+			PearFunassyi obj = Instantiate(m_PearFunassyiPrefab);
 
             // フナっしーボイス鳴らす
 			if (Random.value > 0.9f) {
