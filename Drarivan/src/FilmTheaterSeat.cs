@@ -66,7 +66,7 @@ public class FilmTheaterSeat : MonoBehaviour
 		Transform heart = transform.FindChild(m_Heart.prefab.name);
 		if (heart == null)
 		{
-			var instance = GameObject.Instantiate(m_Heart.prefab) as Animation;
+			var instance = GameObject.Instantiate(m_Heart.prefab);
 			instance.transform.name = instance.transform.name.Replace("(Clone)", string.Empty);
 			instance.transform.parent = transform;
 			// When the decoration is turned the offset is mirrored on x, e.g. startPos (0.5, 1, 0)
@@ -108,7 +108,7 @@ public class FilmTheaterSeat : MonoBehaviour
 		Transform flush = transform.FindChild(m_Flush.prefab.name);
 		if (flush == null)
 		{
-			var instance = GameObject.Instantiate(m_Flush.prefab) as ParticleSystem;
+			var instance = GameObject.Instantiate(m_Flush.prefab);
 			instance.transform.name = instance.transform.name.Replace("(Clone)", string.Empty);
 			instance.transform.parent = transform;
 			if (m_ParentObjectManager.HasTurned == true)
@@ -136,7 +136,7 @@ public class FilmTheaterSeat : MonoBehaviour
 		Transform star = transform.FindChild(m_Star.prefab.name);
 		if (star == null)
 		{
-			var instance = GameObject.Instantiate(m_Star.prefab) as ParticleSystem;
+			var instance = GameObject.Instantiate(m_Star.prefab);
 			instance.transform.name = instance.transform.name.Replace("(Clone)", string.Empty);
 			instance.transform.parent = transform;
 			if (m_ParentObjectManager.HasTurned == true)
