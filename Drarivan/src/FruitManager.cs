@@ -87,7 +87,7 @@ public class FruitManager : MonoBehaviour
 		{
 			// One falling pear is spawned per pear, 0.2 s apart, and each one plays one of two
 			// voice lines.
-			PearFunassyi obj = Instantiate(m_PearFunassyiPrefab);
+			PearFunassyi pearFunassyi = Instantiate(m_PearFunassyiPrefab);
 
             // フナっしーボイス鳴らす
 			if (Random.value > 0.9f) {
@@ -100,12 +100,12 @@ public class FruitManager : MonoBehaviour
                     Play(SoundManager.SE.Funassyi09);
             }
 
-			obj.transform.parent = GameController.sInstance.m_DropEventItemBox.transform;
-			obj.transform.position = transform.position;
-			obj.transform.localScale = Vector3.one;
-			obj.gameObject.SetActive(true);
-			obj.SetItem(pear.Key, pear.Value);
-			obj.StartToShutterAnimation(pear);
+			pearFunassyi.transform.parent = GameController.sInstance.m_DropEventItemBox.transform;
+			pearFunassyi.transform.position = transform.position;
+			pearFunassyi.transform.localScale = Vector3.one;
+			pearFunassyi.gameObject.SetActive(true);
+			pearFunassyi.SetItem(pear.Key, pear.Value);
+			pearFunassyi.StartToShutterAnimation(pear);
 			yield return new WaitForSeconds(0.2f);
 			i += 1;
 		}
