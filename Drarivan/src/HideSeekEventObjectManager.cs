@@ -171,11 +171,11 @@ public class HideSeekEventObjectManager : TransientObjectManager
         int i = 0;
         while (i < reward.itemCount)
         {
-            GetItemAnimation obj = UnityEngine.Object.Instantiate(m_GetItemAnimationPrefab);
-            obj.transform.parent = GameController.sInstance.HideSeekBox.transform;
-            obj.transform.position = transform.position;
-            obj.transform.localScale = UnityEngine.Vector3.one;
-            obj.gameObject.SetActive(true);
+            GetItemAnimation itemAnimation = UnityEngine.Object.Instantiate(m_GetItemAnimationPrefab);
+            itemAnimation.transform.parent = GameController.sInstance.HideSeekBox.transform;
+            itemAnimation.transform.position = transform.position;
+            itemAnimation.transform.localScale = UnityEngine.Vector3.one;
+            itemAnimation.gameObject.SetActive(true);
 
             int rewardItemCount = reward.itemCount;
             // These items show a fixed amount of 100 per icon (and PANDACOIN 10) instead of the
@@ -189,8 +189,8 @@ public class HideSeekEventObjectManager : TransientObjectManager
                 rewardItemCount = 10;
             }
 
-            obj.SetItem(reward.item, rewardItemCount, new Vector2(0.013f, 0.013f));
-            obj.StartToShutterAnimation(reward);
+            itemAnimation.SetItem(reward.item, rewardItemCount, new Vector2(0.013f, 0.013f));
+            itemAnimation.StartToShutterAnimation(reward);
 
             yield return new WaitForSeconds(0.2f);
 
