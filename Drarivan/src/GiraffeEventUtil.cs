@@ -14,12 +14,12 @@ public static class GiraffeEventUtil
     // Skips the request when the local total matches the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(GiraffeEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(GiraffeEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(GiraffeEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(GiraffeEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point, not the local total, as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(GiraffeEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static GiraffeEventUtil.STATE GetRewardState()
