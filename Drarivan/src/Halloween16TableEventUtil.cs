@@ -14,12 +14,12 @@ public static class Halloween16TableEventUtil
     // The server is asked only when the local total differs from the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(Halloween16TableEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(Halloween16TableEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(Halloween16TableEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(Halloween16TableEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, not the local total.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Halloween16TableEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static Halloween16TableEventUtil.STATE GetRewardState()
