@@ -15,7 +15,7 @@ public static class HotSpring16MonkeyEventUtil
     // A request is made only when the local total has changed since the last check.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(HotSpring16MonkeyEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(HotSpring16MonkeyEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(HotSpring16MonkeyEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(HotSpring16MonkeyEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The server's point becomes the stored check point even when it differs from the local
@@ -25,7 +25,7 @@ public static class HotSpring16MonkeyEventUtil
       // reported as a page view for tracking.
       if (recvModel.point != totalPoint)
         Native.TrackPageView("/Error/EvolvedMismatch");
-    }), (Action) null);
+    }, null);
   }
 
   public static HotSpring16MonkeyEventUtil.STATE GetRewardState()
