@@ -21,12 +21,12 @@ public static class MarmotEventUtil
     // The server is asked only when the local total differs from the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame((int) EventBreedManager.EventType.MARMOT, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved((int) EventBreedManager.EventType.MARMOT, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved((int) EventBreedManager.EventType.MARMOT, recvModel =>
     {
       EvolutionItemController.SetItemLevel(ItemList.MARMOTEVENTBENCH, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The server's point, not the local total, is stored as the check point.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint((int) EventBreedManager.EventType.MARMOT, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static MarmotEventUtil.STATE GetMarmotHouseState()
