@@ -14,12 +14,12 @@ public static class Moon16RabbitEventUtil
     // The request is skipped while the local total equals the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(Moon16RabbitEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(Moon16RabbitEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(Moon16RabbitEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(Moon16RabbitEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, so the next comparison uses that value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Moon16RabbitEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static Moon16RabbitEventUtil.STATE GetRewardState()
