@@ -14,12 +14,12 @@ public static class NamekoEventUtil
     // Asks the server only when the local total has changed since the last check.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(NamekoEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(NamekoEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(NamekoEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(NamekoEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(NamekoEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static NamekoEventUtil.STATE GetRewardState()
