@@ -14,12 +14,12 @@ public static class PenguinEventUtil
     // Asks the server only when the local total has changed since the last check.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(PenguinEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(PenguinEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(PenguinEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(PenguinEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(PenguinEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static PenguinEventUtil.STATE GetRewardState()
