@@ -2,7 +2,7 @@ using System;
 
 public static class GiraffeEventUtil
 {
-  private static int m_EventType = 4;
+  private static int m_EventType = (int) EventBreedManager.EventType.GIRAFFE;
   private static ItemList m_EventItem = ItemList.GIRAFFEEVENTREWARD;
 
   public static void UpdateEvolvedState()
