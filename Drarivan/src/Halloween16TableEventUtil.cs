@@ -2,7 +2,7 @@ using System;
 
 public static class Halloween16TableEventUtil
 {
-  private static int m_EventType = 7;
+  private static int m_EventType = (int) EventBreedManager.EventType.HALLOWEEN16TABLE;
   private static ItemList m_EventItem = ItemList.HALLOWEEN16TABLE;
 
   public static void UpdateEvolvedState()
