@@ -3,7 +3,7 @@ using System;
 
 public static class HotSpring16MonkeyEventUtil
 {
-  private static int m_EventType = 9;
+  private static int m_EventType = (int) EventBreedManager.EventType.HOTSPRING16MONKEY;
   private static ItemList m_EventItem = ItemList.HOTSPRING16MONKEYEVENT;
 
   public static void UpdateEvolvedState()
