@@ -2,7 +2,7 @@ using System;
 
 public static class Moon16RabbitEventUtil
 {
-  private static int m_EventType = 6;
+  private static int m_EventType = (int) EventBreedManager.EventType.MOON16RABBIT;
   private static ItemList m_EventItem = ItemList.MOON16RABBITEVENT;
 
   public static void UpdateEvolvedState()
