@@ -2,7 +2,7 @@ using System;
 
 public static class NamekoEventUtil
 {
-  private static int m_EventType = 8;
+  private static int m_EventType = (int) EventBreedManager.EventType.NAMEKO;
   private static ItemList m_EventItem = ItemList.NAMEKOEVENTREWARD;
 
   public static void UpdateEvolvedState()
