@@ -2,7 +2,7 @@ using System;
 
 public static class PenguinEventUtil
 {
-  private static int m_EventType = 10;
+  private static int m_EventType = (int) EventBreedManager.EventType.PENGUIN;
   private static ItemList m_EventItem = ItemList.PENGUINEVENTREWARD;
 
   public static void UpdateEvolvedState()
