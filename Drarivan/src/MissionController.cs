@@ -87,15 +87,15 @@ public class MissionController
       return;
     // m_saveTime above zero means a save is pending; SaveImmediate also refreshes every mission
     // board.
-    if ((double) m_saveTime > 0.0)
+    if (m_saveTime > 0.0)
     {
       m_saveTime -= Time.deltaTime;
-      if ((double) m_saveTime <= 0.0)
+      if (m_saveTime <= 0.0)
         SaveImmediate();
     }
     // The TOTAL_ITEM scan below runs about once per second (TOTAL_UPDATE_TIME), not every frame.
     m_totalUpdateTime -= Time.deltaTime;
-    if ((double) m_totalUpdateTime > 0.0 || m_missionList == null)
+    if (m_totalUpdateTime > 0.0 || m_missionList == null)
       return;
     foreach (MissionModel mission in m_missionList)
     {
@@ -120,7 +120,7 @@ public class MissionController
   {
     // On pause a pending delayed save is written at once, since the app may not resume to finish
     // the timer.
-    if (FriendIslandController.In() || !FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION) || (double) m_saveTime <= 0.0)
+    if (FriendIslandController.In() || !FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION) || m_saveTime <= 0.0)
       return;
     m_saveTime = 0.0f;
     SaveImmediate();
