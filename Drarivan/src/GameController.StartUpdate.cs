@@ -476,12 +476,12 @@ public partial class GameController : MonoBehaviour
     {
       SaveDataManager.Backup(jsonData, (Action<bool>) (suucess =>
       {
-        System.Action onOkCallback = (System.Action) (() =>
+        System.Action onOkCallback = () =>
         {
           // InAdvancedBackup stays true until the player closes the result dialog, so a repeated
           // scene start during that time still uses the short delay.
           GameController.InAdvancedBackup = false;
-        });
+        };
         if (suucess)
           UIController.OpenOkDialogStartCoroutine("hoge", "ok", onOkCallback, (DialogBase) null, false, false);
         else
