@@ -474,7 +474,7 @@ public partial class GameController : MonoBehaviour
     }
     else
     {
-      SaveDataManager.Backup(jsonData, (Action<bool>) (suucess =>
+      SaveDataManager.Backup(jsonData, (Action<bool>) (success =>
       {
         System.Action onOkCallback = () =>
         {
@@ -482,7 +482,7 @@ public partial class GameController : MonoBehaviour
           // scene start during that time still uses the short delay.
           GameController.InAdvancedBackup = false;
         };
-        if (suucess)
+        if (success)
           UIController.OpenOkDialogStartCoroutine("hoge", "ok", onOkCallback, (DialogBase) null, false, false);
         else
           UIController.OpenOkDialogStartCoroutine("huge", "error", onOkCallback, (DialogBase) null, false, false);
