@@ -269,16 +269,16 @@ public class EventFacilityManager : MonoBehaviour
 
         // Built lazily, only when an item belongs to a different facility, because it walks every
         // placed facility and the saved object list.
-        HashSet<string> aleadyEventSet = null;
+        HashSet<string> alreadyEventSet = null;
         foreach (ItemList i in menuList)
         {
             //被り防止。有償木箱分を除外
             if (m_Param[(int)i].EventFacilityId != EVENT_FACILITY_ID.NONE && m_Param[(int)i].EventFacilityId != this.eventFacilityId)
             {
-                if (aleadyEventSet == null)
-                    aleadyEventSet = GetAlreadyEventFacility();
+                if (alreadyEventSet == null)
+                    alreadyEventSet = GetAlreadyEventFacility();
 
-                if (aleadyEventSet.Contains(m_Param[(int)i].EventFacilityId.ToString()))
+                if (alreadyEventSet.Contains(m_Param[(int)i].EventFacilityId.ToString()))
                     continue;
             }
 
