@@ -882,7 +882,7 @@ public class FisheryManager : MonoBehaviour {
 			//表示するエフェクトの数の分だけ回す
 			for(int i = 0 ; i < offset_coord.Length; ++i){
 				//ワンショットエフェクトを生成
-				var particle = (GameObject)UnityEngine.Object.Instantiate(sInstance.m_RepairBoatParticle);
+				var particle = UnityEngine.Object.Instantiate(sInstance.m_RepairBoatParticle);
 				//発生座標を取得しエフェクトの発生座標に設定
 				particle.transform.position = MapController.sInstance.GetPositionByCoord(offset_coord[i]) + offset;
 				//パーティクルの寿命を制御するコンポーネント
@@ -958,7 +958,7 @@ public class FisheryManager : MonoBehaviour {
 		//個数分魚アイコンを生成する
 		for (int i = 0; i < getCount; i++) {
 			//UIを表示するプレハブを作る
-			GameObject UIFish = (GameObject)Instantiate (UIExpFishPrefab);
+			GameObject UIFish = Instantiate (UIExpFishPrefab);
 
 			//スクリーン座標をUIカメラのワールド座標に変換し、奥行きを調整する
 			UIFish.transform.position = UIController.sInstance.m_UICamera.ScreenToWorldPoint(new Vector3(screenPos.x, screenPos.y, 0));

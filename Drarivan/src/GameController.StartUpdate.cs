@@ -474,15 +474,15 @@ public partial class GameController : MonoBehaviour
     }
     else
     {
-      SaveDataManager.Backup(jsonData, (Action<bool>) (suucess =>
+      SaveDataManager.Backup(jsonData, (Action<bool>) (success =>
       {
-        System.Action onOkCallback = (System.Action) (() =>
+        System.Action onOkCallback = () =>
         {
           // InAdvancedBackup stays true until the player closes the result dialog, so a repeated
           // scene start during that time still uses the short delay.
           GameController.InAdvancedBackup = false;
-        });
-        if (suucess)
+        };
+        if (success)
           UIController.OpenOkDialogStartCoroutine("hoge", "ok", onOkCallback, (DialogBase) null, false, false);
         else
           UIController.OpenOkDialogStartCoroutine("huge", "error", onOkCallback, (DialogBase) null, false, false);
