@@ -47,9 +47,9 @@ public static class AccessoryUtil
 		List<string> gearNames = new List<string>();
 		using (List<Accessory>.Enumerator enumerator = accessoriesList.AccessoryList.GetEnumerator()) {
 			while (enumerator.MoveNext()) {
-				Accessory current = enumerator.Current;
+				Accessory accessory = enumerator.Current;
 				// Strips every "CL" occurrence from the name, not only a prefix.
-				gearNames.Add(current.name.ToString().Replace("CL", string.Empty));
+				gearNames.Add(accessory.name.ToString().Replace("CL", string.Empty));
 			}
 		}
 		return gearNames;
