@@ -38,9 +38,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
     public void SetAccessories(List<Accessory> accessories, bool isGameLayer = true, Color? color = null)
     {
-        foreach (Accessory current in accessories)
+        foreach (Accessory accessory in accessories)
         {
-            SetAccessory(current, isGameLayer, color);
+            SetAccessory(accessory, isGameLayer, color);
         }
     }
 
@@ -193,9 +193,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
     public void SetColor(List<Accessory> accessories, Color color)
     {
-        foreach (Accessory current in accessories)
+        foreach (Accessory accessory in accessories)
         {
-            current.SetColor(color);
+            accessory.SetColor(color);
         }
     }
 
@@ -236,9 +236,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         // Layer is set on every descendant too, since a camera culls by each object's own layer,
         // not its parent's.
-        foreach (var current in TransformUtil.FindChildRecursive(accessory.transform))
+        foreach (var descendant in TransformUtil.FindChildRecursive(accessory.transform))
         {
-            current.gameObject.layer = layer;
+            descendant.gameObject.layer = layer;
         }
 
         // Dictionary.Add throws on a duplicate key; the IsWearing check above is what prevents
@@ -281,9 +281,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         accessory.gameObject.layer = layer;
 
-        foreach (var current in TransformUtil.FindChildRecursive(accessory.transform))
+        foreach (var descendant in TransformUtil.FindChildRecursive(accessory.transform))
         {
-            current.gameObject.layer = layer;
+            descendant.gameObject.layer = layer;
         }
 
         // Keyed by accName for the same reason the wearing check uses it; a second call with the
