@@ -1285,25 +1285,25 @@ public class CatController : MonoBehaviour
             Debug.LogError(e);
             List<Option> options = new List<Option>();
             // 各オブジェクトでオプションを取得
-            foreach (Character item in sInstance.m_FreeBox.GetComponentsInChildren<Character>(true))
+            foreach (Character freeCat in sInstance.m_FreeBox.GetComponentsInChildren<Character>(true))
             {
-                if (item != null)
+                if (freeCat != null)
                 {
-                    options.Add(new Option(item.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(freeCat.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
-            foreach (Character item2 in sInstance.m_WorkingBox.GetComponentsInChildren<Character>(true))
+            foreach (Character workingCat in sInstance.m_WorkingBox.GetComponentsInChildren<Character>(true))
             {
-                if (item2 != null)
+                if (workingCat != null)
                 {
-                    options.Add(new Option(item2.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(workingCat.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
-            foreach (Character item3 in sInstance.m_WaitBox.GetComponentsInChildren<Character>(true))
+            foreach (Character waitingCat in sInstance.m_WaitBox.GetComponentsInChildren<Character>(true))
             {
-                if (item3 != null)
+                if (waitingCat != null)
                 {
-                    options.Add(new Option(item3.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
+                    options.Add(new Option(waitingCat.GetComponent<CharacterAccessoryManager>().GetWearAccessoryInfoIds()));
                 }
             }
             return options.ToArray();
