@@ -190,9 +190,9 @@ public class CharacterState_BoatRepair : CharacterStateBase
 		yield return null;
 		// Walks back through each visited action point in reverse so the return path mirrors the
 		// way out.
-		for (int i2 = currentIndex; i2 >= 0; i2--)
+		for (int pointIndex = currentIndex; pointIndex >= 0; pointIndex--)
 		{
-			GotoRunningLiner(boatActionPosition[i2].Point, false, true);
+			GotoRunningLiner(boatActionPosition[pointIndex].Point, false, true);
 			yield return null;
 		}
 		GotoRunningLiner(boatLandingPosition, true);
