@@ -92,22 +92,22 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 				yield return null;
 				continue;
 			}
-			SearchPathUtil.Result ret2 = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[0]);
-			float cost = ret2.cost;
+			SearchPathUtil.Result firstResult = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[0]);
+			float cost = firstResult.cost;
 			int endIdx = targetNodes[0];
 			// Each candidate node gets its own A* search from the current node, and the cheapest
 			// end node wins; on equal cost the earlier node is kept.
-			for (int i2 = 1; i2 < targetNodes.Count; i2++)
+			for (int nodeIndex = 1; nodeIndex < targetNodes.Count; nodeIndex++)
 			{
-				SearchPathUtil.Result candidate = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[i2]);
+				SearchPathUtil.Result candidate = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, targetNodes[nodeIndex]);
 				if (candidate.cost < cost)
 				{
 					cost = candidate.cost;
-					endIdx = targetNodes[i2];
+					endIdx = targetNodes[nodeIndex];
 				}
 			}
-			SearchPathUtil.Result ret3 = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, endIdx);
-			foreach (TransNode p in ret3.path)
+			SearchPathUtil.Result bestResult = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, endIdx);
+			foreach (TransNode p in bestResult.path)
 			{
 				GotoRunningLinerNoNormalize(p.transform.localPosition + basePos, false, 0.55f * m_deco.GetMoveSpeed());
 				yield return null;
@@ -138,9 +138,9 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 				treadOffset = Vector3.zero;
 			}
 			Vector3 jumpPos = targetMole.GetTreadPos() + basePos + treadOffset;
-			for (int i3 = 0; i3 < loopCnt; i3++)
+			for (int stomp = 0; stomp < loopCnt; stomp++)
 			{
-				if (i3 > 0)
+				if (stomp > 0)
 				{
 					character.SetFront();
 				}
@@ -170,9 +170,9 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 		}
 		// When the game ends, the character walks back to node 0 before completing the game.
 		SearchPathUtil.Result ret = SearchPathUtil.SearchPath_AStar(param.pathNodes, startIdx, 0);
-		foreach (TransNode item in ret.path)
+		foreach (TransNode node in ret.path)
 		{
-			GotoRunningLinerNoNormalize(item.transform.localPosition + basePos, false, 0.8f);
+			GotoRunningLinerNoNormalize(node.transform.localPosition + basePos, false, 0.8f);
 			yield return null;
 		}
 		m_deco.CompleteGame();
@@ -194,7 +194,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 		}
 		else if (score < 20)
 		{
-			for (int i4 = 0; i4 < 3; i4++)
+			for (int gladPlay = 0; gladPlay < 3; gladPlay++)
 			{
 				PlayAnimeAsync(CharaAnime.Glad);
 				yield return null;
