@@ -15,15 +15,15 @@ public class AssistArrow : MonoBehaviour
 		List<Transform> tintTargets = new List<Transform>();
 		Transform grid = null;
 		if (canput) {
-			IEnumerator enumerator = base.transform.GetEnumerator();
+			IEnumerator childEnumerator = base.transform.GetEnumerator();
 			try {
-				while (enumerator.MoveNext()) {
-					Transform child = (Transform)enumerator.Current;
+				while (childEnumerator.MoveNext()) {
+					Transform child = (Transform)childEnumerator.Current;
 					children.Add(child);
 				}
 			} finally {
 				IDisposable disposable;
-				if ((disposable = (enumerator as IDisposable)) != null) {
+				if ((disposable = (childEnumerator as IDisposable)) != null) {
 					disposable.Dispose();
 				}
 			}
@@ -36,16 +36,16 @@ public class AssistArrow : MonoBehaviour
 			}
 			if (grid != null) {
 				tintTargets.Add(grid);
-				IEnumerator enumerator2 = grid.GetEnumerator();
+				IEnumerator gridEnumerator = grid.GetEnumerator();
 				try {
-					while (enumerator2.MoveNext()) {
-						Transform gridChild = (Transform)enumerator2.Current;
+					while (gridEnumerator.MoveNext()) {
+						Transform gridChild = (Transform)gridEnumerator.Current;
 						tintTargets.Add(gridChild);
 					}
 				} finally {
-					IDisposable disposable2;
-					if ((disposable2 = (enumerator2 as IDisposable)) != null) {
-						disposable2.Dispose();
+					IDisposable disposable;
+					if ((disposable = (gridEnumerator as IDisposable)) != null) {
+						disposable.Dispose();
 					}
 				}
 			}
@@ -56,16 +56,16 @@ public class AssistArrow : MonoBehaviour
 				}
 			}
 		} else {
-			IEnumerator enumerator3 = base.transform.GetEnumerator();
+			IEnumerator childEnumerator = base.transform.GetEnumerator();
 			try {
-				while (enumerator3.MoveNext()) {
-					Transform child = (Transform)enumerator3.Current;
+				while (childEnumerator.MoveNext()) {
+					Transform child = (Transform)childEnumerator.Current;
 					children.Add(child);
 				}
 			} finally {
-				IDisposable disposable3;
-				if ((disposable3 = (enumerator3 as IDisposable)) != null) {
-					disposable3.Dispose();
+				IDisposable disposable;
+				if ((disposable = (childEnumerator as IDisposable)) != null) {
+					disposable.Dispose();
 				}
 			}
 			for (int k = 0; k < children.Count; k++) {
@@ -75,23 +75,23 @@ public class AssistArrow : MonoBehaviour
 			}
 			if (grid != null) {
 				tintTargets.Add(grid);
-				IEnumerator enumerator4 = grid.GetEnumerator();
+				IEnumerator gridEnumerator = grid.GetEnumerator();
 				try {
-					while (enumerator4.MoveNext()) {
-						Transform gridChild = (Transform)enumerator4.Current;
+					while (gridEnumerator.MoveNext()) {
+						Transform gridChild = (Transform)gridEnumerator.Current;
 						tintTargets.Add(gridChild);
 					}
 				} finally {
-					IDisposable disposable4;
-					if ((disposable4 = (enumerator4 as IDisposable)) != null) {
-						disposable4.Dispose();
+					IDisposable disposable;
+					if ((disposable = (gridEnumerator as IDisposable)) != null) {
+						disposable.Dispose();
 					}
 				}
 			}
 			for (int l = 0; l < tintTargets.Count; l++) {
-				exSprite exSprite2 = tintTargets[l].GetComponent<exSprite>();
-				if (exSprite2 != null) {
-					exSprite2.color = Color.red;
+				exSprite exSprite = tintTargets[l].GetComponent<exSprite>();
+				if (exSprite != null) {
+					exSprite.color = Color.red;
 				}
 			}
 		}
