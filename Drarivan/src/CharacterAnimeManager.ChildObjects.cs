@@ -126,7 +126,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
                 if(obj) return obj;
             }
 
-            obj = Instantiate(m_RootObject) as GameObject;
+            obj = Instantiate(m_RootObject);
             // Removing the clone suffix keeps the name equal to the cache key, because
             // ReleaseChildObject and m_ActiveChildObject look objects up by name.
             obj.name = obj.name.Replace("(Clone)", string.Empty);
@@ -941,7 +941,7 @@ public partial class CharacterAnimeManager : MonoBehaviour
     /// </summary>
     public static GameObject CreateShrinkPrefab(GameObject characterObject)
     {
-        var instance = (GameObject)Instantiate(characterObject);
+        var instance = Instantiate(characterObject);
         instance.name = instance.name.Replace("(Clone)", string.Empty);
         instance.SetActive(false);
         instance.transform.parent = null;
