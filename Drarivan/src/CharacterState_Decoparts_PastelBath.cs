@@ -66,7 +66,7 @@ public class CharacterState_Decoparts_PastelBath : CharacterState_DecopartsBase
         // This callback spawns two ripple effects under the attraction, at m_RipplePoint[0] and
         // [1], so that array needs at least two entries. It also plays the ripple sound. It is
         // passed to the landing jump only, and the exit jump has no callback.
-        System.Action spawnRipples = delegate() { for (var i = 0; i < 2; i++) { var ripple = GameObject.Instantiate(rippleEffect) as GameObject; ripple.SetParent(decoparts.transform); ripple.transform.position = m_Decoparts.TransformPoint(m_Decoparts.m_RipplePoint[i]); } EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1); };
+        System.Action spawnRipples = delegate() { for (var i = 0; i < 2; i++) { var ripple = GameObject.Instantiate(rippleEffect); ripple.SetParent(decoparts.transform); ripple.transform.position = m_Decoparts.TransformPoint(m_Decoparts.m_RipplePoint[i]); } EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.Ripple, -1); };
         GotoJumpLinerNoNormalize(landingPosition, DEFAULT_JUMP_SPEED, DEFAULT_JUMP_HEIGHT, spawnRipples);
 
         yield return null;
