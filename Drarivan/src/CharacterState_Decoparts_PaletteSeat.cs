@@ -238,8 +238,6 @@ public class CharacterState_Decoparts_PaletteSeat : CharacterState_DecopartsBase
 
 		float b = 2f*r*t;
 
-		float val = -a * Mathf.Pow(b-r, 2) + q;
-
-		return val;
+		return -a * Mathf.Pow(b-r, 2) + q;
 	}
 }
