@@ -321,13 +321,11 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 			{
 				moveTimeCount += dt;
 				float r = Mathf.Clamp01(moveTimeCount / moveTime);
-				Vector3 vector = _GetGondolaPosition() + Vector3.Lerp(fromMove, toMove, r);
-				Vector3 movePosition = vector;
+				Vector3 movePosition = _GetGondolaPosition() + Vector3.Lerp(fromMove, toMove, r);
 				// Depth is taken from the target seat for the whole move, so draw order does not
 				// flicker partway.
 				movePosition.z = (_GetGondolaPosition() + toMove).z;
-				vector = movePosition;
-				SetPosition(vector);
+				SetPosition(movePosition);
 				if (r >= 1f)
 				{
 					animeManager.PlayLoop(CharaAnime.Wait, breakEye: false);
