@@ -115,8 +115,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 	{
 		Ferris.Action[] actions = ferris.actions;
 		int totalRatio = 0;
-		Ferris.Action[] array = actions;
-		foreach (Ferris.Action action in array)
+		foreach (Ferris.Action action in actions)
 		{
 			totalRatio += action.ratio;
 		}
@@ -464,8 +463,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 			animeManager.PlayLoop(CharaAnime.HeartbrokenWalk, breakEye: false);
-			Vector3[] array = path;
-			foreach (Vector3 p in array)
+			foreach (Vector3 p in path)
 			{
 				SetLookDirection(p);
 				MoveLinearAsync(p, character.WalkSpeed);
