@@ -463,22 +463,22 @@ public class BootController : MonoBehaviour
 		}
 		if (PlayerPrefs.GetInt(this.IS_FIRST_ACC_LOADING) == 0)
 		{
-			bool isFinish2 = false;
-			bool isSuccess2 = false;
+			bool isAccessoryFinish = false;
+			bool isAccessorySuccess = false;
 			Singleton<TextureDownloader>.I.GetDownLoadAccessoryList(delegate
 			{
-				isFinish2 = true;
-				isSuccess2 = true;
+				isAccessoryFinish = true;
+				isAccessorySuccess = true;
 			}, delegate
 			{
-				isFinish2 = true;
-				isSuccess2 = false;
+				isAccessoryFinish = true;
+				isAccessorySuccess = false;
 			});
-			while (!isFinish2)
+			while (!isAccessoryFinish)
 			{
 				yield return null;
 			}
-			if (!isSuccess2)
+			if (!isAccessorySuccess)
 			{
 				Debug.LogError("Failed method of GetDownLoadList.");
 				yield break;
