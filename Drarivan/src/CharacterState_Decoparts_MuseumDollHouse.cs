@@ -65,7 +65,7 @@ public class CharacterState_Decoparts_MuseumDollHouse : CharacterState_Decoparts
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
 
-		// dm#987 野良はDecopartsでwalkTo処理の妨害をすると詰まる
+		// 野良はDecopartsでwalkTo処理の妨害をすると詰まる
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 
 		// false:割り込みでOnFinishedする
