@@ -57,7 +57,7 @@ public class CharacterState_Decoparts_MuseumSphinx : CharacterState_DecopartsBas
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
 		}
 
-		// dm#987 野良はDecopartsでwalkTo処理の妨害をすると詰まる
+		// 野良はDecopartsでwalkTo処理の妨害をすると詰まる
 		RunAsyncAndBlockedResume(base.OnDecopartsMoving());
 
 		// false:割り込みでOnFinishedする
