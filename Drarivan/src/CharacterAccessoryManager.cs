@@ -113,9 +113,7 @@ public class CharacterAccessoryManager : MonoBehaviour
 
 		// Registers under accName, not the prefab name, so the same prefab can be worn more than
 		// once under different names.
-		GameObject ret = SetAccessory2(prefab, accName, isGameLayer, color);
-
-		return ret;
+		return SetAccessory2(prefab, accName, isGameLayer, color);
     }
 
 
