@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
     {
         // Every route point below is relative to the item's local position and gets shifted by it.
         routineParam = (AbolishedSchool.RoutineParam)param_;
-        var AbolishedSchool = (AbolishedSchool)(object)decoparts;
+        var AbolishedSchool = (AbolishedSchool)decoparts;
 
         //init
         defaultPosition = GetPosition();
