@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		// the routine never ran and no parameter was stored.
 		if (decoparts && routineParam != null)
 		{
-			((Cat17Shelf)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
+			((Cat17Shelf)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
 		// Box crawling hides the head accessory, so it is turned back on here in case the state
 		// ends partway through the box.
