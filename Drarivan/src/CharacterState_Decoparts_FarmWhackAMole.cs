@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_FarmWhackAMole : CharacterState_DecopartsB
 		base.OnFinished();
 		if (decoparts != null)
 		{
-			((FarmWhackAMole)(object)decoparts).Finish();
+			((FarmWhackAMole)decoparts).Finish();
 		}
 	}
 
