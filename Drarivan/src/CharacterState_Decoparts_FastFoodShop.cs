@@ -28,7 +28,7 @@ public class CharacterState_Decoparts_FastFoodShop : CharacterState_DecopartsBas
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((FastFoodShop)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
+			((FastFoodShop)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
 		base.OnFinished();
 	}
