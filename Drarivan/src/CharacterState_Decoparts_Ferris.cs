@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (Ferris.RoutineParam)param_;
-		ferris = (Ferris)(object)decoparts;
+		ferris = (Ferris)decoparts;
 		playing = true;
 		RunAsyncAndBlockedResume(_Accept());
 		yield return null;
