@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		// releases a slot it does not own.
 		if (decoparts != null && routineParam != null)
 		{
-			((Joyanokane)(object)decoparts).Finish(routineParam.useFlag);
+			((Joyanokane)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		// as the ornament is moved.
 		if (decoparts != null && routineParam != null)
 		{
-			((Joyanokane)(object)decoparts).Finish(routineParam.useFlag);
+			((Joyanokane)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
