@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_JumpAndSit : CharacterState_DecopartsBase
 	{
 		// param_ must be a JumpAndSit.RoutineParam; any other type throws here.
 		m_Param = (JumpAndSit.RoutineParam)param_;
-		m_Decoparts = (JumpAndSit)(object)decoparts;
+		m_Decoparts = (JumpAndSit)decoparts;
 		int index = m_Param.index;
 		KeepGotoNoNormalize(m_Decoparts.GetJumpPoint(index));
 		yield return null;
