@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToBench)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToBench)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -33,7 +33,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToBench)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToBench)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
