@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToSit)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToSit)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToSit)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToSit)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
