@@ -44,7 +44,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
             this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
         }
         this.RunAsyncAndBlockedResume((IEnumerator)base.OnDecopartsMoving());
-        yield return (object)null;
+        yield return null;
     }
 
     protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         Vector3 fromPosition = this.routineParam.entryPoint;
         int thispondindex = this.routineParam.index;
         this.KeepGotoNoNormalize(fromPosition);
-        yield return (object)null;
+        yield return null;
         this.playing = true;
         // Unknown action types fall through, leaving the cat at the entry point with playing true
         // for one frame.
@@ -69,7 +69,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
                 this.RunAsyncAndBlockedResume((IEnumerator)this.WatchFishes(this.routineParam, resumed));
                 break;
         }
-        yield return (object)null;
+        yield return null;
         this.playing = false;
     }
 
@@ -78,25 +78,25 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
 
         this.choco = this.decoparts.GetComponent<ChocolatePond>();
         this.KeepGotoNoNormalize(param.actionPoint);
-        yield return (object)null;
+        yield return null;
         this.PlayAnimeAsync(CharaAnime.SleepBegin, false);
-        yield return (object)null;
+        yield return null;
         this.animeManager.PlayLoop(CharaAnime.Sleeping, false);
         // Random.Range is called again on every frame, so the limit keeps moving; the sleep ends
         // at the first frame where the elapsed time passes that frame's draw.
         for (float time = 0.0f; time < Random.Range(param.minActionTime, param.maxActionTime) && !this.RequestingAbort(); time += Time.deltaTime)
-            yield return (object)null;
+            yield return null;
         this.PlayAnimeAsync(CharaAnime.SleepEnd, false);
-        yield return (object)null;
+        yield return null;
         this.GotoWalkLinerNoNormalize(param.entryPoint, (TapReactionContext)null, 1f);
-        yield return (object)null;
+        yield return null;
     }
 
     private IEnumerator WalkThroughBridge(ChocolatePond.RoutineParam param, int index, bool resumed)
     {
         this.choco = this.decoparts.GetComponent<ChocolatePond>();
         this.KeepGotoNoNormalize(param.actionPoint);
-        yield return (object)null;
+        yield return null;
         Vector3[] myRoute;
         // Index 0 takes the first bridge route; every other index takes the second.
         if (param.index == 0)
@@ -108,7 +108,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
             if (this.RequestingAbort())
                 break;
             this.GotoWalkLinerNoNormalize(TransformPoint(myRoute[routeIndex]), (TapReactionContext)null, 1f);
-            yield return (object)null;
+            yield return null;
             // After the second waypoint the cat stands on the bridge and waits for a cat on the
             // other bridge.
             if (routeIndex == 1)
@@ -124,18 +124,18 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
                 {
                     waitTime += Time.deltaTime;
                     this.PlayLoop(CharaAnime.Wait);
-                    yield return (object)null;
+                    yield return null;
                     bool clear = false;
                     if (this.choco.Bridge1Flag && this.choco.Bridge2Flag)
                     {
                         clear = true;
                         this.choco.CreateHeartEffect(this.character.transform.localPosition + new Vector3(0.0f, 2f, -1f));
                         this.PlayAnimeAsync(CharaAnime.Glad, false);
-                        yield return (object)null;
+                        yield return null;
                         this.PlayAnimeAsync(CharaAnime.Glad, false);
-                        yield return (object)null;
+                        yield return null;
                         this.PlayAnimeAsync(CharaAnime.Glad, false);
-                        yield return (object)null;
+                        yield return null;
                     }
                     // Only this cat's own flag is cleared, so the other cat can still see both set
                     // in the same frame.
@@ -156,7 +156,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
     {
         this.choco = this.decoparts.GetComponent<ChocolatePond>();
         this.KeepGotoNoNormalize(param.actionPoint);
-        yield return (object)null;
+        yield return null;
         this.choco.CreateHeartEffect(this.character.transform.localPosition + new Vector3(0.0f, 2f, -1f));
         this.animeManager.PlayLoop(CharaAnime.Crouch, false);
         float time = 0.0f;
@@ -164,10 +164,10 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         while (!this.RequestingAbort() && time < Random.Range(param.minActionTime, param.maxActionTime))
         {
             time += Time.deltaTime;
-            yield return (object)null;
+            yield return null;
         }
         this.GotoWalkLinerNoNormalize(param.entryPoint, (TapReactionContext)null, 1f);
-        yield return (object)null;
+        yield return null;
     }
 
     private void InstantiateRippleBesideNyanko(GameObject rippleeffect, Vector3 nyankoPosition)
