@@ -50,7 +50,7 @@ public class CharacterState_Build : CharacterStateBase
 		{
 			return facilityTransform.localPosition + m_3x3UpPosition;
 		}
-		Debug.LogError((object)"Invalid facility or amusement.");
+		Debug.LogError("Invalid facility or amusement.");
 		return Vector3.zero;
 	}
 
