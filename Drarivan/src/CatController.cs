@@ -60,69 +60,69 @@ public class CatController : MonoBehaviour
 
     public static void Farm(Vector3 startPosition, ItemList type)
     {
-        sInstance._Work(CharacterState.Farming, startPosition, (object)type, true);
+        sInstance._Work(CharacterState.Farming, startPosition, type, true);
     }
     public static void FlowerBedGrow(Vector3 startPosition, ItemList type)
     {
-        sInstance._Work(CharacterState.FlowerBedGrow, startPosition, (object)type, true);
+        sInstance._Work(CharacterState.FlowerBedGrow, startPosition, type, true);
     }
     public static void TreeGrow(Vector3 startPosition, ItemList type)
     {
-        sInstance._Work(CharacterState.TreeGrow, startPosition, (object)type, true);
+        sInstance._Work(CharacterState.TreeGrow, startPosition, type, true);
     }
     public static void RockDestroy(GameObject rock)
     {
-        sInstance._Work(CharacterState.RockDestroy, rock.transform.localPosition, (object)rock, false);
+        sInstance._Work(CharacterState.RockDestroy, rock.transform.localPosition, rock, false);
     }
     public static void RockBigDestroy(GameObject rock)
     {
-        sInstance._Work(CharacterState.RockBigDestroy, rock.transform.localPosition, (object)rock, false);
+        sInstance._Work(CharacterState.RockBigDestroy, rock.transform.localPosition, rock, false);
     }
     public static void TreeDestroy(GameObject tree)
     {
-        sInstance._Work(CharacterState.TreeDestroy, tree.transform.localPosition, (object)tree, false);
+        sInstance._Work(CharacterState.TreeDestroy, tree.transform.localPosition, tree, false);
     }
     public static void TreeBigDestroy(GameObject tree)
     {
-        sInstance._Work(CharacterState.TreeBigDestroy, tree.transform.localPosition, (object)tree, false);
+        sInstance._Work(CharacterState.TreeBigDestroy, tree.transform.localPosition, tree, false);
     }
     public static void CareAnimal(GameObject coop)
     {
-        sInstance._Work(CharacterState.CareAnimal, coop.transform.localPosition, (object)coop, true);
+        sInstance._Work(CharacterState.CareAnimal, coop.transform.localPosition, coop, true);
     }
     public static void Facility(GameObject facility)
     {
-        sInstance._Work(CharacterState.Facility, facility.transform.position - GameController.sInstance.m_Game.transform.position, (object)facility, true);
+        sInstance._Work(CharacterState.Facility, facility.transform.position - GameController.sInstance.m_Game.transform.position, facility, true);
     }
 
     public static void Amuse(GameObject amuse, Character chara)
     {
-        sInstance._Work(chara, CharacterState.AccessoryShop, (object)amuse, false, false);
+        sInstance._Work(chara, CharacterState.AccessoryShop, amuse, false, false);
     }
 
     public static void Build(GameObject facility)
     {
-        sInstance._Work(CharacterState.Build, facility.transform.localPosition, (object)facility, false);
+        sInstance._Work(CharacterState.Build, facility.transform.localPosition, facility, false);
     }
     public static Character Fishing(FishingPoint point)
     {
-        return sInstance._Work(CharacterState.Fishing2, point.GetPosition(), (object)point, false);
+        return sInstance._Work(CharacterState.Fishing2, point.GetPosition(), point, false);
     }
     public static Character RodBox(FishingRodBox rodbox)
     {
-        return sInstance._Work(CharacterState.RodBox, rodbox.transform.parent.parent.localPosition, (object)rodbox, true);
+        return sInstance._Work(CharacterState.RodBox, rodbox.transform.parent.parent.localPosition, rodbox, true);
     }
     public static Character Explorer(ExplorerManager explorer)
     {
-        return sInstance._Work(CharacterState.Explorer, explorer.transform.localPosition, (object)explorer, true);
+        return sInstance._Work(CharacterState.Explorer, explorer.transform.localPosition, explorer, true);
     }
     public static Character Fishery(FisheryBoat.CompleteRouteParam fishery)
     {
-        return sInstance._Work(CharacterState.Fishery, FisheryManager.sInstance.transform.localPosition, (object)fishery, true);
+        return sInstance._Work(CharacterState.Fishery, FisheryManager.sInstance.transform.localPosition, fishery, true);
     }
     public static Character BoatRepair(FisheryManager fishery)
     {
-        return sInstance._Work(CharacterState.BoatRepair, FisheryManager.sInstance.transform.localPosition, (object)fishery, true);
+        return sInstance._Work(CharacterState.BoatRepair, FisheryManager.sInstance.transform.localPosition, fishery, true);
     }
 
     public static IEnumerable<CharacterAccessoryManager> GetCharacterAccessory(bool includeInactive)
@@ -372,15 +372,15 @@ public class CatController : MonoBehaviour
     }
     public static Character ResumeFarmCare(ItemList type)
     {
-        return sInstance._Resume(CharacterState.Farming, (object)type, true);
+        return sInstance._Resume(CharacterState.Farming, type, true);
     }
     public static Character ResumeFlowerBedGrow(ItemList type)
     {
-        return sInstance._Resume(CharacterState.FlowerBedGrow, (object)type, true);
+        return sInstance._Resume(CharacterState.FlowerBedGrow, type, true);
     }
     public static Character ResumeTreeGrow(ItemList type)
     {
-        return sInstance._Resume(CharacterState.TreeGrow, (object)type, true);
+        return sInstance._Resume(CharacterState.TreeGrow, type, true);
     }
     public static Character ResumeRodBox(FishingRodBox rodbox)
     {
