@@ -401,12 +401,12 @@ public class BootController : MonoBehaviour
 		{
 			yield break;
 		}
-		this._UpdateLoadingParsent(0.85f);
+		this._UpdateLoadingParsent(END_GET_TEXTURE_AND_STORE_CACHE);
 		this.m_LoadingAsyncOperation.allowSceneActivation = true;
 		while (!this.m_LoadingAsyncOperation.isDone)
 		{
 			// Maps the scene load progress into 0.85 to 1; e.g. 0.5 shows 0.925.
-			this._UpdateLoadingParsent(Mathf.Lerp(0.85f, 1f, this.m_LoadingAsyncOperation.progress));
+			this._UpdateLoadingParsent(Mathf.Lerp(END_GET_TEXTURE_AND_STORE_CACHE, END_LOAD_GAME_SCENE, this.m_LoadingAsyncOperation.progress));
 			yield return null;
 		}
 		this._UpdateLoadingParsent(0.99f);
@@ -506,7 +506,7 @@ public class BootController : MonoBehaviour
 		}
 		if (firstFlag)
 		{
-			this._UpdateLoadingParsent(0.05f);
+			this._UpdateLoadingParsent(END_GET_TEXTURE_LIST);
 			Singleton<TextureDownloader>.I.PrePareDownload();
 			this.m_LoadingMeter.SetActive(true);
 			if (Singleton<TextureDownloader>.I.HasAllTextureDownloaded())
@@ -531,7 +531,7 @@ public class BootController : MonoBehaviour
 				// Texture download progress fills the 0.05 to 0.85 band, matching
 				// END_GET_TEXTURE_LIST and END_GET_TEXTURE_AND_STORE_CACHE; e.g. progress 0.5
 				// shows 0.45.
-				this._UpdateLoadingParsent(Mathf.Lerp(0.05f, 0.85f, Singleton<TextureDownloader>.I.Progress()));
+				this._UpdateLoadingParsent(Mathf.Lerp(END_GET_TEXTURE_LIST, END_GET_TEXTURE_AND_STORE_CACHE, Singleton<TextureDownloader>.I.Progress()));
 				yield return null;
 			}
 			// These keys are set only after the download loop completes, so a failure or quit
