@@ -622,10 +622,10 @@ public class Character : MonoBehaviour
 	{
 		if (contextStack.Count > 0)
 		{
-			CONTEXT cONTEXT = contextStack.Peek();
-			if (cONTEXT != null)
+			CONTEXT context = contextStack.Peek();
+			if (context != null)
 			{
-				TapReactionContext reaction = cONTEXT.reaction;
+				TapReactionContext reaction = context.reaction;
 				if (reaction != null)
 				{
 					lastTapReaction = reaction;
@@ -711,8 +711,8 @@ public class Character : MonoBehaviour
 		{
 			return false;
 		}
-		CONTEXT cONTEXT = contextStack.Peek();
-		return (cONTEXT.traits & traits) != 0;
+		CONTEXT context = contextStack.Peek();
+		return (context.traits & traits) != 0;
 	}
 
 	public void ChangeState(CharacterState state, object param = null, bool resumed = false)
@@ -720,11 +720,11 @@ public class Character : MonoBehaviour
 		CharacterStateBase characterStateBase = _CreateState(state.ToString(), param, resumed);
 		if (contextStack.Count > 0)
 		{
-			CONTEXT cONTEXT = contextStack.Peek();
+			CONTEXT context = contextStack.Peek();
 			// While the top routine has DelayMovedState, the change is queued and applied by
 			// _Routine once a routine without that trait is on top. Work still begins right away,
 			// so _SetNextState passes beginWork false to avoid a second BeginWork.
-			if (cONTEXT != null && (cONTEXT.traits & ROUTINE_TRAITS.DelayMovedState) != 0)
+			if (context != null && (context.traits & ROUTINE_TRAITS.DelayMovedState) != 0)
 			{
 				nextStateParam = new STATE_PARAM(characterStateBase, param, resumed);
 				if (characterStateBase.IsWorkState())
@@ -778,8 +778,8 @@ public class Character : MonoBehaviour
 	{
 		while (stack.Count > 0)
 		{
-			CONTEXT cONTEXT = stack.Pop();
-			Action onCompleted = cONTEXT.onCompleted;
+			CONTEXT context = stack.Pop();
+			Action onCompleted = context.onCompleted;
 			if (onCompleted != null)
 			{
 				onCompleted();
@@ -801,14 +801,14 @@ public class Character : MonoBehaviour
 	{
 		if (contextStack.Count > 0)
 		{
-			CONTEXT cONTEXT = contextStack.Peek();
+			CONTEXT context = contextStack.Peek();
 			// The new routine inherits the traits of the routine below it, except
 			// LowLayerTapReactionNotUsed. Without its own reaction it also inherits the lower tap
 			// reaction, unless it opts out with that flag.
-			traits |= cONTEXT.traits & ~ROUTINE_TRAITS.LowLayerTapReactionNotUsed;
+			traits |= context.traits & ~ROUTINE_TRAITS.LowLayerTapReactionNotUsed;
 			if (tapReaction == null && (traits & ROUTINE_TRAITS.LowLayerTapReactionNotUsed) == 0)
 			{
-				tapReaction = cONTEXT.reaction;
+				tapReaction = context.reaction;
 			}
 		}
 		CONTEXT item = new CONTEXT(routine, traits, tapReaction, onCompleted);
