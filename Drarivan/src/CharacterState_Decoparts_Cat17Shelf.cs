@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 	{
 		// The parameter must be a Cat17Shelf.RoutineParam; any other type throws here.
 		routineParam = (Cat17Shelf.RoutineParam)param_;
-		nyankoStatue = ((Component)decoparts).GetComponent<Cat17Shelf>();
+		nyankoStatue = decoparts.GetComponent<Cat17Shelf>();
 		routeParam = routineParam.routeParam;
 		GotoRunningLinerNoNormalize(routineParam.entryPoint);
 		yield return null;
