@@ -60,7 +60,7 @@ public class CharacterState_Decoparts_Cat17Spintoy : CharacterState_DecopartsBas
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		m_Param = (Cat17Spintoy.RoutineParam)param_;
-		m_Decoparts = ((Component)decoparts).GetComponent<Cat17Spintoy>();
+		m_Decoparts = decoparts.GetComponent<Cat17Spintoy>();
 		// The first callback asks for one more jump or lap, the second ends the action loop.
 		m_Decoparts.RegistRotateBar(this, delegate
 		{
