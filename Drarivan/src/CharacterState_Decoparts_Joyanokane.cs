@@ -38,11 +38,11 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		Joyanokane Joyanokane = ((Component)decoparts).GetComponent<Joyanokane>();
+		Joyanokane Joyanokane = decoparts.GetComponent<Joyanokane>();
 		// The slot comes from Assign here, not from param_, so routineParam stays null until the
 		// routine has started.
 		routineParam = Joyanokane.Assign(character);
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
+		Vector3 basePosition = decoparts.transform.localPosition;
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 middlePosition = basePosition + routineParam.middlePoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
