@@ -41,8 +41,8 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (JumpToBench.RoutineParam)param_;
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
-		JumpToBench jumpToBench = ((Component)decoparts).GetComponent<JumpToBench>();
+		Vector3 basePosition = decoparts.transform.localPosition;
+		JumpToBench jumpToBench = decoparts.GetComponent<JumpToBench>();
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
 		// The hops to the landing points block resume, so the position read next is the final
