@@ -39,8 +39,8 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (JumpToSit.RoutineParam)param_;
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
-		JumpToSit jumpToSit = ((Component)decoparts).GetComponent<JumpToSit>();
+		Vector3 basePosition = decoparts.transform.localPosition;
+		JumpToSit jumpToSit = decoparts.GetComponent<JumpToSit>();
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
 		// Faces the back view before jumping, choosing the mirrored direction when the ornament is
@@ -103,7 +103,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 
 	private IEnumerator _GoLandingPoint()
 	{
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
+		Vector3 basePosition = decoparts.transform.localPosition;
 		Vector3 fromPosition = GetPosition();
 		// The landing point is relative to the ornament's local position, like entry and action
 		// points.
