@@ -53,7 +53,7 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
     {
         // Every route point below is relative to the item's local position and gets shifted by it.
         routineParam = (AbolishedSchool.RoutineParam)param_;
-        var AbolishedSchool = (AbolishedSchool)decoparts;
+        var abolishedSchool = (AbolishedSchool)decoparts;
 
         //init
         defaultPosition = GetPosition();
@@ -75,7 +75,7 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
 
         //入室
 
-        AbolishedSchool.OpenDoor();
+        abolishedSchool.OpenDoor();
         foreach (var position in inPositions)
         {
             // Runs to each entry point in order; the door stays open until the last one is
@@ -84,7 +84,7 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
 
             yield return null;
         }
-        AbolishedSchool.CloseDoor();
+        abolishedSchool.CloseDoor();
         yield return null;
 
         PlayLoop(CharaAnime.Wait);
@@ -109,14 +109,14 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
 
         GotoRunningLinerNoNormalize(actionPosition, false, 1.0f, false);
 
-        AbolishedSchool.OpenWindow();
+        abolishedSchool.OpenWindow();
         yield return null;
         // The window animation is started one frame after the window opens so the open state has
         // taken effect.
-        AbolishedSchool.PlayWindowAnimation(routineParam.pointIndex);
+        abolishedSchool.PlayWindowAnimation(routineParam.pointIndex);
         PlayLoop(routineParam.anime);
         yield return new WaitForSeconds(1.0f);
-        AbolishedSchool.PlayGhostAnimation(routineParam.pointIndex);
+        abolishedSchool.PlayGhostAnimation(routineParam.pointIndex);
         SetDirection(false);
         character.SetFront();
 
@@ -160,12 +160,12 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
         SetLookDirection(actionWaitPosition);
         GotoRunningLinerNoNormalize(actionWaitPosition, false, 1.0f, false);
         yield return null;
-        AbolishedSchool.CloseWindow();
+        abolishedSchool.CloseWindow();
         yield return null;
 
         //退室
 
-        AbolishedSchool.OpenDoor();
+        abolishedSchool.OpenDoor();
         yield return null;
         PlayLoop(CharaAnime.Wait);
         // The first exit point is a snap target; walking starts from index 1, so outPoints must
@@ -186,7 +186,7 @@ public class CharacterState_Decoparts_AbolishedSchool : CharacterState_Decoparts
 
             yield return null;
         }
-        AbolishedSchool.CloseDoor();
+        abolishedSchool.CloseDoor();
 
         yield return null;
 
