@@ -38,10 +38,10 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		Joyanokane Joyanokane = decoparts.GetComponent<Joyanokane>();
+		Joyanokane joyanokane = decoparts.GetComponent<Joyanokane>();
 		// The slot comes from Assign here, not from param_, so routineParam stays null until the
 		// routine has started.
-		routineParam = Joyanokane.Assign(character);
+		routineParam = joyanokane.Assign(character);
 		Vector3 basePosition = decoparts.transform.localPosition;
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 middlePosition = basePosition + routineParam.middlePoint;
@@ -58,12 +58,12 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		{
 			for (int i = 0; i < 2; i++)
 			{
-				Joyanokane.PlayPreAnimationSync();
+				joyanokane.PlayPreAnimationSync();
 				PlayAnimeAsync(CharaAnime.SwingWoodenHammer);
 				yield return null;
 			}
 		}
-		Joyanokane.PlayAnimationSync();
+		joyanokane.PlayAnimationSync();
 		PlayAnimeAsync(CharaAnime.SwingWoodenHammerAct);
 		yield return null;
 		animeManager.PlayLoop(CharaAnime.Wait);
