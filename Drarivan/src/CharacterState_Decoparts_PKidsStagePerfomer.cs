@@ -511,14 +511,14 @@ public class CharacterState_Decoparts_PKidsStagePerfomer : CharacterState_Decopa
 		// all picks hit itself.
 		for(int i = 0; i < 5; i++)
 		{
-			PKidsStage.Performer performer2 = performers[UnityEngine.Random.Range(0, performers.Count)];
-			if (performer == performer2)
+			PKidsStage.Performer pickedPerformer = performers[UnityEngine.Random.Range(0, performers.Count)];
+			if (performer == pickedPerformer)
 			{
 				continue;
 			}
-			if (performer2 != null && performer2.chara != null)
+			if (pickedPerformer != null && pickedPerformer.chara != null)
 			{
-				SetLookDirection(performer2.chara.transform.localPosition);
+				SetLookDirection(pickedPerformer.chara.transform.localPosition);
 			}
 			break;
 		}
