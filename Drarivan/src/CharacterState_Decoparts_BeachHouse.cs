@@ -180,16 +180,16 @@ public class CharacterState_Decoparts_BeachHouse : CharacterState_DecopartsBase
 			yield return null;
 			// Bit 0 is the opposite of SEAT here: it is set when the entry is left of the spot.
 			// Entry (2,1) with spot (1,0) gives 0|2 = 2.
-			int sit1bit2 = (fromPosition.x >= toPosition.x) ? 0 : 1;
-			int sit2bit2 = (fromPosition.y < toPosition.y + 0.3f) ? 0 : 2;
-			this.character.Direction = (Character.DIRECTION)(sit1bit2 | sit2bit2);
+			int sit1bit = (fromPosition.x >= toPosition.x) ? 0 : 1;
+			int sit2bit = (fromPosition.y < toPosition.y + 0.3f) ? 0 : 2;
+			this.character.Direction = (Character.DIRECTION)(sit1bit | sit2bit);
 			this.animeManager.Play(CharaAnime.SleepBegin, null, false);
-			float t2 = 0f;
-			float time2 = this.routineParam.actionTime;
-			while (t2 < time2)
+			float t = 0f;
+			float time = this.routineParam.actionTime;
+			while (t < time)
 			{
-				t2 += Time.deltaTime;
-				this.SetPosition(Vector3.Lerp(middlePosition, toPosition, t2 / time2));
+				t += Time.deltaTime;
+				this.SetPosition(Vector3.Lerp(middlePosition, toPosition, t / time));
 				yield return null;
 			}
 			this.animeManager.PlayLoop(CharaAnime.Sleeping, false);
@@ -198,13 +198,13 @@ public class CharacterState_Decoparts_BeachHouse : CharacterState_DecopartsBase
 			yield return null;
 			this.SetLookDirection(middlePosition);
 			this.animeManager.Play(CharaAnime.SleepEnd, null, false);
-			t2 = 0f;
+			t = 0f;
 			// Getting up takes half of actionTime.
-			time2 = this.routineParam.actionTime / 2f;
-			while (t2 < time2)
+			time = this.routineParam.actionTime / 2f;
+			while (t < time)
 			{
-				t2 += Time.deltaTime;
-				this.SetPosition(Vector3.Lerp(toPosition, middlePosition, t2 / time2));
+				t += Time.deltaTime;
+				this.SetPosition(Vector3.Lerp(toPosition, middlePosition, t / time));
 				yield return null;
 			}
 			this.SetLookDirection(middlePosition);
