@@ -108,12 +108,12 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		yield return null;
 		SetLookDirectionLR(fromPosition);
 		animeManager.Play(CharaAnime.Situp, null);
-		float t2 = 0f;
-		float time2 = routineParam.situpTime;
-		while (t2 < time2)
+		float situpElapsed = 0f;
+		float situpDuration = routineParam.situpTime;
+		while (situpElapsed < situpDuration)
 		{
-			t2 += Time.deltaTime;
-			SetPosition(Vector3.Lerp(toPosition, middlePosition, t2 / time2));
+			situpElapsed += Time.deltaTime;
+			SetPosition(Vector3.Lerp(toPosition, middlePosition, situpElapsed / situpDuration));
 			yield return null;
 		}
 		SetPosition(middlePosition);
