@@ -86,14 +86,14 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		yield return null;
 		SetLookDirectionLR(fromPosition);
 		animeManager.Play(CharaAnime.Situp, null);
-		float t2 = 0f;
-		float time2 = routineParam.situpTime;
-		while (t2 < time2)
+		float situpElapsed = 0f;
+		float situpDuration = routineParam.situpTime;
+		while (situpElapsed < situpDuration)
 		{
-			t2 += Time.deltaTime;
+			situpElapsed += Time.deltaTime;
 			// Stand-up slides back to the landing point read after the jump, then jumps to the
 			// entry point.
-			SetPosition(Vector3.Lerp(toPosition, middlePosition, t2 / time2));
+			SetPosition(Vector3.Lerp(toPosition, middlePosition, situpElapsed / situpDuration));
 			yield return null;
 		}
 		SetPosition(middlePosition);
