@@ -733,45 +733,45 @@ public class CharacterState_Decoparts_CinderellaBook : CharacterState_DecopartsB
 		character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right);
 		yield return null;
 		float time = 10f;
-		float time2 = 1f;
+		float waitTime = 1f;
 		while (nyankoStatue.GetSubState() <= 2)
 		{
 			int random = Random.Range(0, 2);
 			if (random == 0)
 			{
 				character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Right : Character.DIRECTION.Left);
-				time2 = Random.Range(0.2f, 0.5f);
-				while (time2 > 0f)
+				waitTime = Random.Range(0.2f, 0.5f);
+				while (waitTime > 0f)
 				{
 					time -= Time.deltaTime;
-					time2 -= Time.deltaTime;
+					waitTime -= Time.deltaTime;
 					yield return null;
 				}
 			}
 			if (random == 1)
 			{
 				character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Back : Character.DIRECTION.BackRight);
-				time2 = Random.Range(0.2f, 0.5f);
-				while (time2 > 0f)
+				waitTime = Random.Range(0.2f, 0.5f);
+				while (waitTime > 0f)
 				{
 					time -= Time.deltaTime;
-					time2 -= Time.deltaTime;
+					waitTime -= Time.deltaTime;
 					yield return null;
 				}
 			}
 			character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right);
-			time2 = Random.Range(1f, 1.5f);
-			while (time2 > 0f)
+			waitTime = Random.Range(1f, 1.5f);
+			while (waitTime > 0f)
 			{
 				time -= Time.deltaTime;
-				time2 -= Time.deltaTime;
+				waitTime -= Time.deltaTime;
 				yield return null;
 			}
 			yield return null;
 		}
 		character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right);
 		time = 10f;
-		time2 = 1f;
+		waitTime = 1f;
 		while (time > 0f)
 		{
 			PlayAnimeAsync(CharaAnime.Glad, 2);
@@ -781,11 +781,11 @@ public class CharacterState_Decoparts_CinderellaBook : CharacterState_DecopartsB
 			time -= 1f;
 			character.Direction = ((!decoparts.IsTurned()) ? Character.DIRECTION.Left : Character.DIRECTION.Right);
 			PlayLoop(CharaAnime.Wait);
-			time2 = 1f;
-			while (time2 > 0f)
+			waitTime = 1f;
+			while (waitTime > 0f)
 			{
 				time -= Time.deltaTime;
-				time2 -= Time.deltaTime;
+				waitTime -= Time.deltaTime;
 				yield return null;
 			}
 			time -= Time.deltaTime;
