@@ -336,7 +336,7 @@ public class CharacterState_Decoparts_HouseWithPhenom : CharacterState_Decoparts
 		GotoWalkLinerNoNormalize(landingPositions[landingPositions.Length - 1]);
 		yield return null;
 		Vector3 startPosition = landingPositions[landingPositions.Length - 1];
-		Bezier2 bezier2 = new Bezier2(startPosition, (startPosition + entryPosition) * 0.5f + Character.JumpVector * 2f, entryPosition);
+		Bezier2 exitBezier = new Bezier2(startPosition, (startPosition + entryPosition) * 0.5f + Character.JumpVector * 2f, entryPosition);
 		Character jumpCharacter = base.character;
 		int horizontal;
 		if (entryPosition.x < startPosition.x)
@@ -353,23 +353,23 @@ public class CharacterState_Decoparts_HouseWithPhenom : CharacterState_Decoparts
 		PlayAnimeAsync(CharaAnime.Jump1, false);
 		yield return null;
 		Character landingCharacter = base.character;
-		int horizontal2;
+		int landingHorizontal;
 		if (entryPosition.x < startPosition.x)
 		{
-			horizontal2 = 0;
+			landingHorizontal = 0;
 		}
 		else
 		{
-			horizontal2 = 1;
+			landingHorizontal = 1;
 		}
-		landingCharacter.Direction = (Character.DIRECTION)(horizontal2 | ((!(entryPosition.y < startPosition.y)) ? 2 : 0));
+		landingCharacter.Direction = (Character.DIRECTION)(landingHorizontal | ((!(entryPosition.y < startPosition.y)) ? 2 : 0));
 		animeManager.Play(CharaAnime.Jump2);
-		float limit2 = animeManager.GetAnimeLength(CharaAnime.Jump2);
-		float now2 = 0f;
-		while (now2 < limit2)
+		float exitLimit = animeManager.GetAnimeLength(CharaAnime.Jump2);
+		float exitNow = 0f;
+		while (exitNow < exitLimit)
 		{
-			SetPosition(bezier2.GetPointAtTime(now2 / limit2));
-			now2 += Time.deltaTime;
+			SetPosition(exitBezier.GetPointAtTime(exitNow / exitLimit));
+			exitNow += Time.deltaTime;
 			yield return null;
 		}
 		// Snaps to the entry point because the curve sampling never reaches t = 1.
