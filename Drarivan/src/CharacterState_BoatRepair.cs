@@ -28,9 +28,9 @@ public class CharacterState_BoatRepair : CharacterStateBase
 		Vector3 boatBasePosition = FisheryController.GetUsingBoatTransform().position + boatParam.boatOffset;
 		Vector3 boatLandingPosition = boatBasePosition + boatParam.landingPoint;
 		List<FisheryBoat.RepairPointData> boatActionPosition = new List<FisheryBoat.RepairPointData>();
-		foreach (FisheryBoat.RepairPointData position2 in boatParam.actionPoint)
+		foreach (FisheryBoat.RepairPointData actionPoint in boatParam.actionPoint)
 		{
-			boatActionPosition.Add(new FisheryBoat.RepairPointData(boatBasePosition + position2.Point, position2.type, position2.isStep));
+			boatActionPosition.Add(new FisheryBoat.RepairPointData(boatBasePosition + actionPoint.Point, actionPoint.type, actionPoint.isStep));
 		}
 		float jumpMoveSpeed = boatParam.jumpMoveSpeed;
 		// A resumed state skips the walk and jump, so it snaps straight onto the boat landing
@@ -41,9 +41,9 @@ public class CharacterState_BoatRepair : CharacterStateBase
 			yield return null;
 			GotoRunningLiner(entryPosition, true);
 			yield return null;
-			foreach (Vector3 position3 in middlePosition)
+			foreach (Vector3 middle in middlePosition)
 			{
-				GotoRunningLiner(position3, true);
+				GotoRunningLiner(middle, true);
 				yield return null;
 			}
 			GotoRunningLiner(lastPosition, true);
