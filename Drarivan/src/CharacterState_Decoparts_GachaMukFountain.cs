@@ -87,9 +87,9 @@ public class CharacterState_Decoparts_GachaMukFountain : CharacterState_Decopart
 
 		// These points are used as given, without adding the item's position, unlike the pond and
 		// well routines.
-		Vector3 fromPosition = (Vector3)routineParam.entryPoint;
-		Vector3 toPosition = (Vector3)routineParam.actionPoint;
-		Vector3 middlePosition = (Vector3)routineParam.middlePoint;
+		Vector3 fromPosition = routineParam.entryPoint;
+		Vector3 toPosition = routineParam.actionPoint;
+		Vector3 middlePosition = routineParam.middlePoint;
 
 		// Every Keep/Goto call queues a move, and the following yield waits for it to finish
 		// before the next step.
