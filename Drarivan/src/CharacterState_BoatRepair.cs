@@ -68,7 +68,7 @@ public class CharacterState_BoatRepair : CharacterStateBase
 			FisheryBoat bort = FisheryController.GetUsingBoatComponent();
 			// While the boat is hidden the animation is stopped and no timers advance, so the
 			// repair pauses rather than finishing early.
-			if ((Object)bort != (Object)null && !bort.visiable)
+			if (bort != null && !bort.visiable)
 			{
 				character.animeManager.Stop();
 				yield return null;
