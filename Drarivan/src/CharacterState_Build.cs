@@ -42,11 +42,11 @@ public class CharacterState_Build : CharacterStateBase
 	private Vector3 _GetWorkPosition()
 	{
 		// A processing facility takes precedence if the object carries both components.
-		if ((Object)m_Facility != (Object)null)
+		if (m_Facility != null)
 		{
 			return facilityTransform.localPosition + m_2x2UpPosition;
 		}
-		if ((Object)m_Amuse != (Object)null)
+		if (m_Amuse != null)
 		{
 			return facilityTransform.localPosition + m_3x3UpPosition;
 		}
@@ -86,7 +86,7 @@ public class CharacterState_Build : CharacterStateBase
 			yield return null;
 		}
 		UnregisterMoveTarget();
-		if ((Object)m_Facility != (Object)null)
+		if (m_Facility != null)
 		{
 			while (m_Facility.IsBuilding)
 			{
@@ -102,7 +102,7 @@ public class CharacterState_Build : CharacterStateBase
 				resumed = false;
 			}
 		}
-		else if ((Object)m_Amuse != (Object)null)
+		else if (m_Amuse != null)
 		{
 			while (m_Amuse.IsBuilding)
 			{
@@ -163,7 +163,7 @@ public class CharacterState_Build : CharacterStateBase
 			SetPosition(_GetWorkPosition());
 			// The building cover shakes only on the frame showing the "hamme02" texture, which
 			// ties the shake to the hammer strike.
-			if (hammeSprite.textureName == "hamme02" && (Object)facility.m_BuildingCoverAnimationManager != (Object)null)
+			if (hammeSprite.textureName == "hamme02" && facility.m_BuildingCoverAnimationManager != null)
 			{
 				facility.m_BuildingCoverAnimationManager.AnimateChildren(facility.m_BuildingCoverAnimationManager.transform);
 			}
