@@ -141,6 +141,6 @@ public class CharacterState_CareAnimal : CharacterStateBase
 	private bool _IsCompleted()
 	{
 		// Returns false before Routine has set domestic, so the interrupt cannot fire early.
-		return (Object)domestic != (Object)null && domestic.AllAnimalStateChack();
+		return domestic != null && domestic.AllAnimalStateChack();
 	}
 }
