@@ -100,7 +100,7 @@ public class CharacterState_Cooknyan_Idle : CharacterStateBase
 
 	private bool _IsQuit()
 	{
-		if (m_Param == null || (Object)m_Param.extendBuildingObject == (Object)null)
+		if (m_Param == null || m_Param.extendBuildingObject == null)
 		{
 			return false;
 		}
