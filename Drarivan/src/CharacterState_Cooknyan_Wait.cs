@@ -96,7 +96,7 @@ public class CharacterState_Cooknyan_Wait : CharacterStateBase
 
 	private bool _IsQuit()
 	{
-		if (m_Param == null || (Object)m_Param.extendBuildingObject == (Object)null)
+		if (m_Param == null || m_Param.extendBuildingObject == null)
 		{
 			return false;
 		}
