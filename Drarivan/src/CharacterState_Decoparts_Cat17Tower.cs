@@ -22,7 +22,7 @@ public class CharacterState_Decoparts_Cat17Tower : CharacterState_DecopartsBase
 		RestoreShadow();
 		// decoparts can be destroyed before the state ends, and routineParam is null if
 		// DecopartsRoutine never ran, so both are checked before releasing the tower's lists.
-		if ((Object)decoparts != (Object)null && routineParam != null)
+		if (decoparts != null && routineParam != null)
 		{
 			((Cat17Tower)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
@@ -32,7 +32,7 @@ public class CharacterState_Decoparts_Cat17Tower : CharacterState_DecopartsBase
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			// Scale and rotation are reset to identity before the base moving routine runs.
 			decoparts.transform.localScale = Vector3.one;
