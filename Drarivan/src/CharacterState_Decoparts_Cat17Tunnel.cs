@@ -24,7 +24,7 @@ public class CharacterState_Decoparts_Cat17Tunnel : CharacterState_DecopartsBase
 	public override void OnFinished()
 	{
 		RestoreShadow();
-		if ((Object)decoparts != (Object)null && routineParam != null)
+		if (decoparts != null && routineParam != null)
 		{
 			((Cat17Tunnel)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
@@ -34,7 +34,7 @@ public class CharacterState_Decoparts_Cat17Tunnel : CharacterState_DecopartsBase
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		RestoreShadow();
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
