@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         this.RestoreShadow();
         base.OnFinished();
         // Returning here skips Finish when either the deco or the routine parameters are absent.
-        if (!((Object)this.decoparts != (Object)null) || this.routineParam == null)
+        if (!(this.decoparts != null) || this.routineParam == null)
             return;
         if (this.routineParam != null && this.routineParam != null)
         {
@@ -38,7 +38,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
     protected override IEnumerator OnDecopartsMoving()
     {
         this.RestoreShadow();
-        if ((Object)this.decoparts != (Object)null)
+        if (this.decoparts != null)
         {
             this.decoparts.transform.localScale = Vector3.one;
             this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
