@@ -50,7 +50,7 @@ public class CharacterState_Decoparts_FilmTheater : CharacterState_DecopartsBase
         // Cleanup runs only once DecopartsRoutine has set the theater and parameters, so a state
         // that finishes before that leaves the theater untouched.
         base.OnFinished();
-        if ((Object)m_Decoparts != (Object)null && m_Param != null)
+        if (m_Decoparts != null && m_Param != null)
         {
             m_Decoparts.UnregisterCharacter(this);
             m_Decoparts.Finish(m_Param.useMask);
@@ -63,7 +63,7 @@ public class CharacterState_Decoparts_FilmTheater : CharacterState_DecopartsBase
     /// </summary>
     protected override System.Collections.IEnumerator OnDecopartsMoving()
     {
-        if ((Object)m_Decoparts != (Object)null && m_Param != null)
+        if (m_Decoparts != null && m_Param != null)
         {
             m_Decoparts.UnregisterCharacter(this);
             m_Decoparts.Finish(m_Param.useMask);
