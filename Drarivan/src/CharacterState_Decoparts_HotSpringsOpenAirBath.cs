@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_HotSpringsOpenAirBath : CharacterState_Dec
 		// The fields are only set inside DecopartsRoutine, so they can still be null here if the
 		// state ends before the routine runs. The UnityEngine.Object comparison also treats a
 		// destroyed component as null.
-		if ((Object)m_Deco != (Object)null && m_Param != null)
+		if (m_Deco != null && m_Param != null)
 		{
 			m_Deco.Finish(m_Param.useMask);
 		}
@@ -34,7 +34,7 @@ public class CharacterState_Decoparts_HotSpringsOpenAirBath : CharacterState_Dec
 	protected override IEnumerator OnDecopartsMoving()
 	{
 		playing = false;
-		if ((Object)m_Deco != (Object)null && m_Param != null)
+		if (m_Deco != null && m_Param != null)
 		{
 			m_Deco.StopBellAnimation();
 		}
