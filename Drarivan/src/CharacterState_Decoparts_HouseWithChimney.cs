@@ -16,7 +16,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 	public override void OnFinished()
 	{
 		base.OnFinished();
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			((HouseWithChimney)decoparts).Finish();
 		}
@@ -26,7 +26,7 @@ public class CharacterState_Decoparts_HouseWithChimney : CharacterState_Decopart
 	{
 		// Puts the character back where it stood before the routine moved it inside.
 		SetPosition(defaultPosition);
-		if ((Object)decoparts != (Object)null)
+		if (decoparts != null)
 		{
 			decoparts.transform.localScale = Vector3.one;
 			decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
