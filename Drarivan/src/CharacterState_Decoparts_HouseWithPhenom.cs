@@ -20,7 +20,7 @@ public class CharacterState_Decoparts_HouseWithPhenom : CharacterState_Decoparts
 		base.OnFinished();
 		// Undoes HideShadow from ride mode.
 		RestoreShadow();
-		if ((Object)m_Decoparts != (Object)null && m_Param != null)
+		if (m_Decoparts != null && m_Param != null)
 		{
 			m_Decoparts.Finish(m_Param.useMask);
 		}
@@ -30,7 +30,7 @@ public class CharacterState_Decoparts_HouseWithPhenom : CharacterState_Decoparts
 	{
 		RestoreShadow();
 		SetPosition(m_EntryPos);
-		if ((Object)m_Decoparts != (Object)null)
+		if (m_Decoparts != null)
 		{
 			m_Decoparts.transform.localScale = Vector3.one;
 			m_Decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
