@@ -161,7 +161,7 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 			goemon.PlayLidOpenAnimation();
 			
 			// 湯気再生
-			if ( ( Object )routineParam.smog != null )
+			if ( routineParam.smog != null )
 			{
 				// The cast to UnityEngine.Object makes the null check also catch destroyed
 				// emitters.
@@ -363,7 +363,7 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		// ジャンプ完了（中間待機状態）
 
 		// 波紋　
-		if ( ( Object )routineParam.ripple != null )
+		if ( routineParam.ripple != null )
 		{
 			goemon.CreateParticle( routineParam.ripple, character.transform.position );
 		}
@@ -400,7 +400,7 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		yield return null;
 
 		// 波紋
-		if ( ( Object )routineParam.ripple != null )
+		if ( routineParam.ripple != null )
 		{
 			goemon.CreateParticle( routineParam.ripple, character.transform.position );
 		}
