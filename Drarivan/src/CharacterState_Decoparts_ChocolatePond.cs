@@ -43,7 +43,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
             this.decoparts.transform.localScale = Vector3.one;
             this.decoparts.transform.localRotation = Quaternion.Euler(Vector3.zero);
         }
-        this.RunAsyncAndBlockedResume((IEnumerator)base.OnDecopartsMoving());
+        this.RunAsyncAndBlockedResume(base.OnDecopartsMoving());
         yield return null;
     }
 
@@ -60,13 +60,13 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         switch (this.routineParam.actionType)
         {
             case ChocolatePond.ActionType.SleepNearbyPond:
-                this.RunAsyncAndBlockedResume((IEnumerator)this.SleepNearByPond(this.routineParam, resumed));
+                this.RunAsyncAndBlockedResume(this.SleepNearByPond(this.routineParam, resumed));
                 break;
             case ChocolatePond.ActionType.WalkThroughBridge:
-                this.RunAsyncAndBlockedResume((IEnumerator)this.WalkThroughBridge(this.routineParam, thispondindex, resumed));
+                this.RunAsyncAndBlockedResume(this.WalkThroughBridge(this.routineParam, thispondindex, resumed));
                 break;
             case ChocolatePond.ActionType.WatchFishes:
-                this.RunAsyncAndBlockedResume((IEnumerator)this.WatchFishes(this.routineParam, resumed));
+                this.RunAsyncAndBlockedResume(this.WatchFishes(this.routineParam, resumed));
                 break;
         }
         yield return null;
@@ -88,7 +88,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
             yield return null;
         this.PlayAnimeAsync(CharaAnime.SleepEnd, false);
         yield return null;
-        this.GotoWalkLinerNoNormalize(param.entryPoint, (TapReactionContext)null, 1f);
+        this.GotoWalkLinerNoNormalize(param.entryPoint, null, 1f);
         yield return null;
     }
 
@@ -107,7 +107,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
         {
             if (this.RequestingAbort())
                 break;
-            this.GotoWalkLinerNoNormalize(TransformPoint(myRoute[routeIndex]), (TapReactionContext)null, 1f);
+            this.GotoWalkLinerNoNormalize(TransformPoint(myRoute[routeIndex]), null, 1f);
             yield return null;
             // After the second waypoint the cat stands on the bridge and waits for a cat on the
             // other bridge.
@@ -166,7 +166,7 @@ public class CharacterState_Decoparts_ChocolatePond : CharacterState_DecopartsBa
             time += Time.deltaTime;
             yield return null;
         }
-        this.GotoWalkLinerNoNormalize(param.entryPoint, (TapReactionContext)null, 1f);
+        this.GotoWalkLinerNoNormalize(param.entryPoint, null, 1f);
         yield return null;
     }
 
