@@ -147,7 +147,7 @@ public class AnimalController : MonoBehaviour {
 					m_MoleBox.FindChild("BigMole(Clone)") == null;
 		
 		MoleAnimationManager mole =
-			Instantiate(bBigMole == false ? m_Mole : m_BigMole) as MoleAnimationManager;
+			Instantiate(bBigMole == false ? m_Mole : m_BigMole);
 		
 		mole.transform.parent = m_MoleBox;
 		
@@ -213,7 +213,7 @@ public class AnimalController : MonoBehaviour {
 		if (freeSpace.Count > 0)
 		{
 			FunassyiMoleAnimationManager mole =
-				Instantiate(bBigFuanssyiMole == false ? m_FunassyiMole : m_BigFunassyiMole) as FunassyiMoleAnimationManager;
+				Instantiate(bBigFuanssyiMole == false ? m_FunassyiMole : m_BigFunassyiMole);
 
 			mole.transform.parent = m_FunassyiMoleBox;
 
@@ -287,7 +287,7 @@ public class AnimalController : MonoBehaviour {
 		
 		// 蝶々を追加.
 		ButterflyAnimationManager mole =
-			Instantiate(m_Butterfly) as ButterflyAnimationManager;
+			Instantiate(m_Butterfly);
 		
 		mole.transform.parent = m_ButterflyBox;
 		
@@ -315,7 +315,7 @@ public class AnimalController : MonoBehaviour {
 		
 		// 蝶々を追加.
 		ButterflyAnimationManager butterfly =
-			Instantiate(m_Butterfly) as ButterflyAnimationManager;
+			Instantiate(m_Butterfly);
 		
 		butterfly.transform.parent = m_ButterflyBox;
 		
@@ -333,7 +333,7 @@ public class AnimalController : MonoBehaviour {
 	public ButterflyAnimationManager AppearButterflyForTutorial(FlowerBedManager flowerbed){
 
 		ObjectManager fbom = flowerbed.GetComponent<ObjectManager> ();
-		ButterflyAnimationManager butterfly = Instantiate (m_Butterfly) as ButterflyAnimationManager;
+		ButterflyAnimationManager butterfly = Instantiate (m_Butterfly);
 		butterfly.transform.parent = m_ButterflyBox;
 		butterfly.transform.position = fbom.transform.position + Vector3.up * 2.5f;
 
@@ -369,7 +369,7 @@ public class AnimalController : MonoBehaviour {
 					m_CrabBox.FindChild("BigCrab(Clone)") == null;
 		
 		CrabAnimationManager crab =
-			Instantiate(bBigCrab == false ? m_Crab : m_BigCrab) as CrabAnimationManager;
+			Instantiate(bBigCrab == false ? m_Crab : m_BigCrab);
 		
 		crab.transform.parent = m_CrabBox;
 		
