@@ -211,7 +211,7 @@ public class CharacterAccessoryManager : MonoBehaviour
             return;
         }
 
-        var accessory = Instantiate(accessoryPrefab) as Accessory;
+        var accessory = Instantiate(accessoryPrefab);
         // Strips the suffix Instantiate appends so the instance name matches the prefab name used
         // as the key.
         accessory.name = accessory.name.Replace("(Clone)", string.Empty);
@@ -259,7 +259,7 @@ public class CharacterAccessoryManager : MonoBehaviour
             return null;
         }
 
-        var accessory = Instantiate(accessoryPrefab) as Accessory;
+        var accessory = Instantiate(accessoryPrefab);
         accessory.name = accName;
 		// Marks the instance so GetWearAccessoryInfoIds leaves it out of the saved ids.
 		accessory.SetDisableSave(true);
