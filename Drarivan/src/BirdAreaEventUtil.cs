@@ -23,12 +23,12 @@ public static class BirdAreaEventUtil
     // an unchanged score costs no request.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(3, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(3, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(3, recvModel =>
     {
       EvolutionItemController.SetItemLevel(ItemList.BIRDAREAEVENTREWARD, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The stored check point is the point the server reports, not the local total read above.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(3, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   /// <summary>
