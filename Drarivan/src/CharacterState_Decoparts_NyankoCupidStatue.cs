@@ -141,7 +141,7 @@ public class CharacterState_Decoparts_NyankoCupidStatue : CharacterState_Decopar
 				// If no cat is heading for the statue, a free cat is sent. Otherwise the limit is
 				// cut by half the overshoot: a timer of -0.02 takes 0.01 s off.
 				if (decoparts.GetGotoDecopartsChara() == 0)
-					(character as Character).GotoFreeCatToDecoparts(objManager, false, 1);
+					character.GotoFreeCatToDecoparts(objManager, false, 1);
 				else
 					limit							+= actionTimer * 0.5f;
 				var beforeDirection					= character.Direction;
