@@ -474,7 +474,7 @@ public class CharacterState_Decoparts_Halloween15StagePerformer : CharacterState
 		for (var i = 0; i < 5; ++ i) {
 			var index = Random.Range(0, performers.Count);
 			var p = performers[index];
-			if ((object)p == (object)performer) {
+			if (p == performer) {
 				continue;
 			}
 
