@@ -127,7 +127,7 @@ public class CharacterState_CareAnimal : CharacterStateBase
 
 	private void Feed()
 	{
-		SetLookDirectionLR((MonoBehaviour)objManager, false);
+		SetLookDirectionLR(objManager, false);
 		if ((ItemList)domestic.m_GrowItem == ItemList.HONEY)
 		{
 			PlayAnimeAsync(CharaAnime.Watering);
