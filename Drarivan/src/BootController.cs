@@ -715,7 +715,7 @@ public class BootController : MonoBehaviour
 		}
 		uiCamera.GetComponent<Camera>().orthographicSize = uiCameraSizeEnd;
 		TouchController.m_TouchableFlag = true;
-		((exPlane)GameObject.Find("BgParent").GetComponentsInChildren<exSpriteBorder>(true)[0]).renderCamera = uiCamera.GetComponent<Camera>();
+		GameObject.Find("BgParent").GetComponentsInChildren<exSpriteBorder>(true)[0].renderCamera = uiCamera.GetComponent<Camera>();
 		this._DestoryTitleObject();
 		BootController.QuitBootScene = true;
 		this._Quit();
