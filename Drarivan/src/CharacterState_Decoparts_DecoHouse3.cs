@@ -362,11 +362,11 @@ public class CharacterState_Decoparts_DecoHouse3 : CharacterState_DecopartsBase
 			// Jump arc peaks at the midpoint of entry and landing raised by twice
 			// Character.JumpVector.
 			Bezier2 jumpBezier = new Bezier2(entryPosition, (entryPosition + sitLandPosition) * 0.5f + Character.JumpVector * 2.0f, sitLandPosition);
-			character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back);
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 			PlayAnimeAsync(CharaAnime.Jump1, false);
 			yield return null;
 			// Direction is set again after Jump1, since that animation may change it.
-			character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back);
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Back;
 			animeManager.Play(CharaAnime.Jump2, null, false);
 			float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
 			for (float t = 0.0f; t < limit; )
@@ -394,7 +394,7 @@ public class CharacterState_Decoparts_DecoHouse3 : CharacterState_DecopartsBase
 
 		yield return null;
 
-		character.Direction = (Character.DIRECTION)(((sitLandPosition.x < sitPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front);
+		character.Direction = ((sitLandPosition.x < sitPosition.x) ? Character.DIRECTION.Right : Character.DIRECTION.Left) | Character.DIRECTION.Front;
 		SetPosition(sitRotatePosition);
 		WaitForSecond(0.4f);
 		yield return null;
@@ -413,10 +413,10 @@ public class CharacterState_Decoparts_DecoHouse3 : CharacterState_DecopartsBase
 		{
 			Bezier2 jumpBezier = new Bezier2(sitLandPosition, (sitLandPosition + entryPosition) * 0.5f + Character.JumpVector * 2.0f, entryPosition);
 			// Facing is the mirror of the inbound jump, now toward the front.
-			character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front);
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front;
 			PlayAnimeAsync(CharaAnime.Jump1, false);
 			yield return null;
-			character.Direction = (Character.DIRECTION)(((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front);
+			character.Direction = ((entryPosition.x < sitLandPosition.x) ? Character.DIRECTION.Left : Character.DIRECTION.Right) | Character.DIRECTION.Front;
 			character.SetFront();
 			animeManager.Play(CharaAnime.Jump2, null, false);
 			float limit = animeManager.GetAnimeLength(CharaAnime.Jump2);
