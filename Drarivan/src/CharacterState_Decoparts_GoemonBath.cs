@@ -326,11 +326,11 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		{
 			// The arc's control point lies at the midpoint, raised by twice JumpVector. Facing is
 			// set before Jump1 and again before Jump2, because the motion may reset it.
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x > toPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Back );
+			character.Direction = ( entryPosition.x > toPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Back;
 		}
 		else
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Back );
+			character.Direction = ( entryPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Back;
 		}
 		PlayAnimeAsync( CharaAnime.Jump1 );
 		yield return null;
@@ -338,11 +338,11 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		// ジャンプの準備モーション
 		if ( goemon.IsTurned() )
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x > toPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Back );
+			character.Direction = ( entryPosition.x > toPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Back;
 		}
 		else
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Back );
+			character.Direction = ( entryPosition.x < toPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Back;
 		}
 
 		// ぴょーん
@@ -389,11 +389,11 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		if ( goemon.IsTurned() )
 		{
 			// Facing Front, toward the entry side, mirrored when the bath is turned.
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x > fromPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Front );
+			character.Direction = ( entryPosition.x > fromPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Front;
 		}
 		else
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x < fromPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front );
+			character.Direction = ( entryPosition.x < fromPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front;
 		}
 		
 		PlayAnimeAsync( CharaAnime.Jump1 );
@@ -408,11 +408,11 @@ public class CharacterState_Decoparts_GoemonBath : CharacterState_DecopartsBase
 		// ジャンプの準備モーション
 		if ( goemon.IsTurned() )
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x > fromPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Front );
+			character.Direction = ( entryPosition.x > fromPosition.x ? Character.DIRECTION.Right : Character.DIRECTION.Left ) | Character.DIRECTION.Front;
 		}
 		else
 		{
-			character.Direction = ( Character.DIRECTION )( ( entryPosition.x < fromPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front );
+			character.Direction = ( entryPosition.x < fromPosition.x ? Character.DIRECTION.Left : Character.DIRECTION.Right ) | Character.DIRECTION.Front;
 		}
 		
 		// ぴょーん
