@@ -401,12 +401,12 @@ public class BootController : MonoBehaviour
 		{
 			yield break;
 		}
-		this._UpdateLoadingParsent(0.85f);
+		this._UpdateLoadingParsent(END_GET_TEXTURE_AND_STORE_CACHE);
 		this.m_LoadingAsyncOperation.allowSceneActivation = true;
 		while (!this.m_LoadingAsyncOperation.isDone)
 		{
 			// Maps the scene load progress into 0.85 to 1; e.g. 0.5 shows 0.925.
-			this._UpdateLoadingParsent(Mathf.Lerp(0.85f, 1f, this.m_LoadingAsyncOperation.progress));
+			this._UpdateLoadingParsent(Mathf.Lerp(END_GET_TEXTURE_AND_STORE_CACHE, END_LOAD_GAME_SCENE, this.m_LoadingAsyncOperation.progress));
 			yield return null;
 		}
 		this._UpdateLoadingParsent(0.99f);
@@ -463,22 +463,22 @@ public class BootController : MonoBehaviour
 		}
 		if (PlayerPrefs.GetInt(this.IS_FIRST_ACC_LOADING) == 0)
 		{
-			bool isFinish2 = false;
-			bool isSuccess2 = false;
+			bool isAccessoryFinish = false;
+			bool isAccessorySuccess = false;
 			Singleton<TextureDownloader>.I.GetDownLoadAccessoryList(delegate
 			{
-				isFinish2 = true;
-				isSuccess2 = true;
+				isAccessoryFinish = true;
+				isAccessorySuccess = true;
 			}, delegate
 			{
-				isFinish2 = true;
-				isSuccess2 = false;
+				isAccessoryFinish = true;
+				isAccessorySuccess = false;
 			});
-			while (!isFinish2)
+			while (!isAccessoryFinish)
 			{
 				yield return null;
 			}
-			if (!isSuccess2)
+			if (!isAccessorySuccess)
 			{
 				Debug.LogError("Failed method of GetDownLoadList.");
 				yield break;
@@ -506,7 +506,7 @@ public class BootController : MonoBehaviour
 		}
 		if (firstFlag)
 		{
-			this._UpdateLoadingParsent(0.05f);
+			this._UpdateLoadingParsent(END_GET_TEXTURE_LIST);
 			Singleton<TextureDownloader>.I.PrePareDownload();
 			this.m_LoadingMeter.SetActive(true);
 			if (Singleton<TextureDownloader>.I.HasAllTextureDownloaded())
@@ -531,7 +531,7 @@ public class BootController : MonoBehaviour
 				// Texture download progress fills the 0.05 to 0.85 band, matching
 				// END_GET_TEXTURE_LIST and END_GET_TEXTURE_AND_STORE_CACHE; e.g. progress 0.5
 				// shows 0.45.
-				this._UpdateLoadingParsent(Mathf.Lerp(0.05f, 0.85f, Singleton<TextureDownloader>.I.Progress()));
+				this._UpdateLoadingParsent(Mathf.Lerp(END_GET_TEXTURE_LIST, END_GET_TEXTURE_AND_STORE_CACHE, Singleton<TextureDownloader>.I.Progress()));
 				yield return null;
 			}
 			// These keys are set only after the download loop completes, so a failure or quit
@@ -715,7 +715,7 @@ public class BootController : MonoBehaviour
 		}
 		uiCamera.GetComponent<Camera>().orthographicSize = uiCameraSizeEnd;
 		TouchController.m_TouchableFlag = true;
-		((exPlane)GameObject.Find("BgParent").GetComponentsInChildren<exSpriteBorder>(true)[0]).renderCamera = uiCamera.GetComponent<Camera>();
+		GameObject.Find("BgParent").GetComponentsInChildren<exSpriteBorder>(true)[0].renderCamera = uiCamera.GetComponent<Camera>();
 		this._DestoryTitleObject();
 		BootController.QuitBootScene = true;
 		this._Quit();

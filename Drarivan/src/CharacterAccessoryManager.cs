@@ -38,9 +38,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
     public void SetAccessories(List<Accessory> accessories, bool isGameLayer = true, Color? color = null)
     {
-        foreach (Accessory current in accessories)
+        foreach (Accessory accessory in accessories)
         {
-            SetAccessory(current, isGameLayer, color);
+            SetAccessory(accessory, isGameLayer, color);
         }
     }
 
@@ -113,9 +113,7 @@ public class CharacterAccessoryManager : MonoBehaviour
 
 		// Registers under accName, not the prefab name, so the same prefab can be worn more than
 		// once under different names.
-		GameObject ret = SetAccessory2(prefab, accName, isGameLayer, color);
-
-		return ret;
+		return SetAccessory2(prefab, accName, isGameLayer, color);
     }
 
 
@@ -193,9 +191,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
     public void SetColor(List<Accessory> accessories, Color color)
     {
-        foreach (Accessory current in accessories)
+        foreach (Accessory accessory in accessories)
         {
-            current.SetColor(color);
+            accessory.SetColor(color);
         }
     }
 
@@ -213,7 +211,7 @@ public class CharacterAccessoryManager : MonoBehaviour
             return;
         }
 
-        var accessory = Instantiate(accessoryPrefab) as Accessory;
+        var accessory = Instantiate(accessoryPrefab);
         // Strips the suffix Instantiate appends so the instance name matches the prefab name used
         // as the key.
         accessory.name = accessory.name.Replace("(Clone)", string.Empty);
@@ -236,9 +234,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         // Layer is set on every descendant too, since a camera culls by each object's own layer,
         // not its parent's.
-        foreach (var current in TransformUtil.FindChildRecursive(accessory.transform))
+        foreach (var descendant in TransformUtil.FindChildRecursive(accessory.transform))
         {
-            current.gameObject.layer = layer;
+            descendant.gameObject.layer = layer;
         }
 
         // Dictionary.Add throws on a duplicate key; the IsWearing check above is what prevents
@@ -261,7 +259,7 @@ public class CharacterAccessoryManager : MonoBehaviour
             return null;
         }
 
-        var accessory = Instantiate(accessoryPrefab) as Accessory;
+        var accessory = Instantiate(accessoryPrefab);
         accessory.name = accName;
 		// Marks the instance so GetWearAccessoryInfoIds leaves it out of the saved ids.
 		accessory.SetDisableSave(true);
@@ -281,9 +279,9 @@ public class CharacterAccessoryManager : MonoBehaviour
 
         accessory.gameObject.layer = layer;
 
-        foreach (var current in TransformUtil.FindChildRecursive(accessory.transform))
+        foreach (var descendant in TransformUtil.FindChildRecursive(accessory.transform))
         {
-            current.gameObject.layer = layer;
+            descendant.gameObject.layer = layer;
         }
 
         // Keyed by accName for the same reason the wearing check uses it; a second call with the

@@ -25,7 +25,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 		// the routine never ran and no parameter was stored.
 		if (decoparts && routineParam != null)
 		{
-			((Cat17Shelf)(object)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
+			((Cat17Shelf)decoparts).Finish(routineParam.useFlag, character, routineParam.index);
 		}
 		// Box crawling hides the head accessory, so it is turned back on here in case the state
 		// ends partway through the box.
@@ -58,7 +58,7 @@ public class CharacterState_Decoparts_Cat17Shelf : CharacterState_DecopartsBase
 	{
 		// The parameter must be a Cat17Shelf.RoutineParam; any other type throws here.
 		routineParam = (Cat17Shelf.RoutineParam)param_;
-		nyankoStatue = ((Component)decoparts).GetComponent<Cat17Shelf>();
+		nyankoStatue = decoparts.GetComponent<Cat17Shelf>();
 		routeParam = routineParam.routeParam;
 		GotoRunningLinerNoNormalize(routineParam.entryPoint);
 		yield return null;

@@ -77,7 +77,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (Ferris.RoutineParam)param_;
-		ferris = (Ferris)(object)decoparts;
+		ferris = (Ferris)decoparts;
 		playing = true;
 		RunAsyncAndBlockedResume(_Accept());
 		yield return null;
@@ -115,8 +115,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 	{
 		Ferris.Action[] actions = ferris.actions;
 		int totalRatio = 0;
-		Ferris.Action[] array = actions;
-		foreach (Ferris.Action action in array)
+		foreach (Ferris.Action action in actions)
 		{
 			totalRatio += action.ratio;
 		}
@@ -321,13 +320,11 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 			{
 				moveTimeCount += dt;
 				float r = Mathf.Clamp01(moveTimeCount / moveTime);
-				Vector3 vector = _GetGondolaPosition() + Vector3.Lerp(fromMove, toMove, r);
-				Vector3 movePosition = vector;
+				Vector3 movePosition = _GetGondolaPosition() + Vector3.Lerp(fromMove, toMove, r);
 				// Depth is taken from the target seat for the whole move, so draw order does not
 				// flicker partway.
 				movePosition.z = (_GetGondolaPosition() + toMove).z;
-				vector = movePosition;
-				SetPosition(vector);
+				SetPosition(movePosition);
 				if (r >= 1f)
 				{
 					animeManager.PlayLoop(CharaAnime.Wait, breakEye: false);
@@ -466,8 +463,7 @@ public class CharacterState_Decoparts_Ferris : CharacterState_DecopartsBase
 			PlayAnimeAsync(CharaAnime.Heartbroken, 3);
 			yield return null;
 			animeManager.PlayLoop(CharaAnime.HeartbrokenWalk, breakEye: false);
-			Vector3[] array = path;
-			foreach (Vector3 p in array)
+			foreach (Vector3 p in path)
 			{
 				SetLookDirection(p);
 				MoveLinearAsync(p, character.WalkSpeed);

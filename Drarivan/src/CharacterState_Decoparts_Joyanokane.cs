@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		// releases a slot it does not own.
 		if (decoparts != null && routineParam != null)
 		{
-			((Joyanokane)(object)decoparts).Finish(routineParam.useFlag);
+			((Joyanokane)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -31,18 +31,18 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		// as the ornament is moved.
 		if (decoparts != null && routineParam != null)
 		{
-			((Joyanokane)(object)decoparts).Finish(routineParam.useFlag);
+			((Joyanokane)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
 
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
-		Joyanokane Joyanokane = ((Component)decoparts).GetComponent<Joyanokane>();
+		Joyanokane joyanokane = decoparts.GetComponent<Joyanokane>();
 		// The slot comes from Assign here, not from param_, so routineParam stays null until the
 		// routine has started.
-		routineParam = Joyanokane.Assign(character);
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
+		routineParam = joyanokane.Assign(character);
+		Vector3 basePosition = decoparts.transform.localPosition;
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 middlePosition = basePosition + routineParam.middlePoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
@@ -58,12 +58,12 @@ public class CharacterState_Decoparts_Joyanokane : CharacterState_DecopartsBase
 		{
 			for (int i = 0; i < 2; i++)
 			{
-				Joyanokane.PlayPreAnimationSync();
+				joyanokane.PlayPreAnimationSync();
 				PlayAnimeAsync(CharaAnime.SwingWoodenHammer);
 				yield return null;
 			}
 		}
-		Joyanokane.PlayAnimationSync();
+		joyanokane.PlayAnimationSync();
 		PlayAnimeAsync(CharaAnime.SwingWoodenHammerAct);
 		yield return null;
 		animeManager.PlayLoop(CharaAnime.Wait);
