@@ -16,7 +16,7 @@ namespace DecopartsUtil
 		public static GameObject Clone( GameObject pPrefab, Transform pParent, CloneMode mode = CloneMode.FollowParent ) {
 			// The copy is placed at the parent's position but not parented to it. Its rotation
 			// comes from the prefab with KeepRotate, and from the parent otherwise.
-			return (GameObject) Object.Instantiate( pPrefab, pParent.position, (mode == CloneMode.KeepRotate ? pPrefab.transform : pParent).rotation );
+			return Object.Instantiate( pPrefab, pParent.position, (mode == CloneMode.KeepRotate ? pPrefab.transform : pParent).rotation );
 		}
 	
 	//コピーを子供に持たせる.
