@@ -17,7 +17,7 @@ public class PrefabSingleton : MonoBehaviour
 
     private GameObject _Create()
     {
-        GameObject go = (GameObject)Instantiate(this.prefab);
+        GameObject go = Instantiate(this.prefab);
         // 生成した GameObject の名前から、"(Clone)" を取り除く
         go.name = go.name.Replace("(Clone)", string.Empty);
         return go;
