@@ -87,7 +87,7 @@ public class PreviewIslandDeco : DialogBase {
         {
             if(deco.name == name)
             {
-                m_DecoObject = (GameObject)Instantiate(deco);
+                m_DecoObject = Instantiate(deco);
                 m_DecoObject.layer = LayerMask.NameToLayer("Nyanko UI");
                 m_DecoObject.transform.parent = m_DecoLocater;
                 m_DecoObject.transform.localPosition = new Vector3(0.0f, 0.0f, -1.0f);
