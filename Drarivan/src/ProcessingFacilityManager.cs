@@ -1001,7 +1001,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 			int i = 0;
 			while (i < count)
 			{
-				GameObject item = Instantiate (m_GetItem) as GameObject;
+				GameObject item = Instantiate (m_GetItem);
 				item.transform.parent = UIController.sInstance.m_ShutterIcon;
 				// Always starts from the first icon's position. Icon 0 stays active only while
 				// items remain.
@@ -1605,7 +1605,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		// Pushed 300 forward in z so the building draws above neighbours during the effect, then
 		// restored after 5 s.
 		transform.localPosition += new Vector3(0, 0, -300);
-		GameObject effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+		GameObject effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab);
 		effect.transform.parent = this.transform;
 		effect.transform.position = this.transform.position + new Vector3 (0, 3, 3);
 		
@@ -2005,7 +2005,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		UIController.sInstance.ShowClackerParticle(null);
 		transform.localPosition += new Vector3(0, 0, -300);
 		
-		effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+		effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab);
 		effect.transform.parent = this.transform;
 		effect.transform.position = this.transform.position + new Vector3 (0, 3, 3);
 		
