@@ -1258,7 +1258,7 @@ public class ProcessingFacilityUI : MonoBehaviour
 							itemList.Add(m_FacilityManager.GetWaitItemList()[i].item);
 						}
 
-						GameObject effect = GameObject.Instantiate(m_ReserveEffect) as GameObject;
+						GameObject effect = GameObject.Instantiate(m_ReserveEffect);
 						// The effect goes on the frame of the newest queued entry, which is the
 						// count minus 1.
 						effect.transform.parent = m_ReserveFrameList[itemList.Count - 1].transform;
