@@ -596,14 +596,14 @@ public class RainShelterBus : DecopartsManager
 		int randomId = Random.Range(0, m_RainDropPoints.Count);
 
 		// プレハブの生成
-		GameObject rainline = Object.Instantiate(m_RainLine) as GameObject;
+		GameObject rainline = Object.Instantiate(m_RainLine);
 		rainline.transform.parent = this.transform;
 		// The same random index is used for the line and drop points, so both lists must be paired
 		// and equal in length.
 		rainline.transform.localPosition = m_RainLinePoints[randomId].transform.localPosition;
 
 		// プレハブの生成
-		GameObject raindrop = Object.Instantiate(m_RainDrop) as GameObject;
+		GameObject raindrop = Object.Instantiate(m_RainDrop);
 		raindrop.transform.parent = this.transform;
 		raindrop.transform.localPosition = m_RainDropPoints[randomId].transform.localPosition;
 
