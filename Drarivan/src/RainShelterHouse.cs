@@ -478,11 +478,11 @@ public class RainShelterHouse : DecopartsManager
         // m_RainDropPoints.
         int randomId = Random.Range(0, m_RainDropPoints.Count);
 
-        GameObject rainline = Instantiate(m_RainLine) as GameObject;
+        GameObject rainline = Instantiate(m_RainLine);
         rainline.transform.parent = transform;
         rainline.transform.localPosition = m_RainLinePoints[randomId].transform.localPosition;
         
-        GameObject raindrop = Instantiate(m_RainDrop) as GameObject;
+        GameObject raindrop = Instantiate(m_RainDrop);
         raindrop.transform.parent = transform;
         raindrop.transform.localPosition = m_RainDropPoints[randomId].transform.localPosition;
 
