@@ -116,7 +116,7 @@ public class RippleManager : MonoBehaviour
             }
             else
             {
-                dg = Instantiate(dropPrefab) as GameObject;
+                dg = Instantiate(dropPrefab);
             	// Only new instances are parented here; pooled drops already sit under this
             	// object.
             	dg.transform.parent = this.transform;
