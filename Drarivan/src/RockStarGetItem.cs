@@ -58,7 +58,7 @@ public class RockStarGetItem : MonoBehaviour {
 		// matching UI icon.
 		switch( m_PresentType ) {
 		case PresentItemType.COIN:
-			textObject = (GameObject)Instantiate(m_UIGetCoin.gameObject);
+			textObject = Instantiate(m_UIGetCoin.gameObject);
 			UIGetCoinAnimation uigetcoin = textObject.GetComponent<UIGetCoinAnimation>();
 			if(uigetcoin != null) {
 				// Only the amount is handed to the coin animation; this method adds no money
@@ -73,7 +73,7 @@ public class RockStarGetItem : MonoBehaviour {
 			textObject.transform.position = clickPosobjectPos;
 			break;
 		case PresentItemType.PRODUCT:
-			textObject = (GameObject)Instantiate(m_UIGetItem.gameObject);
+			textObject = Instantiate(m_UIGetItem.gameObject);
 			UIGetItemAnimation uigetitem = textObject.GetComponent<UIGetItemAnimation>();
 			if(uigetitem != null) {
 				uigetitem.SetItemSprite(m_GetItem, UIGetItemAnimation.TARGET_TYPE.SHOP);
@@ -88,7 +88,7 @@ public class RockStarGetItem : MonoBehaviour {
 			PlayerController.AddItemCount(m_GetItem, 1);
 			break;
 		case PresentItemType.DECOPART:
-			textObject = (GameObject)Instantiate(m_UIGetItem.gameObject);
+			textObject = Instantiate(m_UIGetItem.gameObject);
 				UIGetItemAnimation uigetitem2 = textObject.GetComponent<UIGetItemAnimation>();
 			if(uigetitem2 != null) {
 				uigetitem2.SetItemSprite(m_GetItem, UIGetItemAnimation.TARGET_TYPE.SHOP);
