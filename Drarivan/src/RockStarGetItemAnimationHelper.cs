@@ -42,7 +42,7 @@ public class RockStarGetItemAnimationHelper : MonoBehaviour {
 			}else {
 				effectParent = UIController.sInstance.m_ShutterIcon;
 			}
-			GameObject effect = (GameObject)Instantiate(m_RockStar.m_GetUIItem);
+			GameObject effect = Instantiate(m_RockStar.m_GetUIItem);
 			effect.transform.parent = effectParent ;
 			Vector3 mosPos = GameController.sInstance.m_MainCamera.WorldToScreenPoint(m_RockStar.m_LocalItem.transform.position);
 			// The screen point's depth is set to 0 before conversion, and the local z is then
