@@ -375,7 +375,7 @@ public class RollCakeHouse : DecopartsManager
 
 		// Effects are parented to the house's parent, so pos must be given in that shared local
 		// space.
-		GameObject heartEffect = (GameObject)Instantiate (m_HeartEffectPrefab);
+		GameObject heartEffect = Instantiate (m_HeartEffectPrefab);
 
 		if (heartEffect == null) 
 		{
