@@ -241,8 +241,8 @@ public class Sakura17Yunomi : DecopartsManager
 		if (this.rippleDeco == null) {
 			return;
 		}
-		GameObject go = (GameObject)GameObject.Instantiate (this.rippleDeco);
-		GameObject go2 = (GameObject)GameObject.Instantiate (this.rippleDeco);
+		GameObject go = GameObject.Instantiate (this.rippleDeco);
+		GameObject go2 = GameObject.Instantiate (this.rippleDeco);
 		go.SetParent (this.transform);
 		go2.SetParent (this.transform);
 		go.transform.position = nyankoPosition + new Vector3 (-0.5f, 0, 0);
