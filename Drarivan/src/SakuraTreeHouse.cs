@@ -707,7 +707,7 @@ public class SakuraTreeHouse : DecopartsManager
         }
 
         // The instance is never destroyed here.
-        GameObject newObject = GameObject.Instantiate(RippleEffectPrefab) as GameObject;
+        GameObject newObject = GameObject.Instantiate(RippleEffectPrefab);
         if (newObject == null)
         {
             return false;
