@@ -299,7 +299,7 @@ public class ShopLineManager : MonoBehaviour {
 			OrderIsland1Character character = Instantiate(m_OrderCharacterPrefab) as OrderIsland1Character;
 
 			// Create the option list
-			GameObject tile = Instantiate(m_OrderCharacterOptionPrefab) as GameObject;
+			GameObject tile = Instantiate(m_OrderCharacterOptionPrefab);
 			character.m_OptionList = tile.transform;
 			tile.transform.parent = character.transform;
 			tile.transform.localPosition = Vector3.zero;
@@ -481,7 +481,7 @@ public class ShopLineManager : MonoBehaviour {
 	}
 
 	private void CreateExp(int expPoint, Transform cat) {
-		GameObject expStar = Instantiate(m_ExpObj) as GameObject;
+		GameObject expStar = Instantiate(m_ExpObj);
 		expStar.transform.parent = UIController.sInstance.m_ExperienceGauge.transform;
 
 		// Maps the cat's world position to screen space and then into the UI camera, so the exp
