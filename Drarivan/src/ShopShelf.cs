@@ -108,7 +108,7 @@ public class ShopShelf : MonoBehaviour
 			}
 			else
 			{
-				_item = GameObject.Instantiate(m_shopItemPrefab) as GameObject;
+				_item = GameObject.Instantiate(m_shopItemPrefab);
 				m_item = _item.GetComponent<ShopItem>();
 				m_shopItemList.Add(m_item);
 			}
