@@ -230,7 +230,7 @@ public class ShutterNormalManager : MonoBehaviour {
                 else
                 {
                     // shelf生成
-                    GameObject shelfObj = (GameObject)Instantiate(m_ShutterTanaBg.gameObject);
+                    GameObject shelfObj = Instantiate(m_ShutterTanaBg.gameObject);
                     shelf = shelfObj.GetComponent<ShutterShelf>();
                     shelf.parent = this;
 
