@@ -82,7 +82,7 @@ public class SnowCoveredTree : DecopartsManager
 	public void InstantiateFallParticle(Vector3 p)
 	{
 		EL_Singleton<SoundManager>.GetInstance().Play(SoundManager.SE.BallPool, -1);
-		var g = (GameObject)Instantiate(fallParticle);
+		var g = Instantiate(fallParticle);
 		g.SetParent(transform);
 		// Set after parenting, so p is read in the tree's local space.
 		g.transform.localPosition = p;
@@ -90,7 +90,7 @@ public class SnowCoveredTree : DecopartsManager
 
 	public void InstantiateSandParticle(Vector3 p)
 	{
-		var g = (GameObject)Instantiate(sandParticle);
+		var g = Instantiate(sandParticle);
 		g.SetParent(transform);
 		g.transform.localPosition = p;
 	}
