@@ -326,7 +326,7 @@ public class SnowyMountain : DecopartsManager
 	{
 		if( this.m_SnowParticle == null ) return;
 		// Each call adds a new emitter under this object, and nothing here removes it.
-		var snow = (GameObject)Instantiate( this.m_SnowParticle );
+		var snow = Instantiate( this.m_SnowParticle );
 		snow.transform.parent = this.transform;
 		snow.transform.localPosition = RevisionTurn( pos );
 	}
