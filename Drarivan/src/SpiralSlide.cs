@@ -324,7 +324,7 @@ public class SpiralSlide : DecopartsManager
 		// 画面外だったら作らない
 		if ( !renderer.isVisible ) return;
 
-		GameObject _inst = GameObject.Instantiate( particle ) as GameObject;
+		GameObject _inst = GameObject.Instantiate( particle );
 
 		_inst.SetParent( this.transform );
 
