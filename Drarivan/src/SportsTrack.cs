@@ -432,7 +432,7 @@ public class SportsTrack : DecopartsManager
 		if(!renderer.isVisible)
 			return;
 		
-		var inst = (GameObject)Instantiate(particle);
+		var inst = Instantiate(particle);
 		inst.SetParent(this.transform);
 		inst.transform.position = pos;
 		var ipos = inst.transform.localPosition;
