@@ -578,7 +578,7 @@ public class TotemNyanko : DecopartsManager
             return;
         }
 
-        GameObject go = GameObject.Instantiate(totemObjPrefab.gameObject) as GameObject;
+        GameObject go = GameObject.Instantiate(totemObjPrefab.gameObject);
 
         if(go == null)
         {
