@@ -338,7 +338,7 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText );
 			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// The -100 z offset puts the text in front of the tapped object.
 			cautionObj.transform.position = hitObj.position + new Vector3( 0.0f, 0.0f, -100.0f );
@@ -357,7 +357,7 @@ public partial class TouchController : MonoBehaviour {
 		}
 			
 		{
-			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText ) as GameObject;
+			GameObject cautionObj = GameObject.Instantiate(  m_FieldCautionText );
 			cautionObj.transform.parent   = GameController.sInstance.m_GameTextBox.transform;
 			// This version places the text at the given x and y, with z one unit behind the
 			// object.
@@ -377,7 +377,7 @@ public partial class TouchController : MonoBehaviour {
 		}
 
 		{
-			GameObject cautionObj = GameObject.Instantiate (  m_UICautionText ) as GameObject;
+			GameObject cautionObj = GameObject.Instantiate (  m_UICautionText );
 			cautionObj.transform.parent   = GameController.sInstance.m_UICautionTextBox.transform;
 			cautionObj.transform.position = parentObj.position + new Vector3(0.0f, 0.0f, -50.0f) + startPos;
 			var cautionText = cautionObj.GetComponent< UICautionText > () ;
@@ -394,7 +394,7 @@ public partial class TouchController : MonoBehaviour {
 			EL_Singleton<SoundManager>.GetInstance().Play( SoundManager.SE.Ripple );
 		}
 		
-		GameObject ripple = GameObject.Instantiate(  m_Ripple ) as GameObject;
+		GameObject ripple = GameObject.Instantiate(  m_Ripple );
 		ripple.transform.parent = hitObj;
 		// The ripple sits one unit in front of its parent, or of the given point when there is no
 		// parent.
