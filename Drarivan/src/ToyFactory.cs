@@ -201,7 +201,7 @@ public class ToyFactory : DecopartsManager
 		for(int ii=0;ii<10;++ii)
 		{
 			ToyFactory_PresentBox _box = null;
-			GameObject _obj = (GameObject)Instantiate(ToyFactoryPresent);
+			GameObject _obj = Instantiate(ToyFactoryPresent);
 			if(_obj != null)
 			{
 				_obj.transform.parent = BaseTrans;
