@@ -124,7 +124,7 @@ public class ToyWorkShop : DecopartsManager
 		for( int i = 0; i < 10; i++ )
 		{
 			ToyWorkShop_Train fTrainWood = null;
-			GameObject trainObject = UnityEngine.Object.Instantiate( this.ToyTrain ) as GameObject;
+			GameObject trainObject = UnityEngine.Object.Instantiate( this.ToyTrain );
 			if( trainObject != null )
 			{
 				trainObject.transform.parent = BaseTrans;
