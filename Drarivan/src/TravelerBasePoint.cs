@@ -404,7 +404,7 @@ public class TravelerBasePoint : MonoBehaviour {
 		// Four smoke puffs placed below, above, right and left of the base, each at z -20.1.
 		Vector3[] offsets = { new Vector3(0.0f, -2.0f, -20.1f), new Vector3(0.0f, 2.0f, -20.1f), new Vector3(3.0f, 0.0f, -20.1f), new Vector3(-3.0f, 0.0f, -20.1f), };
 		for (int i = 0; i < 4; ++i) {
-			GameObject smoke = GameObject.Instantiate(pre) as GameObject;
+			GameObject smoke = GameObject.Instantiate(pre);
 			smoke.transform.position = p + offsets[i];
 			OneShot shot = smoke.GetComponent<OneShot>();
 			if (shot != null) {
