@@ -252,7 +252,7 @@ public class TravelerDictionaryDialog : DialogBase {
         if(m_cacheIconList.Count == 0) {//初回
             for (int i = 0; i < maxColumn; ++i) {//6行すつ
                 for (int j = 1; j <= 6; ++j) {
-                    GameObject lineClone = Instantiate(line) as GameObject;
+                    GameObject lineClone = Instantiate(line);
                     lineClone.SetParent(lines);
                     // Each row gets 6 lines 80 units apart; for row i the j-th line sits 80 * (i *
                     // 6 + j) below the template line.
