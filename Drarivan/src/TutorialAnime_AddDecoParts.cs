@@ -40,7 +40,7 @@ public class TutorialAnime_AddDecoParts : TutorialAnimeBase
 
     public void CreateFieldCaution()
     {
-        var cautionText = Instantiate(cautionTextPrefab) as GameObject;
+        var cautionText = Instantiate(cautionTextPrefab);
         cautionText.layer = LayerMask.NameToLayer("Nyanko UI");
         cautionText.transform.parent = assistButtons;
         cautionText.transform.localPosition = new Vector3(0, 0, -1);
