@@ -68,7 +68,7 @@ public class TutorialAnime_Cut : TutorialAnimeBase
         SoundManager.GetInstance().Play(SoundManager.SE.PatchHarvesting);
 
         // アイコン生成
-        var icon = Instantiate(cropUiPrefab) as GameObject;
+        var icon = Instantiate(cropUiPrefab);
         // The world position is set first and the local z afterwards, so the icon keeps its place
         // on screen but draws in front at -1.
         icon.transform.parent = gripIcon.transform;
