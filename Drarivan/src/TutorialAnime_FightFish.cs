@@ -55,7 +55,7 @@ public class TutorialAnime_FightFish : TutorialAnimeBase
         float deg = 361.0f;
 
         prefab = this.transform.FindChild("Field/HitEffectObjects/StarBig").gameObject;
-        starList.Add(GameObject.Instantiate(prefab) as GameObject);
+        starList.Add(GameObject.Instantiate(prefab));
         posList.Add((posCT) + new Vector3(0,100,0));
 
         for (int i = 0; i < starList.Count; i++)
@@ -78,7 +78,7 @@ public class TutorialAnime_FightFish : TutorialAnimeBase
         float deg = 360.0f;
 
         prefab = this.transform.FindChild("Field/HitEffectObjects/Batsu").gameObject;
-        starList.Add(GameObject.Instantiate(prefab) as GameObject);
+        starList.Add(GameObject.Instantiate(prefab));
         posList.Add((posCT) + new Vector3(0,100,0));
 
         for (int i = 0; i < starList.Count; i++)
