@@ -3120,7 +3120,7 @@ public partial class UIController : MonoBehaviour
 
   public static void InstantiateParticle(GameObject prefab, Transform parent, Vector3 pos, float lifeTime = 1.5f)
   {
-    GameObject particle = UnityEngine.Object.Instantiate(prefab) as GameObject;
+    GameObject particle = UnityEngine.Object.Instantiate(prefab);
     particle.transform.parent = parent.transform;
     particle.transform.localPosition = pos;
     OneShot oneShot = particle.GetComponent<OneShot>();
