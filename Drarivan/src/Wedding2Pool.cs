@@ -351,7 +351,7 @@ public class Wedding2Pool : DecopartsManager
             if (petalFrontParticle != null)
             {
                 Wedding2Pool_PetalParticle particle = null;
-                GameObject petalObject = Instantiate(petalFrontParticle) as GameObject;
+                GameObject petalObject = Instantiate(petalFrontParticle);
                 if (petalObject != null)
                 {
                     petalObject.transform.parent = transform;
@@ -367,7 +367,7 @@ public class Wedding2Pool : DecopartsManager
             if (petalBackParticle != null)
             {
                 Wedding2Pool_PetalParticle particle = null;
-                GameObject petalObject = Instantiate(petalBackParticle) as GameObject;
+                GameObject petalObject = Instantiate(petalBackParticle);
                 if (petalObject != null)
                 {
                     petalObject.transform.parent = transform;
