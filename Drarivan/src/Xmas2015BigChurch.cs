@@ -865,7 +865,7 @@ public class Xmas2015BigChurch : DecopartsManager
 		{
 			for(int i=0; i < ConfettiParticle.Count; i++)
 			{
-				GameObject go = Instantiate(confetti) as GameObject;
+				GameObject go = Instantiate(confetti);
 				go.SetParent(this.transform);
 				// ParticlePosition needs at least ConfettiParticle.Count entries.
 				go.transform.localPosition = RevisionTurn(ParticlePosition[i]);
