@@ -119,7 +119,7 @@ public partial class UIController : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) this.m_NamePlate == (UnityEngine.Object) null)
+      if (this.m_NamePlate == null)
       {
         UnityEngine.Object original = Resources.Load("Prefabs/UINamePlate");
         GameObject namePlateObject = UnityEngine.Object.Instantiate(original) as GameObject;
@@ -177,7 +177,7 @@ public partial class UIController : MonoBehaviour
 
   private static bool MatchNullable(GameObject s)
   {
-    return (UnityEngine.Object) s == (UnityEngine.Object) null;
+    return s == null;
   }
 
   /// <summary>
@@ -198,14 +198,14 @@ public partial class UIController : MonoBehaviour
   {
     // The component is cached once the dialog is found. If the dialog is destroyed, the next call
     // finds it again.
-    if ((UnityEngine.Object) this.m_ShopOrderDialog == (UnityEngine.Object) null)
+    if (this.m_ShopOrderDialog == null)
       this.m_ShopOrderDialog = UIController._GetDialog("DialogShopOrder").GetComponent<ShopOrderDialog>();
     return this.m_ShopOrderDialog;
   }
 
   public ShopOrderIsland2Dialog GetShopOrderIsland2Dialog()
   {
-    if ((UnityEngine.Object) this.m_ShopOrderIsland2Dialog == (UnityEngine.Object) null)
+    if (this.m_ShopOrderIsland2Dialog == null)
       this.m_ShopOrderIsland2Dialog = UIController._GetDialog("DialogShopOrderIsland2").GetComponent<ShopOrderIsland2Dialog>();
     return this.m_ShopOrderIsland2Dialog;
   }
@@ -236,9 +236,9 @@ public partial class UIController : MonoBehaviour
       while (enumerator.MoveNext())
       {
         GameObject current = enumerator.Current;
-        if ((UnityEngine.Object) current.transform.parent != (UnityEngine.Object) null && current.transform.parent.name == "DialogInvite")
+        if (current.transform.parent != null && current.transform.parent.name == "DialogInvite")
           continue;
-        if ((UnityEngine.Object) current.transform.parent != (UnityEngine.Object) uiRoot.transform)
+        if (current.transform.parent != uiRoot.transform)
           current.transform.parent = uiRoot.transform;
       }
     }
@@ -271,7 +271,7 @@ public partial class UIController : MonoBehaviour
     if (Property.LanguageIndex == Property.LANGUAGES.EN)
     {
       exSpriteBorder component = this.m_ExperienceGauge.transform.Find("FriendIslandBG").GetComponent<exSpriteBorder>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      if (component != null)
       {
         string islandName = FriendIslandController.GetFriendIslandName();
         // In English, the friend name background grows 44.6 per character past 10. A 14-character
@@ -294,11 +294,11 @@ public partial class UIController : MonoBehaviour
     }
     // If the like button is absent, the rest of the setup is skipped, including hiding the
     // currency counters.
-    if ((UnityEngine.Object) this.m_LikeButton == (UnityEngine.Object) null)
+    if (this.m_LikeButton == null)
       return;
     this.m_LikeButton.SetActive(true);
     this.ChangeLikeMark(UIController.m_bAlreadyLike);
-    if ((UnityEngine.Object) this.m_FavoriteButton == (UnityEngine.Object) null)
+    if (this.m_FavoriteButton == null)
       return;
     this.m_FavoriteButton.SetActive(true);
     // Official islands cannot be followed, so the follow button is hidden there.
@@ -355,13 +355,13 @@ public partial class UIController : MonoBehaviour
       while (enumerator.MoveNext())
       {
         GameObject current = enumerator.Current;
-        if ((UnityEngine.Object) current != (UnityEngine.Object) null && current.activeSelf)
+        if (current != null && current.activeSelf)
           current.SetActive(false);
       }
     }
-    if ((UnityEngine.Object) this.m_LikeButton != (UnityEngine.Object) null)
+    if (this.m_LikeButton != null)
       this.m_LikeButton.SetActive(false);
-    if ((UnityEngine.Object) this.m_FavoriteButton != (UnityEngine.Object) null)
+    if (this.m_FavoriteButton != null)
       this.m_FavoriteButton.SetActive(false);
     this.m_FriendAddress.SetActive(false);
     this.m_RubyIcon.transform.parent.gameObject.SetActive(true);
@@ -386,7 +386,7 @@ public partial class UIController : MonoBehaviour
     }
     // Pending cat-count text is written only once CatCount is assigned. Until then the flag stays
     // set.
-    if (!this.UpdateCatFlag || !((UnityEngine.Object) this.CatCount != (UnityEngine.Object) null))
+    if (!this.UpdateCatFlag || !(this.CatCount != null))
       return;
     this.CatCount.SetText(this.UpdateCatCount.ToString());
     this.UpdateCatFlag = false;
@@ -416,7 +416,7 @@ public partial class UIController : MonoBehaviour
   {
     // This skips work when the count is unchanged. The text itself is written in Update through
     // UpdateCatFlag.
-    if ((UnityEngine.Object) UIController.sInstance == (UnityEngine.Object) null || UIController.sInstance.UpdateCatCount == PlayerController.GetFreeCatCount())
+    if (UIController.sInstance == null || UIController.sInstance.UpdateCatCount == PlayerController.GetFreeCatCount())
       return;
     UIController.sInstance.UpdateCatCount = PlayerController.GetFreeCatCount();
     UIController.sInstance.UpdateCatFlag = true;
@@ -463,14 +463,14 @@ public partial class UIController : MonoBehaviour
 
   public static void UpdateLastEventCurrency(int id)
   {
-    if (!((UnityEngine.Object) EventCurrencyCounterManager.sInstance != (UnityEngine.Object) null))
+    if (!(EventCurrencyCounterManager.sInstance != null))
       return;
     EventCurrencyCounterManager.sInstance.SetLastCurrencyCount(id);
   }
 
   public static void SetEventCurrency(int id)
   {
-    if (!((UnityEngine.Object) EventCurrencyCounterManager.sInstance != (UnityEngine.Object) null))
+    if (!(EventCurrencyCounterManager.sInstance != null))
       return;
     EventCurrencyCounterManager.sInstance.SetEventCurrency(id, true);
   }
@@ -760,7 +760,7 @@ public partial class UIController : MonoBehaviour
   public static void CloseDialog(string dialogName, string animName, Action afterAct = null)
   {
     GameObject dialog = UIController._GetDialog(dialogName);
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     switch (dialogName)
     {
@@ -783,7 +783,7 @@ public partial class UIController : MonoBehaviour
   public static void CloseDialogNonAnimation(string dialogName, Action afterAct = null)
   {
     GameObject dialog = UIController._GetDialog(dialogName);
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.GetComponent<DialogBase>().CloseNonAnimation(afterAct);
   }
@@ -791,7 +791,7 @@ public partial class UIController : MonoBehaviour
   public void CloseShopLineDialogNonAnimation()
   {
     GameObject dialog = UIController._GetDialog("DialogOrderLine");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.transform.localScale = Vector3.zero;
     // The order line is hidden at zero scale and its textures are released right away, with no
@@ -803,7 +803,7 @@ public partial class UIController : MonoBehaviour
   public void CloseShopOrderDialogNonAnimation()
   {
     GameObject dialog = UIController._GetDialog("DialogShopOrder");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     ShopOrderDialog shopOrderDialog = dialog.GetComponent<ShopOrderDialog>();
     // The selected cat is cleared before closing. The special item info is hidden afterwards.
@@ -815,7 +815,7 @@ public partial class UIController : MonoBehaviour
   public void CloseShopOrderIsland2DialogNonAnimation()
   {
     GameObject dialog = UIController._GetDialog("DialogShopOrderIsland2");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     ShopOrderIsland2Dialog shopOrderIsland2Dialog = dialog.GetComponent<ShopOrderIsland2Dialog>();
     shopOrderIsland2Dialog.m_SelectCatName = string.Empty;
@@ -826,8 +826,8 @@ public partial class UIController : MonoBehaviour
   public static bool IsDialogOpened(string name)
   {
     // A dialog that was never loaded counts as closed.
-    GameObject dialogObject = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => ((UnityEngine.Object) obj).name == name));
-    if ((UnityEngine.Object) dialogObject == (UnityEngine.Object) null)
+    GameObject dialogObject = UIController.m_DialogList.Find((Predicate<GameObject>) (obj => obj.name == name));
+    if (dialogObject == null)
       return false;
     return dialogObject.activeSelf;
   }
@@ -835,7 +835,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenMissionLevelUpDialog(int level, string text)
   {
     GameObject dialog = UIController._GetDialog("DialogMissionLevelUp");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     MissionLevelUpDialog levelUpDialog = dialog.GetComponent<MissionLevelUpDialog>();
     levelUpDialog.SetUI(level, text);
@@ -846,7 +846,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenMissionAcceptDialog(MissionAcceptDialog.AcceptType type, MissionModel mission, Action afterFunc = null)
   {
     GameObject dialog = UIController._GetDialog("DialogMissionAccept");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     MissionAcceptDialog acceptDialog = dialog.GetComponent<MissionAcceptDialog>();
     acceptDialog.SetUp(type, mission, afterFunc);
@@ -857,7 +857,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFishingAchieveAcceptDialog(FishingAchieveAcceptDialog.AcceptType type, Action afterFunc = null)
   {
     GameObject dialog = UIController._GetDialog("DialogFishingAchieveAccept");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     FishingAchieveAcceptDialog acceptDialog = dialog.GetComponent<FishingAchieveAcceptDialog>();
     acceptDialog.SetUp(type, afterFunc);
@@ -868,7 +868,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenCustomerBookAchieveAcceptDialog(CustomerBookAchieveAcceptDialog.Type type, Action onFinish = null)
   {
     GameObject dialog = UIController._GetDialog("DialogCustomerBookAchieveAccept");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     CustomerBookAchieveAcceptDialog acceptDialog = dialog.GetComponent<CustomerBookAchieveAcceptDialog>();
     acceptDialog.SetUp(type, onFinish);
@@ -879,7 +879,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenRockStarItemDialog(RockManager rockStar)
   {
     GameObject dialog = UIController._GetDialog("DialogRockStarItem");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenRockStarItemDialog", dialog.GetComponent<DialogBase>());
@@ -889,7 +889,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenNekocanDialog(CatfoodGetItemModel result, exSprite _base, exSprite _lid, System.Action _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogNekocan");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenNekocanItemDialog", dialog.GetComponent<DialogBase>());
@@ -899,7 +899,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFacilityRareItemDialog(ItemList item, int count, Action onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogFacilityRareItem");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenFacilityRareItemDialog", dialog.GetComponent<DialogBase>());
