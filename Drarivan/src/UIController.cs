@@ -909,7 +909,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenExtendFieldDialog(ExtendFieldManager extend)
   {
     GameObject dialog = UIController._GetDialog("DialogExtendField");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -929,7 +929,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenEventOrderDialog_Rascal()
   {
     GameObject dialog = UIController._GetDialog("DialogEventOrder_Rascal");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     List<BoardOrderEventSaveData> boardEventList = SaveDataManager.GetSaveData().m_commonData.boardEventList;
     dialog.gameObject.SetActive(true);
@@ -940,7 +940,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenMapChangeDialog(Action<bool> _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogMapChange");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -950,7 +950,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFishingExtendDialog(ExtendBuildingObject extend)
   {
     GameObject dialog = UIController._GetDialog("DialogBuildingExtend");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -960,7 +960,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenRepairTramDialog(ExtendBuildingObject extend)
   {
     GameObject dialog = UIController._GetDialog("DialogRepairTram");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -970,7 +970,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenRepairFacilityDialog(ProcessingFacilityManager extend)
   {
     GameObject dialog = UIController._GetDialog("DialogRepairFacility");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -980,7 +980,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenRepairTravelerDialog(ExtendBuildingObject extend, Action _onExtend)
   {
     GameObject dialog = UIController._GetDialog("DialogRepairTraveler");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -990,7 +990,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenTravelerDictionary()
   {
     GameObject dialog = UIController._GetDialog("DialogTravelerDictionary");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -999,7 +999,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenPuzzleDictionary(EaselController easel)
   {
     GameObject dialog = UIController._GetDialog("DialogPuzzleDictionary");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1009,7 +1009,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenExchange(ExchangeDataModel _data, Action<ExchangeDialog.CloseStatus> _onClose, bool _isPlayBgm = true, float _offsetZ = 0.0f)
   {
     GameObject dialog = UIController._GetDialog("DialogExchange");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1019,7 +1019,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenUnlockColor(Color _color, string _text, Action _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogUnlockColor");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1029,7 +1029,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenGetTreasure(ItemList _item, string _text, Action _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogGetTreasure");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1039,12 +1039,12 @@ public partial class UIController : MonoBehaviour
   public static void OpenShopOrderDialog(OrderIsland1CharaManager cat)
   {
     GameObject dialog = UIController._GetDialog("DialogShopOrder");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     // Island-1 cats redraw their special present before the order opens. The selected cat is
     // recorded after the open call.
     OrderIsland1CatManager catManager = cat.GetComponent<OrderIsland1CatManager>();
-    if ((UnityEngine.Object) catManager != (UnityEngine.Object) null)
+    if (catManager != null)
       catManager.SetSpecialPresentItemReLot();
     ShopLineManager.sInstance.SelectOrder(cat.m_OrderId);
     dialog.gameObject.SetActive(true);
@@ -1056,11 +1056,11 @@ public partial class UIController : MonoBehaviour
   public static void OpenShopOrderDialog(OrderShopModel.CustomerData cat)
   {
     GameObject dialog = UIController._GetDialog("DialogShopOrderIsland2");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || cat == null)
+    if (!(dialog != null) || cat == null)
       return;
     Customer customerId = CustomerManager.sInstance.GetCustomerID(cat.CustomerId);
     // A customer who is present but not waiting gets no order dialog.
-    if ((UnityEngine.Object) customerId != (UnityEngine.Object) null && !customerId.IsWaiting())
+    if (customerId != null && !customerId.IsWaiting())
       return;
     OrderUtilIsland2.sInstance.SetSpecialPresentItemReLot(cat);
     dialog.gameObject.SetActive(true);
@@ -1074,7 +1074,7 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogFishingLevelUp");
     // The fishing level-up dialog opens only with nothing in front. The jingle plays only when it
     // opens.
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || !((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel == (UnityEngine.Object) null))
+    if (!(dialog != null) || !(Singleton<DialogManager>.I.ForefrontPanel == null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenFishingLevelUpDialog", dialog.GetComponent<DialogBase>());
@@ -1086,7 +1086,7 @@ public partial class UIController : MonoBehaviour
   {
     GameObject dialog = UIController._GetDialog("DialogFishingBroken");
     // Without a rod item, no broken-rod dialog opens.
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || rodItem == ItemList.NONE)
+    if (!(dialog != null) || rodItem == ItemList.NONE)
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1109,7 +1109,7 @@ public partial class UIController : MonoBehaviour
     while (Singleton<DialogManager>.I.IsShowingDialog())
       yield return (object) null;
     GameObject panel = UIController._GetDialog("DialogFisheryBoatBroken");
-    if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+    if (panel != null)
     {
       panel.gameObject.SetActive(true);
       panel.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", panel.GetComponent<DialogBase>());
@@ -1233,9 +1233,9 @@ public partial class UIController : MonoBehaviour
   {
     // This waits until no dialog is in front. Then it pans the camera to the mission board and
     // opens the board dialog when the pan ends. Without a board, it shows a caution instead.
-    while ((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel != (UnityEngine.Object) null)
+    while (Singleton<DialogManager>.I.ForefrontPanel != null)
       yield return (object) null;
-    if ((UnityEngine.Object) GameController.GetMissionBoardTransform(ItemList.MISSIONBOARD.ToString()) != (UnityEngine.Object) null)
+    if (GameController.GetMissionBoardTransform(ItemList.MISSIONBOARD.ToString()) != null)
     {
       UIController.sInstance.SearchMissionBoard(new Action(() => UIController.OpenDialog("DialogMissionBoard", (object) null)));
     }
@@ -1301,16 +1301,16 @@ public partial class UIController : MonoBehaviour
   {
     string dialogName = "DialogSHOP";
     UIController.CloseDialog(closeDialogName, (Action) null);
-    while ((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel != (UnityEngine.Object) null)
+    while (Singleton<DialogManager>.I.ForefrontPanel != null)
       yield return (object) null;
     GameObject shopObj = GameObject.Find("UI/DefaultUI/SHOP");
-    if (!((UnityEngine.Object) shopObj == (UnityEngine.Object) null) && shopObj.activeSelf)
+    if (!(shopObj == null) && shopObj.activeSelf)
     {
       GameObject dialogObj = UIController._GetDialog(dialogName);
-      ShopDialog shopDialog = (UnityEngine.Object) dialogObj == (UnityEngine.Object) null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
+      ShopDialog shopDialog = dialogObj == null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
       // A non-empty category sets the shelf for the next open. Both settings must be made before
       // OpenDialog below.
-      if (!string.IsNullOrEmpty(category) && (UnityEngine.Object) shopDialog != (UnityEngine.Object) null)
+      if (!string.IsNullOrEmpty(category) && shopDialog != null)
         shopDialog.SetNextOpenFirstShelf();
       UIController.OpenDialog(dialogName, (object) null);
       yield return (object) null;
@@ -1319,8 +1319,8 @@ public partial class UIController : MonoBehaviour
       if (isAutoScroll && 10 <= PlayerController.GetLevel())
       {
         dialogObj = UIController._GetDialog(dialogName);
-        shopDialog = (UnityEngine.Object) dialogObj == (UnityEngine.Object) null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
-        if ((UnityEngine.Object) shopDialog != (UnityEngine.Object) null)
+        shopDialog = dialogObj == null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
+        if (shopDialog != null)
         {
           while (true)
           {
@@ -1346,7 +1346,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenShopAkindoDialog(ItemList item, AkindoShopType type, Action<ItemList> onTapAcceptButton = null, Action onTapCancelButton = null)
   {
     GameObject dialog = UIController._GetDialog("DialogSHOPAkindo");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.GetComponent<ShopAkindoDialog>().SetUI(item, type, onTapAcceptButton, onTapCancelButton);
       dialog.gameObject.SetActive(true);
@@ -1363,7 +1363,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenSHOPAkindoFisheryBoatDialog(ItemListParam.InnerClass param, GameObject shopDialog, Action<ItemList> onTapAcceptButton = null, Action onTapCancelButton = null)
   {
     GameObject dialog = UIController._GetDialog("DialogSHOPAkindoFisheryBoat");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.GetComponent<ShopAkindoDialog>().SetUIFisheryBoat(param, shopDialog, onTapAcceptButton, onTapCancelButton);
       dialog.gameObject.SetActive(true);
@@ -1374,7 +1374,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenShopAkindoCDPDialog(ItemList selectItem, CustomDecoPartsObject cdp)
   {
     GameObject dialog = UIController._GetDialog("DialogSHOPAkindoCDP");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.GetComponent<ShopAkindoCDPDialog>().SetUI(selectItem, cdp);
       dialog.gameObject.SetActive(true);
@@ -1399,7 +1399,7 @@ public partial class UIController : MonoBehaviour
   private IEnumerator _OpenAccessoryShopDialogAfterClose(string closeDialogName)
   {
     UIController.CloseDialog(closeDialogName, (Action) null);
-    while ((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel != (UnityEngine.Object) null)
+    while (Singleton<DialogManager>.I.ForefrontPanel != null)
       yield return (object) null;
     if (AccessoryUtil.IsShopReady())
     {
@@ -1435,7 +1435,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenUseEventFacilityTicketDialog(EventFacilityUI ui, GameObject manager, ItemList item)
   {
     GameObject dialog = UIController._GetDialog("DialogUseEventFacilityTicket");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1458,7 +1458,7 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   public static void OpenOkDialogStartCoroutine(string title, string message, Action act, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
   {
-    if ((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null)
+    if (UIController.sInstance != null)
       UIController.sInstance.StartCoroutine(UIController.OpenOkDialog(title, message, act, nextPanel, autoLineFeed, blocking));
     else
       UIController.OpenOkDialogInBoot(title, message, act, autoLineFeed, blocking);
@@ -1467,7 +1467,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenOkDialogInBoot(string title, string message, Action act, bool autoLineFeed, bool blocking = false)
   {
     GameObject dialog = UIController._GetDialog("DialogOk");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     OkDialog okDialog = dialog.GetComponent<OkDialog>();
@@ -1480,7 +1480,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenCommonTextDialog(string text, float size, Action onComplete = null)
   {
     GameObject dialog = UIController._GetDialog("DialogCommonText");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<CommonTextDialog>().Initialize(text, size, onComplete);
@@ -1493,13 +1493,13 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   public static IEnumerator OpenOkDialog(string title, string message, Action act = null, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
   {
-    if ((UnityEngine.Object) nextPanel != (UnityEngine.Object) null)
+    if (nextPanel != null)
     {
       while (((UnityEngine.Component) nextPanel).gameObject.activeSelf)
         yield return (object) null;
     }
     GameObject panel = UIController._GetDialog("DialogOk");
-    if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+    if (panel != null)
     {
       panel.gameObject.SetActive(true);
       OkDialog dialog = panel.GetComponent<OkDialog>();
@@ -1516,7 +1516,7 @@ public partial class UIController : MonoBehaviour
     {
       string name = "DialogConfirm";
       GameObject dialog = UIController._GetDialog(name);
-      if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+      if (!(dialog != null))
         return;
       dialog.gameObject.SetActive(true);
       DialogConfirm confirmDialog = dialog.GetComponent(name) as DialogConfirm;
@@ -1528,7 +1528,7 @@ public partial class UIController : MonoBehaviour
     });
     // With a controller present, the open goes through a coroutine. Even so, the action runs on
     // the coroutine's first step, which happens inside StartCoroutine.
-    if ((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null)
+    if (UIController.sInstance != null)
       UIController.sInstance.StartCoroutine(UIController._OpenConfirmDialog(openConfirm));
     else
       openConfirm();
@@ -1546,13 +1546,13 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   public static IEnumerator OpenParentalGateDialog(Action act, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
   {
-    if ((UnityEngine.Object) nextPanel != (UnityEngine.Object) null)
+    if (nextPanel != null)
     {
       while (((UnityEngine.Component) nextPanel).gameObject.activeSelf)
         yield return (object) null;
     }
     GameObject panel = UIController._GetDialog("DialogParentalGate");
-    if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+    if (panel != null)
     {
       panel.gameObject.SetActive(true);
       ParentalGateDialog dialog = panel.GetComponent<ParentalGateDialog>();
@@ -1564,7 +1564,7 @@ public partial class UIController : MonoBehaviour
 
   public static void OpenParentalGateDialogStartCoroutine(Action act, DialogBase nextPanel = null, bool autoLineFeed = false, bool blocking = false)
   {
-    if ((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null)
+    if (UIController.sInstance != null)
       UIController.sInstance.StartCoroutine((IEnumerator) UIController.OpenParentalGateDialog(act, nextPanel, autoLineFeed, blocking));
     else
       UIController.OpenParentalGateDialogInBoot(act, autoLineFeed, blocking);
@@ -1573,7 +1573,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenParentalGateDialogInBoot(Action act, bool autoLineFeed, bool blocking = false)
   {
     GameObject dialog = UIController._GetDialog("DialogParentalGate");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     ParentalGateDialog component = dialog.GetComponent<ParentalGateDialog>();
@@ -1585,7 +1585,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenYesNoDialog(string title, string message, Action actYes, Action actNo)
   {
     GameObject dialog = UIController._GetDialog("DialogYesNo");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1597,7 +1597,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenYesNoDialog2(string message, string yes = "", string no = "", Action actYes = null, Action actNo = null)
   {
     GameObject dialog = UIController._GetDialog("DialogYesNoText");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1612,7 +1612,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenYesBackDialog(string message, string yesText, string backText, Action actYes, Action actBack)
   {
     GameObject dialog = UIController._GetDialog("DialogYesBack");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1630,7 +1630,7 @@ public partial class UIController : MonoBehaviour
         yield return (object) null;
     }
     GameObject panel = UIController._GetDialog("DialogExplorerItem");
-    if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+    if (panel != null)
     {
       panel.gameObject.SetActive(true);
       panel.GetComponent<DialogBase>().PlayOpenAnimation("OpenExplorerItemDialog", panel.GetComponent<DialogBase>());
@@ -1656,7 +1656,7 @@ public partial class UIController : MonoBehaviour
   private static void OpenNewFlowerDialog(ItemList item, System.Action onClose)
   {
     GameObject dialog = UIController._GetDialog("DialogNewFlower");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1667,7 +1667,7 @@ public partial class UIController : MonoBehaviour
   private void CheckNewFlowerQueue()
   {
     GameObject dialog = UIController._GetDialog("DialogNewFlower");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || Singleton<DialogManager>.I.IsShowingDialog() || this.m_NewFlowerQueue.Count == 0)
+    if (!(dialog != null) || Singleton<DialogManager>.I.IsShowingDialog() || this.m_NewFlowerQueue.Count == 0)
       return;
     // The close callback tries the queue again at once, so several new flowers show back to back
     // without waiting for the next one-second tick.
@@ -1692,7 +1692,7 @@ public partial class UIController : MonoBehaviour
   private static void OpenFlowerPointEventDialog()
   {
     GameObject dialog = UIController._GetDialog("DialogFlowerPointEvent");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1716,7 +1716,7 @@ public partial class UIController : MonoBehaviour
   private static void OpenExplorerPointEventDialog()
   {
     GameObject dialog = UIController._GetDialog("DialogExplorerPointEvent");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1725,7 +1725,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenPasswordDialog(Action act)
   {
     GameObject dialog = UIController._GetDialog("DialogPassword");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1736,7 +1736,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenPreviewIslandDecoDialog(int index, IslandDecoShopList.InnerClass param, Action actYes, Action actNo)
   {
     GameObject dialog = UIController._GetDialog("DialogPreviewIslandDeco");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1769,7 +1769,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenExplorerExtendDialog(ExtendBuildingObject extend)
   {
     GameObject dialog = UIController._GetDialog("DialogExtendCave");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1779,7 +1779,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFisheryExtendDialog(ExtendBuildingObject extend)
   {
     GameObject dialog = UIController._GetDialog("DialogExtendFishery");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1791,7 +1791,7 @@ public partial class UIController : MonoBehaviour
     NetworkErrorDialog dialog = UIController.GetDialog<NetworkErrorDialog>("DialogNetworkError");
     // An error dialog that is already visible is left as it is. The later error and its callback
     // are dropped instead of replacing the first.
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || dialog.gameObject.activeSelf)
+    if (!(dialog != null) || dialog.gameObject.activeSelf)
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1831,7 +1831,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenErrorDialog(string errorLog = null, Action callback = null)
   {
     NetworkErrorDialog dialog = UIController.GetDialog<NetworkErrorDialog>("DialogNetworkError");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || dialog.gameObject.activeSelf)
+    if (!(dialog != null) || dialog.gameObject.activeSelf)
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1843,7 +1843,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenWebView(string url)
   {
     WebViewDialog dialog = UIController.GetDialog<WebViewDialog>("DialogWebView");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<WebViewDialog>().SetURL(url);
@@ -1871,7 +1871,7 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   public void OpenNewsDialog()
   {
-    if ((UnityEngine.Object) ServerStatusController.sInstance != (UnityEngine.Object) null)
+    if (ServerStatusController.sInstance != null)
       ServerStatusController.sInstance.SetServerStatus();
     if (!FriendIslandController.In())
       WebRequest.Refresh((System.Action) null, (System.Action) null);
@@ -1894,7 +1894,7 @@ public partial class UIController : MonoBehaviour
     ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
     EventBreedUtil.UpdateEvolvedState();
     NewsDialog dialog = UIController.GetDialog<NewsDialog>("DialogNews");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<NewsDialog>().SetURL("/information/view");
@@ -1907,7 +1907,7 @@ public partial class UIController : MonoBehaviour
   public void OpenNewsDialog(string url)
   {
     NewsDialog dialog = UIController.GetDialog<NewsDialog>("DialogNews");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<NewsDialog>().SetURL(url);
@@ -1920,7 +1920,7 @@ public partial class UIController : MonoBehaviour
   public void OpenEventNewsDialog()
   {
     EventNewsDialog dialog = UIController.GetDialog<EventNewsDialog>("DialogEventNews");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<EventNewsDialog>().SetURL("/eventnews/showfishingevent");
@@ -1934,7 +1934,7 @@ public partial class UIController : MonoBehaviour
     ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
     EventBreedUtil.UpdateEvolvedState();
     EventNewsDialog dialog = UIController.GetDialog<EventNewsDialog>("DialogEventNews");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<EventNewsDialog>().SetURL(url);
@@ -1945,7 +1945,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenPresentGetDialog(List<PresentBoxDialog.AcceptedItem> itemInfoList)
   {
     PresentGetDialog dialog = UIController.GetDialog<PresentGetDialog>("DialogPresentGet");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) && !(((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel).name != dialog.name))
+    if (!(dialog != null) && !(Singleton<DialogManager>.I.ForefrontPanel.name != dialog.name))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1955,7 +1955,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenNetworkNoConnection(string type)
   {
     NetworkNoConnectionDialog dialog = UIController.GetDialog<NetworkNoConnectionDialog>("DialogNetworkNoConnection");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) && !(((UnityEngine.Object) Singleton<DialogManager>.I.ForefrontPanel).name != dialog.name))
+    if (!(dialog != null) && !(Singleton<DialogManager>.I.ForefrontPanel.name != dialog.name))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -1978,7 +1978,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenScreenShotDialog(Texture2D texture)
   {
     GameObject dialog = UIController._GetDialog("DialogScreenShot");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.GetComponent<ScreenShotDialog>().SetUp(texture);
     DialogBase panel = dialog.GetComponent<DialogBase>();
@@ -2000,7 +2000,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFacilityEnhanceDialog()
   {
     GameObject dialog = UIController._GetDialog("DialogFacilityEnhance");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2008,7 +2008,7 @@ public partial class UIController : MonoBehaviour
 
   public static bool IsFacilityEnhanceDialogOpening()
   {
-    if ((UnityEngine.Object) UIController._GetDialog("DialogFacilityEnhance") != (UnityEngine.Object) null)
+    if (UIController._GetDialog("DialogFacilityEnhance") != null)
       return Singleton<DialogManager>.I.HasOpenedDialog(UIController._GetDialog("DialogFacilityEnhance").GetComponent<DialogBase>());
     return false;
   }
@@ -2016,7 +2016,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFacilityEnhanceDetailDialog(FacilityEnhanceDataModel model, System.Action<FacilityEnhanceDataModel> onPowerUp)
   {
     GameObject dialog = UIController._GetDialog("DialogFacilityEnhanceDetail");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2028,10 +2028,10 @@ public partial class UIController : MonoBehaviour
   public static void OpenFacilityDecoHintDialog(ItemList item)
   {
     GameObject dialog = UIController._GetDialog("DialogFacilityDecoHint");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     FacilityDecoHintDialog hintDialog = dialog.GetComponent<FacilityDecoHintDialog>();
-    if ((UnityEngine.Object) hintDialog != (UnityEngine.Object) null)
+    if (hintDialog != null)
       hintDialog.SetHelp(item);
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2040,7 +2040,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenFacilityEnhanceHintDialog()
   {
     GameObject dialog = UIController._GetDialog("DialogFacilityEnhanceHint");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2049,7 +2049,7 @@ public partial class UIController : MonoBehaviour
   public static void UpdateOrderLineList()
   {
     GameObject dialog = UIController._GetDialog("DialogOrderLine");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null) || !dialog.activeInHierarchy)
+    if (!(dialog != null) || !dialog.activeInHierarchy)
       return;
     dialog.GetComponent<OrderLineDialog>().UpdateOrderLine();
   }
@@ -2111,7 +2111,7 @@ public partial class UIController : MonoBehaviour
   public static void CloseShutter(bool afterPermit = true)
   {
     // The shutter stays open while the processing facility panel is active.
-    if (!((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null) || ProcessingFacilityUI.isActive(false))
+    if (!(UIController.sInstance != null) || ProcessingFacilityUI.isActive(false))
       return;
     ShutterParentManager.sInstance.AutoClose(afterPermit);
   }
@@ -2121,7 +2121,7 @@ public partial class UIController : MonoBehaviour
     GameObject popUp = UIController.sInstance.m_HarvestPopUp;
     popUp.SetActive(true);
     HarvestPopUpHelper helper = popUp.GetComponent<HarvestPopUpHelper>();
-    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+    if (helper != null)
       helper.SetUI();
     // Only children whose names resolve to items get their counters refreshed.
     foreach (Transform child in popUp.transform)
@@ -2147,7 +2147,7 @@ public partial class UIController : MonoBehaviour
     GameObject popUp = UIController.sInstance.m_FlowerBedPopUp;
     popUp.SetActive(true);
     FlowerBedPopUpHelper helper = popUp.GetComponent<FlowerBedPopUpHelper>();
-    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+    if (helper != null)
       helper.SetUI();
     foreach (Transform child in popUp.transform)
     {
@@ -2170,7 +2170,7 @@ public partial class UIController : MonoBehaviour
     GameObject popUp = UIController.sInstance.m_ExplorerPopUp;
     popUp.SetActive(true);
     ExplorerPopUpHelper helper = popUp.GetComponent<ExplorerPopUpHelper>();
-    if ((UnityEngine.Object) helper != (UnityEngine.Object) null)
+    if (helper != null)
       helper.SetUI();
     foreach (Transform child in popUp.transform)
     {
@@ -2191,7 +2191,7 @@ public partial class UIController : MonoBehaviour
   public static void FisheryPopUpOpen()
   {
     FisheryBoatDialog boatDialog = UIController.sInstance.m_FisheryPopUp.GetComponent<FisheryBoatDialog>();
-    if (!((UnityEngine.Object) boatDialog != (UnityEngine.Object) null))
+    if (!(boatDialog != null))
       return;
     boatDialog.SetDialog(true);
   }
@@ -2204,7 +2204,7 @@ public partial class UIController : MonoBehaviour
   public static void FisheryResultDialogOpen()
   {
     FisheryResultDialog resultDialog = UIController.sInstance.m_FisheryResultPopUp.GetComponent<FisheryResultDialog>();
-    if (!((UnityEngine.Object) resultDialog != (UnityEngine.Object) null))
+    if (!(resultDialog != null))
       return;
     resultDialog.SetDialog(true);
   }
@@ -2222,12 +2222,12 @@ public partial class UIController : MonoBehaviour
       child.gameObject.SetActive(true);
     Transform dialogTransform = popUp.transform.FindChild("Dialog");
     Transform countTransform = popUp.transform.FindChild("Dialog/Counter/Count");
-    if ((UnityEngine.Object) dialogTransform != (UnityEngine.Object) null && (UnityEngine.Object) countTransform != (UnityEngine.Object) null)
+    if (dialogTransform != null && countTransform != null)
     {
       exSprite dialogSprite = dialogTransform.GetComponent<exSprite>();
       TextMeshHelper countText = countTransform.GetComponent<TextMeshHelper>();
       AnimalPopUp animalPopUp = popUp.GetComponent<AnimalPopUp>();
-      if ((UnityEngine.Object) dialogSprite != (UnityEngine.Object) null && (UnityEngine.Object) countText != (UnityEngine.Object) null)
+      if (dialogSprite != null && countText != null)
       {
         ItemList itemList = ItemList.NONE;
         string name = hitObj.name;
@@ -2301,7 +2301,7 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform transform in UIController.sInstance.m_AnimalPopUp.transform)
     {
-      if ((UnityEngine.Object) transform.gameObject != (UnityEngine.Object) hitobj)
+      if (transform.gameObject != hitobj)
         transform.gameObject.SetActive(false);
     }
   }
@@ -2337,7 +2337,7 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform transform in UIController.sInstance.m_HarvestPopUp.transform)
     {
-      if ((UnityEngine.Object) transform.gameObject != (UnityEngine.Object) hitobj)
+      if (transform.gameObject != hitobj)
         transform.gameObject.SetActive(false);
     }
   }
@@ -2346,7 +2346,7 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform transform in UIController.sInstance.m_FlowerBedPopUp.transform)
     {
-      if ((UnityEngine.Object) transform.gameObject != (UnityEngine.Object) hitobj)
+      if (transform.gameObject != hitobj)
         transform.gameObject.SetActive(false);
     }
   }
@@ -2355,7 +2355,7 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform transform in UIController.sInstance.m_ExplorerPopUp.transform)
     {
-      if ((UnityEngine.Object) transform.gameObject != (UnityEngine.Object) hitobj)
+      if (transform.gameObject != hitobj)
         transform.gameObject.SetActive(false);
     }
   }
@@ -2374,7 +2374,7 @@ public partial class UIController : MonoBehaviour
   {
     UIController.sInstance.m_TreePopUp.SetActive(false);
     Transform wateringCan = UIController.sInstance.m_TreePopUp.transform.FindChild("WateringCan");
-    if ((UnityEngine.Object) wateringCan != (UnityEngine.Object) null)
+    if (wateringCan != null)
     {
       // The watering can is put back to its default spot for the next open. The values must match
       // the prefab layout.
@@ -2388,7 +2388,7 @@ public partial class UIController : MonoBehaviour
   {
     foreach (Transform child in UIController.sInstance.m_TreePopUp.transform)
     {
-      if ((UnityEngine.Object) child.gameObject != (UnityEngine.Object) hitobj)
+      if (child.gameObject != hitobj)
         child.gameObject.SetActive(false);
     }
   }
@@ -2408,14 +2408,14 @@ public partial class UIController : MonoBehaviour
   {
     UIController.sInstance.m_TreeSignPopup.gameObject.SetActive(false);
     Transform signIcon = UIController.sInstance.m_TreeSignPopup.transform.FindChild("SignIcon");
-    if ((UnityEngine.Object) signIcon != (UnityEngine.Object) null)
+    if (signIcon != null)
     {
       // The sign icon and axe are reset to their default layout positions on close.
       signIcon.localPosition = new Vector3(-92f, 210f, -1f);
       signIcon.localScale = Vector3.one;
     }
     Transform axe = UIController.sInstance.m_TreeSignPopup.transform.FindChild("AXE");
-    if (!((UnityEngine.Object) axe != (UnityEngine.Object) null))
+    if (!(axe != null))
       return;
     axe.localPosition = new Vector3(-207f, 115f, -1f);
     axe.localScale = Vector3.one;
@@ -2469,7 +2469,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenConnectMethodMeowing()
   {
     GameObject dialog = UIController._GetDialog("DialogConnectMethodMeowing");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2478,7 +2478,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenConnectMethodLINE()
   {
     GameObject dialog = UIController._GetDialog("DialogConnectMethodLINE");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2589,7 +2589,7 @@ public partial class UIController : MonoBehaviour
     growMeter.gameObject.SetActive(true);
     growMeter.CountFlag = true;
     // The facility's object name must match an ItemList member, or Enum.Parse throws.
-    ItemList itemList = (ItemList) Enum.Parse(typeof (ItemList), ((UnityEngine.Object) facility).name);
+    ItemList itemList = (ItemList) Enum.Parse(typeof (ItemList), facility.name);
     growMeter.Apply(itemList, 75f);
     growMeter.m_TargetItem = itemList;
   }
@@ -2603,7 +2603,7 @@ public partial class UIController : MonoBehaviour
     growMeter.m_Amuse = amuse;
     growMeter.gameObject.SetActive(true);
     growMeter.CountFlag = true;
-    ItemList itemList = (ItemList) Enum.Parse(typeof (ItemList), ((UnityEngine.Object) amuse).name);
+    ItemList itemList = (ItemList) Enum.Parse(typeof (ItemList), amuse.name);
     growMeter.Apply(itemList, 75f);
     growMeter.m_TargetItem = itemList;
   }
@@ -2655,7 +2655,7 @@ public partial class UIController : MonoBehaviour
     growMeter.Apply(_iconName, 75f);
     // Objects that go through the generic overload are told they are displayed. GrowMeterActiveOff
     // sends the matching OnDisp(false).
-    if (!((UnityEngine.Object) growMeter.m_growObject != (UnityEngine.Object) null))
+    if (!(growMeter.m_growObject != null))
       return;
     growMeter.m_growObject.OnDisp(true);
   }
@@ -2717,7 +2717,7 @@ public partial class UIController : MonoBehaviour
   public static void GrowMeterActiveOff()
   {
     UIController.sInstance.m_GrowMeter.gameObject.SetActive(false);
-    if (!((UnityEngine.Object) UIController.sInstance.m_GrowMeter.m_growObject != (UnityEngine.Object) null))
+    if (!(UIController.sInstance.m_GrowMeter.m_growObject != null))
       return;
     UIController.sInstance.m_GrowMeter.m_growObject.OnDisp(false);
   }
@@ -2725,7 +2725,7 @@ public partial class UIController : MonoBehaviour
   public static void SetFacility(ProcessingFacilityManager facility)
   {
     ProcessingFacilityUI.sInstance.OpenUI(facility);
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.FACILITY, ((UnityEngine.Object) facility).name);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.FACILITY, facility.name);
   }
 
   public static void CloseFacility()
@@ -2746,7 +2746,7 @@ public partial class UIController : MonoBehaviour
   {
     ProcessingFacilityUI sInstance = ProcessingFacilityUI.sInstance;
     // Only the panel showing this facility is closed, so panels for other facilities stay open.
-    if (!((UnityEngine.Object) sInstance.m_FacilityManager == (UnityEngine.Object) facility))
+    if (!(sInstance.m_FacilityManager == facility))
       return;
     sInstance.CloseUI();
   }
@@ -2754,7 +2754,7 @@ public partial class UIController : MonoBehaviour
   public static void CloseMineEventFacilityUI(EventFacilityManager eventFacility)
   {
     EventFacilityUI sInstance = EventFacilityUI.sInstance;
-    if (!((UnityEngine.Object) sInstance.m_EventFacilityManager == (UnityEngine.Object) eventFacility))
+    if (!(sInstance.m_EventFacilityManager == eventFacility))
       return;
     sInstance.CloseUI();
   }
@@ -2762,14 +2762,14 @@ public partial class UIController : MonoBehaviour
   public static void SetEventFacility(EventFacilityManager eventFacility)
   {
     EventFacilityUI.sInstance.OpenUI(eventFacility);
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.EVENT_FACILITY, ((UnityEngine.Object) eventFacility).name);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.EVENT_FACILITY, eventFacility.name);
   }
 
   public static void SetFacilityReserve(List<FacilityWaitItem> items, ProcessingFacilityManager manager, bool isAllSpriteRefreshed)
   {
     // Reserve slots update only when this manager owns the open panel. Otherwise a warning is
     // logged and nothing changes.
-    if ((UnityEngine.Object) ProcessingFacilityUI.sInstance.m_FacilityManager == (UnityEngine.Object) manager)
+    if (ProcessingFacilityUI.sInstance.m_FacilityManager == manager)
     {
       ProcessingFacilityUI.sInstance.SetReserveSpace(items, isAllSpriteRefreshed);
     }
@@ -2781,7 +2781,7 @@ public partial class UIController : MonoBehaviour
 
   public static void SetEventFacilityReserve(List<EventFacilityWaitItem> items, EventFacilityManager manager, bool isAllSpriteRefreshed)
   {
-    if ((UnityEngine.Object) EventFacilityUI.sInstance.m_EventFacilityManager == (UnityEngine.Object) manager)
+    if (EventFacilityUI.sInstance.m_EventFacilityManager == manager)
     {
       EventFacilityUI.sInstance.SetReserveSpace(items, isAllSpriteRefreshed);
     }
@@ -2803,14 +2803,14 @@ public partial class UIController : MonoBehaviour
 
   public static void CloseFishingResult()
   {
-    if (!((UnityEngine.Object) FishingResultUI._sInstance != (UnityEngine.Object) null))
+    if (!(FishingResultUI._sInstance != null))
       return;
     FishingResultUI.sInstance.CloseUI();
   }
 
   public static void CloseFishingRodPopup()
   {
-    if (!((UnityEngine.Object) FishingRodDialog._sInstance != (UnityEngine.Object) null))
+    if (!(FishingRodDialog._sInstance != null))
       return;
     FishingRodDialog.sInstance.CloseUI();
   }
@@ -2818,7 +2818,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenGetFishingRodDialog(ItemList item)
   {
     GameObject dialog = UIController._GetDialog("DialogGetFishingRod");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenGetFishingRodDialog", dialog.GetComponent<DialogBase>());
@@ -2828,7 +2828,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenDialogRodHint(RodHintType type)
   {
     GameObject dialog = UIController._GetDialog("DialogRodHint");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2838,7 +2838,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenDialogFishDictionaryDetail(ItemList item, bool isEvent = false)
   {
     GameObject dialog = UIController._GetDialog("DialogFishDictionaryDetail");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2848,7 +2848,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenDialogFlowerDictionaryDetail(FlowerDictionaryDetailDialog.Data data)
   {
     GameObject dialog = UIController._GetDialog("DialogFlowerDictionaryDetail");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2858,7 +2858,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenCustomerBookDialog()
   {
     GameObject dialog = UIController._GetDialog("DialogCustomerBook");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2867,7 +2867,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenCustomerBookDetailDialog(Customer.CUSTOMER_ID customerId, CustomerBookDialogPhotoObject photo)
   {
     GameObject dialog = UIController._GetDialog("DialogCustomerBookDetail");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<CustomerBookDetailDialog>().Setup(customerId, photo);
@@ -2877,7 +2877,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenMyTravelerDialog(Character _chara, System.Action _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogMyTraveler");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<MyTravelerDialog>().Initialize(_chara, _onComplete);
@@ -2887,7 +2887,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenTravelerMailBoxDialog(Character _chara)
   {
     GameObject dialog = UIController._GetDialog("DialogTravelerMailBox");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<TravelerMailBoxDialog>().Initialize(_chara, ServerParamManager.I.GetTravelerData());
@@ -2897,7 +2897,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenOtherTravelerDialog(Character _chara, System.Action _onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogOtherTraveler");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<OtherTravelerDialog>().Initialize(_chara, _onComplete);
@@ -2907,7 +2907,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenGetItemDialog(ItemList _item, string _body, System.Action _onComplete = null)
   {
     GameObject dialog = UIController._GetDialog("DialogGetItem");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<GetItemDialog>().Initialize(_item, _body, _onComplete);
@@ -2917,7 +2917,7 @@ public partial class UIController : MonoBehaviour
   public static GameObject OpenDialogEx(string _name)
   {
     GameObject dialog = UIController._GetDialog(_name);
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -2948,14 +2948,14 @@ public partial class UIController : MonoBehaviour
     UIController.CloseFishingRodPopup();
     UIController.EventBreedPopUpClose();
     UIController.UpgradeEventPopUpClose();
-    if (!((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null))
+    if (!(UIController.sInstance != null))
       return;
     UIController.sInstance.CloseAllPopups();
   }
 
   public static void SetNetworkConnectPanel(bool visible)
   {
-    if ((UnityEngine.Object) UIController.sInstance != (UnityEngine.Object) null)
+    if (UIController.sInstance != null)
     {
       // While a controller exists, the panel changes only if the request asked for the panel to be
       // visible. During boot, the boot icon is used instead.
@@ -2965,7 +2965,7 @@ public partial class UIController : MonoBehaviour
     }
     else
     {
-      if (!((UnityEngine.Object) BootController.sInstance != (UnityEngine.Object) null) || !((UnityEngine.Object) BootController.sInstance.NetWorkIcon != (UnityEngine.Object) null) || !WebRequest.sInstance.m_VisibleConnectingPanel)
+      if (!(BootController.sInstance != null) || !(BootController.sInstance.NetWorkIcon != null) || !WebRequest.sInstance.m_VisibleConnectingPanel)
         return;
       BootController.sInstance.NetWorkIcon.SetActive(visible);
     }
@@ -3052,7 +3052,7 @@ public partial class UIController : MonoBehaviour
       if (index == (int) type)
       {
         UIController.sInstance.m_ShopBadges[index].badge.gameObject.SetActive(true);
-        if ((UnityEngine.Object) UIController.sInstance.m_ShopBadges[index].text != (UnityEngine.Object) null)
+        if (UIController.sInstance.m_ShopBadges[index].text != null)
           UIController.sInstance.m_ShopBadges[index].text.SetText(text);
       }
       // activeCount counts the active badges seen so far. Zero means this slot takes the high position,
@@ -3085,7 +3085,7 @@ public partial class UIController : MonoBehaviour
 
   public void SetPresentIcon(bool isVisible)
   {
-    if ((UnityEngine.Object) UIController.sInstance == (UnityEngine.Object) null || (UnityEngine.Object) UIController.sInstance.m_PresentIcon == (UnityEngine.Object) null)
+    if (UIController.sInstance == null || UIController.sInstance.m_PresentIcon == null)
       return;
     UIController.sInstance.m_PresentIcon.SetActive(isVisible);
   }
@@ -3124,7 +3124,7 @@ public partial class UIController : MonoBehaviour
     particle.transform.parent = parent.transform;
     particle.transform.localPosition = pos;
     OneShot oneShot = particle.GetComponent<OneShot>();
-    if (!((UnityEngine.Object) oneShot != (UnityEngine.Object) null))
+    if (!(oneShot != null))
       return;
     oneShot.SetOneShot(lifeTime);
   }
@@ -3133,12 +3133,12 @@ public partial class UIController : MonoBehaviour
   {
     // When an object is given, the crackers take its depth so they draw level with it. Otherwise
     // they use the default z of -110.
-    this.m_Crackers.transform.localPosition = !((UnityEngine.Object) obj != (UnityEngine.Object) null) ? this.ClackerDefaultPosition : new Vector3(0.0f, -40f, obj.localPosition.z);
+    this.m_Crackers.transform.localPosition = !(obj != null) ? this.ClackerDefaultPosition : new Vector3(0.0f, -40f, obj.localPosition.z);
     this.m_Crackers.gameObject.SetActive(true);
     foreach (Transform child in this.m_Crackers)
     {
       ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+      if (emitter != null)
         emitter.emit = true;
     }
   }
@@ -3148,7 +3148,7 @@ public partial class UIController : MonoBehaviour
     foreach (Transform child in this.m_Crackers)
     {
       ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+      if (emitter != null)
         emitter.emit = false;
     }
     this.StartCoroutine(this.DelayHideClackerParticle());
@@ -3165,7 +3165,7 @@ public partial class UIController : MonoBehaviour
 
   public static bool IsParticleEmitting()
   {
-    if ((UnityEngine.Object) UIController.sInstance == (UnityEngine.Object) null)
+    if (UIController.sInstance == null)
       return false;
     // This reports true while any cracker emitter is still emitting.
     foreach (ParticleEmitter componentsInChild in UIController.sInstance.m_Crackers.GetComponentsInChildren<ParticleEmitter>())
@@ -3183,12 +3183,12 @@ public partial class UIController : MonoBehaviour
 
   public void ShowFisheryClackerParticle(Transform obj = null)
   {
-    this.m_FisheryCrackers.transform.localPosition = !((UnityEngine.Object) obj != (UnityEngine.Object) null) ? this.FisheryClackerDefaultPosition : new Vector3(0.0f, -40f, obj.localPosition.z);
+    this.m_FisheryCrackers.transform.localPosition = !(obj != null) ? this.FisheryClackerDefaultPosition : new Vector3(0.0f, -40f, obj.localPosition.z);
     this.m_FisheryCrackers.gameObject.SetActive(true);
     foreach (Transform child in this.m_FisheryCrackers)
     {
       ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+      if (emitter != null)
         emitter.emit = true;
     }
   }
@@ -3198,7 +3198,7 @@ public partial class UIController : MonoBehaviour
     foreach (Transform child in this.m_FisheryCrackers)
     {
       ParticleEmitter emitter = child.GetComponent<ParticleEmitter>();
-      if ((UnityEngine.Object) emitter != (UnityEngine.Object) null)
+      if (emitter != null)
         emitter.emit = false;
     }
     this.StartCoroutine(this.DelayHideFisheryClackerParticle());
@@ -3213,7 +3213,7 @@ public partial class UIController : MonoBehaviour
 
   public static bool IsFisheryParticleEmitting()
   {
-    if ((UnityEngine.Object) UIController.sInstance == (UnityEngine.Object) null)
+    if (UIController.sInstance == null)
       return false;
     foreach (ParticleEmitter componentsInChild in UIController.sInstance.m_FisheryCrackers.GetComponentsInChildren<ParticleEmitter>())
     {
@@ -3225,13 +3225,13 @@ public partial class UIController : MonoBehaviour
 
   public void SetSpriteAutoScale(exSprite img, string guid, float scaleRate, exAtlas atlas = null)
   {
-    img.SetSprite((UnityEngine.Object) atlas != (UnityEngine.Object) null ? atlas : img.atlas, guid, false);
+    img.SetSprite(atlas != null ? atlas : img.atlas, guid, false);
     UIController._SetSpriteScale(img, scaleRate);
   }
 
   public void SetSpriteAutoScale(exSprite img, int index, float scaleRate, exAtlas atlas = null)
   {
-    img.SetSprite((UnityEngine.Object) atlas != (UnityEngine.Object) null ? atlas : img.atlas, index, false);
+    img.SetSprite(atlas != null ? atlas : img.atlas, index, false);
     UIController._SetSpriteScale(img, scaleRate);
   }
 
@@ -3322,7 +3322,7 @@ public partial class UIController : MonoBehaviour
   public static T GetDialog<T>(string dialogName) where T : DialogBase
   {
     GameObject dialog = UIController._GetDialog(dialogName);
-    return (UnityEngine.Object) dialog != (UnityEngine.Object) null ? dialog.GetComponent<T>() : default (T);
+    return dialog != null ? dialog.GetComponent<T>() : default (T);
   }
 
   public static bool IsPopupOpened()
@@ -3333,7 +3333,7 @@ public partial class UIController : MonoBehaviour
 
   public static bool IsOpenProcessingFacilityUI()
   {
-    if ((UnityEngine.Object) ProcessingFacilityUI.sInstance == (UnityEngine.Object) null || (UnityEngine.Object) ProcessingFacilityUI.sInstance.gameObject == (UnityEngine.Object) null)
+    if (ProcessingFacilityUI.sInstance == null || ProcessingFacilityUI.sInstance.gameObject == null)
       return false;
     return ProcessingFacilityUI.sInstance.gameObject.activeSelf;
   }
@@ -3415,7 +3415,7 @@ public partial class UIController : MonoBehaviour
 
   private void ChangeFriendMark(bool alreadyFriend)
   {
-    if ((UnityEngine.Object) this.m_FavoriteButton == (UnityEngine.Object) null)
+    if (this.m_FavoriteButton == null)
       return;
     this.m_FavoriteButton.transform.FindChild("Friend_After_Icon").gameObject.SetActive(alreadyFriend);
     this.m_FavoriteButton.transform.FindChild("Friend_Before_Icon").gameObject.SetActive(!alreadyFriend);
@@ -3430,7 +3430,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenDialogAccessoryShop(Character character)
   {
     GameObject dialog = UIController._GetDialog("DialogAccessoryShop");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -3443,7 +3443,7 @@ public partial class UIController : MonoBehaviour
   public static void OpenDialogAccessoryCloset(Character character)
   {
     GameObject dialog = UIController._GetDialog("DialogAccessoryCloset");
-    if ((UnityEngine.Object) dialog == (UnityEngine.Object) null)
+    if (dialog == null)
     {
       Debug.LogError((object) "DialogAccessoryCloset isn't found.");
     }
@@ -3458,7 +3458,7 @@ public partial class UIController : MonoBehaviour
   public void OpenDialogAccessorySpeech(List<WearAccessoryInfo> wears, System.Action<WearAccessoryInfo> onAccept, System.Action onCancel, System.Action onFinish)
   {
     GameObject dialog = UIController._GetDialog("DialogAccessorySpeech");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -3471,7 +3471,7 @@ public partial class UIController : MonoBehaviour
   public void OpenDialogAccessoryAllSet(System.Action _onComplete, System.Action _onCancel = null)
   {
     GameObject dialog = UIController._GetDialog("DialogAccessoryAllSet");
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       dialog.gameObject.SetActive(true);
       dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -3520,7 +3520,7 @@ public partial class UIController : MonoBehaviour
   public void OpenDialogUpdateNyankoName(Character character, CharacterAccessoryManager accessory, System.Action<string> onComplete)
   {
     GameObject dialog = UIController._GetDialog("DialogUpdateNyankoName");
-    if ((UnityEngine.Object) dialog == (UnityEngine.Object) null)
+    if (dialog == null)
     {
       Debug.LogError((object) "DialogUpdateNyankoName isn't found.");
     }
@@ -3564,7 +3564,7 @@ public partial class UIController : MonoBehaviour
   {
     // This applies on the first map only. The sprite changes only when the wanted name differs, so
     // repeated calls cost little.
-    if ((UnityEngine.Object) UIController.sInstance.m_OrderLineButton == (UnityEngine.Object) null || !PlayerController.sInstance.IsFirstMap())
+    if (UIController.sInstance.m_OrderLineButton == null || !PlayerController.sInstance.IsFirstMap())
       return;
     if (isEventEnable)
     {
@@ -3586,7 +3586,7 @@ public partial class UIController : MonoBehaviour
   {
     // Update calls this every second. It applies only on the second map with the second line
     // unlocked. A new customer takes priority over the event look.
-    if ((UnityEngine.Object) UIController.sInstance.m_OrderLineButton == (UnityEngine.Object) null || !PlayerController.sInstance.IsSecondMap() || !CustomerManager.sInstance.m_IsSecondOrderLineUnlocked)
+    if (UIController.sInstance.m_OrderLineButton == null || !PlayerController.sInstance.IsSecondMap() || !CustomerManager.sInstance.m_IsSecondOrderLineUnlocked)
       return;
     if (Singleton<WelComeManager>.I.CheckNewCustomer())
     {
@@ -3680,7 +3680,7 @@ public partial class UIController : MonoBehaviour
   public void SearchMissionBoard(Action act = null)
   {
     Transform missionBoardTransform = GameController.GetMissionBoardTransform(ItemList.MISSIONBOARD.ToString());
-    if (!((UnityEngine.Object) missionBoardTransform != (UnityEngine.Object) null))
+    if (!(missionBoardTransform != null))
       return;
     UIController.AllPopUpClose();
     // The camera aims 2 units above the board at speed 36, and the action runs when it arrives.
@@ -3695,7 +3695,7 @@ public partial class UIController : MonoBehaviour
       dialog = UIController._GetDialog("DialogFacilityDecoLevelUp2");
     else
       dialog = UIController._GetDialog("DialogFacilityDecoLevelUp1");
-    if (!((UnityEngine.Object) dialog != (UnityEngine.Object) null))
+    if (!(dialog != null))
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
@@ -3706,10 +3706,10 @@ public partial class UIController : MonoBehaviour
   private static bool IsDialogOfType<T>(GameObject dialog) where T : DialogBase
   {
     // This matches the exact type, so subclasses of T do not count.
-    if ((UnityEngine.Object) dialog != (UnityEngine.Object) null)
+    if (dialog != null)
     {
       DialogBase panel = dialog.GetComponent<DialogBase>();
-      if ((UnityEngine.Object) panel != (UnityEngine.Object) null)
+      if (panel != null)
         return panel.GetType() == typeof (T);
       Debug.Log((object) ("has not DialogBase : " + dialog.name));
     }
