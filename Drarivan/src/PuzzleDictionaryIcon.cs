@@ -95,7 +95,7 @@ public class PuzzleDictionaryIcon : MonoBehaviour
 			{
 				// The event particle is created once and reused. Later calls only stop it, so
 				// after a Stop, a return to the event state does not restart it.
-				if ((UnityEngine.Object)m_particle == (UnityEngine.Object)null)
+				if (m_particle == null)
 				{
 					GameObject particleObject = (GameObject)UnityEngine.Object.Instantiate(m_eventParticle);
 					particleObject.transform.parent = base.transform;
@@ -104,12 +104,12 @@ public class PuzzleDictionaryIcon : MonoBehaviour
 					m_particle = particleObject.GetComponent<ParticleSystem>();
 				}
 			}
-			else if ((UnityEngine.Object)m_particle != (UnityEngine.Object)null)
+			else if (m_particle != null)
 			{
 				m_particle.Stop();
 			}
 		}
-		else if ((UnityEngine.Object)m_particle != (UnityEngine.Object)null)
+		else if (m_particle != null)
 		{
 			m_particle.Stop();
 		}
