@@ -136,16 +136,16 @@ public class WebRequest : MonoBehaviour
 		m_VisibleConnectingPanel = true;
 		deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string value = string.Empty;
-		string value2 = string.Empty;
-		string value3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			value = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			value3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			value2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", value, "c", value3, "p", value2), delegate(UserMyModel result)
+		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", affiliate, "c", referrerCode, "p", referrerParam), delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
 			{
@@ -183,16 +183,16 @@ public class WebRequest : MonoBehaviour
 	{
 		deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string value = string.Empty;
-		string value2 = string.Empty;
-		string value3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			value = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			value3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			value2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", value, "c", value3, "p", value2), delegate(UserMyModel result)
+		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", affiliate, "c", referrerCode, "p", referrerParam), delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
 			{
