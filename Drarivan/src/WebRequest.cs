@@ -774,16 +774,16 @@ public class WebRequest : MonoBehaviour
 			{
 				Island2MustAssetModel island2MustAssetModel = new Island2MustAssetModel();
 				island2MustAssetModel.assetList = userAssetList.assetList;
-				string value = JSONSerializer.Serialize(island2MustAssetModel);
+				string mustDataJson = JSONSerializer.Serialize(island2MustAssetModel);
 				// The asset list is serialized before the opening entries are appended, so the
 				// must-data cache never contains opening assets.
-				PlayerPrefs.SetString(ISLAND2_MUST_DATA_LIST, value);
+				PlayerPrefs.SetString(ISLAND2_MUST_DATA_LIST, mustDataJson);
 				if (isLoadOpening)
 				{
-					Island2MustAssetModel island2MustAssetModel2 = new Island2MustAssetModel();
-					island2MustAssetModel2.openingList = userAssetList.openingList;
-					string value2 = JSONSerializer.Serialize(island2MustAssetModel2);
-					PlayerPrefs.SetString(ISLAND2_OPENING_DATA_LIST, value2);
+					Island2MustAssetModel openingAssetModel = new Island2MustAssetModel();
+					openingAssetModel.openingList = userAssetList.openingList;
+					string openingDataJson = JSONSerializer.Serialize(openingAssetModel);
+					PlayerPrefs.SetString(ISLAND2_OPENING_DATA_LIST, openingDataJson);
 					// The opening entries are cached under their own key before being merged into
 					// the returned list. This lets a later offline load with or without openings
 					// rebuild either variant from prefs.
@@ -793,10 +793,10 @@ public class WebRequest : MonoBehaviour
 			}
 			else
 			{
-				Island2MustAssetModel island2MustAssetModel3 = LoadIsland2MustDataFromPrefs(isLoadOpening);
-				if (island2MustAssetModel3 != null)
+				Island2MustAssetModel cachedAssetModel = LoadIsland2MustDataFromPrefs(isLoadOpening);
+				if (cachedAssetModel != null)
 				{
-					_onSucceed(island2MustAssetModel3);
+					_onSucceed(cachedAssetModel);
 				}
 				else
 				{
@@ -824,17 +824,17 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	private Island2MustAssetModel LoadIsland2MustDataFromPrefs(bool _isOpening)
 	{
-		string @string = PlayerPrefs.GetString(ISLAND2_MUST_DATA_LIST);
-		if (!string.IsNullOrEmpty(@string))
+		string mustDataJson = PlayerPrefs.GetString(ISLAND2_MUST_DATA_LIST);
+		if (!string.IsNullOrEmpty(mustDataJson))
 		{
-			Island2MustAssetModel island2MustAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(@string);
+			Island2MustAssetModel island2MustAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(mustDataJson);
 			if (_isOpening)
 			{
-				string string2 = PlayerPrefs.GetString(ISLAND2_OPENING_DATA_LIST);
-				if (!string.IsNullOrEmpty(string2))
+				string openingDataJson = PlayerPrefs.GetString(ISLAND2_OPENING_DATA_LIST);
+				if (!string.IsNullOrEmpty(openingDataJson))
 				{
-					Island2MustAssetModel island2MustAssetModel2 = JSONSerializer.Deserialize<Island2MustAssetModel>(string2);
-					island2MustAssetModel.assetList.AddRange(island2MustAssetModel2.openingList);
+					Island2MustAssetModel openingAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(openingDataJson);
+					island2MustAssetModel.assetList.AddRange(openingAssetModel.openingList);
 				}
 				else
 				{
