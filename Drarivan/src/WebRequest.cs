@@ -891,11 +891,11 @@ public class WebRequest : MonoBehaviour
 	private Island2DynamicAssetModel LoadIsland2DynamicDataFromPrefs()
 	{
 		// This must use the same versioned key that GetIsland2DynamicAssetList writes.
-		string @string = PlayerPrefs.GetString(HTTP.Unity_Version + "/" + ISLAND2_DYNAMIC_DATA_LIST);
-		if (!string.IsNullOrEmpty(@string))
+		string dynamicDataJson = PlayerPrefs.GetString(HTTP.Unity_Version + "/" + ISLAND2_DYNAMIC_DATA_LIST);
+		if (!string.IsNullOrEmpty(dynamicDataJson))
 		{
 			Island2DynamicAssetModel island2DynamicAssetModel = new Island2DynamicAssetModel();
-			island2DynamicAssetModel.assetList = JSONSerializer.Deserialize<List<AssetBundleModel>>(@string);
+			island2DynamicAssetModel.assetList = JSONSerializer.Deserialize<List<AssetBundleModel>>(dynamicDataJson);
 			return island2DynamicAssetModel;
 		}
 		return null;
