@@ -294,8 +294,7 @@ public class SportsAuditorium : DecopartsManager
 	public bool GetSitDownPercent()
 	{
 		// Rolls an int from 0 to 99. With a sitPercent of 90, this succeeds about 90% of the time.
-		bool success = Random.Range (0, 100) < sitPercent;
-		return success;
+		return Random.Range (0, 100) < sitPercent;
 	}
 	
 	public bool IsAnimating()
