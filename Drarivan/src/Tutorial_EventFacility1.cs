@@ -9,9 +9,8 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 	public enum StateList
 	{
 		/// <summary>
-		/// The values are explicit because the handlers below compare Progress against raw numbers.
-		/// For example, 19 is COOK_BUTTON, 17 and 25 are the SETMAP steps, and 27 and 29 are the
-		/// ticket steps. Renumbering a state breaks those handlers.
+		/// The values are explicit because Progress holds them as plain ints, and CheckEvent compares
+		/// it against the raw 0.
 		/// </summary>
 		WAIT_ENABLE_EVENT1 = 0,
 		SPEECH1 = 1,
@@ -453,9 +452,9 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 	{
 		if (type == ButtonType.FACILITY_COOK)
 		{
-			// 19 is COOK_BUTTON. The ticket is granted only at this step, so the use-ticket steps
-			// that follow have a ticket to use.
-			if (Progress == 19)
+			// The ticket is granted only at this step, so the use-ticket steps that follow have a
+			// ticket to use.
+			if (Progress == (int)StateList.COOK_BUTTON)
 			{
 				PlayerController.AddItemCount(ItemList.WELSATEC_TICKET, 1);
 				DeactiveGameArrow();
@@ -469,8 +468,8 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 		}
 		else if (type == ButtonType.FACILITY_USE_CLOSE)
 		{
-			// 29 is TICKETUSE2. Closing the dialog there goes back to the ticket button step.
-			if (Progress == 29)
+			// Closing the dialog at TICKETUSE2 goes back to the ticket button step.
+			if (Progress == (int)StateList.TICKETUSE2)
 			{
 				DeactiveUIArrow();
 				MoveTutorial((int)StateList.WAIT_ENABLE_EVENT10);
@@ -497,13 +496,13 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 	/// </summary>
 	public override void OnPopUpOpen(PopupType type, string name)
 	{
-		// 17 and 25 are the SETMAP steps. Any popup opening counts as tapping the facility.
-		if (Progress == 17)
+		// At the SETMAP steps, any popup opening counts as tapping the facility.
+		if (Progress == (int)StateList.SETMAP2)
 		{
 			DeactiveGameArrow();
 			NextTutorial();
 		}
-		else if (Progress == 25)
+		else if (Progress == (int)StateList.SETMAP1)
 		{
 			DeactiveGameArrow();
 			NextTutorial();
@@ -516,8 +515,7 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 			return;
 		}
 
-		// 27 is TICKETUSE1.
-		if (Progress == 27)
+		if (Progress == (int)StateList.TICKETUSE1)
 		{
 			DeactiveUIArrow();
 			DeactiveGameArrow();
@@ -531,8 +529,7 @@ public class Tutorial_EventFacility1 : TutorialBase2<Tutorial_EventFacility1>
 			return;
 		}
 
-		// 29 is TICKETUSE2.
-		if (Progress == 29)
+		if (Progress == (int)StateList.TICKETUSE2)
 		{
 			DeactiveUIArrow();
 			DeactiveGameArrow();
