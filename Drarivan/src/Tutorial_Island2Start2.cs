@@ -51,7 +51,7 @@ public class Tutorial_Island2Start2 : TutorialBase2<Tutorial_Island2Start2>
 		if(m_DonutShop.IsCreatingItem(ItemList.DONUTOLDFASHIONED))
 		{
 			//既に作っているのでスキップ
-			MoveTutorial(8);
+			MoveTutorial((int)StateList.WAIT_CREATE_END_DONUT);
 		}
 		else
 		{
