@@ -110,7 +110,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
 		base.OnOrderShopFinishOpen(cat);
 		
 		// Opening the shop early, before SHOP_OPEN_WAIT, also jumps ahead to MSG1.
-		if (Progress < 6)
+		if (Progress < (int)StateList.SHOP_OPEN_WAIT)
 		{
 			MoveTutorial((int)StateList.MSG1, 0.5f);
 		}
@@ -151,7 +151,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
 	{
 		base.Update();
 
-		if (Progress == 4)
+		if (Progress == (int)StateList.VISITOR0)
 		{
 			// 指定した猫が居なくなっている場合は、空ならばなにもしない
 			if (visitorCatTransform != null &&
@@ -184,7 +184,7 @@ public class Tutorial_Order : TutorialBase2<Tutorial_Order>
         if( 5 <= PlayerController.GetDummyLevel() )
         {
 			// カメラ操作チュートリアルの途中だったらタッチ入力を有効にしておく
-			if( Progress == 4 || Progress == 3 )
+			if( Progress == (int)StateList.VISITOR0 || Progress == (int)StateList.MOVECAMERA0 )
 			{
 				TouchController.m_TouchableFlag = true;
 			}
