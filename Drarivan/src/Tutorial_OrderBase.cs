@@ -137,7 +137,7 @@ public class Tutorial_OrderBase : TutorialBase2<Tutorial_OrderBase>
 	{
 		base.Update();
 
-		if (Progress == 3)
+		if (Progress == (int)StateList.VISITOR0)
 		{
 			// 指定した猫が居なくなっている場合は、空ならばなにもしない
 			if (visitorCatTransform != null &&
@@ -170,7 +170,7 @@ public class Tutorial_OrderBase : TutorialBase2<Tutorial_OrderBase>
         {
 			// MOVECAMERA0 and VISITOR0 are the steps that turn touch off, so aborting during them
 			// turns it back on.
-			if (Progress == 3 || Progress == 2)
+			if (Progress == (int)StateList.VISITOR0 || Progress == (int)StateList.MOVECAMERA0)
 			{
 				TouchController.m_TouchableFlag = true;
 			}
