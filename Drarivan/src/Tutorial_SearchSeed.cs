@@ -52,9 +52,9 @@ public class Tutorial_SearchSeed : TutorialBase2<Tutorial_SearchSeed>
 	protected override void Update()
 	{
 		base.Update();
-		// Progress 3 is APPER_BUTTERFLY. The advance check runs before the spawn, so the step
-		// moves on the frame after the butterfly appears.
-		if (Progress == 3)
+		// The advance check runs before the spawn, so the step moves on the frame after the
+		// butterfly appears.
+		if (Progress == (int)StateList.APPER_BUTTERFLY)
 		{
 			if (m_Butterfly != null)
 			{
@@ -70,10 +70,9 @@ public class Tutorial_SearchSeed : TutorialBase2<Tutorial_SearchSeed>
 				m_Butterfly = AnimalController.sInstance.AppearButterflyForTutorial(m_Flowerbeds[0]);
 			}
 		}
-		else if (Progress == 4)
+		else if (Progress == (int)StateList.WAIT_TAP_BUTTERFLY)
 		{
-			// Progress 4 is WAIT_TAP_BUTTERFLY. A touched or finished butterfly clears the arrow
-			// and advances with a delay of 3.
+			// A touched or finished butterfly clears the arrow and advances with a delay of 3.
 			if (m_Butterfly.State == ButterflyAnimationManager.AnimeState.TOUCH || m_Butterfly.State == ButterflyAnimationManager.AnimeState.END)
 			{
 				line.DeactiveGameArrow();
