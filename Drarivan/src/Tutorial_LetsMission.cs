@@ -79,14 +79,14 @@ public class Tutorial_LetsMission : TutorialBase2<Tutorial_LetsMission>
 		base.Update();
 
 		// WAIT_RELEASE has no body, so this check is its only way forward.
-		if (Progress == 0)
+		if (Progress == (int)StateList.WAIT_RELEASE)
 		{
 			if (FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION))
 			{
 				NextTutorial();
 			}
 		}
-		else if (Progress == 2 || Progress == 3 || Progress == 4)
+		else if (Progress == (int)StateList.SHOP || Progress == (int)StateList.SHOP0 || Progress == (int)StateList.WAIT_BUY)
 		{
 			// SHOP, SHOP0 and WAIT_BUY all move on once a board is placed, the shop dialog is
 			// closed and placement mode is off.
