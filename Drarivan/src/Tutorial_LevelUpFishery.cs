@@ -74,7 +74,7 @@ public class Tutorial_LevelUpFishery : TutorialBase2<Tutorial_LevelUpFishery>
 
 		switch( Progress )
 		{
-		case 0:
+		case (int)StateList.WAIT_NEW_BOAT:
 			if( FunctionController.I.IsFunctionUnlocked(FunctionType.FISHERY) &&
 			    FisheryController.sInstance.m_HasExtended && 
 			    FishingController.sInstance.m_FishingLevel >= 11 )
@@ -83,7 +83,7 @@ public class Tutorial_LevelUpFishery : TutorialBase2<Tutorial_LevelUpFishery>
 			}
 			break;
 		// SHOP1 ends on a tap of the new boat, when the shop has no next boat (NONE), or on skip.
-		case 3:
+		case (int)StateList.SHOP1:
 			if( HasTappedNewBoat )
 			{
 				NextTutorial(0.0f);
