@@ -107,23 +107,23 @@ public class Tutorial_PKids : TutorialBase2<Tutorial_PKids>
 		// advanced in this method.
 		switch( Progress )
 		{
-		case 0:
+		case (int)StateList.WAIT_ENABLE_EVENT1:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 				NextTutorial(0);
 			break;
-		case 2:
+		case (int)StateList.WAIT_ENABLE_EVENT2:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 				NextTutorial(0);
 			break;
-		case 4:
+		case (int)StateList.WAIT_ENABLE_EVENT3:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 				NextTutorial(0);
 			break;
-		case 6:
+		case (int)StateList.WAIT_ENABLE_EVENT4:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 				NextTutorial(0);
 			break;
-		case 8:
+		case (int)StateList.WAIT_ENABLE_EVENT5:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 			{
 				// One PKIDSFLAG is granted only if the box lacks one, so passing this step again
@@ -135,11 +135,11 @@ public class Tutorial_PKids : TutorialBase2<Tutorial_PKids>
 				NextTutorial(0);
 			}
 			break;
-		case 10:
+		case (int)StateList.WAIT_ENABLE_EVENT6:
 			if ( EventController.IsPKidsOrderEventEnable() == true )
 				NextTutorial(0);
 			break;
-        case 13:
+        case (int)StateList.WAIT_ENABLE_EVENT7:
             if ( EventController.IsPKidsOrderEventEnable() == true )
                 NextTutorial(0);
             break;
