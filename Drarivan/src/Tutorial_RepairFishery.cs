@@ -127,7 +127,7 @@ public class Tutorial_RepairFishery : TutorialBase2<Tutorial_RepairFishery>
 		// steps are polled here.
 		switch (Progress)
 		{
-		case 0:
+		case (int)StateList.WAIT_BROKEN_BOAT:
 			// Waits for an unlocked, extended fishery with a broken boat and no fishery action in
 			// progress.
 			if (FunctionController.I.IsFunctionUnlocked(FunctionType.FISHERY) &&
@@ -138,7 +138,7 @@ public class Tutorial_RepairFishery : TutorialBase2<Tutorial_RepairFishery>
 			}
 			break;
 		
-		case 1:
+		case (int)StateList.WAIT_CLOSE_DIALOG:
 			if (HasCloseDialog)
 			{
 				NextTutorial();
@@ -149,7 +149,7 @@ public class Tutorial_RepairFishery : TutorialBase2<Tutorial_RepairFishery>
 			}
 			break;
 		
-		case 5:
+		case (int)StateList.WAIT_TAP_BROKEN_BOAT:
 			if (HasTappedBrokenBoat)
 			{
 				NextTutorial();
@@ -160,7 +160,7 @@ public class Tutorial_RepairFishery : TutorialBase2<Tutorial_RepairFishery>
 			}
 			break;
 		
-		case 6:
+		case (int)StateList.WAIT_TAP_REPAIR_BUTTON:
 			if (HasTappedRepairButton)
 			{
 				NextTutorial();
