@@ -1029,7 +1029,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 
 	private exSprite GenerateCompletionItem( int index )
 	{
-		exSprite item = (exSprite)Instantiate(m_CompleteItemSettings.prefab);
+		exSprite item = Instantiate(m_CompleteItemSettings.prefab);
 		var tran = item.transform;
 		tran.parent = m_CompleteItemSettings.box;
 		tran.localPosition = m_CompleteItemSettings.positions[index];
@@ -1241,7 +1241,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		{
 			m_BuildingCover.SetActive(visibility);
 			
-			exSprite iconSprite =((exSprite)m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>());
+			exSprite iconSprite = m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>();
 			SpriteUtility.SetItemSprite3 ( iconSprite, m_ProcessingFacilityItemList, ItemMaterialType.Default );
 			iconSprite.transform.GetComponent<Renderer>().enabled = visibility;
 			
@@ -1271,7 +1271,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		{
 			CreateBuildingCover();
 			
-			exSprite iconSprite =((exSprite)m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>());
+			exSprite iconSprite = m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>();
 			iconSprite.transform.localPosition = m_BuildingCoverIconOffset;
 			iconSprite.CancelLoad();
 			SpriteUtility.SetItemSprite3 ( iconSprite, m_ProcessingFacilityItemList, ItemMaterialType.Default );
