@@ -287,7 +287,7 @@ public class ShopLineManager : MonoBehaviour {
 
 	// Return a cat instance initialize parameter not yet
 	private OrderIsland1CatManager GenerateNewVisitor() {
-		OrderIsland1CatManager cat = Instantiate(m_OrderCatPrefab) as OrderIsland1CatManager;
+		OrderIsland1CatManager cat = Instantiate(m_OrderCatPrefab);
 		cat.transform.parent = transform;
 		// The suffix is the current cat count, so names are unique and ByeBye can match on them.
 		cat.transform.name = cat.transform.name.Replace("(Clone)", "_" + m_AllCats.Count);
@@ -296,7 +296,7 @@ public class ShopLineManager : MonoBehaviour {
 
 		if (PlayerController.sInstance.IsFirstMap())
 		{
-			OrderIsland1Character character = Instantiate(m_OrderCharacterPrefab) as OrderIsland1Character;
+			OrderIsland1Character character = Instantiate(m_OrderCharacterPrefab);
 
 			// Create the option list
 			GameObject tile = Instantiate(m_OrderCharacterOptionPrefab);
@@ -535,21 +535,21 @@ public class ShopLineManager : MonoBehaviour {
 				PlayerController.AddItemCount(orderData.Order_0, -orderData.OrderCount_0);
 				OrderCountEventController.I.AddOrderItemCount(orderData.Order_0, orderData.OrderCount_0);
 
-				MissionController.I.AddCount(MissionType.ORDERITEM, (int)orderData.OrderCount_0, orderData.Order_0);
+				MissionController.I.AddCount(MissionType.ORDERITEM, orderData.OrderCount_0, orderData.Order_0);
 			}
 			if (orderData.Order_1 != ItemList.NONE)
 			{
 				PlayerController.AddItemCount(orderData.Order_1, -orderData.OrderCount_1);
 				OrderCountEventController.I.AddOrderItemCount(orderData.Order_1, orderData.OrderCount_1);
 
-				MissionController.I.AddCount(MissionType.ORDERITEM, (int)orderData.OrderCount_1, orderData.Order_1);
+				MissionController.I.AddCount(MissionType.ORDERITEM, orderData.OrderCount_1, orderData.Order_1);
 			}
 			if (orderData.Order_2 != ItemList.NONE)
 			{
 				PlayerController.AddItemCount(orderData.Order_2, -orderData.OrderCount_2);
 				OrderCountEventController.I.AddOrderItemCount(orderData.Order_2, orderData.OrderCount_2);
 
-				MissionController.I.AddCount(MissionType.ORDERITEM, (int)orderData.OrderCount_2, orderData.Order_2);
+				MissionController.I.AddCount(MissionType.ORDERITEM, orderData.OrderCount_2, orderData.Order_2);
 			}
 
 			// Counts are reset before the rewards so a failure later cannot leave a half-filled
