@@ -363,7 +363,7 @@ public class ShopOrderIsland2Dialog : DialogBase
     public void SetOrder(OrderShopModel.CustomerData cat)
     {
         m_LastSetOrderCat = cat;
-        m_LastSetOrderId = (int)cat.OrderId;
+        m_LastSetOrderId = cat.OrderId;
 
         NormalOrderAddMoney.ResetAnimation();
         m_catHeartAnime.Stop();
@@ -1003,7 +1003,7 @@ public class ShopOrderIsland2Dialog : DialogBase
     
     private void Speech(string messageKey)
     {
-        ShopCustomerSpeechManager prefab = Instantiate(m_ShopCustomerSpeechPrefab) as ShopCustomerSpeechManager;
+        ShopCustomerSpeechManager prefab = Instantiate(m_ShopCustomerSpeechPrefab);
         prefab.transform.parent = this.transform;
         prefab.transform.localPosition = new Vector3(0.0f, 0.0f, -10.0f);
         prefab.transform.localScale = Vector3.one;
