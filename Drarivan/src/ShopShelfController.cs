@@ -104,7 +104,7 @@ public class ShopShelfController : MonoBehaviour
 		}
 		
 		for (int i = 0; i < loopMax; ++i) {
-			GameObject shelfGameObject = GameObject.Instantiate (m_shopShelfPrefab) as GameObject;
+			GameObject shelfGameObject = GameObject.Instantiate (m_shopShelfPrefab);
 			shelfGameObject.transform.parent = this.transform;
 			shelfGameObject.transform.localPosition = SHELF_BASE_POSITION + new Vector3(0f, SHELF_DIFF * i * -1f, 0f);
 			shelfGameObject.transform.localScale = Vector3.one;
