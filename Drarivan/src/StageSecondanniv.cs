@@ -555,7 +555,7 @@ public class StageSecondanniv : DecopartsManager
 		// PositionList needs at least one entry.
 		int rand = UnityEngine.Random.Range(0, m_FireWorksDefine.PositionList.Count);
 
-		Fireworks fireworksObj = Instantiate (m_FireWorksDefine.Prefab) as Fireworks;
+		Fireworks fireworksObj = Instantiate (m_FireWorksDefine.Prefab);
 		// The fireworks are parented under the child named "Fireworks" so they move with the
 		// stage.
 		fireworksObj.transform.parent = transform.FindChild ("Fireworks");
@@ -578,7 +578,7 @@ public class StageSecondanniv : DecopartsManager
 	/// </summary>
 	private void GenerateSplashFireworks(int index){
 
-		ParticleSystem fireworksObj = Instantiate (m_SplashFireWorksDefine.Prefab) as ParticleSystem;
+		ParticleSystem fireworksObj = Instantiate (m_SplashFireWorksDefine.Prefab);
 		fireworksObj.transform.parent = transform.FindChild ("Fireworks");
 		// Unlike normal fireworks, splash positions are adjusted for the stage's turn.
 		fireworksObj.transform.localPosition =  RevisionTurn(m_SplashFireWorksDefine.PositionList[index]);
