@@ -247,7 +247,7 @@ public class TallHouse : DecopartsManager {
             break;
             }
             // For example, slot 2 gives mask 4. The caller hands this same value back to Finish.
-            param.useMask = (1 << (int)i);
+            param.useMask = (1 << i);
 
             // The slot is marked before returning, so a second character checked in the same frame
             // cannot take it.
