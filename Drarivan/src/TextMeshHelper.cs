@@ -464,7 +464,7 @@ public class TextMeshHelper : MonoBehaviour
 		}
 		
 		if( m_StrikeThrough == null ){
-			m_StrikeThrough = (exSprite)GameObject.Instantiate( TextMeshStaticResource.GetInstance().StrikeThroughPrefab );
+			m_StrikeThrough = GameObject.Instantiate( TextMeshStaticResource.GetInstance().StrikeThroughPrefab );
 			m_StrikeThrough.transform.parent          = this.transform;
 			m_StrikeThrough.transform.localPosition   = new Vector3( 0, 0, -0.1f );
 			m_StrikeThrough.transform.localScale      = Vector3.one;
