@@ -92,7 +92,7 @@ public class TutorialAnime_PAM2 : TutorialAnimeBase {
 	private	void	PutAway(Transform targetTransform,ItemList targetItem)
 	{
 		//かたずける　アニメーションを起動
-		UIGetItemAnimation uigetItemAnimation = UIGetItemAnimation.Instantiate (this.m_UIGetItemPrefab) as UIGetItemAnimation;
+		UIGetItemAnimation uigetItemAnimation = UIGetItemAnimation.Instantiate (this.m_UIGetItemPrefab);
 		// Setting the parent before the position keeps the world position taken from the deco
 		// part.
 		uigetItemAnimation.transform.parent = this.m_UIGetItemTarget;
