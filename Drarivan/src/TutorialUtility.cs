@@ -308,13 +308,13 @@ static public class TutorialUtility
     public static Transform GetFacilityItem(string name)
     {
         var window = ProcessingFacilityUI.sInstance;
-        return window.m_FrontPage.transform.FindChild(name) as Transform;
+        return window.m_FrontPage.transform.FindChild(name);
     }
 
     public static Transform GetEventFacilityItem(string name)
     {
         var window = EventFacilityUI.sInstance;
-        return window.transform.FindChild(name) as Transform;
+        return window.transform.FindChild(name);
     }
 
     /// <summary>
