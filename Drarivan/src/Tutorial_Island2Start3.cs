@@ -173,7 +173,7 @@ public class Tutorial_Island2Start3 : TutorialBase2<Tutorial_Island2Start3>
 		case (int)StateList.WAIT_TAP_CUSTOMER:
 			if(m_DialogOrderShopIsland2==null)
 			{
-				m_DialogOrderShopIsland2 = (DialogBase)(UIController._GetDialog("DialogShopOrderIsland2").GetComponent<DialogBase>());
+				m_DialogOrderShopIsland2 = UIController._GetDialog("DialogShopOrderIsland2").GetComponent<DialogBase>();
 			}
 			if(m_DialogOrderShopIsland2!=null)
 			{
