@@ -95,7 +95,7 @@ public class Tutorial_Island2Start4 : TutorialBase2<Tutorial_Island2Start4>
 		case (int)StateList.WAIT_TAP_CUSTOMERBOOK:
 			if(this.m_DialogCustomerBook==null)
 			{
-				this.m_DialogCustomerBook = (DialogBase)(UIController._GetDialog("DialogCustomerBook").GetComponent<DialogBase>());
+				this.m_DialogCustomerBook = UIController._GetDialog("DialogCustomerBook").GetComponent<DialogBase>();
 			}
 			if(this.m_DialogCustomerBook!=null && Singleton<DialogManager>.I.IsForefront(m_DialogCustomerBook))	// 図鑑開き完了
 			{
@@ -105,7 +105,7 @@ public class Tutorial_Island2Start4 : TutorialBase2<Tutorial_Island2Start4>
 		case (int)StateList.WAIT_CLOSE_CUSTOMERBOOK:
 			if(this.m_DialogCustomerBook==null)
 			{
-				this.m_DialogCustomerBook = (DialogBase)(UIController._GetDialog("DialogCustomerBook").GetComponent<DialogBase>());
+				this.m_DialogCustomerBook = UIController._GetDialog("DialogCustomerBook").GetComponent<DialogBase>();
 			}
 			// The step advances when every dialog is closed, not only the book.
 			if(this.m_DialogCustomerBook!=null && (Singleton<DialogManager>.I.IsShowingDialog() == false) )
