@@ -79,7 +79,7 @@ public class UpgradeEventUIManager : MonoBehaviour
 			sInstance.m_IconSprite.scale = item.scale;
 			sInstance.m_IconSprite.CancelLoad();
 			sInstance.m_IconSprite.GetComponent<Renderer>().enabled = false;
-			SpriteUtility.SetItemSprite3(sInstance.m_IconSprite, (ItemList)sInstance.m_targetItem.Value);
+			SpriteUtility.SetItemSprite3(sInstance.m_IconSprite, sInstance.m_targetItem.Value);
 			sInstance.m_IconSprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.IMMEDIATE);
 			UIController.sInstance.StartCoroutine(WaitLoadSprite(sInstance.m_IconSprite));
 		}
