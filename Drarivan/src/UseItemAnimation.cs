@@ -19,7 +19,7 @@ public class UseItemAnimation : MonoBehaviour
 
 	public static UseItemAnimation Instantiate(UseItemAnimation prefab, ItemList item, Vector3 pos, float startDelayLimit)
 	{
-		UseItemAnimation clone = Instantiate(prefab, pos, Quaternion.identity) as UseItemAnimation;
+		UseItemAnimation clone = Instantiate(prefab, pos, Quaternion.identity);
 		clone.m_Item = item;
 		clone.m_StartDelayLimit = startDelayLimit;
 		return clone;
