@@ -1125,7 +1125,7 @@ public class Wedding2Pool : DecopartsManager
         start.z -= 0.05f;
         // The control point sits 5 units above the midpoint in x/y; the cast to Vector2 drops z,
         // which the loop then sets itself.
-        Bezier2 bezier = new Bezier2(start, ((Vector2)Vector2.Lerp(start, end, 0.5f)) + Vector2.up * 5.0f, end);
+        Bezier2 bezier = new Bezier2(start, Vector2.Lerp(start, end, 0.5f) + Vector2.up * 5.0f, end);
 
         // The flight starts 10% into its length, so with the 3 s default it lasts about 2.7 s.
         m_BoquetTime = length * 0.1f;
