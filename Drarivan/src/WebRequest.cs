@@ -1555,7 +1555,7 @@ public class WebRequest : MonoBehaviour
 		{
 			if (!isBackground)
 			{
-				UIController.OpenNetworkErrorDialog(null, (Action)onFailed);
+				UIController.OpenNetworkErrorDialog(null, onFailed);
 			}
 		});
 	}
@@ -1700,7 +1700,7 @@ public class WebRequest : MonoBehaviour
 			}
 		}, delegate
 		{
-			UIController.OpenNetworkErrorDialog(null, (Action)onFailed);
+			UIController.OpenNetworkErrorDialog(null, onFailed);
 		});
 	}
 
