@@ -223,7 +223,7 @@ public class SpiralSlide : DecopartsManager
 			index = 0;
 		}
 
-		return CreateParam( changeState, (RoutineParam)tmpParam );
+		return CreateParam( changeState, tmpParam );
 	}
 	// ---------------------------------------------
 	// ルートデータを正規化
