@@ -1530,7 +1530,7 @@ public partial class TouchController : MonoBehaviour
 
                             if (chara.CharaState == OrderIsland1Character.State.WAITSHOP)
                             {
-                                UIController.OpenShopOrderDialog((OrderIsland1CharaManager)chara.m_CatManager);
+                                UIController.OpenShopOrderDialog(chara.m_CatManager);
                             }
                         }
                     }
