@@ -89,10 +89,10 @@ public class SailorYesNoDialog : DialogBase
 		{
 		case "ButtonOK":
 			isPressedYes = true;
-			UIController.CloseDialog(this, (string)null);
+			UIController.CloseDialog(this, null);
 			break;
 		case "ButtonNG":
-			UIController.CloseDialog(this, (string)null);
+			UIController.CloseDialog(this, null);
 			break;
 		}
 	}
