@@ -14,12 +14,12 @@ public static class Rain2FrogEventUtil
     // Asks the server only when the local total differs from the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(Rain2FrogEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(Rain2FrogEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(Rain2FrogEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(Rain2FrogEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point, not the local total, as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Rain2FrogEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static Rain2FrogEventUtil.STATE GetRewardState()
