@@ -21,12 +21,12 @@ public static class RascalEventUtil
     // Asks the server only when the local total differs from the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(1, totalPoint))
       return;
-    WebRequest.sInstance.RascalHasEvolved((Action<RascalHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.RascalHasEvolved(recvModel =>
     {
       EvolutionItemController.SetItemLevel(ItemList.RASCALEVENTHOUSE, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // This event stores the local total read before the request, not a value from the server.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(1, totalPoint);
-    }), (Action) null);
+    }, null);
   }
 
   public static RascalEventUtil.STATE GetRascalHouseState()
