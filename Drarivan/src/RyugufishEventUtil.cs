@@ -14,12 +14,12 @@ public static class RyugufishEventUtil
     // Asks the server only when the local total has changed since the last check.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(RyugufishEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(RyugufishEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(RyugufishEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(RyugufishEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point, not the local total, as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(RyugufishEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static RyugufishEventUtil.STATE GetRewardState()
