@@ -14,12 +14,12 @@ public static class SeaOtterEventUtil
     // Asks the server only when the local total has changed since the last check.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(SeaOtterEventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(SeaOtterEventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(SeaOtterEventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(SeaOtterEventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // Stores the server's point, not the local total, as the next comparison value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(SeaOtterEventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static SeaOtterEventUtil.STATE GetRewardState()
