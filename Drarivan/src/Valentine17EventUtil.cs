@@ -14,12 +14,12 @@ public static class Valentine17EventUtil
     // The request is skipped while the local total equals the last checked total.
     if (ScoreEventPrefsAccessor.IsUpdateCheckPointSame(Valentine17EventUtil.m_EventType, totalPoint))
       return;
-    WebRequest.sInstance.DecoHasEvolved(Valentine17EventUtil.m_EventType, (Action<DecoHasEvolvedRecvModel>) (recvModel =>
+    WebRequest.sInstance.DecoHasEvolved(Valentine17EventUtil.m_EventType, recvModel =>
     {
       EvolutionItemController.SetItemLevel(Valentine17EventUtil.m_EventItem, !recvModel.hasEvolved ? EvolutionItemController.Level.LEVEL1 : EvolutionItemController.Level.LEVEL2);
       // The check point stored is the server's point, so the next comparison uses that value.
       ScoreEventPrefsAccessor.SetUpdateCheckPoint(Valentine17EventUtil.m_EventType, recvModel.point);
-    }), (Action) null);
+    }, null);
   }
 
   public static Valentine17EventUtil.STATE GetRewardState()
