@@ -476,7 +476,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 						if(inner_command != null) {
 							// Any error code or an empty result completes the command as failed,
 							// so its waiters are not left hanging.
-							if ((int)error_code != 0 || wwwList == null || wwwList.Count <= 0) {
+							if (error_code != ErrorCode.NON_ERROR || wwwList == null || wwwList.Count <= 0) {
 								inner_command.errorMessage = error_code.ToString();
 								inner_command.Complete(true);
 								inner_command.Status = LoadCommand.LoadStatus.COMPLETE;
