@@ -190,8 +190,8 @@ public partial class UIController : MonoBehaviour
     UIController.m_CameraDeltaTime = 0.0f;
     UIController.m_AddTime = 0.0f;
     UIController.m_CameraStartPos = UIController.m_CameraGoalPos = Vector3.zero;
-    UIController.m_SelectedObj = (GameObject) null;
-    UIController.m_OpenPopup = (GameObject) null;
+    UIController.m_SelectedObj = null;
+    UIController.m_OpenPopup = null;
   }
 
   public ShopOrderDialog GetShopOrderDialog()
@@ -777,7 +777,7 @@ public partial class UIController : MonoBehaviour
 
   public static void CloseDialog(DialogBase panel, string animationName)
   {
-    panel.PlayCloseAnimation(animationName, (Action) null);
+    panel.PlayCloseAnimation(animationName, null);
   }
 
   public static void CloseDialogNonAnimation(string dialogName, Action afterAct = null)
@@ -808,7 +808,7 @@ public partial class UIController : MonoBehaviour
     ShopOrderDialog shopOrderDialog = dialog.GetComponent<ShopOrderDialog>();
     // The selected cat is cleared before closing. The special item info is hidden afterwards.
     shopOrderDialog.m_SelectCatName = string.Empty;
-    UIController.CloseDialog("DialogShopOrder", (Action) null);
+    UIController.CloseDialog("DialogShopOrder", null);
     shopOrderDialog.m_SpecialItemInfo.SetActive(false);
   }
 
@@ -819,7 +819,7 @@ public partial class UIController : MonoBehaviour
       return;
     ShopOrderIsland2Dialog shopOrderIsland2Dialog = dialog.GetComponent<ShopOrderIsland2Dialog>();
     shopOrderIsland2Dialog.m_SelectCatName = string.Empty;
-    UIController.CloseDialog("DialogShopOrderIsland2", (Action) null);
+    UIController.CloseDialog("DialogShopOrderIsland2", null);
     shopOrderIsland2Dialog.m_SpecialItemInfo.SetActive(false);
   }
 
@@ -934,7 +934,7 @@ public partial class UIController : MonoBehaviour
     List<BoardOrderEventSaveData> boardEventList = SaveDataManager.GetSaveData().m_commonData.boardEventList;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<EventOrderDialog>().Setup(boardEventList, (System.Action<bool>) null);
+    dialog.GetComponent<EventOrderDialog>().Setup(boardEventList, null);
   }
 
   public static void OpenMapChangeDialog(Action<bool> _onComplete)
@@ -954,7 +954,7 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("FISHINGSCRIPTION", false, true), extend, (Action) null);
+    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("FISHINGSCRIPTION", false, true), extend, null);
   }
 
   public static void OpenRepairTramDialog(ExtendBuildingObject extend)
@@ -964,7 +964,7 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("REPAIR_TRAM_CONFIRM", false, true), extend, (Action) null);
+    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("REPAIR_TRAM_CONFIRM", false, true), extend, null);
   }
 
   public static void OpenRepairFacilityDialog(ProcessingFacilityManager extend)
@@ -1107,7 +1107,7 @@ public partial class UIController : MonoBehaviour
   private IEnumerator _OpenFisheryBoatBrokenDialog()
   {
     while (Singleton<DialogManager>.I.IsShowingDialog())
-      yield return (object) null;
+      yield return null;
     GameObject panel = UIController._GetDialog("DialogFisheryBoatBroken");
     if (panel != null)
     {
@@ -1117,7 +1117,7 @@ public partial class UIController : MonoBehaviour
       SoundManager.SE se = panel.GetComponent<DialogFisheryBoatBroken>().GetSE();
       EL_Singleton<SoundManager>.GetInstance().Play(se, -1);
     }
-    yield return (object) null;
+    yield return null;
   }
 
   public static void OpenCautionDialog(CautionDialog.CautionType type, Dictionary<string, int> data = null, Action callback = null, Func<GameObject> _func = null)
@@ -1159,35 +1159,35 @@ public partial class UIController : MonoBehaviour
   {
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_CROPS, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_CROPS, data, null, null);
   }
 
   public static void OpenCautionDialogOfEmptyFlowerSeed(ItemList item)
   {
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_FLOWER_SEED, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_FLOWER_SEED, data, null, null);
   }
 
   public static void OpenCautionDialogOfEmptyExplorerScoop(ItemList item)
   {
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_EXPLORER_SCOOP, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_EXPLORER_SCOOP, data, null, null);
   }
 
   public static void OpenCautionDialogOfEmptyBait(ItemList item)
   {
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_BAIT, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.EMPTY_BAIT, data, null, null);
   }
 
   public static void OpenCautionDialogOfEmptyRod(ItemList item)
   {
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.BROKEN_ROD, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.BROKEN_ROD, data, null, null);
   }
 
   public static void OpenCautionDialogOfExistRepair(ItemList item, ItemList repairingItem)
@@ -1195,7 +1195,7 @@ public partial class UIController : MonoBehaviour
     Dictionary<string, int> data = new Dictionary<string, int>();
     data.Add("ItemId", (int) item);
     data.Add("RepairingItemId", (int) repairingItem);
-    UIController.OpenCautionDialog(CautionDialog.CautionType.EXIST_REPAIR_ROD, data, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.EXIST_REPAIR_ROD, data, null, null);
   }
 
   public static void OpenCatEmptyDialog()
@@ -1221,7 +1221,7 @@ public partial class UIController : MonoBehaviour
 
   public void ResetShopDialogAutoScrollTarget()
   {
-    this.m_ShopDialogAutoScrollTarget = new KeyValuePair<ItemList, Action>(ItemList.NONE, (Action) null);
+    this.m_ShopDialogAutoScrollTarget = new KeyValuePair<ItemList, Action>(ItemList.NONE, null);
   }
 
   public void OpenMissionDialog(MissionModel mission = null)
@@ -1234,14 +1234,14 @@ public partial class UIController : MonoBehaviour
     // This waits until no dialog is in front. Then it pans the camera to the mission board and
     // opens the board dialog when the pan ends. Without a board, it shows a caution instead.
     while (Singleton<DialogManager>.I.ForefrontPanel != null)
-      yield return (object) null;
+      yield return null;
     if (GameController.GetMissionBoardTransform(ItemList.MISSIONBOARD.ToString()) != null)
     {
-      UIController.sInstance.SearchMissionBoard(new Action(() => UIController.OpenDialog("DialogMissionBoard", (object) null)));
+      UIController.sInstance.SearchMissionBoard(new Action(() => UIController.OpenDialog("DialogMissionBoard", null)));
     }
     else
     {
-      UIController.OpenCautionDialog(CautionDialog.CautionType.NOT_FOUND_MISSIONBOARD, (Dictionary<string, int>) null, (Action) null, (Func<GameObject>) null);
+      UIController.OpenCautionDialog(CautionDialog.CautionType.NOT_FOUND_MISSIONBOARD, null, null, null);
       yield break;
     }
   }
@@ -1300,26 +1300,26 @@ public partial class UIController : MonoBehaviour
   private IEnumerator _OpenShopDialogAfterClose(string closeDialogName, bool isAutoScroll, string category)
   {
     string dialogName = "DialogSHOP";
-    UIController.CloseDialog(closeDialogName, (Action) null);
+    UIController.CloseDialog(closeDialogName, null);
     while (Singleton<DialogManager>.I.ForefrontPanel != null)
-      yield return (object) null;
+      yield return null;
     GameObject shopObj = GameObject.Find("UI/DefaultUI/SHOP");
     if (!(shopObj == null) && shopObj.activeSelf)
     {
       GameObject dialogObj = UIController._GetDialog(dialogName);
-      ShopDialog shopDialog = dialogObj == null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
+      ShopDialog shopDialog = dialogObj == null ? null : dialogObj.GetComponent<ShopDialog>();
       // A non-empty category sets the shelf for the next open. Both settings must be made before
       // OpenDialog below.
       if (!string.IsNullOrEmpty(category) && shopDialog != null)
         shopDialog.SetNextOpenFirstShelf();
-      UIController.OpenDialog(dialogName, (object) null);
-      yield return (object) null;
+      UIController.OpenDialog(dialogName, null);
+      yield return null;
       // Auto-scroll applies only from player level 10. It waits for the shop to finish opening and
       // gives up if the shop starts closing first.
       if (isAutoScroll && 10 <= PlayerController.GetLevel())
       {
         dialogObj = UIController._GetDialog(dialogName);
-        shopDialog = dialogObj == null ? (ShopDialog) null : dialogObj.GetComponent<ShopDialog>();
+        shopDialog = dialogObj == null ? null : dialogObj.GetComponent<ShopDialog>();
         if (shopDialog != null)
         {
           while (true)
@@ -1336,7 +1336,7 @@ public partial class UIController : MonoBehaviour
             }
             if (shopDialog.GetState() == PanelState.START_CLOSE || shopDialog.GetState() == PanelState.CLOSE || shopDialog.GetState() == PanelState.FINISH_CLOSE)
               break;
-            yield return (object) null;
+            yield return null;
           }
         }
       }
@@ -1357,7 +1357,7 @@ public partial class UIController : MonoBehaviour
 
   public static void CloseShopAkindoDialog()
   {
-    UIController.CloseDialogNonAnimation("DialogSHOPAkindo", (Action) null);
+    UIController.CloseDialogNonAnimation("DialogSHOPAkindo", null);
   }
 
   public static void OpenSHOPAkindoFisheryBoatDialog(ItemListParam.InnerClass param, GameObject shopDialog, Action<ItemList> onTapAcceptButton = null, Action onTapCancelButton = null)
@@ -1384,7 +1384,7 @@ public partial class UIController : MonoBehaviour
 
   public static void CloseShopAkindoCDPDialog()
   {
-    UIController.CloseDialogNonAnimation("DialogSHOPAkindoCDP", (Action) null);
+    UIController.CloseDialogNonAnimation("DialogSHOPAkindoCDP", null);
   }
 
   public void OpenAccessoryShopDialogAfterClose(string closeDialogName)
@@ -1398,25 +1398,25 @@ public partial class UIController : MonoBehaviour
   /// </summary>
   private IEnumerator _OpenAccessoryShopDialogAfterClose(string closeDialogName)
   {
-    UIController.CloseDialog(closeDialogName, (Action) null);
+    UIController.CloseDialog(closeDialogName, null);
     while (Singleton<DialogManager>.I.ForefrontPanel != null)
-      yield return (object) null;
+      yield return null;
     if (AccessoryUtil.IsShopReady())
     {
-      Debug.Log((object) "@@@ OpenUnityDialog. Request open accessory shop dialog.");
+      Debug.Log("@@@ OpenUnityDialog. Request open accessory shop dialog.");
       Transform accessoryShop = GameController.GetAmuseTransform(ItemList.ACCESSORYSHOP.ToString());
       AccessoryUtil.OpenAccessoryShopDialog(accessoryShop.gameObject);
     }
     else
     {
-      Debug.Log((object) "@@@ OpenUnityDialog. Accessory shop isn't found.");
+      Debug.Log("@@@ OpenUnityDialog. Accessory shop isn't found.");
       UIController.OpenNotReadyAccessoryShopDialog();
     }
   }
 
   public static void OpenNotReadyAccessoryShopDialog()
   {
-    UIController.OpenCautionDialog(CautionDialog.CautionType.NOT_READY_ACCESSORY_SHOP, (Dictionary<string, int>) null, (Action) null, (Func<GameObject>) null);
+    UIController.OpenCautionDialog(CautionDialog.CautionType.NOT_READY_ACCESSORY_SHOP, null, null, null);
   }
 
   public static void OpenUseRubyDialog(int rubyCount, GameObject manager, CautionDetailType type, int coinCount = 0, int toolCount = 1)
@@ -1495,8 +1495,8 @@ public partial class UIController : MonoBehaviour
   {
     if (nextPanel != null)
     {
-      while (((UnityEngine.Component) nextPanel).gameObject.activeSelf)
-        yield return (object) null;
+      while (nextPanel.gameObject.activeSelf)
+        yield return null;
     }
     GameObject panel = UIController._GetDialog("DialogOk");
     if (panel != null)
@@ -1627,7 +1627,7 @@ public partial class UIController : MonoBehaviour
     if (TutorialController.IsTutorialEnd("LetsExplorer"))
     {
       while (!ExplorerController.GetRequestFinished())
-        yield return (object) null;
+        yield return null;
     }
     GameObject panel = UIController._GetDialog("DialogExplorerItem");
     if (panel != null)
@@ -1649,7 +1649,7 @@ public partial class UIController : MonoBehaviour
 
   private IEnumerator _OpenNewFlowerDialogRequest(ItemList item)
   {
-    yield return (object) new WaitForSeconds(1f);
+    yield return new WaitForSeconds(1f);
     this.m_NewFlowerQueue.Enqueue(item);
   }
 
@@ -1773,7 +1773,7 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("EXPLORERCAVESCRIPTION", false, true), extend, (Action) null);
+    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("EXPLORERCAVESCRIPTION", false, true), extend, null);
   }
 
   public static void OpenFisheryExtendDialog(ExtendBuildingObject extend)
@@ -1783,7 +1783,7 @@ public partial class UIController : MonoBehaviour
       return;
     dialog.gameObject.SetActive(true);
     dialog.GetComponent<DialogBase>().PlayOpenAnimation("OpenDialog", dialog.GetComponent<DialogBase>());
-    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("FISHERYSCRIPTION", false, true), extend, (Action) null);
+    dialog.GetComponent<ExtendBuildingDialog>().SetObject(GameString.GetString("FISHERYSCRIPTION", false, true), extend, null);
   }
 
   public static void OpenNetworkErrorDialog(List<string> errorLog = null, Action callback = null)
@@ -1874,7 +1874,7 @@ public partial class UIController : MonoBehaviour
     if (ServerStatusController.sInstance != null)
       ServerStatusController.sInstance.SetServerStatus();
     if (!FriendIslandController.In())
-      WebRequest.Refresh((System.Action) null, (System.Action) null);
+      WebRequest.Refresh(null, null);
     Bits bits = FacilityUtil.CountFacilityBits();
     WebRequest.sInstance.ReqGetMissions(bits, (APISuccess<Drarivan.Models.Apis.Responses.ChallengeBoardModel>) null, (System.Action<Drarivan.Error>) null);
     OrderCountEventModel send = OrderCountEventController.I.getSendCountData();
@@ -1884,14 +1884,14 @@ public partial class UIController : MonoBehaviour
       string str = Drarivan.JSONSerializer.Serialize<OrderCountEventModel>(send);
       System.Action<OrderCountEventRecvModel> onSuccess = new System.Action<OrderCountEventRecvModel>(result =>
       {
-        Debug.Log((object) "Success Request");
+        Debug.Log("Success Request");
         OrderCountEventController.I.ResetCount(result, send);
       });
-      System.Action onFailed = new System.Action(() => Debug.Log((object) "Failed Request"));
+      System.Action onFailed = new System.Action(() => Debug.Log("Failed Request"));
       sInstance.setOrderCountEventParameters(str, onSuccess, onFailed);
     }
     ItemGetCountEventUtil.SendItemGetCountDate();
-    ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
+    ScoreEventUtil.SendItemGetCountDate(false, null);
     EventBreedUtil.UpdateEvolvedState();
     NewsDialog dialog = UIController.GetDialog<NewsDialog>("DialogNews");
     if (dialog != null)
@@ -1931,7 +1931,7 @@ public partial class UIController : MonoBehaviour
   public void OpenEventNewsDialog(string url, bool forceLoad = false)
   {
     ItemGetCountEventUtil.SendItemGetCountDate();
-    ScoreEventUtil.SendItemGetCountDate(false, (System.Action<bool>) null);
+    ScoreEventUtil.SendItemGetCountDate(false, null);
     EventBreedUtil.UpdateEvolvedState();
     EventNewsDialog dialog = UIController.GetDialog<EventNewsDialog>("DialogEventNews");
     if (!(dialog != null))
@@ -1972,7 +1972,7 @@ public partial class UIController : MonoBehaviour
     SailorYesNoDialog sailorDialog = sailorDialogObject.GetComponent<SailorYesNoDialog>();
     sailorDialog.SetMessage(message, yes, no);
     sailorDialog.SetAction(actionYes, actionNo);
-    sailorDialogObject.GetComponent<DialogBase>().PlayOpenAnimation((string) null, sailorDialog.GetComponent<DialogBase>());
+    sailorDialogObject.GetComponent<DialogBase>().PlayOpenAnimation(null, sailorDialog.GetComponent<DialogBase>());
   }
 
   public static void OpenScreenShotDialog(Texture2D texture)
@@ -1983,7 +1983,7 @@ public partial class UIController : MonoBehaviour
     dialog.GetComponent<ScreenShotDialog>().SetUp(texture);
     DialogBase panel = dialog.GetComponent<DialogBase>();
     // Here the animation starts before activation, which differs from the other opens.
-    panel.PlayOpenAnimation((string) null, panel);
+    panel.PlayOpenAnimation(null, panel);
     dialog.gameObject.SetActive(true);
   }
 
@@ -2105,7 +2105,7 @@ public partial class UIController : MonoBehaviour
 
   public static void OpenShutter(bool afterPermit = false)
   {
-    ShutterParentManager.sInstance.AutoOpen(afterPermit, ShutterParentManager.ShutterType.NORMAL, (Dictionary<ItemList, int>) null, (Dictionary<ItemList, int>) null);
+    ShutterParentManager.sInstance.AutoOpen(afterPermit, ShutterParentManager.ShutterType.NORMAL, null, null);
   }
 
   public static void CloseShutter(bool afterPermit = true)
@@ -2133,7 +2133,7 @@ public partial class UIController : MonoBehaviour
     Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
     popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
     popUp.GetComponent<Animation>().Play("OpenPopUp");
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.HARVEST, (string) null);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.HARVEST, null);
   }
 
   public static void HarvestPopUpClose()
@@ -2367,7 +2367,7 @@ public partial class UIController : MonoBehaviour
     Vector3 popUpPos = UIController.sInstance.m_UICamera.ScreenToWorldPoint(position);
     popUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, popUp.transform.position.z);
     popUp.GetComponent<Animation>().Play("OpenPopUp");
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.TREE, (string) null);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.TREE, null);
   }
 
   public static void TreePopUpClose()
@@ -2427,7 +2427,7 @@ public partial class UIController : MonoBehaviour
     UIController.sInstance.m_AXPopUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, UIController.sInstance.m_AXPopUp.transform.position.z);
     UIController.sInstance.m_AXPopUp.SetCount(ItemList.AX);
     UIController.sInstance.m_AXPopUp.Open(type);
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.AX, (string) null);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.AX, null);
   }
 
   public static void AXPopUpClose()
@@ -2442,7 +2442,7 @@ public partial class UIController : MonoBehaviour
     UIController.sInstance.m_PickaxPopUp.transform.position = new Vector3(popUpPos.x, popUpPos.y, UIController.sInstance.m_PickaxPopUp.transform.position.z);
     UIController.sInstance.m_PickaxPopUp.SetCount(ItemList.PICKAX);
     UIController.sInstance.m_PickaxPopUp.Open(type);
-    TutorialController.OnPopUpOpen(Tutorial.PopupType.PICKAXE, (string) null);
+    TutorialController.OnPopUpOpen(Tutorial.PopupType.PICKAXE, null);
   }
 
   public static void PickaxPopUpClose()
@@ -2775,7 +2775,7 @@ public partial class UIController : MonoBehaviour
     }
     else
     {
-      Debug.LogWarning((object) "Invalid manager.");
+      Debug.LogWarning("Invalid manager.");
     }
   }
 
@@ -2787,7 +2787,7 @@ public partial class UIController : MonoBehaviour
     }
     else
     {
-      Debug.LogWarning((object) "Invalid manager.");
+      Debug.LogWarning("Invalid manager.");
     }
   }
 
@@ -3158,7 +3158,7 @@ public partial class UIController : MonoBehaviour
   {
     // Emission stops at once, but the object stays active for 6 seconds so that particles already
     // in flight can fade.
-    yield return (object) new WaitForSeconds(6f);
+    yield return new WaitForSeconds(6f);
     this.m_Crackers.transform.localPosition = this.ClackerDefaultPosition;
     this.m_Crackers.gameObject.SetActive(false);
   }
@@ -3206,7 +3206,7 @@ public partial class UIController : MonoBehaviour
 
   private IEnumerator DelayHideFisheryClackerParticle()
   {
-    yield return (object) new WaitForSeconds(6f);
+    yield return new WaitForSeconds(6f);
     this.m_FisheryCrackers.transform.localPosition = this.FisheryClackerDefaultPosition;
     this.m_FisheryCrackers.gameObject.SetActive(false);
   }
@@ -3437,7 +3437,7 @@ public partial class UIController : MonoBehaviour
       dialog.GetComponent<AccessoryDialogBase>().SetCharacter(character);
     }
     else
-      Debug.LogError((object) "DialogAccessoryShop isn't found.");
+      Debug.LogError("DialogAccessoryShop isn't found.");
   }
 
   public static void OpenDialogAccessoryCloset(Character character)
@@ -3445,7 +3445,7 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogAccessoryCloset");
     if (dialog == null)
     {
-      Debug.LogError((object) "DialogAccessoryCloset isn't found.");
+      Debug.LogError("DialogAccessoryCloset isn't found.");
     }
     else
     {
@@ -3465,7 +3465,7 @@ public partial class UIController : MonoBehaviour
       dialog.GetComponent<AccessorySpeechDialog>().SetUp(wears, onAccept, onCancel, onFinish);
     }
     else
-      Debug.LogError((object) "DialogAccessorySpeech isn't found.");
+      Debug.LogError("DialogAccessorySpeech isn't found.");
   }
 
   public void OpenDialogAccessoryAllSet(System.Action _onComplete, System.Action _onCancel = null)
@@ -3478,7 +3478,7 @@ public partial class UIController : MonoBehaviour
       dialog.GetComponent<AccessoryAllSetDialog>().SetUp(_onComplete, _onCancel);
     }
     else
-      Debug.LogError((object) "DialogAccessoryAllSet isn't found.");
+      Debug.LogError("DialogAccessoryAllSet isn't found.");
   }
 
   public void OpenDialogShopItemPack(ItemList _packageID, List<ShopItemPackDialog.ItemData> _items, System.Action _onComplete, System.Action _onCancel)
@@ -3522,7 +3522,7 @@ public partial class UIController : MonoBehaviour
     GameObject dialog = UIController._GetDialog("DialogUpdateNyankoName");
     if (dialog == null)
     {
-      Debug.LogError((object) "DialogUpdateNyankoName isn't found.");
+      Debug.LogError("DialogUpdateNyankoName isn't found.");
     }
     else
     {
@@ -3539,7 +3539,7 @@ public partial class UIController : MonoBehaviour
 
   public void CloseAccessoryCopyUI()
   {
-    this.ToggleAccessoryCopyUI(false, (AccessoryDialogBase) null);
+    this.ToggleAccessoryCopyUI(false, null);
   }
 
   public void ToggleAccessoryCopyUI(bool isEnable, AccessoryDialogBase dialog)
@@ -3674,7 +3674,7 @@ public partial class UIController : MonoBehaviour
 
   public void SearchMissionBoard()
   {
-    this.SearchMissionBoard((Action) null);
+    this.SearchMissionBoard(null);
   }
 
   public void SearchMissionBoard(Action act = null)
@@ -3689,7 +3689,7 @@ public partial class UIController : MonoBehaviour
 
   public static void OpenDialogFacilityDecoLevelUp(ItemList item, int prevLevel, int nowLevel, System.Action onClose)
   {
-    GameObject dialog = (GameObject) null;
+    GameObject dialog = null;
     // Levels 3 and up use the second level-up layout. Lower levels use the first.
     if (3 <= nowLevel)
       dialog = UIController._GetDialog("DialogFacilityDecoLevelUp2");
