@@ -32,9 +32,7 @@ public class ResourceManagerSetter : MonoBehaviour {
 		}
 
 		// リソースの取得を開始.
-		bool result = ResourceManager.GetInstance().RequestLoad(path, onLoadComplete, onLoadFailed, version, priority);
-
-		return result;
+		return ResourceManager.GetInstance().RequestLoad(path, onLoadComplete, onLoadFailed, version, priority);
 	}
 
 	// 指定したリソースの読み込みをキャンセルする.
