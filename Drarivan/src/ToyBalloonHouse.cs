@@ -141,9 +141,7 @@ public class ToyBalloonHouse : DecopartsManager
 
 	public override Vector3[] GetEntryPoints()
 	{
-		Vector3[] entryPoints = RevisionTurn(m_EntryPoints.ToArray());
-
-		return entryPoints;
+		return RevisionTurn(m_EntryPoints.ToArray());
 	}
 
 
