@@ -235,11 +235,11 @@ public partial class UIController : MonoBehaviour
     {
       while (enumerator.MoveNext())
       {
-        GameObject current = enumerator.Current;
-        if (current.transform.parent != null && current.transform.parent.name == "DialogInvite")
+        GameObject dialog = enumerator.Current;
+        if (dialog.transform.parent != null && dialog.transform.parent.name == "DialogInvite")
           continue;
-        if (current.transform.parent != uiRoot.transform)
-          current.transform.parent = uiRoot.transform;
+        if (dialog.transform.parent != uiRoot.transform)
+          dialog.transform.parent = uiRoot.transform;
       }
     }
   }
@@ -270,13 +270,13 @@ public partial class UIController : MonoBehaviour
     this.m_ExperienceGauge.transform.Find("FriendIslandBG").gameObject.SetActive(true);
     if (Property.LanguageIndex == Property.LANGUAGES.EN)
     {
-      exSpriteBorder component = this.m_ExperienceGauge.transform.Find("FriendIslandBG").GetComponent<exSpriteBorder>();
-      if (component != null)
+      exSpriteBorder nameBackground = this.m_ExperienceGauge.transform.Find("FriendIslandBG").GetComponent<exSpriteBorder>();
+      if (nameBackground != null)
       {
         string islandName = FriendIslandController.GetFriendIslandName();
         // In English, the friend name background grows 44.6 per character past 10. A 14-character
         // name gives 517 + 4 × 44.6 = 695.4.
-        component.width = islandName.Length <= 10 ? 517f : 517f + (float) (islandName.Length - 10) * 44.6f;
+        nameBackground.width = islandName.Length <= 10 ? 517f : 517f + (float) (islandName.Length - 10) * 44.6f;
       }
     }
     this.SetFriendIslandName();
@@ -333,11 +333,11 @@ public partial class UIController : MonoBehaviour
     FriendListDetailModel friendIslandDetail = FriendIslandController.FriendIslandDetail;
     if (friendIslandDetail == null)
       return;
-    string str = Util.Number2StringComma(friendIslandDetail.likeCount);
-    this.m_LikeCount.GetComponent<TextMeshHelper>().SetText(str);
+    string likeCountText = Util.Number2StringComma(friendIslandDetail.likeCount);
+    this.m_LikeCount.GetComponent<TextMeshHelper>().SetText(likeCountText);
     // The like background grows 30 per extra character of the formatted count. "1,234" is 5
     // characters, giving 60 + 4 × 30 = 180.
-    this.m_LikeButton.transform.Find("Bg").GetComponent<exSpriteBorder>().width = (float) (60 + (str.Length - 1) * 30);
+    this.m_LikeButton.transform.Find("Bg").GetComponent<exSpriteBorder>().width = (float) (60 + (likeCountText.Length - 1) * 30);
   }
 
   private void _SetHomeIslandUI()
@@ -354,9 +354,9 @@ public partial class UIController : MonoBehaviour
     {
       while (enumerator.MoveNext())
       {
-        GameObject current = enumerator.Current;
-        if (current != null && current.activeSelf)
-          current.SetActive(false);
+        GameObject friendIslandUI = enumerator.Current;
+        if (friendIslandUI != null && friendIslandUI.activeSelf)
+          friendIslandUI.SetActive(false);
       }
     }
     if (this.m_LikeButton != null)
@@ -1881,14 +1881,14 @@ public partial class UIController : MonoBehaviour
     if (send.OrderCountEventList != null && send.OrderCountEventList.Count > 0)
     {
       WebRequest sInstance = WebRequest.sInstance;
-      string str = Drarivan.JSONSerializer.Serialize<OrderCountEventModel>(send);
+      string sendJson = Drarivan.JSONSerializer.Serialize<OrderCountEventModel>(send);
       System.Action<OrderCountEventRecvModel> onSuccess = new System.Action<OrderCountEventRecvModel>(result =>
       {
         Debug.Log("Success Request");
         OrderCountEventController.I.ResetCount(result, send);
       });
       System.Action onFailed = new System.Action(() => Debug.Log("Failed Request"));
-      sInstance.setOrderCountEventParameters(str, onSuccess, onFailed);
+      sInstance.setOrderCountEventParameters(sendJson, onSuccess, onFailed);
     }
     ItemGetCountEventUtil.SendItemGetCountDate();
     ScoreEventUtil.SendItemGetCountDate(false, null);
@@ -2323,8 +2323,8 @@ public partial class UIController : MonoBehaviour
 
   public static void UpgradeEventPopUpOpen(Vector3 position, GameObject hitObj)
   {
-    UpgradeEventManager component = hitObj.GetComponent<UpgradeEventManager>();
-    UIController.sInstance.m_UpgradeEventPopUpHelper.SetUp(component);
+    UpgradeEventManager upgradeEvent = hitObj.GetComponent<UpgradeEventManager>();
+    UIController.sInstance.m_UpgradeEventPopUpHelper.SetUp(upgradeEvent);
     UIController.sInstance.m_UpgradeEventPopUpHelper.gameObject.SetActive(true);
   }
 
