@@ -82,9 +82,9 @@ public class SequencialAnime : MonoBehaviour
 	{
 		using (List<SequencialAnime.Data>.Enumerator enumerator = this.m_animeSeq.GetEnumerator()) {
 			while (enumerator.MoveNext()) {
-				SequencialAnime.Data current = enumerator.Current;
-				if (current.key == key) {
-					this._Play(current, isLoop, _onComplete);
+				SequencialAnime.Data animeData = enumerator.Current;
+				if (animeData.key == key) {
+					this._Play(animeData, isLoop, _onComplete);
 					break;
 				}
 			}
