@@ -1207,8 +1207,8 @@ public class WebRequest : MonoBehaviour
 					{
 						while (enumerator.MoveNext())
 						{
-							FriendListInfoModel current = enumerator.Current;
-							Debug.Log("<Color=#00ffff>userId:" + current.friendDetail.userId + " name:" + current.friendDetail.name + " level:" + current.friendDetail.lv + "</Color>");
+							FriendListInfoModel friend = enumerator.Current;
+							Debug.Log("<Color=#00ffff>userId:" + friend.friendDetail.userId + " name:" + friend.friendDetail.name + " level:" + friend.friendDetail.lv + "</Color>");
 						}
 					}
 				}
