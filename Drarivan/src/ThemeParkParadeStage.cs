@@ -668,9 +668,9 @@ public class ThemeParkParadeStage : DecopartsManager {
 
 			freeVisitorList.Clear();
 			// 足りない分だけ作る
-			for ( var index2 = visitorArray.Length; index2 < maxVisitorsCount; ++index2 )
+			for ( var visitorIndex = visitorArray.Length; visitorIndex < maxVisitorsCount; ++visitorIndex )
 			{
-				freeVisitorList.AddLast(_CreateVisitor(index2));
+				freeVisitorList.AddLast(_CreateVisitor(visitorIndex));
 			}
 		}
 	}
