@@ -3067,8 +3067,8 @@ public partial class UIController : MonoBehaviour
         // NORMAL and FISHING are both active, SNOOPY through NEW are turned off.
         if (activeCount >= 1)
         {
-          for (int index1 = index + 1; index1 < (int) UIController.BadgeType.Max; ++index1)
-            UIController.sInstance.m_ShopBadges[index1].badge.gameObject.SetActive(false);
+          for (int laterIndex = index + 1; laterIndex < (int) UIController.BadgeType.Max; ++laterIndex)
+            UIController.sInstance.m_ShopBadges[laterIndex].badge.gameObject.SetActive(false);
           break;
         }
         ++activeCount;
