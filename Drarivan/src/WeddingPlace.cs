@@ -328,17 +328,17 @@ public class WeddingPlace : DecopartsManager
 			// モード選択
 			switch(i)
 			{
-			case 0:
+			case TYPE_GROOM:
 				param.roleType = RoleType.GROOM;
 				break;
-			case 1:
+			case TYPE_BRIDE:
 				param.roleType = RoleType.BRIDE;
 				break;
-			case 2:
+			case TYPE_PRIEST:
 				param.roleType = RoleType.PRIEST;
 				break;
 			default:
-				param.guestIndex = i - 3;
+				param.guestIndex = i - HOST_MAX_COUNT;
 				param.roleType = RoleType.GUEST;
 				// Guests 0 to 5 go to the right side and 6 to 11 to the left.
 				param.isRight = (param.guestIndex < 6);
