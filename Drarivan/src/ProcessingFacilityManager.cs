@@ -1001,7 +1001,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 			int i = 0;
 			while (i < count)
 			{
-				GameObject item = Instantiate (m_GetItem) as GameObject;
+				GameObject item = Instantiate (m_GetItem);
 				item.transform.parent = UIController.sInstance.m_ShutterIcon;
 				// Always starts from the first icon's position. Icon 0 stays active only while
 				// items remain.
@@ -1029,7 +1029,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 
 	private exSprite GenerateCompletionItem( int index )
 	{
-		exSprite item = (exSprite)Instantiate(m_CompleteItemSettings.prefab);
+		exSprite item = Instantiate(m_CompleteItemSettings.prefab);
 		var tran = item.transform;
 		tran.parent = m_CompleteItemSettings.box;
 		tran.localPosition = m_CompleteItemSettings.positions[index];
@@ -1241,7 +1241,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		{
 			m_BuildingCover.SetActive(visibility);
 			
-			exSprite iconSprite =((exSprite)m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>());
+			exSprite iconSprite = m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>();
 			SpriteUtility.SetItemSprite3 ( iconSprite, m_ProcessingFacilityItemList, ItemMaterialType.Default );
 			iconSprite.transform.GetComponent<Renderer>().enabled = visibility;
 			
@@ -1271,7 +1271,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		{
 			CreateBuildingCover();
 			
-			exSprite iconSprite =((exSprite)m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>());
+			exSprite iconSprite = m_BuildingCover.transform.FindChild("CoverLeft/Panel/BuildingIcon").GetComponent<exSprite>();
 			iconSprite.transform.localPosition = m_BuildingCoverIconOffset;
 			iconSprite.CancelLoad();
 			SpriteUtility.SetItemSprite3 ( iconSprite, m_ProcessingFacilityItemList, ItemMaterialType.Default );
@@ -1605,7 +1605,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		// Pushed 300 forward in z so the building draws above neighbours during the effect, then
 		// restored after 5 s.
 		transform.localPosition += new Vector3(0, 0, -300);
-		GameObject effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+		GameObject effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab);
 		effect.transform.parent = this.transform;
 		effect.transform.position = this.transform.position + new Vector3 (0, 3, 3);
 		
@@ -2005,7 +2005,7 @@ public class ProcessingFacilityManager : MonoBehaviour
 		UIController.sInstance.ShowClackerParticle(null);
 		transform.localPosition += new Vector3(0, 0, -300);
 		
-		effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab) as GameObject;
+		effect = Instantiate (GameController.sInstance.m_OpenEffectsPrefab);
 		effect.transform.parent = this.transform;
 		effect.transform.position = this.transform.position + new Vector3 (0, 3, 3);
 		
