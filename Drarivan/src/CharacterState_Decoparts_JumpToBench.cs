@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToBench)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToBench)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -33,7 +33,7 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToBench)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToBench)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
@@ -41,8 +41,8 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (JumpToBench.RoutineParam)param_;
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
-		JumpToBench jumpToBench = ((Component)decoparts).GetComponent<JumpToBench>();
+		Vector3 basePosition = decoparts.transform.localPosition;
+		JumpToBench jumpToBench = decoparts.GetComponent<JumpToBench>();
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
 		// The hops to the landing points block resume, so the position read next is the final
@@ -108,12 +108,12 @@ public class CharacterState_Decoparts_JumpToBench : CharacterState_DecopartsBase
 		yield return null;
 		SetLookDirectionLR(fromPosition);
 		animeManager.Play(CharaAnime.Situp, null);
-		float t2 = 0f;
-		float time2 = routineParam.situpTime;
-		while (t2 < time2)
+		float situpElapsed = 0f;
+		float situpDuration = routineParam.situpTime;
+		while (situpElapsed < situpDuration)
 		{
-			t2 += Time.deltaTime;
-			SetPosition(Vector3.Lerp(toPosition, middlePosition, t2 / time2));
+			situpElapsed += Time.deltaTime;
+			SetPosition(Vector3.Lerp(toPosition, middlePosition, situpElapsed / situpDuration));
 			yield return null;
 		}
 		SetPosition(middlePosition);

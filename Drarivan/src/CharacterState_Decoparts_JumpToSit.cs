@@ -21,7 +21,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToSit)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToSit)decoparts).Finish(routineParam.useFlag);
 		}
 	}
 
@@ -31,7 +31,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		RestoreShadow();
 		if (decoparts != null && routineParam != null)
 		{
-			((JumpToSit)(object)decoparts).Finish(routineParam.useFlag);
+			((JumpToSit)decoparts).Finish(routineParam.useFlag);
 		}
 		return base.OnDecopartsMoving();
 	}
@@ -39,8 +39,8 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 	protected override IEnumerator DecopartsRoutine(object param_, bool resumed)
 	{
 		routineParam = (JumpToSit.RoutineParam)param_;
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
-		JumpToSit jumpToSit = ((Component)decoparts).GetComponent<JumpToSit>();
+		Vector3 basePosition = decoparts.transform.localPosition;
+		JumpToSit jumpToSit = decoparts.GetComponent<JumpToSit>();
 		Vector3 fromPosition = basePosition + routineParam.entryPoint;
 		Vector3 toPosition = basePosition + routineParam.actionPoint;
 		// Faces the back view before jumping, choosing the mirrored direction when the ornament is
@@ -86,14 +86,14 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 		yield return null;
 		SetLookDirectionLR(fromPosition);
 		animeManager.Play(CharaAnime.Situp, null);
-		float t2 = 0f;
-		float time2 = routineParam.situpTime;
-		while (t2 < time2)
+		float situpElapsed = 0f;
+		float situpDuration = routineParam.situpTime;
+		while (situpElapsed < situpDuration)
 		{
-			t2 += Time.deltaTime;
+			situpElapsed += Time.deltaTime;
 			// Stand-up slides back to the landing point read after the jump, then jumps to the
 			// entry point.
-			SetPosition(Vector3.Lerp(toPosition, middlePosition, t2 / time2));
+			SetPosition(Vector3.Lerp(toPosition, middlePosition, situpElapsed / situpDuration));
 			yield return null;
 		}
 		SetPosition(middlePosition);
@@ -103,7 +103,7 @@ public class CharacterState_Decoparts_JumpToSit : CharacterState_DecopartsBase
 
 	private IEnumerator _GoLandingPoint()
 	{
-		Vector3 basePosition = ((Component)decoparts).transform.localPosition;
+		Vector3 basePosition = decoparts.transform.localPosition;
 		Vector3 fromPosition = GetPosition();
 		// The landing point is relative to the ornament's local position, like entry and action
 		// points.

@@ -23,7 +23,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 		// table and param are only assigned when DecopartsRoutine runs, because the constructor
 		// ignores its param. Finish is therefore skipped if the state ends before the routine
 		// starts.
-		if ((Object)table != (Object)null && param != null)
+		if (table != null && param != null)
 		{
 			table.Finish(param);
 		}
@@ -42,7 +42,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 		}
 		animeManager.SetActiveShadow(true);
 		RestoreShadow();
-		if ((Object)table != (Object)null && param != null)
+		if (table != null && param != null)
 		{
 			table.Finish(param);
 		}
@@ -52,7 +52,7 @@ public class CharacterState_Decoparts_Table2 : CharacterState_DecopartsBase
 	public void ResetTable()
 	{
 		// Covers cup slots 0 through 3, including cups nobody at the table has started.
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < SEATCOUNT; i++)
 		{
 			table.PlayTeaAnimationDefault(i);
 		}

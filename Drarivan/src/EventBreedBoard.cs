@@ -36,13 +36,13 @@ public class EventBreedBoard : MonoBehaviour
 
   public void EnableAchieveAction()
   {
-    this.GetComponent<Animation>().Play("EventBoardLoopPlay");
+    this.GetComponent<Animation>().Play(ANIMATION_NAME_PLAY);
   }
 
   public void TapAction()
   {
     // Moves the camera to the board before the news page opens.
-    GameCamera.Move((Vector2) this.transform.position, -1f, (System.Action) null);
+    GameCamera.Move((Vector2) this.transform.position, -1f, null);
     this.DisableAchieveAction();
     string url = ScoreEventPrefsAccessor.GetURL((int) this.m_EventBreedManager.m_EventType);
     // With no stored URL the tap only stops the animation and moves the camera.
@@ -56,15 +56,15 @@ public class EventBreedBoard : MonoBehaviour
   /// </summary>
   public void DisableAchieveAction()
   {
-    this.GetComponent<Animation>().Stop("EventBoardLoopPlay");
-    this.GetComponent<Animation>().Play("EventBoardLoopReset");
+    this.GetComponent<Animation>().Stop(ANIMATION_NAME_PLAY);
+    this.GetComponent<Animation>().Play(ANIMATION_NAME_RESET);
   }
 
   private void EnabledAll(bool isBoostEnable)
   {
     this.m_SignBoard.gameObject.SetActive(true);
     // The shadow is optional; a board without one is still shown.
-    if ((Object) this.m_SignBoardShadow != (Object) null)
+    if (this.m_SignBoardShadow != null)
       this.m_SignBoardShadow.gameObject.SetActive(true);
     if (isBoostEnable)
     {
@@ -85,7 +85,7 @@ public class EventBreedBoard : MonoBehaviour
     this.m_Collider.SetActive(false);
     this.m_BoostParticle.SetActive(false);
     // Shadow is optional, so it is only hidden when assigned.
-    if (!((Object) this.m_SignBoardShadow != (Object) null))
+    if (!(this.m_SignBoardShadow != null))
       return;
     this.m_SignBoardShadow.gameObject.SetActive(false);
   }

@@ -87,15 +87,15 @@ public class MissionController
       return;
     // m_saveTime above zero means a save is pending; SaveImmediate also refreshes every mission
     // board.
-    if ((double) m_saveTime > 0.0)
+    if (m_saveTime > 0.0)
     {
       m_saveTime -= Time.deltaTime;
-      if ((double) m_saveTime <= 0.0)
+      if (m_saveTime <= 0.0)
         SaveImmediate();
     }
     // The TOTAL_ITEM scan below runs about once per second (TOTAL_UPDATE_TIME), not every frame.
     m_totalUpdateTime -= Time.deltaTime;
-    if ((double) m_totalUpdateTime > 0.0 || m_missionList == null)
+    if (m_totalUpdateTime > 0.0 || m_missionList == null)
       return;
     foreach (MissionModel mission in m_missionList)
     {
@@ -120,7 +120,7 @@ public class MissionController
   {
     // On pause a pending delayed save is written at once, since the app may not resume to finish
     // the timer.
-    if (FriendIslandController.In() || !FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION) || (double) m_saveTime <= 0.0)
+    if (FriendIslandController.In() || !FunctionController.I.IsFunctionUnlocked(FunctionType.MISSION) || m_saveTime <= 0.0)
       return;
     m_saveTime = 0.0f;
     SaveImmediate();
@@ -356,10 +356,10 @@ public class MissionController
       return false;
     // Nothing is written if the model fails validation or serialises to an empty string, so a bad
     // state never overwrites a good saved one.
-    string str = JSONSerializer.Serialize(missionSaveModel);
-    if (string.IsNullOrEmpty(str))
+    string json = JSONSerializer.Serialize(missionSaveModel);
+    if (string.IsNullOrEmpty(json))
       return false;
-    PlayerPrefs.SetString(MISSION_DATA_KEY, str);
+    PlayerPrefs.SetString(MISSION_DATA_KEY, json);
     return true;
   }
 
@@ -514,9 +514,9 @@ public class MissionController
         }
       }
       FirstMapManager firstMapManager = MapController.sInstance.GetFirstMapManager();
-      if (!((UnityEngine.Object) firstMapManager != (UnityEngine.Object) null))
+      if (!(firstMapManager != null))
         continue;
-      if (mission.missionType == MissionType.EXTENDBRIDGE && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDBRIDGE && MapController.sInstance != null)
       {
         // Map expansion missions are binary: count is 1 when the area is open and 0 otherwise, and
         // updated is set only when the count moves to 1.
@@ -531,7 +531,7 @@ public class MissionController
         if (mission.count > mission.targetCount)
           SetCount(mission, mission.targetCount);
       }
-      if (mission.missionType == MissionType.EXTENDSLOPE && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDSLOPE && MapController.sInstance != null)
       {
         if (MapController.sInstance.GetFirstMapManager().GetBrokenStaircase().HasOpenedStaircase())
         {
@@ -542,7 +542,7 @@ public class MissionController
         else
           SetCount(mission, 0);
       }
-      if (mission.missionType == MissionType.EXTENDBEACH && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDBEACH && MapController.sInstance != null)
       {
         if (MapController.sInstance.GetFirstMapManager().GetBrokenSandyBeach().HasOpenedBeach())
         {
@@ -553,10 +553,10 @@ public class MissionController
         else
           SetCount(mission, 0);
       }
-      if (mission.missionType == MissionType.EXTENDTRAM && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTENDTRAM && MapController.sInstance != null)
       {
         TramController tramObject = MapController.sInstance.m_tramObject;
-        if ((UnityEngine.Object) tramObject != (UnityEngine.Object) null)
+        if (tramObject != null)
         {
           if (tramObject.HasExtended())
           {
@@ -570,9 +570,9 @@ public class MissionController
         if (mission.count > mission.targetCount)
           SetCount(mission, mission.targetCount);
       }
-      if (mission.missionType == MissionType.EXTEND_TRAVELER && (UnityEngine.Object) MapController.sInstance != (UnityEngine.Object) null)
+      if (mission.missionType == MissionType.EXTEND_TRAVELER && MapController.sInstance != null)
       {
-        if ((UnityEngine.Object) EL_Singleton<TravelerController>.GetInstance() != (UnityEngine.Object) null)
+        if (EL_Singleton<TravelerController>.GetInstance() != null)
         {
           if (EL_Singleton<TravelerController>.GetInstance().IsRepair())
           {

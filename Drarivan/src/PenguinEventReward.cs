@@ -107,16 +107,16 @@ public class PenguinEventReward : DecopartsManager
 
         public object Clone()
         {
-            ActionParam obj = (ActionParam)MemberwiseClone();
+            ActionParam clone = (ActionParam)MemberwiseClone();
             // A new list is created so that callers can rewrite the points in their copy without
             // touching the serialized list.
-            obj.actionPointList = new List<Vector3>();
+            clone.actionPointList = new List<Vector3>();
             foreach (Vector3 pos in actionPointList)
             {
-                obj.actionPointList.Add(PosClone(pos));
+                clone.actionPointList.Add(PosClone(pos));
             }
 
-            return obj;
+            return clone;
         }
     }
 
@@ -523,13 +523,13 @@ public class PenguinEventReward : DecopartsManager
                 sb.Append("___turn");
             }
 
-            string go = sb.ToString();
+            string clipName = sb.ToString();
 
-            AnimationClip clip = m_PenguinPushable[i].GetClip(go);
+            AnimationClip clip = m_PenguinPushable[i].GetClip(clipName);
 
             if (clip != null)
             {
-                m_PenguinPushable[i].Play(go);
+                m_PenguinPushable[i].Play(clipName);
             }
         }
     }

@@ -136,16 +136,16 @@ public class WebRequest : MonoBehaviour
 		m_VisibleConnectingPanel = true;
 		deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string value = string.Empty;
-		string value2 = string.Empty;
-		string value3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			value = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			value3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			value2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", value, "c", value3, "p", value2), delegate(UserMyModel result)
+		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", affiliate, "c", referrerCode, "p", referrerParam), delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
 			{
@@ -183,16 +183,16 @@ public class WebRequest : MonoBehaviour
 	{
 		deviceId = NetworkNative.getUniqueDeviceId();
 		UserFromAttributeData installReferrer = Native.GetInstallReferrer();
-		string value = string.Empty;
-		string value2 = string.Empty;
-		string value3 = string.Empty;
+		string affiliate = string.Empty;
+		string referrerParam = string.Empty;
+		string referrerCode = string.Empty;
 		if (installReferrer != null)
 		{
-			value = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
-			value3 = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
-			value2 = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
+			affiliate = ((installReferrer.fromAffiliate != null) ? installReferrer.fromAffiliate : string.Empty);
+			referrerCode = ((installReferrer.fromCode != null) ? installReferrer.fromCode : string.Empty);
+			referrerParam = ((installReferrer.fromParam != null) ? installReferrer.fromParam : string.Empty);
 		}
-		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", value, "c", value3, "p", value2), delegate(UserMyModel result)
+		Singleton<HTTPRequest2>.I.RequestAPI("/user/create", HTTP.MakePostParams2("agreement", 1.ToString(), "d", deviceId, "a", affiliate, "c", referrerCode, "p", referrerParam), delegate(UserMyModel result)
 		{
 			switch (result.GetErrorCode())
 			{
@@ -774,16 +774,16 @@ public class WebRequest : MonoBehaviour
 			{
 				Island2MustAssetModel island2MustAssetModel = new Island2MustAssetModel();
 				island2MustAssetModel.assetList = userAssetList.assetList;
-				string value = JSONSerializer.Serialize(island2MustAssetModel);
+				string mustDataJson = JSONSerializer.Serialize(island2MustAssetModel);
 				// The asset list is serialized before the opening entries are appended, so the
 				// must-data cache never contains opening assets.
-				PlayerPrefs.SetString(ISLAND2_MUST_DATA_LIST, value);
+				PlayerPrefs.SetString(ISLAND2_MUST_DATA_LIST, mustDataJson);
 				if (isLoadOpening)
 				{
-					Island2MustAssetModel island2MustAssetModel2 = new Island2MustAssetModel();
-					island2MustAssetModel2.openingList = userAssetList.openingList;
-					string value2 = JSONSerializer.Serialize(island2MustAssetModel2);
-					PlayerPrefs.SetString(ISLAND2_OPENING_DATA_LIST, value2);
+					Island2MustAssetModel openingAssetModel = new Island2MustAssetModel();
+					openingAssetModel.openingList = userAssetList.openingList;
+					string openingDataJson = JSONSerializer.Serialize(openingAssetModel);
+					PlayerPrefs.SetString(ISLAND2_OPENING_DATA_LIST, openingDataJson);
 					// The opening entries are cached under their own key before being merged into
 					// the returned list. This lets a later offline load with or without openings
 					// rebuild either variant from prefs.
@@ -793,10 +793,10 @@ public class WebRequest : MonoBehaviour
 			}
 			else
 			{
-				Island2MustAssetModel island2MustAssetModel3 = LoadIsland2MustDataFromPrefs(isLoadOpening);
-				if (island2MustAssetModel3 != null)
+				Island2MustAssetModel cachedAssetModel = LoadIsland2MustDataFromPrefs(isLoadOpening);
+				if (cachedAssetModel != null)
 				{
-					_onSucceed(island2MustAssetModel3);
+					_onSucceed(cachedAssetModel);
 				}
 				else
 				{
@@ -824,17 +824,17 @@ public class WebRequest : MonoBehaviour
 	/// </summary>
 	private Island2MustAssetModel LoadIsland2MustDataFromPrefs(bool _isOpening)
 	{
-		string @string = PlayerPrefs.GetString(ISLAND2_MUST_DATA_LIST);
-		if (!string.IsNullOrEmpty(@string))
+		string mustDataJson = PlayerPrefs.GetString(ISLAND2_MUST_DATA_LIST);
+		if (!string.IsNullOrEmpty(mustDataJson))
 		{
-			Island2MustAssetModel island2MustAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(@string);
+			Island2MustAssetModel island2MustAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(mustDataJson);
 			if (_isOpening)
 			{
-				string string2 = PlayerPrefs.GetString(ISLAND2_OPENING_DATA_LIST);
-				if (!string.IsNullOrEmpty(string2))
+				string openingDataJson = PlayerPrefs.GetString(ISLAND2_OPENING_DATA_LIST);
+				if (!string.IsNullOrEmpty(openingDataJson))
 				{
-					Island2MustAssetModel island2MustAssetModel2 = JSONSerializer.Deserialize<Island2MustAssetModel>(string2);
-					island2MustAssetModel.assetList.AddRange(island2MustAssetModel2.openingList);
+					Island2MustAssetModel openingAssetModel = JSONSerializer.Deserialize<Island2MustAssetModel>(openingDataJson);
+					island2MustAssetModel.assetList.AddRange(openingAssetModel.openingList);
 				}
 				else
 				{
@@ -891,11 +891,11 @@ public class WebRequest : MonoBehaviour
 	private Island2DynamicAssetModel LoadIsland2DynamicDataFromPrefs()
 	{
 		// This must use the same versioned key that GetIsland2DynamicAssetList writes.
-		string @string = PlayerPrefs.GetString(HTTP.Unity_Version + "/" + ISLAND2_DYNAMIC_DATA_LIST);
-		if (!string.IsNullOrEmpty(@string))
+		string dynamicDataJson = PlayerPrefs.GetString(HTTP.Unity_Version + "/" + ISLAND2_DYNAMIC_DATA_LIST);
+		if (!string.IsNullOrEmpty(dynamicDataJson))
 		{
 			Island2DynamicAssetModel island2DynamicAssetModel = new Island2DynamicAssetModel();
-			island2DynamicAssetModel.assetList = JSONSerializer.Deserialize<List<AssetBundleModel>>(@string);
+			island2DynamicAssetModel.assetList = JSONSerializer.Deserialize<List<AssetBundleModel>>(dynamicDataJson);
 			return island2DynamicAssetModel;
 		}
 		return null;
@@ -1207,8 +1207,8 @@ public class WebRequest : MonoBehaviour
 					{
 						while (enumerator.MoveNext())
 						{
-							FriendListInfoModel current = enumerator.Current;
-							Debug.Log("<Color=#00ffff>userId:" + current.friendDetail.userId + " name:" + current.friendDetail.name + " level:" + current.friendDetail.lv + "</Color>");
+							FriendListInfoModel friend = enumerator.Current;
+							Debug.Log("<Color=#00ffff>userId:" + friend.friendDetail.userId + " name:" + friend.friendDetail.name + " level:" + friend.friendDetail.lv + "</Color>");
 						}
 					}
 				}
@@ -1555,7 +1555,7 @@ public class WebRequest : MonoBehaviour
 		{
 			if (!isBackground)
 			{
-				UIController.OpenNetworkErrorDialog(null, (Action)onFailed);
+				UIController.OpenNetworkErrorDialog(null, onFailed);
 			}
 		});
 	}
@@ -1700,7 +1700,7 @@ public class WebRequest : MonoBehaviour
 			}
 		}, delegate
 		{
-			UIController.OpenNetworkErrorDialog(null, (Action)onFailed);
+			UIController.OpenNetworkErrorDialog(null, onFailed);
 		});
 	}
 
