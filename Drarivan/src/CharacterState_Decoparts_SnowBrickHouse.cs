@@ -16,7 +16,7 @@ public class CharacterState_Decoparts_SnowBrickHouse : CharacterState_DecopartsB
 	/// </summary>
 	private Vector3 defaultPosition = Vector3.zero;
 
-	public CharacterState_Decoparts_SnowBrickHouse( Character chara, CharacterAnimeManager anime, object param, bool resume) : base( chara, anime, CharacterState.Decoparts_DecoHouse)
+	public CharacterState_Decoparts_SnowBrickHouse( Character chara, CharacterAnimeManager anime, object param, bool resume) : base( chara, anime, CharacterState.Decoparts_SnowBrickHouse)
 	{
 	}
 	public override void OnFinished()
