@@ -10,7 +10,7 @@ public class CharacterState_Decoparts_Customer_Eat : CharacterState_DecopartsBas
 	private OdenStand odenStand;
 
 	public CharacterState_Decoparts_Customer_Eat(Character chara, CharacterAnimeManager anime, object param, bool resume)
-		: base(chara, anime, CharacterState.Decoparts_Customer_EatDonutShop)
+		: base(chara, anime, CharacterState.Decoparts_Customer_Eat)
 	{
 	}
 
