@@ -333,7 +333,7 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
 
                     // Snaps to the end of the curve, because the loop stops before t reaches 1.
                     SetPosition( bezier.GetPointAtTime(1.0f) );
-                    animeManager.PlayLoop(CharaAnime.Jump3, false);
+                    animeManager.Play(CharaAnime.Jump3);
                     while (animeManager.IsPlaying())
                     {
                         yield return null;
