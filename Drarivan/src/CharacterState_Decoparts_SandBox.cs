@@ -274,7 +274,7 @@ public class CharacterState_Decoparts_SandBox : CharacterState_DecopartsBase
 		var count = 0;
 		while (count < MaxGladCount)
 		{
-			animeManager.PlayLoop(CharaAnime.HammerNoTool);
+			animeManager.Play(CharaAnime.HammerNoTool);
 			var anime = animeManager.exSpriteAnime;
 			while (animeManager.IsPlaying())
 			{
@@ -306,7 +306,7 @@ public class CharacterState_Decoparts_SandBox : CharacterState_DecopartsBase
 		var count = 0;
 		while (count < MaxGladCount)
 		{
-			animeManager.PlayLoop(CharaAnime.GladMute);
+			animeManager.Play(CharaAnime.GladMute);
 			var anime = animeManager.exSpriteAnime;
 			while (animeManager.IsPlaying())
 			{
