@@ -425,7 +425,7 @@ public class CharacterState_Decoparts_WaterPark : CharacterState_DecopartsBase
             this.PlayAnimeAsync(CharaAnime.Glad, false);
             this.WaitForSecond(this.animeManager.GetAnimeLength(CharaAnime.Glad));
             yield return null;
-            this.PlayLoop(CharaAnime.Wait);
+            this.animeManager.Play(CharaAnime.Wait);
             this.WaitForSecond(0.1f);
             yield return null;
         }
