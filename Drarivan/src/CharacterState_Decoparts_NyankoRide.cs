@@ -31,7 +31,9 @@ public class CharacterState_Decoparts_NyankoRide : CharacterState_DecopartsBase
     if(param != null) {
       if(NyankoRide != null) {
         NyankoRide.Release(param);
-        NyankoRide.Dancing = false;
+        if(Dancing) {
+          NyankoRide.Dancing = false;
+        }
       }
       if(ride != null) {
         ride.Leave(param);
@@ -61,8 +63,12 @@ public class CharacterState_Decoparts_NyankoRide : CharacterState_DecopartsBase
     ride = param.ride;
 
     playing = true;
-    // Dancing only ever starts false and has a private setter that is not set here, so the sit
-    // path below is the one that runs.
+    // Only the first rider to find the ride not dancing becomes the dancer; the shared flag keeps
+    // it to one dancer until OnFinished clears it.
+    if(!NyankoRide.Dancing) {
+      NyankoRide.Dancing = true;
+      Dancing = true;
+    }
     if(Dancing) {
       for(int i = 0; i < param.thresholdPoints.Length; ++i) {
         SetLookDirection(param.thresholdPoints[i]);
