@@ -135,8 +135,7 @@ public class CharacterState_Decoparts_Valentine17DollHouse : CharacterState_Deco
 			yield return null;
 		}
 
-		// A turned decoration is mirrored, so Left becomes Right and Back becomes Back rather than
-		// BackRight.
+		// A turned decoration is mirrored, so Left becomes Right and Back becomes BackRight.
 		if (!decoparts.IsTurned())
 		{
 			if (m_Param.direction == Character.DIRECTION.Left)
@@ -145,7 +144,7 @@ public class CharacterState_Decoparts_Valentine17DollHouse : CharacterState_Deco
 			}
 			if (m_Param.direction == Character.DIRECTION.Back)
 			{
-				character.Direction = Character.DIRECTION.BackRight;
+				character.Direction = Character.DIRECTION.Back;
 			}
 		}
 		else
@@ -156,7 +155,7 @@ public class CharacterState_Decoparts_Valentine17DollHouse : CharacterState_Deco
 			}
 			if (m_Param.direction == Character.DIRECTION.Back)
 			{
-				character.Direction = Character.DIRECTION.Back;
+				character.Direction = Character.DIRECTION.BackRight;
 			}
 		}
 
