@@ -89,8 +89,9 @@ public class CharacterState_Decoparts_Xmas2015SkatingRink : CharacterState_Decop
 			case Xmas2015SkatingRink.ActionType.AUDIENCE3:	RunAsyncAndBlockedResume(_AudienceMode3());		break;
 			case Xmas2015SkatingRink.ActionType.AUDIENCE4:	RunAsyncAndBlockedResume(_AudienceMode4());		break;
 		}
-		// Each mode runs to completion inside RunAsyncAndBlockedResume before this line, so
-		// playing stays true for the whole performance.
+		// RunAsyncAndBlockedResume only queues the mode, which runs at the next yield; playing is
+		// cleared after it, so it stays true for the whole performance.
+		yield return null;
 		playing = false;
         yield return null;
 	}
