@@ -87,12 +87,10 @@ public class DeptFerrisGondola : MonoBehaviour
             return null;
         }
 
-        // A random free seat is marked used, but the returned seat is always the first one.
+        // A random free seat is marked used and returned.
         int seatIndex = emptySeat[UnityEngine.Random.Range(0, numEmptySeat)];
 
         useSeat |= (1 << (seatIndex & 31));
-
-        seatIndex = 0;
 
         Seat seat = new Seat();
 
