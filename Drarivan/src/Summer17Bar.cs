@@ -150,8 +150,8 @@ public class Summer17Bar : DecopartsManager
 		// ネコからみたバーの相対座標
 		Vector3 posDiff = chara.transform.localPosition - transform.localPosition;
 
-		// An unused seat out of reach ends the search, so seats after it in rotateList are not
-		// tried on this call.
+		// An unused seat out of reach is skipped, so seats after it in rotateList are still tried
+		// on this call.
 		for( int i = 0 ; i < entryPoints.Length ; ++i )
 		{
 			int index = rotateList [i];
@@ -178,7 +178,7 @@ public class Summer17Bar : DecopartsManager
 				requestCatInState = true;
 
 			if (requestCatInState == false) {
-				break;
+				continue;
 			}
 
 			// 使用中のフラグ変更
