@@ -254,7 +254,7 @@ public class Summer17Pool : DecopartsManager
 		
 		for( int i = 0 ; i < entryPoints.Length ; ++i )
 		{
-			// As at the bar, an unused seat out of reach ends the search for this call.
+			// As at the bar, an unused seat out of reach is skipped and the next seat is tried.
 			int index = rotateList[i];
 			//index目の座席状態の入り口座標を格納 i & 3
 			Vector3 vec = RevisionTurn( entryPoints[index] );
@@ -278,7 +278,7 @@ public class Summer17Pool : DecopartsManager
 			
 			if( requestCatInState == false )
 			{
-				break;
+				continue;
 			}
 
 			// ハウスを使用している場合は使用禁止
