@@ -65,7 +65,7 @@ public class EventOrderDialog : DialogBase
     //! セーブデータ取得
     public BoardOrderEventSaveData GetSaveData()
     {
-        var sd = GetSaveData();
+        var sd = m_orderManager.GetSaveData();
         return sd;
     }
 
