@@ -36,7 +36,7 @@ namespace Drarivan.Models
         /// this event. The elements themselves are shared. A null _targets or _seeks throws from
         /// its foreach.
         /// </summary>
-        public UserHideSeekEventModel(int _eventId, List<UserHideSeekEventObjectModel> _targets, ItemList _triggerItem, short _enableCount, bool _isSameObjectEnable, int _remainingTime, List<UserHideSeekEventRemainingModel> _seeks)
+        public UserHideSeekEventModel(int _eventId, List<UserHideSeekEventObjectModel> _targets, ItemList _triggerItem, short _enableCount, bool _hasOriginal, int _remainingTime, List<UserHideSeekEventRemainingModel> _seeks)
         {
             m_eventId    = _eventId;
             m_targets    = new List<UserHideSeekEventObjectModel>();
@@ -59,8 +59,8 @@ namespace Drarivan.Models
             }
 
             m_enableCount     = _enableCount;
-            // Stored exactly as passed in _isSameObjectEnable, with no inversion.
-            m_HasOriginal     = _isSameObjectEnable;
+            // Stored exactly as passed in _hasOriginal, with no inversion.
+            m_HasOriginal     = _hasOriginal;
             m_remainingTime   = _remainingTime;
 
             // Created before the loop because seeks only returns this field.
