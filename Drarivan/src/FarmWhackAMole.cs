@@ -313,12 +313,12 @@ public class FarmWhackAMole : DecopartsManager
 	private void OnMoleExit( FarmMoleBase _mole, bool isDie )
 	{
 		int id = _mole.GetID();
-		// The big mole has no entry in m_appearMoles; its list is cleared only when it is beaten.
+		// The big mole has no entry in m_appearMoles; its list is cleared whenever it exits.
 		if ( id == -1 ) {
 			if ( isDie ) {
 				m_score += BIG_MOLE_SCORE;
-				m_appearBigMoles.Clear();
 			}
+			m_appearBigMoles.Clear();
 		} else if ( m_appearMoles.Contains( id ) ) {
 			m_appearMoles.Remove( id );
 			if ( isDie ) {
