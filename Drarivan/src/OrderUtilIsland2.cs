@@ -173,6 +173,7 @@ public class OrderUtilIsland2
             // お客様無指定で注文できかつ、targetCustomerが無指定のもの.
             if (order != null)
             {
+                bool isHasTargetCustomer = false;
                 for (int j = 0, max = order.GetTargetCustomerCount(); j < max; j++)
                 {
                     Customer.CUSTOMER_ID targetCustomer = order.GetTargetCustomer(j);
@@ -180,13 +181,20 @@ public class OrderUtilIsland2
                     // お客様無指定の場合
                     if (targetCustomer == Customer.CUSTOMER_ID.NONE)
                     {
-                        normalOrder.Add(order);
+                        continue;
                     }
+                    isHasTargetCustomer = true;
                     // 同じ場合は.
-                    else if (targetCustomer == customerId)
+                    if (targetCustomer == customerId)
                     {
                         focusedOrder.Add(order);
+                        break;
                     }
+                }
+                // Only an order with every target slot empty is open to any customer.
+                if (!isHasTargetCustomer)
+                {
+                    normalOrder.Add(order);
                 }
             }
         }
