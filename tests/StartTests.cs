@@ -246,6 +246,17 @@ public class StartTests
 		NoExceptions();
 	}
 
+	// A backup asked for with a completion callback hears that the server kept it.
+	[Fact]
+	public void ABackupTellsItsCallerWhenTheServerHasIt()
+	{
+		bool? kept = null;
+		SaveDataManager.Backup(SaveDataManager.GetAllSaveData(), ok => kept = ok);
+		Assert.True(Host.RunUntil(() => kept != null, 300), "no answer to the backup" + IslandFixture.Log);
+		Assert.True(kept.Value);
+		NoExceptions();
+	}
+
 	// The login bonus dialog that a resume may have opened, closed as the player closes it.
 	static void CloseLoginBonus()
 	{

@@ -364,7 +364,8 @@ public class SaveDataManager
             WebRequest.sInstance.SaveBackupPartial(
                 commonJson,
                 masetedData,
-                !isCheckAdvanced ? 0 : 1
+                !isCheckAdvanced ? 0 : 1,
+                onFinished
                 );
         }
     }

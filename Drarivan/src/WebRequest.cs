@@ -215,25 +215,28 @@ public class WebRequest : MonoBehaviour
 
 	/// <summary>
 	/// Nothing is sent unless both the common data and the island data are present. The flag goes
-	/// as its integer text.
+	/// as its integer text. onFinished is told whether the server kept the backup.
 	/// </summary>
-	public void SaveBackupPartial(string _cmmData, BackupIslandList _islandData, int _isAdvancedBackup)
+	public void SaveBackupPartial(string _cmmData, BackupIslandList _islandData, int _isAdvancedBackup, Action<bool> onFinished = null)
 	{
 		if (string.IsNullOrEmpty(_cmmData) || _islandData == null)
 		{
 			Debug.LogError("Backup Data Error...");
+			if (onFinished != null) onFinished(false);
 			return;
 		}
 		Dictionary<string, string> param = HTTP.MakePostParams2("common", _cmmData, "island1", _islandData.island_1, "island2", _islandData.island_2, "isEnableOnlyAdvanced", _isAdvancedBackup.ToString());
-		Singleton<HTTPRequest2>.I.RequestAPI<BackupModel>("/save/backupdivided", param, delegate
+		Singleton<HTTPRequest2>.I.RequestAPI<BackupModel>("/save/backupdivided", param, delegate(BackupModel result)
 		{
-			// Both outcomes only restore the connecting panel. A backup result is not checked
-			// here.
+			// Both outcomes restore the connecting panel; onFinished hears whether the answer
+			// holds an error.
 			m_VisibleConnectingPanel = true;
+			if (onFinished != null) onFinished(!result.IsError());
 		}, delegate
 		{
 			Debug.LogError("SaveBackup. Request Error");
 			m_VisibleConnectingPanel = true;
+			if (onFinished != null) onFinished(false);
 		});
 	}
 
