@@ -271,8 +271,10 @@ public static class SpriteUtility
 					m_RoutineSprite.Add(sprite);
 					// Hidden until loaded and blitted so a blank or stale image is never shown.
 					sprite.GetComponent<MeshRenderer>().enabled = false;
-					sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 				}
+				// Asked for on every call, a sprite already tracked too: CancelLoad above dropped
+				// its earlier load.
+				sprite.LoadDynamicSprite(DynamicAtlas.ResourceLoader.PRIORITY.MIDDLE);
 			}
 		}
 	}
