@@ -183,11 +183,11 @@ public class OkinawaHouse : DecopartsManager
 			_animeName += _turn;
 		}
 
-		// A new clip starts only while nothing plays, and only then is the request counted.
+		// Every request is counted, but a new clip starts only while nothing plays.
+		_doorRequestCount++;
 		if (!_doorAnimation.isPlaying)
 		{
 			_doorAnimation.Play(_animeName);
-			_doorRequestCount++;
 			yield return null;
 		}
 		
