@@ -153,8 +153,8 @@ public class ParadeVehicleOffset : ParadeCarBase
         bool scaleXflag = false;
         Vector3 scale = new Vector3(1f, 1f, 1f);
 
-        // Unlike the tuk-tuk, the sprite sign and the position sign vary separately: Down keeps
-        // the scale but flips positions, Right flips the scale but not positions.
+        // Unlike the tuk-tuk, scaleXflag is not the scale's sign, but each part's position is still
+        // mirrored with its scale: Right for the front parts, BackRight for the back parts.
         if ( nowDirection == Character.DIRECTION.Front )
         {
             scale.x = Mathf.Abs(scale.x);
@@ -182,7 +182,7 @@ public class ParadeVehicleOffset : ParadeCarBase
             sp.sprite.scale = new Vector2( Mathf.Abs( sp.sprite.scale.x ) * scale.x ,Mathf.Abs( sp.sprite.scale.y ) * scale.y );
             var v = sp.pos;
             // Front sprite positions use the opposite sign rule to the back ones below, so true
-            // negates x here but keeps it there.
+            // keeps x here but negates it there.
             sp.sprite.transform.localPosition = new Vector3(v.x * (scaleXflag ? 1 : -1), v.y, v.z);
         }
         foreach (var sp in m_backSprites)
