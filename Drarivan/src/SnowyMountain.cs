@@ -432,10 +432,9 @@ public class SnowyMountain : DecopartsManager
 				{
 					continue;
 				}
-				this.m_Used |= mask;
-
 				var free = this.sleds.Where(tmp => !tmp.Full).ToArray();
 				if (free.Length == 0) continue;
+				this.m_Used |= mask;
 				
 				// とぶよ
 				this.EmitParticle();
