@@ -7,8 +7,9 @@ using UnityEngine;
 public class WearPresentBox : MonoBehaviour
 {
     /// <summary>
-    /// Never assigned in the code shown, so SetSprite depends on it being set from elsewhere.
+    /// Set on the prefab, as the other icon holders' sprite fields are.
     /// </summary>
+    [SerializeField]
     ItemIconSprite m_Itemsprite;
 
     public void SetSprite(ItemList item)
