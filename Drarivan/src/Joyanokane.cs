@@ -152,7 +152,7 @@ public class Joyanokane : DecopartsManager
 		// 使用ビット
 		used |= useFlag;
 
-		retval.entryPoint	= RevisionTurn(middlePoints[i]);
+		retval.entryPoint	= RevisionTurn(entryPoints[i]);
 		retval.middlePoint	= RevisionTurn(middlePoints[i]);
 		retval.actionPoint	= RevisionTurn(actionPoints[i]);
 		retval.useFlag		= useFlag;
