@@ -267,8 +267,8 @@ public class CharacterState_Decoparts_ManyDoorHouse : CharacterState_DecopartsBa
                 //寝る
                 case ManyDoorHouse.ActionState.SLEEP:
                     Character.DIRECTION _SitDirection;
-                    // Faces right or left by x, and adds Back unless the target is more than 0.3
-                    // below the start.
+                    // Faces right or left by x, and, unlike _GetDirection, adds Back only when the
+                    // target lies 0.3 or more below the start.
                     _SitDirection = ( ( ( _FromPoint.x < _ToPoint.x ) ? Character.DIRECTION.Right : Character.DIRECTION.Left )
                                     | ( ( _FromPoint.y < ( _ToPoint.y + 0.3f ) ) ? Character.DIRECTION.Front : Character.DIRECTION.Back ) );
 
