@@ -868,9 +868,7 @@ public class TravelerController : EL_Singleton<TravelerController>
 			return;
 		}
 
-		// The loop both increments i and decrements leaveCount. For example, with leaveCount 3 and
-		// 5 trees, it stops after 2 trees with 1 left.
-		for( int i = 0; i < m_travelerParam.leaveCount && i < resiousList.Count; ++i )
+		for( int i = 0; m_travelerParam.leaveCount > 0 && i < resiousList.Count; ++i )
 		{
 			resiousList[ i ].SetRegrow();
 			resiousList[ i ].UpdateRegrow();
