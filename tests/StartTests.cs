@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Drarivan;
@@ -8,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Login = Drarivan.Models.Apis.Login;
 
-/// <summary>The start area's tests on the shared island: account, settings, save, login bonus, presents and serial codes.</summary>
+/// <summary>The start area's tests on the shared island: account, settings, save, login bonus, presents, serial codes and resource loads.</summary>
 [Collection("Island")]
 public class StartTests
 {
@@ -200,6 +201,20 @@ public class StartTests
 		Assert.Equal("kuroneko3", Status().account.password);
 		Close("DialogAdvanced");
 		Close("DialogConfig");
+		NoExceptions();
+	}
+
+	// ---- loads: a queued load cancelled before it starts ends at its time-out (30 s a command) with no resources
+	[Fact]
+	public void ALoadWhoseCommandIsCancelledEndsAtItsTimeOut()
+	{
+		bool ended = false;
+		Dictionary<string, ResourceHolder> got = new Dictionary<string, ResourceHolder>();
+		var command = new LoadCommand("test/cancelled", DynamicAtlas.ResourceLoader.PRIORITY.LOW, 0);
+		Singleton<ResourceManager>.I.Load(new List<LoadCommand> { command }, r => { got = r; ended = true; });
+		Assert.True(Singleton<ResourceManager>.I.CancelLoad(command.Path));
+		Assert.True(Host.RunUntil(() => ended, 1000), IslandFixture.Log);
+		Assert.Null(got);
 		NoExceptions();
 	}
 

@@ -252,6 +252,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 				yield break;
 			}
 
+			timer += Time.deltaTime;
 			yield return null;
 		}
 
