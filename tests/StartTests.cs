@@ -204,6 +204,18 @@ public class StartTests
 		NoExceptions();
 	}
 
+	// ---- account: a sign-in the server refuses (an unknown address) tells its caller it failed
+	[Fact]
+	public void ASignInTheServerRefusesTellsItsCallerItFailed()
+	{
+		bool failed = false, signedIn = false;
+		GameController.AuthAdvancedAccount("nobody@example.com", "wrong123", () => signedIn = true, () => failed = true);
+		Assert.True(Host.RunUntil(() => failed, 300), IslandFixture.Log);
+		Assert.False(signedIn);
+		CloseError();
+		NoExceptions();
+	}
+
 	// ---- loads: a queued load cancelled before it starts ends at its time-out (30 s a command) with no resources
 	[Fact]
 	public void ALoadWhoseCommandIsCancelledEndsAtItsTimeOut()

@@ -413,6 +413,7 @@ public partial class GameController : MonoBehaviour
       if (result.GetErrorCode() != ErrorCode.NON_ERROR)
       {
         UIController.OpenNetworkErrorDialog(result.error, (Action) null);
+        onFail();
       }
       else
       {
