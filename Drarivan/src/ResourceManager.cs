@@ -266,7 +266,7 @@ public class ResourceManager : Singleton<ResourceManager> {
 
 	private IEnumerator CheckLoadStatus(LoadCommand command , System.Action<string> oncomplete)
 	{
-		while( command.Status != LoadCommand.LoadStatus.COMPLETE ) {
+		while( true ) {
 			if( command.Status == LoadCommand.LoadStatus.COMPLETE ) {
 				if(oncomplete != null){
 					oncomplete(command.Path);
