@@ -462,6 +462,7 @@ public class SoundManager : EL_Singleton<SoundManager>
 
 		Singleton<ResourceManager>.I.Load(m_NowLoadCommands,
 			delegate(Dictionary<string, ResourceHolder> holders) {
+				if (holders != null)
 				foreach (KeyValuePair<string, ResourceHolder> item in holders) {
 					if (!prepared_bgm.ContainsKey(item.Key) && item.Value != null)
 						prepared_bgm.Add(item.Key, item.Value.Resource as AudioClip);
@@ -1207,6 +1208,8 @@ public class SoundManager : EL_Singleton<SoundManager>
 
 		Singleton<ResourceManager>.I.Load(commands,
 			delegate(Dictionary<string, ResourceHolder> holders) {
+				// A load that times out hands null: nothing is prepared, and the caller goes on.
+				if (holders != null)
 				foreach (KeyValuePair<string, ResourceHolder> item in holders)
 				{
 					// Keys already present are kept. A null holder is skipped, but a resource that
