@@ -532,6 +532,19 @@ public class EventsTests
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}
 
+	// ---- coin and experience up: the server sends both with the same time left, which runs down alike on the island (so
+	// that the experience up ends with the coin up).
+	[Fact]
+	public void TheExperienceUpsTimeRunsDownWithTheCoinUps()
+	{
+		var coin = EventController.sInstance.GetCoinUpEvent()[0];
+		var exp = EventController.sInstance.GetExpUpEvent()[0];
+		float left = exp.remainingTime;
+		Host.RunFrames(10);
+		Assert.True(exp.remainingTime < left, "still " + exp.remainingTime);
+		Assert.Equal(coin.remainingTime, exp.remainingTime);
+	}
+
 	// ---- the order present event: an island-2 order (no order reward event takes it) served brings its present, drawn
 	// by the event's rates (azuki beans 2): its tile on the order's dialog, the beans in the player's items.
 	[Fact]

@@ -923,6 +923,7 @@ public class EventController : EL_Singleton<EventController>
 		UpdatePuzzleEvent();
 		UpdateBonusDropItemEvent();
 		UpdateCoinEvent();
+		UpdateExpEvent();
 
 		CountDownTimer(ref CAMPAIGN_DECOPARTS_TIME_REMAINING); // シーズンコパーツイベント残り時間
 
