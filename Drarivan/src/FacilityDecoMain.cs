@@ -842,11 +842,11 @@ public class FacilityDecoMain : MonoBehaviour
 			{
 				if (i <= level)
 				{
-					ret = true;
 					// A part that is not yet fully shown gets the smoke effect. The loop then
 					// stops, so at most one part gets effects per call.
 					if (m_LevelPartsTime[i] < PARTS_EFFECT_TIME)
 					{
+						ret = true;
 
 
 						var smoke = Object.Instantiate(this.SmokeParticle);					//	エフェクト
@@ -871,8 +871,6 @@ public class FacilityDecoMain : MonoBehaviour
 								}
 							}
 						}
-						// A true return only means some part at or below the level exists, not
-						// that a new part appeared.
 						break;
 					}
 				}
