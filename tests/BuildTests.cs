@@ -538,17 +538,20 @@ public class BuildTests
 	public void SwitchingIslandsLoadsTheOtherMapAndKeepsItInTheSave()
 	{
 		int level = PlayerController.GetLevel();
-		RepairedTram();
-		Ride(MapController.sInstance.GetTramObject());
-		Assert.True(PlayerController.sInstance.IsSecondMap());
-		Assert.Equal(MAP_TYPE.SECOND_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
-		Ride(MapController.sInstance.GetTramObject());
-		Assert.True(PlayerController.sInstance.IsFirstMap());
-		Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
-		Assert.True(MapController.sInstance.GetTramObject().HasExtended());
-		Assert.NotNull(SaveDataManager.GetSaveData().m_secondIslandData);
-		// The level the other tests found.
-		PlayerController.SetLevel(level);
+		try
+		{
+			RepairedTram();
+			Ride(MapController.sInstance.GetTramObject());
+			Assert.True(PlayerController.sInstance.IsSecondMap());
+			Assert.Equal(MAP_TYPE.SECOND_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+			Ride(MapController.sInstance.GetTramObject());
+			Assert.True(PlayerController.sInstance.IsFirstMap());
+			Assert.Equal(MAP_TYPE.FIRST_MAP, SaveDataManager.GetSaveData().m_commonData.user.curMap);
+			Assert.True(MapController.sInstance.GetTramObject().HasExtended());
+			Assert.NotNull(SaveDataManager.GetSaveData().m_secondIslandData);
+		}
+		// The level the other tests found, even where a ride fails.
+		finally { PlayerController.SetLevel(level); }
 	}
 
 	// ---- expand land on island 2: a bush next to open ground asks its price; paid, its clearing starts, kept in the save
@@ -556,35 +559,38 @@ public class BuildTests
 	public void ABushOnTheSecondIslandIsClearedForItsPrice()
 	{
 		int level = PlayerController.GetLevel();
-		RepairedTram();
-		Ride(MapController.sInstance.GetTramObject());
-		var bush = UnityEngine.Object.FindObjectsOfType<ExtendAreaObject>().First(b => b.CanExtend() == ExtendAreaObject.Type.Enable);
-		PlayerController.SetMoney(30000000);
-		Assert.True(Host.RunUntil(Idle, 150));
-		// The player taps its ground where nothing else stands (the touch code leaves the ground to what stands on it).
-		var ground = bush.transform.Find("BushCollider").GetComponent<Collider>();
-		var camera = GameCamera.Get();
-		GameCamera.InstantMove(new Vector3(ground.bounds.center.x, ground.bounds.center.y, camera.transform.position.z));
-		Host.RunFrames(1);
-		var b = ground.bounds;
-		var spot = Enumerable.Range(0, 64).Select(i => camera.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * (i % 8 + 0.5f) / 8f, b.min.y + b.size.y * (i / 8 + 0.5f) / 8f, b.center.z)))
-			.FirstOrDefault(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).All(h => !(h.collider is MeshCollider)));
-		Assert.True(spot != Vector3.zero, "no bare ground on the bush");
-		EngineLoop.FeedMouse(spot, true, false);
-		Host.RunFrames(1);
-		EngineLoop.FeedMouse(spot, false, false);
-		Host.RunFrames(1);
-		Assert.True(Host.RunUntil(() => IsOpen("DialogExtendField2"), 60), "no extend dialog" + IslandFixture.Log);
-		int price = int.Parse(Dialog("DialogExtendField2").transform.Find("PriceFont").GetComponent<TextMesh>().text.Replace(",", ""));
-		Host.Press(Dialog("DialogExtendField2").transform.Find("ConsumeButton"));
-		Assert.True(price > 0);
-		Assert.Equal(30000000 - price, PlayerController.GetMoney());
-		Assert.True(bush.IsExtending());
-		GameController.SaveAll();
-		var saved = SaveDataManager.GetSaveData().m_secondIslandData.map;
-		Assert.Equal(bush.GetExtendStartTime().ToString(), saved.extend_time[saved.extend_area.IndexOf(bush.GetID())]);
-		Ride(MapController.sInstance.GetTramObject());
-		PlayerController.SetLevel(level);
+		try
+		{
+			RepairedTram();
+			Ride(MapController.sInstance.GetTramObject());
+			var bush = UnityEngine.Object.FindObjectsOfType<ExtendAreaObject>().First(b => b.CanExtend() == ExtendAreaObject.Type.Enable);
+			PlayerController.SetMoney(30000000);
+			Assert.True(Host.RunUntil(Idle, 150));
+			// The player taps its ground where nothing else stands (the touch code leaves the ground to what stands on it).
+			var ground = bush.transform.Find("BushCollider").GetComponent<Collider>();
+			var camera = GameCamera.Get();
+			GameCamera.InstantMove(new Vector3(ground.bounds.center.x, ground.bounds.center.y, camera.transform.position.z));
+			Host.RunFrames(1);
+			var b = ground.bounds;
+			var spot = Enumerable.Range(0, 64).Select(i => camera.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * (i % 8 + 0.5f) / 8f, b.min.y + b.size.y * (i / 8 + 0.5f) / 8f, b.center.z)))
+				.FirstOrDefault(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).All(h => !(h.collider is MeshCollider)));
+			Assert.True(spot != Vector3.zero, "no bare ground on the bush");
+			EngineLoop.FeedMouse(spot, true, false);
+			Host.RunFrames(1);
+			EngineLoop.FeedMouse(spot, false, false);
+			Host.RunFrames(1);
+			Assert.True(Host.RunUntil(() => IsOpen("DialogExtendField2"), 60), "no extend dialog" + IslandFixture.Log);
+			int price = int.Parse(Dialog("DialogExtendField2").transform.Find("PriceFont").GetComponent<TextMesh>().text.Replace(",", ""));
+			Host.Press(Dialog("DialogExtendField2").transform.Find("ConsumeButton"));
+			Assert.True(price > 0);
+			Assert.Equal(30000000 - price, PlayerController.GetMoney());
+			Assert.True(bush.IsExtending());
+			GameController.SaveAll();
+			var saved = SaveDataManager.GetSaveData().m_secondIslandData.map;
+			Assert.Equal(bush.GetExtendStartTime().ToString(), saved.extend_time[saved.extend_area.IndexOf(bush.GetID())]);
+			Ride(MapController.sInstance.GetTramObject());
+		}
+		finally { PlayerController.SetLevel(level); }
 		NoExceptions();
 	}
 

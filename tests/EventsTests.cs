@@ -551,10 +551,10 @@ public class EventsTests
 	public void AnIsland2OrderServedDuringTheOrderPresentEventGivesItsPresent()
 	{
 		int exceptions = Host.Exceptions, level = PlayerController.GetLevel();
-		BuildTests.RepairedTram();
-		BuildTests.Ride(MapController.sInstance.GetTramObject());
 		try
 		{
+			BuildTests.RepairedTram();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
 			PlayerController.AddItemCount(ItemList.WHEAT, 5);
 			PlayerController.AddItemCount(ItemList.CARROT, 5);
 			System.Func<Customer, bool> waiting = c => c.IsWaiting() && c.State == CharacterState.Customer_WaitLine && CustomerManager.sInstance.GetCustomerID(c.CustomerId) == c && !Singleton<WelComeManager>.I.CheckNewCustomer();
@@ -573,8 +573,9 @@ public class EventsTests
 		finally
 		{
 			Host.RunUntil(Idle, 300);
-			if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
-			PlayerController.SetLevel(level);
+			// (the level back even where the ride home fails: a level past the table's top would break every later save)
+			try { if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject()); }
+			finally { PlayerController.SetLevel(level); }
 		}
 		Assert.True(exceptions == Host.Exceptions, IslandFixture.Log);
 	}

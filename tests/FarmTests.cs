@@ -793,10 +793,10 @@ public class FarmTests
 	public void TheBrokenDressmakerIsRepairedForItsPriceOnceItsAreaIsCleared()
 	{
 		int level = PlayerController.GetLevel();
-		BuildTests.RepairedTram();
-		BuildTests.Ride(MapController.sInstance.GetTramObject());
 		try
 		{
+			BuildTests.RepairedTram();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
 			var dressmaker = UnityEngine.Object.FindObjectsOfType<ProcessingFacilityManager>().Single(f => f.m_ProcessingFacilityItemList == ItemList.DRESSMAKER);
 			Assert.True(dressmaker.m_HadBroken);
 			foreach (int id in new[] { 3, 7 }) ClearArea(id);
@@ -825,9 +825,8 @@ public class FarmTests
 		}
 		finally
 		{
-			Close();
-			BuildTests.Ride(MapController.sInstance.GetTramObject());
-			PlayerController.SetLevel(level);
+			try { Close(); if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject()); }
+			finally { PlayerController.SetLevel(level); }
 		}
 		NoExceptions();
 	}
@@ -869,11 +868,11 @@ public class FarmTests
 	public void AClearedCustomerRankIsTakenThroughTheBooksDetailOnce()
 	{
 		int level = PlayerController.GetLevel();
-		BuildTests.RepairedTram();
-		BuildTests.Ride(MapController.sInstance.GetTramObject());
-		Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
 		try
 		{
+			BuildTests.RepairedTram();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			Assert.True(PlayerController.sInstance.IsSecondMap(), Front());
 			var book = CustomerBookManager.sInstance;
 			var customer = Serve();
 			for (int i = 0; i < 4 && book.GetNotReceiveAchievement(customer) == CustomerCatBookSetting.RANK.RANK1; i++) Serve();
@@ -929,9 +928,8 @@ public class FarmTests
 		finally
 		{
 			// (back on island 1, at the level the other tests found)
-			Close();
-			BuildTests.Ride(MapController.sInstance.GetTramObject());
-			PlayerController.SetLevel(level);
+			try { Close(); if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject()); }
+			finally { PlayerController.SetLevel(level); }
 		}
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 		NoExceptions();

@@ -102,8 +102,8 @@ public class IslandFixture : IDisposable
 		{
 			int level = PlayerController.GetLevel();
 			PlayerController.SetLevel(Mathf.Max(level, Island2Settings.TRAM_UNLOCK_LEVEL));
-			BuildTests.Ride(MapController.sInstance.GetTramObject());
-			PlayerController.SetLevel(level);
+			try { BuildTests.Ride(MapController.sInstance.GetTramObject()); }
+			finally { PlayerController.SetLevel(level); }
 		}
 		if (GameCamera.Get().transform.position != s_View) GameCamera.InstantMove(s_View);
 		Host.RunUntil(() => TouchController.m_TouchableFlag, 150);

@@ -490,11 +490,11 @@ public class OrdersTests
 	{
 		// Island 2 is reached by the tram (repaired for its price at its level); the test comes back to island 1 at its end.
 		int level = PlayerController.GetLevel();
-		BuildTests.RepairedTram();
-		BuildTests.Ride(MapController.sInstance.GetTramObject());
-		Assert.True(PlayerController.sInstance.IsSecondMap());
 		try
 		{
+			BuildTests.RepairedTram();
+			BuildTests.Ride(MapController.sInstance.GetTramObject());
+			Assert.True(PlayerController.sInstance.IsSecondMap());
 			var hud = Hud("DefaultUI/OrderLine");
 			Vector3 place = hud.position;
 			// (the first in line, the one the game finds by her id; while a new customer waits to be welcomed, the HUD's
@@ -588,8 +588,8 @@ public class OrdersTests
 		finally
 		{
 			Host.RunUntil(() => Singleton<DialogManager>.I.ForefrontPanel == null && TouchController.m_TouchableFlag, 300);
-			if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject());
-			PlayerController.SetLevel(level);
+			try { if (PlayerController.sInstance.IsSecondMap()) BuildTests.Ride(MapController.sInstance.GetTramObject()); }
+			finally { PlayerController.SetLevel(level); }
 		}
 		Assert.True(PlayerController.sInstance.IsFirstMap());
 	}
