@@ -451,10 +451,11 @@ public class BuildTests
 	[Fact]
 	public void AnAxeDraggedOntoATreeIsSpentAndTheTreeIsFelled()
 	{
-		// The tree nearest the view that the camera's ray through it meets first (nothing in front, not on its edge).
+		// The tree nearest the view that the camera's ray through it meets first (nothing in front, not on its edge, no critter
+		// behind: a critter takes the press wherever it stands under the point).
 		var camera = GameCamera.Get();
 		var tree = UnityEngine.Object.FindObjectsOfType<ObstacleTreeManager>().OrderBy(t => ((Vector2)(t.transform.position - camera.transform.position)).sqrMagnitude)
-			.First(t => Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(t.transform.position))).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == t.transform);
+			.First(t => { var hits = Physics.RaycastAll(camera.ScreenPointToRay(camera.WorldToScreenPoint(t.transform.position))); return hits.OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == t.transform && !hits.Any(h => h.transform.tag == "FieldAnimal"); });
 		var coord = tree.GetComponent<ObjectManager>().m_Coord;
 		// The tree tapped, the pop-up's axe pressed, moved over the tree, released.
 		Action dragged = () =>
@@ -566,14 +567,15 @@ public class BuildTests
 			var bush = UnityEngine.Object.FindObjectsOfType<ExtendAreaObject>().First(b => b.CanExtend() == ExtendAreaObject.Type.Enable);
 			PlayerController.SetMoney(30000000);
 			Assert.True(Host.RunUntil(Idle, 150));
-			// The player taps its ground where nothing else stands (the touch code leaves the ground to what stands on it).
+			// The player taps its ground where nothing else stands (the touch code leaves the ground to what stands on it, and a
+			// critter, tagged FieldAnimal, takes the press wherever it stands under the point).
 			var ground = bush.transform.Find("BushCollider").GetComponent<Collider>();
 			var camera = GameCamera.Get();
 			GameCamera.InstantMove(new Vector3(ground.bounds.center.x, ground.bounds.center.y, camera.transform.position.z));
 			Host.RunFrames(1);
 			var b = ground.bounds;
 			var spot = Enumerable.Range(0, 64).Select(i => camera.WorldToScreenPoint(new Vector3(b.min.x + b.size.x * (i % 8 + 0.5f) / 8f, b.min.y + b.size.y * (i / 8 + 0.5f) / 8f, b.center.z)))
-				.FirstOrDefault(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).All(h => !(h.collider is MeshCollider)));
+				.FirstOrDefault(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).All(h => !(h.collider is MeshCollider) && h.transform.tag != "FieldAnimal"));
 			Assert.True(spot != Vector3.zero, "no bare ground on the bush");
 			EngineLoop.FeedMouse(spot, true, false);
 			Host.RunFrames(1);

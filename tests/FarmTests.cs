@@ -199,8 +199,10 @@ public class FarmTests
 	{
 		var bounds = target.GetComponent<Collider>().bounds;
 		var points = Enumerable.Range(0, 25).Select(i => new Vector3(i % 5 - 2, i / 5 - 2, 0f)).OrderBy(o => o.sqrMagnitude).Select(o => GameCamera.Get().WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, o * 0.2f))).ToList();
-		// (the player taps only what the screen shows; a HUD button over it takes the press)
-		points = points.Where(p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height && Physics.RaycastAll(UICamera.Get().ScreenPointToRay(p)).Length == 0).ToList();
+		// (the player taps only what the screen shows; a HUD button over it takes the press, and so does a critter, tagged
+		// FieldAnimal, wherever it stands under the point)
+		points = points.Where(p => p.x >= 0f && p.y >= 0f && p.x <= Screen.width && p.y <= Screen.height && Physics.RaycastAll(UICamera.Get().ScreenPointToRay(p)).Length == 0
+			&& !Hits(p).Any(h => h.transform.tag == "FieldAnimal" && h.transform != target.transform)).ToList();
 		return points.Where(p => Hits(p).Select(h => h.transform).FirstOrDefault(t => t.GetComponent<Character>() == null) == target.transform && !Hits(p).Any(h => h.transform.GetComponent<Character>() != null))
 			.Concat(points.Where(p => Hits(p).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == target.transform));
 	}

@@ -938,7 +938,7 @@ public class OrdersTests
 		Host.RunUntil(() => { bool still = camera.transform.position == last; last = camera.transform.position; return still; }, 600);
 		var bounds = amuse.GetComponent<Collider>().bounds;
 		return Enumerable.Range(0, 25).Select(i => camera.WorldToScreenPoint(bounds.center + Vector3.Scale(bounds.size, new Vector3(i % 5 - 2, i / 5 - 2, 0f) * 0.2f)))
-			.First(p => Physics.RaycastAll(camera.ScreenPointToRay(p)).Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform);
+			.First(p => { var hits = Physics.RaycastAll(camera.ScreenPointToRay(p)); return hits.Where(h => !float.IsNaN(h.distance)).OrderBy(h => h.distance).Select(h => h.transform).FirstOrDefault() == amuse.transform && !hits.Any(h => h.transform.tag == "FieldAnimal"); });
 	}
 
 	// The cats wearing the accessory (the dressed one is the cat of the name plate pressed).
